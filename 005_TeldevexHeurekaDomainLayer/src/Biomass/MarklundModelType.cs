@@ -1,0 +1,18 @@
+using Teldevex.Heureka.DomainLayer.Forest;
+using Teldevex.Heureka.BaseLayer.PluginHandling;
+using Teldevex.Heureka.BaseLayer.Services;
+using Teldevex.Heureka.DomainLayer.GenericComponents;
+
+
+namespace Teldevex.Heureka.DomainLayer.Biomass
+{
+    /// <summary>
+    /// Variant of the biomass model to apply.
+    /// </summary>
+    public enum MarklundModelType
+    {
+        Simple,
+        Advanced
+    }
+
+}

@@ -1,0 +1,170 @@
+using System;
+
+using Teldevex.Heureka.BaseLayer.DbHandling;
+using MultiLang;
+
+using System.Data;
+using System.Data.Common;
+using ScenarioDataSet = Teldevex.Heureka.DomainLayer.ClimateModel.DB.ScenarioDataSet;
+
+namespace Teldevex.Heureka.DomainLayer.ClimateModel
+{
+    /// <summary>
+    /// Each call opens its own connection and closes it before returning, so no connection is kept
+    /// between calls.
+    /// </summary>
+    class ClimateDb : IClimateDb
+    {
+        private readonly DBInfo _dbInfo;
+
+        internal ClimateDb(DBInfo dbInfo)
+        {
+            this._dbInfo = dbInfo;
+        }
+
+        ScenarioDataSet.ScenarioDataTable IClimateDb.GetScenarioDataTable()
+        {
+            return GetScenarioData();
+        }
+
+        ScenarioDataSet.ScenarioCellDataTable IClimateDb.GetScenarioCellDataTable(
+            Guid scenarioGuid)
+        {
+            return this.GetTemperatureSumData(scenarioGuid);
+        }
+
+        ScenarioDataSet.ScenarioBiomassEffectDataTable
+            IClimateDb.GetBiomassEffectDataTable(Guid scenarioCellGuid)
+        {
+            return this.GetBiomassEffectData(scenarioCellGuid);
+        }
+
+        /// <summary>
+        /// Deletes child rows before parents: biomass effect rows are reached through a join to
+        /// their cells, then the cells go, then the scenario. All three run in one transaction. Any
+        /// exception rolls back and returns false instead of throwing. It also returns true when no
+        /// rows matched the guid.
+        /// </summary>
+        public bool RemoveScenario(Guid scenarioGuid)
+        {
+            DbTransaction tx = null;
+
+            try
+            {
+                using (var db = DBFactory.GetDB(_dbInfo, null))
+                {
+                    db.Open();
+
+                    // ReadCommitted is used for the duration of the three deletes.
+                    tx = db.BeginTransaction(IsolationLevel.ReadCommitted);
+
+                    string sqlString =
+                        string.Format(
+                        "delete t FROM ScenarioBiomassEffect t JOIN ScenarioCell ON " +
+                        "t.ScenarioCellGuid = ScenarioCell.ScenarioCellGuid JOIN Scenario " +
+                        "ON Scenario.ScenarioGuid = ScenarioCell.ScenarioGuid WHERE " +
+                        "Scenario.ScenarioGuid = '{0}'", scenarioGuid);
+
+                    runCommand(db, tx, sqlString);
+
+                    sqlString =
+                        string.Format(
+                        "DELETE FROM ScenarioCell where ScenarioGuid = '{0}'",
+                        scenarioGuid);
+
+                    runCommand(db, tx, sqlString);
+
+                    sqlString =
+                        string.Format(
+                        "DELETE FROM Scenario where ScenarioGuid = '{0}'",
+                        scenarioGuid);
+
+                    runCommand(db, tx, sqlString);
+
+                    // Commit must come before Close. Closing with the transaction still open would
+                    // discard the deletes.
+                    tx.Commit();
+                    db.Close();
+                }
+                return true;
+            }
+            catch (Exception)
+            {
+                // tx is still null when the failure happens while getting or opening the
+                // connection, so there is nothing to roll back.
+                if (tx != null)
+                    tx.Rollback();
+                return false;
+            }
+        }
+
+        private void runCommand(DBBase db, DbTransaction tx, string commandString)
+        {
+            DbCommand dbCommand = db.CreateCommand();
+            // On a connection with an open transaction, each command must be enlisted in it, or
+            // providers such as SqlClient refuse to execute it.
+            dbCommand.Transaction = tx;
+            dbCommand.CommandText = commandString;
+            dbCommand.Connection = db.Connection;
+            dbCommand.ExecuteNonQuery();
+        }
+
+        private void removeAllRowsFromTable(
+            DataTable table, DbDataAdapter adapter)
+        {
+            // Walks backwards because deleting a newly added row removes it from the collection,
+            // which would shift the indices still to be visited.
+            for (int i = table.Rows.Count - 1; i >= 0; i--)
+                table.Rows[i].Delete();
+            // Update sends the pending deletions to the database.
+            adapter.Update(table);
+        }
+
+        private ScenarioDataSet.ScenarioDataTable GetScenarioData()
+        {
+            var table = new ScenarioDataSet.ScenarioDataTable();
+            using (var db = DBFactory.GetDB(_dbInfo, null))
+            {
+                db.Open();
+                db.BuildDbAdapter("SELECT * FROM Scenario").Fill(table);
+                db.Close();
+            }
+            return table;
+        }
+
+        private ScenarioDataSet.ScenarioCellDataTable
+            GetTemperatureSumData(Guid scenarioGuid)
+        {
+            var table = new ScenarioDataSet.ScenarioCellDataTable();
+            using (var db = DBFactory.GetDB(_dbInfo, null))
+            {
+                db.Open();
+                // The guid is formatted in its default hyphenated form and quoted as a string
+                // literal.
+                var sqlString =
+                    string.Format("SELECT * FROM ScenarioCell WHERE ScenarioGuid = '{0}'",
+                    scenarioGuid.ToString());
+                db.BuildDbAdapter(sqlString).Fill(table);
+                db.Close();
+            }
+            return table;
+        }
+
+        private ScenarioDataSet.ScenarioBiomassEffectDataTable GetBiomassEffectData(
+            Guid scenarioCellGuid)
+        {
+            var table = new ScenarioDataSet.ScenarioBiomassEffectDataTable();
+            using (var db = DBFactory.GetDB(_dbInfo, null))
+            {
+                db.Open();
+                var sqlString = string.Format(
+                    "SELECT * FROM ScenarioBiomassEffect WHERE ScenarioCellGuid = '{0}'",
+                    scenarioCellGuid.ToString());
+                db.BuildDbAdapter(sqlString).Fill(table);
+                db.Close();
+            }
+            return table;
+        }
+
+    }
+}

@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+
+namespace Teldevex.Heureka.DomainLayer.CommonForestModels {
+
+    /// <summary>
+    /// Contains dictionary of species/value pairs. All species are always represented in the collection.
+    /// If a value for a specific species is not defined, a zero value is returned.
+    /// </summary>
+    /// <typeparam name="T">Value to index per species.</typeparam>
+    public class SpeciesDict<T> : Dictionary<SpeciesCode, T> {
+
+        /// <summary>
+        /// Key of value in dictionary. If value is not defined for species, a zero value is returned.
+        /// </summary>
+        /// <param name="k">Species</param>
+        /// <returns></returns>
+        public new T this[SpeciesCode k] {
+            // Reading a missing key stores default(T) for it, so a plain read changes Count and
+            // the set of keys.
+            get {
+                if (!TryGetValue(k, out var newVal)) {
+                    base[k] = default;
+                    return default;
+                }
+                return newVal;
+            }
+            set { base[k] = value; }
+        }
+    }
+}

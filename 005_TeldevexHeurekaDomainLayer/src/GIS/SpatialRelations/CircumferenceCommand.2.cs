@@ -1,0 +1,257 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using Teldevex.Heureka.BaseLayer.CommandHandling;
+using Teldevex.Heureka.BaseLayer.ComponentModel;
+using Teldevex.Heureka.BaseLayer.DbHandling;
+using Teldevex.Heureka.BaseLayer.EnvironmentHandling;
+using Teldevex.Heureka.BaseLayer.HeurekaForms;
+using Teldevex.Heureka.BaseLayer.Services;
+using Teldevex.Heureka.BaseLayer.Utilities;
+using Teldevex.Heureka.DomainLayer.Forest;
+
+namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations
+{
+	/// <summary>
+	/// Fills TreatmentUnitCircumference for the given treatment units. Units that already have a
+	/// row are skipped, so running it again only adds what is missing.
+	/// </summary>
+	public class CircumferenceCommand : CommandBase, ILongRunningOperation, IBackgroundOperation
+	{
+		private IList<Guid> _selectedTreatmentUnits;
+
+		private DBInfo _dbInfo;
+		private bool _cancelled;
+
+		public CircumferenceCommand(DBInfo db, IEnumerable<Guid> treatmentUnitGuids)
+		{
+			_dbInfo = db;
+			if (treatmentUnitGuids == null)
+			{
+				throw new ArgumentNullException(nameof(treatmentUnitGuids));
+			}
+			_selectedTreatmentUnits = new List<Guid>(treatmentUnitGuids);
+		}
+
+		private bool _completed;
+
+		public bool Completed => _completed;
+
+		private void insertData()
+		{
+			onStatusChanged("Calculating circumferences", _selectedTreatmentUnits.Count);
+			_cancelled = false;
+
+			using (DBBase database = DBFactory.GetDB(_dbInfo))
+			{
+				// Make sure that database is open.
+				database.Open();
+
+				// Works in batches of 200 GUIDs, which keeps each IN list and each multi-row
+				// INSERT to a bounded size.
+				foreach (var tuGuids in _selectedTreatmentUnits.Split(200))
+				{
+					bool shouldBreak = false;
+					// Starts out holding the whole batch. Units that already have a stored
+					// circumference are removed while the reader is read.
+					var missingGuids = new HashSet<Guid>(tuGuids);
+					var stringTuGuids = string.Join(", ", tuGuids.Select(
+						tu => $"'{tu}'"));
+
+					using (IDbCommand findMissingCommand =
+						database.BuildCommand(
+							$"Select * from TreatmentUnitCircumference where TreatmentUnitGuid in ({stringTuGuids})"))
+					{
+						using (IDataReader reader = findMissingCommand.ExecuteReader())
+						{
+							while (reader.Read())
+							{
+								var tUnitGuid = (Guid)reader["TreatmentUnitGuid"];
+								missingGuids.Remove(tUnitGuid);
+								onProgressChanged();
+							}
+						}
+					}
+					if (missingGuids.Count == 0)
+					{
+						continue;
+					}
+
+					//Check that the guids match tu
+					{
+						var foundTus = new HashSet<Guid>();
+						using (IDbCommand findTusCommand =
+							database.BuildCommand(
+								$"Select * from TreatmentUnit where TreatmentUnitGuid in ({stringTuGuids})"))
+						{
+							using (IDataReader reader = findTusCommand.ExecuteReader())
+							{
+								while (reader.Read())
+								{
+									var tUnitGuid = (Guid)reader["TreatmentUnitGuid"];
+									foundTus.Add(tUnitGuid);
+								}
+							}
+						}
+						missingGuids.IntersectWith(foundTus);
+						//Now all TU's are validated
+					}
+					if (missingGuids.Count == 0)
+					{
+						continue;
+					}
+					StringBuilder sqlCommand =
+						new StringBuilder("INSERT INTO TreatmentUnitCircumference (TreatmentUnitGuid, Circumference) VALUES ");
+					sqlCommand.AppendLine();
+					// Stays false until one value row has been appended. It then serves both as
+					// the separator flag and as the test for whether the INSERT has any rows at
+					// all.
+					bool commaNeeded = false;
+					foreach (var missingGuid in missingGuids)
+					{
+						float? value = getCircumference(missingGuid);
+						if (!value.HasValue)
+						{
+							// Units with no polygon geometry are skipped silently and keep having
+							// no circumference row.
+							continue;
+						}
+						if (commaNeeded)
+						{
+							sqlCommand.Append(",");
+						}
+						// Formatted with the invariant culture so the SQL literal always uses a
+						// decimal point, whatever the user's locale.
+						var circumference = value.Value.ToString(CultureInfo.InvariantCulture);
+						sqlCommand.AppendLine($"('{missingGuid}', {circumference})");
+						commaNeeded = true;
+						shouldBreak = onProgressChanged();
+						if (shouldBreak)
+						{
+							break;
+						}
+					}
+					if (shouldBreak)
+					{
+						// On cancel the current batch is dropped without being inserted. Batches
+						// written earlier stay in the table.
+						_cancelled = true;
+						return;
+					}
+					if (!commaNeeded)
+					{
+						continue;
+					}
+					using (IDbCommand command = database.BuildCommand(sqlCommand.ToString()))
+					{
+						command.ExecuteNonQuery();
+					}
+				}
+				database.Close();
+			}
+		}
+
+		/// <summary>
+		/// Sums the Length of every part of a multi-part geometry. Two rings of 100 and 40 give a
+		/// circumference of 140.
+		/// </summary>
+		private float? getCircumference(Guid tUnitGuid)
+		{
+			// A new ForestManager is built for every unit, so each call pays that setup cost once
+			// per GUID.
+			var forestManager = new ForestManager(_dbInfo);
+			var tUnitPolygon = forestManager.GetPolygon(tUnitGuid);
+			if (tUnitPolygon?.Polygon?.Geometry == null)
+			{
+				return null;
+			}
+			var n = tUnitPolygon.Polygon.Geometry.NumGeometries;
+			double length = 0;
+			for (var i = 0; i < n; i++)
+			{
+				length += tUnitPolygon.Polygon.Geometry.GetGeometryN(i).Length;
+			}
+			return (float)length;
+		}
+
+
+		#region ILongRunningOperation Members
+
+		public bool Cancelled => _cancelled;
+
+		public override void Do()
+		{
+			try
+			{
+				_completed = false;
+				using (ProgressForm pf = new ProgressForm(this))
+				{
+					DialogResult dr = pf.ShowDialog();
+					if (dr == DialogResult.Abort)
+					{
+						ErrorDialog fe = new ErrorDialog(pf.Error, true);
+						fe.ShowDialog();
+						return;
+					}
+					if (dr != DialogResult.OK)
+					{
+						return;
+					}
+				}
+			}
+			catch (Exception exc)
+			{
+				ErrorDialog fe = new ErrorDialog(exc, true);
+				fe.ShowDialog();
+			}
+		}
+
+		private bool onProgressChanged()
+		{
+			CancelEventArgs args = new CancelEventArgs();
+			_progressChanged?.Invoke(this, args);
+			return args.Cancel;
+		}
+
+		private void onStatusChanged(string status, int steps)
+		{
+			var changed = _statusChanged;
+			changed?.Invoke(this, new StatusEventArgs(status, steps));
+		}
+
+		private event CancelEventHandler _progressChanged;
+		public event CancelEventHandler ProgressChanged
+		{
+			add { _progressChanged += value; }
+			remove { _progressChanged -= value; }
+		}
+
+		public int NumberOfBigSteps => 1;
+
+		private event EventHandler<StatusEventArgs> _statusChanged;
+		public event EventHandler<StatusEventArgs> StatusChanged
+		{
+			add { _statusChanged += value; }
+			remove { _statusChanged -= value; }
+		}
+
+		private event CancelEventHandler _workChanged;
+		public event CancelEventHandler WorkChanged
+		{
+			add { _workChanged += value; }
+			remove { _workChanged -= value; }
+		}
+
+		public void DoWork()
+		{
+			insertData();
+		}
+
+		#endregion
+	}
+}

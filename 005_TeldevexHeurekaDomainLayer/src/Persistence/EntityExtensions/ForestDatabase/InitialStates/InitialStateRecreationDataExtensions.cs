@@ -1,0 +1,9 @@
+/*
+ * Declares a non-static class with no members, so it adds no behaviour.
+ */
+namespace Teldevex.Heureka.DomainLayer.Persistence.EntityExtensions.ForestDatabase.InitialStates
+{
+    internal class InitialStateRecreationDataExtensions
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using Teldevex.Heureka.DomainLayer.Forest;
+using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
+using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
+
+namespace Teldevex.Heureka.DomainLayer.Persistence.EntityMappings.ForestDatabase
+{
+    /// <summary>
+    /// Mappning mellan databastabellen InitialState_PredictionUnit och klassen Forest.PredictionUnit
+    /// </summary>
+    class InitialStatePredictionUnitMap : IEntityMap<PredictionUnit, InitialState_PredictionUnit>
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
+using Teldevex.Heureka.DomainLayer.Forest;
+
+namespace Teldevex.Heureka.DomainLayer.Persistence.EntityMappings.ForestDatabase;
+
+/// <summary>
+/// Maps between InitialState_TreatmentUnit table and domain TreatmentUnit.
+/// </summary>
+internal partial class InitialStateTreatmentUnitMap : IEntityMap<TreatmentUnit, InitialState_TreatmentUnit>
+{
+}

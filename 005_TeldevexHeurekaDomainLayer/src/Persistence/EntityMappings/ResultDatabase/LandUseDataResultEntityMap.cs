@@ -1,0 +1,15 @@
+using System.Linq.Expressions;
+using Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
+using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
+using Teldevex.Heureka.DomainLayer.LandUse;
+using Teldevex.Heureka.DomainLayer.Persistence.ElraVexExtensions;
+
+namespace Teldevex.Heureka.DomainLayer.Persistence.EntityMappings.ResultDatabase
+{
+    /// <summary>
+    /// Class mapping between LandUseData and result database class LandUseDataEntity
+    /// </summary>
+    internal class LandUseDataResultEntityMap : IEntityMap<LandUseData, LandUseDataEntity>
+    {
+    }
+}

@@ -1,0 +1,14 @@
+/*
+ * Pairs SiteData with SiteDataResultEntity as an IEntityMap, with no property mappings set up in
+ * its body.
+ */
+using Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
+using Teldevex.Heureka.DomainLayer.Forest;
+
+namespace Teldevex.Heureka.DomainLayer.Persistence.EntityMappings.ResultDatabase;
+
+class SiteDataResultEntityMap : IEntityMap<SiteData, SiteDataResultEntity>
+{
+
+
+}

@@ -1,0 +1,23 @@
+/*
+ * Pairs the treatment-model TreatmentData type with its TreatmentDataEntity record in the result
+ * database through IEntityMap.
+ */
+using Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
+using Teldevex.Heureka.DomainLayer.Forest;
+using Teldevex.Heureka.DomainLayer.Persistence.EntityMappings;
+using Teldevex.Heureka.DomainLayer.Persistence.Repositories;
+using Teldevex.Heureka.DomainLayer.TreatmentModel;
+
+namespace Teldevex.Heureka.DomainLayer.Persistence.EntityMappings.ResultDatabase
+{
+    class TreatmentDataResultEntityMap : IEntityMap<TreatmentData, TreatmentDataEntity>
+    {
+
+        /// <summary>
+        /// The body is empty, so an instance holds no state of its own.
+        /// </summary>
+        public TreatmentDataResultEntityMap()
+        {
+        }
+    }
+}

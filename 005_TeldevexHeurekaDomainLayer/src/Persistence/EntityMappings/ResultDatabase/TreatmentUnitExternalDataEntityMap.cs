@@ -1,0 +1,24 @@
+/*
+ * Pairs TreatmentUnitExternalData with its TreatmentUnitExternalDataEntity record in the result
+ * database through IEntityMap.
+ */
+using Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
+using Teldevex.Heureka.DomainLayer.Forest;
+using Teldevex.Heureka.DomainLayer.Persistence.EntityMappings;
+using Teldevex.Heureka.DomainLayer.Persistence.Repositories;
+using Teldevex.Heureka.DomainLayer.TreatmentModel;
+
+namespace Teldevex.Heureka.DomainLayer.Persistence.EntityMappings.ResultDatabase
+{
+    class TreatmentUnitExternalDataEntityMap : IEntityMap<TreatmentUnitExternalData, TreatmentUnitExternalDataEntity>
+    {
+
+        /// <summary>
+        /// Creates the map without arguments; the empty body sets no fields, so every instance
+        /// behaves alike.
+        /// </summary>
+        public TreatmentUnitExternalDataEntityMap()
+        {
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+
+namespace Teldevex.Heureka.DomainLayer.ResultHandling
+{
+	/// <summary>
+	/// Outer list entries presumably combine as alternatives of inner condition lists; the exact
+	/// rule belongs to the implementer.
+	/// </summary>
+	public interface IConditionalPeriodAggregate
+	{
+		IList<IList<ConditionProperty>> ConditionProperties { get; }
+
+		string ConditionsToString();
+	}
+}

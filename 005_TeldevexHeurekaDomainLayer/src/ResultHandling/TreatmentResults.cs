@@ -1,0 +1,6 @@
+using Teldevex.Heureka.DomainLayer.Forest;
+using Teldevex.Heureka.BaseLayer.DbHandling;
+
+namespace Teldevex.Heureka.DomainLayer.ResultHandling
+{
+}

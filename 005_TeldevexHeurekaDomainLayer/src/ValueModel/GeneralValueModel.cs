@@ -1,0 +1,5 @@
+using Teldevex.Heureka.DomainLayer.Forest;
+
+namespace Teldevex.Heureka.DomainLayer.ValueModel
+{
+}

@@ -1,0 +1,92 @@
+using System;
+using Teldevex.Heureka.DomainLayer.CommonForestModels;
+
+namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.XML
+{
+    /// <summary>
+    /// Maps the register's text codes for layers, species and age structure to the planning model's
+    /// codes.
+    /// </summary>
+    internal class StandRegisterXMLConverter
+    {
+        /// <summary>
+        /// Get tree layer code
+        /// </summary>
+        /// <param name="s">skiktnamn i beskrvningen.xls</param>
+        internal static TreeLayerTypeCode GetLayerType(string s)
+        {
+            // Matching ignores case. Any unknown or empty layer name falls back to the production
+            // layer. A null name throws.
+            switch (s.ToLower())
+            {
+                case "produktionsskikt":
+                    return TreeLayerTypeCode.ProductionLayer;
+                case "fröträd":
+                case "högskärm":
+                    return TreeLayerTypeCode.RetentionTreesHighStump;
+                case "naturvårdsträd":
+                case "evighetsträd":
+                case "övriga naturvårdsträd":
+                    return TreeLayerTypeCode.RetentionTreesOthers;
+                default:
+                    return TreeLayerTypeCode.ProductionLayer;
+            }
+        }
+
+        internal static SpeciesCode GetSpeciesCode(string s)
+        {
+            // Exact codes are matched first, so "11" and "12" never reach the prefix checks below.
+            switch (s)
+            {
+                case "11":
+                    return SpeciesCode.PinusSylvestris;
+                case "111":
+                    return SpeciesCode.PinusSylvestris1;
+                case "112":
+                    return SpeciesCode.PinusSylvestris2;
+                case "12":
+                    return SpeciesCode.PiceaAbies;
+                case "121":
+                    return SpeciesCode.PiceaAbies1;
+                case "13":
+                    return SpeciesCode.ContortaForest;
+                // Code 15 maps to the same species code as 121.
+                case "15":
+                    return SpeciesCode.PiceaAbies1;
+                case "16":
+                    return SpeciesCode.Larix;
+                default:
+                    // Longer codes fall back by their first two digits. For example, "113" gives
+                    // PinusSylvestrisOther and "251" gives PopulusTremula.
+                    if (s.StartsWith("11"))
+                        return SpeciesCode.PinusSylvestrisOther;
+                    if (s.StartsWith("12"))
+                        return SpeciesCode.PiceaAbiesOther;
+                    if (s.StartsWith("25"))
+                        return SpeciesCode.PopulusTremula;
+                    if (s.StartsWith("31"))
+                        return SpeciesCode.FagusSylvatica;
+                    // Unknown and empty codes map to Other. A null code throws.
+                    return SpeciesCode.Other;
+            }
+        }
+
+        /// <summary>
+        /// Only "1", "2" and "3" are recognised. Anything else, including an empty string, gives
+        /// Undefined.
+        /// </summary>
+        internal static AgeType GetEvenAgeCode(string s)
+        {
+            switch (s)
+            {
+                case "1":
+                    return AgeType.EvenAge;
+                case "2":
+                    return AgeType.UnEvenAgeZero;
+                case "3":
+                    return AgeType.UnEvenAgeOne;
+            }
+            return AgeType.Undefined;
+        }
+    }
+}

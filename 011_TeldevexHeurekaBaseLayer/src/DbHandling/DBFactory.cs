@@ -1,0 +1,28 @@
+using System;
+using System.Data.OleDb;
+using System.Data.SqlClient;
+using Teldevex.Heureka.BaseLayer.DbHandling;
+
+
+
+namespace Teldevex.Heureka.BaseLayer.DbHandling
+{
+    /// <summary>
+    /// Creates database access objects for a configured database type. Only DBType.SqlServer is
+    /// supported; every other type throws.
+    /// </summary>
+    public class DBFactory
+    {
+        public static DBBase GetDB(DBInfo dbInfo, int? timeout = null)
+        {
+            return GetDB(dbInfo.Type, dbInfo.ConnectionString, timeout);
+        }
+
+        public static DBBase GetDB(DBType connectionType, string connectionString, int? timeout = null)
+        {
+            if (connectionType == DBType.SqlServer)
+                return new DBSql(connectionString, timeout);
+            throw new ArgumentOutOfRangeException("Cannot create new database connection for an undefined type");
+        }
+    }
+}

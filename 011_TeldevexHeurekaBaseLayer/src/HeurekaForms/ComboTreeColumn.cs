@@ -1,0 +1,39 @@
+/*
+ * A grid column whose default cell template is a ComboTreeCell, so every cell in it edits through
+ * a drop-down tree.
+ */
+using System;
+using System.Windows.Forms;
+
+namespace Teldevex.Heureka.BaseLayer.HeurekaForms
+{
+    public class ComboTreeColumn : DataGridViewColumn
+    {
+        public ComboTreeColumn() : base(new ComboTreeCell())
+        {
+            
+        }
+
+        public override DataGridViewCell CellTemplate
+        {
+            get
+            {
+                return base.CellTemplate;
+            }
+            // Null passes the check; other values are accepted only when ComboTreeCell can be
+            // assigned to their type, which means ComboTreeCell or one of its base types, and
+            // anything else throws InvalidCastException.
+            set
+            {
+                // Ensure that the cell used for the template is a ComboTreeCell.
+                if (value != null &&
+                    !value.GetType().IsAssignableFrom(typeof(ComboTreeCell))) {
+
+                    throw new System.InvalidCastException("Must be a ComboTreeCell");
+                }
+
+                base.CellTemplate = value;
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Teldevex.Heureka.BaseLayer.PluginHandling
+{
+    public interface IPlugin
+    {
+        /// <summary>
+        /// Name used to identify the plugin.
+        /// </summary>
+        string Name{ get; }
+    }
+}

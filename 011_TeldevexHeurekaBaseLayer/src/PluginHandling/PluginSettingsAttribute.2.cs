@@ -1,0 +1,11 @@
+using System;
+
+namespace Teldevex.Heureka.BaseLayer.PluginHandling {
+    /// <summary>
+    /// Marks a property of a plugin as a setting.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Property)]
+    public class PluginSettingsAttribute : Attribute {
+        public PluginSettingsAttribute() { }
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+
+namespace Teldevex.Heureka.BaseLayer.Reflection;
+public class HGeneric
+{
+    #region Methods (2)
+
+    // Public Methods (1)
+
+    /// <summary>
+    /// Check whether provided type is nullable and returns underlying type
+    /// </summary>
+    public static Type? ConvertNullableToUnderlyingType(Type dataType)
+    {
+        if (dataType == null)
+        {
+            return null;
+        }
+        return Nullable.GetUnderlyingType(dataType) ?? dataType;
+    }              
+                  
+                    
+    #endregion Methods
+}

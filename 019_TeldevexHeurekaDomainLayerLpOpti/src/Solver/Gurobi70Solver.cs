@@ -1,0 +1,302 @@
+using System;
+using System.ComponentModel.Composition;
+using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling;
+using Gurobi;
+using System.Windows.Forms;
+
+namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
+{
+    [Export(typeof(ISolver))]
+    public partial class Gurobi70Solver : SolverBase
+    {
+        private readonly string _problemFile;
+
+        public Gurobi70Solver() : base()
+        {
+        }
+
+        public Gurobi70Solver(string problemFile = null) : base()
+        {
+            _problemFile = problemFile;
+        }
+
+        /// <summary>
+        /// Relies on _aborter, which is only assigned inside Solve.
+        /// </summary>
+        protected override bool DoAbort()
+        {
+            _aborter.AbortSolver();
+            return true;
+        }
+
+        /// <summary>
+        /// Reads the model file, applies the limits and optimises. Gurobi errors come out as
+        /// HeurekaOptimizationModelError, and native objects are always disposed.
+        /// </summary>
+        public override SolverResult Solve()
+        {
+            SolverResult result;
+            GRBEnv gEnv = null;
+            GRBModel gModel = null;
+
+            // A 4-byte pointer means a 32-bit process, which this adapter refuses.
+            if (IntPtr.Size == 4)
+            {
+                throw new HeurekaOptimizationModelError("Gurobi solver can only run under x64");
+            }
+
+            try
+            {
+                gEnv = new GRBEnv();
+
+                gModel = new GRBModel(gEnv, _problemFile);//Define callback and assosiated objects
+                // A fresh Aborter for each solve ties DoAbort to the current model's callback.
+                _aborter = new Aborter();
+                gModel.SetCallback(_aborter);
+
+                DateTime stamp = System.DateTime.Now;
+                TimeSpan readingModelTime = System.DateTime.Now - stamp;
+
+                // The limits go on the model's own environment copy. Setting them on gEnv would
+                // have no effect on this model.
+                GRBEnv modelEnv = gModel.GetEnv();
+                modelEnv.Set(GRB.DoubleParam.MIPGapAbs, this.AbsoluteMipGap);
+                modelEnv.Set(GRB.DoubleParam.MIPGap, this.RelativeMipGap);
+                modelEnv.Set(GRB.DoubleParam.TimeLimit, this.TimeLimit);
+
+
+                stamp = System.DateTime.Now;
+
+                gModel.Optimize();
+
+                TimeSpan solveTime = System.DateTime.Now - stamp;
+
+                // Results are read here, before the finally block disposes the model.
+                result = createResultVariables(gModel, solveTime, readingModelTime);
+            }
+            catch (GRBException e)
+            {
+                throw new HeurekaOptimizationModelError(string.Format("Gurobi error code: {0}. {1}", e.ErrorCode, e.Message));
+            }
+            finally
+            {
+                //check if exception was thrown before these were instantiated
+                if(gModel != null) { gModel.Dispose(); }
+                // The model is disposed before its environment.
+                if(gEnv != null) { gEnv.Dispose();}
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Licence probe through creating an environment. Code 10009, a missing native DLL or a
+        /// non-Gurobi exception gives false. Other GRBExceptions still give true.
+        /// </summary>
+        protected override bool CheckLicense()
+        {
+
+            //If we get the exception then we need to verify the license
+            try
+            {
+                GRBEnv env = new GRBEnv();
+                env.Dispose();
+            }
+            catch (GRBException e)
+            {
+                if (e.ErrorCode == 10009)
+                {
+                    return false;
+                }
+            }
+            catch (DllNotFoundException)
+            {
+                return false;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            
+
+            return true;
+        }
+
+
+        /// <summary>
+        /// Builds the SolverResult from the status. Values are copied only when the status counts
+        /// as feasible.
+        /// </summary>
+        private SolverResult createResultVariables(GRBModel gModel, TimeSpan solveTime,TimeSpan readModelTime)
+        {
+
+            //Check model status
+            int status = gModel.Get(GRB.IntAttr.Status);
+
+            SolverStatus solverStatus;
+            string statusString = getStatusString(gModel, out solverStatus);
+           
+            //Create return object
+            SolverResult returnValue = new SolverResult(Name, isSolutionFeasible(status), solverStatus)
+            {
+                ReadModelTime = readModelTime,
+                SolvingTime = solveTime,
+                Status = statusString
+            };
+
+
+            // A modal dialog blocks until answered. The IIS stays on the model and is not put into
+            // the result.
+            if (isSolutionInfeasibleOrUnbounded(status))
+            {
+                DialogResult res = MessageBox.Show("Infeasible or unbounded solution. Run infeasibility analysis?", "Infeasible solution", MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
+
+                if(res == DialogResult.Yes)
+                {
+                    gModel.ComputeIIS();
+                }
+            }
+
+            if (returnValue.Feasible)
+            {
+                getOptimizationResults(gModel, returnValue);
+            }
+
+            return returnValue;
+        }
+
+        private bool isSolutionInfeasibleOrUnbounded(int status)
+        {
+            // INF_OR_UNBD covers models the solver could not classify further.
+            return ((status == GRB.Status.INFEASIBLE) || (status == GRB.Status.UNBOUNDED) || (status == GRB.Status.INF_OR_UNBD));
+        }
+
+        private void getOptimizationResults(GRBModel gModel, SolverResult result)
+        {
+
+
+            //Loading the result set is a bit strange, because we need to differentiate between integer and linear programming models
+            result.NumberOfVariables = gModel.Get(GRB.IntAttr.NumVars);
+            result.NumberOfConstraints = gModel.Get(GRB.IntAttr.NumConstrs);
+            result.NumberOfBinaryVariables = gModel.Get(GRB.IntAttr.NumBinVars);
+            result.NumberOfIntegerVariables = gModel.Get(GRB.IntAttr.NumIntVars);
+
+
+            // Iterate over the variables and build the result set
+            GRBVar[] vars = gModel.GetVars();
+            double[] x = gModel.Get(GRB.DoubleAttr.X, vars); //Value of solution for variables
+            string[] vname = gModel.Get(GRB.StringAttr.VarName, vars);
+            double objVal = gModel.Get(GRB.DoubleAttr.ObjVal);
+
+            // MIPGap is only defined for integer models. Reading it on an LP would throw.
+            if(gModel.IsMIP > 0)
+            {
+                double relativeGap = gModel.Get(GRB.DoubleAttr.MIPGap);
+                result.RelMipGap = relativeGap;
+            }
+
+            // The objective always goes in under the key gurobiobj, before the variables.
+            string objName = "";
+            if (String.IsNullOrEmpty(objName))
+            {
+                objName = "gurobiobj";
+            }
+            result.Variables.Add(objName, objVal);
+
+            // Drops only exact zeros. double.Epsilon is about 4.9e-324, so tiny values such as
+            // 1e-12 remain.
+            for (int i = 0; i < result.NumberOfVariables; ++i)
+            {
+                if (Math.Abs(x[i]) > double.Epsilon)
+                {
+                    result.Variables.Add(vname[i], x[i]);
+                }
+            }
+        }
+
+        private bool isSolutionFeasible(int status)
+        {
+            // SOLUTION_LIMIT is feasible but maps to Undefined. TIME_LIMIT maps to Timeout yet
+            // yields no values.
+            return ((status == GRB.Status.OPTIMAL) || (status == GRB.Status.SUBOPTIMAL) || (status == GRB.Status.SOLUTION_LIMIT));
+        }
+
+        /// <summary>
+        /// Only four statuses get a specific SolverStatus; every other status stays Undefined.
+        /// </summary>
+        private string getStatusString(GRBModel gModel, out SolverStatus solverStatus)
+        {
+            solverStatus = SolverStatus.Undefined;
+            int status = gModel.Get(GRB.IntAttr.Status);
+
+            if (status == GRB.Status.OPTIMAL)
+            {
+                solverStatus = SolverStatus.Optimal;
+                return "OPTIMAL";
+            }
+            else if (status == GRB.Status.INF_OR_UNBD)
+            {
+                return "INF_OR_UNBD";
+            }
+            else if (status == GRB.Status.CUTOFF)
+            {
+                return "CUTOFF";
+            }
+            else if (status == GRB.Status.INFEASIBLE)
+            {
+                solverStatus = SolverStatus.Infeasible;
+                return "INFEASIBLE";
+            }
+            else if (status == GRB.Status.INTERRUPTED)
+            {
+                return "INTERRUPTED";
+            }
+            else if (status == GRB.Status.ITERATION_LIMIT)
+            {
+                return "ITERATION_LIMIT";
+            }
+            else if (status == GRB.Status.NODE_LIMIT)
+            {
+                return "NODE_LIMIT";
+            }
+            else if (status == GRB.Status.LOADED)
+            {
+                return "LOADED";
+            }
+            else if (status == GRB.Status.NUMERIC)
+            {
+                return "UNRECOVERABLE NUMERIC DIFFICULTIES";
+            }
+            else if (status == GRB.Status.SOLUTION_LIMIT)
+            {
+                return "SOLUTION_LIMIT";
+            }
+            else if (status == GRB.Status.SUBOPTIMAL)
+            {
+                solverStatus = SolverStatus.Suboptimal;
+                return "SUBOPTIMAL";
+            }
+            else if (status == GRB.Status.TIME_LIMIT)
+            {
+                solverStatus = SolverStatus.Timeout;
+                return "TIME_LIMIT";
+            }
+            else if (status == GRB.Status.UNBOUNDED)
+            {
+                return "UNBOUNDED";
+            }
+            else
+            {
+                return "Undefined status (forgot to include in method getStatusString?";
+            }
+        }
+
+        public override string Name
+        {
+            get
+            {
+                return "Gurobi 7.0";
+            }
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using Teldevex.Heureka.BaseLayer.Extensions;
+using Teldevex.Heureka.DomainLayer.Scheduler;
+using System.ComponentModel.Composition;
+
+namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
+{
+    [Export(typeof(ISolver))]
+    public partial class Gurobi80Solver : SolverBase
+    {
+        private partial class Aborter : Gurobi.GRBCallback
+        {
+            /// <summary>
+            /// The engine calls this periodically while solving, so a cancel takes effect only at
+            /// the next callback.
+            /// </summary>
+            protected override void Callback()
+            {
+                if (_abortPending)
+                {
+                    Abort();
+                }
+            }
+            /// <summary>
+            /// Only sets the flag; the solve is stopped later, inside Callback.
+            /// </summary>
+            public void AbortSolver()
+            {
+                _abortPending = true;
+            }
+        }
+    }
+}

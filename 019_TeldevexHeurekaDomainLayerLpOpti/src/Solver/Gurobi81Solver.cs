@@ -1,0 +1,275 @@
+using System;
+using System.ComponentModel.Composition;
+using System.Windows.Forms;
+using Gurobi;
+using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling;
+
+namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
+{
+    [Export(typeof(ISolver))]
+    public partial class Gurobi81Solver : SolverBase
+    {
+        private readonly string _problemFile;
+        public Gurobi81Solver()
+        { }
+
+        public Gurobi81Solver(string problemFile = null)
+        {
+            _problemFile = problemFile;
+        }
+
+        protected override bool DoAbort()
+        {
+            _aborter.AbortSolver();
+            return true;
+        }
+
+        public override SolverResult Solve()
+        {
+            SolverResult result = null;
+
+            GRBEnv env = null;
+            GRBModel gModel = null;
+
+            if (IntPtr.Size == 4)
+            {
+                throw new HeurekaOptimizationModelError("Gurobi solver can only run under x64");
+            }
+
+            try
+            {
+                // Environment and model are disposed in the finally block whether solving succeeds
+                // or throws, so no native Gurobi handle outlives this call.
+                env = new GRBEnv();
+                gModel = new GRBModel(env, _problemFile);
+                _aborter = new Aborter();
+                // The callback has to be attached before Optimize, because DoAbort signals this
+                // instance and it only reaches a running solve through the callback.
+                gModel.SetCallback(_aborter);
+                var readModelStart = DateTime.Now;
+                var readModelTime = DateTime.Now - readModelStart;
+                // The parameters are set on the environment after the model was created from it;
+                // whether the model picks them up depends on Gurobi, not on this code.
+                env.Set(GRB.DoubleParam.OptimalityTol, AbsoluteMipGap);
+                env.Set(GRB.DoubleParam.MIPGap, RelativeMipGap);
+                env.Set(GRB.DoubleParam.TimeLimit, TimeLimit);
+
+                var solveStart = DateTime.Now;
+                gModel.Optimize();
+                var solveTime = DateTime.Now - solveStart;
+                result = createResultVariables(gModel, solveTime, readModelTime);
+
+            }
+            catch (GRBException e)
+            {
+                // GRBException is wrapped so callers catch a single error type, and the message
+                // keeps the Gurobi error code.
+                throw new HeurekaOptimizationModelError(string.Format("Gurobi error code: {0}. {1}", e.ErrorCode, e.Message));
+            }
+            finally
+            {
+                if (gModel != null) gModel.Dispose();
+                if (env != null) env.Dispose();
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Returns false on any failure to create an environment, including a missing native DLL; a
+        /// GRBException with any other code is swallowed, and true is returned.
+        /// </summary>
+        protected override bool CheckLicense()
+        {
+            try
+            {
+                var env = new GRBEnv();
+                env.Dispose();
+            }
+            catch (GRBException e)
+            {
+                if (e.ErrorCode == GRB.Error.NO_LICENSE)
+                {
+                    return false;
+                }                
+            }
+            catch (DllNotFoundException)
+            {
+                return false;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+
+            return true;
+        }
+
+        private SolverResult createResultVariables(GRBModel gModel, TimeSpan solveTime, TimeSpan readModelTime)
+        {
+            SolverResult result;
+
+            int optimizationStatus = gModel.Get(GRB.IntAttr.Status);
+            SolverStatus solverStatus;
+            string statusString = getStatusString(gModel, out solverStatus);
+
+            result = new SolverResult(Name, isSolutionFeasible(optimizationStatus), solverStatus)
+                     {ReadModelTime = readModelTime, SolvingTime = solveTime, Status = statusString};
+
+            // The dialog only appears for infeasible or unbounded statuses, and it blocks the
+            // solving thread until the user answers.
+            if (isSolutionInfeasibleOrUnbounded(optimizationStatus)
+                && MessageBox.Show(
+                    "Infeasible or unbounded solution. Run infeasibility analysis?", "Infeasible solution", MessageBoxButtons.YesNo, MessageBoxIcon.Warning)
+                == DialogResult.Yes)
+            {
+                gModel.ComputeIIS();
+            }
+            
+            // Values are read only for feasible statuses, because reading X or ObjVal from a model
+            // without a solution makes Gurobi throw.
+            if (result.Feasible)
+            {
+                getOptimizationResults(gModel, result);
+            }
+
+            return result;
+        }
+
+        private bool isSolutionInfeasibleOrUnbounded(int status)
+        {
+            if (status == GRB.Status.INF_OR_UNBD || status == GRB.Status.INFEASIBLE || status == GRB.Status.UNBOUNDED) return true;
+            return false;
+        }
+
+        private void getOptimizationResults(GRBModel gModel, SolverResult result)
+        {
+            result.NumberOfVariables = gModel.Get(GRB.IntAttr.NumVars);
+            result.NumberOfConstraints = gModel.Get(GRB.IntAttr.NumConstrs);
+            result.NumberOfBinaryVariables = gModel.Get(GRB.IntAttr.NumBinVars);
+            result.NumberOfIntegerVariables = gModel.Get(GRB.IntAttr.NumIntVars);
+            
+            var vars = gModel.GetVars();
+            double[] x = gModel.Get(GRB.DoubleAttr.X, vars);
+            string[] varNames = gModel.Get(GRB.StringAttr.VarName, vars);
+            double objVal = gModel.Get(GRB.DoubleAttr.ObjVal);
+
+            // MIPGap is defined only for models with integer variables, so reading it from a pure
+            // LP would throw.
+            if (gModel.IsMIP > 0 )
+            {
+                double relMipGap = gModel.Get(GRB.DoubleAttr.MIPGap);
+                result.RelMipGap = relMipGap;
+            }
+            
+            const string tempObjVariableName = "gurobiobj";
+
+            // The objective is stored as a pseudo-variable; if a model variable had the same name,
+            // the Add below would throw on the duplicate key.
+            result.Variables.Add(tempObjVariableName, objVal);
+
+            for (int j = 0; j < result.NumberOfVariables; j++)
+            {
+                // Only non-zero values are kept, so a variable missing from the result means its
+                // value is zero.
+                if (Math.Abs(x[j]) > double.Epsilon)
+                {
+                    result.Variables.Add(varNames[j], x[j]);
+                }
+            }
+        }
+
+        /// <summary>
+        /// SOLUTION_LIMIT is treated as feasible because the solver stopped after finding a
+        /// solution.
+        /// </summary>
+        private bool isSolutionFeasible(int status)
+        {
+            if (status == GRB.Status.OPTIMAL || status == GRB.Status.SUBOPTIMAL 
+                || status == GRB.Status.SOLUTION_LIMIT)
+            {
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Only OPTIMAL, INFEASIBLE, SUBOPTIMAL and TIME_LIMIT set a specific SolverStatus; every
+        /// other code leaves it Undefined.
+        /// </summary>
+        private string getStatusString(GRBModel gModel, out SolverStatus solverStatus)
+        {
+            solverStatus = SolverStatus.Undefined;
+
+            int optimizationStatus = gModel.Get(GRB.IntAttr.Status);
+
+            if (optimizationStatus == 2)
+            {
+                solverStatus = SolverStatus.Optimal;
+                return "OPTIMAL";
+            }
+            else if (optimizationStatus == 4)
+            {
+                return "INF_OR_UNBD";
+            }
+            else if (optimizationStatus == 6)
+            {
+                return "CUTOFF";
+            }
+            else if (optimizationStatus == 3)
+            {
+                solverStatus = SolverStatus.Infeasible;
+                return "INFEASIBLE";
+            }
+            else if (optimizationStatus == 11)
+            {
+                return "INTERRUPTED";
+            }
+            else if (optimizationStatus == 7)
+            {
+                return "ITERATION_LIMIT";
+            }
+            else if (optimizationStatus == 8)
+            {
+                return "NODE_LIMIT";
+            }
+            else if (optimizationStatus == 1)
+            {
+                return "LOADED";
+            }
+            else if (optimizationStatus == 12)
+            {
+                return "UNRECOVERABLE NUMERIC DIFFICULTIES";
+            }
+            else if (optimizationStatus == 10)
+            {
+                return "SOLUTION_LIMIT";
+            }
+            else if (optimizationStatus == 13)
+            {
+                solverStatus = SolverStatus.Suboptimal;
+                return "SUBOPTIMAL";
+            }
+ 
+            else if (optimizationStatus == 9)
+            {
+                solverStatus = SolverStatus.Timeout;
+                return "TIME_LIMIT";
+            }
+            else if (optimizationStatus == 5)
+            {
+                return "UNBOUNDED";
+            }
+            return "Undefined status (forgot to include in method getStatusString?";
+        }
+
+        public override string Name
+        {
+            get
+            {
+                return "Gurobi 8.1";
+            }
+        }
+    }
+
+}

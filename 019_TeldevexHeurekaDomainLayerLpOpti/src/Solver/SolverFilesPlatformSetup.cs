@@ -1,0 +1,52 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+
+namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
+{
+    /// <summary>
+    /// Makes sure that platform specific solver-dlls and executables are copied to the base folder before use
+    /// </summary>
+    internal static class SolverFilesPlatformSetup
+    {
+        private static readonly List<String> SolverFiles = new List<string>(){"lpsolve55", "msvcp100", "msvcr100"};
+        private static Int32 firstRun = 0;
+        private const string BaseDir = "UnmanagedCode";
+        private const string Extension = ".dll";
+        private const string X86Extension = "_x86.dll";
+        private const string X64Extension = "_x64.dll";
+        /// <summary>
+        /// Interlocked.Exchange lets only the first caller copy the files. Later or concurrent
+        /// callers return at once, possibly before that copy has finished.
+        /// </summary>
+        public static void VerifyFilesAvailable()
+        {
+            int initializedThisRun = Interlocked.Exchange(ref firstRun, 1);
+            if (initializedThisRun == 1) return;
+            SolverFiles.ForEach(verifyFile);
+        }
+
+        private static void verifyFile(string fileName)
+        {
+            // For example, in a 64-bit process, UnmanagedCode\lpsolve55_x64.dll is copied to
+            // UnmanagedCode\lpsolve55.dll. BaseDir is resolved against the current directory.
+            string platSpecificExtension = Environment.Is64BitProcess ? X64Extension : X86Extension;
+
+            string pathTarget = Path.Combine(BaseDir, fileName + Extension);
+            string platSpecificPath = Path.Combine(BaseDir, fileName + platSpecificExtension);
+            FileInfo fiTarget = new FileInfo(pathTarget);
+
+            // An existing target is never replaced, even if it was copied for the other platform.
+            if (! fiTarget.Exists)
+            {
+                copyFile(platSpecificPath, pathTarget);
+            }
+        }
+
+        private static void copyFile(string oldPath, string newPath)
+        {
+            File.Copy(oldPath, newPath, true);
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using System.ComponentModel.Composition;
+using System.Windows.Forms;
+using Teldevex.Heureka.BaseLayer;
+using Teldevex.Heureka.BaseLayer.CommandHandling;
+using HelpProvider = Teldevex.Heureka.BaseLayer.HelpProvider;
+using Binarymission.GoldParser.Semantic;
+using Teldevex.Heureka.BaseLayer.LogHandling;
+using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Scripting;
+
+namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
+{
+    public class PreviewDataCommand : CommandBase
+    {
+        /// <summary>
+        /// Running this command always throws, so any caller that invokes it must expect an
+        /// exception instead of a data preview.
+        /// </summary>
+        public override void Do()
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+    }
+}

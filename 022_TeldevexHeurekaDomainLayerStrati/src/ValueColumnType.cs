@@ -1,0 +1,13 @@
+using Teldevex.Heureka.BaseLayer.SerializationManagement;
+using Teldevex.Heureka.DomainLayer.Persistance;
+
+namespace Teldevex.Heureka.DomainLayer.StratificationPackage
+{
+    /// <summary>
+    /// Kinds of value a stratification's value column may hold.
+    /// </summary>
+    public enum ValueColumnType
+    {
+        ProductiveArea, NumberOfStands, LargestArea
+    }
+}

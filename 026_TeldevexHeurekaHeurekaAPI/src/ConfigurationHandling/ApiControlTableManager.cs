@@ -1,0 +1,41 @@
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
+using Teldevex.Heureka.DomainLayer.ProjectHandling;
+using Teldevex.Heureka.DomainLayer.TreatmentModel;
+
+namespace Teldevex.Heureka.HeurekaAPI.ConfigurationHandling
+{
+    public class ApiControlTableManager
+    {
+        public static readonly ApiControlTableManager Instance = new ApiControlTableManager();
+
+        private ApiControlTableManager()
+        {
+            ControlTableManager.LoadControlTables();
+        }
+
+        public static IControlCategory LoadControlCategoryFromFile(string pathToControlCategory)
+        {
+            if (!File.Exists(pathToControlCategory))
+                throw new FileNotFoundException("The specified file does not exist");
+
+            using (var fs = new FileStream(pathToControlCategory, FileMode.Open))
+            {
+                var formatter = new BinaryFormatter();
+                return (ControlCategory)formatter.Deserialize(fs);
+            }
+        }
+
+        public IControlCategory CreateControlCategory()
+        {
+            var retValue = new ControlCategory(null, true, ControlCategoryType.NormalRun) { UseServices = false };
+            retValue.GetControlTable<TreatmentModelControlTable>().RemoveExistingOverstorey = RemoveExistingOverstoreyStrategy.DoNotRemove;
+            return retValue;
+        }
+        public IControlCategory CreateDomainCategory()
+        {
+            return new ControlCategory(null, true, ControlCategoryType.Domain);
+        }
+    }
+}

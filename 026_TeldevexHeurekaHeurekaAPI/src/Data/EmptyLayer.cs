@@ -1,0 +1,11 @@
+using Teldevex.Heureka.DomainLayer.CommonForestModels;
+
+namespace Teldevex.Heureka.HeurekaAPI.Data
+{
+    public class EmptyLayer : ApiTreeLayerData
+    {
+        public EmptyLayer() 
+        { 
+        }
+    }
+}
