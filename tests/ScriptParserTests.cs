@@ -1,0 +1,36 @@
+using System.Globalization;
+using Teldevex.Heureka.BaseLayer.Script;
+using Xunit;
+
+namespace PlanStart.Tests
+{
+    // The expression lexer and parser of 009, which 005 uses for the left-hand side of conditions.
+    public class ScriptParserTests
+    {
+        private static Parser.SyntaxTree parse(string text) =>
+            Parser.Parse(Lexer.Tokenize(text, CultureInfo.InvariantCulture.NumberFormat));
+
+        [Fact]
+        public void ProductBindsTighterThanSumAndSubtractionGroupsToTheRight()
+        {
+            var tree = parse("a + b * 2.5");
+            Assert.Equal(Parser.Operation.Addition, tree.Operation);
+            Assert.Equal(Parser.Operation.QualifiedName, tree.Arguments[0].Operation);
+            var product = tree.Arguments[1];
+            Assert.Equal(Parser.Operation.Multiplication, product.Operation);
+            Assert.Equal(2.5, System.Convert.ToDouble(product.Arguments[1].Value));
+
+            var difference = parse("a - b - c");
+            Assert.Equal(Parser.Operation.Subtraction, difference.Operation);
+            Assert.Equal(Parser.Operation.Subtraction, difference.Arguments[1].Operation);
+        }
+
+        [Fact]
+        public void LeftoverClosingBracketIsReportedWithItsPosition()
+        {
+            var error = Assert.Throws<ScriptException>(() => parse("(a + b))"));
+            Assert.Equal(1, error.Row);
+            Assert.Equal(8, error.Column);
+        }
+    }
+}
