@@ -14,7 +14,7 @@ using DotSpatial.Controls;
 using DotSpatial.Data;
 using DotSpatial.Projections;
 using DotSpatial.Symbology;
-using GeoAPI.Geometries;
+using IPolygon = NetTopologySuite.Geometries.Polygon;
 using NetTopologySuite.Geometries;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.BaseLayer.GIS;

@@ -3,7 +3,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using GeoAPI.Geometries;
+    using NetTopologySuite.Geometries;
     using Teldevex.Heureka.BaseLayer.Utilities;
     using Teldevex.Heureka.DomainLayer.Forest;
 

@@ -6,7 +6,6 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel
     using DotSpatial.Analysis;
     using DotSpatial.Data;
     using DotSpatial.Symbology;
-    using GeoAPI.Geometries;
     using NetTopologySuite.Geometries;
     using Teldevex.Heureka.DomainLayer.HabitatModel.Models;
     using Color = System.Drawing.Color;

@@ -1,7 +1,6 @@
 namespace Teldevex.Heureka.DomainLayer.HabitatModel
 {
     using DotSpatial.Data;
-    using GeoAPI.Geometries;
     using NetTopologySuite.Geometries;
 
     public static class RasterCellPolygonFromCoordinate

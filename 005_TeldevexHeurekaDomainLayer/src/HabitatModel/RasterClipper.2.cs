@@ -5,7 +5,6 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel
     using System.Linq;
     using DotSpatial.Analysis;
     using DotSpatial.Data;
-    using GeoAPI.Geometries;
     using NetTopologySuite.Geometries;
     using Teldevex.Heureka.DomainLayer.HabitatModel.Models;
 

@@ -5,7 +5,9 @@ using System.Collections.Generic;
 using System.Linq;
 using DotSpatial.Data;
 using DotSpatial.Projections;
-using GeoAPI.Geometries;
+using NetTopologySuite.Geometries;
+using IPolygon = NetTopologySuite.Geometries.Polygon;
+using ILinearRing = NetTopologySuite.Geometries.LinearRing;
 
 #endregion
 

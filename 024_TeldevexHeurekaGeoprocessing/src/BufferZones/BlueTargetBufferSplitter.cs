@@ -1,5 +1,5 @@
 using DotSpatial.Data;
-using GeoAPI.Geometries;
+using IGeometry = NetTopologySuite.Geometries.Geometry;
 using NetTopologySuite.Geometries;
 using NetTopologySuite.Precision;
 using Teldevex.Heureka.Geoprocessing.Helpers;

@@ -11,7 +11,8 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using DotSpatial.Data;
-using GeoAPI.Geometries;
+using NetTopologySuite.Geometries;
+using IGeometry = NetTopologySuite.Geometries.Geometry;
 using NetTopologySuite.Precision;
 using NetTopologySuite.Simplify;
 

@@ -9,7 +9,7 @@ using System.IO;
 using System.Linq;
 using Teldevex.Heureka.Geoprocessing.Helpers;
 using DotSpatial.Data;
-using GeoAPI.Geometries;
+using NetTopologySuite.Geometries;
 using Teldevex.Heureka.BaseLayer.GIS;
 using DotSpatial.Projections;
 

@@ -1,4 +1,5 @@
-using GeoAPI.Geometries;
+using IGeometry = NetTopologySuite.Geometries.Geometry;
+using IGeometryFactory = NetTopologySuite.Geometries.GeometryFactory;
 using System;
 using DotSpatial.Data;
 using DotSpatial.Serialization;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DotSpatial.Data;
 using DotSpatial.Projections;
-using GeoAPI.Geometries;
 using NetTopologySuite.Geometries;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.HeurekaAPI.Helpers;

@@ -15,7 +15,7 @@ using Teldevex.Heureka.BaseLayer.Utilities;
 
 using Teldevex.Heureka.DomainLayer.Forest;
 
-using GeoAPI.Geometries;
+using NetTopologySuite.Geometries;
 
 namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
-using GeoAPI.Geometries;
 using NetTopologySuite.Geometries;
 using Teldevex.Heureka.BaseLayer;
 using Teldevex.Heureka.BaseLayer.AppSettings;

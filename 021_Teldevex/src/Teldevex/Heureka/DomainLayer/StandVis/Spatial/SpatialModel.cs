@@ -24,7 +24,6 @@ using Teldevex.Heureka.DomainLayer.ProjectHandling;
 using Teldevex.Heureka.DomainLayer.TreatmentModel;
 using Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration;
 using Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning;
-using GeoAPI.Geometries;
 using NetTopologySuite.Geometries;
 using DataFeature = DotSpatial.Data.Feature;
 namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial

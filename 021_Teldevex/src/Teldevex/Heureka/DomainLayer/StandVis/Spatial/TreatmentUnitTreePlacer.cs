@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using DotSpatial.Data;
-using GeoAPI.Geometries;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.StandVis.Visual;
 using NetTopologySuite.Geometries;

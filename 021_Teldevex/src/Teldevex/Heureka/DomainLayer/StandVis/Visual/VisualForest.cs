@@ -1,5 +1,5 @@
 using DotSpatial.Data;
-using GeoAPI.Geometries;
+using ILinearRing = NetTopologySuite.Geometries.LinearRing;
 using NetTopologySuite.Geometries;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.BaseLayer.Geometry2d;
