@@ -1,0 +1,192 @@
+/*
+ * The EF Core context of the forest database: areas, treatment units, stand objects, reference
+ * units with their trees, the stored initial state of each treatment unit, and the GIS and
+ * reference tables that the program reads. OnModelCreating gives each entity its key, its table
+ * and its relationships; ModelConventions adds what both databases share.
+ */
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Microsoft.EntityFrameworkCore;
+using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
+
+namespace Teldevex.Heureka.BaseLayer.Database.ForestDb;
+
+public class ForestDbContext : DbContext
+{
+    public ForestDbContext(DbContextOptions<ForestDbContext> options) : base(options)
+    {
+    }
+
+    public virtual DbSet<AreaEntity> Areas { get; set; }
+    public virtual DbSet<CellEntity> Cells { get; set; }
+    public virtual DbSet<CliqueEntity> Cliques { get; set; }
+    public virtual DbSet<CoastShapeEntity> CoastShapes { get; set; }
+    public virtual DbSet<CorrectionFactorEntity> CorrectionFactors { get; set; }
+    public virtual DbSet<DeadTreeEntity> DeadTrees { get; set; }
+    public virtual DbSet<GIS_Polygon> GIS_Polygons { get; set; }
+    public virtual DbSet<HarvestClusterEntity> HarvestClusters { get; set; }
+    public virtual DbSet<InitialState_BiomassData> InitialState_BiomassData { get; set; }
+    public virtual DbSet<InitialState_CarbonAndNitrogenData> InitialState_CarbonAndNitrogenData { get; set; }
+    public virtual DbSet<InitialState_DamageRiskData> InitialState_DamageRiskData { get; set; }
+    public virtual DbSet<InitialState_DeadWoodData> InitialState_DeadWoodData { get; set; }
+    public virtual DbSet<InitialState_EvenAgedData> InitialState_EvenAgedData { get; set; }
+    public virtual DbSet<InitialState_ForestData> InitialState_ForestData { get; set; }
+    public virtual DbSet<InitialState_LandUseData> InitialState_LandUseData { get; set; }
+    public virtual DbSet<InitialState_PredictionUnit> InitialState_PredictionUnits { get; set; }
+    public virtual DbSet<InitialState_RecreationData> InitialState_RecreationData { get; set; }
+    public virtual DbSet<InitialState_SiteData> InitialState_SiteData { get; set; }
+    public virtual DbSet<InitialState_SpeciesData> InitialState_SpeciesData { get; set; }
+    public virtual DbSet<InitialState_StatisticsData> InitialState_StatisticsData { get; set; }
+    public virtual DbSet<InitialState_TreatmentUnit> InitialState_TreatmentUnits { get; set; }
+    public virtual DbSet<IpakRegionEntity> IpakRegions { get; set; }
+    public virtual DbSet<IpakTreatmentUnitEntity> IpakTreatmentUnits { get; set; }
+    public virtual DbSet<ReferenceUnitEntity> ReferenceUnits { get; set; }
+    public virtual DbSet<RT_DlanskodEntity> RT_Dlanskoder { get; set; }
+    public virtual DbSet<RT_KlimatzonEntity> RT_Klimatzoner { get; set; }
+    public virtual DbSet<ScenarioCellEntity> ScenarioCells { get; set; }
+    public virtual DbSet<ScenarioEntity> Scenarios { get; set; }
+    public virtual DbSet<SitePositionEntity> SitePositions { get; set; }
+    public virtual DbSet<SpeciesEntity> Species { get; set; }
+    public virtual DbSet<StandObjectLayerEntity> StandObjectLayers { get; set; }
+    public virtual DbSet<StandObjectEntity> StandObjects { get; set; }
+    public virtual DbSet<StandRegisterColumnAliasEntity> StandRegisterColumnAliases { get; set; }
+    public virtual DbSet<StandRegisterEntity> StandRegisters { get; set; }
+    public virtual DbSet<TaxReferenceUnitConverterEntity> TaxReferenceUnitConverters { get; set; }
+    public virtual DbSet<TaxTreatmentUnitConverterEntity> TaxTreatmentUnitConverters { get; set; }
+    public virtual DbSet<TreatmentHistoryEntity> TreatmentHistories { get; set; }
+    public virtual DbSet<TreatmentUnitExternalInfoEntity> TreatmentUnitExternalInfos { get; set; }
+    public virtual DbSet<TreatmentUnitNeighbourEntity> TreatmentUnitNeighbours { get; set; }
+    public virtual DbSet<TreatmentUnitEntity> TreatmentUnits { get; set; }
+    public virtual DbSet<TreeLayerDistributionEntity> TreeLayerDistributions { get; set; }
+    public virtual DbSet<TreeLayerEntity> TreeLayers { get; set; }
+    public virtual DbSet<TreeEntity> Trees { get; set; }
+    public virtual DbSet<TrialSerieRevisionEntity> TrialSerieRevisions { get; set; }
+    public virtual DbSet<TrialSerieTreatmentEntity> TrialSerieTreatments { get; set; }
+    public virtual DbSet<TrialSerieTreeEntity> TrialSerieTrees { get; set; }
+
+    /// <summary>
+    /// The entity types of every table, for copying a whole forest database.
+    /// </summary>
+    public static Type[] AllTables => _allTables ??= typeof(ForestDbContext).GetProperties()
+        .Where(p => p.PropertyType.IsGenericType && p.PropertyType.GetGenericTypeDefinition() == typeof(DbSet<>))
+        .Select(p => p.PropertyType.GetGenericArguments()[0])
+        .ToArray();
+    private static Type[]? _allTables;
+
+    /// <summary>
+    /// Creates the database and its tables from the model when it does not exist yet.
+    /// </summary>
+    public void CreateDatabase() => Database.EnsureCreated();
+
+    public Task CreateDatabaseAsync() => Database.EnsureCreatedAsync();
+
+    protected override void OnModelCreating(ModelBuilder modelBuilder)
+    {
+        modelBuilder.Entity<AreaEntity>(e =>
+        {
+            e.HasKey(x => x.AreaGuid);
+            e.HasMany(x => x.TreatmentUnits).WithOne(x => x.AreaNavigation).HasForeignKey(x => x.AreaGuid);
+        });
+        modelBuilder.Entity<TreatmentUnitEntity>(e =>
+        {
+            e.HasKey(x => x.TreatmentUnitGuid);
+            e.HasOne(x => x.InitialState_BiomassData).WithOne().HasForeignKey<InitialState_BiomassData>(x => x.TreatmentUnitGuid);
+            e.HasOne(x => x.InitialState_CarbonAndNitrogenData).WithOne().HasForeignKey<InitialState_CarbonAndNitrogenData>(x => x.TreatmentUnitGuid);
+            e.HasOne(x => x.InitialState_DamageRiskData).WithOne().HasForeignKey<InitialState_DamageRiskData>(x => x.TreatmentUnitGuid);
+            e.HasOne(x => x.InitialState_DeadWoodData).WithOne().HasForeignKey<InitialState_DeadWoodData>(x => x.TreatmentUnitGuid);
+            e.HasOne(x => x.InitialState_EvenAgedData).WithOne().HasForeignKey<InitialState_EvenAgedData>(x => x.TreatmentUnitGuid);
+            e.HasOne(x => x.InitialState_ForestData).WithOne().HasForeignKey<InitialState_ForestData>(x => x.TreatmentUnitGuid);
+            e.HasOne(x => x.InitialState_LandUseData).WithOne().HasForeignKey<InitialState_LandUseData>(x => x.TreatmentUnitGuid);
+            e.HasOne(x => x.InitialState_RecreationData).WithOne().HasForeignKey<InitialState_RecreationData>(x => x.TreatmentUnitGuid);
+            e.HasOne(x => x.InitialState_SiteData).WithOne().HasForeignKey<InitialState_SiteData>(x => x.TreatmentUnitGuid);
+            e.HasOne(x => x.InitialState_SpeciesData).WithOne().HasForeignKey<InitialState_SpeciesData>(x => x.TreatmentUnitGuid);
+            e.HasOne(x => x.InitialState_StatisticsData).WithOne().HasForeignKey<InitialState_StatisticsData>(x => x.TreatmentUnitGuid);
+            e.HasOne(x => x.InitialState_TreatmentUnit).WithOne().HasForeignKey<InitialState_TreatmentUnit>(x => x.TreatmentUnitGuid);
+            e.HasMany(x => x.InitialState_PredictionUnits).WithOne().HasForeignKey(x => x.TreatmentUnitGuid);
+            e.HasOne(x => x.GIS_Polygon).WithOne().HasForeignKey<GIS_Polygon>(x => x.TreatmentUnitGuid);
+            e.HasOne(x => x.TreatmentUnitExternalInfo).WithOne().HasForeignKey<TreatmentUnitExternalInfoEntity>(x => x.TreatmentUnitGuid);
+            e.HasOne(x => x.StandObject).WithMany().HasForeignKey(x => x.StandObjectGuid);
+            e.HasMany(x => x.Cells).WithOne().HasForeignKey(x => x.TreatmentUnitGuid);
+            e.HasMany(x => x.TreatmentUnitNeighbours).WithOne().HasForeignKey(x => x.TreatmentUnitGuid);
+        });
+        modelBuilder.Entity<InitialState_BiomassData>().HasKey(x => x.TreatmentUnitGuid);
+        modelBuilder.Entity<InitialState_CarbonAndNitrogenData>().HasKey(x => x.TreatmentUnitGuid);
+        modelBuilder.Entity<InitialState_DamageRiskData>().HasKey(x => x.TreatmentUnitGuid);
+        modelBuilder.Entity<InitialState_DeadWoodData>().HasKey(x => x.TreatmentUnitGuid);
+        modelBuilder.Entity<InitialState_EvenAgedData>().HasKey(x => x.TreatmentUnitGuid);
+        modelBuilder.Entity<InitialState_ForestData>().HasKey(x => x.TreatmentUnitGuid);
+        modelBuilder.Entity<InitialState_LandUseData>().HasKey(x => x.TreatmentUnitGuid);
+        modelBuilder.Entity<InitialState_PredictionUnit>().HasKey(x => x.PredictionUnitGuid);
+        modelBuilder.Entity<InitialState_RecreationData>().HasKey(x => x.TreatmentUnitGuid);
+        modelBuilder.Entity<InitialState_SiteData>().HasKey(x => x.TreatmentUnitGuid);
+        modelBuilder.Entity<InitialState_SpeciesData>().HasKey(x => x.TreatmentUnitGuid);
+        modelBuilder.Entity<InitialState_StatisticsData>().HasKey(x => x.TreatmentUnitGuid);
+        modelBuilder.Entity<InitialState_TreatmentUnit>().HasKey(x => x.TreatmentUnitGuid);
+        modelBuilder.Entity<GIS_Polygon>().HasKey(x => x.Id);
+        modelBuilder.Entity<TreatmentUnitExternalInfoEntity>().HasKey(x => x.TreatmentUnitGuid);
+        modelBuilder.Entity<TreatmentUnitNeighbourEntity>().HasKey(x => new { x.TreatmentUnitGuid, x.TreatmentUnitNeighbourGuid });
+        modelBuilder.Entity<CellEntity>(e =>
+        {
+            e.HasKey(x => x.CellGuid);
+            e.HasOne(x => x.ReferenceUnit).WithMany().HasForeignKey(x => x.ReferenceUnitGuid);
+            e.HasMany(x => x.SitePositions).WithOne(x => x.Cell).HasForeignKey(x => x.CellGuid);
+        });
+        modelBuilder.Entity<SitePositionEntity>().HasKey(x => x.SitePositionGuid);
+        modelBuilder.Entity<ReferenceUnitEntity>(e =>
+        {
+            e.HasKey(x => x.ReferenceUnitGuid);
+            e.HasMany(x => x.Trees).WithOne().HasForeignKey(x => x.ReferenceUnitGuid);
+            e.HasMany(x => x.TreatmentHistories).WithOne().HasForeignKey(x => x.ReferenceUnitGuid);
+            e.HasOne(x => x.IpakRegionNavigation).WithMany().HasForeignKey(x => x.IpakRegionId);
+        });
+        modelBuilder.Entity<TreeEntity>().HasKey(x => x.TreeGuid);
+        modelBuilder.Entity<DeadTreeEntity>().HasKey(x => x.DeadTreeGuid);
+        modelBuilder.Entity<TreatmentHistoryEntity>().HasKey(x => x.TreatmentHistoryGuid);
+        modelBuilder.Entity<TreeLayerEntity>(e =>
+        {
+            e.HasKey(x => x.TreeLayerGuid);
+            e.HasMany(x => x.TreeLayerDistributions).WithOne(x => x.TreeLayer).HasForeignKey(x => x.TreeLayerGuid);
+        });
+        modelBuilder.Entity<TreeLayerDistributionEntity>().HasKey(x => x.TreeLayerDistributionGuid);
+        modelBuilder.Entity<StandRegisterEntity>(e =>
+        {
+            e.HasKey(x => x.StandRegisterId);
+            e.HasMany(x => x.StandObjects).WithOne().HasForeignKey(x => x.StandRegisterId);
+            e.HasOne(x => x.StandRegisterColumnAlias).WithOne().HasForeignKey<StandRegisterColumnAliasEntity>(x => x.StandRegisterId);
+        });
+        modelBuilder.Entity<StandRegisterColumnAliasEntity>().HasKey(x => x.StandRegisterId);
+        modelBuilder.Entity<StandObjectEntity>(e =>
+        {
+            e.HasKey(x => x.StandObjectGuid);
+            e.HasOne(x => x.OverstoreyStandObjectData).WithMany().HasForeignKey(x => x.OverstoreyStandObjectGuid);
+            e.HasOne(x => x.RetentionStandObjectData).WithMany().HasForeignKey(x => x.RetentionStandObjectGuid);
+            e.HasMany(x => x.Shapes).WithOne().HasForeignKey(x => x.StandObjectGuid);
+            e.HasMany(x => x.StandObjectLayers).WithOne().HasForeignKey(x => x.StandObjectGuid);
+        });
+        modelBuilder.Entity<StandObjectLayerEntity>().HasKey(x => x.StandObjectLayerGuid);
+        modelBuilder.Entity<CliqueEntity>().HasKey(x => x.CliqueGuid);
+        modelBuilder.Entity<HarvestClusterEntity>().HasKey(x => x.HarvestClusterGuid);
+        modelBuilder.Entity<CorrectionFactorEntity>().HasKey(x => x.PrimaryId);
+        modelBuilder.Entity<IpakRegionEntity>().HasKey(x => x.IpakRegionId);
+        modelBuilder.Entity<IpakTreatmentUnitEntity>().HasKey(x => x.TreatmentUnitGuid);
+        modelBuilder.Entity<SpeciesEntity>().HasKey(x => x.SpeciesGuid);
+        modelBuilder.Entity<TaxReferenceUnitConverterEntity>().HasKey(x => x.ReferenceUnitGuid);
+        modelBuilder.Entity<TaxTreatmentUnitConverterEntity>().HasKey(x => x.TreatmentUnitGuid);
+        modelBuilder.Entity<TrialSerieRevisionEntity>(e =>
+        {
+            e.HasKey(x => x.TrialSerieGuid);
+            e.HasMany(x => x.TrialSerieTreatments).WithOne().HasForeignKey(x => x.TrialSerieGuid);
+            e.HasMany(x => x.TrialSerieTrees).WithOne().HasForeignKey(x => x.TrialSerieGuid);
+        });
+        modelBuilder.Entity<TrialSerieTreatmentEntity>().HasKey(x => x.TrialSerieTreatmentGuid);
+        modelBuilder.Entity<TrialSerieTreeEntity>().HasKey(x => x.TrialSerieTreeGuid);
+        modelBuilder.Entity<ScenarioEntity>().HasKey(x => x.ScenarioGuid);
+        modelBuilder.Entity<ScenarioCellEntity>().HasKey(x => x.ScenarioCellGuid);
+        modelBuilder.Entity<RT_DlanskodEntity>().HasKey(x => x.DLANSKOD);
+        modelBuilder.Entity<RT_KlimatzonEntity>().HasKey(x => x.KLIMATZON);
+        modelBuilder.Entity<CoastShapeEntity>().HasKey(x => x.Id);
+
+        modelBuilder.ApplyTableAndColumnConventions();
+    }
+}

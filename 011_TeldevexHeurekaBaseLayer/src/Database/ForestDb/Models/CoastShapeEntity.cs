@@ -1,0 +1,14 @@
+/*
+ * A row of the forest database (EF Core entity); its members are the ones the program reads and writes.
+ */
+using System;
+using System.Collections.Generic;
+using NetTopologySuite.Geometries;
+
+namespace Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
+
+public class CoastShapeEntity
+{
+    public int Id { get; set; }
+    public Geometry Shape { get; set; }
+}

@@ -1,0 +1,23 @@
+/*
+ * A row of the forest database (EF Core entity); its members are the ones the program reads and writes.
+ */
+using System;
+using System.Collections.Generic;
+
+namespace Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
+
+public class InvReferenceUnitEntity
+{
+    public int ClimateCode { get; set; }
+    public float? GPSCordEast { get; set; }
+    public float? GPSCordNorth { get; set; }
+    public float? ImpedimentPercentage { get; set; }
+    public virtual InventoryTreatmentUnitEntity InventoryTreatmentUnit { get; set; }
+    public virtual List<InvReferenceUnitPlantEntity> InvReferenceUnitPlants { get; set; } = [];
+    public virtual List<InvReferenceUnitSiteDataEntity> InvReferenceUnitSiteData { get; set; } = [];
+    public virtual List<InvReferenceUnitTreeEntity> InvReferenceUnitTrees { get; set; } = [];
+    public int? PlotNr { get; set; }
+    public Guid ReferenceUnitGuid { get; set; }
+    public double? SiteIndex { get; set; }
+    public Guid InventoryTreatmentUnitGuid { get; set; }
+}

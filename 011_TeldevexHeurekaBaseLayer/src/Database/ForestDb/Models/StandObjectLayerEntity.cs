@@ -1,0 +1,20 @@
+/*
+ * A row of the forest database (EF Core entity); its members are the ones the program reads and writes.
+ */
+using System;
+using System.Collections.Generic;
+
+namespace Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
+
+public class StandObjectLayerEntity
+{
+    public float? BasalArea { get; set; }
+    public bool DiameterType { get; set; }
+    public int? MeanDiameter { get; set; }
+    public float? MeanHeight { get; set; }
+    public int? SpeciesCode { get; set; }
+    public int? SpeciesGroupCode { get; set; }
+    public int? Stems { get; set; }
+    public Guid StandObjectLayerGuid { get; set; }
+    public Guid StandObjectGuid { get; set; }
+}
