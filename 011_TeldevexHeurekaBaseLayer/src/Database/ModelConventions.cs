@@ -18,17 +18,34 @@ public static class ModelConventions
     private static readonly ValueConverter<Geometry, byte[]> _geometryConverter =
         new ValueConverter<Geometry, byte[]>(g => new WKBWriter().Write(g), b => new WKBReader().Read(b));
 
-    public static void ApplyTableAndColumnConventions(this ModelBuilder modelBuilder)
+    /// <summary>
+    /// Called first in OnModelCreating, so that a geometry is taken as a column and not as an
+    /// entity of its own.
+    /// </summary>
+    public static void ApplyColumnConventions(this ModelBuilder modelBuilder)
     {
-        foreach (var entityType in modelBuilder.Model.GetEntityTypes().ToList())
+        foreach (var entityType in modelBuilder.Model.GetEntityTypes().Where(t => !typeof(Geometry).IsAssignableFrom(t.ClrType)).ToList())
         {
-            var name = entityType.ClrType.Name;
-            entityType.SetTableName(name.EndsWith("Entity", StringComparison.Ordinal) ? name.Substring(0, name.Length - "Entity".Length) : name);
-
             foreach (var property in entityType.ClrType.GetProperties().Where(p => typeof(Geometry).IsAssignableFrom(p.PropertyType)))
             {
                 modelBuilder.Entity(entityType.ClrType).Property(property.Name).HasConversion(_geometryConverter);
             }
+        }
+        foreach (var geometryType in modelBuilder.Model.GetEntityTypes().Where(t => typeof(Geometry).IsAssignableFrom(t.ClrType)).Select(t => t.ClrType).ToList())
+        {
+            modelBuilder.Ignore(geometryType);
+        }
+    }
+
+    /// <summary>
+    /// Called last in OnModelCreating, when every entity type is in the model.
+    /// </summary>
+    public static void ApplyTableConventions(this ModelBuilder modelBuilder)
+    {
+        foreach (var entityType in modelBuilder.Model.GetEntityTypes())
+        {
+            var name = entityType.ClrType.Name;
+            entityType.SetTableName(name.EndsWith("Entity", StringComparison.Ordinal) ? name.Substring(0, name.Length - "Entity".Length) : name);
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Data.OleDb;
 using System.Data.SqlClient;
+using Teldevex.Heureka.BaseLayer.Database.Common;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 
 
@@ -8,14 +9,19 @@ using Teldevex.Heureka.BaseLayer.DbHandling;
 namespace Teldevex.Heureka.BaseLayer.DbHandling
 {
     /// <summary>
-    /// Creates database access objects for a configured database type. Only DBType.SqlServer is
+    /// Creates database access objects for a configured database type. Only SQL Server is
     /// supported; every other type throws.
     /// </summary>
     public class DBFactory
     {
         public static DBBase GetDB(DBInfo dbInfo, int? timeout = null)
         {
-            return GetDB(dbInfo.Type, dbInfo.ConnectionString, timeout);
+            return GetDB(dbInfo.Provider, dbInfo.ConnectionString, timeout);
+        }
+
+        public static DBBase GetDB(DbProvider provider, string connectionString, int? timeout = null)
+        {
+            return GetDB(provider == DbProvider.MsSql ? DBType.SqlServer : DBType.Undefined, connectionString, timeout);
         }
 
         public static DBBase GetDB(DBType connectionType, string connectionString, int? timeout = null)

@@ -83,6 +83,7 @@ public class ForestDbContext : DbContext
 
     protected override void OnModelCreating(ModelBuilder modelBuilder)
     {
+        modelBuilder.ApplyColumnConventions();
         modelBuilder.Entity<AreaEntity>(e =>
         {
             e.HasKey(x => x.AreaGuid);
@@ -187,6 +188,6 @@ public class ForestDbContext : DbContext
         modelBuilder.Entity<RT_KlimatzonEntity>().HasKey(x => x.KLIMATZON);
         modelBuilder.Entity<CoastShapeEntity>().HasKey(x => x.Id);
 
-        modelBuilder.ApplyTableAndColumnConventions();
+        modelBuilder.ApplyTableConventions();
     }
 }

@@ -42,6 +42,7 @@ public class ResultDbContext : DbContext
 
     protected override void OnModelCreating(ModelBuilder modelBuilder)
     {
+        modelBuilder.ApplyColumnConventions();
         modelBuilder.Entity<ResultEntity>(e =>
         {
             e.HasKey(x => x.ResultGuid);
@@ -118,6 +119,6 @@ public class ResultDbContext : DbContext
         modelBuilder.Entity<HabitatSimulationModelEntity>().HasKey(x => x.HabitatSimulationModelGuid);
         modelBuilder.Entity<ProjectEntity>().HasKey(x => x.ProjectGuid);
 
-        modelBuilder.ApplyTableAndColumnConventions();
+        modelBuilder.ApplyTableConventions();
     }
 }

@@ -9,9 +9,9 @@ namespace Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 public class AreaEntity
 {
     public Guid AreaGuid { get; set; }
-    public string CreatedBy { get; set; }
+    public string? CreatedBy { get; set; }
     public DateTime CreatedDate { get; set; }
-    public string Description { get; set; }
+    public string? Description { get; set; }
     public bool HasInventoryYears { get; set; }
     public int ImportSource { get; set; }
     public bool IsRoot { get; set; }

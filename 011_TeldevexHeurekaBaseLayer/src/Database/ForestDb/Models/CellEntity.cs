@@ -14,7 +14,7 @@ public class CellEntity
     public int? DirectCountyCode { get; set; }
     public double? GPSEast { get; set; }
     public double? GpsNorth { get; set; }
-    public virtual ReferenceUnitEntity ReferenceUnit { get; set; }
+    public virtual ReferenceUnitEntity? ReferenceUnit { get; set; }
     public Guid ReferenceUnitGuid { get; set; }
     public virtual List<SitePositionEntity> SitePositions { get; set; } = [];
     public Guid TreatmentUnitGuid { get; set; }

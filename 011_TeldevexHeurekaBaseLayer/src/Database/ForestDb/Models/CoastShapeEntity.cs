@@ -10,5 +10,5 @@ namespace Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 public class CoastShapeEntity
 {
     public int Id { get; set; }
-    public Geometry Shape { get; set; }
+    public Geometry? Shape { get; set; }
 }

@@ -9,7 +9,7 @@ namespace Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 
 public class GIS_Polygon
 {
-    public Geometry Shape { get; set; }
+    public Geometry? Shape { get; set; }
     public Guid TreatmentUnitGuid { get; set; }
     public int Id { get; set; }
     public Guid? StandObjectGuid { get; set; }

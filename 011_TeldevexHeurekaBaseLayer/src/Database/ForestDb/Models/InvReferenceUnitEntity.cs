@@ -12,7 +12,7 @@ public class InvReferenceUnitEntity
     public float? GPSCordEast { get; set; }
     public float? GPSCordNorth { get; set; }
     public float? ImpedimentPercentage { get; set; }
-    public virtual InventoryTreatmentUnitEntity InventoryTreatmentUnit { get; set; }
+    public virtual InventoryTreatmentUnitEntity? InventoryTreatmentUnit { get; set; }
     public virtual List<InvReferenceUnitPlantEntity> InvReferenceUnitPlants { get; set; } = [];
     public virtual List<InvReferenceUnitSiteDataEntity> InvReferenceUnitSiteData { get; set; } = [];
     public virtual List<InvReferenceUnitTreeEntity> InvReferenceUnitTrees { get; set; } = [];

@@ -10,5 +10,5 @@ namespace Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 public class RT_KlimatzonEntity
 {
     public int KLIMATZON { get; set; }
-    public Geometry Shape { get; set; }
+    public Geometry? Shape { get; set; }
 }

@@ -11,7 +11,7 @@ public class ReferenceUnitEntity
     public float? Altitude { get; set; }
     public int? CleaningProposal { get; set; }
     public int? ClimateCode { get; set; }
-    public string CreatedBy { get; set; }
+    public string? CreatedBy { get; set; }
     public DateTime CreatedDate { get; set; }
     public int? Damage { get; set; }
     public int? DataOrigin { get; set; }
@@ -54,5 +54,5 @@ public class ReferenceUnitEntity
     public virtual List<TreeEntity> Trees { get; set; } = [];
     public int? VegetationTypeCode { get; set; }
     public int? IpakRegionId { get; set; }
-    public virtual IpakRegionEntity IpakRegionNavigation { get; set; }
+    public virtual IpakRegionEntity? IpakRegionNavigation { get; set; }
 }

@@ -8,9 +8,9 @@ namespace Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 
 public class ScenarioEntity
 {
-    public string CreatedBy { get; set; }
+    public string? CreatedBy { get; set; }
     public DateTime? CreatedDate { get; set; }
-    public string Description { get; set; }
+    public string? Description { get; set; }
     public Guid ScenarioGuid { get; set; }
     public int? Version { get; set; }
 }

@@ -10,5 +10,5 @@ public class SitePositionEntity
 {
     public Guid SitePositionGuid { get; set; }
     public Guid CellGuid { get; set; }
-    public virtual CellEntity Cell { get; set; }
+    public virtual CellEntity? Cell { get; set; }
 }

@@ -69,8 +69,8 @@ public class StandObjectEntity
     public float? MeanHeightTotal { get; set; }
     public double? NatureConservationArea { get; set; }
     public bool NcAreaSplitDuringImport { get; set; }
-    public string Note { get; set; }
-    public virtual StandObjectEntity OverstoreyStandObjectData { get; set; }
+    public string? Note { get; set; }
+    public virtual StandObjectEntity? OverstoreyStandObjectData { get; set; }
     public int? OwnerType { get; set; }
     public bool Peat { get; set; }
     public double? ProductiveArea { get; set; }
@@ -90,7 +90,7 @@ public class StandObjectEntity
     public int? RegenerationMethod { get; set; }
     public int? RegenerationSpecies { get; set; }
     public int? Register { get; set; }
-    public virtual StandObjectEntity RetentionStandObjectData { get; set; }
+    public virtual StandObjectEntity? RetentionStandObjectData { get; set; }
     public int? RoadId1 { get; set; }
     public int? RoadId2 { get; set; }
     public int? SetAsideType { get; set; }
@@ -109,7 +109,7 @@ public class StandObjectEntity
     public int SoilMoistCode { get; set; }
     public int? SoilWaterCode { get; set; }
     public int? Species_User { get; set; }
-    public string StandId { get; set; }
+    public string? StandId { get; set; }
     public virtual List<StandObjectLayerEntity> StandObjectLayers { get; set; } = [];
     public int StandRegisterId { get; set; }
     public double? Stems { get; set; }

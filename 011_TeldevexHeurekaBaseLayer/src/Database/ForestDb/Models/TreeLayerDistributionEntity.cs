@@ -10,5 +10,5 @@ public class TreeLayerDistributionEntity
 {
     public Guid TreeLayerDistributionGuid { get; set; }
     public Guid TreeLayerGuid { get; set; }
-    public virtual TreeLayerEntity TreeLayer { get; set; }
+    public virtual TreeLayerEntity? TreeLayer { get; set; }
 }

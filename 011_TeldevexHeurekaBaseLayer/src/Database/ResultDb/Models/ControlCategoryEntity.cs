@@ -8,7 +8,7 @@ namespace Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
 
 public class ControlCategoryEntity
 {
-    public string ControlCategoryName { get; set; }
+    public string? ControlCategoryName { get; set; }
     public int ControlCategoryNo { get; set; }
     public Guid SimulationGuid { get; set; }
     public bool TreatmentControlCategory { get; set; }

@@ -9,7 +9,7 @@ namespace Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
 public class ForestDomainEntity
 {
     public Guid ForestDomainGuid { get; set; }
-    public string ForestDomainName { get; set; }
+    public string? ForestDomainName { get; set; }
     public int ForestDomainNo { get; set; }
     public Guid SimulationGuid { get; set; }
 }

@@ -9,8 +9,8 @@ namespace Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
 public class ResultParameterEntity
 {
     public int ControlCategoryNo { get; set; }
-    public string ControlTable { get; set; }
-    public string ParameterValue { get; set; }
-    public string Property { get; set; }
+    public string? ControlTable { get; set; }
+    public string? ParameterValue { get; set; }
+    public string? Property { get; set; }
     public Guid SimulationGuid { get; set; }
 }

@@ -8,7 +8,7 @@ namespace Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
 
 public class SimulationEntity
 {
-    public string AreaDescription { get; set; }
+    public string? AreaDescription { get; set; }
     public decimal? DiscountRate { get; set; }
     public int? MonteCarloIndex { get; set; }
     public Guid? MonteCarloParentSimulation { get; set; }
@@ -16,15 +16,15 @@ public class SimulationEntity
     public int? NoOfPlanningPeriods { get; set; }
     public virtual List<OptimizationEntity> Optimizations { get; set; } = [];
     public bool? PeriodMidPoint { get; set; }
-    public string ProjectDescription { get; set; }
+    public string? ProjectDescription { get; set; }
     public Guid? ProjectGuid { get; set; }
     public int? RandomSeed { get; set; }
     public int? ReferenceYear { get; set; }
-    public string ReportData { get; set; }
+    public string? ReportData { get; set; }
     public int? ResultsCount { get; set; }
     public DateTime? SimDate { get; set; }
     public int? SimNo { get; set; }
-    public string SimulationDescription { get; set; }
+    public string? SimulationDescription { get; set; }
     public Guid SimulationGuid { get; set; }
     public int SimulationType { get; set; }
     public int? StartYear { get; set; }

@@ -8,10 +8,10 @@ namespace Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
 
 public class TreatmentUnitResultEntity
 {
-    public string Description { get; set; }
+    public string? Description { get; set; }
     public Guid TreatmentUnitGuid { get; set; }
     public Guid SimulationGuid { get; set; }
-    public virtual SiteDataResultEntity SiteData { get; set; }
-    public virtual StandObjectResultEntity StandObjectData { get; set; }
-    public virtual TreatmentUnitExternalDataEntity ExternalData { get; set; }
+    public virtual SiteDataResultEntity? SiteData { get; set; }
+    public virtual StandObjectResultEntity? StandObjectData { get; set; }
+    public virtual TreatmentUnitExternalDataEntity? ExternalData { get; set; }
 }

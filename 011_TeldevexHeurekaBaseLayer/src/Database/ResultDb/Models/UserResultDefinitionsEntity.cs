@@ -9,6 +9,6 @@ namespace Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
 public class UserResultDefinitionsEntity
 {
     public int DefinitionId { get; set; }
-    public string Description { get; set; }
+    public string? Description { get; set; }
     public Guid SimulationGuid { get; set; }
 }

@@ -1,0 +1,156 @@
+using System.IO;
+using System.Linq;
+using Microsoft.EntityFrameworkCore;
+using Npgsql;
+using Teldevex.Heureka.BaseLayer.Database.Common;
+using Teldevex.Heureka.BaseLayer.Database.ConnectionValidation;
+using Teldevex.Heureka.BaseLayer.Database.ForestDb;
+using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
+using Teldevex.Heureka.BaseLayer.Database.ResultDb;
+using Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
+using Xunit;
+
+namespace PlanStart.Tests
+{
+    // The EF Core database layer of 011: forest and result databases made through the context
+    // factories that DbInfoExtensions calls, on a SQLite file and on the PostgreSQL server that
+    // .ci/setup-postgres.sh starts.
+    public class DatabaseTests
+    {
+        private static string postgres(string database) => new NpgsqlConnectionStringBuilder
+        {
+            Host = Environment.GetEnvironmentVariable("PLANSTART_PG_HOST") ?? "127.0.0.1",
+            Username = "planstart",
+            Password = "planstart",
+            Database = database,
+        }.ConnectionString;
+
+        private static string sqlite(string name) =>
+            "Data Source=" + Path.Combine(Path.GetTempPath(), $"planstart-{name}-{Guid.NewGuid():N}.db");
+
+        public static TheoryData<DbProvider> Engines => new() { DbProvider.SQLite, DbProvider.PostgreSQL };
+
+        private static string newDb(DatabaseType type, DbProvider provider) =>
+            provider == DbProvider.SQLite ? sqlite(type.ToString()) : postgres($"planstart_{type.ToString().ToLowerInvariant()}_{Guid.NewGuid():N}");
+
+        [Theory]
+        [MemberData(nameof(Engines))]
+        public void ForestAndResultDatabasesAreCreatedAndAnAreaWithItsTreesReadsBack(DbProvider provider)
+        {
+            var forestDb = newDb(DatabaseType.ForestDb, provider);
+            var resultDb = newDb(DatabaseType.ResultDb, provider);
+            ForestDbContext forestContext() => ForestDbContextFactory.CreateDbContext(provider, forestDb);
+            ResultDbContext resultContext() => ResultDbContextFactory.CreateDbContext(provider, resultDb);
+            Assert.False(ConnectionValidator.Create(provider, forestDb).Exists());
+            try
+            {
+                var areaGuid = Guid.NewGuid();
+                var unitGuid = Guid.NewGuid();
+                var plotGuid = Guid.NewGuid();
+                using (var db = forestContext())
+                {
+                    db.CreateDatabase();
+                    db.ReferenceUnits.Add(new ReferenceUnitEntity
+                    {
+                        ReferenceUnitGuid = plotGuid,
+                        PlotArea = 100f,
+                        Trees = { new TreeEntity { TreeGuid = Guid.NewGuid(), Diameter = 21.5, Height = 18 }, new TreeEntity { TreeGuid = Guid.NewGuid(), Diameter = 30 } },
+                    });
+                    db.Areas.Add(new AreaEntity
+                    {
+                        AreaGuid = areaGuid,
+                        Description = "North block",
+                        TreatmentUnits =
+                        {
+                            new TreatmentUnitEntity
+                            {
+                                TreatmentUnitGuid = unitGuid,
+                                Area = 12.5f,
+                                Cells = { new CellEntity { CellGuid = Guid.NewGuid(), ReferenceUnitGuid = plotGuid } },
+                                InitialState_ForestData = new InitialState_ForestData { Volume = 180 },
+                            },
+                        },
+                    });
+                    db.SaveChanges();
+                }
+                Assert.True(ConnectionValidator.Create(provider, forestDb).Exists());
+
+                using var forestRead = forestContext();
+                var area = forestRead.Areas
+                    .Include(a => a.TreatmentUnits).ThenInclude(t => t.Cells).ThenInclude(c => c.ReferenceUnit).ThenInclude(r => r.Trees)
+                    .Include(a => a.TreatmentUnits).ThenInclude(t => t.InitialState_ForestData)
+                    .Single(a => a.AreaGuid == areaGuid);
+                var unit = Assert.Single(area.TreatmentUnits);
+                Assert.Equal("North block", area.Description);
+                Assert.Equal(12.5f, unit.Area);
+                Assert.Equal(180, unit.InitialState_ForestData.Volume);
+                var trees = Assert.Single(unit.Cells).ReferenceUnit.Trees.OrderBy(t => t.Diameter).ToList();
+                Assert.Equal(new double?[] { 21.5, 30 }, trees.Select(t => t.Diameter));
+
+                var simulationGuid = Guid.NewGuid();
+                using (var db = resultContext())
+                {
+                    db.CreateDatabase();
+                    db.Simulations.Add(new SimulationEntity { SimulationGuid = simulationGuid, SimulationDescription = "Base" });
+                    db.TreatmentUnits.Add(new TreatmentUnitResultEntity { SimulationGuid = simulationGuid, TreatmentUnitGuid = unitGuid });
+                    db.Results.Add(new ResultEntity
+                    {
+                        ResultGuid = 1, SimulationGuid = simulationGuid, TreatmentUnitGuid = unitGuid, Period = 2,
+                        ResultTreatmentData = { new TreatmentDataEntity { RowNo = 0, Year = 2030 } },
+                    });
+                    db.SaveChanges();
+                }
+                using var resultRead = resultContext();
+                var result = resultRead.Results.Include(r => r.Simulation).Include(r => r.TreatmentUnit).Include(r => r.ResultTreatmentData).Single();
+                Assert.Equal("Base", result.Simulation.SimulationDescription);
+                Assert.Equal(unitGuid, result.TreatmentUnit.TreatmentUnitGuid);
+                Assert.Equal(2030f, Assert.Single(result.ResultTreatmentData).Year);
+
+                var validator = ConnectionValidator.Create(provider, forestDb);
+                Assert.True(validator.IsForestDb().Result);
+                Assert.False(validator.IsResultDb().Result);
+                Assert.True(ConnectionValidator.Create(provider, resultDb).IsResultDb().Result);
+            }
+            finally
+            {
+                Npgsql.NpgsqlConnection.ClearAllPools();
+                using (var db = forestContext()) db.Database.EnsureDeleted();
+                using (var db = resultContext()) db.Database.EnsureDeleted();
+            }
+        }
+
+        [Fact]
+        public void EachEntityFamilyHasItsTableAndKey()
+        {
+            using var forest = ForestDbContextFactory.CreateSqliteContext(":memory:");
+            using var result = ResultDbContextFactory.CreateSqliteContext(":memory:");
+            string table<T>(DbContext db) => db.Model.FindEntityType(typeof(T)).GetTableName();
+            string key<T>(DbContext db) => string.Join(",", db.Model.FindEntityType(typeof(T)).FindPrimaryKey().Properties.Select(p => p.Name));
+
+            Assert.Equal(("TreatmentUnit", "TreatmentUnitGuid"), (table<TreatmentUnitEntity>(forest), key<TreatmentUnitEntity>(forest)));
+            Assert.Equal(("InitialState_SiteData", "TreatmentUnitGuid"), (table<InitialState_SiteData>(forest), key<InitialState_SiteData>(forest)));
+            Assert.Equal(("GIS_Polygon", "Id"), (table<GIS_Polygon>(forest), key<GIS_Polygon>(forest)));
+            Assert.Equal(("Result", "ResultGuid"), (table<ResultEntity>(result), key<ResultEntity>(result)));
+            Assert.Equal(("ValueData", "ResultGuid,RowNo"), (table<ValueDataEntity>(result), key<ValueDataEntity>(result)));
+            Assert.Equal(("TreatmentUnitResult", "SimulationGuid,TreatmentUnitGuid"), (table<TreatmentUnitResultEntity>(result), key<TreatmentUnitResultEntity>(result)));
+        }
+
+        [Fact]
+        public void BadConnectionsFailValidationAndKeepTheirError()
+        {
+            var wrongPassword = new NpgsqlConnectionStringBuilder(postgres("postgres")) { Password = "wrong" }.ConnectionString;
+            var server = ConnectionValidator.Create(DbProvider.PostgreSQL, wrongPassword);
+            Assert.False(server.IsConnectionValid(true));
+            Assert.IsType<PostgresException>(server.LastException);
+            Assert.False(server.Exists());
+
+            var missingFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "forest.db");
+            var file = ConnectionValidator.Create(DbProvider.SQLite, "Data Source=" + missingFolder);
+            Assert.False(file.IsConnectionValid(true));
+            Assert.IsType<DirectoryNotFoundException>(file.LastException);
+            Assert.False(file.IsConnectionValid(false));
+            Assert.False(file.Exists());
+            Assert.Throws<ArgumentOutOfRangeException>(() => ConnectionValidator.Create(DbProvider.Unknown, "x"));
+        }
+    }
+}
