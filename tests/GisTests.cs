@@ -23,7 +23,7 @@ namespace PlanStart.Tests
         public void Dispose() => Directory.Delete(_dir, true);
 
         private static Polygon square(double x, double y, double side) =>
-            (Polygon)new Envelope(x, x + side, y, y + side).ToPolygon();
+            new Extent(x, y, x + side, y + side).ToPolygon();
 
         private static FeatureSet stands()
         {
@@ -101,6 +101,25 @@ namespace PlanStart.Tests
                 Assert.True(b.Distance(original.Shell.GetCoordinateN(i)) < 0.05);
             }
             Assert.Equal(original.Area, back.Area, 0);
+        }
+
+        [Fact]
+        public void SplitMultipolygonsKeepsRowsInStepForSelectionByAttributeAndExtent()
+        {
+            var fs = stands();
+            var parts = new GeometryFactory().CreateMultiPolygon(new[] { square(700000, 6600000, 100), square(700500, 6600000, 100) });
+            fs.AddFeature(parts).DataRow["StandId"] = 4;
+
+            fs.SplitMultipolygonsToSinglePolygons();
+
+            Assert.Equal(5, fs.Features.Count);
+            Assert.Equal(fs.Features.Count, fs.DataTable.Rows.Count);
+            Assert.All(fs.Features, f => Assert.IsType<Polygon>(f.Geometry));
+            Assert.Equal(new[] { 1, 2, 3 }, fs.Features.Take(3).Select(f => (int)f.DataRow["StandId"]));
+            var kyrkan = fs.SelectByAttribute("Owner = 'Kyrkan'");
+            Assert.Same(fs.Features[1], Assert.Single(kyrkan));
+            var east = fs.Select(new Extent(700400, 6599000, 701000, 6601000));
+            Assert.Equal(700500, east.Single().Geometry.EnvelopeInternal.MinX);
         }
     }
 }

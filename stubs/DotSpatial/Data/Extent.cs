@@ -4,7 +4,7 @@ using NetTopologySuite.Geometries;
 
 namespace DotSpatial.Data
 {
-    public class Extent : ICloneable
+    public partial class Extent : ICloneable
     {
         public Extent()
         {
@@ -103,8 +103,6 @@ namespace DotSpatial.Data
     {
         public static Extent ToExtent(this Envelope env) => env == null || env.IsNull ? new Extent() : new Extent(env);
 
-        public static Polygon ToPolygon(this Envelope env) => (Polygon)GeometryFactory.Default.ToGeometry(env);
-
-        public static Polygon ToPolygon(this Extent extent) => extent.ToEnvelope().ToPolygon();
+        public static Polygon ToPolygon(this Extent extent) => (Polygon)GeometryFactory.Default.ToGeometry(extent.ToEnvelope());
     }
 }

@@ -57,6 +57,29 @@ namespace DotSpatial.Data
         {
         }
 
+        /// <summary>A point (the first coordinate), line, polygon or multi-point of the coordinates.</summary>
+        public Feature(FeatureType featureType, IEnumerable<Coordinate> coordinates)
+        {
+            var f = GeometryFactory.Default;
+            var cs = coordinates.ToArray();
+            switch (featureType)
+            {
+                case FeatureType.Point:
+                    _geometry = f.CreatePoint(cs[0]);
+                    break;
+                case FeatureType.MultiPoint:
+                    _geometry = f.CreateMultiPointFromCoords(cs);
+                    break;
+                case FeatureType.Line:
+                    _geometry = f.CreateLineString(cs);
+                    break;
+                default:
+                    if (!cs[0].Equals2D(cs[cs.Length - 1])) cs = cs.Concat(new[] { cs[0].Copy() }).ToArray();
+                    _geometry = f.CreatePolygon(cs);
+                    break;
+            }
+        }
+
         public Geometry Geometry
         {
             get => _geometry;
