@@ -356,5 +356,13 @@ namespace Teldevex.Heureka.BaseLayer
 		internal static Bitmap warning => (Bitmap)ResourceManager.GetObject("warning", resourceCulture);
 
 		internal static string WarningToolstrip_Warnings => ResourceManager.GetString("WarningToolstrip_Warnings", resourceCulture);
+
+		internal static string ForestDbUpgrader_ConfirmNoUpgradeMessage => ResourceManager.GetString("ForestDbUpgrader_ConfirmNoUpgradeMessage", resourceCulture);
+
+		internal static string ForestDbUpgrader_ConformNoUpgradeDlgTitle => ResourceManager.GetString("ForestDbUpgrader_ConformNoUpgradeDlgTitle", resourceCulture);
+
+		internal static string ForestDbUpgrader_No_run_the_upgrade => ResourceManager.GetString("ForestDbUpgrader_No_run_the_upgrade", resourceCulture);
+
+		internal static string ForestDbUpgrader_Yes_do_not_upgrade => ResourceManager.GetString("ForestDbUpgrader_Yes_do_not_upgrade", resourceCulture);
 	}
 }

@@ -840,5 +840,33 @@ namespace Teldevex.Heureka.DomainLayer.Mcda.Properties {
                 return ResourceManager.GetString("WeightAssignTreeControl_Can_not", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Evaluate plans against several criteria and stakeholders..
+        /// </summary>
+        internal static string PlanevalStart_Description {
+            get {
+                return ResourceManager.GetString("PlanevalStart_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Plan evaluation.
+        /// </summary>
+        internal static string PlanevalStart_Name {
+            get {
+                return ResourceManager.GetString("PlanevalStart_Name", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        internal static System.Drawing.Bitmap planeval_start {
+            get {
+                object obj = ResourceManager.GetObject("planeval_start", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
     }
 }

@@ -20,6 +20,13 @@ namespace MultiLang
         private static string RootNamespace; //Set RootNamespace to enable ml_string and use LocalizableStrings
         private static ResourceManager ResMgr;
         public static string[] SupportedCultures;
+        /// <summary>
+        /// The other parts that call this class now that they stand in one assembly with it. Each
+        /// keeps its own table, "&lt;root namespace&gt;.MultiLang", as its own copy of this class
+        /// opened; their ids overlap.
+        /// </summary>
+        private static string[] PartRootNamespaces;
+        private static ResourceManager[] ResMgrs;
         #endregion
 
         #region Static constructor
@@ -33,6 +40,13 @@ namespace MultiLang
                 ml.ResMgr = new ResourceManager(ml.RootNamespace + ".MultiLang", Assembly.GetExecutingAssembly());
             else
                 ml.ResMgr = new ResourceManager("MultiLang", Assembly.GetExecutingAssembly());
+            PartRootNamespaces = new string[] { "Teldevex.Heureka.BaseLayer", "Teldevex.Heureka.DomainLayer.Import.ClimateScenario",
+                "Teldevex.Heureka.DomainLayer.Import.StandRegister", "Teldevex.Heureka.DomainLayer.Inventory",
+                "Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement", "Teldevex.Heureka.DomainLayer.StandVis" };
+            ml.ResMgrs = new ResourceManager[PartRootNamespaces.Length + 1];
+            ml.ResMgrs[0] = ml.ResMgr;
+            for (int i = 0; i < PartRootNamespaces.Length; i++)
+                ml.ResMgrs[i + 1] = new ResourceManager(PartRootNamespaces[i] + ".MultiLang", Assembly.GetExecutingAssembly());
         }
         #endregion
         #region Described
@@ -47,8 +61,13 @@ namespace MultiLang
         /// <returns>The string with an ID that later could be translated through the MultiLang.xml.</returns>
         public static string ml_string(int StringID, string Text)
         {
-            // Text is not read here; only StringID decides the returned string, so changing Text
-            // alone changes nothing at run time.
+            // Text only picks the caller's table, as the parts' ids overlap: the one whose neutral
+            // text for the id is Text. The string returned is that table's, in the current UI
+            // culture; with no such table only StringID decides.
+            string key = "_" + StringID.ToString();
+            foreach (ResourceManager resMgr in ml.ResMgrs)
+                if (Text != null && Text == resMgr.GetString(key, CultureInfo.InvariantCulture))
+                    return resMgr.GetString(key);
             return ml_resource(StringID);
         }
         
@@ -63,8 +82,12 @@ namespace MultiLang
         public static string ml_resource(int StringID)
         {
             // Resource keys are the ID with a leading underscore, so ID 42 reads key "_42". The
-            // lookup follows the current thread's UI culture.
-            return ml.ResMgr.GetString("_" + StringID.ToString());
+            // lookup follows the current thread's UI culture; an id this part's table lacks is
+            // looked up in the other parts' tables.
+            string text = null;
+            for (int i = 0; text == null && i < ml.ResMgrs.Length; i++)
+                text = ml.ResMgrs[i].GetString("_" + StringID.ToString());
+            return text;
         }
 
 

@@ -9,7 +9,48 @@ namespace Teldevex.Heureka.DomainLayer.Properties {
     // class via a tool like ResGen or Visual Studio.
     // To add or remove a member, edit your .ResX file then rerun ResGen
     // with the /str option, or rebuild your VS project.
+    // Resources.2, .3, .4 and .6.Designer.cs hold the other members of this one class; this
+    // part holds its header and the members that no slice holds.
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "17.0.0.0")]
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
     public partial class Resources {
+        
+        private static global::System.Resources.ResourceManager resourceMan;
+        
+        private static global::System.Globalization.CultureInfo resourceCulture;
+        
+        [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
+        internal Resources() {
+        }
+        
+        /// <summary>
+        ///   Returns the cached ResourceManager instance used by this class.
+        /// </summary>
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        public static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Teldevex.Heureka.DomainLayer.Properties.Resources", typeof(Resources).Assembly);
+                    resourceMan = temp;
+                }
+                return resourceMan;
+            }
+        }
+        
+        /// <summary>
+        ///   Overrides the current thread's CurrentUICulture property for all
+        ///   resource lookups using this strongly typed resource class.
+        /// </summary>
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        public static global::System.Globalization.CultureInfo Culture {
+            get {
+                return resourceCulture;
+            }
+            set {
+                resourceCulture = value;
+            }
+        }
         
         /// <summary>
         ///   Looks up a localized string similar to Latitude is too Low.
@@ -265,6 +306,1249 @@ namespace Teldevex.Heureka.DomainLayer.Properties {
         public static string Yes {
             get {
                 return ResourceManager.GetString("Yes", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to A name for the optimization is required.
+        /// </summary>
+        public static string ANameForTheOptimizationIsRequired {
+            get {
+                return ResourceManager.GetString("ANameForTheOptimizationIsRequired", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Bareland.
+        /// </summary>
+        public static string AdditionalZeroClassAxisTemplate_Bareland {
+            get {
+                return ResourceManager.GetString("AdditionalZeroClassAxisTemplate_Bareland", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Age class.
+        /// </summary>
+        public static string AgeClass_Label {
+            get {
+                return ResourceManager.GetString("AgeClass_Label", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Age class.
+        /// </summary>
+        public static string AgeClass_Name {
+            get {
+                return ResourceManager.GetString("AgeClass_Name", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to years.
+        /// </summary>
+        public static string AgeClass_Unit {
+            get {
+                return ResourceManager.GetString("AgeClass_Unit", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Area class.
+        /// </summary>
+        public static string AreaClass_Name {
+            get {
+                return ResourceManager.GetString("AreaClass_Name", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {0} (inventory date: {1}).
+        /// </summary>
+        public static string AreaProjectionDialog_AreaProjectionDialog__0___Inventory_date___1__ {
+            get {
+                return ResourceManager.GetString("AreaProjectionDialog_AreaProjectionDialog__0___Inventory_date___1__", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {0} (projected to {1}).
+        /// </summary>
+        public static string AreaProjectionDialog_updateAreaNameText__0___Projected_to__1__ {
+            get {
+                return ResourceManager.GetString("AreaProjectionDialog_updateAreaNameText__0___Projected_to__1__", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Copying maps....
+        /// </summary>
+        public static string AreaProjector_Copying_maps {
+            get {
+                return ResourceManager.GetString("AreaProjector_Copying_maps", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Creating a new area for the projection....
+        /// </summary>
+        public static string AreaProjector_Creating_a_new_area_for_the_projection {
+            get {
+                return ResourceManager.GetString("AreaProjector_Creating_a_new_area_for_the_projection", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Creating new cells....
+        /// </summary>
+        public static string AreaProjector_Creating_new_cells {
+            get {
+                return ResourceManager.GetString("AreaProjector_Creating_new_cells", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Creating new reference units....
+        /// </summary>
+        public static string AreaProjector_Creating_new_reference_units {
+            get {
+                return ResourceManager.GetString("AreaProjector_Creating_new_reference_units", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Creating new stand register....
+        /// </summary>
+        public static string AreaProjector_Creating_new_stand_register {
+            get {
+                return ResourceManager.GetString("AreaProjector_Creating_new_stand_register", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Creating new treatment units....
+        /// </summary>
+        public static string AreaProjector_Creating_new_treatment_units {
+            get {
+                return ResourceManager.GetString("AreaProjector_Creating_new_treatment_units", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Creating new trees....
+        /// </summary>
+        public static string AreaProjector_Creating_new_trees {
+            get {
+                return ResourceManager.GetString("AreaProjector_Creating_new_trees", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Done.
+        /// </summary>
+        public static string AreaProjector_Done {
+            get {
+                return ResourceManager.GetString("AreaProjector_Done", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Projecting treatment units....
+        /// </summary>
+        public static string AreaProjector_Projecting_treatment_units {
+            get {
+                return ResourceManager.GetString("AreaProjector_Projecting_treatment_units", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Site index class.
+        /// </summary>
+        public static string BonitetClass_Name {
+            get {
+                return ResourceManager.GetString("BonitetClass_Name", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Cancel.
+        /// </summary>
+        public static string Cancel {
+            get {
+                return ResourceManager.GetString("Cancel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The preview is not available for this assignment method..
+        /// </summary>
+        public static string CategoryAssignmentOverviewDialog_IncorrectAssignmentMethod {
+            get {
+                return ResourceManager.GetString("CategoryAssignmentOverviewDialog_IncorrectAssignmentMethod", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to There is no configuration to preview..
+        /// </summary>
+        public static string CategoryAssignmentOverviewDialog_No_configuration {
+            get {
+                return ResourceManager.GetString("CategoryAssignmentOverviewDialog_No_configuration", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Preview unavailable.
+        /// </summary>
+        public static string CategoryAssignmentOverviewDialog_Preview_unavailable {
+            get {
+                return ResourceManager.GetString("CategoryAssignmentOverviewDialog_Preview_unavailable", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to No category assigned.
+        /// </summary>
+        public static string CategoryAssignmentPreviewDialog_No_category_assigned {
+            get {
+                return ResourceManager.GetString("CategoryAssignmentPreviewDialog_No_category_assigned", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Enter the period.
+        /// </summary>
+        public static string CategoryConnectionControl_Add_Period_Text {
+            get {
+                return ResourceManager.GetString("CategoryConnectionControl_Add_Period_Text", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Add period.
+        /// </summary>
+        public static string CategoryConnectionControl_Add_Period_Title {
+            get {
+                return ResourceManager.GetString("CategoryConnectionControl_Add_Period_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The control category {0} is selected more than once..
+        /// </summary>
+        public static string CategoryConnectionControl_Duplicate_control_category {
+            get {
+                return ResourceManager.GetString("CategoryConnectionControl_Duplicate_control_category", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to There are errors in the rows..
+        /// </summary>
+        public static string CategoryConnectionControl_Error_in_rows {
+            get {
+                return ResourceManager.GetString("CategoryConnectionControl_Error_in_rows", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Select more than one category..
+        /// </summary>
+        public static string CategoryConnectionControl_One_category_selected {
+            get {
+                return ResourceManager.GetString("CategoryConnectionControl_One_category_selected", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The target area must be between 0 and 100 %..
+        /// </summary>
+        public static string CategoryConnectionControl_Target_Area_Range {
+            get {
+                return ResourceManager.GetString("CategoryConnectionControl_Target_Area_Range", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The target areas must sum to 100 %..
+        /// </summary>
+        public static string CategoryConnectionControl_Target_Area_Sum {
+            get {
+                return ResourceManager.GetString("CategoryConnectionControl_Target_Area_Sum", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Select multiple control categories....
+        /// </summary>
+        public static string CategoryConnectionDialog_Select_multiple_control_categories {
+            get {
+                return ResourceManager.GetString("CategoryConnectionDialog_Select_multiple_control_categories", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        public static System.Drawing.Bitmap CheckGrammarHS {
+            get {
+                object obj = ResourceManager.GetObject("CheckGrammarHS", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to In {0} checkerboard management must be used in all generations ({1})..
+        /// </summary>
+        public static string CheckerboardAllocator_Checkerboard_management_all_generations {
+            get {
+                return ResourceManager.GetString("CheckerboardAllocator_Checkerboard_management_all_generations", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to In {0} all checkerboard categories must have the same split setting..
+        /// </summary>
+        public static string CheckerboardAllocator_Same_split_setting {
+            get {
+                return ResourceManager.GetString("CheckerboardAllocator_Same_split_setting", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Generating cliques....
+        /// </summary>
+        public static string CliquesAndClustersGeneratingCliques {
+            get {
+                return ResourceManager.GetString("CliquesAndClustersGeneratingCliques", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Generating harvest clusters....
+        /// </summary>
+        public static string CliquesAndClustersGeneratingHarvestClusters {
+            get {
+                return ResourceManager.GetString("CliquesAndClustersGeneratingHarvestClusters", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Preparing input data....
+        /// </summary>
+        public static string CliquesAndClustersPrepareInputData {
+            get {
+                return ResourceManager.GetString("CliquesAndClustersPrepareInputData", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Adjacencies have already been calculated. Recalculate them?.
+        /// </summary>
+        public static string CliquesAndClustersRecalculateAdjacenciesQuestion {
+            get {
+                return ResourceManager.GetString("CliquesAndClustersRecalculateAdjacenciesQuestion", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Cliques and clusters have already been calculated. Recalculate them?.
+        /// </summary>
+        public static string CliquesAndClustersRecalculateCliquesAndClustersQuestion {
+            get {
+                return ResourceManager.GetString("CliquesAndClustersRecalculateCliquesAndClustersQuestion", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Writing to the database....
+        /// </summary>
+        public static string CliquesAndClustersWritingToDB {
+            get {
+                return ResourceManager.GetString("CliquesAndClustersWritingToDB", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Calculating adjacencies....
+        /// </summary>
+        public static string CliuqesAndClustersCalculatingAdjacencies {
+            get {
+                return ResourceManager.GetString("CliuqesAndClustersCalculatingAdjacencies", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to There is no nature conservation area..
+        /// </summary>
+        public static string CloneAndSplitAreaWorker_No_NC_Area {
+            get {
+                return ResourceManager.GetString("CloneAndSplitAreaWorker_No_NC_Area", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to No root area is selected..
+        /// </summary>
+        public static string CloneAndSplitAreaWorker_No_root_selected {
+            get {
+                return ResourceManager.GetString("CloneAndSplitAreaWorker_No_root_selected", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to domains selected.
+        /// </summary>
+        public static string ComboBox_domainsSelected {
+            get {
+                return ResourceManager.GetString("ComboBox_domainsSelected", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Select multiple....
+        /// </summary>
+        public static string ComboBox_selectMultiple {
+            get {
+                return ResourceManager.GetString("ComboBox_selectMultiple", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Compose expression....
+        /// </summary>
+        public static string ComposeExpression {
+            get {
+                return ResourceManager.GetString("ComposeExpression", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Conditional control tables.
+        /// </summary>
+        public static string ConditionalControlTablesDialog_Help {
+            get {
+                return ResourceManager.GetString("ConditionalControlTablesDialog_Help", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Invalid operation.
+        /// </summary>
+        public static string ConditionalControlTablesDialog_Invalid_Operation {
+            get {
+                return ResourceManager.GetString("ConditionalControlTablesDialog_Invalid_Operation", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Table already exists.
+        /// </summary>
+        public static string ConditionalControlTablesDialog_Table_Already_Exists {
+            get {
+                return ResourceManager.GetString("ConditionalControlTablesDialog_Table_Already_Exists", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to There already exists a table for the control type {0}..
+        /// </summary>
+        public static string ConditionalControlTablesDialog_There_already_exists_a_table_for_control_type {
+            get {
+                return ResourceManager.GetString("ConditionalControlTablesDialog_There_already_exists_a_table_for_control_type", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to There is no table to edit..
+        /// </summary>
+        public static string ConditionalControlTablesDialog_There_is_no_table_to_edit {
+            get {
+                return ResourceManager.GetString("ConditionalControlTablesDialog_There_is_no_table_to_edit", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Unable to save {0}: {1}.
+        /// </summary>
+        public static string ConditionalControlTablesDialog_Unable_to_Save {
+            get {
+                return ResourceManager.GetString("ConditionalControlTablesDialog_Unable_to_Save", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Validation failed.
+        /// </summary>
+        public static string ConditionalControlTablesDialog_Validation_failed {
+            get {
+                return ResourceManager.GetString("ConditionalControlTablesDialog_Validation_failed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Click to edit.
+        /// </summary>
+        public static string ControlTableNestedPropertyText_Click_to_Edit {
+            get {
+                return ResourceManager.GetString("ControlTableNestedPropertyText_Click_to_Edit", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        public static System.Drawing.Bitmap Copy {
+            get {
+                object obj = ResourceManager.GetObject("Copy", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Name missing.
+        /// </summary>
+        public static string CopyAreaDialog_Name_empty_error_caption {
+            get {
+                return ResourceManager.GetString("CopyAreaDialog_Name_empty_error_caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The name must not be empty..
+        /// </summary>
+        public static string CopyAreaDialog_Name_empty_error_text {
+            get {
+                return ResourceManager.GetString("CopyAreaDialog_Name_empty_error_text", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Copy plot.
+        /// </summary>
+        public static string CopyPlotDialog_messageBoxCaption {
+            get {
+                return ResourceManager.GetString("CopyPlotDialog_messageBoxCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to A name must be given..
+        /// </summary>
+        public static string CopyPlotDialog_messageNoName {
+            get {
+                return ResourceManager.GetString("CopyPlotDialog_messageNoName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Create map property.
+        /// </summary>
+        public static string CreateMapPropertyEnumDialog_helpPage {
+            get {
+                return ResourceManager.GetString("CreateMapPropertyEnumDialog_helpPage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to  distribution.
+        /// </summary>
+        public static string CustomizableGraphControl_Distribution {
+            get {
+                return ResourceManager.GetString("CustomizableGraphControl_Distribution", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Default control tables.
+        /// </summary>
+        public static string DefaultControlTableSettings_GetCategoryName {
+            get {
+                return ResourceManager.GetString("DefaultControlTableSettings_GetCategoryName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Invalid price list settings.
+        /// </summary>
+        public static string DefaultPricelistSetter_Invalid_pricelist_settings {
+            get {
+                return ResourceManager.GetString("DefaultPricelistSetter_Invalid_pricelist_settings", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The following control categories have no valid price list:
+        ///{0}
+        ///Set them to the default price list?.
+        /// </summary>
+        public static string DefaultPricelistSetter_Invalid_pricelists {
+            get {
+                return ResourceManager.GetString("DefaultPricelistSetter_Invalid_pricelists", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        public static System.Drawing.Bitmap DeleteHS {
+            get {
+                object obj = ResourceManager.GetObject("DeleteHS", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Delete diagrams.
+        /// </summary>
+        public static string DiagramManagerControl_dlgTitle_DeleteDiagrams {
+            get {
+                return ResourceManager.GetString("DiagramManagerControl_dlgTitle_DeleteDiagrams", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Do you want to delete the selected diagrams?.
+        /// </summary>
+        public static string DiagramManagerControl_msg_AskIfDeleteDiagrams {
+            get {
+                return ResourceManager.GetString("DiagramManagerControl_msg_AskIfDeleteDiagrams", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The diagram file {0} could not be read..
+        /// </summary>
+        public static string DiagramManager_SerializationFail {
+            get {
+                return ResourceManager.GetString("DiagramManager_SerializationFail", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Domain.
+        /// </summary>
+        public static string DomainClass_Label {
+            get {
+                return ResourceManager.GetString("DomainClass_Label", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Domain.
+        /// </summary>
+        public static string DomainClass_Name {
+            get {
+                return ResourceManager.GetString("DomainClass_Name", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Invalid maximum value.
+        /// </summary>
+        public static string EditDiameterClassesDialog_Invalid_max_value {
+            get {
+                return ResourceManager.GetString("EditDiameterClassesDialog_Invalid_max_value", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Invalid minimum value.
+        /// </summary>
+        public static string EditDiameterClassesDialog_Invalid_min_value {
+            get {
+                return ResourceManager.GetString("EditDiameterClassesDialog_Invalid_min_value", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Maximum diameter.
+        /// </summary>
+        public static string EditDiameterClassesDialog_Maximum_diameter {
+            get {
+                return ResourceManager.GetString("EditDiameterClassesDialog_Maximum_diameter", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Minimum diameter.
+        /// </summary>
+        public static string EditDiameterClassesDialog_Minimum_diameter {
+            get {
+                return ResourceManager.GetString("EditDiameterClassesDialog_Minimum_diameter", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        public static System.Drawing.Bitmap EditInformation {
+            get {
+                object obj = ResourceManager.GetObject("EditInformation", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Error.
+        /// </summary>
+        public static string Error_Label {
+            get {
+                return ResourceManager.GetString("Error_Label", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The following aggregates were excluded.
+        /// </summary>
+        public static string ExcludedAggregatesDialog_Text {
+            get {
+                return ResourceManager.GetString("ExcludedAggregatesDialog_Text", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to They cannot be used with the selected settings.
+        /// </summary>
+        public static string ExcludedAggregatesDialog_Text2 {
+            get {
+                return ResourceManager.GetString("ExcludedAggregatesDialog_Text2", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to No file is selected.
+        /// </summary>
+        public static string ExportMapDialog_No_file_selected {
+            get {
+                return ResourceManager.GetString("ExportMapDialog_No_file_selected", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Shapefiles (*.shp)|*.shp.
+        /// </summary>
+        public static string ExportMapDialog_browse_filter {
+            get {
+                return ResourceManager.GetString("ExportMapDialog_browse_filter", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to .
+        /// </summary>
+        public static string FaqPageUrl {
+            get {
+                return ResourceManager.GetString("FaqPageUrl", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to More news.
+        /// </summary>
+        public static string FaqPage_More_News {
+            get {
+                return ResourceManager.GetString("FaqPage_More_News", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Total area.
+        /// </summary>
+        public static string ForestDataChartControlTotal_area {
+            get {
+                return ResourceManager.GetString("ForestDataChartControlTotal_area", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Area older than final felling age.
+        /// </summary>
+        public static string ForestDataChartControl_AreaGreaterThanFFAge {
+            get {
+                return ResourceManager.GetString("ForestDataChartControl_AreaGreaterThanFFAge", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Area younger than 20 years.
+        /// </summary>
+        public static string ForestDataChartControl_AreaLessThan20Years {
+            get {
+                return ResourceManager.GetString("ForestDataChartControl_AreaLessThan20Years", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Impediment area.
+        /// </summary>
+        public static string ForestDataChartControl_Impediment_area {
+            get {
+                return ResourceManager.GetString("ForestDataChartControl_Impediment_area", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Low-productive area.
+        /// </summary>
+        public static string ForestDataChartControl_Lowproductive_area {
+            get {
+                return ResourceManager.GetString("ForestDataChartControl_Lowproductive_area", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Mean site index.
+        /// </summary>
+        public static string ForestDataChartControl_MeanBonitet {
+            get {
+                return ResourceManager.GetString("ForestDataChartControl_MeanBonitet", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Mean volume, productive.
+        /// </summary>
+        public static string ForestDataChartControl_Mean_Volume_prod {
+            get {
+                return ResourceManager.GetString("ForestDataChartControl_Mean_Volume_prod", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Mean volume, total.
+        /// </summary>
+        public static string ForestDataChartControl_Mean_Volume_total {
+            get {
+                return ResourceManager.GetString("ForestDataChartControl_Mean_Volume_total", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Mean age.
+        /// </summary>
+        public static string ForestDataChartControl_Mean_age {
+            get {
+                return ResourceManager.GetString("ForestDataChartControl_Mean_age", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Number of treatment units.
+        /// </summary>
+        public static string ForestDataChartControl_No_of_treatment_units {
+            get {
+                return ResourceManager.GetString("ForestDataChartControl_No_of_treatment_units", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Number of treatment units without area.
+        /// </summary>
+        public static string ForestDataChartControl_No_of_treatment_units_without_area {
+            get {
+                return ResourceManager.GetString("ForestDataChartControl_No_of_treatment_units_without_area", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Other area.
+        /// </summary>
+        public static string ForestDataChartControl_Other_area {
+            get {
+                return ResourceManager.GetString("ForestDataChartControl_Other_area", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Productive area.
+        /// </summary>
+        public static string ForestDataChartControl_Productive_area {
+            get {
+                return ResourceManager.GetString("ForestDataChartControl_Productive_area", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Total volume.
+        /// </summary>
+        public static string ForestDataChartControl_Total_volume {
+            get {
+                return ResourceManager.GetString("ForestDataChartControl_Total_volume", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Volume older than final felling age.
+        /// </summary>
+        public static string ForestDataChartControl_VolumeGreaterThanFFAge {
+            get {
+                return ResourceManager.GetString("ForestDataChartControl_VolumeGreaterThanFFAge", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Missing value.
+        /// </summary>
+        public static string ForestDataChartControl_missing_value {
+            get {
+                return ResourceManager.GetString("ForestDataChartControl_missing_value", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to No treatment units are selected..
+        /// </summary>
+        public static string ForestDataOverviewControl_No_treatment_units_selected {
+            get {
+                return ResourceManager.GetString("ForestDataOverviewControl_No_treatment_units_selected", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Removal completed.
+        /// </summary>
+        public static string ForestDeleter_msg_Completed {
+            get {
+                return ResourceManager.GetString("ForestDeleter_msg_Completed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Deleting the selected areas failed..
+        /// </summary>
+        public static string ForestDeleter_msg_DeleteSelectedAreasFailed {
+            get {
+                return ResourceManager.GetString("ForestDeleter_msg_DeleteSelectedAreasFailed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Deleting {0}....
+        /// </summary>
+        public static string ForestDeleter_msg_Deleting {
+            get {
+                return ResourceManager.GetString("ForestDeleter_msg_Deleting", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Inserting data into temporary tables....
+        /// </summary>
+        public static string ForestDeleter_msg_InsertingDataIntoTempTables {
+            get {
+                return ResourceManager.GetString("ForestDeleter_msg_InsertingDataIntoTempTables", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Removing data from {0}....
+        /// </summary>
+        public static string ForestDeleter_msg_RemovingDataFrom {
+            get {
+                return ResourceManager.GetString("ForestDeleter_msg_RemovingDataFrom", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Edit coefficients....
+        /// </summary>
+        public static string ForestFuelCoefficientComboBox_Edit_coefficients {
+            get {
+                return ResourceManager.GetString("ForestFuelCoefficientComboBox_Edit_coefficients", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Invalid maximum diameter.
+        /// </summary>
+        public static string GenerateDiameterClassesDialog_Invalid_max_diameter {
+            get {
+                return ResourceManager.GetString("GenerateDiameterClassesDialog_Invalid_max_diameter", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Invalid width.
+        /// </summary>
+        public static string GenerateDiameterClassesDialog_Invalid_width {
+            get {
+                return ResourceManager.GetString("GenerateDiameterClassesDialog_Invalid_width", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Initial state.
+        /// </summary>
+        public static string GenerateInitialStateCommand_dlgTitle {
+            get {
+                return ResourceManager.GetString("GenerateInitialStateCommand_dlgTitle", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Invalid conditions.
+        /// </summary>
+        public static string GlobalConditionsDialog_Conditions_invalid_caption {
+            get {
+                return ResourceManager.GetString("GlobalConditionsDialog_Conditions_invalid_caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The conditions are not valid..
+        /// </summary>
+        public static string GlobalConditionsDialog_Conditions_invalid_text {
+            get {
+                return ResourceManager.GetString("GlobalConditionsDialog_Conditions_invalid_text", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        public static System.Drawing.Bitmap Graph {
+            get {
+                object obj = ResourceManager.GetObject("Graph", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The cell size must be greater than 1..
+        /// </summary>
+        public static string HabitatModelDesignerControl_CellSize_Greater_Than_1 {
+            get {
+                return ResourceManager.GetString("HabitatModelDesignerControl_CellSize_Greater_Than_1", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The habitat model needs a condition for habitat score 1..
+        /// </summary>
+        public static string HabitatModelDesignerControl_Habitat_Model_needs_a_condition_for_Habitat_Score_1 {
+            get {
+                return ResourceManager.GetString("HabitatModelDesignerControl_Habitat_Model_needs_a_condition_for_Habitat_Score_1", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The habitat model needs a name..
+        /// </summary>
+        public static string HabitatModelDesignerControl_Habitat_Model_needs_a_name {
+            get {
+                return ResourceManager.GetString("HabitatModelDesignerControl_Habitat_Model_needs_a_name", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The habitat model needs a type..
+        /// </summary>
+        public static string HabitatModelDesignerControl_Habitat_Model_needs_a_type {
+            get {
+                return ResourceManager.GetString("HabitatModelDesignerControl_Habitat_Model_needs_a_type", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The area only accepts a decimal number..
+        /// </summary>
+        public static string HabitatModelDesignerControl_MinimumAreaIsValid_MinimumAreaIsValid_Area_only_accepts_decimal_number {
+            get {
+                return ResourceManager.GetString("HabitatModelDesignerControl_MinimumAreaIsValid_MinimumAreaIsValid_Area_only_accepts_decimal_number", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Validation.
+        /// </summary>
+        public static string HabitatModelDesignerControl_Validation {
+            get {
+                return ResourceManager.GetString("HabitatModelDesignerControl_Validation", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to A habitat model with this name already exists..
+        /// </summary>
+        public static string HabitatModel_Edit_Save_Same_Name {
+            get {
+                return ResourceManager.GetString("HabitatModel_Edit_Save_Same_Name", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Unexpected version of the habitat model..
+        /// </summary>
+        public static string HabitatModel_HabitatModel_Unexpected_version_of_HabitatModel {
+            get {
+                return ResourceManager.GetString("HabitatModel_HabitatModel_Unexpected_version_of_HabitatModel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Save habitat model.
+        /// </summary>
+        public static string HabitatModel_Save_Habitat_Model {
+            get {
+                return ResourceManager.GetString("HabitatModel_Save_Habitat_Model", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Overwrite the existing habitat model?.
+        /// </summary>
+        public static string HabitatModel_Save_Overwrite_existing_Habitat_Model {
+            get {
+                return ResourceManager.GetString("HabitatModel_Save_Overwrite_existing_Habitat_Model", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to A habitat model with this name already exists. Choose another name..
+        /// </summary>
+        public static string HabitatModel_Save_Same_Name {
+            get {
+                return ResourceManager.GetString("HabitatModel_Save_Same_Name", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Preparing files....
+        /// </summary>
+        public static string ProjectZipper_ZipProject_Preparing_files {
+            get {
+                return ResourceManager.GetString("ProjectZipper_ZipProject_Preparing_files", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Zipping....
+        /// </summary>
+        public static string ProjectZipper_ZipProject_zipping {
+            get {
+                return ResourceManager.GetString("ProjectZipper_ZipProject_zipping", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        public static System.Drawing.Bitmap add2 {
+            get {
+                object obj = ResourceManager.GetObject("add2", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        public static System.Drawing.Bitmap age_class {
+            get {
+                object obj = ResourceManager.GetObject("age_class", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        public static System.Drawing.Bitmap browse {
+            get {
+                object obj = ResourceManager.GetObject("browse", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        public static System.Drawing.Bitmap data_view {
+            get {
+                object obj = ResourceManager.GetObject("data_view", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        public static System.Drawing.Bitmap delete2 {
+            get {
+                object obj = ResourceManager.GetObject("delete2", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        public static System.Drawing.Bitmap disk_blue_window {
+            get {
+                object obj = ResourceManager.GetObject("disk_blue_window", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        public static System.Drawing.Bitmap divider {
+            get {
+                object obj = ResourceManager.GetObject("divider", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        public static System.Drawing.Bitmap element_add {
+            get {
+                object obj = ResourceManager.GetObject("element_add", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        public static System.Drawing.Bitmap element_delete {
+            get {
+                object obj = ResourceManager.GetObject("element_delete", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        public static System.Drawing.Bitmap element_edit {
+            get {
+                object obj = ResourceManager.GetObject("element_edit", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        public static System.Drawing.Bitmap email_icon {
+            get {
+                object obj = ResourceManager.GetObject("email_icon", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        public static System.Drawing.Bitmap gmail_icon {
+            get {
+                object obj = ResourceManager.GetObject("gmail_icon", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
             }
         }
     }

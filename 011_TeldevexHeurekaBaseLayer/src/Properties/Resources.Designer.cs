@@ -128,5 +128,14 @@ namespace Teldevex.Heureka.BaseLayer.Properties {
                 return ResourceManager.GetString("YourReportWasSubmittedSuccessfully", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Testing connection....
+        /// </summary>
+        internal static string DBConfigurationPanel_TestingConnection {
+            get {
+                return ResourceManager.GetString("DBConfigurationPanel_TestingConnection", resourceCulture);
+            }
+        }
     }
 }

@@ -383,5 +383,33 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Properties {
                 return ResourceManager.GetString("TreatmentManagementForm_helpPage", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Plan and visualize a single stand..
+        /// </summary>
+        internal static string StandwiseStart_Description {
+            get {
+                return ResourceManager.GetString("StandwiseStart_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Stand analysis.
+        /// </summary>
+        internal static string StandwiseStart_Name {
+            get {
+                return ResourceManager.GetString("StandwiseStart_Name", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        internal static System.Drawing.Bitmap standwise_start {
+            get {
+                object obj = ResourceManager.GetObject("standwise_start", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
     }
 }
