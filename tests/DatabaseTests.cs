@@ -120,6 +120,27 @@ namespace PlanStart.Tests
         }
 
         [Fact]
+        public void ForestDataIsCopiedIntoANewDatabaseParentsFirst()
+        {
+            var unitGuid = Guid.NewGuid();
+            using var src = ForestDbContextFactory.CreateDbContext(DbProvider.SQLite, sqlite("src"));
+            using var dst = ForestDbContextFactory.CreateDbContext(DbProvider.SQLite, sqlite("dst"));
+            src.CreateDatabase();
+            Teldevex.Heureka.BaseLayer.Database.BulkOperations.DbBulkOperation.Create(src).BulkInsert(new[]
+            {
+                new AreaEntity { AreaGuid = Guid.NewGuid(), TreatmentUnits = { new TreatmentUnitEntity { TreatmentUnitGuid = unitGuid, InitialState_SiteData = new InitialState_SiteData { SiteIndex = 24 } } } },
+            });
+            Teldevex.Heureka.BaseLayer.Database.DatabaseMaintenance.UpdateIfNecessary(dst);
+
+            Teldevex.Heureka.BaseLayer.Database.DatabaseCopying.DatabaseCopy.CopyDataTo(src, dst).Wait();
+
+            Assert.Equal(24, dst.InitialState_SiteData.Single(s => s.TreatmentUnitGuid == unitGuid).SiteIndex);
+            Assert.Equal(1, dst.Areas.Count());
+            src.Database.EnsureDeleted();
+            dst.Database.EnsureDeleted();
+        }
+
+        [Fact]
         public void EachEntityFamilyHasItsTableAndKey()
         {
             using var forest = ForestDbContextFactory.CreateSqliteContext(":memory:");

@@ -1,0 +1,69 @@
+/*
+ * Copies rows between two databases of the same model: one table (CopyTable), or every table of a
+ * forest database in an order where each table comes after the tables its rows refer to
+ * (CopyDataTo).
+ */
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Metadata;
+using Teldevex.Heureka.BaseLayer.Database.ForestDb;
+
+namespace Teldevex.Heureka.BaseLayer.Database.DatabaseCopying;
+
+public static class DatabaseCopy
+{
+    /// <summary>
+    /// Reads every row of the entity type from src, untracked, and inserts them into dst. The
+    /// work runs synchronously: EF Core's async database calls fail under Mono here.
+    /// </summary>
+    public static Task CopyTable(DbContext src, DbContext dst, Type entityType)
+    {
+        var rows = ((IQueryable<object>)typeof(DatabaseCopy).GetMethod(nameof(query), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!
+            .MakeGenericMethod(entityType).Invoke(null, [src])!).ToList();
+        dst.AddRange(rows);
+        dst.SaveChanges();
+        foreach (var entry in dst.ChangeTracker.Entries().ToList())
+        {
+            entry.State = EntityState.Detached;
+        }
+        return Task.CompletedTask;
+    }
+
+    private static IQueryable<object> query<T>(DbContext context) where T : class => context.Set<T>().AsNoTracking();
+
+    /// <summary>
+    /// Copies every table of the source forest database into the target.
+    /// </summary>
+    public static async Task CopyDataTo(this ForestDbContext src, ForestDbContext dst)
+    {
+        foreach (var entityType in InDependencyOrder(src.Model, ForestDbContext.AllTables))
+        {
+            await CopyTable(src, dst, entityType);
+        }
+    }
+
+    /// <summary>
+    /// The given entity types, each after the types that its foreign keys point at.
+    /// </summary>
+    public static List<Type> InDependencyOrder(IModel model, IEnumerable<Type> types)
+    {
+        var remaining = types.ToList();
+        var ordered = new List<Type>();
+        while (remaining.Count > 0)
+        {
+            var ready = remaining.Where(t => model.FindEntityType(t).GetForeignKeys()
+                    .All(fk => fk.PrincipalEntityType.ClrType == t || !remaining.Contains(fk.PrincipalEntityType.ClrType)))
+                .ToList();
+            if (ready.Count == 0)
+            {
+                ready = remaining;
+            }
+            ordered.AddRange(ready);
+            remaining = remaining.Except(ready).ToList();
+        }
+        return ordered;
+    }
+}
