@@ -17,7 +17,7 @@ using Teldevex.Heureka.DomainLayer.Import.GIS.Map.UI;
 using Teldevex.Heureka.DomainLayer.Inventory.UI;
 using Teldevex.Heureka.DomainLayer.StratificationPackage.UI;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
-using Teldevex.Heureka.BaseLayer.DB;
+using Teldevex.Heureka.DomainLayer.ProjectHandling.ProjectWizard;
 using Teldevex.Heureka.DomainLayer.StratificationPackage;
 using Teldevex.Heureka.DomainLayer.Forest.UI;
 using Teldevex.Heureka.DomainLayer.Forest;
@@ -71,6 +71,14 @@ namespace Teldevex.Heureka.ApplicationLayer.PlanStart
         }
 
 
+        /// <summary>
+        /// The new project wizard offers a project copied from a template and a blank project.
+        /// </summary>
+        protected override IEnumerable<IProjectStart> GetProjectStarts()
+        {
+            return new IProjectStart[] { new LoadFromTemplateStart(), new BlankProjectStart() };
+        }
+
         private void imputeToolStripMenuItem_Click(object sender, EventArgs e)
         {
             // The command gets the analysis area's forest database for both of its first two
@@ -87,7 +95,7 @@ namespace Teldevex.Heureka.ApplicationLayer.PlanStart
                 // constructor too. The finally block restores the cursor even if the constructor
                 // or ShowDialog throws. There is no catch, so the exception still propagates.
                 Cursor = Cursors.WaitCursor;
-                using (ImportFromFMPPDialog dlg = new ImportFromFMPPDialog())
+                using (ImportFromFMPPDialog dlg = new ImportFromFMPPDialog(null))
                     dlg.ShowDialog();
             }
             finally
@@ -156,10 +164,7 @@ namespace Teldevex.Heureka.ApplicationLayer.PlanStart
         {
             try
             {
-                // If the project holds no AnalysisArea and aa is null, reading ForestDb throws.
-                // The catch below then shows that exception in an ErrorDialog.
-                AnalysisArea aa = Project.GetItem<AnalysisArea>();
-                using (RemoveForestDialog dlg = new RemoveForestDialog(aa.ForestDb))
+                using (RemoveForestDialog dlg = new RemoveForestDialog())
                     dlg.ShowDialog();
             }
             catch (Exception ex)
@@ -289,7 +294,7 @@ namespace Teldevex.Heureka.ApplicationLayer.PlanStart
                 // reported in an ErrorDialog.
                 ExecuteCommand(new OpenTabPageCommand(TabbedGroups,
                     Resources.InventoryTabPageName,
-                    delegate { return new InventoryStartPageControl(); }));
+                    delegate { return new InventoryStartPageControl(null); }));
             }
             catch (Exception ex)
             {

@@ -461,7 +461,7 @@ namespace Teldevex.Heureka.DomainLayer.Applications
         /// </summary>
         private async void SimulationManagerOnResultChanged(object sender, ResultChangedEventArgs eventArgs)
         {
-            if (eventArgs.ChangeType != ResultChangeType.ResultCompleted)
+            if (eventArgs.ChangeType != ResultChangeType.ResultAdded)
                 return;
 
             if (InvokeRequired)
@@ -509,7 +509,7 @@ namespace Teldevex.Heureka.DomainLayer.Applications
                     // formatted text receives the measured log size in MB.
                     DontShowAgainInfoBox.Show(String.Format(
                              Resources.MainFormBase_Large_result_database_text, resultSizeTask.Result),
-                         Resources.MainFormBase_Large_result_database_caption, "LargeResultDatabase", DontShowAgainButtons.Ok, this);
+                         Resources.MainFormBase_Large_result_database_caption, "LargeResultDatabase", DontShowAgainButtons.OK, this);
                 }
 
                 // After every completed result, the forest and target databases are also checked
@@ -565,7 +565,7 @@ namespace Teldevex.Heureka.DomainLayer.Applications
             var context = info.CreateContext();
             try
             {
-                var size = await context.GetDatabaseSizeMb(DbFileType.Database);
+                var size = await context.GetDatabaseSizeMb(DbFileType.Rows);
                 if (size >= 500)
                 {
                     await context.CompactDatabase(500);
