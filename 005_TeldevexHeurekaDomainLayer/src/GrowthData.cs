@@ -5,7 +5,6 @@ using System.Linq;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.BaseLayer;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
-using Teldevex.Heureka.DomainLayer.Ties;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.TreatmentModel;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Teldevex.Heureka.BaseLayer.Script;
-using Teldevex.Heureka.BaseLayer.Script.Parser;
+using static Teldevex.Heureka.BaseLayer.Script.Parser;
 using Teldevex.Heureka.DomainLayer.Forest;
 
 namespace Teldevex.Heureka.DomainLayer

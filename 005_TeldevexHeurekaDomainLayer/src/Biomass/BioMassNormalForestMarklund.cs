@@ -1,10 +1,7 @@
 using System;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.ProductionModel;
-using Teldevex.Heureka.BaseLayer.Interfaces;
 using Teldevex.Heureka.BaseLayer.PluginHandling;
-using Teldevex.Heureka.BaseLayer.ConfigModule;
-using Teldevex.Heureka.BaseLayer.TableModule;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 
 namespace Teldevex.Heureka.DomainLayer.Biomass

@@ -1,7 +1,6 @@
 using Teldevex.Heureka.BaseLayer.PluginHandling;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.Patch;
 using Teldevex.Heureka.DomainLayer.ProductionModel;
 using System;
 using System.Linq;

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.MatchingModels;
 
 namespace Teldevex.Heureka.DomainLayer.Biomass;
 

@@ -1,7 +1,6 @@
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.BaseLayer.PluginHandling;
 using Teldevex.Heureka.BaseLayer.Services;
-using Teldevex.Heureka.DomainLayer.GenericComponents;
 
 
 namespace Teldevex.Heureka.DomainLayer.Biomass

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Teldevex.Heureka.DomainLayer.HarvestMethods;
 
 namespace Teldevex.Heureka.DomainLayer.CarbonAndNitrogen
 {

@@ -19,10 +19,6 @@ using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.Forest.ForestStructures;
-using Teldevex.Heureka.DomainLayer.Growth;
-using Teldevex.Heureka.DomainLayer.StandHandling;
-using Teldevex.Heureka.DomainLayer.Tools;
 
 namespace Teldevex.Heureka.DomainLayer.ClimateModel
 {

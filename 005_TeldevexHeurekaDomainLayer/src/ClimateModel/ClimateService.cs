@@ -15,7 +15,6 @@ using Teldevex.Heureka.BaseLayer.Database.ResultDb;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 using Teldevex.Heureka.BaseLayer.Projects;
 using Teldevex.Heureka.BaseLayer.Services;
-using Teldevex.Heureka.BaseLayer.SQLiteClasses;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
 

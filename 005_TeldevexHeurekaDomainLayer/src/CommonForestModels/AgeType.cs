@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using Teldevex.Heureka.DomainLayer.GenericComponents;
 
 namespace Teldevex.Heureka.DomainLayer.CommonForestModels
 {

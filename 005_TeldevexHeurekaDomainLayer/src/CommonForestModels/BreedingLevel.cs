@@ -1,4 +1,3 @@
-using Teldevex.Heureka.DomainLayer.GenericComponents;
 
 
 namespace Teldevex.Heureka.DomainLayer.CommonForestModels

@@ -6,10 +6,8 @@ using H = Teldevex.Heureka.BaseLayer.HeurekaMath.HMath;
 using Teldevex.Heureka.BaseLayer;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
 
-using Teldevex.Heureka.DomainLayer.Data;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.Properties;
-using Teldevex.Heureka.BaseLayer.Serialization;
 using System.Collections.Generic;
 
 namespace Teldevex.Heureka.DomainLayer.CommonForestModels

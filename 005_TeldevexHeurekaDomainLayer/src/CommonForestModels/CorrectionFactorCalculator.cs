@@ -20,7 +20,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Storage;
-using Teldevex.Heureka.BaseLayer.AppSettings.AppSettingsManager;
+using static Teldevex.Heureka.BaseLayer.AppSettings.AppSettingsManager;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
 using Teldevex.Heureka.BaseLayer.Database.BulkOperations;
 using Teldevex.Heureka.BaseLayer.Database.ForestDb;
@@ -35,7 +35,6 @@ using Teldevex.Heureka.DomainLayer.AppSettings;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.Import;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
-using Teldevex.Heureka.DomainLayer.Reporting;
 using StandObjectData = Teldevex.Heureka.DomainLayer.Forest.StandObjectData;
 
 namespace Teldevex.Heureka.DomainLayer.CommonForestModels

@@ -4,7 +4,6 @@
  * site index. The class is marked Obsolete, so callers get a compiler warning.
  */
 using System;
-using Teldevex.Heureka.BaseLayer.DecisionSupport;
 
 namespace Teldevex.Heureka.DomainLayer.CommonForestModels;
 

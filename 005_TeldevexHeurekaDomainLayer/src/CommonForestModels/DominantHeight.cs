@@ -9,7 +9,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Teldevex.Heureka.BaseLayer.DecisionSupport;
 using Teldevex.Heureka.BaseLayer.HeurekaMath;
 using Teldevex.Heureka.DomainLayer.Forest;
 

@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using Teldevex.Heureka.BaseLayer.DbHandling;
-using Teldevex.Heureka.DomainLayer.GenericComponents;
 
 namespace Teldevex.Heureka.DomainLayer.CommonForestModels
 {

@@ -2,7 +2,7 @@ namespace Teldevex.Heureka.DomainLayer.DeadWoodModel;
 
 using System;
 using System.Collections.Generic;
-using BaseLayer.Arrays.HeurekaArrays;
+using static BaseLayer.Arrays.HeurekaArrays;
 using BaseLayer.ConfigurationHandling;
 using Biomass;
 using CommonForestModels;

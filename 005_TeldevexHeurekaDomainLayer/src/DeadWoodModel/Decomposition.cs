@@ -1,6 +1,6 @@
 using System;
 
-using Teldevex.Heureka.BaseLayer.Arrays.HeurekaArrays;
+using static Teldevex.Heureka.BaseLayer.Arrays.HeurekaArrays;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 
 namespace Teldevex.Heureka.DomainLayer.DeadWoodModel

@@ -3,7 +3,6 @@ using Teldevex.Heureka.BaseLayer.PluginHandling;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
-using Teldevex.Heureka.DomainLayer.GenericComponents;
 
 namespace Teldevex.Heureka.DomainLayer.EcosystemServices
 {

@@ -6,8 +6,6 @@ using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.BaseLayer.CommandHandling;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using System.Collections.Generic;
-using Teldevex.Heureka.BaseLayer.Logging;
-using static Teldevex.Heureka.BaseLayer.Logging.Logger;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
 using Teldevex.Heureka.DomainLayer.EcosystemServices.ShrubModel;
 

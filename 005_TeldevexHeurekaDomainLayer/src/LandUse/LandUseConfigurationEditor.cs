@@ -8,7 +8,6 @@ using System.ComponentModel;
 using System.Configuration;
 using System.Drawing.Design;
 using Teldevex.Heureka.BaseLayer.Utilities;
-using Teldevex.Heureka.BaseLayer.Utilities.Configuration;
 
 namespace Teldevex.Heureka.DomainLayer.LandUse;
 public class LandUseConfigurationEditor : UITypeEditor

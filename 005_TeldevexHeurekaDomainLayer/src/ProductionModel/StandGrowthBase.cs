@@ -1,8 +1,6 @@
-using Teldevex.Heureka.BaseLayer.Logging;
 using Teldevex.Heureka.BaseLayer.PluginHandling;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.Support;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,6 @@
 using System;
 using System.CodeDom;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
-using Teldevex.Heureka.DomainLayer.Support;
 
 namespace Teldevex.Heureka.DomainLayer.ProductionModel
 {

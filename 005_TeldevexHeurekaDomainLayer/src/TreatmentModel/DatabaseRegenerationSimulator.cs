@@ -6,7 +6,6 @@ using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.ProductionModel;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 using System.Data.OleDb;
-using Teldevex.Heureka.BaseLayer.MeasurementSystem;
 using log4net;
 
 namespace Teldevex.Heureka.DomainLayer.TreatmentModel

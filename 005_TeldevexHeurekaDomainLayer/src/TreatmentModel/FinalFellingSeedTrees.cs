@@ -5,7 +5,6 @@ using Teldevex.Heureka.BaseLayer.CommandHandling;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
-using Teldevex.Heureka.DomainLayer.HuginModel;
 namespace Teldevex.Heureka.DomainLayer.TreatmentModel
 {
     /// <summary>

@@ -6,7 +6,6 @@ using Teldevex.Heureka.BaseLayer.HeurekaMath;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.ProductionModel;
 using Teldevex.Heureka.DomainLayer.Import;
-using Teldevex.Heureka.BaseLayer.IO;
 using log4net;
 using Teldevex.Heureka.BaseLayer;
 

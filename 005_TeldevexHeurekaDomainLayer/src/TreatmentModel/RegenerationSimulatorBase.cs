@@ -4,7 +4,7 @@ using System.Linq;
 using Teldevex.Heureka.BaseLayer.HeurekaMath;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.Forest.TreeCollection;
+using static Teldevex.Heureka.DomainLayer.Forest.TreeCollection;
 using Teldevex.Heureka.DomainLayer.ProductionModel;
 
 namespace Teldevex.Heureka.DomainLayer.TreatmentModel

@@ -1,4 +1,3 @@
-using Teldevex.Heureka.BaseLayer.Structs;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
 

@@ -15,18 +15,14 @@ using System.Linq;
 using System.Security.Permissions;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using Teldevex.Heureka.BaseLayer.DatabaseAccess;
 using Teldevex.Heureka.BaseLayer.CommandHandling;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
 using Teldevex.Heureka.BaseLayer.Database;
 using Teldevex.Heureka.BaseLayer.SerializationManagement;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning;
-using Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning.RegulatedStocking;
 using ZedGraph;
 using System.Runtime.Serialization;
-using Teldevex.Heureka.BaseLayer.DatabaseLayer.ForestDatabase;
-using Teldevex.Heureka.BaseLayer.DatabaseLayer.ResultDatabase;
 
 namespace Teldevex.Heureka.DomainLayer.TreatmentModel {
     /// <summary>

@@ -13,19 +13,14 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.BaseLayer.Database;
-using Teldevex.Heureka.BaseLayer.Database.Criterias;
 using System.Security.Permissions;
 using System.Runtime.Serialization;
 using Teldevex.Heureka.BaseLayer.CommandHandling;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
-using Teldevex.Heureka.BaseLayer.Base;
 using Teldevex.Heureka.BaseLayer.SerializationManagement;
-using Teldevex.Heureka.DomainLayer.ForestStateModel;
 using Teldevex.Heureka.DomainLayer;
-using Teldevex.Heureka.DomainLayer.FuelTreatmentModel;
 using Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning;
-using Teldevex.Heureka.DomainLayer.TreatmentModel.SpeciesSelection;
 using System.Linq;
 
 

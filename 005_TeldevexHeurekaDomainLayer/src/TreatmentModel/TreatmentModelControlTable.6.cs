@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 
 using System.Configuration;
-using Teldevex.Heureka.BaseLayer.IO.SettingsSerializer;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
 
 using Teldevex.Heureka.BaseLayer.ComponentModel;

@@ -9,21 +9,16 @@
  * forest-fuel utilization type holds residual-extraction fractions and reads them back from
  * serialized data, accepting older data that lacks dead-branch values.
  */
-using Teldevex.Heureka.BaseLayer.Data;
 using Teldevex.Heureka.BaseLayer.Projects;
 using Teldevex.Heureka.DomainLayer.Applications;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.NatureConservation;
 using Teldevex.Heureka.DomainLayer.ProductionModel.Storm;
 using Teldevex.Heureka.DomainLayer.TreatmentModel.Cleaning;
-using Teldevex.Heureka.DomainLayer.TreatmentModel.ForestFuels;
-using Teldevex.Heureka.DomainLayer.TreatmentModel.NaturalRegeneration.SeedTreeMethodology;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Teldevex.Heureka.BaseLayer.DatabaseCommon.Data;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.TreatmentModel.NaturalRegeneration.DeadReindeerLichen;
 
 namespace Teldevex.Heureka.DomainLayer.TreatmentModel
 {
@@ -32,22 +27,13 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
   using Teldevex.Heureka.DomainLayer.ProjectHandling;
   using Teldevex.Heureka.BaseLayer.CommandHandling;
   using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
-  using Teldevex.Heureka.BaseLayer.Scripting;
   using Teldevex.Heureka.BaseLayer.SerializationManagement;
-  using Teldevex.Heureka.BaseLayer.BaseLayerUtilities;
   using Teldevex.Heureka.BaseLayer.ComponentModel;
-  using Teldevex.Heureka.BaseLayer.Documentation;
   using Teldevex.Heureka.BaseLayer.Services;
   using Teldevex.Heureka.BaseLayer.Utilities;
   using Teldevex.Heureka.DomainLayer.ProductionModel;
-  using Teldevex.Heureka.DomainLayer.SingleTreeCharacterisation;
   using System.Runtime.Serialization;
-  using Teldevex.Heureka.DomainLayer.NaturalRegeneration;
-  using Teldevex.Heureka.DomainLayer.Regeneration;
-  using Teldevex.Heureka.DomainLayer.TreatmentModel.Cleaning.HeurekaCleaning;
   using Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning;
-  using Teldevex.Heureka.DomainLayer.TreatmentModel.NaturalRegeneration;
-  using Teldevex.Heureka.DomainLayer.TreatmentModel.NaturalRegeneration.Seeding;
 
   /// <summary>
   /// Treatment model control table

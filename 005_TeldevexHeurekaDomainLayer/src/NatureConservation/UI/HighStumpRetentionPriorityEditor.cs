@@ -4,7 +4,6 @@ using System.Drawing.Design;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
 
-using Teldevex.Heureka.BaseLayer.UIManagement;
 using Teldevex.Heureka.DomainLayer;
 using Teldevex.Heureka.DomainLayer.Properties;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;

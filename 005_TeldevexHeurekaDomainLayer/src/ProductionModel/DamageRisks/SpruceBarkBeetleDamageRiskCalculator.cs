@@ -6,7 +6,6 @@ using log4net;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.TreatmentModel;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
-using Teldevex.Heureka.DomainLayer.DataConversionManagement;
 
 
 namespace Teldevex.Heureka.DomainLayer.ProductionModel.DamageRisks

@@ -1,7 +1,5 @@
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
-using Teldevex.Heureka.DomainLayer.DataLayerAdapters;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.ProductionModel.Growth;
 
 namespace Teldevex.Heureka.DomainLayer.ProductionModel.LowProductive
 {

@@ -3,7 +3,6 @@ using System.Linq;
 using Teldevex.Heureka.BaseLayer.PluginHandling;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.ProductionModel.Growth;
 
 namespace Teldevex.Heureka.DomainLayer.ProductionModel.LowProductive
 {

@@ -1,4 +1,4 @@
-using Teldevex.Heureka.DomainLayer.Forest.TreeCollection;
+using static Teldevex.Heureka.DomainLayer.Forest.TreeCollection;
 using System;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 

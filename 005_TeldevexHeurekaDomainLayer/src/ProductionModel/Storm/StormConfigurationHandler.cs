@@ -9,7 +9,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
-using Teldevex.Heureka.DomainLayer.StandModel;
 using Teldevex.Heureka.DomainLayer.TreatmentModel;
 using Math = System.Math;
 

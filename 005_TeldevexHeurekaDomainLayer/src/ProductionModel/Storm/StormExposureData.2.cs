@@ -8,7 +8,6 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Security.Permissions;
 using Teldevex.Heureka.BaseLayer.CommandHandling;
-using Teldevex.Heureka.BaseLayer.Data;
 using Teldevex.Heureka.BaseLayer.HeurekaMath;
 using Teldevex.Heureka.BaseLayer.SerializationManagement;
 using Teldevex.Heureka.BaseLayer.Utilities;

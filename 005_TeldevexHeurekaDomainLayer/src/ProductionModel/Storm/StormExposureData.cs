@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Runtime.Serialization;
-using Teldevex.Heureka.DomainLayer.Tariff;
 using System.Windows.Forms.Design;
 using System.Drawing.Design;
 using System.Windows.Forms;

@@ -1,15 +1,11 @@
 using Teldevex.Heureka.BaseLayer.HeurekaMath;
-using Teldevex.Heureka.DomainLayer.Common.ControlTable;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.Stand;
 using Teldevex.Heureka.DomainLayer.TreatmentModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using static Teldevex.Heureka.BaseLayer.HeurekaMath.HMath;
-using Teldevex.Heureka.DomainLayer.Common.Format;
-using Teldevex.Heureka.DomainLayer.Common.DomainModel;
 namespace Teldevex.Heureka.DomainLayer.ProductionModel.Storm
 {
     public static class StormLagergren

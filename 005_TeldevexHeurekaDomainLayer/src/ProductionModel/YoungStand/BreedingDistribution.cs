@@ -1,9 +1,7 @@
 using System;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
 using Teldevex.Heureka.BaseLayer.CommandHandling;
-using Teldevex.Heureka.BaseLayer.Configuration;
 using System.Runtime.Serialization;
-using Teldevex.Heureka.BaseLayer.ObjectHandling;
 using System.Linq;
 using Teldevex.Heureka.BaseLayer.SerializationManagement;
 using System.Security.Permissions;

@@ -4,7 +4,6 @@ using System.Linq;
 
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
-using Teldevex.Heureka.DomainLayer.HeightGrowthModels.RovnhojModels;
 using Teldevex.Heureka.BaseLayer.EnvironmentHandling;
 using Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand;
 

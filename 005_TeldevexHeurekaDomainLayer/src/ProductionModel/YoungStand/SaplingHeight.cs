@@ -3,7 +3,7 @@ using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Teldevex.Heureka.DomainLayer.Forest.TreeCollection;
+using static Teldevex.Heureka.DomainLayer.Forest.TreeCollection;
 using Teldevex.Heureka.BaseLayer.HeurekaMath;
 
 namespace Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand

@@ -9,7 +9,6 @@
 using System;
 using System.Collections.Generic;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
-using Teldevex.Heureka.DomainLayer.CommonModelTools;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.TreatmentModel;
 

@@ -36,7 +36,6 @@ using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.DeadWoodModel;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.ForestDomainHandling;
-using Teldevex.Heureka.DomainLayer.LegacyReportHandling;
 using Teldevex.Heureka.DomainLayer.MonteCarlo;
 using Teldevex.Heureka.DomainLayer.Persistence;
 using Teldevex.Heureka.DomainLayer.Persistence.EntityExtensions.ResultDatabase;

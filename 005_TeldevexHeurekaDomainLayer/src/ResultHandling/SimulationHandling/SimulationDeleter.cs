@@ -15,7 +15,6 @@ using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.BaseLayer.Database.ResultDb;
 using Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
 using Teldevex.Heureka.BaseLayer.DbHandling;
-using Teldevex.Heureka.BaseLayer.Logging;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 using Teldevex.Heureka.DomainLayer.Properties;
 using Teldevex.Heureka.DomainLayer.ResultHandling.OptimizationHandling;

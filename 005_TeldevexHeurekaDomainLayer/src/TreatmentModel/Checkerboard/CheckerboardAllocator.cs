@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Z = Teldevex.Heureka.DomainLayer.Properties.Resources;
 
 using Teldevex.Heureka.BaseLayer;
-using Teldevex.Heureka.BaseLayer.Mathematics;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
 using Teldevex.Heureka.DomainLayer.ForestDomainHandling;

@@ -5,7 +5,6 @@ using Teldevex.Heureka.BaseLayer.Arrays;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.BaseLayer.CommandHandling;
 using Teldevex.Heureka.BaseLayer.SerializationManagement;
-using Teldevex.Heureka.BaseLayer.EventHandling;
 using Serializable = System.SerializableAttribute;
 using Teldevex.Heureka.DomainLayer.TreatmentModel.Cleaning.Design;
 using System.Xml.Serialization;

@@ -1,7 +1,6 @@
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.Forest.Treatment;
-using Teldevex.Heureka.DomainLayer.Forest.Settings;
+using static Teldevex.Heureka.DomainLayer.Forest.Treatment;
 
 namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Cleaning
 {

@@ -1,7 +1,7 @@
 using System.Linq;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.Forest.Treatment;
+using static Teldevex.Heureka.DomainLayer.Forest.Treatment;
 
 namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Cleaning
 {

@@ -6,7 +6,6 @@ using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.BaseLayer.CommandHandling;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
-using Teldevex.Heureka.DomainLayer.ForestResource;
 using System.Runtime.Serialization.Formatters.Soap;
 using Teldevex.Heureka.BaseLayer;
 using System.Windows.Forms.DataVisualization.Charting;

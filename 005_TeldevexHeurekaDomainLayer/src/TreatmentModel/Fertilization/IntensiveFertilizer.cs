@@ -3,8 +3,8 @@ using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.Forest.Treatment;
-using Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit;
+using static Teldevex.Heureka.DomainLayer.Forest.Treatment;
+using static Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit;
 
 namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Fertilization
 {

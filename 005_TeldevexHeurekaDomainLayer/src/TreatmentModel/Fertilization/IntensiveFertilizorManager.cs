@@ -1,5 +1,5 @@
 using Teldevex.Heureka.BaseLayer.ComponentModel;
-using Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit;
+using static Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit;
 
 namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Fertilization
 {

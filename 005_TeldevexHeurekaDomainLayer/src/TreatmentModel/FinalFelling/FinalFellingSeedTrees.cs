@@ -1,7 +1,7 @@
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.Forest.Treatment;
-using Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit;
+using static Teldevex.Heureka.DomainLayer.Forest.Treatment;
+using static Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit;
 using Teldevex.Heureka.DomainLayer.TreatmentModel.NatureConservation;
 using Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning;
 

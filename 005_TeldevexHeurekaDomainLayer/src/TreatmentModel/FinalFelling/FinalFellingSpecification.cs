@@ -1,4 +1,4 @@
-using Teldevex.Heureka.DomainLayer.Forest.Treatment;
+using static Teldevex.Heureka.DomainLayer.Forest.Treatment;
 using Teldevex.Heureka.DomainLayer.TreatmentModel.NatureConservation;
 
 namespace Teldevex.Heureka.DomainLayer.TreatmentModel.FinalFelling

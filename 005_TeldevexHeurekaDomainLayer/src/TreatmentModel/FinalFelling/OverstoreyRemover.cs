@@ -1,8 +1,7 @@
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.Forest.SummaryResult;
-using Teldevex.Heureka.DomainLayer.Forest.Treatment;
-using Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit;
+using static Teldevex.Heureka.DomainLayer.Forest.Treatment;
+using static Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit;
 using System;
 
 namespace Teldevex.Heureka.DomainLayer.TreatmentModel.FinalFelling

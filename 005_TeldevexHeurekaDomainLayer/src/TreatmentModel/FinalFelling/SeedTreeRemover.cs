@@ -3,8 +3,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.FinalFelling
     using System;
     using Teldevex.Heureka.DomainLayer.CommonForestModels;
     using Teldevex.Heureka.DomainLayer.Forest;
-    using Teldevex.Heureka.DomainLayer.Forest.Treatment;
-    using Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit;
+    using static Teldevex.Heureka.DomainLayer.Forest.Treatment;
+    using static Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit;
 
     /// <summary>
     /// Adjusts growth by removing all seed trees that are not retained, in the given period or year.

@@ -1,7 +1,6 @@
-using Simplexifier;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit;
+using static Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit;
 using Teldevex.Heureka.DomainLayer.ProductionModel;
 using System.Collections.Generic;
 using System;

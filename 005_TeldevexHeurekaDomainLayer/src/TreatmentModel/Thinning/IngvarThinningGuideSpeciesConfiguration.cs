@@ -3,7 +3,6 @@ using System.Runtime.Serialization;
 using System.Text;
 using Teldevex.Heureka.BaseLayer.SerializationManagement;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
-using Teldevex.Heureka.DomainLayer.Utilities;
 
 namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning
 {

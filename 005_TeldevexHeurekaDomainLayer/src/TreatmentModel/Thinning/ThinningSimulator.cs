@@ -1,6 +1,4 @@
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.ForestProperties;
-using Teldevex.Heureka.DomainLayer.SimulationModel;
 using Teldevex.Heureka.DomainLayer.TreeListSimulation;
 using Teldevex.Heureka.DomainLayer.ValueModel;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.Simulation;
 using Teldevex.Heureka.BaseLayer.HeurekaMath;
 using System.Linq;
 using Teldevex.Heureka.BaseLayer.Arrays;
