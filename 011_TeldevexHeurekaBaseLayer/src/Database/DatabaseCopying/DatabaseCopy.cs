@@ -16,20 +16,18 @@ namespace Teldevex.Heureka.BaseLayer.Database.DatabaseCopying;
 public static class DatabaseCopy
 {
     /// <summary>
-    /// Reads every row of the entity type from src, untracked, and inserts them into dst. The
-    /// work runs synchronously: EF Core's async database calls fail under Mono here.
+    /// Reads every row of the entity type from src, untracked, and inserts them into dst.
     /// </summary>
-    public static Task CopyTable(DbContext src, DbContext dst, Type entityType)
+    public static async Task CopyTable(DbContext src, DbContext dst, Type entityType)
     {
-        var rows = ((IQueryable<object>)typeof(DatabaseCopy).GetMethod(nameof(query), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!
-            .MakeGenericMethod(entityType).Invoke(null, [src])!).ToList();
-        dst.AddRange(rows);
-        dst.SaveChanges();
+        var rows = await ((IQueryable<object>)typeof(DatabaseCopy).GetMethod(nameof(query), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!
+            .MakeGenericMethod(entityType).Invoke(null, [src])!).ToListAsync();
+        await dst.AddRangeAsync(rows);
+        await dst.SaveChangesAsync();
         foreach (var entry in dst.ChangeTracker.Entries().ToList())
         {
             entry.State = EntityState.Detached;
         }
-        return Task.CompletedTask;
     }
 
     private static IQueryable<object> query<T>(DbContext context) where T : class => context.Set<T>().AsNoTracking();
