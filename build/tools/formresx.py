@@ -226,9 +226,9 @@ class Model:
         e = re.sub(r'\(\s*\(?\s*[\w.]+(?:<[\w.,\s]*>)?\s*\)?\s*\)\s*(?=[\w(])', '', expr.strip())
         while e.startswith('(') and e.endswith(')'):
             e = e[1:-1].strip()
-        if e == 'this':
+        if e in ('this', 'base'):
             return self.root, []
-        if e.startswith('this.'):
+        if e.startswith('this.') or e.startswith('base.'):
             e = e[5:]
         parts = [p.strip() for p in e.split('.')]
         if parts[0] in self.objs and parts[0] != '$this':
@@ -379,12 +379,14 @@ GENERIC = re.compile(r'^_?(label|button|checkbox|radiobutton|groupbox|tabpage|li
 AFFIX = ['NumberEdit', 'NumericEdit', 'NumEdit', 'EnumComboBox', 'EnumCombo', 'Enum', 'DateTimePicker', 'DatePicker',
          'Picker', 'Numeric', 'Edit', 'DataGridView', 'ToolStripMenuItem', 'ToolStripButton', 'ToolStripLabel', 'ToolStripDropDownButton', 'ToolStripStatusLabel',
          'ToolStripComboBox', 'ToolStripSeparator', 'ToolStripItem', 'ContextMenuStrip', 'MenuItem', 'TabPage',
+         'WizardPage', 'wizardPage', 'groupBox', 'radioButton', 'checkBox', 'textBox', 'comboBox', 'Textbox',
          'GroupBox', 'RadioButton', 'CheckBox', 'Checkbox', 'ComboBox', 'Combobox', 'TextBox', 'Textbox',
          'LinkLabel', 'NumericUpDown', 'UpDown', 'ListBox', 'Label', 'Button', 'Column', 'Page', 'Group', 'Radio',
          'Check', 'Combo', 'Text', 'Btn', 'Lbl', 'Col', 'Item', 'Grp', 'Txt', 'Box', 'Rb', 'Cb', 'Tb', 'Chk', 'Lb',
          'Menu', 'Control', 'Ctrl', 'Tab']
-PREFIX = ['lbl', 'btn', 'txt', 'tb', 'cmb', 'cbo', 'cb', 'chk', 'chb', 'rb', 'rdo', 'rad', 'grp', 'gb', 'pnl', 'tp',
-          'num', 'nud', 'dtp', 'lnk', 'tsmi', 'tsb', 'mnu', 'col', 'lv', 'dgv', 'lst', 'cbx']
+PREFIX = ['grpBox', 'groupBox', 'numEdit', 'enumComboBox', 'label', 'button', 'checkBox', 'radioButton', 'textBox', 'comboBox', 'tabPage', 'panel',
+          'numericUpDown', 'linkLabel', 'lbl', 'btn', 'txt', 'tb', 'cmb', 'cbo', 'cb', 'chk', 'chb', 'rb', 'rdo', 'rad', 'grp', 'gb', 'pnl', 'tp',
+          'num', 'nud', 'dtp', 'lnk', 'tsmi', 'tsb', 'mnu', 'mitm', 'col', 'lv', 'lvw', 'dgv', 'lst', 'cbx']
 WORDS = {'ok': 'OK', 'db': 'database', 'dbs': 'databases', 'id': 'ID', 'gis': 'GIS', 'lp': 'LP', 'csv': 'CSV',
          'xml': 'XML', 'sql': 'SQL', 'ampl': 'AMPL', 'knn': 'kNN', 'ipak': 'IPAK', 'fmpp': 'FMPP', 'tu': 'TU',
          'tus': 'TUs', 'sks': 'SKS', 'nfi': 'NFI', 'pdf': 'PDF', 'url': 'URL', 'dbh': 'DBH', 'si': 'SI',
@@ -392,16 +394,18 @@ WORDS = {'ok': 'OK', 'db': 'database', 'dbs': 'databases', 'id': 'ID', 'gis': 'G
          'max': 'max', 'min': 'min', 'nr': 'number', 'num': 'number', 'no': 'No', 'yes': 'Yes', 'cnt': 'count',
          'desc': 'description', 'prop': 'property', 'props': 'properties', 'gen': 'generate', 'sel': 'selected',
          'param': 'parameter', 'params': 'parameters', 'dir': 'folder', 'del': 'delete', 'pct': 'percent',
-         'coeff': 'coefficient', 'coeffs': 'coefficients', 'tmp': 'temporary', 'info': 'information'}
+         'coeff': 'coefficient', 'coeffs': 'coefficients', 'tmp': 'temporary', 'info': 'information',
+         'heureka': '', 'sha': '', 'treelist': 'tree list', 'planwisereport': 'plan report', 'aggreate': 'aggregate'}
 DIALOG_BUTTONS = {'ok', 'cancel', 'close', 'apply', 'help', 'yes', 'no', 'finish', 'next', 'back', 'previous',
-                  'abort', 'retry', 'ignore', 'done', 'accept', 'okay', 'quit', 'exit'}
+                  'abort', 'retry', 'ignore', 'done', 'accept', 'okay', 'quit', 'exit', 'save', 'import', 'run',
+                  'send', 'start', 'continue', 'select'}
 
 
 def stem(name):
     n = re.sub(r'^(m_|_+)', '', name)
     for p in PREFIX:
-        if n.startswith(p) and len(n) > len(p) and n[len(p)].isupper():
-            n = n[len(p):]
+        if n.startswith(p) and len(n) > len(p) and (n[len(p)].isupper() or n[len(p)] == '_'):
+            n = n[len(p):].lstrip('_')
             break
     n = re.sub(r'\d+$', '', n)
     changed = True
@@ -412,7 +416,7 @@ def stem(name):
                 n, changed = n[:-len(a)], True
                 break
     n = re.sub(r'\d+$', '', n)
-    return n[:1].lower() + n[1:]
+    return n if n[1:2].isupper() else n[:1].lower() + n[1:]
 
 
 def words(s):
@@ -487,6 +491,8 @@ class Layout:
         if k == 'text' and (self.ov_val(o, 'Multiline') == 'True' or o.code.get('Multiline') == 'true' or
                             o.res.get('Multiline', ('', ''))[1] == 'True'):
             return 360, 80
+        if k == 'text' and o.type in ('NumEdit', 'NumericTextBox'):
+            return 100, 20
         return DEFSIZE.get(k, (100, 23))
 
     def natural(self, o):
@@ -522,11 +528,13 @@ class Layout:
             return W + 8, H + 26
         if k == 'split':
             panels = [c for c in o.children if c.name.endswith('.Panel1') or c.name.endswith('.Panel2')]
-            vertical = 'Horizontal' not in o.code.get('Orientation', '')
+            vertical = 'Horizontal' not in o.code.get('Orientation', '') and self.ov_val(o, 'Orientation') != 'Horizontal'
             sizes = [self.content(p) for p in panels]
             if len(sizes) < 2:
                 sizes += [(150, 150)] * (2 - len(sizes))
             (w1, h1), (w2, h2) = sizes[0], sizes[1]
+            if 'FixedPanel' not in o.code:
+                self.setres(o, 'FixedPanel', 'FixedPanel', 'Panel1')
             if vertical:
                 if 'SplitterDistance' not in o.code:
                     self.setres(o, 'SplitterDistance', 'Int32', str(w1))
@@ -680,7 +688,8 @@ class Layout:
                 wrapped = True
             x = xcol
             for i, (k, sz) in enumerate(zip(r, sizes)):
-                dy = (rh - sz[1]) // 2 if k.kind in ('label', 'check') and rh <= 30 else (3 if k.kind == 'label' else 0)
+                dy = (rh - sz[1]) // 2 if k.kind in ('label', 'check') and rh <= 30 else \
+                    (3 if k.kind == 'label' and len(r) > 1 else 0)
                 self.place(k, (x, y + dy), sz)
                 x = xcol + lab_w + 6 if i == 0 and aligned else x + sz[0] + 6
             col_w = max(col_w, rw)
@@ -791,6 +800,10 @@ class Layout:
             by = {k.name: k for k in ks}
             rows = [[by[n] for n in part.split() if n in by] for part in spec.split('|')]
             listed = {k for r in rows for k in r}
+            for r in rows:
+                for i, b in enumerate(r):
+                    if b.kind == 'button' and i > 0 and r[i - 1].kind in INPUTS:
+                        self.serves[b] = r[i - 1]
             return [r for r in rows if r] + [[k] for k in ks if k not in listed]
         st = {k: stem(k.name).lower() for k in ks}
         partner = {}
@@ -827,15 +840,26 @@ class Layout:
             best = None
             for i in inputs:
                 if st[i] and (st[b] == st[i] or st[b].startswith(st[i]) or
+                              (len(st[i]) >= 4 and st[b].endswith(st[i])) or
                               len(set(wordset(st[b])) & set(wordset(st[i]))) >= 2):
                     if best is None or len(st[i]) > len(st[best]):
                         best = i
+            texts = [i for i in inputs if i.kind == 'text' and i not in serves.values()]
+            if best is None and len(texts) == 1 and re.search(r'browse|select\w*(file|path|folder|dir)', b.name, re.I):
+                best = texts[0]
             if best is not None:
                 serves[b] = best
         self.serves.update(serves)
         rows, done = [], set()
+        # a picture beside the message it illustrates comes first, as in a message box
+        pics = [k for k in ks if k.kind == 'picture']
+        free = [L for L in labels if L not in partner]
+        if len(pics) == 1 and free:
+            L = min(free, key=lambda x: abs(ks.index(x) - ks.index(pics[0])))
+            rows.append([pics[0], L])
+            done.update(rows[0])
         for k in ks:
-            if k in done:
+            if k in done or k in serves:
                 continue
             if k in partner or k in serves.values():
                 i = k if k.kind in INPUTS else partner[k]
@@ -931,7 +955,10 @@ def assign_texts(model, ov):
         if o.key is None:
             continue
         k = o.kind
-        if k not in ('label', 'button', 'check', 'group', 'page', 'item', 'column', 'header', 'strip'):
+        if k not in ('label', 'button', 'check', 'group', 'page', 'item', 'column', 'header'):
+            continue
+        if o.type in ('StatusPanel', 'ToolStripStatusLabel') and not is_generic(o.name):
+            o.text = ''
             continue
         s = stem(o.name)
         if is_generic(o.name) or not s:
@@ -1011,6 +1038,7 @@ TYPES = {
     'ErrorIconAlignment': 'System.Windows.Forms.ErrorIconAlignment, System.Windows.Forms',
     'ScrollBars': 'System.Windows.Forms.ScrollBars, System.Windows.Forms',
     'Orientation': 'System.Windows.Forms.Orientation, System.Windows.Forms',
+    'FixedPanel': 'System.Windows.Forms.FixedPanel, System.Windows.Forms',
     'Padding': 'System.Windows.Forms.Padding, System.Windows.Forms',
     'FormStartPosition': 'System.Windows.Forms.FormStartPosition, System.Windows.Forms',
     'ContentAlignment': 'System.Drawing.ContentAlignment, System.Drawing',
@@ -1159,6 +1187,9 @@ def entries(model):
                 val = '500, 60' if name.endswith('HeaderPanel') else '500, 48'
             if sub is not None and prop in sub.res:
                 typ, val = sub.res[prop]
+            nested = nested_value(model, name, prop)
+            if nested:
+                typ, val = nested
             out[k] = (typ, val)
         else:
             out[k] = ('String', '')
@@ -1173,6 +1204,22 @@ def entries(model):
         if (model.logical, k) in MISSING and k in ov:
             MISSING.remove((model.logical, k))
     return out
+
+
+def nested_value(model, name, prop):
+    """The value a user control's own .resx gives one of its controls that the host sets again
+    (owner.Sub.Location): Sub is found by the Name the host code gives it."""
+    if '.' not in name:
+        return None
+    owner, sub = name.split('.', 1)
+    o = model.objs.get(owner)
+    m = re.search(re.escape(name) + r'\.Name = "(\w+)"', model.other_code)
+    sm = find_model(o.type) if o is not None else None
+    if not m or sm is None or sm is model:
+        return None
+    build(sm)
+    so = sm.objs.get(m.group(1))
+    return so.res.get(prop) if so is not None else None
 
 
 HEADER = '''<?xml version="1.0" encoding="utf-8"?>
@@ -1259,6 +1306,20 @@ def main():
             f.write('    <EmbeddedResource Include="$(MSBuildThisFileDirectory)../%s" LogicalName="%s.resources" />\n'
                     % (path, logical))
         f.write('  </ItemGroup>\n</Project>\n')
+    for lg, ov in OVERRIDES.items():
+        m = MODELS.get(lg)
+        if m is None:
+            print('formtexts.txt: no class', lg)
+            continue
+        keys = {o.key for o in m.objs.values() if o.key} | {k.rsplit('.', 1)[0] for k in m.extra}
+        names = {o.name for o in m.objs.values()}
+        for k in ov:
+            if k.startswith('@rows '):
+                bad = [n for n in [k[6:]] + ov[k].replace('|', ' ').split() if n not in names]
+            else:
+                bad = [] if k.rsplit('.', 1)[0] in keys else [k]
+            if bad:
+                print('formtexts.txt: %s: unknown %s' % (lg, ', '.join(bad)))
     print('%d classes, %d resx' % (len(MODELS), len(props)))
     if MISSING:
         print('%d values guessed from names (add them to formtexts.txt):' % len(MISSING))
