@@ -1,5 +1,7 @@
 using Microsoft.Data.SqlClient;
 using Teldevex.Heureka.BaseLayer.Database.Common;
+using Teldevex.Heureka.BaseLayer.DBBuilders;
+using Teldevex.Heureka.BaseLayer.Security;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -21,7 +23,7 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
 
         public override DbProvider DbProvider
         {
-            get { return DbProvider.SqlServer; }
+            get { return DbProvider.MsSql; }
         }
 
         public override DbBuilderBase DbBuilder

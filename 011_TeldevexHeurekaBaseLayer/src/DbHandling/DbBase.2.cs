@@ -9,14 +9,15 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
     /// </summary>
     public enum DBPermission
     {
-        Select,
-        Update,
-        Insert,
-        Delete,
-        Execute,
-        Alter,
-        ServerSettings,
-        CreateDatabase
+        SELECT,
+        UPDATE,
+        INSERT,
+        DELETE,
+        EXECUTE,
+        ALTER,
+        ALTER_SETTINGS,
+        CREATE_DATABASE,
+        DROP
     }
 
     public enum DBType

@@ -6,8 +6,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Teldevex.Heureka.BaseLayer.DBBuilders;
+using Teldevex.Heureka.BaseLayer.Database.Common;
 using System.Runtime.Remoting.Messaging;
-using Teldevex.Heureka.BaseLayer.Exceptions;
 
 namespace Teldevex.Heureka.BaseLayer.DbHandling
 {
@@ -23,7 +23,7 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
 
 		#region abstract methods
 
-		public abstract DBType DBType { get; }
+		public abstract DbProvider DbProvider { get; }
 
 		public abstract DbBuilderBase DbBuilder { get; }
 

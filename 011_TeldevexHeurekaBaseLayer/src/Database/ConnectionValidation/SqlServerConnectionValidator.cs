@@ -29,7 +29,7 @@ public class SqlServerConnectionValidator : ConnectionValidator
 
     public override bool UserHasPermission(DBPermission permission)
     {
-        var sql = permission == DBPermission.CreateDatabase
+        var sql = permission == DBPermission.CREATE_DATABASE
             ? "SELECT HAS_PERMS_BY_NAME(NULL, NULL, 'CREATE ANY DATABASE')"
             : "SELECT HAS_PERMS_BY_NAME(DB_NAME(), 'DATABASE', @permission)";
         return ExecuteScalar(CreateConnection(), sql, ("@permission", permission.ToString().ToUpperInvariant())) is int granted && granted == 1;
