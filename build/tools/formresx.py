@@ -661,8 +661,9 @@ class Layout:
         rows = self.rows(rest) if rest else []
         # big controls side by side while they fit, lists and trees first
         merged = []
+        spec = ('@rows ' + c.name) in self.ov
         for r in rows:
-            if merged and len(r) == 1 and r[0].kind in BIG and all(k.kind in BIG for k in merged[-1]) and \
+            if merged and not spec and len(r) == 1 and r[0].kind in BIG and all(k.kind in BIG for k in merged[-1]) and \
                     sum(self.natural(k)[0] for k in merged[-1]) + self.natural(r[0])[0] <= 820 and \
                     r[0].kind not in ('tabs', 'split', 'wizard') and \
                     all(k.kind not in ('tabs', 'split', 'wizard') for k in merged[-1]):
@@ -686,6 +687,8 @@ class Layout:
             if y + rh > maxh and y > y0 + 40:
                 xcol, y, col_w = xcol + col_w + 12, y0, 0
                 wrapped = True
+            if len(r) > 1 and all(k.kind in BIG for k in r):
+                sizes = [(sz[0], rh) for sz in sizes]
             x = xcol
             for i, (k, sz) in enumerate(zip(r, sizes)):
                 dy = (rh - sz[1]) // 2 if k.kind in ('label', 'check') and rh <= 30 else \
@@ -853,7 +856,7 @@ class Layout:
         rows, done = [], set()
         # a picture beside the message it illustrates comes first, as in a message box
         pics = [k for k in ks if k.kind == 'picture']
-        free = [L for L in labels if L not in partner]
+        free = [L for L in ks if L.kind == 'label' and L not in partner]
         if len(pics) == 1 and free:
             L = min(free, key=lambda x: abs(ks.index(x) - ks.index(pics[0])))
             rows.append([pics[0], L])
