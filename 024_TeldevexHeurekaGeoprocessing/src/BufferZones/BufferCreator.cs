@@ -365,7 +365,7 @@ namespace Teldevex.Heureka.Geoprocessing.BufferZones
             var featureList = featureSet.Features;
             // Starts from a clone, so the loop does not change the first feature's geometry. This
             // is a pairwise union, and it needs at least one feature.
-            IGeometry result = featureSet.Features[0].Geometry.Clone() as IGeometry;
+            IGeometry result = featureSet.Features[0].Geometry.Copy();
 
             for (int i = 1; i < featureList.Count; i++)
             {

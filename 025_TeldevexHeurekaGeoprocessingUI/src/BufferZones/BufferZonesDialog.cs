@@ -6,7 +6,6 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using Teldevex.Heureka.BaseLayer.GIS;
-using Teldevex.Heureka.Core.Logging;
 using Teldevex.Heureka.Geoprocessing.BufferZones;
 using Teldevex.Heureka.Geoprocessing.Helpers;
 using Teldevex.Heureka.Geoprocessing.UI.Helpers;

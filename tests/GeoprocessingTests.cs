@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using DotSpatial.Data;
+using DotSpatial.Projections;
+using NetTopologySuite.Geometries;
+using Teldevex.Heureka.Geoprocessing.BufferZones;
+using Xunit;
+
+namespace PlanStart.Tests
+{
+    // Shapefiles of lines and polygons written at the same time from two threads come out with
+    // too few dBASE records (NetTopologySuite.IO.Esri.Shapefile 1.2.0), so these run alone.
+    [CollectionDefinition(nameof(GeoprocessingTests), DisableParallelization = true)]
+    public class GeoprocessingCollection
+    {
+    }
+
+    // The buffer-zone split of 024: stands beside a stream are cut into an edge zone and the rest,
+    // and the stand register follows with new ids and areas in proportion.
+    [Collection(nameof(GeoprocessingTests))]
+    public class GeoprocessingTests : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "geoprocessing-" + Guid.NewGuid().ToString("N"));
+        private static readonly ProjectionInfo sweref = KnownCoordinateSystems.Projected.NationalGridsSweden.SWEREF99TM;
+
+        public GeoprocessingTests() => Directory.CreateDirectory(_dir);
+
+        public void Dispose() => Directory.Delete(_dir, true);
+
+        private static FeatureSet stands(params double[] westEdges)
+        {
+            var fs = new FeatureSet(FeatureType.Polygon) { Projection = sweref };
+            fs.DataTable.Columns.Add("StandId", typeof(string));
+            for (int i = 0; i < westEdges.Length; i++)
+                fs.AddFeature(new Extent(westEdges[i], 6600000, westEdges[i] + 100, 6600100).ToPolygon()).DataRow["StandId"] = (i + 1).ToString();
+            return fs;
+        }
+
+        // A stream running north along x = 600100.
+        private static FeatureSet stream(string blueClass = null)
+        {
+            var fs = new FeatureSet(FeatureType.Line) { Projection = sweref };
+            fs.DataTable.Columns.Add("BlueClass", typeof(string));
+            var line = new GeometryFactory().CreateLineString(new[] { new Coordinate(600100, 6599900), new Coordinate(600100, 6600200) });
+            fs.AddFeature(line).DataRow["BlueClass"] = blueClass;
+            return fs;
+        }
+
+        [Fact]
+        public void StandBesideStreamIsSplitIntoEdgeZoneAndRestAndTheRegisterAreasFollow()
+        {
+            stands(600000, 601000).SaveAs(Path.Combine(_dir, "stands.shp"), true);
+            stream().SaveAs(Path.Combine(_dir, "stream.shp"), true);
+            var csv = Path.Combine(_dir, "register.csv");
+            File.WriteAllLines(csv, new[] { "StandId;Layer;ProdArea;TotalArea", "1;1;2.0;2.5", "2;1;1.0;1.0" });
+
+            var manager = new HeurekaBufferManager(new List<BufferFileItem> { new BufferFileItem(true, Path.Combine(_dir, "stream.shp"), 20) },
+                FeatureSet.OpenFile(Path.Combine(_dir, "stands.shp")), csv, "StandId", _dir, 10);
+            manager.Execute();
+
+            var rows = File.ReadAllLines(manager.OutputCsvFileName).Skip(1).Select(l => l.Split(';')).ToDictionary(r => r[0]);
+            // 20 m of the 100 m stand lie within the buffer: 0.2 of its areas; the far stand is left.
+            Assert.Equal(new[] { "1", "1_BZ_1", "2" }, rows.Keys.OrderBy(k => k));
+            Assert.Equal(0.4, double.Parse(rows["1_BZ_1"][2]), 6);
+            Assert.Equal(0.5, double.Parse(rows["1_BZ_1"][3]), 6);
+            Assert.Equal(1.6, double.Parse(rows["1"][2]), 6);
+            Assert.Equal(new[] { "1", "2" }, new[] { rows["1_BZ_1"][4], rows["1_BZ_1"][5] });
+            Assert.Equal("3", rows["1"][5]);
+            Assert.Equal(new[] { "2", "1", "1.0" }, rows["2"].Take(3));
+        }
+
+        [Fact]
+        public void RemainderUnderTheMinimumAreaLeavesTheWholeStandAsEdgeZone()
+        {
+            var zone = new FeatureSet(FeatureType.Polygon) { Projection = sweref };
+            zone.AddFeature(new Extent(600000, 6600000, 600099.95, 6600100).ToPolygon());
+
+            var result = new BufferSplitter(zone, stands(600000), "StandId", 10).Execute();
+
+            var f = result.Features.Single();
+            Assert.Equal(10000, f.Geometry.Area, 6);
+            Assert.Equal((int)BufferType.IsBorderZone, f.DataRow[BufferSplitter.BUFFERTYPE_FIELD_NAME]);
+            Assert.Equal(1.0, (double)f.DataRow[BufferSplitter.PROP_ORIGINAL_AREA_FIELD_NAME], 6);
+        }
+
+        [Fact]
+        public void BlueClassLayerBuffersEachWaterByItsClassWidth()
+        {
+            var item = new BlueClassBufferFileItem(true, "water.shp", "BlueClass", "None") { FeatureSet = stream("VS") };
+
+            var buffer = new BlueClassBufferCreator(item, stands(600000)).Run();
+
+            // VS is buffered 30 m by default: a strip 60 m wide along the 300 m stream.
+            var area = buffer.Features.Sum(f => f.Geometry.Area);
+            Assert.InRange(area, 60 * 300, 60 * 300 + Math.PI * 30 * 30);
+            Assert.Equal((int)BlueTargetClassEnum.VS, Convert.ToInt32(buffer.Features[0].DataRow[BlueClassBufferCreator.COLNAME_BLUETARGET]));
+        }
+    }
+}
