@@ -4,10 +4,15 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Resources;
 using System.Windows.Forms;
+using Teldevex.Heureka.BaseLayer.DbHandling.UI;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
+using Teldevex.Heureka.DomainLayer.Import.StandRegister.UI;
+using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI;
 using Teldevex.Heureka.DomainLayer.Inventory;
 using Teldevex.Heureka.DomainLayer.Inventory.UI;
 using Xunit;
@@ -30,7 +35,16 @@ namespace PlanStart.Tests
         private static readonly Dictionary<string, Func<Control>> Factories = new Dictionary<string, Func<Control>>
         {
             [typeof(InventoryImportReportDialog).FullName] = () => new InventoryImportReportDialog(new InventoryImportReport()),
+            [typeof(SqlDownloadDialog).FullName] = () => new SqlDownloadDialog(false),
+            [typeof(MissingParametersDialog).FullName] = () => new MissingParametersDialog("Parameters without values: p1"),
+            [typeof(SelectEncodingControl).FullName] = () => new SelectEncodingControl(Path.GetTempFileName()),
+            [typeof(DontShowAgainInfoBox).FullName] = () => (Control)Activator.CreateInstance(typeof(DontShowAgainInfoBox),
+                BindingFlags.NonPublic | BindingFlags.Instance, null,
+                new object[] { "Select the databases first.", "Set databases", "FormResourcesTests", DontShowAgainButtons.OK }, null),
         };
+
+        // Created and laid out but not shown: its Load asks in a message box for administrator rights.
+        private static readonly HashSet<string> NotShown = new HashSet<string> { typeof(SqlDownloadDialog).FullName };
 
         [Fact]
         public void EveryFormAndControlWithResourcesOpensWithItsControlsApart()
@@ -55,7 +69,7 @@ namespace PlanStart.Tests
                 }
                 try
                 {
-                    failures.AddRange(open(create).Select(f => type.FullName + ": " + f));
+                    failures.AddRange(open(create, !NotShown.Contains(type.FullName)).Select(f => type.FullName + ": " + f));
                     opened++;
                 }
                 catch (Exception e)
@@ -68,7 +82,7 @@ namespace PlanStart.Tests
             Assert.True(opened >= 5, opened + " opened");
         }
 
-        private static List<string> open(Func<Control> create)
+        private static List<string> open(Func<Control> create, bool show)
         {
             var control = create();
             var form = control as Form ?? new Form { ClientSize = control.Size };
@@ -81,8 +95,15 @@ namespace PlanStart.Tests
             var problems = new List<string>();
             try
             {
-                form.Show();
-                Application.DoEvents();
+                if (show)
+                {
+                    form.Show();
+                    Application.DoEvents();
+                }
+                else
+                {
+                    form.PerformLayout();
+                }
                 if (form.Width > 1024 || form.Height > 768)
                 {
                     problems.Add("window " + form.Size + " is larger than 1024x768");

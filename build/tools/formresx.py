@@ -1292,16 +1292,6 @@ def main():
         path = os.path.join(os.path.dirname(main_file), stem_ + '.resx')
         write_resx(path, ents)
         props.append((path, logical))
-        if os.environ.get('FORMRESX_DUMP'):
-            for vi, ops in enumerate(m.variants):
-                with open(os.path.join(os.environ['FORMRESX_DUMP'], logical + ('#%d' % vi if vi else '') + '.tree'), 'w') as f:
-                    f.write(os.path.abspath(path) + '\n')
-                    f.write('\t'.join(['root', m.root.kind]) + '\n')
-                    for o in m.objs.values():
-                        if o is not m.root:
-                            f.write('\t'.join(['obj', o.name, o.kind, o.type, o.parent.kind if o.parent and o.parent.kind else '']) + '\n')
-                    for op in ops:
-                        f.write('\t'.join(op) + '\n')
     with open('build/FormResources.props', 'w', newline='\n') as f:
         f.write('<Project>\n  <!-- The .resx of each form and user control, embedded under the name its class opens; '
                 'written by build/tools/formresx.py. -->\n  <ItemGroup>\n')
