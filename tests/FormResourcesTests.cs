@@ -93,10 +93,22 @@ namespace PlanStart.Tests
             form.StartPosition = FormStartPosition.Manual;
             form.Location = Point.Empty;
             var problems = new List<string>();
+            // A window that opens modally while the form loads would wait for ever under Xvfb:
+            // the timer closes it and reports it.
+            var watchdog = new System.Windows.Forms.Timer { Interval = 3000 };
+            watchdog.Tick += (s, e) =>
+            {
+                foreach (var other in Application.OpenForms.Cast<Form>().Where(f => f != form).ToList())
+                {
+                    problems.Add("opened a window while loading: " + other.Text);
+                    other.Close();
+                }
+            };
             try
             {
                 if (show)
                 {
+                    watchdog.Start();
                     form.Show();
                     Application.DoEvents();
                 }
@@ -112,6 +124,7 @@ namespace PlanStart.Tests
             }
             finally
             {
+                watchdog.Dispose();
                 form.Close();
                 form.Dispose();
             }
