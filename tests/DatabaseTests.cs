@@ -132,7 +132,7 @@ namespace PlanStart.Tests
             });
             Teldevex.Heureka.BaseLayer.Database.DatabaseMaintenance.UpdateIfNecessary(dst);
 
-            Teldevex.Heureka.BaseLayer.Database.DatabaseCopying.DatabaseCopy.CopyDataTo(src, dst).Wait();
+            src.CopyDataTo(dst).Wait();
 
             Assert.Equal(24, dst.InitialState_SiteData.Single(s => s.TreatmentUnitGuid == unitGuid).SiteIndex);
             Assert.Equal(1, dst.Areas.Count());

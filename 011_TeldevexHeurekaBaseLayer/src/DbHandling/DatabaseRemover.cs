@@ -21,8 +21,8 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
             DialogResult result = MessageBox.Show(Resource1.DatabaseRemover_PromptRemove_Text, Resource1.DatabaseRemover_PromptRemove_Caption,
                                                   MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
 
-            // The && short-circuit means RemoveDb runs only when the dialog result equals OK.
-            return result == DialogResult.OK && RemoveDb(info);
+            // The && short-circuit means RemoveDb runs only when the user answers Yes.
+            return result == DialogResult.Yes && RemoveDb(info);
         }
 
         public bool ErrorMessageExists()

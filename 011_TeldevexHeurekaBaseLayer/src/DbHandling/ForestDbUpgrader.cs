@@ -27,7 +27,7 @@ using Teldevex.Heureka.BaseLayer.Database.Common;
 using Teldevex.Heureka.BaseLayer.EnvironmentHandling;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 using Teldevex.Heureka.BaseLayer.Database;
-using Resource1 = Teldevex.Heureka.BaseLayer.Properties.Resource1;
+using Resource1 = Teldevex.Heureka.BaseLayer.Resource1;
 
 namespace Teldevex.Heureka.BaseLayer.DbHandling
 {

@@ -21,7 +21,6 @@ using Microsoft.EntityFrameworkCore.Storage;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.BaseLayer.Database;
 using Teldevex.Heureka.BaseLayer.Database.Common;
-using Teldevex.Heureka.BaseLayer.Database.Migrations;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 
 namespace Teldevex.Heureka.BaseLayer.DbHandling;

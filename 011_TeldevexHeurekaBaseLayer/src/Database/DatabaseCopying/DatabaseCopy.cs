@@ -1,7 +1,7 @@
 /*
- * Copies rows between two databases of the same model: one table (CopyTable), or every table of a
- * forest database in an order where each table comes after the tables its rows refer to
- * (CopyDataTo).
+ * Copies rows between two databases of the same model, one table at a time (CopyTable), and puts
+ * tables in an order where each comes after the tables its rows refer to (InDependencyOrder), as
+ * ForestDbContext.CopyDataTo and DatabaseToDatabaseCopy copy whole databases.
  */
 using System;
 using System.Collections.Generic;
@@ -9,7 +9,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata;
-using Teldevex.Heureka.BaseLayer.Database.ForestDb;
 
 namespace Teldevex.Heureka.BaseLayer.Database.DatabaseCopying;
 
@@ -31,17 +30,6 @@ public static class DatabaseCopy
     }
 
     private static IQueryable<object> query<T>(DbContext context) where T : class => context.Set<T>().AsNoTracking();
-
-    /// <summary>
-    /// Copies every table of the source forest database into the target.
-    /// </summary>
-    public static async Task CopyDataTo(this ForestDbContext src, ForestDbContext dst)
-    {
-        foreach (var entityType in InDependencyOrder(src.Model, ForestDbContext.AllTables))
-        {
-            await CopyTable(src, dst, entityType);
-        }
-    }
 
     /// <summary>
     /// The given entity types, each after the types that its foreign keys point at.

@@ -5,9 +5,11 @@
  * and its relationships; ModelConventions adds what both databases share.
  */
 using System;
+using System.Data.Common;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
+using Teldevex.Heureka.BaseLayer.Database.DatabaseCopying;
 using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 
 namespace Teldevex.Heureka.BaseLayer.Database.ForestDb;
@@ -80,6 +82,56 @@ public class ForestDbContext : DbContext
     public void CreateDatabase() => Database.EnsureCreated();
 
     public Task CreateDatabaseAsync() => Database.EnsureCreatedAsync();
+
+    /// <summary>
+    /// Copies every table of this forest database into the target, each table after the tables
+    /// its rows refer to.
+    /// </summary>
+    public async Task CopyDataTo(ForestDbContext dst)
+    {
+        foreach (var entityType in DatabaseCopy.InDependencyOrder(Model, AllTables))
+        {
+            await DatabaseCopy.CopyTable(this, dst, entityType);
+        }
+    }
+
+    /// <summary>
+    /// The version that the database's DbInfo table holds (property ApplicationVersion), where
+    /// the older database code keeps it; null when there is none. 0.1.0.0 counts as 1.0.0.0.
+    /// </summary>
+    public Version? GetDatabaseVersion()
+    {
+        var version = readDbInfo("ApplicationVersion");
+        return version == null ? null : new Version(version == "0.1.0.0" ? "1.0.0.0" : version);
+    }
+
+    /// <summary>
+    /// True when the DbInfo table says NeverUpgrade = TRUE (in any letter case).
+    /// </summary>
+    public bool GetNeverUpgradeFlag() => string.Equals(readDbInfo("NeverUpgrade"), "TRUE", StringComparison.OrdinalIgnoreCase);
+
+    private string? readDbInfo(string property)
+    {
+        try
+        {
+            Database.OpenConnection();
+            using var command = Database.GetDbConnection().CreateCommand();
+            command.CommandText = "SELECT \"Value\" FROM \"DbInfo\" WHERE \"Property\" = @property";
+            var parameter = command.CreateParameter();
+            parameter.ParameterName = "@property";
+            parameter.Value = property;
+            command.Parameters.Add(parameter);
+            return command.ExecuteScalar() as string;
+        }
+        catch (DbException)
+        {
+            return null;
+        }
+        finally
+        {
+            Database.CloseConnection();
+        }
+    }
 
     protected override void OnModelCreating(ModelBuilder modelBuilder)
     {
