@@ -252,6 +252,11 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             {
                 throw new HeurekaOptimizationModelError("The model was to big to solve. Limit some parameter data and try again", e);
             }
+            // Debian's lp_solve ships no XLI library: there the file is read in lp_solve's own LP format.
+            if (lp == IntPtr.Zero)
+            {
+                lp = LpSolve.read_LP(inputFile, verbose, "");
+            }
 
             // read_XLI returns a null pointer when the model file or XLI cannot be read.
             if (lp == IntPtr.Zero)
@@ -270,13 +275,13 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
         {
             try
             {
-                string currentValue = Environment.GetEnvironmentVariable("Path");
+                string currentValue = Environment.GetEnvironmentVariable("PATH");
 
                 if (currentValue.IndexOf(value) >= 0) return;
 
                 currentValue += ";" + value;
 
-                Environment.SetEnvironmentVariable("Path", currentValue);
+                Environment.SetEnvironmentVariable("PATH", currentValue);
             }
             catch (Exception x)
             {

@@ -623,7 +623,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
         {
             try
             {
-                string path = Environment.GetEnvironmentVariable("Path");
+                string path = Environment.GetEnvironmentVariable("PATH");
                 // A substring test, so a value already contained in a longer PATH entry is treated
                 // as present and not added.
                 if (path.IndexOf(value) >= 0)
@@ -631,7 +631,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                     return;
                 }
                 path = path + ";" + value;
-                Environment.SetEnvironmentVariable("Path", path);
+                Environment.SetEnvironmentVariable("PATH", path);
             }
             catch (System.Exception ex)
             {

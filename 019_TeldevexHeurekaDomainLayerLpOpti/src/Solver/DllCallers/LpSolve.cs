@@ -92,6 +92,12 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver.DllC
         [DllImport(dllFileName)]
         public static extern IntPtr read_XLI(string xliname, string modelname, string dataname, string options, int verbose);
 
+        /// <summary>
+        /// Reads a model in lp_solve's own LP format; returns IntPtr.Zero when it cannot be read.
+        /// </summary>
+        [DllImport(dllFileName)]
+        public static extern IntPtr read_LP(string filename, int verbose, string lp_name);
+
         [DllImport(dllFileName)]
         public static extern void set_verbose(IntPtr lp, int verbose);
 
