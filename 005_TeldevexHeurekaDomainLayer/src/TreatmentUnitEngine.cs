@@ -324,7 +324,7 @@ namespace Teldevex.Heureka.DomainLayer
                                 speciesThatWasPlanted = true;
                             
                             //simple model, when updating specification from history, next here is only use to find plot id (maybe)
-                            if (this.Configuration.RegenerationModelType != PlantModelType.Simple) continue;
+                            if (this.Configuration.RegenerationModelType != PlantModelType.Database) continue;
                             var regYear = predictionUnit.PreviousTreatments.FindTreatment(
                                 0, TreatmentType.Planting | TreatmentType.NaturalRegeneration |
                                    TreatmentType.Sowing | TreatmentType.ExtensiveRegeneration, 1,
@@ -2106,7 +2106,7 @@ namespace Teldevex.Heureka.DomainLayer
 
             // The database simulator needs both the simple model and a DBInfo, otherwise the
             // height model simulator is used.
-            if (_trmtModelConfig.RegenerationModelType == PlantModelType.Simple && _dbInfo != null)
+            if (_trmtModelConfig.RegenerationModelType == PlantModelType.Database && _dbInfo != null)
             {
                 _plantSimulator = new DatabaseRegenerationSimulator(_production, _dbInfo);
             }

@@ -11,7 +11,7 @@ using Teldevex.Heureka.DomainLayer.ValueModel;
 
 namespace Teldevex.Heureka.DomainLayer.CarbonAndNitrogen
 {
-    [HelpPage(@"Carbon_and_Nitrogen_Results", HelpPageType.ForestResult)]
+    [HelpPage(@"Carbon_and_Nitrogen_Results", HelpPageType.Help)]
     [TreatmentUnitResult(RequiresOtherResults = true
         , TreatmentResult = true
         , Description = @"Carbon and Nitrogen"

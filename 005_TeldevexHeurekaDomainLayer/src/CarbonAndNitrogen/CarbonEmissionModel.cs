@@ -9,7 +9,7 @@ namespace Teldevex.Heureka.DomainLayer.CarbonAndNitrogen
     /// <summary>
     /// A <see cref="HelpPageAttribute"/> that have added to it's calls because it implements a specific algorithm
     /// </summary>
-    [HelpPage("Carbon_Emission_Model", HelpPageType.Algorithm)]
+    [HelpPage("Carbon_Emission_Model", HelpPageType.Help)]
     public static class CarbonEmissionModel
     {
         #region Methods

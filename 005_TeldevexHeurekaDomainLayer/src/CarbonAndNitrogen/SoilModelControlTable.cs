@@ -14,7 +14,7 @@ namespace Teldevex.Heureka.DomainLayer.CarbonAndNitrogen
     /// PropertySorter orders properties within a category by their PropertyOrder values.
     /// </summary>
     [TypeConverter(typeof(PropertySorter))]
-    [ControlTable(Category = ControlCategoryType.Carbon)]
+    [ControlTable(Category = ControlCategoryType.ControlCategory)]
     [Description("Carbon")]
     public class SoilModelControlTable : ControlTable, ICloneable
     {

@@ -23,7 +23,7 @@ using Teldevex.Heureka.DomainLayer.Forest;
 namespace Teldevex.Heureka.DomainLayer.ClimateModel
 {
     [TypeConverter(typeof(PropertySorter))]
-    [ControlTable(Category = ControlCategoryType.Default)]
+    [ControlTable(Category = ControlCategoryType.ControlCategory)]
     [Description("Climate Model")]
     [HelpPage("ControlTable_Climate_Model")]
     public class ClimateModelControlTable : ControlTable, ICloneable

@@ -17,7 +17,7 @@ using Teldevex.Heureka.BaseLayer.HeurekaForms;
 namespace Teldevex.Heureka.DomainLayer.DeadWoodModel
 {
     [TypeConverter(typeof(PropertySorter))]
-    [ControlTable(Category = ControlCategoryType.Dynamics)]
+    [ControlTable(Category = ControlCategoryType.ControlCategory)]
     [Description("Dead wood"), HelpPage("ControlTable_Dead_wood")]
     public class DeadWoodControlTable : ControlTable, ICloneable
     {
@@ -589,7 +589,7 @@ namespace Teldevex.Heureka.DomainLayer.DeadWoodModel
                  .ActiveProject;
 
             return project != null &&
-                 ControlCategory.GetDefault(project, ControlCategoryType.Dynamics).ContainsControlTable(this);
+                 ControlCategory.GetDefault(project, ControlCategoryType.ControlCategory).ContainsControlTable(this);
         }
 
         /// <summary>

@@ -13,7 +13,7 @@ namespace Teldevex.Heureka.DomainLayer.DeadWoodModel
 {
 
     [TreatmentUnitResult(true, true, "Dead Wood", RequiresOtherResults = true, IncludeInInitialState = true)]
-    [HelpPage("Dead_Wood_Results", HelpPageType.Web)]
+    [HelpPage("Dead_Wood_Results", HelpPageType.Help)]
     public class DeadWoodData : ICloneable
     {
         #region Private fields

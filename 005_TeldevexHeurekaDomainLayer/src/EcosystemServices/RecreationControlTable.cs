@@ -15,7 +15,7 @@ namespace Teldevex.Heureka.DomainLayer.EcosystemServices
     /// Control table for the recreation model.
     /// </summary>
     [TypeConverter(typeof(PropertySorter))]
-    [ControlTable(Category = ControlCategoryType.NonWoodEcosystemServices)]
+    [ControlTable(Category = ControlCategoryType.ControlCategory)]
     [Description("Recreation")]
     [HelpPage("ControlTable_Recreation")]
     public class RecreationControlTable : Teldevex.Heureka.BaseLayer.ConfigurationHandling.ControlTable, ICloneable

@@ -18,7 +18,7 @@ namespace Teldevex.Heureka.DomainLayer.Statistics
     /// the same way as previous version of Heureka did.
 	/// </summary>
     [TreatmentUnitResult(false, "Statistics", IncludeInInitialState = true)]
-    [HelpPage("Statistics_Results", HelpPageType.Result)]
+    [HelpPage("Statistics_Results", HelpPageType.Help)]
     public class StatisticsData
 	{
 

@@ -20,8 +20,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
     /// </summary>
     [TypeConverter(typeof(PropertySorter))]
     [System.ComponentModel.DescriptionAttribute("Treatment Model")]
-    [HelpPage("ControlTable_Treatment_Model", HelpPageType.Url)]
-    [ControlTable(ExcludeInRegwise = true, AddAutomatically = true, Category = ControlCategoryType.NotSet)]
+    [HelpPage("ControlTable_Treatment_Model", HelpPageType.Help)]
+    [ControlTable(ExcludeInRegwise = true, AddAutomatically = true, Category = ControlCategoryType.ControlCategory)]
     public partial class TreatmentModelControlTable : ControlTable, ICloneable
     {
         #region Properties

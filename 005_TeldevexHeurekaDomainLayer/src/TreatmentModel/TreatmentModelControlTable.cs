@@ -444,7 +444,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
       {
         foreach (ControlCategory category in new ProjectItemLoader<ControlCategory>(project).GetItems())
         {
-          if (category.CategoryType == ControlCategoryType.BasicSetting)
+          if (category.CategoryType == ControlCategoryType.ControlCategory)
           {
             // Only the basic-setting category that owns this very instance counts; the reference
             // comparison skips categories that hold a different table of the same type.
@@ -467,7 +467,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
                   // hide seed tree parameters when only simulation is used
                   hideProperties.Add("NumberOfSeedTrees");
                   break;
-                case PlantModelType.Deterministic:
+                case PlantModelType.Database:
                   // hide regeneration simulation parameters when only deterministic is used
                   hideProperties.AddRange(new string[] {"DeterministicSimulation", "HeightTargetRegenerationModels"});
                   break;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Teldevex.Heureka.BaseLayer.HeurekaMath;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
-using ThinningSpecification = Teldevex.Heureka.DomainLayer.TreatmentModel.ThinningSpecification;
+using ThinningSpecification = Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning.ThinningSpecification;
 
 namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning
 {
@@ -213,7 +213,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning
 		/// <param name="distributionCoefficient">Between 0 and 1. Relative share of thinning grade in class relative to what it would nominally have been (share of the thinning grade in this class proportional to basal area)</param>
 		/// <param name="relativeThinningGradeClass1">Relative share of thinning grade of the smallest of the two classes compared to basal area</param>
 		/// <param name="relativeThinningGradeClass2">Relative share of thinning grade of the second smallest of the two classes compared to basal area</param>
-		private static void distributeThinningGradeBetweenClasses(double totalProportion, double basalAreaProportionClass1, double basalAreaProportionClass2, double distributionCoefficient, out double relativeThinningGradeClass1, out double relativeThinningGradeClass2)
+		protected static void distributeThinningGradeBetweenClasses(double totalProportion, double basalAreaProportionClass1, double basalAreaProportionClass2, double distributionCoefficient, out double relativeThinningGradeClass1, out double relativeThinningGradeClass2)
 		{
             // An empty first class gets nothing and the second class takes the full proportion.
             // This also avoids dividing by that near-zero share in the bounds.

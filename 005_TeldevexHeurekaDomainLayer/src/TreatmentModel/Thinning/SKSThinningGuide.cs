@@ -29,7 +29,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning
         {
             // The region flag is read once per calculator and only switches the extra southern
             // site index terms on or off.
-            var southernSweden = TreatmentUnit.SiteData.PartOfSweden == SweBorealLatitude.SouthSweden;
+            var southernSweden = TreatmentUnit.SiteData.PartOfSweden == PartOfSweden.South;
             switch (speciesGroup)
             {
                 case SpeciesGroupCode.Pine:
@@ -54,13 +54,13 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning
         {
             // TreatmentUnit must be set, so this calculator needs the constructor that takes a
             // treatment unit.
-            var southernSweden = TreatmentUnit.SiteData.PartOfSweden == SweBorealLatitude.SouthSweden;
+            var southernSweden = TreatmentUnit.SiteData.PartOfSweden == PartOfSweden.South;
             return new BasalAreaCalculator(DomHeight, SiteIndexPine, southernSweden, Settings.ThinningGuideCoefficientsSKS.Pine);
         }
 
         protected override IBasalAreaCalculator GetDefaultBasalAreaCalculator()
         {
-            var southernSweden = TreatmentUnit.SiteData.PartOfSweden == SweBorealLatitude.SouthSweden;
+            var southernSweden = TreatmentUnit.SiteData.PartOfSweden == PartOfSweden.South;
             return new BasalAreaCalculator(DomHeight, SiteIndexPine, southernSweden, Settings.ThinningGuideCoefficientsSKS.Pine);
         }
 
