@@ -28,7 +28,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDB
                 SelectDbDialog selectDbDialog = new SelectDbDialog();
                 selectDbDialog.Write = true;
                 selectDbDialog.SetRequiredTables(false, ForestManager.RequiredTables);
-                selectDbDialog.DatabaseType = DatabaseType.SQLite;
+                selectDbDialog.DatabaseType = DatabaseType.ForestDb;
                 selectDbDialog.ShowDialog();
             }
             catch (Exception exc)

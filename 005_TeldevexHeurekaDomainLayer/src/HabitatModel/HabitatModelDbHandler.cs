@@ -41,7 +41,7 @@ public class HabitatModelDbHandler
         // No result configuration, no target database, provider None or an empty connection string
         // all leave ResultDb null.
         if (resultConfiguration == null || resultConfiguration.TargetDb == null ||
-            resultConfiguration.TargetDb.Provider == DbProvider.None ||
+            resultConfiguration.TargetDb.Provider == DbProvider.Unknown ||
             resultConfiguration.TargetDb.ConnectionString.Length == 0)
         {
             ResultDb = null;

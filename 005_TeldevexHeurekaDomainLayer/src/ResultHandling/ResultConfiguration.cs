@@ -78,7 +78,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
                 {
                     // Every loaded target database is marked as MSSQL, whatever type it was saved
                     // with.
-                    TargetDb.DbType = BaseLayer.Database.Common.DatabaseType.MSSQL;
+                    TargetDb.DbType = BaseLayer.Database.Common.DatabaseType.ResultDb;
                 }
                 try
                 {

@@ -57,7 +57,7 @@ public class ResultService : ServiceBase, IResultService
     public void InitializeDatabase(DBInfo resultDb)
     {
         // A null database, or one whose provider is None, is skipped.
-        if (resultDb is { Provider: not DbProvider.None })
+        if (resultDb is { Provider: not DbProvider.Unknown })
         {
             ResultDb.CheckDatabaseStructure(resultDb, _requiredTables.ToArray());
         }

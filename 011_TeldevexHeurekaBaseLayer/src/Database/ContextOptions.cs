@@ -1,6 +1,6 @@
 /*
  * Points a context's options at the engine that a DbProvider names, with the given connection
- * string. Shared by the forest and the result context factories.
+ * string (its kept password decrypted). Shared by the forest and the result context factories.
  */
 using System;
 using Microsoft.EntityFrameworkCore;
@@ -13,6 +13,7 @@ internal static class ContextOptions
     public static DbContextOptions<TContext> Create<TContext>(DbProvider provider, string connectionString) where TContext : DbContext
     {
         var builder = new DbContextOptionsBuilder<TContext>();
+        connectionString = DbConnectionStringBuilder.Decrypted(provider, connectionString);
         switch (provider)
         {
             case DbProvider.MsSql:

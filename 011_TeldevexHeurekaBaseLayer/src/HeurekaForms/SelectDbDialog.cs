@@ -83,7 +83,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
             {
                 dbConfigurationPanel1.DbConfigurationMode = value
                     ? DbConfigurationMode.Write
-                    : DbConfigurationMode.ReadOnly;
+                    : DbConfigurationMode.Read;
             }
         }
 

@@ -88,7 +88,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
             {
                 // A missing database, or one with no provider, shows as an empty field with the
                 // invalid tint.
-                if (_analysisArea.ForestDb == null || _analysisArea.ForestDb.Provider == DbProvider.NotSet)
+                if (_analysisArea.ForestDb == null || _analysisArea.ForestDb.Provider == DbProvider.Unknown)
                 {
                     this.forestDbtextBox.Text = "";
                     updateDbColor(false);
@@ -136,7 +136,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
                 dlg.DatabaseType = DatabaseType.ForestDb;
 
                 // Preselects the current connection in the dialog when one is set.
-                if (_analysisArea.ForestDb != null && _analysisArea.ForestDb.Provider != DbProvider.NotSet)
+                if (_analysisArea.ForestDb != null && _analysisArea.ForestDb.Provider != DbProvider.Unknown)
                 {
                     dlg.ConnectionProvider = _analysisArea.ForestDb.Provider;
                     dlg.ConnectionString = _analysisArea.ForestDb.ConnectionString;

@@ -55,7 +55,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
             // Fails with a configuration error when there is no analysis area, no forest database,
             // or a provider of None.
             if (_projectAnalysisArea?.ForestDb == null
-                || _projectAnalysisArea.ForestDb.Provider == DbProvider.None)
+                || _projectAnalysisArea.ForestDb.Provider == DbProvider.Unknown)
             {
                 throw new HeurekaConfigurationErrorException(Resources.RemoveForestDialog_loadAnalysisArea_msg_ForestDbNotSet);
             }

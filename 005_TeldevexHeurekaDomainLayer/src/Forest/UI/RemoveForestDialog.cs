@@ -90,7 +90,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
             // A missing analysis area or forest database, or a provider of None, throws from the
             // Load handler, so the dialog cannot be used without a forest database.
             if (_projectAnalysisArea == null || _projectAnalysisArea.ForestDb == null 
-                || _projectAnalysisArea.ForestDb.Provider == BaseLayer.Database.Common.DbProvider.None)
+                || _projectAnalysisArea.ForestDb.Provider == BaseLayer.Database.Common.DbProvider.Unknown)
             {
                 throw new HeurekaConfigurationErrorException(Properties.Resources.RemoveForestDialog_loadAnalysisArea_msg_ForestDbNotSet);
             }

@@ -80,7 +80,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
         {
             get
             {
-                return new DBInfo(DatabaseType.SimulationOutput, DbProvider.SQLite, string.Empty)
+                return new DBInfo(DatabaseType.ResultDb, DbProvider.SQLite, string.Empty)
                            {IsDatabaseCreated = false};
             }
         }
@@ -136,7 +136,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
             if (_showSource)
             {
                 DBInfo defaultDbInfo = DefaultSqlDbInfo;
-                defaultDbInfo.DbType = DatabaseType.OrigDb;
+                defaultDbInfo.DbType = DatabaseType.ForestDb;
 
                 // Until the drop-down is opened, the list holds only the new-local-database entry
                 // and, if there is one, the most recent forest database, with the default entry
@@ -162,7 +162,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
             if (_showTarget)
             {
                 DBInfo defaultDbInfo = DefaultSqlDbInfo;
-                defaultDbInfo.DbType = DatabaseType.ResultOutput;
+                defaultDbInfo.DbType = DatabaseType.ResultDb;
 
                 resultDbComboBox.Items.Add(defaultDbInfo);
                 DBInfo firstRecentTargetDb = ProjectFileManager.GetFirstRecentTargetDatabase();
@@ -281,7 +281,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
             // result dialog passes true. The current selection, if any, preloads the dialog's
             // provider and connection string.
             dialog.SetRequiredTables(false, ForestManager.RequiredTables);
-            dialog.DatabaseType = DatabaseType.OrigDb;
+            dialog.DatabaseType = DatabaseType.ForestDb;
 
             DBInfo selectedItem = forestDbComboBox.SelectedItem as DBInfo;
             if (selectedItem != null)
@@ -308,7 +308,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
             SelectDbDialog dialog = new SelectDbDialog();
             dialog.Write = true;
             dialog.SetRequiredTables(true, SimulationManager.RequiredTables);
-            dialog.DatabaseType = DatabaseType.ResultOutput;
+            dialog.DatabaseType = DatabaseType.ResultDb;
 
             DBInfo selectedItem = resultDbComboBox.SelectedItem as DBInfo;
             if (selectedItem != null)
@@ -453,7 +453,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
                 // after the enum member with a db extension. CreateDirectory does nothing if the
                 // folder already exists.
                 string filepath = Path.Combine(_project.Directory, "Databases",
-                                                           Path.ChangeExtension(DatabaseType.OrigDb.ToString(), "db"));
+                                                           Path.ChangeExtension(DatabaseType.ForestDb.ToString(), "db"));
                 Directory.CreateDirectory(Path.GetDirectoryName(filepath));
 
                 using (ForestDbContext dbContext = ForestDbContextFactory.CreateSqliteContext(filepath))
@@ -475,7 +475,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
             {
                 // For the result database, only the folder and the connection string are prepared;
                 // no schema is created here, and IsDatabaseCreated stays false.
-                string filepath = Path.Combine(_project.Directory, "Databases", Path.ChangeExtension(DatabaseType.ResultOutput.ToString(), "db"));
+                string filepath = Path.Combine(_project.Directory, "Databases", Path.ChangeExtension(DatabaseType.ResultDb.ToString(), "db"));
                 Directory.CreateDirectory(Path.GetDirectoryName(filepath));
                 selectedTargetDb.ConnectionString = DbConnectionStringBuilder.Sqlite(filepath);
             }

@@ -150,7 +150,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
             {
                 SelectDbDialog diag = new SelectDbDialog();
                 diag.Write = true;
-                diag.DatabaseType = Teldevex.Heureka.BaseLayer.Database.Common.DatabaseType.ResultDB;
+                diag.DatabaseType = Teldevex.Heureka.BaseLayer.Database.Common.DatabaseType.ResultDb;
                 diag.SetRequiredTables(_dbCanBeEmpty, _requiredTables);
                 // Preselects the current provider and connection string so the dialog opens on the
                 // existing choice.

@@ -8,6 +8,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
+using System.Linq;
 using System.Threading.Tasks;
 using Teldevex.Heureka.BaseLayer.Database.Common;
 using Teldevex.Heureka.BaseLayer.DbHandling;
@@ -76,6 +77,30 @@ public abstract class ConnectionValidator
 
     public Task<bool> IsForestDb() => HasTableAsync(FOREST_DB_TABLE);
 
+    /// <summary>
+    /// Whether the database opens, as the configuration panels ask a database they test.
+    /// </summary>
+    public bool IsValid() => IsConnectionValid(false);
+
+    /// <summary>
+    /// Whether the database holds every required table; a database that holds no table at all
+    /// passes when canBeEmpty (a new database that the program fills).
+    /// </summary>
+    public bool IsValid(string[] tables, bool canBeEmpty)
+    {
+        if (canBeEmpty && Convert.ToInt64(ExecuteScalar(CreateConnection(), AllTablesCountSql) ?? -1L) == 0)
+        {
+            return true;
+        }
+        var missing = tables.FirstOrDefault(table => !HasTableAsync(table).GetAwaiter().GetResult());
+        if (missing != null)
+        {
+            LastException ??= new ApplicationException("One or more required tables in the selected database not found, missing table: " + missing);
+            return false;
+        }
+        return true;
+    }
+
     public Task<bool> IsResultDb() => HasTableAsync(RESULT_DB_TABLE);
 
     public abstract bool UserHasPermission(DBPermission permission);
@@ -88,6 +113,11 @@ public abstract class ConnectionValidator
     /// SQL that counts the tables of the given name (parameter @name) in the database.
     /// </summary>
     protected abstract string TableCountSql { get; }
+
+    /// <summary>
+    /// SQL that counts all tables of the database.
+    /// </summary>
+    protected abstract string AllTablesCountSql { get; }
 
     protected async Task<bool> HasTableAsync(string tableName)
     {

@@ -12,7 +12,7 @@ namespace Teldevex.Heureka.BaseLayer.Database.ConnectionValidation;
 
 public class PostgresConnectionValidator : ConnectionValidator
 {
-    public PostgresConnectionValidator(string connectionString) : base(connectionString)
+    public PostgresConnectionValidator(string connectionString) : base(Common.DbConnectionStringBuilder.Decrypted(Common.DbProvider.PostgreSQL, connectionString))
     {
     }
 
@@ -45,4 +45,6 @@ public class PostgresConnectionValidator : ConnectionValidator
     }
 
     protected override string TableCountSql => "SELECT count(*) FROM information_schema.tables WHERE table_schema = current_schema() AND table_name = @name";
+
+    protected override string AllTablesCountSql => "SELECT count(*) FROM information_schema.tables WHERE table_schema = current_schema()";
 }

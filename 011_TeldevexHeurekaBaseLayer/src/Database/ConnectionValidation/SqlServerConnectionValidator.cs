@@ -11,7 +11,7 @@ namespace Teldevex.Heureka.BaseLayer.Database.ConnectionValidation;
 
 public class SqlServerConnectionValidator : ConnectionValidator
 {
-    public SqlServerConnectionValidator(string connectionString) : base(connectionString)
+    public SqlServerConnectionValidator(string connectionString) : base(Common.DbConnectionStringBuilder.Decrypted(Common.DbProvider.MsSql, connectionString))
     {
     }
 
@@ -43,4 +43,6 @@ public class SqlServerConnectionValidator : ConnectionValidator
     }
 
     protected override string TableCountSql => "SELECT count(*) FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME = @name";
+
+    protected override string AllTablesCountSql => "SELECT count(*) FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_TYPE = 'BASE TABLE'";
 }

@@ -76,4 +76,6 @@ public class SqliteConnectionValidator : ConnectionValidator
     }
 
     protected override string TableCountSql => "SELECT count(*) FROM sqlite_master WHERE type = 'table' AND name = @name";
+
+    protected override string AllTablesCountSql => "SELECT count(*) FROM sqlite_master WHERE type = 'table'";
 }

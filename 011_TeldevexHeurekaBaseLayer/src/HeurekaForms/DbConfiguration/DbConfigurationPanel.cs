@@ -67,13 +67,13 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
         {
             switch (ConnectionProvider)
             {
-                case DbProvider.SQL_SERVER:
+                case DbProvider.MsSql:
                     return new SqlServerConnectionValidator(connectionString);
 
-                case DbProvider.POSTGRESQL:
+                case DbProvider.PostgreSQL:
                     return new PostgresConnectionValidator(connectionString);
 
-                case DbProvider.SQLITE:
+                case DbProvider.SQLite:
                     return new SqliteConnectionValidator(connectionString);
 
                 default:
@@ -85,7 +85,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
 
         /// <summary>
         /// The key joins a fixed prefix, the database type name, the provider name and the index.
-        /// For example, provider SQLITE and i = 2 give "RecentDb" + type name + "SQLITE2", so
+        /// For example, provider SQLite and i = 2 give "RecentDb" + type name + "SQLite2", so
         /// recent lists stay separate per type and provider.
         /// </summary>
         protected string GetDatabaseStoreId(int i)

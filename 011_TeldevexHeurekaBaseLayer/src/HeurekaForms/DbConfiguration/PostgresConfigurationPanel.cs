@@ -20,6 +20,7 @@ using System.Linq;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.ServiceProcess;
+using TimeoutException = System.TimeoutException;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
@@ -33,8 +34,9 @@ using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
 using Teldevex.Heureka.BaseLayer.Database;
 using Teldevex.Heureka.BaseLayer.Database.Common;
 using Teldevex.Heureka.BaseLayer.Database.ConnectionValidation;
+using Teldevex.Heureka.BaseLayer.DbHandling;
+using Teldevex.Heureka.BaseLayer.Security;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
-using Teldevex.Heureka.BaseLayer.RecentDbCacheHandling;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 using Teldevex.Heureka.BaseLayer.Utilities.StringValidation;
 using Teldevex.Heureka.BaseLayer.Utilities.StringValidation.Validators;
@@ -277,7 +279,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
         [DefaultValue(DbConfigurationMode.Read)]
         public override DbConfigurationMode DbConfigurationMode { get; set; }
 
-        public override DbProvider ConnectionProvider => DbProvider.Postgres;
+        public override DbProvider ConnectionProvider => DbProvider.PostgreSQL;
 
         public override DatabaseType DatabaseType
         {
@@ -606,7 +608,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
         {
             // Opens a connection synchronously on the calling thread, using the connection string
             // as currently built.
-            return GetValidator(ConnectionString).UserHasPermission(DBPermission.CreateDB);
+            return GetValidator(ConnectionString).UserHasPermission(DBPermission.CREATE_DATABASE);
         }
 
         /// <summary>
@@ -649,7 +651,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
                     // The stored password is passed through CryptoProvider.DecryptString; if it
                     // cannot be decrypted the password box is left empty instead of the error
                     // propagating.
-                    _passwordTextBox.Text = CryptoProvider.DecryptString(sb.Password ?? string.Empty, DbProvider.Postgres.ToString()) ?? string.Empty;
+                    _passwordTextBox.Text = CryptoProvider.DecryptString(sb.Password ?? string.Empty, DbProvider.PostgreSQL.ToString()) ?? string.Empty;
                 }
                 catch (CryptographicException)
                 {
@@ -716,8 +718,8 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
                 validator = GetValidator(sb.ConnectionString);
                 switch (DatabaseType)
                 {
-                    case DatabaseType.Forest: return validator.IsForestDb().GetAwaiter().GetResult();
-                    case DatabaseType.Result: return validator.IsResultDb().GetAwaiter().GetResult();
+                    case DatabaseType.ForestDb: return validator.IsForestDb().GetAwaiter().GetResult();
+                    case DatabaseType.ResultDb: return validator.IsResultDb().GetAwaiter().GetResult();
                     default: throw new ArgumentException();
                 }
             }).ToList();

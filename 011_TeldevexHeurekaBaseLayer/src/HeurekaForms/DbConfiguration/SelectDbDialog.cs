@@ -2,7 +2,7 @@
  * Hosts one configuration panel per database provider, each on its own tab, and forwards the
  * dialog's public properties to the panel on the selected tab. Changing tabs moves the status and
  * progress subscriptions to the new panel and refreshes the OK button. OK rechecks the connection,
- * and when the expected type is SQLite and the database is missing, offers to create it,
+ * and when a forest database is expected and the database is missing, offers to create it,
  * optionally with demo data, before closing. Status and progress events may arrive off the UI
  * thread, so they are marshalled back before any control is touched.
  */
@@ -18,8 +18,6 @@ using System.Drawing;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using Teldevex.Heureka.BaseLayer.Database.Common.Configuration.Postgres.Extensions;
-using Teldevex.Heureka.BaseLayer.Database.Common.Configuration.Sqlite.Extensions;
 using Teldevex.Heureka.BaseLayer.Database.ForestDb;
 using Teldevex.Heureka.BaseLayer.Database;
 using Teldevex.Heureka.BaseLayer.Utilities;
@@ -116,7 +114,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
         public bool Write
         {
             get => _dbConfigurationPanel.DbConfigurationMode == DbConfigurationMode.Write;
-            set => _dbConfigurationPanel.DbConfigurationMode = value ? DbConfigurationMode.Write : DbConfigurationMode.ReadOnly;
+            set => _dbConfigurationPanel.DbConfigurationMode = value ? DbConfigurationMode.Write : DbConfigurationMode.Read;
         }
         /// <summary>
         /// Setting it selects the first tab whose panel reports the given provider; if none
@@ -191,7 +189,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
 
             // Chosen by the expected DatabaseType, not by the selected tab. A SQLite panel with
             // PlaceDbInProjectFolder set skips the existence check.
-            if (_databaseType == DatabaseType.Sqlite)
+            if (_databaseType == DatabaseType.ForestDb)
             {
                 var sqliteDialog = _dbConfigurationPanel as SqliteConfigurationPanel;
 

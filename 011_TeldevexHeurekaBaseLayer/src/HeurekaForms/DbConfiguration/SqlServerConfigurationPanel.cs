@@ -26,6 +26,7 @@ using Teldevex.Heureka.BaseLayer.Database;
 using Teldevex.Heureka.BaseLayer.Database.Common;
 using Teldevex.Heureka.BaseLayer.Database.ConnectionValidation;
 using Teldevex.Heureka.BaseLayer.DbHandling;
+using Teldevex.Heureka.BaseLayer.Security;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 using Teldevex.Heureka.BaseLayer.Utilities.StringValidation;
 using Teldevex.Heureka.BaseLayer.Utilities.StringValidation.Validators;
@@ -102,7 +103,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
          DefaultValue(DbConfigurationMode.Read)]
         public override DbConfigurationMode DbConfigurationMode { get; set; }
 
-        public override DbProvider ConnectionProvider => DbProvider.SqlServer;
+        public override DbProvider ConnectionProvider => DbProvider.MsSql;
 
         public override DatabaseType DatabaseType
         {
@@ -392,7 +393,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
             // Targets master so the permission check does not depend on the chosen database
             // existing. It uses the current credentials.
             var validator = GetValidator(buildConnectionString(_dbConfig.ServerName, "master"));
-            return validator.UserHasPermission(DBPermission.AllCreate);
+            return validator.UserHasPermission(DBPermission.CREATE_DATABASE);
         }
 
         // file-private ---------------------------------------------------------------------------
@@ -519,7 +520,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
                 {
                     Teldevex.Heureka.BaseLayer.Database.ConnectionValidation.ConnectionValidator.Create(_connectionProvider, _connectionString);
                     _lastError = "";
-                    if (!db.IsConnectionValid())
+                    if (!db.IsConnectionValid(true))
                     {
                         ServerStatus = false;
                         _lastError = db.LastException.Message;
@@ -601,7 +602,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
                     try
                     {
                         _passwordTextBox.Text =
-                            CryptoProvider.DecryptString(passWord, DbProvider.SqlServer.ToString());
+                            CryptoProvider.DecryptString(passWord, DbProvider.MsSql.ToString());
                     }
                     catch (System.Security.Cryptography.CryptographicException)
                     {
@@ -701,7 +702,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
                     // ForestDataBase uses IsForestDb, and every other type uses IsResultDb. The
                     // async checks are awaited synchronously, which blocks a Parallel.ForEach
                     // worker for each one.
-                    isDb = DatabaseType == DatabaseType.ForestDataBase
+                    isDb = DatabaseType == DatabaseType.ForestDb
                         ? validator.IsForestDb().GetAwaiter().GetResult() 
                         : validator.IsResultDb().GetAwaiter().GetResult();
                 }

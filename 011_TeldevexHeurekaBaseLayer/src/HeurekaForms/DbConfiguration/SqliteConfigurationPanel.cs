@@ -25,7 +25,6 @@ using Teldevex.Heureka.BaseLayer.Database;
 using Teldevex.Heureka.BaseLayer.Database.Common;
 using Teldevex.Heureka.BaseLayer.Database.ConnectionValidation;
 using Teldevex.Heureka.BaseLayer.DbHandling;
-using Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration.DatabaseTypes;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 using Teldevex.Heureka.BaseLayer.Utilities.StringValidation;
 using Teldevex.Heureka.BaseLayer.Utilities.StringValidation.Validators;
@@ -106,7 +105,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
          DefaultValue(DbConfigurationMode.Read)]
         public override DbConfigurationMode DbConfigurationMode { get; set; }
 
-        public override DbProvider ConnectionProvider => DbProvider.Sqlite;
+        public override DbProvider ConnectionProvider => DbProvider.SQLite;
 
         public override DatabaseType DatabaseType
         {
@@ -466,7 +465,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
         private void removeInvalidDatabaseTypes(IList<string> databases)
         {
             // With no database type set, every name is kept.
-            if (_dbConfig.DatabaseType == DatabaseType.None)
+            if (_dbConfig.DatabaseType == DatabaseType.Unknown)
             {
                 return;
             }
@@ -485,7 +484,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
 
                     // The async checks are waited on synchronously inside each parallel worker;
                     // Forest uses IsForestDb and any other type uses IsResultDb.
-                    isRequiredDbType = DatabaseType == DatabaseType.Forest
+                    isRequiredDbType = DatabaseType == DatabaseType.ForestDb
                         ? validator.IsForestDb().GetAwaiter().GetResult()
                         : validator.IsResultDb().GetAwaiter().GetResult();
                 }
@@ -896,10 +895,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
             {
                 OnStatusChanged(Resource1.DBConfigurationPanel_TestingConnection, 1);
 
-                // Each test connection waits at most three seconds.
-                const int testTimeoutSec = 3;
-
-                using (DBBase db = DBFactory.GetDB(connectionProvider, connectionString, testTimeoutSec))
+                var db = ConnectionValidator.Create(connectionProvider, connectionString);
                 {
                     // The error is cleared first, so a message from an earlier run never survives
                     // a successful test.
@@ -916,7 +912,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
 
                     ServerStatus = true;
 
-                    if (!db.IsConnectionValid(withDatabase: false))
+                    if (!db.IsConnectionValid(serverOnly: false))
                     {
                         DatabaseStatus = false;
                         _lastError = db.LastException.Message;
