@@ -6,13 +6,11 @@ using System.Data.Common;
 using System.Text;
 
 using Teldevex.Heureka;
-using Teldevex.Heureka.DataLayer;
 using Teldevex.Heureka.BaseLayer;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 using Teldevex.Heureka.BaseLayer.Utilities;
 
 using Teldevex.Heureka.DomainLayer.ClimateModel;
-using Teldevex.Heureka.DomainLayer.Projects;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.ClimateModel.DB;
 
@@ -236,7 +234,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.ClimateScenario
             Double num;
 
             // Parsing uses the current culture after ReplaceDecimalSeparator.
-            if (!Double.TryParse(rowData[(int)ScenarioImportFileField.CoordinateNorth].ReplaceDecimalSeparator(), out num))
+            if (!Double.TryParse(InputHelper.ReplaceDecimalSeparator(rowData[(int)ScenarioImportFileField.CoordinateNorth]), out num))
             {
                 throw new HeurekaIOErrorException(String.Format("Error at line {0}, north coordinate for cell is missing or has an invalid format (got {1})", lineNo, rowData[(int)ScenarioImportFileField.CoordinateNorth])) { HelpLink = HelpLink };
             }
@@ -244,14 +242,14 @@ namespace Teldevex.Heureka.DomainLayer.Import.ClimateScenario
             row.North = num;
 
 
-            if (!Double.TryParse(rowData[(int)ScenarioImportFileField.CoordinateEast].ReplaceDecimalSeparator(), out num))
+            if (!Double.TryParse(InputHelper.ReplaceDecimalSeparator(rowData[(int)ScenarioImportFileField.CoordinateEast]), out num))
             {
                 throw new HeurekaIOErrorException(String.Format("Error at line {0}, east coordinate for cell is missing or has an invalid format (got {1})", lineNo, rowData[(int)ScenarioImportFileField.CoordinateEast])) { HelpLink = HelpLink };
             }
 
             row.East = num;
 
-            if (!Double.TryParse(rowData[(int)ScenarioImportFileField.TSChangeFactor].ReplaceDecimalSeparator(), out num))
+            if (!Double.TryParse(InputHelper.ReplaceDecimalSeparator(rowData[(int)ScenarioImportFileField.TSChangeFactor]), out num))
             {
                 throw new HeurekaIOErrorException(String.Format("Error at line {0}, ts change factor is missing or has an invalid format (got {1})", lineNo, rowData[(int)ScenarioImportFileField.TSChangeFactor])) { HelpLink = HelpLink };
             }
@@ -293,7 +291,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.ClimateScenario
 
             Double dble;
 
-            if (!Double.TryParse(rowData[(int)ScenarioImportFileField.A].ReplaceDecimalSeparator(), out dble))
+            if (!Double.TryParse(InputHelper.ReplaceDecimalSeparator(rowData[(int)ScenarioImportFileField.A]), out dble))
             {
                 throw new HeurekaIOErrorException(String.Format("Error at line {0}, A is missing or has an invalid format (got {1})", lineNo, rowData[(int)ScenarioImportFileField.A])) { HelpLink = HelpLink };
             }
@@ -301,14 +299,14 @@ namespace Teldevex.Heureka.DomainLayer.Import.ClimateScenario
             row.a = dble;
 
 
-            if (!Double.TryParse(rowData[(int)ScenarioImportFileField.B].ReplaceDecimalSeparator(), out dble))
+            if (!Double.TryParse(InputHelper.ReplaceDecimalSeparator(rowData[(int)ScenarioImportFileField.B]), out dble))
             {
                 throw new HeurekaIOErrorException(String.Format("Error at line {0}, B is missing or has an invalid format (got {1})", lineNo, rowData[(int)ScenarioImportFileField.B])) { HelpLink = HelpLink };
             }
 
             row.b = dble;
 
-            if (!Double.TryParse(rowData[(int)ScenarioImportFileField.C].ReplaceDecimalSeparator(), out dble))
+            if (!Double.TryParse(InputHelper.ReplaceDecimalSeparator(rowData[(int)ScenarioImportFileField.C]), out dble))
             {
                 throw new HeurekaIOErrorException(String.Format("Error at line {0}, C is missing or has an invalid format (got {1})", lineNo, rowData[(int)ScenarioImportFileField.C])) { HelpLink = HelpLink };
             }
@@ -327,7 +325,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.ClimateScenario
                 // rejected as invalid.
                 if ((rowData[(int)ScenarioImportFileField.ACo2] != null))
                 {
-                    if (!Double.TryParse(rowData[(int)ScenarioImportFileField.ACo2].ReplaceDecimalSeparator(), out dble))
+                    if (!Double.TryParse(InputHelper.ReplaceDecimalSeparator(rowData[(int)ScenarioImportFileField.ACo2]), out dble))
                     {
                         throw new HeurekaIOErrorException(String.Format("Error at line {0}, ACO2 has an invalid format (got {1})", lineNo, rowData[(int)ScenarioImportFileField.ACo2])) { HelpLink = HelpLink };
                     }
@@ -337,7 +335,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.ClimateScenario
 
                 if (rowData[(int)ScenarioImportFileField.BCo2] != null)
                 {
-                    if (!Double.TryParse(rowData[(int)ScenarioImportFileField.BCo2].ReplaceDecimalSeparator(), out dble))
+                    if (!Double.TryParse(InputHelper.ReplaceDecimalSeparator(rowData[(int)ScenarioImportFileField.BCo2]), out dble))
                     {
                         throw new HeurekaIOErrorException(String.Format("Error at line {0}, BCo2 has an invalid format (got {1})", lineNo, rowData[(int)ScenarioImportFileField.BCo2])) { HelpLink = HelpLink };
                     }
@@ -347,7 +345,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.ClimateScenario
 
                 if (rowData[(int)ScenarioImportFileField.CCo2] != null)
                 {
-                    if (!Double.TryParse(rowData[(int)ScenarioImportFileField.CCo2].ReplaceDecimalSeparator(), out dble))
+                    if (!Double.TryParse(InputHelper.ReplaceDecimalSeparator(rowData[(int)ScenarioImportFileField.CCo2]), out dble))
                     {
                         throw new HeurekaIOErrorException(String.Format("Error at line {0}, CCo2 has an invalid format (got {1})", lineNo, rowData[(int)ScenarioImportFileField.CCo2])) { HelpLink = HelpLink };
                     }
