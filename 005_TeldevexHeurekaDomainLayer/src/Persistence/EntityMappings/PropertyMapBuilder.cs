@@ -2,7 +2,8 @@
  * Collects, for one pair of domain and entity type, which entity column holds each domain
  * property, and for species-keyed properties which column holds each species group's slot.
  * GetEntityExpression gives back the column selector, boxed to object, for a domain property
- * found by reflection. The species group is a SpeciesGroupCode, held as its Enum.
+ * found by reflection; a property that the map does not pair is read from the entity's column of
+ * the same name, where there is one. The species group is a SpeciesGroupCode, held as its Enum.
  */
 using System.Linq.Expressions;
 using System.Reflection;
@@ -33,12 +34,22 @@ public class PropertyMapBuilder<TDomain, TEntity>
     }
 
     /// <summary>
-    /// The column selector for a domain property and species group, or null when the map holds
-    /// none.
+    /// The column selector for a domain property and species group: the paired one, else the
+    /// entity's column of the same name; null when there is neither.
     /// </summary>
     public Expression<Func<TEntity, object>>? GetEntityExpression(PropertyInfo property, Enum? species)
     {
-        return _entityExpressions.TryGetValue((property.Name, species), out var expression) ? expression : null;
+        if (_entityExpressions.TryGetValue((property.Name, species), out var expression))
+        {
+            return expression;
+        }
+        var column = species == null ? typeof(TEntity).GetProperty(property.Name) : null;
+        if (column == null)
+        {
+            return null;
+        }
+        var entity = Expression.Parameter(typeof(TEntity), "e");
+        return Expression.Lambda<Func<TEntity, object>>(Expression.Convert(Expression.Property(entity, column), typeof(object)), entity);
     }
 
     private static string GetMemberName(LambdaExpression expression)

@@ -9,5 +9,12 @@ namespace Teldevex.Heureka.DomainLayer.Persistence.EntityMappings.ForestDatabase
     /// </summary>
     class InitialStateEvenAgedDataMap : IEntityMap<EvenAgedData, InitialState_EvenAgedData>
     {
+        /// <summary>
+        /// Pairs no property explicitly: each is read from the entity's column of the same name
+        /// (see PropertyMapBuilder).
+        /// </summary>
+        public void Configure(PropertyMapBuilder<EvenAgedData, InitialState_EvenAgedData> map)
+        {
+        }
     }
 }

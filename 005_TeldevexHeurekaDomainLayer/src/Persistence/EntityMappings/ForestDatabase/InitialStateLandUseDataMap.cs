@@ -9,5 +9,12 @@ namespace Teldevex.Heureka.DomainLayer.Persistence.EntityMappings.ForestDatabase
     /// </summary>
     class InitialStateLandUseDataMap : IEntityMap<LandUseData, InitialState_LandUseData>
     {
+        /// <summary>
+        /// Pairs no property explicitly: each is read from the entity's column of the same name
+        /// (see PropertyMapBuilder).
+        /// </summary>
+        public void Configure(PropertyMapBuilder<LandUseData, InitialState_LandUseData> map)
+        {
+        }
     }
 }

@@ -8,4 +8,11 @@ namespace Teldevex.Heureka.DomainLayer.Persistence.EntityMappings.ForestDatabase
 /// </summary>
 internal partial class InitialStateTreatmentUnitMap : IEntityMap<TreatmentUnit, InitialState_TreatmentUnit>
 {
+    /// <summary>
+    /// Pairs no property explicitly: each is read from the entity's column of the same name
+    /// (see PropertyMapBuilder).
+    /// </summary>
+    public void Configure(PropertyMapBuilder<TreatmentUnit, InitialState_TreatmentUnit> map)
+    {
+    }
 }

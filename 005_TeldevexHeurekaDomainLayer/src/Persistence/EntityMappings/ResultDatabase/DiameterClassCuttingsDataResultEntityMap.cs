@@ -9,5 +9,12 @@ namespace Teldevex.Heureka.DomainLayer.Persistence.EntityMappings.ResultDatabase
     using static Teldevex.Heureka.BaseLayer.Utilities.Extensions.ValueConversionExtensions;
     internal class DiameterClassCuttingsDataResultEntityMap : IEntityMap<DiameterClassCuttingsData, DiameterClassCuttingsDataEntity>
     {
+        /// <summary>
+        /// Pairs no property explicitly: each is read from the entity's column of the same name
+        /// (see PropertyMapBuilder).
+        /// </summary>
+        public void Configure(PropertyMapBuilder<DiameterClassCuttingsData, DiameterClassCuttingsDataEntity> map)
+        {
+        }
     }
 }

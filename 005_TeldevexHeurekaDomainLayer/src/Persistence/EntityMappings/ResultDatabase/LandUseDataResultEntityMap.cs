@@ -11,5 +11,12 @@ namespace Teldevex.Heureka.DomainLayer.Persistence.EntityMappings.ResultDatabase
     /// </summary>
     internal class LandUseDataResultEntityMap : IEntityMap<LandUseData, LandUseDataEntity>
     {
+        /// <summary>
+        /// Pairs no property explicitly: each is read from the entity's column of the same name
+        /// (see PropertyMapBuilder).
+        /// </summary>
+        public void Configure(PropertyMapBuilder<LandUseData, LandUseDataEntity> map)
+        {
+        }
     }
 }

@@ -9,6 +9,13 @@ namespace Teldevex.Heureka.DomainLayer.Persistence.EntityMappings.ResultDatabase
 
 class SiteDataResultEntityMap : IEntityMap<SiteData, SiteDataResultEntity>
 {
+    /// <summary>
+    /// Pairs no property explicitly: each is read from the entity's column of the same name
+    /// (see PropertyMapBuilder).
+    /// </summary>
+    public void Configure(PropertyMapBuilder<SiteData, SiteDataResultEntity> map)
+    {
+    }
 
 
 }

@@ -10,6 +10,13 @@ namespace Teldevex.Heureka.DomainLayer.Persistence.EntityMappings.ResultDatabase
 {
     class StandObjectDataResultEntityMap : IEntityMap<StandObjectData, StandObjectResultEntity>
     {
+        /// <summary>
+        /// Pairs no property explicitly: each is read from the entity's column of the same name
+        /// (see PropertyMapBuilder).
+        /// </summary>
+        public void Configure(PropertyMapBuilder<StandObjectData, StandObjectResultEntity> map)
+        {
+        }
 
         /// <summary>
         /// Takes no arguments and sets no state.

@@ -12,6 +12,13 @@ namespace Teldevex.Heureka.DomainLayer.Persistence.EntityMappings.ResultDatabase
 {
     class TreatmentDataResultEntityMap : IEntityMap<TreatmentData, TreatmentDataEntity>
     {
+        /// <summary>
+        /// Pairs no property explicitly: each is read from the entity's column of the same name
+        /// (see PropertyMapBuilder).
+        /// </summary>
+        public void Configure(PropertyMapBuilder<TreatmentData, TreatmentDataEntity> map)
+        {
+        }
 
         /// <summary>
         /// The body is empty, so an instance holds no state of its own.

@@ -12,6 +12,13 @@ namespace Teldevex.Heureka.DomainLayer.Persistence.EntityMappings.ResultDatabase
 {
     class TreatmentUnitExternalDataEntityMap : IEntityMap<TreatmentUnitExternalData, TreatmentUnitExternalDataEntity>
     {
+        /// <summary>
+        /// Pairs no property explicitly: each is read from the entity's column of the same name
+        /// (see PropertyMapBuilder).
+        /// </summary>
+        public void Configure(PropertyMapBuilder<TreatmentUnitExternalData, TreatmentUnitExternalDataEntity> map)
+        {
+        }
 
         /// <summary>
         /// Creates the map without arguments; the empty body sets no fields, so every instance

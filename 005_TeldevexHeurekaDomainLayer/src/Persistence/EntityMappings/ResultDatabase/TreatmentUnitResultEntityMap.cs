@@ -10,6 +10,13 @@ namespace Teldevex.Heureka.DomainLayer.Persistence.EntityMappings.ResultDatabase
 {
     class TreatmentUnitResultEntityMap : IEntityMap<TreatmentUnit, TreatmentUnitResultEntity>
     {
+        /// <summary>
+        /// Pairs no property explicitly: each is read from the entity's column of the same name
+        /// (see PropertyMapBuilder).
+        /// </summary>
+        public void Configure(PropertyMapBuilder<TreatmentUnit, TreatmentUnitResultEntity> map)
+        {
+        }
 
         /// <summary>
         /// Sets no state; the body is empty.
