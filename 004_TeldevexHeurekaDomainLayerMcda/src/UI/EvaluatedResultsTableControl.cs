@@ -6,8 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Teldevex.Heureka.DomainLayer.Mcda.Properties;
-using Teldevex.Heureka.DomainLayer.Mcda.UI.EvalResults.EvalResultsSearch;
-using Teldevex.Heureka.DomainLayer.Mcda.UI.Ranking.EvaluatedTable;
 using Control = System.Windows.Forms.Control;
 
 namespace Teldevex.Heureka.DomainLayer.Mcda.UI
