@@ -1,5 +1,7 @@
 using System.Xml.Serialization;
 
+namespace Teldevex.Heureka.DomainLayer.Import.Xml {
+
 /// <remarks/>
 [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.81.0")]
 [System.SerializableAttribute()]
@@ -766,4 +768,5 @@ public abstract partial class PlaceType : AbstractFeatureType {
             this.occasionField = value;
         }
     }
+}
 }
