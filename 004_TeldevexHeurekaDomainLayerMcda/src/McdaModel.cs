@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using PlanEvalWeb.Data.Data;
 using Teldevex.Heureka.BaseLayer.CommandHandling;
 using Teldevex.Heureka.BaseLayer.Projects;
 using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.DomainLayer.Mcda.Properties;
+using Teldevex.Heureka.DomainLayer.Mcda.Web;
 
 namespace Teldevex.Heureka.DomainLayer.Mcda
 {
@@ -117,6 +119,51 @@ namespace Teldevex.Heureka.DomainLayer.Mcda
 		public IList<IStakeholder> StakeHoldersAndTemporaryStakeholders
 		{
 			get { return _stakeholders.Concat(_temporaryStakeholders ?? new List<IStakeholder>()).ToList(); }
+		}
+
+		/// <summary>
+		/// Raised when the weights of the web users have been fetched.
+		/// </summary>
+		[field: NonSerialized]
+		public event EventHandler FetchFromWebComplete;
+
+		/// <summary>
+		/// Fetches the AHP comparisons that the users of the web application made on this model's
+		/// published tree, and makes each user a temporary stakeholder with those weights.
+		/// </summary>
+		public void FetchFromWebServer(PlanEvalDbContext context)
+		{
+			var users = new Dictionary<string, WebUser>();
+			WebUser getUser(PlanEvalWeb.Models.Models.User user)
+			{
+				if (!users.TryGetValue(user.Id, out var webUser))
+					users[user.Id] = webUser = new WebUser { Guid = new Guid(user.Id), Name = user.UserName, Email = user.Email, Include = true, Weight = 1 };
+				return webUser;
+			}
+
+			var nodes = new Dictionary<Guid, GCNode>();
+			void collect(GCNode node)
+			{
+				nodes[node.Guid] = node;
+				foreach (GCNode child in node.ChildNodes)
+					collect(child);
+			}
+			collect(RootNode);
+
+			foreach (var weight in context.NodeWeights.Where(w => w.Parent.Project.ProjectGuid == Guid).Select(w => new { w.User, Parent = w.Parent.Guid, Item1 = w.Node1.Guid, Item2 = w.Node2.Guid, w.Weight }).ToList())
+				if (nodes.TryGetValue(weight.Parent, out var node))
+					node.GetWeightManager(getUser(weight.User)).SetAhpChildrenWeight(weight.Item1, weight.Item2, weight.Weight);
+			foreach (var weight in context.PlanWeights.Where(w => w.Parent.Project.ProjectGuid == Guid).Select(w => new { w.User, Parent = w.Parent.Guid, Item1 = w.Plan1.Guid, Item2 = w.Plan2.Guid, w.Weight }).ToList())
+				if (nodes.TryGetValue(weight.Parent, out var node))
+					node.GetWeightManager(getUser(weight.User)).SetAhpChildrenWeight(weight.Item1, weight.Item2, weight.Weight);
+
+			foreach (GCNode node in nodes.Values)
+				foreach (WebUser user in users.Values)
+					if (node.WeightManagers.ContainsKey(user))
+						node.UpdateNormalizedAhpWeights(user);
+
+			_temporaryStakeholders = users.Values.Cast<IStakeholder>().ToList();
+			FetchFromWebComplete?.Invoke(this, EventArgs.Empty);
 		}
 
 		#endregion
