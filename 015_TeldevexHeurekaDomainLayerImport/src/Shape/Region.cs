@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
+using Teldevex.Heureka.DomainLayer.GIS.Data;
+
 namespace Teldevex.Heureka.DomainLayer.Import.GIS.Shape
 {
     /// <summary>

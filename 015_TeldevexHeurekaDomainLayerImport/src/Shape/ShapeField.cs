@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+using Teldevex.Heureka.DomainLayer.GIS;
+using Teldevex.Heureka.DomainLayer.GIS.Data;
+
 namespace Teldevex.Heureka.DomainLayer.Import.GIS.Shape
 {
     public class ShapeField

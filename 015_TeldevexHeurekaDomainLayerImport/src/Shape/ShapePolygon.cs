@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 
+using Teldevex.Heureka.DomainLayer.GIS.Data;
+
 namespace Teldevex.Heureka.DomainLayer.Import.GIS.Shape
 {
     public class ShapePolygon

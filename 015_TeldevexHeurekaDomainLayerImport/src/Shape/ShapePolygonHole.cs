@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 
+using Teldevex.Heureka.DomainLayer.GIS.Data;
+
 namespace Teldevex.Heureka.DomainLayer.Import.GIS.Shape
 {
     public class ShapePolygonHole
