@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.Forest.TreatmentDefinition;
 
 namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
 {

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Teldevex.Heureka.BaseLayer.Projects;
-using Teldevex.Heureka.DomainLayer.ProjectHandling.ProjectImporting;
 using Teldevex.Heureka.DomainLayer.ProjectHandling.ProjectWizard;
 using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI;
 using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.Forest.Prediction;
 using Teldevex.Heureka.DomainLayer.ProductionModel;
 using Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand;
 using Teldevex.Heureka.DomainLayer.TreatmentModel;

@@ -1,9 +1,6 @@
 using System;
-using Teldevex.Heureka.DomainLayer.BackEndCommunication;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.Logging;
-using Teldevex.Heureka.DomainLayer.Simulation;
 
 
 namespace Teldevex.Heureka.DomainLayer.RegionalFramework

@@ -3,7 +3,6 @@ using System.Linq;
 
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
-using Teldevex.Heureka.DomainLayer.RuleBase;
 using Teldevex.Heureka.DomainLayer.TreatmentModel;
 using Teldevex.Heureka.BaseLayer.HeurekaMath;
 

@@ -8,7 +8,7 @@ using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.BaseLayer.UICommands;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.Forest.ResultCollection;
+using static Teldevex.Heureka.DomainLayer.Forest.ResultCollection;
 using Teldevex.Heureka.DomainLayer.Forest.UI;
 using Teldevex.Heureka.DomainLayer.ResultHandling;
 using Teldevex.Heureka.DomainLayer.ResultHandling.UI;

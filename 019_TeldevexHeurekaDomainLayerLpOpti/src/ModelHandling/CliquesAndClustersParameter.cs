@@ -7,7 +7,6 @@ using System.Data;
 using System.ComponentModel;
 using System.Collections;
 using Teldevex.Heureka.DomainLayer;
-using Teldevex.Heureka.DomainLayer.HeurekaProject;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 
 namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling

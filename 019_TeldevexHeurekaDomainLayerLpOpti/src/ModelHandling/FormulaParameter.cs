@@ -8,7 +8,6 @@ using System.Xml.Serialization;
 using Teldevex.Heureka.BaseLayer.SerializationManagement;
 using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Design;
 using Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI;
-using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ParserHandling;
 using Teldevex.Heureka.DomainLayer.ResultHandling;
 using System.Linq;
 using Teldevex.Heureka.BaseLayer.Projects;

@@ -12,7 +12,6 @@ using System.Drawing.Design;
 using Teldevex.Heureka.BaseLayer.CommandHandling;
 
 using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Design;
-using Teldevex.Heureka.BaseLayer.DataAccess;
 using Teldevex.Heureka.BaseLayer.SerializationManagement;
 
 namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling

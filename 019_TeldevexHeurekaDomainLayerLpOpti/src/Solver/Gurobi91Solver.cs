@@ -3,7 +3,6 @@ using System.ComponentModel.Composition;
 using System.Threading;
 using System.Windows.Forms;
 using Gurobi;
-using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.IslModelHandling;
 using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling;
 
 namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
 using System.Windows.Forms;
-using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.IslModelHandling;
 using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling;
 
 namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver

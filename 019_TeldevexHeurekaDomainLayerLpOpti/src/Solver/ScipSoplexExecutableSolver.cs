@@ -1,7 +1,6 @@
 namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 {
 	using Teldevex.Heureka.BaseLayer;
-	using Teldevex.Heureka.BaseLayer.TraceHandling;
 	using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling;
 	using System;
 	using System.Collections.Generic;

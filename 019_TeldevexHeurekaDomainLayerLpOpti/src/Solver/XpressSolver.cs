@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel.Composition;
-using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.IslModelHandling;
 using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling;
 
 namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver

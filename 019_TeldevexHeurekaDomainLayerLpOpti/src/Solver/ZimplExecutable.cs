@@ -8,7 +8,6 @@ using System.Text;
 using System.Data.SqlClient;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 using Teldevex.Heureka.BaseLayer.EnvironmentHandling;
-using Teldevex.Heureka.BaseLayer.Extensions;
 using Teldevex.Heureka.BaseLayer.Projects;
 using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Parser;
 using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver;

@@ -3,8 +3,6 @@ using System.Linq;
 using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling;
 using Teldevex.Heureka.BaseLayer.CommandHandling;
 using Teldevex.Heureka.BaseLayer.Services;
-using Teldevex.Heureka.DomainLayer.DataModel;
-using Teldevex.Heureka.DomainLayer.LandscapeHandling;
 using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelWizard;
 using Teldevex.Heureka.DomainLayer.ResultHandling;
 

@@ -9,7 +9,7 @@ using Teldevex.Heureka.BaseLayer.HeurekaForms;
 using Teldevex.Heureka.BaseLayer.HeurekaMath;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.Forest.ResultCollection;
+using static Teldevex.Heureka.DomainLayer.Forest.ResultCollection;
 using Teldevex.Heureka.DomainLayer.ResultHandling;
 
 namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI {

@@ -5,8 +5,6 @@ using Teldevex.Heureka.BaseLayer;
 using Teldevex.Heureka.BaseLayer.CommandHandling;
 using HelpProvider = Teldevex.Heureka.BaseLayer.HelpProvider;
 using Binarymission.GoldParser.Semantic;
-using Teldevex.Heureka.BaseLayer.LogHandling;
-using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Scripting;
 
 namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
 {
