@@ -111,7 +111,7 @@ namespace Teldevex.Heureka.DomainLayer.Imputation
         }
 
         /// <summary>
-        /// Inserts one new row per row in newRows, copying only the two link columns. Returns the
+        /// Inserts one new row per row in newRows, copying its key and the two link columns. Returns the
         /// count of rows written, or throws after a rollback.
         /// </summary>
         public int SaveResults(ImputationDataSet.StandObjectCellDataTable newRows)
@@ -136,6 +136,7 @@ namespace Teldevex.Heureka.DomainLayer.Imputation
                     foreach (ImputationDataSet.StandObjectCellRow r in newRows)
                     {
                         ImputationDataSet.StandObjectCellRow newRow = _dsImputation.StandObjectCell.NewStandObjectCellRow();
+                        newRow.CellGuid = r.CellGuid;
                         newRow.ReferenceUnitGuid = r.ReferenceUnitGuid;
                         newRow.StandObjectGuid = r.StandObjectGuid;
                         _dsImputation.StandObjectCell.AddStandObjectCellRow(newRow);
