@@ -66,6 +66,7 @@ namespace PlanStart.Tests
                             {
                                 TreatmentUnitGuid = unitGuid,
                                 Area = 12.5f,
+                                Date = DateOnly.FromDateTime(new DateTime(2024, 6, 1)),
                                 Cells = { new CellEntity { CellGuid = Guid.NewGuid(), ReferenceUnitGuid = plotGuid } },
                                 InitialState_ForestData = new InitialState_ForestData { Volume = 180 },
                             },
@@ -83,6 +84,7 @@ namespace PlanStart.Tests
                 var unit = Assert.Single(area.TreatmentUnits);
                 Assert.Equal("North block", area.Description);
                 Assert.Equal(12.5f, unit.Area);
+                Assert.Equal(DateOnly.FromDateTime(new DateTime(2024, 6, 1)), unit.Date);
                 Assert.Equal(180, unit.InitialState_ForestData.Volume);
                 var trees = Assert.Single(unit.Cells).ReferenceUnit.Trees.OrderBy(t => t.Diameter).ToList();
                 Assert.Equal(new double?[] { 21.5, 30 }, trees.Select(t => t.Diameter));

@@ -1,8 +1,8 @@
 /*
  * What the forest and the result model share: each entity is stored in a table named after its
  * class without the Entity suffix (TreatmentUnitEntity in TreatmentUnit), as the older database
- * code names them, and geometry columns are stored as well-known binary, which every engine here
- * holds without a spatial extension.
+ * code names them, geometry columns are stored as well-known binary, which every engine here
+ * holds without a spatial extension, and a DateOnly as the date's DateTime, which EF Core 3.1 maps.
  */
 using System;
 using System.Linq;
@@ -18,6 +18,9 @@ public static class ModelConventions
     private static readonly ValueConverter<Geometry, byte[]> _geometryConverter =
         new ValueConverter<Geometry, byte[]>(g => new WKBWriter().Write(g), b => new WKBReader().Read(b));
 
+    private static readonly ValueConverter<DateOnly, DateTime> _dateConverter =
+        new ValueConverter<DateOnly, DateTime>(d => d.ToDateTime(TimeOnly.MinValue), t => DateOnly.FromDateTime(t));
+
     /// <summary>
     /// Called first in OnModelCreating, so that a geometry is taken as a column and not as an
     /// entity of its own.
@@ -29,6 +32,10 @@ public static class ModelConventions
             foreach (var property in entityType.ClrType.GetProperties().Where(p => typeof(Geometry).IsAssignableFrom(p.PropertyType)))
             {
                 modelBuilder.Entity(entityType.ClrType).Property(property.Name).HasConversion(_geometryConverter);
+            }
+            foreach (var property in entityType.ClrType.GetProperties().Where(p => p.PropertyType == typeof(DateOnly) || p.PropertyType == typeof(DateOnly?)))
+            {
+                modelBuilder.Entity(entityType.ClrType).Property(property.Name).HasConversion(_dateConverter);
             }
         }
         foreach (var geometryType in modelBuilder.Model.GetEntityTypes().Where(t => typeof(Geometry).IsAssignableFrom(t.ClrType)).Select(t => t.ClrType).ToList())

@@ -16,7 +16,7 @@ public class ReferenceUnitEntity
     public int? Damage { get; set; }
     public int? DataOrigin { get; set; }
     public int? DataTypeCode { get; set; }
-    public DateTime? Date { get; set; }
+    public DateOnly? Date { get; set; }
     public int? DistanceToCoast { get; set; }
     public bool? Ditch { get; set; }
     public int? DominantSpeciesCode { get; set; }

@@ -20,7 +20,7 @@ public class StandObjectEntity
     public double? CoordNorth { get; set; }
     public int CountyCode { get; set; }
     public double? CurrentAnnualIncrement { get; set; }
-    public DateTime? Date { get; set; }
+    public DateOnly? Date { get; set; }
     public double? DeadWoodDecayClass1 { get; set; }
     public double? DeadWoodDecayClass2 { get; set; }
     public double? DeadWoodDecayClass3 { get; set; }

@@ -8,7 +8,7 @@ namespace Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 
 public class TreatmentUnitEntity
 {
-    public DateTime? Date { get; set; }
+    public DateOnly? Date { get; set; }
     public string? Description { get; set; }
     public virtual InitialState_BiomassData? InitialState_BiomassData { get; set; }
     public virtual InitialState_CarbonAndNitrogenData? InitialState_CarbonAndNitrogenData { get; set; }
@@ -30,7 +30,7 @@ public class TreatmentUnitEntity
     public virtual List<CellEntity> Cells { get; set; } = [];
     public string? CreatedBy { get; set; }
     public DateTime CreatedDate { get; set; }
-    public DateTime? DateFrom { get; set; }
+    public DateOnly? DateFrom { get; set; }
     public virtual GIS_Polygon? GIS_Polygon { get; set; }
     public bool? IsCircular { get; set; }
     public bool? IsSamplePlot { get; set; }
