@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Xml;
+using System.Linq;
+using Teldevex.Heureka.DomainLayer.Import.KNN;
+using Teldevex.Heureka.DomainLayer.Import.StandRegister;
 using Teldevex.Heureka.DomainLayer.Import.StandRegister.XML;
 using Xunit;
 
@@ -43,6 +46,32 @@ namespace PlanStart.Tests
             var bad = new XmlDocument();
             bad.LoadXml(doc.OuterXml.Replace("<treeLayer>dom</treeLayer>", "<treeLayer>top</treeLayer>"));
             Assert.Throws<ApplicationException>(() => Validator().Validate(bad));
+        }
+
+        /// <summary>
+        /// kNN estimates become stand register rows whose every column names a register field; a
+        /// row without an area is left out.
+        /// </summary>
+        [Fact]
+        public void KNN_StandsBecomeStandRegisterRows_AndAStandWithoutAreaIsRejected()
+        {
+            var reader = new KNNReader();
+            var rows = reader.Read(Path.Combine(Data, "knn.csv"), "kNN 2019");
+
+            Assert.Equal(3, rows.Count);
+            Assert.Single(reader.RejectedRows);
+            var header = rows[0].Split(';');
+            Assert.All(StandRegisterColumnMapper.GetColumnMappings(header).ColumnMappings, m => Assert.True(m.HasValue));
+
+            var stand = rows[1].Split(';');
+            Func<StandRegisterImportFileFieldV3, string> cell = f => stand[(int)f];
+            Assert.Equal("kNN 2019", cell(StandRegisterImportFileFieldV3.AreaLevel2));
+            Assert.Equal("101", cell(StandRegisterImportFileFieldV3.StandId));
+            Assert.Equal("3.5", cell(StandRegisterImportFileFieldV3.TotalArea));
+            Assert.Equal("16.5", cell(StandRegisterImportFileFieldV3.MeanHeight));
+            Assert.Equal("24", cell(StandRegisterImportFileFieldV3.SIS));
+            Assert.Equal(120.0 / 180.0, double.Parse(cell(StandRegisterImportFileFieldV3.ProportionPine), System.Globalization.CultureInfo.InvariantCulture), 6);
+            Assert.Equal("0", cell(StandRegisterImportFileFieldV3.ProportionContorta));
         }
     }
 }
