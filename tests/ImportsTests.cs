@@ -1,7 +1,10 @@
 using System;
 using System.IO;
 using System.Xml;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.Linq;
+using Teldevex.Heureka.DomainLayer.Import.GIS.Map;
 using Teldevex.Heureka.DomainLayer.Import.KNN;
 using Teldevex.Heureka.DomainLayer.Import.StandRegister;
 using Teldevex.Heureka.DomainLayer.Import.StandRegister.XML;
@@ -72,6 +75,51 @@ namespace PlanStart.Tests
             Assert.Equal("24", cell(StandRegisterImportFileFieldV3.SIS));
             Assert.Equal(120.0 / 180.0, double.Parse(cell(StandRegisterImportFileFieldV3.ProportionPine), System.Globalization.CultureInfo.InvariantCulture), 6);
             Assert.Equal("0", cell(StandRegisterImportFileFieldV3.ProportionContorta));
+        }
+
+        /// <summary>
+        /// The map job's first step (ImportFromMap's OK): two 600 pixel road map images of 10 m
+        /// pixels side by side give two 512 pixel tiles on level 1 and one on level 2, each with
+        /// its world file; an image without a world file is not read.
+        /// </summary>
+        [Fact]
+        public void MapPyramid_TilesAndWorldFilesOnEachLevel()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "pyramid" + Guid.NewGuid().ToString("N"));
+            var source = Path.Combine(dir, "maps");
+            var pyramid = Path.Combine(dir, "pyramid");
+            Directory.CreateDirectory(source);
+            try
+            {
+                foreach (var name in new[] { "west", "east", "stray" })
+                {
+                    using (var image = new Bitmap(600, 600))
+                    {
+                        using (var g = Graphics.FromImage(image))
+                            g.Clear(name == "west" ? Color.Red : Color.Blue);
+                        image.Save(Path.Combine(source, name + ".tif"), ImageFormat.Tiff);
+                    }
+                }
+                File.WriteAllLines(Path.Combine(source, "west.tfw"), new[] { "10", "0", "0", "-10", "600000", "6700000" });
+                File.WriteAllLines(Path.Combine(source, "east.tfw"), new[] { "10", "0", "0", "-10", "606000", "6700000" });
+
+                new GisMapCreatePyramid(source, pyramid, null).Create();
+
+                Assert.Equal(new[] { "1_0_0.tif", "1_0_1.tif" }, Directory.GetFiles(Path.Combine(pyramid, "001"), "*.tif").Select(Path.GetFileName).OrderBy(f => f));
+                Assert.Equal(new[] { "2_0_0.tif" }, Directory.GetFiles(Path.Combine(pyramid, "002"), "*.tif").Select(Path.GetFileName));
+                var world = File.ReadAllLines(Path.Combine(pyramid, "001", "1_0_1.tfw")).Select(l => double.Parse(l.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                Assert.Equal(new[] { 10.0, 0, 0, -10, 605120, 6700000, 512, 512 }, world);
+                Assert.Equal("20", File.ReadAllLines(Path.Combine(pyramid, "002", "2_0_0.tfw"))[0]);
+                using (var tile = new Bitmap(Path.Combine(pyramid, "001", "1_0_0.tif")))
+                {
+                    Assert.Equal(512, tile.Width);
+                    Assert.Equal(Color.Red.ToArgb(), tile.GetPixel(0, 0).ToArgb());
+                }
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
     }
 }

@@ -315,13 +315,13 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
                         }
                         // Save the image.
 
-                        _filesPastLevel.Add(_destinationPath + "\\001\\" + "1_" + System.Convert.ToString(row) + "_" + System.Convert.ToString(col) + ".tif", _destinationPath + "\\001\\" + "1_" + System.Convert.ToString(row) + "_" + System.Convert.ToString(col) + ".tif");
-                        tileImage.Save(_destinationPath + "\\001\\" + "1_" + System.Convert.ToString(row) + "_" + System.Convert.ToString(col) + ".tif", ImageFormat.Tiff);
-                        writeWorldFile(_destinationPath + "\\001\\" + "1_" + System.Convert.ToString(row) + "_" + System.Convert.ToString(col) + ".tfw", aWldFile.pixelSizeXdirection, aWldFile.pixelSizeYdirection, pixelSize, pixelSize, xMin, yMax);
+                        _filesPastLevel.Add(_destinationPath + Path.DirectorySeparatorChar + "001" + Path.DirectorySeparatorChar + "1_" + System.Convert.ToString(row) + "_" + System.Convert.ToString(col) + ".tif", _destinationPath + Path.DirectorySeparatorChar + "001" + Path.DirectorySeparatorChar + "1_" + System.Convert.ToString(row) + "_" + System.Convert.ToString(col) + ".tif");
+                        tileImage.Save(_destinationPath + Path.DirectorySeparatorChar + "001" + Path.DirectorySeparatorChar + "1_" + System.Convert.ToString(row) + "_" + System.Convert.ToString(col) + ".tif", ImageFormat.Tiff);
+                        writeWorldFile(_destinationPath + Path.DirectorySeparatorChar + "001" + Path.DirectorySeparatorChar + "1_" + System.Convert.ToString(row) + "_" + System.Convert.ToString(col) + ".tfw", aWldFile.pixelSizeXdirection, aWldFile.pixelSizeYdirection, pixelSize, pixelSize, xMin, yMax);
                         // The x pixel size of the last image drawn becomes the ground size used to
                         // place every higher-level tile.
                         _pixelSizeLevelOne = aWldFile.pixelSizeXdirection;
-                        _filesToImport.Add(_destinationPath + "\\001\\" + "1_" + System.Convert.ToString(row) + "_" + System.Convert.ToString(col) + ".tfw");
+                        _filesToImport.Add(_destinationPath + Path.DirectorySeparatorChar + "001" + Path.DirectorySeparatorChar + "1_" + System.Convert.ToString(row) + "_" + System.Convert.ToString(col) + ".tfw");
                         tileImage.Dispose();
                         graph.Dispose();
                         tileImage = null;
@@ -352,8 +352,8 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
 
             // The folder name pads the level to three digits, matching the "001" folder created
             // for level 1.
-            string previousLevelDestinationPath = _destinationPath + "\\" + System.Convert.ToString(level - 1).PadLeft(3, '0') + "\\";
-            string currentDestinationPath = _destinationPath + "\\" + System.Convert.ToString(level).PadLeft(3, '0') + "\\";
+            string previousLevelDestinationPath = _destinationPath + Path.DirectorySeparatorChar + System.Convert.ToString(level - 1).PadLeft(3, '0') + Path.DirectorySeparatorChar;
+            string currentDestinationPath = _destinationPath + Path.DirectorySeparatorChar + System.Convert.ToString(level).PadLeft(3, '0') + Path.DirectorySeparatorChar;
 
             bool addTile = false;
             bool recalulateCoordinateCurrentTile = false;
@@ -538,8 +538,8 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
                 }
                 System.IO.Directory.Delete(pathsToLevels[i]);
             }
-            if (!System.IO.Directory.Exists(_destinationPath + "\\001\\")) {
-                System.IO.Directory.CreateDirectory(_destinationPath + "\\001\\");
+            if (!System.IO.Directory.Exists(_destinationPath + Path.DirectorySeparatorChar + "001" + Path.DirectorySeparatorChar)) {
+                System.IO.Directory.CreateDirectory(_destinationPath + Path.DirectorySeparatorChar + "001" + Path.DirectorySeparatorChar);
             }
         }
 
