@@ -44,6 +44,47 @@ TYPES = {
 }
 
 
+# The end of GetTypedDataSetSchema and GetTypedTableSchema: the DataSet's schema is added to the set
+# unless an equal one is there already.
+SCHEMA_TAIL = '''    global::System.Xml.Schema.XmlSchema dsSchema = ds.GetSchemaSerializable();
+    if (xs.Contains(dsSchema.TargetNamespace)) {
+        global::System.IO.MemoryStream s1 = new global::System.IO.MemoryStream();
+        global::System.IO.MemoryStream s2 = new global::System.IO.MemoryStream();
+        try {
+            global::System.Xml.Schema.XmlSchema schema = null;
+            dsSchema.Write(s1);
+            for (global::System.Collections.IEnumerator schemas = xs.Schemas(dsSchema.TargetNamespace).GetEnumerator(); schemas.MoveNext(); ) {
+                schema = ((global::System.Xml.Schema.XmlSchema)(schemas.Current));
+                s2.SetLength(0);
+                schema.Write(s2);
+                if ((s1.Length == s2.Length)) {
+                    s1.Position = 0;
+                    s2.Position = 0;
+                    for (; ((s1.Position != s1.Length) 
+                                && (s1.ReadByte() == s2.ReadByte())); ) {
+                        ;
+                    }
+                    if ((s1.Position == s1.Length)) {
+                        return type;
+                    }
+                }
+            }
+        }
+        finally {
+            if ((s1 != null)) {
+                s1.Close();
+            }
+            if ((s2 != null)) {
+                s2.Close();
+            }
+        }
+    }
+    xs.Add(dsSchema);
+    return type;
+}
+'''
+
+
 class Column:
     def __init__(self, e):
         self.name = e.get('name')
@@ -335,43 +376,7 @@ public static global::System.Xml.Schema.XmlSchemaComplexType GetTypedDataSetSche
     any.Namespace = ds.Namespace;
     sequence.Items.Add(any);
     type.Particle = sequence;
-    global::System.Xml.Schema.XmlSchema dsSchema = ds.GetSchemaSerializable();
-    if (xs.Contains(dsSchema.TargetNamespace)) {{
-        global::System.IO.MemoryStream s1 = new global::System.IO.MemoryStream();
-        global::System.IO.MemoryStream s2 = new global::System.IO.MemoryStream();
-        try {{
-            global::System.Xml.Schema.XmlSchema schema = null;
-            dsSchema.Write(s1);
-            for (global::System.Collections.IEnumerator schemas = xs.Schemas(dsSchema.TargetNamespace).GetEnumerator(); schemas.MoveNext(); ) {{
-                schema = ((global::System.Xml.Schema.XmlSchema)(schemas.Current));
-                s2.SetLength(0);
-                schema.Write(s2);
-                if ((s1.Length == s2.Length)) {{
-                    s1.Position = 0;
-                    s2.Position = 0;
-                    for (; ((s1.Position != s1.Length) 
-                                && (s1.ReadByte() == s2.ReadByte())); ) {{
-                        ;
-                    }}
-                    if ((s1.Position == s1.Length)) {{
-                        return type;
-                    }}
-                }}
-            }}
-        }}
-        finally {{
-            if ((s1 != null)) {{
-                s1.Close();
-            }}
-            if ((s2 != null)) {{
-                s2.Close();
-            }}
-        }}
-    }}
-    xs.Add(dsSchema);
-    return type;
-}}
-''')
+{SCHEMA_TAIL}''')
     for t in tables:
         out.append(f'        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]\n'
                    f'        public delegate void {t.name}RowChangeEventHandler(object sender, {t.name}RowChangeEvent e);\n        \n')
@@ -579,43 +584,7 @@ public static global::System.Xml.Schema.XmlSchemaComplexType GetTypedTableSchema
     attribute2.FixedValue = "{n}DataTable";
     type.Attributes.Add(attribute2);
     type.Particle = sequence;
-    global::System.Xml.Schema.XmlSchema dsSchema = ds.GetSchemaSerializable();
-    if (xs.Contains(dsSchema.TargetNamespace)) {{
-        global::System.IO.MemoryStream s1 = new global::System.IO.MemoryStream();
-        global::System.IO.MemoryStream s2 = new global::System.IO.MemoryStream();
-        try {{
-            global::System.Xml.Schema.XmlSchema schema = null;
-            dsSchema.Write(s1);
-            for (global::System.Collections.IEnumerator schemas = xs.Schemas(dsSchema.TargetNamespace).GetEnumerator(); schemas.MoveNext(); ) {{
-                schema = ((global::System.Xml.Schema.XmlSchema)(schemas.Current));
-                s2.SetLength(0);
-                schema.Write(s2);
-                if ((s1.Length == s2.Length)) {{
-                    s1.Position = 0;
-                    s2.Position = 0;
-                    for (; ((s1.Position != s1.Length) 
-                                && (s1.ReadByte() == s2.ReadByte())); ) {{
-                        ;
-                    }}
-                    if ((s1.Position == s1.Length)) {{
-                        return type;
-                    }}
-                }}
-            }}
-        }}
-        finally {{
-            if ((s1 != null)) {{
-                s1.Close();
-            }}
-            if ((s2 != null)) {{
-                s2.Close();
-            }}
-        }}
-    }}
-    xs.Add(dsSchema);
-    return type;
-}}
-''')
+{SCHEMA_TAIL}''')
     out.append('        }\n        \n')
 
 
