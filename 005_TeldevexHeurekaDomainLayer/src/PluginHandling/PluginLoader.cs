@@ -1,6 +1,7 @@
 using Teldevex.Heureka.BaseLayer.AppSettings;
 using Teldevex.Heureka.BaseLayer.Collections;
 using Teldevex.Heureka.BaseLayer.EnvironmentHandling;
+using Teldevex.Heureka.BaseLayer.PluginHandling;
 using Teldevex.Heureka.DomainLayer.ProductionModel;
 using System;
 using System.Collections.Generic;

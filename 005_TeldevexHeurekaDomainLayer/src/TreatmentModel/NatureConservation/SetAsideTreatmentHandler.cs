@@ -18,7 +18,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.NatureConservation
             // A unit without a parent program, a parent id or a set-aside type is handled by the
             // normal set-aside logic, never as its parent.
             if (parentProgram == null || tUnit.ParentTreatmentUnitGuid == null || tUnit.ParentTreatmentUnitGuid == Guid.Empty ||
-                tUnit.SetAsideType == SetAsideType.NotSet)
+                tUnit.SetAsideType == SetAsideType.NoRelation)
                 return false;
 
             var natureConservationTable = tUnit.ForestDomain.DomainSettingsCategory.GetControlTable<
@@ -65,7 +65,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.NatureConservation
             // The index guard keeps PerformedTreatments[CurrentPeriod] inside the array; without
             // it a unit past the parent's program would throw.
             if (parentProgram == null || tUnit.ParentTreatmentUnitGuid == null || tUnit.ParentTreatmentUnitGuid == Guid.Empty ||
-                tUnit.SetAsideType == SetAsideType.NotSet || parentProgram.PerformedTreatments.Length <= tUnit.CurrentPeriod)
+                tUnit.SetAsideType == SetAsideType.NoRelation || parentProgram.PerformedTreatments.Length <= tUnit.CurrentPeriod)
                 return;
             var natureConservationTable = tUnit.ForestDomain.DomainSettingsCategory.GetControlTable<
                 NatureConservationControlTable>();
@@ -108,7 +108,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.NatureConservation
         public static void CheckAndPerformSetAsideTreatments(TreatmentUnitEngine tEngine, TreatmentUnit tUnit, FellingYears parentProgram, IThinningGuide thinGuide, SelectionGuide sfGuide)
         {
             if (parentProgram == null || tUnit.ParentTreatmentUnitGuid == null || tUnit.ParentTreatmentUnitGuid == Guid.Empty ||
-                tUnit.SetAsideType == SetAsideType.NotSet || parentProgram.PerformedTreatments.Length <= tUnit.CurrentPeriod)
+                tUnit.SetAsideType == SetAsideType.NoRelation || parentProgram.PerformedTreatments.Length <= tUnit.CurrentPeriod)
                 return;
             var natureConservationTable = tUnit.ForestDomain.DomainSettingsCategory.GetControlTable<
                 NatureConservationControlTable>();
@@ -118,7 +118,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.NatureConservation
             double treatmentMinArea = tUnit.SetAsideType == SetAsideType.WithinStand ? natureConservationTable.InnerStandMinArea : natureConservationTable.EdgeZoneMinArea;
             TreatmentType treatmentType = tUnit.SetAsideType == SetAsideType.WithinStand ? natureConservationTable.InnerStandTreatmentType : natureConservationTable.EdgeZoneTreatmentType;
 
-            if (treatmentType == TreatmentType.No)
+            if (treatmentType == TreatmentType.None)
                 return;
             // A minimum area of zero or less switches off the area limit.
             if (treatmentMinArea > 0 && tUnit.Area < treatmentMinArea)

@@ -130,6 +130,15 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
   }
 
   /// <summary>
+  /// The specification of a species, or null when the species has none.
+  /// </summary>
+  public BreedingSpecification GetBreedingSpecification(SpeciesGroupCode species)
+  {
+   return _specifications.TryGetValue(species, out var specification) ? specification : null;
+  }
+
+
+  /// <summary>
   /// A fixed extra growth for provenance regeneration that does not depend on species or time.
   /// </summary>
   public double IncreasedProductionProvenance

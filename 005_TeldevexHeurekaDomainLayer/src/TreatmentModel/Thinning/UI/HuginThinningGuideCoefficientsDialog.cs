@@ -44,7 +44,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning.UI
 
     #region Properties
 
-    public Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning.UI.TreatmentModelControlTable.HuginThinningGuideSettings BasalAreaCalculatorSettings
+    public Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentModelControlTable.HuginThinningGuideSettings BasalAreaCalculatorSettings
     {
       get { return this._basalAreaSettings; }
     }
