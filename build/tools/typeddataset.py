@@ -12,8 +12,11 @@ holds the rest of the class as a second partial file.
 
 The .xsd is the DataSet designer's: one element with msdata:IsDataSet="true", whose choice holds one
 element per table; a table's sequence holds its columns (minOccurs="0": the column takes DBNull;
-msdata:DataType for Guid; xs:maxLength for strings; msdata:AutoIncrement, msdata:ReadOnly). An
-xs:unique gives a unique constraint, with msdata:PrimaryKey="true" the key.
+msdata:DataType for Guid; xs:maxLength for strings; default; msdata:AutoIncrement, msdata:ReadOnly). An
+xs:unique gives a unique constraint, with msdata:PrimaryKey="true" the key. A relation is an xs:keyref
+(with its foreign key constraint: msdata:DeleteRule, msdata:UpdateRule, msdata:ConstraintOnly) or an
+msdata:Relationship in the schema's xs:appinfo (no constraint); msprop:Generator_ParentPropName and
+msprop:Generator_ChildPropName name its row members where the designer's names are not wanted.
 """
 import os, re, sys
 import xml.etree.ElementTree as ET
@@ -29,10 +32,15 @@ DATASETS = [
     ('017_TeldevexHeurekaDomainLayerImputa/src/ImputationDataSet.xsd', 'Teldevex.Heureka.DomainLayer.Imputation',
      '017_TeldevexHeurekaDomainLayerImputa/src/ImputationDataSet.Tables.Designer.cs',
      ['017_TeldevexHeurekaDomainLayerImputa/src/ImputationDataSet.Designer.cs']),
+    ('018_TeldevexHeurekaDomainLayerInvent/src/InventoryDataSet.xsd', 'Teldevex.Heureka.DomainLayer.Inventory',
+     '018_TeldevexHeurekaDomainLayerInvent/src/InventoryDataSet.Designer.cs', []),
+    ('022_TeldevexHeurekaDomainLayerStrati/src/StratificationDataSet.xsd', 'Teldevex.Heureka.DomainLayer.StratificationPackage',
+     '022_TeldevexHeurekaDomainLayerStrati/src/StratificationDataSet.Designer.cs', []),
 ]
 
 XS = '{http://www.w3.org/2001/XMLSchema}'
 MSDATA = '{urn:schemas-microsoft-com:xml-msdata}'
+MSPROP = '{urn:schemas-microsoft-com:xml-msprop}'
 G = 'global::'
 ATTR = ('[global::System.Diagnostics.DebuggerNonUserCodeAttribute()]\n'
         '[global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]')
@@ -103,6 +111,7 @@ class Column:
         self.seed = e.get(f'{MSDATA}AutoIncrementSeed')
         self.step = e.get(f'{MSDATA}AutoIncrementStep')
         self.readonly = e.get(f'{MSDATA}ReadOnly') == 'true'
+        self.default = e.get('default')
         self.unique = False
 
 
@@ -112,6 +121,8 @@ class Table:
         self.columns = [Column(c) for c in e.findall(f'{XS}complexType/{XS}sequence/{XS}element')]
         self.key = None
         self.uniques = []
+        self.parents = []   # relations in which this table is the child
+        self.children = []  # relations in which this table is the parent
 
     def col(self, name):
         return next(c for c in self.columns if c.name == name)
@@ -119,6 +130,28 @@ class Table:
 
 def xpath_table(x):
     return x.split(':')[-1].lstrip('.//')
+
+
+class Relation:
+    def __init__(self, name, parent, pcols, child, ccols, fk, e):
+        self.name, self.parent, self.pcols, self.child, self.ccols, self.fk = name, parent, pcols, child, ccols, fk
+        self.delete = e.get(f'{MSDATA}DeleteRule', 'Cascade')
+        self.update = e.get(f'{MSDATA}UpdateRule', 'Cascade')
+        self.constraint_only = e.get(f'{MSDATA}ConstraintOnly') == 'true'
+        self.parent_prop = e.get(f'{MSPROP}Generator_ParentPropName')
+        self.child_prop = e.get(f'{MSPROP}Generator_ChildPropName')
+
+
+def name_relations(tables):
+    """The designer's member names: <Parent>Row and Get<Child>Rows, with By<Relation> where one table
+    pair has several relations."""
+    for t in tables:
+        for r in t.parents:
+            same = [x for x in t.parents if x.parent is r.parent and not x.constraint_only]
+            r.parent_prop = r.parent_prop or (f'{r.parent.name}Row' + (f'By{r.name}' if len(same) > 1 else ''))
+        for r in t.children:
+            same = [x for x in t.children if x.child is r.child and not x.constraint_only]
+            r.child_prop = r.child_prop or (f'Get{r.child.name}Rows' + (f'By{r.name}' if len(same) > 1 else ''))
 
 
 def read(xsd):
@@ -134,7 +167,23 @@ def read(xsd):
             t.key = cols
         if len(cols) == 1:
             cols[0].unique = True
-    return ds.get('name'), root.get('targetNamespace'), tables
+    relations = []
+    uniques = {u.get('name'): u for u in ds.findall(f'{XS}unique')}
+    for k in ds.findall(f'{XS}keyref'):
+        u = uniques[k.get('refer').split(':')[-1]]
+        p = byname[xpath_table(u.find(f'{XS}selector').get('xpath'))]
+        c = byname[xpath_table(k.find(f'{XS}selector').get('xpath'))]
+        relations.append(Relation(k.get('name'), p, [p.col(xpath_table(f.get('xpath'))) for f in u.findall(f'{XS}field')],
+                                  c, [c.col(xpath_table(f.get('xpath'))) for f in k.findall(f'{XS}field')], True, k))
+    for e in root.iter(f'{MSDATA}Relationship'):
+        p, c = byname[e.get(f'{MSDATA}parent')], byname[e.get(f'{MSDATA}child')]
+        relations.append(Relation(e.get('name'), p, [p.col(x) for x in e.get(f'{MSDATA}parentkey').split()],
+                                  c, [c.col(x) for x in e.get(f'{MSDATA}childkey').split()], False, e))
+    for r in relations:
+        r.child.parents.append(r)
+        r.parent.children.append(r)
+    name_relations(tables)
+    return ds.get('name'), root.get('targetNamespace'), tables, relations
 
 
 def slice_members(paths):
@@ -162,7 +211,8 @@ def block(text, indent):
 
 
 def gen(xsd, ns, slices):
-    dsname, xmlns, tables = read(os.path.join(ROOT, xsd))
+    dsname, xmlns, tables, relations = read(os.path.join(ROOT, xsd))
+    rels = [r for r in relations if not r.constraint_only]
     have = slice_members(slices)
     out = []
 
@@ -186,6 +236,8 @@ def gen(xsd, ns, slices):
     out.append(f'    public partial class {dsname} : global::System.Data.DataSet {{\n        \n')
     for t in tables:
         out.append(f'        private {t.name}DataTable table{t.name};\n        \n')
+    for r in rels:
+        out.append(f'        private global::System.Data.DataRelation relation{r.name};\n        \n')
     out.append('        private global::System.Data.SchemaSerializationMode _schemaSerializationMode = '
                'global::System.Data.SchemaSerializationMode.IncludeSchema;\n        \n')
     ds_member(dsname, f'''{ATTR}
@@ -332,7 +384,8 @@ protected override global::System.Xml.Schema.XmlSchema GetSchemaSerializable() {
         if ((this.table{t.name} != null)) {{
             this.table{t.name}.InitVars();
         }}
-    }}''' for t in tables)
+    }}''' for t in tables) + ''.join(f'''
+    this.relation{r.name} = this.Relations["{r.name}"];''' for r in rels)
     ds_member('InitVars', f'''{ATTR}
 internal void InitVars() {{
     this.InitVars(true);
@@ -345,6 +398,27 @@ internal void InitVars(bool initTable) {{{initvars}
     initclass = ''.join(f'''
     this.table{t.name} = new {t.name}DataTable();
     base.Tables.Add(this.table{t.name});''' for t in tables)
+
+    def cols(table, cs):
+        return ',\n                '.join(f'this.table{table.name}.{c.name}Column' for c in cs)
+    fks = [r for r in relations if r.fk]
+    if fks:
+        initclass += '\n    global::System.Data.ForeignKeyConstraint fkc;'
+    for r in fks:
+        initclass += f'''
+    fkc = new global::System.Data.ForeignKeyConstraint("{r.name}", new global::System.Data.DataColumn[] {{
+                {cols(r.parent, r.pcols)}}}, new global::System.Data.DataColumn[] {{
+                {cols(r.child, r.ccols)}}});
+    this.table{r.child.name}.Constraints.Add(fkc);
+    fkc.AcceptRejectRule = global::System.Data.AcceptRejectRule.None;
+    fkc.DeleteRule = global::System.Data.Rule.{r.delete};
+    fkc.UpdateRule = global::System.Data.Rule.{r.update};'''
+    for r in rels:
+        initclass += f'''
+    this.relation{r.name} = new global::System.Data.DataRelation("{r.name}", new global::System.Data.DataColumn[] {{
+                {cols(r.parent, r.pcols)}}}, new global::System.Data.DataColumn[] {{
+                {cols(r.child, r.ccols)}}}, false);
+    this.Relations.Add(this.relation{r.name});'''
     ds_member('InitClass', f'''{ATTR}
 private void InitClass() {{
     this.DataSetName = "{dsname}";
@@ -465,14 +539,32 @@ public void Add{n}Row({n}Row row) {{
     this.Rows.Add(row);
 }}
 ''')
-    params = [f'{c.type} {c.name}' for c in t.columns if not c.autoinc]
-    values = ['null' if c.autoinc else c.name for c in t.columns]
+    byparent = {}
+    for r in t.parents:
+        if not r.constraint_only and len(r.ccols) == 1 and r.ccols[0].name not in byparent:
+            byparent[r.ccols[0].name] = r
+    params, values, sets = [], [], ''
+    for i, c in enumerate(t.columns):
+        r = byparent.get(c.name)
+        if c.autoinc:
+            values.append('null')
+        elif r:
+            pn = f'parent{r.parent.name}RowBy{r.name}'
+            params.append(f'{r.parent.name}Row {pn}')
+            values.append('null')
+            sets += f'''
+    if (({pn} != null)) {{
+        columnValuesArray[{i}] = {pn}[{r.parent.columns.index(r.pcols[0])}];
+    }}'''
+        else:
+            params.append(f'{c.type} {c.name}')
+            values.append(c.name)
     vals = ',\n                '.join(values)
     tm(f'Add{n}Row', f'''{ATTR}
 public {n}Row Add{n}Row({', '.join(params)}) {{
     {n}Row row{n}Row = (({n}Row)(this.NewRow()));
     object[] columnValuesArray = new object[] {{
-                {vals}}};
+                {vals}}};{sets}
     row{n}Row.ItemArray = columnValuesArray;
     this.Rows.Add(row{n}Row);
     return row{n}Row;
@@ -518,6 +610,9 @@ internal void InitVars() {{{iv}
             ic += f'\n    this.column{c.name}.AutoIncrement = true;'
             ic += f'\n    this.column{c.name}.AutoIncrementSeed = {c.seed or "-1"};'
             ic += f'\n    this.column{c.name}.AutoIncrementStep = {c.step or "-1"};'
+        if c.default is not None:
+            lit = f'"{c.default}"' if c.type == 'string' else c.default
+            ic += f'\n    this.column{c.name}.DefaultValue = (({c.type})({lit}));'
         if not c.nullable:
             ic += f'\n    this.column{c.name}.AllowDBNull = false;'
         if c.readonly:
@@ -623,6 +718,19 @@ public {c.type} {c.name} {{
     }}
 }}
 ''')
+    for r in t.parents:
+        if r.constraint_only:
+            continue
+        rm(r.parent_prop, f'''{ATTR}
+public {r.parent.name}Row {r.parent_prop} {{
+    get {{
+        return (({r.parent.name}Row)(this.GetParentRow(this.Table.ParentRelations["{r.name}"])));
+    }}
+    set {{
+        this.SetParentRow(value, this.Table.ParentRelations["{r.name}"]);
+    }}
+}}
+''')
     for c in t.columns:
         if c.nullable:
             rm(f'Is{c.name}Null', f'''{ATTR}
@@ -633,6 +741,19 @@ public bool Is{c.name}Null() {{
             rm(f'Set{c.name}Null', f'''{ATTR}
 public void Set{c.name}Null() {{
     this[this.table{n}.{c.name}Column] = global::System.Convert.DBNull;
+}}
+''')
+    for r in t.children:
+        if r.constraint_only:
+            continue
+        rm(r.child_prop, f'''{ATTR}
+public {r.child.name}Row[] {r.child_prop}() {{
+    if ((this.Table.ChildRelations["{r.name}"] == null)) {{
+        return new {r.child.name}Row[0];
+    }}
+    else {{
+        return (({r.child.name}Row[])(base.GetChildRows(this.Table.ChildRelations["{r.name}"])));
+    }}
 }}
 ''')
     out.append('        }\n        \n')
