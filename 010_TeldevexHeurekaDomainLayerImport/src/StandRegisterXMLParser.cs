@@ -403,11 +403,11 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
             object[] data = new object[Enum.GetValues(typeof (StandRegisterImportFileFieldV3)).Length];
 
             data[(int) StandRegisterImportFileFieldV3.InventoryYear] = inventoryYear;
-            data[(int) StandRegisterImportFileFieldV3.Arealevel2] = arealevel2;
-            data[(int) StandRegisterImportFileFieldV3.Arealevel3] = arealevel3;
-            data[(int) StandRegisterImportFileFieldV3.ObjectId] = place.placeName ?? place.placeId;
-            data[(int)StandRegisterImportFileFieldV3.Easting] = east;
-            data[(int)StandRegisterImportFileFieldV3.Northing] = north;
+            data[(int) StandRegisterImportFileFieldV3.AreaLevel2] = arealevel2;
+            data[(int) StandRegisterImportFileFieldV3.AreaLevel3] = arealevel3;
+            data[(int) StandRegisterImportFileFieldV3.StandId] = place.placeName ?? place.placeId;
+            data[(int)StandRegisterImportFileFieldV3.CoordEast] = east;
+            data[(int)StandRegisterImportFileFieldV3.CoordNorth] = north;
 
             // isZero is true for missing or barr land use; only those compartments report a
             // missing site index or site index species.
@@ -441,32 +441,32 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
             }
 
             assignObservation<Observation_SitePropertyTypeObservation_SiteObsS_Climate>
-                (site, o => data[(int) StandRegisterImportFileFieldV3.Climate] = SisEnumConverter.ClimateCode(getEnumValue<Code_Climate>(o)));
+                (site, o => data[(int) StandRegisterImportFileFieldV3.ClimateCode] = SisEnumConverter.ClimateCode(getEnumValue<Code_Climate>(o)));
             assignObservation<Observation_SitePropertyTypeObservation_SiteObsS_AnnualIncrement>
-                (site, o => data[(int) StandRegisterImportFileFieldV3.Increment] = getQuantityValue(o));
+                (site, o => data[(int) StandRegisterImportFileFieldV3.CurrentAnnualIncrement] = getQuantityValue(o));
             assignObservation<Observation_SitePropertyTypeObservation_SiteObsS_SoilMoisture>
-                (site, o => data[(int) StandRegisterImportFileFieldV3.SoilWetness] = (int) SisEnumConverter.SoilMoisture(getEnumValue<Code_SoilMoisture>(o)));
+                (site, o => data[(int) StandRegisterImportFileFieldV3.SoilMoistureCode] = (int) SisEnumConverter.SoilMoisture(getEnumValue<Code_SoilMoisture>(o)));
             assignObservation<Observation_SitePropertyTypeObservation_SiteObsS_SoilDepth>
                 (site, o => data[(int) StandRegisterImportFileFieldV3.SoilDepth] = (int) SisEnumConverter.SoilDepth(getEnumValue<Code_SoilDepth>(o)));
             assignObservation<Observation_SitePropertyTypeObservation_SiteObsS_CoastDistance>
-                (site, o => data[(int) StandRegisterImportFileFieldV3.DistanceToTheSea] = (int) getQuantityValue(o, UoM.m));
+                (site, o => data[(int) StandRegisterImportFileFieldV3.DistanceToCoast] = (int) getQuantityValue(o, UoM.m));
             assignObservation<Observation_SitePropertyTypeObservation_SiteObsS_MaturityClass>
-                (site, o => data[(int) StandRegisterImportFileFieldV3.CurrentMaturityClass] = (int) SisEnumConverter.MaturityClass(getEnumValue<Code_MaturityClass>(o)));
+                (site, o => data[(int) StandRegisterImportFileFieldV3.MaturityClass] = (int) SisEnumConverter.MaturityClass(getEnumValue<Code_MaturityClass>(o)));
             assignObservation<Observation_SitePropertyTypeObservation_SiteObsS_ManagementClass>
                 (site, o => data[(int) StandRegisterImportFileFieldV3.ManagementClass] = (int) SisEnumConverter.ManagementClass(getComplexDataType<ManagementClassPropertyType, Code_ManagementClass>(o, mcpt => mcpt.ManagementClass.@class)));
             assignObservation<Observation_SitePropertyTypeObservation_SiteObsS_SurfaceStructure>
-                (site, o => data[(int)StandRegisterImportFileFieldV3.ConcentrationOfProductionConstraints] = (int) SisEnumConverter.Surface(getEnumValue<Code_SurfaceStructure>(o)));
+                (site, o => data[(int)StandRegisterImportFileFieldV3.Surface] = (int) SisEnumConverter.Surface(getEnumValue<Code_SurfaceStructure>(o)));
             assignObservation<Observation_SitePropertyTypeObservation_SiteObsS_Vegetation>
-                (site, o => data[(int) StandRegisterImportFileFieldV3.VegetationType] = (int) SisEnumConverter.VegetationType(getEnumValue<Code_Vegetation>(o)));
+                (site, o => data[(int) StandRegisterImportFileFieldV3.VegetationTypeCode] = (int) SisEnumConverter.VegetationType(getEnumValue<Code_Vegetation>(o)));
             assignObservation<Observation_SitePropertyTypeObservation_SiteObsS_GroundLayer>
-                (site, o => data[(int) StandRegisterImportFileFieldV3.GroundCover] = (int) SisEnumConverter.GroundLayer(getEnumValue<Code_GroundLayer>(o)));
+                (site, o => data[(int) StandRegisterImportFileFieldV3.GroundLayer] = (int) SisEnumConverter.GroundLayer(getEnumValue<Code_GroundLayer>(o)));
             assignObservation<Observation_SitePropertyTypeObservation_SiteObsS_SlopeDirection>
                 (site, o => data[(int) StandRegisterImportFileFieldV3.SlopeDirection] = (int) SisEnumConverter.SlopeDirection(getEnumValue<Code_SlopeDirection>(o)));
             assignObservation<Observation_SitePropertyTypeObservation_SiteObsS_SlopeClass>
-                (site, o => data[(int) StandRegisterImportFileFieldV3.SlopeClass] = HMath.MinMax(1, (int) o.result, 5));
+                (site, o => data[(int) StandRegisterImportFileFieldV3.SlopeType] = HMath.MinMax(1, (int) o.result, 5));
 
             var area = getQuantityValue(place.area, UoM.ha);
-            data[(int)StandRegisterImportFileFieldV3.Area] = area;           // Ytlig (ha)
+            data[(int)StandRegisterImportFileFieldV3.TotalArea] = area;           // Ytlig (ha)
             // Productive area is the area minus buffer zones; it is reduced further down when a
             // key habitat share is present.
             data[(int)StandRegisterImportFileFieldV3.ProductiveArea] = area; // Produktiv areal son enligt heureka inte är buffertzoner (ha)
@@ -502,7 +502,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                 }
             }
 
-            data[(int) StandRegisterImportFileFieldV3.Inclusion] = "0";
+            data[(int) StandRegisterImportFileFieldV3.DiameterType] = "0";
 
             // keyhabitatshare is currently used to set the buffer zone
 
@@ -518,7 +518,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                 // so it is used as an area in hectares.
                 bufferZoneValue = decimal.ToDouble(natureValuesType.consideration.Consideration.keyHabitatShare);
 
-                data[(int) StandRegisterImportFileFieldV3.Exclusion] = bufferZoneValue;
+                data[(int) StandRegisterImportFileFieldV3.NatureConservationArea] = bufferZoneValue;
                 data[(int) StandRegisterImportFileFieldV3.ProductiveArea] = area - bufferZoneValue; // Produktiv areal son enligt heureka inte är buffertzoner (ha)
             }
 
@@ -535,7 +535,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                     (site, o => sispec = getPropertyValue<SiteIndexSpecPropertyType>(o, "spec"));
 
                 sis |= assignObservation<Observation_SitePropertyTypeObservation_SiteObsS_SIS>
-                    (site, o => data[(int) StandRegisterImportFileFieldV3.BonitetBarr] = getQuantityValue(o, UoM.m));
+                    (site, o => data[(int) StandRegisterImportFileFieldV3.SIS] = getQuantityValue(o, UoM.m));
             }
             else if (site.ContainsKey(typeof(Observation_SitePropertyTypeObservation_SiteObsS_SIH)))
             {
@@ -543,10 +543,10 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                     (site, o => sispec = getPropertyValue<SiteIndexSpecPropertyType>(o, "spec"));
 
                 assignObservation<Observation_SitePropertyTypeObservation_SiteObsS_SIH>
-                    (site, o => data[(int) StandRegisterImportFileFieldV3.BonitetTall] = getQuantityValue(o, UoM.m));
+                    (site, o => data[(int) StandRegisterImportFileFieldV3.SIH] = getQuantityValue(o, UoM.m));
 
                 sis |= assignObservation<Observation_SitePropertyTypeObservation_SiteObsS_SIH>
-                    (site, o => data[(int) StandRegisterImportFileFieldV3.BonitetBarr] = getQuantityValue(o, UoM.m));
+                    (site, o => data[(int) StandRegisterImportFileFieldV3.SIS] = getQuantityValue(o, UoM.m));
             }
             else if (site.ContainsKey(typeof(Observation_SitePropertyTypeObservation_SiteObsS_SII)))
             {
@@ -554,10 +554,10 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                     (site, o => sispec = getPropertyValue<SiteIndexSpecPropertyType>(o, "spec"));
 
                 assignObservation<Observation_SitePropertyTypeObservation_SiteObsS_SII>
-                    (site, o => data[(int) StandRegisterImportFileFieldV3.BonitetTall] = getQuantityValue(o, UoM.m));
+                    (site, o => data[(int) StandRegisterImportFileFieldV3.SIH] = getQuantityValue(o, UoM.m));
 
                 sis |= assignObservation<Observation_SitePropertyTypeObservation_SiteObsS_SII>
-                    (site, o => data[(int) StandRegisterImportFileFieldV3.BonitetBarr] = getQuantityValue(o, UoM.m));
+                    (site, o => data[(int) StandRegisterImportFileFieldV3.SIS] = getQuantityValue(o, UoM.m));
             }
             
             if (!sis && isZero)
@@ -574,14 +574,14 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
             }
             else
             {
-                data[(int) StandRegisterImportFileFieldV3.SibPlantSpecies] = sispec.SiteIndexSpec.Species;
+                data[(int) StandRegisterImportFileFieldV3.SiteIndexSpecies] = sispec.SiteIndexSpec.Species;
             }
 
-            data[(int) StandRegisterImportFileFieldV3.StandBasalArea] = basalAreaTotal;
+            data[(int) StandRegisterImportFileFieldV3.BasalArea] = basalAreaTotal;
             data[(int) StandRegisterImportFileFieldV3.Stems] = stemsTotal;
             // County "5" is the default; it is replaced only when coordinates are positive, a
             // converter was built from a DB, and a county is found.
-            data[(int) StandRegisterImportFileFieldV3.CountyId] = "5";
+            data[(int) StandRegisterImportFileFieldV3.CountyCode] = "5";
 
             if (east > 0.0 && north > 0.0 && _cc != null)
             {
@@ -589,13 +589,13 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
 
                 if (county != null)
                 {
-                    data[(int)StandRegisterImportFileFieldV3.CountyId] = (int)county;
+                    data[(int)StandRegisterImportFileFieldV3.CountyCode] = (int)county;
                 }
             }
 
             if (volume != null)
             {
-                data[(int) StandRegisterImportFileFieldV3.TreeSpeciesVolumeInfo] = (double) volume;
+                data[(int) StandRegisterImportFileFieldV3.Volume] = (double) volume;
             }
 
             if (landUse.HasValue)
