@@ -1255,7 +1255,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
          //Check if the coordinates are in RT90, then transform to SWEREF99 TM
          if (!row.IsCoordNorthNull() && !row.IsCoordEastNull() &&
              CoordinateTransformer.CheckCoordinateSystemRt90orSweref(new PointF((float) row.CoordEast,
-                (float) row.CoordNorth)) == CoordinateSystemType.RT_90)
+                (float) row.CoordNorth)) == CoordinateSystemType.Rt90)
          {
             // RT90 input is stored as SWEREF99 TM, so all stored coordinates share one system.
             PointF transformedCoordinates =
@@ -1270,7 +1270,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
             // explicit latitude is kept.
             if (row.IsLatitudeNull() || row.Latitude <= double.Epsilon)
             {
-               ProjectionInfo coordinateSystem = CoordinateTransformer.CheckCoordinateSystemRt90orSweref(new PointF((float)row.CoordEast, (float)row.CoordNorth)) == CoordinateSystemType.RT_90 ? KnownCoordinateSystems.Projected.NationalGridsSweden.RT9025gonV : KnownCoordinateSystems.Projected.NationalGridsSweden.SWEREF99TM;
+               ProjectionInfo coordinateSystem = CoordinateTransformer.CheckCoordinateSystemRt90orSweref(new PointF((float)row.CoordEast, (float)row.CoordNorth)) == CoordinateSystemType.Rt90 ? KnownCoordinateSystems.Projected.NationalGridsSweden.RT9025gonV : KnownCoordinateSystems.Projected.NationalGridsSweden.SWEREF99TM;
                float latitude = (float)GISHelpers.LatitudeFromCoordinate(row.CoordEast, row.CoordNorth, coordinateSystem);
                row.Latitude = latitude;
             }
