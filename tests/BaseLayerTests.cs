@@ -1,0 +1,169 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Globalization;
+using System.Resources;
+using System.Runtime.Serialization;
+using Teldevex.Heureka.BaseLayer.Arrays;
+using Teldevex.Heureka.BaseLayer.ComponentModel;
+using Teldevex.Heureka.BaseLayer.HeurekaMath;
+using Teldevex.Heureka.BaseLayer.SerializationManagement;
+using Xunit;
+
+namespace PlanStart.Tests
+{
+    // The base layer's rules (011): HMath, KeySet, the serialization writer/reader pair and the
+    // converters that the property grids and models rest on.
+    public class BaseLayerTests
+    {
+        [Fact]
+        public void HMath_ClampsInterpolatesAndCombines()
+        {
+            Assert.Equal(1.0, HMath.MinMax(0, 1.4, 1));
+            Assert.Equal(0, HMath.MinMax(0, -3, 10));
+            Assert.Equal(0.5f, HMath.MinMax(0f, 0.5f, 1f));
+
+            // Two dates: the earlier one, and a missing date is passed over.
+            var a = new DateTime(2012, 1, 1);
+            var b = new DateTime(2015, 1, 1);
+            Assert.Equal(a, HMath.Min<DateTime>(b, a));
+            Assert.Equal(b, HMath.Max<DateTime>(null, b));
+            Assert.Null(HMath.Min<DateTime>(null, null));
+
+            Assert.Equal(13.0, HMath.InterpolateLinear(10, 20, 0.3, true), 9);
+            Assert.Equal(20.0, HMath.InterpolateLinear(10, 20, 1.5, true), 9);
+            Assert.Equal(25.0, HMath.InterpolateLinear(10, 20, 1.5, false), 9);
+            Assert.Equal(300f, HMath.InterpolateLinear(0f, 500f, 5.0, 3.0), 3);
+            Assert.Equal(15f, HMath.InterpolateLinear(new[] { 0f, 10f, 20f }, 1, 2, 0.5f), 3);
+
+            // Points on a line give the line, and the ends bound the curve.
+            Assert.Equal(13f, HMath.InterpolateNonLinearWithinBounds(10f, 20f, 30f, 10f, 3f), 3);
+            Assert.Equal(10f, HMath.InterpolateNonLinearWithinBounds(10f, 20f, 30f, 10f, 0f), 3);
+            Assert.InRange(HMath.InterpolateNonLinearWithinBounds(10f, 40f, 20f, 10f, 9f), 10f, 20f);
+
+            Assert.Equal(0.28, HMath.CombinedProbability(0.1, 0.2), 9);
+            Assert.Equal(0.28, HMath.CombinedProbability(new[] { 0.1f, 0.2f }), 6);
+            Assert.Equal(0.0, HMath.CombinedProbability(new double[0]), 9);
+
+            Assert.Equal(1, HMath.Decimals(2.50m));
+            Assert.Equal(0, HMath.Decimals(3m));
+            Assert.Equal(0.01, HMath.UnitConvertFactor("cm", "m"), 12);
+            Assert.Equal(1.0, HMath.UnitConvertFactor("m2ha", "m2ha"));
+            Assert.Throws<ArgumentException>(() => HMath.UnitConvertFactor("cm", "ha"));
+        }
+
+        private enum Species { Pine, Spruce, Birch }
+
+        [Fact]
+        public void KeySet_EqualWhateverTheOrder()
+        {
+            var first = new KeySet<Species>(new[] { Species.Pine, Species.Spruce });
+            var second = new KeySet<Species>(Species.Spruce);
+            second.Add(Species.Pine);
+
+            Assert.Equal(first, second);
+            Assert.Equal(first.GetHashCode(), second.GetHashCode());
+            Assert.NotEqual(first, new KeySet<Species>(Species.Pine));
+
+            var settings = new Dictionary<KeySet<Species>, string> { { first, "conifers" } };
+            Assert.Equal("conifers", settings[second]);
+
+            var clone = first.Clone();
+            clone.Add(Species.Birch);
+            Assert.Equal(2, first.Count);
+            Assert.Equal("Pine, Spruce", first.ToString());
+        }
+
+        [Fact]
+        public void SerializationWriter_WhatItWritesTheReaderReadsBack()
+        {
+            var guid = Guid.NewGuid();
+            var date = new DateTime(2020, 5, 17, 12, 30, 0);
+            var info = new SerializationInfo(typeof(BaseLayerTests), new FormatterConverter());
+
+            using (var writer = SerializationWriter.GetWriter())
+            {
+                writer.Write("name");
+                writer.Write((string)null);
+                writer.Write(42);
+                writer.Write(2.5);
+                writer.Write(guid);
+                writer.Write(date);
+                writer.Write(new byte[] { 1, 2, 3 });
+                writer.Write<double>(new List<double> { 1.5, 2.5 });
+                writer.Write(null as ICollection<int>);
+                writer.Write<string, object>(new Dictionary<string, object> { { "a", 1 }, { "b", "text" }, { "c", null } });
+                writer.WriteObject(Species.Spruce);
+                writer.WriteObject(7L);
+                writer.Write<Species>(new KeySet<Species>(Species.Birch));
+                writer.AddToInfo(info, "data");
+            }
+
+            using (var reader = SerializationReader.GetReader(info, "data"))
+            {
+                Assert.Equal("name", reader.ReadString());
+                Assert.Null(reader.ReadString());
+                Assert.Equal(42, reader.ReadInt32());
+                Assert.Equal(2.5, reader.ReadDouble());
+                Assert.Equal(guid, reader.ReadGuid());
+                Assert.Equal(date, reader.ReadDateTime());
+                Assert.Equal(new byte[] { 1, 2, 3 }, reader.ReadByteArray());
+                Assert.Equal(new[] { 1.5, 2.5 }, reader.ReadList<double>());
+                Assert.Null(reader.ReadList<int>());
+                var dictionary = reader.ReadDictionary<string, object>();
+                Assert.Equal(1, dictionary["a"]);
+                Assert.Equal("text", dictionary["b"]);
+                Assert.Null(dictionary["c"]);
+                Assert.Equal(Species.Spruce, reader.ReadObject());
+                Assert.Equal(7L, reader.ReadObject());
+                Assert.Equal(new KeySet<Species>(Species.Birch), new KeySet<Species>(reader.ReadList<Species>()));
+                Assert.True(reader.Eof());
+            }
+        }
+
+        private class TextResources : ResourceManager
+        {
+            public override string GetString(string name, CultureInfo culture) =>
+                name == "Treatment_Thinning" ? "Gallring" : name == "Treatment_FinalFelling" ? "Slutavverkning" : null;
+        }
+
+        private class TreatmentConverter : ResourceEnumConverter
+        {
+            public TreatmentConverter() : base(typeof(Treatment), new TextResources()) { }
+        }
+
+        [Flags]
+        [TypeConverter(typeof(TreatmentConverter))]
+        private enum Treatment { None = 0, Thinning = 1, FinalFelling = 2, Cleaning = 4 }
+
+        [Fact]
+        public void ResourceEnumConverter_TextsFromResources()
+        {
+            Assert.Equal("Gallring", ResourceEnumConverter.ConvertToString(Treatment.Thinning));
+            // No resource: the name. A combination: the texts of its flags.
+            Assert.Equal("Cleaning", ResourceEnumConverter.ConvertToString(Treatment.Cleaning));
+            Assert.Equal("Gallring, Slutavverkning", ResourceEnumConverter.ConvertGenericToString(Treatment.Thinning | Treatment.FinalFelling));
+
+            var converter = TypeDescriptor.GetConverter(typeof(Treatment));
+            Assert.Equal(Treatment.FinalFelling, converter.ConvertFromString("Slutavverkning"));
+            Assert.Equal(Treatment.Thinning | Treatment.Cleaning, converter.ConvertFromString("Gallring, Cleaning"));
+
+            var values = ResourceEnumConverter.GetValues(typeof(Treatment));
+            Assert.Equal(4, values.Count);
+            Assert.Equal("Gallring", values[1].Value);
+            Assert.Equal(2.0, Convert.ToDouble(values[2].Key));
+        }
+
+        [Fact]
+        public void PercentTypeConverter_FractionsAsPercent()
+        {
+            var converter = new PercentTypeConverter();
+            var culture = CultureInfo.InvariantCulture;
+            Assert.Equal("75 %", converter.ConvertTo(null, culture, 0.75, typeof(string)));
+            Assert.Equal("7.5 %", converter.ConvertTo(null, culture, 0.075f, typeof(string)));
+            Assert.Equal(0.75, (double)converter.ConvertFrom(null, culture, "75 %"), 12);
+            Assert.Equal(0.3, (double)converter.ConvertFrom(null, culture, "30"), 12);
+            Assert.Throws<FormatException>(() => converter.ConvertFrom(null, culture, "many"));
+        }
+    }
+}
