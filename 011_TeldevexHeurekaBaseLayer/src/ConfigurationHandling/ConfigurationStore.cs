@@ -184,6 +184,47 @@ namespace Teldevex.Heureka.BaseLayer.ConfigurationHandling
         }
 
         /// <summary>
+        /// The counterpart of Set: reads the value stored under key as the type of defaultValue,
+        /// or returns defaultValue when the key does not exist.
+        /// </summary>
+        public T Get<T>(string key, T defaultValue)
+        {
+            return (T)get(key, defaultValue);
+        }
+
+        private object get(string key, object defaultValue)
+        {
+            if (defaultValue is bool)
+            {
+                return GetBoolean(key, (bool)defaultValue);
+            }
+            else if (defaultValue is int)
+            {
+                return GetInt32(key, (int)defaultValue);
+            }
+            else if (defaultValue is double)
+            {
+                return GetDouble(key, (double)defaultValue);
+            }
+            else if (defaultValue is float)
+            {
+                return (float)GetDouble(key, (float)defaultValue);
+            }
+            else if (defaultValue is string)
+            {
+                return GetString(key, (string)defaultValue);
+            }
+            else if (defaultValue is Enum)
+            {
+                return GetEnum(key, (Enum)defaultValue);
+            }
+            else
+            {
+                return GetObject(key, defaultValue);
+            }
+        }
+
+        /// <summary>
         /// Removes the first matching element but neither sets the dirty flag nor raises
         /// ValueChanged, so the removal is written only if Save is called anyway.
         /// </summary>
@@ -251,8 +292,14 @@ namespace Teldevex.Heureka.BaseLayer.ConfigurationHandling
                 return defaultValue;
 
             var idType = defaultValue.GetType();
-            if (Enum.TryParse(idType, text, ignoreCase: true, out var result))
-                return result;
+            // Enum.TryParse(Type, string, bool, out object) is not in net48; Enum.Parse reads the
+            // same texts and throws where TryParse returns false.
+            try
+            {
+                return Enum.Parse(idType, text, ignoreCase: true);
+            }
+            catch (ArgumentException) { }
+            catch (OverflowException) { }
 
             if (int.TryParse(text, out int intValue) && Enum.IsDefined(idType, intValue))
                 return Enum.ToObject(idType, intValue);

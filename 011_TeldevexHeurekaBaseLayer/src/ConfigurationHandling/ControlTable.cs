@@ -18,8 +18,6 @@ using System.Reflection;
 using System.Linq;
 using System.Xml.Serialization;
 using Teldevex.Heureka.BaseLayer.Collections;
-using Teldevex.Heureka.BaseLayer.DependencyInjection;
-using Teldevex.Heureka.BaseLayer.DependencyInjection.Contracts;
 using Teldevex.Heureka.BaseLayer.PluginHandling;
 using Teldevex.Heureka.BaseLayer.SerializationManagement;
 using Teldevex.Heureka.BaseLayer.Utilities;
@@ -158,7 +156,7 @@ public abstract class ControlTable : UndoablePropertyChangedBase
     [DisplayName("Filename")]
     [PropertyOrder(0)]
     [ReadOnly(true)]
-    public string Filename => Path.GetFileName(Path);
+    public string Filename => System.IO.Path.GetFileName(Path);
 
     [Category(CATEGORY)]
     [Description("Full path to the file that this control table was imported from")]

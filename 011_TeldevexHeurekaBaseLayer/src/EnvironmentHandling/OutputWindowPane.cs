@@ -34,6 +34,14 @@ namespace Teldevex.Heureka.BaseLayer.EnvironmentHandling
 			_lines = new List<string>();
 		}
 
+		/// <summary>
+		/// The pane list of the output window shows each pane by its name.
+		/// </summary>
+		public override string ToString()
+		{
+			return Name;
+		}
+
 		public AutoResetEvent AutoResetEvent { get; set; }
 
 		[Obsolete("Should not have to set this explicitly from the client.")]

@@ -13,6 +13,7 @@ using Crownwood.DotNetMagic.Controls;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.BaseLayer.UICommands;
+using TabPage = Crownwood.DotNetMagic.Controls.TabPage;
 
 namespace Teldevex.Heureka.BaseLayer.HeurekaForms
 {

@@ -1,5 +1,4 @@
 using Teldevex.Heureka.BaseLayer.AppSettings;
-using Teldevex.Heureka.BaseLayer.Extensions;
 using Teldevex.Heureka.BaseLayer.Projects;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 using System;

@@ -1,5 +1,4 @@
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
-using Teldevex.Heureka.BaseLayer.WinForm.Extensions;
 using System;
 using System.ComponentModel;
 using System.Linq;

@@ -20,6 +20,11 @@ namespace Teldevex.Heureka.BaseLayer.Services
 
         #endregion
 
+        /// <summary>
+        /// The manager that ServiceLocator hands out, for the callers written before it.
+        /// </summary>
+        public static ServiceManager Instance => ServiceLocator.GetServiceManager();
+
         #region Constructors
 
         public ServiceManager()

@@ -9,13 +9,13 @@ namespace Teldevex.Heureka.BaseLayer.Utilities;
 /// <summary>
 /// Helper for fixing combo box drop down width so that all items fit in the drop down
 /// </summary>
-public class ComboBoxWidthHelper
+public static class ComboBoxWidthHelper
 {
     /// <summary>
     /// Fix the width of a combo box
     /// </summary>
     /// <param name="combo">Combo box</param>
-    public static void FixWidth(ComboBox combo)
+    public static void FixWidth(this ComboBox combo)
     {
         if (combo == null || combo.Items.Count == 0)
             return;

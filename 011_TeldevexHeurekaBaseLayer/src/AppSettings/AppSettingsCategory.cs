@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-namespace Teldevex.Heureka.BaseLayer.ConfigurationHandling
+namespace Teldevex.Heureka.BaseLayer.AppSettings
 {
     /// <summary>
     /// Base for one settings group; Configuration is what callers look up by type.
