@@ -1,7 +1,6 @@
 using System;
 
 using Teldevex.Heureka.BaseLayer.CommandHandling;
-using Teldevex.Heureka.BaseLayer.Utils;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
 
 using Crownwood.DotNetMagic.Controls;
