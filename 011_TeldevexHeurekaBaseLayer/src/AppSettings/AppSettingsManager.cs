@@ -55,6 +55,10 @@ namespace Teldevex.Heureka.BaseLayer.AppSettings
             }
             catch (ReflectionTypeLoadException)
             {}
+            // Under Mono a type whose base cannot be set up fails only when it is tested, as in
+            // Microsoft.Data.SqlClient; such an assembly holds no settings.
+            catch (TypeLoadException)
+            {}
         }
 
         /// <summary>
