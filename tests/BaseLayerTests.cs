@@ -3,9 +3,12 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
 using System.Resources;
+using System.Linq;
 using System.Runtime.Serialization;
+using System.Windows.Forms;
 using Teldevex.Heureka.BaseLayer.Arrays;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
+using Teldevex.Heureka.BaseLayer.HeurekaForms;
 using Teldevex.Heureka.BaseLayer.HeurekaMath;
 using Teldevex.Heureka.BaseLayer.SerializationManagement;
 using Xunit;
@@ -164,6 +167,58 @@ namespace PlanStart.Tests
             Assert.Equal(0.75, (double)converter.ConvertFrom(null, culture, "75 %"), 12);
             Assert.Equal(0.3, (double)converter.ConvertFrom(null, culture, "30"), 12);
             Assert.Throws<FormatException>(() => converter.ConvertFrom(null, culture, "many"));
+        }
+
+        private class Operation : LongRunningOperationBase
+        {
+            public Func<int, bool> Step;
+            public int Steps;
+
+            public override int NumberOfBigSteps => 2;
+
+            public override void DoWork()
+            {
+                OnStatusChanged("Reading", 3);
+                for (Steps = 0; Steps < 1000; Steps++)
+                {
+                    if (Step(Steps) || OnProgressChanged())
+                        return;
+                }
+            }
+        }
+
+        [Fact]
+        public void ProgressForm_EndsWithTheOperation()
+        {
+            // A failure closes the dialog with Abort and hands the exception on.
+            var failing = new Operation { Step = i => i == 2 ? throw new InvalidOperationException("disk full") : false };
+            using (var form = new ProgressForm(failing))
+            {
+                Assert.Equal(DialogResult.Abort, form.ShowDialog());
+                Assert.Equal("disk full", form.Error.Message);
+            }
+
+            // Cancel stops the work at its next step.
+            ProgressForm shown = null;
+            var cancelled = new Operation
+            {
+                Step = i =>
+                {
+                    if (i == 5)
+                        shown.Invoke(new Action(() => shown.Controls.OfType<Button>().Single().PerformClick()));
+                    return false;
+                }
+            };
+            using (shown = new ProgressForm(cancelled))
+            {
+                Assert.Equal(DialogResult.Cancel, shown.ShowDialog());
+                Assert.Equal(5, cancelled.Steps);
+                Assert.Null(shown.Error);
+            }
+
+            var done = new Operation { Step = i => i == 10 };
+            using (var form = new ProgressForm(done))
+                Assert.Equal(DialogResult.OK, form.ShowDialog());
         }
     }
 }
