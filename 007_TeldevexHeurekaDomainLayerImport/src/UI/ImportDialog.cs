@@ -66,7 +66,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.ClimateScenario.UI
             // The dialog cannot be constructed without a forest database. The caller must handle
             // this exception.
             AnalysisArea area = (AnalysisArea)Service<Teldevex.Heureka.BaseLayer.Projects.IProjectService>.Get().ActiveProject.GetItem(typeof(AnalysisArea));
-            if (area == null || area.ForestDb == null || area.ForestDb.Type == DBType.None)
+            if (area == null || area.ForestDb == null || area.ForestDb.Provider == BaseLayer.Database.Common.DbProvider.Unknown)
             {
                 throw new HeurekaConfigurationErrorException(MultiLang.ml.ml_string(9,"Forest database not set"));
             }

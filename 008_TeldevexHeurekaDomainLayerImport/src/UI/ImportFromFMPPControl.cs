@@ -348,7 +348,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.FMPP.UI
             AnalysisArea analysisArea = (AnalysisArea)project.GetItem(typeof(AnalysisArea));
             // Thrown before any list is filled, so the control stays empty without a usable forest
             // database.
-            if (analysisArea == null || analysisArea.ForestDb == null || analysisArea.ForestDb.Type == DBType.None)
+            if (analysisArea == null || analysisArea.ForestDb == null || analysisArea.ForestDb.Provider == BaseLayer.Database.Common.DbProvider.Unknown)
                 throw new HeurekaConfigurationErrorException("Forest database not set");
 
             // A separate AnalysisArea, so choices made here do not alter the project's own

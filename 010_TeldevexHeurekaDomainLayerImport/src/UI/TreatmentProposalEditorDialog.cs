@@ -49,7 +49,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.UI
 
             // make sure an analysis area is selected and that it is connected to a forest database
             var aa = (AnalysisArea)Service<IProjectService>.Get().ActiveProject.GetItem(typeof(AnalysisArea));
-            if (aa == null || aa.ForestDb == null || aa.ForestDb.Type == DBType.Unknown)
+            if (aa == null || aa.ForestDb == null || aa.ForestDb.Provider == BaseLayer.Database.Common.DbProvider.Unknown)
             {
                 throw new HeurekaConfigurationErrorException(LocalizedStrings.ml_string(89, "Forest database not set"));
             }

@@ -34,7 +34,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map.UI
 
             IProject proj = Service<IProjectService>.Get().ActiveProject;
             AnalysisArea area = (AnalysisArea)proj.GetItem(typeof(AnalysisArea));
-            if ((area == null) || (area.ForestDb == null) || (area.ForestDb.Type == DBType.Unknown))
+            if ((area == null) || (area.ForestDb == null) || (area.ForestDb.Provider == BaseLayer.Database.Common.DbProvider.Unknown))
                 throw new HeurekaConfigurationErrorException("Forest database not set");
 
             _dbInfo = area.ForestDb;
