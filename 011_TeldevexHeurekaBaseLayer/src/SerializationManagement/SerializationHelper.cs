@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
-using Teldevex.Heureka.BaseLayer.CompressionHandling;
 
 namespace Teldevex.Heureka.BaseLayer.SerializationManagement
 {
@@ -14,7 +13,6 @@ namespace Teldevex.Heureka.BaseLayer.SerializationManagement
     using System.Runtime.Loader;
     using System.Runtime.Serialization;
     using System.Xml.Serialization;
-    using Teldevex.Heureka.BaseLayer.CompressionHandling;
 
     public static class SerializationHelper
     {
