@@ -17,11 +17,8 @@ using Teldevex.Heureka.BaseLayer.CommandHandling;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.BaseLayer.HeurekaMath;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
-using Teldevex.Heureka.DomainLayer.Commands.Forest.SystematicSetAreaCommand;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
-using Teldevex.Heureka.DomainLayer.CommonModels;
 using Teldevex.Heureka.DomainLayer.Import;
-using Teldevex.Heureka.DomainLayer.Stands;
 
 namespace Teldevex.Heureka.DomainLayer.Forest
 {

@@ -1,6 +1,5 @@
 using Crownwood.DotNetMagic.Common;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
-using Teldevex.Heureka.DomainLayer.Forest.Interact.Proposal;
 using Teldevex.Heureka.DomainLayer.Properties;
 using System;
 using System.Collections.Generic;

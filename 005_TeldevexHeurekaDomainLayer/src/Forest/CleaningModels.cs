@@ -1,10 +1,7 @@
 using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
-using Teldevex.Heureka.DomainLayer.GenericComponents;
-using Teldevex.Heureka.BaseLayer.Property;
 using Teldevex.Heureka.DomainLayer.Forest.DB;
-using Teldevex.Heureka.BaseLayer.Utilities.Logging;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 
 namespace Teldevex.Heureka.DomainLayer.Forest

@@ -9,7 +9,6 @@
  */
 using System;
 using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
-using Teldevex.Heureka.BaseLayer.Database.ForestDb.Repositories;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 

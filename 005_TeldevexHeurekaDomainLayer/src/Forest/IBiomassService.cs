@@ -1,11 +1,8 @@
 using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
-using BO = Teldevex.Heureka.DomainLayer.BusinessObjects;
-using Teldevex.Heureka.DomainLayer.GenericComponents;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
 using Teldevex.Heureka.DomainLayer.Biomass;
 using Teldevex.Heureka.DomainLayer.Forest.DB;
-using Teldevex.Heureka.BaseLayer.Utilities.Logging;
 using Teldevex.Heureka.BaseLayer.EnvironmentHandling;
 using System.Linq.Expressions;
 

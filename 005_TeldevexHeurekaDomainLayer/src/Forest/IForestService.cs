@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 using Teldevex.Heureka.DomainLayer.Forest.DB;
-using Teldevex.Heureka.BaseLayer.Utilities.Logging;
 using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 using Teldevex.Heureka.DomainLayer.Diagram;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
-using BO = Teldevex.Heureka.DomainLayer.BusinessObjects;
 using System.Windows.Forms;
 
 namespace Teldevex.Heureka.DomainLayer.Forest

@@ -1,15 +1,12 @@
-using Teldevex.Heureka.BaseLayer.Utilities.Logging;
 using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.BaseLayer.EnvironmentHandling;
 using Teldevex.Heureka.BaseLayer.DbHandling;
-using Teldevex.Heureka.BaseLayer.Property;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.BaseLayer.PluginHandling;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
 using Teldevex.Heureka.DomainLayer.Forest.DB;
 
-using Teldevex.Heureka.DomainLayer.GenericComponents;
 
 namespace Teldevex.Heureka.DomainLayer.Forest
 {

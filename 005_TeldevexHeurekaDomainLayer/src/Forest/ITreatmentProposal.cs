@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
 using Teldevex.Heureka.DomainLayer.Forest.DB;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
-using Teldevex.Heureka.BaseLayer.Utilities.Logging;
 using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.BaseLayer.PluginHandling;
 using Teldevex.Heureka.BaseLayer.DbHandling;

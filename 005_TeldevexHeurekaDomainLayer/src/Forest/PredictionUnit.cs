@@ -15,13 +15,10 @@ using System.Linq;
 using System.Reflection;
 using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
-using Teldevex.Heureka.DomainLayer.Economy.Costs;
-using Teldevex.Heureka.DomainLayer.EventSystem;
 using Teldevex.Heureka.DomainLayer.ProductionModel;
 using Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 using System.ComponentModel;
-using Teldevex.Heureka.DomainLayer.ProductionModel.Carbon;
 
 namespace Teldevex.Heureka.DomainLayer.Forest
 {

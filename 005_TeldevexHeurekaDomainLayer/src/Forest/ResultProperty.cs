@@ -17,7 +17,6 @@ using System.Runtime.Serialization;
 using System.ComponentModel;
 
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
-using Teldevex.Heureka.DomainLayer.I18n;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.BaseLayer.Reflection;
 using Teldevex.Heureka.DomainLayer.HabitatModel.DynamicObject;

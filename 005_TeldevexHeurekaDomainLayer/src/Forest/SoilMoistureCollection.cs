@@ -8,7 +8,6 @@ using System.Runtime.Serialization;
 using System.Reflection;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.BaseLayer.CommandHandling;
-using Teldevex.Heureka.DomainLayer.CommonForestModels.DomainCommands;
 using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.BaseLayer.EnvironmentHandling;
 

@@ -11,7 +11,6 @@ using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
-using Teldevex.Heureka.BaseLayer.Utilities.Logging;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest.DB;
 using Teldevex.Heureka.DomainLayer.TreatmentModel;

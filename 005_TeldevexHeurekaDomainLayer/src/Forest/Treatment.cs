@@ -4,8 +4,6 @@ using System.Text;
 using Teldevex.Heureka.DomainLayer;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.TreatmentModel;
-using Teldevex.Heureka.DomainLayer.WoodModel;
-using Teldevex.Heureka.DomainLayer.WoodOutputModel;
 
 namespace Teldevex.Heureka.DomainLayer.Forest
 {

@@ -2,10 +2,8 @@ using System;
 using System.Data;
 
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
-using Teldevex.Heureka.DomainLayer.Base;
 using System.ComponentModel;
 using Teldevex.Heureka.BaseLayer;
-using Teldevex.Heureka.BaseLayer.Logger;
 
 namespace Teldevex.Heureka.DomainLayer.Forest
 {

@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.Data;
 using System.Linq;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
-using Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand.SaplingDamageSimulator;
+using static Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand.SaplingDamageSimulator;
 
 namespace Teldevex.Heureka.DomainLayer.Forest
 {

@@ -10,7 +10,6 @@ using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest.DB;
-using Teldevex.Heureka.DomainLayer.Forest.DB.dsForestTableAdapters;
 using System.Linq;
 
 namespace Teldevex.Heureka.DomainLayer.Forest

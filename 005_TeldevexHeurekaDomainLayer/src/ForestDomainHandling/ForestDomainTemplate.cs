@@ -6,7 +6,6 @@ using System.Linq;
 using Teldevex.Heureka.BaseLayer.CommandHandling;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
-using Teldevex.Heureka.BaseLayer.HeurekaSerialization;
 using Teldevex.Heureka.BaseLayer.Projects;
 using Teldevex.Heureka.BaseLayer.SerializationManagement;
 using Teldevex.Heureka.BaseLayer.Services;

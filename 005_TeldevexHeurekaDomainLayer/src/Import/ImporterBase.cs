@@ -13,8 +13,6 @@ using System.Data.OleDb;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.BaseLayer;
 
-using ScriptBaseObject = Teldevex.Heureka.BaseLayer.Script.ScriptBaseObject;
-using Teldevex.Heureka.DomainLayer.ScriptBinding;
 
 namespace Teldevex.Heureka.DomainLayer.Import
 {

@@ -189,7 +189,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
             fkc.UpdateRule = global::System.Data.Rule.Cascade;
             fkc = new global::System.Data.ForeignKeyConstraint("FK_TreatmentUnit_TreatmentUnitNeighbour", new global::System.Data.DataColumn[] {
                         this.tableTreatmentUnit.TreatmentUnitGUIDColumn}, new global::System.Data.DataColumn[] {
-                        this.tableTreatmentUnitNeighbour.TreatmentUnitGuidColumn});
+                        this.tableTreatmentUnitNeighbour.TreatmentUnitGUIDColumn});
             this.tableTreatmentUnitNeighbour.Constraints.Add(fkc);
             fkc.AcceptRejectRule = global::System.Data.AcceptRejectRule.None;
             fkc.DeleteRule = global::System.Data.Rule.Cascade;
@@ -309,7 +309,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
             this.Relations.Add(this.relationReferenceUnit_DeadTree);
             this.relationFK_TreatmentUnit_TreatmentUnitNeighbour = new global::System.Data.DataRelation("FK_TreatmentUnit_TreatmentUnitNeighbour", new global::System.Data.DataColumn[] {
                         this.tableTreatmentUnit.TreatmentUnitGUIDColumn}, new global::System.Data.DataColumn[] {
-                        this.tableTreatmentUnitNeighbour.TreatmentUnitGuidColumn}, false);
+                        this.tableTreatmentUnitNeighbour.TreatmentUnitGUIDColumn}, false);
             this.Relations.Add(this.relationFK_TreatmentUnit_TreatmentUnitNeighbour);
             this.relationFK_StandRegister_StandObject = new global::System.Data.DataRelation("FK_StandRegister_StandObject", new global::System.Data.DataColumn[] {
                         this.tableStandRegister.StandRegisterIdColumn}, new global::System.Data.DataColumn[] {

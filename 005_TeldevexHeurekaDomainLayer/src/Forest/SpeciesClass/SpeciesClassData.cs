@@ -1,6 +1,5 @@
 using System;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
-using Teldevex.Heureka.BaseLayer.UnitHandling;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
 
 namespace Teldevex.Heureka.DomainLayer.Forest.SpeciesClass

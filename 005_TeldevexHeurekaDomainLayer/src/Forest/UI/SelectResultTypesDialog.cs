@@ -13,7 +13,6 @@ using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.DomainLayer.AppSettings;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.Forest.Simulation.Events;
 using Teldevex.Heureka.DomainLayer.Properties;
 using Teldevex.Heureka.DomainLayer.ResultHandling;
 using Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling;

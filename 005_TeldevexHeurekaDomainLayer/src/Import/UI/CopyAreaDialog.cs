@@ -10,7 +10,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
-using Teldevex.Heureka.BaseLayer.UI;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 using Teldevex.Heureka.DomainLayer.Properties;
 

@@ -1,7 +1,4 @@
-using DotNetMagic = Teldevex.Heureka.DotNetMagic2008;
 using TeldevexHeureka = Teldevex.Heureka;
-using TeldevexDatabase = Teldevex.Heureka.Database;
-using TeldevexHeurekaResult = Teldevex.Heureka.Result;
 
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Import;

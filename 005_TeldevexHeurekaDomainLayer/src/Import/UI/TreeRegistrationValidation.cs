@@ -8,7 +8,6 @@
  */
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Import;
-using TeldevexDatabase = Teldevex.Heureka.Database;
 
 
 
