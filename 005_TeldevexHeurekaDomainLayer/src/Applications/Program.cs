@@ -5,18 +5,11 @@ using System.Windows.Forms;
 
 using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.BaseLayer.PluginHandling;
-using Teldevex.Heureka.BaseLayer.GenericComponents;
 using Teldevex.Heureka.BaseLayer.EnvironmentHandling;
 using Teldevex.Heureka.BaseLayer.Utilities;
-using Teldevex.Heureka.BaseLayer.Utilities.Logging;
 
-using Teldevex.Heureka.DomainLayer.GenericComponents;
 using Teldevex.Heureka.DomainLayer.AppSettings;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
-using Teldevex.Heureka.DomainLayer.ErrorHandling;
-using Teldevex.Heureka.DomainLayer.ApplicationStatus;
-using Teldevex.Heureka.DomainLayer.Workspace;
-using Teldevex.Heureka.DomainLayer.Logging;
 
 namespace Teldevex.Heureka.DomainLayer.Applications
 {
@@ -108,9 +101,8 @@ namespace Teldevex.Heureka.DomainLayer.Applications
             
         public static void PreparePlatformDependentLibraries()
         {
-            // The check result is discarded, so startup continues whether or not the files are
-            // found.
-            _ = PlatformDependencyHandler.VerifyFilesAvailable("UnmanagedCode", PlatformDependentLibraries, string.Empty);
+            // Startup continues whether or not the files are found.
+            PlatformDependencyHandler.VerifyFilesAvailable("UnmanagedCode", PlatformDependentLibraries, string.Empty);
         }
 
         public static bool IsRegionalApplication()

@@ -1,0 +1,145 @@
+using System.ComponentModel;
+using System.IO;
+using System.Runtime.Serialization;
+using Microsoft.Extensions.DependencyInjection;
+using Teldevex.Heureka.BaseLayer.Projects;
+using Teldevex.Heureka.BaseLayer.Services;
+using Teldevex.Heureka.BaseLayer.Utilities;
+using Teldevex.Heureka.DomainLayer.ProjectHandling;
+using Xunit;
+
+namespace PlanStart.Tests
+{
+    // The start's project handling: the project file and the project service (005 ProjectHandling).
+    public class StartTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "PlanStartTests", Guid.NewGuid().ToString());
+        private readonly ProjectService _service = new ProjectService();
+
+        public StartTests()
+        {
+            var services = new ServiceCollection();
+            services.AddSingleton<ServiceManager>();
+            ServiceLocator.ConfigureRootProvider(services.BuildServiceProvider(), desktopMode: true);
+            ServiceLocator.GetServiceManager().AddService(_service);
+        }
+
+        public void Dispose()
+        {
+            _service.ActiveProject?.Dispose();
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void SavedProjectLoadsBackWithItsItemsAndBecomesActive()
+        {
+            string file = Path.Combine(_folder, "North", "North.HeuLTP");
+            var created = new List<IProject>();
+            _service.ProjectCreated += (s, e) => e.Project.AddItem(new NoteItem { Name = "Created", Text = "by a service" });
+            _service.ProjectCreated += (s, e) => created.Add(e.Project);
+
+            var project = (Project)_service.NewProject(file);
+            project.AddItem(new NoteItem { Name = "Second", Text = "added later" });
+            Guid guid = project.ProjectGuid;
+            Assert.Equal(new[] { project }, created);
+            Assert.True(project.IsChanged());
+            project.Save();
+            Assert.False(project.IsChanged());
+            // The project keeps its file while it is open: a second user gets it read-only.
+            Assert.True(PathValidator.IsFileOpen(file));
+            project.Dispose();
+
+            var loaded = (Project)_service.LoadProject(file, true);
+            Assert.Same(loaded, _service.ActiveProject);
+            Assert.Equal("North", loaded.Name);
+            Assert.Equal(guid, loaded.ProjectGuid);
+            Assert.False(loaded.ReadOnly);
+            Assert.Equal(new[] { "Created", "Second" }, loaded.GetItems().Select(i => i.Name));
+            Assert.Equal("added later", ((NoteItem)loaded.GetItem(typeof(NoteItem), "Second")).Text);
+            // Initialize handed the loaded project to its items.
+            Assert.Same(loaded, loaded.GetItem<NoteItem>().Project);
+            Assert.False(loaded.IsChanged());
+            Assert.Equal(file, _service.GetRecentProjects()[0]);
+
+            // A change inside an item is the project's change too, and reaches its listeners.
+            var changes = new List<string>();
+            loaded.PropertyChanged += (s, e) => changes.Add(e.PropertyName);
+            loaded.GetItem<NoteItem>().Text = "edited";
+            Assert.True(loaded.IsChanged());
+            Assert.Equal(new[] { "Items" }, changes);
+        }
+
+        [Fact]
+        public void ClosingTheActiveProjectCanBeCancelledOtherwiseItIsDisposed()
+        {
+            var first = (Project)_service.NewProject(Path.Combine(_folder, "A", "A.HeuLTP"));
+            var second = (Project)_service.NewProject(Path.Combine(_folder, "B", "B.HeuLTP"));
+            int changed = 0;
+            bool cancel = true;
+            _service.ActiveProjectChanged += (s, e) => changed++;
+            _service.ActiveProjectClosing += (s, e) => e.Cancel = cancel;
+
+            _service.ActiveProject = first;
+            Assert.Equal(1, changed);
+            _service.ActiveProject = second;
+            Assert.Same(first, _service.ActiveProject);
+            Assert.Equal(1, changed);
+            Assert.False(first.IsDisposed);
+
+            cancel = false;
+            _service.ActiveProject = null;
+            Assert.Null(_service.ActiveProject);
+            Assert.Equal(2, changed);
+            Assert.True(first.IsDisposed);
+            Assert.False(PathValidator.IsFileOpen(first.FileName));
+            second.Dispose();
+        }
+
+        [Serializable]
+        private class NoteItem : IProjectItem, ISerializable
+        {
+            private string _text;
+            private bool _changed = true;
+
+            public NoteItem()
+            {
+                Guid = Guid.NewGuid();
+            }
+
+            private NoteItem(SerializationInfo info, StreamingContext context)
+            {
+                Name = info.GetString("Name");
+                Guid = (Guid)info.GetValue("Guid", typeof(Guid));
+                _text = info.GetString("Text");
+                _changed = false;
+            }
+
+            public void GetObjectData(SerializationInfo info, StreamingContext context)
+            {
+                info.AddValue("Name", Name);
+                info.AddValue("Guid", Guid);
+                info.AddValue("Text", _text);
+            }
+
+            public event EventHandler ItemChanged;
+            public string Name { get; set; }
+            public Guid Guid { get; }
+            public IProject Project { get; private set; }
+
+            public string Text
+            {
+                get => _text;
+                set
+                {
+                    _text = value;
+                    _changed = true;
+                    ItemChanged?.Invoke(this, EventArgs.Empty);
+                }
+            }
+
+            public bool IsChanged() => _changed;
+            public void SetSaved() => _changed = false;
+            public void ProjectLoaded(IProject project) => Project = project;
+        }
+    }
+}
