@@ -11,8 +11,6 @@ using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
 using Crownwood.DotNetMagic.Common;
 using Crownwood.DotNetMagic.Controls;
-using Teldevex.Heureka.BaseLayer.ApplicationSettings;
-using Teldevex.Heureka.BaseLayer.Database.Forest;
 
 namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI;
 

@@ -23,7 +23,6 @@ using Teldevex.Heureka.BaseLayer.DbHandling;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
 using Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration;
 using Teldevex.Heureka.BaseLayer.Projects;
-using Teldevex.Heureka.BaseLayer.Serialization;
 using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
