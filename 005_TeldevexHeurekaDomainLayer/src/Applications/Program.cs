@@ -5,6 +5,7 @@ using System.Windows.Forms;
 
 using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.BaseLayer.PluginHandling;
+using Teldevex.Heureka.BaseLayer.GenericComponents;
 using Teldevex.Heureka.BaseLayer.EnvironmentHandling;
 using Teldevex.Heureka.BaseLayer.Utilities;
 
