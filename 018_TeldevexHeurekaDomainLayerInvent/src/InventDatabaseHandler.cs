@@ -7,7 +7,6 @@ using System.Resources;
 using System.Data;
 using System.Data.Common;
 using Teldevex.Heureka.BaseLayer.DbHandling;
-using Teldevex.Heureka.DomainLayer.Inventory.Helpers;
 using MultiLang;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.BaseLayer.Geometry2d;

@@ -13,7 +13,6 @@ using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.Inventory;
 using System.ComponentModel;
 using Teldevex.Heureka.DomainLayer.Inventory.Functions;
-using Teldevex.Heureka.DomainLayer.Inventory.Validation;
 using Teldevex.Heureka.DomainLayer.Inventory.Models;
 
 namespace Teldevex.Heureka.DomainLayer.Inventory

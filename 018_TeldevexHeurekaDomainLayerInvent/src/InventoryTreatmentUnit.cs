@@ -1,5 +1,4 @@
 using System;
-using Teldevex.Heureka.DomainLayer.SimulationCases;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
 using System.Collections.Generic;

@@ -10,12 +10,9 @@ using System.Reflection;
 using Teldevex.Heureka.BaseLayer;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.BaseLayer.CommandHandling;
-using Teldevex.Heureka.BaseLayer.AlgorithmHandling;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
 using Teldevex.Heureka.BaseLayer.DbHandling;
-using Teldevex.Heureka.BaseLayer.Events;
 using Teldevex.Heureka.BaseLayer.Services;
-using Teldevex.Heureka.BaseLayer.Sorting;
 
 using Teldevex.Heureka.DomainLayer;
 using Teldevex.Heureka.DomainLayer.Forest;

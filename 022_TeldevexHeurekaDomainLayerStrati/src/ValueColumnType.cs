@@ -1,5 +1,4 @@
 using Teldevex.Heureka.BaseLayer.SerializationManagement;
-using Teldevex.Heureka.DomainLayer.Persistance;
 
 namespace Teldevex.Heureka.DomainLayer.StratificationPackage
 {

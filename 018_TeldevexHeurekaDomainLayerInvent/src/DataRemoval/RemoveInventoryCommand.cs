@@ -5,11 +5,11 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.DataRemoval
 	using Teldevex.Heureka.BaseLayer.CommandHandling;
 	using Teldevex.Heureka.BaseLayer.DbHandling;
 	using System.Collections.Generic;
-	using Teldevex.Heureka.DomainLayer.Forest.DB.dsForest;
+	using static Teldevex.Heureka.DomainLayer.Forest.DB.dsForest;
 	using System.Windows.Forms;
 	using System;
 	using Teldevex.Heureka.BaseLayer.HeurekaForms;
-	using MultiLang;
+	using global::MultiLang;
 
 	/// <summary>
 	/// Command that permanently removes one chosen part of the inventory data for the given stand

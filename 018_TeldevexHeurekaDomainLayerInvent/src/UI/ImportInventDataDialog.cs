@@ -2,8 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.IO;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
-using Teldevex.Heureka.BaseLayer.PropertyService;
-using Teldevex.Heureka.HesabyImporter;
 using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.BaseLayer.Projects;
 using Teldevex.Heureka.DomainLayer.Forest;

@@ -4,8 +4,6 @@ using System.Windows.Forms;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
 using Teldevex.Heureka.BaseLayer.Services;
-using Teldevex.Heureka.DomainLayer.FixedPlot;
-using Teldevex.Heureka.DomainLayer.Mobile;
 using Teldevex.Heureka.DomainLayer.Properties;
 
 namespace Teldevex.Heureka.DomainLayer.Inventory.UI

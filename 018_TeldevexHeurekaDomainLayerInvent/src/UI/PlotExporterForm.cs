@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
-using Teldevex.Heureka.DomainLayer.FixedPlot;
 
 namespace Teldevex.Heureka.DomainLayer.Inventory.UI
 {

@@ -2,7 +2,6 @@ using System.Windows.Forms;
 using System.Drawing.Drawing2D;
 using System.Drawing;
 using Teldevex.Heureka.DomainLayer.StratificationPackage.UI;
-using Teldevex.Heureka.DomainLayer.Filter;
 
 namespace Teldevex.Heureka.DomainLayer.StratificationPackage.UI
 {

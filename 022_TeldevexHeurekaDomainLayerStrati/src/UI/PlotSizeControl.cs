@@ -2,8 +2,6 @@ using System.Windows.Forms;
 using System.Drawing.Drawing2D;
 using System.Drawing;
 using System.Xml.Serialization;
-using Teldevex.Heureka.DomainLayer.Filter;
-using Teldevex.Heureka.BaseLayer.Serialization;
 namespace Teldevex.Heureka.DomainLayer.StratificationPackage.UI
 {
     /// <summary>

@@ -4,9 +4,7 @@ using Teldevex.Heureka.BaseLayer.DbHandling;
 using System.ComponentModel;
 using Teldevex.Heureka.BaseLayer.Projects;
 using Teldevex.Heureka.BaseLayer.Services;
-using Teldevex.Heureka.BaseLayer.UndoRedo;
 using Teldevex.Heureka.BaseLayer.CommandHandling;
-using Teldevex.Heureka.BaseLayer.IO;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.StratificationPackage.IO;
 

@@ -1,4 +1,4 @@
-using Teldevex.Heureka.DomainLayer.Forest.DB.dsForest;
+using static Teldevex.Heureka.DomainLayer.Forest.DB.dsForest;
 using System;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
 using System.Windows.Forms;

@@ -1,4 +1,4 @@
-using Teldevex.Heureka.DomainLayer.Forest.DB.dsForest;
+using static Teldevex.Heureka.DomainLayer.Forest.DB.dsForest;
 
 namespace Teldevex.Heureka.DomainLayer.Inventory.DataRemoval.UI
 {
