@@ -4,6 +4,7 @@ using System.Xml;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Linq;
+using Teldevex.Heureka.DomainLayer.Import;
 using Teldevex.Heureka.DomainLayer.Import.GIS.Map;
 using Teldevex.Heureka.DomainLayer.Import.KNN;
 using Teldevex.Heureka.DomainLayer.Import.StandRegister;
@@ -120,6 +121,37 @@ namespace PlanStart.Tests
             {
                 Directory.Delete(dir, true);
             }
+        }
+
+        /// <summary>
+        /// The cell rules every importer rests on (CommonFunctions): a blank cell gives the default
+        /// or nothing, a comma is a decimal mark, a negative number fails the positive readers, a
+        /// year alone is a date, and an enum cell names a defined member by number or name.
+        /// </summary>
+        [Fact]
+        public void ImportCells_BlankDefaultDecimalCommaSignYearAndEnum()
+        {
+            double? d = null;
+            CommonFunctions.AssignDoubleValue(" ", x => d = x);
+            Assert.Null(d);
+            CommonFunctions.AssignDoubleValue("", x => d = x, 7.5);
+            Assert.Equal(7.5, d);
+            CommonFunctions.AssignDoubleValue("3,25", x => d = x);
+            Assert.Equal(3.25, d);
+            Assert.Throws<FormatException>(() => CommonFunctions.AssignPositiveDoubleValue("-1", x => d = x));
+            Assert.Throws<FormatException>(() => CommonFunctions.AssignIntValue("12a", x => { }));
+
+            DateTime? year = null;
+            CommonFunctions.AssignYear("2019", x => year = x, null, "Inventory year");
+            Assert.Equal(new DateTime(2019, 1, 1), year);
+            Assert.Contains("Inventory year", Assert.Throws<FormatException>(() => CommonFunctions.AssignYear("19x", x => { }, null, "Inventory year")).Message);
+
+            int member = -1;
+            CommonFunctions.AssignEnum("Green", x => member = x, typeof(System.Drawing.KnownColor), null);
+            Assert.Equal((int)System.Drawing.KnownColor.Green, member);
+            CommonFunctions.AssignEnum("0", x => member = x, typeof(System.Drawing.KnownColor), 5, true);
+            Assert.Equal(5, member);
+            Assert.Throws<FormatException>(() => CommonFunctions.AssignEnum("99999", x => { }, typeof(System.Drawing.KnownColor), null));
         }
     }
 }
