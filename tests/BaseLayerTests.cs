@@ -7,7 +7,9 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
 using Teldevex.Heureka.BaseLayer.Arrays;
+using Crownwood.DotNetMagic.Controls;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
+using Teldevex.Heureka.BaseLayer.GenericComponents;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
 using Teldevex.Heureka.BaseLayer.HeurekaMath;
 using Teldevex.Heureka.BaseLayer.SerializationManagement;
@@ -15,8 +17,9 @@ using Xunit;
 
 namespace PlanStart.Tests
 {
-    // The base layer's rules (011): HMath, KeySet, the serialization writer/reader pair and the
-    // converters that the property grids and models rest on.
+    // The base layer's rules (011): HMath, KeySet, the serialization writer/reader pair, the
+    // converters that the property grids and models rest on, the wizards' page states and the
+    // message boxes' captions.
     public class BaseLayerTests
     {
         [Fact]
@@ -219,6 +222,129 @@ namespace PlanStart.Tests
             var done = new Operation { Step = i => i == 10 };
             using (var form = new ProgressForm(done))
                 Assert.Equal(DialogResult.OK, form.ShowDialog());
+        }
+
+        private class NamePage : PageStateBase
+        {
+            private readonly WizardPage _page;
+            public bool NameGiven;
+
+            public NamePage(WizardHelper helper, WizardPage page) : base(helper, null)
+            {
+                _page = page;
+            }
+
+            public PageStateBase Following { set { NextState = value; } }
+            public override WizardPage Page => _page;
+            protected override bool IsNextAllowed() => NameGiven && base.IsNextAllowed();
+        }
+
+        private class LastPage : PageStateBase
+        {
+            private readonly WizardPage _page;
+            public int Finished;
+
+            public LastPage(WizardHelper helper, PageStateBase prevState, WizardPage page) : base(helper, prevState)
+            {
+                _page = page;
+            }
+
+            public override WizardPage Page => _page;
+            protected override bool IsFinishAllowed() => true;
+            protected override bool DoFinish() => ++Finished > 0;
+        }
+
+        [Fact]
+        public void WizardPageStates_NextBackAndFinishAsTheStatesAllow()
+        {
+            using (var form = new Form())
+            {
+                var wizard = new WizardControl { Dock = DockStyle.Fill };
+                var pages = new[] { new WizardPage(), new WizardPage(), new WizardPage() };
+                wizard.WizardPages.AddRange(pages);
+                form.Controls.Add(wizard);
+                var helper = new WizardHelper(wizard);
+                var name = new NamePage(helper, pages[0]);
+                // The last state's page is the third: Next from the first page skips the second.
+                var last = new LastPage(helper, name, pages[2]);
+                name.Following = last;
+                int finished = 0;
+                helper.Finished += (s, e) => finished++;
+                helper.State = name;
+                form.Show();
+                helper.Load();
+                var buttons = wizard.TrailerPanel.Controls[0].Controls.OfType<Button>().ToDictionary(b => b.Text);
+
+                Assert.Equal(0, wizard.SelectedIndex);
+                Assert.Equal(Status.No, wizard.EnableBackButton);
+                Assert.Equal(Status.No, wizard.EnableNextButton);
+                Assert.Equal(Status.No, wizard.EnableFinishButton);
+
+                // Refused: the wizard stays on the first page.
+                name.Next();
+                Assert.Same(name, helper.State);
+
+                name.NameGiven = true;
+                name.Update();
+                Assert.Equal(Status.Yes, wizard.EnableNextButton);
+                buttons["Next >"].PerformClick();
+                Assert.Same(last, helper.State);
+                Assert.Equal(2, wizard.SelectedIndex);
+                Assert.Equal(Status.Yes, wizard.EnableBackButton);
+                Assert.Equal(Status.No, wizard.EnableNextButton);
+                Assert.Equal(Status.Yes, wizard.EnableFinishButton);
+
+                buttons["< Back"].PerformClick();
+                Assert.Same(name, helper.State);
+                Assert.Equal(0, wizard.SelectedIndex);
+                Assert.Equal(0, finished);
+
+                buttons["Next >"].PerformClick();
+                buttons["Finish"].PerformClick();
+                Assert.Equal(1, last.Finished);
+                Assert.Equal(1, finished);
+                helper.Dispose();
+            }
+        }
+
+        [Fact]
+        public void MessageBoxManager_LocalisesTheButtonsWhileRegistered()
+        {
+            string[] captions = null;
+            EventHandler answer = (s, e) =>
+            {
+                var box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && !f.InvokeRequired);
+                if (box == null)
+                    return;
+                var buttons = box.Controls.OfType<Button>().ToList();
+                captions = buttons.Select(b => b.Text).OrderBy(t => t).ToArray();
+                buttons.Single(b => b.Text == MessageBoxManager.No).PerformClick();
+            };
+
+            MessageBoxManager.Yes = "Ja";
+            MessageBoxManager.No = "Nej";
+            MessageBoxManager.Cancel = "Avbryt";
+            try
+            {
+                MessageBoxManager.Register();
+                // Registered after the manager, so the captions are renamed when this looks.
+                Application.Idle += answer;
+                Assert.Equal(DialogResult.No, MessageBox.Show("Upgrade?", "Database", MessageBoxButtons.YesNoCancel));
+                Assert.Equal(new[] { "Avbryt", "Ja", "Nej" }, captions);
+
+                MessageBoxManager.Unregister();
+                MessageBoxManager.No = "No";
+                Assert.Equal(DialogResult.No, MessageBox.Show("Upgrade?", "Database", MessageBoxButtons.YesNoCancel));
+                Assert.Equal(new[] { "Cancel", "No", "Yes" }, captions);
+            }
+            finally
+            {
+                Application.Idle -= answer;
+                MessageBoxManager.Unregister();
+                MessageBoxManager.Yes = "Yes";
+                MessageBoxManager.No = "No";
+                MessageBoxManager.Cancel = "Cancel";
+            }
         }
     }
 }

@@ -12,6 +12,13 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
         Double,
         SmallInteger,
         Integer,
-        LargeInteger
+        LargeInteger,
+        FloatingPoint,
+        Numeric,
+        Rational,
+        PositiveDouble,
+        PosNoZeroDouble,
+        NumPositive,
+        NaturalNumber
     }
 }

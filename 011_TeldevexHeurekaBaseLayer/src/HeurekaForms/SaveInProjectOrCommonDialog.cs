@@ -46,7 +46,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
 			// The resource format string receives the item's type name in lower case and the
 			// item's ToString text; for example, an item of type ForestTemplate appears as
 			// "foresttemplate".
-			this.label1.Text = string.Format(Teldevex.Heureka.BaseLayer.HeurekaForms.Resource1.SaveInProjectOrCommonDialog_SaveInProjectOrCommonDialog_Save_text,
+			this.label1.Text = string.Format(Resource1.SaveInProjectOrCommonDialog_SaveInProjectOrCommonDialog_Save_text,
 				item.GetType().Name.ToLower(),
 				item.ToString());
 		}

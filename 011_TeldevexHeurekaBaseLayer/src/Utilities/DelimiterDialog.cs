@@ -2,7 +2,7 @@ using System.Linq;
 
 namespace Teldevex.Heureka.BaseLayer.Utilities
 {
-  public class DelimiterDialog : HeurekaForms.HeurekaForm
+  public partial class DelimiterDialog : HeurekaForms.HeurekaForm
   {
     public DelimiterDialog(char[] mostCommonChars)
     {
