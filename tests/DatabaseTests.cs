@@ -8,25 +8,25 @@ using Teldevex.Heureka.BaseLayer.Database.ForestDb;
 using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 using Teldevex.Heureka.BaseLayer.Database.ResultDb;
 using Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
+using Teldevex.Heureka.BaseLayer.DbHandling;
+using Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration;
+using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 using Xunit;
 
 namespace PlanStart.Tests
 {
-    // The EF Core database layer of 011: forest and result databases made through the context
-    // factories that DbInfoExtensions calls, on a SQLite file and on the PostgreSQL server that
-    // .ci/setup-postgres.sh starts.
+    // The EF Core database layer of 011: forest and result databases made through the program's
+    // DBInfo and DbInfoExtensions, as the select-database dialog and the new-project page make
+    // them, on a SQLite file and on the PostgreSQL server that .ci/setup-postgres.sh starts.
     public class DatabaseTests
     {
-        private static string postgres(string database) => new NpgsqlConnectionStringBuilder
-        {
-            Host = Environment.GetEnvironmentVariable("PLANSTART_PG_HOST") ?? "127.0.0.1",
-            Username = "planstart",
-            Password = "planstart",
-            Database = database,
-        }.ConnectionString;
+        // Built as the configuration panels build them: the password is kept encrypted, and the
+        // program decrypts it when it opens the database.
+        private static string postgres(string database) => DbConnectionStringBuilder.Postgres(
+            Environment.GetEnvironmentVariable("PLANSTART_PG_HOST") ?? "127.0.0.1", database, 0, "planstart", "planstart");
 
         private static string sqlite(string name) =>
-            "Data Source=" + Path.Combine(Path.GetTempPath(), $"planstart-{name}-{Guid.NewGuid():N}.db");
+            DbConnectionStringBuilder.Sqlite(Path.Combine(Path.GetTempPath(), $"planstart-{name}-{Guid.NewGuid():N}.db"));
 
         public static TheoryData<DbProvider> Engines => new() { DbProvider.SQLite, DbProvider.PostgreSQL };
 
@@ -35,13 +35,15 @@ namespace PlanStart.Tests
 
         [Theory]
         [MemberData(nameof(Engines))]
-        public void ForestAndResultDatabasesAreCreatedAndAnAreaWithItsTreesReadsBack(DbProvider provider)
+        public async Task ForestAndResultDatabasesAreCreatedAndAnAreaWithItsTreesReadsBack(DbProvider provider)
         {
-            var forestDb = newDb(DatabaseType.ForestDb, provider);
-            var resultDb = newDb(DatabaseType.ResultDb, provider);
-            ForestDbContext forestContext() => ForestDbContextFactory.CreateDbContext(provider, forestDb);
-            ResultDbContext resultContext() => ResultDbContextFactory.CreateDbContext(provider, resultDb);
-            Assert.False(ConnectionValidator.Create(provider, forestDb).Exists());
+            var forestInfo = new DBInfo(DatabaseType.ForestDb, provider, newDb(DatabaseType.ForestDb, provider));
+            var resultInfo = new DBInfo(DatabaseType.ResultDb, provider, newDb(DatabaseType.ResultDb, provider));
+            var forestDb = forestInfo.ConnectionString;
+            var resultDb = resultInfo.ConnectionString;
+            ForestDbContext forestContext() => forestInfo.CreateForestContext();
+            ResultDbContext resultContext() => resultInfo.CreateResultContext();
+            Assert.False(forestInfo.DatabaseExists());
             try
             {
                 var areaGuid = Guid.NewGuid();
@@ -49,7 +51,7 @@ namespace PlanStart.Tests
                 var plotGuid = Guid.NewGuid();
                 using (var db = forestContext())
                 {
-                    db.CreateDatabase();
+                    await db.CreateDatabaseAsync();
                     db.ReferenceUnits.Add(new ReferenceUnitEntity
                     {
                         ReferenceUnitGuid = plotGuid,
@@ -72,15 +74,15 @@ namespace PlanStart.Tests
                             },
                         },
                     });
-                    db.SaveChanges();
+                    await db.SaveChangesAsync();
                 }
-                Assert.True(ConnectionValidator.Create(provider, forestDb).Exists());
+                Assert.True(forestInfo.DatabaseExists());
 
                 using var forestRead = forestContext();
-                var area = forestRead.Areas
+                var area = await forestRead.Areas
                     .Include(a => a.TreatmentUnits).ThenInclude(t => t.Cells).ThenInclude(c => c.ReferenceUnit).ThenInclude(r => r.Trees)
                     .Include(a => a.TreatmentUnits).ThenInclude(t => t.InitialState_ForestData)
-                    .Single(a => a.AreaGuid == areaGuid);
+                    .SingleAsync(a => a.AreaGuid == areaGuid);
                 var unit = Assert.Single(area.TreatmentUnits);
                 Assert.Equal("North block", area.Description);
                 Assert.Equal(12.5f, unit.Area);
@@ -92,7 +94,7 @@ namespace PlanStart.Tests
                 var simulationGuid = Guid.NewGuid();
                 using (var db = resultContext())
                 {
-                    db.CreateDatabase();
+                    Teldevex.Heureka.BaseLayer.Database.DatabaseMaintenance.UpdateIfNecessary(db);
                     db.Simulations.Add(new SimulationEntity { SimulationGuid = simulationGuid, SimulationDescription = "Base" });
                     db.TreatmentUnits.Add(new TreatmentUnitResultEntity { SimulationGuid = simulationGuid, TreatmentUnitGuid = unitGuid });
                     db.Results.Add(new ResultEntity
@@ -112,6 +114,10 @@ namespace PlanStart.Tests
                 Assert.True(validator.IsForestDb().Result);
                 Assert.False(validator.IsResultDb().Result);
                 Assert.True(ConnectionValidator.Create(provider, resultDb).IsResultDb().Result);
+                // The required-table check of the configuration panels: a result database lacks the
+                // forest tables, and having tables it is not taken for a new, empty one.
+                Assert.True(validator.IsValid(new[] { "Area", "TreatmentUnit" }, false));
+                Assert.False(ConnectionValidator.Create(provider, resultDb).IsValid(new[] { "Area" }, true));
             }
             finally
             {
@@ -119,6 +125,20 @@ namespace PlanStart.Tests
                 using (var db = forestContext()) db.Database.EnsureDeleted();
                 using (var db = resultContext()) db.Database.EnsureDeleted();
             }
+        }
+
+        [Fact]
+        public async Task ImportWithoutTheBundledDataFailsAndRemovesTheNewDatabase()
+        {
+            // The bundled data lies in ForestDB beside the program; the test runner's folder has none.
+            var forestInfo = new DBInfo(DatabaseType.ForestDb, DbProvider.SQLite, sqlite("import"));
+            using (var db = forestInfo.CreateForestContext()) await db.CreateDatabaseAsync();
+
+            var result = await DatabaseDataImporter.ImportData(forestInfo, includeDemoData: false);
+
+            Assert.False(result.IsSuccess);
+            Assert.IsType<FileNotFoundException>(result.Error);
+            Assert.False(forestInfo.DatabaseExists());
         }
 
         [Fact]
