@@ -212,7 +212,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
                 new NotEmptyValidator(_ => Resource1.DBConfigurationPanel_DataBaseNameMissingError),
                 new MaxLengthValidator(128, self => $"{Resource1.DBConfigurationPanel_DataBaseNameOverflowError}{self.MaxLength}."),
                 new KeyWordValidator(
-                    reservedWords:
+                    keyWords:
                     [
                         "SELECT",
                         "INSERT",
