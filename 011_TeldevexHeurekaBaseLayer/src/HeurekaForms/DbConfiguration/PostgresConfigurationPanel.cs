@@ -503,7 +503,10 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
         /// </summary>
         private IList<string> getServerInstances()
         {
-            // Find PostgreSQL Windows services
+            // Find PostgreSQL Windows services; other systems have none to list (Mono has no service
+            // controller there)
+            if (!OperatingSystem.IsWindows())
+                return [];
             var serviceName = ServiceController.GetServices()
                        .Where(s => s.ServiceName.StartsWith("postgresql", StringComparison.OrdinalIgnoreCase))
                        .Select(s => s.ServiceName).FirstOrDefault();
