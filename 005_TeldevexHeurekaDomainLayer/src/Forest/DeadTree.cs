@@ -198,7 +198,7 @@ public class DeadTree: ICloneable
     /// <summary>
     /// From inventory.
     /// </summary>        
-    public DeadTree(PredictionUnit p, InvTreeDead entity)
+    public DeadTree(PredictionUnit p, InvTreeDeadEntity entity)
     {
         _pUnit = p;
         _tUnit = p.TreatmentUnit;

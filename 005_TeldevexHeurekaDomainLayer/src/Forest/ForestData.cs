@@ -18,7 +18,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
     /// Results per treatment unit (CS: Avdelning). Mean tree heights, species and structure.
     /// </summary>
     [TreatmentUnitResult(false, "Forest Data", IncludeInInitialState = true)]
-    [BaseLayer.Utilities.HelpPage("Forest_Data_Results", BaseLayer.Utilities.HelpPageType.ResultObject)]
+    [BaseLayer.Utilities.HelpPage("Forest_Data_Results", BaseLayer.Utilities.HelpPageType.Help)]
     public class ForestData : ICloneable
     {
         #region fields

@@ -9,6 +9,7 @@ using Teldevex.Heureka.BaseLayer;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 using Teldevex.Heureka.BaseLayer.Projects;
 using Teldevex.Heureka.BaseLayer.Services;
+using Teldevex.Heureka.DomainLayer.Forest.DB;
 
 namespace Teldevex.Heureka.DomainLayer.Forest
 {
@@ -56,6 +57,14 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         public IList<StandObjectData> GetStandObjects(DBInfo db, int standRegisterId)
         {
             return new ForestManager(db).GetStandObjects(standRegisterId);
+        }
+
+        /// <summary>
+        /// The stand registers of the database.
+        /// </summary>
+        public dsForest.StandRegisterDataTable GetStandRegisters(DBInfo db)
+        {
+            return new ForestManager(db).GetStandRegisters();
         }
     }
 }

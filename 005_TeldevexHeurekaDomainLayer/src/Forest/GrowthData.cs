@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using Teldevex.Heureka.BaseLayer;
+using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.TreatmentModel;
@@ -23,7 +24,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
     /// </summary>
     /// <since>4.0</since>
     [TreatmentUnitResult(true, "Growth", RequiresOtherResults=true)]
-    [HelpPage("Growth_Results", HelpPageType.Manual)]
+    [HelpPage("Growth_Results", HelpPageType.Help)]
     public class GrowthData : ICloneable
     {
         #region Private Fields

@@ -12,7 +12,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 	/// This class is used in a TreatmentUnitResult
 	/// </summary>
 	[TreatmentUnitResult(true,"Mortality", RequiresOtherResults = true)]
-	[HelpPage("Mortality_Results")]
+	[HelpPage("Mortality_Results", HelpPageType.Help)]
 	public class MortalityData : ICloneable
 	{
 	    private const string MortalityAllSpeciesCategory = "Mortality All Species";

@@ -32,7 +32,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
     /// <summary>
     /// Class that represents site data. Used by the forest object classes.
     /// </summary>
-    [Description("Site Data"), HelpPage("Site_Data", HelpPageType.SimplifiedManual)]
+    [Description("Site Data"), HelpPage("Site_Data", HelpPageType.Help)]
     public class SiteData
     {
         /// <summary>

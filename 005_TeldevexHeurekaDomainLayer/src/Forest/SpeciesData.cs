@@ -11,7 +11,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 	///     Data per species
 	/// </summary>
 	[TreatmentUnitResult (false, "Data per Species", IncludeInInitialState = true)]
-	[HelpPage ("Data_per_Species_Results", HelpPageType.url)]
+	[HelpPage ("Data_per_Species_Results", HelpPageType.Help)]
 	public class SpeciesData : System.ICloneable
 	{
 		private SpeciesCollection _basalArea;

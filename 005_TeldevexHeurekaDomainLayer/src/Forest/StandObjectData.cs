@@ -28,7 +28,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 	/// elsewhere.
 	/// </summary>
 	[Description("Stand Register Data")]
-	[HelpPage("Stand_Register_Data", HelpPageType.Application)]
+	[HelpPage("Stand_Register_Data", HelpPageType.Help)]
 	public class StandObjectData
 	{
 		/// <summary>

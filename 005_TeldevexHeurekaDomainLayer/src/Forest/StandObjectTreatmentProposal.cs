@@ -12,7 +12,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         /// Species, thinning form and intensity stay null when omitted; Performed always starts
         /// false.
         /// </summary>
-        public StandObjectTreatmentProposal(TreatmentType type, int year, SpeciesCode? species = null, ThinningFormType? thinningForm = null, double? thinningIntensity = null)
+        public StandObjectTreatmentProposal(TreatmentType type, double year, SpeciesCode? species = null, ThinningFormType? thinningForm = null, double? thinningIntensity = null)
         {
             TreatmentType = type;
             TreatmentYear = year;
@@ -28,7 +28,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             set;
         }
 
-        public int TreatmentYear
+        public double TreatmentYear
         {
             get;
             set;
@@ -57,6 +57,15 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             get;
             set;
         }
+
+        public SpecialSpecies? SpecialSpecies { get; set; }
+
+        /// <summary>
+        /// The thinning intensity, 0.35 when none is given, as for TreatmentProposal.
+        /// </summary>
+        public double IntensityOrDefault => ThinningIntensity ?? 0.35;
+
+        public object Clone() => MemberwiseClone();
         /// <summary>
         /// The text shows only kind and year, so two proposals differing in species or thinning
         /// print alike.

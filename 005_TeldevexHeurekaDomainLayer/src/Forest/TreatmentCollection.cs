@@ -912,7 +912,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             addTreatment(treatment, cHistoryOffset - period);
         }
 
-        public void Add(InvTreatmentHistory entity, SpeciesGroupCode dominantSpecies)
+        public void Add(InvTreatmentHistoryEntity entity, SpeciesGroupCode dominantSpecies)
         {
             // This source carries no extent or species, so intensity is always -1 and only
             // regenerations get a species, the dominant one.

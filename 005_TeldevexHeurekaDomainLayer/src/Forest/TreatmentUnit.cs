@@ -25,7 +25,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest {
     /// <summary>
     /// Represents a treatment unit in Heureka. One treatment unit maps to one simulation unit.
     /// </summary>
-    [HelpPage("TreatmentUnit_Results", HelpPageType.Result), Description("Treatment Unit")]
+    [HelpPage("TreatmentUnit_Results", HelpPageType.Help), Description("Treatment Unit")]
     public sealed class TreatmentUnit : ICloneable, IComparable<TreatmentUnit>, IEquatable<TreatmentUnit> {
         #region Member variables
 
@@ -582,7 +582,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest {
         /// The zero-based index of the forest domain in the forest domain template is saved to the database
         /// and used when this information is to be communicated to a server operating on a different forest domain template.
         /// </summary>
-        [Description("Number of forest domain. Number is given by position in forest domain template"), DisplayName("Forest Domain"), LookUpProperty("FORESTDOMAIN", "FORESTDOMAIN", "FORESTDOMAINNO", "FORESTDOMAINNAME")]
+        [Description("Number of forest domain. Number is given by position in forest domain template"), DisplayName("Forest Domain"), ForestDomainLookUp]
         public int ForestDomainNo {
             get {
                 return _forestDomain != null ? _forestDomain.DomainNo : -1;
@@ -1097,8 +1097,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest {
                 return;
             }
 
-            dsForest.StandRegisterColumnAliasRow row = _forestManager.GetStandRegisterColumnAlias(this);
-            this.StandRegisterColumnAlias = new StandRegisterColumnAlias(row);
+            this.StandRegisterColumnAlias = StandRegisterColumnAlias.CreateFromDbInfo(_forestManager.Database, TreatmentUnitGuid);
         }
 
         /// <summary>

@@ -6,7 +6,7 @@ using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
 using System.Drawing.Design;
 namespace Teldevex.Heureka.DomainLayer.Forest.SpeciesClass
 {
-    [ControlTable(DefaultCategoryOnly = true, Category = ControlCategoryType.Default, AddAutomatically = true, UserEditable = false)]
+    [ControlTable(DefaultCategoryOnly = true, Category = ControlCategoryType.ControlCategory, AddAutomatically = true, UserEditable = false)]
     [Description("Species Classes")]
     public class SpeciesClassControlTable : ControlTable, ICloneable
     {

@@ -11,7 +11,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
 {
     using Properties;
     using ProjectHandling;
-    using ConfigurationHandling;
+    using BaseLayer.ConfigurationHandling;
     using BaseLayer.HeurekaForms;
     using CategoryConfigs;
     using Diagram.UI;

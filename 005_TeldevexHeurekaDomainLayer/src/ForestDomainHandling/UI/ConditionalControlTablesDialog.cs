@@ -20,6 +20,7 @@ using Teldevex.Heureka.DomainLayer.Properties;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
 using Teldevex.Heureka.BaseLayer.Projects;
+using TabPage = System.Windows.Forms.TabPage;
 
 namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
 {

@@ -108,36 +108,30 @@ partial class AreaCreatorControl
     /// <summary>
     /// Container for controls
     /// </summary>
-    [ExcludeFromCodeCoverage]
     private Button cancelButton;
 
     /// <summary>
     /// Container for controls
     /// </summary>
-    [ExcludeFromCodeCoverage]
     private Button okButton;
 
     /// <summary>
     /// Container for controls
     /// </summary>
-    [ExcludeFromCodeCoverage]
     private Label label12;
 
     /// <summary>
     /// Container for controls
     /// </summary>
-    [ExcludeFromCodeCoverage]
     private TextBox descriptionTextBox;
 
     /// <summary>
     /// Container for controls
     /// </summary>
-    [ExcludeFromCodeCoverage]
     private ComboBox samplingTypeComboBox;
 
     /// <summary>
     /// Container for controls
     /// </summary>
-    [ExcludeFromCodeCoverage]
     private Label label5;
 }

@@ -102,16 +102,10 @@ partial class CopyAreaDialog
 
     #endregion
 
-    [ExcludeFromCodeCoverage]
     private Button _okButton;
-    [ExcludeFromCodeCoverage]
     private Button _cancelButton;
-    [ExcludeFromCodeCoverage]
     private ComboBox _areaComboBox;
-    [ExcludeFromCodeCoverage]
     private Label label1;
-    [ExcludeFromCodeCoverage]
     private TextBox _nameTextBox;
-    [ExcludeFromCodeCoverage]
     private Label label2;
 }

@@ -81,12 +81,8 @@ partial class CopyPlotDialog
 
     #endregion
 
-    [ExcludeFromCodeCoverage]
     private System.Windows.Forms.Button _okButton;
-    [ExcludeFromCodeCoverage]
     private System.Windows.Forms.Button _cancelButton;
-    [ExcludeFromCodeCoverage]
     private System.Windows.Forms.Label label1;
-    [ExcludeFromCodeCoverage]
     private System.Windows.Forms.TextBox _nameTextBox;
 }
