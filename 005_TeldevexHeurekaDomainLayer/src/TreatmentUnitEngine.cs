@@ -185,7 +185,7 @@ namespace Teldevex.Heureka.DomainLayer
                     importedFromStandRegister && ProgramBase.IsRegionalApplication() &&
                     predictionUnit.TreatmentUnit.SiteData.MaturityClass == MaturityClassRISType.A1_BareForestland;
 
-                if (predictionUnit.SiteData.MaturityClass <= MaturityClassRISType.D2_ExistingForest)
+                if (predictionUnit.SiteData.MaturityClass <= MaturityClassRISType.D2_FinalFellingAllowed)
                 {
                     if (!isRegenerationImportedTaxUnit)
                     {
@@ -373,14 +373,14 @@ namespace Teldevex.Heureka.DomainLayer
             {
                 // The first regeneration or felling of that period decides. A missing details
                 // record stops the search and leaves the specification unchanged.
-                if ((t.TreatmentType & (TreatmentType.Regeneration | TreatmentType.FinalFelling)) > 0)
+                if ((t.TreatmentType & (TreatmentCollection.Regeneration | TreatmentType.FinalFelling)) > 0)
                 {
                     if (t.RegenerationDetails == null)
                     {
                         // planting without details, pointless!
                         break;
                     }
-                    var speciesToPlant = t.RegenerationDetails.SpeciesGroup != SpeciesGroupCode.None
+                    var speciesToPlant = t.RegenerationDetails.SpeciesGroup != SpeciesGroupCode.Unknown
                         ? t.RegenerationDetails.SpeciesGroup
                         : specification.SpeciesToPlant;
                     var noOfPlants = t.RegenerationDetails.NumberOfSaplings > 0
@@ -464,7 +464,7 @@ namespace Teldevex.Heureka.DomainLayer
             {
                 TreatmentType soilPreparationTreatmentType =
                     specification.SoilPreparationMethod == SoilPreparationTreatmentCode.ControlledBurning
-                        ? TreatmentType.ControlledBurning
+                        ? TreatmentType.Burning
                         : TreatmentType.SoilPreparation;
                 Treatment soilPreparationTreatment = new Treatment(soilPreparationTreatmentType);
                 soilPreparationTreatment.TreatedArea = treatedArea;
@@ -550,7 +550,7 @@ namespace Teldevex.Heureka.DomainLayer
                 TreatmentModelControlTable table = (TreatmentModelControlTable)
                     _controlCategory.GetControlTable(typeof(TreatmentModelControlTable), true);
 
-                if (table.RemoveExistingOverstorey != RemoveExistingType.None)
+                if (table.RemoveExistingOverstorey != RemoveExistingOverstoreyStrategy.Leave)
                 {
                     OverstoreyRemover.ConfigureRemoval(tu, table);
                 }
@@ -620,8 +620,8 @@ namespace Teldevex.Heureka.DomainLayer
             }
 
             var proposals = tu.TreatmentProposals[TreatmentProposalSource];
-            var proposal = proposals.FirstOrDefault(x => (x.TreatmentType & (TreatmentType.Regeneration | TreatmentType.FinalFelling)) > 0 && x.TreatmentYear < Double.Epsilon) ;
-            var soilPreparationProposal = proposals.FirstOrDefault(x => (x.TreatmentType & (TreatmentType.SoilPreparation | TreatmentType.ControlledBurning)) > 0 && x.TreatmentYear < Double.Epsilon);
+            var proposal = proposals.FirstOrDefault(x => (x.TreatmentType & (TreatmentCollection.Regeneration | TreatmentType.FinalFelling)) > 0 && x.TreatmentYear < Double.Epsilon) ;
+            var soilPreparationProposal = proposals.FirstOrDefault(x => (x.TreatmentType & TreatmentCollection.SoilPreparation) > 0 && x.TreatmentYear < Double.Epsilon);
 
             var spec = TreatmentProposalManager.CreateRegenerationSpecification(tu, proposal, soilPreparationProposal, _trmtModelConfig,
                 specification);
@@ -677,7 +677,7 @@ namespace Teldevex.Heureka.DomainLayer
             // Bare maturity classes count as bare below 500 stems per hectare, or always for tax
             // imports. Any plot below 10 stems per hectare is bare regardless of class.
             if (p.SiteData.MaturityClass >= MaturityClassRISType.A1_BareForestland &&
-                p.SiteData.MaturityClass <= MaturityClassRISType.A4_BareForestlandHighStump)
+                p.SiteData.MaturityClass <= MaturityClassRISType.A2_ThicketForest)
             {
                 if (p.TreatmentUnit.OwningArea != null && p.TreatmentUnit.OwningArea.ImportSource == ImportSourceType.TAX)
                 {
@@ -704,7 +704,7 @@ namespace Teldevex.Heureka.DomainLayer
         {
             foreach (PredictionUnit p in tu.PredictionUnits)
             {
-                if (p.SiteData.MaturityClass == MaturityClassRISType.Missing)
+                if (p.SiteData.MaturityClass == MaturityClassRISType.Unknown)
                 {
                     double tMean = p.Trees.Before.MeanAgeTotalExclOverstorey;
                     double nTrees = p.Trees.Before.NoOfSaplings; // N_tree;
@@ -716,21 +716,21 @@ namespace Teldevex.Heureka.DomainLayer
                     {
                         p.SiteData.MaturityClass = (nTrees < 500 | proposalExists)
                             ? MaturityClassRISType.A1_BareForestland
-                            : MaturityClassRISType.A3_BareForestlandRegeneration;
+                            : MaturityClassRISType.B1_Plantation;
                     }
                     else if (tMean < 40 && nTrees >= 500)
                     {
                         p.SiteData.MaturityClass = (hTree < 1.3)
-                            ? MaturityClassRISType.C1_RegenerationForest
-                            : MaturityClassRISType.C2_NewForest;
+                            ? MaturityClassRISType.B2_YoungStand
+                            : MaturityClassRISType.B3_YoungStand;
                     }
                     else
                     {
                         p.SiteData.MaturityClass =
                             (tMean <
                              MinimumFinalFellingAge.GetBaseMinimumFinalFellingAge(tu))
-                                ? MaturityClassRISType.D1_YoungForest
-                                : MaturityClassRISType.D2_ExistingForest;
+                                ? MaturityClassRISType.D1_FinalFellingAgeNotReached
+                                : MaturityClassRISType.D2_FinalFellingAllowed;
                     }
                 }
             }
@@ -756,10 +756,10 @@ namespace Teldevex.Heureka.DomainLayer
             var proposals = tu.TreatmentProposals[TreatmentProposalSource];
 
             var regenerationExists = proposals.Any(y =>
-                (y.TreatmentType & (TreatmentType.Regeneration | TreatmentType.FinalFelling)) > 0 &&
+                (y.TreatmentType & (TreatmentCollection.Regeneration | TreatmentType.FinalFelling)) > 0 &&
                 y.TreatmentYear == 0);
             var soilPreparationExists = proposals.Any(y =>
-                (y.TreatmentType & (TreatmentType.SoilPreparation | TreatmentType.CutAndButtonHarvest)) > 0 && 
+                (y.TreatmentType & TreatmentCollection.SoilPreparation) > 0 && 
                 y.TreatmentYear == 0);
 
             // A regeneration proposal in year 0 counts only when no soil preparation or cut
@@ -1936,7 +1936,7 @@ namespace Teldevex.Heureka.DomainLayer
                     if (newPlotTypes[i].HasFlag(PlotTypes.Trees))
                     {
                         if (predictionUnit.Before.PlotType.HasFlag(PlotTypes.Saplings) ||
-                            predictionUnit.Before.PlotType == PlotTypes.None)
+                            predictionUnit.Before.PlotType == PlotTypes.Unknown)
                         {
                             predictionUnit.Before.PlotType = PlotTypes.Trees;
                             predictionUnit.After.PlotType = PlotTypes.Trees;
@@ -2174,7 +2174,7 @@ namespace Teldevex.Heureka.DomainLayer
 
         private ICleaningSimulator createCleaningSimulator(TreatmentModelControlTable configuration)
         {
-            if (configuration.CleaningModelType == CleaningModelType.Hugin)
+            if (configuration.CleaningModelType == CleaningModelType.HuginCleaning)
             {
                 return new HuginCleaningSimulator(configuration.DeterministicCleaning);
             }

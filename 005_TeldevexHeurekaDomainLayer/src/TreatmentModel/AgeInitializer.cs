@@ -1,9 +1,9 @@
-using Teldevex.Galrivik.DomainLayer.CommonForestModels;
-using Teldevex.Galrivik.DomainLayer.Forest;
-using Teldevex.Galrivik.DomainLayer.ProductionModel;
+using Teldevex.Heureka.DomainLayer.CommonForestModels;
+using Teldevex.Heureka.DomainLayer.Forest;
+using Teldevex.Heureka.DomainLayer.ProductionModel;
 using System;
 
-namespace Teldevex.Galrivik.DomainLayer.TreatmentModel
+namespace Teldevex.Heureka.DomainLayer.TreatmentModel
 {
     /// <summary>
     /// Sets initial tree and plot ages using the supplied production model.
@@ -30,7 +30,7 @@ namespace Teldevex.Galrivik.DomainLayer.TreatmentModel
                 AssignAge(p);
             }
             // Unit-level initial age is updated only after all its plots have been aged.
-            treatmentUnit.SiteData.UpdateInitialAgeTotalOnTreatmentUnit(treatmentUnit);
+            treatmentUnit.SiteData.UpdateInitialAgeTotalOnTreatmentUnit(treatmentUnit, _production.AgeToBreastHeightFunction);
         }
         public void AssignAge(PredictionUnit p)
         {
@@ -47,7 +47,7 @@ namespace Teldevex.Galrivik.DomainLayer.TreatmentModel
             {
                 // Calibration applies only to regeneration plots and only when the production
                 // model enables it.
-                if ((p.Before.PlotType & PlotType.RegenerationPlot) > 0)
+                if (p.Before.PlotType.HasFlag(PlotTypes.Saplings))
                     AgeCalibration.CalibrateTreeAges(p, p.Trees.TreesAndIngrownTrees);
              }
         }
