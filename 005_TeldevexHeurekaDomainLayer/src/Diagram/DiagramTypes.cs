@@ -2,15 +2,10 @@ using System;
 using System.Collections.Generic;
 using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.BaseLayer.PluginHandling;
-using Teldevex.Heureka.BaseLayer.Property;
 using Teldevex.Heureka.BaseLayer.DbHandling;
-using Teldevex.Heureka.BaseLayer.GenericComponents;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.Diagram.DB;
-using Teldevex.Heureka.DomainLayer.Workspace;
-using Teldevex.Heureka.DomainLayer.GenericComponents;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.ReportHandling;
 

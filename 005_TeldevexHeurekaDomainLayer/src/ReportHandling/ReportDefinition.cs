@@ -4,7 +4,6 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Soap;
 using System.Linq;
 using Teldevex.Heureka.BaseLayer.SerializationManagement;
-using Teldevex.Heureka.BaseLayer.ExceptionHandling;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.DomainLayer.ResultHandling;
 using System.IO;

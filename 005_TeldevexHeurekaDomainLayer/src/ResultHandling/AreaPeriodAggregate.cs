@@ -111,7 +111,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
             return alias;
         }
 
-        public override List<object> GetValuePerPeriod(IEnumerable<(ResultEntity TreatmentUnit, float proportion)> data, bool includeProportion, out IList<double> years)
+        public override List<object> GetValuePerPeriod(IEnumerable<(ResultEntity result, float proportion)> data, bool includeProportion, out IList<double> years)
         {
             years = new List<double>();
             var retVal = new List<object>();

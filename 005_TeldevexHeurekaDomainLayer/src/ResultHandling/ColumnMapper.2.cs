@@ -5,28 +5,6 @@ using Teldevex.Heureka.DomainLayer.Forest;
 
 namespace Teldevex.Heureka.DomainLayer.ResultHandling
 {
-    public abstract class ColumnMapper
-    {
-        public abstract void SetParameter(DataRow r, object value);
-        public abstract void SetParameter(ResultData r, object value);
-        public abstract void CreateColumns(DataTable t);
-
-        protected object ConvertDoubleToSingleForDb(double value)
-        {
-            bool canConvert = false;
-            // Overflowing doubles become infinity here and NaN stays NaN; both fail this range
-            // test, so such values are stored as null.
-            var v = Convert.ToSingle(value);
-            if (v >= Single.MinValue && v <= Single.MaxValue)
-                canConvert = true;
-            
-            if (!canConvert)
-                return DBNull.Value;
-            else
-                return v;
-        }
-    }
-
     /// <summary>
     /// Writes one Single column per mapped species group, in species-code order, with unmapped
     /// groups getting no column.
@@ -56,6 +34,15 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
         public override void SetParameter(ResultData r, object speciesCollection)
         {
             AddFromCollection((i, x) => r[_columnIndex + i] = x, speciesCollection);
+        }
+
+        public override void SetParameter(object table, object value, string name = null)
+        {
+            // Each mapped species slot is written to the entity property of its column name.
+            var s = value as SpeciesCollection;
+            for (int i = 0; i < _map.Length; i++)
+                if (_map[i] != null)
+                    SetEntityProperty(table, _map[i], s == null ? null : ConvertDoubleToSingle(s[i]));
         }
 
         public override void CreateColumns(DataTable t)
@@ -131,6 +118,11 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
         public override void SetParameter(ResultData r, object value)
         {
             AddFromValue(x => r[_columnIndex] = x, value);
+        }
+
+        public override void SetParameter(object table, object value, string name = null)
+        {
+            SetEntityProperty(table, name ?? _columnName, value is double d ? ConvertDoubleToSingle(d) : value);
         }
 
         public override void CreateColumns(DataTable t)

@@ -4,7 +4,6 @@
  * storage. These helpers return no value (DBNull or null) when the value does not fit.
  */
 using System;
-using Teldevex.Heureka.BaseLayer.ComponentModel.Converters;
 using Teldevex.Heureka.DomainLayer.Forest;
 
 namespace Teldevex.Heureka.DomainLayer.ResultHandling
@@ -49,6 +48,25 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
                 return null;
 
             return valueFloat;
+        }
+
+        /// <summary>
+        /// Writes a value to the entity property that stores the column: the property of the
+        /// column's name, else the one whose name is the column's without underscores
+        /// (Volume_Pine_Before in VolumePineBefore). A column the entity does not store is passed
+        /// over.
+        /// </summary>
+        protected static void SetEntityProperty(object entity, string columnName, object value)
+        {
+            var type = entity.GetType();
+            var property = type.GetProperty(columnName) ??
+                type.GetProperties().FirstOrDefault(p => string.Equals(p.Name, columnName.Replace("_", ""), StringComparison.OrdinalIgnoreCase));
+            if (property == null)
+                return;
+            var target = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+            if (value != null && !target.IsInstanceOfType(value))
+                value = target.IsEnum ? Enum.ToObject(target, value) : Convert.ChangeType(value, target);
+            property.SetValue(entity, value);
         }
     }
 

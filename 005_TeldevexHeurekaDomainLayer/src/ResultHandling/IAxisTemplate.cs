@@ -1,7 +1,6 @@
-using System.Data;
+using System.Linq.Expressions;
+using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 
-using Teldevex.Heureka.DomainLayer.Common;
-using Teldevex.Heureka.BaseLayer.Localization;
 
 using System.ComponentModel;
 using System.ComponentModel.Design;
@@ -11,7 +10,7 @@ using System.Reflection;
 namespace Teldevex.Heureka.DomainLayer.ResultHandling
 {
   /// <summary>
-  /// One axis of a result chart; GetValue pulls this axis's value from a result row.
+  /// One axis of a result chart; GetValue pulls this axis's value from a treatment unit.
   /// </summary>
   public interface IAxisTemplate
   {
@@ -23,8 +22,8 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
     [Localizable(true)]
     string Name { get; }
 
-    object GetValue(DataRow row);
-    PropertyInfo[] Properties { get; }
+    object GetValue(TreatmentUnitEntity treatmentUnit);
+    Expression<Func<TreatmentUnitEntity, object>>[] Properties { get; }
 
     [Localizable(true)]
     string AxisLabel { get; }

@@ -3,7 +3,6 @@ using System.Data.SqlTypes;
 using Teldevex.Heureka.DomainLayer.ForestDomainHandling;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.BaseLayer.HeurekaMath;
-using Teldevex.Heureka.DomainLayer.Common;
 
 namespace Teldevex.Heureka.DomainLayer.ResultHandling
 {

@@ -5,8 +5,6 @@ using System.Data.SqlClient;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 using Teldevex.Heureka.BaseLayer.Projects;
 using Teldevex.Heureka.BaseLayer;
-using Teldevex.Heureka.DomainLayer.Common;
-using Teldevex.Heureka.BaseLayer.Localization;
 using Teldevex.Heureka.DomainLayer.MonteCarlo;
 
 namespace Teldevex.Heureka.DomainLayer.ResultHandling

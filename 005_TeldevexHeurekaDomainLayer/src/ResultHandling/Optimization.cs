@@ -5,9 +5,9 @@ using Teldevex.Heureka.DomainLayer.Forest;
 using System.ComponentModel;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
-using Teldevex.Heureka.DomainLayer.Common;
 using Teldevex.Heureka.BaseLayer.Projects;
 using Teldevex.Heureka.DomainLayer.MonteCarlo;
+using Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling;
 
 namespace Teldevex.Heureka.DomainLayer.ResultHandling
 {
@@ -38,7 +38,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
     /// <summary>
     /// Nullable values stay null until the solver run has filled them in.
     /// </summary>
-    ProblemType? ProblemType { get; }
+    int? ProblemType { get; }
     int? NumberOfConstraints { get; }
     int? NumberOfVariables { get; }
     string OptimizationStatus { get; }

@@ -7,7 +7,6 @@
 using Microsoft.EntityFrameworkCore;
 using Teldevex.Heureka.BaseLayer.Database.ResultDb;
 using Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
-using Teldevex.Heureka.DomainLayer.CommonDomainModels;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
 using System.Collections.Concurrent;

@@ -13,9 +13,6 @@ using Teldevex.Heureka.BaseLayer.Database.BulkOperations;
 using Teldevex.Heureka.BaseLayer.Database.ResultDb;
 using Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
-using Teldevex.Heureka.DomainLayer.ForestData;
-using Teldevex.Heureka.DomainLayer.Simulator;
-using Teldevex.Heureka.DomainLayer.StaticData;
 using System.Diagnostics;
 using System.Reflection;
 

@@ -16,7 +16,6 @@ using System.Linq;
 using System.Reflection;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
-using Teldevex.Heureka.DomainLayer.SchematicForestModels;
 using Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 using Teldevex.Heureka.BaseLayer.Utilities;
@@ -24,11 +23,7 @@ using System.Globalization;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 using Teldevex.Heureka.DomainLayer.HabitatModel;
 using Teldevex.Heureka.BaseLayer.Reflection;
-using Teldevex.Heureka.DomainLayer.MoistureFunction;
-using Teldevex.Heureka.DomainLayer.SchematicForestModels.PritaNex2015;
 using System.Text;
-using Teldevex.Heureka.BaseLayer.DIInversion;
-using Teldevex.Heureka.DomainLayer.Simulation;
 
 namespace Teldevex.Heureka.DomainLayer.ResultHandling
 {
@@ -71,7 +66,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
 
 	
 
-    public abstract class ResultReader
+    public abstract partial class ResultReader
     {
         private bool _useDisplayNames = false;
         private bool _useShortDisplayNames = false;

@@ -161,7 +161,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
             return result;
         }
 
-        public override List<object> GetValuePerPeriod(IEnumerable<(ResultEntity row, float proportion)> data, bool includeProportion, out IList<double> years)
+        public override List<object> GetValuePerPeriod(IEnumerable<(ResultEntity result, float proportion)> data, bool includeProportion, out IList<double> years)
         {
             years = new List<double>();
             var values = new List<object>();

@@ -1,9 +1,6 @@
 using System;
 using System.ComponentModel;
-using Teldevex.Heureka.DomainLayer.Common;
-using Teldevex.Heureka.DomainLayer.Economy;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.BaseLayer.Localization;
 
 namespace Teldevex.Heureka.DomainLayer.ResultHandling
 {

@@ -9,7 +9,7 @@ using Teldevex.Heureka.BaseLayer.CommandHandling;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.DomainLayer.CarbonAndNitrogen;
-using Teldevex.Heureka.DomainLayer.CarbonAndNitrogen.SoilModelControlTable;
+using static Teldevex.Heureka.DomainLayer.CarbonAndNitrogen.SoilModelControlTable;
 
 namespace Teldevex.Heureka.DomainLayer.ValueModel
 {

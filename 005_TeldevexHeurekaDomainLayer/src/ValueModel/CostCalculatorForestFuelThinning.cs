@@ -2,7 +2,6 @@ using System;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.SimulatorModel;
 using Teldevex.Heureka.DomainLayer.TreatmentModel;
 using System.Collections.Generic;
 using System.Linq;

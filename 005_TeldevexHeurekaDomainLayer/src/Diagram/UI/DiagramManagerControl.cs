@@ -9,7 +9,6 @@
  */
 using System.ComponentModel;
 using System.Data;
-using Teldevex.Heureka.BaseLayer.Data;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
 using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.DomainLayer.Diagram.UI;

@@ -9,18 +9,13 @@
  */
 using System.Data;
 using Microsoft.EntityFrameworkCore;
-using Teldevex.Heureka.BaseLayer.Database.ForestDb.Extensions;
 using Teldevex.Heureka.BaseLayer.Database.ResultDb;
 using Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
 using Teldevex.Heureka.BaseLayer.HeurekaMath;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
-using Teldevex.Heureka.DomainLayer.Export.Common;
-using Teldevex.Heureka.DomainLayer.Export.Project.Views;
-using Teldevex.Heureka.DomainLayer.Export.Project.Views.ResultModels;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.ForestDomainHandling;
 using Teldevex.Heureka.DomainLayer.Persistence.EntityMappings;
-using Teldevex.Heureka.DomainLayer.ResultInternalModels;
 
 namespace Teldevex.Heureka.DomainLayer.ResultHandling.ConditionEvaluation;
 

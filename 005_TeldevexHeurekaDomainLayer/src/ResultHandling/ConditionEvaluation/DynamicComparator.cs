@@ -8,7 +8,6 @@
 using System.Collections;
 using System.Linq.Expressions;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.Export.Project.Views.ResultModels;
 
 namespace Teldevex.Heureka.DomainLayer.ResultHandling.ConditionEvaluation;
 

@@ -18,9 +18,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices.ComTypes;
-using Teldevex.Heureka.BaseLayer.Database.SchemaHandling;
 using Teldevex.Heureka.BaseLayer.Database.ConnectionValidation;
-using Teldevex.Heureka.BaseLayer.Database.Materialization;
 
 
 namespace Teldevex.Heureka.DomainLayer.ResultHandling.InitialStateHandling;

@@ -27,7 +27,6 @@ using Teldevex.Heureka.BaseLayer.Database.ForestDb;
 using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
-using Teldevex.Heureka.DomainLayer.DependentGridDropDownHandling;
 using Teldevex.Heureka.BaseLayer.AppSettings;
 using Teldevex.Heureka.DomainLayer.AppSettings;
 using Teldevex.Heureka.DomainLayer.ForestDomainHandling;

@@ -22,7 +22,7 @@ using System.ComponentModel;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.Forest.TreeCollection;
+using static Teldevex.Heureka.DomainLayer.Forest.TreeCollection;
 using Teldevex.Heureka.DomainLayer.Statistics;
 using Teldevex.Heureka.BaseLayer.Database.Common;
 using Teldevex.Heureka.DomainLayer.Persistence.EntityMappings;

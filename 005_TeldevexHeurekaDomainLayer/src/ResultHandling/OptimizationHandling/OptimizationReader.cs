@@ -20,14 +20,10 @@ using System.Data;
 using DbResult = Teldevex.Heureka.BaseLayer.Database.ResultDb.Models.ResultEntity;
 using System.Linq.Expressions;
 using Microsoft.EntityFrameworkCore;
-using Teldevex.Heureka.BaseLayer.Config.Attributes;
 using Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling;
-using Teldevex.Heureka.BaseLayer.Utilities.Extensions.LinqExtensions;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.ResultHandling.ConditionEvaluation;
 using Teldevex.Heureka.DomainLayer.Persistence.EntityExtensions;
-using Teldevex.Heureka.BaseLayer.Database.ResultDb.Models.Common;
-using Teldevex.Heureka.DomainLayer.ResultHandling.PropertyMetadata;
 
 namespace Teldevex.Heureka.DomainLayer.ResultHandling.OptimizationHandling;
 
@@ -78,7 +74,7 @@ public class OptimizationReader : SimulationReader
     /// Adds a Proportion column to the base columns; it is null for results that have no
     /// optimization row.
     /// </summary>
-    protected override IEnumerable<(string name, Func<ResultAndOptimizationResult, int, object> accessor)> GetSingleTableColumns() =>
+    protected override IEnumerable<(string, Func<ResultAndOptimizationResult, int, object>)> GetSingleTableColumns() =>
         base.GetSingleTableColumns().Append(("Proportion", (ResultAndOptimizationResult result, int _) => (object)result.OptimizationResult?.Proportion!));
 
     [DefaultValue(true)]

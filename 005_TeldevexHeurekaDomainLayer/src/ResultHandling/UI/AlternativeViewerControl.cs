@@ -24,7 +24,7 @@ using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.Forest.ResultCollection;
+using static Teldevex.Heureka.DomainLayer.Forest.ResultCollection;
 using Teldevex.Heureka.DomainLayer.ResultHandling.InitialStateHandling;
 using Teldevex.Heureka.DomainLayer.ResultHandling.OptimizationHandling;
 using Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling;

@@ -18,7 +18,6 @@ using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.ForestDomainHandling;
 using Teldevex.Heureka.DomainLayer.Forest.UI;
-using Teldevex.Heureka.DomainLayer.Forest.UI.ResultHandling;
 using Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling;
 using System;
 using System.Collections.Generic;

@@ -8,7 +8,6 @@
  * are set only when the control first loads.
  */
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
-using Teldevex.Heureka.DomainLayer.Constraints;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.Properties;
 using Teldevex.Heureka.DomainLayer.TreatmentModel;

@@ -7,9 +7,6 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using Teldevex.Heureka.BaseLayer.Database.ResultDb.Base;
-using Teldevex.Heureka.BaseLayer.Database.ResultDb.Query;
-using Teldevex.Heureka.BaseLayer.Database.ResultDb.UIQuery;
 using Teldevex.Heureka.DomainLayer.CommonForestModels.UI;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.Forest.UI;

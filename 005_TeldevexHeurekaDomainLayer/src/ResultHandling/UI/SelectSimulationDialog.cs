@@ -15,23 +15,12 @@ using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
-using Teldevex.Heureka.BaseLayer.Database.ResultDb.Dao.Interfaces;
-using Teldevex.Heureka.BaseLayer.Database.ResultDb.Dto;
-using Teldevex.Heureka.BaseLayer.Database.ResultDb.EntityFramework;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
-using Teldevex.Heureka.BaseLayer.Localization;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
-using Teldevex.Heureka.DomainLayer.DataHandling;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.ForestDtos;
-using Teldevex.Heureka.DomainLayer.InvestmentProgram.Interface;
-using Teldevex.Heureka.DomainLayer.ResultHandling.InformationItems;
 using Teldevex.Heureka.DomainLayer.ResultHandling.OptimizationHandling;
 using Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling;
-using Teldevex.Heureka.DomainLayer.ResultHandling.StatisticHandling;
-using Teldevex.Heureka.DomainLayer.Services;
 using Teldevex.Heureka.DomainLayer.Settings;
-using Teldevex.Heureka.DomainLayer.TreatmentProgram;
 using Teldevex.Heureka.DomainLayer.Properties;
 
 namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI

@@ -16,18 +16,12 @@ using System.Reflection;
 using System.Windows.Forms;
 using Teldevex.Heureka.BaseLayer;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
-using Teldevex.Heureka.BaseLayer.Localization;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.Forest.UI;
 using Teldevex.Heureka.DomainLayer.Properties;
-using Teldevex.Heureka.DomainLayer.ResultHandling.InformationItems;
 using Teldevex.Heureka.DomainLayer.ResultHandling.OptimizationHandling;
-using Teldevex.Heureka.DomainLayer.ResultHandling.Output;
 using Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling;
-using Teldevex.Heureka.DomainLayer.ResultHandling.StatisticHandling;
-using Teldevex.Heureka.DomainLayer.Services;
 using Teldevex.Heureka.DomainLayer.Settings;
-using Teldevex.Heureka.DomainLayer.TreatmentProgram;
 
 namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
 {

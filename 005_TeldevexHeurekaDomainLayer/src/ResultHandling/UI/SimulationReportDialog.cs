@@ -20,8 +20,6 @@ using Crownwood.DotNetMagic.Common;
 using Teldevex.Heureka.BaseLayer;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
-using Teldevex.Heureka.BaseLayer.i18n;
-using Teldevex.Heureka.BaseLayer.Library;
 namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
 {
     public class SimulationReportDialog : HeurekaForm
