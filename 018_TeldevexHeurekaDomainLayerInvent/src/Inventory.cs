@@ -14,6 +14,7 @@ using Teldevex.Heureka.DomainLayer.Inventory;
 using System.ComponentModel;
 using Teldevex.Heureka.DomainLayer.Inventory.Functions;
 using Teldevex.Heureka.DomainLayer.Inventory.Models;
+using Teldevex.Heureka.DomainLayer.Inventory.DbHandlingMobile;
 
 namespace Teldevex.Heureka.DomainLayer.Inventory
 {
@@ -76,8 +77,9 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
             {
                 row.StratificationGUID = sampleDesign.Guid;
             }
-            // A new inventory starts in the Empty state.
-            row.StateId = (int)InventoryState.Empty;
+            // A new inventory starts under construction: its plots are set up next. (Empty is
+            // what the start page shows when no inventory is selected.)
+            row.StateId = (int)InventoryState.UnderConstruction;
 
             invDataSet.Inventory.AddInventoryRow(row);
 
@@ -685,6 +687,41 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
         }
 
         public bool InventFilled { get; set; }
+
+        /// <summary>
+        /// The columns of one field data table of the mobile inventory database, as the
+        /// inventory's template lists them, in column order.
+        /// </summary>
+        public IList<DBSqlCeColumn> TemplateTable(InventoryTableType table)
+        {
+            List<DBSqlCeColumn> columns = new List<DBSqlCeColumn>();
+            foreach (InventoryDataSet.InventoryTemplateRow row in _dataSet.InventoryTemplate.Select("TableName = '" + table + "'", "ColumnOrder"))
+            {
+                columns.Add(new DBSqlCeColumn
+                {
+                    TableName = row.TableName,
+                    ColumnName = row.ColumnName,
+                    DataType = (SqlCeDataType)row.DataType,
+                    DataLength = row.IsDataLengthNull() ? 0 : row.DataLength,
+                    NumberOfDecimals = row.IsNumberOfDecimalsNull() ? 0 : row.NumberOfDecimals,
+                    AllowNull = row.AllowNull,
+                    DefaultValue = row.IsDefaultValueNull() ? null : row.DefaultValue,
+                    Description = row.IsDescriptionNull() ? null : row.Description,
+                    DescriptionSwe = row.IsDescriptionSweNull() ? null : row.DescriptionSwe,
+                    DescShort = row.IsDescShortNull() ? null : row.DescShort,
+                    DescShortSwe = row.IsDescShortSweNull() ? null : row.DescShortSwe,
+                    ValidValues = row.IsValidValuesNull() ? null : row.ValidValues,
+                    ValidValuesDesc = row.IsValidValuesDescNull() ? null : row.ValidValuesDesc,
+                    ValidValuesDescSwe = row.IsValidValuesDescSweNull() ? null : row.ValidValuesDescSwe,
+                    Mandatory = row.Mandatory,
+                    Visible = row.Visible,
+                    IsEditable = row.IsEditable,
+                    IsRemovable = row.IsRemovable,
+                    IsSelected = row.IsSelected
+                });
+            }
+            return columns;
+        }
 
         internal void FillInventoryData()
         {

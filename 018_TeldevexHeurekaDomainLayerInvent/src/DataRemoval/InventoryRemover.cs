@@ -4,7 +4,6 @@ using System.ComponentModel;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 using Teldevex.Heureka.BaseLayer.EnvironmentHandling;
-using Teldevex.Heureka.DomainLayer.Forest.DB.dsForestTableAdapters;
 using System.Linq;
 using Teldevex.Heureka.DomainLayer.Forest.DB;
 using System.Data;
