@@ -48,7 +48,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS2
     /// <summary>
     /// A map control that can show vector layers.
     /// </summary>
-    public partial class HeurekaMap : Map, IMapComponent
+    public partial class HeurekaMap : DotSpatial.Controls.Map, IMapComponent
     {
         /// <summary>
         /// Guards _cancelPolygonLoad, which the background loop replaces each pass while

@@ -2,6 +2,7 @@
 
 using System;
 using System.Drawing;
+using DotSpatial.Data;
 using DotSpatial.Projections;
 
 #endregion
@@ -45,6 +46,8 @@ public static class GISHelpers
 
         return proj1.ToProj4String() == proj2.ToProj4String();
     }
+
+    public static bool IsSameProjection(IFeatureSet featureSet, ProjectionInfo projection) => IsSameProjection(featureSet.Projection, projection);
 
     /// <summary>
     /// Gives a projection read from a file without authority the EPSG code and name of the known

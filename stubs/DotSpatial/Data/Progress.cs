@@ -11,6 +11,15 @@ namespace DotSpatial.Data
     {
         bool Cancel { get; }
     }
+
+    /// <summary>The older keyed form of a progress report; the key names the task and is not shown.</summary>
+    public static class ProgressHandlerExtensions
+    {
+        public static void Progress(this IProgressHandler handler, string key, int percent, string message)
+        {
+            handler.Progress(percent, message);
+        }
+    }
 }
 
 namespace DotSpatial.Data

@@ -46,25 +46,53 @@ namespace DotSpatial.Data
             return fs;
         }
 
+        // NetTopologySuite.IO.Esri 1.2.0 loses dBASE records when two shapefiles are written at
+        // once (its record buffers are shared), so writes take turns.
+        private static readonly object writeLock = new object();
+
         public static void Write(IFeatureSet fs, string fileName)
         {
             var columns = fs.DataTable.Columns.Cast<DataColumn>().ToList();
-            var fields = columns.Select(c => DbfField.Create(c.ColumnName, DbfTypeOf(c.DataType))).ToArray();
+            var names = DbfNames(columns.Select(c => c.ColumnName).ToList());
+            var fields = columns.Select((c, i) => DbfField.Create(names[i], DbfTypeOf(c.DataType))).ToArray();
             var options = new ShapefileWriterOptions(ShapeTypeOf(fs), fields)
             {
                 Projection = fs.Projection?.ToEsriString()
             };
-            using var writer = Shapefile.OpenWrite(fileName, options);
-            foreach (var f in fs.Features)
+            lock (writeLock)
             {
-                var attributes = new AttributesTable();
-                foreach (var c in columns)
+                using var writer = Shapefile.OpenWrite(fileName, options);
+                foreach (var f in fs.Features)
                 {
-                    var v = f.DataRow?[c];
-                    attributes.Add(c.ColumnName, v is DBNull ? null : v);
+                    var attributes = new AttributesTable();
+                    for (var i = 0; i < columns.Count; i++)
+                    {
+                        var v = f.DataRow?[columns[i]];
+                        attributes.Add(names[i], v is DBNull ? null : v);
+                    }
+                    writer.Write(new NetTopologySuite.Features.Feature(f.Geometry, attributes));
                 }
-                writer.Write(new NetTopologySuite.Features.Feature(f.Geometry, attributes));
             }
+        }
+
+        /// <summary>
+        /// dBASE field names hold at most 10 characters: longer names are cut, and a cut name that
+        /// another field already has gets a number at its end.
+        /// </summary>
+        private static List<string> DbfNames(List<string> columnNames)
+        {
+            var names = new List<string>();
+            foreach (var name in columnNames)
+            {
+                var cut = name.Length > 10 ? name.Substring(0, 10) : name;
+                for (var n = 1; names.Contains(cut, StringComparer.OrdinalIgnoreCase); n++)
+                {
+                    var suffix = n.ToString();
+                    cut = name.Substring(0, Math.Min(name.Length, 10 - suffix.Length)) + suffix;
+                }
+                names.Add(cut);
+            }
+            return names;
         }
 
         private static FeatureType ToFeatureType(ShapeType t)

@@ -74,9 +74,9 @@ namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations
 		private class tempFeature
 		{
 			public bool IsPatch { get; }
-			public GeoAPI.Geometries.IGeometry Geometry { get; }
+			public NetTopologySuite.Geometries.Geometry Geometry { get; }
 
-			public tempFeature(bool isPatch, GeoAPI.Geometries.IGeometry geom)
+			public tempFeature(bool isPatch, NetTopologySuite.Geometries.Geometry geom)
 			{
 				Geometry = geom;
 				IsPatch = isPatch;
