@@ -5,7 +5,6 @@ using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.DomainLayer.GIS.SpatialRelations;
 using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Properties;
 using Teldevex.Heureka.DomainLayer.ResultHandling;
-using SyntaxHighlightingTextBox;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
