@@ -7,6 +7,7 @@ using DotSpatial.Projections;
 using NetTopologySuite.Geometries;
 using ProjNet.CoordinateSystems.Transformations;
 using Teldevex.Heureka.BaseLayer.GIS;
+using Teldevex.Heureka.DomainLayer.GIS.SpatialRelations;
 using Teldevex.Heureka.Geoprocessing.Helpers;
 using Xunit;
 
@@ -120,6 +121,20 @@ namespace PlanStart.Tests
             Assert.Same(fs.Features[1], Assert.Single(kyrkan));
             var east = fs.Select(new Extent(700400, 6599000, 701000, 6601000));
             Assert.Equal(700500, east.Single().Geometry.EnvelopeInternal.MinX);
+        }
+
+        [Fact]
+        public void CommonBorderOfStandPolygonsIsTheLengthOfTheSharedEdgeAndZeroWhereTheyMeetAtACorner()
+        {
+            var west = new Feature(square(600000, 6600000, 200));
+            var east = new Feature(new Extent(600200, 6600050, 600300, 6600150).ToPolygon());
+            var corner = new Feature(square(600200, 6600200, 100));
+            var apart = new Feature(square(601000, 6600000, 100));
+
+            Assert.Equal(100, CommonBorderCalculator.Calculate(west, east).Value, 6);
+            Assert.Equal(0d, CommonBorderCalculator.Calculate(west, corner));
+            Assert.Null(CommonBorderCalculator.Calculate(west, corner, true));
+            Assert.Null(CommonBorderCalculator.Calculate(west, apart));
         }
     }
 }

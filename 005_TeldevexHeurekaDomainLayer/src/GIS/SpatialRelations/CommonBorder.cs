@@ -1,6 +1,6 @@
 using System;
 using DotSpatial.Data;
-using DotSpatial.Topology;
+using NetTopologySuite.Geometries;
 
 namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations
 {
@@ -18,7 +18,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations
             // up here as line geometry rather than area.
             IFeature result = f1.Intersection(f2);
             if (result != null)
-                return calculateBorder(result.BasicGeometry);
+                return calculateBorder(result.Geometry);
 
             return null;
         }
@@ -26,9 +26,9 @@ namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations
         /// <summary>
         /// Recursive function to calculate the total length of a complex geometry
         /// </summary>
-        /// <param name="geometry">IBasicGeometry</param>
+        /// <param name="geometry">Geometry</param>
         /// <returns>Total length in whole meters (rounded up)</returns>
-        private static int? calculateBorder(IBasicGeometry geometry)
+        private static int? calculateBorder(Geometry geometry)
         {
             if (geometry is LineString)
                 return (int) Math.Ceiling(((LineString) geometry).Length);
