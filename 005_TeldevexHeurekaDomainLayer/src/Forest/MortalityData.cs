@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Drawing.Design;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
+using Teldevex.Heureka.DomainLayer.Biomass;
 
 namespace Teldevex.Heureka.DomainLayer.Forest
 {

@@ -17,6 +17,7 @@ using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.ProductionModel;
 using Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand;
+using Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 using System.ComponentModel;
 

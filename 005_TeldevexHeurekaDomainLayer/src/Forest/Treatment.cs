@@ -4,6 +4,7 @@ using System.Text;
 using Teldevex.Heureka.DomainLayer;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.TreatmentModel;
+using Thinning = Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning;
 
 namespace Teldevex.Heureka.DomainLayer.Forest
 {
@@ -359,6 +360,13 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                 t._regenerationDetails = (RegenerationTreatmentDetails)_regenerationDetails.Clone();
             }
             return t;
+        }
+
+        /// <summary>
+        /// The details a treatment type takes; the constructor picks the class it needs.
+        /// </summary>
+        public interface ITreatmentDetails
+        {
         }
 
         public class FertilizationTreatmentDetails : ITreatmentDetails

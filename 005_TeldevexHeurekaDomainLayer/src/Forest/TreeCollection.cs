@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
+using Teldevex.Heureka.DomainLayer.Biomass;
 using System.ComponentModel;
 
 namespace Teldevex.Heureka.DomainLayer.Forest
