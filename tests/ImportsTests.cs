@@ -4,6 +4,10 @@ using System.Xml;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Linq;
+using System.Collections.Generic;
+using System.Reflection;
+using Teldevex.Heureka.DomainLayer.Forest.DB;
+using Teldevex.Heureka.DomainLayer.Import.TreeList;
 using Teldevex.Heureka.DomainLayer.Import;
 using Teldevex.Heureka.DomainLayer.Import.GIS.Map;
 using Teldevex.Heureka.DomainLayer.Import.KNN;
@@ -116,6 +120,64 @@ namespace PlanStart.Tests
                     Assert.Equal(512, tile.Width);
                     Assert.Equal(Color.Red.ToArgb(), tile.GetPixel(0, 0).ToArgb());
                 }
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        /// <summary>
+        /// Trial series (the tree list job's revision and tree files, read by header name): each
+        /// revision of a stand becomes a TrialSerieRevision row on its treatment unit, each tree line
+        /// a TrialSerieTree row of its revision and plot; a tree of a revision the file lacks and a
+        /// file without a StandId column are refused.
+        /// </summary>
+        [Fact]
+        public void TrialSeries_RevisionsAndTreesByHeader_AndUnknownRevisionOrMissingColumnRefused()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "trial" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                var revisions = Path.Combine(dir, "revisions.txt");
+                var trees = Path.Combine(dir, "trees.txt");
+                File.WriteAllLines(revisions, new[] { "StandId;Revision;Date;Note", "S1;1;2019-05-01;x", "", "S1;2;2024-05-01;y" });
+                File.WriteAllLines(trees, new[] { "PlotId\tStandId\tRevision\tTreeId\tIsDead\tHarvestProportion", "P1\tS1\t1\t7\t0\t0", "P1\tS1\t2\t7\tyes\t0,5" });
+                var stand = Guid.NewGuid();
+                var plot = Guid.NewGuid();
+                var ds = new dsForest();
+                var unit = ds.TreatmentUnit.NewTreatmentUnitRow();
+                unit.TreatmentUnitGUID = stand;
+                ds.TreatmentUnit.AddTreatmentUnitRow(unit);
+                var referenceUnit = ds.ReferenceUnit.NewReferenceUnitRow();
+                referenceUnit.ReferenceUnitGUID = plot;
+                ds.ReferenceUnit.AddReferenceUnitRow(referenceUnit);
+                Func<object, string, object[], object> call = (o, m, a) =>
+                {
+                    try { return o.GetType().GetMethod(m, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, a); }
+                    catch (TargetInvocationException e) { throw e.InnerException; }
+                };
+
+                var args = new object[] { revisions, new Dictionary<string, Guid> { { "S1", stand } }, null };
+                Assert.False((bool)call(new TrialSerieRevisionImporter(ds, null), "ImportFile", args));
+                var revisionDict = (Dictionary<string, Guid>)args[2];
+                var plots = new Dictionary<string, Guid> { { "S1|P1", plot } };
+                Assert.False((bool)call(new TrialSerieTreeImporter(ds, null), "ImportFile", new object[] { trees, revisionDict, plots }));
+
+                Assert.Equal(new[] { 1, 2 }, ds.TrialSerieRevision.Select(r => r.RevisionNumber));
+                Assert.All(ds.TrialSerieRevision, r => Assert.Equal(stand, r.TreatmentUnitGuid));
+                Assert.Equal(new DateTime(2024, 5, 1), ds.TrialSerieRevision[1].RevisionDate);
+                var dead = ds.TrialSerieTree.Single(t => t.IsDead);
+                Assert.Equal(ds.TrialSerieRevision[1].TrialSerieGuid, dead.TrialSerieGuid);
+                Assert.Equal(plot, dead.ReferenceUnitGUID);
+                Assert.Equal(0.5, dead.HarvestProportion);
+                Assert.Equal(7, dead.TreeId);
+
+                File.AppendAllLines(trees, new[] { "P1\tS1\t3\t8\t0\t0" });
+                Assert.Throws<FormatException>(() => call(new TrialSerieTreeImporter(ds, null), "ImportFile", new object[] { trees, revisionDict, plots }));
+                File.WriteAllLines(trees, new[] { "PlotId;Revision", "P1;1" });
+                Assert.Throws<Teldevex.Heureka.HeurekaIOErrorException>(() => call(new TrialSerieTreeImporter(ds, null), "ImportFile", new object[] { trees, revisionDict, plots }));
             }
             finally
             {

@@ -1,5 +1,4 @@
 using Teldevex.Heureka.DomainLayer.Forest.DB;
-using Teldevex.Heureka.DomainLayer.Forest.DB.Tables;
 using Teldevex.Heureka.DomainLayer.GIS;
 using Teldevex.Heureka.DomainLayer.Import;
 using Teldevex.Heureka.DomainLayer.Import.TreeList;
