@@ -47,7 +47,7 @@ using Teldevex.Heureka.DomainLayer.TreatmentModel;
 using Teldevex.Heureka.DomainLayer.UserDefined;
 using Teldevex.Heureka.DomainLayer.UserMortality;
 
-namespace Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling
+namespace Teldevex.Heureka.DomainLayer.ResultHandling
 {
     /// <summary>
     /// A representation of a specific simulation of a project. Supports saving dynamic results. 

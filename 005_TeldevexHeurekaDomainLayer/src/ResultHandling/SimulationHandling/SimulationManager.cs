@@ -23,7 +23,7 @@ using Teldevex.Heureka.DomainLayer.ResultHandling.OptimizationHandling;
 using Teldevex.Heureka.DomainLayer.ValueModel;
 using AnalysisArea = Teldevex.Heureka.DomainLayer.Forest.AnalysisArea;
 
-namespace Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling
+namespace Teldevex.Heureka.DomainLayer.ResultHandling
 {
     public class SimulationManager : IResultManager, IDisposable
     {

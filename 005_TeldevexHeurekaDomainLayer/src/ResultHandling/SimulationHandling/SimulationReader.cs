@@ -37,7 +37,7 @@ using Teldevex.Heureka.DomainLayer.UserDefined;
 using Teldevex.Heureka.DomainLayer.UserMortality;
 using Teldevex.Heureka.DomainLayer.ValueModel;
 
-namespace Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling;
+namespace Teldevex.Heureka.DomainLayer.ResultHandling;
 
 /// <summary>
 /// Reader bound to one simulation; its filter properties and private flags are instance state that
