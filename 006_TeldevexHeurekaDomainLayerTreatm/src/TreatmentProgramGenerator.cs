@@ -34,7 +34,6 @@ using Teldevex.Heureka.DomainLayer.TreatmentModel.NatureConservation;
 using Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration;
 using Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning;
 using Teldevex.Heureka.DomainLayer.ValueModel;
-using TpgOptionsExtension;
 
 namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
 {
