@@ -278,21 +278,13 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
         /// <summary>
         /// The user defined column names of the stand register of the selected treatment units,
-        /// UserDefined1 to UserDefined10; null when the units have no stand register aliases.
+        /// UserDefined1 to UserDefined10 (null where a column has no alias); null when no selected
+        /// unit has a stand object.
         /// </summary>
         public string[] GetStandRegisterColumnAlias()
         {
             var tUnit = SelectedTreatmentUnits.FirstOrDefault(t => t.StandObjectData != null);
-            if (tUnit == null)
-            {
-                return null;
-            }
-            var row = GetForestManager().GetStandRegisterColumnAlias(tUnit);
-            if (row == null)
-            {
-                return null;
-            }
-            return Enumerable.Range(1, 10).Select(i => row["UserDefined" + i + "Alias"] as string).ToArray();
+            return tUnit == null ? null : StandRegisterColumnAlias.GetAliasesFromDb(ForestDb, tUnit.TreatmentUnitGuid);
         }
 
         /// <summary>
@@ -529,7 +521,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
         [Browsable(false)]
         public int SelectedTreatmentUnitsWithProductiveArea =>
-            Areas.Sum(a => a.SelectedTreatmentUnitInfos.Count(t => t.AreaFactor > 0));
+            Areas.Sum(a => a.SelectedTreatmentUnitInfos.Count(t => t.AdjustedAreaFactor > 0));
 
         [Browsable(false)]
         public bool HasInventoryYears => Areas.Any(a => a.HasInventoryYears);

@@ -11,6 +11,7 @@ using System.ComponentModel;
 using System.Data;
 using System.Linq.Expressions;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Metadata;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.BaseLayer.DbHandling;
@@ -171,8 +172,9 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         /// </summary>
         private void deleteEntities<T>(DbSet<T> set, Expression<Func<T,bool>> predicate) where T : class
         {
-            var tableName = set.EntityType.GetAnnotation("Relational:TableName")?.Value?.ToString()
-                ?? set.EntityType.ClrType.Name;
+            var entityType = set.GetService<ICurrentDbContext>().Context.Model.FindEntityType(typeof(T));
+            var tableName = entityType.FindAnnotation("Relational:TableName")?.Value?.ToString()
+                ?? entityType.ClrType.Name;
             
             if (!increaseProgress(string.Format(Resources.ForestDeleter_msg_RemovingDataFrom, tableName)))
                 throw new OperationCanceledException();

@@ -182,7 +182,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
         private bool inYears(DateOnly? date)
         {
-            return _minYear == null || (date.HasValue && date.Value.Year >= _minYear && date.Value.Year <= _maxYear);
+            int? year = date?.ToDateTime(TimeOnly.MinValue).Year;
+            return _minYear == null || (year >= _minYear && year <= _maxYear);
         }
 
         #endregion

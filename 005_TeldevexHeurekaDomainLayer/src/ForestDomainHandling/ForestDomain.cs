@@ -404,7 +404,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
                 return null;
             }
             var value = property.GetValue(data, null);
-            if (value is SpeciesCollectionBase<double> collection)
+            if (value is SpeciesCollection collection)
             {
                 return species == null || species.Count == 0
                     ? collection.GetTotal()
