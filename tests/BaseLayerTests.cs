@@ -160,6 +160,29 @@ namespace PlanStart.Tests
             Assert.Equal(2.0, Convert.ToDouble(values[2].Key));
         }
 
+        private class Plan
+        {
+            [TypeConverter(typeof(FlagsEnumConverter))]
+            public Treatment Treatments { get; set; } = Treatment.Thinning | Treatment.Cleaning;
+        }
+
+        [Fact]
+        public void FlagsEnumConverter_OneRowPerFlagMakesTheValue()
+        {
+            var plan = new Plan();
+            var property = TypeDescriptor.GetProperties(plan)["Treatments"];
+            var converter = property.Converter;
+            Assert.True(converter.GetPropertiesSupported());
+            // None (zero) has no row; each row tells whether its flag is set.
+            var rows = converter.GetProperties(null, plan.Treatments, null).Cast<PropertyDescriptor>().ToList();
+            Assert.Equal(new[] { "Thinning", "FinalFelling", "Cleaning" }, rows.Select(r => r.Name));
+            Assert.Equal(new object[] { true, false, true }, rows.Select(r => r.GetValue(plan.Treatments)));
+            // The grid makes the new value from the rows, as it does for a Point.
+            Assert.True(converter.GetCreateInstanceSupported());
+            var values = new System.Collections.Hashtable { { "Thinning", false }, { "FinalFelling", true }, { "Cleaning", true } };
+            Assert.Equal(Treatment.FinalFelling | Treatment.Cleaning, converter.CreateInstance(null, values));
+        }
+
         [Fact]
         public void PercentTypeConverter_FractionsAsPercent()
         {

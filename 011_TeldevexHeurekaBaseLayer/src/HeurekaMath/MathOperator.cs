@@ -10,6 +10,11 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaMath
         Unknown = 0,
 
         /// <summary>
+        /// No operator: the name the newer condition code gives Unknown.
+        /// </summary>
+        None = Unknown,
+
+        /// <summary>
         /// Indicates addition + (plus).
         /// </summary>
         Addition = 1,
