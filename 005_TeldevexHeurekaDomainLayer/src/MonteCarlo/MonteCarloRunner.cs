@@ -12,6 +12,7 @@ using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.DomainLayer.AppSettings;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.ResultHandling;
+using Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling;
 using Teldevex.Heureka.DomainLayer.Properties;
 
 namespace Teldevex.Heureka.DomainLayer.MonteCarlo

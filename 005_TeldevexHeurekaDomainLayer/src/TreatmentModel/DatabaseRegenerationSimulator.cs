@@ -4,6 +4,7 @@ using System.Text;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.ProductionModel;
+using Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 using System.Data.OleDb;
 using log4net;

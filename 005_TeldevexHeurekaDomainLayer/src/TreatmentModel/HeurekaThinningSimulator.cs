@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Teldevex.Heureka.DomainLayer.Forest;
+using Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning;
 
 namespace Teldevex.Heureka.DomainLayer.TreatmentModel
 {

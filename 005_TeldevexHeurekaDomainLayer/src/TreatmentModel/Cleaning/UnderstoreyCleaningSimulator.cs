@@ -56,7 +56,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Cleaning
             {
                 CuttingTreatmentDetails details = new CuttingTreatmentDetails(minDiameter, false, ThinningSystem.NotSpecified,
                         TreatmentModel.Thinning.ThinningNumber.Unknown, 0, false, totalStemsToBeCleaned, false);
-                Treatment.Treatment understoreyTreatment = new Treatment.Treatment(TreatmentType.NatureConservationUnderstoreyCleaning, 0, details);
+                Treatment understoreyTreatment = new Treatment(TreatmentType.NatureConservationUnderstoreyCleaning, 0, details);
                 understoreyTreatment.TreatedArea = totalAreaToBeCleaned; // treated area makes much more sense when understorey treatment intensity is handled
                 // Every prediction unit is updated, including ones without trees, before the
                 // unit-level update.

@@ -50,7 +50,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Fertilization
             return (siteIndex - 12.25) / 0.75;
         }
 
-        public static void Fertilize(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit.TreatmentUnit treatmentUnit, 
+        public static void Fertilize(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit treatmentUnit, 
             IControlCategory controlCategory, int minIntervalPeriods)
         {
             // The adjuster is registered with the current period as its first period, so later
@@ -64,7 +64,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Fertilization
 
         public static double GetTimeGain(PredictionUnit pUnit)
         {
-            Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit.TreatmentUnit tUnit = pUnit.TreatmentUnit;
+            Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit tUnit = pUnit.TreatmentUnit;
             // Units without a saplings plot get no time gain.
             if ((tUnit.Before.PlotTypes & PlotTypes.Saplings) == 0)
                 return 1.0;
@@ -97,7 +97,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Fertilization
             return getTimeGain(pUnit.Before.SiteIndex);
         }
 
-        public static bool IsFertilizedIntensive(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit.TreatmentUnit treatmentUnit)
+        public static bool IsFertilizedIntensive(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit treatmentUnit)
         {
             int fertPeriod = treatmentUnit.Treatments.Find(TreatmentType.Fertilization, false);
             if (fertPeriod < 0)
@@ -121,7 +121,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Fertilization
         /// Removes fertilizations at final felling, clears results from the returned period up to
         /// the current one, then undoes the site index raise.
         /// </summary>
-        internal static void AdjustAfterFinalFelling(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit.TreatmentUnit treatmentUnit)
+        internal static void AdjustAfterFinalFelling(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit treatmentUnit)
         {
             int sIndexPeriod;
             for (sIndexPeriod =
@@ -146,7 +146,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Fertilization
         /// Splits an absolute year into a period and the remainder within it, e.g. year 12 gives
         /// period 2 with offset 2.
         /// </summary>
-        private static void addTreatments(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit.TreatmentUnit treatmentUnit, double year)
+        private static void addTreatments(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit treatmentUnit, double year)
         {
             int period = 0;
             for (; year >= 5.0; year -= 5.0)
@@ -162,7 +162,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Fertilization
         /// offset 7 becomes period 4 with offset 2, and offset -1 becomes the previous period with
         /// offset 4.
         /// </summary>
-        private static void addTreatments(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit.TreatmentUnit treatmentUnit, int period, double yearOffset)
+        private static void addTreatments(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit treatmentUnit, int period, double yearOffset)
         {
             while (yearOffset >= 5.0)
             {
@@ -180,7 +180,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Fertilization
             treatmentUnit.Treatments.Add(period, treatment);
         }
 
-        public static bool CheckSiteRestrictions(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit.TreatmentUnit treatmentUnit,
+        public static bool CheckSiteRestrictions(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit treatmentUnit,
             IntensiveFertilizationSiteIndexSettings siRestrictions)
         {
             SiteData siteData = treatmentUnit.SiteData;
@@ -208,7 +208,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Fertilization
             return true;
         }
 
-        public static bool CheckStandRestrictions(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit.TreatmentUnit treatmentUnit,
+        public static bool CheckStandRestrictions(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit treatmentUnit,
             double minPropSpruce, MinMax meanHeight, double minStems)
         {
             ForestData after = treatmentUnit.After;
@@ -222,7 +222,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Fertilization
             return true;
         }
 
-        public static bool IsIntensiveFertilizationApplicable(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit.TreatmentUnit treatmentUnit)
+        public static bool IsIntensiveFertilizationApplicable(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit treatmentUnit)
         {
             // Default limits: site index 26, 30 and 34 (north, middle, south), 80 % spruce, mean
             // height 2 to 4 m and 1500 stems.
@@ -230,7 +230,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Fertilization
                 && CheckStandRestrictions(treatmentUnit, 0.8, new MinMax(2, 4), 1500);
         }
 
-        public static bool IsIntensiveFertilizationApplicable(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit.TreatmentUnit treatmentUnit,
+        public static bool IsIntensiveFertilizationApplicable(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit treatmentUnit,
             double minPropSpruce, MinMax meanHeight, IntensiveFertilizationSiteIndexSettings siRestrictions, double minStems,
             bool checkStandRestrictions, bool checkTreatments)
         {
@@ -242,7 +242,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Fertilization
             return returnValue;
         }
 
-        public static bool IsIntensiveFertilizationApplicable(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit.TreatmentUnit treatmentUnit,
+        public static bool IsIntensiveFertilizationApplicable(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit treatmentUnit,
                     double minPropSpruce, MinMax meanHeight, IntensiveFertilizationSiteIndexSettings siRestrictions, double minStems,
             bool checkTreatments)
         {
@@ -256,7 +256,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Fertilization
         /// Passes if there has been no fertilization, or if the latest fertilization comes after
         /// the latest final felling.
         /// </summary>
-        public static bool checkTreatmentRestrictions(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit.TreatmentUnit treatmentUnit)
+        public static bool checkTreatmentRestrictions(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit treatmentUnit)
         {
             int fertPeriod = treatmentUnit.Treatments.Find(TreatmentType.Fertilization, false);
             if (fertPeriod < 0)
@@ -266,7 +266,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Fertilization
                 return false;
             return endPeriod < fertPeriod;
         }
-        public bool AdjustGrowth(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit.TreatmentUnit treatmentUnit)
+        public bool AdjustGrowth(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit treatmentUnit)
         {
             int currentPeriod = treatmentUnit.CurrentPeriod;
             int cuttingPeriod = treatmentUnit.Treatments.Find(TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees, false);
@@ -314,7 +314,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Fertilization
             return returnValue;
         }
 
-        private int getNextFertilizationPeriod(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit.TreatmentUnit tUnit, out double nextFertYear)
+        private int getNextFertilizationPeriod(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit tUnit, out double nextFertYear)
         {
             int currentPeriod = tUnit.CurrentPeriod;
             int ageAtTreatment;

@@ -25,7 +25,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Fertilization
             _minNoOfStems = minNoOfStems;
             _siRestrictions = siRestrictions;
         }
-        public bool ReserveForIntensiveFertilization(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit.TreatmentUnit treatmentUnit, bool checkStandRestrictions, bool checkTreatments = true)
+        public bool ReserveForIntensiveFertilization(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit treatmentUnit, bool checkStandRestrictions, bool checkTreatments = true)
         {
             // Returns false only when the accumulated area is over the limit; otherwise returns
             // true even if the unit was not reserved.

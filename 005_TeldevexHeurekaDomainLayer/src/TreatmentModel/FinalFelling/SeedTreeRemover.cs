@@ -34,7 +34,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.FinalFelling
             TreatmentUnit tUnit,
             int? removalPeriod,
             double removalYear,
-            Treatment.Treatment finalFellingTreatment)
+            Treatment finalFellingTreatment)
         {
             tUnit.AddGrowthAdjuster(new SeedTreeRemover(removalPeriod, removalYear, finalFellingTreatment.CuttingDetails));
         }
@@ -61,7 +61,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.FinalFelling
             {
                 // Create the removal treatment
                 var removalYear = _removalPeriod.HasValue ? 0.0 : _removalYear - year;
-                var removal = new Treatment.Treatment(TreatmentType.RemovalOfSeedTrees, removalYear, _cuttingDetails);
+                var removal = new Treatment(TreatmentType.RemovalOfSeedTrees, removalYear, _cuttingDetails);
 
                 // Remove all seed trees except the retained 
                 foreach (var pUnit in treatmentUnit.PredictionUnits)

@@ -22,7 +22,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
             Production production, ProductionModelControlTable prodModConfig)
             : base(trmtModConfig, production, prodModConfig) { }
 
-        public override void SimulateRegeneration(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit.TreatmentUnit treatmentUnit, RegenerationSpecification specification,
+        public override void SimulateRegeneration(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit treatmentUnit, RegenerationSpecification specification,
             double meanHeightMainSpecies, IList<double> yearsToStartPeriod)
         {
             _siteData = treatmentUnit.SiteData;
