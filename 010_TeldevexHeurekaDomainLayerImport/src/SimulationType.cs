@@ -1,8 +1,5 @@
-using Teldevex.Heureka.DomainLayer.DataLayerInterface;
-using Teldevex.Heureka.DataLayer;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
-using Teldevex.Heureka.DomainLayer.SimulationPrograms.Thinning.Run;
 using Teldevex.Heureka.DomainLayer;
 
 namespace Teldevex.Heureka.DomainLayer.Import.StandRegister

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 
 using System.Data;
-using Teldevex.Heureka.DomainLayer.DataLayerInterface;
-using Teldevex.Heureka.DataLayer;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using System.Linq;

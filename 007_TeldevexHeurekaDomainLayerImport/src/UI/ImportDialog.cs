@@ -11,15 +11,11 @@ using Crownwood.DotNetMagic.Forms;
 using Crownwood.DotNetMagic.Menus;
 
 using Teldevex.Heureka;
-using Teldevex.Heureka.Commands;
-using Teldevex.Heureka.ExceptionErrorHandling;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
 using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 using Teldevex.Heureka.BaseLayer.Projects;
-using Teldevex.Heureka.BaseLayer.Windows;
 
-using Teldevex.Heureka.DomainLayer.Projects;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.Import.ClimateScenario.Properties;
 
