@@ -2,6 +2,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Runtime.Serialization;
 using Microsoft.Extensions.DependencyInjection;
+using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
 using Teldevex.Heureka.BaseLayer.Projects;
 using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.BaseLayer.Utilities;
@@ -93,6 +94,52 @@ namespace PlanStart.Tests
             Assert.True(first.IsDisposed);
             Assert.False(PathValidator.IsFileOpen(first.FileName));
             second.Dispose();
+        }
+
+        [Fact]
+        public void ControlCategoriesKeepTheirTablesThroughTheProjectFileAndTakeDefaultOnlyTablesFromTheDefault()
+        {
+            ControlTableManager.LoadControlTables();
+            string file = Path.Combine(_folder, "C", "C.HeuLTP");
+            var project = (Project)_service.NewProject(file);
+            var defaults = ControlCategory.GetDefault(project);
+            Assert.Same(defaults, ControlCategory.GetDefault(project));
+            defaults.GetControlTable<ThinningTable>().MinimumAge = 40;
+            defaults.GetControlTable<SpeciesTable>().Species = "Pine";
+            var thin = new ControlCategory("Thin", ControlCategoryType.ControlCategory, false);
+            project.AddItem(thin);
+            Assert.Null(thin.GetControlTable(typeof(SpeciesTable), false));
+            project.Save();
+            project.Dispose();
+
+            var loaded = _service.LoadProject(file, true);
+            var loadedDefault = ControlCategory.GetDefault(loaded);
+            var loadedThin = (ControlCategory)loaded.GetItem(typeof(ControlCategory), thin.Guid);
+            Assert.Equal(new[] { 1, 2 }, new[] { loadedDefault.ControlCategoryNo, loadedThin.ControlCategoryNo });
+            Assert.Equal(40, loadedDefault.GetControlTable<ThinningTable>().MinimumAge);
+            Assert.Equal(30, loadedThin.GetControlTable<ThinningTable>().MinimumAge);
+            Assert.Same(loadedDefault.GetControlTable<SpeciesTable>(), loadedThin.GetControlTable<SpeciesTable>());
+            Assert.Equal("Pine", loadedThin.GetControlTable<SpeciesTable>().Species);
+            var changed = ControlCategory.GetNonDefaultSettings(loaded, new HashSet<string> { "Species table" });
+            Assert.Equal(new[] { "MinimumAge" }, changed[loadedDefault].Single().Value);
+            Assert.False(changed.ContainsKey(loadedThin));
+        }
+
+        [ControlTable]
+        public class ThinningTable : ControlTable
+        {
+            [DefaultValue(30)]
+            public int MinimumAge { get; set; }
+            public override int GetLatestVersion() => 1;
+        }
+
+        [ControlTable(DefaultCategoryOnly = true)]
+        [Description("Species table")]
+        public class SpeciesTable : ControlTable
+        {
+            [DefaultValue("Spruce")]
+            public string Species { get; set; }
+            public override int GetLatestVersion() => 1;
         }
 
         [Serializable]

@@ -53,7 +53,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
             {
                 // Default-type categories go under "Control Categories" with image 0. All other
                 // types go under "Domain Settings" with image 4, matching the root icons.
-                bool isDefaultControlSetting = cc.CategoryType == ControlCategoryType.Default;
+                bool isDefaultControlSetting = cc.CategoryType == ControlCategoryType.ControlCategory;
                 int imageIndex = isDefaultControlSetting ? 0 : 4;
                 NodeCollection collection = isDefaultControlSetting
                     ? defaultControlCategoryNode.Nodes
