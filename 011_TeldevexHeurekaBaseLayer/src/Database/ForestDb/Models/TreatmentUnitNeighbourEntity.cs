@@ -10,4 +10,5 @@ public class TreatmentUnitNeighbourEntity
 {
     public Guid TreatmentUnitGuid { get; set; }
     public Guid TreatmentUnitNeighbourGuid { get; set; }
+    public int CommonBorderLength { get; set; }
 }
