@@ -1,0 +1,53 @@
+using System;
+using System.Reflection;
+using System.Windows.Forms;
+using Microsoft.Extensions.DependencyInjection;
+using Teldevex.Heureka.BaseLayer.Services;
+using Teldevex.Heureka.DomainLayer.Applications;
+using Teldevex.Heureka.DomainLayer.ProjectHandling;
+
+namespace Teldevex.Heureka.ApplicationLayer.PlanStart
+{
+    /// <summary>
+    /// PlanStart's start: services, control tables and culture, then the main window until it
+    /// closes, then the services and culture are unloaded.
+    /// </summary>
+    public static class Program
+    {
+        [STAThread]
+        public static void Main(string[] args)
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            Application.AddMessageFilter(new CommaMessageFilter());
+            ProgramBase.PrimeProjectToLoadAfterApplicationStartup(args);
+            ProgramBase.PreparePlatformDependentLibraries();
+            Application.Run(Start());
+            Stop();
+        }
+
+        /// <summary>
+        /// Everything the main window expects before it is made: the service locator with every
+        /// [Service] of the program (the project service among them) activated, the control tables
+        /// and the culture.
+        /// </summary>
+        public static MainForm Start()
+        {
+            var services = new ServiceCollection();
+            services.AddSingleton<ServiceManager>();
+            ServiceLocator.ConfigureRootProvider(services.BuildServiceProvider(), desktopMode: true);
+            ServiceManager serviceManager = ServiceLocator.GetServiceManager();
+            serviceManager.LoadServices(Assembly.GetExecutingAssembly());
+            serviceManager.ActivateServices();
+            ControlTableManager.LoadControlTables();
+            ProgramBase.LoadCulture();
+            return new MainForm();
+        }
+
+        public static void Stop()
+        {
+            ServiceLocator.GetServiceManager().DeactivateServices();
+            ProgramBase.UnloadCulture();
+        }
+    }
+}
