@@ -184,7 +184,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
                     {
                         drawList(polygon.Shell, polyPen, g, minX, minY);
                         //now draw the interior rings
-                        foreach (GeoAPI.Geometries.ILinearRing hole in polygon.Holes)
+                        foreach (NetTopologySuite.Geometries.LinearRing hole in polygon.Holes)
                             drawList(hole, polyPen, g, minX, minY);
                     }
                 }
@@ -202,9 +202,9 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
                 _stripRoadList[i].Draw(g);
             }
         }
-        private void drawList(GeoAPI.Geometries.ILinearRing ring, System.Drawing.Pen pen, System.Drawing.Graphics g, double minX, double minY)
+        private void drawList(NetTopologySuite.Geometries.LinearRing ring, System.Drawing.Pen pen, System.Drawing.Graphics g, double minX, double minY)
         {
-            GeoAPI.Geometries.Coordinate[] pnts = ring.Coordinates;
+            NetTopologySuite.Geometries.Coordinate[] pnts = ring.Coordinates;
 
             System.Drawing.PointF[] plist =
                 new PointListF(pnts.Select(c => new System.Drawing.PointF(
