@@ -2,11 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
+using System.IO;
 using System.Resources;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
+using System.Xml.Serialization;
 using Teldevex.Heureka.BaseLayer.Arrays;
+using Teldevex.Heureka.BaseLayer.Collections;
 using Crownwood.DotNetMagic.Controls;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.BaseLayer.GenericComponents;
@@ -78,6 +81,23 @@ namespace PlanStart.Tests
             clone.Add(Species.Birch);
             Assert.Equal(2, first.Count);
             Assert.Equal("Pine, Spruce", first.ToString());
+        }
+
+        [Fact]
+        public void DictionarySerializable_XmlSerializerWritesWhatItReadsBack()
+        {
+            var distribution = new DictionarySerializable<Guid, double> { { Guid.NewGuid(), 0.25 }, { Guid.NewGuid(), 0.75 } };
+            var serializer = new XmlSerializer(typeof(DictionarySerializable<Guid, double>));
+            var text = new StringWriter();
+            serializer.Serialize(text, distribution);
+
+            var read = (DictionarySerializable<Guid, double>)serializer.Deserialize(new StringReader(text.ToString()));
+
+            Assert.Equal(distribution, read);
+            read[read.Keys.First()] = 0.5;
+            Assert.NotEqual(distribution, read);
+            Assert.Empty((DictionarySerializable<Guid, double>)serializer.Deserialize(new StringReader(
+                "<DictionarySerializableOfGuidDouble />")));
         }
 
         [Fact]

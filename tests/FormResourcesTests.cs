@@ -10,7 +10,9 @@ using System.Reflection;
 using System.Resources;
 using System.Windows.Forms;
 using Teldevex.Heureka.BaseLayer.DbHandling.UI;
+using Microsoft.Extensions.DependencyInjection;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
+using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.DomainLayer.Import.StandRegister.UI;
 using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI;
 using Teldevex.Heureka.DomainLayer.Inventory;
@@ -36,6 +38,13 @@ namespace PlanStart.Tests
         {
             [typeof(InventoryImportReportDialog).FullName] = () => new InventoryImportReportDialog(new InventoryImportReport()),
             [typeof(SqlDownloadDialog).FullName] = () => new SqlDownloadDialog(false),
+            // Asks the service manager, which the start configures, whether an environment service is loaded.
+            [typeof(PropertiesControl).FullName] = () =>
+            {
+                if (!ServiceLocator.IsConfigured)
+                    ServiceLocator.ConfigureRootProvider(new ServiceCollection().AddSingleton<ServiceManager>().BuildServiceProvider(), desktopMode: true);
+                return new PropertiesControl();
+            },
             [typeof(MissingParametersDialog).FullName] = () => new MissingParametersDialog("Parameters without values: p1"),
             [typeof(SelectEncodingControl).FullName] = () => new SelectEncodingControl(Path.GetTempFileName()),
             [typeof(DontShowAgainInfoBox).FullName] = () => (Control)Activator.CreateInstance(typeof(DontShowAgainInfoBox),

@@ -6,11 +6,12 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
+using Teldevex.Heureka.BaseLayer.Collections;
 
 namespace Teldevex.Heureka.BaseLayer.PluginHandling
 {
     [Serializable]
-    public class PluginDictionarySerializable<TKey, TValue> : Dictionary<TKey, TValue>
+    public class PluginDictionarySerializable<TKey, TValue> : DictionarySerializable<TKey, TValue>
     {
         public PluginDictionarySerializable()
         {

@@ -9,6 +9,13 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
     private string _pageName;
     private HelpPageType _pageType;
 
+    /// <summary>
+    /// A page of the help.
+    /// </summary>
+    public HelpPageAttribute(string pageName) : this(pageName, HelpPageType.Help)
+    {
+    }
+
     public HelpPageAttribute(string pageName, HelpPageType pageType)
     {
       _pageName = pageName;
