@@ -26,7 +26,19 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
 		[Description("Checkerboard management")]
 		Checkerboard,
 		[Description("Nature Conservation Management")]
-		NatureConservationManagement
+		NatureConservationManagement,
+		[Description("Short-term closed forest")]
+		[Browsable(false)]
+		ShortTermClosedForest,
+		[Description("Single tree selection")]
+		[Browsable(false)]
+		SingleTreeSelection,
+		[Description("Strategic foresight")]
+		[Browsable(false)]
+		StrategicForesight,
+		[Description("Cutting")]
+		[Browsable(false)]
+		Cutting
 	}
 
 	[TypeConverter(typeof(FinalFellingTypeConverter))]
