@@ -27,13 +27,26 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
             Clean = 2,
             Thin = 4,
             FinalFelling = 8,
-            Fertilization = 32
+            Fertilization = 32,
+            // The names the treatment program generator (006) and the regional simulation (020)
+            // use: no priority, planting, and the same cleaning and thinning.
+            None = 0,
+            Plantation = 1,
+            Cleaning = Clean,
+            Thinning = Thin
         }
 
         /// <summary>
-        /// The array length follows the number of enum members.
+        /// The treatments that are prioritized, in enum order; None and the other names are not
+        /// counted.
         /// </summary>
-        private static readonly int _noOfTreatments = Enum.GetValues(typeof(TreatmentPriorityType)).Length;
+        private static readonly TreatmentPriorityType[] _treatments =
+            { TreatmentPriorityType.Clean, TreatmentPriorityType.Thin, TreatmentPriorityType.FinalFelling, TreatmentPriorityType.Fertilization };
+
+        /// <summary>
+        /// The array length follows the number of prioritized treatments.
+        /// </summary>
+        private static readonly int _noOfTreatments = _treatments.Length;
 
         private TreatmentPriorityType[] _priority = new TreatmentPriorityType[_noOfTreatments];
         public TreatmentPrioritySettings(TreatmentPriorityType prio1, TreatmentPriorityType prio2, TreatmentPriorityType prio3)
@@ -73,7 +86,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
                     // treatments are appended in enum order, so every slot is filled. For example,
                     // {0: Thin, 1: Clean} gives Thin, Clean, FinalFelling, Fertilization.
                     List<TreatmentPriorityType> remainingTreatments = new List<TreatmentPriorityType>();
-                    foreach (TreatmentPriorityType t in Enum.GetValues(typeof(TreatmentPriorityType)))
+                    foreach (TreatmentPriorityType t in _treatments)
                     {
                         remainingTreatments.Add(t);
                     }
@@ -275,6 +288,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
             switch (treatment)
             {
                 case TreatmentPriorityType.Clean:
+                case TreatmentPriorityType.Plantation:
                 case TreatmentPriorityType.Thin:
                 case TreatmentPriorityType.FinalFelling:
                 case TreatmentPriorityType.Fertilization:

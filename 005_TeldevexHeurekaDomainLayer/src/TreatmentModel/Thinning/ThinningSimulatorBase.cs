@@ -45,7 +45,23 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning
         /// Removes stems of the trees of one species class in one plot. totalThinningGrade is the
         /// grade of the plot; specification holds the class's share and shape.
         /// </summary>
-        protected internal abstract bool Thin(TreeCollection trees, double totalThinningGrade, ThinningSpecification.ThinningClassSpecification specification);
+        /// <summary>
+        /// Thins the class's trees of a plot. The Hugin model overrides this; the older Heureka
+        /// model thins by the grade and the class's form (relative diameter) instead.
+        /// </summary>
+        protected internal virtual bool Thin(TreeCollection trees, double totalThinningGrade, ThinningSpecification.ThinningClassSpecification specification)
+        {
+            return Thin(trees, totalThinningGrade, specification.Form);
+        }
+
+        /// <summary>
+        /// The older Heureka model's thinning of a plot's trees by a grade and a form; models
+        /// without it thin nothing here.
+        /// </summary>
+        protected internal virtual bool Thin(TreeCollection trees, double intensity, double form)
+        {
+            return false;
+        }
 
         public virtual bool Thin(TreatmentUnit treatmentUnit, ThinningSpecification specification, bool enforced)
         {
