@@ -6,6 +6,7 @@ using System.Linq;
 using Teldevex.Heureka.BaseLayer;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 using Teldevex.Heureka.DomainLayer.Forest.DB;
+using MultiLang;
 
 namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
 {

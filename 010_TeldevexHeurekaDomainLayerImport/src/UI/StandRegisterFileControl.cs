@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 using System.IO;
+using MultiLang;
 
 namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.UI
 {

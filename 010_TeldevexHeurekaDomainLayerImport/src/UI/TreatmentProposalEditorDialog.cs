@@ -17,6 +17,7 @@ using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.Forest.DB;
 using Teldevex.Heureka.DomainLayer.TreatmentModel;
 using Teldevex.Heureka.DomainLayer.Import.StandRegister.Properties;
+using MultiLang;
 
 namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.UI
 {
