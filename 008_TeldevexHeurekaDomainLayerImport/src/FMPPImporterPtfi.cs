@@ -424,7 +424,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.FMPP {
             string plotDescription = CreatePlotDescription(ipakId);
             // Species codes defined as ipak codes take one character, other definitions take two,
             // which shifts every later field one column right.
-            int ipakImporterNumPosSpCode = (ImportConfig.SpeciesDef == SpeciesCodeDefinition.IpakCode ? 1 : 2);
+            int ipakImporterNumPosSpCode = (ImportConfig.SpeciesDef == FMPPSpeciesCodeDefinition.Ipak ? 1 : 2);
             int offset = (ipakImporterNumPosSpCode - 1);
             post[(int)IpakPtfiFile.AlderBH] = recordString.Substring(21, 3);
             post[(int)IpakPtfiFile.TypAvProvtrad] = recordString.Substring(24, 1);

@@ -377,7 +377,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.FMPP
 
                 // Only coordinates that are both positive and detected as RT90 are converted;
                 // others pass on unchanged as SWEREF 99.
-                if (gpsPosition.X > 0 && gpsPosition.Y > 0 && BaseLayer.Geometry2d.CoordinateTransformer.CheckCoordinateSystemRt90orSweref(gpsPosition) == BaseLayer.Geometry2d.CoordinateSystemType.RT90_2_5_gon_V)
+                if (gpsPosition.X > 0 && gpsPosition.Y > 0 && BaseLayer.Geometry2d.CoordinateTransformer.CheckCoordinateSystemRt90orSweref(gpsPosition) == BaseLayer.Geometry2d.CoordinateSystemType.Rt90)
                 {
                     // convert to sweref99 (database only store sweref99 coordinates)
                     sweref99coord = BaseLayer.GIS.GISHelpers.Sweref99TMFromRT9025gonV(gpsPosition);

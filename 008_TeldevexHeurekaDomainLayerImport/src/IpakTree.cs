@@ -81,7 +81,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.FMPP
         {
             // With FMPP species definitions, a species that maps to null is always imported as a
             // recently dead standing tree, whatever its tree type.
-            if (config.SpeciesDef == SpeciesDef.Fmpp)
+            if (config.SpeciesDef == FMPPSpeciesCodeDefinition.Fmpp)
             {
                 if (!config.SpeciesMap.ContainsKey(InputSpeciesCode))
                 {

@@ -11,8 +11,6 @@ using FMPP = Teldevex.Heureka.DomainLayer.Import.FMPP;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
 using Teldevex.Heureka.BaseLayer.Projects;
 using Teldevex.Heureka.BaseLayer.Services;
-using Teldevex.Heureka.DomainLayer.Import.Ipak.Analysis;
-using Teldevex.Heureka.DomainLayer.Import.Ipak.UI;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
 using Teldevex.Heureka.DomainLayer.ProductionModel;
 using System.Resources;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Teldevex.Heureka.DomainLayer.GIS.DBase;
 
 namespace Teldevex.Heureka.DomainLayer.Import.GIS.Shape
 {
