@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Teldevex.Heureka.BaseLayer.DbHandling;
+using Teldevex.Heureka.BaseLayer.HeurekaForms;
 using Teldevex.Heureka.BaseLayer.Projects;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.GIS.DBase;
