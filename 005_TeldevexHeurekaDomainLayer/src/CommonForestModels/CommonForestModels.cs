@@ -27,7 +27,7 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
         // Northern pine above 200 m altitude always uses row 0, whatever the vegetation type.
         if (partOfSweden == PartOfSweden.North && altitude > 200.0)
           tableIndex = 0;
-        else if ((int)vegType >= (int)VegetationType.CowberryType)
+        else if ((int)vegType >= (int)VegetationType.Lingonberry)
           tableIndex = 1;
         else
           tableIndex = 2;
@@ -38,14 +38,14 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
         {
           // For non-pine species in the north, the vegetation type only picks between rows 3 and
           // 4. Anything that is neither North nor Middle falls through to row 7.
-          if ((int)vegType >= (int)VegetationType.BlueberryType)
+          if ((int)vegType >= (int)VegetationType.Bilberry)
             tableIndex = 3;
           else
             tableIndex = 4;
         }
         else if (partOfSweden == PartOfSweden.Middle)
         {
-          if ((int)vegType >= (int)VegetationType.BlueberryType)
+          if ((int)vegType >= (int)VegetationType.Bilberry)
             tableIndex = 5;
           else
             tableIndex = 6;
@@ -579,12 +579,12 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
     {
       switch (vegetationType)
       {
-        case VegetationType.RichForb:
-        case VegetationType.PoorForb:
-        case VegetationType.HerbLeftover:
-        case VegetationType.TallGraminoidUnknownMoisture:
-        case VegetationType.TallGraminoidWithWetSoil:
-        case VegetationType.TallGraminoidDamp:
+        case VegetationType.HerbHigh:
+        case VegetationType.HerbHighBilberry:
+        case VegetationType.HerbHighCowberry:
+        case VegetationType.HerbLow:
+        case VegetationType.HerbLowBilberry:
+        case VegetationType.HerbLowCowberry:
           return true;
       }
       return false;
@@ -599,15 +599,15 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
     {
       switch (vegetationType)
       {
-        case VegetationType.RichForb:
-        case VegetationType.PoorForb:
-        case VegetationType.HerbLeftover:
-        case VegetationType.TallGraminoidUnknownMoisture:
-        case VegetationType.TallGraminoidWithWetSoil:
-        case VegetationType.TallGraminoidDamp:
-        case VegetationType.RichShrub:
-        case VegetationType.ShrubLeftover:
-        case VegetationType.Mossrich:
+        case VegetationType.HerbHigh:
+        case VegetationType.HerbHighBilberry:
+        case VegetationType.HerbHighCowberry:
+        case VegetationType.HerbLow:
+        case VegetationType.HerbLowBilberry:
+        case VegetationType.HerbLowCowberry:
+        case VegetationType.NoVegetation:
+        case VegetationType.GrassBroad:
+        case VegetationType.GrassThin:
         case VegetationType.Horsetail:
           return true;
       }
@@ -623,11 +623,11 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
     {
       switch (vegetationType)
       {
-        case VegetationType.CowberryType:
-        case VegetationType.CrowberryType:
-        case VegetationType.PoorShrubType:
-        case VegetationType.LichenRichType:
-        case VegetationType.ReindeerLichenType:
+        case VegetationType.Lingonberry:
+        case VegetationType.Crowberry:
+        case VegetationType.Shrub:
+        case VegetationType.LichenRich:
+        case VegetationType.Lichen:
           return true;
       }
       return false;
@@ -642,9 +642,9 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
     {
       switch (climate)
       {
-        case ClimateCode.MaritimSyd:
-        case ClimateCode.MaritimMellan:
-        case ClimateCode.Maritim:
+        case ClimateCode.M1:
+        case ClimateCode.M2:
+        case ClimateCode.M3:
           return true;
       }
       return false;
@@ -659,9 +659,9 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
     {
       switch (climate)
       {
-        case ClimateCode.BereoptNorr:
-        case ClimateCode.Bereoptra:
-        case ClimateCode.Bereoptsoder:
+        case ClimateCode.K1:
+        case ClimateCode.K2:
+        case ClimateCode.K3:
           return true;
 
       }

@@ -125,7 +125,10 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
         [Description("Articifical regeneration by sowing")]
         Sowing,
         [Description("Extensive, no regeneration activity")]
-        Extensive
+        Extensive,
+        [Description("No regeneration method")]
+        [Browsable(false)]
+        None
     }
 
 	public enum CuttingPriorityFunction

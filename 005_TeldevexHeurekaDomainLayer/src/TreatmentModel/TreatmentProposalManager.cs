@@ -277,9 +277,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
             SoilPreparationTreatmentCode soilPreparationType = soilPrepProposal == null 
                 ? SoilPreparationTreatmentCode.None 
                 : soilPrepProposal.TreatmentType == TreatmentType.SoilPreparation
-                    ? SoilPreparationTreatmentCode.Mechanical
+                    ? SoilPreparationTreatmentCode.SoilScarification
                     : soilPrepProposal.TreatmentType == TreatmentType.Burning
-                        ? SoilPreparationTreatmentCode.Burning
+                        ? SoilPreparationTreatmentCode.ControlledBurning
                         : SoilPreparationTreatmentCode.None;
             RegenerationSpecification res = new RegenerationSpecification(defaultSpecification.NoOfSeedTrees, noOfPlants,
                 regenerationMethod.Value, speciesToPlant, soilPreparationType, defaultSpecification.UseTreeLayersInPeriod0,
@@ -341,7 +341,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
 
         private TreatmentType ConvertTypeOfFinalFellingToTreatmentType(TypeOfFinalFelling ff)
         {
-            return ff == TypeOfFinalFelling.ClearCutting ? TreatmentType.FinalFelling : TreatmentType.FinalFellingSeedTrees;
+            return ff == TypeOfFinalFelling.Ordinary ? TreatmentType.FinalFelling : TreatmentType.FinalFellingSeedTrees;
         }
 
         #endregion

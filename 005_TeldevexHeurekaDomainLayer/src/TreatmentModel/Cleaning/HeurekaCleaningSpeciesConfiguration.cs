@@ -9,11 +9,13 @@ using System.Runtime.Serialization;
 using Teldevex.Heureka.BaseLayer.Arrays;
 using Teldevex.Heureka.BaseLayer.SerializationManagement;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
+using Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning;
 
 namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Cleaning
 {
     [Serializable]
-    public class HeurekaCleaningSpeciesConfiguration : ICloneable, ISerializable, IEquatable<HeurekaCleaningSpeciesConfiguration>
+    public class HeurekaCleaningSpeciesConfiguration : ICloneable, ISerializable, IEquatable<HeurekaCleaningSpeciesConfiguration>,
+                                                       IThinningConfigurationSpecies
     {
         public HeurekaCleaningSpeciesConfiguration()
         {
@@ -46,6 +48,11 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Cleaning
         /// 1 is the group cleaned for first.
         /// </summary>
         public int Priority { get; set; }
+
+        /// <summary>
+        /// The stems the group keeps, the target its rows are compared by.
+        /// </summary>
+        public int GetTargetValue => NumberOfTreesAfterThinning;
 
         public void GetObjectData(SerializationInfo info, StreamingContext context)
         {

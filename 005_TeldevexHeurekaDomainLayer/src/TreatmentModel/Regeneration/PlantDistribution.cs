@@ -157,7 +157,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
             switch (_species)
             {
                 case SpeciesGroupCode.Pine:
-                case SpeciesGroupCode.Decidous:
+                case SpeciesGroupCode.SouthernBroadleaf:
                 case SpeciesGroupCode.Contorta:
                 case SpeciesGroupCode.Larch:
                     _startValue = 12;
