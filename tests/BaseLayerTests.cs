@@ -13,6 +13,7 @@ using Teldevex.Heureka.BaseLayer.Collections;
 using Crownwood.DotNetMagic.Controls;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.BaseLayer.GenericComponents;
+using Teldevex.Heureka.BaseLayer.GIS;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
 using Teldevex.Heureka.BaseLayer.HeurekaMath;
 using Teldevex.Heureka.BaseLayer.SerializationManagement;
@@ -98,6 +99,28 @@ namespace PlanStart.Tests
             Assert.NotEqual(distribution, read);
             Assert.Empty((DictionarySerializable<Guid, double>)serializer.Deserialize(new StringReader(
                 "<DictionarySerializableOfGuidDouble />")));
+        }
+
+        [Fact]
+        public void GISHelpers_SwedishGridsAndLatitudeAgree()
+        {
+            // On the grids' central meridians (15 E for SWEREF 99 TM, 15 48' 29.8" E on RT90's own
+            // datum for RT90 2.5 gon V, some 200 m from WGS84 there) the easting is the false easting.
+            Assert.Equal(500000, GISHelpers.Sweref99TMFromFromLongLat(15, 59.3293).X, 0);
+            Assert.InRange(GISHelpers.Rt9025gonVFromFromLongLat(15.808278, 59.3293).X, 1500000 - 250, 1500000 + 250);
+
+            // Stockholm, east of both meridians: north about 6580 km in both grids, and RT90 to
+            // SWEREF 99 TM lands where longitude/latitude to SWEREF 99 TM does.
+            var sweref = GISHelpers.Sweref99TMFromFromLongLat(18.0686, 59.3293);
+            var rt90 = GISHelpers.Rt9025gonVFromFromLongLat(18.0686, 59.3293);
+            Assert.InRange(sweref.X, 600000, 700000);
+            Assert.InRange(sweref.Y, 6570000, 6590000);
+            Assert.InRange(rt90.X, 1600000, 1700000);
+            Assert.InRange(rt90.Y, 6570000, 6590000);
+            var fromRt90 = GISHelpers.Sweref99TMFromRT9025gonV(rt90);
+            Assert.InRange(fromRt90.X, sweref.X - 1, sweref.X + 1);
+            Assert.InRange(fromRt90.Y, sweref.Y - 1, sweref.Y + 1);
+            Assert.Equal(59.3293, GISHelpers.LatitudeFromSweref99TMCoordinate(sweref.X, sweref.Y), 4);
         }
 
         [Fact]
