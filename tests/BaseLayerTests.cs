@@ -45,6 +45,10 @@ namespace PlanStart.Tests
             Assert.Equal(25.0, HMath.InterpolateLinear(10, 20, 1.5, false), 9);
             Assert.Equal(300f, HMath.InterpolateLinear(0f, 500f, 5.0, 3.0), 3);
             Assert.Equal(15f, HMath.InterpolateLinear(new[] { 0f, 10f, 20f }, 1, 2, 0.5f), 3);
+            // A 5-year period cut to 3 keeps three fifths of its change; an age grows by the years.
+            Assert.Equal(16f, HMath.InterpolateLinear(new System.Collections.ObjectModel.ReadOnlyCollection<float>(new[] { 10f, 20f }), 0, 1, 5f, 3f), 3);
+            Assert.Equal(1.6, HMath.InterpolateLinear(1.0, 2.0, 5, 3, false), 9);
+            Assert.Equal(48.0, HMath.InterpolateLinear(45.0, 50.0, 5, 3, true), 9);
 
             // Points on a line give the line, and the ends bound the curve.
             Assert.Equal(13f, HMath.InterpolateNonLinearWithinBounds(10f, 20f, 30f, 10f, 3f), 3);
@@ -371,6 +375,21 @@ namespace PlanStart.Tests
                 Assert.Equal(1, finished);
                 helper.Dispose();
             }
+        }
+
+        [Fact]
+        public void TextInputDialog_OkOnlyWithText()
+        {
+            using (var dialog = new TextInputDialog("New folder", "Name of the new folder", "  ", false, null))
+            {
+                var ok = dialog.Controls.OfType<Button>().Single(b => b.DialogResult == DialogResult.OK);
+                Assert.False(ok.Enabled);
+                dialog.Controls.OfType<TextBox>().Single().Text = "Plans";
+                Assert.True(ok.Enabled);
+                Assert.Equal("Plans", dialog.InputText);
+            }
+            using (var dialog = new TextInputDialog("Rename", "New name", "", true, null))
+                Assert.True(dialog.Controls.OfType<Button>().Single(b => b.DialogResult == DialogResult.OK).Enabled);
         }
 
         [Fact]

@@ -70,9 +70,30 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaMath
         /// <summary>
         /// The value at the share factor of the way from values[indexBefore] to values[indexAfter].
         /// </summary>
-        public static float InterpolateLinear(float[] values, int indexBefore, int indexAfter, float factor)
+        public static float InterpolateLinear(IList<float> values, int indexBefore, int indexAfter, float factor)
         {
             return values[indexBefore] + (values[indexAfter] - values[indexBefore]) * factor;
+        }
+
+        /// <summary>
+        /// The value x years into the span of xLength years from values[indexBefore] to
+        /// values[indexAfter]; e.g. a period of 5 years cut to 3 keeps three fifths of its change.
+        /// </summary>
+        public static float InterpolateLinear(IList<float> values, int indexBefore, int indexAfter, double xLength, double x)
+        {
+            return InterpolateLinear(values[indexBefore], values[indexAfter], xLength, x);
+        }
+
+        /// <summary>
+        /// The value dev years into the span of size years from oldValue to newValue, on the
+        /// straight line between them; with linearInAge the value is an age, which grows by the
+        /// years alone (45 becomes 47 two years on).
+        /// </summary>
+        public static double InterpolateLinear(double oldValue, double newValue, double size, double dev, bool linearInAge)
+        {
+            if (linearInAge)
+                return oldValue + dev;
+            return oldValue + (newValue - oldValue) * dev / size;
         }
 
         /// <summary>

@@ -1,7 +1,7 @@
 using System;
 
 namespace Teldevex.Heureka.BaseLayer.Reflection;
-public class HGeneric
+public static class HGeneric
 {
     #region Methods (2)
 
@@ -10,7 +10,7 @@ public class HGeneric
     /// <summary>
     /// Check whether provided type is nullable and returns underlying type
     /// </summary>
-    public static Type? ConvertNullableToUnderlyingType(Type dataType)
+    public static Type? ConvertNullableToUnderlyingType(this Type dataType)
     {
         if (dataType == null)
         {

@@ -47,7 +47,7 @@ public static T ToValidEnumOrDefault<T>(this int value, T defaultValue) where T 
 return value.ToValidEnumOrNull<T>() ?? defaultValue;
 }
 
-public static T ToValidEnumOrDefault<T>(this int? value, T defaultValue) where T : struct, Enum
+public static T ToValidEnumOrDefault<T>(this int? value, T defaultValue = default) where T : struct, Enum
 {
 return value.ToValidEnumOrNull<T>() ?? defaultValue;
 }
