@@ -76,7 +76,7 @@ public class BiomassData : ICloneable {
     [Unit("ton DM/ha")]
     [System.ComponentModel.DisplayName("Biomass Roots 2-5 mm of All Species")]
     [System.ComponentModel.Category(BIOMASS_ALL_SPECIES)]
-    public double MediumRootBiomassAllSpecies { get { return _biomass[(int)BiomassType.Root2_5mm].GetTotal(); } }
+    public double MediumRootBiomassAllSpecies { get { return _biomass[(int)BiomassType.Root2to5mm].GetTotal(); } }
 
     [System.ComponentModel.Description("Total biomass (all fractions) of all trees")]
     [Unit("ton DM/ha")]
@@ -136,7 +136,7 @@ public class BiomassData : ICloneable {
     [Unit("ton DM/ha")]
     [System.ComponentModel.DisplayName("Biomass Roots 2-5 mm")]
     [System.ComponentModel.Category(BIOMASS_PER_SPECIES)]
-    public SpeciesCollection RootMediummass { get { return _biomass[(int)BiomassType.Root2_5mm]; } }
+    public SpeciesCollection RootMediummass { get { return _biomass[(int)BiomassType.Root2to5mm]; } }
 
     [System.ComponentModel.Description("Biomass total (all fractions)")]
     [Unit("ton DM/ha")]
@@ -196,7 +196,7 @@ public class BiomassData : ICloneable {
         foreach (SpeciesGroupCode s in SpeciesCollection.Keys)
         {
             _totalMassTotal += _biomass[(int)BiomassType.Total][s];
-            _belowGroundTotal += _biomass[(int)BiomassType.Root2_5mm][s] + _biomass[(int)BiomassType.StumpAndRoot5mm][s];
+            _belowGroundTotal += _biomass[(int)BiomassType.Root2to5mm][s] + _biomass[(int)BiomassType.StumpAndRoot5mm][s];
         }
         // Above ground is derived as the remainder, e.g. total 120 with roots 30 gives 90; it
         // therefore includes every fraction not counted as root.

@@ -74,20 +74,20 @@ namespace Teldevex.Heureka.DomainLayer.Biomass
         /// </summary>
         public SpeciesCollection RootLarge
         {
-            get { return _values[(int)BiomassType.RootLarge]; }
+            get { return _values[(int)BiomassType.StumpAndRoot5mm]; }
         }
         /// <summary>
         /// Accessor for medium root biomass.
         /// </summary>
         public SpeciesCollection RootMedium
         {
-            get { return _values[(int)BiomassType.RootMedium]; }
+            get { return _values[(int)BiomassType.Root2to5mm]; }
         }
 
         public SpeciesCollection SpeciesTotal
         {
             // This reads the BiomassTotal slot, which Add fills like any other type.
-            get { return _values[(int)BiomassType.BiomassTotal]; }
+            get { return _values[(int)BiomassType.Total]; }
         }
 
         /// <summary>

@@ -709,16 +709,16 @@ public class DeadWood : ICloneable
                     var biomass = volume * density;
                     var biomassNextClass = volume * densityNextClass;
 
-                    _volume[internalDecayClass, (int)dwSpecies, (int)DeadWoodSizeClass.DAll, (int)dwPositionType] += volume;
-                    _volume[internalDecayClass, (int)dwSpecies, (int)DeadWoodSizeClass.D10, (int)dwPositionType] += volume;
+                    _volume[internalDecayClass, (int)dwSpecies, (int)DeadWoodSizeClass.All, (int)dwPositionType] += volume;
+                    _volume[internalDecayClass, (int)dwSpecies, (int)DeadWoodSizeClass.Coarse, (int)dwPositionType] += volume;
 
-                    _volume[internalDecayClass + 1, (int)dwSpecies, (int)DeadWoodSizeClass.DAll, (int)dwPositionType] += volume;
-                    _volume[internalDecayClass + 1, (int)dwSpecies, (int)DeadWoodSizeClass.D10, (int)dwPositionType] += volume;
+                    _volume[internalDecayClass + 1, (int)dwSpecies, (int)DeadWoodSizeClass.All, (int)dwPositionType] += volume;
+                    _volume[internalDecayClass + 1, (int)dwSpecies, (int)DeadWoodSizeClass.Coarse, (int)dwPositionType] += volume;
 
                     // Only the coarse share of the volume is put into the 20 cm class, while the
                     // DAll and D10 classes get the full volume.
-                    _volume[internalDecayClass, (int)dwSpecies, (int)DeadWoodSizeClass.D20, (int)dwPositionType] += volume * coarse20Factor;
-                    _volume[internalDecayClass + 1, (int)dwSpecies, (int)DeadWoodSizeClass.D20, (int)dwPositionType] += volume * coarse20Factor;
+                    _volume[internalDecayClass, (int)dwSpecies, (int)DeadWoodSizeClass.Coarse20, (int)dwPositionType] += volume * coarse20Factor;
+                    _volume[internalDecayClass + 1, (int)dwSpecies, (int)DeadWoodSizeClass.Coarse20, (int)dwPositionType] += volume * coarse20Factor;
 
                     if (dwSpecies == DeadWoodSpeciesGroup.Deciduous)
                     {
@@ -730,14 +730,14 @@ public class DeadWood : ICloneable
                         biomassNextClass *= factor;
                     }
 
-                    _biomass.Values[internalDecayClass, (int)dwSpecies, (int)DeadWoodSizeClass.DAll, (int)dwPositionType] += biomass;
-                    _biomass.Values[internalDecayClass + 1, (int)dwSpecies, (int)DeadWoodSizeClass.DAll, (int)dwPositionType] += biomassNextClass;
+                    _biomass.Values[internalDecayClass, (int)dwSpecies, (int)DeadWoodSizeClass.All, (int)dwPositionType] += biomass;
+                    _biomass.Values[internalDecayClass + 1, (int)dwSpecies, (int)DeadWoodSizeClass.All, (int)dwPositionType] += biomassNextClass;
 
-                    _biomass.Values[internalDecayClass, (int)dwSpecies, (int)DeadWoodSizeClass.D10, (int)dwPositionType] += biomass;
-                    _biomass.Values[internalDecayClass + 1, (int)dwSpecies, (int)DeadWoodSizeClass.D10, (int)dwPositionType] += biomassNextClass;
+                    _biomass.Values[internalDecayClass, (int)dwSpecies, (int)DeadWoodSizeClass.Coarse, (int)dwPositionType] += biomass;
+                    _biomass.Values[internalDecayClass + 1, (int)dwSpecies, (int)DeadWoodSizeClass.Coarse, (int)dwPositionType] += biomassNextClass;
 
-                    _biomass.Values[internalDecayClass, (int)dwSpecies, (int)DeadWoodSizeClass.D20, (int)dwPositionType] += biomass * coarse20Factor;
-                    _biomass.Values[internalDecayClass + 1, (int)dwSpecies, (int)DeadWoodSizeClass.D20, (int)dwPositionType] += biomassNextClass * coarse20Factor;
+                    _biomass.Values[internalDecayClass, (int)dwSpecies, (int)DeadWoodSizeClass.Coarse20, (int)dwPositionType] += biomass * coarse20Factor;
+                    _biomass.Values[internalDecayClass + 1, (int)dwSpecies, (int)DeadWoodSizeClass.Coarse20, (int)dwPositionType] += biomassNextClass * coarse20Factor;
                 }
             }
         }

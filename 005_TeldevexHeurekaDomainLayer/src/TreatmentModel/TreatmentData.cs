@@ -11,6 +11,7 @@ using Teldevex.Heureka.DomainLayer.ResultHandling;
 using Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
 using Teldevex.Heureka.BaseLayer.Utilities;
+using Teldevex.Heureka.DomainLayer.Biomass;
 
 namespace Teldevex.Heureka.DomainLayer.TreatmentModel
 {
@@ -563,7 +564,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
                 if (_biomassCutTrees == null)
                     return new SpeciesCollection();
 
-                return _biomassCutTrees[(int)BiomassType.Root];
+                return _biomassCutTrees[(int)BiomassType.StumpAndRoot5mm];
             }
         }
 
@@ -579,7 +580,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
                 if (_biomassCutTrees == null)
                     return new SpeciesCollection();
 
-                return _biomassCutTrees[(int)BiomassType.FineRoot];
+                return _biomassCutTrees[(int)BiomassType.Root2to5mm];
             }
         }
 
@@ -595,7 +596,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
                 if (_biomassCutTrees == null)
                     return new SpeciesCollection();
 
-                return _biomassCutTrees[(int)BiomassType.AllFractions];
+                return _biomassCutTrees[(int)BiomassType.Total];
             }
         }
 
@@ -785,7 +786,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
                 if (_biomassWindthrownTrees == null)
                     return new SpeciesCollection();
 
-                return _biomassWindthrownTrees[(int)BiomassType.Root];
+                return _biomassWindthrownTrees[(int)BiomassType.StumpAndRoot5mm];
             }
         }
 
@@ -801,7 +802,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
                 if (_biomassWindthrownTrees == null)
                     return new SpeciesCollection();
 
-                return _biomassWindthrownTrees[(int)BiomassType.FineRoot];
+                return _biomassWindthrownTrees[(int)BiomassType.Root2to5mm];
             }
         }
 
@@ -817,7 +818,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
                 if (_biomassWindthrownTrees == null)
                     return new SpeciesCollection();
 
-                return _biomassWindthrownTrees[(int)BiomassType.AllFractions];
+                return _biomassWindthrownTrees[(int)BiomassType.Total];
             }
         }
 
@@ -1131,9 +1132,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
                             biomass[(int)BiomassType.Needle][tree.SpeciesGroup] += stemsCut * treeBiomass.Needle;
                             biomass[(int)BiomassType.Branch][tree.SpeciesGroup] += stemsCut * treeBiomass.Branch;
                             biomass[(int)BiomassType.DeadBranch][tree.SpeciesGroup] += stemsCut * treeBiomass.DeadBranch;
-                            biomass[(int)BiomassType.Root][tree.SpeciesGroup] += stemsCut * treeBiomass.StumpAndRoot5mm;
-                            biomass[(int)BiomassType.FineRoot][tree.SpeciesGroup] += stemsCut * treeBiomass.Root2to5mm;
-                            biomass[(int)BiomassType.AllFractions][tree.SpeciesGroup] += stemsCut * treeBiomass.Total;
+                            biomass[(int)BiomassType.StumpAndRoot5mm][tree.SpeciesGroup] += stemsCut * treeBiomass.StumpAndRoot5mm;
+                            biomass[(int)BiomassType.Root2to5mm][tree.SpeciesGroup] += stemsCut * treeBiomass.Root2to5mm;
+                            biomass[(int)BiomassType.Total][tree.SpeciesGroup] += stemsCut * treeBiomass.Total;
                         }
                     }
                 }
