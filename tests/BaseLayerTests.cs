@@ -240,6 +240,31 @@ namespace PlanStart.Tests
             Assert.Equal(0.75, (double)converter.ConvertFrom(null, culture, "75 %"), 12);
             Assert.Equal(0.3, (double)converter.ConvertFrom(null, culture, "30"), 12);
             Assert.Throws<FormatException>(() => converter.ConvertFrom(null, culture, "many"));
+            Assert.True(PercentTypeConverter.PercentStringToFraction("40 %", out double fraction));
+            Assert.Equal(0.4, fraction, 12);
+            Assert.False(PercentTypeConverter.PercentStringToFraction("many", out fraction));
+            Assert.False(PercentTypeConverter.PercentStringToFraction(null, out fraction));
+        }
+
+        private class Named
+        {
+            public string SpecialName { get; set; }
+        }
+
+        [Fact]
+        public void ExtendedBindingList_FindsByPropertyAndTellsOfChanges()
+        {
+            var cliques = new Named { SpecialName = "Cliques" };
+            var list = new ExtendedBindingList<Named> { new Named { SpecialName = "HarvestClusters" }, cliques };
+            Assert.Same(cliques, list.Find("SpecialName", "Cliques"));
+            Assert.Null(list.Find("SpecialName", "TreatmentUnits"));
+
+            var changes = new List<ListChangedEventArgs>();
+            list.ListChanged += (s, e) => changes.Add(e);
+            list.Changed(cliques);
+            list.Changed(new Named());
+            Assert.Equal(ListChangedType.ItemChanged, changes.Single().ListChangedType);
+            Assert.Equal(1, changes.Single().NewIndex);
         }
 
         private class Operation : LongRunningOperationBase

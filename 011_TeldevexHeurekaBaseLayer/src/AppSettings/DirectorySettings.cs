@@ -34,6 +34,13 @@ namespace Teldevex.Heureka.BaseLayer.AppSettings
         [ResourceDisplayName("DirectorySettings_DotSpatialPluginsDirectory")]
         public string DotSpatialPluginsDirectory { get; set; }
 
+        /// <summary>
+        /// The folder in a project's directory that holds the project's optimization models (the
+        /// one the model manager's open dialog recognises).
+        /// </summary>
+        [Browsable(false)]
+        public string ProjectModelsRelativePath => "ProjectModels";
+
         public string GetCommonDirectory()
         {
             if (!string.IsNullOrEmpty(CommonDirectory))

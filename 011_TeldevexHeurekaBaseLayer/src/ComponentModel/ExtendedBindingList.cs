@@ -1,7 +1,8 @@
 /*
  * A binding list that keeps the last removed item for ListChanged handlers (an ItemDeleted event
  * carries only the old index), moves an item with one ItemMoved event, adds a range with or without
- * events, and after deserialization starts passing its items' property changes on again.
+ * events, finds an item by a property's value, tells its listeners that an item changed, and after
+ * deserialization starts passing its items' property changes on again.
  */
 using System;
 using System.Collections.Generic;
@@ -92,6 +93,41 @@ namespace Teldevex.Heureka.BaseLayer.ComponentModel
                     notifier.PropertyChanged += item_PropertyChanged;
                 }
             }
+        }
+
+        /// <summary>
+        /// Tells the list's listeners that the item has changed (ItemChanged at its index); an item
+        /// not in the list is ignored.
+        /// </summary>
+        public void Changed(T item)
+        {
+            int index = IndexOf(item);
+            if (index >= 0)
+                ResetItem(index);
+        }
+
+        /// <summary>
+        /// The first item whose property of that name equals key (Set.SpecialName "Cliques", say),
+        /// or the default when none does.
+        /// </summary>
+        public T Find(string propertyName, object key)
+        {
+            int index = FindCore(TypeDescriptor.GetProperties(typeof(T))[propertyName], key);
+            return index < 0 ? default(T) : this[index];
+        }
+
+        protected override bool SupportsSearchingCore => true;
+
+        protected override int FindCore(PropertyDescriptor prop, object key)
+        {
+            if (prop == null)
+                return -1;
+            for (int i = 0; i < Count; i++)
+            {
+                if (Equals(prop.GetValue(this[i]), key))
+                    return i;
+            }
+            return -1;
         }
 
         private void item_PropertyChanged(object sender, PropertyChangedEventArgs e)

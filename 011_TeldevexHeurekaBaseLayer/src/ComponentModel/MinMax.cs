@@ -21,6 +21,11 @@ namespace Teldevex.Heureka.BaseLayer.ComponentModel
 
 		public double Max { get; set; }
 
+		public MinMax Clone()
+		{
+			return new MinMax(Min, Max);
+		}
+
 		public override string ToString()
 		{
 			return Min + " - " + Max;

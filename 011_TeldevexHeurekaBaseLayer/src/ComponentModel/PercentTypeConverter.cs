@@ -16,6 +16,19 @@ namespace Teldevex.Heureka.BaseLayer.ComponentModel
 			return ConvertFractionToPercentString(fraction, CultureInfo.CurrentCulture);
 		}
 
+		/// <summary>
+		/// Reads "75 %" or "75" in the current culture as 0.75; false, with 0, for text that is no
+		/// number.
+		/// </summary>
+		public static bool PercentStringToFraction(string text, out double fraction)
+		{
+			fraction = 0;
+			if (text == null || !double.TryParse(text.Replace("%", string.Empty).Trim(), NumberStyles.Float, CultureInfo.CurrentCulture, out double percent))
+				return false;
+			fraction = percent / 100;
+			return true;
+		}
+
 		private static string ConvertFractionToPercentString(double fraction, CultureInfo culture)
 		{
 			return (fraction * 100).ToString("0.##", culture) + " %";

@@ -23,7 +23,7 @@ namespace Teldevex.Heureka.BaseLayer.ErrorHandling {
         /// <summary>
         /// Returns the same instance so it can be used inline in a throw.
         /// </summary>
-        static public Exception SetHelpLink(Exception ex, string helpLink) {
+        static public Exception SetHelpLink(this Exception ex, string helpLink) {
             ex.HelpLink = helpLink;
             return ex;
         }

@@ -5,6 +5,9 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
 {
     public enum DontShowAgainButtons
     {
-        OK, OKCancel, YesNo
+        OK, OKCancel, YesNo,
+
+        // The buttons a box has unless the caller asks for others.
+        Default = OK
     } 
 }

@@ -14,6 +14,11 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaMath
         /// </summary>
         None = Unknown,
 
+        // Other versions' names of the same operators.
+        Noop = Unknown,
+
+        NoOperation = Unknown,
+
         /// <summary>
         /// Indicates addition + (plus).
         /// </summary>
@@ -33,6 +38,8 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaMath
         /// Indicates division / (slash)
         /// </summary>
         Division = 4,
+
+        DivideBy = Division,
         // ReSharper restore InconsistentNaming
     }
 }

@@ -7,5 +7,8 @@ namespace Teldevex.Heureka.BaseLayer.Projects.ProjectValidation
     {
         CT1001,
 
+        // An issue without a code of its own.
+        Other,
+
     }
 }
