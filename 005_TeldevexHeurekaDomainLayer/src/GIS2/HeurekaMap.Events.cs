@@ -50,7 +50,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS2
         /// <summary>
         /// Exposes the control itself to code that sees it only as an IMapComponent.
         /// </summary>
-        public Control Map
+        public DotSpatial.Controls.Map Map
         {
             get { return this; }
         }
