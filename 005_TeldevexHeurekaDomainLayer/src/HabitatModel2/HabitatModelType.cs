@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
 
-using DotSpatial.Topology;
+using NetTopologySuite.Geometries;
 
 using Teldevex.Heureka.BaseLayer.ComponentModel;
 using DotSpatial.Data;
@@ -11,20 +11,14 @@ using DotSpatial.Projections;
 using DotSpatial.Controls;
 
 using Teldevex.Heureka.BaseLayer;
-using Teldevex.Heureka.BaseLayer.PersitenceHandling;
 using Teldevex.Heureka.BaseLayer.Projects;
-using Teldevex.Heureka.BaseLayer.DataModel;
 using Teldevex.Heureka.BaseLayer.DbHandling;
-using Teldevex.Heureka.BaseLayer.RunModel;
 
 using Teldevex.Heureka.DomainLayer.ForestDomainHandling;
-using Teldevex.Heureka.DomainLayer.ForestDomainHandling.PriceHandling;
 using Teldevex.Heureka.DomainLayer.ResultHandling;
 using Teldevex.Heureka.DomainLayer.ReportHandling;
 using Forest = Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.BaseLayer.ComponentModel.EventHandling;
 using Teldevex.Heureka.DomainLayer.Properties;
-using HeurekaProject = Teldevex.Heureka.BaseLayer.Projects.Project;
 
 namespace Teldevex.Heureka.DomainLayer.HabitatModel2
 {
@@ -148,16 +142,18 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2
         }
 
         /// <summary>
-        /// The ring is built from four corners and is not closed back to the first point.
+        /// The ring runs through the four corners and back to the first, as a closed LinearRing
+        /// requires.
         /// </summary>
         public Polygon CreatePolygonFromCellCenter(Point center)
         {
-            return new Polygon(new LinearRing(new List<Coordinate>()
+            return new Polygon(new LinearRing(new[]
             {
                 new Coordinate(center.X - 0.5 * CellSize, center.Y - 0.5 * CellSize),
                 new Coordinate(center.X - 0.5 * CellSize, center.Y + 0.5 * CellSize),
                 new Coordinate(center.X + 0.5 * CellSize, center.Y + 0.5 * CellSize),
-                new Coordinate(center.X + 0.5 * CellSize, center.Y -  0.5 * CellSize)
+                new Coordinate(center.X + 0.5 * CellSize, center.Y -  0.5 * CellSize),
+                new Coordinate(center.X - 0.5 * CellSize, center.Y - 0.5 * CellSize)
             }));
         }
     }

@@ -1,8 +1,9 @@
 using DotSpatial.Analysis;
 using DotSpatial.Data;
-using DotSpatial.Topology;
+using NetTopologySuite.Geometries;
 using Teldevex.Heureka.BaseLayer.AppSettings;
 using Teldevex.Heureka.DomainLayer.AppSettings;
+using Teldevex.Heureka.DomainLayer.HabitatModel.Models;
 using Teldevex.Heureka.DomainLayer.HabitatModel2.Models;
 using System;
 using System.Collections.Generic;
@@ -35,11 +36,11 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2
         {
             try
             {
-                var firstRow = getFirstRowIndex(feature.Envelope);
-                var lastRow = getLastRowIndex(feature.Envelope);
+                var firstRow = getFirstRowIndex(feature.Geometry.EnvelopeInternal);
+                var lastRow = getLastRowIndex(feature.Geometry.EnvelopeInternal);
 
-                var firstCol = getFirstColIndex(feature.Envelope);
-                var lastCol = getLastColIndex(feature.Envelope);
+                var firstCol = getFirstColIndex(feature.Geometry.EnvelopeInternal);
+                var lastCol = getLastColIndex(feature.Geometry.EnvelopeInternal);
 
                 // Both loop bounds are exclusive, and the last index is clamped to NumRows - 1.
                 // Because of this the top row and the rightmost column of the grid are never
@@ -126,34 +127,35 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2
 
         /// <summary>
         /// Builds the cell's square from its centre, half a cell each way. For example, with centre
-        /// (100, 200) and CellSize 10 the corners run from (95, 195) to (105, 205). The ring is not
-        /// closed explicitly.
+        /// (100, 200) and CellSize 10 the corners run from (95, 195) to (105, 205). The ring ends on
+        /// its first corner, as a closed LinearRing requires.
         /// </summary>
         public static Polygon CreateFromCell(HeurekaRaster raster, int row, int col)
         {
             var cellCentre = raster.getCenterFromCell(col,row);
 
-            return new Polygon(new LinearRing(new List<Coordinate>
+            return new Polygon(new LinearRing(new[]
                                           {
                                               new Coordinate(cellCentre[0] - 0.5 * raster.CellSize, cellCentre[1] - 0.5 * raster.CellSize),
                                               new Coordinate(cellCentre[0] - 0.5 * raster.CellSize, cellCentre[1] + 0.5 * raster.CellSize),
                                               new Coordinate(cellCentre[0] + 0.5 * raster.CellSize, cellCentre[1] + 0.5 * raster.CellSize),
-                                              new Coordinate(cellCentre[0] + 0.5 * raster.CellSize, cellCentre[1] - 0.5 * raster.CellSize)
+                                              new Coordinate(cellCentre[0] + 0.5 * raster.CellSize, cellCentre[1] - 0.5 * raster.CellSize),
+                                              new Coordinate(cellCentre[0] - 0.5 * raster.CellSize, cellCentre[1] - 0.5 * raster.CellSize)
                                           }));
         }
 
-        private int getFirstRowIndex(IEnvelope polygonExtent)
+        private int getFirstRowIndex(Envelope polygonExtent)
         {
             // Floor of the offset in cells. For example, with MinY 0, CellSize 10 and an envelope
             // minimum Y of 25, the result is row 2.
-            return ((int)((polygonExtent.Minimum.Y - Raster.MinY) / Raster.CellSize));
+            return ((int)((polygonExtent.MinY - Raster.MinY) / Raster.CellSize));
         }
 
-        private int getLastRowIndex(IEnvelope polygonExtent)
+        private int getLastRowIndex(Envelope polygonExtent)
         {
             // Ceiling keeps a partially covered cell in range. For example, a maximum Y of 25
             // gives row 3, which the exclusive loops treat as the stop index.
-            var lastRow = (int)Math.Ceiling((polygonExtent.Maximum.Y - Raster.MinY) / Raster.CellSize);
+            var lastRow = (int)Math.Ceiling((polygonExtent.MaxY - Raster.MinY) / Raster.CellSize);
             if (lastRow > Raster.NumRows - 1)
             {
                 lastRow = Raster.NumRows - 1;
@@ -161,14 +163,14 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2
             return lastRow;
         }
 
-        private int getFirstColIndex(IEnvelope polygonExtent)
+        private int getFirstColIndex(Envelope polygonExtent)
         {
-            return ((int)((polygonExtent.Minimum.X - Raster.MinX) / Raster.CellSize));
+            return ((int)((polygonExtent.MinX - Raster.MinX) / Raster.CellSize));
         }
 
-        private int getLastColIndex(IEnvelope polygonExtent)
+        private int getLastColIndex(Envelope polygonExtent)
         {
-            var lastCol = (int)Math.Ceiling((polygonExtent.Maximum.X - Raster.MinX) / Raster.CellSize);
+            var lastCol = (int)Math.Ceiling((polygonExtent.MaxX - Raster.MinX) / Raster.CellSize);
             if (lastCol > Raster.NumColumns - 1)
             {
                 lastCol = Raster.NumColumns - 1;
@@ -183,11 +185,11 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2
         /// </summary>
         public IDictionary<Tuple<int, int>, double> GetAreaProportionValueDictionary(IFeature feature)
         {
-            var firstRow = getFirstRowIndex(feature.Envelope);
-            var lastRow = getLastRowIndex(feature.Envelope);
+            var firstRow = getFirstRowIndex(feature.Geometry.EnvelopeInternal);
+            var lastRow = getLastRowIndex(feature.Geometry.EnvelopeInternal);
 
-            var firstCol = getFirstColIndex(feature.Envelope);
-            var lastCol = getLastColIndex(feature.Envelope);
+            var firstCol = getFirstColIndex(feature.Geometry.EnvelopeInternal);
+            var lastCol = getLastColIndex(feature.Geometry.EnvelopeInternal);
 
             var returnDictionary = new Dictionary<Tuple<int, int>, double>();
             for (int row = firstRow; row < lastRow; row++)
@@ -218,11 +220,11 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2
         public IDictionary<Tuple<int, int>, double> GetIntersectingCellsAreaDictionary(IFeature feature)
         {
             double totArea = 0.0;
-            var firstRow = getFirstRowIndex(feature.Envelope);
-            var lastRow = getLastRowIndex(feature.Envelope);
+            var firstRow = getFirstRowIndex(feature.Geometry.EnvelopeInternal);
+            var lastRow = getLastRowIndex(feature.Geometry.EnvelopeInternal);
 
-            var firstCol = getFirstColIndex(feature.Envelope);
-            var lastCol = getLastColIndex(feature.Envelope);
+            var firstCol = getFirstColIndex(feature.Geometry.EnvelopeInternal);
+            var lastCol = getLastColIndex(feature.Geometry.EnvelopeInternal);
 
             var returnDictionary = new Dictionary<Tuple<int, int>, double>();
             for (int row = firstRow; row < lastRow; row++)
@@ -257,11 +259,11 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2
         /// </summary>
         public IDictionary<Tuple<int, int>, double> GetIntersectingCenterCellsValueDictionary(IFeature feature)
         {
-            var firstRow = getFirstRowIndex(feature.Envelope);
-            var lastRow = getLastRowIndex(feature.Envelope);
+            var firstRow = getFirstRowIndex(feature.Geometry.EnvelopeInternal);
+            var lastRow = getLastRowIndex(feature.Geometry.EnvelopeInternal);
 
-            var firstCol = getFirstColIndex(feature.Envelope);
-            var lastCol = getLastColIndex(feature.Envelope);
+            var firstCol = getFirstColIndex(feature.Geometry.EnvelopeInternal);
+            var lastCol = getLastColIndex(feature.Geometry.EnvelopeInternal);
 
             var returnDictionary = new Dictionary<Tuple<int, int>, double>();
             for (int row = firstRow; row < lastRow; row++)
@@ -288,11 +290,11 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2
         {
             try
             {
-                var firstRow = getFirstRowIndex(feature.Envelope);
-                var lastRow = getLastRowIndex(feature.Envelope);
+                var firstRow = getFirstRowIndex(feature.Geometry.EnvelopeInternal);
+                var lastRow = getLastRowIndex(feature.Geometry.EnvelopeInternal);
 
-                var firstCol = getFirstColIndex(feature.Envelope);
-                var lastCol = getLastColIndex(feature.Envelope);
+                var firstCol = getFirstColIndex(feature.Geometry.EnvelopeInternal);
+                var lastCol = getLastColIndex(feature.Geometry.EnvelopeInternal);
 
                 var tmpFS = new FeatureSet();
                 tmpFS.AddFeature(feature);
@@ -419,11 +421,11 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2
         /// A null other returns a copy of self. An empty result returns null so that callers can
         /// drop the feature.
         /// </summary>
-        public IFeature Difference(IFeature self, IBasicGeometry other)
+        public IFeature Difference(IFeature self, Geometry other)
         {
             if (other == null) return self.Copy();
 
-            IGeometry value = ((IOverlay)Geometry.FromBasicGeometry(self.BasicGeometry)).Difference(other as IGeometry);
+            Geometry value = self.Geometry.Difference(other);
             if (value == null || value.IsEmpty) return null;
             return new Feature(value);
         }
@@ -471,7 +473,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2
                 for (short j = 0; j <= SourceFeatures.ShapeIndices.Count - 1; j++)
                 {
                     IFeature otherFeature = SourceFeatures.GetFeature(j);
-                    if (otherFeature.BasicGeometry.Envelope.Intersects(targetFeature.BasicGeometry.Envelope))
+                    if (otherFeature.Geometry.EnvelopeInternal.Intersects(targetFeature.Geometry.EnvelopeInternal))
                         targetFeature = targetFeature.Difference(otherFeature);
                     // Once a target is fully erased, no further source features need to be
                     // checked.
@@ -479,7 +481,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2
                 }
 
                 if (targetFeature != null)
-                    output.AddFeature(targetFeature.BasicGeometry).CopyAttributes(TargetFeatures.GetFeature(i));
+                    output.AddFeature(targetFeature.Geometry).CopyAttributes(TargetFeatures.GetFeature(i));
                 if (cancelProgressHandler != null)
                 {
                     if (cancelProgressHandler.Cancel) return null;

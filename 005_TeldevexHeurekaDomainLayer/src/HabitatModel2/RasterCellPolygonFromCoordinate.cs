@@ -1,6 +1,6 @@
 using DotSpatial.Data;
 using DotSpatial.Projections;
-using DotSpatial.Topology;
+using NetTopologySuite.Geometries;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,12 +17,13 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2
         {
             var cellCentre = raster.CellToProj(row, col);
 
-            return new Polygon(new LinearRing(new List<Coordinate>
+            return new Polygon(new LinearRing(new[]
                                           {
                                               new Coordinate(cellCentre.X - 0.5 * raster.CellWidth, cellCentre.Y - 0.5 * raster.CellHeight),
                                               new Coordinate(cellCentre.X - 0.5 * raster.CellWidth, cellCentre.Y + 0.5 * raster.CellHeight),
                                               new Coordinate(cellCentre.X + 0.5 * raster.CellWidth, cellCentre.Y + 0.5 * raster.CellHeight),
-                                              new Coordinate(cellCentre.X + 0.5 * raster.CellWidth, cellCentre.Y - 0.5 * raster.CellHeight)
+                                              new Coordinate(cellCentre.X + 0.5 * raster.CellWidth, cellCentre.Y - 0.5 * raster.CellHeight),
+                                              new Coordinate(cellCentre.X - 0.5 * raster.CellWidth, cellCentre.Y - 0.5 * raster.CellHeight)
                                           }));
         }
     }
@@ -74,11 +75,11 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2
         /// </summary>
         public IDictionary<Tuple<int,int>,double> GetAreaProportionValueDictionary(IFeature feature)
         {
-            var firstRow = getFirstRowIndex(feature.Envelope);
-            var lastRow = getLastRowIndex(feature.Envelope);
+            var firstRow = getFirstRowIndex(feature.Geometry.EnvelopeInternal);
+            var lastRow = getLastRowIndex(feature.Geometry.EnvelopeInternal);
 
-            var firstCol = getFirstColIndex(feature.Envelope);
-            var lastCol = getLastColIndex(feature.Envelope);
+            var firstCol = getFirstColIndex(feature.Geometry.EnvelopeInternal);
+            var lastCol = getLastColIndex(feature.Geometry.EnvelopeInternal);
 
             var returnDictionary = new Dictionary<Tuple<int, int>, double>();
             for (int row = firstRow; row < lastRow; row++)
@@ -107,11 +108,11 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2
         public IDictionary<Tuple<int,int>,double> GetIntersectingCellsAreaDictionary(IFeature feature)
         {
             double totArea = 0.0;
-            var firstRow = getFirstRowIndex(feature.Envelope);
-            var lastRow = getLastRowIndex(feature.Envelope);
+            var firstRow = getFirstRowIndex(feature.Geometry.EnvelopeInternal);
+            var lastRow = getLastRowIndex(feature.Geometry.EnvelopeInternal);
 
-            var firstCol = getFirstColIndex(feature.Envelope);
-            var lastCol = getLastColIndex(feature.Envelope);
+            var firstCol = getFirstColIndex(feature.Geometry.EnvelopeInternal);
+            var lastCol = getLastColIndex(feature.Geometry.EnvelopeInternal);
 
             var returnDictionary = new Dictionary<Tuple<int, int>, double>();
             for (int row = firstRow; row < lastRow; row++)
@@ -144,11 +145,11 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2
 
         public IDictionary<Tuple<int,int>,double> GetIntersectingCenterCellsValueDictionary(IFeature feature)
         {
-            var firstRow = getFirstRowIndex(feature.Envelope);
-            var lastRow = getLastRowIndex(feature.Envelope);
+            var firstRow = getFirstRowIndex(feature.Geometry.EnvelopeInternal);
+            var lastRow = getLastRowIndex(feature.Geometry.EnvelopeInternal);
 
-            var firstCol = getFirstColIndex(feature.Envelope);
-            var lastCol = getLastColIndex(feature.Envelope);
+            var firstCol = getFirstColIndex(feature.Geometry.EnvelopeInternal);
+            var lastCol = getLastColIndex(feature.Geometry.EnvelopeInternal);
 
             var returnDictionary = new Dictionary<Tuple<int, int>, double>();
             for (int row = firstRow; row < lastRow; row++)
@@ -172,11 +173,11 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2
         /// </summary>
         public void SetIntersectingCenterCellsValue(IFeature feature, string columnName)
         {
-            var firstRow = getFirstRowIndex(feature.Envelope);
-            var lastRow = getLastRowIndex(feature.Envelope);
+            var firstRow = getFirstRowIndex(feature.Geometry.EnvelopeInternal);
+            var lastRow = getLastRowIndex(feature.Geometry.EnvelopeInternal);
 
-            var firstCol = getFirstColIndex(feature.Envelope);
-            var lastCol = getLastColIndex(feature.Envelope);
+            var firstCol = getFirstColIndex(feature.Geometry.EnvelopeInternal);
+            var lastCol = getLastColIndex(feature.Geometry.EnvelopeInternal);
 
             for (int row = firstRow; row < lastRow; row++)
             {
@@ -229,16 +230,16 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2
         /// example, with MaxY 1000, an envelope top of 975 and a cell height of 10, the result is
         /// row 2.
         /// </summary>
-        private int getFirstRowIndex(IEnvelope polygonExtent)
+        private int getFirstRowIndex(Envelope polygonExtent)
         {
-           return ((int)((_sourceRasterExtent.MaxY - polygonExtent.Maximum.Y) / _cellHeight));
+           return ((int)((_sourceRasterExtent.MaxY - polygonExtent.MaxY) / _cellHeight));
         }
 
-        private int getLastRowIndex(IEnvelope polygonExtent)
+        private int getLastRowIndex(Envelope polygonExtent)
         {
             // The bottom edge gives the stop row. It is clamped to _nbRows - 1, which means the
             // last raster row is never visited.
-            var lastRow = (int)Math.Ceiling((_sourceRasterExtent.MaxY - polygonExtent.Minimum.Y) / _cellHeight);
+            var lastRow = (int)Math.Ceiling((_sourceRasterExtent.MaxY - polygonExtent.MinY) / _cellHeight);
             if (lastRow > _nbRows - 1)
             {
                 lastRow = _nbRows - 1;
@@ -246,14 +247,14 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2
             return lastRow;
         }
 
-        private int getFirstColIndex(IEnvelope polygonExtent)
+        private int getFirstColIndex(Envelope polygonExtent)
         {
-            return ( (int)((polygonExtent.Minimum.X - _sourceRasterExtent.MinX) / _cellWidth));
+            return ( (int)((polygonExtent.MinX - _sourceRasterExtent.MinX) / _cellWidth));
         }
 
-        private int getLastColIndex(IEnvelope polygonExtent)
+        private int getLastColIndex(Envelope polygonExtent)
         {
-            var lastCol = (int)Math.Ceiling((polygonExtent.Maximum.X - _sourceRasterExtent.MinX) / _cellWidth);
+            var lastCol = (int)Math.Ceiling((polygonExtent.MaxX - _sourceRasterExtent.MinX) / _cellWidth);
             if (lastCol > _nbColumns - 1)
             {
                 lastCol = _nbColumns - 1;

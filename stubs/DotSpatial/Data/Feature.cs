@@ -202,5 +202,10 @@ namespace DotSpatial.Data
         public static bool Contains(this IFeature self, Geometry other) => self.Geometry.Contains(other);
 
         public static bool Intersects(this IFeature self, IFeature other) => self.Geometry.Intersects(other.Geometry);
+
+        public static bool Intersects(this IFeature self, Geometry other) => self.Geometry.Intersects(other);
+
+        /// <summary>A copy with its own geometry and attributes.</summary>
+        public static IFeature Copy(this IFeature self) => (IFeature)self.Clone();
     }
 }

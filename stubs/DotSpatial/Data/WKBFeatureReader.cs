@@ -41,4 +41,10 @@ namespace DotSpatial.Data
             return pack;
         }
     }
+
+    /// <summary>The same reader under the name later DotSpatial versions give it.</summary>
+    public static class WkbFeatureReader
+    {
+        public static FeatureSetPack GetFeatureSets(byte[] wkb) => WKBFeatureReader.GetFeatureSets(wkb);
+    }
 }

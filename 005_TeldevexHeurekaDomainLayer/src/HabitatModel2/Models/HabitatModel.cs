@@ -19,7 +19,8 @@ using DotSpatial.Projections;
 using DotSpatial.Projections.Transforms;
 using DotSpatial.Serialization;
 using DotSpatial.Symbology;
-using DotSpatial.Topology;
+using NetTopologySuite.Geometries;
+using Teldevex.Heureka.DomainLayer.HabitatModel.Models;
 
 namespace Teldevex.Heureka.DomainLayer.HabitatModel2.Models
 {

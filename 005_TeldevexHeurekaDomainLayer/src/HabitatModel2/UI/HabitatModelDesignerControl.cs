@@ -7,6 +7,9 @@ using Teldevex.Heureka.DomainLayer.ResultHandling;
 
 namespace Teldevex.Heureka.DomainLayer.HabitatModel2.UI
 {
+    using Teldevex.Heureka.DomainLayer.HabitatModel.Models;
+    using HabitatModel = Teldevex.Heureka.DomainLayer.HabitatModel2.Models.HabitatModel;
+
     public partial class HabitatModelDesignerControl : UserControl
     {
         private HabitatModel _habitatModel;
