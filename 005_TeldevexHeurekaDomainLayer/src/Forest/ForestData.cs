@@ -31,7 +31,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         /// </summary>
         /// <param name="treatmentUnit">Treatment unit</param>
         /// <param name="before">Is the result calculated for data before the simulation has started (required since internal data may be changed after taking actions)</param>
-        internal ForestData(TreatmentUnit treatmentUnit, bool before)
+        internal ForestData(TreatmentUnit treatmentUnit, bool before = false)
             : this(treatmentUnit, treatmentUnit.CurrentPeriod, before)
         {
         }

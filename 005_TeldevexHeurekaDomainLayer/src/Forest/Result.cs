@@ -227,14 +227,14 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             _treatment.Clear();
         }
 
-        internal void AddResultAfter(object[] after)
+        internal void AddResultAfter(params object[] after)
         {
             // Keyed by the runtime type of the first row, so the array must not be empty and all
             // rows should share that type.
             _after[after[0].GetType()] = after;
         }
 
-        internal void AddResultBefore(object[] before)
+        internal void AddResultBefore(params object[] before)
         {
             _before[before[0].GetType()] = before;
         }

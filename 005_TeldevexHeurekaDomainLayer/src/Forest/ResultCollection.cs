@@ -132,7 +132,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
         public void Add(Assembly callingAssembly)
         {
-            foreach (var type in Teldevex.Heureka.DomainLayer.TreatmentUnitResultAttribute.GetTypes(callingAssembly))
+            foreach (var type in TreatmentUnitResultAttribute.GetTypes(callingAssembly))
             {
                 addType(type, null,null);
             }

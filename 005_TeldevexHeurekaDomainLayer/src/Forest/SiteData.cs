@@ -456,7 +456,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         public SiteData(double siteIndex, SpeciesGroupCode domSpecies)
             : this(siteIndex, domSpecies, domSpecies, CountyCode.ACKust, 64.4, 260.00, VegetationType.Bilberry, false,
                 RegionCode2009.Reg21, 1680351, 7151344, 0,
-                false, SoilMoistureType.MesicMoist, 73, SoilWaterCode.LongerPeriods, SoilDepth.Deep,
+                false, SoilMoistureType.MesicMoist, 73, SoilWaterCode.LongerPeriods, CommonForestModels.SoilDepth.Deep,
                 ClimateCode.Other, "Test", TextureType.SandFine, false, GroundLayerType.SwampMoss, 0, CoordinateType.GPS,
                 MaturityClassRISType.D2_FinalFellingAllowed, 0, 0, 31
                 , 15.00, 145.00, 0, null, null, null)

@@ -98,6 +98,16 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 				_distance = record.GetInt32 ((int) DBCol.Distance);
 		}
 
+		public SitePosition (Teldevex.Heureka.BaseLayer.Database.ForestDb.Models.SitePositionEntity entity)
+		{
+			_positionType = (PositionType) entity.PositionTypeCode;
+			_direction = (DirectionType) entity.DirectionCode;
+			_maturityClass = (MaturityClassRISType) entity.MaturityClassCode;
+			_isDistanceNull = entity.Distance == null;
+			if (_isDistanceNull == false)
+				_distance = entity.Distance.Value;
+		}
+
 		private SitePosition ()
 		{
 			

@@ -64,7 +64,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                 // wins with 0.8.
                 ISet<SpeciesGroupCode> keysToIterate = coniferStems >= coniferCriteria || coniferShareOfWood >= 0.5
                     ? conifers
-                    : [..SpeciesCollectionBase<double>.Keys];
+                    : new HashSet<SpeciesGroupCode>(SpeciesCollectionBase<double>.Keys);
 
                 // The comparison is strict, so on a tie the key met first keeps the result, and a
                 // zero share never replaces Unknown.
@@ -131,7 +131,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                 double highestShareOfAllWood = 0;
                 ISet<SpeciesGroupCode> keysToIterate = coniferStems >= coniferCriteria || coniferShareOfWood >= 0.5
                     ? conifers
-                    : [..SpeciesCollectionBase<double>.Keys];
+                    : new HashSet<SpeciesGroupCode>(SpeciesCollectionBase<double>.Keys);
 
                 // The maximum is taken per species code, not per group, so two codes of the same
                 // group compete separately rather than being pooled.
@@ -540,7 +540,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                         return PlotTypes.Impediment;
                     }
                     
-                    if (data.QuadraticMeanDiameterTotal is { Value: >= 8.0 })
+                    if (data.QuadraticMeanDiameterTotal is >= 8.0)
                     {
                         return PlotTypes.Trees;
                     }
@@ -567,7 +567,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                         return PlotTypes.Trees;
                     }
 
-                    if (data.MeanAge is { Value: >= 40.0 })
+                    if (data.MeanAge is >= 40.0)
                     {
                         return PlotTypes.Trees;
                     }

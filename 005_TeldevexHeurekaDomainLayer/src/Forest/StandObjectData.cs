@@ -664,7 +664,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 		/// Builds a stand with no linked layers and no layer collection.
 		/// </summary>
 		public StandObjectData(dsForest.StandObjectRow row)
-			: this(row, null, null, null)
+			: this(row, (StandObjectData)null, (StandObjectData)null, null)
 		{
 		}
 
@@ -857,11 +857,11 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 			}
 			if (!row.IsAreaLevel2Null())
 			{
-				_areaLevel2 = row.AreaLevel2;
+				_areaLevel2 = row.AreaLevel2.ToString(System.Globalization.CultureInfo.InvariantCulture);
 			}
 			if (!row.IsAreaLevel3Null())
 			{
-				_areaLevel3 = row.AreaLevel3;
+				_areaLevel3 = row.AreaLevel3.ToString(System.Globalization.CultureInfo.InvariantCulture);
 			}
 
 			if (!row.IsRegisterNull())

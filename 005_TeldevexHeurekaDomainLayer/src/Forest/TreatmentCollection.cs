@@ -645,6 +645,11 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             return _treatmentUnit.GetYear(currentPeriod) - _treatmentUnit.GetYear(period);
         }
 
+        public Treatment FindTreatment(int startPeriod, TreatmentType treatment, int maxPeriods)
+        {
+            return FindTreatment(startPeriod, treatment, maxPeriods, TreatmentType.None);
+        }
+
         public Treatment FindTreatment(int startPeriod, TreatmentType treatment, int maxPeriods, TreatmentType stopTreatment)
         {
             int period;

@@ -30,7 +30,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             if (!sp.HasValue)
             {
                 Species = null;
-                SpecialSpecies = SpecialSpecies.SiteIndexSpecies;
+                SpecialSpecies = Forest.SpecialSpecies.SiteIndexSpecies;
             }
             else if (sp.Value >= 0)
             {

@@ -84,7 +84,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
 
         public Guid ControlCategoryGuid => _controlCategoryGuid;
 
-        public List<Guid> Generation2CategoriesGuids { get; private set; }
+        public List<Guid> Generation2CategoriesGuids { get; set; }
 
         /// <summary>
         /// Target share of the domain's area in percent, one value a span of periods.

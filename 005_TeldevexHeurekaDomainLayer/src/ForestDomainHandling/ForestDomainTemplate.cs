@@ -662,7 +662,8 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
         public IDictionary<ForestDomain, IList<TreatmentUnitInfo>> EvaluateForestDomains(IProject project,
             bool selected = true,
             bool generateInitialStateIfMissing = false,
-            Func<bool> cancelCheck = null)
+            Func<bool> cancelCheck = null,
+            SetText statusText = null)
         {
             var areaCollection = (AnalysisArea)project.GetItem(typeof(AnalysisArea));
 
@@ -679,7 +680,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
                 areaCollection.ReadWriteLock.ExitReadLock();
             }
 
-            var domainLookup = EvaluateForestDomains(project, tUnits, generateInitialStateIfMissing, null);
+            var domainLookup = EvaluateForestDomains(project, tUnits, generateInitialStateIfMissing, null, statusText);
 
             if (cancelCheck?.Invoke() ?? false)
             {
@@ -777,7 +778,8 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
             IProject project,
             ICollection<TreatmentUnitInfo> treatmentUnits,
             bool generateInitialStateIfMissing = false,
-            Func<bool> cancelCheck = null)
+            Func<bool> cancelCheck = null,
+            SetText statusText = null)
         {
             if (cancelCheck?.Invoke() ?? false)
             {
@@ -798,7 +800,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
                 if (!stateMgr.InitialStateExists(treatmentUnits.Select(t => t.Guid), true)
                     && !assigner.OnlyHasDefaultDomain)
                 {
-                    SetText text = s => OnStatusChanged(s, 1);
+                    SetText text = statusText ?? (s => OnStatusChanged(s, 1));
                     new GenerateInitialStateCommand(stateMgr, text, true, true)
                     {
                         SkipRemovalAndOnlyGenerateForNewTreatmentUnits = true

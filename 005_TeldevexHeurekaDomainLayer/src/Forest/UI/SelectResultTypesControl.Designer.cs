@@ -34,7 +34,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
         {
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(SelectResultTypesControl));
-            Teldevex.Heureka.DomainLayer.Forest.UI.ResultCollection resultCollection1 = new Teldevex.Heureka.DomainLayer.Forest.UI.ResultCollection();
+            Teldevex.Heureka.DomainLayer.Forest.ResultCollection resultCollection1 = new Teldevex.Heureka.DomainLayer.Forest.ResultCollection();
             this.panel3 = new System.Windows.Forms.Panel();
             this.label1 = new System.Windows.Forms.Label();
             this.resultControl1 = new Teldevex.Heureka.DomainLayer.Forest.UI.ResultControl();

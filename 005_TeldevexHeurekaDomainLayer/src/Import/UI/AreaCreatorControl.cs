@@ -115,7 +115,7 @@ public partial class AreaCreatorControl : HeurekaForm
                 AreaGuid = Guid.NewGuid(),
                 Description = description,
                 ParentAreaGuid = parentAreaGuid,
-                ImportSource = (int)AreaImportSourceType.PlanTreatmentProposalsImport,
+                ImportSource = (int)ImportSourceType.Manual,
                 HasInventoryYears = false,
                 IsRoot = true,
                 SamplingType = selectedSamplingType,

@@ -56,7 +56,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.UI
 
                 using (var fdbContext = _dbInfo.CreateForestContext())
                 {
-                    var areas = fdbContext.Areas.Where(area => area.ImportSource == (int)AreaImportSourceType.PlanTreatmentProposalsImport);
+                    var areas = fdbContext.Areas.Where(area => area.ImportSource == (int)ImportSourceType.Manual);
                     // Areas become a map from guid to description. Its pairs are bound sorted by
                     // description, which is why the value and display members are Key and Value.
                     var list = areas.Select(area => new { area.AreaGuid, area.Description }).ToDictionary(x => x.AreaGuid, x => x.Description);

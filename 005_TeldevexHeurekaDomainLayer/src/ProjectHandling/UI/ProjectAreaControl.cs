@@ -31,7 +31,12 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
             /// <summary>
             /// Any number of areas: the checked nodes.
             /// </summary>
-            Areas
+            Areas,
+            /// <summary>
+            /// The names 008 ImportFromFMPPControl and 018 SaveAnalysisAreaForm give the single-area selection.
+            /// </summary>
+            Single = SelectSingleArea,
+            Area = SelectSingleArea
         }
 
         private AnalysisArea _analysisArea;
