@@ -857,11 +857,11 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 			}
 			if (!row.IsAreaLevel2Null())
 			{
-				_areaLevel2 = row.AreaLevel2.ToString(System.Globalization.CultureInfo.InvariantCulture);
+				_areaLevel2 = row.AreaLevel2;
 			}
 			if (!row.IsAreaLevel3Null())
 			{
-				_areaLevel3 = row.AreaLevel3.ToString(System.Globalization.CultureInfo.InvariantCulture);
+				_areaLevel3 = row.AreaLevel3;
 			}
 
 			if (!row.IsRegisterNull())

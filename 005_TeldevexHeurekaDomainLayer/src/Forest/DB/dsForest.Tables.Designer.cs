@@ -3253,6 +3253,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
             
             private global::System.Data.DataColumn columnTreeLayerGUID;
             
+            private global::System.Data.DataColumn columnSpeciesGroupCode;
+            
+            private global::System.Data.DataColumn columnProportion;
+            
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
             public TreeLayerDistributionDataTable() {
@@ -3304,6 +3308,22 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public global::System.Data.DataColumn SpeciesGroupCodeColumn {
+                get {
+                    return this.columnSpeciesGroupCode;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public global::System.Data.DataColumn ProportionColumn {
+                get {
+                    return this.columnProportion;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
             [global::System.ComponentModel.Browsable(false)]
             public int Count {
                 get {
@@ -3339,11 +3359,13 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public TreeLayerDistributionRow AddTreeLayerDistributionRow(global::System.Guid TreeLayerDistributionGuid, global::System.Guid TreeLayerGUID) {
+            public TreeLayerDistributionRow AddTreeLayerDistributionRow(global::System.Guid TreeLayerDistributionGuid, global::System.Guid TreeLayerGUID, int SpeciesGroupCode, double Proportion) {
                 TreeLayerDistributionRow rowTreeLayerDistributionRow = ((TreeLayerDistributionRow)(this.NewRow()));
                 object[] columnValuesArray = new object[] {
                             TreeLayerDistributionGuid,
-                            TreeLayerGUID};
+                            TreeLayerGUID,
+                            SpeciesGroupCode,
+                            Proportion};
                 rowTreeLayerDistributionRow.ItemArray = columnValuesArray;
                 this.Rows.Add(rowTreeLayerDistributionRow);
                 return rowTreeLayerDistributionRow;
@@ -3375,6 +3397,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
             internal void InitVars() {
                 this.columnTreeLayerDistributionGuid = base.Columns["TreeLayerDistributionGuid"];
                 this.columnTreeLayerGUID = base.Columns["TreeLayerGUID"];
+                this.columnSpeciesGroupCode = base.Columns["SpeciesGroupCode"];
+                this.columnProportion = base.Columns["Proportion"];
             }
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
@@ -3384,6 +3408,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
                 base.Columns.Add(this.columnTreeLayerDistributionGuid);
                 this.columnTreeLayerGUID = new global::System.Data.DataColumn("TreeLayerGUID", typeof(global::System.Guid), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this.columnTreeLayerGUID);
+                this.columnSpeciesGroupCode = new global::System.Data.DataColumn("SpeciesGroupCode", typeof(int), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnSpeciesGroupCode);
+                this.columnProportion = new global::System.Data.DataColumn("Proportion", typeof(double), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnProportion);
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {
                             this.columnTreeLayerDistributionGuid}, true));
                 this.columnTreeLayerDistributionGuid.AllowDBNull = false;
@@ -8861,7 +8889,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public StandObjectRow AddStandObjectRow(global::System.Guid StandObjectGuid, int StandRegisterId, string StandId, float MeanDiameterTotal, float MeanHeightTotal, float MeanAge, int SiteIndexSpecies, double SIS, float Latitude, float Altitude, double CoordEast, double CoordNorth, bool CloseToCoast, global::System.DateTime Date, int OwnerType, double TotalArea, double ProductiveArea, double ImpedimentArea, double BasalArea, double Volume, double VolumeStandardTree, double CurrentAnnualIncrement, double Stems, int ManagementClass, int MaturityClass, int EvenAgedCode, int Slope, int Surface, int TerrainTransportDistance, int LastFinalFellingYear, int LastThinningYear, int LastFertilizationYear, float Proportion_Pine, float Proportion_Spruce, float Proportion_Birch, float Proportion_Aspen, float Proportion_Oak, float Proportion_Beech, float Proportion_SouthernBroadleaf, float Proportion_Contorta, float Proportion_OtherBroadleaf, string Note, double SurveyorCode, double SpacingPlots, double RadPlants, double RadTrees, double P1, double P2, double P3, double CreateDate, int CountyCode, int ClimateCode, int SoilBearingCapacity, double AreaFactor, double Strata, int UserDefined1, int UserDefined2, int UserDefined3, int RegenerationMethod, int RegenerationSpecies, int SoilMoistCode, int VegetationTypeCode, int DiameterType, double MeanDiameter_Pine, double MeanDiameter_Spruce, double MeanDiameter_Birch, double MeanDiameter_Aspen, double MeanDiameter_Oak, double MeanDiameter_Beech, double MeanDiameter_SouthernBroadleaf, double MeanDiameter_Contorta, double MeanDiameter_OtherBroadleaf, double MeanHeight_Pine, double MeanHeight_Spruce, double MeanHeight_Birch, double MeanHeight_Aspen, double MeanHeight_Oak, double MeanHeight_Beech, double MeanHeight_SouthernBroadleaf, double MeanHeight_Contorta, double MeanHeight_OtherBroadleaf, int UserDefined4, int UserDefined5, double UserDefined6, double UserDefined7, double UserDefined8, double UserDefined9, double UserDefined10, double QuadraticMeanDiameterTotal, int LastRegenerationYear, double AreaLevel2, double AreaLevel3, int Register, double NatureConservationArea, global::System.Guid ParentStandObjectGuid, int Layer, int TextureCode, int SoilWaterCode, int SlopeDirectionCode, int SoilDepthCode, double SIH, double CalculatedSIS, int GroundLayerCode, bool Ditch, bool Peat, double DeadWoodDecayClass1, double DeadWoodDecayClass2, double DeadWoodDecayClass3, double DeadWoodDecayClass4, double DeadWoodDecayClass5, double DeadWoodTotal, int RoadId1, int RoadId2, int Species_User, double Proportion_Species_User, double MeanDiameter_Species_User, double MeanHeight_Species_User, double SiteIndexManagement, global::System.Guid SetAsideWithinParentStandObjectGuid, float Proportion_Larch, double MeanDiameter_Larch, double MeanHeight_Larch, int SetAsideType, int SiteIndexSpeciesOriginal, double SISOriginal, bool RegenerationBreeded, int TerrainRoadSlope, int BlueTargetClass, int LandUse, bool IsNcUnitCreatedDuringImport, bool NcAreaSplitDuringImport) {
+            public StandObjectRow AddStandObjectRow(global::System.Guid StandObjectGuid, int StandRegisterId, string StandId, double MeanDiameterTotal, double MeanHeightTotal, double MeanAge, int SiteIndexSpecies, float SIS, float Latitude, float Altitude, double CoordEast, double CoordNorth, bool CloseToCoast, global::System.DateTime Date, int OwnerType, float TotalArea, float ProductiveArea, float ImpedimentArea, float BasalArea, double Volume, double VolumeStandardTree, double CurrentAnnualIncrement, double Stems, int ManagementClass, int MaturityClass, int EvenAgedCode, int Slope, int Surface, int TerrainTransportDistance, int LastFinalFellingYear, int LastThinningYear, int LastFertilizationYear, float Proportion_Pine, float Proportion_Spruce, float Proportion_Birch, float Proportion_Aspen, float Proportion_Oak, float Proportion_Beech, float Proportion_SouthernBroadleaf, float Proportion_Contorta, float Proportion_OtherBroadleaf, string Note, int SurveyorCode, int SpacingPlots, int RadPlants, int RadTrees, int P1, int P2, int P3, global::System.DateTime CreateDate, int CountyCode, int ClimateCode, int SoilBearingCapacity, float AreaFactor, float Strata, int UserDefined1, int UserDefined2, int UserDefined3, int RegenerationMethod, int RegenerationSpecies, int SoilMoistCode, int VegetationTypeCode, int DiameterType, double MeanDiameter_Pine, double MeanDiameter_Spruce, double MeanDiameter_Birch, double MeanDiameter_Aspen, double MeanDiameter_Oak, double MeanDiameter_Beech, double MeanDiameter_SouthernBroadleaf, double MeanDiameter_Contorta, double MeanDiameter_OtherBroadleaf, double MeanHeight_Pine, double MeanHeight_Spruce, double MeanHeight_Birch, double MeanHeight_Aspen, double MeanHeight_Oak, double MeanHeight_Beech, double MeanHeight_SouthernBroadleaf, double MeanHeight_Contorta, double MeanHeight_OtherBroadleaf, int UserDefined4, int UserDefined5, float UserDefined6, float UserDefined7, float UserDefined8, float UserDefined9, float UserDefined10, double QuadraticMeanDiameterTotal, int LastRegenerationYear, string AreaLevel2, string AreaLevel3, int Register, float NatureConservationArea, global::System.Guid ParentStandObjectGuid, int Layer, int TextureCode, int SoilWaterCode, int SlopeDirectionCode, int SoilDepthCode, float SIH, float CalculatedSIS, int GroundLayerCode, bool Ditch, bool Peat, double DeadWoodDecayClass1, double DeadWoodDecayClass2, double DeadWoodDecayClass3, double DeadWoodDecayClass4, double DeadWoodDecayClass5, double DeadWoodTotal, int RoadId1, int RoadId2, int Species_User, float Proportion_Species_User, double MeanDiameter_Species_User, double MeanHeight_Species_User, double SiteIndexManagement, global::System.Guid SetAsideWithinParentStandObjectGuid, float Proportion_Larch, double MeanDiameter_Larch, double MeanHeight_Larch, int SetAsideType, int SiteIndexSpeciesOriginal, float SISOriginal, bool RegenerationBreeded, int TerrainRoadSlope, int BlueTargetClass, int LandUse, bool IsNcUnitCreatedDuringImport, bool NcAreaSplitDuringImport) {
                 StandObjectRow rowStandObjectRow = ((StandObjectRow)(this.NewRow()));
                 object[] columnValuesArray = new object[] {
                             StandObjectGuid,
@@ -15048,6 +15076,38 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public int SpeciesGroupCode {
+                get {
+                    try {
+                        return ((int)(this[this.tableTreeLayerDistribution.SpeciesGroupCodeColumn]));
+                    }
+                    catch (global::System.InvalidCastException e) {
+                        throw new global::System.Data.StrongTypingException("The value for column \'SpeciesGroupCode\' in table \'TreeLayerDistribution\' is DBNull.", e);
+                    }
+                }
+                set {
+                    this[this.tableTreeLayerDistribution.SpeciesGroupCodeColumn] = value;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public double Proportion {
+                get {
+                    try {
+                        return ((double)(this[this.tableTreeLayerDistribution.ProportionColumn]));
+                    }
+                    catch (global::System.InvalidCastException e) {
+                        throw new global::System.Data.StrongTypingException("The value for column \'Proportion\' in table \'TreeLayerDistribution\' is DBNull.", e);
+                    }
+                }
+                set {
+                    this[this.tableTreeLayerDistribution.ProportionColumn] = value;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
             public bool IsTreeLayerGUIDNull() {
                 return this.IsNull(this.tableTreeLayerDistribution.TreeLayerGUIDColumn);
             }
@@ -15056,6 +15116,30 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
             public void SetTreeLayerGUIDNull() {
                 this[this.tableTreeLayerDistribution.TreeLayerGUIDColumn] = global::System.Convert.DBNull;
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public bool IsSpeciesGroupCodeNull() {
+                return this.IsNull(this.tableTreeLayerDistribution.SpeciesGroupCodeColumn);
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public void SetSpeciesGroupCodeNull() {
+                this[this.tableTreeLayerDistribution.SpeciesGroupCodeColumn] = global::System.Convert.DBNull;
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public bool IsProportionNull() {
+                return this.IsNull(this.tableTreeLayerDistribution.ProportionColumn);
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public void SetProportionNull() {
+                this[this.tableTreeLayerDistribution.ProportionColumn] = global::System.Convert.DBNull;
             }
 
         }
@@ -17134,10 +17218,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public float MeanDiameterTotal {
+            public double MeanDiameterTotal {
                 get {
                     try {
-                        return ((float)(this[this.tableStandObject.MeanDiameterTotalColumn]));
+                        return ((double)(this[this.tableStandObject.MeanDiameterTotalColumn]));
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("The value for column \'MeanDiameterTotal\' in table \'StandObject\' is DBNull.", e);
@@ -17150,10 +17234,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public float MeanHeightTotal {
+            public double MeanHeightTotal {
                 get {
                     try {
-                        return ((float)(this[this.tableStandObject.MeanHeightTotalColumn]));
+                        return ((double)(this[this.tableStandObject.MeanHeightTotalColumn]));
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("The value for column \'MeanHeightTotal\' in table \'StandObject\' is DBNull.", e);
@@ -17166,10 +17250,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public float MeanAge {
+            public double MeanAge {
                 get {
                     try {
-                        return ((float)(this[this.tableStandObject.MeanAgeColumn]));
+                        return ((double)(this[this.tableStandObject.MeanAgeColumn]));
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("The value for column \'MeanAge\' in table \'StandObject\' is DBNull.", e);
@@ -17198,10 +17282,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public double SIS {
+            public float SIS {
                 get {
                     try {
-                        return ((double)(this[this.tableStandObject.SISColumn]));
+                        return ((float)(this[this.tableStandObject.SISColumn]));
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("The value for column \'SIS\' in table \'StandObject\' is DBNull.", e);
@@ -17326,10 +17410,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public double TotalArea {
+            public float TotalArea {
                 get {
                     try {
-                        return ((double)(this[this.tableStandObject.TotalAreaColumn]));
+                        return ((float)(this[this.tableStandObject.TotalAreaColumn]));
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("The value for column \'TotalArea\' in table \'StandObject\' is DBNull.", e);
@@ -17342,10 +17426,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public double ProductiveArea {
+            public float ProductiveArea {
                 get {
                     try {
-                        return ((double)(this[this.tableStandObject.ProductiveAreaColumn]));
+                        return ((float)(this[this.tableStandObject.ProductiveAreaColumn]));
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("The value for column \'ProductiveArea\' in table \'StandObject\' is DBNull.", e);
@@ -17358,10 +17442,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public double ImpedimentArea {
+            public float ImpedimentArea {
                 get {
                     try {
-                        return ((double)(this[this.tableStandObject.ImpedimentAreaColumn]));
+                        return ((float)(this[this.tableStandObject.ImpedimentAreaColumn]));
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("The value for column \'ImpedimentArea\' in table \'StandObject\' is DBNull.", e);
@@ -17374,10 +17458,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public double BasalArea {
+            public float BasalArea {
                 get {
                     try {
-                        return ((double)(this[this.tableStandObject.BasalAreaColumn]));
+                        return ((float)(this[this.tableStandObject.BasalAreaColumn]));
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("The value for column \'BasalArea\' in table \'StandObject\' is DBNull.", e);
@@ -17758,10 +17842,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public double SurveyorCode {
+            public int SurveyorCode {
                 get {
                     try {
-                        return ((double)(this[this.tableStandObject.SurveyorCodeColumn]));
+                        return ((int)(this[this.tableStandObject.SurveyorCodeColumn]));
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("The value for column \'SurveyorCode\' in table \'StandObject\' is DBNull.", e);
@@ -17774,10 +17858,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public double SpacingPlots {
+            public int SpacingPlots {
                 get {
                     try {
-                        return ((double)(this[this.tableStandObject.SpacingPlotsColumn]));
+                        return ((int)(this[this.tableStandObject.SpacingPlotsColumn]));
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("The value for column \'SpacingPlots\' in table \'StandObject\' is DBNull.", e);
@@ -17790,10 +17874,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public double RadPlants {
+            public int RadPlants {
                 get {
                     try {
-                        return ((double)(this[this.tableStandObject.RadPlantsColumn]));
+                        return ((int)(this[this.tableStandObject.RadPlantsColumn]));
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("The value for column \'RadPlants\' in table \'StandObject\' is DBNull.", e);
@@ -17806,10 +17890,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public double RadTrees {
+            public int RadTrees {
                 get {
                     try {
-                        return ((double)(this[this.tableStandObject.RadTreesColumn]));
+                        return ((int)(this[this.tableStandObject.RadTreesColumn]));
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("The value for column \'RadTrees\' in table \'StandObject\' is DBNull.", e);
@@ -17822,10 +17906,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public double P1 {
+            public int P1 {
                 get {
                     try {
-                        return ((double)(this[this.tableStandObject.P1Column]));
+                        return ((int)(this[this.tableStandObject.P1Column]));
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("The value for column \'P1\' in table \'StandObject\' is DBNull.", e);
@@ -17838,10 +17922,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public double P2 {
+            public int P2 {
                 get {
                     try {
-                        return ((double)(this[this.tableStandObject.P2Column]));
+                        return ((int)(this[this.tableStandObject.P2Column]));
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("The value for column \'P2\' in table \'StandObject\' is DBNull.", e);
@@ -17854,10 +17938,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public double P3 {
+            public int P3 {
                 get {
                     try {
-                        return ((double)(this[this.tableStandObject.P3Column]));
+                        return ((int)(this[this.tableStandObject.P3Column]));
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("The value for column \'P3\' in table \'StandObject\' is DBNull.", e);
@@ -17870,10 +17954,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public double CreateDate {
+            public global::System.DateTime CreateDate {
                 get {
                     try {
-                        return ((double)(this[this.tableStandObject.CreateDateColumn]));
+                        return ((global::System.DateTime)(this[this.tableStandObject.CreateDateColumn]));
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("The value for column \'CreateDate\' in table \'StandObject\' is DBNull.", e);
@@ -17934,10 +18018,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public double AreaFactor {
+            public float AreaFactor {
                 get {
                     try {
-                        return ((double)(this[this.tableStandObject.AreaFactorColumn]));
+                        return ((float)(this[this.tableStandObject.AreaFactorColumn]));
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("The value for column \'AreaFactor\' in table \'StandObject\' is DBNull.", e);
@@ -17950,10 +18034,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public double Strata {
+            public float Strata {
                 get {
                     try {
-                        return ((double)(this[this.tableStandObject.StrataColumn]));
+                        return ((float)(this[this.tableStandObject.StrataColumn]));
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("The value for column \'Strata\' in table \'StandObject\' is DBNull.", e);
@@ -18414,10 +18498,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public double UserDefined6 {
+            public float UserDefined6 {
                 get {
                     try {
-                        return ((double)(this[this.tableStandObject.UserDefined6Column]));
+                        return ((float)(this[this.tableStandObject.UserDefined6Column]));
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("The value for column \'UserDefined6\' in table \'StandObject\' is DBNull.", e);
@@ -18430,10 +18514,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public double UserDefined7 {
+            public float UserDefined7 {
                 get {
                     try {
-                        return ((double)(this[this.tableStandObject.UserDefined7Column]));
+                        return ((float)(this[this.tableStandObject.UserDefined7Column]));
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("The value for column \'UserDefined7\' in table \'StandObject\' is DBNull.", e);
@@ -18446,10 +18530,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public double UserDefined8 {
+            public float UserDefined8 {
                 get {
                     try {
-                        return ((double)(this[this.tableStandObject.UserDefined8Column]));
+                        return ((float)(this[this.tableStandObject.UserDefined8Column]));
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("The value for column \'UserDefined8\' in table \'StandObject\' is DBNull.", e);
@@ -18462,10 +18546,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public double UserDefined9 {
+            public float UserDefined9 {
                 get {
                     try {
-                        return ((double)(this[this.tableStandObject.UserDefined9Column]));
+                        return ((float)(this[this.tableStandObject.UserDefined9Column]));
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("The value for column \'UserDefined9\' in table \'StandObject\' is DBNull.", e);
@@ -18478,10 +18562,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public double UserDefined10 {
+            public float UserDefined10 {
                 get {
                     try {
-                        return ((double)(this[this.tableStandObject.UserDefined10Column]));
+                        return ((float)(this[this.tableStandObject.UserDefined10Column]));
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("The value for column \'UserDefined10\' in table \'StandObject\' is DBNull.", e);
@@ -18526,10 +18610,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public double AreaLevel2 {
+            public string AreaLevel2 {
                 get {
                     try {
-                        return ((double)(this[this.tableStandObject.AreaLevel2Column]));
+                        return ((string)(this[this.tableStandObject.AreaLevel2Column]));
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("The value for column \'AreaLevel2\' in table \'StandObject\' is DBNull.", e);
@@ -18542,10 +18626,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public double AreaLevel3 {
+            public string AreaLevel3 {
                 get {
                     try {
-                        return ((double)(this[this.tableStandObject.AreaLevel3Column]));
+                        return ((string)(this[this.tableStandObject.AreaLevel3Column]));
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("The value for column \'AreaLevel3\' in table \'StandObject\' is DBNull.", e);
@@ -18574,10 +18658,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public double NatureConservationArea {
+            public float NatureConservationArea {
                 get {
                     try {
-                        return ((double)(this[this.tableStandObject.NatureConservationAreaColumn]));
+                        return ((float)(this[this.tableStandObject.NatureConservationAreaColumn]));
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("The value for column \'NatureConservationArea\' in table \'StandObject\' is DBNull.", e);
@@ -18686,10 +18770,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public double SIH {
+            public float SIH {
                 get {
                     try {
-                        return ((double)(this[this.tableStandObject.SIHColumn]));
+                        return ((float)(this[this.tableStandObject.SIHColumn]));
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("The value for column \'SIH\' in table \'StandObject\' is DBNull.", e);
@@ -18702,10 +18786,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public double CalculatedSIS {
+            public float CalculatedSIS {
                 get {
                     try {
-                        return ((double)(this[this.tableStandObject.CalculatedSISColumn]));
+                        return ((float)(this[this.tableStandObject.CalculatedSISColumn]));
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("The value for column \'CalculatedSIS\' in table \'StandObject\' is DBNull.", e);
@@ -18910,10 +18994,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public double Proportion_Species_User {
+            public float Proportion_Species_User {
                 get {
                     try {
-                        return ((double)(this[this.tableStandObject.Proportion_Species_UserColumn]));
+                        return ((float)(this[this.tableStandObject.Proportion_Species_UserColumn]));
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("The value for column \'Proportion_Species_User\' in table \'StandObject\' is DBNull.", e);
@@ -19070,10 +19154,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public double SISOriginal {
+            public float SISOriginal {
                 get {
                     try {
-                        return ((double)(this[this.tableStandObject.SISOriginalColumn]));
+                        return ((float)(this[this.tableStandObject.SISOriginalColumn]));
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("The value for column \'SISOriginal\' in table \'StandObject\' is DBNull.", e);
