@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using Microsoft.EntityFrameworkCore;
 using Teldevex.Heureka.BaseLayer.Database.Common;
 using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 using Teldevex.Heureka.BaseLayer.DbHandling;
@@ -49,6 +50,19 @@ namespace PlanStart.Tests
         {
             using var db = info.CreateForestContext();
             return db.TreatmentUnits.Single(t => t.TreatmentUnitGuid == unit).SetAsideWithinTreatmentUnit;
+        }
+
+        [Fact]
+        public void AForestDatabaseTheProgramCreatesIsAcceptedAndOneWithoutItsTablesIsRefused()
+        {
+            var forest = newForestDb();
+            var incomplete = new DBInfo(DatabaseType.ForestDb, DbProvider.SQLite,
+                DbConnectionStringBuilder.Sqlite(Path.Combine(Path.GetTempPath(), $"planstart-incomplete-{Guid.NewGuid():N}.db")));
+            using (var db = incomplete.CreateForestContext()) db.Database.EnsureCreated();
+            using (var db = incomplete.CreateForestContext()) db.Database.ExecuteSqlRaw("DROP TABLE StandRegister");
+
+            Assert.True(ForestManager.IsValidForestDb(forest));
+            Assert.False(ForestManager.IsValidForestDb(incomplete));
         }
 
         [Fact]

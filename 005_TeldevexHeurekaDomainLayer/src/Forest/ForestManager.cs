@@ -26,14 +26,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
     /// <summary>
     /// Reader of the forest database.
     /// </summary>
-    public class ForestManager
+    public partial class ForestManager
     {
-        /// <summary>
-        /// The tables a database must hold to be used as a forest database.
-        /// </summary>
-        public static readonly string[] RequiredTables =
-            { "Area", "TreatmentUnit", "StandObject", "StandRegister", "ReferenceUnit", "Cell", "Tree" };
-
         private readonly DBInfo _db;
         private readonly int? _minYear;
         private readonly int? _maxYear;
@@ -58,37 +52,6 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         public int MinYear => _minYear ?? DateTime.Now.Year;
 
         public int MaxYear => _maxYear ?? DateTime.Now.Year;
-
-        /// <summary>
-        /// True when the database can be opened and has every table of RequiredTables.
-        /// </summary>
-        public static bool IsValidForestDb(DBInfo db)
-        {
-            try
-            {
-                using var context = db.CreateForestContext();
-                var connection = context.Database.GetDbConnection();
-                context.Database.OpenConnection();
-                try
-                {
-                    foreach (var table in RequiredTables)
-                    {
-                        using var command = connection.CreateCommand();
-                        command.CommandText = "SELECT COUNT(*) FROM " + table + " WHERE 1 = 0";
-                        command.ExecuteScalar();
-                    }
-                }
-                finally
-                {
-                    context.Database.CloseConnection();
-                }
-                return true;
-            }
-            catch (Exception)
-            {
-                return false;
-            }
-        }
 
         #region Areas
 
