@@ -93,11 +93,11 @@ internal static class DominantHeight
             // A tree qualifies if its category for the chosen period and state has the Tree or
             // WaitingTree bit and it is not an overstorey tree.
             TreeCategoryType validCateogry = TreeCategoryType.Tree | TreeCategoryType.WaitingTree;
-            if ((tc & validCateogry) != TreeCategoryType.None && !t.IsOverstoreyTree(period, before))
+            if ((tc & validCateogry) != 0 && !t.IsOverstoreyTree(period, before))
             {
                 // None accepts every species; pine and larch count as one group in either
                 // direction.
-                if (ds == SpeciesGroupCode.None || t.SpeciesGroup == ds
+                if (ds == SpeciesGroupCode.Unknown || t.SpeciesGroup == ds
                     || ((t.SpeciesGroup == SpeciesGroupCode.Larch && ds == SpeciesGroupCode.Pine) || (t.SpeciesGroup == SpeciesGroupCode.Pine && ds == SpeciesGroupCode.Larch)))
                 {
                     validTrees.Add(t);

@@ -18,7 +18,7 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
             double num = 0;
             // Normal plots are ranked by volume outside the overstorey, other plots by main
             // sapling stems. Both fall back to total stems when the total is 0.
-            if ((forestData.PlotTypes & PlotTypes.Normal) > 0)
+            if ((forestData.PlotTypes & PlotTypes.Trees) > 0)
             {
                 num = forestData.VolumeExclOverstorey;
                 speciesValue = forestData.SpeciesVolumeExclOverstorey.Clone();
@@ -80,7 +80,7 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
             SpeciesCollection speciesValue = new SpeciesCollection();
             SpeciesCollection nrStems = new SpeciesCollection();
             double num = 0;
-            if ((pUnit.Before.PlotType & PlotTypes.Normal) > 0)
+            if ((pUnit.Before.PlotType & PlotTypes.Trees) > 0)
             {
                 foreach (Tree t in pUnit.Trees.Where(t => !t.IsOverstoreyTree()))
                 {

@@ -99,16 +99,16 @@ namespace Teldevex.Heureka.DomainLayer.DeadWoodModel {
         [TypeConverter(typeof(UnitTypeConverter))]
         [Unit("%")]
         public Double Broadleaf {
-            get { return this._speciesCategory[(int)DeadWoodSpeciesGroup.Broadleaf]; }
+            get { return this._speciesCategory[(int)DeadWoodSpeciesGroup.Deciduous]; }
             set {
                 // An equal value skips the range check and records no undo step.
-                if (value != this._speciesCategory[(int)DeadWoodSpeciesGroup.Broadleaf]) {
+                if (value != this._speciesCategory[(int)DeadWoodSpeciesGroup.Deciduous]) {
                     // Values are fractions from 0 to 1, shown in the grid with a % unit.
                     if (value < 0 || value > 1)
                         throw new ArgumentOutOfRangeException("Value must be between 0% and 100%");
                     // The old value is captured before the write so the undo step can restore it.
-                    Double oldValue = this._speciesCategory[(int)DeadWoodSpeciesGroup.Broadleaf];
-                    _speciesCategory[(int)DeadWoodSpeciesGroup.Broadleaf] = value;
+                    Double oldValue = this._speciesCategory[(int)DeadWoodSpeciesGroup.Deciduous];
+                    _speciesCategory[(int)DeadWoodSpeciesGroup.Deciduous] = value;
                     base.ChangeProperty<Double>(ref oldValue, value, "Broadleaf");
                 }
             }
@@ -163,7 +163,7 @@ namespace Teldevex.Heureka.DomainLayer.DeadWoodModel {
         public override string ToString() {
             // The four values follow the property order: broadleaf, pine, spruce, birch.
             return string.Format("{0}; {1}; {2}; {3};",
-                PercentTypeConverter.ConvertFractionToPercentString(this._speciesCategory[(int)DeadWoodSpeciesGroup.Broadleaf]),
+                PercentTypeConverter.ConvertFractionToPercentString(this._speciesCategory[(int)DeadWoodSpeciesGroup.Deciduous]),
                 PercentTypeConverter.ConvertFractionToPercentString(this._speciesCategory[(int)DeadWoodSpeciesGroup.Pine]),
                 PercentTypeConverter.ConvertFractionToPercentString(this._speciesCategory[(int)DeadWoodSpeciesGroup.Spruce]),
                 PercentTypeConverter.ConvertFractionToPercentString(this._speciesCategory[(int)DeadWoodSpeciesGroup.Birch]));

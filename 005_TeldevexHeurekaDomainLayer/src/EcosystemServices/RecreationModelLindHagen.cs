@@ -226,13 +226,13 @@ namespace Teldevex.Heureka.DomainLayer.EcosystemServices
             Volume = forestData.Volume;
             // Proportions are in tenths (0 to 10), from stem counts when the stand has a sapling
             // plot and from basal area otherwise.
-            if ((forestData.PlotTypes & PlotTypes.Sapling) > 0 && forestData.NoOfStemsSaplings > 0)
+            if ((forestData.PlotTypes & PlotTypes.Saplings) > 0 && forestData.NoOfStemsSaplings > 0)
             {
                 // Example: 300 pine stems out of 1000 sapling stems gives PropPine = 3.
                 PropPine = SpeciesCodeConverter.Pines.Sum(sp => forestData.SpeciesNoOfStemsSaplings[sp]) / forestData.NoOfStemsSaplings * 10.0;
                 PropSpruce = forestData.SpeciesNoOfStemsSaplings[SpeciesGroupCode.Spruce] / forestData.NoOfStemsSaplings * 10.0;
             }
-            else if ((forestData.PlotTypes & PlotTypes.Sapling) <= 0 && forestData.BasalArea > 0)
+            else if ((forestData.PlotTypes & PlotTypes.Saplings) <= 0 && forestData.BasalArea > 0)
             {
                 PropPine = SpeciesCodeConverter.Pines.Sum(sp => forestData.SpeciesBasalArea[sp]) / forestData.BasalArea * 10.0;
                 PropSpruce = forestData.SpeciesBasalArea[SpeciesGroupCode.Spruce] / forestData.BasalArea * 10.0;
@@ -246,7 +246,7 @@ namespace Teldevex.Heureka.DomainLayer.EcosystemServices
             SmallStems = 0;
             MediumStems = 0;
             LargeStems = 0;
-            MeanHeight = (forestData.PlotTypes & PlotTypes.Sapling) > 0 ? forestData.MeanHeightExclOverstorey : forestData.MeanHeightAll;
+            MeanHeight = (forestData.PlotTypes & PlotTypes.Saplings) > 0 ? forestData.MeanHeightExclOverstorey : forestData.MeanHeightAll;
             foreach (var pUnit in tUnit.PredictionUnits)
             {
                 var areaWeight = pUnit.Weight;

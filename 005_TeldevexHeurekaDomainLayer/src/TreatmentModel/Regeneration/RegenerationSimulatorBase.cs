@@ -525,7 +525,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
                 noOfYearsToInterpolatedPeriodFromPlantation -= regenerationTreatment.RegenerationYearOffset;
                 noOfYearsToInterpolatedPeriodFromPlantation += regenerationTreatment.HistoricRegenerationYear.GetValueOrDefault();
                 bool currentPeriodContainsPlantationSeason = i2 == i1 && regenerationTreatment.HistoricRegenerationYear.GetValueOrDefault() <= 0.0;
-                interpolateTrees(trees, activationPeriod, i2, totalNoOfYearsToInterpolate, noOfYearsToInterpolatedPeriodFromPlantation, currentPeriodContainsPlantationSeason ? TreeCategoryType.WaitingSapling : TreeCategoryType.WaitingPlant, TreeCategoryType.WaitingSapling);
+                interpolateTrees(trees, activationPeriod, i2, totalNoOfYearsToInterpolate, noOfYearsToInterpolatedPeriodFromPlantation, currentPeriodContainsPlantationSeason ? TreeCategoryType.WaitingSapling : TreeCategoryType.WaitingSapling, TreeCategoryType.WaitingSapling);
             }
             // A known historic regeneration year of 0 or more passes -1 as the plant period, so no
             // period gets the stems-zeroed planting treatment below.
@@ -589,7 +589,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
                 regenerationTreatment.RegenerationYearOffset = yearOffset4;
                 regenerationTreatment.RegenerationYear = Math.Max(0.0, year4) + yearOffset4;
             }
-            if (RegenerationTreatmentType == TreatmentType.NoTreatment)
+            if (RegenerationTreatmentType == TreatmentType.None)
                 return regenerationTreatment;
             RegenerationTreatment regenerationTreatment2 = regenerationTreatment;
             Treatment treatment1 = new Treatment(RegenerationTreatmentType, regenerationTreatment.RegenerationYearOffset, new Treatment.RegenerationTreatmentDetails(RegenerationType, NoOfPlants, SpeciesToPlant, plotId, breedingSettings));
@@ -652,8 +652,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
                 {
                     // Burning takes precedence over scarification. Soil preparation found earlier
                     // on the unit is not logged a second time.
-                    TreatmentType treatmentType = this.Burnt == 1 ? TreatmentType.Burning : (this.GroundPrepared == 1 ? TreatmentType.SoilPreparation : TreatmentType.NoTreatment);
-                    if (!this._soilAlreadyPrepared && treatmentType != TreatmentType.NoTreatment && regenerationTreatment.SoilPreparationPeriod < predictionUnit.TreatmentUnit.MaxPeriod)
+                    TreatmentType treatmentType = this.Burnt == 1 ? TreatmentType.Burning : (this.GroundPrepared == 1 ? TreatmentType.SoilPreparation : TreatmentType.None);
+                    if (!this._soilAlreadyPrepared && treatmentType != TreatmentType.None && regenerationTreatment.SoilPreparationPeriod < predictionUnit.TreatmentUnit.MaxPeriod)
                     {
                         Treatment treatment = new Treatment(treatmentType, regenerationTreatment.SoilPreparationYearOffset);
                         predictionUnit.PreviousTreatments.Add(regenerationTreatment.SoilPreparationPeriod, treatment);
@@ -684,8 +684,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
             int num = plantPeriod != activationPeriod ? plantPeriod : plantPeriod - 1;
             for (int index1 = 0; index1 <= num && index1 < predictionUnit.TreatmentUnit.MaxPeriod; ++index1)
             {
-                TreeCategoryType cat = index1 <= currentPeriod ? TreeCategoryType.WaitingSapling : TreeCategoryType.WaitingPlant;
-                TreeCategoryType resCat = index1 < currentPeriod ? TreeCategoryType.WaitingSapling : TreeCategoryType.WaitingPlant;
+                TreeCategoryType cat = index1 <= currentPeriod ? TreeCategoryType.WaitingSapling : TreeCategoryType.WaitingSapling;
+                TreeCategoryType resCat = index1 < currentPeriod ? TreeCategoryType.WaitingSapling : TreeCategoryType.WaitingSapling;
 
                 for (int index3 = 0; index3 < trees.Count; ++index3)
                 {
@@ -1473,7 +1473,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
                     {
                         // The year is the number of periods back times 5, less the treatment's
                         // offset. For example, 2 periods back with an offset of 3 gives 7.
-                        if ((treatment.TreatmentType & (TreatmentType.NaturalRegeneration | TreatmentType.ExtensiveRegeneration | TreatmentType.Sowing | TreatmentType.Planting)) > TreatmentType.NoTreatment)
+                        if ((treatment.TreatmentType & (TreatmentType.NaturalRegeneration | TreatmentType.ExtensiveRegeneration | TreatmentType.Sowing | TreatmentType.Planting)) > TreatmentType.None)
                             return period * 5 - Convert.ToInt32(treatment.YearOffset);
                     }
                 }
