@@ -37,7 +37,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                 retVal = false;
             }
 
-            SpeciesGroupCode regenerationSpecies = TreeSimulatorEngine.GetRegenerationSpecies(data, coniferCriteria);
+            SpeciesGroupCode regenerationSpecies = StandObjectCalculator.GetRegenerationSpecies(data, coniferCriteria);
             if (regenerationSpecies == SpeciesGroupCode.None)
             {
                 errorMessage += "Regeneration species cannot be determined. Both value for regeneration species and dominant species is missing or invalid.\r\n";
@@ -45,7 +45,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
             }
 
             // A negative mean height means no height could be found for the regeneration species.
-            double regenerationHeight = TreeSimulatorEngine.CalculateMeanHeight(data, coniferCriteria, ignoreImportedHeightsForYoungStands);
+            double regenerationHeight = StandObjectCalculator.CalculateMeanHeight(data, coniferCriteria, ignoreImportedHeightsForYoungStands);
             if (regenerationHeight < 0.0d)
             {
                 errorMessage += "Mean height is missing for regeneration species.\r\n";
