@@ -125,6 +125,35 @@ namespace PlanStart.Tests
             Assert.False(changed.ContainsKey(loadedThin));
         }
 
+        [Fact]
+        public void SaveAsPutsTheProjectInItsOwnFolderAndAClosedProjectLeavesTheService()
+        {
+            var project = (Project)_service.NewProject();
+            _service.ActiveProject = project;
+            var saved = new List<IProject>();
+            _service.ProjectSaved += (s, e) => saved.Add(e.Project);
+
+            var saveAs = new SaveProjectAsCommand(project, true);
+            saveAs.SaveAs(_folder, "Project1");
+            string file = ProjectFileManager.BuildProjectFilename(_folder, "Project1");
+            Assert.True(saveAs.Saved);
+            Assert.Equal(file, project.FileName);
+            Assert.True(File.Exists(file));
+            Assert.Equal(new[] { project }, saved);
+            // The folder now holds a project, so a new project may not go there.
+            Assert.False(ProjectFileManager.ValidateProjectLocation(file));
+            Assert.True(ProjectFileManager.ValidateProjectLocation(ProjectFileManager.BuildProjectFilename(_folder, "North")));
+            Assert.Equal("Project2", ProjectFileManager.GenerateProjectName(_folder, "Project"));
+            Assert.False(ProjectFileManager.ValidateProjectNameAsFileName("", out _));
+            Assert.False(ProjectFileManager.ValidateProjectNameAsFileName("a/b", out _));
+
+            // Nothing is unsaved, so closing asks nothing.
+            Assert.True(ProjectChecker.CheckForUnsavedChanges());
+            new CloseProjectCommand(project).Do();
+            Assert.Null(_service.ActiveProject);
+            Assert.True(project.IsDisposed);
+        }
+
         [ControlTable]
         public class ThinningTable : ControlTable
         {
