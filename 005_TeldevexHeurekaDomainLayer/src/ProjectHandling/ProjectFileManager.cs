@@ -1,24 +1,24 @@
 /*
  * Where project files go and what they are called: every project lives in its own folder, named
- * like the project, as <folder>/<name>/<name>.HeuLTP (.HeuReg in the regional
- * application, .HeuStw in StandWise). Gives the default folder (Projects in the
+ * like the project, as <folder>/<name>/<name>.<extension>, the application's
+ * ProjectFileExtension of App.config (HeuLTP here). Gives the default folder (Projects in the
  * common directory), the folders of the recent projects, free project names, and the checks of a
  * name and a location for a new project. The recent databases are in
  * ProjectFileManager.RecentDatabases.cs.
  */
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using Teldevex.Heureka.BaseLayer.AppSettings;
 using Teldevex.Heureka.BaseLayer.Projects;
 using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.BaseLayer.Utilities;
-using Teldevex.Heureka.DomainLayer.Applications;
 
 namespace Teldevex.Heureka.DomainLayer.ProjectHandling
 {
     public static partial class ProjectFileManager
     {
-        public static string ProjectExtension => ProgramBase.IsRegionalApplication() ? "HeuReg" : ProgramBase.IsStandWise() ? "HeuStw" : "HeuLTP";
+        public static string ProjectExtension => ConfigurationManager.AppSettings["ProjectFileExtension"];
 
         public static string ProjectFileFilter => "Project files (*." + ProjectExtension + ")|*." + ProjectExtension;
 
