@@ -7,6 +7,7 @@ using Teldevex.Heureka.BaseLayer.Projects;
 using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
+using Teldevex.Heureka.DomainLayer.ProjectHandling.UI;
 using Xunit;
 
 namespace PlanStart.Tests
@@ -152,6 +153,41 @@ namespace PlanStart.Tests
             new CloseProjectCommand(project).Do();
             Assert.Null(_service.ActiveProject);
             Assert.True(project.IsDisposed);
+        }
+
+        [Fact]
+        public void CategoryExplorerFollowsTheActiveProjectAndItsCategories()
+        {
+            ControlTableManager.LoadControlTables();
+            using (var form = new System.Windows.Forms.Form())
+            {
+                var explorer = new CategoryExplorerControl { OnlyDefaultControlTables = false };
+                form.Controls.Add(explorer);
+                form.Show();
+                var tree = explorer.Controls.OfType<Crownwood.DotNetMagic.Controls.TreeControl>().Single();
+                Assert.Empty(tree.Nodes);
+                var project = (Project)_service.NewProject(Path.Combine(_folder, "E", "E.HeuLTP"));
+                _service.ActiveProject = project;
+
+                // One root per category type; the default categories are made for the tree.
+                Assert.Equal(new[] { "Control Categories", "Domain Settings" }, tree.Nodes.Select(n => n.Text));
+                var defaults = tree.Nodes[0].Nodes.Single();
+                Assert.Same(ControlCategory.GetDefault(project), defaults.Tag);
+                Assert.Equal(new[] { "Species table", nameof(ThinningTable) }, defaults.Nodes.Select(n => n.Text));
+
+                project.AddItem(new ControlCategory("Thin", ControlCategoryType.ControlCategory, false));
+                Assert.Equal(new[] { "Default", "Thin" }, tree.Nodes[0].Nodes.Select(n => n.Text));
+                // A category of its own holds only the tables that are not the default's alone.
+                Assert.Equal(new[] { nameof(ThinningTable) }, tree.Nodes[0].Nodes[1].Nodes.Select(n => n.Text));
+
+                object selected = null;
+                explorer.SelectedItemChanged += (s, e) => selected = e.Object;
+                tree.SelectedNode = tree.Nodes[0].Nodes[0].Nodes[1];
+                Assert.Same(ControlCategory.GetDefault(project).GetControlTable<ThinningTable>(), selected);
+
+                _service.ActiveProject = null;
+                Assert.Empty(tree.Nodes);
+            }
         }
 
         [ControlTable]

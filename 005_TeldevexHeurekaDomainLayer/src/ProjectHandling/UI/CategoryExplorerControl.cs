@@ -101,6 +101,9 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
             _project = project;
             if (_project != null)
             {
+                // The defaults are made on demand, so every type has at least one category; they
+                // are made before the tree listens to the project's items.
+                ControlCategory.GetDefaultArray(_project);
                 _project.ItemAdded += project_ItemsChanged;
                 _project.ItemRemoved += project_ItemsChanged;
             }
@@ -135,8 +138,6 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
         protected virtual void createProjectTree()
         {
             _controlCategoryTreeView.Nodes.Clear();
-            // The defaults are made on demand, so every type has at least one category.
-            ControlCategory.GetDefaultArray(_project);
 
             foreach (ControlCategoryType type in Enum.GetValues(typeof(ControlCategoryType)))
             {
@@ -156,6 +157,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
                         categoryNode.Nodes.Add(new Node(ControlTableManager.GetDescription(table.GetType()))
                                                    {ImageIndex = 1, SelectedImageIndex = 1, Tag = table});
                     }
+                    categoryNode.Expand();
                 }
                 root.Expand();
             }
