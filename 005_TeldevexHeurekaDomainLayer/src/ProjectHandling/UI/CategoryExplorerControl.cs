@@ -139,7 +139,8 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
         {
             _controlCategoryTreeView.Nodes.Clear();
 
-            foreach (ControlCategoryType type in Enum.GetValues(typeof(ControlCategoryType)))
+            // Other names of the two kinds share their values, so each kind comes once.
+            foreach (ControlCategoryType type in Enum.GetValues(typeof(ControlCategoryType)).Cast<ControlCategoryType>().Distinct())
             {
                 int imageIndex = type == ControlCategoryType.ControlCategory ? 0 : 4;
                 var root = new Node(type == ControlCategoryType.ControlCategory ? "Control Categories" : "Domain Settings")
