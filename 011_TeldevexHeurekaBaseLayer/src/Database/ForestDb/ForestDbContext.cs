@@ -139,6 +139,7 @@ public class ForestDbContext : DbContext
         modelBuilder.Entity<AreaEntity>(e =>
         {
             e.HasKey(x => x.AreaGuid);
+            e.HasOne(x => x.ParentArea).WithMany().HasForeignKey(x => x.ParentAreaGuid);
             e.HasMany(x => x.TreatmentUnits).WithOne(x => x.AreaNavigation).HasForeignKey(x => x.AreaGuid);
         });
         modelBuilder.Entity<TreatmentUnitEntity>(e =>
@@ -162,6 +163,7 @@ public class ForestDbContext : DbContext
             e.HasOne(x => x.StandObject).WithMany().HasForeignKey(x => x.StandObjectGuid);
             e.HasMany(x => x.Cells).WithOne().HasForeignKey(x => x.TreatmentUnitGuid);
             e.HasMany(x => x.TreatmentUnitNeighbours).WithOne().HasForeignKey(x => x.TreatmentUnitGuid);
+            e.HasMany(x => x.CorrectionFactors).WithOne(x => x.TreatmentUnit).HasForeignKey(x => x.TreatmentUnitGuid);
         });
         modelBuilder.Entity<InitialState_BiomassData>().HasKey(x => x.TreatmentUnitGuid);
         modelBuilder.Entity<InitialState_CarbonAndNitrogenData>().HasKey(x => x.TreatmentUnitGuid);
@@ -184,6 +186,9 @@ public class ForestDbContext : DbContext
             e.HasKey(x => x.CellGuid);
             e.HasOne(x => x.ReferenceUnit).WithMany().HasForeignKey(x => x.ReferenceUnitGuid);
             e.HasMany(x => x.SitePositions).WithOne(x => x.Cell).HasForeignKey(x => x.CellGuid);
+            // The County reference table and its rows are not part of this schema: the county's
+            // region is read where an importer has loaded it and falls back to the county code.
+            e.Ignore(x => x.DirectCountyCodeNavigation);
         });
         modelBuilder.Entity<SitePositionEntity>().HasKey(x => x.SitePositionGuid);
         modelBuilder.Entity<ReferenceUnitEntity>(e =>
@@ -191,7 +196,7 @@ public class ForestDbContext : DbContext
             e.HasKey(x => x.ReferenceUnitGuid);
             e.HasMany(x => x.Trees).WithOne().HasForeignKey(x => x.ReferenceUnitGuid);
             e.HasMany(x => x.TreatmentHistories).WithOne().HasForeignKey(x => x.ReferenceUnitGuid);
-            e.HasOne(x => x.IpakRegionNavigation).WithMany().HasForeignKey(x => x.IpakRegionId);
+            e.HasOne(x => x.IpakRegionNavigation).WithMany().HasForeignKey(x => x.IpakRegion);
         });
         modelBuilder.Entity<TreeEntity>().HasKey(x => x.TreeGuid);
         modelBuilder.Entity<DeadTreeEntity>().HasKey(x => x.DeadTreeGuid);
@@ -205,7 +210,7 @@ public class ForestDbContext : DbContext
         modelBuilder.Entity<StandRegisterEntity>(e =>
         {
             e.HasKey(x => x.StandRegisterId);
-            e.HasMany(x => x.StandObjects).WithOne().HasForeignKey(x => x.StandRegisterId);
+            e.HasMany(x => x.StandObjects).WithOne(x => x.StandRegister).HasForeignKey(x => x.StandRegisterId);
             e.HasOne(x => x.StandRegisterColumnAlias).WithOne().HasForeignKey<StandRegisterColumnAliasEntity>(x => x.StandRegisterId);
         });
         modelBuilder.Entity<StandRegisterColumnAliasEntity>().HasKey(x => x.StandRegisterId);
@@ -216,12 +221,13 @@ public class ForestDbContext : DbContext
             e.HasOne(x => x.RetentionStandObjectData).WithMany().HasForeignKey(x => x.RetentionStandObjectGuid);
             e.HasMany(x => x.Shapes).WithOne().HasForeignKey(x => x.StandObjectGuid);
             e.HasMany(x => x.StandObjectLayers).WithOne().HasForeignKey(x => x.StandObjectGuid);
+            e.Ignore(x => x.County);
         });
         modelBuilder.Entity<StandObjectLayerEntity>().HasKey(x => x.StandObjectLayerGuid);
         modelBuilder.Entity<CliqueEntity>().HasKey(x => x.CliqueGuid);
         modelBuilder.Entity<HarvestClusterEntity>().HasKey(x => x.HarvestClusterGuid);
         modelBuilder.Entity<CorrectionFactorEntity>().HasKey(x => x.PrimaryId);
-        modelBuilder.Entity<IpakRegionEntity>().HasKey(x => x.IpakRegionId);
+        modelBuilder.Entity<IpakRegionEntity>().HasKey(x => x.IpakRegion);
         modelBuilder.Entity<IpakTreatmentUnitEntity>().HasKey(x => x.TreatmentUnitGuid);
         modelBuilder.Entity<SpeciesEntity>().HasKey(x => x.SpeciesGuid);
         modelBuilder.Entity<TaxReferenceUnitConverterEntity>().HasKey(x => x.ReferenceUnitGuid);

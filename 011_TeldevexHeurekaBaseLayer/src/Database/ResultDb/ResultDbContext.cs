@@ -46,7 +46,7 @@ public class ResultDbContext : DbContext
         modelBuilder.Entity<ResultEntity>(e =>
         {
             e.HasKey(x => x.ResultGuid);
-            e.HasOne(x => x.Simulation).WithMany().HasForeignKey(x => x.SimulationGuid);
+            e.HasOne(x => x.Simulation).WithMany(x => x.Results).HasForeignKey(x => x.SimulationGuid);
             e.HasOne(x => x.TreatmentUnit).WithMany().HasForeignKey(x => new { x.SimulationGuid, x.TreatmentUnitGuid });
             e.HasOne(x => x.ResultAlternativeSummaryData).WithOne().HasForeignKey<AlternativeSummaryDataEntity>(x => x.ResultGuid);
             e.HasOne(x => x.ResultBiomassData).WithOne().HasForeignKey<BiomassDataEntity>(x => x.ResultGuid);
@@ -110,14 +110,26 @@ public class ResultDbContext : DbContext
         modelBuilder.Entity<ForestDomainEntity>().HasKey(x => new { x.SimulationGuid, x.ForestDomainNo });
         modelBuilder.Entity<ResultParameterEntity>().HasKey(x => new { x.SimulationGuid, x.ControlCategoryNo, x.ControlTable, x.Property });
         modelBuilder.Entity<OptimizationEntity>().HasKey(x => x.OptimizationGuid);
-        modelBuilder.Entity<OptimizationResultEntity>().HasKey(x => new { x.OptimizationGuid, x.TreatmentUnitGuid, x.AlternativeNo });
+        modelBuilder.Entity<OptimizationResultEntity>(e =>
+        {
+            e.HasKey(x => new { x.OptimizationGuid, x.TreatmentUnitGuid, x.AlternativeNo });
+            e.HasOne(x => x.Simulation).WithMany().HasForeignKey(x => x.SimulationGuid);
+        });
         modelBuilder.Entity<SimulationTreatmentEntity>().HasKey(x => x.TreatmentGuid);
         modelBuilder.Entity<UserMortalityDefinitionEntity>().HasKey(x => new { x.SimulationGuid, x.RowNo });
         modelBuilder.Entity<MortalitySpeciesEntity>().HasKey(x => new { x.SimulationGuid, x.DefIndex, x.Species });
         modelBuilder.Entity<UserResultDefinitionsEntity>().HasKey(x => new { x.SimulationGuid, x.DefinitionId });
-        modelBuilder.Entity<HabitatSimulationEntity>().HasKey(x => x.HabitatSimulationGuid);
+        modelBuilder.Entity<HabitatSimulationEntity>(e =>
+        {
+            e.HasKey(x => x.HabitatSimulationGuid);
+            e.HasMany(x => x.HabitatSimulationModels).WithOne().HasForeignKey(x => x.HabitatSimulationGuid);
+        });
         modelBuilder.Entity<HabitatSimulationModelEntity>().HasKey(x => x.HabitatSimulationModelGuid);
-        modelBuilder.Entity<ProjectEntity>().HasKey(x => x.ProjectGuid);
+        modelBuilder.Entity<ProjectEntity>(e =>
+        {
+            e.HasKey(x => x.ProjectGuid);
+            e.HasMany(x => x.Simulations).WithOne().HasForeignKey(x => x.ProjectGuid);
+        });
 
         modelBuilder.ApplyTableConventions();
     }

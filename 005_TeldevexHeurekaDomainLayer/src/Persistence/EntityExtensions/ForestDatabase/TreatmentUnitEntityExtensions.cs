@@ -23,11 +23,11 @@ public static class TreatmentUnitEntityExtensions
     /// </summary>
     public static readonly Func<ForestDbContext, Guid, Task<TreatmentUnitEntity>> SingleTreatmentUnitAsyncPre =
         EF.CompileAsyncQuery((ForestDbContext context, Guid guid) =>
-            context.TreatmentUnits.SingleOrDefault(tu => tu.GUID == guid));
+            context.TreatmentUnits.SingleOrDefault(tu => tu.TreatmentUnitGuid == guid));
 
     public static readonly Func<ForestDbContext, Guid, TreatmentUnitEntity> SingleTreatmentUnitPre =
         EF.CompileQuery((ForestDbContext context, Guid guid) =>
-            context.TreatmentUnits.SingleOrDefault(tu => tu.GUID == guid));
+            context.TreatmentUnits.SingleOrDefault(tu => tu.TreatmentUnitGuid == guid));
 
     /// <summary>
     /// The list is passed as a query parameter, so Contains becomes a set membership test in the
@@ -37,7 +37,7 @@ public static class TreatmentUnitEntityExtensions
     public static readonly Func<ForestDbContext, IReadOnlyList<Guid>, IAsyncEnumerable<TreatmentUnitEntity>> 
         TreatmentUnitsByGuidsAsyncPre =
             EF.CompileAsyncQuery((ForestDbContext context, IReadOnlyList<Guid> guids) =>
-                context.TreatmentUnits.Where(tu => guids.Contains(tu.GUID)));
+                context.TreatmentUnits.Where(tu => guids.Contains(tu.TreatmentUnitGuid)));
 
     /// <summary>
     /// ToList inside the compiled query makes the call execute immediately and return materialised
@@ -46,7 +46,7 @@ public static class TreatmentUnitEntityExtensions
     public static readonly Func<ForestDbContext, IReadOnlyList<Guid>, List<TreatmentUnitEntity>>
         TreatmentUnitsByGuidsPre =
             EF.CompileQuery((ForestDbContext context, IReadOnlyList<Guid> guids) =>
-                context.TreatmentUnits.Where(tu => guids.Contains(tu.GUID))
+                context.TreatmentUnits.Where(tu => guids.Contains(tu.TreatmentUnitGuid))
                     .ToList());
 
     #region Async

@@ -19,4 +19,5 @@ public class AreaEntity
     public int SamplingType { get; set; }
     public virtual List<TreatmentUnitEntity> TreatmentUnits { get; set; } = [];
     public double? Size { get; set; }
+    public virtual AreaEntity? ParentArea { get; set; }
 }

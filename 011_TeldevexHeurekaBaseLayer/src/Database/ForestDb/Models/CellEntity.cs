@@ -18,4 +18,5 @@ public class CellEntity
     public Guid ReferenceUnitGuid { get; set; }
     public virtual List<SitePositionEntity> SitePositions { get; set; } = [];
     public Guid TreatmentUnitGuid { get; set; }
+    public virtual CountyEntity? DirectCountyCodeNavigation { get; set; }
 }

@@ -8,4 +8,8 @@ namespace Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 
 public class ContingencyTableEntity
 {
+    public Guid ContingencyTableGuid { get; set; }
+    public virtual List<ContingencyTableCellEntity> ContingencyTableCells { get; set; } = [];
+    public virtual ContingencyClassEntity? ColumnClass { get; set; }
+    public virtual ContingencyClassEntity? RowClass { get; set; }
 }

@@ -14,4 +14,5 @@ public class CorrectionFactorEntity
     public Guid TreatmentUnitGuid { get; set; }
     public int PrimaryId { get; set; }
     public int SpeciesCode { get; set; }
+    public virtual TreatmentUnitEntity? TreatmentUnit { get; set; }
 }

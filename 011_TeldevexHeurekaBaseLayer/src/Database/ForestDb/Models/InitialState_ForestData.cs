@@ -12,4 +12,5 @@ public class InitialState_ForestData
     public double? MinFinalFellingAge { get; set; }
     public double? Volume { get; set; }
     public Guid TreatmentUnitGuid { get; set; }
+    public double? StandAge { get; set; }
 }

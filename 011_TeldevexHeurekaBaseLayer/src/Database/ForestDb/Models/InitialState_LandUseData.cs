@@ -9,4 +9,6 @@ namespace Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 public class InitialState_LandUseData
 {
     public Guid TreatmentUnitGuid { get; set; }
+    public int? LandUse { get; set; }
+    public int? LandUseBefore { get; set; }
 }

@@ -20,4 +20,7 @@ public class InvReferenceUnitEntity
     public Guid ReferenceUnitGuid { get; set; }
     public double? SiteIndex { get; set; }
     public Guid InventoryTreatmentUnitGuid { get; set; }
+    public virtual List<InvSitePositionEntity> InvSitePositions { get; set; } = [];
+    public virtual List<InvTreatmentHistoryEntity> InvTreatmentHistories { get; set; } = [];
+    public virtual List<InvTreeDeadEntity> InvTreeDeads { get; set; } = [];
 }

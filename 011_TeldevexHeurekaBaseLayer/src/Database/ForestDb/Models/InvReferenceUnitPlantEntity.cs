@@ -10,4 +10,6 @@ public class InvReferenceUnitPlantEntity
 {
     public Guid InvReferenceUnitPlantGuid { get; set; }
     public Guid ReferenceUnitGuid { get; set; }
+    public int? CleaningProposal { get; set; }
+    public int? RegenerationProposal { get; set; }
 }

@@ -8,6 +8,8 @@ namespace Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 
 public class InvReferenceUnitTreeEntity
 {
-    public Guid InvReferenceUnitTreeGuid { get; set; }
+    public Guid ReferenceUnitTreeGuid { get; set; }
     public Guid ReferenceUnitGuid { get; set; }
+    public int EvenAgedCode { get; set; }
+    public float? MeanAgeBreastHeight { get; set; }
 }

@@ -8,4 +8,8 @@ namespace Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 
 public class InvTreatmentHistoryEntity
 {
+    public Guid TreatmentHistoryGuid { get; set; }
+    public Guid ReferenceUnitGuid { get; set; }
+    public int? TreatmentTypeCode { get; set; }
+    public int YearsSinceTreatment { get; set; }
 }

@@ -8,4 +8,9 @@ namespace Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 
 public class InventoryPlotEntity
 {
+    public Guid InventoryPlotGuid { get; set; }
+    public Guid InventoryStandObjectGuid { get; set; }
+    public float? Latitude { get; set; }
+    public float? Altitude { get; set; }
+    public int? DistancetoCoast { get; set; }
 }

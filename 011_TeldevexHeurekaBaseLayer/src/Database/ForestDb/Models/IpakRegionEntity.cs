@@ -15,5 +15,5 @@ public class IpakRegionEntity
     public int PartOfSweden { get; set; }
     public bool Region5 { get; set; }
     public bool SouthEast { get; set; }
-    public int IpakRegionId { get; set; }
+    public int IpakRegion { get; set; }
 }

@@ -53,6 +53,6 @@ public class ReferenceUnitEntity
     public virtual List<TreatmentHistoryEntity> TreatmentHistories { get; set; } = [];
     public virtual List<TreeEntity> Trees { get; set; } = [];
     public int? VegetationTypeCode { get; set; }
-    public int? IpakRegionId { get; set; }
+    public int? IpakRegion { get; set; }
     public virtual IpakRegionEntity? IpakRegionNavigation { get; set; }
 }

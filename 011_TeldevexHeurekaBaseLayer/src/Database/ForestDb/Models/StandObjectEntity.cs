@@ -133,4 +133,8 @@ public class StandObjectEntity
     public double? VolumeStandardTree { get; set; }
     public Guid? OverstoreyStandObjectGuid { get; set; }
     public Guid? RetentionStandObjectGuid { get; set; }
+    public Guid? ParentStandObjectGuid { get; set; }
+    public DateTime CreateDate { get; set; }
+    public virtual StandRegisterEntity? StandRegister { get; set; }
+    public virtual CountyEntity? County { get; set; }
 }

@@ -8,4 +8,7 @@ namespace Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 
 public class StratificationDomainEntity
 {
+    public Guid StratificationDomainGuid { get; set; }
+    public virtual List<StratumEntity> Strata { get; set; } = [];
+    public virtual ContingencyTableEntity? Table { get; set; }
 }

@@ -9,4 +9,7 @@ namespace Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 public class StratificationEntity
 {
     public Guid StratificationGuid { get; set; }
+    public virtual ContingencyTableEntity? NoOfPlotsTable { get; set; }
+    public virtual ContingencyTableEntity? PlotRadiusTable { get; set; }
+    public virtual List<StratificationDomainEntity> StratificationDomains { get; set; } = [];
 }

@@ -8,4 +8,6 @@ namespace Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 
 public class StratumEntity
 {
+    public Guid StratumGuid { get; set; }
+    public virtual List<StratumStandObjectEntity> StratumStandObjects { get; set; } = [];
 }

@@ -42,4 +42,5 @@ public class TreatmentUnitEntity
     public virtual TreatmentUnitExternalInfoEntity? TreatmentUnitExternalInfo { get; set; }
     public virtual List<TreatmentUnitNeighbourEntity> TreatmentUnitNeighbours { get; set; } = [];
     public virtual AreaEntity? AreaNavigation { get; set; }
+    public virtual List<CorrectionFactorEntity> CorrectionFactors { get; set; } = [];
 }

@@ -11,4 +11,6 @@ public class TreeLayerDistributionEntity
     public Guid TreeLayerDistributionGuid { get; set; }
     public Guid TreeLayerGuid { get; set; }
     public virtual TreeLayerEntity? TreeLayer { get; set; }
+    public int SpeciesGroupCode { get; set; }
+    public double Proportion { get; set; }
 }

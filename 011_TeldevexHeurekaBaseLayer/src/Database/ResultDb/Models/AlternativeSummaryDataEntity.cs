@@ -9,4 +9,5 @@ namespace Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
 public class AlternativeSummaryDataEntity
 {
     public long ResultGuid { get; set; }
+    public float? NetPresentValue { get; set; }
 }

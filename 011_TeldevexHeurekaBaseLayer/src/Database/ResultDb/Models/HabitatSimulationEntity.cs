@@ -9,4 +9,6 @@ namespace Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
 public class HabitatSimulationEntity
 {
     public Guid HabitatSimulationGuid { get; set; }
+    public Guid OptimizationGuid { get; set; }
+    public virtual List<HabitatSimulationModelEntity> HabitatSimulationModels { get; set; } = [];
 }

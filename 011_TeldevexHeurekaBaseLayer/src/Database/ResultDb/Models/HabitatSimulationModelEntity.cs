@@ -9,4 +9,5 @@ namespace Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
 public class HabitatSimulationModelEntity
 {
     public Guid HabitatSimulationModelGuid { get; set; }
+    public Guid HabitatSimulationGuid { get; set; }
 }

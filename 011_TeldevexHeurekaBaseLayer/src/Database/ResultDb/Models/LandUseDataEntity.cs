@@ -9,4 +9,5 @@ namespace Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
 public class LandUseDataEntity
 {
     public long ResultGuid { get; set; }
+    public int? LandUseBefore { get; set; }
 }

@@ -13,4 +13,5 @@ public class OptimizationResultEntity
     public float Proportion { get; set; }
     public Guid SimulationGuid { get; set; }
     public Guid TreatmentUnitGuid { get; set; }
+    public virtual SimulationEntity? Simulation { get; set; }
 }

@@ -9,4 +9,5 @@ namespace Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
 public class ProjectEntity
 {
     public Guid ProjectGuid { get; set; }
+    public virtual List<SimulationEntity> Simulations { get; set; } = [];
 }

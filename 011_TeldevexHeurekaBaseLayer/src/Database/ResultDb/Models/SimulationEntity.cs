@@ -30,4 +30,5 @@ public class SimulationEntity
     public int? StartYear { get; set; }
     public virtual List<ControlCategoryEntity> Controlcategories { get; set; } = [];
     public virtual List<ForestDomainEntity> Forestdomains { get; set; } = [];
+    public virtual List<ResultEntity> Results { get; set; } = [];
 }

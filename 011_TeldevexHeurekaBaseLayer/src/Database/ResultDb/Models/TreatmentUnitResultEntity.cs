@@ -14,4 +14,10 @@ public class TreatmentUnitResultEntity
     public virtual SiteDataResultEntity? SiteData { get; set; }
     public virtual StandObjectResultEntity? StandObjectData { get; set; }
     public virtual TreatmentUnitExternalDataEntity? ExternalData { get; set; }
+    public double? Area { get; set; }
+    public double? AreaFactor { get; set; }
+    public double? AdjustedAreaFactor { get; set; }
+    public double Impediment { get; set; }
+    public int? CurrentLandUseCode { get; set; }
+    public int? ForestDomainNo { get; set; }
 }
