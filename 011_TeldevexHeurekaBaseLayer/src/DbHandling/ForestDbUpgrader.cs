@@ -18,6 +18,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Windows.Forms;
 
+using Microsoft.EntityFrameworkCore;
 using Newtonsoft.Json;
 
 using Teldevex.Heureka.BaseLayer.ComponentModel;
@@ -386,6 +387,92 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
             string toAdd = "0";
             string newVersion = prevVersion.Substring(0, lastDot + 1) + toAdd + prevVersion.Substring(lastDot + 1);
             return newVersion;
+        }
+
+        private const string UpgradeFinalizeScript = "UPDATE DbInfo SET [Value] = '{0}' WHERE [Property] = 'ApplicationVersion';\r\n" +
+            "SELECT 'OK' AS [Status], 'Success! Database upgrade to version {0}' AS [Message];";
+
+        /// <summary>
+        /// Runs each pending script from _scriptIndex in one ReadCommitted transaction, batch by
+        /// batch (split on GO), each batch in ScriptTemplate; a batch that answers ERR is tried once
+        /// more with the padded from-version. After a script's batches the version row is updated.
+        /// An ERR, an exception or an abort rolls back every script applied so far; the results
+        /// hold (version, status, message) for each attempted script.
+        /// </summary>
+        private void upgradeDb()
+        {
+            if (_orderedKeyList.Count == 0)
+                return;
+
+            _upgradeResults = new List<Tuple<string, string, string>>();
+            using var context = _dbInfo.CreateForestContext();
+            DbConnection connection = context.Database.GetDbConnection();
+            connection.Open();
+            DbTransaction dbTran = connection.BeginTransaction(IsolationLevel.ReadCommitted);
+            bool upgradeFailed = false;
+            while (_scriptIndex < _orderedKeyList.Count)
+            {
+                var previous = _scriptIndex > 0 ? _orderedKeyList[_scriptIndex - 1] : new Tuple<Version, string>(new Version(), string.Empty);
+                var topatch = _orderedKeyList[_scriptIndex];
+                OnStatusChanged(string.Format(Resource1.ForestDbUpgrader_upgradingDatabase, topatch.Item1), 1);
+
+                string status = "";
+                string statusMsg = "";
+                try
+                {
+                    foreach (string script in _upgradeScripts[topatch.Item1].SplitRegex(@"\sGO\s*").Where(sc => !string.IsNullOrWhiteSpace(sc)))
+                    {
+                        string previousVersionString = previous.Item1.ToString();
+                        for (int i = 0; i < 2; i++)
+                        {
+                            if (i == 1)
+                                previousVersionString = addLeadingZeroToVersion(previousVersionString);
+                            object o = createCommand(dbTran, String.Format(ScriptTemplate, previousVersionString, topatch.Item2, script)).ExecuteScalar();
+                            upgradeFailed = o != null && o.ToString().StartsWith("ERR");
+                            status = upgradeFailed ? o.ToString() : "";
+                            if (!upgradeFailed)
+                                break;
+                        }
+                        if (OnProgressChanged())
+                        {
+                            _upgradeAborted = true;
+                            upgradeFailed = true;
+                        }
+                    }
+                    if (!upgradeFailed)
+                    {
+                        using DbDataReader reader = createCommand(dbTran, String.Format(UpgradeFinalizeScript, topatch.Item2)).ExecuteReader();
+                        reader.Read();
+                        status = reader.GetString(0);
+                        statusMsg = reader.GetString(1);
+                    }
+                }
+                catch (Exception e)
+                {
+                    status = "EXC";
+                    statusMsg = e.GetType().Name + ": " + e.Message;
+                    upgradeFailed = true;
+                }
+
+                _upgradeResults.Add(new Tuple<string, string, string>(topatch.Item1.ToString(), status, statusMsg));
+                if (upgradeFailed)
+                {
+                    dbTran.Rollback();
+                    return;
+                }
+                _scriptIndex += 1;
+            }
+            dbTran.Commit();
+            _upgradeSucceeded = true;
+        }
+
+        private static DbCommand createCommand(DbTransaction transaction, string sql)
+        {
+            DbCommand command = transaction.Connection.CreateCommand();
+            command.Transaction = transaction;
+            command.CommandText = sql;
+            command.CommandTimeout = 300;
+            return command;
         }
         #endregion migration checking and script generation
 
