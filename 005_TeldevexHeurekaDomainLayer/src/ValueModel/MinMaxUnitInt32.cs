@@ -1,8 +1,9 @@
 /*
  * Extends the whole-number MinMaxInt32 range with a unit. The constructor and the serialization
- * constructor hand min and max straight to the base class. Min and Max are overridden as plain
- * auto-properties marked with the Unit attribute, and DefaultValueObjectConverter is attached as
- * the type converter.
+ * constructor hand min and max straight to the base class. Min and Max hide the base's (which are
+ * not virtual) with properties that read and write the base values and carry the Unit attribute,
+ * so the property grid shows the unit; DefaultValueObjectConverter is attached as the type
+ * converter.
  */
 using System;
 using System.ComponentModel;
@@ -19,20 +20,21 @@ public class MinMaxUnitInt32 : MinMaxInt32 {
 	string _unit;
 	/// <summary>Create a named tuple of int min and max values, min must be less or qual to max</summary>
 	public MinMaxUnitInt32(int min, int max, string unit = null) : base(min, max) {
+		_unit = unit;
 	}
+
+	/// <summary>The unit the two limits are given in, null when none was given</summary>
+	public string Unit => _unit;
 
 	/// <summary>Get the minimum int value</summary>
 	[Unit(null)]
-	override public int Min {get; set;}
+	new public int Min {get => base.Min; set => base.Min = value;}
 
 	/// <summary>Get the maximum int value</summary>
 	[Unit(null)]
-	override public int Max {get; set;}
+	new public int Max {get => base.Max; set => base.Max = value;}
 
-#region Serialization
-	/// <summary>Restore from serialized info</summary>
-	protected MinMaxUnitInt32(SerializationInfo info, StreamingContext context) : base(info, context) {
-	}
-#endregion
+// Serialized by the runtime's default field serialization, as MinMaxInt32 is: the base has no
+	// serialization constructor to hand on to, so none is declared here.
 
 } // class MinMaxUnitInt32

@@ -9,6 +9,7 @@
  */
 using System.ComponentModel;
 using System.Data;
+using System.Windows.Forms;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
 using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.DomainLayer.Diagram.UI;

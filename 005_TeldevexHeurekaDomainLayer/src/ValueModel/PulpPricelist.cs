@@ -1,0 +1,42 @@
+using System;
+using Teldevex.Heureka.DomainLayer.CommonForestModels;
+
+namespace Teldevex.Heureka.DomainLayer.ValueModel
+{
+    /// <summary>
+    /// Pulpwood prices (SEK/m3fub) by the assortments pulp mills buy: pine, spruce, birch, aspen and
+    /// other broadleaves. Contorta and larch sell as pine; oak, beech and the other broadleaf
+    /// groups as other broadleaves.
+    /// </summary>
+    [Serializable]
+    public class PulpPricelist : ICloneable
+    {
+        public double Pine { get; set; } = 250;
+        public double Spruce { get; set; } = 270;
+        public double Birch { get; set; } = 260;
+        public double Aspen { get; set; } = 220;
+        public double OtherBroadleaves { get; set; } = 220;
+
+        public double GetPulpwoodPrice(SpeciesGroupCode species)
+        {
+            switch (species)
+            {
+                case SpeciesGroupCode.Pine:
+                case SpeciesGroupCode.Contorta:
+                case SpeciesGroupCode.Larch:
+                    return Pine;
+                case SpeciesGroupCode.Spruce:
+                    return Spruce;
+                case SpeciesGroupCode.Birch:
+                    return Birch;
+                case SpeciesGroupCode.Aspen:
+                    return Aspen;
+                default:
+                    return OtherBroadleaves;
+            }
+        }
+
+        public PulpPricelist Clone() => (PulpPricelist)MemberwiseClone();
+        object ICloneable.Clone() => Clone();
+    }
+}
