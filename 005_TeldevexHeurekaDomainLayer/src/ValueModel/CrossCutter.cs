@@ -2,8 +2,8 @@
  * Bucks one stem into logs along the Edgren-Nylinder taper curve and values them with a price
  * list. From the stump (1 % of the height) upwards the stem is cut into butt, middle and top logs
  * as long as the diameter stays above each part's minimum top diameter: each log is as long as
- * the part's maximum length allows, in whole 3 dm modules, and a piece shorter than the part's
- * minimum length is left to the next part. What remains up to the minimum top diameter of
+ * the part's maximum length allows, in whole 3 dm modules (one butt log, then as many middle and
+ * top logs as fit), and a piece shorter than the part's minimum length is left to the next part. What remains up to the minimum top diameter of
  * pulpwood (minDiameter, 5 cm by default) is pulpwood in pieces of at most 5.5 m; the top above it
  * is not merchantable. A species group without timber prices, or no price list at all, gives
  * pulpwood only. Volumes are under bark (m3), logs priced per m3fub.
@@ -79,8 +79,8 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel
                     TimberWeight w = timber.GetTimberWeight(part);
                     double minTop = Math.Max(w.MinTopDiameter, Math.Max(minDiameter, timber.MinDiameterClass));
                     double limit = Math.Min(heightToTop, heightAtDiameter(taper, height, minTop));
-                    // Butt logs only from the stump; each later part may take several logs.
-                    int maxLogs = part == TimberPricelist.LogParts.Top ? 20 : 1;
+                    // One butt log from the stump; middle and top logs as many as fit.
+                    int maxLogs = part == TimberPricelist.LogParts.Butt ? 1 : 20;
                     for (int n = 0; n < maxLogs; n++)
                     {
                         double lengthDm = Math.Floor(Math.Min(w.MaxLength, (limit - h) * 10) / Module) * Module;
