@@ -17,11 +17,12 @@ using BaseLayer.Utilities.Extensions;
 using DomainLayer.Forest;
 using DomainLayer.ForestDomainHandling;
 using InitialStateHandling;
-using Models;
+using CommonForestModels;
 using Persistence.EntityExtensions;
 using Properties;
 using System.Linq.Expressions;
 using System.Reflection;
+using Microsoft.EntityFrameworkCore;
 
 /// <summary>
 /// Holds only the initial state and the productive-area switch. Each calculation reads its data

@@ -45,19 +45,14 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel
         [NonSerialized] private Dictionary<(SpeciesGroupCode, TaperEdgrenNylinder.EdgrenNylinderRegion), BuckingResult[,]> _calculated;
         [NonSerialized] private double _calculatedChecksum = double.NaN;
 
-        /// <summary>A list with default prices for pine and spruce, named "Untitled pricelist".</summary>
+        /// <summary>A list named "Untitled pricelist" with empty timber lists for pine and spruce
+        /// (PricelistImporter clears them before it adds its own); the user enters the prices.</summary>
         public Pricelist()
         {
             _guid = Guid.NewGuid();
             _name = Properties.Resources.Pricelist_Untitled_pricelist ?? "Untitled pricelist";
-            var pine = new TimberPricelist(SpeciesGroupCode.Pine);
-            pine.FillLinear(12, 40, 2, 420, 380, 340, 14);
-            var spruce = new TimberPricelist(SpeciesGroupCode.Spruce);
-            spruce.FillLinear(12, 40, 2, 400, 390, 360, 12);
-            _timber.Add(pine);
-            _timber.Add(spruce);
-            LogCullPrice = 100;
-            FuelWoodPrice = 150;
+            _timber.Add(new TimberPricelist(SpeciesGroupCode.Pine));
+            _timber.Add(new TimberPricelist(SpeciesGroupCode.Spruce));
             _changed = true;
         }
 

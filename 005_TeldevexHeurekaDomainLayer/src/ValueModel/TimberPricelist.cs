@@ -86,19 +86,6 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel
             return found?.GetPrice(part) ?? 0.0;
         }
 
-        /// <summary>Fills classes from minClass to maxClass (cm, step) with prices rising linearly.</summary>
-        internal void FillLinear(int minClass, int maxClass, int step, double butt0, double middle0, double top0, double risePerCm)
-        {
-            for (int d = minClass; d <= maxClass; d += step)
-            {
-                var p = this[d];
-                double rise = (d - minClass) * risePerCm;
-                p.ButtLogPrice = Math.Round(butt0 + rise);
-                p.MiddleLogPrice = Math.Round(middle0 + rise);
-                p.TopLogPrice = Math.Round(top0 + rise);
-            }
-        }
-
         /// <summary>
         /// Error texts for prices below zero, shares outside 0..100 % or adding up to more than
         /// 100 %, and lengths where the minimum exceeds the maximum; empty when valid.

@@ -166,6 +166,12 @@ public partial class InitialState : ISimulation, IResultHeader
         }
     }
 
+    /// <summary>
+    /// The initial state saves every result type whole, so no property is picked out (callers
+    /// then go by ResultTypes).
+    /// </summary>
+    public ISet<string> SelectedProperties => new HashSet<string>();
+
     public InitialStateManager InitialStateManager => _initialStateManager;
 
     /// <summary>
@@ -442,7 +448,7 @@ public partial class InitialState : ISimulation, IResultHeader
                 // all others from Trees.Before. So a SiteData property and an AggregatedValues
                 // property share one dictionary but come from different objects.
                 var o = columnProperty.Key.DeclaringType == typeof(SiteData)
-                    ? predictionUnit.SiteData
+                    ? (object)predictionUnit.SiteData
                     : predictionUnit.Trees.Before;
 
                 columnProperty.Value.SetParameter(p, columnProperty.Key.GetValue(o), null);

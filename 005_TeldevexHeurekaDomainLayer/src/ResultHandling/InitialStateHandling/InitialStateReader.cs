@@ -267,6 +267,67 @@ public class InitialStateReader : ResultReader
 	}
 
 	/// <summary>
+	/// Range of one initial-state column over the reader's treatment units, read from the target
+	/// forest database like GetResultDataSet; floats and doubles round to whole numbers.
+	/// </summary>
+	public override void GetMinMax(PropertyInfo property, TreatmentUnitResultType treatmentUnitResultType, SpeciesGroupCode? species, out int min, out int max)
+	{
+		(min, max) = getInitialStateValues(property, species, treatmentUnitResultType)
+			.Select(obj => obj switch
+			{
+				float fl => (int?)Math.Round(fl),
+				double db => (int?)Math.Round(db),
+				int i => i,
+				_ => null
+			})
+			.GetMinMax(0);
+	}
+
+	/// <summary>
+	/// As the integer overload, widened to double and rounded to two decimals; NaN when no unit has
+	/// a value.
+	/// </summary>
+	public override void GetMinMax(PropertyInfo property, TreatmentUnitResultType treatmentUnitResultType, SpeciesGroupCode? species, out double min, out double max)
+	{
+		(min, max) = getInitialStateValues(property, species, treatmentUnitResultType)
+			.Select(obj => obj switch
+			{
+				float fl => (double?)fl,
+				double db => db,
+				int i => Convert.ToDouble(i),
+				_ => null
+			})
+			.GetMinMax(double.NaN);
+		if (!double.IsNaN(min)) min = Math.Round(min, 2);
+		if (!double.IsNaN(max)) max = Math.Round(max, 2);
+	}
+
+	/// <summary>
+	/// The property's values of every selected treatment unit: the navigation named by
+	/// getTableName, then the column named by GetColumnName; prediction units give one value each.
+	/// </summary>
+	private List<object?> getInitialStateValues(PropertyInfo property, SpeciesGroupCode? species, TreatmentUnitResultType treatmentUnitResultType)
+	{
+		using var ctx = _initialState.TargetDatabase.CreateForestContext();
+		var tableName = getTableName(property.DeclaringType!);
+		var columnName = GetColumnName(property, species, treatmentUnitResultType);
+		var treatmentUnits = ctx.TreatmentUnits.Include(tableName)
+			.Where(t => _treatmentUnitGuids.Contains(t.TreatmentUnitGuid)).AsNoTracking().ToList();
+		var values = new List<object?>();
+		foreach (var treatmentUnit in treatmentUnits)
+		{
+			var tableValue = typeof(TreatmentUnitEntity).GetProperty(tableName)?.GetValue(treatmentUnit);
+			var rows = tableValue is System.Collections.IEnumerable enumerable and not string ? enumerable.Cast<object>() : new[] { tableValue };
+			foreach (var row in rows.Where(r => r != null))
+			{
+				values.Add(row!.GetType().GetProperty(columnName)?.GetValue(row));
+			}
+		}
+
+		return values;
+	}
+
+	/// <summary>
 	/// Builds a DataSet of the InitialState attributes with the rows defined by treatmentUnitGuid
 	/// </summary>
 	public override DataSet GetResultDataSet()
@@ -321,7 +382,7 @@ public class InitialStateReader : ResultReader
 					}
 					else 
 					{
-						speciesList.AddRange(from SpeciesGroupCode s in species select s);
+						speciesList.AddRange(from SpeciesGroupCode s in species select (SpeciesGroupCode?)s);
 					}
 
 					var obsoleteInfo = property.GetAttribute<ObsoleteInitialStateAttribute>();

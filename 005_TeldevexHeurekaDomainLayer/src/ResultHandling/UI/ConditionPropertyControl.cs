@@ -54,7 +54,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
         /// For int, double and SpeciesCollection left-hand types, these comparison operators let
         /// the user choose between a fixed value and another variable on the right side.
         /// </summary>
-        private readonly IReadOnlySet<OperatorType> _operatorsAllowingProperty = new HashSet<OperatorType>
+        private readonly ISet<OperatorType> _operatorsAllowingProperty = new HashSet<OperatorType>
         {
             OperatorType.Equal,
             OperatorType.NotEqual,
@@ -67,7 +67,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
         /// For the same numeric left-hand types, these percentage operators force the right side
         /// into Variable mode and lock the expression-type combo.
         /// </summary>
-        private readonly IReadOnlySet<OperatorType> _operatorsRequiringProperty = new HashSet<OperatorType>
+        private readonly ISet<OperatorType> _operatorsRequiringProperty = new HashSet<OperatorType>
         {
             OperatorType.GreaterThanPercentage,
             OperatorType.LessThanPercentage
