@@ -1,5 +1,6 @@
 using DotSpatial.Analysis;
 using DotSpatial.Data;
+using DotSpatial.NTSExtension;
 using NetTopologySuite.Geometries;
 using Teldevex.Heureka.BaseLayer.AppSettings;
 using Teldevex.Heureka.DomainLayer.AppSettings;

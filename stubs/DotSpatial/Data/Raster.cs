@@ -48,6 +48,10 @@ namespace DotSpatial.Data
         Extent Extent { get; }
         IValueGrid Value { get; }
         ProjectionInfo Projection { get; set; }
+        int StartRow { get; }
+        int EndRow { get; }
+        int StartColumn { get; }
+        int EndColumn { get; }
     }
 
     public class Raster : IRaster, IValueGrid
@@ -64,6 +68,11 @@ namespace DotSpatial.Data
 
         public int NumRows { get; }
         public int NumColumns { get; }
+        /// <summary>The raster is whole, never a window of a larger one: its rows and columns run from 0 to the last.</summary>
+        public int StartRow => 0;
+        public int EndRow => NumRows - 1;
+        public int StartColumn => 0;
+        public int EndColumn => NumColumns - 1;
         public double CellWidth => Extent.Width / NumColumns;
         public double CellHeight => Extent.Height / NumRows;
         public double NoDataValue { get; set; } = -9999;
