@@ -12,6 +12,7 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
         // manual's dialog page): each opens the help page it names.
         Results = Help,
         Reference = Help,
-        ManualDialog = Help
+        ManualDialog = Help,
+        pHelp = Help
     }
 }
