@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Teldevex.Heureka.DomainLayer.Mcda;
+using Teldevex.Heureka.DomainLayer.Mcda.UI;
+using Xunit;
+
+namespace PlanStart.Tests
+{
+    // The MCDA model of 004: AHP priorities and their consistency, and the evaluation that scores
+    // the plans through the criteria tree.
+    public class McdaTests
+    {
+        private readonly McdaModel _model = new McdaModel(null);
+        private readonly IStakeholder _master = Stakeholder.MasterStakeholder;
+        private readonly DummyPlan[] _plans = { new DummyPlan("A"), new DummyPlan("B") };
+
+        public McdaTests()
+        {
+            foreach (var plan in _plans)
+            {
+                _model.AddPlan(plan);
+                plan.SetSelected(true);
+            }
+        }
+
+        private static void setDirect(GCNode node, IStakeholder stakeholder, params (Guid guid, double weight)[] weights)
+        {
+            WeightManager manager = node.GetWeightManager(stakeholder);
+            manager.IsAhpWeighted = true;
+            foreach (var (guid, weight) in weights)
+                manager.SetNormalizedChildWeight(guid, weight);
+        }
+
+        [Fact]
+        public void ConsistentComparisonsGiveTheirRatiosAsWeightsAndNoInconsistency()
+        {
+            var matrix = new AhpMatrix();
+            matrix.SetWeight("a", "b", 2);
+            matrix.SetWeight("a", "c", 4);
+            matrix.SetWeight("b", "c", 2);
+
+            var weighted = matrix.GetWeightedAhpMatrix();
+
+            Assert.Equal(4.0 / 7, weighted.Weights["a"], 6);
+            Assert.Equal(2.0 / 7, weighted.Weights["b"], 6);
+            Assert.Equal(1.0 / 7, weighted.Weights["c"], 6);
+            Assert.Equal(0.5, matrix.GetWeight("b", "a"));
+            Assert.Equal(0, weighted.ConsistencyRatio, 6);
+
+            // a > b > c but c > a: far past the usual 0.1 limit.
+            matrix.SetWeight("a", "c", 1.0 / 4);
+            Assert.True(matrix.GetWeightedAhpMatrix().ConsistencyRatio > 0.1);
+        }
+
+        [Fact]
+        public void SliderPositionsMapToSaatysScaleBothWays()
+        {
+            Assert.Equal(1, AssignWeightDialog.RatioFromWeight(4));
+            Assert.Equal(9, AssignWeightDialog.RatioFromWeight(8));
+            Assert.Equal(1.0 / 3, AssignWeightDialog.RatioFromWeight(3), 9);
+            Assert.All(Enumerable.Range(0, 9), w => Assert.Equal(w, AssignWeightDialog.WeightFromRatio(AssignWeightDialog.RatioFromWeight(w))));
+        }
+
+        [Fact]
+        public void EvaluationWeightsTheCriteriaAndNormalisesEachStakeholdersScoresToOne()
+        {
+            GCNode goal = _model.RootNode;
+            GCNode timber = goal.AddGCNode("Timber");
+            GCNode nature = goal.AddGCNode("Nature");
+            var local = new Stakeholder { Name = "Owner" };
+            _model.Stakeholders.Add(local);
+            setDirect(goal, _master, (timber.Guid, 0.75), (nature.Guid, 0.25));
+            setDirect(timber, _master, (_plans[0].Guid, 0.8), (_plans[1].Guid, 0.2));
+            setDirect(nature, _master, (_plans[0].Guid, 0.4), (_plans[1].Guid, 0.6));
+            // The owner weights only the goal; below it the master's weights are used.
+            setDirect(goal, local, (timber.Guid, 2.0), (nature.Guid, 2.0));
+
+            new GCNodeEvaluator(goal, _model.GetSelectedPlans(), new IStakeholder[] { _master, local }).Evaluate();
+
+            Assert.Equal(0.75 * 0.8 + 0.25 * 0.4, goal.GetEvaluatedValue(_plans[0].Guid, _master, null).Value, 9);
+            Assert.Equal(0.75 * 0.2 + 0.25 * 0.6, goal.GetEvaluatedValue(_plans[1].Guid, _master, null).Value, 9);
+            // 2 * 0.8 + 2 * 0.4 = 2.4 and 2 * 0.2 + 2 * 0.6 = 1.6, divided by their sum.
+            Assert.Equal(0.6, goal.GetEvaluatedValue(_plans[0].Guid, local, null).Value, 9);
+            Assert.Equal(0.4, goal.GetEvaluatedValue(_plans[1].Guid, local, null).Value, 9);
+            timber.Configuration.Configured = true;
+            Assert.Equal(GCNode.NodeTypes.NotWeightedCriteria, timber.GetNodeType(local));
+            Assert.Equal(GCNode.NodeTypes.ValidCriteria, timber.GetNodeType(_master));
+        }
+
+        [Fact]
+        public void AggregateOfStakeholdersWeighsThemByTheirWeight()
+        {
+            GCNode goal = _model.RootNode;
+            GCNode timber = goal.AddGCNode("Timber");
+            GCNode nature = goal.AddGCNode("Nature");
+            var forester = new Stakeholder { Name = "Forester", Weight = 3 };
+            var visitor = new Stakeholder { Name = "Visitor", Weight = 1 };
+            setDirect(goal, forester, (timber.Guid, 1.0), (nature.Guid, 0.0));
+            setDirect(goal, visitor, (timber.Guid, 0.0), (nature.Guid, 1.0));
+            setDirect(timber, _master, (_plans[0].Guid, 1.0), (_plans[1].Guid, 0.0));
+            setDirect(nature, _master, (_plans[0].Guid, 0.0), (_plans[1].Guid, 1.0));
+
+            new GCNodeAggregateEvaluator(goal, _model.GetSelectedPlans(), new IStakeholder[] { forester, visitor }).Evaluate();
+
+            IStakeholder all = Stakeholder.AggregateStakeholder;
+            Assert.Equal(0.75, goal.GetEvaluatedValue(timber.Guid, all, null).Value, 9);
+            Assert.Equal(0.75, goal.GetEvaluatedValue(_plans[0].Guid, all, null).Value, 9);
+            Assert.Equal(0.25, goal.GetEvaluatedValue(_plans[1].Guid, all, null).Value, 9);
+        }
+    }
+}
