@@ -9,7 +9,7 @@ using System.ComponentModel;
 namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
 {
   [TypeConverter(typeof(PropertySorter))]
-  [ControlTable(AddAutomatically = true, Category = ControlCategoryType.treatmentutility, ExcludeInRegwise = true)]
+  [ControlTable(AddAutomatically = true, Category = ControlCategoryType.ControlCategory, ExcludeInRegwise = true)]
   [Description("Treatment Model")]
   public class PlanVisTreatmentControlTable : TreatmentModelControlTable
   {

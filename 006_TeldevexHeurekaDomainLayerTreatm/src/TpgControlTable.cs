@@ -16,7 +16,7 @@ using TU = Teldevex.Heureka.DomainLayer.Forest.UnitAttribute;
 namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
 {
     [TypeConverter(typeof(PropertySorter))]
-    [ControlTable(Category = ControlCategoryType.General,
+    [ControlTable(Category = ControlCategoryType.ControlCategory,
      ExcludeInRegwise = true)]
     [Description("Treatment Program Generator")]
     [H("ControlTable_Treatment_Program_Generator", HelpPageType.ManualDialog)]
@@ -164,7 +164,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                         // If no category holds this exact object, as for a clone not yet added,
                         // nothing else is changed.
                         var cat = new ProjectItemLoader<ControlCategory>(p).GetItems()
-                                                                 .Where(c => c.CategoryType == ControlCategoryType.General)
+                                                                 .Where(c => c.CategoryType == ControlCategoryType.ControlCategory)
                                                                  .Where(c => c.GetControlTable(GetType(), true) == this)
                                                                  .FirstOrDefault();
                         if (cat != null)

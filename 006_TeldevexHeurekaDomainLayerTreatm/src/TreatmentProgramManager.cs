@@ -75,7 +75,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
             _project = project;
             _activeTemplate = ProjectItemLoader<ForestDomainTemplate>.FindItem(_project, @"Active", true);
 
-            var pricelist = ControlCategory.GetDefault(_project, ControlCategoryType.Schedule).GetPricelist(TreatmentType.FirstTreatment, false);
+            var pricelist = ControlCategory.GetDefault(_project, ControlCategoryType.ControlCategory).GetPricelist(TreatmentType.FirstTreatment, false);
             if (pricelist == null)
             {
                 _simulation.CreateOptimization(@"First treatment program");
@@ -315,7 +315,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                 // Units without management are run with a clone of the first Schedule category
                 // whose management system is set to none. First throws if no Schedule connection
                 // exists.
-                ControlCategoryConnection firstConnection = ccc.First(cc => cc.ControlCategory.CategoryType == ControlCategoryType.Schedule); 
+                ControlCategoryConnection firstConnection = ccc.First(cc => cc.ControlCategory.CategoryType == ControlCategoryType.ControlCategory); 
 
                 gen1ControlCategory = new List<IControlCategoryPerGeneration>(
                     getNatureConservationCategory(firstConnection.ControlCategory).Select(c =>

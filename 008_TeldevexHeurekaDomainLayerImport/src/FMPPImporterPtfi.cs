@@ -26,7 +26,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.FMPP {
             _heightInitModel = heightInitModel;
             IProject project = Service<IProjectService>.Get().ActiveProject;
             if (project != null) {
-                ControlCategory controlCategory = ControlCategory.GetDefault(project, BaseLayer.ConfigurationHandling.ControlCategoryType.Undefined);
+                ControlCategory controlCategory = ControlCategory.GetDefault(project, BaseLayer.ConfigurationHandling.ControlCategoryType.ControlCategory);
                 _prodModTable = controlCategory.GetControlTable(typeof(ProductionModelControlTable), true) as ProductionModelControlTable;
             }
         }

@@ -45,7 +45,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
             IProject project = Service<IProjectService>.Get().ActiveProject != null ? Service<IProjectService>.Get().ActiveProject : Service<IProjectService>.Get().NewProject();
 
             // Set the RealTimeRunningProcess.ControlCategory.Default
-            ControlCategory controlCategory = ControlCategory.GetDefault(project, ControlCategoryType.Simulation);
+            ControlCategory controlCategory = ControlCategory.GetDefault(project, ControlCategoryType.ControlCategory);
 
             TreatmentEngine treatmentEngine = new TreatmentEngine(controlCategory);
             treatmentEngine.Initialize(treatmentUnit);
@@ -95,7 +95,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
             IProject project = Service<IProjectService>.Get().ActiveProject;
 
             // Set the RealTimeRunningProcess.ControlCategory.Default
-            ControlCategory controlCategory = ControlCategory.GetDefault(project, ControlCategoryType.Simulation);
+            ControlCategory controlCategory = ControlCategory.GetDefault(project, ControlCategoryType.ControlCategory);
 
             TreatmentEngine treatmentEngine = new TreatmentEngine(controlCategory);
             List<string> deviatedTreatmentUnits = new List<string>();

@@ -24,7 +24,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
 
             // The engine is set up for the active project's simulation workspace and is
             // initialized for each unit before that unit's trees are read.
-            TreatmentUnitEngine tuEngine = new TreatmentUnitEngine(ControlCategory.GetDefault(projectService.ActiveProject, Teldevex.Heureka.BaseLayer.ConfigurationHandling.ControlCategoryType.SimulationWorkSpace));            
+            TreatmentUnitEngine tuEngine = new TreatmentUnitEngine(ControlCategory.GetDefault(projectService.ActiveProject, Teldevex.Heureka.BaseLayer.ConfigurationHandling.ControlCategoryType.ControlCategory));            
 
             // The file is written in ISO-8859-1, so characters outside Latin-1 in descriptions are
             // not preserved.

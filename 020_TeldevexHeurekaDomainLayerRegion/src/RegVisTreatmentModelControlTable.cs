@@ -15,7 +15,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
     /// <summary>
     /// Parameters for treatment model
     /// </summary>
-    [ControlTable(Category = ControlCategoryType.Other)]
+    [ControlTable(Category = ControlCategoryType.ControlCategory)]
     [Description("Treatment Model")]
     [TypeConverter(typeof(PropertySorter))]
     public class RegVisTreatmentModelControlTable : TreatmentModelControlTable

@@ -29,7 +29,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
     /// Numerical values are always entered as a percentages, unless stated otherwise.</remarks>
     [
     TypeConverter(typeof(PropertySorter)),
-    ControlTable(Category = ControlCategoryType.Settings),
+    ControlTable(Category = ControlCategoryType.ControlCategory),
     Description("Scenario Settings"),
     HelpPage("ControlTable_Scenario_Settings")
     ]

@@ -97,7 +97,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
       var cloneTreatmentLink = new Dictionary<Guid, StartYearTreatment>();
 
       // Transform Start Year Simulation information to Treatment Programs and execute.
-      foreach (var guid in _startYearSimulation.ControlCategories.Cast<ControlCategory>().Where(x => x.CategoryType == ControlCategoryType.Simulation).Select(x => x.Guid).ToList())
+      foreach (var guid in _startYearSimulation.ControlCategories.Cast<ControlCategory>().Where(x => x.CategoryType == ControlCategoryType.ControlCategory).Select(x => x.Guid).ToList())
       {
         var simTreatmentUnitGuids = _startYearSimulation.TreatmentUnits.Where(x => x.ControlCategoryId == guid).Select(x => x.TreatmentUnitGuid).ToList();
         // Categories that no unit references are skipped, so no engine is built for them.
@@ -154,7 +154,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
         var categoryTreatmentClasses =
           new TreatmentClassCollection(new TreatmentUnitCollection(excludedTreatmentUnits));
         // Get default simulation control category
-        var simConCat = ControlCategory.GetDefault(Project, ControlCategoryType.Simulation);
+        var simConCat = ControlCategory.GetDefault(Project, ControlCategoryType.ControlCategory);
         var simControlTable = (SimulationControlTable) simConCat.GetControlTable(typeof(SimulationControlTable));
 
         // Revert to ManagementSystem Computed if Heurehist
@@ -188,7 +188,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
       var result = new Dictionary<Guid, List<TreatmentUnit>>();
 
       // Find Clone Carrying NatureConservationCC Guids in Start Year Plans
-      foreach (var guid in startYearSimulation.ControlCategories.Cast<ControlCategory>().Where(x=>x.CategoryType == ControlCategoryType.NatureConservation).Select(x => x.Guid).ToList())
+      foreach (var guid in startYearSimulation.ControlCategories.Cast<ControlCategory>().Where(x=>x.CategoryType == ControlCategoryType.DomainSettingsCategory).Select(x => x.Guid).ToList())
       {
         var controlCategory = startYearSimulation.GetControlCategory(guid);
         var simTreatmentUnitGuids =

@@ -326,7 +326,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
         {
             //check if climate scenario is given
             ClimateModel.ClimateModelControlTable climateModelTable = ((ClimateModel.ClimateModelControlTable)
-                ControlCategory.GetDefault(_simulationManager.Project, ControlCategoryType.Default).GetControlTable(
+                ControlCategory.GetDefault(_simulationManager.Project, ControlCategoryType.ControlCategory).GetControlTable(
                 typeof(ClimateModel.ClimateModelControlTable), true));
 
             if (climateModelTable != null && climateModelTable.ApplyClimateResponse)
@@ -358,7 +358,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
         {
             // Reads the default control category's price list for GenericCleaning before
             // validation runs.
-            Pricelist pricelist = ControlCategory.GetDefault(_simulationManager.Project, ControlCategoryType.Default).GetPricelist(TreatmentType.GenericCleaning, false);
+            Pricelist pricelist = ControlCategory.GetDefault(_simulationManager.Project, ControlCategoryType.ControlCategory).GetPricelist(TreatmentType.GenericCleaning, false);
 
             // Every project price list is validated first, so the IsValid values counted below are
             // up to date.

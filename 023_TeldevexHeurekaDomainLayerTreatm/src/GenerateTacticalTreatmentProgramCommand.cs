@@ -130,7 +130,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
                 }
 
                 // Se if pricelist has been generated
-                if (ControlCategory.GetDefault(_simulationManager.Project, ControlCategoryType.PricelistCalcDefaultSettings).GetPricelist(TreatmentType.TacticalPlanning, false) == null)
+                if (ControlCategory.GetDefault(_simulationManager.Project, ControlCategoryType.ControlCategory).GetPricelist(TreatmentType.TacticalPlanning, false) == null)
                 {
                     MessageBox.Show("No pricelist generated. Generate pricelist before generating tactical treatmentprograms", Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     return;

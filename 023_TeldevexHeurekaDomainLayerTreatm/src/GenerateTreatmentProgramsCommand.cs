@@ -426,7 +426,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
     {
       // Only the default NotFromInventory category is inspected. The climate checks apply only
       // when climate response is switched on.
-      ClimateModelControlTable ccm = (ClimateModelControlTable)ControlCategory.GetDefault(SimulationManager.Project, ControlCategoryType.NotFromInventory).GetControlTable(typeof(ClimateModelControlTable), true);
+      ClimateModelControlTable ccm = (ClimateModelControlTable)ControlCategory.GetDefault(SimulationManager.Project, ControlCategoryType.ControlCategory).GetControlTable(typeof(ClimateModelControlTable), true);
       if ((ccm != null) && ccm.ApplyClimateResponse)
       {
         // A scenario that is assigned but fails IsValid gets its own message, separate from one

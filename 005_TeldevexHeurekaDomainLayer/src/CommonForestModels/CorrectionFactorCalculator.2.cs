@@ -284,7 +284,7 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
 			_overstoreyCorrFactor = new ConcurrentDictionary<Guid, SpeciesCollection>();
 			_retentionCorrFactor = new ConcurrentDictionary<Guid, SpeciesCollection>();
 			ControlCategory defaultControlCategory =
-				ControlCategory.GetDefault(this.CurrentProject, ControlCategoryType.Default);
+				ControlCategory.GetDefault(this.CurrentProject, ControlCategoryType.ControlCategory);
 			CancelEventArgs args = new CancelEventArgs();
 
 			int nThreads = AppSettingsManager
@@ -405,7 +405,7 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
 			if (tEngine == null)
 				tEngine =
 					new TreatmentUnitEngine(ControlCategory.GetDefault(this.CurrentProject,
-						ControlCategoryType.Default));
+						ControlCategoryType.ControlCategory));
 			_cancelled = false;
 			// Only the dictionary and unit factors of the chosen layer are reset, and the other
 			// layer is left intact.

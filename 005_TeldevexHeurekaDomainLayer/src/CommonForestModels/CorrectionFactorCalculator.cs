@@ -320,7 +320,7 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
             _corrFactor = new();
             _overstoreyCorrFactor = new();
             _retentionCorrFactor = new();
-            var defaultControlCategory = ControlCategory.GetDefault(CurrentProject, ControlCategoryType.TreatmentUnitEngine);
+            var defaultControlCategory = ControlCategory.GetDefault(CurrentProject, ControlCategoryType.ControlCategory);
 
             var args = new CancelEventArgs();
 
@@ -443,7 +443,7 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
         {
             if (tEngine == null)
             {
-                tEngine = new TreatmentUnitEngine(ControlCategory.GetDefault(CurrentProject, ControlCategoryType.TreatmentUnitEngine));
+                tEngine = new TreatmentUnitEngine(ControlCategory.GetDefault(CurrentProject, ControlCategoryType.ControlCategory));
             }
             // Only the chosen layer's dictionary and the unit's matching factor list are reset;
             // the other layer keeps its earlier results.

@@ -161,7 +161,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
 
         public List<ControlCategoryConnection> GetControlCategories(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit tUnit)
         {
-            var defaultControlCategory = ControlCategory.GetDefault(Project, ControlCategoryType.ResultControlCategory);
+            var defaultControlCategory = ControlCategory.GetDefault(Project, ControlCategoryType.ControlCategory);
             ForestDomain forestDomain = GetForestDomain(tUnit, defaultControlCategory);
             if (forestDomain == null)
             {
@@ -477,7 +477,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
 
             if (e.Item is ControlCategory controlCategory)
             {
-                if (controlCategory.CategoryType == ControlCategoryType.ResultControlCategory)
+                if (controlCategory.CategoryType == ControlCategoryType.ControlCategory)
                 {
                     ResetEvaluationUpToDate();
                 }

@@ -124,8 +124,8 @@ public class AreaProjector : ILongRunningOperation, IBackgroundOperation
         // still send an empty message with weight 1 so the total advance is the same on every run.
         StatusChanged?.Invoke(this, new StatusEventArgs("", 0));
 
-        var controlCategory              = ControlCategory.GetDefault(_project, ControlCategoryType.Local)?.Clone();
-        var domainCategory               = ControlCategory.GetDefault(_project, ControlCategoryType.Domain);
+        var controlCategory              = ControlCategory.GetDefault(_project, ControlCategoryType.ControlCategory)?.Clone();
+        var domainCategory               = ControlCategory.GetDefault(_project, ControlCategoryType.DomainSettingsCategory);
 
         ArgumentNullException.ThrowIfNull(controlCategory, nameof(controlCategory));
         ArgumentNullException.ThrowIfNull(domainCategory, nameof(domainCategory));

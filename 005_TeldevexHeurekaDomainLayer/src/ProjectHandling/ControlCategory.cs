@@ -270,7 +270,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling
         /// </summary>
         public static ControlCategory[] GetDefaultArray(IProject project)
         {
-            return Enum.GetValues(typeof(ControlCategoryType)).Cast<ControlCategoryType>().Distinct().Select(t => GetDefault(project, t)).ToArray();
+            return Enum.GetValues(typeof(ControlCategoryType)).Cast<ControlCategoryType>().Select(t => GetDefault(project, t)).ToArray();
         }
 
         /// <summary>

@@ -17,7 +17,7 @@ namespace Teldevex.Heureka.DomainLayer.Recreation {
 	/// category constants; whether a property is visible depends on GetPropertyNamesToHide.
 	/// </summary>
 	[TypeConverter(typeof(PropertySorter))]
-	[ControlTable(Category = ControlCategoryType.None)]
+	[ControlTable(Category = ControlCategoryType.ControlCategory)]
 	[Description("Recreation")]
 	[HelpPage("ControlTable_Recreation", HelpPageType.DataConfiguration)]
 	public class RecreationControlTable : ControlTable, ICloneable {

@@ -1705,7 +1705,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
 
             if (_resultTypes.Contains(typeof(MortalityPerDiameterClassData)))
             {
-                DeadWoodControlTable deadWoodControlTable = ControlCategory.GetDefault(project, ControlCategoryType.Treatment).GetControlTable<DeadWoodControlTable>();
+                DeadWoodControlTable deadWoodControlTable = ControlCategory.GetDefault(project, ControlCategoryType.ControlCategory).GetControlTable<DeadWoodControlTable>();
                 if (deadWoodControlTable != null)
                     fillMortalityTables(deadWoodControlTable.UserMortalityDefinition);
             }

@@ -109,7 +109,7 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel
                 IProject project = Service<IProjectService>.Get()?.ActiveProject;
                 if (project != null)
                 {
-                    costControls = ControlCategory.GetDefault(project, BaseLayer.ConfigurationHandling.ControlCategoryType.Cost);
+                    costControls = ControlCategory.GetDefault(project, BaseLayer.ConfigurationHandling.ControlCategoryType.ControlCategory);
                     // The table is kept even when net prices are off, because its volume price
                     // corrections are still added on the price-list path.
                     costControlTable = costControls?.GetControlTable<CostControlTable>();

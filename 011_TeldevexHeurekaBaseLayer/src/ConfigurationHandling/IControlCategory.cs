@@ -11,45 +11,7 @@ namespace Teldevex.Heureka.BaseLayer.ConfigurationHandling
     public enum ControlCategoryType
     {
         ControlCategory,
-        DomainSettingsCategory,
-
-        // Names that tables and callers of other versions give the two kinds: each stands for the
-        // kind it means, so a table marked with one is made in that kind of category.
-        General = ControlCategory,
-        Settings = ControlCategory,
-        Other = ControlCategory,
-        System = ControlCategory,
-        Simulator = ControlCategory,
-        INTERNAL = ControlCategory,
-        treatmentutility = ControlCategory,
-        None = ControlCategory,
-        Undefined = ControlCategory,
-        Default = ControlCategory,
-        Normal = ControlCategory,
-        NormalRun = ControlCategory,
-        Main = ControlCategory,
-        Local = ControlCategory,
-        Metod = ControlCategory,
-        ResultControlCategory = ControlCategory,
-        Treatment = ControlCategory,
-        TreatmentUnit = ControlCategory,
-        TreatmentUnitEngine = ControlCategory,
-        TreatmentProgramGenerator = ControlCategory,
-        ActiveTreatmentProgram = ControlCategory,
-        DefaultTreatmentProgram = ControlCategory,
-        Schedule = ControlCategory,
-        Simulation = ControlCategory,
-        SimulationWorkSpace = ControlCategory,
-        Cost = ControlCategory,
-        PricelistCalcDefaultSettings = ControlCategory,
-        NotFromInventory = ControlCategory,
-        DoTrees = ControlCategory,
-        TrialPlots = ControlCategory,
-        UserConfiguration = ControlCategory,
-        Visualize = ControlCategory,
-        Setup = ControlCategory,
-        Domain = DomainSettingsCategory,
-        NatureConservation = DomainSettingsCategory
+        DomainSettingsCategory
     }
 
     public interface IControlCategory

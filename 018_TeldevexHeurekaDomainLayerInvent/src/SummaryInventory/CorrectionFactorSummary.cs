@@ -21,7 +21,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.SummaryInventory
       DataTable resultTable = initDataTable();
       // One engine is created for the active project's default treatment-unit control category and
       // reused, re-initialized for each treatment unit.
-      TreatmentUnitEngine tue = new TreatmentUnitEngine(ControlCategory.GetDefault(Service<IProjectService>.Get().ActiveProject, ControlCategoryType.TreatmentUnit));
+      TreatmentUnitEngine tue = new TreatmentUnitEngine(ControlCategory.GetDefault(Service<IProjectService>.Get().ActiveProject, ControlCategoryType.ControlCategory));
 
       foreach (InventoryTreatmentUnit item in inventory.TreatmentUnits)
       {

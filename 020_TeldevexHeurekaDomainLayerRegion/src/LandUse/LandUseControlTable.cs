@@ -10,7 +10,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework.LandUse
     /// </summary>
     [TypeConverter(typeof(PropertySorter))]
     [Description("Land Use")]
-    [ControlTable(AddAutomatically = true, Category = ControlCategoryType.INTERNAL)]
+    [ControlTable(AddAutomatically = true, Category = ControlCategoryType.ControlCategory)]
     public class LandUseControlTable : ControlTable, System.ICloneable
     {
         #region private property members

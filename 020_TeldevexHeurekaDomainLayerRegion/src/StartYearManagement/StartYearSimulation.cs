@@ -115,7 +115,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework.StartYearManagement {
 
         private void addControlTablesToControlCategories() {
             foreach (ControlCategoryType ccType in Enum.GetValues(typeof(ControlCategoryType))) {
-                IControlCategory defaultCategory = ccType == ControlCategoryType.Treatment ? GetDefaultTreatmentControlCategory() : GetDefaultDomainControlCategory();
+                IControlCategory defaultCategory = ccType == ControlCategoryType.ControlCategory ? GetDefaultTreatmentControlCategory() : GetDefaultDomainControlCategory();
                 foreach (ControlCategory cc in ControlCategories.Where(x => ((ControlCategory)x).CategoryType == ccType).ToList()) {
                     if (defaultCategory != null) {
                         foreach (var ct in ((ControlCategory)defaultCategory).ControlTableTypes.Where(x => !cc.ControlTableTypes.Contains(x)).ToList())

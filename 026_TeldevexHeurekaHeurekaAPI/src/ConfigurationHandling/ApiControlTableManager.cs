@@ -29,13 +29,13 @@ namespace Teldevex.Heureka.HeurekaAPI.ConfigurationHandling
 
         public IControlCategory CreateControlCategory()
         {
-            var retValue = new ControlCategory(null, true, ControlCategoryType.NormalRun) { UseServices = false };
+            var retValue = new ControlCategory(null, true, ControlCategoryType.ControlCategory) { UseServices = false };
             retValue.GetControlTable<TreatmentModelControlTable>().RemoveExistingOverstorey = RemoveExistingOverstoreyStrategy.DoNotRemove;
             return retValue;
         }
         public IControlCategory CreateDomainCategory()
         {
-            return new ControlCategory(null, true, ControlCategoryType.Domain);
+            return new ControlCategory(null, true, ControlCategoryType.DomainSettingsCategory);
         }
     }
 }

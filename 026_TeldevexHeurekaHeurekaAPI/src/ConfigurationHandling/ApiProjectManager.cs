@@ -23,7 +23,7 @@ namespace Teldevex.Heureka.HeurekaAPI.ConfigurationHandling
             var project = Project.LoadProject(path, true, true, null);
             if (project != null)
             {
-                return project.GetItems(typeof(ControlCategory)).OfType<ControlCategory>().Where(c => c.CategoryType == ControlCategoryType.NormalRun);
+                return project.GetItems(typeof(ControlCategory)).OfType<ControlCategory>().Where(c => c.CategoryType == ControlCategoryType.ControlCategory);
             }
 
             return new ControlCategory[0];

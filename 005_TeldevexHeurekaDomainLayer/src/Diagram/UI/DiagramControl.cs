@@ -91,7 +91,7 @@ namespace Teldevex.Heureka.DomainLayer.Diagram.UI
 
          _forestDomains = result.ForestDomains;
          _project = project;
-         _speciesClassControlTable = (SpeciesClassControlTable)ControlCategory.GetDefault(_project, ControlCategoryType.Default).GetControlTable(typeof(SpeciesClassControlTable), true);
+         _speciesClassControlTable = (SpeciesClassControlTable)ControlCategory.GetDefault(_project, ControlCategoryType.ControlCategory).GetControlTable(typeof(SpeciesClassControlTable), true);
          _diagram = diagram;
          if (_diagram.SupportsClasses())
          {
@@ -281,7 +281,7 @@ namespace Teldevex.Heureka.DomainLayer.Diagram.UI
 
       private void _project_PropertyChanged(object sender, PropertyChangedEventArgs e)
       {
-         SpeciesClassControlTable speciesClassControlTable = (SpeciesClassControlTable)ControlCategory.GetDefault(_project, ControlCategoryType.Default).GetControlTable(typeof(SpeciesClassControlTable), true);
+         SpeciesClassControlTable speciesClassControlTable = (SpeciesClassControlTable)ControlCategory.GetDefault(_project, ControlCategoryType.ControlCategory).GetControlTable(typeof(SpeciesClassControlTable), true);
 
          // Redraws only for changes raised by a ControlCategory, and only when a different table
          // instance is returned.
@@ -449,7 +449,7 @@ namespace Teldevex.Heureka.DomainLayer.Diagram.UI
          if (_resultsDataSet.Tables[0].Rows.Count == 0)
             return;
 
-         SpeciesClassControlTable speciesClassControlTable = (SpeciesClassControlTable)ControlCategory.GetDefault(_project, ControlCategoryType.Default).GetControlTable(typeof(SpeciesClassControlTable), true);
+         SpeciesClassControlTable speciesClassControlTable = (SpeciesClassControlTable)ControlCategory.GetDefault(_project, ControlCategoryType.ControlCategory).GetControlTable(typeof(SpeciesClassControlTable), true);
 
          bool multipleColumns = _diagram.YAxisColumns.Count > 1;
          for (int i = 0; i < _diagram.YAxisColumns.Count; i++)

@@ -18,7 +18,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.SpeciesClass
             // Opens the editor modally on the species class table of the project's default control
             // category; Do returns only once the dialog closes.
             SpeciesClassEditorForm f = new SpeciesClassEditorForm(_project,
-                (SpeciesClassControlTable)ControlCategory.GetDefault(_project, ControlCategoryType.Default).GetControlTable(
+                (SpeciesClassControlTable)ControlCategory.GetDefault(_project, ControlCategoryType.ControlCategory).GetControlTable(
                     typeof(SpeciesClassControlTable), true));
             f.ShowDialog();
         }

@@ -31,7 +31,7 @@ public class OpenSpeciesClassEditorCommand : CommandBase
     {
         // The table is cast directly, so any other returned type throws InvalidCastException;
         // ShowDialog then blocks until the user closes the editor.
-        SpeciesClassEditorForm editor = new SpeciesClassEditorForm(_project, (SpeciesClassControlTable)ControlCategory.GetDefault(_project, ControlCategoryType.Normal).GetControlTable(typeof(SpeciesClassControlTable), true));
+        SpeciesClassEditorForm editor = new SpeciesClassEditorForm(_project, (SpeciesClassControlTable)ControlCategory.GetDefault(_project, ControlCategoryType.ControlCategory).GetControlTable(typeof(SpeciesClassControlTable), true));
         editor.ShowDialog();
     }
 }

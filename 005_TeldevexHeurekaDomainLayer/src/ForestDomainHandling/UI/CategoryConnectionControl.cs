@@ -150,9 +150,9 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
             _addPeriodButton.Visible = showAddRemPeriodButton;
             _removePeriodButton.Visible = showAddRemPeriodButton;
 
-            // Fetched with ControlCategoryType.Metod. loadData still skips any connection whose
+            // Fetched with ControlCategoryType.ControlCategory. loadData still skips any connection whose
             // category is missing from this dictionary or is not Metod.
-            _controlCategories = ControlCategory.GetProjectControlCategories(ControlCategoryType.Metod);
+            _controlCategories = ControlCategory.GetProjectControlCategories(ControlCategoryType.ControlCategory);
 
             // BindingList wraps the domain's list rather than copying it, so adding and removing
             // here changes domain.ControlCategoryConnections directly. The ListChanged handler
@@ -283,7 +283,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
                 // Connections whose category guid is unknown, or whose category is not Metod, get
                 // no row.
                 ControlCategory controlCategory = _controlCategories.ContainsKey(conn.ControlCategoryGuid) ? _controlCategories[conn.ControlCategoryGuid] : null;
-                if (controlCategory == null || controlCategory.CategoryType != ControlCategoryType.Metod)
+                if (controlCategory == null || controlCategory.CategoryType != ControlCategoryType.ControlCategory)
                 {
                     continue;
                 }
@@ -375,7 +375,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
         private void _addButton_Click(object sender, EventArgs e)
         {
             // Fail-safe against missing control categories in the project.
-            bool exists = _controlCategories.Values.FirstOrDefault(c => c.CategoryType == ControlCategoryType.Metod && c.Default) != null;
+            bool exists = _controlCategories.Values.FirstOrDefault(c => c.CategoryType == ControlCategoryType.ControlCategory && c.Default) != null;
             // Rows are added only if at least one default Metod category exists; otherwise the
             // click does nothing.
             if (exists)
@@ -647,7 +647,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
                         ccGuids = connection.Generation2CategoriesGuids;
                     }
                     // Allow multiple selection within the "generation 2" column.
-                    SelectControlCategory selectDialog = new SelectControlCategory(_project, ccGuids, ControlCategoryType.Metod, true);
+                    SelectControlCategory selectDialog = new SelectControlCategory(_project, ccGuids, ControlCategoryType.ControlCategory, true);
                     // On OK the chosen categories become a list item, reused if an equal one
                     // exists, and that item is selected in the open combo. Selecting it raises
                     // this handler again with a non-zero index.

@@ -139,8 +139,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
         {
             _controlCategoryTreeView.Nodes.Clear();
 
-            // Other names of the two kinds share their values, so each kind comes once.
-            foreach (ControlCategoryType type in Enum.GetValues(typeof(ControlCategoryType)).Cast<ControlCategoryType>().Distinct())
+            foreach (ControlCategoryType type in Enum.GetValues(typeof(ControlCategoryType)))
             {
                 int imageIndex = type == ControlCategoryType.ControlCategory ? 0 : 4;
                 var root = new Node(type == ControlCategoryType.ControlCategory ? "Control Categories" : "Domain Settings")

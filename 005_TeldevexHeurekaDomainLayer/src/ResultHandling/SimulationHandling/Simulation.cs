@@ -988,7 +988,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
                     SimulationGuid = _simulationGuid,
                     ControlCategoryNo = cat.ControlCategoryNo,
                     ControlCategoryName = cat.Name,
-                    TreatmentControlCategory = (cat.CategoryType == ControlCategoryType.Treatment)
+                    TreatmentControlCategory = (cat.CategoryType == ControlCategoryType.ControlCategory)
                 };
                 _resultControlCategories.Add(entity);
                 foreach (ControlTable ctyp in cat.ControlTables)
@@ -1516,7 +1516,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
 
             //Mortality diameter classes
             if (this._resultTypes.Contains(typeof(MortalityPerDiameterClassData))) {
-                var deadWood = ControlCategory.GetDefault(project, ControlCategoryType.Treatment).GetControlTable<DeadWoodControlTable>();
+                var deadWood = ControlCategory.GetDefault(project, ControlCategoryType.ControlCategory).GetControlTable<DeadWoodControlTable>();
                 if (deadWood != null) {
                     fillMortalityTables(deadWood.UserMortalityDefinition);
                 }

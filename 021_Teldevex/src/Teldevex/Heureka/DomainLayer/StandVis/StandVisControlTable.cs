@@ -9,7 +9,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
     using Teldevex.Heureka.DomainLayer.ProductionModel;
 
     [Description("Production Model")]
-    [ControlTableAttribute(AddAutomatically = true, Category = ControlCategoryType.Simulator)]
+    [ControlTableAttribute(AddAutomatically = true, Category = ControlCategoryType.ControlCategory)]
     public class StandVisControlTable : ProductionModelControlTable
     {
         private const string _SPATIAL_CATEGORY = "4. Growth";

@@ -6,7 +6,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
 
     [Description("Treatment Model")]
     [TypeConverter(typeof(PropertySorter))]
-    [ControlTableAttribute(Category = ControlCategoryType.Simulator)]
+    [ControlTableAttribute(Category = ControlCategoryType.ControlCategory)]
     public class StandVisTreatmentControlTable : PlanVisTreatmentControlTable
     {
         private int _stripRoadDirection;

@@ -8,7 +8,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis {
     /// <summary>
     /// Holds the stand viewer's colours and the area and tree-count limits for 2D and 3D plotting.
     /// </summary>
-    [ControlTable(UserEditable = false, Category = ControlCategoryType.System)]
+    [ControlTable(UserEditable = false, Category = ControlCategoryType.ControlCategory)]
     [Description("Visual Settings")]
     public class VisualSettings : UndoablePropertyChangedBase {
         private const string _COLOR_CATEGORY = "Colors";

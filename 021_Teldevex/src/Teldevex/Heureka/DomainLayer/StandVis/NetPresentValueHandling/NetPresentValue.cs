@@ -302,7 +302,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.NetPresentValueHandling
             if (_treatmentManager.TreatmentUnit == null) return false;
             IProject activeProject = Service<IProjectService>.Get().ActiveProject;
             if (activeProject == null) return false;
-            ControlCategory cc = ControlCategory.GetDefault(activeProject, ControlCategoryType.ActiveTreatmentProgram);
+            ControlCategory cc = ControlCategory.GetDefault(activeProject, ControlCategoryType.ControlCategory);
             // A calculation needs a regeneration-establishment price list in the active program
             // category.
             Pricelist pricelist = cc.GetPricelist(TreatmentType.RegenerationEstablishment, false);
@@ -313,7 +313,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.NetPresentValueHandling
         {
             IProject project = Service<IProjectService>.Get().ActiveProject;
             Teldevex.Heureka.BaseLayer.DbHandling.DBInfo forestDb = project.GetItem<AnalysisArea>().ForestDb;
-            ControlCategory defaultCategory = ControlCategory.GetDefault(project, ControlCategoryType.DefaultTreatmentProgram);
+            ControlCategory defaultCategory = ControlCategory.GetDefault(project, ControlCategoryType.ControlCategory);
 
             List<ControlCategory> resultCategories = new List<ControlCategory>();
             resultCategories.Add(resultCategory);
@@ -504,7 +504,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.NetPresentValueHandling
                 IProject project = Service<IProjectService>.Get().ActiveProject;
                 // Works on a clone of the active category, so that reading control tables and
                 // holding slot 0 do not touch the project's own category.
-                ControlCategory resultCategory = (ControlCategory)ControlCategory.GetDefault(project, ControlCategoryType.ActiveTreatmentProgram).Clone();
+                ControlCategory resultCategory = (ControlCategory)ControlCategory.GetDefault(project, ControlCategoryType.ControlCategory).Clone();
                 TreatmentManagement tm = ((TpgControlTable)resultCategory.GetControlTable(typeof(TpgControlTable), true)).ManagementSystem;
                 AnalysisArea analysisArea = project.GetItem<AnalysisArea>();
                 analysisArea.DiscountRate = _discountRate / 100.0;

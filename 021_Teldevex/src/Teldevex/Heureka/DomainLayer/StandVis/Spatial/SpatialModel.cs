@@ -1127,7 +1127,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
 
         private void getControlTables()
         {
-            _drawingSettings = (StandVisControlTable)ControlCategory.GetDefault(_project, ControlCategoryType.Visualize).GetControlTable(typeof(StandVisControlTable), true);
+            _drawingSettings = (StandVisControlTable)ControlCategory.GetDefault(_project, ControlCategoryType.ControlCategory).GetControlTable(typeof(StandVisControlTable), true);
             // A missing visualization table is treated as a configuration error.
             if (_drawingSettings == null)
                 throw new ApplicationException("Invalid configuration");

@@ -35,8 +35,8 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
 
             // First throws if the project has no default user configuration or no treatment
             // program generator category.
-            ControlCategory defaultConfiguration = project.GetItems(typeof(ControlCategory)).Cast<ControlCategory>().First(cc => cc.CategoryType == BaseLayer.ConfigurationHandling.ControlCategoryType.UserConfiguration && cc.Default);
-            ControlCategory treatmentProgramGeneratorCategory = project.GetItems(typeof(ControlCategory)).Cast<ControlCategory>().First(cc => cc.CategoryType == Teldevex.Heureka.BaseLayer.ConfigurationHandling.ControlCategoryType.TreatmentProgramGenerator);
+            ControlCategory defaultConfiguration = project.GetItems(typeof(ControlCategory)).Cast<ControlCategory>().First(cc => cc.CategoryType == BaseLayer.ConfigurationHandling.ControlCategoryType.ControlCategory && cc.Default);
+            ControlCategory treatmentProgramGeneratorCategory = project.GetItems(typeof(ControlCategory)).Cast<ControlCategory>().First(cc => cc.CategoryType == Teldevex.Heureka.BaseLayer.ConfigurationHandling.ControlCategoryType.ControlCategory);
 
             TpgControlTable tpg = defaultConfiguration.GetControlTable<TpgControlTable>();
             PlanVisTreatmentControlTable pvtconfig = defaultConfiguration.GetControlTable<PlanVisTreatmentControlTable>();

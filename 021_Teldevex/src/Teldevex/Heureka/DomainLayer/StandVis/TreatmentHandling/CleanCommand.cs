@@ -23,7 +23,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
         {
             // Works on a clone, so the dialog's changes never reach the project's default
             // configuration.
-            ControlCategory cat = (ControlCategory)ControlCategory.GetDefault(_treatmentManager.Project, ControlCategoryType.UserConfiguration).Clone();
+            ControlCategory cat = (ControlCategory)ControlCategory.GetDefault(_treatmentManager.Project, ControlCategoryType.ControlCategory).Clone();
             TreatmentModelControlTable ct = (TreatmentModelControlTable)cat.GetControlTable(typeof(TreatmentModelControlTable), true);
 
             double stemAfterCleaning;

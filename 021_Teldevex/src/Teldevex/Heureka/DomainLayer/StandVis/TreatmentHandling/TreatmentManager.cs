@@ -117,7 +117,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
 
         private RegenerationSpecification getRegenerationSpecification()
         {
-            TreatmentModelControlTable cc = (TreatmentModelControlTable)ControlCategory.GetDefault(Service<IProjectService>.Get().ActiveProject, ControlCategoryType.Main).GetControlTable(typeof(TreatmentModelControlTable));
+            TreatmentModelControlTable cc = (TreatmentModelControlTable)ControlCategory.GetDefault(Service<IProjectService>.Get().ActiveProject, ControlCategoryType.ControlCategory).GetControlTable(typeof(TreatmentModelControlTable));
             return cc.GetRegenerationSpecificationForTreatmentUnit(_tUnit);
 
         }
@@ -287,7 +287,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
 
         private void getProductionModelSettings(IProject p)
         {
-            var cc = (ProductionModelControlTable)ControlCategory.GetDefault(p, ControlCategoryType.Main).GetControlTable(typeof(ProductionModelControlTable));
+            var cc = (ProductionModelControlTable)ControlCategory.GetDefault(p, ControlCategoryType.ControlCategory).GetControlTable(typeof(ProductionModelControlTable));
             if (cc == null)
             {
                 throw new ApplicationException("Invalid configuration");
@@ -298,7 +298,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
         private void getStandWiseSettings(IProject p)
         {
             initializeTreatmentEngine(p);
-            ControlCategory cc = ControlCategory.GetDefault(p, ControlCategoryType.Main);
+            ControlCategory cc = ControlCategory.GetDefault(p, ControlCategoryType.ControlCategory);
             var controlTable = (StandVisControlTable) cc.GetControlTable(typeof (StandVisControlTable));
             if (controlTable == null)
             {
@@ -321,8 +321,8 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
 
         private void initializeTreatmentEngine(IProject p)
         {
-            var cc = ControlCategory.GetDefault(p, ControlCategoryType.Main);
-            var cct = ControlCategory.GetDefault(p, ControlCategoryType.Treatment);
+            var cc = ControlCategory.GetDefault(p, ControlCategoryType.ControlCategory);
+            var cct = ControlCategory.GetDefault(p, ControlCategoryType.ControlCategory);
             _treatmentControlTable = (StandVisTreatmentControlTable)cc.GetControlTable(typeof(StandVisTreatmentControlTable));
             _productionModelControlTable = (ProductionModelControlTable)cc.GetControlTable(typeof(ProductionModelControlTable));
             if (_productionModelControlTable != null)
@@ -417,7 +417,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
 
         private void getDrawingSettings(IProject p)
         {
-            var controlTable = (StandVisControlTable)ControlCategory.GetDefault(p, ControlCategoryType.Main).GetControlTable(typeof(StandVisControlTable));
+            var controlTable = (StandVisControlTable)ControlCategory.GetDefault(p, ControlCategoryType.ControlCategory).GetControlTable(typeof(StandVisControlTable));
             if (controlTable == null)
             {
                 throw new ApplicationException("Invalid configuration");
@@ -498,7 +498,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
             if (_tUnit != null)
             {
                 _tUnit.ManagementSystem = TreatmentManagement.EvenAged;
-                var cc2 = ControlCategory.GetDefault(Project, ControlCategoryType.Treatment);
+                var cc2 = ControlCategory.GetDefault(Project, ControlCategoryType.ControlCategory);
                 var tempCc = (ControlCategory)cc.Clone();
                 var controlTable = (TreatmentModelControlTable) tempCc.GetControlTable(typeof(TreatmentModelControlTable));
                 controlTable.RegenerationModelType = plantModel;
@@ -562,7 +562,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
                 _tUnit.ManagementSystem = TreatmentManagement.ContinuousCover;
 
 
-                var cc2 = ControlCategory.GetDefault(Project, ControlCategoryType.Treatment);
+                var cc2 = ControlCategory.GetDefault(Project, ControlCategoryType.ControlCategory);
                var controlTable = (TpgControlTable) cc.GetControlTable( typeof (TpgControlTable));
                 // This edits the caller's control category in place, not a clone, so the zero
                 // selection variation persists after the call.
@@ -848,7 +848,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
 
             //Disallow final fellings if fertilization has been performed within fertilization interval
             var interval=
-                ControlCategory.GetDefault(_project, ControlCategoryType.Main)
+                ControlCategory.GetDefault(_project, ControlCategoryType.ControlCategory)
                     .GetControlTable<TpgControlTable>().FertilizationInterval;
             var yearsSinceFert = _tUnit.Treatments.GetYearsSinceLastTreatment(TreatmentType.Fertilization);
             // Fellings are blocked while fewer years than the configured interval have passed
@@ -1212,7 +1212,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
 
             if (_project != null)
             {
-                var pricelist = ControlCategory.GetDefault(_project, ControlCategoryType.Main).GetPricelist(TreatmentType.ClearCutFinalFelling, false);
+                var pricelist = ControlCategory.GetDefault(_project, ControlCategoryType.ControlCategory).GetPricelist(TreatmentType.ClearCutFinalFelling, false);
                 // Value results are dropped when the final felling pricelist is missing or not
                 // calculated, and always when there is no project.
                 if (pricelist == null || !pricelist.IsPricelistCalculated())
@@ -1250,7 +1250,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
 
         private void setPlantModel(PlantModelType plantModel, int clearcutRest, int soilPreparationYear)
         {
-            IControlCategory temp = ControlCategory.GetDefault(_project, ControlCategoryType.Main).Clone();
+            IControlCategory temp = ControlCategory.GetDefault(_project, ControlCategoryType.ControlCategory).Clone();
 
             var controlTable =
                 (TreatmentModelControlTable) temp.GetControlTable(typeof (TreatmentModelControlTable));
@@ -1268,7 +1268,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
 
         private void RestoreTreatmentEngine()
         {
-            _tUnitEngine.ISetting = ControlCategory.GetDefault(_project, ControlCategoryType.Main);
+            _tUnitEngine.ISetting = ControlCategory.GetDefault(_project, ControlCategoryType.ControlCategory);
         }
 
         private EventHandler<TreatmentUnitEventArgs> _treatmentUnitChanged;

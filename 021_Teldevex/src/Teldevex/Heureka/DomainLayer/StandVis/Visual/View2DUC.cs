@@ -1345,7 +1345,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
 			if (p != null)
 			{
 				// subscribe to event
-				var t = (TreatmentModelControlTable)ControlCategory.GetDefault(p, BaseLayer.ConfigurationHandling.ControlCategoryType.Setup).GetControlTable(typeof(TreatmentModelControlTable), true);
+				var t = (TreatmentModelControlTable)ControlCategory.GetDefault(p, BaseLayer.ConfigurationHandling.ControlCategoryType.ControlCategory).GetControlTable(typeof(TreatmentModelControlTable), true);
 				// Manual drawing is allowed only when the treatment model does not harvest strip
 				// roads.
 				_drawPossible = !t.HarvestStriproads;
