@@ -19,7 +19,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
     [ControlTable(Category = ControlCategoryType.ControlCategory,
      ExcludeInRegwise = true)]
     [Description("Treatment Program Generator")]
-    [H("ControlTable_Treatment_Program_Generator", HelpPageType.ManualDialog)]
+    [H("ControlTable_Treatment_Program_Generator", HelpPageType.Help)]
     public class TpgControlTable : ControlTable, ICloneable, IModifiedControlTable, IProjectItemValidatable
     {
         /// <summary>

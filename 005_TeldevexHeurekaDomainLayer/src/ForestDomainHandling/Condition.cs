@@ -543,17 +543,17 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
                     // example, an other-value of 200.0 with modifier 10 is combined by
                     // PropertyOperator through MathOperatorHelper.calculate before comparing.
                     double modifier = Expression.PropertyModifier is double ? (double)Expression.PropertyModifier : (int)Expression.PropertyModifier;
-                    if (Expression.PropertyOperator != MathOperator.None) d = MathOperatorHelper.calculate(d, modifier, Expression.PropertyOperator);
+                    if (Expression.PropertyOperator != MathOperator.Unknown) d = MathOperatorHelper.calculate(d, modifier, Expression.PropertyOperator);
                     return checkConditionSpeciesCollection(this, value, d, getValueOfProperty);
                 }
 
                 // Double arithmetic is used when either side is a double, or when a double
                 // modifier would otherwise be truncated by integer arithmetic.
-                if (value is double || expressionPropertyValue is double || ((Expression.PropertyOperator != MathOperator.None) && (Expression.PropertyModifier is double)))
+                if (value is double || expressionPropertyValue is double || ((Expression.PropertyOperator != MathOperator.Unknown) && (Expression.PropertyModifier is double)))
                 {
                     double d = (double)expressionPropertyValue;
                     double modifier = Expression.PropertyModifier is double ? (double)Expression.PropertyModifier : (int)Expression.PropertyModifier;
-                    if (Expression.PropertyOperator != MathOperator.None) d = MathOperatorHelper.calculate(d, modifier, Expression.PropertyOperator);
+                    if (Expression.PropertyOperator != MathOperator.Unknown) d = MathOperatorHelper.calculate(d, modifier, Expression.PropertyOperator);
                     return checkConditionDouble(this, value, d);
                 }
 
@@ -563,7 +563,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
                     int modifier = Expression.PropertyModifier is int ? (int)Expression.PropertyModifier : (int)(double)Expression.PropertyModifier;
                     // Only the year is modified. Month and day are kept, so the result must still
                     // be a valid calendar day in the computed year.
-                    if (Expression.PropertyOperator != MathOperator.None) { int year = MathOperatorHelper.calculate(d.Year, modifier, Expression.PropertyOperator); d = new DateTime(year, d.Month, d.Day); }
+                    if (Expression.PropertyOperator != MathOperator.Unknown) { int year = MathOperatorHelper.calculate(d.Year, modifier, Expression.PropertyOperator); d = new DateTime(year, d.Month, d.Day); }
                     // DateTime values are compared through IComparable against the adjusted date.
                     return checkConditionIComparable(this, value, d);
                 }
@@ -573,7 +573,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
                     // zero, so 2.7 acts as 2.
                     int i = (int)expressionPropertyValue;
                     int modifier = Expression.PropertyModifier is int ? (int)Expression.PropertyModifier : (int)(double)Expression.PropertyModifier;
-                    if (Expression.PropertyOperator != MathOperator.None) i = MathOperatorHelper.calculate(i, modifier, Expression.PropertyOperator);
+                    if (Expression.PropertyOperator != MathOperator.Unknown) i = MathOperatorHelper.calculate(i, modifier, Expression.PropertyOperator);
                     return checkConditionInt(this, value, i);
                 }
             }

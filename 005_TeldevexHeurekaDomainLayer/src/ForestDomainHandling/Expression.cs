@@ -317,7 +317,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
 
         private void appendModifier(StringBuilder sb)
         {
-            if (_propertyMathOperator != MathOperator.None)
+            if (_propertyMathOperator != MathOperator.Unknown)
             {
                 sb.Append(" ");
                 sb.Append(MathOperatorHelper.ToString(_propertyMathOperator));

@@ -12,7 +12,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel
     /// property changes the species list and the names SpeciesExists accepts.
     /// </summary>
     [TreatmentUnitResult(GeneratedResult = false, TreatmentResult = true, Description = "Habitat Data")]
-    [HelpPage("HabitatData_Results", HelpPageType.Reference)]
+    [HelpPage("HabitatData_Results", HelpPageType.Help)]
     public class HabitatData
     {
         public HabitatData()

@@ -10,7 +10,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel;
 
 
 [TreatmentUnitResult(Description = "Habitat Data", GeneratedResult = false, TreatmentResult = true)]
-[HelpPage("HabitatData_Results", HelpPageType.Results)]
+[HelpPage("HabitatData_Results", HelpPageType.Help)]
 public class HabitatData
 {
     public HabitatData() { }

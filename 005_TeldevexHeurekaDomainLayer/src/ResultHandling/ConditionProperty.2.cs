@@ -366,7 +366,7 @@ public class ConditionProperty : ISerializable, ICloneable
         // Needs _expressionProperty to be set. It is null for value conditions, so this is called
         // only for non-Value expression types.
         sb.Append(this._expressionProperty.ToStringShort(true)).Append(" ");
-        if (this._expressionMathOperator != MathOperator.None)
+        if (this._expressionMathOperator != MathOperator.Unknown)
         {
             sb.Append(MathOperatorHelper.ToString(this._expressionMathOperator)).Append(" ");
             sb.Append(this._expressionModifier);

@@ -143,7 +143,7 @@ internal class ResultReaderConditionVisitor : IConditionVisitor, ISqlExpression
         _sb.Append(columnStatement);
         // The modifier is appended only with a real operator. Commas become dots, so a value
         // written with a decimal comma, such as 1,5, is written as 1.5 in SQL.
-        if (op != MathOperator.NoOperation && modifier != null)
+        if (op != MathOperator.Unknown && modifier != null)
         {
             _sb.Append(MathOperatorHelper.ToString(op));
             var modifierVal = modifier.ToString();

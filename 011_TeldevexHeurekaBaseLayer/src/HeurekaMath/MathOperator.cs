@@ -10,16 +10,6 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaMath
         Unknown = 0,
 
         /// <summary>
-        /// No operator: the name the newer condition code gives Unknown.
-        /// </summary>
-        None = Unknown,
-
-        // Other versions' names of the same operators.
-        Noop = Unknown,
-
-        NoOperation = Unknown,
-
-        /// <summary>
         /// Indicates addition + (plus).
         /// </summary>
         Addition = 1,
@@ -38,8 +28,6 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaMath
         /// Indicates division / (slash)
         /// </summary>
         Division = 4,
-
-        DivideBy = Division,
         // ReSharper restore InconsistentNaming
     }
 }

@@ -219,7 +219,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel.DynamicObject
             tb.SetCustomAttribute(attributeBuilder);
 
             Type[] types = new Type[] { typeof(string), typeof(HelpPageType) };
-            CustomAttributeBuilder customAttributeBuilder = new CustomAttributeBuilder(typeof(HelpPageAttribute).GetConstructor(types), new object[] { "HabitatData_Results", HelpPageType.pHelp });
+            CustomAttributeBuilder customAttributeBuilder = new CustomAttributeBuilder(typeof(HelpPageAttribute).GetConstructor(types), new object[] { "HabitatData_Results", HelpPageType.Help });
             tb.SetCustomAttribute(customAttributeBuilder);
 
             return tb;

@@ -127,7 +127,7 @@ public class ConditionPropertyEvaluator {
     private static Func<double?, double?> modifyVariableValue(ConditionProperty condition) {
         double modifier = Convert.ToDouble(condition.ExpressionModifier);
         return condition.ExpressionOperator switch {
-            MathOperator.None => d => d,
+            MathOperator.Unknown => d => d,
             MathOperator.Addition => d => d + modifier,
             MathOperator.Subtraction => d => d - modifier,
             MathOperator.Multiplication => d => d * modifier,

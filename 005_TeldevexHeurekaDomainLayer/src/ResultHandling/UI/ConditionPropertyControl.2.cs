@@ -278,7 +278,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
                     valueType = typeof(int);
                 else if (float.TryParse(modValue, out floatValue))
                     valueType = typeof(float);
-                else if( expType == ExpressionType.Variable &&  expressionOperator != MathOperator.None)
+                else if( expType == ExpressionType.Variable &&  expressionOperator != MathOperator.Unknown)
                 {
                     // value for an operator must be parsed.
                     return null;
@@ -752,7 +752,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
         {
             MathOperator op = MathOperatorHelper.FromString(_propertyModifierControl.OperandComboBox.SelectedItem.ToString());
             // The modifier box is enabled only when the operator uses a modifier.
-            _propertyModifierControl.ModifierTextBox.Enabled = op != MathOperator.None;
+            _propertyModifierControl.ModifierTextBox.Enabled = op != MathOperator.Unknown;
         }
 
         /// <summary>

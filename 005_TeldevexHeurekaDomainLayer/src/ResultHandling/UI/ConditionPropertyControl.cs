@@ -310,14 +310,14 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
                 {
                     modifierValueType = typeof(float);
                 }
-                else if (expressionType == ExpressionType.Variable && modifierOperation != MathOperator.Noop)
+                else if (expressionType == ExpressionType.Variable && modifierOperation != MathOperator.Unknown)
                 {
                     return null;
                 }
 
                 // A zero divisor, whether "0" as an int or "0.0" as a float, yields null without a
                 // dialog. The user can go on typing without an error popping up.
-                if (expressionType == ExpressionType.Variable && modifierOperation == MathOperator.DivideBy)
+                if (expressionType == ExpressionType.Variable && modifierOperation == MathOperator.Division)
                 {
                     if ((modifierValueType == typeof(int) && modifierIntValue == 0) || (modifierValueType == typeof(float) && modifierFloatValue == 0))
                     {
@@ -799,7 +799,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
         private void propertyModifierOperatorComboBox_SelectedIndexChanged(object sender, EventArgs e)
         {
             MathOperator chosenOp = MathOperatorHelper.FromString(_propertyModifierControl.OperandComboBox.SelectedItem.ToString());
-            _propertyModifierControl.ModifierTextBox.Enabled = (chosenOp != MathOperator.Noop);
+            _propertyModifierControl.ModifierTextBox.Enabled = (chosenOp != MathOperator.Unknown);
         }
 
         /// <summary>
