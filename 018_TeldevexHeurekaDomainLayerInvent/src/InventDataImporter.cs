@@ -343,25 +343,25 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                 case 2:
                     return SpeciesCode.PiceaAbies;
                 case 3:
-                    return SpeciesCode.BetulaPendulaAlba;
+                    return SpeciesCode.BetulaPendula;
                 case 4:
                     return SpeciesCode.FagusSylvatica;
                 case 5:
-                    return SpeciesCode.Other;
+                    return SpeciesCode.OtherBroadleaf;
                 case 6:
-                    return SpeciesCode.QuercusRobur;
+                    return SpeciesCode.Querqus;
                 case 7:
-                    return SpeciesCode.Other76;
+                    return SpeciesCode.PrunusAvium;
                 case 8:
                     return SpeciesCode.BetulaPubescens;
                 case 9:
-                    return SpeciesCode.AbiesSp;
+                    return SpeciesCode.Abies;
                 case 10:
                     return SpeciesCode.FraxinusExcelsior;
                 case 11:
                     return SpeciesCode.PopulusTremula;
                 case 12:
-                    return SpeciesCode.Alnus;
+                    return SpeciesCode.AlnusGlutinosa;
                 default:
                     return null;
             }
@@ -372,18 +372,18 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
             switch (treeStatus)
             {
                 case 0:
-                    return ExternalTreeType.SolidTree;
+                    return ExternalTreeType.OrdinaryTree;
                 case 1:
-                    return ExternalTreeType.Croptree;
+                    return ExternalTreeType.MainSapling;
                 case 2:
-                    return ExternalTreeType.Seedtree;
+                    return ExternalTreeType.OverstoreyTree;
                 case 3:
                 case 4:
                 case 5:
                     // In Heureka coppice trees are also marked as other
-                    return ExternalTreeType.OtherTree;
+                    return ExternalTreeType.SecondarySapling;
                 default:
-                    return ExternalTreeType.SolidTree;
+                    return ExternalTreeType.OrdinaryTree;
             }
         }
 

@@ -15,6 +15,7 @@ using System.ComponentModel;
 using Teldevex.Heureka.DomainLayer.Inventory.Functions;
 using Teldevex.Heureka.DomainLayer.Inventory.Models;
 using Teldevex.Heureka.DomainLayer.Inventory.DbHandlingMobile;
+using Teldevex.Heureka.BaseLayer.Database.Common;
 
 namespace Teldevex.Heureka.DomainLayer.Inventory
 {
@@ -59,7 +60,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
         {
 
             // A missing or undefined database is treated as a missing argument.
-            if (db == null || db.Type == DBType.Undefined)
+            if (db == null || db.Provider == DbProvider.Unknown)
             {
                 throw new ArgumentNullException("db");
             }
@@ -149,7 +150,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                             // ClimateCode
                             if (ru.IsClimateNull() && stratumStand != null)
                             {
-                                ru.ClimateCode = stratumStand.ClimateCode ?? ClimateCode.Undefined;
+                                ru.ClimateCode = stratumStand.ClimateCode ?? ClimateCode.Other;
                             }
                             // Site info
                             if (ru.HasSiteData)
@@ -172,22 +173,22 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                                 // DominantSpecies
                                 if (ru.IsDominantSpeciesNull() && stratumStand != null)
                                 {
-                                    ru.DominantSpecies = stratumStand.SiteIndexSpecies ?? SpeciesGroupCode.Undefined;
+                                    ru.DominantSpecies = stratumStand.SiteIndexSpecies ?? SpeciesGroupCode.Unknown;
                                 }
                                 // SoilMoisture
                                 if (ru.IsSoilMoistureNull() && stratumStand != null)
                                 {
-                                    ru.SoilMoisture = stratumStand.SoilMoistCode ?? SoilMoistureType.Undefined;
+                                    ru.SoilMoisture = stratumStand.SoilMoistCode ?? SoilMoistureType.Unknown;
                                 }
                                 // GroundLayer
                                 if (ru.IsGroundLayerNull())
                                 {
-                                    ru.GroundLayer = GroundLayerType.Lingonberries;
+                                    ru.GroundLayer = GroundLayerType.FreshMoss;
                                 }
                                 // VegetationType
                                 if (ru.IsVegetationTypeNull() && stratumStand != null)
                                 {
-                                    ru.VegetationType = stratumStand.VegetationTypeCode ?? VegetationType.Unavailable;
+                                    ru.VegetationType = stratumStand.VegetationTypeCode ?? VegetationType.Unknown;
                                 }
                             }
 

@@ -95,9 +95,9 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                 {
                     string errForTreatmentUnits;
                     DataState treatmentUnitState = treatmentUnit.IsCheckedAndDataValidRecursive(out errForTreatmentUnits);
-                    // Anything other than Ok is counted, so treatment units with errors are
+                    // Anything other than Checked is counted, so treatment units with errors are
                     // included in this count as well as in NumberOfTreatmentUnitsWithErrors.
-                    if (treatmentUnitState != DataState.Ok)
+                    if (treatmentUnitState != DataState.Checked)
                     {                                            
                         numberOfUncheckedTU++;
                     }

@@ -20,6 +20,7 @@ using Teldevex.Heureka.DomainLayer.CommonForestModels;
 
 using Teldevex.Heureka.BaseLayer.Reflection;
 using Teldevex.Heureka.DomainLayer.ForestDomainHandling;
+using Teldevex.Heureka.BaseLayer.Database.Common;
 
 namespace Teldevex.Heureka.DomainLayer.StratificationPackage
 {
@@ -75,7 +76,7 @@ namespace Teldevex.Heureka.DomainLayer.StratificationPackage
       public static Stratification NewStratification(DBInfo db, string userName)
       {      
          // A missing database and a database of type none are both rejected.
-         if (db == null || db.Type == DBType.none)
+         if (db == null || db.Provider == DbProvider.Unknown)
             throw new ArgumentNullException("db");
 
          StratificationDataSet dataSet = new StratificationDataSet();

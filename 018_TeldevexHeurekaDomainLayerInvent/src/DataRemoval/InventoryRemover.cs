@@ -38,7 +38,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.DataRemoval
             if (dbInfo == null)
                 throw new ArgumentNullException("dbInfo");
 
-            if (removeParts == RemovePart.None)
+            if (!Enum.IsDefined(typeof(RemovePart), removeParts))
                 throw new ArgumentOutOfRangeException("removeParts", "At least one part to remove must be selected");
 
             _selectedStandRegisters = selectedStandRegisters;

@@ -29,22 +29,22 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.Functions
       if (referenceUnit?.Plot?.Stand?.StratumStandObject?.Stand?.CountyCode != null)
       {
         Region = RegionConverter.ConvertCountyCodeToRegion((CountyCode) referenceUnit.Plot.Stand.StratumStandObject.Stand.CountyCode);
-        Gotland = referenceUnit.Plot.Stand.StratumStandObject.Stand.CountyCode == CountyCode.Gotland;
+        Gotland = referenceUnit.Plot.Stand.StratumStandObject.Stand.CountyCode == CountyCode.I;
       }
 
-      // Missing optional site attributes fall back to defaults (climate A, zero depth and slope,
+      // Missing optional site attributes fall back to defaults (climate Other, zero depth and slope,
       // "missing"/"unspecified" codes) so the calculation always gets a value.
-      ClimateCode = referenceUnit.ClimateCode ?? ClimateCode.A;
+      ClimateCode = referenceUnit.ClimateCode ?? ClimateCode.Other;
       Ditch = referenceUnit.Ditch;
       SoilDepth = referenceUnit.SoilDepth ?? 0;
       TextureFromDb = referenceUnit.Texture;
-      SoilMoistureType = referenceUnit.SoilMoisture ?? SoilMoisture.Missing;
-      LaterW = referenceUnit.LateralWaterMovement ?? LateralWaterMovement.Unvalue;
+      SoilMoistureType = referenceUnit.SoilMoisture ?? SoilMoistureType.Unknown;
+      LaterW = referenceUnit.LateralWaterMovement ?? SoilWaterCode.Seldom;
       Slope = referenceUnit.Slope ?? 0;
-      Direction = referenceUnit.SlopeDirection ?? SlopeDirection.Top;
+      Direction = referenceUnit.SlopeDirection ?? SlopeDirection.Other;
       Peat = referenceUnit.Peat;
-      GroundLayerType = referenceUnit.GroundLayer ?? GroundLayerType.Unspecified;
-      VegetationTypeCode = referenceUnit.VegetationType ?? VegetationTypeCode.NotDefined;
+      GroundLayerType = referenceUnit.GroundLayer ?? GroundLayerType.FreshMoss;
+      VegetationTypeCode = referenceUnit.VegetationType ?? VegetationType.Unknown;
       // The same vegetation code is also used as the non-peat vegetation type.
       VegetationTypeNonPeat = VegetationTypeCode;
       // With no dominant species, the species enum's default value is used.

@@ -7,6 +7,7 @@ using Teldevex.Heureka.BaseLayer.Projects;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
+using Teldevex.Heureka.BaseLayer.Database.Common;
 
 namespace Teldevex.Heureka.DomainLayer.Inventory.UI
 {
@@ -239,7 +240,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.UI
         private DBInfo getForestDb()
         {
             AnalysisArea aa = (AnalysisArea)Service<IProjectService>.Get().ActiveProject.GetItem(typeof(AnalysisArea));
-            if (aa == null || aa.ForestDb == null || aa.ForestDb.Type == DBType.None)
+            if (aa == null || aa.ForestDb == null || aa.ForestDb.Provider == DbProvider.Unknown)
             {
                 throw new HeurekaConfigurationErrorException("Forest database not set");
             }

@@ -7,6 +7,7 @@ using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.BaseLayer.Projects;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
+using Teldevex.Heureka.BaseLayer.Database.Common;
 
 namespace Teldevex.Heureka.DomainLayer.Inventory.UI
 {
@@ -76,7 +77,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.UI
                this.Cursor = Cursors.WaitCursor;
               
 
-                if (_analysisArea == null || _analysisArea.ForestDb == null || _analysisArea.ForestDb.Type == DBType.NONE)
+                if (_analysisArea == null || _analysisArea.ForestDb == null || _analysisArea.ForestDb.Provider == DbProvider.Unknown)
                 {
                     throw new HeurekaConfigurationErrorException("Forest database not set");
                 }
@@ -130,7 +131,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.UI
 
                 // create form for running long running process (importer) with progressbar
                 ProgressForm progressForm = new ProgressForm(inventoryImporter);
-                progressForm.Text = MultiLang.ml.ml_string(118, "Saving analysis area");
+                progressForm.Text = global::MultiLang.ml.ml_string(118, "Saving analysis area");
                 // Blocks until the importer finishes, fails or is aborted, so the report below is
                 // complete.
                 progressForm.ShowDialog();

@@ -6,6 +6,7 @@ using Crownwood.DotNetMagic.Controls;
 using Teldevex.Heureka.DomainLayer.ForestDomainHandling;
 using Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI;
 using Teldevex.Heureka.DomainLayer.Forest;
+using LabelEditEventArgs = Crownwood.DotNetMagic.Controls.LabelEditEventArgs;
 
 
 namespace Teldevex.Heureka.DomainLayer.StratificationPackage.UI

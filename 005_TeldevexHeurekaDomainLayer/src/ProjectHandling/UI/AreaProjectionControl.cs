@@ -58,7 +58,7 @@ public class AreaProjectionControl : System.Windows.Forms.UserControl
             {
                 return null;
             }
-            var importer = new Teldevex.Heureka.DomainLayer.Import.TreatmentProposalImporter(
+            var importer = new Teldevex.Heureka.DomainLayer.Import.StandRegister.TreatmentProposalImporter(
                 TreatmentReportFilePath,
                 rootArea,
                 project.GetItem<Teldevex.Heureka.DomainLayer.Forest.AnalysisArea>().ForestDb,

@@ -25,7 +25,6 @@ using Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration;
 using Teldevex.Heureka.BaseLayer.Projects;
 using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.BaseLayer.Utilities;
-using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.ResultHandling;

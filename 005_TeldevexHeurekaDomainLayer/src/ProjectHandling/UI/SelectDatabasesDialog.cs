@@ -59,7 +59,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
         private void cancelButton_Click(object sender, EventArgs e)
         {
             // A new DBInfo keeps the current database type but the original connection string.
-            _forestDbConfig.ForestDb = new DBInfo(_forestDbConfig.ForestDb.Type, initForestDbConnString);
+            _forestDbConfig.ForestDb = new DBInfo(_forestDbConfig.ForestDb.DbType, initForestDbConnString);
             // If there was no earlier result connection, or there is none now, the target is set
             // to null.
             if (string.IsNullOrEmpty(initResultDbConnString) || _resultDbConfig.TargetDb == null)
@@ -68,7 +68,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
             }
             else
             {
-                _resultDbConfig.TargetDb = new DBInfo(_resultDbConfig.TargetDb.Type, initResultDbConnString);
+                _resultDbConfig.TargetDb = new DBInfo(_resultDbConfig.TargetDb.DbType, initResultDbConnString);
             }
 
             // The designer also gives cancelButton DialogResult.Cancel. Setting it here closes the

@@ -48,7 +48,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.DataRemoval.UI
 			_analysisArea = (AnalysisArea)project.GetItem(typeof(AnalysisArea));
 			if(_analysisArea.Areas.Count == 0)
 			{
-				MessageBox.Show(MultiLang.ml.ml_string(117, "No area selected"), Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+				MessageBox.Show(global::MultiLang.ml.ml_string(117, "No area selected"), Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 				return;
 			}
 
@@ -60,7 +60,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.DataRemoval.UI
 			{
 				msgText.AppendFormat(" '{0}'",area.Description);
 			}
-			msgText.AppendLine(MultiLang.ml.ml_string(116, " will be permanently deleted from the database.")).AppendLine().AppendLine(MultiLang.ml.ml_string(107, "Do you wish to continue?"));
+			msgText.AppendLine(global::MultiLang.ml.ml_string(116, " will be permanently deleted from the database.")).AppendLine().AppendLine(global::MultiLang.ml.ml_string(107, "Do you wish to continue?"));
 			// No is the default button, so pressing Enter does not start a permanent delete.
 			if(MessageBox.Show(msgText.ToString(), Application.ProductName, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) != DialogResult.Yes)
 			{
@@ -95,7 +95,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.DataRemoval.UI
 				// branches return before reaching this point.
 				_analysisArea.Refresh();
 				projectAreaControl1.RefreshNodes(true);
-				MessageBox.Show(MultiLang.ml.ml_string(114, "Removal completed!"), "Information", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+				MessageBox.Show(global::MultiLang.ml.ml_string(114, "Removal completed!"), "Information", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 			}
 			catch(Exception exp)
 			{

@@ -48,7 +48,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.DataRemoval.UI
 				msgText.AppendFormat(" '{0}'",area.Description);
 			}
 			// No is the default button, so pressing Enter cancels the permanent delete.
-			msgText.AppendLine(MultiLang.ml.ml_string(116, " will be permanently deleted from the database.")).AppendLine().AppendLine(MultiLang.ml.ml_string(107, "Do you wish to continue?"));
+			msgText.AppendLine(global::MultiLang.ml.ml_string(116, " will be permanently deleted from the database.")).AppendLine().AppendLine(global::MultiLang.ml.ml_string(107, "Do you wish to continue?"));
 			if(MessageBox.Show(msgText.ToString(), Application.ProductName, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) != DialogResult.Yes)
 			{
 				return;
@@ -80,7 +80,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.DataRemoval.UI
 				}
 				_analysisArea.Refresh();
 				projectAreaControl1.RefreshNodes(true);
-				MessageBox.Show(MultiLang.ml.ml_string(114, "Removal completed!"), "Information", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+				MessageBox.Show(global::MultiLang.ml.ml_string(114, "Removal completed!"), "Information", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 			}
 			catch(Exception exp)
 			{
