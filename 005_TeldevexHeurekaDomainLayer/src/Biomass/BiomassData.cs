@@ -204,7 +204,7 @@ public class BiomassData : ICloneable {
 
         ForestData data = before ? treatmentUnit.GetBefore(period) : treatmentUnit.GetAfter(period);
         double totalVolume = data.Volume;
-        PlotResultType plotType = data.PlotTypes;
+        PlotTypes plotType = data.PlotTypes;
         // stemBark only serves as a guard; the density itself divides stem mass without bark by
         // volume.
         double stemBark = _biomass[(int)BiomassType.Stem].GetTotal() + _biomass[(int)BiomassType.Bark].GetTotal();
@@ -324,7 +324,7 @@ public class BiomassData : ICloneable {
         Needle = 3,
         Bark = 4,
         StumpAndRoot5mm = 5,
-        Root2_5mm = 6,
+        Root2to5mm = 6,
         Total = 7
     }
     #endregion

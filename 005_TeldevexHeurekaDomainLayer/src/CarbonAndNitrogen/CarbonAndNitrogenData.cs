@@ -206,20 +206,20 @@ namespace Teldevex.Heureka.DomainLayer.CarbonAndNitrogen
             // Get harvest determination for prediction units
             ValueData harvest = null;
             var treatment = TreatmentType.None;
-            // Only treatments registered in the previous period are scanned. Harvests and natural
-            // disturbances take priority and also supply the removed biomass. A lighter treatment
+            // Only treatments registered in the previous period are scanned. Fellings take priority
+            // and also supply the removed biomass. A lighter treatment
             // ends the scan with no harvest data, and the first match wins.
             foreach (var result in new TreatmentResultCollection(allResults, _period - 1, _period - 1))
             {
                 if ((result.TreatmentData.Treatment &
-                     (TreatmentType.FinalHarvest | TreatmentType.IntermediateThinning | TreatmentType.NaturalDisturbance)) > 0)
+                     (TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees | TreatmentType.RemovalOfOverstorey | TreatmentType.Selection | TreatmentType.OtherFelling | TreatmentType.Thinning)) > 0)
                 {
                     harvest = result.ValueData;
                     treatment = result.TreatmentData.Treatment;
                     break;
                 }
                 if ((result.TreatmentData.Treatment &
-                     (TreatmentType.PCT | TreatmentType.Fertilization | TreatmentType.Thinning)) > 0)
+                     (TreatmentType.Cleaning | TreatmentType.Fertilization)) > 0)
                 {
                     treatment = result.TreatmentData.Treatment;
                     break;

@@ -1,4 +1,5 @@
 using System.Linq;
+using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.BaseLayer.Utilities;
 
@@ -33,14 +34,14 @@ namespace Teldevex.Heureka.DomainLayer.CarbonAndNitrogen
             //number of years
             double years = period * treatmentUnit.PeriodLength;
             // Ditched and unditched peat read separate coefficient tables. The zone test relies on
-            // the declared order of County: every value from Norrbotten through Halland counts as
+            // the declared order of CountyCode: every value from BDLappmark (Norrbotten) through N (Halland) counts as
             // boreal and the rest as temperate, so reordering that enum moves stands between
             // zones.
             if (treatmentUnit.SiteData.Ditch)
             {
 
                 //boreal
-                if (treatmentUnit.SiteData.County >= County.Norrbotten && treatmentUnit.SiteData.County <= County.Halland)
+                if (treatmentUnit.SiteData.County >= CountyCode.BDLappmark && treatmentUnit.SiteData.County <= CountyCode.N)
                 {
 
                     if (treatmentUnit.SiteData.IsRich)
@@ -68,7 +69,7 @@ namespace Teldevex.Heureka.DomainLayer.CarbonAndNitrogen
             else
             {
                 //boreal
-                if (treatmentUnit.SiteData.County >= County.Norrbotten && treatmentUnit.SiteData.County <= County.Halland)
+                if (treatmentUnit.SiteData.County >= CountyCode.BDLappmark && treatmentUnit.SiteData.County <= CountyCode.N)
                 {
 
                     if (treatmentUnit.SiteData.IsRich)

@@ -168,14 +168,13 @@ namespace Teldevex.Heureka.DomainLayer.CarbonAndNitrogen
     }
 
     /// <summary>
-    /// Mesic, dry-mesic and dry soils use temperature north of latitude 59.5 and longitude south of
+    /// Mesic and dry soils use temperature north of latitude 59.5 and longitude south of
     /// it. All other moisture classes use temperature alone. Example: mesic, latitude 60, temp
     /// 4.212 gives 10 * (4.25 + 1.727) ≈ 59.77.
     /// </summary>
     protected virtual double getCss(double latitude, double longitude, double temperature, SoilMoistureType soilMoist)
     {
-      if (soilMoist == SoilMoistureType.Mesic ||
-          soilMoist == SoilMoistureType.DryMesic || soilMoist == SoilMoistureType.Dry)
+      if (soilMoist == SoilMoistureType.Mesic || soilMoist == SoilMoistureType.Dry)
       {
         if (latitude > 59.5)
         {
@@ -197,8 +196,7 @@ namespace Teldevex.Heureka.DomainLayer.CarbonAndNitrogen
     /// </summary>
     protected virtual double getGamma(SoilMoistureType soilMoist)
     {
-      if (soilMoist == SoilMoistureType.Mesic ||
-          soilMoist == SoilMoistureType.DryMesic || soilMoist == SoilMoistureType.Dry)
+      if (soilMoist == SoilMoistureType.Mesic || soilMoist == SoilMoistureType.Dry)
       {
         return 1.0;
       }
@@ -213,8 +211,7 @@ namespace Teldevex.Heureka.DomainLayer.CarbonAndNitrogen
     /// </summary>
     protected virtual double getAlfa0(double latitude, double longitude, double temp, SoilMoistureType soilMoist)
     {
-      if (soilMoist == SoilMoistureType.Mesic ||
-          soilMoist == SoilMoistureType.DryMesic || soilMoist == SoilMoistureType.Dry)
+      if (soilMoist == SoilMoistureType.Mesic || soilMoist == SoilMoistureType.Dry)
       {
         if (latitude > 59.5)
         {

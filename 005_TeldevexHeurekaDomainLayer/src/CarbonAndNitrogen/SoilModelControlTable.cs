@@ -57,15 +57,15 @@ namespace Teldevex.Heureka.DomainLayer.CarbonAndNitrogen
             // Half-lives are in years, matching the "yrs" unit on the property.
             HarvestedWoodProductsHalflifeSettings =
                 new HwpHalflifeSettings(
-                    HarvestedWoodProductHalflifeExFincell: 35.0,
-                    HarvestedWoodProductHalflifeWpWoodboard: 25.0,
-                    HarvestedWoodProductHalflifeChipsParticle: 2.0);
+                    halflifeSawnWood: 35.0,
+                    halflifeWoodBasedPanels: 25.0,
+                    halflifeWoodPulp: 2.0);
             // These are shares of the harvest going to each product. With the defaults, 0.49 +
             // 0.017 + 0.44 = 0.947.
             HarvestedWoodProductsFlowSettings = new HwpFlowSettings(
-                HarvestedWoodProductTimberFlowChipsParticle: 0.49,
-                HarvestedWoodProductTimberFlowFibreboard: 0.017,
-                HarvestedWoodProductTimberFlowWoodPulp: 0.44);
+                flowSawnWood: 0.49,
+                flowWoodBasedPanels: 0.017,
+                flowWoodPulp: 0.44);
         }
 
         [Category(_QMODEL_CATEGORY)]

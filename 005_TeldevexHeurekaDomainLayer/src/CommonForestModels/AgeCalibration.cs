@@ -77,7 +77,7 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
                         // Naturally regenerated saplings that carry the planted flag or are not of
                         // the regeneration species are skipped.
                         if (!Forest.Tree.IsPlantedOrSown(ftree.TreeOrigin)
-                            && (((int)ftree.TreeOrigin & (int) TreeOrigin.Planted) > 0  || (ftree.SpeciesGroup != beforeRegenerationSpecies)))
+                            && (((int)ftree.TreeType & (int) TreeType.PlantedSapling) > 0  || (ftree.SpeciesGroup != beforeRegenerationSpecies)))
                             continue;
                         float age = ftree.CalculationAgeBH + (float)offset;
                         ftree.CalculationAgeBH = age;

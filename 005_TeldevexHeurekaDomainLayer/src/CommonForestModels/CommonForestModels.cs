@@ -740,7 +740,7 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
     /// </summary>
     /// <param name="species"></param>
     /// <returns></returns>
-    public static SpeciesCode GetSpeciesCode(SpeciesGroupCode species)
+    public static SpeciesCode GetSpeciesCode(this SpeciesGroupCode species)
     {
       switch (species)
       {
@@ -775,7 +775,7 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
     /// </summary>
     /// <param name="species"></param>
     /// <returns></returns>
-    public static SpeciesGroupCode GetSpeciesGroupCode(SpeciesCode species)
+    public static SpeciesGroupCode GetSpeciesGroupCode(this SpeciesCode species)
     {
       switch (species)
       {

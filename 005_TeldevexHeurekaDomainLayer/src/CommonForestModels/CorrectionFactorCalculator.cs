@@ -20,6 +20,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Storage;
+using Teldevex.Heureka.BaseLayer.AppSettings;
 using static Teldevex.Heureka.BaseLayer.AppSettings.AppSettingsManager;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
 using Teldevex.Heureka.BaseLayer.Database.BulkOperations;
@@ -149,9 +150,9 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
                 var calcMeanHeightOverstorey = theight.Item2;
                 var calcMeanHeightRetention = theight.Item3;
                     
-                // Main-stand factors only come from face plots; overstorey and retention factors
+                // Main-stand factors only come from tree plots; overstorey and retention factors
                 // depend only on whether that layer's stand data exists.
-                if ((std.PlotType & PlotType.FacePlot) > 0)
+                if ((std.PlotType & PlotTypes.Trees) > 0)
                 {
                     var so = std.StandObjectData;
                     var basalAreaPerSpecies = getBasalAreaPerSpecies(so);
@@ -230,19 +231,19 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
                 {
                     ++nTrees;
                     totStems += t.Stems;
-                    // Only trees whose category sorts below SoftDeciduous and that have stems
-                    // count; all other trees add nothing to any layer.
-                    if (t.TreeCategoryType < TreeCategoryType.SoftDeciduous && t.Stems > 0)
+                    // Only standing trees (categories below WaitingTree) that have stems count;
+                    // all other trees add nothing to any layer.
+                    if (t.TreeCategoryType < TreeCategoryType.WaitingTree && t.Stems > 0)
                     {
                         double radius = t.Diameter * 0.5;
                         // Retention is tested first, so a tree flagged as both retention and
                         // overstorey counts only as retention.
-                        if ((t.TreeType & TreeType.Retention) > 0)
+                        if ((t.TreeType & TreeType.Retained) > 0)
                         {
                             sumHeightRetention[t.SpeciesGroupCode] += 0.1 * t.Height * t.Stems;
                             nPerHaRetention[t.SpeciesGroupCode] += radius * radius * Math.PI * t.Stems;
                         }
-                        else if ((t.TreeType & (TreeType.ThreePerhaStand | TreeType.Overstorey)) > 0)
+                        else if ((t.TreeType & (TreeType.SeedTree | TreeType.Overstorey)) > 0)
                         {
                             sumHeightOverstorey[t.SpeciesGroupCode] += 0.1 * t.Height * t.Stems;
                             nPerHaOverstorey[t.SpeciesGroupCode] += radius * radius * Math.PI * t.Stems;
@@ -359,7 +360,7 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
                         // Unlike the other Calculate, results equal to one are stored here too;
                         // saveCorrectionFactorsAsync drops values of exactly 1.00, so they produce
                         // no rows.
-                        if (tu.GetPlotTypes().HasFlag(PlotType.FacePlot))
+                        if (tu.GetPlotTypes().HasFlag(PlotTypes.Trees))
                         {
                             var so = tu.StandObjectData;
                             var basalAreaPerSpecies = getBasalAreaPerSpecies(so);

@@ -316,7 +316,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
                     // dictionary, then the species list.
                     _adjustmentValues.Add(new Dictionary<SpeciesGroupCode, double>(sr.ReadDictionary<SpeciesGroupCode, double>()));
                 }
-                _speciesGroupCodes = sr.ReadList<SpeciesGroupCode>();
+                _speciesGroupCodes = new List<SpeciesGroupCode>(sr.ReadList<SpeciesGroupCode>());
             }
         }
         #endregion

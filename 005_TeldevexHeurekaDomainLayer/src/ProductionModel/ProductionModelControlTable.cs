@@ -373,7 +373,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
 
         private T construct<T>(string name, string propertyName, IControlCategory controlCategory) where T : class, IPlugin
         {
-            var plugin = DomainLayer.PluginHandling.PluginLoader.GetPlugin<T>(name);
+            var plugin = BaseLayer.PluginHandling.PluginLoader.GetPlugin<T>(name);
             if (plugin == null)
             {
                 throw new HeurekaConfigurationErrorException(string.Format("The model '{0}' of '{1}' in the production model control table is not available.", name, propertyName));

@@ -168,14 +168,14 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
 
         protected override IDictionary<SpeciesGroupCode, double[]> GetCoefficients(PredictionUnit p)
         {
-            SiteInfo s = p.SiteData;
+            SiteData s = p.SiteData;
             return getCoefficients(s.PartOfSweden, s.Latitude, s.Altitude, p.After.VegetationType);
         }
         private IDictionary<SpeciesGroupCode, double[]> getCoefficients(PartOfSweden partOfSweden, double latitude, double altitude, VegetationType vegetationType)
         {
             double[] pineCoeff, spruceCoeff, birchCoeff;
 
-            if (_modelType == VolumeModelType.Brandel)
+            if (_modelType == VolumeModelType.BrandelLesser)
             {
                 // In this mode, the middle part of the country below latitude 60 uses the south
                 // functions, and everything else uses the north ones.
@@ -304,8 +304,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
                     // coefficients.
                     switch (species)
                     {
-                        case SpeciesCode.QuercusRobur:
-                        case SpeciesCode.QuercusPetraea:
+                        case SpeciesCode.Querqus:
                             return TreeVolumeOther.GetOakVolume(height, diameter);
                         case SpeciesCode.CarpinusBetulus:
                             return TreeVolumeOther.GetBeechVolume(height, diameter);

@@ -73,9 +73,9 @@ namespace Teldevex.Heureka.DomainLayer.Statistics
                 foreach (Tree t in pUnit.Trees)
                 {
                     // The enum is compared by its numeric order, so only categories ordered below
-                    // RetentionAndNonTreeForestSpecies count. That category and every category
-                    // after it are excluded.
-                    if (t.TreeCategoryArray[Period] < TreeCategory.RetentionAndNonTreeForestSpecies)
+                    // WaitingTree (standing trees and saplings) count. That category and every
+                    // category after it are excluded.
+                    if (t.TreeCategoryArray[Period] < TreeCategoryType.WaitingTree)
                     {
                         dgv += t.StemsArray[Period] * t.BasalAreaArray[Period] * t.DiameterArray[Period];
                     }
@@ -85,7 +85,7 @@ namespace Teldevex.Heureka.DomainLayer.Statistics
             {
                 foreach (Tree t in pUnit.Trees)
                 {
-                    if (t.TreeCategoryResidualArray[Period] < TreeCategory.RetentionAndNonTreeForestSpecies)
+                    if (t.TreeCategoryResidualArray[Period] < TreeCategoryType.WaitingTree)
                     {
                         // After treatment, the residual stem count and residual category are used,
                         // but each tree's basal area and diameter are the same arrays as in the

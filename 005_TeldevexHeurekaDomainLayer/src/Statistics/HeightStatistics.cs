@@ -72,9 +72,9 @@ namespace Teldevex.Heureka.DomainLayer.Statistics
                 foreach (Tree t in pUnit.Trees)
                 {
                     // Only trees whose category is numerically below
-                    // RetentionAndNonTreeForestSpecies contribute. Excluded trees add neither
+                    // WaitingTree contribute. Excluded trees add neither
                     // height nor weight.
-                    if (t.TreeCategoryArray[Period] < TreeCategory.RetentionAndNonTreeForestSpecies)
+                    if (t.TreeCategoryArray[Period] < TreeCategoryType.WaitingTree)
                     {
                         // Height is multiplied by 0.1 before weighting, and the weight is stems ×
                         // basal area per tree.
@@ -87,7 +87,7 @@ namespace Teldevex.Heureka.DomainLayer.Statistics
             {
                 foreach (Tree t in pUnit.Trees)
                 {
-                    if (t.TreeCategoryResidualArray[Period] < TreeCategory.RetentionAndNonTreeForestSpecies)
+                    if (t.TreeCategoryResidualArray[Period] < TreeCategoryType.WaitingTree)
                     {
                         // The post-treatment branch weights by residual stems and filters by the
                         // residual category, while reusing the tree's basal area and height

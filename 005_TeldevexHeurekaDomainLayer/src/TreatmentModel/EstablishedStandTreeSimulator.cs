@@ -214,7 +214,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
 
                     foreach (TreeAlias tree in aliasTrees)
                     {
-                        pUnit.Trees.Add(Tree.CreateTree(pUnit, tree.SpeciesGroupCode, tree.Diameter, tree.Stems, tree.TreeType, tree.TreeCategoryType, false));
+                        pUnit.Trees.Add(Tree.CreateTree(pUnit, tree.SpeciesGroupCode, tree.Diameter, tree.Stems, tree.TreeType, tree.TreeCategoryType, databaseOrigin: false));
                     }
                 }
             }
@@ -225,7 +225,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
         {
             List<TreeAlias> aliasTrees = new List<TreeAlias>();
 
-            Weibull weibull = new Weibull(nrOfTrees, maxNbTypeTrees, scale, shape, Weibull.SimulatonType.DiscreteDistribution, 0);
+            Weibull weibull = new Weibull(nrOfTrees, maxNbTypeTrees, new Weibull.WeibullParameters(shape, scale), Weibull.SimulatonType.EqualXintervals);
 
             // An origin is attached only when the species code is known, because the
             // SpeciesGroupCode overloads pass null and their trees carry no origin.

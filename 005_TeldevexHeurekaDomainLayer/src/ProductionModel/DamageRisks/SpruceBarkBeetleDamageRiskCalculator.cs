@@ -194,8 +194,8 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.DamageRisks
 				foreach (Tree tree in pu.Trees)
 				{
 					TreeCategoryType treeCategory = before ? tree.TreeCategoryArray[period] : tree.TreeCategoryResidualArray[period];
-					// Only tree categories ordered at or below Merch are counted.
-					if (tree.SpeciesGroup == species && treeCategory <= TreeCategoryType.Merch)
+					// Only tree categories ordered at or below IngrownTree (standing trees, no saplings) are counted.
+					if (tree.SpeciesGroup == species && treeCategory <= TreeCategoryType.IngrownTree)
 					{
 						double n = (before ? tree.StemsArray[period] : tree.StemsResidualArray[period]) * pu.TreeExpansionFactor;
 						double diameter = tree.DiameterArray[period];

@@ -46,8 +46,8 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.Mortality
             for (int i = 0; i < count; i++)
             {
                 Tree t = trees[i];
-                // Categories ordered after Snag are skipped, so only living trees and snags count.
-                if ((before ? t.TreeCategoryArray[_period] : t.TreeCategoryResidualArray[_period]) > TreeCategory.Snag) continue;
+                // Categories ordered after Sapling are skipped, so only living trees count.
+                if ((before ? t.TreeCategoryArray[_period] : t.TreeCategoryResidualArray[_period]) > TreeCategoryType.Sapling) continue;
                 float stemsPerHa = before ? t.StemsArray[_period] : t.StemsResidualArray[_period];
                 if ((t.SpeciesGroup != SpeciesGroupCode.Spruce) || (stemsPerHa <= 0f)) continue;
                 double treeLost = probRootRot[i] * stemsPerHa * numberToArea;
@@ -70,7 +70,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.Mortality
             for (int i = 0; i < count; i++)
             {
                 Tree t = trees[i];
-                if ((before ? t.TreeCategoryArray[period] : t.TreeCategoryResidualArray[period]) > TreeCategory.Snag) continue;
+                if ((before ? t.TreeCategoryArray[period] : t.TreeCategoryResidualArray[period]) > TreeCategoryType.Sapling) continue;
                 float stemsPerHa = before ? t.StemsArray[period] : t.StemsResidualArray[period];
                 if ((t.SpeciesGroup != SpeciesGroupCode.Spruce) || (stemsPerHa <= 0f)) continue;
                 proportions[i] = getRootRotProbability(t, period);

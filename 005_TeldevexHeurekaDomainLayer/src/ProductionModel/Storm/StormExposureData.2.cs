@@ -111,7 +111,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.Storm
             // A stream with no "Version" entry is read as version 0. That falls through both
             // branches and leaves an empty list, not the default data.
             var version = 0;
-            if (info.GetSerializedNames().Contains("Version"))
+            if (SerializationHelper.GetSerializedNames(info).Contains("Version"))
             {
                 version = info.GetInt32("Version");
             }
@@ -663,7 +663,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.Storm
                 return;
 
             var version = 0;
-            if (info.GetSerializedNames().Contains("Version"))
+            if (SerializationHelper.GetSerializedNames(info).Contains("Version"))
             {
                 version = info.GetInt32("Version");
             }

@@ -82,7 +82,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.UI
         {
             foreach (SpeciesGroupCode sgc in Enum.GetValues(typeof(SpeciesGroupCode)))
             {
-                if(sgc == SpeciesGroupCode.AB) continue; // skip AB
+                if(sgc == SpeciesGroupCode.Unknown) continue; // skip Unknown
                 _speciesComboBox.Items.Add(sgc);
             }
             // Selecting the first entry keeps SelectedItem non-null for the cast in the add/remove

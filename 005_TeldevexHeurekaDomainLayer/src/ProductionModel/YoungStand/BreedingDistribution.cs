@@ -53,7 +53,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand
             {
                 // Data without a Version entry is treated as version 0.
                 var version = 0;
-                if (info.GetSerializedNames().Contains("Version"))
+                if (SerializationHelper.GetSerializedNames(info).Contains("Version"))
                 {
                     version = info.GetInt32("Version");
                 }

@@ -313,9 +313,9 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand
         /// <returns></returns>
         public double GetNrOfCurrentTreeSpecies(SpeciesGroupCode speciesGroupCode, double area)
         {
-            // Converts stems per hectare to stems on the given area in the same unit as the
-            // conversion constant; area of 0 gives 0.
-            return this.StemsPerSpecies[speciesGroupCode] * area / Constants.HaToMSqrConversionFactor;
+            // Converts stems per hectare to stems on the given area in square metres (10 000 per
+            // hectare); area of 0 gives 0.
+            return this.StemsPerSpecies[speciesGroupCode] * area / 10000.0;
         }
 
         /// <summary>

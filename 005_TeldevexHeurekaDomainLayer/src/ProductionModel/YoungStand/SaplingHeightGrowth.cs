@@ -28,11 +28,11 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand
                 // Calculate totHSqrStd
                 double totHSqrStd = 0;
 
-                // This sums stems times squared height over trees that are regeneration or better
+                // This sums stems times squared height over trees of a standing category (Sapling or below)
                 // and are neither saplings nor dead. The HasFlag-style mask test excludes a tree
                 // if either bit is set.
                 foreach (var t in p.Trees)
-                    if (t.TreeCategoryResidual <= TreeCategory.Regeneration && (t.TreeTypeResidual & (TreeType.Sapling | TreeType.Dead)) == 0)
+                    if (t.TreeCategoryResidual <= TreeCategoryType.Sapling && (t.TreeTypeResidual & (TreeType.Sapling | TreeType.Dead)) == 0)
                         totHSqrStd += t.Stems * t.Height * t.Height;
                 // Scale by the tree expansion factor and convert units
                 totHSqrStd *= p.TreeExpansionFactor * 0.0001;

@@ -76,7 +76,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Cleaning
     public HeurekaCleaningConfiguration(SerializationInfo info, StreamingContext context)
     {
       int version = 0;
-      if (info.GetSerializedNames().Contains("Version"))
+      if (SerializationHelper.GetSerializedNames(info).Contains("Version"))
       {
         version = info.GetInt32("Version");
       }

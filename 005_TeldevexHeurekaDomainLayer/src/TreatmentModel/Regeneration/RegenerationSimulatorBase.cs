@@ -330,7 +330,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
                 return;//Avoid age problems
             foreach (Tree saplings in predictionUnit.Trees.SaplingsOnly)
             {
-                if ((saplings.TreeOrigin & TreeOrigin.DatabaseTree) <= (TreeOrigin)0)
+                if (!saplings.DatabaseOrigin)
                 {
                     if (agecalibrType == 1)
                     {                        

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Teldevex.Heureka.BaseLayer.EnvironmentHandling;
+using Teldevex.Heureka.BaseLayer.HeurekaMath;
 using static Teldevex.Heureka.BaseLayer.HeurekaMath.Weibull;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
@@ -513,14 +514,10 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
                 ? TreeType.Sapling | TreeType.PlantedSapling
                 : TreeType.Sapling | TreeType.Secondary;
 
-            // With no given origin, the origin follows the tree type: Advanced if the type carries
-            // the Ingrowth flag, else Natural. The types built just above never set Ingrowth, so
-            // this branch yields Natural as written.
-            TreeOrigin to = treeOrigin == null
-                ? ((int)tt & (int)TreeType.Ingrowth) > 0 ? TreeOrigin.Advanced : TreeOrigin.Natural
-                : treeOrigin.Value;
+            // With no given origin, the origin is Natural.
+            TreeOrigin to = treeOrigin ?? TreeOrigin.Natural;
 
-            var wd = new Weibull(noOfTrees, MaxNbTypeTrees, wparams);
+            var wd = new Weibull(noOfTrees, MaxNbTypeTrees, wparams, SimulatonType.EqualXintervals);
 
             if (_deterministic)
             {
@@ -545,8 +542,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
             else
             {
                 // In stochastic mode one alias is drawn per tree, so the loop runs ceil(noOfTrees)
-                // times. For example, 3.2 trees gives four aliases, each with the default stem
-                // count of TreeAlias.
+                // times. For example, 3.2 trees gives four aliases, each with one stem.
                 for (int i = 0; i < noOfTrees; i++)
                 {
                     float height = (float)wd.GetStochasticPercentile(Random);
@@ -561,7 +557,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
                     if (height > wd.MaxPercentile)
                         height = (float)wd.GetStochasticPercentile(Random);
 
-                    aliases.Add(new TreeAlias(species, height * 10, TreeCategoryType.Sapling, tt, to));
+                    aliases.Add(new TreeAlias(species, height * 10, TreeCategoryType.Sapling, tt, to, 1));
                 }
             }
 
