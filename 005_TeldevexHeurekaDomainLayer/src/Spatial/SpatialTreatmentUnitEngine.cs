@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
+using Teldevex.Heureka.DomainLayer.TreatmentModel;
 using Teldevex.Heureka.DomainLayer.TreatmentModel.FinalFelling;
 using Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration;
 using Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning;

@@ -19,6 +19,7 @@ namespace Teldevex.Heureka.DomainLayer.UserMortality.UI
     using Teldevex.Heureka.DomainLayer.CommonForestModels;
     using Teldevex.Heureka.DomainLayer.Properties;
     using Teldevex.Heureka.DomainLayer.TreatmentModel.UI;
+    using Teldevex.Heureka.BaseLayer.HeurekaForms.CheckBoxComboBoxNamespace;
 
     /// <summary>
     /// Edits the Definition object in place: rows are added, removed and reordered in Definitions
