@@ -143,7 +143,7 @@ namespace Teldevex.Heureka.DomainLayer
                 foreach (var predictionUnit in tu.PredictionUnits)
                 {
                     predictionUnit.UpdateBefore();
-                    predictionUnit.UpdateAfter();
+                    predictionUnit.UpdateAfter(null);
                 }
 
                 tu.UpdateBefore();
@@ -311,7 +311,7 @@ namespace Teldevex.Heureka.DomainLayer
                             // period, so results show the regeneration at the start.
                             if (performRegeneration)
                                 predictionUnit.BeforeArray[predictionUnit.TreatmentUnit.CurrentPeriod] =
-                                    (ForestData)predictionUnit.After.Clone();
+                                    predictionUnit.After.Clone();
                             var evenAged = predictionUnit.After.EvenAged;
                             var speciesToPlant = predictionUnit.After.SiteIndexSpecies;
                             predictionUnit.UpdateBefore();
@@ -340,7 +340,7 @@ namespace Teldevex.Heureka.DomainLayer
                         //remove bad, but keep the overstorey
                         handleExistingTreesAtInitialRegeneration(true, predictionUnit);
                         predictionUnit.UpdateBefore();
-                        predictionUnit.UpdateAfter();
+                        predictionUnit.UpdateAfter(null);
                     }
                 }
             }
@@ -1486,7 +1486,7 @@ namespace Teldevex.Heureka.DomainLayer
             // non-productive land, before growth is computed.
             p.Trees.Sort(TreeCollection.SortType.After, false);
             removeLowSaplingsFromNonproductiveForest(p);
-            p.Trees.UpdateTrees();
+            p.Trees.UpdateTrees(false);
             bool basalAreaChangeAfterBreeding = false;
             IDictionary<Guid, double> basalAreaForModSiteIndex = null;
             if (p.Trees.Count > 0)
@@ -2244,7 +2244,7 @@ namespace Teldevex.Heureka.DomainLayer
             {
                 handleExistingTreesAtInitialRegeneration(false, pUnit);
                 pUnit.UpdateBefore();
-                pUnit.UpdateAfter();
+                pUnit.UpdateAfter(null);
             }
             tu.UpdateBefore();
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning;
 
@@ -20,7 +21,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
 		/// </summary>
 		public static bool Thin(TreatmentUnit aTreatmentUnit, double intensity, double form, double uMin, double uMax, double tolerance)
 		{
-			ThinningSpecification spec = new ThinningSpecification(intensity, 0, false);
+			ThinningSpecification spec = new ThinningSpecification(intensity, false, 0);
 			TreatmentModelControlTable configuration = new TreatmentModelControlTable();
 			configuration.UMin = uMin;
 		    configuration.UMax = uMax;
@@ -29,7 +30,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
 		    configuration.MinDiameterThinning = 0;
 		    configuration.ThinningType = CommonForestModels.ThinningSystem.StripRoad;
 		    configuration.MaxThinningIntensity = intensity;
-			spec.Update(configuration, null);
+			spec.Update(configuration, (IThinningGuide)null, aTreatmentUnit, TreatmentType.Thinning);
 			
 			HeurekaThinningSimulator sim = new HeurekaThinningSimulator(configuration);
 			return sim.Thin(aTreatmentUnit, spec, false);

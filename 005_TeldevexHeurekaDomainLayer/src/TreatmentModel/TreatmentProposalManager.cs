@@ -209,7 +209,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
             // collection is kept.
             if (includeNoneTreatmentAtMaxPlanningPeriods && lastTreatmentYear < minimumYearToBeCoveredByProposals)
             {
-                res.Add(new TreatmentProposal(TreatmentType.None, Math.Max(lastTreatmentYear, minimumYearToBeCoveredByProposals - 5), null, null));
+                res.Add(new TreatmentProposal(TreatmentType.None, Math.Max(lastTreatmentYear, minimumYearToBeCoveredByProposals - 5), SpecialSpecies.SiteIndexSpecies));
             }
 
             return res;
@@ -226,13 +226,13 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
             if (TreatmentCollection.IsThinning(ti.Treatment))
             {
                 double? intensity = ti.ThinningIntensity;
-                res = new TreatmentProposal(ti.Treatment, ti.Year, null, null, intensity);
+                res = new TreatmentProposal(ti.Treatment, ti.Year, SpecialSpecies.SiteIndexSpecies, null, intensity);
             }
             else if (TreatmentCollection.IsRegeneration(ti.Treatment))
             {
                 SpeciesGroupCode speciesGroup = ti.RegenerationSpecies ?? SpeciesGroupCode.Unknown;
                 res = new TreatmentProposal(ti.Treatment, ti.Year,
-                    SpeciesCodeConverter.GetSpeciesCode(speciesGroup));
+                    (SpecialSpecies)SpeciesCodeConverter.GetSpeciesCode(speciesGroup));
             }
             else
             {
@@ -241,7 +241,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
                 {
                     intensity = ti.ThinningIntensity;
                 }
-                res = new TreatmentProposal(ti.Treatment, ti.Year, null, null, intensity);
+                res = new TreatmentProposal(ti.Treatment, ti.Year, SpecialSpecies.SiteIndexSpecies, null, intensity);
             }
             return res;
         }
@@ -437,7 +437,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
                 // so that it is still grown.
                 if (_applyTreatmentNoneForMissingValues && source == TreatmentProposalSource.StandRegister)
                 {
-                    applyNoTreatment(treatmentUnit, new TreatmentProposal(TreatmentType.None, 10), ccGen1, domainCategory);
+                    applyNoTreatment(treatmentUnit, new TreatmentProposal(TreatmentType.None, 10, SpecialSpecies.SiteIndexSpecies), ccGen1, domainCategory);
                 }
                 return;
             }
@@ -490,7 +490,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
                 }
 
                 TreatmentUnitEngine engine = createTreatmentUnitEngine(cc, domainCategory);
-                engine.Grow(treatmentUnit, extractActualNumbers: true);
+                engine.Grow(treatmentUnit, calculateBiomass: true);
             }
         }
 
@@ -606,7 +606,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
             }
             else if (treatmentUnit.Year <= proposal.TreatmentYear + _yearsPostponed + 0.0001)
             {
-                engine.Grow(treatmentUnit, extractActualNumbers: true);
+                engine.Grow(treatmentUnit, calculateBiomass: true);
             }
             return true;
         }
@@ -688,7 +688,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
             TreatmentUnitEngine engine = prepareFinalFelling(treatmentUnit, proposal, cc, domainCategory);
             // This returns false when no stems remain. In that case the unit has not been grown to
             // the felling year.
-            bool ok = engine.DoFinalFelling(treatmentUnit, new FinalFelling.FinalFellingSpecification(residue: _residueFinalFelling, stumpHarvest: _stumpHarv));
+            bool ok = engine.DoFinalFelling(treatmentUnit, new FinalFelling.FinalFellingSpecification(extractHarvestResidues: _residueFinalFelling, extractStumps: _stumpHarv));
 
             if (_regenerateAfterLastFelling)
             {
@@ -734,7 +734,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
             // The removal period is taken from the current year after any postponement, not from
             // the proposal year.
             int pdNumber = PeriodHandler.GetPeriodClosestToTreatmentYear(treatmentUnit.Year + treeRetention.RemovalTime).Period;
-            bool ok = treatmentUnitEngine.DoFinalFellingSeedTree(treatmentUnit, new FinalFelling.FinalFellingSpecification(residue: _residueFinalFelling), stopAtTargetYear: false, removalPeriod: pdNumber);
+            bool ok = treatmentUnitEngine.DoFinalFellingSeedTree(treatmentUnit, new FinalFelling.FinalFellingSpecification(extractHarvestResidues: _residueFinalFelling), stopAtTargetYear: false, removalPeriod: pdNumber);
 
             if (_regenerateAfterLastFelling)
             {
@@ -877,7 +877,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
             double removeYear = proposal.TreatmentYear;
             int removeTime = PeriodHandler.GetPeriodClosestToTreatmentYear(removeYear).Period;
 
-            FinalFelling.OverstoreyRemover.ConfigureRemovalSeedTrees(treatmentUnit, removalPeriod: removeTime, year: removeYear);
+            FinalFelling.OverstoreyRemover.ConfigureRemovalSeedTrees(treatmentUnit, removalPeriod: removeTime, removalYear: removeYear);
 
             return true;
         }
@@ -958,7 +958,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
                 )
             {
                 var spc = getComplementaryRegenerationSpecification(treatmentUnit, cc, prevRegenType);
-                engine.SimulateRegeneration(treatmentUnit, spc);
+                engine.SimulateRegeneration(treatmentUnit, spc, _periodLengths);
                 return true;
             }
             return false;
@@ -1019,7 +1019,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
                 }
                 else
                 {
-                    engine.Grow(tUnit, extractActualNumbers: true);
+                    engine.Grow(tUnit, calculateBiomass: true);
                 }
 
                 grownTo5 = true;
@@ -1031,7 +1031,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
                     growTo5();
                 }
 
-                engine.Grow(tUnit, extractActualNumbers: true);
+                engine.Grow(tUnit, calculateBiomass: true);
                 grownTo10 = true;
             }
 
@@ -1083,7 +1083,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
             // Extra growth happens only if some cleaning took place.
             if ((performedCleaningAt10 || performedCleaningAt5) && growAfterLastProposal)
             {
-                engine.Grow(tUnit, extractActualNumbers: true);
+                engine.Grow(tUnit, calculateBiomass: true);
             }
             return ret;
         }
@@ -1252,7 +1252,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
                 }
                 else
                 {
-                    engine.Grow(treatmentUnit, extractActualNumbers: true);
+                    engine.Grow(treatmentUnit, calculateBiomass: true);
                 }
             }
         }
@@ -1339,7 +1339,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
                     }
                     else
                     {
-                        treatmentUnitEngine.Grow(treatmentUnit, extractActualNumbers: true);
+                        treatmentUnitEngine.Grow(treatmentUnit, calculateBiomass: true);
                         yearOffset +=5;
                     }
 
@@ -1381,7 +1381,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
             {
                 //for continues regeneration use hte automatic setting from past experiences
                 double yearOffset = 0;
-                for (int i = 0; i < treatmentUnit.Treatments[treatmentUnit.CurrentPeriod - fellingPos].Count; i++)
+                for (int i = 0; i < treatmentUnit.Treatments[treatmentUnit.CurrentPeriod - fellingPos].Length; i++)
                 {
                     Treatment t = treatmentUnit.Treatments[treatmentUnit.CurrentPeriod - fellingPos][i];
                     // Because of the bitwise OR this test always passes, so yearOffset ends up as

@@ -35,7 +35,7 @@ namespace Teldevex.Heureka.DomainLayer.TreeListSimulation
                 result = false;
             }
 
-            if (TreeSimulatorForStandObjects.GetRegenerationSpecies(data, coniferCriteria) == SpeciesGroupCode.Other)
+            if (StandObjectCalculator.GetRegenerationSpecies(data, coniferCriteria) == SpeciesGroupCode.Unknown)
             {
                 errorMessage += "Regeneration species cannot be determined. Both value for regeneration species and dominant species is missing or invalid.\r\n";
                 result = false;
@@ -43,7 +43,7 @@ namespace Teldevex.Heureka.DomainLayer.TreeListSimulation
 
             // A negative mean height is treated as the signal that no height could be worked out
             // for the regeneration species.
-            if (TreeSimulatorForStandObjects.CalculateMeanHeight(data, coniferCriteria, ignoreImportedHeightsForYoungStands) < 0)
+            if (StandObjectCalculator.CalculateMeanHeight(data, coniferCriteria, ignoreImportedHeightsForYoungStands) < 0)
             {
                 errorMessage += "Mean height is missing for regeneration species.\r\n";
                 result = false;
@@ -191,7 +191,7 @@ namespace Teldevex.Heureka.DomainLayer.TreeListSimulation
                     result = false;
                 }
 
-                if (!data.EvenAgedCode.HasValue || data.EvenAgedCode.Value == EvenAgedCode.Default)
+                if (!data.EvenAgedCode.HasValue || data.EvenAgedCode.Value == AgeType.Unknown)
                 {
                     errorMessage += "Value for evenaged code is missing\r\n";
                     result = false;

@@ -103,7 +103,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.FinalFelling
                 foreach (var predUnit in treatmentUnit.PredictionUnits) {
                     // Only prediction units that earlier had a seed tree final felling are
                     // touched.
-                    if (predUnit.PreviousTreatments.Find(TreatmentType.FinalFellingSeedTrees, false) != TreatmentType.None) {
+                    if (predUnit.PreviousTreatments.Find(TreatmentType.FinalFellingSeedTrees, false) != -1) {
                         bool removed = false;
                         foreach (var tree in predUnit.Trees.Valid) {
                             // Trees already removed are skipped so they are not counted as removed

@@ -61,7 +61,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.FinalFelling
             {
                 // Create the removal treatment
                 var removalYear = _removalPeriod.HasValue ? 0.0 : _removalYear - year;
-                var removal = new Treatment(TreatmentType.RemovalOfSeedTrees, removalYear, _cuttingDetails);
+                var removal = new Treatment(TreatmentType.RemovalOfOverstorey, removalYear, _cuttingDetails);
 
                 // Remove all seed trees except the retained 
                 foreach (var pUnit in treatmentUnit.PredictionUnits)
@@ -75,11 +75,11 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.FinalFelling
                             tree.StemsResidual = 0.0f;
                             adjusted = true;
 
-                            // The residual category keeps the invalid-tree distinction while
-                            // marking the tree as a removed seed tree.
+                            // The residual category keeps an invalid tree invalid and marks every
+                            // other removed seed tree as removed.
                             tree.TreeCategoryResidual = tree.TreeCategory == TreeCategoryType.InvalidTree
-                                ? TreeCategoryType.InvalidTree_SeedTree
-                                : TreeCategoryType.SeedTree;
+                                ? TreeCategoryType.InvalidTree
+                                : TreeCategoryType.RemovedTree;
                         }
                     }
 

@@ -1,12 +1,13 @@
 /*
  * The settings dialogs that the treatment model control table's editors open (BreedingSettingsEditor,
- * RegenerationHeightEditor, RegenerationSettingsEditor): each shows a copy of the edited settings in
+ * RegenerationHeightEditor, RegenerationSettingsEditor, HeurekaCleaningConfigurationEditor): each shows a copy of the edited settings in
  * a property grid and hands the copy back when OK is chosen, so Cancel leaves the settings as they were.
  */
 namespace Teldevex.Heureka.DomainLayer.TreatmentModel.UI
 {
     using System.Windows.Forms;
     using Teldevex.Heureka.BaseLayer.HeurekaForms;
+    using Teldevex.Heureka.DomainLayer.TreatmentModel.Cleaning;
     using Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration;
 
     public class SettingsCopyDialog<T> : HeurekaForm where T : class
@@ -60,5 +61,13 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.UI
         }
 
         public RegenerationSettingsManager RegenerationSettings => Copy;
+    }
+
+    public class HeurekaCleaningConfigurationDialog : SettingsCopyDialog<HeurekaCleaningConfigurationDictionary>
+    {
+        public HeurekaCleaningConfigurationDialog(HeurekaCleaningConfigurationDictionary configurations)
+            : base(configurations, "Cleaning Configuration")
+        {
+        }
     }
 }
