@@ -512,7 +512,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
                         regenerationMethod,
                         soilPreparation,
                         plantingNumberInTestSpecification,
-                        new SpeciesEnumContainer(currentPlantDistValues.SpeciesToPlant)
+                        new SpeciesEnumContainer(currentPlantDistValues.SpeciesToPlant),
+                        mortalityRate,
+                        null
                     );
 
                 // Contains uses RegenerationInfo equality, so an equal rule already present is not

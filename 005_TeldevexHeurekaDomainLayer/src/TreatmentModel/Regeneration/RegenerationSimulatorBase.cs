@@ -42,7 +42,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
             ProductionModel = production;
             // A seed of 0 means unseeded generators. Any other seed makes both the Gauss and the
             // uniform draws repeatable for the project.
-            int seed = AnalysisArea.GetRandomSeedFromCurrentProject(RandomSeedSalt.RegenerationSimulatorBaseRandom);
+            int seed = AnalysisArea.GetRandomSeedFromCurrentProject(RandomSeedSalt.RegenerationSimulatorBase);
             if (seed == 0)
             {
                 GaussRandom = new GaussRandom();
@@ -158,7 +158,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
             if (breedingLevel != 0 && baseSpecification != null)
             {
                 BreedingSpecification breedingSpecification = baseSpecification;
-                increasedProduction = new double?(breedingLevel == BreedingLevel.ProvenanceGain ? breedingSpecification.IncreasedProductionProvenance : breedingSpecification.GetIncreasedProductionPlantation(predictionUnit.TreatmentUnit.GetYear(predictionUnit.TreatmentUnit.CurrentPeriod)));
+                increasedProduction = new double?(breedingLevel == BreedingLevel.ProvenanceGain ? this.Configuration.BreedingSpecifications.IncreasedProductionProvenance : breedingSpecification.GetIncreasedProductionPlantation(predictionUnit.TreatmentUnit.GetYear(predictionUnit.TreatmentUnit.CurrentPeriod)));
             }
             
             double noOfPlants = this.NoOfPlants > 0 ? (double)this.NoOfPlants : 1600;

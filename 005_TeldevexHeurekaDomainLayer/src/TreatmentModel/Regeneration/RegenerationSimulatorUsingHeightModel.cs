@@ -239,7 +239,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
             SpeciesGroupCode deciduousInLayer = SpeciesGroupCode.Unknown;
             double deciduousStemsInLayer = 0;
 
-            foreach (SpeciesGroupCode code in layer.Distribution.Keys)
+            foreach (SpeciesGroupCode code in SpeciesCollection.Keys)
             {
                 var stems = layer.Distribution[code];
                 if (stems > 0 && code == speciesToPlant)
@@ -300,9 +300,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
             {
                 predictionUnit.After.PlotType = PlotTypes.Saplings;
                 predictionUnit.After.EvenAged = AgeType.EvenAged;
-                predictionUnit.After.RegenerationSpecies = SpeciesCodeConverter.Pines.Contains(SpeciesToPlant)
-                    ? SpeciesGroupCode.ConiferousPlantingAssumed
-                    : SpeciesGroupCode.DeciduousPlantingAssumed;
+                predictionUnit.After.RegenerationSpecies = SpeciesToPlant;
 
                 var mainSaplingCalculator = GetMainSaplingCalculator(predictionUnit, breedingSetting);
 

@@ -65,7 +65,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
                     SpeciesGroupDict<TreeOrigin?> originForEachSpecies =
     GetTreeOriginForEachSpecies(RegenerationType, SpeciesToPlant);
                     List<TreeAlias> trees = GetPlantList(pu.ProductivePlotArea, stemsPerSpecies, originForEachSpecies, regenMethod, SpeciesToPlant, siteIndex, Configuration.HeightTargetRegenerationModels[RegenerationType],
-                        soilMoist, vegType);
+                        soilMoist, vegType, null, null, null, null);
                     plantLists.Add(pu, trees);
                 }
             }
@@ -118,7 +118,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
             List<TreeAlias> list = GetPlantList(p.ProductivePlotArea, spec, origins,
                 specification.RegenerationMethod, specification.SpeciesToPlant, siteData.SiteIndex,
                 Configuration.HeightTargetRegenerationModels[regType],
-                siteData.SoilMoistCode, siteData.VegetationTypeCode);
+                siteData.SoilMoistCode, siteData.VegetationTypeCode, null, null, null, null);
 
             this.PlantAliases = list;
             this.AddSaplingsAndTreatments(p,null,meanHeight, meanAge);
