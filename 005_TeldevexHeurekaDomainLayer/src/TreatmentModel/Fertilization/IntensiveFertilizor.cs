@@ -182,7 +182,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Fertilization {
             Treatment fert = new Treatment(TreatmentType.Fertilization, yearOffset,
                 new Treatment.FertilizationTreatmentDetails(true));
             foreach (PredictionUnit pUnit in treatmentUnit.PredictionUnits) {
-                pUnit.HistroricTreatments.Add(period, fert);
+                pUnit.PreviousTreatments.Add(period, fert);
             }
             treatmentUnit.Treatments.Add(period, fert);
         }
