@@ -140,9 +140,11 @@ namespace Teldevex.Heureka.DomainLayer.Spatial
 
         public float[] GetThinning(TreeCollection trees, double intensity, double form)
         {
-            // A new thinning simulator is created on every call, using the engine's configuration.
-            HeurekaThinningSimulator hts = new HeurekaThinningSimulator(Configuration);
-            return hts.GetThinning(trees, intensity, form);
+            // The fractions come from the thinning simulator's function with the engine's
+            // configuration, on the scales HeurekaThinningSimulator.Thin passes.
+            return HeurekaThinningSimulator.GetThinning(trees, trees.After.BasalArea * 10000, trees.After.BasalAreaSqr * 100000000,
+                trees.After.NoOfStems, intensity, form, Configuration.UMin, Configuration.UMax, Configuration.Tolerance,
+                Configuration.MinDiameterThinning);
         }
 
         #endregion

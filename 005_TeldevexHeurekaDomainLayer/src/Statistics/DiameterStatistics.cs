@@ -6,6 +6,7 @@
  * each unit. The same Before flag steers both paths, so mean and error always describe the same
  * set of trees.
  */
+using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
 
 namespace Teldevex.Heureka.DomainLayer.Statistics

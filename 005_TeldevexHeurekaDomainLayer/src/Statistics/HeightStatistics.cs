@@ -5,6 +5,7 @@
  * per prediction unit sum below as each unit's weighted height total and that unit's basal area as
  * the weight. Construction computes all three values.
  */
+using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
 
 namespace Teldevex.Heureka.DomainLayer.Statistics

@@ -734,7 +734,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
             // The removal period is taken from the current year after any postponement, not from
             // the proposal year.
             int pdNumber = PeriodHandler.GetPeriodClosestToTreatmentYear(treatmentUnit.Year + treeRetention.RemovalTime).Period;
-            bool ok = treatmentUnitEngine.DoFinalFellingSeedTree(treatmentUnit, new FinalFelling.FinalFellingSpecification(extractHarvestResidues: _residueFinalFelling), stopAtTargetYear: false, removalPeriod: pdNumber);
+            bool ok = treatmentUnitEngine.DoFinalFellingSeedTree(treatmentUnit, new FinalFelling.FinalFellingSpecification(extractHarvestResidues: _residueFinalFelling), removalPeriod: pdNumber);
 
             if (_regenerateAfterLastFelling)
             {
