@@ -212,7 +212,7 @@ namespace Teldevex.Heureka.DomainLayer.CarbonAndNitrogen
             foreach (var result in new TreatmentResultCollection(allResults, _period - 1, _period - 1))
             {
                 if ((result.TreatmentData.Treatment &
-                     (TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees | TreatmentType.RemovalOfOverstorey | TreatmentType.Selection | TreatmentType.OtherFelling | TreatmentType.Thinning)) > 0)
+                     TreatmentCollection.Felling) > 0)
                 {
                     harvest = result.ValueData;
                     treatment = result.TreatmentData.Treatment;

@@ -968,8 +968,6 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
             setManagementSystem(treatmentUnit, period);
 
             const TreatmentType regenerationTypes = TreatmentType.Planting | TreatmentType.NaturalRegeneration | TreatmentType.Sowing | TreatmentType.ExtensiveRegeneration;
-            const TreatmentType cleaningTypes = TreatmentType.Cleaning | TreatmentType.NatureConservationUnderstoreyCleaning;
-            const TreatmentType cuttingTypes = TreatmentType.Thinning | TreatmentType.Selection | TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees | TreatmentType.RemovalOfOverstorey | TreatmentType.OtherFelling;
             // The search spans this period and the next, so a row can show the breeding level of a
             // regeneration that follows in the next period.
             Treatment regTreatment = treatmentUnit.Treatments.FindTreatment(period, regenerationTypes, period + 1, regenerationTypes);
@@ -1037,15 +1035,15 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
             // regeneration and cutting flags gets no cutting values.
             if ((_treatment & regenerationTypes) > 0)
                 calculateValuesForRegeneration(treatment);
-            else if ((_treatment & cleaningTypes) > 0)
+            else if ((_treatment & TreatmentCollection.Cleaning) > 0)
                 calculateValuesForCleaning(treatmentUnit, period);
-            else if ((_treatment & cuttingTypes) > 0)
+            else if ((_treatment & TreatmentCollection.Felling) > 0)
                 calculateValuesForCutting(treatmentUnit, period, treatment);
 
             // FertilizationDetails is read only when the fertilization flag is set.
             _intensiveFert = (_treatment & TreatmentType.Fertilization) > 0 && treatment.FertilizationDetails.Intensive;
 
-            if ((_treatment & (cleaningTypes | cuttingTypes | TreatmentType.StumpExtraction | TreatmentType.HarvestResiduesExtraction)) > 0)
+            if ((_treatment & (TreatmentCollection.Cleaning | TreatmentCollection.Extraction)) > 0)
             {
                 // Biomass is only computed for cutting or harvest types. For other rows the arrays
                 // stay null, and the getters return empty collections.

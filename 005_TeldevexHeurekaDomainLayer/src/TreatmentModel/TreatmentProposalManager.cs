@@ -954,7 +954,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
             // regeneration and no felling at or after this one.
             if (((TreatmentType.ExtensiveRegeneration & prevRegenType) > 0) &&
                                 !collection.Any(x => x.TreatmentYear > proposal.TreatmentYear && ((TreatmentType.ExtensiveRegeneration & x.TreatmentType) > 0)) &&
-                                !collection.Any(y => y.TreatmentYear >= proposal.TreatmentYear && (((TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees | TreatmentType.RemovalOfOverstorey) & y.TreatmentType) > 0))
+                                !collection.Any(y => y.TreatmentYear >= proposal.TreatmentYear && ((TreatmentCollection.FinalFelling & y.TreatmentType) > 0))
                 )
             {
                 var spc = getComplementaryRegenerationSpecification(treatmentUnit, cc, prevRegenType);
