@@ -133,7 +133,7 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
     /// Maps a maturity class from one classification to the other. For R2 the mean height decides
     /// which young-stand class is returned.
     /// </summary>
-    public static MaturityClassRISType GetMaturityClassRISType(MaturityClassSKSType maturityClassSKSType, double? meanHeightTotal)
+    public static MaturityClassRISType GetMaturityClassRISType(MaturityClassSKSType maturityClassSKSType, double? meanHeightTotal = null)
     {
       switch (maturityClassSKSType)
       {
@@ -175,7 +175,7 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
     /// become G2, so a round trip does not return the starting class. meanHeightTotal is not used
     /// here.
     /// </summary>
-    public static MaturityClassSKSType GetMaturityClassSKSType(MaturityClassRISType maturityClassRISType, double? meanHeightTotal)
+    public static MaturityClassSKSType GetMaturityClassSKSType(MaturityClassRISType maturityClassRISType, double? meanHeightTotal = null)
     {
       switch (maturityClassRISType)
       {
