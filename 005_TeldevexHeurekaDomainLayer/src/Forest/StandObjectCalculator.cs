@@ -596,8 +596,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
                     // These assignments write into the layer entity itself, so null stems and
                     // heights stay 0 after the call.
-                    layer.Stems ??= 0.0;
-                    layer.MeanHeight ??= 0.0;
+                    layer.Stems ??= 0;
+                    layer.MeanHeight ??= 0;
                     var stemsCountLastSpec = layer.Stems + stemsSum[species] ?? 0;
                     // Same running weighted mean as for DG: layers of 200 stems at 10 m and 300
                     // stems at 15 m give 15*300/500 + 10*200/500 = 13 m.

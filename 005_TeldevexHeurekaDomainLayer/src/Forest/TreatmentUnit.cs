@@ -940,15 +940,15 @@ namespace Teldevex.Heureka.DomainLayer.Forest {
 
         /// <summary>
         /// Runs every stored growth adjuster whose BeforeTreatment matches the argument. Of all
-        /// RetainedTreeRemover instances, only the one with the greatest RemovalYear runs. On ties
+        /// FinalFellingSeedTrees instances, only the one with the greatest RemovalYear runs. On ties
         /// the first one found wins. If none has a RemovalYear above -1, no remover runs at all.
         /// </summary>
         public void AdjustGrowth(bool before) {
             double lMaxRemovalYear = -1;
-            RetainedTreeRemover lMaxRTR = null;
+            FinalFellingSeedTrees lMaxRTR = null;
             foreach (var list in _growthAdjusters.Values) {
                 foreach (var adj in list) {
-                    var rt = adj as RetainedTreeRemover;
+                    var rt = adj as FinalFellingSeedTrees;
                     if (rt == null) {
                         continue;
                     }
@@ -961,7 +961,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest {
 
             foreach (var list in _growthAdjusters.Values) {
                 foreach (var adj in list) {
-                    if ((adj is RetainedTreeRemover) && !(adj == lMaxRTR)) {
+                    if ((adj is FinalFellingSeedTrees) && !(adj == lMaxRTR)) {
                         continue;
                     }
                     if (adj.BeforeTreatment != before) {

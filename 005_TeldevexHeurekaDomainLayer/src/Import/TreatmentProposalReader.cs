@@ -10,6 +10,7 @@ using System.Linq;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
+using Teldevex.Heureka.DomainLayer.Import.StandRegister;
 
 namespace Teldevex.Heureka.DomainLayer.Import;
 
@@ -36,7 +37,7 @@ public class TreatmentProposalReader
 
     public static List<TreatmentType> GetTreatmentsForRow(string[] data)
     {
-        var treatmentTypesString = data[(int)TreatmentProposalFileFieldV1.TreatmentProposal].Split('+');
+        var treatmentTypesString = data[(int)TreatmentProposalFileFieldV1.Treatment].Split('+');
         var result = new List<TreatmentType>();
         //in order to support combined types like MalmoExtraction + SoilScarification (Dikning + Harkning)
         foreach (var treatType in treatmentTypesString)

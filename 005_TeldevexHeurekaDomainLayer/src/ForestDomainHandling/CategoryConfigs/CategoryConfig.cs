@@ -19,8 +19,8 @@ using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
 using Teldevex.Heureka.BaseLayer.Database.ForestDb;
 using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 using Teldevex.Heureka.BaseLayer.Projects;
-using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
+using PropertySerializer = Teldevex.Heureka.BaseLayer.Utilities.PropertySerializer;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
 

@@ -79,7 +79,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.UI
                 var cs = CoordinateTransformer.CheckCoordinateSystemRt90orSweref(new System.Drawing.PointF((float)x, (float)y));
 
                 //conversion needed!
-                if (CoordinateSystemType.SWEREF99_TM_WITH_GONV.Equals(cs))
+                if (CoordinateSystemType.Rt90.Equals(cs))
                 {
                     // The lookups and the latitude formula below take SWEREF99 TM, so values
                     // judged to be in the other system are converted first.
