@@ -19,8 +19,8 @@ namespace Teldevex.Heureka.DomainLayer.Import.FMPP
         private static readonly IDictionary<int, SpeciesCode?> _defaultSpeciesMap
             = new Dictionary<int, SpeciesCode?>()
             { { 1, SpeciesCode.PinusSylvestris }, { 2, SpeciesCode.PiceaAbies }, { 3, SpeciesCode.BetulaPendula },
-                { 4, SpeciesCode.FagusSilvatica }, { 5, SpeciesCode.QuercusRobur}, { 6, SpeciesCode.PopulusTremula},
-                { 7, SpeciesCode.OtherHardwood}, { 8, null}, { 9, null},};
+                { 4, SpeciesCode.FagusSylvatica }, { 5, SpeciesCode.Querqus}, { 6, SpeciesCode.PopulusTremula},
+                { 7, SpeciesCode.OtherBroadleafExcludingAspen}, { 8, null}, { 9, null},};
 
         private readonly string _fileConfig;
         private string _dir;
@@ -202,14 +202,14 @@ namespace Teldevex.Heureka.DomainLayer.Import.FMPP
                     }
                 }
             }
-            // Codes 0 and -1 fall back to OtherHardwood unless the file defined them.
+            // Codes 0 and -1 fall back to OtherBroadleafExcludingAspen unless the file defined them.
             if (!SpeciesMap.ContainsKey(0) )
             {
-                SpeciesMap.Add(0, SpeciesCode.OtherHardwood);
+                SpeciesMap.Add(0, SpeciesCode.OtherBroadleafExcludingAspen);
             }
             if (!SpeciesMap.ContainsKey(-1))
             {
-                SpeciesMap.Add(-1, SpeciesCode.OtherHardwood);
+                SpeciesMap.Add(-1, SpeciesCode.OtherBroadleafExcludingAspen);
             }
         }
 

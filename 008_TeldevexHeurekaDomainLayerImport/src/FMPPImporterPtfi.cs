@@ -227,7 +227,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.FMPP {
                                 dsTarget.CorrectionFactor.NewCorrectionFactorRow();
                             newCorrectionFactorRow.TreatmentUnitGuid = treatmentUnitGuid;
                             newCorrectionFactorRow.SpeciesGroup = j;
-                            newCorrectionFactorRow.CorrectionType = (int)CorrectionFactorType.Height;
+                            newCorrectionFactorRow.CorrectionType = (int)CorrectionType.TreeHeight;
                             newCorrectionFactorRow.CorrectionFactor = standResult[i, j];
                             dsTarget.CorrectionFactor.Rows.Add(newCorrectionFactorRow);
                         }

@@ -305,7 +305,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.FMPP
                     convertedPlot.VegetationTypeCode = (int)Veg_SveaCode.VoteIgen;
                     convertedPlot.PlotTypeCode = (int)ProductionStatus.VoteIgen;
                     convertedPlot.EvenAgedCode = (int)EvenAgedStatus.VoteIgen;
-                    convertedPlot.ClimateCode = (int)ClimateCode.VoteIgen;
+                    convertedPlot.ClimateCode = (int)ClimateCode.Other;
                 }
                 else
                 {

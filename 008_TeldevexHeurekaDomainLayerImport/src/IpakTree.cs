@@ -91,10 +91,10 @@ namespace Teldevex.Heureka.DomainLayer.Import.FMPP
                 // A species code missing from the map throws here and stops the import.
                 if (config.SpeciesMap[InputSpeciesCode] == null)
                 {
-                    DeadTreePosition = DeadWoodPositionType.StandingDrySoftOrHardWood;
+                    DeadTreePosition = DeadWoodPositionType.Standing;
                     IsDead = true;
-                    DecayClass = DecayClassType.RecentlyDeadWithNeedles;
-                    TypeCode = (int) ExternalTreeType.StubbARingarAvBarrtraden;
+                    DecayClass = DecayClassType.Raw;
+                    TypeCode = (int) ExternalTreeType.Dead;
                     return;
                 } 
             }
@@ -104,39 +104,39 @@ namespace Teldevex.Heureka.DomainLayer.Import.FMPP
             switch (ipakTreeType)
             {
                 case (int)IpakTreeType.Default:
-                    externalTreeSampleType = ExternalTreeType.Provtrad;
+                    externalTreeSampleType = ExternalTreeType.OrdinaryTree;
                     break;
                 case (int)IpakTreeType.RegenTree:
-                    externalTreeSampleType = ExternalTreeType.Regenerationstrad;
+                    externalTreeSampleType = ExternalTreeType.MainSapling;
                     break;
                 case (int)IpakTreeType.Overstory:
-                    externalTreeSampleType = ExternalTreeType.Overstandare;
+                    externalTreeSampleType = ExternalTreeType.OverstoreyTree;
                     break;
                 // The dead tree types share one external type and differ only in position and
                 // decay class.
                 case (int)IpakTreeType.StandingDead:
-                    externalTreeSampleType = ExternalTreeType.StubbARingarAvBarrtraden;
+                    externalTreeSampleType = ExternalTreeType.Dead;
                     IsDead = true;
-                    DeadTreePosition = DeadWoodPositionType.StandingDrySoftOrHardWood;
-                    DecayClass = DecayClassType.RecentlyDeadWithNeedles;
+                    DeadTreePosition = DeadWoodPositionType.Standing;
+                    DecayClass = DecayClassType.Raw;
                     break;
 
                 case (int)IpakTreeType.FallenHwood:
-                    externalTreeSampleType = ExternalTreeType.StubbARingarAvBarrtraden;
+                    externalTreeSampleType = ExternalTreeType.Dead;
                     IsDead = true;
-                    DeadTreePosition = DeadWoodPositionType.LyingDryHardWood;
-                    DecayClass = DecayClassType.RecentlyDeadWithNeedles;
+                    DeadTreePosition = DeadWoodPositionType.Lying;
+                    DecayClass = DecayClassType.Raw;
                     break;
 
                 case (int)IpakTreeType.FallenHwoodDeadTopHigh:
-                    externalTreeSampleType = ExternalTreeType.StubbARingarAvBarrtraden;
+                    externalTreeSampleType = ExternalTreeType.Dead;
                     IsDead = true;
-                    DeadTreePosition = DeadWoodPositionType.LyingDryHardWood;
-                    DecayClass = DecayClassType.DeadAllNeedlesDroppedSomeTwigs;
+                    DeadTreePosition = DeadWoodPositionType.Lying;
+                    DecayClass = DecayClassType.Hard;
                     break;
 
                 default:
-                    externalTreeSampleType = ExternalTreeType.Provtrad;
+                    externalTreeSampleType = ExternalTreeType.OrdinaryTree;
                     break;
 
             }

@@ -372,9 +372,9 @@ namespace Teldevex.Heureka.DomainLayer.Import.FMPP.UI
 
             _samplingTypeComboBox.Items.Clear();
 
-            // Unknown is left out so the user cannot import with an undetermined sampling type.
+            // Undefined is left out so the user cannot import with an undetermined sampling type.
             foreach (string samplingTypeString in Enum.GetNames(typeof(SamplingType)))
-                if (samplingTypeString != SamplingType.Unknown.ToString())
+                if (samplingTypeString != SamplingType.Undefined.ToString())
                     _samplingTypeComboBox.Items.Add(samplingTypeString);
 
             _samplingTypeComboBox.SelectedIndex = 0;
