@@ -38,7 +38,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
             }
 
             SpeciesGroupCode regenerationSpecies = StandObjectCalculator.GetRegenerationSpecies(data, coniferCriteria);
-            if (regenerationSpecies == SpeciesGroupCode.None)
+            if (regenerationSpecies == SpeciesGroupCode.Unknown)
             {
                 errorMessage += "Regeneration species cannot be determined. Both value for regeneration species and dominant species is missing or invalid.\r\n";
                 retVal = false;
@@ -202,7 +202,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                 retVal = false;
             }
 
-            if (data.EvenAgedCode == null || data.EvenAgedCode.Value == AgeType.None)
+            if (data.EvenAgedCode == null || data.EvenAgedCode.Value == AgeType.Unknown)
             {
                 errorMessage += "Value for evenaged code is missing\r\n";
                 retVal = false;
@@ -210,7 +210,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
 
             // The year is valid only when it prints as exactly four digits, so 999 and 10000 are
             // rejected.
-            if (data.InventoryYear == null || data.InventoryYear.Value.ToString().Length!=4)
+            if (data.Date == null || data.Date.Value.Year.ToString().Length!=4)
             {
                 errorMessage += "Inventory year is missing or invalid\r\n";
                 retVal = false;
@@ -238,7 +238,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
             dg = new List<SpeciesGroupCode>();
             // A missing diameter type is treated as its default; dg species are gathered only when
             // the type is Dg, otherwise the list stays empty and the check fails.
-            if (data.DiameterType.GetValueOrDefault() == StandObjectDiameterType.Dg)
+            if (data.DiameterType.GetValueOrDefault() == StandObjectDiameterType.DG)
             {
                 dg = SpeciesCollectionBase<double>.Keys.Where(delegate(SpeciesGroupCode species) { return (data.MeanDiameter[species] >= double.Epsilon); }).ToList();
             }
