@@ -20,16 +20,16 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.XML
             switch (s.ToLower())
             {
                 case "produktionsskikt":
-                    return TreeLayerTypeCode.ProductionLayer;
+                    return TreeLayerTypeCode.MainLayerOrOneLayer;
                 case "fröträd":
                 case "högskärm":
-                    return TreeLayerTypeCode.RetentionTreesHighStump;
+                    return TreeLayerTypeCode.OverstoreyLayer;
                 case "naturvårdsträd":
                 case "evighetsträd":
                 case "övriga naturvårdsträd":
-                    return TreeLayerTypeCode.RetentionTreesOthers;
+                    return TreeLayerTypeCode.NatureConservation;
                 default:
-                    return TreeLayerTypeCode.ProductionLayer;
+                    return TreeLayerTypeCode.MainLayerOrOneLayer;
             }
         }
 
@@ -41,52 +41,52 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.XML
                 case "11":
                     return SpeciesCode.PinusSylvestris;
                 case "111":
-                    return SpeciesCode.PinusSylvestris1;
+                    return SpeciesCode.PinusSylvestris;
                 case "112":
-                    return SpeciesCode.PinusSylvestris2;
+                    return SpeciesCode.PinusSylvestris;
                 case "12":
                     return SpeciesCode.PiceaAbies;
                 case "121":
-                    return SpeciesCode.PiceaAbies1;
+                    return SpeciesCode.PiceaAbies;
                 case "13":
-                    return SpeciesCode.ContortaForest;
+                    return SpeciesCode.PinusContorta;
                 // Code 15 maps to the same species code as 121.
                 case "15":
-                    return SpeciesCode.PiceaAbies1;
+                    return SpeciesCode.PiceaAbies;
                 case "16":
-                    return SpeciesCode.Larix;
+                    return SpeciesCode.LarixSibirica;
                 default:
                     // Longer codes fall back by their first two digits. For example, "113" gives
                     // PinusSylvestrisOther and "251" gives PopulusTremula.
                     if (s.StartsWith("11"))
-                        return SpeciesCode.PinusSylvestrisOther;
+                        return SpeciesCode.PinusOther;
                     if (s.StartsWith("12"))
-                        return SpeciesCode.PiceaAbiesOther;
+                        return SpeciesCode.PiceaOther;
                     if (s.StartsWith("25"))
                         return SpeciesCode.PopulusTremula;
                     if (s.StartsWith("31"))
                         return SpeciesCode.FagusSylvatica;
-                    // Unknown and empty codes map to Other. A null code throws.
-                    return SpeciesCode.Other;
+                    // Unknown and empty codes map to Unknown. A null code throws.
+                    return SpeciesCode.Unknown;
             }
         }
 
         /// <summary>
         /// Only "1", "2" and "3" are recognised. Anything else, including an empty string, gives
-        /// Undefined.
+        /// Unknown.
         /// </summary>
         internal static AgeType GetEvenAgeCode(string s)
         {
             switch (s)
             {
                 case "1":
-                    return AgeType.EvenAge;
+                    return AgeType.EvenAged;
                 case "2":
-                    return AgeType.UnEvenAgeZero;
+                    return AgeType.MostlyEvenAged;
                 case "3":
-                    return AgeType.UnEvenAgeOne;
+                    return AgeType.UnevenAged;
             }
-            return AgeType.Undefined;
+            return AgeType.Unknown;
         }
     }
 }

@@ -21,22 +21,22 @@ namespace Teldevex.Heureka.DomainLayer.Import.Xml
             // MaturityClassSKSType member of the same name, it throws ArgumentException, so
             // renaming either enum breaks this.
             var converted = ((MaturityClassSKSType)Enum.Parse(typeof(MaturityClassSKSType), c.ToString()));
-            return MaturityClassConverter.GetMaturityClassRISType(converted);
+            return MaturityClassConverter.GetMaturityClassRISType(converted, null);
         }
 
-        public static ManagementClassType ManagementClass(Code_ManagementClass c)
+        public static CommonForestModels.ManagementClassType ManagementClass(Code_ManagementClass c)
         {
             // Only these four codes are accepted. Any other value throws.
             switch (c)
             {
                 case Code_ManagementClass.PG:
-                    return ManagementClassType.betesfrielovskog;
+                    return CommonForestModels.ManagementClassType.PG;
                 case Code_ManagementClass.PF_K:
-                    return ManagementClassType.naturvardsskog;
+                    return CommonForestModels.ManagementClassType.PF;
                 case Code_ManagementClass.NS:
-                    return ManagementClassType.hansynsskog;
+                    return CommonForestModels.ManagementClassType.NS;
                 case Code_ManagementClass.NO:
-                    return ManagementClassType.normalskog;
+                    return CommonForestModels.ManagementClassType.NO;
                 default:
                     throw new ArgumentOutOfRangeException("c");
             }
@@ -45,77 +45,77 @@ namespace Teldevex.Heureka.DomainLayer.Import.Xml
         public static ClimateCode ClimateCode(Code_Climate c)
         {
             // alfy is the one climate code whose name does not exist in ClimateCode, so it is
-            // mapped to FONA explicitly. Every other code must have a ClimateCode member of
+            // mapped to Other (the default code) explicitly. Every other code must have a ClimateCode member of
             // exactly the same name, or Enum.Parse throws ArgumentException.
             return c == Code_Climate.alfy
-                ? CommonForestModels.ClimateCode.FONA
+                ? CommonForestModels.ClimateCode.Other
                 : (ClimateCode)Enum.Parse(typeof(ClimateCode), c.ToString());
         }
 
         public static SoilMoistureType SoilMoisture(Code_SoilMoisture c)
         {
             // Unlike its siblings, this method does not throw. Any code other than E1 to E5
-            // becomes ospecificerad, so unexpected input passes silently.
+            // becomes Unknown, so unexpected input passes silently.
             switch (c)
             {
                 case Code_SoilMoisture.E1:
-                    return SoilMoistureType.torr;
+                    return SoilMoistureType.Dry;
                 case Code_SoilMoisture.E2:
-                    return SoilMoistureType.frisk;
+                    return SoilMoistureType.Mesic;
                 case Code_SoilMoisture.E3:
-                    return SoilMoistureType.fuktig;
+                    return SoilMoistureType.MesicMoist;
                 case Code_SoilMoisture.E4:
-                    return SoilMoistureType.vat;
+                    return SoilMoistureType.Moist;
                 case Code_SoilMoisture.E5:
-                    return SoilMoistureType.blot;
+                    return SoilMoistureType.Wet;
                 default:
-                    return SoilMoistureType.ospecificerad;
+                    return SoilMoistureType.Unknown;
             }
         }
 
         public static VegetationType VegetationType(Code_Vegetation c)
         {
-            // Many-to-one mapping. For example, E1_0 and E1_1 both give grostWix, so the source
+            // Many-to-one mapping. For example, E1_0 and E1_1 both give HerbHigh, so the source
             // code cannot be recovered from the result.
             switch (c)
             {
                 case Code_Vegetation.E1_0:
                 case Code_Vegetation.E1_1:
-                    return CommonForestModels.VegetationType.grostWix;
+                    return CommonForestModels.VegetationType.HerbHigh;
                 case Code_Vegetation.E1_2:
-                    return CommonForestModels.VegetationType.grostNyx;
+                    return CommonForestModels.VegetationType.HerbHighBilberry;
                 case Code_Vegetation.E1_3:
-                    return CommonForestModels.VegetationType.grostUrt;
+                    return CommonForestModels.VegetationType.HerbHighCowberry;
                 case Code_Vegetation.E2_0:
                 case Code_Vegetation.E2_1:
-                    return CommonForestModels.VegetationType.bargrWix;
+                    return CommonForestModels.VegetationType.HerbLow;
                 case Code_Vegetation.E2_2:
-                    return CommonForestModels.VegetationType.bargrNyx;
+                    return CommonForestModels.VegetationType.HerbLowBilberry;
                 case Code_Vegetation.E2_3:
-                    return CommonForestModels.VegetationType.bargrUrt;
+                    return CommonForestModels.VegetationType.HerbLowCowberry;
                 case Code_Vegetation.E3_0:
-                    return CommonForestModels.VegetationType.vagbr;
+                    return CommonForestModels.VegetationType.NoVegetation;
                 case Code_Vegetation.E4_0:
                 case Code_Vegetation.E4_1:
-                    return CommonForestModels.VegetationType.stallkrWix;
+                    return CommonForestModels.VegetationType.GrassBroad;
                 case Code_Vegetation.E4_2:
-                    return CommonForestModels.VegetationType.stallkrNyx;
+                    return CommonForestModels.VegetationType.GrassThin;
                 case Code_Vegetation.E5_0:
                 case Code_Vegetation.E5_1:
-                    return CommonForestModels.VegetationType.storbrWix;
+                    return CommonForestModels.VegetationType.SedgeHigh;
                 case Code_Vegetation.E5_2:
-                    return CommonForestModels.VegetationType.storbrNyx;
+                    return CommonForestModels.VegetationType.SedgeLow;
                 case Code_Vegetation.E6_0:
-                    return CommonForestModels.VegetationType.rished;
+                    return CommonForestModels.VegetationType.Horsetail;
                 case Code_Vegetation.E7_0:
                 case Code_Vegetation.E7_1:
-                    return CommonForestModels.VegetationType.ovrl_sakl_Wix;
+                    return CommonForestModels.VegetationType.Bilberry;
                 case Code_Vegetation.E7_2:
-                    return CommonForestModels.VegetationType.ovrl_sakl_Nyx;
+                    return CommonForestModels.VegetationType.Lingonberry;
                 case Code_Vegetation.E7_3:
-                    return CommonForestModels.VegetationType.ovrl_sakl_Urt;
+                    return CommonForestModels.VegetationType.Crowberry;
                 case Code_Vegetation.E7_4:
-                    return CommonForestModels.VegetationType.hojdris;
+                    return CommonForestModels.VegetationType.Shrub;
                 default:
                     throw new ArgumentOutOfRangeException("c");
             }
@@ -127,17 +127,17 @@ namespace Teldevex.Heureka.DomainLayer.Import.Xml
             switch (c)
             {
                 case Code_GroundLayer.E1:
-                    return GroundLayerType.inte_vald;
+                    return GroundLayerType.Lichen;
                 case Code_GroundLayer.E2:
-                    return GroundLayerType.blockrat;
+                    return GroundLayerType.LichenRichBogMoss;
                 case Code_GroundLayer.E3:
-                    return GroundLayerType.osprickigt;
+                    return GroundLayerType.LichenRich;
                 case Code_GroundLayer.E4:
-                    return GroundLayerType.sprickigt;
+                    return GroundLayerType.BogMoss;
                 case Code_GroundLayer.E5:
-                    return GroundLayerType.sparsam_IR_test;
+                    return GroundLayerType.SwampMoss;
                 case Code_GroundLayer.E6:
-                    return GroundLayerType.datasimulerat;
+                    return GroundLayerType.FreshMoss;
                 default:
                     throw new ArgumentOutOfRangeException("c");
             }
@@ -145,24 +145,24 @@ namespace Teldevex.Heureka.DomainLayer.Import.Xml
 
         public static SlopeDirection SlopeDirection(Code_SlopeDirection c)
         {
-            // Only E12 yields flack. Every other value, including ones the enum does not define,
-            // yields brant, and this never throws.
-            return c == Code_SlopeDirection.E12 ? CommonForestModels.SlopeDirection.flack : CommonForestModels.SlopeDirection.brant;
+            // Only E12 (north-east) yields NorthEast. Every other value, including ones the enum does
+            // not define, yields Other, and this never throws.
+            return c == Code_SlopeDirection.E12 ? CommonForestModels.SlopeDirection.NorthEast : CommonForestModels.SlopeDirection.Other;
         }
 
         public static SoilDepth SoilDepth(Code_SoilDepth c)
         {
-            // E4 maps to osprickigt, which is not a depth step like E1 to E3.
+            // E4 maps to Varied, which is not a depth step like E1 to E3.
             switch (c)
             {
                 case Code_SoilDepth.E1:
-                    return CommonForestModels.SoilDepth.daligt;
+                    return CommonForestModels.SoilDepth.Deep;
                 case Code_SoilDepth.E2:
-                    return CommonForestModels.SoilDepth.medel;
+                    return CommonForestModels.SoilDepth.RatherShallow;
                 case Code_SoilDepth.E3:
-                    return CommonForestModels.SoilDepth.djupt;
+                    return CommonForestModels.SoilDepth.Shallow;
                 case Code_SoilDepth.E4:
-                    return CommonForestModels.SoilDepth.osprickigt;
+                    return CommonForestModels.SoilDepth.Varied;
                 default:
                     throw new ArgumentOutOfRangeException("c");
             }
@@ -171,78 +171,78 @@ namespace Teldevex.Heureka.DomainLayer.Import.Xml
         public static SpeciesCode SpeciesCode(Code_Species c)
         {
             // Several source codes collapse onto one species. For example, E1_3_1 to E1_3_4 all
-            // become douglas, so the mapping is not reversible.
+            // become OtherConifer (douglas fir), so the mapping is not reversible.
             switch (c)
             {
                 case Code_Species.E1_1_1:
-                    return CommonForestModels.SpeciesCode.contortatall;
+                    return CommonForestModels.SpeciesCode.PinusContorta;
                 case Code_Species.E1_1_2:
-                    return CommonForestModels.SpeciesCode.svenskHybridlarkHellre_Lack;
+                    return CommonForestModels.SpeciesCode.LarixSibirica;
                 case Code_Species.E1_1_3:
                 case Code_Species.E1_1_4:
-                    return CommonForestModels.SpeciesCode.japanskLarkHellre_Lark;
+                    return CommonForestModels.SpeciesCode.LarixSibirica;
                 case Code_Species.E1_2_1:
-                    return CommonForestModels.SpeciesCode.sitkagran;
+                    return CommonForestModels.SpeciesCode.PiceaOther;
                 case Code_Species.E1_2_2:
                 case Code_Species.E1_2_3:
-                    return CommonForestModels.SpeciesCode.jattegran;
+                    return CommonForestModels.SpeciesCode.Abies;
                 case Code_Species.E1_3_1:
                 case Code_Species.E1_3_2:
                 case Code_Species.E1_3_3:
                 case Code_Species.E1_3_4:
-                    return CommonForestModels.SpeciesCode.douglas;
+                    return CommonForestModels.SpeciesCode.OtherConifer;
                 case Code_Species.E1_4_1:
                 case Code_Species.E1_5_1:
                 case Code_Species.E1_6_1:
-                    return CommonForestModels.SpeciesCode.korsnobb;
+                    return CommonForestModels.SpeciesCode.OtherConifer;
                 case Code_Species.E1_6_2:
-                    return CommonForestModels.SpeciesCode.vitbrostadEllerAmabilisgran;
+                    return CommonForestModels.SpeciesCode.Abies;
                 case Code_Species.E2_1_1:
                 case Code_Species.E2_1_2:
                 case Code_Species.E2_1_3:
-                    return CommonForestModels.SpeciesCode.tallMedInvaxlad;
+                    return CommonForestModels.SpeciesCode.PinusSylvestris;
                 case Code_Species.E2_2_1:
-                    return CommonForestModels.SpeciesCode.tallUtanInvaxlad;
+                    return CommonForestModels.SpeciesCode.PinusSylvestris;
                 case Code_Species.E2_3_1:
-                    return CommonForestModels.SpeciesCode.lovtrad_UTAN_invaxlad;
+                    return CommonForestModels.SpeciesCode.OtherBroadleaf;
                 case Code_Species.E2_4_1:
-                    return CommonForestModels.SpeciesCode.johannesnotsSplintlonn;
+                    return CommonForestModels.SpeciesCode.AcerPlatanoides;
                 case Code_Species.E2_5_1:
                 case Code_Species.E2_5_2:
-                    return CommonForestModels.SpeciesCode.gran_MED_invaxlad;
+                    return CommonForestModels.SpeciesCode.PiceaAbies;
                 case Code_Species.E2_6_1:
                 case Code_Species.E2_6_2:
-                    return CommonForestModels.SpeciesCode.gran_UTAN_invaxlad;
+                    return CommonForestModels.SpeciesCode.PiceaAbies;
                 case Code_Species.E2_7_1:
                 case Code_Species.E2_7_2:
                 case Code_Species.E2_7_3:
-                    return CommonForestModels.SpeciesCode.hybridlarkSvenskt_Ursprung;
+                    return CommonForestModels.SpeciesCode.LarixSibirica;
                 case Code_Species.E2_8_1:
                 case Code_Species.E2_8_2:
-                    return CommonForestModels.SpeciesCode.hybridlarkJapanskt_Ursprung;
+                    return CommonForestModels.SpeciesCode.LarixSibirica;
                 case Code_Species.E2_8_3:
-                    return CommonForestModels.SpeciesCode.jarvlaerk;
+                    return CommonForestModels.SpeciesCode.LarixSibirica;
                 case Code_Species.E2_9_1:
-                    return CommonForestModels.SpeciesCode.brokbjork;
+                    return CommonForestModels.SpeciesCode.BetulaPendula;
                 case Code_Species.E2_9_2:
-                    return CommonForestModels.SpeciesCode.glasbjork;
+                    return CommonForestModels.SpeciesCode.BetulaPubescens;
                 case Code_Species.E2_10_1:
-                    return CommonForestModels.SpeciesCode.ek;
+                    return CommonForestModels.SpeciesCode.Querqus;
                 case Code_Species.E2_10_2:
                 case Code_Species.E2_10_3:
-                    return CommonForestModels.SpeciesCode.rodekAmerikanskEk;
+                    return CommonForestModels.SpeciesCode.Querqus;
                 case Code_Species.E2_11_1:
-                    return CommonForestModels.SpeciesCode.gronaHal;
+                    return CommonForestModels.SpeciesCode.AlnusGlutinosa;
                 case Code_Species.E2_11_2:
-                    return CommonForestModels.SpeciesCode.groketsbarrHal;
+                    return CommonForestModels.SpeciesCode.AlnusIncana;
                 case Code_Species.E2_12_1:
-                    return CommonForestModels.SpeciesCode.odlad;
+                    return CommonForestModels.SpeciesCode.PopulusTremula;
                 case Code_Species.E2_12_2:
-                    return CommonForestModels.SpeciesCode.popplar;
+                    return CommonForestModels.SpeciesCode.PopulusTremula;
                 case Code_Species.E2_12_3:
-                    return CommonForestModels.SpeciesCode.svartpoppel;
+                    return CommonForestModels.SpeciesCode.PopulusTremula;
                 case Code_Species.E2_12_4:
-                    return CommonForestModels.SpeciesCode.kallServicetrad;
+                    return CommonForestModels.SpeciesCode.SorbusAria;
                 default:
                     throw new ArgumentOutOfRangeException("c");
             }
@@ -250,20 +250,20 @@ namespace Teldevex.Heureka.DomainLayer.Import.Xml
 
         public static TreeLayerTypeCode TreeLayer(Code_TreeLayer c)
         {
-            // All five overstorey variants collapse into over_stand, so the finer distinction is
+            // All five overstorey variants collapse into OverstoreyLayer, so the finer distinction is
             // lost after import.
             switch (c)
             {
                 case Code_TreeLayer.produktionsskikt:
-                    return TreeLayerTypeCode.produktionsskikt;
+                    return TreeLayerTypeCode.MainLayerOrOneLayer;
                 case Code_TreeLayer.frotrad:
                 case Code_TreeLayer.overstandare_ospecificerat:
                 case Code_TreeLayer.skarmstallning:
                 case Code_TreeLayer.hogskarm:
                 case Code_TreeLayer.lagskarm:
-                    return TreeLayerTypeCode.over_stand;
+                    return TreeLayerTypeCode.OverstoreyLayer;
                 case Code_TreeLayer.underskikt:
-                    return TreeLayerTypeCode.understand;
+                    return TreeLayerTypeCode.OtherLowerLayer;
                 default:
                     throw new ArgumentOutOfRangeException("c");
             }
@@ -271,19 +271,19 @@ namespace Teldevex.Heureka.DomainLayer.Import.Xml
 
         public static SurfaceType Surface(Code_SurfaceStructure c)
         {
-            // E3 maps to ospecificerad. Undefined codes still throw instead of taking that value.
+            // E3 maps to ScatteredBoulders. Undefined codes still throw instead of taking that value.
             switch (c)
             {
                 case Code_SurfaceStructure.E1:
-                    return CommonForestModels.SurfaceType.slatad_horisont;
+                    return CommonForestModels.SurfaceType.NoSurfaceBoulders;
                 case Code_SurfaceStructure.E2:
-                    return CommonForestModels.SurfaceType.ejSlatad_horisont;
+                    return CommonForestModels.SurfaceType.FewBoulders;
                 case Code_SurfaceStructure.E3:
-                    return CommonForestModels.SurfaceType.ospecificerad;
+                    return CommonForestModels.SurfaceType.ScatteredBoulders;
                 case Code_SurfaceStructure.E4:
-                    return CommonForestModels.SurfaceType.spot;
+                    return CommonForestModels.SurfaceType.FrequentBoulders;
                 case Code_SurfaceStructure.E5:
-                    return CommonForestModels.SurfaceType.planterad;
+                    return CommonForestModels.SurfaceType.LargeBoulders;
                 default:
                     throw new ArgumentOutOfRangeException("c");
             }
