@@ -57,7 +57,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.XML
                     return SpeciesCode.LarixSibirica;
                 default:
                     // Longer codes fall back by their first two digits. For example, "113" gives
-                    // PinusSylvestrisOther and "251" gives PopulusTremula.
+                    // PinusOther and "251" gives PopulusTremula.
                     if (s.StartsWith("11"))
                         return SpeciesCode.PinusOther;
                     if (s.StartsWith("12"))
