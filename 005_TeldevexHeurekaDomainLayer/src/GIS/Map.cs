@@ -13,6 +13,7 @@ using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.ForestDomainHandling;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.ResultHandling;
+using Teldevex.Heureka.DomainLayer.ResultHandling.InitialStateHandling;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
 
 

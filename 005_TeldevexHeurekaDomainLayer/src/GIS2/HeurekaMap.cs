@@ -39,7 +39,6 @@ using Teldevex.Heureka.DomainLayer.GIS;
 using Teldevex.Heureka.DomainLayer.GIS.UI;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
 using Teldevex.Heureka.DomainLayer.Properties;
-using Teldevex.Heureka.DomainLayer.Utilities;
 using MapSettings = Teldevex.Heureka.DomainLayer.GIS.UI.MapSettings;
 using Point = System.Drawing.Point;
 

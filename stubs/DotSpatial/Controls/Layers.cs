@@ -16,18 +16,28 @@ namespace DotSpatial.Controls
     public interface IMapLayer
     {
         IDataSet DataSet { get; }
-        ProjectionInfo Projection { get; }
+        ProjectionInfo Projection { get; set; }
         bool CanReproject { get; }
         Extent Extent { get; }
         string LegendText { get; set; }
         bool IsVisible { get; set; }
         void Reproject(ProjectionInfo targetProjection);
         void Draw(Graphics g, Func<Coordinate, PointF> toScreen);
+
+        /// <summary>While locked (counted), removing the layer from a map does not end it.</summary>
+        void LockDispose();
+        void UnlockDispose();
+        bool IsDisposeLocked { get; }
     }
 
     public interface IFeatureLayer : IMapLayer
     {
-        IFeatureScheme Symbology { get; }
+        IFeatureScheme Symbology { get; set; }
+    }
+
+    /// <summary>A layer that shows a picture (a raster image); its layers go below the vector layers.</summary>
+    public interface IMapImageLayer : IMapLayer
+    {
     }
 
     public interface IMapFeatureLayer : IFeatureLayer
@@ -64,6 +74,7 @@ namespace DotSpatial.Controls
     {
         private readonly Selection _selection = new Selection();
         private IPolygonScheme _symbology;
+        private int _disposeLocks;
 
         public PolygonLayer(IFeatureSet featureSet)
         {
@@ -82,7 +93,11 @@ namespace DotSpatial.Controls
         public IFeatureSet FeatureSet { get; }
         public IFeatureSet DataSet => FeatureSet;
         IDataSet IMapLayer.DataSet => FeatureSet;
-        public ProjectionInfo Projection => FeatureSet.Projection;
+        public ProjectionInfo Projection
+        {
+            get => FeatureSet.Projection;
+            set => FeatureSet.Projection = value;
+        }
         public bool CanReproject => FeatureSet.CanReproject;
         public Extent Extent => FeatureSet.Extent;
         public string LegendText { get; set; }
@@ -100,7 +115,20 @@ namespace DotSpatial.Controls
         public IPolygonSymbolizer Symbolizer { get; set; }
         public IPolygonSymbolizer SelectionSymbolizer { get; set; }
 
-        IFeatureScheme IFeatureLayer.Symbology => Symbology;
+        IFeatureScheme IFeatureLayer.Symbology
+        {
+            get => Symbology;
+            set => Symbology = (IPolygonScheme)value;
+        }
+
+        public bool IsDisposeLocked => _disposeLocks > 0;
+
+        public void LockDispose() => _disposeLocks++;
+
+        public void UnlockDispose()
+        {
+            if (_disposeLocks > 0) _disposeLocks--;
+        }
 
         public IPolygonScheme Symbology
         {
@@ -118,6 +146,8 @@ namespace DotSpatial.Controls
             _selection.Features.Add(feature);
             SelectionChanged?.Invoke(this, EventArgs.Empty);
         }
+
+        public void UnSelectAll() => ClearSelection();
 
         public void ClearSelection()
         {
@@ -219,6 +249,10 @@ namespace DotSpatial.Controls
 
     public class MapPolygonLayer : PolygonLayer
     {
+        public MapPolygonLayer() : base(new FeatureSet(FeatureType.Polygon))
+        {
+        }
+
         public MapPolygonLayer(IFeatureSet featureSet) : base(featureSet)
         {
         }

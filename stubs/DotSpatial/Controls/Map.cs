@@ -60,6 +60,15 @@ namespace DotSpatial.Controls
 
         public bool ZoomOutFartherThanMaxExtent { get; set; }
 
+        /// <summary>Whether the view is the full extent of the layers: set by ZoomToMaxExtent, cleared by zooming and panning.</summary>
+        public bool IsZoomedToMaxExtent { get; set; }
+
+        /// <summary>What the map does when a layer of another projection comes in: reproject it to the map's.</summary>
+        public ActionMode ProjectionModeReproject { get; set; } = ActionMode.Prompt;
+
+        /// <summary>What the map does when a layer without a projection comes in: give it the map's.</summary>
+        public ActionMode ProjectionModeDefine { get; set; } = ActionMode.Prompt;
+
         /// <summary>Whether clicks in Select mode select features.</summary>
         public bool SelectionEnabled { get; set; } = true;
 
@@ -108,8 +117,19 @@ namespace DotSpatial.Controls
         {
             var fs = FeatureSet.OpenFile(fileName);
             var layer = new MapPolygonLayer(fs);
+            if (layer.Projection == null && _projection != null && ProjectionModeDefine != ActionMode.Never)
+                layer.Projection = _projection;
+            else if (_projection != null && layer.CanReproject && layer.Projection.ToProj4String() != _projection.ToProj4String() && ProjectionModeReproject == ActionMode.Always)
+                layer.Reproject(_projection);
             Layers.Add(layer);
             return layer;
+        }
+
+        /// <summary>Asks for a shapefile and adds it as a layer; null when the user cancels.</summary>
+        public IMapLayer AddLayer()
+        {
+            using (var dialog = new OpenFileDialog { Filter = "Shapefiles (*.shp)|*.shp" })
+                return dialog.ShowDialog(this) == DialogResult.OK ? AddLayer(dialog.FileName) : null;
         }
 
         public void ZoomToMaxExtent()
@@ -118,6 +138,7 @@ namespace DotSpatial.Controls
             if (e.IsEmpty()) return;
             e.ExpandBy(Math.Max(e.Width, e.Height) * 0.05);
             ViewExtents = e;
+            IsZoomedToMaxExtent = true;
         }
 
         public void ZoomIn() => Zoom(0.5);
@@ -129,6 +150,7 @@ namespace DotSpatial.Controls
             var c = _viewExtents.Center;
             double w = _viewExtents.Width * factor / 2, h = _viewExtents.Height * factor / 2;
             ViewExtents = new Extent(c.X - w, c.Y - h, c.X + w, c.Y + h);
+            IsZoomedToMaxExtent = false;
         }
 
         /// <summary>
@@ -205,6 +227,7 @@ namespace DotSpatial.Controls
             var b = PixelToProj(e.Location);
             _viewExtents = new Extent(_viewExtents.MinX + a.X - b.X, _viewExtents.MinY + a.Y - b.Y, _viewExtents.MaxX + a.X - b.X, _viewExtents.MaxY + a.Y - b.Y);
             _dragStart = e.Location;
+            IsZoomedToMaxExtent = false;
             onViewExtentsChanged();
         }
 

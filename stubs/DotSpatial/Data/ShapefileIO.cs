@@ -16,15 +16,19 @@ namespace DotSpatial.Data
         public static FeatureSet Read(string fileName)
         {
             using var reader = Shapefile.OpenRead(fileName);
-            var fs = new FeatureSet(ToFeatureType(reader.ShapeType))
-            {
-                Filename = fileName,
-                Name = Path.GetFileNameWithoutExtension(fileName)
-            };
+            var featureType = ToFeatureType(reader.ShapeType);
+            var polygonShapefile = featureType == FeatureType.Polygon ? new PolygonShapefile() : null;
+            var fs = polygonShapefile ?? new FeatureSet(featureType);
+            fs.Filename = fileName;
+            fs.Name = Path.GetFileNameWithoutExtension(fileName);
             var table = new DataTable();
+            var dataAddress = 1;
             foreach (var field in reader.Fields)
             {
                 table.Columns.Add(field.Name, DataTypeOf(field));
+                if (polygonShapefile == null) continue;
+                polygonShapefile.Attributes.Columns.Add(new Field(field.Name, (char)field.FieldType, field.Length, (byte)field.NumericScale) { DataAddress = dataAddress });
+                dataAddress += field.Length;
             }
             fs.DataTable = table;
             while (reader.Read(out var deleted))

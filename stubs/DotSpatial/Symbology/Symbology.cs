@@ -12,6 +12,15 @@ namespace DotSpatial.Symbology
         None
     }
 
+    /// <summary>Whether the map does a projection step always, never, or after asking.</summary>
+    public enum ActionMode
+    {
+        Always,
+        Never,
+        Prompt,
+        PromptOnce
+    }
+
     public enum SelectionMode
     {
         Intersects,

@@ -21,27 +21,8 @@ namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations
 	/// Fills TreatmentUnitCircumference for the given treatment units. Units that already have a
 	/// row are skipped, so running it again only adds what is missing.
 	/// </summary>
-	public class CircumferenceCommand : CommandBase, ILongRunningOperation, IBackgroundOperation
+	public partial class CircumferenceCommand
 	{
-		private IList<Guid> _selectedTreatmentUnits;
-
-		private DBInfo _dbInfo;
-		private bool _cancelled;
-
-		public CircumferenceCommand(DBInfo db, IEnumerable<Guid> treatmentUnitGuids)
-		{
-			_dbInfo = db;
-			if (treatmentUnitGuids == null)
-			{
-				throw new ArgumentNullException(nameof(treatmentUnitGuids));
-			}
-			_selectedTreatmentUnits = new List<Guid>(treatmentUnitGuids);
-		}
-
-		private bool _completed;
-
-		public bool Completed => _completed;
-
 		private void insertData()
 		{
 			onStatusChanged("Calculating circumferences", _selectedTreatmentUnits.Count);
@@ -155,103 +136,5 @@ namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations
 				database.Close();
 			}
 		}
-
-		/// <summary>
-		/// Sums the Length of every part of a multi-part geometry. Two rings of 100 and 40 give a
-		/// circumference of 140.
-		/// </summary>
-		private float? getCircumference(Guid tUnitGuid)
-		{
-			// A new ForestManager is built for every unit, so each call pays that setup cost once
-			// per GUID.
-			var forestManager = new ForestManager(_dbInfo);
-			var tUnitPolygon = forestManager.GetPolygon(tUnitGuid);
-			if (tUnitPolygon?.Polygon?.Geometry == null)
-			{
-				return null;
-			}
-			var n = tUnitPolygon.Polygon.Geometry.NumGeometries;
-			double length = 0;
-			for (var i = 0; i < n; i++)
-			{
-				length += tUnitPolygon.Polygon.Geometry.GetGeometryN(i).Length;
-			}
-			return (float)length;
-		}
-
-
-		#region ILongRunningOperation Members
-
-		public bool Cancelled => _cancelled;
-
-		public override void Do()
-		{
-			try
-			{
-				_completed = false;
-				using (ProgressForm pf = new ProgressForm(this))
-				{
-					DialogResult dr = pf.ShowDialog();
-					if (dr == DialogResult.Abort)
-					{
-						ErrorDialog fe = new ErrorDialog(pf.Error, true);
-						fe.ShowDialog();
-						return;
-					}
-					if (dr != DialogResult.OK)
-					{
-						return;
-					}
-				}
-			}
-			catch (Exception exc)
-			{
-				ErrorDialog fe = new ErrorDialog(exc, true);
-				fe.ShowDialog();
-			}
-		}
-
-		private bool onProgressChanged()
-		{
-			CancelEventArgs args = new CancelEventArgs();
-			_progressChanged?.Invoke(this, args);
-			return args.Cancel;
-		}
-
-		private void onStatusChanged(string status, int steps)
-		{
-			var changed = _statusChanged;
-			changed?.Invoke(this, new StatusEventArgs(status, steps));
-		}
-
-		private event CancelEventHandler _progressChanged;
-		public event CancelEventHandler ProgressChanged
-		{
-			add { _progressChanged += value; }
-			remove { _progressChanged -= value; }
-		}
-
-		public int NumberOfBigSteps => 1;
-
-		private event EventHandler<StatusEventArgs> _statusChanged;
-		public event EventHandler<StatusEventArgs> StatusChanged
-		{
-			add { _statusChanged += value; }
-			remove { _statusChanged -= value; }
-		}
-
-		private event CancelEventHandler _workChanged;
-		public event CancelEventHandler WorkChanged
-		{
-			add { _workChanged += value; }
-			remove { _workChanged -= value; }
-		}
-
-		public void DoWork()
-		{
-			insertData();
-		}
-
-		#endregion
 	}
 }

@@ -153,7 +153,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations
                 var longTask = new CliquesAndClustersLongWorker(clusterGenerator,
                     cliquesGenerator,
                     _analysisArea,
-                    recalculateAdjacencies:!adjacenciesDataFound);
+                    calculateAdjacencies:!adjacenciesDataFound);
                 using (var frm = new ProgressForm(longTask))
                 {
                     // Sizes the progress bar to the worker's own step count before the dialog

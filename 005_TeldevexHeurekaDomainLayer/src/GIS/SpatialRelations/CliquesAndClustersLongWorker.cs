@@ -264,9 +264,9 @@ namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations
             {
                 var id = Guid.NewGuid();
 
-                foreach (var polygon in polygonSet)
+                foreach (Polygon polygon in polygonSet)
                 {
-                    entities.Add(factory(this._rootAreaGuid, polygon.Guid, id));
+                    entities.Add(factory(this._rootAreaGuid, new Guid(polygon.Guid), id));
                 }
             }
 
@@ -317,7 +317,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations
             for (var i = 0; i < this._selectedTreatmentUnits.Count; i++)
             {
                 var tUnitGuid = this._selectedTreatmentUnits[i].TreatmentUnitGuid;
-                var p = new Polygon(tUnitGuid, this._selectedTreatmentUnits[i].Area);
+                var p = new Polygon(tUnitGuid.ToString(), this._selectedTreatmentUnits[i].Area);
                 // Dictionary.Add throws on a repeated unit GUID, so the selected units must be
                 // distinct.
                 treatmentUnitPolygons.Add(tUnitGuid, p);

@@ -25,7 +25,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations
         /// <summary>
         /// Static, so a second instance replaces the polygons seen by every existing instance.
         /// </summary>
-        private static Dictionary<Guid, DotSpatial.Data.IFeature> _dictOfPolygons;
+        private static IDictionary<Guid, DotSpatial.Data.IFeature> _dictOfPolygons;
         public ShapeNeighbour(DBInfo dbInfo, IEnumerable<Guid> tuGuids)
         {
             _dbInfo = dbInfo;
@@ -85,7 +85,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations
                 Completed = false;
         }
 
-        private bool calculateCommonBorder(Dictionary<Guid, IFeature> dictOfPolygons)
+        private bool calculateCommonBorder(IDictionary<Guid, IFeature> dictOfPolygons)
         {
             var kvList = dictOfPolygons.ToArray();
 
@@ -180,7 +180,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations
             }
         }
 
-        private static void updateOrInsert(dsForest ds, Guid t1, Guid t2, int border)
+        private static void updateOrInsert(dsForest ds, Guid t1, Guid t2, double border)
         {
             // The filter is built by string concatenation; Guid.ToString gives the standard
             // 36-character form with hyphens.
@@ -196,7 +196,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations
                 row = (dsForest.TreatmentUnitNeighbourRow)dr[0];
             // An existing pair keeps its row and only has its length overwritten, so re-running
             // updates rather than duplicates.
-            row.CommonBorderLength = border;
+            row.CommonBorderLength = (int)Math.Ceiling(border);
             if (dr.Length == 0)
                 ds.TreatmentUnitNeighbour.Rows.Add(row);
         }

@@ -1,5 +1,4 @@
 using DotSpatial.Data;
-using Teldevex.Heureka.DomainLayer.Common;
 
 namespace Teldevex.Heureka.DomainLayer.GIS.UI
 {

@@ -65,7 +65,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.UI
             {
                 return;
             }
-            MapProperty mapProperty = MapPropertyList[0];
+            MapDataTypes.MapProperty mapProperty = MapPropertyList[0];
             ResultReader resultReader = Simulation.GetResultReader();
             if (Attribute.GetCustomAttribute(mapProperty.Property, typeof(LookUpPropertyAttribute)) != null)
             {
@@ -100,7 +100,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.UI
                     }
                     Guid treatmentUnitGuid = (Guid)dr["TreatmentUnitGuid"];
                     object value = dr[column];
-                    foreach (MapProperty condition in MapPropertyList)
+                    foreach (MapDataTypes.MapProperty condition in MapPropertyList)
                     {
                         if (condition.Evaluate(value) && !colors.ContainsKey(treatmentUnitGuid))
                         {
