@@ -938,10 +938,10 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                         }
                         switch (correctionType)
                         {
-                            case CorrectionType.HeightCorrection:
+                            case CorrectionType.TreeHeight:
                                 cf.CorrFactorHeightCalculated = correctionFactor;
                                 break;
-                            case CorrectionType.VolumeCorrection:
+                            case CorrectionType.TreeFormHeight:
                                 cf.CorrFactorVolumeCalculated = correctionFactor;
                                 break;
                         }
@@ -1028,7 +1028,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                                         // Saplings in small prediction units are handled slightly differently...
                                         // These are trees less than 4 cm. In small prediction units these are not stored in the PredictionUnit.Trees collection
                                         // but instead in the SiteData.Saplings collection.
-                                        if (pu.Before.PlotType == PlotTypes.Small && tree.Diameter < 4.0)
+                                        if (pu.Before.PlotType == PlotTypes.Saplings && tree.Diameter < 4.0)
                                         {
                                             SpeciesCollection specColl = pu.SiteData.Saplings;
                                             SpeciesGroupCode sc = tree.SpeciesGroup;

@@ -276,8 +276,8 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
             foreach (var item in treatmentUnit.CorrectionFactors)
             {
                 //Timber
-                if (item.CorrectionType == CorrectionType.TimberRecoveryRate ||
-                   item.CorrectionType == CorrectionType.BiofuelRecoveryRate)
+                if (item.CorrectionType == CorrectionType.TreeHeight ||
+                   item.CorrectionType == CorrectionType.TreeFormHeight)
                 {
                     // A factor within 0.000001 of 1 changes nothing, so no row is stored; other
                     // correction types are ignored entirely.
@@ -431,7 +431,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
             {
                 areaRow.IsRoot = true;
             }
-            areaRow.SamplingType = (int)SamplingType.Inventory;
+            areaRow.SamplingType = (int)SamplingType.Strata;
             areaRow.CreatedDate = _importTimeStamp;
             areaRow.CreatedBy = _userName;
 
@@ -851,7 +851,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                     dsForest.DeadTreeRow deadTreeRow = dsTarget.DeadTree.NewDeadTreeRow();
                     deadTreeRow.ReferenceUnitGUID = referenceUnitGuid;
                     deadTreeRow.DeadTreeGUID = System.Guid.NewGuid();
-                    deadTreeRow.SpeciesCode = (int)SpeciesCodeConverter.GetSpeciesCode(inventoryDeadTree.Species);
+                    deadTreeRow.SpeciesCode = (int)inventoryDeadTree.Species;
                     PropertyCopier pc = new PropertyCopier(inventoryDeadTree, deadTreeRow);
                     // The incoming position is shifted by one before it is stored. Example: 0
                     // becomes 1.
@@ -967,7 +967,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                 {
                     dsForest.TreeRow treeRow = dsTarget.Tree.NewTreeRow();
                     treeRow.SpeciesCode = (int)inventoryPlantMain.SpeciesCode;
-                    treeRow.TypeCode = (int)TreeType.PlantMain;
+                    treeRow.TypeCode = (int)TreeType.Sapling;
                     treeRow.ReferenceUnitGUID = referenceUnitGuid;
                     treeRow.OriginalId = inventoryPlantMain.PlantId;
                     if (inventoryPlantMain.Height != null)
@@ -999,7 +999,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                 {
                     dsForest.TreeRow treeRow = dsTarget.Tree.NewTreeRow();
                     treeRow.SpeciesCode = (int)inventoryPlantBi.SpeciesCode;
-                    treeRow.TypeCode = (int)TreeType.PlantBi;
+                    treeRow.TypeCode = (int)TreeType.Secondary;
                     treeRow.ReferenceUnitGUID = referenceUnitGuid;
                     treeRow.OriginalId = inventoryPlantBi.PlantId;
                     if (inventoryPlantBi.Height != null)
@@ -1048,11 +1048,11 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                     break;
 
                 case 6:
-                    typeCodeReplace = (int)TreatmentType.SiteImprovement;
+                    typeCodeReplace = (int)TreatmentType.SoilPreparation;
                     break;
 
                     case 9:
-                    typeCodeReplace = (int)TreatmentType.ProtectDeciduousTrees;
+                    typeCodeReplace = (int)TreatmentType.Fencing;
                     break;
 
                 default:

@@ -109,7 +109,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                 var sampleRow = _inventory.SampleDesign;
                 // Returns -1 when there is no sample design.
                 if (sampleRow?.StandRegisterId != null)
-                    return sampleRow.StandRegisterId;
+                    return sampleRow.StandRegisterId.Value;
                 return -1;
             }
         }

@@ -165,7 +165,7 @@ namespace Teldevex.Heureka.DomainLayer.StratificationPackage
           if (Property.Species != null)
             foreach (var species in Property.Species)
               lbc.Species.Add(species);
-          lbc.Expression.Operator = OperatorSimple.GreaterEqual;
+          lbc.Expression.Operator = OperatorSimple.GreaterThanOrEqual;
           // Class i spans [ClassWidth*i, ClassWidth*(i+1)). The first class has no lower bound and
           // the last none upper. With width 10 and 3 classes the headers are "<10", ">=10 <20" and
           // ">=20", as rendered by the expression's ToString.

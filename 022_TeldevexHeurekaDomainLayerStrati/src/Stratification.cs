@@ -1603,8 +1603,7 @@ namespace Teldevex.Heureka.DomainLayer.StratificationPackage
          _plotRadiusTable = ContingencyTable.NewContingencyTable(this, this, 
             ResultProperty.CreateResultProperty(typeof(StandObjectData), "Stems"),
             700, 3,
-            ResultProperty.CreateResultProperty(typeof(StandObjectData), "Proportion", 
-               SpeciesGroupCode.Total),
+            ResultProperty.CreateResultProperty(typeof(StandObjectData), "Proportion"),
             0.5, 2, 10);
          // The table row is added to the dataset and its guid stored in the stratification row, so
          // loading finds it through the FK relation.

@@ -177,7 +177,7 @@ public class AreaProjector : ILongRunningOperation, IBackgroundOperation
         // Ensure area projector has the most uptodate info of initializer (avoid double growth in cuffing case)
         var engine = new TreatmentUnitEngine(controlCategory, domainCategory);
 
-        PeriodHandler.UpdateSimulationParametersStrategic();
+        PeriodHandler.UpdateSimulationParametersStrategic(false);
         foreach (var treatmentUnit in _area.AllTreatmentUnitsEnumerable)
         {
             // The regeneration specification is fetched per unit from the local treatment model
@@ -195,7 +195,7 @@ public class AreaProjector : ILongRunningOperation, IBackgroundOperation
                     // Drops proposals whose treatment year maps to a date after the target.
                     // Example: unit date 2020, target 2030, proposals for years mapping to 2025
                     // and 2035; only the 2025 one is kept and applied.
-                    treatmentProposals.RemoveAll(item => treatmentUnit.DateForPeriod(item.TreatmentYear).CompareTo(_date) > 0);
+                    Teldevex.Heureka.BaseLayer.Utilities.Extensions.IListExtension.RemoveAll(treatmentProposals, item => treatmentUnit.DateForPeriod(item.TreatmentYear).CompareTo(_date) > 0);
 
                     treatmentUnit.AddTreatmentProposal(TreatmentProposalSource.Generated, treatmentProposals);
                     var treatmentProposalManager = new TreatmentProposalManager(false, true, new List<double>(), false, false, false);
@@ -431,7 +431,7 @@ public class AreaProjector : ILongRunningOperation, IBackgroundOperation
                 referenceUnit.Damage = (int?) (short?) siteData.Damage;
             }
 
-            if (predictionUnit.DataOrigin != DataOrigin.Undefined)
+            if (predictionUnit.DataOrigin != DataOrigin.NotDefined)
             {
                 referenceUnit.DataOrigin = (int?) predictionUnit.DataOrigin;
             }
@@ -659,7 +659,7 @@ public class AreaProjector : ILongRunningOperation, IBackgroundOperation
         // rows exist before rows that refer to them.
         var db       = DbBulkOperation.Create(context);
         db.BulkInsert(treatmentUnitEntities.Values);
-        db.BulkInsert(treatmentUnitEntities.Values.Select(tu => tu.TreatmentUnitExternalInfo).OfType<TreatmentUnitExternalInfo>());
+        db.BulkInsert(treatmentUnitEntities.Values.Select(tu => tu.TreatmentUnitExternalInfo).OfType<TreatmentUnitExternalInfoEntity>());
         db.BulkInsert(treatmentUnitEntities.Values.SelectMany(tu => tu.TreatmentUnitNeighbours));
 
         return guidMap;
@@ -734,7 +734,7 @@ public class AreaProjector : ILongRunningOperation, IBackgroundOperation
                 }
                 // Waiting saplings still alive at the end are not written; their unit is recorded
                 // so Project can warn once per unit.
-                if (((TreeCategory)tree.TreeCategoryResidualArray[currentPeriod]).HasFlag(TreeCategory.WaitingSapling)) {
+                if (((TreeCategoryType)tree.TreeCategoryResidualArray[currentPeriod]).HasFlag(TreeCategoryType.WaitingSapling)) {
                     treatmentUnitsWithWaitingSaplingsSkipped.Add(pu.TreatmentUnit.Description);
                     continue;
                 }
@@ -867,7 +867,7 @@ public class AreaProjector : ILongRunningOperation, IBackgroundOperation
             // writeNewStandObjectValues later overwrites it with the larger of the simulated and
             // stored age.
             if (_treatmentProposals == null || !_treatmentProposals.Any()) { // Can't calculate the right age if there is a gran plan involved in projection
-                standObject.MeanAge    += monthSpan.TotalDays / 365d;
+                standObject.MeanAge    += (float)(monthSpan.TotalDays / 365d);
             }
 
             // Runs after the object's GUID has been replaced, so its shapes and layers are given
@@ -917,18 +917,18 @@ public class AreaProjector : ILongRunningOperation, IBackgroundOperation
             standObjectEntity.BasalArea = (float)forestData.BasalArea;
             // Mean diameter, age and height take the larger of the simulated and stored values, so
             // projection never lowers them; a null stored value counts as 0.
-            standObjectEntity.MeanDiameterTotal = Math.Max(forestData.MeanDiameterDGVAll, standObjectEntity.MeanDiameterTotal ?? 0);
+            standObjectEntity.MeanDiameterTotal = (float)Math.Max(forestData.MeanDiameterDGVAll, standObjectEntity.MeanDiameterTotal ?? 0);
             // Stands with saplings take the mean age of the main saplings, other stands the total
             // mean age.
             if (treatmentUnit.GetPlotTypes().HasFlag(PlotTypes.Saplings))
             {
-                standObjectEntity.MeanAge = Math.Max(forestData.MeanAgeMainSaplings, standObjectEntity.MeanAge ?? 0);
+                standObjectEntity.MeanAge = (float)Math.Max(forestData.MeanAgeMainSaplings, standObjectEntity.MeanAge ?? 0);
             }
             else
             {
-                standObjectEntity.MeanAge = Math.Max(forestData.MeanAgeTotal, standObjectEntity.MeanAge ?? 0);
+                standObjectEntity.MeanAge = (float)Math.Max(forestData.MeanAgeTotal, standObjectEntity.MeanAge ?? 0);
             }
-            standObjectEntity.MeanHeightTotal = Math.Max(treatmentUnit.After.MeanHeightAll, standObjectEntity.MeanHeightTotal ?? 0);
+            standObjectEntity.MeanHeightTotal = (float)Math.Max(treatmentUnit.After.MeanHeightAll, standObjectEntity.MeanHeightTotal ?? 0);
             var currentPeriod = treatmentUnit.CurrentPeriod;
 
             // Find returns -1 when no treatment of that type is recorded, leaving the stored year
@@ -983,7 +983,7 @@ public class AreaProjector : ILongRunningOperation, IBackgroundOperation
             standObjectEntity.MeanHeight_Spruce = speciesData.MeanHeight[SpeciesGroupCode.Spruce];
 
             // Per-species mean diameters are stored as Dgv, which is marked explicitly here.
-            standObjectEntity.DiameterType = (int)DiameterType.Dgv;
+            standObjectEntity.DiameterType = (int)StandObjectDiameterType.DGV;
 
             standObjectEntity.Proportion_Aspen = proportionForSpecies(forestData, speciesData, SpeciesGroupCode.Aspen);
             standObjectEntity.Proportion_Beech = proportionForSpecies(forestData, speciesData, SpeciesGroupCode.Beech);

@@ -106,11 +106,11 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.Functions
 								{
 									tunit.Description,
 									speciesCollection.ToString(),
-									System.Math.Round(tunit.GetCorrectionFactor(CorrectionType.HeightCorrectionFactor, speciesCollection).CorrectionFactor, 5),
+									System.Math.Round(tunit.GetCorrectionFactor(CorrectionType.TreeHeight, speciesCollection).CorrectionFactor, 5),
 									System.Math.Round(_tUnitHeightQuotas.Average(tunit, speciesCollection), 5),
 									System.Math.Round(_stratumHeightQuotas.Average(stratumID, speciesCollection), 5),
 									System.Math.Round(_areaHeightQuotas.Average(0, speciesCollection), 5),
-									System.Math.Round(tunit.GetCorrectionFactor(CorrectionType.VolumeCorrectionFactor, speciesCollection).CorrectionFactor, 5),
+									System.Math.Round(tunit.GetCorrectionFactor(CorrectionType.TreeFormHeight, speciesCollection).CorrectionFactor, 5),
 									System.Math.Round(_tUnitVolumeQuotas.Average(tunit, speciesCollection), 5),
 									System.Math.Round(_stratumVolumeQuotas.Average(stratumID, speciesCollection), 5),
 									System.Math.Round(_areaVolumeQuotas.Average(0, speciesCollection), 5),
@@ -170,7 +170,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.Functions
 						int countTU = _tUnitHeightQuotas.Count(tunit, speciesCollection);
 						int countStrata = _stratumHeightQuotas.Count(stratumID, speciesCollection);
 						int countArea = _areaHeightQuotas.Count(0, speciesCollection);
-						var corrFactor = tunit.GetCorrectionFactor(CorrectionType.HeightCorrectionFactor, speciesCollection);
+						var corrFactor = tunit.GetCorrectionFactor(CorrectionType.TreeHeight, speciesCollection);
 						// Rows whose height factor is exactly 1.0 are skipped. This hides pairs
 						// that got the neutral default, and also those whose ratio happens to be
 						// 1.
@@ -194,7 +194,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.Functions
 							seArea = _areaHeightQuotas.StandardError(0, speciesCollection);
 						}
 						// When no source level was recorded, the row shows "Unknown".
-						string sourceLevel = _sourceLevel.TryGetValue((tunit, speciesCollection, CorrectionType.HeightCorrectionFactor), out var sl) ? sl : "Unknown";
+						string sourceLevel = _sourceLevel.TryGetValue((tunit, speciesCollection, CorrectionType.TreeHeight), out var sl) ? sl : "Unknown";
 						dataTable.Rows.Add(new object[]
 						{
 							tunit.Description,
@@ -506,7 +506,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.Functions
 						{
 							if (sampleTree.Diameter.HasValue && sampleTree.Age.HasValue && sampleTree.ExternalTypeCode != 7 && !sampleTree.Damaged)
 							{
-								var tree = Tree.CreateTree(predictionUnit, sampleTree.Species, sampleTree.Diameter.Value, 1.0, TreeType.Undefined, TreeCategoryType.Undefined, null, sampleTree.Height, true);
+								var tree = Tree.CreateTree(predictionUnit, sampleTree.Species, sampleTree.Diameter.Value, 1.0, TreeType.Tree, TreeCategoryType.Tree, null, sampleTree.Height, true);
 								tree.AgeBH = (float)treeAge.GetTreeAge(tree);
 								if (tree.AgeBH >= double.Epsilon && (!double.IsNaN(tree.AgeBH)))
 								{
@@ -556,7 +556,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.Functions
 							// the include predicates drop them later.
 							if (sampleTree.Diameter.HasValue && sampleTree.Age.HasValue && sampleTree.ExternalTypeCode != 7 && !sampleTree.Damaged)
 							{
-								var tree = Tree.CreateTree(predictionUnit, sampleTree.Species, sampleTree.Diameter.Value, 1.0, TreeType.Undefined, TreeCategoryType.Undefined, null, sampleTree.Height, true);
+								var tree = Tree.CreateTree(predictionUnit, sampleTree.Species, sampleTree.Diameter.Value, 1.0, TreeType.Tree, TreeCategoryType.Tree, null, sampleTree.Height, true);
 								tree.AgeBH = (float)treeAge.GetTreeAge(tree);
 								// Trees whose modelled age is zero or NaN keep their previous
 								// calculated values.
@@ -629,13 +629,13 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.Functions
 		private void CalculateCalibrationQuotients(List<InventorySampleTree> sampleTrees, CorrectionSamplingType samplingType)
 		{
 			OnStatusChanged("calibrating", 9);
-			_tUnitVolumeQuotas = new SampleTreeCalculator<InventoryTreatmentUnit>(CorrectionType.VolumeCorrectionFactor, sampleTrees, getVolumeNumerator, getVolumeDenominator, getTreatmentUnit, includeVolume);
+			_tUnitVolumeQuotas = new SampleTreeCalculator<InventoryTreatmentUnit>(CorrectionType.TreeFormHeight, sampleTrees, getVolumeNumerator, getVolumeDenominator, getTreatmentUnit, includeVolume);
 			if (OnProgressChanged())
 			{
 				return;
 			}
 
-			_tUnitHeightQuotas = new SampleTreeCalculator<InventoryTreatmentUnit>(CorrectionType.HeightCorrectionFactor, sampleTrees, getHeightNumerator, getHeightDenominator, getTreatmentUnit, includeHeight);
+			_tUnitHeightQuotas = new SampleTreeCalculator<InventoryTreatmentUnit>(CorrectionType.TreeHeight, sampleTrees, getHeightNumerator, getHeightDenominator, getTreatmentUnit, includeHeight);
 			if (OnProgressChanged())
 			{
 				return;
@@ -645,24 +645,24 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.Functions
 			// Otherwise those fields stay null, and later stratum lookups throw a null reference.
 			if (sampleTrees.All(t => (t.ReferenceUnit.InventoryTreatmentUnit.Stand != null)))
 			{
-				_stratumVolumeQuotas = new SampleTreeCalculator<int>(CorrectionType.VolumeCorrectionFactor, sampleTrees, getVolumeNumerator, getVolumeDenominator, getStratum, includeVolume);
+				_stratumVolumeQuotas = new SampleTreeCalculator<int>(CorrectionType.TreeFormHeight, sampleTrees, getVolumeNumerator, getVolumeDenominator, getStratum, includeVolume);
 				if (OnProgressChanged())
 				{
 					return;
 				}
-				_stratumHeightQuotas = new SampleTreeCalculator<int>(CorrectionType.HeightCorrectionFactor, sampleTrees, getHeightNumerator, getHeightDenominator, getStratum, includeHeight);
+				_stratumHeightQuotas = new SampleTreeCalculator<int>(CorrectionType.TreeHeight, sampleTrees, getHeightNumerator, getHeightDenominator, getStratum, includeHeight);
 				if (OnProgressChanged())
 				{
 					return;
 				}
 			}
 			// The area key is always 0, so all included trees fall into one group per species.
-			_areaVolumeQuotas = new SampleTreeCalculator<int>(CorrectionType.VolumeCorrectionFactor, sampleTrees, getVolumeNumerator, getVolumeDenominator, getArea, includeVolume);
+			_areaVolumeQuotas = new SampleTreeCalculator<int>(CorrectionType.TreeFormHeight, sampleTrees, getVolumeNumerator, getVolumeDenominator, getArea, includeVolume);
 			if (OnProgressChanged())
 			{
 				return;
 			}
-			_areaHeightQuotas = new SampleTreeCalculator<int>(CorrectionType.HeightCorrectionFactor, sampleTrees, getHeightNumerator, getHeightDenominator, getArea, includeHeight);
+			_areaHeightQuotas = new SampleTreeCalculator<int>(CorrectionType.TreeHeight, sampleTrees, getHeightNumerator, getHeightDenominator, getArea, includeHeight);
 			if (OnProgressChanged())
 			{
 				return;

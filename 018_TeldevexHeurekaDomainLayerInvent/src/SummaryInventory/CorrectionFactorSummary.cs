@@ -53,14 +53,14 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.SummaryInventory
 
           SpeciesCollection speciesVol = predUnit.Trees.Before.SpeciesVolume;
           double volTot = Math.Round(predUnit.Trees.Before.Volume, 2);
-          double volPine = Math.Round(speciesVol[SpeciesGroupCode.ScotsPine], 2);
-          double volSpruce = Math.Round(speciesVol[SpeciesGroupCode.NorwaySpruce], 2);
-          double volBirch = Math.Round(speciesVol[SpeciesGroupCode.SilverBirch], 2);
-          // "Leaf" groups every broadleaf except silver birch, plus Other; each species is rounded
+          double volPine = Math.Round(speciesVol[SpeciesGroupCode.Pine], 2);
+          double volSpruce = Math.Round(speciesVol[SpeciesGroupCode.Spruce], 2);
+          double volBirch = Math.Round(speciesVol[SpeciesGroupCode.Birch], 2);
+          // "Leaf" groups every broadleaf group but birch; each species group is rounded
           // before summing, so the total can differ from rounding the sum.
-          double volLeaf = Math.Round(speciesVol[SpeciesGroupCode.ItalianAlder], 2) + Math.Round(speciesVol[SpeciesGroupCode.Aspen], 2)
-            + Math.Round(speciesVol[SpeciesGroupCode.BlackAlder], 2) + Math.Round(speciesVol[SpeciesGroupCode.DownyBirch], 2)
-            + Math.Round(speciesVol[SpeciesGroupCode.GrayAlder], 2) + Math.Round(speciesVol[SpeciesGroupCode.Other], 2);
+          double volLeaf = Math.Round(speciesVol[SpeciesGroupCode.Aspen], 2) + Math.Round(speciesVol[SpeciesGroupCode.Oak], 2)
+            + Math.Round(speciesVol[SpeciesGroupCode.Beech], 2) + Math.Round(speciesVol[SpeciesGroupCode.SouthernBroadleaf], 2)
+            + Math.Round(speciesVol[SpeciesGroupCode.OtherBroadleaf], 2);
           double volContorta = Math.Round(speciesVol[SpeciesGroupCode.Contorta], 2);
 
           double meanAgeInclOver = Math.Round(predUnit.Trees.Before.MeanAgeTotal, 1);
@@ -70,22 +70,21 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.SummaryInventory
 
           // Total dead volume is the sum of the five group values, each rounded to one decimal, so
           // it matches the group columns added together.
-          double volDeadTreesTot = Math.Round(CalcVolDeadTrees(predUnit.DeadTrees, SpeciesGroupCode.ScotsPine), 1)
-            + Math.Round(CalcVolDeadTrees(predUnit.DeadTrees, SpeciesGroupCode.NorwaySpruce), 1)
-            + Math.Round(CalcVolDeadTrees(predUnit.DeadTrees, SpeciesGroupCode.SilverBirch), 1)
+          double volDeadTreesTot = Math.Round(CalcVolDeadTrees(predUnit.DeadTrees, SpeciesGroupCode.Pine), 1)
+            + Math.Round(CalcVolDeadTrees(predUnit.DeadTrees, SpeciesGroupCode.Spruce), 1)
+            + Math.Round(CalcVolDeadTrees(predUnit.DeadTrees, SpeciesGroupCode.Birch), 1)
             + Math.Round(CalcVolDeadTreesLeaf(predUnit.DeadTrees), 1)
             + Math.Round(CalcVolDeadTrees(predUnit.DeadTrees, SpeciesGroupCode.Contorta), 1);
-          double volDeatTreePine = Math.Round(CalcVolDeadTrees(predUnit.DeadTrees, SpeciesGroupCode.ScotsPine), 1);
-          double volDeatTreeSpruce = Math.Round(CalcVolDeadTrees(predUnit.DeadTrees, SpeciesGroupCode.NorwaySpruce), 1);
-          double volDeatTreeBirch = Math.Round(CalcVolDeadTrees(predUnit.DeadTrees, SpeciesGroupCode.SilverBirch), 1);
+          double volDeatTreePine = Math.Round(CalcVolDeadTrees(predUnit.DeadTrees, SpeciesGroupCode.Pine), 1);
+          double volDeatTreeSpruce = Math.Round(CalcVolDeadTrees(predUnit.DeadTrees, SpeciesGroupCode.Spruce), 1);
+          double volDeatTreeBirch = Math.Round(CalcVolDeadTrees(predUnit.DeadTrees, SpeciesGroupCode.Birch), 1);
           // Same species set as CalcVolDeadTreesLeaf, but summed per species after rounding, so it
           // can differ slightly from the leaf term inside the total.
           double volDeatTreeLeaf = Math.Round(CalcVolDeadTrees(predUnit.DeadTrees, SpeciesGroupCode.Aspen), 1)
-            + Math.Round(CalcVolDeadTrees(predUnit.DeadTrees, SpeciesGroupCode.BlackAlder), 1)
-            + Math.Round(CalcVolDeadTrees(predUnit.DeadTrees, SpeciesGroupCode.ItalianAlder), 1)
-            + Math.Round(CalcVolDeadTrees(predUnit.DeadTrees, SpeciesGroupCode.DownyBirch), 1)
-            + Math.Round(CalcVolDeadTrees(predUnit.DeadTrees, SpeciesGroupCode.GrayAlder), 1)
-            + Math.Round(CalcVolDeadTrees(predUnit.DeadTrees, SpeciesGroupCode.Other), 1);
+            + Math.Round(CalcVolDeadTrees(predUnit.DeadTrees, SpeciesGroupCode.Oak), 1)
+            + Math.Round(CalcVolDeadTrees(predUnit.DeadTrees, SpeciesGroupCode.Beech), 1)
+            + Math.Round(CalcVolDeadTrees(predUnit.DeadTrees, SpeciesGroupCode.SouthernBroadleaf), 1)
+            + Math.Round(CalcVolDeadTrees(predUnit.DeadTrees, SpeciesGroupCode.OtherBroadleaf), 1);
           double volDeatTreeContorta = Math.Round(CalcVolDeadTrees(predUnit.DeadTrees, SpeciesGroupCode.Contorta), 1);
 
           // Takes the first element of the treatment unit's "before" biomass result and looks up
@@ -94,15 +93,14 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.SummaryInventory
             .GetPredictionUnitBiomass(predUnit.PredictionUnitGuid);
           // Pine, spruce, birch and leaf add collections 0 and 1; contorta reads only collection
           // 0.
-          double bioPine = Math.Round(results[0][SpeciesGroupCode.ScotsPine] + results[1][SpeciesGroupCode.ScotsPine], 2);
-          double bioSpruce = Math.Round(results[0][SpeciesGroupCode.NorwaySpruce] + results[1][SpeciesGroupCode.NorwaySpruce], 2);
-          double bioBirch = Math.Round(results[0][SpeciesGroupCode.SilverBirch] + results[1][SpeciesGroupCode.SilverBirch], 2);
-          double bioLeaf = Math.Round(results[0][SpeciesGroupCode.Aspen] + results[0][SpeciesGroupCode.BlackAlder]
-            + results[0][SpeciesGroupCode.ItalianAlder] + results[0][SpeciesGroupCode.DownyBirch]
-            + results[0][SpeciesGroupCode.GrayAlder] + results[0][SpeciesGroupCode.Other] + results[1][SpeciesGroupCode.Aspen]
-            + results[1][SpeciesGroupCode.BlackAlder] + results[1][SpeciesGroupCode.ItalianAlder]
-            + results[1][SpeciesGroupCode.DownyBirch] + results[1][SpeciesGroupCode.GrayAlder]
-            + results[1][SpeciesGroupCode.Other], 2);
+          double bioPine = Math.Round(results[0][SpeciesGroupCode.Pine] + results[1][SpeciesGroupCode.Pine], 2);
+          double bioSpruce = Math.Round(results[0][SpeciesGroupCode.Spruce] + results[1][SpeciesGroupCode.Spruce], 2);
+          double bioBirch = Math.Round(results[0][SpeciesGroupCode.Birch] + results[1][SpeciesGroupCode.Birch], 2);
+          double bioLeaf = Math.Round(results[0][SpeciesGroupCode.Aspen] + results[1][SpeciesGroupCode.Aspen]
+            + results[0][SpeciesGroupCode.Oak] + results[1][SpeciesGroupCode.Oak]
+            + results[0][SpeciesGroupCode.Beech] + results[1][SpeciesGroupCode.Beech]
+            + results[0][SpeciesGroupCode.SouthernBroadleaf] + results[1][SpeciesGroupCode.SouthernBroadleaf]
+            + results[0][SpeciesGroupCode.OtherBroadleaf] + results[1][SpeciesGroupCode.OtherBroadleaf], 2);
           double bioContorta = Math.Round(results[0][SpeciesGroupCode.Contorta], 2);
 
           // Values must follow the column order defined in initDataTable exactly; Rows.Add matches
@@ -221,11 +219,10 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.SummaryInventory
       foreach (DeadTree item in deadTrees)
       {
         if (item.SpeciesGroup == SpeciesGroupCode.Aspen
-          || item.SpeciesGroup == SpeciesGroupCode.BlackAlder
-          || item.SpeciesGroup == SpeciesGroupCode.ItalianAlder
-          || item.SpeciesGroup == SpeciesGroupCode.DownyBirch
-          || item.SpeciesGroup == SpeciesGroupCode.GrayAlder
-          || item.SpeciesGroup == SpeciesGroupCode.Other)
+          || item.SpeciesGroup == SpeciesGroupCode.Oak
+          || item.SpeciesGroup == SpeciesGroupCode.Beech
+          || item.SpeciesGroup == SpeciesGroupCode.SouthernBroadleaf
+          || item.SpeciesGroup == SpeciesGroupCode.OtherBroadleaf)
           vol += item.Volume/1000f;
       }
       return vol;

@@ -267,7 +267,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.UI
             string unvalidFileName = string.Empty;
             _newAttribute.ColumnName = textBoxName.Text.ToString().Trim();
             // The untrimmed text is validated, while the trimmed text is what gets stored.
-            if(!PathValidator.IsColumnnameValid(textBoxName.Text.ToString(), ref unvalidFileName))
+            if(!PathValidator.IsColumnnameValid(textBoxName.Text.ToString(), out unvalidFileName))
             {
                 MessageBox.Show(
                     "Field Name contains invalid characters!");
@@ -275,7 +275,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.UI
             }
             _newAttribute.Description = textBoxDescription.Text.ToString().Trim();
 
-            if(!PathValidator.IsColumnnameValid(textBoxDescription.Text.ToString(), ref unvalidFileName))
+            if(!PathValidator.IsColumnnameValid(textBoxDescription.Text.ToString(), out unvalidFileName))
             {
                 MessageBox.Show(
                     "Field Description contains invalid characters!");
@@ -344,14 +344,14 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.UI
             {
                 _newAttribute.ValidValues = textBoxValidValues.Text.ToString();
                 _newAttribute.ValidValuesDesc = textBoxValidValuesDescription.Text.ToString();
-                if(!PathValidator.IsDescriptionnameValid(textBoxValidValues.Text.ToString(), ref unvalidFileName))
+                if(!PathValidator.IsDescriptionnameValid(textBoxValidValues.Text.ToString(), out unvalidFileName))
                 {
                     MessageBox.Show(
                         "Field Valid values contains invalid characters!");
                     return false;
                 }
 
-                if(!PathValidator.IsDescriptionnameValid(textBoxValidValuesDescription.Text.ToString(), ref unvalidFileName))
+                if(!PathValidator.IsDescriptionnameValid(textBoxValidValuesDescription.Text.ToString(), out unvalidFileName))
                 {
                     MessageBox.Show(
                         "Field Valid values description contains invalid characters!");

@@ -738,7 +738,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.UI
                 // The header row is skipped. Columns are map id, department id and stratum, in
                 // that order. A non-integer field throws, and ImportStratumState.DoNext reports
                 // it.
-                foreach (var fields in new CsvReader(file, null, CsvHeaderMode.Skip, null).ReadLines())
+                foreach (var fields in new CsvReader(file, (string[])null, CsvHeaderMode.FirstLineIsHeader, null).ReadLines())
                 {
                     int mapId = int.Parse(fields[0]);
                     int deptId = int.Parse(fields[1]);

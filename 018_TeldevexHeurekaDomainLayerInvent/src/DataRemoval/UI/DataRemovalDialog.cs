@@ -70,7 +70,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.DataRemoval.UI
 			{
 				this.Cursor = Cursors.WaitCursor;
 				this.BringToFront();
-				AreaDeleter areaDeleter = _analysisArea.GetForestManager().GetDeleter(_analysisArea.Areas);
+				ForestDeleter areaDeleter = _analysisArea.GetForestManager().GetDeleter(_analysisArea.Areas);
 				using(ProgressForm progressForm = new ProgressForm(areaDeleter))
 				{
 					// Cancel means the user stopped the run and Abort means the deleter failed.
