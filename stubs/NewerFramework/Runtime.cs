@@ -17,6 +17,8 @@ namespace System
 
         public static DateOnly FromDateTime(DateTime dateTime) => new DateOnly(dateTime);
 
+        public int Year => _date.Year;
+
         public DateTime ToDateTime(TimeOnly time) => _date.Add(time.ToTimeSpan());
 
         public int CompareTo(DateOnly other) => _date.CompareTo(other._date);

@@ -72,7 +72,7 @@ internal static class SpeciesCollectionMapper
             // skipped.
             if (!props.TryGetValue(speciesName, out var prop))
             {
-                if (speciesCode != SpeciesGroupCode.NaN)
+                if (speciesCode != SpeciesGroupCode.Unknown)
                 {
                     throw new KeyNotFoundException($"Couldn't find property {propertyName} for species {speciesName}");
                 }

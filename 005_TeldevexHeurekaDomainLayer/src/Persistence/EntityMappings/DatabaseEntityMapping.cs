@@ -28,6 +28,7 @@ using Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
 using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 
 namespace Teldevex.Heureka.DomainLayer.Persistence.EntityMappings;
+using HarvestedWoodProducts = Teldevex.Heureka.DomainLayer.HarvestedWoodProducts.HarvestedWoodProducts;
 
 public static class DatabaseEntityMapping
 {

@@ -29,6 +29,8 @@ using System.Reflection;
 
 namespace Teldevex.Heureka.DomainLayer.Persistence.EntityMappings
 {
+    using HarvestedWoodProducts = Teldevex.Heureka.DomainLayer.HarvestedWoodProducts.HarvestedWoodProducts;
+
     /// <summary>
     /// Stateless, so the lookups hold nothing between calls and the same input always takes the
     /// same switch arm.

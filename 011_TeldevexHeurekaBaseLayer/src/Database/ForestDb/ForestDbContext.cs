@@ -46,17 +46,20 @@ public class ForestDbContext : DbContext
     public virtual DbSet<ReferenceUnitEntity> ReferenceUnits { get; set; }
     public virtual DbSet<RT_DlanskodEntity> RT_Dlanskoder { get; set; }
     public virtual DbSet<RT_KlimatzonEntity> RT_Klimatzoner { get; set; }
+    public virtual DbSet<ScenarioBiomassEffectEntity> ScenarioBiomassEffects { get; set; }
     public virtual DbSet<ScenarioCellEntity> ScenarioCells { get; set; }
     public virtual DbSet<ScenarioEntity> Scenarios { get; set; }
     public virtual DbSet<SitePositionEntity> SitePositions { get; set; }
     public virtual DbSet<SpeciesEntity> Species { get; set; }
     public virtual DbSet<StandObjectLayerEntity> StandObjectLayers { get; set; }
+    public virtual DbSet<StandObjectCellEntity> StandObjectCells { get; set; }
     public virtual DbSet<StandObjectEntity> StandObjects { get; set; }
     public virtual DbSet<StandRegisterColumnAliasEntity> StandRegisterColumnAliases { get; set; }
     public virtual DbSet<StandRegisterEntity> StandRegisters { get; set; }
     public virtual DbSet<TaxReferenceUnitConverterEntity> TaxReferenceUnitConverters { get; set; }
     public virtual DbSet<TaxTreatmentUnitConverterEntity> TaxTreatmentUnitConverters { get; set; }
     public virtual DbSet<TreatmentHistoryEntity> TreatmentHistories { get; set; }
+    public virtual DbSet<TreatmentProposalEntity> TreatmentProposals { get; set; }
     public virtual DbSet<TreatmentUnitExternalInfoEntity> TreatmentUnitExternalInfos { get; set; }
     public virtual DbSet<TreatmentUnitNeighbourEntity> TreatmentUnitNeighbours { get; set; }
     public virtual DbSet<TreatmentUnitEntity> TreatmentUnits { get; set; }
@@ -201,6 +204,7 @@ public class ForestDbContext : DbContext
         modelBuilder.Entity<TreeEntity>().HasKey(x => x.TreeGuid);
         modelBuilder.Entity<DeadTreeEntity>().HasKey(x => x.DeadTreeGuid);
         modelBuilder.Entity<TreatmentHistoryEntity>().HasKey(x => x.TreatmentHistoryGuid);
+        modelBuilder.Entity<TreatmentProposalEntity>().HasKey(x => x.TreatmentProposalGuid);
         modelBuilder.Entity<TreeLayerEntity>(e =>
         {
             e.HasKey(x => x.TreeLayerGuid);
@@ -242,6 +246,8 @@ public class ForestDbContext : DbContext
         modelBuilder.Entity<TrialSerieTreeEntity>().HasKey(x => x.TrialSerieTreeGuid);
         modelBuilder.Entity<ScenarioEntity>().HasKey(x => x.ScenarioGuid);
         modelBuilder.Entity<ScenarioCellEntity>().HasKey(x => x.ScenarioCellGuid);
+        modelBuilder.Entity<ScenarioBiomassEffectEntity>().HasKey(x => x.ScenarioBiomassEffectGuid);
+        modelBuilder.Entity<StandObjectCellEntity>().HasKey(x => x.CellGuid);
         modelBuilder.Entity<RT_DlanskodEntity>().HasKey(x => x.DLANSKOD);
         modelBuilder.Entity<RT_KlimatzonEntity>().HasKey(x => x.KLIMATZON);
         modelBuilder.Entity<CoastShapeEntity>().HasKey(x => x.Id);

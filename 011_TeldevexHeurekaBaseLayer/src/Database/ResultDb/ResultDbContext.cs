@@ -21,6 +21,7 @@ public class ResultDbContext : DbContext
     public virtual DbSet<ForestDomainEntity> ForestDomains { get; set; }
     public virtual DbSet<HabitatSimulationEntity> HabitatSimulations { get; set; }
     public virtual DbSet<HabitatSimulationModelEntity> HabitatSimulationModels { get; set; }
+    public virtual DbSet<HabitatSimulationResult> HabitatSimulationResults { get; set; }
     public virtual DbSet<OptimizationResultEntity> OptimizationResults { get; set; }
     public virtual DbSet<OptimizationEntity> Optimizations { get; set; }
     public virtual DbSet<ProjectEntity> Projects { get; set; }
@@ -125,6 +126,7 @@ public class ResultDbContext : DbContext
             e.HasMany(x => x.HabitatSimulationModels).WithOne().HasForeignKey(x => x.HabitatSimulationGuid);
         });
         modelBuilder.Entity<HabitatSimulationModelEntity>().HasKey(x => x.HabitatSimulationModelGuid);
+        modelBuilder.Entity<HabitatSimulationResult>().HasKey(x => new { x.HabitatSimulationModelGuid, x.ResultGuid });
         modelBuilder.Entity<ProjectEntity>(e =>
         {
             e.HasKey(x => x.ProjectGuid);

@@ -10,6 +10,7 @@ using Microsoft.EntityFrameworkCore.Storage;
 using Teldevex.Heureka.BaseLayer.Database.ResultDb;
 using Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
+using Teldevex.Heureka.DomainLayer.ResultHandling;
 using Teldevex.Heureka.DomainLayer.ResultHandling.OptimizationHandling;
 using Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling;
 

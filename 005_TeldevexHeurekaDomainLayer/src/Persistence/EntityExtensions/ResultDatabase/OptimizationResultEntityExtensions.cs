@@ -5,6 +5,7 @@
  */
 using Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
+using Teldevex.Heureka.DomainLayer.ResultHandling;
 using Teldevex.Heureka.DomainLayer.ResultHandling.OptimizationHandling;
 
 namespace Teldevex.Heureka.DomainLayer.Persistence.EntityExtensions.ResultDatabase;

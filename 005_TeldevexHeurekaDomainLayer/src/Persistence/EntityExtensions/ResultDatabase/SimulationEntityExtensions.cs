@@ -73,7 +73,7 @@ internal static class SimulationEntityExtensions
     public static int GetLastPeriodForSimulation(this DbSet<ResultEntity> simulationResults, Guid simulationGuid)
     {
         return simulationResults.Where(result => result.SimulationGuid == simulationGuid)
-            .Max(result => result.Period) ?? -1;
+            .Max(result => (int?)result.Period) ?? -1;
     }
 
 

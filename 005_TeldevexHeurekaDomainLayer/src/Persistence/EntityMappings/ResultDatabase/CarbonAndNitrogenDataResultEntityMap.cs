@@ -7,7 +7,6 @@
 using Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 using Teldevex.Heureka.DomainLayer.CarbonAndNitrogen;
-using Teldevex.Heureka.DomainLayer.Common.Base;
 
 
 namespace Teldevex.Heureka.DomainLayer.Persistence.EntityMappings.ResultDatabase

@@ -6,11 +6,12 @@
 using System.Linq.Expressions;
 using Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
-using Teldevex.Heureka.DomainLayer.Persistence.ElraVexExtensions;
 using Teldevex.Heureka.DomainLayer.ValueModel;
 
 namespace Teldevex.Heureka.DomainLayer.Persistence.EntityMappings.ResultDatabase
 {
+    using HarvestedWoodProducts = Teldevex.Heureka.DomainLayer.HarvestedWoodProducts.HarvestedWoodProducts;
+
     /// <summary>
     /// Class mapping between HarvestedWoodProducts and result database class HarvestedWoodProductEntity
     /// </summary>

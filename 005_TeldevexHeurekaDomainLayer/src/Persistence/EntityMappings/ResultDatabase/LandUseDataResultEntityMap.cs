@@ -2,7 +2,6 @@ using System.Linq.Expressions;
 using Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 using Teldevex.Heureka.DomainLayer.LandUse;
-using Teldevex.Heureka.DomainLayer.Persistence.ElraVexExtensions;
 
 namespace Teldevex.Heureka.DomainLayer.Persistence.EntityMappings.ResultDatabase
 {

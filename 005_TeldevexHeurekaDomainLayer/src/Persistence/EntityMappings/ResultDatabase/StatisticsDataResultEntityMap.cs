@@ -5,7 +5,6 @@
 using Microsoft.EntityFrameworkCore;
 using Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.Persistence.Repositories;
 using Teldevex.Heureka.DomainLayer.Statistics;
 using Teldevex.Heureka.DomainLayer.TreatmentModel;
 using Teldevex.Heureka.DomainLayer.UserDefined;

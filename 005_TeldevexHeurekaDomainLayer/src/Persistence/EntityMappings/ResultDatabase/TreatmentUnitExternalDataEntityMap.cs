@@ -5,7 +5,6 @@
 using Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.Persistence.EntityMappings;
-using Teldevex.Heureka.DomainLayer.Persistence.Repositories;
 using Teldevex.Heureka.DomainLayer.TreatmentModel;
 
 namespace Teldevex.Heureka.DomainLayer.Persistence.EntityMappings.ResultDatabase

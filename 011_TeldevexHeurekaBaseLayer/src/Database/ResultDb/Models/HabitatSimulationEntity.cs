@@ -10,5 +10,6 @@ public class HabitatSimulationEntity
 {
     public Guid HabitatSimulationGuid { get; set; }
     public Guid OptimizationGuid { get; set; }
+    public DateTime? Date { get; set; }
     public virtual List<HabitatSimulationModelEntity> HabitatSimulationModels { get; set; } = [];
 }

@@ -10,4 +10,7 @@ public class HabitatSimulationModelEntity
 {
     public Guid HabitatSimulationModelGuid { get; set; }
     public Guid HabitatSimulationGuid { get; set; }
+    public string? HabitatModelName { get; set; }
+    public string? HabitatModelDisplayName { get; set; }
+    public string? HabitatModelDescription { get; set; }
 }
