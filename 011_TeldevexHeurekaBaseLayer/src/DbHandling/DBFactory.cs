@@ -9,8 +9,8 @@ using Teldevex.Heureka.BaseLayer.DbHandling;
 namespace Teldevex.Heureka.BaseLayer.DbHandling
 {
     /// <summary>
-    /// Creates database access objects for a configured database type. Only SQL Server is
-    /// supported; every other type throws.
+    /// Creates database access objects for a configured database type: SQL Server, SQLite and
+    /// PostgreSQL; an undefined type throws.
     /// </summary>
     public class DBFactory
     {
@@ -21,6 +21,8 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
 
         public static DBBase GetDB(DbProvider provider, string connectionString, int? timeout = null)
         {
+            if (provider == DbProvider.SQLite || provider == DbProvider.PostgreSQL)
+                return new DBCommon(provider, connectionString);
             return GetDB(provider == DbProvider.MsSql ? DBType.SqlServer : DBType.Undefined, connectionString, timeout);
         }
 
