@@ -198,33 +198,43 @@ namespace PlanStart.Tests
         }
 
         // 007's climate scenario import, as the Import menu runs it: the older DataSet path through
-        // DBFactory's DBBase for SQLite (the adapters' "Table" mapping and their insert commands,
-        // one transaction) into a forest database that the program's EF Core model made.
-        [Fact]
-        public void AClimateScenarioImportLandsInASqliteForestDatabase()
+        // DBFactory's DBBase (the adapters' "Table" mapping and their insert commands, one
+        // transaction) into a forest database that the program's EF Core model made.
+        [Theory]
+        [MemberData(nameof(Engines))]
+        public void AClimateScenarioImportLandsInTheForestDatabase(DbProvider provider)
         {
-            var forestInfo = new DBInfo(DatabaseType.ForestDb, DbProvider.SQLite, sqlite("scenario"));
+            var forestInfo = new DBInfo(DatabaseType.ForestDb, provider, newDb(DatabaseType.ForestDb, provider));
             using (var db = forestInfo.CreateForestContext())
             {
                 db.CreateDatabase();
             }
-            new ScenarioImporter().Import(scenarioFile("1;6400000;1500000;1.1;1;2;1.05;0.01;0.002", "1;6400000;1500000;1.1;2;2;1.02;0.02;0.003",
-                "2;6410000;1510000;1.2;1;1;1.1;0;0"), forestInfo, "RCP 4.5");
+            try
+            {
+                new ScenarioImporter().Import(scenarioFile("1;6400000;1500000;1.1;1;2;1.05;0.01;0.002", "1;6400000;1500000;1.1;2;2;1.02;0.02;0.003",
+                    "2;6410000;1510000;1.2;1;1;1.1;0;0"), forestInfo, "RCP 4.5");
 
-            using var forest = forestInfo.CreateForestContext();
-            var scenario = Assert.Single(forest.Scenarios.ToList());
-            Assert.Equal("RCP 4.5", scenario.Description);
-            var cells = forest.ScenarioCells.ToList().OrderBy(c => c.North).ToList();
-            Assert.Equal(new double?[] { 6400000, 6410000 }, cells.Select(c => c.North));
-            Assert.All(cells, c => Assert.Equal(scenario.ScenarioGuid, c.ScenarioGuid));
-            var effects = forest.ScenarioBiomassEffects.ToList();
-            Assert.Equal(new[] { 1.05, 1.02 }, effects.Where(e => e.ScenarioCellGuid == cells[0].ScenarioCellGuid).OrderBy(e => e.Species).Select(e => e.a));
-            Assert.Equal(1.1, effects.Single(e => e.ScenarioCellGuid == cells[1].ScenarioCellGuid).a);
+                using var forest = forestInfo.CreateForestContext();
+                var scenario = Assert.Single(forest.Scenarios.ToList());
+                Assert.Equal("RCP 4.5", scenario.Description);
+                var cells = forest.ScenarioCells.ToList().OrderBy(c => c.North).ToList();
+                Assert.Equal(new double?[] { 6400000, 6410000 }, cells.Select(c => c.North));
+                Assert.All(cells, c => Assert.Equal(scenario.ScenarioGuid, c.ScenarioGuid));
+                var effects = forest.ScenarioBiomassEffects.ToList();
+                Assert.Equal(new[] { 1.05, 1.02 }, effects.Where(e => e.ScenarioCellGuid == cells[0].ScenarioCellGuid).OrderBy(e => e.Species).Select(e => e.a));
+                Assert.Equal(1.1, effects.Single(e => e.ScenarioCellGuid == cells[1].ScenarioCellGuid).a);
 
-            // A line that does not parse rolls the whole second scenario back.
-            Assert.ThrowsAny<Exception>(() => new ScenarioImporter().Import(scenarioFile("3;6420000;1520000;1.3;1;1;1;0;0", "4;north;1530000;1;1;1;1;0;0"), forestInfo, "broken"));
-            Assert.Single(forestInfo.CreateForestContext().Scenarios.ToList());
-            Assert.Equal(2, forest.ScenarioCells.Count());
+                // A line that does not parse rolls the whole second scenario back.
+                Assert.ThrowsAny<Exception>(() => new ScenarioImporter().Import(scenarioFile("3;6420000;1520000;1.3;1;1;1;0;0", "4;north;1530000;1;1;1;1;0;0"), forestInfo, "broken"));
+                using var after = forestInfo.CreateForestContext();
+                Assert.Single(after.Scenarios.ToList());
+                Assert.Equal(2, after.ScenarioCells.Count());
+            }
+            finally
+            {
+                Npgsql.NpgsqlConnection.ClearAllPools();
+                using (var db = forestInfo.CreateForestContext()) db.Database.EnsureDeleted();
+            }
         }
 
         private static Stream scenarioFile(params string[] lines) =>

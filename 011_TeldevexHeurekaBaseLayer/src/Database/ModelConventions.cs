@@ -3,6 +3,8 @@
  * class without the Entity suffix (TreatmentUnitEntity in TreatmentUnit), as the older database
  * code names them, geometry columns are stored as well-known binary, which every engine here
  * holds without a spatial extension, and a DateOnly as the date's DateTime, which EF Core 3.1 maps.
+ * On PostgreSQL tables and columns are named in lower case, as PostgreSQL folds the older code's
+ * unquoted names (SELECT * FROM SCENARIO), so its SQL and the model name the same tables.
  */
 using System;
 using System.Linq;
@@ -47,12 +49,20 @@ public static class ModelConventions
     /// <summary>
     /// Called last in OnModelCreating, when every entity type is in the model.
     /// </summary>
-    public static void ApplyTableConventions(this ModelBuilder modelBuilder)
+    public static void ApplyTableConventions(this ModelBuilder modelBuilder, bool lowerCaseNames = false)
     {
         foreach (var entityType in modelBuilder.Model.GetEntityTypes())
         {
             var name = entityType.ClrType.Name;
-            entityType.SetTableName(name.EndsWith("Entity", StringComparison.Ordinal) ? name.Substring(0, name.Length - "Entity".Length) : name);
+            name = name.EndsWith("Entity", StringComparison.Ordinal) ? name.Substring(0, name.Length - "Entity".Length) : name;
+            entityType.SetTableName(lowerCaseNames ? name.ToLowerInvariant() : name);
+            if (lowerCaseNames)
+            {
+                foreach (var property in entityType.GetProperties())
+                {
+                    property.SetColumnName(property.GetColumnName().ToLowerInvariant());
+                }
+            }
         }
     }
 }

@@ -1,6 +1,6 @@
 /*
  * Adds eager-loading includes to a query after removing duplicates, so each navigation path is
- * included once.
+ * included once, and filters that apply only when their condition holds.
  */
 using System.Linq.Expressions;
 using Microsoft.EntityFrameworkCore;
@@ -34,5 +34,13 @@ public static class QueryExtensions
         }
 
         return query;
+    }
+
+    /// <summary>
+    /// Adds the filter only when the condition holds, so optional filters chain without branches.
+    /// </summary>
+    public static IQueryable<T> WhereIf<T>(this IQueryable<T> query, bool condition, Expression<Func<T, bool>> predicate)
+    {
+        return condition ? query.Where(predicate) : query;
     }
 }

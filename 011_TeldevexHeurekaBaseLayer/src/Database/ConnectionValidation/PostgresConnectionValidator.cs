@@ -44,7 +44,8 @@ public class PostgresConnectionValidator : ConnectionValidator
         return new NpgsqlConnection(new NpgsqlConnectionStringBuilder(ConnectionString) { Database = "postgres" }.ConnectionString);
     }
 
-    protected override string TableCountSql => "SELECT count(*) FROM information_schema.tables WHERE table_schema = current_schema() AND table_name = @name";
+    /// <summary>The program's tables are named in lower case here, as PostgreSQL folds unquoted names.</summary>
+    protected override string TableCountSql => "SELECT count(*) FROM information_schema.tables WHERE table_schema = current_schema() AND table_name = lower(@name)";
 
     protected override string AllTablesCountSql => "SELECT count(*) FROM information_schema.tables WHERE table_schema = current_schema()";
 }

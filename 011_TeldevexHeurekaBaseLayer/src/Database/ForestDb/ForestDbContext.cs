@@ -252,6 +252,6 @@ public class ForestDbContext : DbContext
         modelBuilder.Entity<RT_KlimatzonEntity>().HasKey(x => x.KLIMATZON);
         modelBuilder.Entity<CoastShapeEntity>().HasKey(x => x.Id);
 
-        modelBuilder.ApplyTableConventions();
+        modelBuilder.ApplyTableConventions(Database.IsNpgsql());
     }
 }

@@ -133,6 +133,6 @@ public class ResultDbContext : DbContext
             e.HasMany(x => x.Simulations).WithOne().HasForeignKey(x => x.ProjectGuid);
         });
 
-        modelBuilder.ApplyTableConventions();
+        modelBuilder.ApplyTableConventions(Database.IsNpgsql());
     }
 }

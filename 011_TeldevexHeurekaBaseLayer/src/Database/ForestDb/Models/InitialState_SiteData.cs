@@ -31,4 +31,15 @@ public class InitialState_SiteData
     public int? Texture { get; set; }
     public Guid TreatmentUnitGuid { get; set; }
     public int VegetationTypeCode { get; set; }
+    public double? Saplings_Aspen { get; set; }
+    public double? Saplings_Beech { get; set; }
+    public double? Saplings_Birch { get; set; }
+    public double? Saplings_Contorta { get; set; }
+    public double? Saplings_Larch { get; set; }
+    public double? Saplings_Oak { get; set; }
+    public double? Saplings_OtherBroadleaf { get; set; }
+    public double? Saplings_Pine { get; set; }
+    public double? Saplings_SouthernBroadleaf { get; set; }
+    public double? Saplings_Spruce { get; set; }
+    public double? Saplings_Unknown { get; set; }
 }

@@ -10,4 +10,22 @@ public class TreatmentUnitExternalDataEntity
 {
     public Guid SimulationGuid { get; set; }
     public Guid TreatmentUnitGuid { get; set; }
+    public int? TreatmentCategory { get; set; }
+    public int? LandUse { get; set; }
+    public int? LandUseBefore { get; set; }
+    public DateTime? DateOfLandUseChange { get; set; }
+    public bool? IsReserve { get; set; }
+    public bool? IsMontane { get; set; }
+    public double? TerrTrspDist { get; set; }
+    public int? OtherLandUse { get; set; }
+    public int? OtherLandUseDegree { get; set; }
+    public int? NeighborLandUse { get; set; }
+    public double? NeighborDistance { get; set; }
+    public int? NFILandUse { get; set; }
+    public double? MeanHeight { get; set; }
+    public bool? IsPermanent { get; set; }
+    public double? BilberryCover { get; set; }
+    public double? HeatherCover { get; set; }
+    public double? CowberryCover { get; set; }
+    public double? CarbonNitrogenRatio { get; set; }
 }

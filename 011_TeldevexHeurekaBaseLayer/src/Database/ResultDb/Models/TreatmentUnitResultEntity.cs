@@ -19,5 +19,5 @@ public class TreatmentUnitResultEntity
     public double? AdjustedAreaFactor { get; set; }
     public double Impediment { get; set; }
     public int? CurrentLandUseCode { get; set; }
-    public int? ForestDomainNo { get; set; }
+    public int ForestDomainNo { get; set; }
 }
