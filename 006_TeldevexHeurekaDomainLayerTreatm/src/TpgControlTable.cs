@@ -1101,7 +1101,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                         // it.
                         _validationIssues.Add(new ProjectItemValidationIssue(
                             String.Format(Properties.Resources.ControlTable_ValidationWarning_PossibleErrorAtUpdate, oldPropName),
-                            ProjectItemValidationSeverity.Warning, ProjectItemValidationCode.Other,
+                            ProjectItemValidationSeverity.Warning, ProjectItemValidationCode.CT1001,
                             GetType().GetProperty(oldPropName)?.GetCustomAttribute<DisplayNameAttribute>()?.DisplayName));
                     }
                 }

@@ -46,7 +46,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             _thinningGuide = _treatmentUnitEngine.GetThinningGuide();
             // The random source is taken from the current project with a fixed salt, so choices
             // can be repeated for the same project.
-            _random = AnalysisArea.GetRandomFromCurrentProject(RandomSeedSalt.MiscRouletteWheel);
+            _random = AnalysisArea.GetRandomFromCurrentProject(RandomSeedSalt.EnforcedThinning);
         }
 
         public List<TreatmentUnit> ApplyThinning(TreatmentClassCollection treatmentClassCollection, double maxVolume, ref double totalVolume,

@@ -105,7 +105,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
                 {
                     DontShowAgainInfoBox.Show(Resources.GenerateTreatmentProgramsCommand_All_pricelists_calculated,
                                               Resources.GenerateTreatmentProgramsCommand_All_pricelists_calculated_caption,
-                                              "AllPricelistsCalculated", DontShowAgainButtons.Default);
+                                              "AllPricelistsCalculated", DontShowAgainButtons.OK);
                     return;
                 }
 

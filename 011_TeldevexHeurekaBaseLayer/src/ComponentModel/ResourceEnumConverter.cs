@@ -22,6 +22,11 @@ namespace Teldevex.Heureka.BaseLayer.ComponentModel
 		private readonly ResourceManager _resourceManager;
 		private readonly bool _isFlagEnum;
 
+		/// <summary>
+		/// Where the texts come from; subclasses read their own extra texts from it.
+		/// </summary>
+		protected ResourceManager ResourceManager => _resourceManager;
+
 		public ResourceEnumConverter(Type type, ResourceManager resourceManager)
 			: base(type)
 		{
@@ -30,9 +35,10 @@ namespace Teldevex.Heureka.BaseLayer.ComponentModel
 		}
 
 		/// <summary>
-		/// The text of one named value.
+		/// The text of one named value, in the UI culture (culture is the one of the conversion, which
+		/// subclasses may use).
 		/// </summary>
-		private string getValueText(object value)
+		protected virtual string getValueText(CultureInfo culture, object value)
 		{
 			string name = Enum.GetName(EnumType, value);
 			if (name == null)
@@ -45,7 +51,7 @@ namespace Teldevex.Heureka.BaseLayer.ComponentModel
 		/// The texts of the single-bit flags set in value, or null when the bits are not all
 		/// covered by named flags.
 		/// </summary>
-		private string getFlagValueText(object value)
+		private string getFlagValueText(CultureInfo culture, object value)
 		{
 			ulong bits = Convert.ToUInt64(value);
 			ulong covered = 0;
@@ -55,18 +61,18 @@ namespace Teldevex.Heureka.BaseLayer.ComponentModel
 				ulong flagBits = Convert.ToUInt64(flag);
 				if (flagBits != 0 && (flagBits & (flagBits - 1)) == 0 && (bits & flagBits) == flagBits)
 				{
-					texts.Add(getValueText(flag));
+					texts.Add(getValueText(culture, flag));
 					covered |= flagBits;
 				}
 			}
 			return covered == bits ? string.Join(FlagSeparator, texts) : null;
 		}
 
-		private object getValue(string text)
+		protected virtual object getValue(CultureInfo culture, string text)
 		{
 			foreach (object value in Enum.GetValues(EnumType))
 			{
-				if (text == getValueText(value))
+				if (text == getValueText(culture, value))
 					return value;
 			}
 			return null;
@@ -76,13 +82,13 @@ namespace Teldevex.Heureka.BaseLayer.ComponentModel
 		{
 			if (value is string text)
 			{
-				object result = getValue(text);
+				object result = getValue(culture, text);
 				if (result == null && _isFlagEnum && text.Contains(FlagSeparator.Trim()))
 				{
 					ulong bits = 0;
 					foreach (string part in text.Split(new[] { FlagSeparator.Trim() }, StringSplitOptions.RemoveEmptyEntries))
 					{
-						object flag = getValue(part.Trim());
+						object flag = getValue(culture, part.Trim());
 						if (flag == null)
 							return base.ConvertFrom(context, culture, value);
 						bits |= Convert.ToUInt64(flag);
@@ -98,9 +104,9 @@ namespace Teldevex.Heureka.BaseLayer.ComponentModel
 		{
 			if (value != null && destinationType == typeof(string) && EnumType.IsInstanceOfType(value))
 			{
-				string text = getValueText(value);
+				string text = getValueText(culture, value);
 				if (text == null && _isFlagEnum)
-					text = getFlagValueText(value);
+					text = getFlagValueText(culture, value);
 				return text ?? value.ToString();
 			}
 			return base.ConvertTo(context, culture, value, destinationType);

@@ -5,9 +5,6 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
 {
     public enum DontShowAgainButtons
     {
-        OK, OKCancel, YesNo,
-
-        // The buttons a box has unless the caller asks for others.
-        Default = OK
+        OK, OKCancel, YesNo
     } 
 }

@@ -19,7 +19,7 @@ namespace Teldevex.Heureka.BaseLayer.SerializationManagement
         private static bool _ignoringVersion = false;
         private static bool _ignoreVersionConfigured = false;
         private static readonly ConcurrentDictionary<Type, XmlSerializer> _xmlDeserializerCache = new ConcurrentDictionary<Type, XmlSerializer>();
-        public static IList<string> GetSerializedNames(SerializationInfo info)
+        public static IList<string> GetSerializedNames(this SerializationInfo info)
         {
             var properties = new System.Collections.Generic.List<string>();
             var enumerator = info.GetEnumerator();

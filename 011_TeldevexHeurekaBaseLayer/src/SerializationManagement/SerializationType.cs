@@ -24,12 +24,7 @@ namespace Teldevex.Heureka.BaseLayer.SerializationManagement
         dateTimeType = 15,
         byteArrayType = 16,
         charArrayType = 17,
-        otherType = 18,
-
-        // The tags as 019's HeurekaParameter peeks for them: a null, and a ResultProperty (an object
-        // of no simpler kind).
-        Null = nullType,
-        ResultProperty = otherType
+        otherType = 18
     }
 
 }

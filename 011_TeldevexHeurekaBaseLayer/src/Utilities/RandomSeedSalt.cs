@@ -23,7 +23,6 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
 
         // The names the components of other versions give their salts.
         Mortality = MortalitySingleTreeFridmanStahl,
-        HeightModel = RegenerationSimulatorUsingHeightModel,
-        MiscRouletteWheel = EnforcedThinning
+        HeightModel = RegenerationSimulatorUsingHeightModel
     }
 }

@@ -116,11 +116,11 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
 			// ResultProperty. Peeking first lets all three layouts load, while saving only ever
 			// writes the ResultProperty.
 			int next = sr.PeekChar();
-			if (next == (int)SerializationType.ResultProperty)
+			if (next == (int)SerializationType.otherType)
 			{
 				ResultProperty = (ResultProperty)sr.ReadObject();
 			}
-			else if (next == (int)SerializationType.Null)
+			else if (next == (int)SerializationType.nullType)
 			{
 				ResultProperty = null;
 			}

@@ -7,8 +7,5 @@ namespace Teldevex.Heureka.BaseLayer.Projects.ProjectValidation
     {
         CT1001,
 
-        // An issue without a code of its own.
-        Other,
-
     }
 }
