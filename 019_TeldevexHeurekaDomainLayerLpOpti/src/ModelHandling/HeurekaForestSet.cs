@@ -10,6 +10,7 @@ using Teldevex.Heureka.BaseLayer.SerializationManagement;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.DomainLayer.Import.GIS.Shape.UI;
 using Teldevex.Heureka.DomainLayer.ResultHandling;
+using Splitter = Teldevex.Heureka.BaseLayer.Utilities.Splitter;
 
 namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling
 {

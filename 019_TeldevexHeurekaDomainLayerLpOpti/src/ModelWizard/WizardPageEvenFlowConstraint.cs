@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using Range = Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling.Range;
 
 namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelWizard
 {

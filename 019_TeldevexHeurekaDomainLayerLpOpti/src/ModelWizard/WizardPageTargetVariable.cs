@@ -5,6 +5,7 @@ using Teldevex.Heureka.DomainLayer.TreatmentModel;
 using Teldevex.Heureka.DomainLayer.ValueModel;
 using System;
 using System.Windows.Forms;
+using Range = Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling.Range;
 
 namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelWizard
 {

@@ -13,6 +13,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
     {
         #region Fields and properties
         private readonly string _problemFile;
+        private Aborter _aborter;
         #endregion
 
         #region Constructors

@@ -8,6 +8,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 	{
 		private partial class Aborter : GRBCallback
 		{
+			private bool _abortPending;
+
 			/// <summary>
 			/// Gurobi invokes this repeatedly during optimization; abort takes effect at the next
 			/// call.

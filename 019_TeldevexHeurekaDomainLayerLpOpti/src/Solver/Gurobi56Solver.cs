@@ -14,6 +14,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
     {
         private partial class Aborter : GRBCallback
         {
+            private bool _abortPending;
+
             /// <summary>
             /// Gurobi calls this repeatedly during optimization; the abort takes effect at the next
             /// call after the flag is set, not immediately.
@@ -36,6 +38,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
         }
 
         private readonly string _problemFile;
+        private Aborter _aborter;
 
         /// <summary>
         /// Default ctor for MEF instantiation

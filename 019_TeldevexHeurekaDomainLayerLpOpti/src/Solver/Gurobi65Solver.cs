@@ -13,6 +13,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
         /// Path of the model file that Solve reads. It is null with the parameterless constructor.
         /// </summary>
         private readonly string _problemFile;
+        private Aborter _aborter;
 
         public Gurobi65Solver() : base()
         {

@@ -10,6 +10,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
     public partial class Gurobi70Solver : SolverBase
     {
         private readonly string _problemFile;
+        private Aborter _aborter;
 
         public Gurobi70Solver() : base()
         {

@@ -9,6 +9,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
     {
         private partial class Aborter : GRBCallback
         {
+            private bool _abortPending;
+
             /// <summary>
             /// The solver calls this during the solve, and the abort request takes effect at the
             /// next call, not immediately.

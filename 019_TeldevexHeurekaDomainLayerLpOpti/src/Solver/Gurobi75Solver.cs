@@ -14,6 +14,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
         /// parameterless constructor is used.
         /// </summary>
         private readonly string _problemFile;
+        private Aborter _aborter;
 
         public Gurobi75Solver() : base()
         {

@@ -9,6 +9,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
     {
 		private partial class Aborter : GRBCallback
 		{
+			private bool _abortPending;
+
 			/// <summary>
 			/// The solver calls this repeatedly, so a pending abort is noticed at the next call.
 			/// </summary>

@@ -15,6 +15,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
         /// reader.
         /// </summary>
         private readonly string _problemFile;
+        private Aborter _aborter;
 
         public Gurobi91Solver()
         {}

@@ -18,6 +18,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
         /// Solve reads a null path.
         /// </summary>
         private readonly string _problemFile;
+        private Aborter _aborter;
+        private mosek.soltype _solType;
 
         /// <summary>
         /// Signals the progress callback installed in Solve, so it relies on _aborter having been

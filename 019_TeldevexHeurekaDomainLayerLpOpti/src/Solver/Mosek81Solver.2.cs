@@ -9,6 +9,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 	{
 		private partial class Aborter : Progress
 		{
+			private bool _abortPending;
+
 			/// <summary>
 			/// MOSEK stops the solve when this returns nonzero and continues on zero.
 			/// </summary>

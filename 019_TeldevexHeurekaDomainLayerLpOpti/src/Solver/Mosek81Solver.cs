@@ -10,6 +10,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
     {
       
         private readonly string _problemFile;
+        private Aborter _aborter;
+        private mosek.soltype _solType;
 
         /// <summary>
         /// Forwards the stop request to the aborter held in the field.

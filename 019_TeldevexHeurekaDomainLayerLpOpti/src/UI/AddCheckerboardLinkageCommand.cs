@@ -8,6 +8,7 @@ using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling;
 using Teldevex.Heureka.DomainLayer.ResultHandling;
+using DataType = Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling.DataType;
 
 namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
 {

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Teldevex.Heureka.BaseLayer.CommandHandling;
 using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling;
+using Range = Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling.Range;
 
 namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
 {

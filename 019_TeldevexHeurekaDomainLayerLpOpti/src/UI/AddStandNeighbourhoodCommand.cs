@@ -3,6 +3,7 @@ using System.Linq;
 using Teldevex.Heureka.BaseLayer.CommandHandling;
 using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling;
 using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelWizard;
+using Range = Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling.Range;
 
 namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
 {

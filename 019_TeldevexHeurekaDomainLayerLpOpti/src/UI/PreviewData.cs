@@ -16,6 +16,7 @@ using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling;
 using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Properties;
+using Range = Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling.Range;
 
 namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
 {

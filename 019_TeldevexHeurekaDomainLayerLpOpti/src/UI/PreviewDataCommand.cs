@@ -3,7 +3,6 @@ using System.ComponentModel.Composition;
 using System.Windows.Forms;
 using Teldevex.Heureka.BaseLayer;
 using Teldevex.Heureka.BaseLayer.CommandHandling;
-using HelpProvider = Teldevex.Heureka.BaseLayer.HelpProvider;
 using Binarymission.GoldParser.Semantic;
 
 namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI

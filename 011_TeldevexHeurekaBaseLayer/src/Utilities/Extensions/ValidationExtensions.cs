@@ -20,6 +20,16 @@ throw new ArgumentNullException(propertyName, $"The value was null or missing bu
 }
 
 /// <summary>
+/// The value of a nullable struct (a Guid?, int? or DateTime? column), or the same exception.
+/// </summary>
+public static T ValidOrThrow<T>(this T? value, [CallerArgumentExpression("value")] string? propertyName = null) where T : struct
+{
+if (value.HasValue)
+return value.Value;
+throw new ArgumentNullException(propertyName, $"The value was null or missing but is required.");
+}
+
+/// <summary>
 /// Throws the same ArgumentNullException when value is non-null but not a T.
 /// </summary>
 public static T ValidOrThrow<T>(this object? value, [CallerArgumentExpression("value")] string? propertyName = null)
