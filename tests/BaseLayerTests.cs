@@ -66,6 +66,27 @@ namespace PlanStart.Tests
             Assert.Throws<ArgumentException>(() => HMath.UnitConvertFactor("cm", "ha"));
         }
 
+        [Fact]
+        public void Weibull_ClassesShareTheTreesBetweenThePercentiles()
+        {
+            // As the tree simulator builds it: scale, shape and location one by one, equal x steps.
+            var weibull = new Weibull(100, 5, 200, 3, Weibull.SimulatonType.EqualXintervals, 0);
+            Assert.Equal(5, weibull.NumberOfIntervals);
+            Assert.Equal(0.05, weibull.CumulativeFValue(weibull.MinPercentile), 9);
+            Assert.Equal(0.95, weibull.CumulativeFValue(weibull.MaxPercentile), 9);
+            // The class counts add up to all the trees; the class middles rise between the percentiles.
+            Assert.Equal(100.0, weibull.GetNumberOfObservations().Sum(), 9);
+            var middles = weibull.GetXFromClassMiddle();
+            Assert.True(middles.Zip(middles.Skip(1), (a, b) => a < b).All(rising => rising));
+            Assert.InRange(middles[0], weibull.MinPercentile, weibull.MaxPercentile);
+            Assert.InRange(middles[4], weibull.MinPercentile, weibull.MaxPercentile);
+            // Fewer trees than classes: one class per whole tree; the default steps are the same.
+            var few = new Weibull(2.4, 5, new Weibull.WeibullParameters(3, 200));
+            Assert.Equal(2, few.NumberOfIntervals);
+            Assert.Equal(2.4, few.GetNumberOfObservations().Sum(), 9);
+            Assert.Equal(0.0, weibull.CumulativeFValue(-1));
+        }
+
         private enum Species { Pine, Spruce, Birch }
 
         [Fact]

@@ -21,6 +21,8 @@ using Teldevex.Heureka.DomainLayer.ValueModel.UI;
 
 using Teldevex.Heureka.DomainLayer.RegionalFramework.Properties;
 using Teldevex.Heureka.DomainLayer.RegionalFramework.UI;
+using Teldevex.Heureka.BaseLayer.Database.Common;
+using Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration;
 
 namespace Teldevex.Heureka.DomainLayer.RegionalFramework
 {
@@ -70,16 +72,16 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
 
             // The user is asked for an output database only when none is set or its type is None.
             // An existing target is kept as it is.
-            if (config.TargetDb == null || config.TargetDb.Type == DBType.None)
+            if (config.TargetDb == null || config.TargetDb.Provider == DbProvider.Unknown)
             {
                 // Write is set and the simulation manager's required tables are requested, so the
                 // chosen database must be able to hold simulation results.
                 var selectDb = new SelectDbDialog() { Write = true };
                 selectDb.SetRequiredTables(true, SimulationManager.RequiredTables);
-                selectDb.DatabaseType = HeurekaDBType.OutputDb;
+                selectDb.DatabaseType = DatabaseType.ResultDb;
                 if (selectDb.ShowDialog() == DialogResult.OK)
                 {
-                    var db = new DBInfo(selectDb.ConnectionType, selectDb.ConnectionString);
+                    var db = new DBInfo(DatabaseType.ResultDb, selectDb.ConnectionProvider, selectDb.ConnectionString);
                     config.TargetDb = db;
                 }
                 else

@@ -24,6 +24,8 @@ using Teldevex.Heureka.DomainLayer.TreatmentModel;
 using Teldevex.Heureka.DomainLayer.ValueModel;
 using Teldevex.Heureka.DomainLayer.ValueModel.UI;
 using System.Windows.Forms;
+using Teldevex.Heureka.BaseLayer.Database.Common;
+using Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration;
 
 namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
 {
@@ -381,15 +383,15 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
         /// </summary>
         protected bool TargetDbIsValid()
         {
-            if (_targetDb == null || _targetDb.Type == DBType.None)
+            if (_targetDb == null || _targetDb.Provider == DbProvider.Unknown)
             {
-                SelectDbDialog selectDb = new SelectDbDialog { Write = true, DatabaseType = HeurekaDBType.Results };
+                SelectDbDialog selectDb = new SelectDbDialog { Write = true, DatabaseType = DatabaseType.ResultDb };
                 selectDb.SetRequiredTables(true, SimulationManager.RequiredTables);
                 if (selectDb.ShowDialog() != DialogResult.OK)
                 {
                     return false;
                 }
-                _targetDb = new DBInfo(selectDb.ConnectionType, selectDb.ConnectionString);
+                _targetDb = new DBInfo(DatabaseType.ResultDb, selectDb.ConnectionProvider, selectDb.ConnectionString);
 
                 // The chosen database is stored in the result configuration so later runs do not
                 // ask again; it reaches disk only if the project is saved.

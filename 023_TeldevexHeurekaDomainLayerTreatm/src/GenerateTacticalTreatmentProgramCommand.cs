@@ -22,6 +22,8 @@ using Teldevex.Heureka.DomainLayer.ValueModel.UI;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
 using Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI.Properties;
+using Teldevex.Heureka.BaseLayer.Database.Common;
+using Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration;
 
 namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
 {
@@ -111,14 +113,14 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
 
                 // A missing or None target database is resolved by asking the user. The choice is
                 // written back to the result configuration so later runs reuse it.
-                if (_targetDb == null || _targetDb.Type == DBType.None)
+                if (_targetDb == null || _targetDb.Provider == DbProvider.Unknown)
                 {
                     SelectDbDialog dialog = new SelectDbDialog {Write = true};
                     dialog.SetRequiredTables(true, SimulationManager.RequiredTables);
-                    dialog.DatabaseType = HeurekaDBType.Result;
+                    dialog.DatabaseType = DatabaseType.ResultDb;
                     if (dialog.ShowDialog() == DialogResult.OK)
                     {
-                        _targetDb = new DBInfo(dialog.ConnectionType, dialog.ConnectionString);
+                        _targetDb = new DBInfo(DatabaseType.ResultDb, dialog.ConnectionProvider, dialog.ConnectionString);
                         ResultConfiguration resultConfiguration = (ResultConfiguration) _simulationManager.Project.GetItem(typeof(ResultConfiguration));
                         if (resultConfiguration != null)
                         {

@@ -21,6 +21,8 @@ using Teldevex.Heureka.DomainLayer.Statistics;
 using Teldevex.Heureka.DomainLayer.UserDefined;
 using Teldevex.Heureka.DomainLayer.ValueModel;
 using Teldevex.Heureka.DomainLayer.ValueModel.UI;
+using Teldevex.Heureka.BaseLayer.Database.Common;
+using Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration;
 
 namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
 {
@@ -103,7 +105,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
         // getSelectResultTypesDialog.
         if (!pricelistsCalculated)
         {
-          DontShowAgainInfoBox.Show(UI.Properties.Resources.GenerateTreatmentProgramsCommand_All_pricelists_calculated, UI.Properties.Resources.GenerateTreatmentProgramsCommand_All_pricelists_calculated_caption, "AllPricelistsCalculated");
+          DontShowAgainInfoBox.Show(UI.Properties.Resources.GenerateTreatmentProgramsCommand_All_pricelists_calculated, UI.Properties.Resources.GenerateTreatmentProgramsCommand_All_pricelists_calculated_caption, "AllPricelistsCalculated", DontShowAgainButtons.OK);
           return;
         }
 
@@ -453,9 +455,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
     {
       // The database dialog appears only when no usable target exists. An existing target is used
       // without re-checking its tables.
-      if ((_targetDb == null) || (_targetDb.Type == DBType.None))
+      if ((_targetDb == null) || (_targetDb.Provider == DbProvider.Unknown))
       {
-        SelectDbDialog dlg = new SelectDbDialog { Write = true, DatabaseType = HeurekaDBType.Result};
+        SelectDbDialog dlg = new SelectDbDialog { Write = true, DatabaseType = DatabaseType.ResultDb};
         dlg.SetRequiredTables(true, SimulationManager.RequiredTables);
 
         // Cancelling the dialog stops the command and leaves the stored target unchanged.
@@ -463,7 +465,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
         {
           return false;
         }
-        _targetDb = new DBInfo(dlg.ConnectionType, dlg.ConnectionString);
+        _targetDb = new DBInfo(DatabaseType.ResultDb, dlg.ConnectionProvider, dlg.ConnectionString);
 
         // The chosen database is written back to the project's result configuration, so later runs
         // and the project save reuse it. If the configuration is missing, the choice lasts only

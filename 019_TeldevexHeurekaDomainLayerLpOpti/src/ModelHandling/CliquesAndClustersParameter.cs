@@ -223,7 +223,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
         {
             if (ParentModel.Simulations == null)
             {
-                throw new HeurekaOptimizationModelError(MultiLang.ml.ml_string(141,"Cannot populate data for a HeurekaForestSet when simulation has not been set"));
+                throw new HeurekaOptimizationModelError(global::MultiLang.ml.ml_string(141,"Cannot populate data for a HeurekaForestSet when simulation has not been set"));
             }
             // Resolves the cluster and clique sets again, because the model's sets may have
             // changed since construction.

@@ -65,7 +65,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             }
             else
             {
-                _pane.OutputString(string.Format(MultiLang.ml.ml_string(140, "Time for building model with ZIMPL exe: {0}"), opTime));
+                _pane.OutputString(string.Format(global::MultiLang.ml.ml_string(140, "Time for building model with ZIMPL exe: {0}"), opTime));
             }
 
             // An empty LpFilename signals failure; callers test for it with String.IsNullOrEmpty

@@ -80,7 +80,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 
             // Only lines starting with the localized "Reading" or "Writing", or with "*** ", reach
             // the pane. Everything else is dropped.
-            if (!(new[] { MultiLang.ml.ml_string(138, "Reading"), MultiLang.ml.ml_string(139, "Writing"), "*** " }).Any(s => message.StartsWith(s)))
+            if (!(new[] { global::MultiLang.ml.ml_string(138, "Reading"), global::MultiLang.ml.ml_string(139, "Writing"), "*** " }).Any(s => message.StartsWith(s)))
                 return;
 
             _pane.OutputString(@"ZIMPL: " + message.TrimEnd());

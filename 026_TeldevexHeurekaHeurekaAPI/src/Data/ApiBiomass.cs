@@ -71,7 +71,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Data
         /// <summary>
         /// Prediction unit values are divided by 1000. Example: a stem total of 25000 becomes 25.
         /// </summary>
-        internal ApiBiomass(DomainLayer.Forest.PredictionUnitBiomass biomassData)
+        internal ApiBiomass(DomainLayer.Biomass.PredictionUnitBiomass biomassData)
         {
             this.Stem = biomassData.Stem.GetTotal() / 1000d;
             this.Bark = biomassData.Bark.GetTotal() / 1000d;

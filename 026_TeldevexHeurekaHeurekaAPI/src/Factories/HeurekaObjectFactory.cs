@@ -10,6 +10,7 @@ using DotSpatial.Projections;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
 using Teldevex.Heureka.HeurekaAPI.Calculators;
 using Teldevex.Heureka.HeurekaAPI.GIS;
+using Teldevex.Heureka.BaseLayer.GIS;
 
 namespace Teldevex.Heureka.HeurekaAPI.Factories
 {

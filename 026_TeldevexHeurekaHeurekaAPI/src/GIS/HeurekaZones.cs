@@ -5,6 +5,7 @@ using DotSpatial.Projections;
 using NetTopologySuite.Geometries;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.HeurekaAPI.Helpers;
+using Teldevex.Heureka.BaseLayer.GIS;
 
 // ReSharper disable once CheckNamespace
 namespace Teldevex.Heureka.HeurekaAPI.GIS {

@@ -8,7 +8,6 @@ using Teldevex.Heureka.DomainLayer;
 using Teldevex.Heureka.DomainLayer.Misc;
 using Teldevex.Heureka.DomainLayer.Core;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.Forest.TreeSpeciesModel;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 
 namespace View3D.Visual3D

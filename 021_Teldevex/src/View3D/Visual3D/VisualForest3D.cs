@@ -4,7 +4,6 @@ using Teldevex.Heureka.DomainLayer;
 using SlimDX;
 using SlimDX.Direct3D9;
 using System.Drawing;
-using Teldevex.Heureka.DomainLayer.Forest.TreeSpeciesModel;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 

@@ -13,7 +13,6 @@ using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.BaseLayer.UICommands;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.Forest.AreaHandling;
 using Teldevex.Heureka.DomainLayer.Forest.SpeciesClass;
 using Teldevex.Heureka.DomainLayer.GIS;
 using Teldevex.Heureka.DomainLayer.ProductionModel;

@@ -4,7 +4,6 @@ using Teldevex.Heureka.BaseLayer.LogHandling;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.Forest.DatasetFacadeTableAdapters;
 using Teldevex.Heureka.DomainLayer.Forest.Interpolation;
 using Teldevex.Heureka.DomainLayer.Forest.TreeCollection;
 using Teldevex.Heureka.DomainLayer.ProductionModel;

@@ -37,6 +37,7 @@ using Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration;
 using Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning;
 using Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator;
 using Teldevex.Heureka.DomainLayer.ValueModel;
+using Teldevex.Heureka.BaseLayer.Database.Common;
 
 namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
 {
@@ -189,7 +190,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
                 // Otherwise the original unit is cleared.
                 if (_analysisArea.TreatmentUnitGuid.HasValue &&
                     _analysisArea.ForestDb != null &&
-                    _analysisArea.ForestDb.Type != DBType.NONE)
+                    _analysisArea.ForestDb.Provider != DbProvider.Unknown)
                 {
                     try
                     {

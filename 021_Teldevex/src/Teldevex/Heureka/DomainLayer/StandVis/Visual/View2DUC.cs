@@ -785,7 +785,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
 			// coordinatesStatusPanel
 			// 
 			resources.ApplyResources(this.coordinatesStatusPanel, "coordinatesStatusPanel");
-			this.coordinatesStatusPanel.AutoSizing = System.Windows.Forms.StatusBarPanelAutoSize.Spring;
+			this.coordinatesStatusPanel.AutoSizing = Crownwood.DotNetMagic.Controls.StatusPanelAutoSize.Spring;
 			this.coordinatesStatusPanel.Name = "coordinatesStatusPanel";
 			this.coordinatesStatusPanel.PanelBorder = Crownwood.DotNetMagic.Controls.PanelBorder.BorderNone;
 			this.coordinatesStatusPanel.RequestedWidth = 150;
@@ -794,7 +794,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
 			// reducedAreaStatusPanel
 			// 
 			resources.ApplyResources(this.reducedAreaStatusPanel, "reducedAreaStatusPanel");
-			this.reducedAreaStatusPanel.AutoSizing = System.Windows.Forms.StatusBarPanelAutoSize.Spring;
+			this.reducedAreaStatusPanel.AutoSizing = Crownwood.DotNetMagic.Controls.StatusPanelAutoSize.Spring;
 			this.reducedAreaStatusPanel.Name = "reducedAreaStatusPanel";
 			this.reducedAreaStatusPanel.PanelBorder = Crownwood.DotNetMagic.Controls.PanelBorder.BorderNone;
 			this.reducedAreaStatusPanel.RequestedWidth = 150;

@@ -5,6 +5,7 @@ using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using SlimDX;
 using System.IO;
 using System.Windows.Forms;
+using MultiLang;
 
 namespace Teldevex.Heureka.DomainLayer.StandVis.Visual3D
 {
