@@ -106,7 +106,7 @@ namespace Teldevex.Heureka.DomainLayer.Diagram
         public override bool SupportsClasses()
         {
             // Classes are not offered when years are on the x axis.
-            return base.XAxisType != XAxisColumnType.Year;
+            return base.XAxisType != XAxisColumnType.Period;
         }
 
         /// <summary>

@@ -212,7 +212,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
         {
             // Looks up the unit of the treatment unit's Area property when AreaType is Area, and
             // of AreaFactor otherwise.
-            String unitName = this.AreaType == AreaType.Area ? "Area" : "AreaFactor";
+            String unitName = this.AreaType == AreaType.ActualArea ? "Area" : "AreaFactor";
 
             ResultProperty resultProperty = ResultProperty.CreateResultProperty(typeof(TreatmentUnit), unitName);
             return resultProperty.Unit;

@@ -148,12 +148,12 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
                     // A unit is kept when no filter applies, or when its domain is known and
                     // either no domain ids are listed or its domain id is among them; a unit with
                     // no domain entry is dropped while filtering.
-                    if (initialState.InitialStateManager.FilterDomain == null || tUnitDomains == null || (tUnitDomains.TryGetValue(tUnit.Guid, out ForestDomain domain) && (domainGuids == null || domainGuids.Contains(domain.Id))))
+                    if (initialState.InitialStateManager.FilterDomain == null || tUnitDomains == null || (tUnitDomains.TryGetValue(tUnit.TreatmentUnitGuid, out ForestDomain domain) && (domainGuids == null || domainGuids.Contains(domain.Id))))
                     {
-                        guids.Add(tUnit.Guid);
-                        // For example AdjustedAreaFactor 2 with ImpedimentFraction 1.0 gives 2 × 0
+                        guids.Add(tUnit.TreatmentUnitGuid);
+                        // For example AdjustedAreaFactor 2 with Impediment 1.0 gives 2 × 0
                         // = 0, so the unit is still included but also counted as having no area.
-                        if (tUnit.AdjustedAreaFactor * (1.0 - tUnit.ImpedimentFraction.GetValueOrDefault(0.0)) < double.Epsilon)
+                        if (tUnit.AdjustedAreaFactor * (1.0 - tUnit.Impediment) < double.Epsilon)
                         {
                             _nrOfTUnitsNoArea++;
                         }
@@ -202,7 +202,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
                     TUnitResult unitResult = new()
                     {
                         Area = treatmentUnitEntity.InitialState_TreatmentUnit.Area,
-                        AreaFactor = treatmentUnitEntity.InitialState_TreatmentUnit.AreaFactor.GetValueOrDefault(),
+                        AreaFactor = treatmentUnitEntity.InitialState_TreatmentUnit.AreaFactor,
                         Guid = treatmentUnitEntity.InitialState_TreatmentUnit.TreatmentUnitGuid
                     };
 

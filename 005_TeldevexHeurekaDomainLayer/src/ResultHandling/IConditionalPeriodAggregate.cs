@@ -10,6 +10,11 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
 	{
 		IList<IList<ConditionProperty>> ConditionProperties { get; }
 
+		/// <summary>
+		/// The report's conditions that apply to every column besides the aggregate's own.
+		/// </summary>
+		IList<IList<ConditionProperty>> GlobalConditions { get; }
+
 		string ConditionsToString();
 	}
 }

@@ -17,6 +17,7 @@ using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.MonteCarlo;
 using Teldevex.Heureka.DomainLayer.Persistence.EntityExtensions.ResultDatabase;
+using Teldevex.Heureka.DomainLayer.ResultHandling.OptimizationHandling;
 using Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling;
 using Teldevex.Heureka.DomainLayer.TreatmentModel;
 

@@ -123,7 +123,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
                 intensity = basalAreaBefore > 0 ? bacalAreaDiff / basalAreaBefore : intensity; //basalAreaBefore = 0 => division by 0 => NaN
               }
               ti = new TreatmentInfo(treatment.TreatmentType, period, treatmentUnit.GetYear(period) + treatment.YearOffset,
-                                          thinningIntensity:intensity, enforced:false); //Not very relevant for other treatments just included for consistency as the info is being represented in the UI.
+                                          thinIntensity:intensity, enforced:false); //Not very relevant for other treatments just included for consistency as the info is being represented in the UI.
             }
             _treatmentsPerformed.Add(ti);
           }

@@ -334,14 +334,14 @@ namespace Teldevex.Heureka.DomainLayer.Diagram.UI
         /// </summary>
         private void cboXAxis_SelectedIndexChanged(object sender, EventArgs e)
         {
-            bool showClassDiag = (XAxisColumnType)cboXAxis.SelectedValue != XAxisColumnType.Year;
+            bool showClassDiag = (XAxisColumnType)cboXAxis.SelectedValue != XAxisColumnType.Period;
             panelYAxisClassDiagram.Visible = showClassDiag;
             panelYAxisPeriodDiagram.Visible = !showClassDiag;
             grpBoxClassDistribution.Visible = showClassDiag;
 
             txtXAxisLabel.Text = cboXAxis.SelectedValue.ToString();
             txtYAxisLabel.Text = "";
-            if ((XAxisColumnType)cboXAxis.SelectedValue != XAxisColumnType.Year)
+            if ((XAxisColumnType)cboXAxis.SelectedValue != XAxisColumnType.Period)
             {
                 // Switching to distribution mode replaces the list with the single column for the
                 // current class-variable choice.

@@ -29,7 +29,10 @@ public partial class InitialStateDeleter : ILongRunningOperation, IBackgroundOpe
 
     private readonly DBInfo _resultDb;
     private readonly List<Guid> _treatmentUnitGuids;
-    private readonly List<System.Collections.IList> _tablesToDeleteFrom;
+    /// <summary>
+    /// The initial-state tables deleteInitialStatesFromTables deletes from, one progress step each.
+    /// </summary>
+    private const int NumberOfTables = 13;
 
 
 
@@ -106,7 +109,7 @@ public partial class InitialStateDeleter : ILongRunningOperation, IBackgroundOpe
     {
         if(StatusChanged!=null)
         {
-            StatusChanged(this, new StatusEventArgs($"Deleting Initial State...", _tablesToDeleteFrom.Count));
+            StatusChanged(this, new StatusEventArgs($"Deleting Initial State...", NumberOfTables));
         }
 
         // A database that does not exist counts as nothing to delete: the method returns without

@@ -743,12 +743,12 @@ public class InitialStateReader : ResultReader
 		var pk = new List<DataColumn>();
 		if (type == typeof(StandObjectData))
 		{
-			pk.Add(dataTable.Columns.Add(nameof(StandObjectData.StandObjectGuid), typeof(Guid)));
+			pk.Add(dataTable.Columns.Add(nameof(StandObjectEntity.StandObjectGuid), typeof(Guid)));
 		}
 		else if (type == typeof(AggregatedValues))
 		{
-			pk.Add(dataTable.Columns.Add(nameof(AggregatedValues.PredictionUnitGuid), typeof(Guid)));
-			pk.Add(dataTable.Columns.Add(nameof(AggregatedValues.TreatmentUnitGuid), typeof(Guid)));
+			pk.Add(dataTable.Columns.Add(nameof(InitialState_PredictionUnit.PredictionUnitGuid), typeof(Guid)));
+			pk.Add(dataTable.Columns.Add(nameof(InitialState_PredictionUnit.TreatmentUnitGuid), typeof(Guid)));
 		}
 		else
 		{

@@ -78,7 +78,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.OptimizationHandling {
             _resultDb = resultDb;
             Simulation = simulation;
             _optimizationGuid = optimizationEntity.OptimizationGuid;
-            SimulationNo = simulationEntity.SimNo;
+            SimulationNo = simulationEntity.SimNo.GetValueOrDefault();
             SimulationDescription = simulationEntity.SimulationDescription ?? string.Empty;
             _optimizationNo = optimizationEntity.OptimizationNo;
             Description = optimizationEntity.Description ?? string.Empty;
@@ -86,7 +86,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.OptimizationHandling {
             ModelName = optimizationEntity.ModelName ?? string.Empty;
             ModelFileName = optimizationEntity.ModelFileName ?? string.Empty;
             OptimizationDate = optimizationEntity.Date ?? DateTime.MinValue;
-            ProjectGuid = simulationEntity.ProjectGuid;
+            ProjectGuid = simulationEntity.ProjectGuid.GetValueOrDefault();
             // The stored Monte Carlo type goes through ToValidEnumOrDefault with RegularSimulation
             // as the fallback, and a missing index becomes 0.
             MonteCarloType = simulationEntity.MonteCarloType.ToValidEnumOrDefault(MonteCarloType.RegularSimulation);

@@ -242,7 +242,7 @@ public class OptimizationReader : SimulationReader
         // Conditions are evaluated in memory after ToList. Boxing to object lets OfType<Guid> keep
         // only Guid values, and the set removes duplicates when several rows share one unit.
         return joinedQuery.AsNoTracking().ToList()
-            .Select(r => (object?)ConditionPropertyEvaluator.FilterResults(r, conditionGroups, r.TreatmentUnitGuid).FirstOrDefault())
+            .Select(r => (object?)ConditionPropertyEvaluator.FilterResults(r, conditionGroups, new object[] { r.TreatmentUnitGuid }).FirstOrDefault())
             .OfType<Guid>()
             .ToHashSet();
     }

@@ -43,6 +43,7 @@ using Teldevex.Heureka.DomainLayer.ProjectHandling;
 using Teldevex.Heureka.DomainLayer.Properties;
 using Teldevex.Heureka.DomainLayer.ResultHandling;
 using Teldevex.Heureka.DomainLayer.ResultHandling.OptimizationHandling;
+using Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling;
 using Teldevex.Heureka.DomainLayer.TreatmentModel;
 using Teldevex.Heureka.DomainLayer.UserDefined;
 using Teldevex.Heureka.DomainLayer.UserMortality;
@@ -1652,7 +1653,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
                         // Different TreatmentUnitResultTypes for after- and before-postfixes. Last postfix (postfixTypes.length - 1) is the after-postfix if two postfixes are used.
                         TreatmentUnitResultType tuResultType;
                         if (isTreatmentResult) {
-                            tuResultType= TreatmentUnitResultType.NotApplicable;
+                            tuResultType= TreatmentUnitResultType.Treatment;
                         } else if (j == 0) {
                             tuResultType = TreatmentUnitResultType.Before;
                         } else {
@@ -1897,9 +1898,9 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
                 }
                 //If there are no selections:
                 else if (treatmentProgram.TreatmentSystem == TreatmentManagement.Continuous
-                    || treatmentProgram.TreatmentSystem == TreatmentManagement.CCF ||
+                    || treatmentProgram.TreatmentSystem == TreatmentManagement.Continuous ||
                     treatmentProgram.TreatmentSystem == TreatmentManagement.Continuous ||
-                    treatmentProgram.TreatmentSystem == TreatmentManagement.CCF)
+                    treatmentProgram.TreatmentSystem == TreatmentManagement.Continuous)
                 {
                     managemenSystem = treatmentProgram.TreatmentSystem;
                 }
@@ -1931,7 +1932,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
                     {
                         anySelection = true;
                     }
-                    else if (treatmentData.Treatment != TreatmentType.NoTreatment)
+                    else if (treatmentData.Treatment != TreatmentType.None)
                     {
                         anyTreatments = true;
                     }
@@ -2131,7 +2132,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
         /// </summary>
         private void generateReportData()
         {
-            var projSrvc = Services.Service<IProjectService>.Get();
+            var projSrvc = BaseLayer.Services.Service<IProjectService>.Get();
             if (projSrvc != null)
             {
                 var prj = projSrvc.ActiveProject;
@@ -2196,7 +2197,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
                 // Blocks the calling thread until the background lookup of areas for this
                 // simulation's units completes.
                 var sortedTreatmentUnits = System.Threading.Tasks.Task.Run(
-                    () => fMgr.GetTreatmentUnitsToAreaDictionary(treatmentUnitGuids, 1, 200)).Result;
+                    () => fMgr.GetTreatmentUnits(treatmentUnitGuids, 1)).Result;
                 
                 var tuList = new List<Area>();
                 foreach (var tuCollection in sortedTreatmentUnits)
@@ -2347,8 +2348,8 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
                 
                 var result = new List<UserMortalityResultClass>();
                 foreach (var def in defs) {
-                    int minDiameter = def.MinDiameter.GetValueOrDefault();
-                    int maxDiameter = def.MaxDiameter.GetValueOrDefault(minDiameter);
+                    int minDiameter = (int)def.MinDiameter.GetValueOrDefault();
+                    int maxDiameter = (int)def.MaxDiameter.GetValueOrDefault(minDiameter);
                     int classIndex = def.RowNo;
                     int defIndex = def.DefIndex;
 
@@ -2405,8 +2406,8 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
             _analysisArea = sim._analysisArea;
 
             // Clone "easy" non child fields
-            _resultTypes = sim._resultTypes.Clone();
-            _selectedProperties = (sim._selectedProperties as HashSet<string>).Clone();
+            _resultTypes = CloneHelper.Clone(sim._resultTypes);
+            _selectedProperties = CloneHelper.Clone(sim._selectedProperties as HashSet<string>);
             
             _alternativeNumbers = new Dictionary<Guid, int>();
 

@@ -28,10 +28,9 @@ using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.HabitatModel;
 using Teldevex.Heureka.DomainLayer.Persistence.EntityExtensions;
 using Teldevex.Heureka.DomainLayer.Persistence.EntityMappings;
-using Teldevex.Heureka.DomainLayer.Persistence.Simulations;
 using Teldevex.Heureka.DomainLayer.ReportHandling;
 using Teldevex.Heureka.DomainLayer.ResultHandling.OptimizationHandling;
-using Teldevex.Heureka.DomainLayer.Settings;
+using Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling;
 using Teldevex.Heureka.DomainLayer.TreatmentModel;
 using Teldevex.Heureka.DomainLayer.UserDefined;
 using Teldevex.Heureka.DomainLayer.UserMortality;
@@ -187,7 +186,7 @@ public class SimulationReader : ResultReader
   /// unit row of its own simulation.
   /// </summary>
   internal override JoinedTable TreatmentUnitJoin => new("TREATMENTUNIT",
-                                                         SqlJoinType.InnerJoin,
+                                                         SqlJoinType.Inner,
                                                          new StringSqlExpression("RESULT.SimulationGuid = TREATMENTUNIT.SimulationGuid AND RESULT.TreatmentUnitGuid = TREATMENTUNIT.TreatmentUnitGuid"));
 
   /// <summary>
@@ -325,7 +324,7 @@ public class SimulationReader : ResultReader
     // table of its declaring type, so properties sharing a table each add that table's expression.
     foreach (var prop in propertyDicts.SelectMany(dict => dict.Keys))
     {
-      var attribute = prop.GetAttribute<LookUpPropertyAttribute>();
+      var attribute = prop.GetAttribute<Forest.LookUpPropertyAttribute>();
       if (attribute != null)
       {
         includeExpressions.AddRange(attribute.Includes);
@@ -730,7 +729,7 @@ public class SimulationReader : ResultReader
     var includeExpressions = new List<Expression<Func<ResultEntity, object>>>();
     foreach (var prop in periodResultProperties.Concat(singleResultProperties).Select(p => p.Property))
     {
-      var attribute = prop.GetAttribute<LookUpPropertyAttribute>();
+      var attribute = prop.GetAttribute<Forest.LookUpPropertyAttribute>();
       if (attribute != null)
       {
         includeExpressions.AddRange(attribute.Includes);
@@ -814,7 +813,7 @@ public class SimulationReader : ResultReader
   private ResultExtract getResult(ResultEntity result, ResultProperty prop, SpeciesGroupCode? species)
   {
     var propertyInfo = prop.Property;
-    var lookUpAttribute = propertyInfo.GetAttribute<LookUpPropertyAttribute>();
+    var lookUpAttribute = propertyInfo.GetAttribute<Forest.LookUpPropertyAttribute>();
     if (lookUpAttribute != null)
     {
       return new SingleResultExtract(prop, result.Period, lookUpAttribute.GetValue(result));

@@ -15,7 +15,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
         #region Fields
 
         private TabbedGroups _tabbedGroups;
-        private List<Simulation.Simulation> _simulations;
+        private List<Simulation> _simulations;
 
         #endregion
 
@@ -24,7 +24,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
         /// <summary>
         /// Constructor.
         /// </summary>
-        public AddTreatmentProgramPagesCommand(List<Simulation.Simulation> simulations, TabbedGroups tabbedGroups)
+        public AddTreatmentProgramPagesCommand(List<Simulation> simulations, TabbedGroups tabbedGroups)
         {
             if (simulations == null)
             {
@@ -56,7 +56,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
                 // before the loop.
                 TabGroupLeaf group = DockingHelper.FindFirstTabGroupLeaf(_tabbedGroups);
         
-                foreach (Simulation.Simulation simulation in _simulations)
+                foreach (Simulation simulation in _simulations)
                 {
                     if (simulation.ResultTypes.Contains(typeof(TreatmentModel.TreatmentData)))
                     {

@@ -522,7 +522,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
         /// </summary>
         private bool isLookUpProperty(PropertyInfo propertyInfo)
         {
-            return propertyInfo.GetCustomAttribute<LookUpPropertyAttribute>() != null;
+            return propertyInfo.GetCustomAttribute<Forest.LookUpPropertyAttribute>() != null;
         }
 
         /// <summary>

@@ -55,7 +55,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
             // no attribute.
             dataGridView1.Rows.Clear();
 
-            var lookupProperty = pi.GetCustomAttribute<LookUpPropertyAttribute>();
+            var lookupProperty = pi.GetCustomAttribute<Forest.LookUpPropertyAttribute>();
             // A property without the attribute leaves the grid empty and the label showing its
             // previous text.
             if(lookupProperty == null)

@@ -32,7 +32,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
         /// Current species groups, never null after construction; SelectedSpeciesGroups returns it
         /// by reference.
         /// </summary>
-        private System.ISet<SpeciesGroupCode> _species;
+        private ISet<SpeciesGroupCode> _species;
         private bool _speciesEnabled;
 
         /// <summary>

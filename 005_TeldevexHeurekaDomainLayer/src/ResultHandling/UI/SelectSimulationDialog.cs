@@ -20,7 +20,6 @@ using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.ResultHandling.OptimizationHandling;
 using Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling;
-using Teldevex.Heureka.DomainLayer.Settings;
 using Teldevex.Heureka.DomainLayer.Properties;
 
 namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
@@ -57,7 +56,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
         /// Planning level taken from the combo box; until a level is picked it keeps the enum's
         /// default value.
         /// </summary>
-        private Dtos.SimulationType _selectedSimulationType; 
+        private SimulationType _selectedSimulationType; 
         private bool _monteCarloSelect;
         /// <summary>
         /// Guid of the row to select after binding; null or Guid.Empty means no preselection.
@@ -224,9 +223,9 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
             resultTypeComboBox.Items.Clear();
             // Add strategic and tactical simulation options if required.
             if (_showStrategicResults)
-                resultTypeComboBox.Items.Add(Dtos.SimulationType.Strategic);
+                resultTypeComboBox.Items.Add(SimulationType.Strategic);
             if (_showTacticalResults)
-                resultTypeComboBox.Items.Add(Dtos.SimulationType.Tactical);
+                resultTypeComboBox.Items.Add(SimulationType.Tactical);
 
             // Select a simulation type.
             if (resultTypeComboBox.Items.Count > 0)
@@ -240,7 +239,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
 
             // Use persisted simulations if the list isn't predefined.
             IEnumerable<IResultHeader> simsToSelect =
-                _headersToChooseFrom ??
+                (IEnumerable<IResultHeader>)_headersToChooseFrom ??
                     _simulationManager.Simulations.Where(s => s.ResultsCount > 0 && s.SimulationType == _selectedSimulationType);
 
             // When the list comes from the manager, the Where query is deferred, so it is
@@ -438,7 +437,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
             // At index -1 the previous level is kept, but the grid is still rebound.
             if (resultTypeComboBox.SelectedIndex > -1)
             {
-                _selectedSimulationType = (Dtos.SimulationType)resultTypeComboBox.SelectedItem;
+                _selectedSimulationType = (SimulationType)resultTypeComboBox.SelectedItem;
             }
 
             bindDataGrid();

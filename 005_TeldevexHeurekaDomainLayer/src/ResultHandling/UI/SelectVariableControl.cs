@@ -21,7 +21,6 @@ using Teldevex.Heureka.DomainLayer.Forest.UI;
 using Teldevex.Heureka.DomainLayer.Properties;
 using Teldevex.Heureka.DomainLayer.ResultHandling.OptimizationHandling;
 using Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling;
-using Teldevex.Heureka.DomainLayer.Settings;
 
 namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
 {

@@ -742,7 +742,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI.Charts
         {
             // Works from the screen cursor position, because the static event does not carry
             // control coordinates.
-            var mousePos = PointToClient(Cursor.Position);
+            var mousePos = PointToClient(System.Windows.Forms.Cursor.Position);
             _mouseHoveringChart = mousePos.X >= 0 && mousePos.X < Width && mousePos.Y >= 0 && mousePos.Y < Height;
 
             updateProductiveCheckBoxVisibility();
