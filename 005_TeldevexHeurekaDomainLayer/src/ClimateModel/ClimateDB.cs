@@ -1,6 +1,9 @@
 using System;
-
+using System.Collections.Generic;
+using System.Linq;
+using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 using Teldevex.Heureka.BaseLayer.DbHandling;
+using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 using MultiLang;
 
 using System.Data;
@@ -22,12 +25,12 @@ namespace Teldevex.Heureka.DomainLayer.ClimateModel
             this._dbInfo = dbInfo;
         }
 
-        ScenarioDataSet.ScenarioDataTable IClimateDb.GetScenarioDataTable()
+        IList<ScenarioEntity> IClimateDb.GetScenarioDataTable()
         {
             return GetScenarioData();
         }
 
-        ScenarioDataSet.ScenarioCellDataTable IClimateDb.GetScenarioCellDataTable(
+        IList<ScenarioCellEntity> IClimateDb.GetScenarioCellDataTable(
             Guid scenarioGuid)
         {
             return this.GetTemperatureSumData(scenarioGuid);
@@ -120,34 +123,17 @@ namespace Teldevex.Heureka.DomainLayer.ClimateModel
             adapter.Update(table);
         }
 
-        private ScenarioDataSet.ScenarioDataTable GetScenarioData()
+        private IList<ScenarioEntity> GetScenarioData()
         {
-            var table = new ScenarioDataSet.ScenarioDataTable();
-            using (var db = DBFactory.GetDB(_dbInfo, null))
-            {
-                db.Open();
-                db.BuildDbAdapter("SELECT * FROM Scenario").Fill(table);
-                db.Close();
-            }
-            return table;
+            using var context = _dbInfo.CreateForestContext();
+            return context.Scenarios.ToList();
         }
 
-        private ScenarioDataSet.ScenarioCellDataTable
+        private IList<ScenarioCellEntity>
             GetTemperatureSumData(Guid scenarioGuid)
         {
-            var table = new ScenarioDataSet.ScenarioCellDataTable();
-            using (var db = DBFactory.GetDB(_dbInfo, null))
-            {
-                db.Open();
-                // The guid is formatted in its default hyphenated form and quoted as a string
-                // literal.
-                var sqlString =
-                    string.Format("SELECT * FROM ScenarioCell WHERE ScenarioGuid = '{0}'",
-                    scenarioGuid.ToString());
-                db.BuildDbAdapter(sqlString).Fill(table);
-                db.Close();
-            }
-            return table;
+            using var context = _dbInfo.CreateForestContext();
+            return context.ScenarioCells.Where(cell => cell.ScenarioGuid == scenarioGuid).ToList();
         }
 
         private ScenarioDataSet.ScenarioBiomassEffectDataTable GetBiomassEffectData(

@@ -1,5 +1,6 @@
 using System;
-using Teldevex.Heureka.BaseLayer.DbHandling;
+using System.Collections.Generic;
+using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 using Teldevex.Heureka.DomainLayer.ClimateModel.DB;
 
 namespace Teldevex.Heureka.DomainLayer.ClimateModel
@@ -9,11 +10,11 @@ namespace Teldevex.Heureka.DomainLayer.ClimateModel
     /// </summary>
     public interface IClimateDb
     {
-        ScenarioDataSet.ScenarioDataTable GetScenarioDataTable();
+        IList<ScenarioEntity> GetScenarioDataTable();
         /// <summary>
         /// Cells belong to a scenario and are looked up by that scenario's Guid.
         /// </summary>
-        ScenarioDataSet.ScenarioCellDataTable GetScenarioCellDataTable(Guid scenarioGuid);
+        IList<ScenarioCellEntity> GetScenarioCellDataTable(Guid scenarioGuid);
         /// <summary>
         /// Takes a scenario cell Guid, not a scenario Guid.
         /// </summary>
