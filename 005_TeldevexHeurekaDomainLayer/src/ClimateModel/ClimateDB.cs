@@ -8,7 +8,6 @@ using MultiLang;
 
 using System.Data;
 using System.Data.Common;
-using ScenarioDataSet = Teldevex.Heureka.DomainLayer.ClimateModel.DB.ScenarioDataSet;
 
 namespace Teldevex.Heureka.DomainLayer.ClimateModel
 {
@@ -36,7 +35,7 @@ namespace Teldevex.Heureka.DomainLayer.ClimateModel
             return this.GetTemperatureSumData(scenarioGuid);
         }
 
-        ScenarioDataSet.ScenarioBiomassEffectDataTable
+        ScenarioBiomassEffectEntity[]
             IClimateDb.GetBiomassEffectDataTable(Guid scenarioCellGuid)
         {
             return this.GetBiomassEffectData(scenarioCellGuid);
@@ -136,20 +135,11 @@ namespace Teldevex.Heureka.DomainLayer.ClimateModel
             return context.ScenarioCells.Where(cell => cell.ScenarioGuid == scenarioGuid).ToList();
         }
 
-        private ScenarioDataSet.ScenarioBiomassEffectDataTable GetBiomassEffectData(
+        private ScenarioBiomassEffectEntity[] GetBiomassEffectData(
             Guid scenarioCellGuid)
         {
-            var table = new ScenarioDataSet.ScenarioBiomassEffectDataTable();
-            using (var db = DBFactory.GetDB(_dbInfo, null))
-            {
-                db.Open();
-                var sqlString = string.Format(
-                    "SELECT * FROM ScenarioBiomassEffect WHERE ScenarioCellGuid = '{0}'",
-                    scenarioCellGuid.ToString());
-                db.BuildDbAdapter(sqlString).Fill(table);
-                db.Close();
-            }
-            return table;
+            using var context = _dbInfo.CreateForestContext();
+            return context.ScenarioBiomassEffects.Where(effect => effect.ScenarioCellGuid == scenarioCellGuid).ToArray();
         }
 
     }

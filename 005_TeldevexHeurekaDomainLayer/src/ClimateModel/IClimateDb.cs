@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
-using Teldevex.Heureka.DomainLayer.ClimateModel.DB;
 
 namespace Teldevex.Heureka.DomainLayer.ClimateModel
 {
@@ -18,7 +17,7 @@ namespace Teldevex.Heureka.DomainLayer.ClimateModel
         /// <summary>
         /// Takes a scenario cell Guid, not a scenario Guid.
         /// </summary>
-        ScenarioDataSet.ScenarioBiomassEffectDataTable GetBiomassEffectDataTable(Guid scenarioCellGuid);
+        ScenarioBiomassEffectEntity[] GetBiomassEffectDataTable(Guid scenarioCellGuid);
         /// <summary>
         /// The bool reports whether the removal succeeded.
         /// </summary>
