@@ -250,6 +250,39 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         }
 
         /// <summary>
+        /// The treatment units of the guids grouped by their areas, read batchSize guids at a time.
+        /// </summary>
+        public Dictionary<Area, TreatmentUnitCollection> GetTreatmentUnitsToAreaDictionary(IList<Guid> treatmentUnitGuids, int maxPeriods, int batchSize)
+        {
+            var result = new Dictionary<Area, TreatmentUnitCollection>();
+            for (int i = 0; i < treatmentUnitGuids.Count; i += Math.Max(1, batchSize))
+            {
+                foreach (var pair in GetTreatmentUnits(treatmentUnitGuids.Skip(i).Take(Math.Max(1, batchSize)).ToList(), maxPeriods))
+                {
+                    if (!result.TryGetValue(pair.Key, out var collection))
+                    {
+                        result[pair.Key] = pair.Value;
+                        continue;
+                    }
+                    foreach (var tUnit in pair.Value)
+                    {
+                        collection.Add(tUnit);
+                    }
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// One treatment unit, or null when the guid names none (or one outside the years).
+        /// </summary>
+        public TreatmentUnit GetTreatmentUnit(Guid treatmentUnitGuid, int maxPeriods)
+        {
+            using var context = _db.CreateForestContext();
+            return readTreatmentUnits(context, context.TreatmentUnits.Where(t => t.TreatmentUnitGuid == treatmentUnitGuid), maxPeriods).FirstOrDefault();
+        }
+
+        /// <summary>
         /// The treatment units of an area in batches of batchSize, read as the caller asks.
         /// </summary>
         public async IAsyncEnumerable<IList<TreatmentUnit>> GetAllTreatmentUnitsInChunk(Area area, int maxPeriods, int batchSize)
@@ -487,6 +520,24 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
         #endregion
 
+        #region Polygons
+
+        /// <summary>
+        /// The outline of a treatment unit, with the unit's description as stand id and its area's
+        /// description; null when the unit has no polygon.
+        /// </summary>
+        public GIS.TreatmentUnitPolygon GetPolygon(Guid treatmentUnitGuid)
+        {
+            using var context = _db.CreateForestContext();
+            var unit = context.TreatmentUnits.AsNoTracking()
+                .Where(t => t.TreatmentUnitGuid == treatmentUnitGuid && t.GIS_Polygon != null)
+                .Select(t => new { t.GIS_Polygon, t.Description, AreaDescription = t.AreaNavigation.Description })
+                .FirstOrDefault();
+            return unit == null ? null : new GIS.TreatmentUnitPolygon(unit.GIS_Polygon, unit.Description, unit.AreaDescription);
+        }
+
+        #endregion
+
         #region Stand registers
 
         public IList<StandObjectData> GetStandObjects(int standRegisterId)
@@ -527,6 +578,72 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             }
             table.AcceptChanges();
             return table;
+        }
+
+        /// <summary>
+        /// Fills the register's row and, with includeStandObjects, its stand objects into ds.
+        /// </summary>
+        public void FillStandRegister(dsForest ds, int standRegisterId, bool includeStandObjects)
+        {
+            using var context = _db.CreateForestContext();
+            fillTable(ds.StandRegister, context.StandRegisters.AsNoTracking().Where(s => s.StandRegisterId == standRegisterId).ToList());
+            if (includeStandObjects)
+            {
+                fillTable(ds.StandObject, context.StandObjects.AsNoTracking().Where(s => s.StandRegisterId == standRegisterId).ToList());
+            }
+        }
+
+        /// <summary>
+        /// Fills the areas that the condition (an SQL WHERE clause, or empty) selects into ds.
+        /// </summary>
+        public void FillAreas(dsForest ds, string condition)
+        {
+            using var context = _db.CreateForestContext();
+            fillTable(ds.Area, context.Areas.FromSqlRaw("SELECT * FROM Area " + condition).AsNoTracking().ToList());
+        }
+
+        /// <summary>
+        /// The overstorey layer (layer 2) of a stand object as a row of its own dsForest, or null.
+        /// </summary>
+        public dsForest.StandObjectRow GetStandObjectOverstoreyLayer(Guid standObjectGuid)
+        {
+            using var context = _db.CreateForestContext();
+            var layer = context.StandObjects.AsNoTracking().FirstOrDefault(s => s.ParentStandObjectGuid == standObjectGuid && s.Layer == 2);
+            if (layer == null)
+            {
+                return null;
+            }
+            var ds = new dsForest { EnforceConstraints = false };
+            fillTable(ds.StandObject, new[] { layer });
+            return ds.StandObject[0];
+        }
+
+        /// <summary>
+        /// Adds one row per entity, each column taking the entity's property of the same name (in
+        /// any letter case); the rows are left unchanged, as a database adapter's fill leaves them.
+        /// </summary>
+        private static void fillTable(DataTable table, IEnumerable<object> entities)
+        {
+            foreach (var entity in entities)
+            {
+                var row = table.NewRow();
+                foreach (var property in entity.GetType().GetProperties())
+                {
+                    var column = table.Columns[property.Name];
+                    if (column == null)
+                    {
+                        continue;
+                    }
+                    var value = property.GetValue(entity);
+                    if (value is DateOnly date)
+                    {
+                        value = ((DateOnly?)date).ToNullableDateTime();
+                    }
+                    row[column] = value == null ? DBNull.Value : value is IConvertible ? Convert.ChangeType(value, column.DataType) : value;
+                }
+                table.Rows.Add(row);
+            }
+            table.AcceptChanges();
         }
 
         #endregion

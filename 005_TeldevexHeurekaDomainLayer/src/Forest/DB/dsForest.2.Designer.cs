@@ -68,6 +68,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
             base.Tables.Add(this.tableStandNeighbourhood);
             this.tableStandObjectLayer = new StandObjectLayerDataTable();
             base.Tables.Add(this.tableStandObjectLayer);
+            this.tableStandObjectTreatmentProposal = new StandObjectTreatmentProposalDataTable();
+            base.Tables.Add(this.tableStandObjectTreatmentProposal);
             this.tableStandObjectShape = new StandObjectShapeDataTable();
             base.Tables.Add(this.tableStandObjectShape);
             this.tableGIS_Polygon_New = new GIS_Polygon_NewDataTable();

@@ -91,6 +91,9 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
                 if ((ds.Tables["StandObjectLayer"] != null)) {
                     base.Tables.Add(new StandObjectLayerDataTable(ds.Tables["StandObjectLayer"]));
                 }
+                if ((ds.Tables["StandObjectTreatmentProposal"] != null)) {
+                    base.Tables.Add(new StandObjectTreatmentProposalDataTable(ds.Tables["StandObjectTreatmentProposal"]));
+                }
                 if ((ds.Tables["StandObjectShape"] != null)) {
                     base.Tables.Add(new StandObjectShapeDataTable(ds.Tables["StandObjectShape"]));
                 }
@@ -293,6 +296,12 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
             if ((initTable == true)) {
                 if ((this.tableStandObjectLayer != null)) {
                     this.tableStandObjectLayer.InitVars();
+                }
+            }
+            this.tableStandObjectTreatmentProposal = ((StandObjectTreatmentProposalDataTable)(base.Tables["StandObjectTreatmentProposal"]));
+            if ((initTable == true)) {
+                if ((this.tableStandObjectTreatmentProposal != null)) {
+                    this.tableStandObjectTreatmentProposal.InitVars();
                 }
             }
             this.tableStandObjectShape = ((StandObjectShapeDataTable)(base.Tables["StandObjectShape"]));

@@ -66,6 +66,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
         
         private StandObjectLayerDataTable tableStandObjectLayer;
         
+        private StandObjectTreatmentProposalDataTable tableStandObjectTreatmentProposal;
+        
         private StandObjectShapeDataTable tableStandObjectShape;
         
         private GIS_Polygon_NewDataTable tableGIS_Polygon_New;
@@ -180,6 +182,9 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
                 }
                 if ((ds.Tables["StandObjectLayer"] != null)) {
                     base.Tables.Add(new StandObjectLayerDataTable(ds.Tables["StandObjectLayer"]));
+                }
+                if ((ds.Tables["StandObjectTreatmentProposal"] != null)) {
+                    base.Tables.Add(new StandObjectTreatmentProposalDataTable(ds.Tables["StandObjectTreatmentProposal"]));
                 }
                 if ((ds.Tables["StandObjectShape"] != null)) {
                     base.Tables.Add(new StandObjectShapeDataTable(ds.Tables["StandObjectShape"]));
@@ -482,6 +487,16 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
         [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
         [global::System.ComponentModel.Browsable(false)]
         [global::System.ComponentModel.DesignerSerializationVisibility(global::System.ComponentModel.DesignerSerializationVisibility.Content)]
+        public StandObjectTreatmentProposalDataTable StandObjectTreatmentProposal {
+            get {
+                return this.tableStandObjectTreatmentProposal;
+            }
+        }
+
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+        [global::System.ComponentModel.Browsable(false)]
+        [global::System.ComponentModel.DesignerSerializationVisibility(global::System.ComponentModel.DesignerSerializationVisibility.Content)]
         public StandObjectShapeDataTable StandObjectShape {
             get {
                 return this.tableStandObjectShape;
@@ -666,6 +681,12 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+        private bool ShouldSerializeStandObjectTreatmentProposal() {
+            return false;
+        }
+
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
         private bool ShouldSerializeStandObjectShape() {
             return false;
         }
@@ -817,6 +838,9 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
         
         [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
         public delegate void StandObjectLayerRowChangeEventHandler(object sender, StandObjectLayerRowChangeEvent e);
+        
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+        public delegate void StandObjectTreatmentProposalRowChangeEventHandler(object sender, StandObjectTreatmentProposalRowChangeEvent e);
         
         [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
         public delegate void StandObjectShapeRowChangeEventHandler(object sender, StandObjectShapeRowChangeEvent e);
@@ -1307,6 +1331,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
             
             private global::System.Data.DataColumn columnIpakRegion;
             
+            private global::System.Data.DataColumn columnSmallTrees;
+            
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
             public ReferenceUnitDataTable() {
@@ -1694,6 +1720,14 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public global::System.Data.DataColumn SmallTreesColumn {
+                get {
+                    return this.columnSmallTrees;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
             [global::System.ComponentModel.Browsable(false)]
             public int Count {
                 get {
@@ -1729,7 +1763,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public ReferenceUnitRow AddReferenceUnitRow(float Altitude, int CleaningProposal, int ClimateCode, string CreatedBy, global::System.DateTime CreatedDate, int Damage, int DataOrigin, int DataTypeCode, global::System.DateTime Date, int DistanceToCoast, bool Ditch, int DominantSpeciesCode, int EvenAgedCode, float FieldEstimatedBasalArea, int GroundLayerCode, int GroundWaterCode, int Humidity, float ImpedimentFraction, float Latitude, int MaturityClassCode, float MeanAgeBreastHeight, float MeanAgeTotal, float MeanHeightArithmetic, bool Peat, float PlotArea, int PlotTypeCode, global::System.Guid ReferenceUnitGUID, int RegenerationProposal, int SeedTrees, float SiteIndex, float SiteIndex2, float SiteIndexBestMethod, double SiteIndexH, int SlopeDirectionCode, int SlopeTypeCode, int SoilBearingCapacity, int SoilDepthCode, int SoilMoistCode, bool Split, int Surface, int TextureCode, float TotalBasalArea, int VegetationTypeCode, int IpakRegion) {
+            public ReferenceUnitRow AddReferenceUnitRow(float Altitude, int CleaningProposal, int ClimateCode, string CreatedBy, global::System.DateTime CreatedDate, int Damage, int DataOrigin, int DataTypeCode, global::System.DateTime Date, int DistanceToCoast, bool Ditch, int DominantSpeciesCode, int EvenAgedCode, float FieldEstimatedBasalArea, int GroundLayerCode, int GroundWaterCode, int Humidity, float ImpedimentFraction, float Latitude, int MaturityClassCode, float MeanAgeBreastHeight, float MeanAgeTotal, float MeanHeightArithmetic, bool Peat, float PlotArea, int PlotTypeCode, global::System.Guid ReferenceUnitGUID, int RegenerationProposal, int SeedTrees, float SiteIndex, float SiteIndex2, float SiteIndexBestMethod, double SiteIndexH, int SlopeDirectionCode, int SlopeTypeCode, int SoilBearingCapacity, int SoilDepthCode, int SoilMoistCode, bool Split, int Surface, int TextureCode, float TotalBasalArea, int VegetationTypeCode, int IpakRegion, int SmallTrees) {
                 ReferenceUnitRow rowReferenceUnitRow = ((ReferenceUnitRow)(this.NewRow()));
                 object[] columnValuesArray = new object[] {
                             Altitude,
@@ -1775,7 +1809,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
                             TextureCode,
                             TotalBasalArea,
                             VegetationTypeCode,
-                            IpakRegion};
+                            IpakRegion,
+                            SmallTrees};
                 rowReferenceUnitRow.ItemArray = columnValuesArray;
                 this.Rows.Add(rowReferenceUnitRow);
                 return rowReferenceUnitRow;
@@ -1849,6 +1884,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
                 this.columnTotalBasalArea = base.Columns["TotalBasalArea"];
                 this.columnVegetationTypeCode = base.Columns["VegetationTypeCode"];
                 this.columnIpakRegion = base.Columns["IpakRegion"];
+                this.columnSmallTrees = base.Columns["SmallTrees"];
             }
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
@@ -1942,6 +1978,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
                 base.Columns.Add(this.columnVegetationTypeCode);
                 this.columnIpakRegion = new global::System.Data.DataColumn("IpakRegion", typeof(int), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this.columnIpakRegion);
+                this.columnSmallTrees = new global::System.Data.DataColumn("SmallTrees", typeof(int), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnSmallTrees);
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {
                             this.columnReferenceUnitGUID}, true));
                 this.columnReferenceUnitGUID.AllowDBNull = false;
@@ -4639,6 +4677,14 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
             
             private global::System.Data.DataColumn columnCellGUID;
             
+            private global::System.Data.DataColumn columnPositionTypeCode;
+            
+            private global::System.Data.DataColumn columnDirectionCode;
+            
+            private global::System.Data.DataColumn columnMaturityClassCode;
+            
+            private global::System.Data.DataColumn columnDistance;
+            
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
             public SitePositionDataTable() {
@@ -4690,6 +4736,38 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public global::System.Data.DataColumn PositionTypeCodeColumn {
+                get {
+                    return this.columnPositionTypeCode;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public global::System.Data.DataColumn DirectionCodeColumn {
+                get {
+                    return this.columnDirectionCode;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public global::System.Data.DataColumn MaturityClassCodeColumn {
+                get {
+                    return this.columnMaturityClassCode;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public global::System.Data.DataColumn DistanceColumn {
+                get {
+                    return this.columnDistance;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
             [global::System.ComponentModel.Browsable(false)]
             public int Count {
                 get {
@@ -4725,11 +4803,15 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public SitePositionRow AddSitePositionRow(global::System.Guid SitePositionGUID, global::System.Guid CellGUID) {
+            public SitePositionRow AddSitePositionRow(global::System.Guid SitePositionGUID, global::System.Guid CellGUID, int PositionTypeCode, int DirectionCode, int MaturityClassCode, int Distance) {
                 SitePositionRow rowSitePositionRow = ((SitePositionRow)(this.NewRow()));
                 object[] columnValuesArray = new object[] {
                             SitePositionGUID,
-                            CellGUID};
+                            CellGUID,
+                            PositionTypeCode,
+                            DirectionCode,
+                            MaturityClassCode,
+                            Distance};
                 rowSitePositionRow.ItemArray = columnValuesArray;
                 this.Rows.Add(rowSitePositionRow);
                 return rowSitePositionRow;
@@ -4761,6 +4843,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
             internal void InitVars() {
                 this.columnSitePositionGUID = base.Columns["SitePositionGUID"];
                 this.columnCellGUID = base.Columns["CellGUID"];
+                this.columnPositionTypeCode = base.Columns["PositionTypeCode"];
+                this.columnDirectionCode = base.Columns["DirectionCode"];
+                this.columnMaturityClassCode = base.Columns["MaturityClassCode"];
+                this.columnDistance = base.Columns["Distance"];
             }
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
@@ -4770,6 +4856,14 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
                 base.Columns.Add(this.columnSitePositionGUID);
                 this.columnCellGUID = new global::System.Data.DataColumn("CellGUID", typeof(global::System.Guid), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this.columnCellGUID);
+                this.columnPositionTypeCode = new global::System.Data.DataColumn("PositionTypeCode", typeof(int), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnPositionTypeCode);
+                this.columnDirectionCode = new global::System.Data.DataColumn("DirectionCode", typeof(int), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnDirectionCode);
+                this.columnMaturityClassCode = new global::System.Data.DataColumn("MaturityClassCode", typeof(int), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnMaturityClassCode);
+                this.columnDistance = new global::System.Data.DataColumn("Distance", typeof(int), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnDistance);
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {
                             this.columnSitePositionGUID}, true));
                 this.columnSitePositionGUID.AllowDBNull = false;
@@ -6669,6 +6763,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
             
             private global::System.Data.DataColumn columnTreatmentUnitNeighbourGUID;
             
+            private global::System.Data.DataColumn columnCommonBorderLength;
+            
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
             public TreatmentUnitNeighbourDataTable() {
@@ -6720,6 +6816,14 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public global::System.Data.DataColumn CommonBorderLengthColumn {
+                get {
+                    return this.columnCommonBorderLength;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
             [global::System.ComponentModel.Browsable(false)]
             public int Count {
                 get {
@@ -6755,11 +6859,12 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public TreatmentUnitNeighbourRow AddTreatmentUnitNeighbourRow(global::System.Guid TreatmentUnitGUID, global::System.Guid TreatmentUnitNeighbourGUID) {
+            public TreatmentUnitNeighbourRow AddTreatmentUnitNeighbourRow(global::System.Guid TreatmentUnitGUID, global::System.Guid TreatmentUnitNeighbourGUID, int CommonBorderLength) {
                 TreatmentUnitNeighbourRow rowTreatmentUnitNeighbourRow = ((TreatmentUnitNeighbourRow)(this.NewRow()));
                 object[] columnValuesArray = new object[] {
                             TreatmentUnitGUID,
-                            TreatmentUnitNeighbourGUID};
+                            TreatmentUnitNeighbourGUID,
+                            CommonBorderLength};
                 rowTreatmentUnitNeighbourRow.ItemArray = columnValuesArray;
                 this.Rows.Add(rowTreatmentUnitNeighbourRow);
                 return rowTreatmentUnitNeighbourRow;
@@ -6792,6 +6897,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
             internal void InitVars() {
                 this.columnTreatmentUnitGUID = base.Columns["TreatmentUnitGUID"];
                 this.columnTreatmentUnitNeighbourGUID = base.Columns["TreatmentUnitNeighbourGUID"];
+                this.columnCommonBorderLength = base.Columns["CommonBorderLength"];
             }
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
@@ -6801,6 +6907,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
                 base.Columns.Add(this.columnTreatmentUnitGUID);
                 this.columnTreatmentUnitNeighbourGUID = new global::System.Data.DataColumn("TreatmentUnitNeighbourGUID", typeof(global::System.Guid), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this.columnTreatmentUnitNeighbourGUID);
+                this.columnCommonBorderLength = new global::System.Data.DataColumn("CommonBorderLength", typeof(int), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnCommonBorderLength);
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {
                             this.columnTreatmentUnitGUID,
                             this.columnTreatmentUnitNeighbourGUID}, true));
@@ -11487,6 +11595,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
             
             private global::System.Data.DataColumn columnStandObjectGuid;
             
+            private global::System.Data.DataColumn columnMeanAge;
+            
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
             public StandObjectLayerDataTable() {
@@ -11594,6 +11704,14 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public global::System.Data.DataColumn MeanAgeColumn {
+                get {
+                    return this.columnMeanAge;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
             [global::System.ComponentModel.Browsable(false)]
             public int Count {
                 get {
@@ -11629,7 +11747,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
-            public StandObjectLayerRow AddStandObjectLayerRow(float BasalArea, bool DiameterType, int MeanDiameter, float MeanHeight, int SpeciesCode, int SpeciesGroupCode, int Stems, global::System.Guid StandObjectLayerGuid, global::System.Guid StandObjectGuid) {
+            public StandObjectLayerRow AddStandObjectLayerRow(float BasalArea, bool DiameterType, int MeanDiameter, float MeanHeight, int SpeciesCode, int SpeciesGroupCode, int Stems, global::System.Guid StandObjectLayerGuid, global::System.Guid StandObjectGuid, double MeanAge) {
                 StandObjectLayerRow rowStandObjectLayerRow = ((StandObjectLayerRow)(this.NewRow()));
                 object[] columnValuesArray = new object[] {
                             BasalArea,
@@ -11640,7 +11758,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
                             SpeciesGroupCode,
                             Stems,
                             StandObjectLayerGuid,
-                            StandObjectGuid};
+                            StandObjectGuid,
+                            MeanAge};
                 rowStandObjectLayerRow.ItemArray = columnValuesArray;
                 this.Rows.Add(rowStandObjectLayerRow);
                 return rowStandObjectLayerRow;
@@ -11679,6 +11798,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
                 this.columnStems = base.Columns["Stems"];
                 this.columnStandObjectLayerGuid = base.Columns["StandObjectLayerGuid"];
                 this.columnStandObjectGuid = base.Columns["StandObjectGuid"];
+                this.columnMeanAge = base.Columns["MeanAge"];
             }
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
@@ -11702,6 +11822,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
                 base.Columns.Add(this.columnStandObjectLayerGuid);
                 this.columnStandObjectGuid = new global::System.Data.DataColumn("StandObjectGuid", typeof(global::System.Guid), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this.columnStandObjectGuid);
+                this.columnMeanAge = new global::System.Data.DataColumn("MeanAge", typeof(double), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnMeanAge);
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {
                             this.columnStandObjectLayerGuid}, true));
                 this.columnStandObjectLayerGuid.AllowDBNull = false;
@@ -11792,6 +11914,351 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
                 global::System.Xml.Schema.XmlSchemaAttribute attribute2 = new global::System.Xml.Schema.XmlSchemaAttribute();
                 attribute2.Name = "tableTypeName";
                 attribute2.FixedValue = "StandObjectLayerDataTable";
+                type.Attributes.Add(attribute2);
+                type.Particle = sequence;
+                global::System.Xml.Schema.XmlSchema dsSchema = ds.GetSchemaSerializable();
+                if (xs.Contains(dsSchema.TargetNamespace)) {
+                    global::System.IO.MemoryStream s1 = new global::System.IO.MemoryStream();
+                    global::System.IO.MemoryStream s2 = new global::System.IO.MemoryStream();
+                    try {
+                        global::System.Xml.Schema.XmlSchema schema = null;
+                        dsSchema.Write(s1);
+                        for (global::System.Collections.IEnumerator schemas = xs.Schemas(dsSchema.TargetNamespace).GetEnumerator(); schemas.MoveNext(); ) {
+                            schema = ((global::System.Xml.Schema.XmlSchema)(schemas.Current));
+                            s2.SetLength(0);
+                            schema.Write(s2);
+                            if ((s1.Length == s2.Length)) {
+                                s1.Position = 0;
+                                s2.Position = 0;
+                                for (; ((s1.Position != s1.Length) 
+                                            && (s1.ReadByte() == s2.ReadByte())); ) {
+                                    ;
+                                }
+                                if ((s1.Position == s1.Length)) {
+                                    return type;
+                                }
+                            }
+                        }
+                    }
+                    finally {
+                        if ((s1 != null)) {
+                            s1.Close();
+                        }
+                        if ((s2 != null)) {
+                            s2.Close();
+                        }
+                    }
+                }
+                xs.Add(dsSchema);
+                return type;
+            }
+
+        }
+        
+        /// <summary>
+        ///Represents the strongly named DataTable class.
+        ///</summary>
+        [global::System.Serializable()]
+        [global::System.Xml.Serialization.XmlSchemaProviderAttribute("GetTypedTableSchema")]
+        public partial class StandObjectTreatmentProposalDataTable : global::System.Data.TypedTableBase<StandObjectTreatmentProposalRow> {
+            
+            private global::System.Data.DataColumn columnStandObjectTreatmentProposalGuid;
+            
+            private global::System.Data.DataColumn columnStandObjectGuid;
+            
+            private global::System.Data.DataColumn columnTreatmentType;
+            
+            private global::System.Data.DataColumn columnYear;
+            
+            private global::System.Data.DataColumn columnSpecies;
+            
+            private global::System.Data.DataColumn columnThinningForm;
+            
+            private global::System.Data.DataColumn columnThinningIntensity;
+            
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public StandObjectTreatmentProposalDataTable() {
+                this.TableName = "StandObjectTreatmentProposal";
+                this.BeginInit();
+                this.InitClass();
+                this.EndInit();
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            internal StandObjectTreatmentProposalDataTable(global::System.Data.DataTable table) {
+                this.TableName = table.TableName;
+                if ((table.CaseSensitive != table.DataSet.CaseSensitive)) {
+                    this.CaseSensitive = table.CaseSensitive;
+                }
+                if ((table.Locale.ToString() != table.DataSet.Locale.ToString())) {
+                    this.Locale = table.Locale;
+                }
+                if ((table.Namespace != table.DataSet.Namespace)) {
+                    this.Namespace = table.Namespace;
+                }
+                this.Prefix = table.Prefix;
+                this.MinimumCapacity = table.MinimumCapacity;
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            protected StandObjectTreatmentProposalDataTable(global::System.Runtime.Serialization.SerializationInfo info, global::System.Runtime.Serialization.StreamingContext context) : 
+                    base(info, context) {
+                this.InitVars();
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public global::System.Data.DataColumn StandObjectTreatmentProposalGuidColumn {
+                get {
+                    return this.columnStandObjectTreatmentProposalGuid;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public global::System.Data.DataColumn StandObjectGuidColumn {
+                get {
+                    return this.columnStandObjectGuid;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public global::System.Data.DataColumn TreatmentTypeColumn {
+                get {
+                    return this.columnTreatmentType;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public global::System.Data.DataColumn YearColumn {
+                get {
+                    return this.columnYear;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public global::System.Data.DataColumn SpeciesColumn {
+                get {
+                    return this.columnSpecies;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public global::System.Data.DataColumn ThinningFormColumn {
+                get {
+                    return this.columnThinningForm;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public global::System.Data.DataColumn ThinningIntensityColumn {
+                get {
+                    return this.columnThinningIntensity;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            [global::System.ComponentModel.Browsable(false)]
+            public int Count {
+                get {
+                    return this.Rows.Count;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public StandObjectTreatmentProposalRow this[int index] {
+                get {
+                    return ((StandObjectTreatmentProposalRow)(this.Rows[index]));
+                }
+            }
+
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public event StandObjectTreatmentProposalRowChangeEventHandler StandObjectTreatmentProposalRowChanging;
+
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public event StandObjectTreatmentProposalRowChangeEventHandler StandObjectTreatmentProposalRowChanged;
+
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public event StandObjectTreatmentProposalRowChangeEventHandler StandObjectTreatmentProposalRowDeleting;
+
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public event StandObjectTreatmentProposalRowChangeEventHandler StandObjectTreatmentProposalRowDeleted;
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public void AddStandObjectTreatmentProposalRow(StandObjectTreatmentProposalRow row) {
+                this.Rows.Add(row);
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public StandObjectTreatmentProposalRow AddStandObjectTreatmentProposalRow(global::System.Guid StandObjectTreatmentProposalGuid, global::System.Guid StandObjectGuid, int TreatmentType, int Year, int Species, int ThinningForm, float ThinningIntensity) {
+                StandObjectTreatmentProposalRow rowStandObjectTreatmentProposalRow = ((StandObjectTreatmentProposalRow)(this.NewRow()));
+                object[] columnValuesArray = new object[] {
+                            StandObjectTreatmentProposalGuid,
+                            StandObjectGuid,
+                            TreatmentType,
+                            Year,
+                            Species,
+                            ThinningForm,
+                            ThinningIntensity};
+                rowStandObjectTreatmentProposalRow.ItemArray = columnValuesArray;
+                this.Rows.Add(rowStandObjectTreatmentProposalRow);
+                return rowStandObjectTreatmentProposalRow;
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public StandObjectTreatmentProposalRow FindByStandObjectTreatmentProposalGuid(global::System.Guid StandObjectTreatmentProposalGuid) {
+                return ((StandObjectTreatmentProposalRow)(this.Rows.Find(new object[] {
+                            StandObjectTreatmentProposalGuid})));
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public override global::System.Data.DataTable Clone() {
+                StandObjectTreatmentProposalDataTable cln = ((StandObjectTreatmentProposalDataTable)(base.Clone()));
+                cln.InitVars();
+                return cln;
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            protected override global::System.Data.DataTable CreateInstance() {
+                return new StandObjectTreatmentProposalDataTable();
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            internal void InitVars() {
+                this.columnStandObjectTreatmentProposalGuid = base.Columns["StandObjectTreatmentProposalGuid"];
+                this.columnStandObjectGuid = base.Columns["StandObjectGuid"];
+                this.columnTreatmentType = base.Columns["TreatmentType"];
+                this.columnYear = base.Columns["Year"];
+                this.columnSpecies = base.Columns["Species"];
+                this.columnThinningForm = base.Columns["ThinningForm"];
+                this.columnThinningIntensity = base.Columns["ThinningIntensity"];
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            private void InitClass() {
+                this.columnStandObjectTreatmentProposalGuid = new global::System.Data.DataColumn("StandObjectTreatmentProposalGuid", typeof(global::System.Guid), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnStandObjectTreatmentProposalGuid);
+                this.columnStandObjectGuid = new global::System.Data.DataColumn("StandObjectGuid", typeof(global::System.Guid), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnStandObjectGuid);
+                this.columnTreatmentType = new global::System.Data.DataColumn("TreatmentType", typeof(int), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnTreatmentType);
+                this.columnYear = new global::System.Data.DataColumn("Year", typeof(int), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnYear);
+                this.columnSpecies = new global::System.Data.DataColumn("Species", typeof(int), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnSpecies);
+                this.columnThinningForm = new global::System.Data.DataColumn("ThinningForm", typeof(int), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnThinningForm);
+                this.columnThinningIntensity = new global::System.Data.DataColumn("ThinningIntensity", typeof(float), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnThinningIntensity);
+                this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {
+                            this.columnStandObjectTreatmentProposalGuid}, true));
+                this.columnStandObjectTreatmentProposalGuid.AllowDBNull = false;
+                this.columnStandObjectTreatmentProposalGuid.Unique = true;
+                this.columnStandObjectGuid.AllowDBNull = false;
+                this.columnTreatmentType.AllowDBNull = false;
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public StandObjectTreatmentProposalRow NewStandObjectTreatmentProposalRow() {
+                return ((StandObjectTreatmentProposalRow)(this.NewRow()));
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) {
+                return new StandObjectTreatmentProposalRow(builder);
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            protected override global::System.Type GetRowType() {
+                return typeof(StandObjectTreatmentProposalRow);
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            protected override void OnRowChanged(global::System.Data.DataRowChangeEventArgs e) {
+                base.OnRowChanged(e);
+                if ((this.StandObjectTreatmentProposalRowChanged != null)) {
+                    this.StandObjectTreatmentProposalRowChanged(this, new StandObjectTreatmentProposalRowChangeEvent(((StandObjectTreatmentProposalRow)(e.Row)), e.Action));
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            protected override void OnRowChanging(global::System.Data.DataRowChangeEventArgs e) {
+                base.OnRowChanging(e);
+                if ((this.StandObjectTreatmentProposalRowChanging != null)) {
+                    this.StandObjectTreatmentProposalRowChanging(this, new StandObjectTreatmentProposalRowChangeEvent(((StandObjectTreatmentProposalRow)(e.Row)), e.Action));
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            protected override void OnRowDeleted(global::System.Data.DataRowChangeEventArgs e) {
+                base.OnRowDeleted(e);
+                if ((this.StandObjectTreatmentProposalRowDeleted != null)) {
+                    this.StandObjectTreatmentProposalRowDeleted(this, new StandObjectTreatmentProposalRowChangeEvent(((StandObjectTreatmentProposalRow)(e.Row)), e.Action));
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            protected override void OnRowDeleting(global::System.Data.DataRowChangeEventArgs e) {
+                base.OnRowDeleting(e);
+                if ((this.StandObjectTreatmentProposalRowDeleting != null)) {
+                    this.StandObjectTreatmentProposalRowDeleting(this, new StandObjectTreatmentProposalRowChangeEvent(((StandObjectTreatmentProposalRow)(e.Row)), e.Action));
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public void RemoveStandObjectTreatmentProposalRow(StandObjectTreatmentProposalRow row) {
+                this.Rows.Remove(row);
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public static global::System.Xml.Schema.XmlSchemaComplexType GetTypedTableSchema(global::System.Xml.Schema.XmlSchemaSet xs) {
+                global::System.Xml.Schema.XmlSchemaComplexType type = new global::System.Xml.Schema.XmlSchemaComplexType();
+                global::System.Xml.Schema.XmlSchemaSequence sequence = new global::System.Xml.Schema.XmlSchemaSequence();
+                dsForest ds = new dsForest();
+                global::System.Xml.Schema.XmlSchemaAny any1 = new global::System.Xml.Schema.XmlSchemaAny();
+                any1.Namespace = "http://www.w3.org/2001/XMLSchema";
+                any1.MinOccurs = new decimal(0);
+                any1.MaxOccurs = decimal.MaxValue;
+                any1.ProcessContents = global::System.Xml.Schema.XmlSchemaContentProcessing.Lax;
+                sequence.Items.Add(any1);
+                global::System.Xml.Schema.XmlSchemaAny any2 = new global::System.Xml.Schema.XmlSchemaAny();
+                any2.Namespace = "urn:schemas-microsoft-com:xml-diffgram-v1";
+                any2.MinOccurs = new decimal(1);
+                any2.ProcessContents = global::System.Xml.Schema.XmlSchemaContentProcessing.Lax;
+                sequence.Items.Add(any2);
+                global::System.Xml.Schema.XmlSchemaAttribute attribute1 = new global::System.Xml.Schema.XmlSchemaAttribute();
+                attribute1.Name = "namespace";
+                attribute1.FixedValue = ds.Namespace;
+                type.Attributes.Add(attribute1);
+                global::System.Xml.Schema.XmlSchemaAttribute attribute2 = new global::System.Xml.Schema.XmlSchemaAttribute();
+                attribute2.Name = "tableTypeName";
+                attribute2.FixedValue = "StandObjectTreatmentProposalDataTable";
                 type.Attributes.Add(attribute2);
                 type.Particle = sequence;
                 global::System.Xml.Schema.XmlSchema dsSchema = ds.GetSchemaSerializable();
@@ -13652,6 +14119,22 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public int SmallTrees {
+                get {
+                    try {
+                        return ((int)(this[this.tableReferenceUnit.SmallTreesColumn]));
+                    }
+                    catch (global::System.InvalidCastException e) {
+                        throw new global::System.Data.StrongTypingException("The value for column \'SmallTrees\' in table \'ReferenceUnit\' is DBNull.", e);
+                    }
+                }
+                set {
+                    this[this.tableReferenceUnit.SmallTreesColumn] = value;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
             public bool IsAltitudeNull() {
                 return this.IsNull(this.tableReferenceUnit.AltitudeColumn);
             }
@@ -14164,6 +14647,18 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
             public void SetIpakRegionNull() {
                 this[this.tableReferenceUnit.IpakRegionColumn] = global::System.Convert.DBNull;
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public bool IsSmallTreesNull() {
+                return this.IsNull(this.tableReferenceUnit.SmallTreesColumn);
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public void SetSmallTreesNull() {
+                this[this.tableReferenceUnit.SmallTreesColumn] = global::System.Convert.DBNull;
             }
 
         }
@@ -15884,6 +16379,70 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public int PositionTypeCode {
+                get {
+                    try {
+                        return ((int)(this[this.tableSitePosition.PositionTypeCodeColumn]));
+                    }
+                    catch (global::System.InvalidCastException e) {
+                        throw new global::System.Data.StrongTypingException("The value for column \'PositionTypeCode\' in table \'SitePosition\' is DBNull.", e);
+                    }
+                }
+                set {
+                    this[this.tableSitePosition.PositionTypeCodeColumn] = value;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public int DirectionCode {
+                get {
+                    try {
+                        return ((int)(this[this.tableSitePosition.DirectionCodeColumn]));
+                    }
+                    catch (global::System.InvalidCastException e) {
+                        throw new global::System.Data.StrongTypingException("The value for column \'DirectionCode\' in table \'SitePosition\' is DBNull.", e);
+                    }
+                }
+                set {
+                    this[this.tableSitePosition.DirectionCodeColumn] = value;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public int MaturityClassCode {
+                get {
+                    try {
+                        return ((int)(this[this.tableSitePosition.MaturityClassCodeColumn]));
+                    }
+                    catch (global::System.InvalidCastException e) {
+                        throw new global::System.Data.StrongTypingException("The value for column \'MaturityClassCode\' in table \'SitePosition\' is DBNull.", e);
+                    }
+                }
+                set {
+                    this[this.tableSitePosition.MaturityClassCodeColumn] = value;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public int Distance {
+                get {
+                    try {
+                        return ((int)(this[this.tableSitePosition.DistanceColumn]));
+                    }
+                    catch (global::System.InvalidCastException e) {
+                        throw new global::System.Data.StrongTypingException("The value for column \'Distance\' in table \'SitePosition\' is DBNull.", e);
+                    }
+                }
+                set {
+                    this[this.tableSitePosition.DistanceColumn] = value;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
             public bool IsCellGUIDNull() {
                 return this.IsNull(this.tableSitePosition.CellGUIDColumn);
             }
@@ -15892,6 +16451,54 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
             public void SetCellGUIDNull() {
                 this[this.tableSitePosition.CellGUIDColumn] = global::System.Convert.DBNull;
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public bool IsPositionTypeCodeNull() {
+                return this.IsNull(this.tableSitePosition.PositionTypeCodeColumn);
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public void SetPositionTypeCodeNull() {
+                this[this.tableSitePosition.PositionTypeCodeColumn] = global::System.Convert.DBNull;
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public bool IsDirectionCodeNull() {
+                return this.IsNull(this.tableSitePosition.DirectionCodeColumn);
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public void SetDirectionCodeNull() {
+                this[this.tableSitePosition.DirectionCodeColumn] = global::System.Convert.DBNull;
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public bool IsMaturityClassCodeNull() {
+                return this.IsNull(this.tableSitePosition.MaturityClassCodeColumn);
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public void SetMaturityClassCodeNull() {
+                this[this.tableSitePosition.MaturityClassCodeColumn] = global::System.Convert.DBNull;
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public bool IsDistanceNull() {
+                return this.IsNull(this.tableSitePosition.DistanceColumn);
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public void SetDistanceNull() {
+                this[this.tableSitePosition.DistanceColumn] = global::System.Convert.DBNull;
             }
 
         }
@@ -16989,6 +17596,34 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
                 set {
                     this[this.tableTreatmentUnitNeighbour.TreatmentUnitNeighbourGUIDColumn] = value;
                 }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public int CommonBorderLength {
+                get {
+                    try {
+                        return ((int)(this[this.tableTreatmentUnitNeighbour.CommonBorderLengthColumn]));
+                    }
+                    catch (global::System.InvalidCastException e) {
+                        throw new global::System.Data.StrongTypingException("The value for column \'CommonBorderLength\' in table \'TreatmentUnitNeighbour\' is DBNull.", e);
+                    }
+                }
+                set {
+                    this[this.tableTreatmentUnitNeighbour.CommonBorderLengthColumn] = value;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public bool IsCommonBorderLengthNull() {
+                return this.IsNull(this.tableTreatmentUnitNeighbour.CommonBorderLengthColumn);
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public void SetCommonBorderLengthNull() {
+                this[this.tableTreatmentUnitNeighbour.CommonBorderLengthColumn] = global::System.Convert.DBNull;
             }
 
         }
@@ -22279,6 +22914,22 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public double MeanAge {
+                get {
+                    try {
+                        return ((double)(this[this.tableStandObjectLayer.MeanAgeColumn]));
+                    }
+                    catch (global::System.InvalidCastException e) {
+                        throw new global::System.Data.StrongTypingException("The value for column \'MeanAge\' in table \'StandObjectLayer\' is DBNull.", e);
+                    }
+                }
+                set {
+                    this[this.tableStandObjectLayer.MeanAgeColumn] = value;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
             public bool IsBasalAreaNull() {
                 return this.IsNull(this.tableStandObjectLayer.BasalAreaColumn);
             }
@@ -22371,6 +23022,179 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
             public void SetStandObjectGuidNull() {
                 this[this.tableStandObjectLayer.StandObjectGuidColumn] = global::System.Convert.DBNull;
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public bool IsMeanAgeNull() {
+                return this.IsNull(this.tableStandObjectLayer.MeanAgeColumn);
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public void SetMeanAgeNull() {
+                this[this.tableStandObjectLayer.MeanAgeColumn] = global::System.Convert.DBNull;
+            }
+
+        }
+        
+        /// <summary>
+        ///Represents strongly named DataRow class.
+        ///</summary>
+        public partial class StandObjectTreatmentProposalRow : global::System.Data.DataRow {
+            
+            private StandObjectTreatmentProposalDataTable tableStandObjectTreatmentProposal;
+            
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            internal StandObjectTreatmentProposalRow(global::System.Data.DataRowBuilder rb) : 
+                    base(rb) {
+                this.tableStandObjectTreatmentProposal = ((StandObjectTreatmentProposalDataTable)(this.Table));
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public global::System.Guid StandObjectTreatmentProposalGuid {
+                get {
+                    return ((global::System.Guid)(this[this.tableStandObjectTreatmentProposal.StandObjectTreatmentProposalGuidColumn]));
+                }
+                set {
+                    this[this.tableStandObjectTreatmentProposal.StandObjectTreatmentProposalGuidColumn] = value;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public global::System.Guid StandObjectGuid {
+                get {
+                    return ((global::System.Guid)(this[this.tableStandObjectTreatmentProposal.StandObjectGuidColumn]));
+                }
+                set {
+                    this[this.tableStandObjectTreatmentProposal.StandObjectGuidColumn] = value;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public int TreatmentType {
+                get {
+                    return ((int)(this[this.tableStandObjectTreatmentProposal.TreatmentTypeColumn]));
+                }
+                set {
+                    this[this.tableStandObjectTreatmentProposal.TreatmentTypeColumn] = value;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public int Year {
+                get {
+                    try {
+                        return ((int)(this[this.tableStandObjectTreatmentProposal.YearColumn]));
+                    }
+                    catch (global::System.InvalidCastException e) {
+                        throw new global::System.Data.StrongTypingException("The value for column \'Year\' in table \'StandObjectTreatmentProposal\' is DBNull.", e);
+                    }
+                }
+                set {
+                    this[this.tableStandObjectTreatmentProposal.YearColumn] = value;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public int Species {
+                get {
+                    try {
+                        return ((int)(this[this.tableStandObjectTreatmentProposal.SpeciesColumn]));
+                    }
+                    catch (global::System.InvalidCastException e) {
+                        throw new global::System.Data.StrongTypingException("The value for column \'Species\' in table \'StandObjectTreatmentProposal\' is DBNull.", e);
+                    }
+                }
+                set {
+                    this[this.tableStandObjectTreatmentProposal.SpeciesColumn] = value;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public int ThinningForm {
+                get {
+                    try {
+                        return ((int)(this[this.tableStandObjectTreatmentProposal.ThinningFormColumn]));
+                    }
+                    catch (global::System.InvalidCastException e) {
+                        throw new global::System.Data.StrongTypingException("The value for column \'ThinningForm\' in table \'StandObjectTreatmentProposal\' is DBNull.", e);
+                    }
+                }
+                set {
+                    this[this.tableStandObjectTreatmentProposal.ThinningFormColumn] = value;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public float ThinningIntensity {
+                get {
+                    try {
+                        return ((float)(this[this.tableStandObjectTreatmentProposal.ThinningIntensityColumn]));
+                    }
+                    catch (global::System.InvalidCastException e) {
+                        throw new global::System.Data.StrongTypingException("The value for column \'ThinningIntensity\' in table \'StandObjectTreatmentProposal\' is DBNull.", e);
+                    }
+                }
+                set {
+                    this[this.tableStandObjectTreatmentProposal.ThinningIntensityColumn] = value;
+                }
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public bool IsYearNull() {
+                return this.IsNull(this.tableStandObjectTreatmentProposal.YearColumn);
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public void SetYearNull() {
+                this[this.tableStandObjectTreatmentProposal.YearColumn] = global::System.Convert.DBNull;
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public bool IsSpeciesNull() {
+                return this.IsNull(this.tableStandObjectTreatmentProposal.SpeciesColumn);
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public void SetSpeciesNull() {
+                this[this.tableStandObjectTreatmentProposal.SpeciesColumn] = global::System.Convert.DBNull;
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public bool IsThinningFormNull() {
+                return this.IsNull(this.tableStandObjectTreatmentProposal.ThinningFormColumn);
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public void SetThinningFormNull() {
+                this[this.tableStandObjectTreatmentProposal.ThinningFormColumn] = global::System.Convert.DBNull;
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public bool IsThinningIntensityNull() {
+                return this.IsNull(this.tableStandObjectTreatmentProposal.ThinningIntensityColumn);
+            }
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public void SetThinningIntensityNull() {
+                this[this.tableStandObjectTreatmentProposal.ThinningIntensityColumn] = global::System.Convert.DBNull;
             }
 
         }
@@ -23534,6 +24358,40 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB {
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
             public StandObjectLayerRow Row {
+                get {
+                    return this.eventRow;
+                }
+            }
+            
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public global::System.Data.DataRowAction Action {
+                get {
+                    return this.eventAction;
+                }
+            }
+        }
+
+        /// <summary>
+        ///Row event argument class
+        ///</summary>
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+        public class StandObjectTreatmentProposalRowChangeEvent : global::System.EventArgs {
+            
+            private StandObjectTreatmentProposalRow eventRow;
+            
+            private global::System.Data.DataRowAction eventAction;
+            
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public StandObjectTreatmentProposalRowChangeEvent(StandObjectTreatmentProposalRow row, global::System.Data.DataRowAction action) {
+                this.eventRow = row;
+                this.eventAction = action;
+            }
+            
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "17.0.0.0")]
+            public StandObjectTreatmentProposalRow Row {
                 get {
                     return this.eventRow;
                 }
