@@ -67,7 +67,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
         /// </summary>
         internal void ImportTreatmentProposals()
             {
-            StandObjectTreatmentProposalReader reader = new StandObjectTreatmentProposalReader();
+            TreatmentProposalReader reader = new TreatmentProposalReader();
             List<string[]> data = reader.GetData(this._sourceFile);
 
             dsForest ds = new dsForest();
@@ -90,7 +90,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                     if (ds.StandObjectTreatmentProposal.Rows.Count > 0)
                         {
                         string text = "Selected standregister already has treatment proposals registered. Registered treatment proposals will be replaced.\r\n\r\nPress OK to continue or Cancel to abort.";
-                        DialogResult replaceresult = MessageBox.Show(MultiLang.ml.ml_string(171, text), Application.ProductName, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2);
+                        DialogResult replaceresult = MessageBox.Show(global::MultiLang.ml.ml_string(171, text), Application.ProductName, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2);
 
                         if (replaceresult != DialogResult.OK)
                             {
@@ -111,7 +111,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
 
                     // The step total is the row count, because ProgressChanged is raised once per
                     // file row.
-                    StatusChanged(this, new Teldevex.Heureka.BaseLayer.ComponentModel.StatusEventArgs(MultiLang.ml.ml_string(172, "Reading treatment proposal data"), data.Count));
+                    StatusChanged(this, new Teldevex.Heureka.BaseLayer.ComponentModel.StatusEventArgs(global::MultiLang.ml.ml_string(172, "Reading treatment proposal data"), data.Count));
 
                     CancelEventArgs cea = new CancelEventArgs();
                     List<string> errorRows = new List<string>();
@@ -133,7 +133,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
 
                     // ErrorRows is set only when every row has been processed.
                     this.ErrorRows = errorRows.ToArray();
-                    StatusChanged(this, new Teldevex.Heureka.BaseLayer.ComponentModel.StatusEventArgs(MultiLang.ml.ml_string(125, "Updating database"), 0));
+                    StatusChanged(this, new Teldevex.Heureka.BaseLayer.ComponentModel.StatusEventArgs(global::MultiLang.ml.ml_string(125, "Updating database"), 0));
                     // All inserts go in one Update, inside the same transaction as the deletion,
                     // and are committed together.
                     da.Update(ds);
@@ -217,7 +217,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
             // A blank stand id throws instead of returning false. This aborts the whole import,
             // and the transaction is rolled back in the catch block.
             if (String.IsNullOrEmpty(standId.Trim()))
-                throw new ApplicationException(MultiLang.ml.ml_string(129, "StandId is mandatory."));
+                throw new ApplicationException(global::MultiLang.ml.ml_string(129, "StandId is mandatory."));
 
             // ISNULL maps a missing area level to an empty string, so a blank file field matches a
             // stand whose area level is null. Single quotes are doubled to keep the DataTable
@@ -249,10 +249,10 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                     }
                 }
 
-            // A row with no recognised treatment still gets one Undefined proposal, so it is never
+            // A row with no recognised treatment still gets one None proposal, so it is never
             // dropped.
             if (treatments.Count == 0)
-                treatments.Add(TreatmentType.Undefined);
+                treatments.Add(TreatmentType.None);
 
             return treatments;
             }

@@ -32,6 +32,7 @@ using Teldevex.Heureka.BaseLayer.HeurekaForms;
 using dsForest = Teldevex.Heureka.DomainLayer.Forest.DB.dsForest;
 using StandObjectRow = Teldevex.Heureka.DomainLayer.Forest.DB.dsForest.StandObjectRow;
 using DomainResources = Teldevex.Heureka.DomainLayer.Properties.Resources;
+using ManagementClassType = Teldevex.Heureka.DomainLayer.CommonForestModels.ManagementClassType;
 
 namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
 {
@@ -141,7 +142,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
 
       public StandRegisterImporter(string sourceFile, DBInfo dbInfo, DateTime importTimeStamp,
          string userName)
-         : base(null)
+         : base()
       {
          _sourceFile = sourceFile;
          _dbInfo = dbInfo;
@@ -153,7 +154,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
       /// <summary>
       /// Silent mode: the NC split question is never asked.
       /// </summary>
-      internal StandRegisterImporter() : base(null)
+      internal StandRegisterImporter() : base()
       {
          _silent = true;
       }
@@ -542,7 +543,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                {
                   // Only an empty or "1" value is rewritten. Any other code on a repeated line is
                   // kept, so an explicit nature conservation layer stays as it is.
-                  l[7] = ((int)TreeLayerTypeCode.Overstorey).ToString();
+                  l[7] = ((int)TreeLayerTypeCode.OverstoreyLayer).ToString();
                }
             }
             // Column 58 holds the data usage flag. When it is not "0" or "1", it is inferred from
@@ -595,7 +596,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
 
             var landUse = l[7].Trim();
             //overstorey and nature conservation layers are added after the main layers
-            bool ignoreRow = landUse == ((int) TreeLayerTypeCode.Overstorey).ToString() ||
+            bool ignoreRow = landUse == ((int) TreeLayerTypeCode.OverstoreyLayer).ToString() ||
                              landUse == ((int) TreeLayerTypeCode.NatureConservation).ToString();
 
             // Overstorey and nature conservation lines are only queued here. They are inserted
@@ -829,7 +830,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                // TreeLayerTypeCode is treated as the main layer.
                int layerValue;
                int.TryParse(lineStand[7].Trim(), out layerValue);
-               TreeLayerTypeCode layerType = TreeLayerTypeCode.Main;
+               TreeLayerTypeCode layerType = TreeLayerTypeCode.MainLayerOrOneLayer;
                if (layerValue > 0 && Enum.IsDefined(typeof(TreeLayerTypeCode), layerValue))
                {
                   layerType = (TreeLayerTypeCode) layerValue;
@@ -842,7 +843,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                // is rejected.
                switch (layerType)
                {
-                  case TreeLayerTypeCode.Overstorey:
+                  case TreeLayerTypeCode.OverstoreyLayer:
                      layerName = "overstorey";
                      layerFlag = 2;
                      break;
@@ -1009,7 +1010,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
 
             // changeToNoClass comes from the management class question asked once in fillDataSet.
             if (changeToNoClass)
-               newLine[18] = ManagementClassType.NO_CLASS.ToString();
+               newLine[18] = ManagementClassType.NO.ToString();
 
             newLine[115] = 1.ToString();   //setAside type
             lineStand[116] = 1.ToString();
@@ -1219,7 +1220,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
          AssignInt(standData, StandRegisterImportFileFieldV3.Layer,
             x => { row.Layer = x; }, null, rowNo, _errorSummary);
          AssignEnum<LandUseForestand>(standData, StandRegisterImportFileFieldV3.LandUse,
-            (int x) => { row.LandUse = x; }, newValue: 0, rowNo: rowNo, errorSummary: _errorSummary, defaultOnError: false);
+            (int x) => { row.LandUse = x; }, 0, rowNo, _errorSummary);
          
          // Non-forest land use turns off the stand-age checks for this row.
          if (row.LandUse != 0)
@@ -1279,7 +1280,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
          //First use countycode if it has been included in the import, then try look it up from coordinates if not given directly.
          //Never overwrite if it has been given explicitly in the import
          AssignEnum<CountyCode>(standData, StandRegisterImportFileFieldV3.CountyCode,
-            x => { row.CountyCode = x; }, null, rowNo, _errorSummary, defaultOnError: false);
+            x => { row.CountyCode = x; }, null, rowNo, _errorSummary);
          // The coordinate lookup runs only for simulation rows without a parent and without a
          // county code. If it finds no county, that is an error.
          if (useStandAgeApproach && !isNcSplitFromOther && row.IsCountyCodeNull())
@@ -1322,7 +1323,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
             x => { row.RoadId2 = x; }, null, rowNo, _errorSummary);
 
          AssignEnum<ClimateCode>(standData, StandRegisterImportFileFieldV3.ClimateCode,
-            (int x) => { row.ClimateCode = x; }, newValue: 0, rowNo: rowNo, errorSummary: _errorSummary, defaultOnError: false);
+            (int x) => { row.ClimateCode = x; }, 0, rowNo, _errorSummary);
          // A climate code of 0 is filled from coordinates when possible. Finding none is not an
          // error.
          if (useStandAgeApproach && !isNcSplitFromOther && row.ClimateCode == 0 &&
@@ -1336,18 +1337,18 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
          }
                
          AssignEnum<SoilMoistureType>(standData, StandRegisterImportFileFieldV3.SoilMoistureCode,
-            x => row.SoilMoistCode = x, newValue: 2, rowNo: rowNo, errorSummary: _errorSummary, defaultOnError:false);
+            x => row.SoilMoistCode = x, 2, rowNo, _errorSummary);
          AssignEnum<ManagementClassType>(standData, StandRegisterImportFileFieldV3.ManagementClass,
-            x => row.ManagementClass = x, null, rowNo, _errorSummary, defaultOnError: false);
+            x => row.ManagementClass = x, null, rowNo, _errorSummary);
 
          AssignEnum<BlueTargetClassType>(standData, StandRegisterImportFileFieldV3.BlueTargetClass,
-            x => row.BlueTargetClass = x, newValue: 0, rowNo: rowNo, errorSummary: _errorSummary, defaultOnError: false);
+            x => row.BlueTargetClass = x, 0, rowNo, _errorSummary);
 
          AssignEnum<MaturityClassSKSType>(standData, StandRegisterImportFileFieldV3.MaturityClass,
-            x => row.MaturityClass = x, null, rowNo, _errorSummary, defaultOnError: false);
+            x => row.MaturityClass = x, null, rowNo, _errorSummary);
 
          AssignEnum<AgeType>(standData, StandRegisterImportFileFieldV3.EvenAgedCode,
-            x => row.EvenAgedCode = x, newValue: 2, rowNo: rowNo, errorSummary: _errorSummary, defaultOnError: false);
+            x => row.EvenAgedCode = x, 2, rowNo, _errorSummary);
          // 0 is the default given above when the field is absent.
          if (row.EvenAgedCode == 0)
          {
@@ -1368,13 +1369,13 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
             x => row.TextureCode = x, null, rowNo, _errorSummary);
 
          AssignEnum<GroundLayerType>(standData, StandRegisterImportFileFieldV3.GroundLayer,
-            x => row.GroundLayerCode = x, null, rowNo, _errorSummary, defaultOnError: false);
+            x => row.GroundLayerCode = x, null, rowNo, _errorSummary);
 
          AssignEnum<SoilWaterCode>(standData, StandRegisterImportFileFieldV3.SoilWater,
             x => row.SoilWaterCode = x, null, rowNo, _errorSummary);
 
          AssignEnum<SlopeDirection>(standData, StandRegisterImportFileFieldV3.SlopeDirection,
-            x => row.SlopeDirectionCode = x, null, rowNo, _errorSummary, defaultOnError: false);
+            x => row.SlopeDirectionCode = x, null, rowNo, _errorSummary);
 
          AssignEnum<SoilDepth>(standData, StandRegisterImportFileFieldV3.SoilDepth,
             x => row.SoilDepthCode = x, null, rowNo, _errorSummary);
@@ -1407,7 +1408,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
          }
 
          AssignEnum<OwnerType>(standData, StandRegisterImportFileFieldV3.OwnerType,
-            x => row.OwnerType = x, 0, rowNo, _errorSummary, defaultOnError: false);
+            x => row.OwnerType = x, 0, rowNo, _errorSummary);
 
          AssignFloat(standData, StandRegisterImportFileFieldV3.SIS,
             x => { row.SIS = x; }, null, rowNo, _errorSummary);
@@ -1436,7 +1437,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
          }
 
          AssignEnum<VegetationType>(standData, StandRegisterImportFileFieldV3.VegetationTypeCode,
-            x => row.VegetationTypeCode = x, null, rowNo, _errorSummary, defaultOnError: false);
+            x => row.VegetationTypeCode = x, null, rowNo, _errorSummary);
 
          if (useStandAgeApproach && !isNcSplitFromOther && standData[20].Length == 0)
          {
@@ -1593,7 +1594,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
 
          //Dg type is set to Quadratic as default for stand level in eg MG2. Is seen in expl_...txt as 0
          AssignEnum<StandObjectDiameterType>(standData, StandRegisterImportFileFieldV3.DiameterType,
-            x => { row.DiameterType = x; }, 0, rowNo, _errorSummary, defaultOnError: false);
+            x => { row.DiameterType = x; }, 0, rowNo, _errorSummary);
          // Stand-level species columns are skipped when the XML input supplied its own layer rows.
          if (!ignoreSpecies)
          {
@@ -1684,9 +1685,9 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
          AssignYear(standData, StandRegisterImportFileFieldV3.LastRegenerationYear,
             x => row.LastRegenerationYear = x.Year, null, "Last regeneration year", rowNo, _errorSummary);
          AssignEnum<RegenerationMethodCode>(standData, StandRegisterImportFileFieldV3.RegenerationMethod,
-            x => row.RegenerationMethod = x, newValue: null, rowNo: rowNo, errorSummary: _errorSummary, defaultOnError: false);
+            x => row.RegenerationMethod = x, null, rowNo, _errorSummary);
          AssignEnum<SpeciesGroupCode>(standData, StandRegisterImportFileFieldV3.RegenerationSpecies,
-            x => row.RegenerationSpecies = x, null, rowNo, _errorSummary, defaultOnError: false);
+            x => row.RegenerationSpecies = x, null, rowNo, _errorSummary);
          AssignBool(standData, StandRegisterImportFileFieldV3.RegenerationBreeded,
             x => row.RegenerationBreeded = x, false, rowNo, _errorSummary);
 

@@ -646,16 +646,16 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                     {
                         case Code_TreeLayer.obs:
                         {
-                            layerType = TreeLayerTypeCode.None;
+                            layerType = TreeLayerTypeCode.FullyLayered;
                             break;
                         }
                         // Dominant, intermediate and understorey populations all merge into one
-                        // Primary layer; obs becomes the None layer.
+                        // main layer; obs, the observation of the whole stand, becomes the fully layered one.
                         case Code_TreeLayer.dom:
                         case Code_TreeLayer.inter:
                         case Code_TreeLayer.und:
                         {
-                            layerType = TreeLayerTypeCode.Primary;
+                            layerType = TreeLayerTypeCode.MainLayerOrOneLayer;
                             break;
                         }
                         default:
@@ -820,7 +820,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                             || tempVolume != null && tempVolume < double.Epsilon
                             || maturityClassType.HasValue && maturityClassType.Value == Code_MaturityClass.clear;
 
-                        if (useEmptySpeciesSet && layerType != TreeLayerTypeCode.None)
+                        if (useEmptySpeciesSet && layerType != TreeLayerTypeCode.FullyLayered)
                         {
                             continue;
                         }

@@ -211,7 +211,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                 // An invalid year is fatal, so one bad year aborts the whole import and rolls it
                 // back.
                 CommonFunctions.AssignYear(data[(int)TreatmentProposalFileFieldV1.Year],
-                    x => { row.Year = x; }, isValidationFatal: true);
+                    x => { row.Year = x.Year; }, null, "Year");
 
                 // Thinning
                 convertThinningForm(data[(int)TreatmentProposalFileFieldV1.ThinningForm], row);
@@ -363,7 +363,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
             var beståndssRows = ds.TreatmentUnit.Select(string.Format("Description = '{0}'", beståndsbet.Replace("'", "''"))).OfType<dsForest.TreatmentUnitRow>();
             foreach (var beståndssRow in beståndssRows)
             {
-                Guid areaGuid = beståndssRow.AreaGuid;
+                Guid areaGuid = beståndssRow.AreaGUID;
                 bool foundPath = true;
                 foreach (var path_elem in path)
                 {

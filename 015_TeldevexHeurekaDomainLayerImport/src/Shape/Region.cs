@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using Teldevex.Heureka.DomainLayer.GIS.Data;
+using Teldevex.Heureka.DomainLayer.GIS.DBase;
 
 namespace Teldevex.Heureka.DomainLayer.Import.GIS.Shape
 {
