@@ -19,6 +19,7 @@ using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.HabitatModel.Models;
+using Teldevex.Heureka.DomainLayer.ResultHandling;
 using Teldevex.Heureka.DomainLayer.ResultHandling.OptimizationHandling;
 namespace Teldevex.Heureka.DomainLayer.HabitatModel.DynamicObject
 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Teldevex.Heureka.BaseLayer.Projects;
 using Teldevex.Heureka.DomainLayer.ReportHandling;
+using Teldevex.Heureka.DomainLayer.HabitatModel2.Models;
 
 namespace Teldevex.Heureka.DomainLayer.HabitatModel.Models
 {

@@ -198,6 +198,14 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2.Models
        /// </summary>
        public string Path { get; set; }
 
+       /// <summary>
+       /// Description and display name of the model's habitat result, as the result database
+       /// stores them beside the model name; a blank display name shows the name.
+       /// </summary>
+       public string Description { get; set; }
+
+       public string DisplayName { get; set; }
+
        #endregion
 
 
@@ -622,7 +630,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2.Models
            ForestDataFeatureSet.IndexMode = false;
 
 
-           Extent clippingExtent = f.Envelope.ToExtent();
+           Extent clippingExtent = f.Geometry.EnvelopeInternal.ToExtent();
 
            foreach (IFeature featureAdacent in ForestDataFeatureSet.Select(clippingExtent))
            {
@@ -646,7 +654,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2.Models
             featureSet.Projection = ForestDataFeatureSet.Projection;
             featureSet.CopyTableSchema(ForestDataFeatureSet);
 
-            IEnvelope geometry = f.Envelope;
+            Envelope geometry = f.Geometry.EnvelopeInternal;
             Extent clippingExtent = geometry.ToExtent();
             // The search box is the stand's envelope grown by the distance. The exact distance
             // test below then drops stands that are only inside the box.
@@ -656,7 +664,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2.Models
             {
                 if (!featureCloseby.Equals(f))
                 {
-                    if (featureCloseby.IsWithinDistance(f, distance))
+                    if (featureCloseby.Geometry.IsWithinDistance(f.Geometry, distance))
                     {
                         Feature feature = (Feature)featureCloseby.Clone();
                         featureSet.Features.Add(feature);
@@ -765,7 +773,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2.Models
 
             foreach (IFeature f in features)
             {
-                var feature = new Feature(f.BasicGeometry);
+                var feature = new Feature(f.Geometry);
                 featureSet.Features.Add(feature);
                 feature.DataRow[habScoreColDef] = 0.0;
             }
@@ -851,7 +859,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2.Models
 
             foreach (IFeature f in features)
             {
-                var feature = new Feature(f.BasicGeometry);
+                var feature = new Feature(f.Geometry);
                 featureSet.Features.Add(feature);
                 feature.DataRow[habScoreColDef] = 0.0f;
             }
