@@ -11,6 +11,7 @@ using Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 using Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
+using Teldevex.Heureka.DomainLayer.Imputation;
 using Teldevex.Heureka.DomainLayer.Import.ClimateScenario;
 using Xunit;
 
@@ -229,6 +230,43 @@ namespace PlanStart.Tests
                 using var after = forestInfo.CreateForestContext();
                 Assert.Single(after.Scenarios.ToList());
                 Assert.Equal(2, after.ScenarioCells.Count());
+            }
+            finally
+            {
+                Npgsql.NpgsqlConnection.ClearAllPools();
+                using (var db = forestInfo.CreateForestContext()) db.Database.EnsureDeleted();
+            }
+        }
+
+        // 017's imputation results (Tools > Impute), saved and removed through its DatabaseManager:
+        // the adapter fills the rows already stored, then its insert and key-based delete commands
+        // write only what changed.
+        [Theory]
+        [MemberData(nameof(Engines))]
+        public void ImputationResultsAreSavedAndDeletedByKey(DbProvider provider)
+        {
+            var forestInfo = new DBInfo(DatabaseType.ForestDb, provider, newDb(DatabaseType.ForestDb, provider));
+            using (var db = forestInfo.CreateForestContext())
+            {
+                db.CreateDatabase();
+            }
+            try
+            {
+                var manager = new DatabaseManager(forestInfo);
+                Guid standObject = Guid.NewGuid(), kept = Guid.NewGuid(), removed = Guid.NewGuid();
+                var cells = new ImputationDataSet.StandObjectCellDataTable();
+                cells.AddStandObjectCellRow(kept, standObject, Guid.NewGuid());
+                cells.AddStandObjectCellRow(removed, standObject, Guid.NewGuid());
+                Assert.Equal(2, manager.SaveResults(cells));
+
+                var toDelete = new ImputationDataSet.StandObjectCellDataTable();
+                toDelete.AddStandObjectCellRow(removed, standObject, Guid.Empty);
+                Assert.Equal(1, manager.DeleteResults(toDelete));
+
+                using var forest = forestInfo.CreateForestContext();
+                var left = Assert.Single(forest.StandObjectCells.ToList());
+                Assert.Equal(kept, left.CellGuid);
+                Assert.Equal(standObject, left.StandObjectGuid);
             }
             finally
             {
