@@ -1,14 +1,15 @@
 /*
  * What the forest and the result model share: each entity is stored in a table named after its
  * class without the Entity suffix (TreatmentUnitEntity in TreatmentUnit), as the older database
- * code names them, geometry columns are stored as well-known binary, which every engine here
- * holds without a spatial extension, and a DateOnly as the date's DateTime, which EF Core 3.1 maps.
+ * code names them, unless OnModelCreating names its table; geometry columns are stored as
+ * well-known binary, which every engine here holds without a spatial extension, and a DateOnly as the date's DateTime, which EF Core 3.1 maps.
  * On PostgreSQL tables and columns are named in lower case, as PostgreSQL folds the older code's
  * unquoted names (SELECT * FROM SCENARIO), so its SQL and the model name the same tables.
  */
 using System;
 using System.Linq;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Metadata;
 using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
 using NetTopologySuite.Geometries;
 using NetTopologySuite.IO;
@@ -55,6 +56,11 @@ public static class ModelConventions
         {
             var name = entityType.ClrType.Name;
             name = name.EndsWith("Entity", StringComparison.Ordinal) ? name.Substring(0, name.Length - "Entity".Length) : name;
+            // A table named in OnModelCreating (ToTable) keeps that name.
+            if (((IConventionEntityType)entityType).GetTableNameConfigurationSource() == ConfigurationSource.Explicit)
+            {
+                name = entityType.GetTableName();
+            }
             entityType.SetTableName(lowerCaseNames ? name.ToLowerInvariant() : name);
             if (lowerCaseNames)
             {

@@ -52,6 +52,7 @@ public class ForestDbContext : DbContext
     public virtual DbSet<SitePositionEntity> SitePositions { get; set; }
     public virtual DbSet<SpeciesEntity> Species { get; set; }
     public virtual DbSet<StandObjectLayerEntity> StandObjectLayers { get; set; }
+    public virtual DbSet<StandNeighbourhoodEntity> StandNeighbourhoods { get; set; }
     public virtual DbSet<StandObjectCellEntity> StandObjectCells { get; set; }
     public virtual DbSet<StandObjectEntity> StandObjects { get; set; }
     public virtual DbSet<StandRegisterColumnAliasEntity> StandRegisterColumnAliases { get; set; }
@@ -60,6 +61,7 @@ public class ForestDbContext : DbContext
     public virtual DbSet<TaxTreatmentUnitConverterEntity> TaxTreatmentUnitConverters { get; set; }
     public virtual DbSet<TreatmentHistoryEntity> TreatmentHistories { get; set; }
     public virtual DbSet<TreatmentProposalEntity> TreatmentProposals { get; set; }
+    public virtual DbSet<TreatmentUnitCircumferenceEntity> TreatmentUnitCircumferences { get; set; }
     public virtual DbSet<TreatmentUnitExternalInfoEntity> TreatmentUnitExternalInfos { get; set; }
     public virtual DbSet<TreatmentUnitNeighbourEntity> TreatmentUnitNeighbours { get; set; }
     public virtual DbSet<TreatmentUnitEntity> TreatmentUnits { get; set; }
@@ -204,7 +206,8 @@ public class ForestDbContext : DbContext
         modelBuilder.Entity<TreeEntity>().HasKey(x => x.TreeGuid);
         modelBuilder.Entity<DeadTreeEntity>().HasKey(x => x.DeadTreeGuid);
         modelBuilder.Entity<TreatmentHistoryEntity>().HasKey(x => x.TreatmentHistoryGuid);
-        modelBuilder.Entity<TreatmentProposalEntity>().HasKey(x => x.TreatmentProposalGuid);
+        // The stand register's proposals, in the table the older importers write.
+        modelBuilder.Entity<TreatmentProposalEntity>().ToTable("StandObjectTreatmentProposal").HasKey(x => x.StandObjectTreatmentProposalGuid);
         modelBuilder.Entity<TreeLayerEntity>(e =>
         {
             e.HasKey(x => x.TreeLayerGuid);
@@ -248,8 +251,10 @@ public class ForestDbContext : DbContext
         modelBuilder.Entity<ScenarioCellEntity>().HasKey(x => x.ScenarioCellGuid);
         modelBuilder.Entity<ScenarioBiomassEffectEntity>().HasKey(x => x.ScenarioBiomassEffectGuid);
         modelBuilder.Entity<StandObjectCellEntity>().HasKey(x => x.CellGuid);
+        modelBuilder.Entity<TreatmentUnitCircumferenceEntity>().HasKey(x => x.TreatmentUnitGuid);
+        modelBuilder.Entity<StandNeighbourhoodEntity>().HasKey(x => new { x.TreatmentUnitGuid, x.TreatmentUnitInRadiusGuid });
         modelBuilder.Entity<RT_DlanskodEntity>().HasKey(x => x.DLANSKOD);
-        modelBuilder.Entity<RT_KlimatzonEntity>().HasKey(x => x.KLIMATZON);
+        modelBuilder.Entity<RT_KlimatzonEntity>().HasKey(x => x.Id);
         modelBuilder.Entity<CoastShapeEntity>().HasKey(x => x.Id);
 
         modelBuilder.ApplyTableConventions(Database.IsNpgsql());

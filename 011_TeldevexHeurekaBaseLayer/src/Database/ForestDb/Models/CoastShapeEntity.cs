@@ -3,12 +3,11 @@
  */
 using System;
 using System.Collections.Generic;
-using NetTopologySuite.Geometries;
 
 namespace Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 
 public class CoastShapeEntity
 {
     public int Id { get; set; }
-    public Geometry? Shape { get; set; }
+    public byte[]? Shape { get; set; }
 }

@@ -3,12 +3,11 @@
  */
 using System;
 using System.Collections.Generic;
-using NetTopologySuite.Geometries;
 
 namespace Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 
 public class RT_DlanskodEntity
 {
     public int DLANSKOD { get; set; }
-    public Geometry? Shape { get; set; }
+    public byte[]? Shape { get; set; }
 }

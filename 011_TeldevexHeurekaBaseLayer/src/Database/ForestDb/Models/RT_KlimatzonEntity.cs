@@ -3,12 +3,12 @@
  */
 using System;
 using System.Collections.Generic;
-using NetTopologySuite.Geometries;
 
 namespace Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 
 public class RT_KlimatzonEntity
 {
-    public int KLIMATZON { get; set; }
-    public Geometry? Shape { get; set; }
+    public int Id { get; set; }
+    public int? KLIMATZON { get; set; }
+    public byte[]? Shape { get; set; }
 }

@@ -10,6 +10,7 @@ public class ReferenceUnitEntity
 {
     public float? Altitude { get; set; }
     public int? CleaningProposal { get; set; }
+    public int? SmallTrees { get; set; }
     public int? ClimateCode { get; set; }
     public string? CreatedBy { get; set; }
     public DateTime CreatedDate { get; set; }

@@ -10,9 +10,9 @@ public class SitePositionEntity
 {
     public Guid SitePositionGuid { get; set; }
     public Guid CellGuid { get; set; }
-    public int PositionTypeCode { get; set; }
-    public int DirectionCode { get; set; }
-    public int MaturityClassCode { get; set; }
+    public int? PositionTypeCode { get; set; }
+    public int? DirectionCode { get; set; }
+    public int? MaturityClassCode { get; set; }
     public int? Distance { get; set; }
     public virtual CellEntity? Cell { get; set; }
 }

@@ -9,12 +9,13 @@ namespace Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 public class StandObjectLayerEntity
 {
     public float? BasalArea { get; set; }
+    public double? MeanAge { get; set; }
     public bool DiameterType { get; set; }
     public int? MeanDiameter { get; set; }
-    public float? MeanHeight { get; set; }
+    public double? MeanHeight { get; set; }
     public int? SpeciesCode { get; set; }
     public int? SpeciesGroupCode { get; set; }
-    public int? Stems { get; set; }
+    public double? Stems { get; set; }
     public Guid StandObjectLayerGuid { get; set; }
     public Guid StandObjectGuid { get; set; }
 }

@@ -8,11 +8,11 @@ namespace Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 
 public class TreatmentProposalEntity
 {
-    public Guid TreatmentProposalGuid { get; set; }
-    public Guid? TreatmentUnitGuid { get; set; }
-    public int? TreatmentType { get; set; }
+    public Guid StandObjectTreatmentProposalGuid { get; set; }
+    public Guid StandObjectGuid { get; set; }
+    public int TreatmentType { get; set; }
     public int Year { get; set; }
     public int? Species { get; set; }
     public int? ThinningForm { get; set; }
-    public double? ThinningIntensity { get; set; }
+    public float? ThinningIntensity { get; set; }
 }

@@ -1,0 +1,14 @@
+/*
+ * A row of the forest database (EF Core entity); its members are the ones the program reads and writes.
+ */
+using System;
+using System.Collections.Generic;
+
+namespace Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
+
+public class StandNeighbourhoodEntity
+{
+    public Guid TreatmentUnitGuid { get; set; }
+    public Guid TreatmentUnitInRadiusGuid { get; set; }
+    public float? Area { get; set; }
+}

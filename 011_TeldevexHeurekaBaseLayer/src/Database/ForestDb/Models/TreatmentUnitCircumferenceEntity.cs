@@ -1,0 +1,13 @@
+/*
+ * A row of the forest database (EF Core entity); its members are the ones the program reads and writes.
+ */
+using System;
+using System.Collections.Generic;
+
+namespace Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
+
+public class TreatmentUnitCircumferenceEntity
+{
+    public Guid TreatmentUnitGuid { get; set; }
+    public float? Circumference { get; set; }
+}
