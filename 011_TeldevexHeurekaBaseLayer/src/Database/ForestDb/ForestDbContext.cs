@@ -21,6 +21,7 @@ public class ForestDbContext : DbContext
     }
 
     public virtual DbSet<AreaEntity> Areas { get; set; }
+    public virtual DbSet<BstamHugin> Bstam_hugin { get; set; }
     public virtual DbSet<CellEntity> Cells { get; set; }
     public virtual DbSet<CliqueEntity> Cliques { get; set; }
     public virtual DbSet<CoastShapeEntity> CoastShapes { get; set; }
@@ -28,6 +29,7 @@ public class ForestDbContext : DbContext
     public virtual DbSet<DeadTreeEntity> DeadTrees { get; set; }
     public virtual DbSet<GIS_Polygon> GIS_Polygons { get; set; }
     public virtual DbSet<HarvestClusterEntity> HarvestClusters { get; set; }
+    public virtual DbSet<HstamHugin> Hstam_hugin { get; set; }
     public virtual DbSet<InitialState_BiomassData> InitialState_BiomassData { get; set; }
     public virtual DbSet<InitialState_CarbonAndNitrogenData> InitialState_CarbonAndNitrogenData { get; set; }
     public virtual DbSet<InitialState_DamageRiskData> InitialState_DamageRiskData { get; set; }
@@ -71,6 +73,7 @@ public class ForestDbContext : DbContext
     public virtual DbSet<TrialSerieRevisionEntity> TrialSerieRevisions { get; set; }
     public virtual DbSet<TrialSerieTreatmentEntity> TrialSerieTreatments { get; set; }
     public virtual DbSet<TrialSerieTreeEntity> TrialSerieTrees { get; set; }
+    public virtual DbSet<Ytor_hugin> Ytor_hugin { get; set; }
 
     /// <summary>
     /// The entity types of every table, for copying a whole forest database.
@@ -253,6 +256,10 @@ public class ForestDbContext : DbContext
         modelBuilder.Entity<StandObjectCellEntity>().HasKey(x => x.CellGuid);
         modelBuilder.Entity<TreatmentUnitCircumferenceEntity>().HasKey(x => x.TreatmentUnitGuid);
         modelBuilder.Entity<StandNeighbourhoodEntity>().HasKey(x => new { x.TreatmentUnitGuid, x.TreatmentUnitInRadiusGuid });
+        // The young-forest plots that the regeneration simulator draws from, and their saplings.
+        modelBuilder.Entity<Ytor_hugin>().ToTable("YTOR_HUGIN").HasKey(x => x.HuginId);
+        modelBuilder.Entity<HstamHugin>().ToTable("HSTAM_HUGIN").HasKey(x => x.Id);
+        modelBuilder.Entity<BstamHugin>().ToTable("BSTAM_HUGIN").HasKey(x => x.Id);
         modelBuilder.Entity<RT_DlanskodEntity>().HasKey(x => x.DLANSKOD);
         modelBuilder.Entity<RT_KlimatzonEntity>().HasKey(x => x.Id);
         modelBuilder.Entity<CoastShapeEntity>().HasKey(x => x.Id);

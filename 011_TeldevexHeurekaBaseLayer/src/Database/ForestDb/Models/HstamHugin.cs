@@ -9,6 +9,7 @@ namespace Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 
 public class HstamHugin
 {
+    public int Id { get; set; }
     public int HuginId { get; set; }
     public int Species { get; set; }
     public double Height { get; set; }

@@ -12,4 +12,10 @@ public class Ytor_hugin
     public int HuginId { get; set; }
     public int Age { get; set; }
     public double? Ar_red { get; set; }
+    public int ASINW { get; set; }
+    public int METOD { get; set; }
+    public int FUKTCLASS { get; set; }
+    public int? SITClass { get; set; }
+    public int? SIGClass { get; set; }
+    public int? AvrClass { get; set; }
 }
