@@ -8,8 +8,9 @@ using Teldevex.Heureka.DomainLayer.ValueModel;
 namespace Teldevex.Heureka.DomainLayer.ProjectHandling.ProjectWizard
 {
     /// <summary>
-    /// The wizard's template start: the chosen template file is copied into the new project once
-    /// the database page has created it; no forest import, price list or custom page follows.
+    /// The wizard's template start: the chosen template file (price lists, control categories,
+    /// forest domain templates, result configuration) is copied into the new project once the
+    /// database page has created it; the forest is imported as for a blank project.
     /// </summary>
     public class LoadFromTemplateStart : IProjectStart
     {
@@ -41,7 +42,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.ProjectWizard
 
         public bool ShowPricelistPage => false;
 
-        public bool ShowImportForestPage => false;
+        public bool ShowImportForestPage => true;
     }
 
     /// <summary>
