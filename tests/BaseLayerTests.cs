@@ -17,6 +17,7 @@ using Teldevex.Heureka.BaseLayer.GIS;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
 using Teldevex.Heureka.BaseLayer.HeurekaMath;
 using Teldevex.Heureka.BaseLayer.SerializationManagement;
+using Teldevex.Heureka.BaseLayer.Utilities;
 using Xunit;
 
 namespace PlanStart.Tests
@@ -85,6 +86,20 @@ namespace PlanStart.Tests
             Assert.Equal(2, few.NumberOfIntervals);
             Assert.Equal(2.4, few.GetNumberOfObservations().Sum(), 9);
             Assert.Equal(0.0, weibull.CumulativeFValue(-1));
+        }
+
+        [Fact]
+        public void Splitter_ChunksInSourceOrder()
+        {
+            // As the IN lists are cut: 250 ids in chunks of 100, 100 and 50.
+            var chunks = Enumerable.Range(0, 250).Select(i => Guid.NewGuid()).Split(100).ToList();
+            Assert.Equal(new[] { 100, 100, 50 }, chunks.Select(c => c.Count));
+            // A list that fits in one chunk comes back itself; a dictionary is cut by its pairs.
+            var few = new List<int> { 1, 2, 3 };
+            Assert.Same(few, few.Split(5).Single());
+            var pairs = Enumerable.Range(0, 5).ToDictionary(i => i, i => i * i);
+            Assert.Equal(new[] { 2, 2, 1 }, pairs.Split(2).Select(d => d.Count));
+            Assert.Throws<ArgumentException>(() => few.Split(0).ToList());
         }
 
         private enum Species { Pine, Spruce, Birch }

@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 using CurveFitting;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.BaseLayer.SerializationManagement;
-using Teldevex.Heureka.DomainLayer.Mcda.Annotations;
 using System.Runtime.Serialization;
 
 namespace Teldevex.Heureka.DomainLayer.Mcda

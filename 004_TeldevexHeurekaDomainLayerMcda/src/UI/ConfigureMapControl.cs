@@ -4,12 +4,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.Forest.ResultCollection;
-using Teldevex.Heureka.DomainLayer.Logic.Utility;
-using Teldevex.Heureka.DomainLayer.Projects.ResultHandling;
-using Teldevex.Heureka.DomainLayer.Resources.Managers;
-using Teldevex.Heureka.DomainLayer.ResultHandling.PredefinedVariables.ForestVariables;
 using Teldevex.Heureka.DomainLayer.ResultHandling.UI;
-using Teldevex.Heureka.DomainLayer.ResultHandling.Util;
 
 namespace Teldevex.Heureka.DomainLayer.Mcda.UI
 {

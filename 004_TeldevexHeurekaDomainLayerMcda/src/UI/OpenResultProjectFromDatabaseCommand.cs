@@ -1,10 +1,8 @@
 using Teldevex.Heureka.BaseLayer.CommandHandling;
 using Teldevex.Heureka.BaseLayer.UICommands;
-using Teldevex.Heureka.DomainLayer.Mcda.Logic;
 using System.Windows.Forms;
 using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.BaseLayer.Projects;
-using Teldevex.Heureka.BaseLayer.DataSource;
 
 namespace Teldevex.Heureka.DomainLayer.Mcda.UI
 {

@@ -28,6 +28,18 @@ namespace Teldevex.Heureka.BaseLayer.Collections
         {
         }
 
+        /// <summary>
+        /// A new dictionary with the same pairs in the same order (the values themselves are not
+        /// copied).
+        /// </summary>
+        public DictionarySerializable<TKey, TValue> Clone()
+        {
+            var clone = new DictionarySerializable<TKey, TValue>();
+            foreach (var pair in this)
+                clone.Add(pair.Key, pair.Value);
+            return clone;
+        }
+
         public override bool Equals(object obj)
         {
             if (ReferenceEquals(this, obj))

@@ -116,6 +116,14 @@ namespace Teldevex.Heureka.BaseLayer.ComponentModel
             return index < 0 ? default(T) : this[index];
         }
 
+        /// <summary>
+        /// Whether an item's property of that name equals key (a parameter named "parentId", say).
+        /// </summary>
+        public bool Contains(string propertyName, object key)
+        {
+            return FindCore(TypeDescriptor.GetProperties(typeof(T))[propertyName], key) >= 0;
+        }
+
         protected override bool SupportsSearchingCore => true;
 
         protected override int FindCore(PropertyDescriptor prop, object key)

@@ -61,7 +61,7 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
         /// <param name="list">The list to split</param>
         /// <param name="chunkSize">Size of the max size of each subset</param>
         /// <returns></returns>
-        public static IEnumerable<IList<T>> Split<T>(IList<T> list, int chunkSize)
+        public static IEnumerable<IList<T>> Split<T>(this IList<T> list, int chunkSize)
         {
             if (chunkSize <= 0)
             {
@@ -102,7 +102,7 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
         /// <param name="list"></param>
         /// <param name="chunkSize"></param>
         /// <returns></returns>
-        public static IEnumerable<IList<T>> Split<T>(IEnumerable<T> list, int chunkSize)
+        public static IEnumerable<IList<T>> Split<T>(this IEnumerable<T> list, int chunkSize)
         {
             if (chunkSize <= 0)
             {
@@ -133,7 +133,7 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
         /// <param name="dictionary"></param>
         /// <param name="chunkSize"></param>
         /// <returns></returns>
-        public static IEnumerable<IDictionary<T,U>> Split<T, U>(IDictionary<T, U> dictionary, int chunkSize)
+        public static IEnumerable<IDictionary<T,U>> Split<T, U>(this IDictionary<T, U> dictionary, int chunkSize)
         {
             if (chunkSize <= 0)
             {

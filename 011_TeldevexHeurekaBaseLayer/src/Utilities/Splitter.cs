@@ -17,7 +17,7 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
         /// <summary>
         /// Mutate the data collection to rows with max length of size.
         /// </summary>
-        public static IEnumerable<IList<T>> Split<T>(this List<T> list, int chunkSize) 
+        public static IEnumerable<IList<T>> Split<T>(List<T> list, int chunkSize) 
         {
             if (chunkSize <= 0)
             {
@@ -42,7 +42,7 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
             }
         }
 
-        public static IEnumerable<IList<T>> Split<T>(this IEnumerable<T> list, int chunkSize)
+        public static IEnumerable<IList<T>> Split<T>(IEnumerable<T> list, int chunkSize)
         {
             if (chunkSize <= 0)
             {
@@ -69,7 +69,7 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
                 yield return buffer;
         }
 
-        public static IEnumerable<IDictionary<T, U>> Split<T, U>(this IDictionary<T, U> dictionary, int chunkSize)
+        public static IEnumerable<IDictionary<T, U>> Split<T, U>(IDictionary<T, U> dictionary, int chunkSize)
         {
             if (chunkSize <= 0)
             {

@@ -1,7 +1,4 @@
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
-using Teldevex.Heureka.DomainLayer.Data;
-using Teldevex.Heureka.DomainLayer.Economy;
-using Teldevex.Heureka.DomainLayer.Events;
 using Teldevex.Heureka.HeurekaAPI.Factories;
 using System;
 using System.Collections.Generic;

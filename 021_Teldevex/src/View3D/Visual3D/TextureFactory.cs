@@ -5,8 +5,6 @@ using SlimDX.Direct3D9;
 using System.Windows.Forms;
 using System.IO;
 using Teldevex.Heureka.DomainLayer;
-using Teldevex.Heureka.DomainLayer.Misc;
-using Teldevex.Heureka.DomainLayer.Core;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 

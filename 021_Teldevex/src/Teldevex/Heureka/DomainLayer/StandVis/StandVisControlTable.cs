@@ -5,7 +5,6 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
     using System.ComponentModel;
     using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
     using Teldevex.Heureka.BaseLayer.Utilities;
-    using Teldevex.Heureka.DomainLayer.ModelInterfaces.FunctionInterfaces;
     using Teldevex.Heureka.DomainLayer.ProductionModel;
 
     [Description("Production Model")]

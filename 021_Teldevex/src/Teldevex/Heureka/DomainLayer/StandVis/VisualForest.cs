@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using DotSpatial.Data;
 using Teldevex.Heureka.BaseLayer.UICommands;
-using Teldevex.Heureka.BaseLayer.Model;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling;
 using Teldevex.Heureka.BaseLayer.ComponentModel;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Teldevex.Heureka.BaseLayer.LogHandling;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;

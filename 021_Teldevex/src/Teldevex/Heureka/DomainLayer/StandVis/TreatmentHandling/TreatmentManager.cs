@@ -9,8 +9,6 @@ using Teldevex.Heureka.BaseLayer.AppSettings;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 using Teldevex.Heureka.BaseLayer.EnvironmentHandling;
-using Teldevex.Heureka.BaseLayer.GenericObjectLink;
-using Teldevex.Heureka.BaseLayer.OutputWindow;
 using Teldevex.Heureka.BaseLayer.Projects;
 using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.BaseLayer.UICommands;
@@ -26,7 +24,6 @@ using Teldevex.Heureka.DomainLayer.ProductionModel;
 using Teldevex.Heureka.DomainLayer.ProductionModel.Storm;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
 using Teldevex.Heureka.DomainLayer.Spatial;
-using Teldevex.Heureka.DomainLayer.StandVis.Growth;
 using Teldevex.Heureka.DomainLayer.StandVis.Spatial;
 using Teldevex.Heureka.DomainLayer.StandVis.Visual;
 using Teldevex.Heureka.DomainLayer.TreatmentModel;
@@ -410,7 +407,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
             // do not flood the output pane.
             if (msg != _lastMessage)
             {
-                OutputPane outputPane = Service<IEnvironmentService>.Get().OutputWindow.GetPane("General");
+                OutputWindowPane outputPane = Service<IEnvironmentService>.Get().OutputWindow.GetPane("General");
                 outputPane.OutputString(msg);
                 _lastMessage = msg;
             }

@@ -1,4 +1,3 @@
-using Teldevex.Heureka.DomainLayer.Informer;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator;
 using System.Drawing;

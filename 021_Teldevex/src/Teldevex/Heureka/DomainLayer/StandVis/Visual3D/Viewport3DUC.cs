@@ -8,11 +8,9 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual3D
     using SlimDX.Direct3D9;
     using BitMiracle.LibTiff.Classic;
     using Teldevex.Heureka.BaseLayer.AppSettings;
-    using Teldevex.Heureka.BaseLayer.Geometry;
     using Teldevex.Heureka.BaseLayer.Projects;
     using Teldevex.Heureka.BaseLayer;
     using Teldevex.Heureka.DomainLayer.ProjectHandling;
-    using Teldevex.Heureka.DomainLayer.Stand;
     using Teldevex.Heureka.DomainLayer.StandVis.Visual;
 
     /// <summary>

@@ -5,7 +5,6 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual3D
     using System.Drawing;
     using SlimDX;
     using SlimDX.Direct3D9;
-    using Teldevex.Heureka.BaseLayer.Geometry;
     using Teldevex.Heureka.DomainLayer.Forest;
 
 

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.DomainLayer.ProductionModel;
-using Teldevex.Heureka.DomainLayer.Manipulation;
 using Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.ValueModel;
