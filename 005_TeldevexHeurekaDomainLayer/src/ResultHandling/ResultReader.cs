@@ -191,7 +191,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
             }
 
             if (species != null && speciesList.Count > 0)
-                species.AddRange(speciesList);
+                ICollectionExtensions.AddRange(species, speciesList);
         }
 
         /// <summary>

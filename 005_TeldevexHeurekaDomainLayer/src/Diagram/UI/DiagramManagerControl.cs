@@ -16,6 +16,7 @@ using Teldevex.Heureka.DomainLayer.Diagram.UI;
 using Teldevex.Heureka.DomainLayer.Properties;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
 using Teldevex.Heureka.DomainLayer.ReportHandling;
+using Teldevex.Heureka.DomainLayer.ResultHandling;
 using Teldevex.Heureka.DomainLayer.ResultHandling.OptimizationHandling;
 using Node = Crownwood.DotNetMagic.Controls.Node;
 using TreeControl = Crownwood.DotNetMagic.Controls.TreeControl;

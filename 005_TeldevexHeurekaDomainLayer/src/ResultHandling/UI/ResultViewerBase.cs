@@ -474,7 +474,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
                 return;
             }
             // Only each domain's Value, its display text, goes into the list.
-            currentSimulation.ForestDomains.ForEach(kvp => forestDomainComboBox.Items.Add(kvp.Value));
+            BaseLayer.Utilities.Extensions.EnumerableAggregationExtension.ForEach(currentSimulation.ForestDomains, kvp => forestDomainComboBox.Items.Add(kvp.Value));
             forestDomainComboBox.SelectedIndex = 0;
         }
 
