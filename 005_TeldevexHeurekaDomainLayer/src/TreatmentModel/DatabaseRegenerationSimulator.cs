@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
+using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
+using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.ProductionModel;
@@ -13,21 +16,22 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
 {
     /// <summary>
     /// Regenerates a stand by choosing a reference young stand plot and planting its main and
-    /// secondary saplings.
+    /// secondary saplings. The plot's saplings replace the height model's sapling list; ages,
+    /// sizes, activation and treatments then follow as in RegenerationSimulatorUsingHeightModel.
     /// </summary>
-    public class DatabaseRegenerationSimulator : RegenerationSimulatorBase
+    public class DatabaseRegenerationSimulator : RegenerationSimulatorUsingHeightModel
 	{
 		private Random _random;
 		private YoungForestDataSet _ds;
 		private readonly bool _deterministic;
 		private Dictionary<Guid, int> _plotIds;
 		
-        public DatabaseRegenerationSimulator(TreatmentModelControlTable configuration, Production production, ProductionModelControlTable productionModelControlTable, DBInfo dbInfo) : base(configuration, production)
+        public DatabaseRegenerationSimulator(Production production, DBInfo dbInfo) : base(production)
 		{
 			// All three tables are read into memory once, here. Later lookups filter the in-memory
 			// dataset.
 			loadYoungForest(dbInfo);
-			_deterministic = productionModelControlTable.DeterministicSimulation;
+			_deterministic = production.ProdModControlTable.DeterministicSimulation;
 			_random = new Random();
 		}
 
@@ -146,7 +150,11 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
 				}
 
 				where = strBuilder.ToString();
-				YoungForestDataSet.Ytor_huginRow[] rows = (YoungForestDataSet.Ytor_huginRow[])_ds.Ytor_hugin.Select(where);
+				Ytor_hugin[] rows = _ds.Ytor.Where(r =>
+					(tries < 4 ? r.ASINW == asinw : r.ASINW >= minASINW && r.ASINW <= maxASINW) &&
+					(tries < 1 || regenerationType != RegenerationType.Sown ? r.METOD == regClass : r.METOD == regClass || r.METOD == regClass + 2) &&
+					(tries < 2 || soilClass == 2 ? r.FUKTCLASS == soilClass : r.FUKTCLASS == soilClass || r.FUKTCLASS == 2) &&
+					siteClassOf(r, site_class) is int c && (tries < 3 ? c == h100 : c >= min_H100 && c <= max_H100)).ToArray();
 				if (rows.Length > 0)
 				{
 					// Picks randomly among equal matches. In a deterministic run the generator is
@@ -162,16 +170,23 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
 			throw new HeurekaModelErrorException(string.Format("Could not find young forest plot matching filter {0}", where));
 		}
 
+		/// <summary>
+		/// The site class column the filter names: SITClass, SIGClass or AvrClass.
+		/// </summary>
+		private static int? siteClassOf(Ytor_hugin row, string column)
+		{
+			return column == "SITClass" ? row.SITClass : column == "SIGClass" ? row.SIGClass : row.AvrClass;
+		}
+
 		private void addPlants(PredictionUnit aPredictionUnit, int newPlotId) 
 		{
-            YoungForestDataSet.Ytor_huginRow ytor_huginRow = _ds.Ytor_hugin.FindByHuginId(newPlotId);
+            Ytor_hugin ytor_huginRow = _ds.Ytor.First(r => r.HuginId == newPlotId);
 
             // Stem weights are scaled up by 100/(100-Ar_red). For example, Ar_red 20 gives a
             // factor of 1.25. An Ar_red of 100 would divide by zero.
-            double regClass = ytor_huginRow.IsAr_redNull() ? 100.0 : 100.0 - (double)ytor_huginRow.Ar_red;
+            double regClass = ytor_huginRow.Ar_red == null ? 100.0 : 100.0 - (double)ytor_huginRow.Ar_red;
             double regClassNormalization = 100.0 / regClass;
-            List<Tree> trees = new List<Tree>();
-            foreach (YoungForestDataSet.Hstam_huginRow hstamRow in ytor_huginRow.GetHstam_huginRows())
+            foreach (HstamHugin hstamRow in _ds.Hstam.Where(r => r.HuginId == newPlotId))
             {
                 // Rows with zero height or weight are skipped.
                 if (hstamRow.Height > 0.0 && hstamRow.Weight > 0.0)
@@ -180,23 +195,19 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
                     // reference plot.
                     double weight_1ha = regClassNormalization * hstamRow.Weight / aPredictionUnit.TreeExpansionFactor;
                     // Create an individual that represents 1 ha (r)
-                    Tree tree = Tree.CreateSapling(aPredictionUnit, getSpeciesGroupCode(hstamRow.Species), (float)hstamRow.Height, (float)weight_1ha, global::Teldevex.Heureka.DomainLayer.CommonForestModels.TreeType.Sapling, TreeCategoryType.Sapling, false);
-                    trees.Add(tree);
+                    PlantAliases.Add(new TreeAlias(getSpeciesGroupCode(hstamRow.Species), (float)hstamRow.Height, TreeCategoryType.Sapling, global::Teldevex.Heureka.DomainLayer.CommonForestModels.TreeType.Sapling, null, (float)weight_1ha));
                 }
             }
 
-            foreach (YoungForestDataSet.Bstam_huginRow bstamRow in ytor_huginRow.GetBstam_huginRows())
+            foreach (BstamHugin bstamRow in _ds.Bstam.Where(r => r.HuginId == newPlotId))
             {
                 if (bstamRow.Height > 0.0 && bstamRow.Weight > 0.0)
                 {
                     double weight_1ha = regClassNormalization * bstamRow.Weight / aPredictionUnit.TreeExpansionFactor; //1 ha
                     // Create an indicivual that represents 1 ha (r)
-                    Tree tree = Tree.CreateSapling(aPredictionUnit, getSpeciesGroupCode(bstamRow.Species), (float)bstamRow.Height, (float)weight_1ha, global::Teldevex.Heureka.DomainLayer.CommonForestModels.TreeType.Sapling | global::Teldevex.Heureka.DomainLayer.CommonForestModels.TreeType.Secondary, TreeCategoryType.Sapling, false);
-                    trees.Add(tree);
+                    PlantAliases.Add(new TreeAlias(getSpeciesGroupCode(bstamRow.Species), (float)bstamRow.Height, TreeCategoryType.Sapling, global::Teldevex.Heureka.DomainLayer.CommonForestModels.TreeType.Sapling | global::Teldevex.Heureka.DomainLayer.CommonForestModels.TreeType.Secondary, null, (float)weight_1ha));
                 }
             }
-			
-			aPredictionUnit.Trees.AddSaplings(trees);
 		}
 
 		private int getMoistCode(PredictionUnit aPredictionUnit) 
@@ -240,7 +251,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
                 throw new HeurekaModelErrorException(string.Format("Hugin young stand regeneration type (fytyp) is invalid", objektklass));
             }
 
-            return (partOfSweden == PartOfSweden.NorthernSweden ? 4 : 0) + objektklass;
+            return (partOfSweden == PartOfSweden.North ? 4 : 0) + objektklass;
 		}
 
         private int getSiteIndexClass(PredictionUnit pUnit, SpeciesGroupCode species)
@@ -349,22 +360,17 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
 
         private void loadYoungForest(DBInfo dbInfo)
         {
-            _ds = new YoungForestDataSet();
-            using (DBBase db = DBFactory.GetDB(dbInfo, null))
+            using var context = dbInfo.CreateForestContext();
+            _ds = new YoungForestDataSet
             {
-                db.Open();
-                System.Data.Common.DbDataAdapter ytorHuginAdapter = db.BuildDbAdapter("SELECT * FROM YTOR_HUGIN");
-                System.Data.Common.DbDataAdapter hstamHuginAdapter = db.BuildDbAdapter("SELECT * FROM HSTAM_HUGIN");
-                System.Data.Common.DbDataAdapter bstamHuginAdapter = db.BuildDbAdapter("SELECT * FROM BSTAM_HUGIN");
-
-                ytorHuginAdapter.Fill(_ds);
-                hstamHuginAdapter.Fill(_ds);
-                bstamHuginAdapter.Fill(_ds);
-                db.Close();
-            }
+                Ytor = context.Ytor_hugin.ToList(),
+                Hstam = context.Hstam_hugin.ToList(),
+                Bstam = context.Bstam_hugin.ToList()
+            };
         }
 
-		protected override int makeTreeList(PredictionUnit predictionUnit, BreedingLevel breedingLevel, out int plantPeriod, out Treatment plantTreatment, out int soilPreparationPeriod, out IList<Treatment> soilPreparationTreatments)
+		protected override RegenerationTreatment MakeTreeList(PredictionUnit predictionUnit, BreedingSettings breedingSetting,
+			double? meanHeightMainSpecies = null, double? meanAgeFromInputData = null)
 		{
             int newForestId;
             // A plot id preset for this reference unit bypasses the database search entirely.
@@ -386,24 +392,12 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
                 newForestId = GetNewForestId(asinwClass, siteClass, SpeciesToPlant, predictionUnit.SiteData.SoilMoistCode, RegenerationType, predictionUnit.SiteData.PartOfSweden);
             }
 
+            PlantAliases = new List<TreeAlias>();
             addPlants(predictionUnit, newForestId);
-            
-            ProductionModel.AssignSaplingAge(predictionUnit, InitialSource.UseFunction);
-            ProductionModel.AssignSaplingDiameter(predictionUnit);
-            ProductionModel.AssignPlantVolume(predictionUnit);
 
-            predictionUnit.After.PlotType = PlotTypes.Saplings;
-            predictionUnit.After.EvenAged = AgeType.EvenAged;
-
-            MainSaplingCalculator msc = GetMainSaplingCalculator(predictionUnit, RegenerationTreatmentType == TreatmentType.Planting ? breedingLevel : BreedingLevel.None);
-            SetCropTreeProbabilityFromResidualValue(predictionUnit);
-
-            // Age comes from the chosen plot and must be read after the plot id is fixed.
-            int age = _ds.Ytor_hugin.FindByHuginId(newForestId).Age;
-            int noOfYearsToStartPeriod = InterpolateNewTrees(predictionUnit, age, NoOfPlants, out plantPeriod, out plantTreatment, out soilPreparationPeriod, out soilPreparationTreatments, newForestId, breedingLevel, null);
-
-            SetMainSaplingFunctionValues(predictionUnit, noOfYearsToStartPeriod, msc);
-            return noOfYearsToStartPeriod;
+            // The plot's saplings get ages, sizes, the plot type, the activation period and the
+            // regeneration treatments as the height model's saplings do.
+            return AddSaplingsAndTreatments(predictionUnit, breedingSetting, null, meanAgeFromInputData);
 		}
 	}
 }
