@@ -35,6 +35,11 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         {
             StandRegister = 1,
             Generated = 2,
-            FMPP = 3
+            FMPP = 3,
+            ManualScheduling = 4,
+            StandVis = 5,
+            TreatmentProgram = 6,
+            StandwiseActivityProposal = 7,
+            ApiProposal = 8
         }
 }

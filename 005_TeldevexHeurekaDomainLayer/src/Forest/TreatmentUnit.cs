@@ -940,15 +940,15 @@ namespace Teldevex.Heureka.DomainLayer.Forest {
 
         /// <summary>
         /// Runs every stored growth adjuster whose BeforeTreatment matches the argument. Of all
-        /// FinalFellingSeedTrees instances, only the one with the greatest RemovalYear runs. On ties
+        /// OverstoreyRemover instances, only the one with the greatest RemovalYear runs. On ties
         /// the first one found wins. If none has a RemovalYear above -1, no remover runs at all.
         /// </summary>
         public void AdjustGrowth(bool before) {
             double lMaxRemovalYear = -1;
-            FinalFellingSeedTrees lMaxRTR = null;
+            TreatmentModel.FinalFelling.OverstoreyRemover lMaxRTR = null;
             foreach (var list in _growthAdjusters.Values) {
                 foreach (var adj in list) {
-                    var rt = adj as FinalFellingSeedTrees;
+                    var rt = adj as TreatmentModel.FinalFelling.OverstoreyRemover;
                     if (rt == null) {
                         continue;
                     }
@@ -961,7 +961,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest {
 
             foreach (var list in _growthAdjusters.Values) {
                 foreach (var adj in list) {
-                    if ((adj is FinalFellingSeedTrees) && !(adj == lMaxRTR)) {
+                    if ((adj is TreatmentModel.FinalFelling.OverstoreyRemover) && !(adj == lMaxRTR)) {
                         continue;
                     }
                     if (adj.BeforeTreatment != before) {

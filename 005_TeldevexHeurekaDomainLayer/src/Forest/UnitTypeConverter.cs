@@ -41,10 +41,17 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             return base.ConvertTo(context, culture, value, destinationType);
         }
 
+        /// <summary>
+        /// The text shown after a value of a property with this unit attribute; empty without one.
+        /// </summary>
+        public static string GetUnitSuffix(UnitAttribute unit)
+        {
+            return unit?.Description ?? string.Empty;
+        }
+
         private static string unitOf(ITypeDescriptorContext context)
         {
-            var unit = context?.PropertyDescriptor?.Attributes[typeof(UnitAttribute)] as UnitAttribute;
-            return unit?.Description ?? string.Empty;
+            return GetUnitSuffix(context?.PropertyDescriptor?.Attributes[typeof(UnitAttribute)] as UnitAttribute);
         }
     }
 }
