@@ -57,6 +57,9 @@ namespace DotSpatial.Projections
 
         public string ToEsriString() => CoordinateSystem.WKT;
 
+        /// <summary>Writes the projection as an ESRI .prj file.</summary>
+        public void SaveAs(string prjFilename) => File.WriteAllText(prjFilename, ToEsriString());
+
         public string ToProj4String() => Proj4(true);
 
         /// <summary>The proj4 string of the system, with or without its datum shift to WGS 84.</summary>
