@@ -175,6 +175,8 @@ namespace PlanStart.Tests
             Assert.Equal(("TreatmentUnit", "TreatmentUnitGuid"), (table<TreatmentUnitEntity>(forest), key<TreatmentUnitEntity>(forest)));
             Assert.Equal(("InitialState_SiteData", "TreatmentUnitGuid"), (table<InitialState_SiteData>(forest), key<InitialState_SiteData>(forest)));
             Assert.Equal(("GIS_Polygon", "Id"), (table<GIS_Polygon>(forest), key<GIS_Polygon>(forest)));
+            // A table named in OnModelCreating keeps the name the older importers' SQL uses.
+            Assert.Equal(("StandObjectTreatmentProposal", "StandObjectTreatmentProposalGuid"), (table<TreatmentProposalEntity>(forest), key<TreatmentProposalEntity>(forest)));
             Assert.Equal(("Result", "ResultGuid"), (table<ResultEntity>(result), key<ResultEntity>(result)));
             Assert.Equal(("ValueData", "ResultGuid,RowNo"), (table<ValueDataEntity>(result), key<ValueDataEntity>(result)));
             Assert.Equal(("TreatmentUnitResult", "SimulationGuid,TreatmentUnitGuid"), (table<TreatmentUnitResultEntity>(result), key<TreatmentUnitResultEntity>(result)));
