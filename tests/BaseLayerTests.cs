@@ -102,6 +102,19 @@ namespace PlanStart.Tests
             Assert.Throws<ArgumentException>(() => few.Split(0).ToList());
         }
 
+        [Fact]
+        public void RunInParallelAsync_RunsEveryItemUntilOneCancels()
+        {
+            var items = Enumerable.Range(0, 10).ToList();
+            var done = new System.Collections.Concurrent.ConcurrentBag<int>();
+            Assert.False(items.RunInParallelAsync(async (i, cancel) => { await Task.Yield(); done.Add(i); }, 3, 2).Result);
+            Assert.Equal(items, done.OrderBy(i => i));
+            // One at a time: the first item cancels, so no other starts.
+            done = new System.Collections.Concurrent.ConcurrentBag<int>();
+            Assert.True(items.RunInParallelAsync(async (i, cancel) => { done.Add(i); if (i == 0) cancel(); await Task.Yield(); }, 1, 3).Result);
+            Assert.Equal(new[] { 0 }, done);
+        }
+
         private enum Species { Pine, Spruce, Birch }
 
         [Fact]

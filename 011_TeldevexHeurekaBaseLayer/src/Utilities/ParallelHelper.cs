@@ -39,6 +39,40 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
             }
         }
 
+        /// <summary>
+        /// The asynchronous form of RunInParallel, on the items of a list: at most
+        /// degreeOfParallelism items run at once (0 means one per processor), taken in batches of
+        /// degreeOfParallelism * batchMultiplier, each awaited before the next. True when a task
+        /// asked to cancel; the items not yet started are then skipped.
+        /// </summary>
+        public static async Task<bool> RunInParallelAsync<T>(this IList<T> items, RunInParallelDelegateAsync<T> task, int degreeOfParallelism, int batchMultiplier = 1)
+        {
+            degreeOfParallelism = degreeOfParallelism == 0 ? Environment.ProcessorCount : degreeOfParallelism;
+            var tokenSource = new CancellationTokenSource();
+            using (var throttle = new SemaphoreSlim(degreeOfParallelism))
+            {
+                foreach (var batch in Splitter.Split(items, degreeOfParallelism * Math.Max(1, batchMultiplier)))
+                {
+                    await Task.WhenAll(batch.Select(async item =>
+                    {
+                        await throttle.WaitAsync();
+                        try
+                        {
+                            if (!tokenSource.IsCancellationRequested)
+                                await Task.Run(() => task(item, () => tokenSource.Cancel()));
+                        }
+                        finally
+                        {
+                            throttle.Release();
+                        }
+                    }));
+                    if (tokenSource.IsCancellationRequested)
+                        break;
+                }
+            }
+            return tokenSource.IsCancellationRequested;
+        }
+
         private static bool runInParallel<T>(ICollection<T> items, RunInParallelDelegate<T> task, int degreeOfParallelism, int? chunkSize)
         {
             // Example: on a 4-core machine 0 becomes 4.

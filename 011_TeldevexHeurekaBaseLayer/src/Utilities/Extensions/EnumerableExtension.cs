@@ -133,5 +133,14 @@ Func<TIn, TMiddle> selector, Func<TIn, TMiddle, TOut> resultSelector)
 // itself.
 return enumerable.Select(x => resultSelector(x, selector(x)));
 }
+
+/// <summary>
+/// Each weight times the factor; a null weight or factor gives null (weights [1, 2] and 10 give
+/// [10, 20]).
+/// </summary>
+public static IList<double?> Scale(this double?[] weights, double? factor)
+{
+return weights.Select(w => w * factor).ToList();
+}
 }
 }
