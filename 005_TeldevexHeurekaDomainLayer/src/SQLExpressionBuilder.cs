@@ -16,10 +16,10 @@ namespace Teldevex.Heureka.DomainLayer
         /// </summary>
         private static Dictionary<Operation, string> _operatorLookup = new Dictionary<Operation, string>()
             {
-                { Operation.ADD, " + " },
-                { Operation.SUBTRACT, " - " },
-                { Operation.MULTIPLY, " * " },
-                { Operation.DIVIDE, " / " },
+                { Operation.Addition, " + " },
+                { Operation.Subtraction, " - " },
+                { Operation.Multiplication, " * " },
+                { Operation.Division, " / " },
             };
         #endregion
 
@@ -58,21 +58,21 @@ namespace Teldevex.Heureka.DomainLayer
         {
             switch (tree.Operation)
             {
-                case Operation.ADD:
-                case Operation.SUBTRACT:
-                case Operation.MULTIPLY:
-                case Operation.DIVIDE:
+                case Operation.Addition:
+                case Operation.Subtraction:
+                case Operation.Multiplication:
+                case Operation.Division:
                     makeArithmeticExpression(tree, expressionBuilder, resultProperties, _operatorLookup[tree.Operation], variables);
                     break;
 
-                case Operation.NUMBER:
+                case Operation.Number:
                     // Parsing uses the current thread culture while output below uses the
                     // invariant one, so "2.5" is written with a dot whatever the locale.
                     double number = double.Parse((string)tree.Value);
                     expressionBuilder.Append(number.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                     break;
 
-                case Operation.NAME:
+                case Operation.QualifiedName:
                     // Each name becomes "{n}" with n counting up from 0 in left-to-right order, so
                     // "a + b * a" gives "({0} + ({1} * {2}))" and a repeated name gets a second
                     // slot and a second list entry.

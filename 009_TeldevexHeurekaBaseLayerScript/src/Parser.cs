@@ -9,20 +9,7 @@ namespace Teldevex.Heureka.BaseLayer.Script {
 			Addition,
 			Subtraction,
 			Multiplication,
-			Division,
-
-			// The names the expression builders of other versions give the same operations.
-			NAME = QualifiedName,
-			Identifier = QualifiedName,
-			NUMBER = Number,
-			ADD = Addition,
-			Add = Addition,
-			SUBTRACT = Subtraction,
-			Sub = Subtraction,
-			MULTIPLY = Multiplication,
-			Mul = Multiplication,
-			DIVIDE = Division,
-			Div = Division
+			Division
 		}
 
 		/// <summary>

@@ -20,7 +20,7 @@ public class TreatmentProposalReader
     {
         try
         {
-            var reader = new CsvReader(filePath, typeof(TreatmentProposalFileFieldV1), CsvHeaderMode.HeaderPresent);
+            var reader = new CsvReader(filePath, typeof(TreatmentProposalFileFieldV1), CsvHeaderMode.FirstLineIsHeader);
             var data = reader.ReadLines().ToList();
             return data;
         }

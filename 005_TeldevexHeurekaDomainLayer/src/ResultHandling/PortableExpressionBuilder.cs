@@ -63,10 +63,10 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
     {
       switch (tree.Operation)
       {
-        case Operation.Add:
-        case Operation.Sub:
-        case Operation.Mul:
-        case Operation.Div:
+        case Operation.Addition:
+        case Operation.Subtraction:
+        case Operation.Multiplication:
+        case Operation.Division:
           // Only these four operations reach makeArithmeticExpression, so _operatorLookup always
           // has an entry for them.
           makeArithmeticExpression(tree, variables, _operatorLookup[tree.Operation], placeholders, state);
@@ -95,7 +95,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
             placeholders.Add(parsed);
           }
           break;
-        case Operation.Identifier:
+        case Operation.QualifiedName:
           {
             state.ExpressionBuilder.Append("{");
             state.ExpressionBuilder.Append(state.NextFormatIndex);
@@ -152,10 +152,10 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
     /// </summary>
     private static Dictionary<Operation, string> _operatorLookup = new Dictionary<Operation, string>()
     {
-      { Operation.Add, " + " },
-      { Operation.Sub, " - " },
-      { Operation.Mul, " * " },
-      { Operation.Div, " / " },
+      { Operation.Addition, " + " },
+      { Operation.Subtraction, " - " },
+      { Operation.Multiplication, " * " },
+      { Operation.Division, " / " },
     };
 
     /// <summary>

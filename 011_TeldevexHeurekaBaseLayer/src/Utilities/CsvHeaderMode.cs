@@ -4,14 +4,5 @@
  */
 namespace Teldevex.Heureka.BaseLayer.Utilities
 {
-    public enum CsvHeaderMode
-    {
-        AutoDetectHeader,
-        FirstLineIsHeader,
-        FirstLineIsData,
-
-        // Other versions' names: a header that is there (read it), and one to pass over.
-        HeaderPresent = FirstLineIsHeader,
-        Skip = FirstLineIsHeader
-    }
+    public enum CsvHeaderMode { AutoDetectHeader, FirstLineIsHeader, FirstLineIsData }
 }

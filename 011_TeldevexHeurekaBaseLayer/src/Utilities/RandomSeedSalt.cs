@@ -19,10 +19,6 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
         EnforcedThinning = 10000,
         RegionalSimulationManager = 11000,
         SimulationControllerBase = 12000,
-        MonteCarloHeadSimulation = 13000,
-
-        // The names the components of other versions give their salts.
-        Mortality = MortalitySingleTreeFridmanStahl,
-        HeightModel = RegenerationSimulatorUsingHeightModel
+        MonteCarloHeadSimulation = 13000
     }
 }

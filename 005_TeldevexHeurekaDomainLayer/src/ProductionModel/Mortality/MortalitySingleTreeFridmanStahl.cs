@@ -21,7 +21,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.Mortality
         {
             // A seed of 0 means unseeded and gives a run that cannot be reproduced; any other seed
             // makes the runs repeatable.
-            int RndSeed = AnalysisArea.GetRandomSeedFromCurrentProject(RandomSeedSalt.Mortality);
+            int RndSeed = AnalysisArea.GetRandomSeedFromCurrentProject(RandomSeedSalt.MortalitySingleTreeFridmanStahl);
 
             if (RndSeed != 0)
             {

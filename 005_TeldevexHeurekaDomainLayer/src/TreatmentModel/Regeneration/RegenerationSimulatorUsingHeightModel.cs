@@ -37,7 +37,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
         public RegenerationSimulatorUsingHeightModel(Production production) : base(production)
         {
             _deterministic = production.ProdModControlTable.DeterministicSimulation;
-            Random = AnalysisArea.GetRandomFromCurrentProject(RandomSeedSalt.HeightModel);
+            Random = AnalysisArea.GetRandomFromCurrentProject(RandomSeedSalt.RegenerationSimulatorUsingHeightModel);
         }
 
         public RegenerationSimulatorUsingHeightModel(TreatmentModelControlTable trmtModConfig, Production production,
