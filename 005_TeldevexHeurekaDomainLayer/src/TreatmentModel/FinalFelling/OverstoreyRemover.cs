@@ -20,6 +20,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.FinalFelling
         /// </summary>
         private readonly double _removalYear;
 
+        public double RemovalYear => _removalYear;
+
         /// <summary>
         /// Cutting details added to the removal treatment
         /// </summary>
