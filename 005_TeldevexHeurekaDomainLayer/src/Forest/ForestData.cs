@@ -156,7 +156,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
                 // Main-sapling plots feed the arithmetic sapling means, weighted by stem counts.
                 // Tree plots that are not sapling plots count only toward youngStandCount.
-                if ((plotType & PlotTypes.MainSaplings) > 0)
+                if ((plotType & PlotTypes.Saplings) > 0)
                 {
                     totalHeightSaplingWeight += (puWeight * aggTree.MeanHeightArithmeticSaplings * aggTree.NoOfMainSaplings);
                     totalAgeSaplingWeight += (puWeight * aggTree.MeanAgeMainSaplings * aggTree.NoOfMainSaplings);
@@ -196,14 +196,14 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             // age + mainSaplingCount × sapling mean age. It is not divided by the total weight, so
             // it is a weighted average only when the unit weights add up to 1. Example: weights
             // 0.6 and 0.4 with ages 30 and 5 give 18 + 2 = 20.
-            if (PlotTypes.HasFlag(PlotTypes.MainSaplings) && NoOfStemsMainSaplings > 0)
+            if (PlotTypes.HasFlag(PlotTypes.Saplings) && NoOfStemsMainSaplings > 0)
             {
                 MeanHeightMainSaplings = totalHeightSaplingWeight / NoOfStemsMainSaplings;
                 MeanAgeMainSaplings = totalAgeSaplingWeight / NoOfStemsMainSaplings;
                 MeanAgeTotalExclOverstorey = youngStandCount * MeanAgeTotalExclOverstorey + mainSaplingCount * MeanAgeMainSaplings;
             }
 
-            if (PlotTypes.HasFlag(PlotTypes.MainSaplings) && NoOfStemsSaplings > 0)
+            if (PlotTypes.HasFlag(PlotTypes.Saplings) && NoOfStemsSaplings > 0)
             {
                 MeanHeightArithmeticAllSaplings = totalHeightAllSaplingWeight / NoOfStemsSaplings;
                 MeanDiameterArithmeticAllSaplings = totalDiameterSaplingWeight / NoOfStemsSaplings;
@@ -264,11 +264,11 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             // RegenerationSpecies must be settled before DominantSpecies falls back to it and
             // before the final felling age is computed, since both read it.
             RegenerationSpecies = getRegenerationSpecies(treatmentUnit, period);
-            if (RegenerationSpecies == SpeciesGroupCode.None)
+            if (RegenerationSpecies == SpeciesGroupCode.Unknown)
             {
                 RegenerationSpecies = treatmentUnit.SiteData.SiteIndexSpecies;
             }
-            if (DominantSpecies == SpeciesGroupCode.None)
+            if (DominantSpecies == SpeciesGroupCode.Unknown)
             {
                 DominantSpecies = RegenerationSpecies;
             }
@@ -452,7 +452,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             // An early period means index 2 or less. !(NoOfStems > 0) is also true for NaN.
             if ((clearfell && !this._before) || (period <= 2 && !(this.NoOfStems > 0)))
             {
-                if (treatmentUnit.SiteData.RegenerationSpecies != SpeciesGroupCode.None)
+                if (treatmentUnit.SiteData.RegenerationSpecies != SpeciesGroupCode.Unknown)
                 {
                     return treatmentUnit.SiteData.RegenerationSpecies;
                 }
@@ -475,7 +475,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             if (!clearfell)
             {
                 ForestData parentForest = getPreviousForestData(treatmentUnit, period);
-                if (parentForest != null && parentForest.RegenerationSpecies != SpeciesGroupCode.None)
+                if (parentForest != null && parentForest.RegenerationSpecies != SpeciesGroupCode.Unknown)
                 {
                     return parentForest.RegenerationSpecies;
                 }
@@ -494,7 +494,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
                     foreach (ForestData forestData in treatmentUnit.GetResult(i).Before<ForestData>())
                     {
-                        if (forestData.DominantSpecies != SpeciesGroupCode.None)
+                        if (forestData.DominantSpecies != SpeciesGroupCode.Unknown)
                         {
                             return forestData.DominantSpecies;
                         }
@@ -511,7 +511,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         {
             // Returns the original site-index species only when it is set, is not None, and
             // differs from the current one.
-            if (treatmentUnit.StandObjectData != null && treatmentUnit.StandObjectData.SiteIndexSpeciesOriginal != null && treatmentUnit.StandObjectData.SiteIndexSpeciesOriginal != SpeciesGroupCode.None 
+            if (treatmentUnit.StandObjectData != null && treatmentUnit.StandObjectData.SiteIndexSpeciesOriginal != null && treatmentUnit.StandObjectData.SiteIndexSpeciesOriginal != SpeciesGroupCode.Unknown 
                 && (treatmentUnit.StandObjectData.SiteIndexSpeciesOriginal != treatmentUnit.SiteData.SiteIndexSpecies))
             {
                 return treatmentUnit.StandObjectData.SiteIndexSpeciesOriginal.Value;

@@ -138,12 +138,12 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         /// </summary>
         private bool isTreatmentStrictlyBefore(ITreatmentProposal a, ITreatmentProposal b)
         {
-            return (a.TreatmentType & TreatmentTypesExtension.Thinning) > 0 &&
-                   (b.TreatmentType & TreatmentTypesExtension.Final) > 0 ||
-                   (a.TreatmentType & TreatmentTypesExtension.Cleaning) > 0 &&
-                   (b.TreatmentType & TreatmentTypesExtension.Final) > 0 ||
-                   (a.TreatmentType & TreatmentTypesExtension.Cleaning) > 0 &&
-                   (b.TreatmentType & TreatmentTypesExtension.Thinning) > 0;
+            return (a.TreatmentType & TreatmentCollection.Thinning) > 0 &&
+                   (b.TreatmentType & TreatmentCollection.FinalFelling) > 0 ||
+                   (a.TreatmentType & TreatmentCollection.Cleaning) > 0 &&
+                   (b.TreatmentType & TreatmentCollection.FinalFelling) > 0 ||
+                   (a.TreatmentType & TreatmentCollection.Cleaning) > 0 &&
+                   (b.TreatmentType & TreatmentCollection.Thinning) > 0;
         }
 
         public void Add(ITreatmentProposal item)

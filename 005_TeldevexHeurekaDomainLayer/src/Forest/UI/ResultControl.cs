@@ -1529,7 +1529,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
                         // filter or when the filter holds the database name for that code.
                         foreach (SpeciesGroupCode key in SpeciesCollectionBase<double>.Keys)
                         {
-                            if (key == SpeciesGroupCode.None)
+                            if (key == SpeciesGroupCode.Unknown)
                             {
                                 continue;
                             }
