@@ -70,8 +70,8 @@ namespace PlanStart.Tests
         [Fact]
         public void Weibull_ClassesShareTheTreesBetweenThePercentiles()
         {
-            // As the tree simulator builds it: scale, shape and location one by one, equal x steps.
-            var weibull = new Weibull(100, 5, 200, 3, Weibull.SimulatonType.EqualXintervals, 0);
+            // As the established-stand tree simulator builds it: shape 3, scale 200, equal x steps.
+            var weibull = new Weibull(100, 5, new Weibull.WeibullParameters(3, 200, 0), Weibull.SimulatonType.EqualXintervals);
             Assert.Equal(5, weibull.NumberOfIntervals);
             Assert.Equal(0.05, weibull.CumulativeFValue(weibull.MinPercentile), 9);
             Assert.Equal(0.95, weibull.CumulativeFValue(weibull.MaxPercentile), 9);
@@ -81,8 +81,8 @@ namespace PlanStart.Tests
             Assert.True(middles.Zip(middles.Skip(1), (a, b) => a < b).All(rising => rising));
             Assert.InRange(middles[0], weibull.MinPercentile, weibull.MaxPercentile);
             Assert.InRange(middles[4], weibull.MinPercentile, weibull.MaxPercentile);
-            // Fewer trees than classes: one class per whole tree; the default steps are the same.
-            var few = new Weibull(2.4, 5, new Weibull.WeibullParameters(3, 200));
+            // Fewer trees than classes: one class per whole tree.
+            var few = new Weibull(2.4, 5, new Weibull.WeibullParameters(3, 200), Weibull.SimulatonType.EqualXintervals);
             Assert.Equal(2, few.NumberOfIntervals);
             Assert.Equal(2.4, few.GetNumberOfObservations().Sum(), 9);
             Assert.Equal(0.0, weibull.CumulativeFValue(-1));

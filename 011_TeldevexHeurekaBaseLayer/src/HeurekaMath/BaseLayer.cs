@@ -113,7 +113,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaMath
 		/// <param name="weibullParam">Weibull Parameters for shape, scale and location</param>
 		/// <param name="simulatonType">Equal F intervals use fixed percentile steps, equal X intervals use equal size x steps</param>
 		public Weibull(double totalNumberOfObservations, int maxNumberOfClasses, WeibullParameters weibullParam,
-			SimulatonType simulatonType = SimulatonType.EqualXintervals)
+			SimulatonType simulatonType)
 		{
 			_totalTotalNumberOfObservations = totalNumberOfObservations;
 			_maxNumberOfClasses = maxNumberOfClasses;
@@ -138,15 +138,6 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaMath
 			{
 				SetupEqualSizeXIntervals();
 			}
-		}
-
-		/// <summary>
-		/// The same with the scale, shape and location given one by one.
-		/// </summary>
-		public Weibull(double totalNumberOfObservations, int maxNumberOfClasses, double scale, double shape,
-			SimulatonType simulatonType, double location)
-			: this(totalNumberOfObservations, maxNumberOfClasses, new WeibullParameters(shape, scale, location), simulatonType)
-		{
 		}
 
 		public double NumberOfTreesPerInterval
