@@ -510,5 +510,62 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
         }
 
         #endregion
+
+        #region habitat
+
+        /// <summary>
+        /// Writes a habitat simulation of an optimization: the simulation rows, their models and
+        /// the models' mean habitat values per result, in one transaction. The rows carry their own
+        /// keys; simulationGuid names the simulation whose results they rate.
+        /// </summary>
+        public void SaveHabitatResult(IList<HabitatSimulationEntity> habitatSimulations, IList<HabitatSimulationModelEntity> habitatSimulationModels,
+            IList<HabitatSimulationResult> habitatSimulationResults, Guid simulationGuid)
+        {
+            using var context = createContext();
+            using var transaction = context.Database.BeginTransaction();
+            var dbBulk = DbBulkOperation.Create(context);
+            BulkCopyTableToDb(dbBulk, habitatSimulations);
+            BulkCopyTableToDb(dbBulk, habitatSimulationModels);
+            BulkCopyTableToDb(dbBulk, habitatSimulationResults);
+            transaction.Commit();
+        }
+
+        /// <summary>
+        /// Deletes the habitat simulations whose column (the optimization guid when none is named)
+        /// equals guid, with their models and results.
+        /// </summary>
+        public void DeleteHabitatData(Guid guid, System.Linq.Expressions.Expression<Func<HabitatSimulationEntity, Guid>> column = null)
+        {
+            column ??= h => h.OptimizationGuid;
+            var filter = System.Linq.Expressions.Expression.Lambda<Func<HabitatSimulationEntity, bool>>(
+                System.Linq.Expressions.Expression.Equal(column.Body, System.Linq.Expressions.Expression.Constant(guid)), column.Parameters);
+            using var context = createContext();
+            var simulations = context.HabitatSimulations.Where(filter).Include(h => h.HabitatSimulationModels).ToList();
+            deleteHabitatModels(context, simulations.SelectMany(h => h.HabitatSimulationModels).ToList());
+            context.HabitatSimulations.RemoveRange(simulations);
+            context.SaveChanges();
+        }
+
+        /// <summary>
+        /// Deletes the named habitat models, with their results, from the habitat simulations of
+        /// the optimization guid; the simulations themselves stay.
+        /// </summary>
+        public void DeleteHabitatData(Guid guid, string[] modelNames)
+        {
+            using var context = createContext();
+            var simulationGuids = context.HabitatSimulations.Where(h => h.OptimizationGuid == guid).Select(h => h.HabitatSimulationGuid).ToList();
+            deleteHabitatModels(context, context.HabitatSimulationModels
+                .Where(m => simulationGuids.Contains(m.HabitatSimulationGuid) && modelNames.Contains(m.HabitatModelName)).ToList());
+            context.SaveChanges();
+        }
+
+        private static void deleteHabitatModels(ResultDbContext context, IList<HabitatSimulationModelEntity> models)
+        {
+            var modelGuids = models.Select(m => m.HabitatSimulationModelGuid).ToList();
+            context.HabitatSimulationResults.RemoveRange(context.HabitatSimulationResults.Where(r => modelGuids.Contains(r.HabitatSimulationModelGuid)));
+            context.HabitatSimulationModels.RemoveRange(models);
+        }
+
+        #endregion
     }
 }

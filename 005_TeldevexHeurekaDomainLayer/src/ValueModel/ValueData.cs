@@ -6,6 +6,7 @@
  * Net is Value less Cost, both per hectare of the unit.
  */
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.DomainLayer.Forest;
@@ -95,6 +96,27 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel
         {
             return ExtractedHarvestedResiduesAllSpecies > 0 && TimberVolumeTotal <= 0 && PulpVolumeTotal <= 0;
         }
+
+        /// <summary>
+        /// Biomass taken out of each prediction unit by the treatment, per biomass fraction (indexed
+        /// as BiomassData's fractions) and species group, keyed by the unit's guid. Filled by the
+        /// value calculation of the treatment; the carbon and nitrogen model subtracts it from the
+        /// harvest residue litter.
+        /// </summary>
+        [Browsable(false)]
+        public Dictionary<Guid, SpeciesCollection[]> UtilizedPredictionUnitBiomass { get; private set; } = new Dictionary<Guid, SpeciesCollection[]>();
+
+        /// <summary>Tree top biomass harvested from each prediction unit, per species group, keyed by the unit's guid.</summary>
+        [Browsable(false)]
+        public Dictionary<Guid, SpeciesCollection> HarvestedTopPredictionUnitBiomass { get; private set; } = new Dictionary<Guid, SpeciesCollection>();
+
+        /// <summary>The unit's utilized biomass, or null when none was recorded for it.</summary>
+        public SpeciesCollection[] GetUtilizedPredictionUnitBiomass(Guid predictionUnitGuid) =>
+            UtilizedPredictionUnitBiomass.TryGetValue(predictionUnitGuid, out var masses) ? masses : null;
+
+        /// <summary>The unit's harvested top biomass, or null when none was recorded for it.</summary>
+        public SpeciesCollection GetHarvestedTopPredictionUnitBiomass(Guid predictionUnitGuid) =>
+            HarvestedTopPredictionUnitBiomass.TryGetValue(predictionUnitGuid, out var masses) ? masses : null;
 
         public ValueData Clone()
         {

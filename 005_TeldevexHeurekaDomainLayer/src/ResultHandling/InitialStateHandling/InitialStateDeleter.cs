@@ -134,9 +134,9 @@ public partial class InitialStateDeleter : ILongRunningOperation, IBackgroundOpe
         }
         finally
         {
-            // Runs after both commit and failure; TryReset makes the source reusable only if no
-            // cancellation was requested on it.
-            _cts.TryReset();
+            // Runs after both commit and failure; the source is renewed for reuse only if no
+            // cancellation was requested on it (CancellationTokenSource.TryReset is not in net48).
+            if (!_cts.IsCancellationRequested) _cts = new CancellationTokenSource();
         }
     }
 }

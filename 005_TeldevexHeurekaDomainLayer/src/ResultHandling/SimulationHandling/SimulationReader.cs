@@ -1063,8 +1063,8 @@ public class SimulationReader : ResultReader
           {
             foreach (var row in rows)
             {
-              // A missing or zero treatment code means no treatment in that period.
-              if (row.TreatmentData.Treatment is 0 or null) continue;
+              // A zero treatment code means no treatment in that period.
+              if (row.TreatmentData.Treatment == 0) continue;
               var year = row.Period;
               var treatmentRow = new TreatmentRow(row.TreatmentData);
               TreatmentInfo t;

@@ -1,7 +1,8 @@
 /*
  * The new-project wizard's price list page: the project's price lists on the left, the chosen one
  * in a property grid on the right. Add puts a new list in the project, Remove takes the chosen one
- * out after the user confirms; an edit that leaves the list invalid shows its validation errors.
+ * out after the user confirms; an edit that leaves the list invalid shows its validation errors,
+ * and Save (the wizard's Next) holds the page while any list is invalid.
  */
 using System;
 using System.Linq;
@@ -47,6 +48,20 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel.UI
             _project.AddItem(pricelist);
             fillList(pricelist);
             return pricelist;
+        }
+
+        /// <summary>
+        /// Accepts the project's price lists when every one is valid; otherwise errorMsg names each
+        /// invalid list with its validation errors. The lists are project items and are stored
+        /// with the project.
+        /// </summary>
+        public bool Save(out string errorMsg)
+        {
+            var invalid = _project.GetItems(typeof(Pricelist)).OfType<Pricelist>().Where(p => !p.IsValid)
+                .Select(p => p.Name + ":" + Environment.NewLine + string.Join(Environment.NewLine, p.ValidationErrors)).ToArray();
+            errorMsg = invalid.Length == 0 ? null
+                : Resources.ProjectPricelistsEditorDialog_Invalid_Values + Environment.NewLine + string.Join(Environment.NewLine, invalid);
+            return invalid.Length == 0;
         }
 
         private void removeButton_Click(object sender, EventArgs e)
