@@ -1778,7 +1778,26 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
          if (useStandAgeApproach && !isNcSplitFromOther)
          {
             var siteIndex = new SiteIndexCalculator();
-            row.CalculatedSIS = (float) siteIndex.GetSiteIndex(row, (CountyCode)row.CountyCode);
+            // The calculator reads a stand object as the forest database's entity.
+            var standObject = new BaseLayer.Database.ForestDb.Models.StandObjectEntity
+            {
+               Altitude = row.IsAltitudeNull() ? (float?)null : row.Altitude,
+               Latitude = row.IsLatitudeNull() ? (float?)null : row.Latitude,
+               ClimateCode = row.IsClimateCodeNull() ? 0 : row.ClimateCode,
+               Ditch = row.Ditch,
+               SoilDepthCode = row.IsSoilDepthCodeNull() ? (int?)null : row.SoilDepthCode,
+               TextureCode = row.IsTextureCodeNull() ? (int?)null : row.TextureCode,
+               SoilMoistCode = row.IsSoilMoistCodeNull() ? (int)SoilMoistureType.Mesic : row.SoilMoistCode,
+               SoilWaterCode = row.IsSoilWaterCodeNull() ? (int?)null : row.SoilWaterCode,
+               Slope = row.IsSlopeNull() ? (int?)null : row.Slope,
+               SlopeDirectionCode = row.IsSlopeDirectionCodeNull() ? (int?)null : row.SlopeDirectionCode,
+               Peat = row.Peat,
+               VegetationTypeCode = row.IsVegetationTypeCodeNull() ? (int)VegetationType.Bilberry : row.VegetationTypeCode,
+               GroundLayerCode = row.IsGroundLayerCodeNull() ? (int?)null : row.GroundLayerCode,
+               SiteIndexSpecies = row.IsSiteIndexSpeciesNull() ? (int?)null : row.SiteIndexSpecies,
+               CloseToCoast = row.IsCloseToCoastNull() ? (bool?)null : row.CloseToCoast
+            };
+            row.CalculatedSIS = (float) siteIndex.GetSiteIndex(standObject, (CountyCode)row.CountyCode);
          }
 
          // Optional trailing columns are only read when the line is long enough.

@@ -11,6 +11,7 @@ using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using System.Data;
 using System.Diagnostics;
 using System.ComponentModel;
+using Teldevex.Heureka.DomainLayer.Persistence.EntityExtensions.ForestDatabase;
 
 namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
 {
@@ -64,6 +65,48 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
         }
 
         private string[] ErrorRows { get; set; }
+
+        /// <summary>
+        /// Reads the file and matches its rows to the treatment units under the root area as the
+        /// import does, but writes nothing: the proposals of each matched unit, keyed by its guid,
+        /// for an area projection. Rows that match no unit are left out.
+        /// </summary>
+        public IDictionary<Guid, Forest.TreatmentProposalCollection> GetProposals()
+        {
+            var tempData = new TreatmentProposalReader().GetData(_sourceFile);
+
+            dsForest ds = new dsForest();
+            ds.TreatmentUnit.Constraints.Remove("FK_StandObject_TreatmentUnit");
+            ds.TreatmentUnit.Constraints.Remove("FK_Area_TreatmentUnit");
+            using (DBBase db = DBFactory.GetDB(_dbInfo))
+            {
+                try
+                {
+                    db.Open();
+                    IDbTransaction tx = db.BeginTransaction(IsolationLevel.ReadCommitted);
+                    getTreatmentUnitsInArea(db, tx, ds, _rootAreaGuid);
+                    getAreasForTreatmentUnits(db, tx, ds, _rootAreaGuid);
+                    tx.Commit();
+                }
+                finally
+                {
+                    db.Close();
+                }
+            }
+
+            foreach (var data in tempData.Where(d => !isEmptyRow(d)))
+                FillRow(ds, data);
+
+            return ds.TreatmentProposal.GroupBy(row => row.TreatmentUnitGuid).ToDictionary(g => g.Key,
+                g => g.Select(row => new BaseLayer.Database.ForestDb.Models.TreatmentProposalEntity
+                {
+                    TreatmentType = row.TreatmentType,
+                    Year = row.Year,
+                    Species = row.IsSpeciesNull() ? (int?)null : row.Species,
+                    ThinningForm = row.IsThinningFormNull() ? (int?)null : row.ThinningForm,
+                    ThinningIntensity = row.IsThinningIntensityNull() ? (float?)null : row.ThinningIntensity
+                }).CreateProposalCollection());
+        }
 
         internal void ImportTreatmentProposals()
         {
