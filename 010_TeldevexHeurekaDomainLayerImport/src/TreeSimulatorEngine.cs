@@ -93,7 +93,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
         {
             SpeciesGroupCode mainSpecies;
             double meanHeight = StandObjectCalculator.CalculateMeanHeight(data, ConiferCriteria, out mainSpecies);
-            PlotTypes plotType = StandObjectCalculator.GetPlotType(TreeListSimulation.SimulationType.Default, data, meanHeight);
+            PlotTypes plotType = StandObjectCalculator.GetPlotType(TreeListSimulation.SimulationType.None, data, meanHeight);
 
             string errorMessage = string.Empty;
             bool valid;

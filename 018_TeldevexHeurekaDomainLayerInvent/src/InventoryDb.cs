@@ -1040,7 +1040,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                                         else
                                         {
                                             // Check if tree is a stand and has more than 1 tree
-                                            if (tree.TreeCategory == TreeCategoryType.Stand && tree.Stems > 1.0)
+                                            if (tree.TreeCategory == TreeCategoryType.Tree && tree.Stems > 1.0)
                                             {
                                                 // Calcualte number of trees in stand
                                                 var numStands = (int)(tree.Stems + 0.5);

@@ -198,7 +198,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             {
                 // Trees already in a dead category are skipped so their biomass is not counted
                 // again.
-                if (t.TreeCategoryResidualArray[prevPeriod] < TreeCategoryType.MainDeadTreeSpecifier)
+                if (t.TreeCategoryResidualArray[prevPeriod] < TreeCategoryType.RemovedTree)
                 {
                     // Calculate the biomass and add it to the prediction unit biomass
                     double stemsMortality = t.MortalityArray[prevPeriod] * t.StemsResidualArray[prevPeriod] * p.TreeExpansionFactor;

@@ -505,7 +505,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                 false,
                 standObjectData.GroundLayerCode,
                 null,
-                CoordinateType.Wgs84,
+                CoordinateType.GPS,
                 MaturityClassConverter.GetMaturityClassRISType(standObjectData.MaturityClass.GetValueOrDefault(MaturityClassSKSType.E1), standObjectData.MeanHeightTotal),
                 null,
                 null,

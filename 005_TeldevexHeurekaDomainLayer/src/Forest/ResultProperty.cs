@@ -220,10 +220,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
             TreatmentUnitResultAttribute attribute = type.GetCustomAttribute<TreatmentUnitResultAttribute>();
             // Treatment is chosen when the class has no TreatmentUnitResultAttribute or its
-            // TreatmentResult is true; Standard only when the attribute exists with
+            // TreatmentResult is true; Before only when the attribute exists with
             // TreatmentResult false. The attribute here comes from the passed type, not the
             // declaring type.
-            TreatmentUnitResultType resultType = ((attribute?.TreatmentResult == null || attribute.TreatmentResult) ? TreatmentUnitResultType.Treatment : TreatmentUnitResultType.Standard);
+            TreatmentUnitResultType resultType = ((attribute?.TreatmentResult == null || attribute.TreatmentResult) ? TreatmentUnitResultType.Treatment : TreatmentUnitResultType.Before);
 
             return new ResultProperty(propertyInfo, resultType, species);
         }

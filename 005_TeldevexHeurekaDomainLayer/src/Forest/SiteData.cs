@@ -623,20 +623,20 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
         private void setClimateCodes(out bool isContinentalClimate, out bool isMaritimeClimate)
         {
-            // Maps climate codes to two exclusive flags. The coastal variants count as maritime;
-            // Alpine, Hilly and MountainAreas count as continental; every other code leaves both
+            // Maps climate codes to two exclusive flags. The maritime codes M1 to M3 count as
+            // maritime; the continental codes K1 to K3 count as continental; Other leaves both
             // flags false.
             switch (Climate)
             {
-                case ClimateCode.AlpineCoastal:
-                case ClimateCode.Coastal:
-                case ClimateCode.HillyCoastal:
+                case ClimateCode.M1:
+                case ClimateCode.M2:
+                case ClimateCode.M3:
                     isContinentalClimate = false;
                     isMaritimeClimate = true;
                     break;
-                case ClimateCode.Alpine:
-                case ClimateCode.Hilly:
-                case ClimateCode.MountainAreas:
+                case ClimateCode.K1:
+                case ClimateCode.K2:
+                case ClimateCode.K3:
                     isContinentalClimate = true;
                     isMaritimeClimate = false;
                     break;
@@ -662,13 +662,13 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
         internal static VegetationType AdjustVegetationTypeForLichenType(GroundLayerType bottomLayer, VegetationType? vegetationType)
         {
-            // This is the reverse mapping. Both LichenRich and LichenPoor ground layers give
+            // This is the reverse mapping. Both LichenRich and LichenRichBogMoss ground layers give
             // LichenRich vegetation; otherwise the given vegetation type is kept, or Bilberry when
             // none is given.
             return bottomLayer switch
             {
                 GroundLayerType.Lichen => VegetationType.Lichen,
-                GroundLayerType.LichenRich or GroundLayerType.LichenPoor => VegetationType.LichenRich,
+                GroundLayerType.LichenRich or GroundLayerType.LichenRichBogMoss => VegetationType.LichenRich,
                 _ => vegetationType ?? VegetationType.Bilberry
             };
         }
@@ -1251,15 +1251,15 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                     if (Region == null && County != CountyCode.Undefined)
                     {
                         // Reading Region runs its getter, which may already have filled it from
-                        // the new County. ConvertCountyCodeToRegion fills it only when the getter
+                        // the new County. ToRegionCode2009 fills it only when the getter
                         // leaves it null.
-                        Region = County.ConvertCountyCodeToRegion();
+                        Region = County.ToRegionCode2009();
                     }
                 }
 
-                // An Unknown climate is replaced by the map value, or by Other when the lookup
-                // fails.
-                if (Climate == ClimateCode.Unknown)
+                // The default climate Other is replaced by the map value, and stays Other when the
+                // lookup fails.
+                if (Climate == ClimateCode.Other)
                 {
                     Climate = gisHelper.GetClimateCode(CoordinatesSweref99.X, CoordinatesSweref99.Y) ?? ClimateCode.Other;
                 }
@@ -1975,8 +1975,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
         private bool getSouthEastFromCounty(CountyCode county)
         {
-            // True for county O, county H and every county from J to N in enum order.
-            bool flag = county == CountyCode.O || (county >= CountyCode.J && county <= CountyCode.N) || county == CountyCode.H;
+            // True for county O, county H and the counties K, L, M and N (the letters J to N).
+            bool flag = county == CountyCode.O || county == CountyCode.K || county == CountyCode.L || county == CountyCode.M || county == CountyCode.N || county == CountyCode.H;
             bool result = false;
             if (flag)
             {

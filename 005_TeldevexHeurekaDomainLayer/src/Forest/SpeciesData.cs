@@ -97,7 +97,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
 					// Only categories ordered below Removed and with positive stems contribute;
 					// this relies on the enum order of TreeCategoryType.
-					if ((int) category < (int) TreeCategoryType.Removed && stems > 0)
+					if ((int) category < (int) TreeCategoryType.RemovedTree && stems > 0)
 					{
 						double g = expTotal * stems * t.BasalAreaArray[period];
 						double n = expTotal * stems;

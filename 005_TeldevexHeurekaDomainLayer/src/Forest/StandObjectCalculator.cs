@@ -519,7 +519,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         }
 
         /// <summary>
-        /// Explicit Saplings or Trees simulation types are returned unchanged. Default applies the
+        /// Explicit Saplings or Trees simulation types are returned unchanged. None applies the
         /// checks in order, and the first match decides: land that is wholly impediment, quadratic
         /// mean diameter of at least 8, one of the listed maturity classes, mean height of at least
         /// 7, then mean age of at least 40; anything else becomes Saplings.
@@ -532,7 +532,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                     return PlotTypes.Saplings;
                 case SimulationType.Trees:
                     return PlotTypes.Trees; 
-                case SimulationType.Default:
+                case SimulationType.None:
                     // Needs an exact match with TotalArea, so land that is only partly impediment
                     // goes on to the later checks.
                     if (data.ImpedimentArea is {} && data.ImpedimentArea.Value == data.TotalArea)
@@ -550,14 +550,14 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                     {
                         switch (data.MaturityClass.Value)
                         {
-                            case MaturityClassSKSType.Ungmark:
-                            case MaturityClassSKSType.Samfalld:
-                            case MaturityClassSKSType.FroplantnadUngskog:
-                            case MaturityClassSKSType.HallmarkMedHogstubbeTathet:
-                            case MaturityClassSKSType.FroplantadUngskog:
-                            case MaturityClassSKSType.HallmarkMedHogstubbeGles:
-                            case MaturityClassSKSType.FrosadUngskog:
-                            case MaturityClassSKSType.SamfalldMedHogstubbe:
+                            case MaturityClassSKSType.G1:
+                            case MaturityClassSKSType.G2:
+                            case MaturityClassSKSType.S1:
+                            case MaturityClassSKSType.S2:
+                            case MaturityClassSKSType.S3:
+                            case MaturityClassSKSType.E1:
+                            case MaturityClassSKSType.E2:
+                            case MaturityClassSKSType.E3:
                                 return PlotTypes.Trees;
                         }
                     }

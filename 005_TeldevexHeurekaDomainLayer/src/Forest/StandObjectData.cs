@@ -1231,8 +1231,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 			{
 				SetAsideType = (SetAsideType)row.SetAsideType;
 			}
-			// A missing land use becomes Undefined here, whereas the entity path uses E1.
-			_landUse = row.IsLandUseNull() ? LandUseForestand.Undefined : (LandUseForestand)row.LandUse;
+			// A missing land use becomes E1, as on the entity path.
+			_landUse = row.IsLandUseNull() ? LandUseForestand.E1 : (LandUseForestand)row.LandUse;
 			// The two import flags are read directly from the row with no null test.
 			_isNcUnitCreatedDuringImport = row.IsNcUnitCreatedDuringImport;
 			_ncAreaSplitDuringImport = row.NcAreaSplitDuringImport;
@@ -1397,14 +1397,14 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
 			_evenAgedCode = entity.EvenAgedCode.ToValidEnumOrNull<AgeType>();
 
-			// Unlike the row path, these codes get named fallbacks: CountyCode.Undefined,
-			// ClimateCode.Other, SoilBearingCapacityType.Undetermined and
-			// SoilMoistureType.Unknown.
+			// These codes get named fallbacks: CountyCode.Undefined, ClimateCode.Other and
+			// SoilMoistureType.Unknown. SoilBearingCapacityType has no such member, so a missing
+			// class stays at the enum's default, as on the row path.
 			_countyCode = entity.CountyCode.ToValidEnumOrDefault<CountyCode>(CommonForestModels.CountyCode.Undefined);
 
 			_climateCode = entity.ClimateCode.ToValidEnumOrDefault<ClimateCode>(CommonForestModels.ClimateCode.Other);
 
-			_soilBearingCapacity = entity.SoilBearingCapacity.ToValidEnumOrDefault<SoilBearingCapacityType>(CommonForestModels.SoilBearingCapacityType.Undetermined);
+			_soilBearingCapacity = entity.SoilBearingCapacity.ToValidEnumOrDefault<SoilBearingCapacityType>(default);
 
 			_soilMoistCode = entity.SoilMoistCode.ToValidEnumOrDefault<SoilMoistureType>(CommonForestModels.SoilMoistureType.Unknown);
 

@@ -1406,12 +1406,12 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             // A category sharing any bit with Invalid counts as not valid. This method and IsValid
             // run the same test.
             return ((int)(before ? TreeCategoryArray[currentPeriod] : TreeCategoryResidualArray[currentPeriod]) &
-                (int)(TreeCategoryType.Invalid)) <= 0;
+                (int)(TreeCategoryType.InvalidTree)) <= 0;
         }
         public bool IsValid(bool before, int currentPeriod)
         {
             return ((int)(before ? TreeCategoryArray[currentPeriod] : TreeCategoryResidualArray[currentPeriod]) &
-                (int)(TreeCategoryType.Invalid)) <= 0;
+                (int)(TreeCategoryType.InvalidTree)) <= 0;
         }
 
         public bool IsOfSpecies(IEnumerable<SpeciesCode> codes)

@@ -1,8 +1,8 @@
 /*
  * Orders trees for sorting by their category at one period, read either before or after treatment,
  * and within a category by diameter or original id. Compare picks the category array from the
- * flags stored at construction. It sorts differing categories in ascending enum order with NA
- * always last, and hands ties to one of two private tie-breakers. Both tie-breakers read the same
+ * flags stored at construction. It sorts differing categories in ascending enum order with the
+ * unset category 0 always last, and hands ties to one of two private tie-breakers. Both tie-breakers read the same
  * period index as the category lookup, so that period must also be a valid index into each tree's
  * diameter array.
  */
@@ -73,12 +73,12 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                 }
             }
             else
-            if ((int)firstTreeCategory == (int)TreeCategoryType.NA)
+            if ((int)firstTreeCategory == 0)
             {
                 return 1;
             }
             else
-            if ((int)secondTreeCategory == (int)TreeCategoryType.NA)
+            if ((int)secondTreeCategory == 0)
             {
                 return -1;
             }

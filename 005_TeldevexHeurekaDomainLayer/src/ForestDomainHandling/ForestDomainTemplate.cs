@@ -14,6 +14,7 @@ using Teldevex.Heureka.DomainLayer.Applications;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
 using Teldevex.Heureka.DomainLayer.ResultHandling;
+using Teldevex.Heureka.DomainLayer.ResultHandling.InitialStateHandling;
 using Teldevex.Heureka.DomainLayer.ResultHandling.UI;
 using System.Runtime.Serialization;
 using ControlCategory = Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory;

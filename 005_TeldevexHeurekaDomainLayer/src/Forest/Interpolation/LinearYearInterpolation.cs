@@ -49,7 +49,7 @@ public static class LinearYearInterpolation
             foreach (var tree in pUnit.Trees)
             {
                 if (!interpolateWaitingSaplings &&
-                    (tree.TreeCategoryResidualArray[oldPeriod] & TreeCategoryType.SaplingGroup) > 0)
+                    (tree.TreeCategoryResidualArray[oldPeriod] & TreeCategoryType.WaitingSapling) > 0)
                 {
                     continue;
                 }

@@ -900,7 +900,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
         /// NodeTag that has one, starting from the given current value. It returns the property
         /// nodes whose inherited value equals the desired one. Example: under a type with Before
         /// and After children, properties below the Before node are returned only for Before; under
-        /// a type tagged None, only for None.
+        /// a single-root type tagged Before, only for Before.
         /// </summary>
         private static List<Node> getPropertyNodes(NodeCollection nodes, TreatmentUnitResultType desiredTreatmentUnitResultType, TreatmentUnitResultType currentTreatmentUnitResultType)
         {
@@ -1084,7 +1084,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
             string dbName = null;
             if (node.Tag is PropertyInfo)
             {
-                dbName = ((PropertyInfo)node.Tag).DbName();
+                dbName = ResultHandling.PropertyInfoDbNameExtension.DbName((PropertyInfo)node.Tag);
                 if (dbNames.Contains(dbName) && node.Nodes.Count == 0)
                 {
                     node.Checked = true;
@@ -1129,12 +1129,12 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
             {
                 NodeTag typeNodeTag = typeNode.Tag as NodeTag;
                 // The search starts at the type node itself when initial results are shown, when
-                // the wanted value is neither None nor After, or when the type node's own tag
+                // the wanted value is neither Before nor After, or when the type node's own tag
                 // already has that value. Otherwise it starts at the child Before/After node with
                 // that value. findNode is depth-first, so from a type node with Before and After
                 // children the property under Before is found first.
                 Node treatmentUnitResultTypeNode =
-                    _resultCollection.InitialResults || !(treatmentUnitResultType == TreatmentUnitResultType.None || treatmentUnitResultType == TreatmentUnitResultType.After)
+                    _resultCollection.InitialResults || !(treatmentUnitResultType == TreatmentUnitResultType.Before || treatmentUnitResultType == TreatmentUnitResultType.After)
                     || typeNodeTag != null && typeNodeTag.TreatmentUnitResultType == treatmentUnitResultType
                     ? typeNode : findNode(typeNode.Nodes, treatmentUnitResultType);
 
@@ -1250,11 +1250,11 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
                 return nodes;
             }
 
-            // After searches for an After node below the type node; None, and every other value,
+            // After searches for an After node below the type node; Before, and every other value,
             // start from the type node itself.
-            Node treatmentUnitResultTypeNode = resultProperty.TreatmentUnitResultType == TreatmentUnitResultType.None || resultProperty.TreatmentUnitResultType == TreatmentUnitResultType.After
+            Node treatmentUnitResultTypeNode = resultProperty.TreatmentUnitResultType == TreatmentUnitResultType.Before || resultProperty.TreatmentUnitResultType == TreatmentUnitResultType.After
                 ? findNode(typeNode.Nodes, resultProperty.TreatmentUnitResultType) : typeNode;
-            if (resultProperty.TreatmentUnitResultType == TreatmentUnitResultType.None)
+            if (resultProperty.TreatmentUnitResultType == TreatmentUnitResultType.Before)
             {
                 treatmentUnitResultTypeNode = typeNode;
             }
@@ -1388,12 +1388,12 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
             List<Node> rootNodes = new List<Node>();
 
             // Types without the attribute, treatment results, and every type when treatment
-            // results are off get one root. Its tag is After for the first two cases and None
+            // results are off get one root. Its tag is After for the first two cases and Before
             // otherwise.
             if (att == null || att.TreatmentResult || _resultCollection.TreatmentResults == false)
             {
                 rootNodes.Add(node);
-                node.Tag = new NodeTag(type, (att == null || att.TreatmentResult) ? TreatmentUnitResultType.After : TreatmentUnitResultType.None);
+                node.Tag = new NodeTag(type, (att == null || att.TreatmentResult) ? TreatmentUnitResultType.After : TreatmentUnitResultType.Before);
             }
             else
             {
@@ -1409,7 +1409,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
                 else
                 {
                     rootNodes.Add(node);
-                    node.Tag = new NodeTag(type, (att == null || att.TreatmentResult) ? TreatmentUnitResultType.After : TreatmentUnitResultType.None);
+                    node.Tag = new NodeTag(type, (att == null || att.TreatmentResult) ? TreatmentUnitResultType.After : TreatmentUnitResultType.Before);
                 }
             }
 
@@ -1487,7 +1487,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
                 // the filter, when it is a species collection (its species are filtered below), or
                 // when its type is in _alwaysIncludedTypes. Additional key columns are always left
                 // out.
-                if ((_includedProperties == null || _includedProperties.Contains(pi.DbName()) || pi.PropertyType == typeof(SpeciesCollection) || _alwaysIncludedTypes.Contains(parentType))
+                if ((_includedProperties == null || _includedProperties.Contains(ResultHandling.PropertyInfoDbNameExtension.DbName(pi)) || pi.PropertyType == typeof(SpeciesCollection) || _alwaysIncludedTypes.Contains(parentType))
                     && ((TreatmentUnitResultAdditionalKeyColumnAttribute)Attribute.GetCustomAttribute(pi, typeof(TreatmentUnitResultAdditionalKeyColumnAttribute), false))?.IsAdditionalKeyColumn != true)
                 {
                     DescriptionAttribute descriptionAtt = (DescriptionAttribute)Attribute.GetCustomAttribute(pi, typeof(DescriptionAttribute));
