@@ -33,11 +33,10 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.UI
         private bool _okPressed;
         private static readonly TreatmentType[] speciesTreatments = new[]
         {
-            TreatmentType.Plant,
-            TreatmentType.SeedSpot,
-            TreatmentType.Harvest,
-            TreatmentType.ThinningFromAbove,
-            TreatmentType.ThinningFromBelow,
+            TreatmentType.Planting,
+            TreatmentType.Sowing,
+            TreatmentType.FinalFelling,
+            TreatmentType.Thinning,
         };
 
         #endregion
@@ -317,9 +316,9 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.UI
 
             if (e.ColumnIndex == ThinningIntensityColumn.Index || e.ColumnIndex == ThinningFormColumn.Index)
             {
-                // Thinning form and intensity only apply to ThinningFromAbove; for any other
+                // Thinning form and intensity only apply to Thinning; for any other
                 // treatment the cells are greyed out and read-only.
-                var enabled = (TreatmentType)(dataGridView1.Rows[e.RowIndex].Cells[TreatmentTypeColumn.Index].Value) == TreatmentType.ThinningFromAbove;
+                var enabled = (TreatmentType)(dataGridView1.Rows[e.RowIndex].Cells[TreatmentTypeColumn.Index].Value) == TreatmentType.Thinning;
                 setCellEnabled(dataGridView1.Rows[e.RowIndex].Cells[e.ColumnIndex], enabled);
                 if (!enabled)
                 {
@@ -355,7 +354,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.UI
             if (e.ColumnIndex == TreatmentTypeColumn.Index)
             {
                 TreatmentType treatmentType = (TreatmentType) row.TreatmentType;
-                if (treatmentType != TreatmentType.ThinningFromAbove)
+                if (treatmentType != TreatmentType.Thinning)
                 {
                     row.SetThinningFormNull();
                     row.SetThinningIntensityNull();
@@ -431,7 +430,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.UI
             // Year input is limited to digits by KeyPress_ensureInteger and checked with TryParse
             // in the validity check; int.Parse here relies on that.
             row.Year = int.Parse(_yearTextBox.Text);
-            if (treatmentType == TreatmentType.ThinningFromAbove)
+            if (treatmentType == TreatmentType.Thinning)
             {
                 // The "use control table" entry is the only DBNull-valued item, and choosing it
                 // stores a null ThinningForm.
@@ -559,7 +558,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.UI
                 return false;
             }
 
-            if (row.TreatmentType == (int) TreatmentType.ThinningFromAbove)
+            if (row.TreatmentType == (int) TreatmentType.Thinning)
             {
                 var thinningIntensityCell = gridRow.Cells[ThinningIntensityColumn.Index];
                 // A null intensity is allowed; only a value that is set is checked against the 0
@@ -670,14 +669,14 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.UI
                 return 0;
             }
 
-            // Place group management after other management
-            return prop.Year + (prop.TreatmentType == (int) TreatmentType.GroupManagement ? 0.01 : 0);
+            // Within a year fertilization comes last, as the proposals are applied
+            return prop.Year + (prop.TreatmentType == (int) TreatmentType.Fertilization ? 0.01 : 0);
         }
 
         private void updateAddProposalControlVisibility()
         {
             var treatmentType = (TreatmentType)((EnumNameValueItem<int>) _treatmentCombo.SelectedItem).Value;
-            var showHarvest = treatmentType == TreatmentType.ThinningFromAbove;
+            var showHarvest = treatmentType == TreatmentType.Thinning;
             _thinFormLabel.Visible = showHarvest;
             _thinIntLabel.Visible = showHarvest;
             _thinningFormComboBox.Visible = showHarvest;
@@ -724,9 +723,9 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.UI
                     errorProvider1.SetError(_addButton, "Invalid species");
                     result = false;
                 }
-                else if (((EnumNameValueItem<int>) _treatmentCombo.SelectedItem).Value == (int) TreatmentType.ThinningFromAbove)
+                else if (((EnumNameValueItem<int>) _treatmentCombo.SelectedItem).Value == (int) TreatmentType.Thinning)
                 {
-                    // For ThinningFromAbove the thinning form combo must have an entry selected,
+                    // For Thinning the thinning form combo must have an entry selected,
                     // and "use control table" counts as one, while an empty intensity is allowed.
                     if (_thinningFormComboBox.SelectedItem == null)
                     {
