@@ -426,14 +426,14 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                 // productive row gets 8 and the NC row gets 2.
                 newTreatmentUnitRow.Area *= otherProportion;
                 newTreatmentUnitRow.AreaFactor *= otherProportion;
-                newTreatmentUnitRow.SetAsideType = (int)SetAsideType.WithinStand;
+                newTreatmentUnitRow.SetAsideType = (int)SetAsideType.ParentStand;
 
                 ncTreatmentUnit.TreatmentUnitGuid = Guid.NewGuid();
 
                 ncTreatmentUnit.Area *= proportion;
                 ncTreatmentUnit.AreaFactor *= proportion;
                 ncTreatmentUnit.Description = ncTreatmentUnit.Description.Trim() + "_NC";
-                ncTreatmentUnit.SetAsideType = (int)SetAsideType.Efficiency;
+                ncTreatmentUnit.SetAsideType = (int)SetAsideType.WithinStand;
                 // Links the set-aside unit to the productive unit it was split from, using the
                 // guid assigned above.
                 ncTreatmentUnit.SetAsideWithinTreatmentUnit = newTreatmentUnitRow.TreatmentUnitGuid;

@@ -222,7 +222,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
             {
                 resultReader.GetValuesFromLookUpTable = true;
             }
-            resultReader.AddProperty(mapProperty.Property, mapProperty.Species, mapProperty.TreatmentUnitResultType);
+            resultReader.AddProperty(mapProperty.Property, mapProperty.Species.HasValue ? new[] { mapProperty.Species.Value } : null, mapProperty.TreatmentUnitResultType);
             // For a simulation reader, the reader is set to the given period, across all treatment
             // units and all alternatives.
             if (resultReader is SimulationReader)

@@ -71,7 +71,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.UI
             {
                 resultReader.GetValuesFromLookUpTable = true;
             }
-            resultReader.AddProperty(mapProperty.Property, mapProperty.Species, mapProperty.TreatmentUnitResultType);
+            resultReader.AddProperty(mapProperty.Property, mapProperty.Species.HasValue ? new[] { mapProperty.Species.Value } : null, mapProperty.TreatmentUnitResultType);
             if (resultReader is SimulationReader simulationReader)
             {
                 simulationReader.TreatmentUnitGuid = null;

@@ -138,8 +138,8 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2.UI
             this._textBoxName.Text = model.Name;
             this._numEditCellSize.Text = model.CellSize.ToString();
             this._enumComboBoxHabitatModelType.SelectedValue = model.HabitatModelType;
-            this._conditionPropertyContainerControlHabitatScore1.ConditionProperties = model.ConditionPropertiesHabitatScore1;
-            this._conditionPropertyContainerControlHabitatScore05.ConditionProperties = model.ConditionPropertiesHabitatScore05;
+            this._conditionPropertyContainerControlHabitatScore1.ConditionProperties = new List<IList<ConditionProperty>>(model.ConditionPropertiesHabitatScore1);
+            this._conditionPropertyContainerControlHabitatScore05.ConditionProperties = new List<IList<ConditionProperty>>(model.ConditionPropertiesHabitatScore05);
             // Radius must be loaded before the minimum area, because the radius handler fills the
             // area box and resets the minimum area to 0. The area box is recomputed from the
             // radius rather than taken from the model, and the percent follows from the minimum
@@ -150,7 +150,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2.UI
             this._numEditFactor.Text = model.ReductionFactorInteriorEdge.Factor.ToString();
             this._textBoxDistance.Text = model.ReductionFactorInteriorEdge.Distance.ToString();
             this._checkBoxHandleMissingDataAsNoLand.Checked = model.ReductionFactorInteriorEdge.HandleMissingDataAsOpenLand;
-            this._conditionPropertyContainerControlInteriorEdge.ConditionProperties = model.ConditionPropertiesInteriorEdge;
+            this._conditionPropertyContainerControlInteriorEdge.ConditionProperties = new List<IList<ConditionProperty>>(model.ConditionPropertiesInteriorEdge);
             
 
         }
@@ -163,8 +163,8 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2.UI
 
             var habitatModel = new HabitatModel(_textBoxName.Text,
                 HabitatModelType,
-                this._conditionPropertyContainerControlHabitatScore1.ConditionProperties,
-                this._conditionPropertyContainerControlHabitatScore05.ConditionProperties,
+                this._conditionPropertyContainerControlHabitatScore1.ConditionProperties.Select(c => c.ToList()).ToList(),
+                this._conditionPropertyContainerControlHabitatScore05.ConditionProperties.Select(c => c.ToList()).ToList(),
                 this.NeighborhoodCriteria.Radius,
                 this.NeighborhoodCriteria.MinimumArea,
                 this.NeighborhoodCriteria.Area,
@@ -173,7 +173,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2.UI
                 ReductionFactorInteriorEdge.Distance,
                 CellSize,
                 ReductionFactorInteriorEdge.HandleMissingDataAsOpenLand,
-                this._conditionPropertyContainerControlInteriorEdge.ConditionProperties);
+                this._conditionPropertyContainerControlInteriorEdge.ConditionProperties.Select(c => c.ToList()).ToList());
             
             
             return habitatModel;
@@ -453,7 +453,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2.UI
                 conditionPropertyListAll.AddRange(conditionPropertyListHabScore05);
             if (conditionPropertyListHabScore1 != null)
                 conditionPropertyListAll.AddRange(conditionPropertyListHabScore1);
-            var conditionsOuter = new List<List<ConditionProperty>>();
+            var conditionsOuter = new List<IList<ConditionProperty>>();
             conditionsOuter.Add(conditionPropertyListAll);
             _conditionPropertyContainerControlHabitatScore05.ConditionProperties = conditionsOuter;
         }
@@ -462,7 +462,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2.UI
         {
             // Only the outer list is copied. The inner lists are the ones the score 1 getter
             // returned.
-            var conditionPropertyListHabScore1 = new List<List<ConditionProperty>>(_conditionPropertyContainerControlHabitatScore1.ConditionProperties);
+            var conditionPropertyListHabScore1 = new List<IList<ConditionProperty>>(_conditionPropertyContainerControlHabitatScore1.ConditionProperties);
             _conditionPropertyContainerControlHabitatScore05.ConditionProperties = conditionPropertyListHabScore1;
         }
 
