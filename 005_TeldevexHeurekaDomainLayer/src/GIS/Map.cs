@@ -15,6 +15,7 @@ using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.ResultHandling;
 using Teldevex.Heureka.DomainLayer.ResultHandling.InitialStateHandling;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
+using Teldevex.Heureka.DomainLayer.GIS.MapDataTypes;
 
 
 namespace Teldevex.Heureka.DomainLayer.GIS

@@ -19,7 +19,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.UI
     {
         public AnalysisArea AnalysisArea { get; set; }
 
-        public ISimulation Simulation { get; set; }
+        public IResultHeader Simulation { get; set; }
 
         public int Period { get; set; }
 
