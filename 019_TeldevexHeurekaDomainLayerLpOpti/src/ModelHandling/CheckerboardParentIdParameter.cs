@@ -36,7 +36,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
             Sets.Add(set.DefaultIndex);
 
             // create resultProperty - we know this already as it is not so easy to change
-            ResultProperty = new ResultProperty(typeof(TreatmentUnit).GetProperty("OriginalTreatmentUnitGuid"), TreatmentUnitResultType.SumOverActions, new SpeciesGroupCode[] { });
+            ResultProperty = new ResultProperty(typeof(TreatmentUnit).GetProperty("OriginalTreatmentUnitGuid"), TreatmentUnitResultType.Treatment, new SpeciesGroupCode[] { });
         }
 
         /// <summary>

@@ -133,17 +133,16 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
             foreach (var simulation in ParentModel.Simulations)
             {
                 DBInfo con = simulation.ForestDatabase;
-                DataTable dataTable = simulation.GetTreatmentUnitData();
-                // Column 1 of the treatment unit data holds the unit GUID; the batch query below
-                // reads the same column.
-                var guids = simulation.GetTreatmentUnitData().Rows.Cast<DataRow>().Select(r=>(Guid)r[1]).ToList();
+                // The treatment units of the simulation, by GUID; the batch query below reads the
+                // same GUIDs.
+                var guids = simulation.GetTreatmentUnitData().Select(tu => tu.TreatmentUnitGuid).ToList();
                 CircumferenceCommand c = new CircumferenceCommand(simulation.ForestDatabase, guids);
                 c.Do();
 
                 // An empty simulation or a cancelled calculation ends the whole load and clears
                 // the loaded-simulation marker, so the next DataTable access loads again. Rows
                 // already read for earlier simulations stay in the table.
-                if (dataTable.Rows.Count == 0 || c.Cancelled)
+                if (guids.Count == 0 || c.Cancelled)
                 {
                     ClearLoadedSimulation();
                     return;
@@ -154,12 +153,12 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
                     db.Open();
                     // Queries in batches of 100 units so each IN list stays bounded; 250 units
                     // give three queries of 100, 100 and 50 GUIDs.
-                    foreach (var dataRows in dataTable.Rows.Cast<DataRow>().Split(100))
+                    foreach (var guidsThisRun in guids.Split(100))
                     {
                         StringBuilder rowString = new StringBuilder();
-                        // Builds a list such as ('guid1','guid2'). The values come from Guid
-                        // columns, so each entry has the fixed Guid text form.
-                        rowString.Append(@"(").Append(string.Join(@",", dataRows.Select(r => @"'" + ((Guid)r[1]).ToString() + @"'"))).Append(@")");
+                        // Builds a list such as ('guid1','guid2'). The values are Guids, so each
+                        // entry has the fixed Guid text form.
+                        rowString.Append(@"(").Append(string.Join(@",", guidsThisRun.Select(g => @"'" + g.ToString() + @"'"))).Append(@")");
 
                         StringBuilder queryString = new StringBuilder();
                         queryString.AppendLine(@"SELECT TreatmentUnitGUID, Circumference")

@@ -427,7 +427,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
             //We need to create a TempTable in the database with the selected clusters
             //1. Create new DataTable with all ClusterName-TreatmentUnit combinations
             string tableKey;
-            if (set.SetType == HeurekaForestSet.HeurekaForestSetType.Clique)
+            if (set.SetType == HeurekaForestSet.HeurekaSetType.Cliques)
             {
                 tableKey = "CliqueGUID";
             }

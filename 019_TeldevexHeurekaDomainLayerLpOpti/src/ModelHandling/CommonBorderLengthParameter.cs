@@ -114,13 +114,11 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
             foreach (Simulation simulation in ParentModel.Simulations)
             {
                 DBInfo dbInfo = simulation.ForestDatabase;
-                DataTable treatmentUnitData = simulation.GetTreatmentUnitData();
-                // The unit GUID is taken from the second column of the treatment unit data; the
-                // set removes duplicates before the IN lists are built.
+                // The set removes duplicates before the IN lists are built.
                 HashSet<Guid> treatmentUnitGuids =
                     new HashSet<Guid>(
-                        treatmentUnitData.Rows.Cast<DataRow>()
-                            .Select(r => (Guid)r[1])); //TreatmentUnitGuid = 2:nd column
+                        simulation.GetTreatmentUnitData()
+                            .Select(tu => tu.TreatmentUnitGuid));
                 using (DBBase db = DBFactory.GetDB(dbInfo))
                 {
                     db.Open();
@@ -160,9 +158,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
                             var TuNeighbourTableCreator =
                                 new ProgressForm(
                                     new AdjacenciesCalculator(dbInfo,
-                                        treatmentUnitData.Rows.Cast<DataRow>()
-                                            .Select(
-                                                r => (Guid)r[1]), true));
+                                        treatmentUnitGuids, true));
                             TuNeighbourTableCreator.ShowDialog();
                         }
                     }

@@ -118,12 +118,10 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
             _setProperties = new Dictionary<string, SetProperties>();
             this.DataType = DataType.Integer;
             this.DataMode = DataMode.SpannedInteger;
-            List<DataRow> tUnits = new List<DataRow>();
+            List<Guid> tUnits = new List<Guid>();
             foreach (Simulation s in ParentModel.Simulations)
             {
-                // Column 1 of each treatment unit row must hold a Guid, because readDataFromDb
-                // casts it.
-                tUnits.AddRange(s.GetTreatmentUnitData().Rows.Cast<DataRow>());
+                tUnits.AddRange(s.GetTreatmentUnitData().Select(tu => tu.TreatmentUnitGuid));
             }
             bool success = true;
             if (!readDataFromDb(tUnits))
@@ -151,7 +149,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
             NotifyPropertyChanged(this, new PropertyChangedEventArgs("PopulatedSimulation"));
         }
         
-        private bool readDataFromDb(IList<DataRow> tUnits)
+        private bool readDataFromDb(IList<Guid> tUnits)
         {
             bool minDataElementsIncluded = false;
             // The '#' table is a SQL Server session temp table. Creating, filling, reading and
@@ -167,7 +165,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
                     // If tunits are many the temp table fill is time consuming and the resulting
                     // table is very big making the second select very slow.
                     // Therefore, we split into smaller chunks
-                    foreach (var l in Splitter.Split(tUnits.Select(r => (Guid)r[1]), 4))
+                    foreach (var l in Splitter.Split(tUnits, 4))
                     {
                         s = buildPopulateTempTableQuery(l);
                         // Fill temp table with data

@@ -240,9 +240,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
 			}
 
 			Changed = true;
-			// Any edit sends a started model back to Started. NotStarted is kept.
-			if (State != ModelStatus.NotStarted)
-				State = ModelStatus.Started;
+			// Any edit sends the model back to Started, the state a model begins in.
+			State = ModelStatus.Started;
 
 			NotifyPropertyChanged(sender, e);
 		}

@@ -260,8 +260,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
       DatabaseSet rowNo,
       out HeurekaParameter npvParameter)
     {
-      ResultProperty resultProperty1 = new ResultProperty(typeof (TreatmentData).GetProperty("Treatment"), TreatmentUnitResultType.Any);
-      new HeurekaParameter(model, resultProperty1, "treatment", "Treatment", "Type of treatment applied", true, dataMode: 0, sets: new string[2]
+      ResultProperty resultProperty1 = new ResultProperty(typeof (TreatmentData).GetProperty("Treatment"), TreatmentUnitResultType.Treatment);
+      new HeurekaParameter(model, resultProperty1, "treatment", "Treatment", "Type of treatment applied", true, 0, false, 0, indices: new string[2]
       {
         tUnits.DefaultIndex,
         alt.DefaultIndex
@@ -269,14 +269,14 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
       // Needs the TreatmentUnits and Alternatives sets already in the model, otherwise it throws.
       this.AddAltIncluded(model);
       this.AddSetAside(model);
-      ResultProperty rp1 = new ResultProperty(typeof (AlternativeSummaryData).GetProperty("NetPresentValue"), TreatmentUnitResultType.Any);
-      npvParameter = new HeurekaParameter(model, rp1, "npv", "Net present value", "Net present value (per ha)", false, dataMode: 3, sets: new string[2]
+      ResultProperty rp1 = new ResultProperty(typeof (AlternativeSummaryData).GetProperty("NetPresentValue"), TreatmentUnitResultType.Treatment);
+      npvParameter = new HeurekaParameter(model, rp1, "npv", "Net present value", "Net present value (per ha)", false, 0, false, 0, indices: new string[2]
       {
         tUnits.DefaultIndex,
         alt.DefaultIndex
       });
-      ResultProperty rp2 = new ResultProperty(typeof (TreatmentUnit).GetProperty("AdjustedAreaFactor"), TreatmentUnitResultType.Any);
-      new HeurekaParameter(model, rp2, "area", "area (ha)", "Area of the treatment unit (ha)", false, dataMode: 3, sets: new string[1]
+      ResultProperty rp2 = new ResultProperty(typeof (TreatmentUnit).GetProperty("AdjustedAreaFactor"), TreatmentUnitResultType.Treatment);
+      new HeurekaParameter(model, rp2, "area", "area (ha)", "Area of the treatment unit (ha)", false, 0, false, 0, indices: new string[1]
       {
         tUnits.DefaultIndex
       });
@@ -305,8 +305,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
       Set alt = model.Sets.Find("SpecialName", (object) "Alternatives");
       if (alt == null)
         throw new Exception("Couldn't find set for 'Alternatives'");
-      ResultProperty rp2 = new ResultProperty(includedProp, TreatmentUnitResultType.Any);
-      return new HeurekaParameter(model, rp2, "altIncluded", "Alternative Included", "Indicates if the alternative is included", true, 0.0, true, sets: new string[2]
+      ResultProperty rp2 = new ResultProperty(includedProp, TreatmentUnitResultType.Treatment);
+      return new HeurekaParameter(model, rp2, "altIncluded", "Alternative Included", "Indicates if the alternative is included", true, 0.0, true, 0, indices: new string[2]
       {
         tUnits.DefaultIndex,
         alt.DefaultIndex
@@ -331,8 +331,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
       Set tUnits = model.Sets.Find("SpecialName", (object) "TreatmentUnits");
       if (tUnits == null)
         throw new Exception("Couldn't find set for 'TreatmentUnits'");
-      ResultProperty rp2 = new ResultProperty(setAsideProperty, TreatmentUnitResultType.Any);
-      return new HeurekaParameter(model, rp2, "setAside", "Is Set Aside", "Indicates if treatment unit (and alternative) is a partial set aside for nature conservation.", true, sets: new string[1]
+      ResultProperty rp2 = new ResultProperty(setAsideProperty, TreatmentUnitResultType.Treatment);
+      return new HeurekaParameter(model, rp2, "setAside", "Is Set Aside", "Indicates if treatment unit (and alternative) is a partial set aside for nature conservation.", true, 0, false, 0, indices: new string[1]
       {
         tUnits.DefaultIndex
       });

@@ -19,17 +19,17 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
 
         /// <summary>
         /// Needs a model with a set whose SpecialName is "TreatmentUnits". It is indexed by that
-        /// set and reads ParentTreatmentUnitGuid from the initial state.
+        /// set and reads the treatment unit's ParentTreatmentUnitGuid.
         /// </summary>
         public ParentIdParameter(Model model)
             : base(model: model, resultProperty: null,
-            tableName: "parentId", indexName: "parentId", description: Desc,
-            includeDefaultValue: true, defaultValue: -1, includeNumberOfDecimals: false, numberOfDecimals: 0, sets: new string[0])
+            name: "parentId", specialName: "parentId", description: Desc,
+            includeDefaultValue: true, defaultValue: -1, includeNumberOfDecimals: false, numberOfDecimals: 0, indices: new string[0])
         {
             this.DefaultValue = -1;
             DatabaseSet setTreatmentUnits = getTreatmentUnitsSet();
             Sets.Add(setTreatmentUnits.DefaultIndex);
-            ResultProperty = new ResultProperty(typeof(TreatmentUnit).GetProperty("ParentTreatmentUnitGuid"), TreatmentUnitResultType.Initial, new SpeciesGroupCode[0]);
+            ResultProperty = ResultProperty.CreateResultProperty(typeof(TreatmentUnit), "ParentTreatmentUnitGuid");
         }
 
         public ParentIdParameter(SerializationInfo info,

@@ -103,10 +103,10 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
             using (DBBase db = DBFactory.GetDB(ParentModel.Simulations[0].ForestDatabase))
             {
                 db.Open();
-                List<DataRow> treatmentUnitData = new List<DataRow>();
+                List<Guid> treatmentUnitData = new List<Guid>();
                 foreach (Simulation simulation in ParentModel.Simulations)
                 {
-                    treatmentUnitData.AddRange(simulation.GetTreatmentUnitData().Rows.Cast<DataRow>());
+                    treatmentUnitData.AddRange(simulation.GetTreatmentUnitData().Select(tu => tu.TreatmentUnitGuid));
                 }
 
                 // With no treatment units the method returns before initParameter, so rows from an
@@ -117,12 +117,12 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
                 initParameter();
                 // Units are queried in groups of up to 100 per IN list; each GUID is quoted with
                 // embedded quotes doubled.
-                foreach (var dataRowList in treatmentUnitData.Split(100))
+                foreach (var guidList in treatmentUnitData.Split(100))
                 {
                     StringBuilder sqlIn = new StringBuilder();
                     sqlIn.Append("(")
                         .Append(
-                            string.Join(",", dataRowList.Select(r => "'" + Convert.ToString(r[1]).Replace("'", "''") + "'")))
+                            string.Join(",", guidList.Select(g => "'" + Convert.ToString(g).Replace("'", "''") + "'")))
                         .Append(")");
                     StringBuilder sqlTxt = new StringBuilder();
                     sqlTxt.AppendLine("SELECT TreatmentUnitGUID, TreatmentUnitInRadiusGUID, Area")

@@ -271,10 +271,9 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelWizard
             model.RemoveItem(model.FindItem("ObjFunc"));
             model.RemoveItem(model.FindItem("AreaPerTrmtUnit"));
 
-            var periodMidPoint = new ResultProperty(typeof(Simulation).GetProperty("PeriodMidPoint"),
-                TreatmentUnitResultType.ByTreatmentUnitYear);
+            var periodMidPoint = ResultProperty.CreateResultProperty(typeof(Simulation), "PeriodMidPoint");
             var newParameter = new HeurekaParameter(model, periodMidPoint, "MidPointUsed", "",
-                "1 if period midpoint was used");
+                "1 if period midpoint was used", false, 0, false, 0);
             FormulaParameter pStart = new FormulaParameter(model) { Name = "p1", Description = "First harvest period (set to 1 if period midpoint is used, otherwise set to 0)", 
                 Definition = { Definition = WizardModelItemDefinitions.GetDefinition("p1",modelingLanguage) } };
             model.AddOrReplaceItem(pStart);
@@ -350,10 +349,9 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelWizard
 
         private static void addPeriodMidPointParameters(Model model)
         {
-            var periodMidPoint = new ResultProperty(typeof(Simulation).GetProperty("PeriodMidPoint"),
-                TreatmentUnitResultType.ByTreatmentUnitYear);
+            var periodMidPoint = ResultProperty.CreateResultProperty(typeof(Simulation), "PeriodMidPoint");
             HeurekaParameter midPointUsed = new HeurekaParameter(model, periodMidPoint, "MidPointUsed", "",
-                "1 if period midpoint was used");
+                "1 if period midpoint was used", false, 0, false, 0);
 
             FormulaParameter pStart = new FormulaParameter(model) { Name = "p1", Description = "First harvest period (set to 1 if period midpoint is used, otherwise set to 0)", Definition = { Definition = "MidPointUsed[0];" } };
             model.AddOrReplaceItem(pStart);

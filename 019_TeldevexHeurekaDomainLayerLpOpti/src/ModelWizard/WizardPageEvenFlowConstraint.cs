@@ -97,7 +97,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelWizard
                 // add needed model items
                 // parameter volumeCut is added here
                 // we need to cheat to add it though
-                ResultProperty tempResultProperty = new ResultProperty( typeof( TreatmentData ).GetProperty( "VolumeCutTotal" ), TreatmentUnitResultType.SumOverActions, new SpeciesGroupCode[] { } );
+                ResultProperty tempResultProperty = new ResultProperty( typeof( TreatmentData ).GetProperty( "VolumeCutTotal" ), TreatmentUnitResultType.Treatment, new SpeciesGroupCode[] { } );
 
                 // Creates "volumeCut" over i, j, p and k. The final felling branch below looks
                 // this name up, so it must stay the same.
@@ -130,7 +130,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelWizard
                 // we need to cheat to add it though
                 if (null == model.FindItem("volumeCut") )
                 {
-                    ResultProperty tempResultProperty2 = new ResultProperty( typeof( TreatmentData ).GetProperty( "VolumeCutTotal" ), TreatmentUnitResultType.SumOverActions, new SpeciesGroupCode[] { } );
+                    ResultProperty tempResultProperty2 = new ResultProperty( typeof( TreatmentData ).GetProperty( "VolumeCutTotal" ), TreatmentUnitResultType.Treatment, new SpeciesGroupCode[] { } );
 
                     new HeurekaParameter( model, tempResultProperty2, "volumeCut", "", "Volume cut", true, 0, false, 0, new string[] { "i", "j", "p", "k" } );
                 }
@@ -156,7 +156,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelWizard
                 decreaseString = (_flowConstraintControls[_netRevenueCheckBox.GetHashCode()].MaximumDecrease / 100).ToString(System.Globalization.CultureInfo.InvariantCulture);
 
                 // add needed model items
-                ResultProperty resultProperty = new ResultProperty( typeof( ValueData ).GetProperty( "Net" ), TreatmentUnitResultType.SumOverActions, new SpeciesGroupCode[] { } );
+                ResultProperty resultProperty = new ResultProperty( typeof( ValueData ).GetProperty( "Net" ), TreatmentUnitResultType.Treatment, new SpeciesGroupCode[] { } );
 
                 // The net revenue objective page also creates "net", so it is created here only
                 // when it is missing.

@@ -39,7 +39,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelWizard
             {
                 // Unlike the even flow page, this branch creates "net" without first checking
                 // whether it exists.
-                ResultProperty resultProperty = new ResultProperty( typeof( ValueData ).GetProperty( "Net" ), TreatmentUnitResultType.SumOverActions, new SpeciesGroupCode[] { } );
+                ResultProperty resultProperty = new ResultProperty( typeof( ValueData ).GetProperty( "Net" ), TreatmentUnitResultType.Treatment, new SpeciesGroupCode[] { } );
 
                 // Creates "net" over i, j, p and k. The even flow page looks for this same name
                 // before it adds "net" again.
@@ -51,7 +51,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelWizard
             else if (_netGrowthRadioButton.Checked)
             {
                 // Net growth and standing volume are indexed over i, j and p only, without k.
-                ResultProperty resultProperty = new ResultProperty( typeof( GrowthData ).GetProperty( "AnnualIncrementNetTotal" ), TreatmentUnitResultType.SumOverActions, new SpeciesGroupCode[] { } );
+                ResultProperty resultProperty = new ResultProperty( typeof( GrowthData ).GetProperty( "AnnualIncrementNetTotal" ), TreatmentUnitResultType.Treatment, new SpeciesGroupCode[] { } );
 
                 new HeurekaParameter( model, resultProperty, "netGrowth", "", "Net CAI = Current annual increment (net average for last period), m3sk/ha,yr", true, 0, false, 0, new string[] { "i", "j", "p" } );
 

@@ -315,7 +315,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Parser
                 if (set is HeurekaResultSet)
                 {
                     HeurekaResultSet heurekaResultSet = (HeurekaResultSet)set;
-                    if(heurekaResultSet.SetType == HeurekaResultSet.ResultType.TU)
+                    if(heurekaResultSet.SetType == HeurekaResultSet.HeurekaSetType.TreatmentUnits)
                     {
                         // Simulations 3 and 7 give "tuGuids_3_7.csv". Several TU sets share this
                         // name, so the last one written wins.

@@ -95,7 +95,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Parser
                 if (set is HeurekaResultSet)
                 {
                     var resultSet = (HeurekaResultSet)set;
-                    if (resultSet.SetType == HeurekaResultSet.HeurekaSetTypeEnum.TreatmentUnit)
+                    if (resultSet.SetType == HeurekaResultSet.HeurekaSetType.TreatmentUnits)
                     {
                         // The file name joins all simulation numbers, for example simulations 3
                         // and 7 give tuGuids_3_7.csv; several TreatmentUnit sets write to the same

@@ -155,7 +155,12 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
         private Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling.SolverResult createResultVariables(GRBModel gModel, TimeSpan solveTime, TimeSpan readModelTime)
         {
             var status = gModel.Get(GRB.IntAttr.Status);
-            var result = new Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling.SolverResult(Name, isSolutionFeasible(status))
+            var result = new Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling.SolverResult(Name, isSolutionFeasible(status),
+                status == GRB.Status.OPTIMAL ? SolverStatus.Optimal
+                : status == GRB.Status.INFEASIBLE ? SolverStatus.Infeasible
+                : status == GRB.Status.SUBOPTIMAL ? SolverStatus.Suboptimal
+                : status == GRB.Status.TIME_LIMIT ? SolverStatus.Timeout
+                : SolverStatus.Undefined)
             {
                 ReadModelTime = readModelTime,
                 SolvingTime = solveTime,

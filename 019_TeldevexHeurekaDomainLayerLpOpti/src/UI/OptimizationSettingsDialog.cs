@@ -265,7 +265,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
         {
             try
             {
-                if (CplexSolver.CheckLicense())
+                if (new CplexSolver().HasLicense)
                 {
                         labelLicenseStatus.Text = "LICENCE STATUS: OK";
                         return true;

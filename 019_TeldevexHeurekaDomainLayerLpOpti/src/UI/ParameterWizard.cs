@@ -64,8 +64,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI {
             resultControl1.Properties = Forest.ResultCollection.AllowedProperties.StandObject;
             resultControl1.ResultVariables.Add(typeof(TreatmentUnit), null);
             resultControl1.ResultVariables.Add(typeof(StandObjectData), null);
-            resultControl1.ResultVariables.Add(new ResultProperty(typeof(Simulation).GetProperty("PeriodMidPoint"), TreatmentUnitResultType.TreatmentUnitPerPeriod, 
-                new SpeciesGroupCode[]{ }));
+            resultControl1.ResultVariables.Add(ResultProperty.CreateResultProperty(typeof(Simulation), "PeriodMidPoint"));
             resultControl1.BuildTree(null, null, null);
             heurekaAreaRadioButton.Enabled = _treatmentUnitSet != null;
             // Result variables can need all four sets in ResultPropertyState.DoFinish, while an

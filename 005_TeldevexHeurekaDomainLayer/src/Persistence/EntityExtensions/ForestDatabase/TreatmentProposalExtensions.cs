@@ -41,13 +41,14 @@ public static class TreatmentProposalExtensions
 
             // Species is known here to be 0 or more: 0 to 9 are treated as species group codes, so
             // 3 is cast to SpeciesGroupCode and converted through SpeciesCodeConverter, while 10
-            // and above are read directly as SpeciesCode with Unknown as the default.
+            // and above are read directly as SpeciesCode with Unknown as the default. The
+            // constructor stores a value of zero or more as the SpeciesCode.
             return new TreatmentProposal(
                 entity.TreatmentType.ToValidEnumOrThrow<TreatmentType>("entity.TreatmentType"),
                 entity.Year,
-                entity.Species is < 10 
+                (SpecialSpecies)(int)(entity.Species is < 10 
                     ? SpeciesCodeConverter.GetSpeciesCode((SpeciesGroupCode)entity.Species.Value) 
-                    : entity.Species.ToValidEnumOrDefault<SpeciesCode>(SpeciesCode.Unknown),
+                    : entity.Species.ToValidEnumOrDefault<SpeciesCode>(SpeciesCode.Unknown)),
                 thinningForm,
                 thinningIntensity);
         }));
