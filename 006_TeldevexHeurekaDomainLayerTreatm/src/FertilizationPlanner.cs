@@ -127,18 +127,18 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                     case TreatmentType.CLAR_SURVEY:
                         // do nothing by intent;
                         break;
-                    case TreatmentType.CLEANING:
+                    case TreatmentType.Cleaning:
                         double minBarkedStemDiameter = _treatmentUnitEngine.GetRecStem(tUnit);
                         _treatmentUnitEngine.Clean(tUnit, minBarkedStemDiameter, 0);
                         break;
-                    case TreatmentType.THINNING:
+                    case TreatmentType.Thinning:
                         var thinningGuide = _treatmentUnitEngine.GetThinningGuide(tUnit);
                         // The thinning-guide flag is switched off only while the specification is
                         // updated, then restored. The shared configuration is left as it was
                         // before Thin runs.
                         var useGuide = _planWiseTreatmentControlTable.ThinningConfigurationManager.ThinningConfiguration.UseThinningGuide;
                         _planWiseTreatmentControlTable.ThinningConfigurationManager.ThinningConfiguration.UseThinningGuide = false;
-                        _treatmentProgramGenerator.ThinningSpecification.Update(_planWiseTreatmentControlTable, thinningGuide, tUnit, TreatmentType.THINNING);
+                        _treatmentProgramGenerator.ThinningSpecification.Update(_planWiseTreatmentControlTable, thinningGuide, tUnit, TreatmentType.Thinning);
                         _treatmentProgramGenerator.ThinningSpecification.ExtractHarvestResidues = _tpgControlTable.ForestFuelExtractionThinning;
                         // An intensity set on the planned treatment replaces the one derived from
                         // the guide.
@@ -151,7 +151,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                                 _treatmentProgramGenerator.ThinningSpecification,
                                 enforced: t.Enforced);
                         break;
-                    case TreatmentType.FINAL_FELLING:
+                    case TreatmentType.FinalFelling:
                     // Stump extraction needs fuel extraction at final felling and a positive stump
                     // utilization.
                     _treatmentUnitEngine.DoFinalFelling(
@@ -161,7 +161,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                                 _tpgControlTable.ForestFuelExtractionFinalFelling &&
                                 (_planWiseTreatmentControlTable.Utilization.Stump > 0)));
                     break;
-                    case TreatmentType.SELECTION_FELLING:
+                    case TreatmentType.Selection:
                         var selectionGuide = _treatmentUnitEngine.GetSelectionGuide(tUnit);
                         if (selectionGuide.IsSelectionApplicable())
                         {
@@ -172,7 +172,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                                 true);
                         }
                         break;
-                    case TreatmentType.FINAL_FELLING_SEED_TREE:
+                    case TreatmentType.FinalFellingSeedTrees:
                         _treatmentUnitEngine.DoFinalFellingSeedTree(
                             tUnit, 
                             new FinalFellingSpecification(

@@ -76,7 +76,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
 
       // Value results are kept only when a price list exists. This removes the type from the
       // generator's shared list, so later units lose it too.
-      bool addValues = controlCategory.GetPricelist(TreatmentType.MechanicalSoilScarification, false) != null;
+      bool addValues = controlCategory.GetPricelist(TreatmentType.SoilPreparation, false) != null;
       if (!addValues && _resultTypes.Contains(typeof(ValueData)))
         _resultTypes.Remove(typeof(ValueData));
 

@@ -143,7 +143,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
             }
             // Without a final-harvest price list, no net present value can be computed, so
             // construction stops here.
-            if (ControlCategory.GetDefault(project).GetPricelist(TreatmentType.FinalHarvest, useDefaultValuesIfMissing: false) == null)
+            if (ControlCategory.GetDefault(project).GetPricelist(TreatmentType.FinalFelling, useDefaultValuesIfMissing: false) == null)
             {
                 throw new ArgumentNullException("Pricelist");
             }
@@ -500,7 +500,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                         // before any program is generated.
                         currentTreatmentUnit.TreatmentControlCategoryArray[0] = gen2ccBase;
                         var prodCc = (ProductionModelControlTable)gen2ccBase.GetControlTable(typeof(ProductionModelControlTable), true);
-        prodCc.MortalityModel = MortalityImplementationType.Default;
+        prodCc.MortalityModel = MortalityImplementationType.Deterministic;
 
 
                         var tpgConfiguration = (TpgControlTable)gen2ccBase.GetControlTable(typeof(TpgControlTable), true);
@@ -827,7 +827,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                                         firstProposalOffsetApplied = (currentTreatmentYear - firstTreatmentYear);
                                     }
 
-                                    if (bestTreatment != null && bestTreatment.Treatment == TreatmentType.Thinning && proposal.TreatmentType == TreatmentType.FinalHarvest &&
+                                    if (bestTreatment != null && bestTreatment.Treatment == TreatmentType.Thinning && proposal.TreatmentType == TreatmentType.FinalFelling &&
                                         proposal.TreatmentYear - currentTreatmentYear < tpgConfigurationLocal.CcWait)
                                     {
                                         //nb. PeriodHandler must be complete and correct at this point.
@@ -854,7 +854,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                                     abortDueToThinning = true;
                                     break;
                                 }
-                                if (proposal.TreatmentType == TreatmentType.FinalHarvest && !tpgConfigurationLocal.IncludeFinalFelling)
+                                if (proposal.TreatmentType == TreatmentType.FinalFelling && !tpgConfigurationLocal.IncludeFinalFelling)
                                 {
                                     abortDueToThinning = true;
                                     break;
@@ -871,7 +871,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                                 // Preparation, regeneration and selection harvest stay in the
                                 // period that contains their year. Other treatments snap to the
                                 // nearest breakpoint.
-                                if ((TreatmentType.Preparation | TreatmentType.Regeneration | TreatmentType.SelectionHarvest).HasFlag(proposal.TreatmentType))//regen is to be bounded to its year
+                                if ((TreatmentType.Preparation | TreatmentType.Regeneration | TreatmentType.Selection).HasFlag(proposal.TreatmentType))//regen is to be bounded to its year
                                 {
                                     treatmentYear = periodBreakpointForYear(proposal.TreatmentYear, _nbTacticalPeriods);
                                 }
@@ -880,7 +880,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                                     treatmentYear = roundToNearestBreakpoint(proposal.TreatmentYear, _nbTacticalPeriods);
                                     // Rounding a final felling adds the rounding shift to the
                                     // offset, so later treatments keep their distance from it.
-                                    if (proposal.TreatmentType == TreatmentType.FinalHarvest)
+                                    if (proposal.TreatmentType == TreatmentType.FinalFelling)
                                     {
                                         firstProposalOffsetApplied = treatmentYear - proposal.TreatmentYear
                                             + firstProposalOffsetApplied;
@@ -908,7 +908,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                                 }
 
                                 minFinalFellingAge = MinimumFinalFellingAge.GetBaseMinimumFinalFellingAge(collect, planviscc, collect.Before.DominantSpecies);
-                                if (firstProposal && proposal.TreatmentType == TreatmentType.FinalHarvest)
+                                if (firstProposal && proposal.TreatmentType == TreatmentType.FinalFelling)
                                 {
                                     // The first final felling must be allowed by the engine. It
                                     // also may not come more than CcDelayMax years after the first
@@ -991,7 +991,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                                     }
                                 }
 
-                                if (proposal.TreatmentType == TreatmentType.FinalHarvest)
+                                if (proposal.TreatmentType == TreatmentType.FinalFelling)
                                 {
                                     // After the final fellings loop is over we need to check if the treatment unit has been applied to the sibling yet
                                     // therefore we set applyToSibling to true here..
@@ -1156,7 +1156,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
         /// </summary>
         private bool enforcedThinningCriteriaSatisfied(TreatmentUnit tUnit, IThinningGuide thinGuide, double proportionOfThinningCriteria)
         {
-            return (thinGuide.EnforcedThinningCriteria == EnforcedThinningCriteria.Basalarea ?
+            return (thinGuide.EnforcedThinningCriteria == EnforcedThinningCriteria.BasalArea ?
                 tUnit.Before.BasalAreaExclOverstorey : tUnit.Before.NoOfStemsExclOverstorey) >= proportionOfThinningCriteria * thinGuide.MinValueBeforeThinning;
         }
 
@@ -1468,7 +1468,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                 return -1;
             }
             IThinningGuide thinningGuide = treatmentUnitEngine.GetThinningGuide(treatmentUnit);
-            if (thinningGuide.IsThinningApplicable(alwaysUpdateCurrentRanges: true, minFinalFellingAge: minFinalFellingAge) != ThinningGuideStatus.Ready)
+            if (thinningGuide.IsThinningApplicable(alwaysUpdateCurrentRanges: true, minFinalFellingAge: minFinalFellingAge) != ThinningGuideStatus.OK)
             {
                 return -1;
             }

@@ -116,13 +116,13 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
 
         [Description("Management System")]
         [Category(_PROGRAMRESTRICTIONS)]
-        [DefaultValue(TreatmentManagement.ShortTermClosedForest)]
+        [DefaultValue(TreatmentManagement.EvenAged)]
         [DisplayName("Management System")]
         [PropertyOrder(10)]
         [TypeConverter(typeof(FilterEnumConverter<TreatmentManagement>))]
         [FilterEnumParams(TreatmentManagement.Unmanaged,
-                          TreatmentManagement.SingleTreeSelection,
-                          TreatmentManagement.ShortTermClosedForest,
+                          TreatmentManagement.Continuous,
+                          TreatmentManagement.EvenAged,
                           TreatmentManagement.StrategicForesight)]
         public TreatmentManagement ManagementSystem
         {
@@ -135,7 +135,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                 // CheckerboardSystem is not among the listed choices, so an incoming checkerboard
                 // value is stored as Unmanaged. The remap runs before the equality check so that a
                 // checkerboard value on an already unmanaged table is a no-op.
-                if (value == TreatmentManagement.CheckerboardSystem)
+                if (value == TreatmentManagement.Checkerboard)
                 {
                     value = TreatmentManagement.Unmanaged;
                 }
@@ -960,7 +960,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
             }
 
             // Selection felling settings are shown only for single tree selection.
-            if (_treatmentManagement != TreatmentManagement.SingleTreeSelection)
+            if (_treatmentManagement != TreatmentManagement.Continuous)
             {
                 list.Add(nameof(ForestFuelExtractionSelectionFelling));
                 list.Add(nameof(SelectionVariation));
@@ -969,7 +969,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
 
             // Even-aged timing, final felling and tactical settings are shown only for short-term
             // closed forest and strategic foresight.
-            if ((_treatmentManagement != TreatmentManagement.ShortTermClosedForest) && (_treatmentManagement != TreatmentManagement.StrategicForesight))
+            if ((_treatmentManagement != TreatmentManagement.EvenAged) && (_treatmentManagement != TreatmentManagement.StrategicForesight))
             {
                 list.Add(nameof(ForestFuelExtractionFinalFelling));
                 list.Add(nameof(ForestFuelExtractionThinning));

@@ -422,7 +422,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                     func = (tu) => generateUnmanagedProgram(tu, parentProgram);
                     break;
                 }
-                case TreatmentManagement.ContinuousCoverForestry:
+                case TreatmentManagement.Continuous:
                 {
                     func = (tu) => generateContinuousProgram(tu);
                     break;
@@ -438,7 +438,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                 return new TreatmentProgram[0];
             }
             IList<TreatmentProgram> results = func(treatmentUnit);
-            if (new[]{ TreatmentManagement.EvenAged, TreatmentManagement.ContinuousCoverForestry }.Contains(_tpgControlTable.ManagementSystem)) {
+            if (new[]{ TreatmentManagement.EvenAged, TreatmentManagement.Continuous }.Contains(_tpgControlTable.ManagementSystem)) {
                 foreach (TreatmentProgram program in generateFertilizationlessProgramsIfRequired(results, 
                              treatmentUnit, treatmentCategory, func)) {
                     saveTreatmentProgram(results, program);
@@ -532,7 +532,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                     double thinningGradeUncorrected;
                     bool hasPlannedFinalFelling =
                         tUnit.Treatments.FindTreatment(tUnit.CurrentPeriod,
-                            TreatmentType.Thinning | TreatmentType.SelectionFelling, tUnit.CurrentPeriod,
+                            TreatmentType.Thinning | TreatmentType.Selection, tUnit.CurrentPeriod,
                             TreatmentType.FinalFelling | TreatmentType.ShelterwoodSeedFelling) != null;
                     TreatmentSpecificationRange ffRange;
                     findFirstThinningAndCleaning(managementSystem, tUnit, minFirstPeriod, minFirstPeriod,
@@ -543,7 +543,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
 
                     int latestPossibleThin = _planningHorizon - 1;
                     int latestPossibleCleaning = _planningHorizon - 1;
-                    if (managementSystem != TreatmentManagement.ContinuousCoverForestry && finalFellingRange != null)
+                    if (managementSystem != TreatmentManagement.Continuous && finalFellingRange != null)
                     {
                         if (_tpgControlTable.MaxThinnings > 0) {
                             latestPossibleThin = finalFellingRange.LastPeriod - yearsToPeriods(_tpgControlTable.CcWait);
@@ -553,7 +553,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                     TreatmentSpecificationRange thinningSpecificationRange;
                     TreatmentSpecificationRange selectionRange;
 
-                    if (managementSystem != TreatmentManagement.ContinuousCoverForestry)
+                    if (managementSystem != TreatmentManagement.Continuous)
                     {
                         if (managementSystem == TreatmentManagement.EvenAged)
                         {
@@ -692,12 +692,12 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
         private TreatmentSpecificationRange getSelectionFellingSpecificationRange(TreatmentManagement managementSystem,
             int firstCuttingPeriod)
         {
-            if (firstCuttingPeriod < 0 || managementSystem != TreatmentManagement.ContinuousCoverForestry)
+            if (firstCuttingPeriod < 0 || managementSystem != TreatmentManagement.Continuous)
             {
                 return null;
             }
             return new TreatmentSpecificationRange(firstCuttingPeriod,
-                firstCuttingPeriod + _tpgControlTable.SelectionVariation, TreatmentType.SelectionFelling, false);
+                firstCuttingPeriod + _tpgControlTable.SelectionVariation, TreatmentType.Selection, false);
         }
 
         public List<TreatmentProgram> CompleteEvenAgedGeneration(TreatmentUnit tUnit, int maxPrograms,
@@ -731,7 +731,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                 _planVisTreatmentControlTable.FirstThinningThresholds, tUnit.CurrentPeriod);
             bool hasThinnings = noOfThinning > 0;
             
-            int lastThinningTime = tUnit.Treatments.Find(TreatmentType.Thinning | TreatmentType.SelectionFelling, TreatmentType.FirstRemainingOrHarvest);
+            int lastThinningTime = tUnit.Treatments.Find(TreatmentType.Thinning | TreatmentType.Selection, TreatmentType.FirstRemainingOrHarvest);
             // Find returns how many periods back the last thinning was, so this turns it into an
             // absolute period; -1000 marks "no thinning" and stays far below any real period in
             // the interval checks.
@@ -951,7 +951,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
             // Seed-tree and shelterwood felling need five extra periods for the remaining trees
             // and the natural regeneration; clear-cut needs one.
             int maxPeriod = expectedFinalFellingPeriod + 1 +
-                            (tmControlTable.GetTypeOfFinalFelling(tUnit) == TypeOfFinalFelling.ClearCut
+                            (tmControlTable.GetTypeOfFinalFelling(tUnit) == TypeOfFinalFelling.Ordinary
                                 ? 0
                                 : 5); // Cope with naturally regenerated treatment units
             if (tUnit.MaxPeriod < maxPeriod) {
@@ -1031,12 +1031,12 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                 }
                 TypeOfFinalFelling fellingType = ((TreatmentModelControlTable) _treatmentControlCategory.GetControlTable(typeof(TreatmentModelControlTable), true)).GetTypeOfFinalFelling(tUnit);
                 treatmentSpecification.FinalFellingType = fellingType;
-                if (fellingType == TypeOfFinalFelling.ShelterwoodAllRetention || fellingType == TypeOfFinalFelling.ShelterwoodGroupWiseRetention) {
+                if (fellingType == TypeOfFinalFelling.Shelterwood || fellingType == TypeOfFinalFelling.Shelterwood) {
                     if (_treatmentUnitEngine.DoFinalFellingSeedTree(tUnit, 
                             new FinalFellingSpecification(_tpgControlTable.ForestFuelExtractionFinalFelling, harvestStumps)
                             {
                                 TreeRetention = 
-                                    fellingType == TypeOfFinalFelling.ShelterwoodAllRetention ?
+                                    fellingType == TypeOfFinalFelling.Shelterwood ?
                                         _planVisTreatmentControlTable.FinalFellingSeedTrees :
                                         _planVisTreatmentControlTable.FinalFellingShelterWood                                    
                             }))
@@ -1065,7 +1065,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
 
             var nextGenTable = _nextGenerationControlCategory.GetControlTable<TpgControlTable>();
             var nextGenTableUnmanaged = nextGenTable != null && nextGenTable.ManagementSystem == TreatmentManagement.Unmanaged;
-            var nextGenTableContinuous = nextGenTable != null && nextGenTable.ManagementSystem == TreatmentManagement.ContinuousCoverForestry;
+            var nextGenTableContinuous = nextGenTable != null && nextGenTable.ManagementSystem == TreatmentManagement.Continuous;
             IList<TreatmentProgram> resultsForNewGeneration = null;
             // A final felling at or past the horizon ends the chain: the program is closed here
             // and no new generation is simulated.
@@ -1242,15 +1242,15 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                 return true;
             }
             var thinGuide = _treatmentUnitEngine.GetThinningGuide(tUnit);
-            var thinningTransferTime = tUnit.Treatments.Occurences(TreatmentType.Thinning | TreatmentType.SelectionFelling,
+            var thinningTransferTime = tUnit.Treatments.Occurences(TreatmentType.Thinning | TreatmentType.Selection,
                 TreatmentType.FirstRemainingOrHarvest);
             // Occurences counts thinnings; only when there is at least one is Find used to get how
             // many periods back the last one was.
             var lastThinningPeriod = thinningTransferTime > 0
-                ? tUnit.CurrentPeriod - tUnit.Treatments.Find(TreatmentType.Thinning | TreatmentType.SelectionFelling, TreatmentType.FirstRemainingOrHarvest)
+                ? tUnit.CurrentPeriod - tUnit.Treatments.Find(TreatmentType.Thinning | TreatmentType.Selection, TreatmentType.FirstRemainingOrHarvest)
                 : -1000;
             var firstThinningPeriod = tUnit.CurrentPeriod;
-            return thinGuide.IsThinningApplicable() == ThinningGuideStatus.Fulfilled &&
+            return thinGuide.IsThinningApplicable() == ThinningGuideStatus.OK &&
                    thinningAllowed(tUnit, thinningTransferTime, lastThinningPeriod, firstThinningPeriod);
         }
 
@@ -1292,7 +1292,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
             enforcedFirstThinning &= noOfThinnings == 0 && enforcedThinningCriteriaSatisfied(tUnit, thinGuide, 
                                          _planVisTreatmentControlTable.MinPropOfThinningGuideCriteria);
             // The non-short-circuit | evaluates the guide check even when thinning is enforced.
-            if (thinGuide.IsThinningApplicable(true) == ThinningGuideStatus.Fulfilled | enforcedFirstThinning) {
+            if (thinGuide.IsThinningApplicable(true) == ThinningGuideStatus.OK | enforcedFirstThinning) {
                 tempConfiguration.UseThinningGuide = true;
                 tempConfiguration.ThinningIntensity = -1;
                 if (enforcedFirstThinning) {
@@ -1538,7 +1538,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
         /// <param name="reset">For instance, false when new simulation is performed after poor fellings.</param>
         private IList<TreatmentProgram> generateContinuousProgram(TreatmentUnit tUnit, bool reset = true)
         {
-            tUnit.ManagementSystem = TreatmentManagement.ContinuousCoverForestry;
+            tUnit.ManagementSystem = TreatmentManagement.Continuous;
             if (reset)
             {
                 tUnit.TreatmentControlCategory = _treatmentControlCategory;
@@ -1552,7 +1552,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
             {
                 _recreateProgramStartGeneration = tUnit.Generation;
             }
-            TreatmentSpecificationCollection treatmentSpecifications = createTreatmentSpecifications(tUnit, TreatmentManagement.ContinuousCoverForestry);            
+            TreatmentSpecificationCollection treatmentSpecifications = createTreatmentSpecifications(tUnit, TreatmentManagement.Continuous);            
             if (null == treatmentSpecifications) {
                 return null;
             }
@@ -1594,7 +1594,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
         {
             if (treatmentSpecifications == null)
             {
-                treatmentSpecifications = createTreatmentSpecifications(tUnit, TreatmentManagement.ContinuousCoverForestry);
+                treatmentSpecifications = createTreatmentSpecifications(tUnit, TreatmentManagement.Continuous);
             }
             if (treatmentSpecifications.Count == 0)
             {
@@ -1605,10 +1605,10 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
             int lastPeriodAllowedForFirstSelection = _planningHorizon - 1;
             List<TreatmentProgram> result = new List<TreatmentProgram>();
             GoToPeriod(tUnit, firstActionPeriod);
-            var thinningTransferTime = tUnit.Treatments.Occurences(TreatmentType.SelectionFelling, TreatmentType.FirstRemainingOrHarvest);
+            var thinningTransferTime = tUnit.Treatments.Occurences(TreatmentType.Selection, TreatmentType.FirstRemainingOrHarvest);
             bool hasThinnings = thinningTransferTime > 0;
             var lastThinningPeriod = hasThinnings
-                ? tUnit.CurrentPeriod - tUnit.Treatments.Find(TreatmentType.SelectionFelling, false)
+                ? tUnit.CurrentPeriod - tUnit.Treatments.Find(TreatmentType.Selection, false)
                 : -1000;
             foreach (TreatmentSpecification treatmentSpecification in treatmentSpecifications) {
                 GoToPeriod(tUnit, firstActionPeriod);
@@ -1617,9 +1617,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                 var lastSelectionPeriod = lastThinningPeriod;
                 // If selection fellings were already done and this specification plans none,
                 // selection felling continues from the start.
-                bool selectionFellingActive = hasThinnings && !treatmentSpecification.ContainsKey(TreatmentType.SelectionFelling);
+                bool selectionFellingActive = hasThinnings && !treatmentSpecification.ContainsKey(TreatmentType.Selection);
                 bool cleaningRequested = treatmentSpecification.ContainsKey(TreatmentType.Cleaning);
-                bool selectionFellingRequested = treatmentSpecification.ContainsKey(TreatmentType.SelectionFelling);
+                bool selectionFellingRequested = treatmentSpecification.ContainsKey(TreatmentType.Selection);
                 while (tUnit.CurrentPeriod <= lastPeriodAllowedForFirstSelection)
                 {
                     foreach (TreatmentType t in treatmentSpecification.Keys) {
@@ -1628,7 +1628,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                                 case TreatmentType.Cleaning:
                                     cleaningRequested &= !applyCleaning(tUnit);
                                     break;
-                                case TreatmentType.SelectionFelling:
+                                case TreatmentType.Selection:
                                     selectionFellingRequested &= !applySelectionFelling(tUnit, ref lastSelectionPeriod, ref thinningTransferTime);
                                     selectionFellingActive = true;
                                     break;
@@ -1683,7 +1683,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
 
                     _treatmentSpecificationHistory.Add(treatmentSpecification);
                     TreatmentProgram currentTreatmentProgram = 
-                        new TreatmentProgram(tUnit, _resultTypes, TreatmentManagement.ContinuousCoverForestry);
+                        new TreatmentProgram(tUnit, _resultTypes, TreatmentManagement.Continuous);
                     currentTreatmentProgram.SetTreatmentSpecificationHistory(_treatmentSpecificationHistory);
                     _treatmentSpecificationHistory.RemoveAt(_treatmentSpecificationHistory.Count - 1);
 
@@ -2253,7 +2253,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
 
             if (tUnit.IsReservedForIntensiveFertilization() && planVisTable != null) {
                 return new RegenerationSpecification(0, planVisTable.NoOfPlantsIntensiveFertilization,
-                    RegenerationMethodCode.Plant, SpeciesGroupCode.Spruce, SoilPreparationTreatmentCode.None, false,
+                    RegenerationMethodCode.Planting, SpeciesGroupCode.Spruce, SoilPreparationTreatmentCode.None, false,
                     new BreedingSettings(planVisTable.UseBreedingIntensiveFertilization, null) 
                     );
             }
@@ -2441,7 +2441,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                     {
                         var guide = _treatmentUnitEngine.GetThinningGuide(tUnit);
                         var status = guide.IsThinningApplicable(true);
-                        if (status == ThinningGuideStatus.Fulfilled && enoughTimeSinceHistoricFertilization(tUnit))
+                        if (status == ThinningGuideStatus.OK && enoughTimeSinceHistoricFertilization(tUnit))
                         {
                             thinningGradeUncorrected = guide.ThinningIntensityUncorrected;
                             if (!thinningFound)
@@ -2490,7 +2490,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                 {
                     double recStem = _treatmentUnitEngine.GetRecStem(tUnit);
                     CleaningGuideStatus cleaningStatus = getCleaningApplicabilityStatus(tUnit, recStem);
-                    if ((cleaningStatus & CleaningGuideStatus.Fulfilled) > 0) 
+                    if ((cleaningStatus & CleaningGuideStatus.OK) > 0) 
                     {
                         _treatmentUnitEngine.Clean(tUnit,recStem);
                         cleaningPeriod = p;

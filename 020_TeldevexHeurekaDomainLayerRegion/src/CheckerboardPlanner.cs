@@ -38,7 +38,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
 
         public override void Execute(TreatmentClassCollection aTClassCollection)
         {
-            if (Configuration.ManagementSystem != TreatmentManagement.Irregular)
+            if (Configuration.ManagementSystem != TreatmentManagement.Checkerboard)
                 return;
 
             // Maps each unit's GUID to its regeneration specification, so a child can take over
@@ -61,7 +61,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                 int i;
                 // The child is considered only when its sibling has a felling or seed-tree
                 // felling. Fellings that came from the database are skipped.
-                var treat = tu.CheckerboardSibling.Treatments.FindTreatment(TreatmentType.Felling | TreatmentType.FellingSeedTree, out i);
+                var treat = tu.CheckerboardSibling.Treatments.FindTreatment(TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees, out i);
                 if (treat != null && !treat.DataBaseOrigin)
                 {
                     bool handled = false;
@@ -143,20 +143,20 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             var tu = tc.TreatmentUnit;
             switch (treatment.TreatmentType)
             {
-                case TreatmentType.Felling:
+                case TreatmentType.FinalFelling:
                 {
                     var fellingSpec = new FinalFellingSpecification(Configuration.FinalFelling,
                         _treatmentModelControlTable.Utilization.Stump > 0);
                     if (TreatmentUnitEngine.DoFinalFelling(tu, fellingSpec))
-                        tc.ExecutedTreatment |= TreatmentType.Felling;
+                        tc.ExecutedTreatment |= TreatmentType.FinalFelling;
                     break;
                 }
-                case TreatmentType.FellingSeedTree:
+                case TreatmentType.FinalFellingSeedTrees:
                 {
                     var fellingSpec = new FinalFellingSpecification(Configuration.FinalFelling,
                         _treatmentModelControlTable.Utilization.Stump > 0);
                     if (TreatmentUnitEngine.DoFinalFellingSeedTree(tu, fellingSpec, false))
-                        tc.ExecutedTreatment |= TreatmentType.FellingSeedTree;
+                        tc.ExecutedTreatment |= TreatmentType.FinalFellingSeedTrees;
                     break;
                 }
             }

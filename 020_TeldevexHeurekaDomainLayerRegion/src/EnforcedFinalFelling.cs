@@ -93,8 +93,8 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                         .Where(tc =>
                             tc.TreatmentUnit.Before.PlotTypes == PlotTypes.CircularPlot &&
                             tc.TreatmentUnit.TreatmentUnitType == TreatmentUnitType.Regular &&
-                            tc.WindThrownTreatment == WindThrowTreatment.NoTreatment &&
-                            tc.ExecutedTreatment == TreatmentType.NoTreatment
+                            tc.WindThrownTreatment == WindThrowTreatment.NoWindThrow &&
+                            tc.ExecutedTreatment == TreatmentType.None
                             ).ToList();
         }
 

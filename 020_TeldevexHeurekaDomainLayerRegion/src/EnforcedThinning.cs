@@ -101,7 +101,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             // height, not yet treated and not handled for wind throw.
             return treatmentClassCollection.Cast<TreatmentClass>().Where(tc => tc.TreatmentUnit.Before.PlotTypes == PlotTypes.Sample
                 && tc.BAMeanHeight > double.Epsilon && tc.TreatmentUnit.TreatmentUnitType == TreatmentUnitType.Realization
-                && tc.WindThrownTreatment == WindThrowTreatment.Undone && tc.ExecutedTreatment == TreatmentType.Undone).ToList();
+                && tc.WindThrownTreatment == WindThrowTreatment.NoWindThrow && tc.ExecutedTreatment == TreatmentType.None).ToList();
         }
 
         private void initialize(List<TreatmentClass> treatmentClasses)

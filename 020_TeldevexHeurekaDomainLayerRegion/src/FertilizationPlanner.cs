@@ -49,7 +49,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                 return false;
             }
             //Do not fertilize if intensive fertilization comming
-            var iFert = tUnit.Treatments.Find(TreatmentType.FinalFellingClearcut | TreatmentType.ArtificialRegeneration);
+            var iFert = tUnit.Treatments.Find(TreatmentType.FinalFelling | (TreatmentType.Planting | TreatmentType.Sowing));
             var fert = tUnit.Treatments.Find(TreatmentType.Fertilization);
             // If there has been a fertilization since the last clear cutting or regeneration
             if ((iFert > 0 && fert >= 0 && fert < iFert) || (iFert == -1 && fert >= 0)) {
@@ -89,7 +89,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                 return false;
             }
             //Do not fertilize if last treatment was clear cutting or artificial regeneration or harvest residue removal
-            int last_thin = treatmentClass.GetLastPeriod(TreatmentType.FinalFellingClearcut | TreatmentType.ArtificialRegeneration | TreatmentType.HarvestResidues);
+            int last_thin = treatmentClass.GetLastPeriod(TreatmentType.FinalFelling | (TreatmentType.Planting | TreatmentType.Sowing) | TreatmentType.HarvestResiduesExtraction);
             // Keeps a minimum time in years between clearcut, artificial regeneration or residue
             // removal and the next fertilization, using the same 5-year period step.
             if (last_thin >= 0 && (period - last_thin) * 5 < Configuration.MinIntervalTreatment) {
@@ -182,7 +182,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
         private int getTotalFertilization(TreatmentClass aTClass) {
             int fert = 0;
             for (int j = aTClass.CurrentPeriod; j >= 0; j--) {
-                if ((aTClass.SRCollection[j].ExecutedTreatment & (TreatmentType.FinalFellingClearcut | TreatmentType.ArtificialRegeneration)) > 0) {
+                if ((aTClass.SRCollection[j].ExecutedTreatment & (TreatmentType.FinalFelling | (TreatmentType.Planting | TreatmentType.Sowing))) > 0) {
                     break;
                 }
                 fert += aTClass.SRCollection[j].AmountFertilizer;

@@ -76,17 +76,17 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             {
                 return false;
             }
-            if (aTClass.ExecutedTreatment != TreatmentType.NoTreatment)
+            if (aTClass.ExecutedTreatment != TreatmentType.None)
             {
                 return false;
             }
-            if (aTClass.WindThrownTreatment != WindThrowTreatment.NoTreatment)
+            if (aTClass.WindThrownTreatment != WindThrowTreatment.NoWindThrow)
             {
                 return false;
             }
             // A stand clear-cut or seed-tree cut less than three periods ago is not eligible
             // again; a negative value means no such cut has been recorded.
-            int clearcutPeriod = aTClass.GetLastPeriod(TreatmentType.FinalFelling | TreatmentType.SeedTreeCutting);
+            int clearcutPeriod = aTClass.GetLastPeriod(TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees);
             if (clearcutPeriod >= 0 && aTUnit.CurrentPeriod - clearcutPeriod < 3)
             {
                 return false;
@@ -97,7 +97,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             }
             // A null interval means no thinning has been recorded, so this check does not block
             // the stand.
-            double? treatmentInterval = aTClass.TreatmentUnit.Treatments.GetYearsSinceLastTreatment(TreatmentType.AnyThinning, null);
+            double? treatmentInterval = aTClass.TreatmentUnit.Treatments.GetYearsSinceLastTreatment(TreatmentType.Thinning, null);
             if (treatmentInterval != null && treatmentInterval.Value < Configuration.MinIntervalTreatment)
             {
                 return false;
@@ -112,7 +112,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
 
             foreach (TreatmentClass aTClass in treatmentClassCollection)
             {
-                if (checkConstraints(aTClass) && aTClass.WindThrownTreatment == WindThrowTreatment.NoTreatment)
+                if (checkConstraints(aTClass) && aTClass.WindThrownTreatment == WindThrowTreatment.NoWindThrow)
                 {
                     // During the first PriorityFunctionPeriods periods, precalculated priorities
                     // replace the configured priority function.
@@ -220,7 +220,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                             // The estimate uses the same factor as allocation, so the ratio below
                             // corrects it step by step.
                             sumVolBefore += aTUnit.AdjustedAreaFactor * aTUnit.Before.Volume * estimatedCutVolumeFactor;
-                            sumVol += GetHarvestVolume(aTUnit, TreatmentType.FinalFelling | TreatmentType.SeedTreeCutting);
+                            sumVol += GetHarvestVolume(aTUnit, TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees);
                         }
 
                         if (sumVolBefore > 0)
@@ -245,13 +245,13 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             {
                 // After a storm, only the share of volume that is not dead wood counts as felled.
                 // With a dead wood proportion of 0.3, 70% counts.
-                if (configuration.UseWindDamageModel && configuration.DeadWoodProportionAfterStorm < 1.0 && tc.WindThrownTreatment == WindThrowTreatment.WindDisturbed)
+                if (configuration.UseWindDamageModel && configuration.DeadWoodProportionAfterStorm < 1.0 && tc.WindThrownTreatment == WindThrowTreatment.FinalFelling)
                 {
-                    totalVolumeFinalFelled += GetHarvestVolume(tc.TreatmentUnit, TreatmentType.FinalFelling | TreatmentType.SeedTreeCutting) * Math.Max(0.0, 1.0 - configuration.DeadWoodProportionAfterStorm);
+                    totalVolumeFinalFelled += GetHarvestVolume(tc.TreatmentUnit, TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees) * Math.Max(0.0, 1.0 - configuration.DeadWoodProportionAfterStorm);
                 }
                 else if (tc.TreatmentUnit.CheckerboardChild)
                 {
-                    totalVolumeFinalFelled += GetHarvestVolume(tc.TreatmentUnit, TreatmentType.FinalFelling | TreatmentType.SeedTreeCutting);
+                    totalVolumeFinalFelled += GetHarvestVolume(tc.TreatmentUnit, TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees);
                 }
 
                 totalVolumeFinalFelled += GetHarvestVolume(tc.TreatmentUnit, TreatmentType.CleaningAfterFinalFelling);
@@ -263,9 +263,9 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                     // Deforestation volume counts only when the stand was not otherwise final
                     // felled, whether by a recorded felling or storm salvage, so no volume is
                     // counted twice.
-                    if (landUseConfiguration.IncludeDeforestationInFellingVolume && lup.LandUse != 0 && tc.TreatmentUnit.Treatments.Find(TreatmentType.FinalFelling | TreatmentType.SeedTreeCutting) == 0 && tc.WindThrownTreatment != WindThrowTreatment.WindDisturbed)
+                    if (landUseConfiguration.IncludeDeforestationInFellingVolume && lup.LandUse != 0 && tc.TreatmentUnit.Treatments.Find(TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees) == 0 && tc.WindThrownTreatment != WindThrowTreatment.FinalFelling)
                     {
-                        totalVolumeFinalFelled += GetHarvestVolume(tc.TreatmentUnit, TreatmentType.FinalFelling | TreatmentType.SeedTreeCutting);
+                        totalVolumeFinalFelled += GetHarvestVolume(tc.TreatmentUnit, TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees);
                     }
 
                     if (landUseConfiguration.IncludeAfforestationInFellingVolume && lup.LandUse == 0)
@@ -289,10 +289,10 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             foreach (TreatmentClass aTClass in finalFellingTClasses)
             {
                 // Note that the treatment is checked for here. If a final felling has already been made this period, the rest of the line is skipped (since ||)
-                if ((aTClass.ExecutedTreatment & (TreatmentType.FinalFelling | TreatmentType.SeedTreeCutting)) > 0 || 
+                if ((aTClass.ExecutedTreatment & (TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees)) > 0 || 
                     ExecuteFinalFelling(this, aTClass, TreatmentUnitEngine, TreatmentModelControlTable, Configuration, ref totalFinalFelledVolume, fertManager, random, VerboseOutput, sbTreated, false, aTClass.RegenerationSpecification))
                 {
-                    SetPriorityOnExecutedTreatment(TreatmentType.FinalFelling | TreatmentType.SeedTreeCutting, aTClass.TreatmentUnit, aTClass.PrioritizingFactor);
+                    SetPriorityOnExecutedTreatment(TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees, aTClass.TreatmentUnit, aTClass.PrioritizingFactor);
                 }
             }
 
@@ -375,7 +375,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             {
                 _regenerationAreaPerSoilMoistureClass[i] = 0.0;
             }
-            foreach (TreatmentClass aTClass in finalFellingTClasses.Where(s => (s.ExecutedTreatment & (TreatmentType.FinalFelling | TreatmentType.SeedTreeCutting)) > 0))
+            foreach (TreatmentClass aTClass in finalFellingTClasses.Where(s => (s.ExecutedTreatment & (TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees)) > 0))
             {
                 // Counts the area of stands already felled this pass. Stands that are only planned
                 // are added below as they are accepted.
@@ -414,7 +414,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                     continue;
                 }
                 int minInterval = Configuration.MinIntervalTreatment;
-                double? lastThinning = aTUnit.Treatments.GetYearsSinceLastTreatment(TreatmentType.AnyThinning, null);
+                double? lastThinning = aTUnit.Treatments.GetYearsSinceLastTreatment(TreatmentType.Thinning, null);
                 if (lastThinning != null && lastThinning.Value < minInterval)
                 {
                     continue;
@@ -471,7 +471,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             FinalFellingSpecification ffSpec = new FinalFellingSpecification(false, false);
             // Seed-tree cutting is used only on stands without storm damage; storm-damaged stands
             // always get a plain final felling.
-            if (regenerationSpec.RegenerationMethod == RegenerationType.SeedTree && aTClass.WindThrownTreatment == WindThrowTreatment.NoTreatment)
+            if (regenerationSpec.RegenerationMethod == RegenerationType.SeedTree && aTClass.WindThrownTreatment == WindThrowTreatment.NoWindThrow)
             {
                 ok = treatmentUnitEngine.DoFinalFellingSeedTree(aTUnit, ffSpec, enforced);
             }
@@ -487,7 +487,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             if (ok)
             {
                 aTClass.RegenerationSpecification = regenerationSpec;
-                double harvestVolume = GetHarvestVolume(aTUnit, TreatmentType.FinalFelling | TreatmentType.SeedTreeCutting);
+                double harvestVolume = GetHarvestVolume(aTUnit, TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees);
                 totalFinalFelledVolume += harvestVolume;
                 aTClass.SRCollection[period].FinalFellingVolume = harvestVolume;
                 // Sets the FinalFelling flag even when seed-tree cutting was used, so the executed
@@ -511,7 +511,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             SimulationControlTable simConfiguration = (SimulationControlTable)treatmentUnitEngine.ISetting.GetControlTable(typeof(SimulationControlTable), true);
             TreatmentModelControlTable treatmentConfiguration = (TreatmentModelControlTable)treatmentUnitEngine.ISetting.GetControlTable(typeof(TreatmentModelControlTable), true);
             FinalFellingSpecification ffSpec = new FinalFellingSpecification(simConfiguration.FinalFelling, treatmentConfiguration.Utilization.Stump > 0);
-            if (treatment == TreatmentType.SeedTreeCutting)
+            if (treatment == TreatmentType.FinalFellingSeedTrees)
             {
                 treatmentUnitEngine.DoFinalFellingSeedTree(treatmentUnit, ffSpec, enforced);
             }

@@ -76,7 +76,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework {
                 return false;
             }
             //If some type of execution already attempted - only allow intensive fertilization
-            if (treatmentClass.ExecutedTreatment != TreatmentType.None && ((treatmentClass.ExecutedTreatment & TreatmentType.IntensiveFertilization) == TreatmentType.None)) {
+            if (treatmentClass.ExecutedTreatment != TreatmentType.None && ((treatmentClass.ExecutedTreatment & TreatmentType.Fertilization) == TreatmentType.None)) {
                 return false;
             }
 

@@ -108,11 +108,11 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                     t.Priority = priorityFactor;
                     // The regional priority field is chosen by the requested treatment type, not
                     // by the matched treatment's own type.
-                    if ((treatmentType & (TreatmentType.ThinningFromAbove | TreatmentType.ThinningFromBelow)) > 0) //ThinningFromAbove - ThinningFromBelow
+                    if ((treatmentType & (TreatmentType.Thinning)) > 0) //ThinningFromAbove - ThinningFromBelow
                     {
                         t.PriorityThinningRegWise = priorityFactor;
                     }
-                    else if ((treatmentType & (TreatmentType.ClearCut | TreatmentType.PatchCut)) > 0)
+                    else if ((treatmentType & (TreatmentType.FinalFelling)) > 0)
                     {
                         t.PriorityFinalFellingRegWise = priorityFactor;
                     }
@@ -127,11 +127,11 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
         protected void SetCalculatedPriority(TreatmentType treatmentType, TreatmentUnit tu, double priorityFactor)
         {
             var tempFd = tu.GetBefore(tu.CurrentPeriod);
-            if ((treatmentType & (TreatmentType.ThinningFromAbove | TreatmentType.ThinningFromBelow)) > 0) //ThinningFromAbove - ThinningFromBelow
+            if ((treatmentType & (TreatmentType.Thinning)) > 0) //ThinningFromAbove - ThinningFromBelow
             {
                 tempFd.PriorityThinningRegWise = priorityFactor;
             }
-            else if ((treatmentType & (TreatmentType.ClearCut | TreatmentType.PatchCut)) > 0)
+            else if ((treatmentType & (TreatmentType.FinalFelling)) > 0)
             {
                 tempFd.PriorityFinalFellingRegWise = priorityFactor;
             }
@@ -201,7 +201,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
 
             // Stump extraction is only budgeted for patch cuts and clear cuts. For any other type,
             // its area stays 0.
-            if ((treatmentType & (TreatmentType.PatchCut | TreatmentType.ClearCut)) > 0)
+            if ((treatmentType & (TreatmentType.FinalFelling)) > 0)
             {
                 areaExtentStump = _configuration.AreaExtentStump * totalArea;
             }
@@ -214,7 +214,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             double totalRepAreaFuel = 0;
             double totalRepAreaStump = 0.0;
             var speciesToRemoveStump = TreatmentModelControlTable.ForestFuelStumpExtraction.SelectedSpecies;
-            bool isValidForStump = (treatmentType & (TreatmentType.PatchCut | TreatmentType.ClearCut)) > 0 && (TreatmentModelControlTable.Utilization.Stump > 0.0);
+            bool isValidForStump = (treatmentType & (TreatmentType.FinalFelling)) > 0 && (TreatmentModelControlTable.Utilization.Stump > 0.0);
             foreach (TreatmentUnit tu in sortedTUWithBranchesAndNeedles.Keys)
             {
                 bool isValidRepeatForTU = isValidForStump && speciesToRemoveStump.Contains(tu.GetBefore(tu.CurrentPeriod).DominantSpecies);

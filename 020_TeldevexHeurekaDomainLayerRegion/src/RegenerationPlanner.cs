@@ -37,7 +37,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
 
             // A negative value means no clearcut or pre-commercial thinning was ever done, so
             // there is nothing to regenerate.
-            int lastPeriodPerformingTreatment = aTClass.GetLastPeriod(TreatmentType.Clearcut | TreatmentType.PreCommercialThinning);
+            int lastPeriodPerformingTreatment = aTClass.GetLastPeriod(TreatmentType.FinalFelling | TreatmentType.PreCommercialThinning);
             if (lastPeriodPerformingTreatment < 0)
             {
                 return false;
@@ -45,7 +45,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
 
             // A unit treated this period only qualifies when that treatment was a clearcut or
             // pre-commercial thinning.
-            if (aTClass.ExecutedTreatment != TreatmentType.None && (aTClass.ExecutedTreatment & (TreatmentType.Clearcut | TreatmentType.PreCommercialThinning)) == 0)
+            if (aTClass.ExecutedTreatment != TreatmentType.None && (aTClass.ExecutedTreatment & (TreatmentType.FinalFelling | TreatmentType.PreCommercialThinning)) == 0)
             {
                 return false;
             }
@@ -148,7 +148,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                 SetPriorityOnExecutedTreatment(TreatmentType.Regeneration, tUnit, aTClass.PrioritizingFactor);
                 // Records the planting period and marks the unit as planted for later steps.
                 aTClass.NewPlantPeriod = aTClass.CurrentPeriod;
-                aTClass.ExecutedTreatment |= TreatmentType.Plant;
+                aTClass.ExecutedTreatment |= TreatmentType.Planting;
 
                 if (VerboseOutput)
                 {
@@ -307,7 +307,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             }
             else if (regenerationType == RegenerationType.NaturalRegeneration)
             {
-                return RegenerationMethodCode.NaturalRegeneration;
+                return RegenerationMethodCode.SeedTrees;
             }
             else if (regenerationType == RegenerationType.SitePreparation)
             {
@@ -337,7 +337,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             // 0.7–0.8 gives site preparation, but only with enough pine and pine to plant. r in
             // 0.5–0.7 gives natural regeneration. Anything else falls to planting by species.
             double scarificationProb = trntConfig.RegenerationSchema[soil, RegenerationMethodCode.ScarificationNormal];
-            double etta = trntConfig.RegenerationSchema[soil, RegenerationMethodCode.NaturalRegeneration];
+            double etta = trntConfig.RegenerationSchema[soil, RegenerationMethodCode.SeedTrees];
             double punta = trntConfig.RegenerationSchema[soil, RegenerationMethodCode.ScarificationSeedTree];
 
             //regime 3
@@ -449,11 +449,11 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             getClearingMethod(trmtConfig, random, soil, regenerationType, out burn, out soilPreparation);
             if (burn == 1)
             {
-                return SoilPreparationTreatmentCode.Burn;
+                return SoilPreparationTreatmentCode.ControlledBurning;
             }
             else if (soilPreparation == 1)
             {
-                return SoilPreparationTreatmentCode.SoilPreparation;
+                return SoilPreparationTreatmentCode.SoilScarification;
             }
             else
             {
@@ -466,8 +466,8 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             // Both seed-tree types read the seed-tree row of the scarification table; all others
             // read the normal row.
             RegenerationMethodCode method = (regenerationType == RegenerationType.SitePreparation || regenerationType == RegenerationType.FinalFellingSeedTrees) ? RegenerationMethodCode.ScarificationSeedTree : RegenerationMethodCode.ScarificationNormal;
-            double probBurn = trmtConfig.SoilScarification[soilType, method, SoilPreparationTreatmentCode.Burn];
-            double probSoilPreparation = trmtConfig.SoilScarification[soilType, method, SoilPreparationTreatmentCode.SoilPreparation];
+            double probBurn = trmtConfig.SoilScarification[soilType, method, SoilPreparationTreatmentCode.ControlledBurning];
+            double probSoilPreparation = trmtConfig.SoilScarification[soilType, method, SoilPreparationTreatmentCode.SoilScarification];
             // Burn and soil preparation are cumulative bands. With burn 0.1 and preparation 0.6: r
             // < 0.1 gives burn, r < 0.7 gives preparation, and otherwise there is none.
             if (random < probBurn)
@@ -695,7 +695,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                     simConfiguration.NoOfPlantsIntensiveFertilization,
                     RegenerationMethodCode.ScarificationNormal,
                     SpeciesGroupCode.Spruce,
-                    SoilPreparationTreatmentCode.SoilPreparation,
+                    SoilPreparationTreatmentCode.SoilScarification,
                     false, //ScarificationGreenSpots
                     new BreedingSettings(
                         simConfiguration.UseBreedingIntensiveFertilization,
@@ -733,7 +733,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                     simConfiguration.NoOfPlantsIntensiveFertilization,
                     RegenerationMethodCode.ScarificationNormal,
                     SpeciesGroupCode.Spruce,
-                    SoilPreparationTreatmentCode.SoilPreparation,
+                    SoilPreparationTreatmentCode.SoilScarification,
                     false, //ScarificationGreenSpots
                     new BreedingSettings(
                         simConfiguration.UseBreedingIntensiveFertilization,

@@ -22,7 +22,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
         /// member names. Reordering either one would load stored fractions into the wrong cells.
         /// </summary>
         internal static readonly RegenerationMethodCode[] RegenerationMethods = {
-            RegenerationMethodCode.Natural, 
+            RegenerationMethodCode.SeedTrees, 
             RegenerationMethodCode.Sowing, 
             RegenerationMethodCode.Planting, 
             RegenerationMethodCode.Lupin  
@@ -108,7 +108,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             foreach (Index index in Keys)
             {
                 double v = 0;
-                if (index.Method == RegenerationMethodCode.Natural)
+                if (index.Method == RegenerationMethodCode.SeedTrees)
                 {
                     switch (index.Soil)
                     {

@@ -223,7 +223,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework {
                 // Coordinate in thousands. A missing coordinate becomes 0, which still enters the
                 // regression as a value.
                 NorthCoord = tu.SiteData.NorthCoordinate != null ? tu.SiteData.NorthCoordinate.Value / 1000d : 0;
-                PrivateOwner = tu.OwnerType == OwnerType.PrivatelyOwned ? 1 : 0;
+                PrivateOwner = tu.OwnerType == OwnerType.Private ? 1 : 0;
                 Dry = tu.SiteData.SoilMoistCode == SoilMoistureType.Dry ? 1 : 0;
                 // Herbs depends on the declaration order of VegetationType. Any value declared
                 // between the two bounds counts.

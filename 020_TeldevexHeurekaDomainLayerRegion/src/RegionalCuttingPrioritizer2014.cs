@@ -237,12 +237,12 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
 
                 // This is 1 when a treatment other than biodiversity or no action is already
                 // recorded for the current period.
-                OtherFelling = treatmentUnit.Treatments.Find(treatmentUnit.CurrentPeriod, TreatmentType.PreAction, TreatmentType.Biodiversity | TreatmentType.NoAction) > -1 ? 1.0 : 0.0;
+                OtherFelling = treatmentUnit.Treatments.Find(treatmentUnit.CurrentPeriod, TreatmentType.PreAction, TreatmentType.Biodiversity | TreatmentType.None) > -1 ? 1.0 : 0.0;
 
                 // ix is searched within the last 3 periods and iy over the whole history. The
                 // indicators below compare these indexes with 1, 2 and 3, and -1 means not found.
-                int ix = treatmentUnit.Treatments.Find(TreatmentType.Thinning, 3, TreatmentType.Biodiversity | TreatmentType.NoAction);
-                int iy = treatmentUnit.Treatments.Find(TreatmentType.Thinning, TreatmentType.Biodiversity | TreatmentType.NoAction);
+                int ix = treatmentUnit.Treatments.Find(TreatmentType.Thinning, 3, TreatmentType.Biodiversity | TreatmentType.None);
+                int iy = treatmentUnit.Treatments.Find(TreatmentType.Thinning, TreatmentType.Biodiversity | TreatmentType.None);
 
                 Thinning2 = ix == 2 ? 1.0 : 0.0;
                 Thinning3 = iy >= 3 ? 1.0 : 0.0;
@@ -251,7 +251,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                 Thinning1 = ix == 1 ? 1.0 : 0.0;
 
                 // This is 1 when cleaning is found within the last 6 periods.
-                Cleaned25 = treatmentUnit.Treatments.Find(TreatmentType.Cleaning, 6, TreatmentType.Biodiversity | TreatmentType.NoAction) > -1 ? 1.0 : 0.0;
+                Cleaned25 = treatmentUnit.Treatments.Find(TreatmentType.Cleaning, 6, TreatmentType.Biodiversity | TreatmentType.None) > -1 ? 1.0 : 0.0;
 
                 #endregion Common data
             }

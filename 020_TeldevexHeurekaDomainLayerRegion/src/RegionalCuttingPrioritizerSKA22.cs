@@ -104,9 +104,9 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
 
                     case RegionCode2022.NorrlandSouth: NorrlandSouthParameters(parameters); break;
 
-                    case RegionCode2022.MidSweden: MidSwedenParameters(parameters); break;
+                    case RegionCode2022.Mid: MidSwedenParameters(parameters); break;
 
-                    case RegionCode2022.SouthSweden: SouthSwedenParameters(parameters); break;
+                    case RegionCode2022.South: SouthSwedenParameters(parameters); break;
                     default: break;
                 }
             }
@@ -781,9 +781,9 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                     
                 case RegionCode2022.NorrlandSouth: return GetFFunctionNorrlandSouth(treatment, cd);
                     
-                case RegionCode2022.MidSweden: return GetFFunctionMid(treatment, cd);
+                case RegionCode2022.Mid: return GetFFunctionMid(treatment, cd);
 
-                case RegionCode2022.SouthSweden: return GetFFunctionSouth(treatment, cd);
+                case RegionCode2022.South: return GetFFunctionSouth(treatment, cd);
                 default: return 0;
             }
         }
@@ -817,7 +817,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                     }
                     break;
 
-                case RegionCode2022.MidSweden:
+                case RegionCode2022.Mid:
                     switch (treatment)
                     {
                         case PriorityTreatment.FinalFelling: p = new double[] { 0.4122, 1.0076, 0.1514, -0.07 }; break;
@@ -826,7 +826,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                     }
                     break;
 
-                case RegionCode2022.SouthSweden:
+                case RegionCode2022.South:
                     switch (treatment)
                     {
                         case PriorityTreatment.FinalFelling: p = new double[] { 0.4691, 0.9504, -0.02723, 0.191 }; break;

@@ -64,7 +64,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
         {
             try
             {
-                Pricelist = ControlCategory.GetDefault(Project, ControlCategoryType.ControlCategory).GetPricelist(TreatmentType.GenericCleaning, false);
+                Pricelist = ControlCategory.GetDefault(Project, ControlCategoryType.ControlCategory).GetPricelist(TreatmentType.Cleaning, false);
                 if (!PriceListIsValid(Pricelist) || !SetResultConfiguration() || !SetSimulationSettingsFromUserInput())
                 {
                     return;

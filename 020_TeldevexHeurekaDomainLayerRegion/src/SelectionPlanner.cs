@@ -101,11 +101,11 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             if (aTClass.ExecutedTreatment != TreatmentType.None)
                 return false;
 
-            if (aTClass.WindThrownTreatment != WindThrowTreatment.NoTreatment)
+            if (aTClass.WindThrownTreatment != WindThrowTreatment.NoWindThrow)
                 return false;
 
             int yearsSincePreviousHarvestCut = aTClass.TreatmentUnit.Treatments.
-                Find(TreatmentType.SelectionCut, Config.FinalHarvestTreatFlags);
+                Find(TreatmentType.Selection, Config.FinalHarvestTreatFlags);
             // A result of -1 means no earlier selection cut was found, so only a found cut within
             // the minimum interval excludes the stand.
             if (yearsSincePreviousHarvestCut > -1 && yearsSincePreviousHarvestCut < Configuration.MinIntervalSelections)
@@ -180,11 +180,11 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                     double deadWoodProportion = Math.Max(0, 1 - c.DeadWoodProportionAfterStorm);
                     if (t.WindThrownTreatment == WindThrowTreatment.ScheduledFordampning)
                     {
-                        totalCutVolume += GetHarvestVolume(t.TreatmentUnit, TreatmentType.ThinningFromAbove) * deadWoodProportion;
+                        totalCutVolume += GetHarvestVolume(t.TreatmentUnit, TreatmentType.Thinning) * deadWoodProportion;
                     }
                     else if (t.WindThrownTreatment == WindThrowTreatment.ScheduledBorttransport)
                     {
-                        totalCutVolume += GetHarvestVolume(t.TreatmentUnit, TreatmentType.ThinningFromAboveAndBelow) * deadWoodProportion;
+                        totalCutVolume += GetHarvestVolume(t.TreatmentUnit, TreatmentType.Thinning) * deadWoodProportion;
                     }
                 }
 
@@ -215,7 +215,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                     double grossCutVolume = tUnit.AdjustedAreaFactor * (tUnit.Before.Volume - tUnit.After.Volume);
                     totalCutVolume += grossCutVolume;
 
-                    t.ExecutedTreatment = TreatmentType.SelectionCut;
+                    t.ExecutedTreatment = TreatmentType.Selection;
                     if (VerboseOutput)
                         sb2.AppendFormat("\t\t{0}\t{1:F1}\t{2:F1}", tUnit.Description, grossCutVolume, totalCutVolume).AppendLine();
 
@@ -223,7 +223,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
 
                     // The priority of the stand is kept with its executed selection cut, before
                     // the factors are cleared at the end.
-                    SetPriorityOnExecutedTreatment(TreatmentType.SelectionCut, tUnit, t.PrioritizingFactor);
+                    SetPriorityOnExecutedTreatment(TreatmentType.Selection, tUnit, t.PrioritizingFactor);
                 }
             }
 
@@ -231,7 +231,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             // when forest fuel extraction is on.
             if (exec.Count > 0 && _extractForestFuel)
             {
-                PlanForHarvestResidue(exec, TreatmentType.SelectionCut, _minSpruce, Configuration.AreaExtentForestFuelSelection);
+                PlanForHarvestResidue(exec, TreatmentType.Selection, _minSpruce, Configuration.AreaExtentForestFuelSelection);
             }
 
             // The report is written only when the collection passed in is non-empty, even if no

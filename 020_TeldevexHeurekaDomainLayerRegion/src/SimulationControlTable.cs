@@ -143,7 +143,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
         [
         Description("Management System"),
         Category(_PROGRAMRESTRICTIONS_GENERAL),
-        DefaultValue(TreatmentManagement.Cutting),
+        DefaultValue(TreatmentManagement.EvenAged),
         DisplayName("Management System"),
         PropertyOrder(1)
         ]
@@ -155,9 +155,9 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                 // Combined is never stored. It is turned into NoManagement before the equality
                 // check, so choosing Combined while NoManagement is already set changes nothing
                 // and raises no notification.
-                if (value == TreatmentManagement.Combined)
+                if (value == TreatmentManagement.None)
                 {
-                    value = TreatmentManagement.NoManagement;
+                    value = TreatmentManagement.Unmanaged;
                 }
                 // Returning early means an unchanged value neither repeats the project lookup
                 // below nor raises a change notification.
@@ -168,7 +168,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                 // Turning management off also sets "remove existing overstorey" to NoRemoval in
                 // the treatment model settings of the same control category. This happens before
                 // the new value is stored and announced.
-                if (value == TreatmentManagement.NoManagement)
+                if (value == TreatmentManagement.Unmanaged)
                 {
                     // Set remove existing overstorey = no
                     IProject activeProject = Service<IProjectService>.Get().ActiveProject;
@@ -1296,16 +1296,16 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
         {
             // Each management system hides the categories it does not use. Cutting hides selection
             // felling, and Selection hides thinning and final felling.
-            if (_treatmentManagement == TreatmentManagement.Cutting)
+            if (_treatmentManagement == TreatmentManagement.EvenAged)
             {
                 return new[] { _SELECTION_CATEGORY };
             }
-            if (_treatmentManagement == TreatmentManagement.Selection)
+            if (_treatmentManagement == TreatmentManagement.Continuous)
             {
                 return new[] { _THINNING_CATEGORY, _FINAL_FELLING_CATEGORY };
             }
             // Without management, only program restrictions and regeneration remain visible.
-            if (_treatmentManagement == TreatmentManagement.NoManagement)
+            if (_treatmentManagement == TreatmentManagement.Unmanaged)
             {
                 return new[]
                 {
@@ -1338,18 +1338,18 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                 propertyNamesToHide.Add("EnforcedThinningShare");
                 propertyNamesToHide.Add("EnforcedThinningGrade");
             }
-            if (_treatmentManagement == TreatmentManagement.Cutting)
+            if (_treatmentManagement == TreatmentManagement.EvenAged)
             {
                 propertyNamesToHide.Add("Selection");
             }
-            if (_treatmentManagement == TreatmentManagement.Selection)
+            if (_treatmentManagement == TreatmentManagement.Continuous)
             {
                 propertyNamesToHide.Add("Thinning");
                 propertyNamesToHide.Add("FinalFelling");
                 propertyNamesToHide.Add("ThinningPriority");
                 propertyNamesToHide.Add("ClearcutPriority");
             }
-            if (_treatmentManagement == TreatmentManagement.NoManagement)
+            if (_treatmentManagement == TreatmentManagement.Unmanaged)
             {
                 propertyNamesToHide.Add("Selection");
             }

@@ -161,7 +161,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
         var oldManagementSystem = simControlTable.ManagementSystem;
         // The default category's management system is forced to Computed only for this run and is
         // set back afterwards, so later users of that category see the original value.
-        simControlTable.ManagementSystem = TreatmentManagement.Computed;
+        simControlTable.ManagementSystem = TreatmentManagement.EvenAged;
         var simulationManager = new RegionalSimulationManager(Project, simConCat, null, new int[] { },
           AnalysisArea.ForestDb, YearsToStartPeriod, PeriodLength, _startYearSimulation.ReferenceYear, VerboseOutput,
           0);
@@ -251,7 +251,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
           // Only the first treatment of period 0 can act as the initial regeneration. When it
           // does, k skips it in the loop below so it is not applied twice.
           if (periodTreatments.Count > 0 &&
-              (periodTreatments[0].Treatment & (TreatmentTypesEnum.PlantingAndSowing)) > 0)
+              (periodTreatments[0].Treatment & ((TreatmentTypesEnum.Planting | TreatmentTypesEnum.Sowing))) > 0)
           {
             initialRegenerationTreatment = periodTreatments[0];
             var regenerationSpecification =
@@ -315,8 +315,8 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
       StartYearTreatment treatment)
     {
       // Clean, Thin, Group Selection
-      if ((treatment.Treatment & (TreatmentTypesEnum.Group |
-                                  TreatmentTypesEnum.FinalCutting)) > 0)
+      if ((treatment.Treatment & (TreatmentTypesEnum.FinalFellingSeedTrees |
+                                  TreatmentTypesEnum.FinalFelling)) > 0)
       {
         FinalFellingPlanner.ExecutePredefinedFinalFelling(treatmentUnit, tUnitEngine, 
           treatment.Treatment, treatment.EnforcedTreatment);
@@ -340,9 +340,9 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
 
       // Planting is skipped if a planting or sowing treatment already exists in the current
       // period, for example the initial regeneration from period 0.
-      if ((treatment.Treatment & TreatmentTypesEnum.PlantingAndSowing) > 0 &&
+      if ((treatment.Treatment & (TreatmentTypesEnum.Planting | TreatmentTypesEnum.Sowing)) > 0 &&
           treatmentUnit.Treatments.Find(treatmentUnit.CurrentPeriod,
-            TreatmentTypesEnum.PlantingAndSowing, 1) == -1)
+            (TreatmentTypesEnum.Planting | TreatmentTypesEnum.Sowing), 1) == -1)
       {
         var spec = new RegenerationSpecification(
           ((RegVisTreatmentModelControlTable) (tUnitEngine.ISetting.GetControlTable(
@@ -354,8 +354,8 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
 
       // Fertilization is applied only if the unit has none yet, so at most one fertilization is
       // replayed per unit.
-      if ((treatment.Treatment & TreatmentTypesEnum.Fertilizing) > 0 &&
-          treatmentUnit.Treatments.Find(TreatmentTypesEnum.Fertilizing, false) == -1)
+      if ((treatment.Treatment & TreatmentTypesEnum.Fertilization) > 0 &&
+          treatmentUnit.Treatments.Find(TreatmentTypesEnum.Fertilization, false) == -1)
       {
         if (treatment.IntensiveFertilization)
         {
@@ -384,7 +384,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             // Only cutting-type treatments produced by the replay count. Treatments loaded from
             // the database are left out.
             if (!treat.DataBaseOrigin && ((treat.TreatmentType & (TreatmentTypesEnum.Cleaning | TreatmentTypesEnum.Thinning | 
-                                                                  TreatmentTypesEnum.Group | TreatmentTypesEnum.Selection | TreatmentTypesEnum.FinalCutting | TreatmentTypesEnum.PartialCut | TreatmentTypesEnum.QualitativeCut)) > 0))
+                                                                  TreatmentTypesEnum.FinalFellingSeedTrees | TreatmentTypesEnum.Selection | TreatmentTypesEnum.FinalFelling | TreatmentTypesEnum.OtherFelling)) > 0))
             {                                                                          
               tClass.ExecutedTreatment |= treat.TreatmentType;
             }                                                                          
@@ -413,7 +413,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
 
       // Computed is used when the control category has no simulation control table.
       var program = new TreatmentProgram(tUnit, _simulation.ResultTypes,
-        simControlTable?.ManagementSystem ?? TreatmentManagement.Computed);
+        simControlTable?.ManagementSystem ?? TreatmentManagement.EvenAged);
 
       // Results are cut back to the start-year periods plus the planning horizon, dropping the
       // additional periods.

@@ -49,9 +49,9 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             var veg = tUnit.SiteData.VegetationTypeCode;
             if (tUnit.Before.DominantSpecies == SpeciesGroupCode.Spruce)
             {
-                if (partOfSweden == PartOfSweden.NorthernPartOfSweden)
+                if (partOfSweden == PartOfSweden.North)
                     return _function1;
-                if (partOfSweden == PartOfSweden.SouthernPartOfSweden)
+                if (partOfSweden == PartOfSweden.South)
                 {
                     switch (veg)
                     {
@@ -91,8 +91,8 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             {
                 // For non-spruce units, only the remaining regions use altitude: above 200 selects
                 // _function7, and 200 or below selects _function6.
-                if ((partOfSweden == PartOfSweden.NorthernPartOfSweden) || 
-                    (partOfSweden == PartOfSweden.SouthernPartOfSweden))
+                if ((partOfSweden == PartOfSweden.North) || 
+                    (partOfSweden == PartOfSweden.South))
                 {
                     return _function6;
                 }

@@ -44,7 +44,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework {
             List<TreatmentUnit> FinalfellingTUList = new List<TreatmentUnit>(); 
             if (_treatmentModelControlTable.UseWindDamageModel) {
                 double scalingFactor = 0.0;
-                foreach (TreatmentClass tClass in aTClassCollection.Where(tc => tc.WindThrownTreatment != WindThrowTreatment.None)) {
+                foreach (TreatmentClass tClass in aTClassCollection.Where(tc => tc.WindThrownTreatment != WindThrowTreatment.NoWindThrow)) {
                     // Residual stems per tree are recorded before any treatment, so
                     // updateTreeWindMortality can take the difference afterwards.
                     var stems_before = tClass.TreatmentUnit.GetTreeValues(t => t.StemsResidualArray[tClass.CurrentPeriod]);
@@ -74,44 +74,44 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework {
                         FinalfellingTUList.Add(tClass.TreatmentUnit);
                     }
 
-                    else if (tClass.WindThrownTreatment == WindThrowTreatment.ClearFelling && tClass.WindThrowProportion >= 0.9999) {
+                    else if (tClass.WindThrownTreatment == WindThrowTreatment.WindThrowNoTreatment && tClass.WindThrowProportion >= 0.9999) {
                         // Do regeneration operation with no old trees left
                         var regSpec = new RegenerationSpecification(0.0, 0,
-                            RegenerationMethodCode.Artificial, tClass.TreatmentUnit.Before.DominantSpecies,
-                            SoilPreparationTreatmentCode.Fineharrowed, false);
+                            RegenerationMethodCode.Planting, tClass.TreatmentUnit.Before.DominantSpecies,
+                            SoilPreparationTreatmentCode.SoilScarification, false);
                         RegenerationPlanner.ExecutePredefinedRegeneration(tClass.TreatmentUnit, TreatmentUnitEngine,
                             regSpec, _periodLength);
                     }
 
                     // Clear-felled storm stems are treated as all deadwood; in other cases only
                     // the configured share is.
-                    var deadwoodProportion = tClass.WindThrownTreatment == WindThrowTreatment.ClearFelling ? 1.0 : _treatmentModelControlTable.DeadWoodProportionAfterStorm;
+                    var deadwoodProportion = tClass.WindThrownTreatment == WindThrowTreatment.WindThrowNoTreatment ? 1.0 : _treatmentModelControlTable.DeadWoodProportionAfterStorm;
                     updateTreeWindMortality(tClass.TreatmentUnit, stems_before, deadwoodProportion, tClass.WindThrownTreatment, tClass.WindThrowProportion);
                 }
 
                 if (WeedingTUList.Count > 0)
                 {
                     double forest_fuel_area_percentage = 0;
-                    if (Configuration.ManagementSystem == TreatmentManagement.ALTUM)
+                    if (Configuration.ManagementSystem == TreatmentManagement.Continuous)
                     {
                         forest_fuel_area_percentage = Configuration.AreaExtentForestFuelSelection;
                     }
-                    else if (Configuration.ManagementSystem == TreatmentManagement.FF)
+                    else if (Configuration.ManagementSystem == TreatmentManagement.EvenAged)
                     {
                         // Thinnings use AreaExtentForestFuel and final fellings use
                         // AreaExtentForestFuelFF; any other management system uses 0.
                         forest_fuel_area_percentage = Configuration.AreaExtentForestFuel;
                     }
-                    PlanForHarvestResidue(WeedingTUList, TreatmentType.ThinningFromBelow, _minSpruce, forest_fuel_area_percentage);
+                    PlanForHarvestResidue(WeedingTUList, TreatmentType.Thinning, _minSpruce, forest_fuel_area_percentage);
                 }
                 if (FinalfellingTUList.Count > 0)
                 {
                     double forest_fuel_area_percentage = 0;
-                    if (Configuration.ManagementSystem == TreatmentManagement.ALTUM)
+                    if (Configuration.ManagementSystem == TreatmentManagement.Continuous)
                     {
                         forest_fuel_area_percentage = Configuration.AreaExtentForestFuelSelection;
                     }
-                    else if (Configuration.ManagementSystem == TreatmentManagement.FF)
+                    else if (Configuration.ManagementSystem == TreatmentManagement.EvenAged)
                     {
                         forest_fuel_area_percentage = Configuration.AreaExtentForestFuelFF;
                     }
@@ -137,7 +137,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework {
                 foreach (var tree in pUnit.Trees) {
                     float stemsBeforeArray;
                     if (predBefore.TryGetValue(tree.TreeGuid, out stemsBeforeArray)) {
-                        var stems = windThrownTreatment == WindThrowTreatment.ClearFelling ? stemsBeforeArray * (float)windThrownProportion : stemsBeforeArray - tree.StemsResidual;
+                        var stems = windThrownTreatment == WindThrowTreatment.WindThrowNoTreatment ? stemsBeforeArray * (float)windThrownProportion : stemsBeforeArray - tree.StemsResidual;
                         var stemsCutAndLeftInForestAsDeadwood = (float)(stems * deadwoodProportion);
                         tree.StemsHarvested = Math.Max(0.0f, tree.StemsHarvested - stemsCutAndLeftInForestAsDeadwood);
                         tree.WindMortality = stems;

@@ -159,11 +159,11 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
 
 			// these are sorted in an order supposed to speed up performance
 			if (tUnit.TreatmentUnitType == TreatmentUnitType.ExternalControl) return false;
-			if (aTClass.ExecutedTreatment != TreatmentType.NoTreatment) return false;
-			if (aTClass.WindThrownTreatment != WindThrowTreatment.None) return false;
+			if (aTClass.ExecutedTreatment != TreatmentType.None) return false;
+			if (aTClass.WindThrownTreatment != WindThrowTreatment.NoWindThrow) return false;
 
 			var timeSinceClearcut = aTClass.TreatmentUnit.Treatments
-				.GetYearsSinceLastTreatment(TreatmentType.Clearcut);
+				.GetYearsSinceLastTreatment(TreatmentType.FinalFelling);
 			if (timeSinceClearcut != null && timeSinceClearcut < Configuration.MinIntervalTreatment) return false;
 			
 			if (_treatmentModelControlTable.ThinningSpeciesProportionThreshold.EnableThreshold)
@@ -189,7 +189,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
 
 		static bool isFirstThinning(TreatmentUnit tUnit, int currentPeriod)
 		{
-			return tUnit.Treatments.Occurences(TreatmentType.AllThinnings) == 0;
+			return tUnit.Treatments.Occurences(TreatmentType.Thinning) == 0;
 		}
 
 		public override void Execute(TreatmentClassCollection aTClassCollection)
@@ -283,7 +283,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
 					if (treatedVolumeAllTunits >= TotalThinningVolumeTarget) break;
 
 					thinGuide.SetThinningGuide(tUnit, tUnit.Before.DominantHeight);
-					var sThinningPermission = usePriorityFunction ? ThinningGuideStatus.DoThinning
+					var sThinningPermission = usePriorityFunction ? ThinningGuideStatus.OK
 						: thinGuide.IsThinningApplicable(false, null, tcEach.RelativeAge);
 					sbTreatInfo[i] = sThinningPermission.ToString();
 
@@ -309,7 +309,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
 
 						else
 						{
-							bool executeThinning = sThinningPermission == ThinningGuideStatus.DoThinning;
+							bool executeThinning = sThinningPermission == ThinningGuideStatus.OK;
 							// Before PriorityFunctionPeriods the guide's refusal is overridden and
 							// the thinning goes ahead.
 							if (!executeThinning && tUnit.CurrentPeriod < Configuration.PriorityFunctionPeriods)
@@ -350,7 +350,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
 									ref treatedVolumeAllTunits, VerboseOutput, sbTreated, false))
 								{
 									list.Add(tcEach.TreatmentUnit);
-									SetPriorityOnExecutedTreatment(TreatmentType.AllThinnings, tUnit, tcEach.PrioritizingFactor);
+									SetPriorityOnExecutedTreatment(TreatmentType.Thinning, tUnit, tcEach.PrioritizingFactor);
 								}
 							}
 						}

@@ -109,7 +109,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                     // total never passes totalCleaningTargetArea. A unit whose cleaning returns
                     // false adds nothing, and the loop moves on to the next one.
                     currentCleaningArea += Math.Min(remainingArea, unit.TreatmentUnit.AdjustedAreaFactor);
-                    unit.ExecutedTreatment |= TreatmentType.UnderstoreyCleaning;
+                    unit.ExecutedTreatment |= TreatmentType.NatureConservationUnderstoreyCleaning;
                     numberOfCleaning++;
 
                     if (VerboseOutput)
@@ -146,7 +146,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
         {
             var settings = TreatmentUnitEngine.Configuration.UnderstoreyCleaningSettings;
 
-            if (settings.AreaValueType == AreaValueTypeEnum.Hectare)
+            if (settings.AreaValueType == AreaValueTypeEnum.Absolute)
             {
                 return settings.MaxAreaHa;
             }

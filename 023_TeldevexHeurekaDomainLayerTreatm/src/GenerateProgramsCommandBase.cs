@@ -360,7 +360,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
         {
             // Reads the default control category's price list for GenericCleaning before
             // validation runs.
-            Pricelist pricelist = ControlCategory.GetDefault(_simulationManager.Project, ControlCategoryType.ControlCategory).GetPricelist(TreatmentType.GenericCleaning, false);
+            Pricelist pricelist = ControlCategory.GetDefault(_simulationManager.Project, ControlCategoryType.ControlCategory).GetPricelist(TreatmentType.Cleaning, false);
 
             // Every project price list is validated first, so the IsValid values counted below are
             // up to date.

@@ -335,7 +335,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework.Storm
             {
                 // Flags are reset before the period check, so a period without storm data never
                 // keeps the previous period's windthrow marks.
-                aTClass.WindThrownTreatment = WindThrowTreatment.None;
+                aTClass.WindThrownTreatment = WindThrowTreatment.NoWindThrow;
             }
 
             if (!this._periods.ContainsKey(currentPeriod))
@@ -359,7 +359,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework.Storm
             sblog.AppendFormat("Number of treatmentunits affected by storm : {0}", windthrowProp.Count).AppendLine();
             foreach (TreatmentClass aTClass in aTClassCollection)
             {
-                aTClass.WindThrownTreatment = WindThrowTreatment.None;
+                aTClass.WindThrownTreatment = WindThrowTreatment.NoWindThrow;
                 Guid tuuid = aTClass.TreatmentUnit.TreatmentUnitGuid;
                 double wthn = 0;
 
@@ -373,15 +373,15 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework.Storm
                         // A dead wood share below 1 means part of the stand is harvested, so the
                         // hit becomes a felling. Otherwise the windthrow is left uncut.
                         aTClass.WindThrownTreatment = this._configuration.DeadWoodProportionAfterStorm < 1.0
-                                                          ? WindThrowTreatment.FinalFellingWindthrow
-                                                          : WindThrowTreatment.UncutWindthrow;
+                                                          ? WindThrowTreatment.FinalFelling
+                                                          : WindThrowTreatment.WindThrowNoTreatment;
                     }
                     else if (this._configuration.WindThrowProportionOtherStands > 0)
                     {
                         wthn = this._configuration.WindThrowProportionOtherStands;
                         aTClass.WindThrownTreatment = this._configuration.DeadWoodProportionAfterStorm < 1.0
-                                                          ? WindThrowTreatment.FuttureThinning
-                                                          : WindThrowTreatment.UncutWindthrow;
+                                                          ? WindThrowTreatment.Thinning
+                                                          : WindThrowTreatment.WindThrowNoTreatment;
                     }
 
                     aTClass.WindThrowProportion = wthn;
