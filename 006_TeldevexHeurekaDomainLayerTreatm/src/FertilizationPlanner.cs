@@ -39,7 +39,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
         /// </summary>
         public int ApplyFertilization(TreatmentUnit tUnit, int finalFellingPeriod, int startPeriod)
         {
-            if ((_tpgControlTable.FertilizationPolicy == FertilizationPolicyType.NONE)
+            if ((_tpgControlTable.FertilizationPolicy == FertilizationPolicyType.FP_NONE)
                 ||(_tpgControlTable.FertilizationPolicy == FertilizationPolicyType.INTENSIVE))
             {
                 return tUnit.CurrentPeriod;

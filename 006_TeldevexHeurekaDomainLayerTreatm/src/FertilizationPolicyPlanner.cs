@@ -23,8 +23,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                                         int finalFellingPeriod, bool midth)
     {
       int thinningIndex;
-      Treatment thinning = tUnit.Treatments.FindTreatment(TreatmentType.VariableRetentionThinning | TreatmentType.Thin_NN | TreatmentType.Thin_NS | TreatmentType.Thin_SV | TreatmentType.Thin_SVL | TreatmentType.Thin_RF | TreatmentType.Thin_RP | TreatmentType.Thin_RG, out thinningIndex);
-      Treatment finalFelling = tUnit.Treatments.FindTreatment(tUnit.CurrentPeriod, TreatmentType.FinalFelling, tUnit.CurrentPeriod, TreatmentType.VariableRetentionThinning | TreatmentType.Thin_NN | TreatmentType.Thin_NS | TreatmentType.Thin_SV | TreatmentType.Thin_SVL | TreatmentType.Thin_RF | TreatmentType.Thin_RP | TreatmentType.Thin_RG, out var finalFellingIndex);
+      Treatment thinning = tUnit.Treatments.FindTreatment(TreatmentType.Thinning, out thinningIndex);
+      Treatment finalFelling = tUnit.Treatments.FindTreatment(tUnit.CurrentPeriod, TreatmentType.FinalFelling, tUnit.CurrentPeriod, TreatmentType.Thinning, out var finalFellingIndex);
       int fertilizationPeriodEstablishment = 0;
       if (finalFelling != null)
       {

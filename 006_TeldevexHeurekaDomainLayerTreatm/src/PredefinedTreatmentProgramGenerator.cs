@@ -160,7 +160,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
           if (firstRevisionBeforeTreatment)
           {
             updateTree.Stems = 0;
-            updateTree.TreeCategory = TreeCategoryType.Harvested;
+            updateTree.TreeCategory = TreeCategoryType.RemovedTree;
           }
           else
           {

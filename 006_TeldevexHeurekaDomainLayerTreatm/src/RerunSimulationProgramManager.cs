@@ -11,6 +11,7 @@
  * final save.
  */
 using Teldevex.Heureka.BaseLayer.AppSettings;
+using Teldevex.Heureka.DomainLayer.TreatmentModel.NatureConservation;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
 using Teldevex.Heureka.BaseLayer.Database.ResultDb;
@@ -315,7 +316,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                 var ncAllocator =
                     new NatureConservationAllocator(
                         (NatureConservationControlTable)domain.DomainSettingsCategory.GetControlTable(
-                            typeof(NatureConservationControlTable)));
+                            typeof(NatureConservationControlTable)), null);
 
                 // A true result means the listener cancelled through CancelFunc; the run stops
                 // with nothing saved.
@@ -338,7 +339,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                 foreach (Forest.TreatmentUnit setAsideUnit in setAsides)
                 {
                     if (setAsideUnit.ParentTreatmentUnitGuid.HasValue &&
-                        setAsideUnit.SetAsideType != SetAsideType.None)
+                        setAsideUnit.SetAsideType != SetAsideType.NoRelation)
                     {
                         if (!_recentPrograms.ContainsKey(setAsideUnit.ParentTreatmentUnitGuid.Value))
                         {

@@ -7,6 +7,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using Teldevex.Heureka.BaseLayer.AppSettings;
+using Teldevex.Heureka.DomainLayer.TreatmentModel.NatureConservation;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
 using Teldevex.Heureka.BaseLayer.EnvironmentHandling;
@@ -871,7 +872,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                                 // Preparation, regeneration and selection harvest stay in the
                                 // period that contains their year. Other treatments snap to the
                                 // nearest breakpoint.
-                                if ((TreatmentType.Preparation | TreatmentType.Regeneration | TreatmentType.Selection).HasFlag(proposal.TreatmentType))//regen is to be bounded to its year
+                                if ((TreatmentType.SoilPreparation | TreatmentType.Regeneration | TreatmentType.Selection).HasFlag(proposal.TreatmentType))//regen is to be bounded to its year
                                 {
                                     treatmentYear = periodBreakpointForYear(proposal.TreatmentYear, _nbTacticalPeriods);
                                 }

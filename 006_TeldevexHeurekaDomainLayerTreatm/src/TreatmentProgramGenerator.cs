@@ -174,7 +174,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                 };
                 initUnit();
                 IList<TreatmentProgram> result;
-                var treatment = tUnit.Treatments.Find(TreatmentType.FinalFelling | TreatmentType.ShelterwoodSeedFelling,
+                var treatment = tUnit.Treatments.Find(TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees,
                                                       TreatmentType.FirstRemainingOrHarvest, false);
                 if (treatment == 0 || treatment == 1)
                 {
@@ -201,7 +201,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
             ICollection<IControlCategoryPerGeneration> controlCategories, IControlCategory domainSettingsCategory, FellingPrograms parentPrograms = null)
         {
             bool isSetAside = tUnit.ParentTreatmentUnitGuid != null && 
-                (tUnit.SetAsideType == SetAsideType.Key_Biotope_under_setaside_obligations || tUnit.SetAsideType == SetAsideType.ForestSet_Aside);
+                (tUnit.SetAsideType == SetAsideType.EdgeZone || tUnit.SetAsideType == SetAsideType.WithinStand);
             NatureConservationControlTable ncTable = domainSettingsCategory.GetControlTable<NatureConservationControlTable>();
             var treatmentProgramsPerTUnit = new Dictionary<Guid, List<TreatmentProgram>>();
             foreach (var controlCategoryPerGeneration in controlCategories)
@@ -214,11 +214,11 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                 bool includeDwData = _resultTypes.Contains(typeof(DeadWoodData));
                 bool setAsideMortalityAdjust = (dwTable != null && dwTable.EnableAdditionalDecomposition && includeDwData) || 
                     (oldTable != null && oldTable.AdjustMortalityInSetAsides);
-                var firstGenerationNCsetAside = tUnit.SetAsideType == SetAsideType.ForestSet_Aside && tpgTable != null &&
+                var firstGenerationNCsetAside = tUnit.SetAsideType == SetAsideType.WithinStand && tpgTable != null &&
                     ncTable.InnerStandDependent && (ncTable.InnerStandTreatAsParentFirstGeneration || ncTable.InnerStandTreatmentType != TreatmentType.None);
-                var firstGenerationNCedge = tUnit.SetAsideType == SetAsideType.Key_Biotope_under_setaside_obligations && tpgTable != null && ncTable.EdgeZoneTreatmentType != TreatmentType.None && ncTable.EdgeZoneDependent;
+                var firstGenerationNCedge = tUnit.SetAsideType == SetAsideType.EdgeZone && tpgTable != null && ncTable.EdgeZoneTreatmentType != TreatmentType.None && ncTable.EdgeZoneDependent;
                 var firstGenerationMortalityAdjust = oldTable != null && oldTable.SetAsidesMortalityFunction == SetAsideMortalityFunction.LimitIndividualScale;
-                var doTreatmentProgramCheck = (setAsideMortalityAdjust && tUnit.SetAsideType == SetAsideType.ForestSet_Aside) || firstGenerationNCsetAside || firstGenerationNCedge || firstGenerationMortalityAdjust;
+                var doTreatmentProgramCheck = (setAsideMortalityAdjust && tUnit.SetAsideType == SetAsideType.WithinStand) || firstGenerationNCsetAside || firstGenerationNCedge || firstGenerationMortalityAdjust;
                 if (isSetAside)
                 {
                     if (parentPrograms == null || !parentPrograms.Any() || oldTable == null || !doTreatmentProgramCheck)
@@ -533,7 +533,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                     bool hasPlannedFinalFelling =
                         tUnit.Treatments.FindTreatment(tUnit.CurrentPeriod,
                             TreatmentType.Thinning | TreatmentType.Selection, tUnit.CurrentPeriod,
-                            TreatmentType.FinalFelling | TreatmentType.ShelterwoodSeedFelling) != null;
+                            TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees) != null;
                     TreatmentSpecificationRange ffRange;
                     findFirstThinningAndCleaning(managementSystem, tUnit, minFirstPeriod, minFirstPeriod,
                         out thinningRange, out cleaningPeriod, out thinningGradeUncorrected, out ffRange);
@@ -738,7 +738,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
             int lastThinningPeriod = lastThinningTime >= 0
                 ? tUnit.CurrentPeriod - lastThinningTime
                 : -1000;
-            var finalFelling = tUnit.Treatments.Find(TreatmentType.FinalFelling | TreatmentType.ShelterwoodSeedFelling, tUnit.CurrentPeriod + 1, false) > -1;
+            var finalFelling = tUnit.Treatments.Find(TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees, tUnit.CurrentPeriod + 1, false) > -1;
             var firstThinningPeriod = int.MaxValue;
             foreach (var spec in uniques)
             {
@@ -1223,7 +1223,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
         private bool thinningAllowed(TreatmentUnit tUnit, int noOfThinnings, int lastThinningPeriod, int lastPeriodAllowedForFirstThinning)
         {
             bool isFirstThinning = tUnit.Treatments.FindTreatment(
-                tUnit.CurrentPeriod, TreatmentType.Thinning, tUnit.CurrentPeriod + 1, TreatmentType.FinalFelling | TreatmentType.ShelterwoodSeedFelling) == null;
+                tUnit.CurrentPeriod, TreatmentType.Thinning, tUnit.CurrentPeriod + 1, TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees) == null;
             bool timeSinceHistoricFert = enoughTimeSinceHistoricFertilization(tUnit);
             var yearsSinceLastThinning = tUnit.GetYear(tUnit.CurrentPeriod) - tUnit.GetYear(lastThinningPeriod);
             // A thinning needs a dominant height above 7, fewer thinnings than the maximum, the
@@ -1565,7 +1565,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                     int startBasedOnProposal = tUnit.FindPeriod(tUnit.TreatmentProposals[_proposalSource].LastYear) + 1;
                     int startBasedOnHistory = tUnit.Treatments.LastTreatmentPeriod - 4;
                     minimumActionPeriod = Math.Max(startBasedOnProposal, startBasedOnHistory);
-                } else if (tUnit.TreatmentProposals == null && tpgControl.TrmtProposalMissingValue == TreatmentProposalMissingValue.ExpectNoActivity) {
+                } else if (tUnit.TreatmentProposals == null && tpgControl.TrmtProposalMissingValue == TreatmentProposalMissingValue.NoActivity) {
                     // With no proposals and "expect no activity", nothing is done in the first ten
                     // years.
                     minimumActionPeriod = tUnit.FindPeriod(10) + 1;
@@ -1748,7 +1748,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                     int startBasedOnProposal = tUnit.FindPeriod(tUnit.TreatmentProposals[_proposalSource].LastYear) + 1;
                     int startBasedOnHistory = tUnit.Treatments.LastTreatmentPeriod - 4;
                     minimumActionPeriod = Math.Max(startBasedOnProposal, startBasedOnHistory);
-                } else if (tpgControl.TrmtProposalMissingValue == TreatmentProposalMissingValue.ExpectNoActivity) {
+                } else if (tpgControl.TrmtProposalMissingValue == TreatmentProposalMissingValue.NoActivity) {
                     minimumActionPeriod = tUnit.FindPeriod(10) + 1;
                 }
                 
@@ -1832,7 +1832,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                         TreatmentProposalManager.CreateProposal(
                             new TreatmentInfo(data, tUnit.CurrentPeriod, treatmentTime));
                     if (data.Treatment == TreatmentType.FinalFelling ||
-                        data.Treatment == TreatmentType.ShelterwoodSeedFelling)
+                        data.Treatment == TreatmentType.FinalFellingSeedTrees)
                     {
                         while (!CheckerboardAllocator.CheckerboardFellingApplicable(data.Treatment, p, meanHeight(), tUnit, tmTable, _treatmentUnitEngine)) 
                         {

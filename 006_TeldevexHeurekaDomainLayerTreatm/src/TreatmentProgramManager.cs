@@ -12,6 +12,9 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using Teldevex.Heureka.BaseLayer;
+
+using Teldevex.Heureka.DomainLayer.TreatmentModel.NatureConservation;
+
 using Teldevex.Heureka.BaseLayer.AppSettings;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
@@ -263,14 +266,14 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                 {
                     if (tu.ParentTreatmentUnitGuid.HasValue)
                     {
-                        if (tu.SetAsideType != SetAsideType.None)
+                        if (tu.SetAsideType != SetAsideType.NoRelation)
                         {
                             if (!_ncParents.Contains(tu.ParentTreatmentUnitGuid.Value))
                             {
                                 // A parent is entered in _ncParents only when the part's zone
                                 // depends on the parent and that zone has its own treatment type.
-                                if (tu.SetAsideType == SetAsideType.SetAsideEdgeZone && ncTable.EdgeZoneDependent && ncTable.EdgeZoneTreatmentType != TreatmentType.None ||
-                                    tu.SetAsideType == SetAsideType.SetAsideInner && ncTable.InnerStandDependent && ncTable.InnerStandTreatmentType != TreatmentType.None)
+                                if (tu.SetAsideType == SetAsideType.EdgeZone && ncTable.EdgeZoneDependent && ncTable.EdgeZoneTreatmentType != TreatmentType.None ||
+                                    tu.SetAsideType == SetAsideType.WithinStand && ncTable.InnerStandDependent && ncTable.InnerStandTreatmentType != TreatmentType.None)
                                 {
                                     _ncParents.Add(tu.ParentTreatmentUnitGuid.Value);
                                 }
@@ -690,7 +693,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                         // value is null when the parent has not been generated yet or has no parts
                         // with their own treatment.
                         if (tu.ParentTreatmentUnitGuid.HasValue && 
-                            (tu.SetAsideType == SetAsideType.SetAsideEdgeZone || tu.SetAsideType == SetAsideType.SetAsideInner) && 
+                            (tu.SetAsideType == SetAsideType.EdgeZone || tu.SetAsideType == SetAsideType.WithinStand) && 
                             _recentPrograms.ContainsKey(tu.ParentTreatmentUnitGuid.Value))
                         {
                             fellingPrograms = _recentPrograms[tu.ParentTreatmentUnitGuid.Value];

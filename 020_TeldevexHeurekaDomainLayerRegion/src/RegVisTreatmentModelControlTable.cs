@@ -274,16 +274,16 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
 
             if (value < 3500)
             {
-                return ClimateSituationCode.Low;
+                return ClimateSituationCode.Good;
             }
 
             // The upper bound is inclusive, so a score of exactly 3675 is already High.
             if (value >= 3675)
             {
-                return ClimateSituationCode.High;
+                return ClimateSituationCode.Extreme;
             }
 
-            return ClimateSituationCode.Middle;
+            return ClimateSituationCode.Bad;
         }
 
         /// <summary>

@@ -399,7 +399,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             List<SpeciesGroupCode> specList = new List<SpeciesGroupCode>();
             specList.Add(SpeciesGroupCode.Pine);
             specList.Add(SpeciesGroupCode.Spruce);
-            specList.Add(SpeciesGroupCode.Deciduous);
+            specList.Add(SpeciesGroupCode.SouthernBroadleaf);
             specList.Add(SpeciesGroupCode.Contorta);
 
             foreach (SpeciesGroupCode sp_grp in specList)
@@ -416,7 +416,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             {
                 coll[SpeciesGroupCode.Contorta] = 0;
                 coll[SpeciesGroupCode.Spruce] = 0;
-                coll[SpeciesGroupCode.Deciduous] = 0;
+                coll[SpeciesGroupCode.SouthernBroadleaf] = 0;
             }
             double totalSum = coll.GetTotal();
             coll.Multiply(1 / totalSum);
@@ -432,13 +432,13 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             {
                 return SpeciesGroupCode.Pine;
             }
-            else if (coll[SpeciesGroupCode.Spruce] > double.Epsilon && random <= (1 - coll[SpeciesGroupCode.Deciduous]))
+            else if (coll[SpeciesGroupCode.Spruce] > double.Epsilon && random <= (1 - coll[SpeciesGroupCode.SouthernBroadleaf]))
             {
                 return SpeciesGroupCode.Spruce;
             }
             else
             {
-                return SpeciesGroupCode.Deciduous;
+                return SpeciesGroupCode.SouthernBroadleaf;
             }
         }
 

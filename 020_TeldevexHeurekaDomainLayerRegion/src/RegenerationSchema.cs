@@ -25,12 +25,12 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             RegenerationMethodCode.SeedTrees, 
             RegenerationMethodCode.Sowing, 
             RegenerationMethodCode.Planting, 
-            RegenerationMethodCode.Lupin  
+            RegenerationMethodCode.Extensive  
         };
 
         internal static readonly SoilMoistureType[] SoilTypes = {
             SoilMoistureType.Dry, 
-            SoilMoistureType.Fresh,  
+            SoilMoistureType.Mesic,  
             SoilMoistureType.Moist  
         };
 
@@ -115,12 +115,12 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                         case SoilMoistureType.Dry:
                             v = 0.2;
                             break;
-                        case SoilMoistureType.Fresh:
-                        case SoilMoistureType.SFresh:
+                        case SoilMoistureType.Mesic:
+                        case SoilMoistureType.MesicMoist:
                             v = 0.57;
                             break;
                         case SoilMoistureType.Moist:
-                        case SoilMoistureType.DMoist:
+                        case SoilMoistureType.Wet:
                             v = 0.63;
                             break;
                         default:
@@ -135,12 +135,12 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                         case SoilMoistureType.Dry:
                             v = 0.67;
                             break;
-                        case SoilMoistureType.Fresh:
-                        case SoilMoistureType.SFresh:
+                        case SoilMoistureType.Mesic:
+                        case SoilMoistureType.MesicMoist:
                             v = 0.34;
                             break;
                         case SoilMoistureType.Moist:
-                        case SoilMoistureType.DMoist:
+                        case SoilMoistureType.Wet:
                             v = 0.28;
                             break;
                         default:
@@ -155,12 +155,12 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                         case SoilMoistureType.Dry:
                             v = 0.02;
                             break;
-                        case SoilMoistureType.Fresh:
-                        case SoilMoistureType.SFresh:
+                        case SoilMoistureType.Mesic:
+                        case SoilMoistureType.MesicMoist:
                             v = 0.01;
                             break;
                         case SoilMoistureType.Moist:
-                        case SoilMoistureType.DMoist:
+                        case SoilMoistureType.Wet:
                             v = 0;
                             break;
                         default:
@@ -168,15 +168,15 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                             break;
                     }
                 }
-                else if (index.Method == RegenerationMethodCode.Lupin)
+                else if (index.Method == RegenerationMethodCode.Extensive)
                 {
                     switch (index.Soil)
                     {
                         case SoilMoistureType.Dry:
                             v = 0.11;
                             break;
-                        case SoilMoistureType.Fresh:
-                        case SoilMoistureType.SFresh:
+                        case SoilMoistureType.Mesic:
+                        case SoilMoistureType.MesicMoist:
                             v = 0.08;
                             break;
                         default:
@@ -309,10 +309,10 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
         {
             if (soil == default(SoilMoistureType))
             {
-                return SoilMoistureType.Fresh;
+                return SoilMoistureType.Mesic;
             }
 
-            if (soil < SoilMoistureType.SFresh)
+            if (soil < SoilMoistureType.MesicMoist)
             {
                 return soil;
             }

@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using Teldevex.Heureka.BaseLayer;
+
+using Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling;
 using Teldevex.Heureka.BaseLayer.CommandHandling;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.BaseLayer.DbHandling;

@@ -203,7 +203,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                             }
 
                             treatmentModelControlTable.RemoveExistingOverstorey =
-                                RemoveExistingOverstoreyStrategy.NoRemoval;
+                                RemoveExistingOverstoreyStrategy.Leave;
                         }
                     }
                 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
+using Teldevex.Heureka.DomainLayer.TreatmentModel.NatureConservation;
 using Teldevex.Heureka.BaseLayer.Projects;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
@@ -194,7 +195,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
         var simTreatmentUnitGuids =
           startYearSimulation.TreatmentUnits.Where(x => x.DomainControlCategoryId == guid).Select(x => x.TreatmentUnitGuid)
             .ToList();
-        var ncCloner = new NatureConservationAllocator((NatureConservationControlTable) controlCategory.GetControlTable(typeof(NatureConservationControlTable)));
+        var ncCloner = new NatureConservationAllocator((NatureConservationControlTable) controlCategory.GetControlTable(typeof(NatureConservationControlTable)), null);
 
         foreach (var tUnit in includedTreatmentUnits.Where(x=>simTreatmentUnitGuids.Contains(x.TreatmentUnitGuid)).ToList())
         {

@@ -27,7 +27,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
         /// </summary>
         public static readonly SpeciesGroupCode[] PlantSpecies =
         { 
-            SpeciesGroupCode.Pine, SpeciesGroupCode.Spruce, SpeciesGroupCode.Decidious 
+            SpeciesGroupCode.Pine, SpeciesGroupCode.Spruce, SpeciesGroupCode.SouthernBroadleaf 
         };
 
         #endregion
@@ -81,11 +81,11 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                     // Defaults: the same species is replanted at 0.95, or 1.0 for deciduous.
                     // Otherwise deciduous gets 0.05 and any other species 0. Each before-species
                     // row therefore sums to 1.
-                    this._schema.Add(key, (key.SpeciesBefore == SpeciesGroupCode.Decidious ? 1.0 : 0.95));
+                    this._schema.Add(key, (key.SpeciesBefore == SpeciesGroupCode.SouthernBroadleaf ? 1.0 : 0.95));
                 }
                 else
                 {
-                    this._schema.Add(key, (key.SpeciesToPlant == SpeciesGroupCode.Decidious ? 0.05 : 0.0));
+                    this._schema.Add(key, (key.SpeciesToPlant == SpeciesGroupCode.SouthernBroadleaf ? 0.05 : 0.0));
                 }
 
             }

@@ -24,7 +24,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
         /// </summary>
         internal static readonly SpeciesGroupCode[] PlantSpecies =
         {
-            SpeciesGroupCode.Pine, SpeciesGroupCode.Spruce, SpeciesGroupCode.Decidious, SpeciesGroupCode.MixedConifer
+            SpeciesGroupCode.Pine, SpeciesGroupCode.Spruce, SpeciesGroupCode.SouthernBroadleaf, SpeciesGroupCode.MixedConifer
         };
 
         /// <summary>
@@ -54,12 +54,12 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
         private static Dictionary<SoilMoistureType, SiteIndexClass[]> buildSiteClassDictionary()
         {
             Dictionary<SoilMoistureType, SiteIndexClass[]> dict = new Dictionary<SoilMoistureType, SiteIndexClass[]>();
-            SoilMoistureType[] moistures = { SoilMoistureType.Dry, SoilMoistureType.Normal, SoilMoistureType.Wet, };
-            SiteIndexClass[] siteClasses = { SiteIndexClass.Class_1, SiteIndexClass.Class_2, SiteIndexClass.Class_3 };
+            SoilMoistureType[] moistures = { SoilMoistureType.Dry, SoilMoistureType.Mesic, SoilMoistureType.Wet, };
+            SiteIndexClass[] siteClasses = { SiteIndexClass.BelowT22, SiteIndexClass.T22T26, SiteIndexClass.AboveT26 };
             SiteIndexClass[] allSiteIndexClasses = new SiteIndexClass[1];
             foreach (SoilMoistureType soil in moistures)
             {
-                SiteIndexClass[] siteClassesForThisSoil = (soil == SoilMoistureType.Normal ? siteClasses : allSiteIndexClasses);
+                SiteIndexClass[] siteClassesForThisSoil = (soil == SoilMoistureType.Mesic ? siteClasses : allSiteIndexClasses);
                 dict.Add(soil, siteClassesForThisSoil);
             }
             return dict;
@@ -103,13 +103,13 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                         // Dry soil: 0.8 pine, 0.2 spruce, 0 for the rest.
                         newVal = allocateRegenerationSpeciesPercentage(key.Species, 0.8, 0.2);
                         break;
-                    case SoilMoistureType.Normal:
+                    case SoilMoistureType.Mesic:
                         switch (key.SiteIndexClass)
                         {
-                            case SiteIndexClass.Class_1:
+                            case SiteIndexClass.BelowT22:
                                 newVal = allocateRegenerationSpeciesPercentage(key.Species, 0.77, 0.23);
                                 break;
-                            case SiteIndexClass.Class_2:
+                            case SiteIndexClass.T22T26:
                                 newVal = allocateRegenerationSpeciesPercentage(key.Species, 0.62, 0.38);
                                 break;
                             default:
@@ -265,15 +265,15 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
         {
             // Non-normal soil maps to Unspecified. This only matches the stored dry and wet keys
             // if Unspecified is the enum's default value.
-            if (RegenerationSchema.Soil(soil) != SoilMoistureType.Normal)
-                return SiteIndexClass.Unspecified;
+            if (RegenerationSchema.Soil(soil) != SoilMoistureType.Mesic)
+                return SiteIndexClass.Any;
             // Boundaries: below 22 is Class_1, above 26 is Class_3, and 22 to 26 inclusive is
             // Class_2.
             if (siteIndexPine < 22)
-                return SiteIndexClass.Class_1;
+                return SiteIndexClass.BelowT22;
             if (siteIndexPine > 26)
-                return SiteIndexClass.Class_3;
-            return SiteIndexClass.Class_2;
+                return SiteIndexClass.AboveT26;
+            return SiteIndexClass.T22T26;
         }
 
         #region Private help classes

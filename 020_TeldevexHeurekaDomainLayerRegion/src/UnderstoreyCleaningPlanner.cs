@@ -35,7 +35,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             var settings = TreatmentUnitEngine.Configuration.UnderstoreyCleaningSettings;
             // Undefined means every species is considered, so the check gets null instead of a
             // species filter.
-            SpeciesGroupCode? speciesFilter = settings.SpeciesToClean != SpeciesGroupCode.Undefined
+            SpeciesGroupCode? speciesFilter = settings.SpeciesToClean != SpeciesGroupCode.Unknown
                 ? settings.SpeciesToClean
                 : (SpeciesGroupCode?)null;
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
+using Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
 using Teldevex.Heureka.BaseLayer.Services;
 using static Teldevex.Heureka.DomainLayer.Forest.ResultCollection;

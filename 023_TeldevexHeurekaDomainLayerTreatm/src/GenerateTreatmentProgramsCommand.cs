@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Teldevex.Heureka.BaseLayer;
+using Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.BaseLayer.CommandHandling;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;

@@ -51,7 +51,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework.StartYearManagement {
             Treatment = treatment.TreatmentType;
             EnforcedTreatment = treatment.Enforced;
 
-            if ((treatment.TreatmentType & (TreatmentType.ArtificialRegenerationPhase | TreatmentType.PreCommercialThinningPhase | TreatmentType.SthRegenerationPhase)) > 0
+            if ((treatment.TreatmentType & ((TreatmentType.Planting | TreatmentType.Sowing) | TreatmentType.Cleaning | TreatmentType.NaturalRegeneration)) > 0
                 && treatment.RegenerationDetails != null) {
                 NoOfPlants = treatment.RegenerationDetails.NumberOfSaplings;
                 RegenerationMethod = RegenerationMethodsConverter.GetRegenerationMethod(treatment.RegenerationDetails.RegenerationType);
@@ -60,11 +60,11 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework.StartYearManagement {
                 PlotId = (plotId == null || plotId.Count == 0) ? null : plotId;
             }
 
-            if ((treatment.TreatmentType & TreatmentType.UnspecifiedThinningPhase) > 0 && treatment.CuttingDetails != null) {
+            if ((treatment.TreatmentType & TreatmentType.Thinning) > 0 && treatment.CuttingDetails != null) {
                 ThinningIntensity = treatment.CuttingDetails.ThinningIntensity;
             }
 
-            if ((treatment.TreatmentType & TreatmentType.FertilizationPhase) > 0 && treatment.FertilizationDetails != null) {
+            if ((treatment.TreatmentType & TreatmentType.Fertilization) > 0 && treatment.FertilizationDetails != null) {
                 IntensiveFertilization = treatment.FertilizationDetails.Intensive;
             }
         }

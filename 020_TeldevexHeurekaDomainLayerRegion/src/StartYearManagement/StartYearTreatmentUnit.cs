@@ -54,7 +54,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework.StartYearManagement
             var endRot = false;
             // Stays VeryHeavy only when no soil preparation or scarification has been met earlier
             // in the scan.
-            var soilTreatment = TreatmentModel.SoilPreparationTreatmentCode.VeryHeavy;
+            var soilTreatment = TreatmentModel.SoilPreparationTreatmentCode.SoilScarification;
             var startperiod = -1;
 
             // Periods 0 through CurrentPeriod inclusive are scanned, so Treatments must hold at
@@ -69,7 +69,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework.StartYearManagement
                         continue;
                     // Planting or direct seeding marks the start of a new rotation; its period is
                     // remembered so that a later regeneration felling can be dated back to it.
-                    if (((int)tr.TreatmentType & (int)(CommonForestModels.TreatmentType.Planting | CommonForestModels.TreatmentType.DirectSeeding)) > 0)
+                    if (((int)tr.TreatmentType & (int)(CommonForestModels.TreatmentType.Planting | CommonForestModels.TreatmentType.Sowing)) > 0)
                     {
                         startperiod = p;
                         endRot = true;                
@@ -77,9 +77,9 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework.StartYearManagement
 
                     // Soil preparation is not recorded as a treatment of its own; it only sets the
                     // soil code passed to every treatment added after it.
-                    if (((int)tr.TreatmentType & (int)(CommonForestModels.TreatmentType.SoilPreparation | CommonForestModels.TreatmentType.ScarificationOnly)) > 0)
+                    if (((int)tr.TreatmentType & (int)(CommonForestModels.TreatmentType.SoilPreparation)) > 0)
                     {
-                        soilTreatment = tr.TreatmentType == CommonForestModels.TreatmentType.SoilPreparation ? TreatmentModel.SoilPreparationTreatmentCode.Heavy : TreatmentModel.SoilPreparationTreatmentCode.Light;
+                        soilTreatment = TreatmentModel.SoilPreparationTreatmentCode.SoilScarification;
                         //aktiviteten räknas som soil prep
                         continue;                        
                     }
@@ -88,9 +88,8 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework.StartYearManagement
 
 
                     if (((int)tr.TreatmentType & (int)(CommonForestModels.TreatmentType.FinalFelling |
-                                                    CommonForestModels.TreatmentType.ShelterWoodRemoval |
-                                                    CommonForestModels.TreatmentType.SeedTreeRemoval |
-                                                    CommonForestModels.TreatmentType.RetentionFelling)) > 0)
+                                                    CommonForestModels.TreatmentType.RemovalOfOverstorey |
+                                                    CommonForestModels.TreatmentType.FinalFellingSeedTrees)) > 0)
                     {
                         // add activity for all units -> need to calculate this for every time step. 
 
@@ -116,9 +115,8 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework.StartYearManagement
                     {
                         if (!tr.DataBaseOrigin)
                             if (((int)tr.TreatmentType & (int)(CommonForestModels.TreatmentType.FinalFelling |
-                                CommonForestModels.TreatmentType.ShelterWoodRemoval |
-                                CommonForestModels.TreatmentType.SeedTreeRemoval |
-                                CommonForestModels.TreatmentType.RetentionFelling)) > 0)
+                                CommonForestModels.TreatmentType.RemovalOfOverstorey |
+                                CommonForestModels.TreatmentType.FinalFellingSeedTrees)) > 0)
                             {
                                 var plotids = getPlotId(treatmentUnit, tr, p);                              
                                 Treatments.Add(new StartYearTreatment(++organizationalId, startperiod, tr, plotids, soilTreatment));
