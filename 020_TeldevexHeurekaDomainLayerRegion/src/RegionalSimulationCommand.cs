@@ -216,8 +216,8 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
         /// </summary>
         protected virtual DialogResult ShowResultTypesDialog(SelectResultTypesDialog selectResTypeDialog, Pricelist pricelist)
         {
-            selectResTypeDialog.ResultControl.Mode = ResultControl.SelectionMode.Type;
-            selectResTypeDialog.ResultControl.Types = ResultCollection.AllowedTypes.AllTypes;
+            selectResTypeDialog.ResultControl.Mode = ResultControl.SelectionMode.Types;
+            selectResTypeDialog.ResultControl.Types = (ResultCollection.AllowedTypes.InitialResults | ResultCollection.AllowedTypes.SingleResults | ResultCollection.AllowedTypes.ClassDistributedResults | ResultCollection.AllowedTypes.TreatmentResults);
             selectResTypeDialog.ResultControl.Properties = ResultCollection.AllowedProperties.TreatmentRow;
             selectResTypeDialog.MaxPeriods = this.AnalysisArea.PlanningHorizon;
             selectResTypeDialog.DiscountRate = this.AnalysisArea.DiscountRate;

@@ -31,7 +31,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
         protected override SelectResultTypesDialog getSelectResultTypesDialog(bool pricelistCalculated)
         {
             var dialog = new SelectResultTypesDialog("MonteCarloTPG");
-            dialog.ResultControl.Mode = ResultControl.SelectionMode.SinglePropertyMultipleTypes;
+            dialog.ResultControl.Mode = ResultControl.SelectionMode.SingleProperty;
             dialog.ResultControl.Properties = ResultCollection.AllowedProperties.Mean;
             dialog.ResultControl.Types = ResultCollection.AllowedTypes.ActualYield | ResultCollection.AllowedTypes.MerchYield;
             dialog.MaxPeriods = AnalysisArea.PlanningHorizon;

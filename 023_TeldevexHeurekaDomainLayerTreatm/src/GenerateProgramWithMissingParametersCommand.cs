@@ -11,6 +11,7 @@ using Teldevex.Heureka.DomainLayer.Forest;
 using static Teldevex.Heureka.DomainLayer.Forest.ResultCollection;
 using Teldevex.Heureka.DomainLayer.Forest.UI;
 using Teldevex.Heureka.DomainLayer.ResultHandling;
+using Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling;
 using Teldevex.Heureka.DomainLayer.ResultHandling.UI;
 using Teldevex.Heureka.DomainLayer.Statistics;
 using Teldevex.Heureka.DomainLayer.TreatmentModel;
@@ -72,7 +73,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
         {
             selectResTypeDialog.ResultControl.Mode = ResultControl.SelectionMode.Multiple;
             selectResTypeDialog.ResultControl.Properties = AllowedProperties.None;
-            selectResTypeDialog.ResultControl.Types = AllowedTypes.NonTreatmentResult;
+            selectResTypeDialog.ResultControl.Types = (AllowedTypes.SingleResults | AllowedTypes.ClassDistributedResults);
 
             selectResTypeDialog.ShowSimulationNameOption(true);
             selectResTypeDialog.ShowDiscountRateOption(true);
@@ -120,7 +121,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
                 noneCreatedText = Properties.Resources.GenerateProgramsBasedOnOptimizationCommand_Select_optimization;
                 foreach (IOptimization optimization in SimulationManager.GetOptimizations())
                 {
-                    if (optimization.SimulationType == SimulationType.TreatmentProgram)
+                    if (optimization.SimulationType == SimulationType.Strategic)
                     {
                         // Optimizations whose simulation has no description are shown by
                         // simulation number.

@@ -11,6 +11,7 @@ using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.Forest.UI;
 using Teldevex.Heureka.DomainLayer.ResultHandling;
+using Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling;
 using Teldevex.Heureka.DomainLayer.TreatmentModel;
 using Teldevex.Heureka.DomainLayer.ValueModel;
 
@@ -39,7 +40,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
         protected override SelectResultTypesDialog getSelectResultTypesDialog(bool pricelistCalculated)
         {
             var dialog = new SelectResultTypesDialog("BasedOnOptimization");
-            dialog.ResultControl.Mode = ResultControl.SelectionMode.SinglePropertyMultipleTypes;
+            dialog.ResultControl.Mode = ResultControl.SelectionMode.SingleProperty;
             dialog.ResultControl.Properties = ResultCollection.AllowedProperties.Mean;
             dialog.ResultControl.Types = ResultCollection.AllowedTypes.ActualYield | ResultCollection.AllowedTypes.MerchYield;
 
@@ -67,7 +68,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
 
             dialog.Title = Properties.Resources.Resources_GenerateProgramsBasedOnOptimizationCommand_Re_run_simulation;
             // Optimization re-runs override the default re-run simulation title.
-            if (_programType == ResultType.VO) dialog.Title = Properties.Resources.GenerateProgramsBasedOnOptimizationCommand_Re_run_optimization;
+            if (_programType == ResultType.Optimization) dialog.Title = Properties.Resources.GenerateProgramsBasedOnOptimizationCommand_Re_run_optimization;
 
             foreach (var t in TreatmentProgramGenerator.MandatoryResultTypes)
             {
@@ -87,7 +88,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
             // simulation description, or its number when the description is empty, followed by the
             // optimization description, so simulation 3 with optimization "Max NPV" becomes "3 -
             // Max NPV".
-            if (_programType == ResultType.VO)
+            if (_programType == ResultType.Optimization)
             {
                 header = Properties.Resources.GenerateProgramsBasedOnOptimizationCommand_Select_optimization;
                 foreach (var opt in SimulationManager.GetOptimizations())
@@ -104,7 +105,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
                     }
                 }
             }
-            else if (_programType == ResultType.ST)
+            else if (_programType == ResultType.Simulation)
             {
                 header = Properties.Resources.GenerateProgramsBasedOnOptimizationCommand_Select_simulation;
                 foreach (var sim in SimulationManager.StrategicSimulations)

@@ -414,7 +414,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
             SelectResultTypesDialog selectResTypeDialog = new SelectResultTypesDialog(_settingsKey);
             selectResTypeDialog.ResultControl.Mode = ResultControl.SelectionMode.Multiple;
             selectResTypeDialog.ResultControl.Properties = AllowedProperties.None;
-            selectResTypeDialog.ResultControl.Types = AllowedTypes.NonTreatmentResult;
+            selectResTypeDialog.ResultControl.Types = (AllowedTypes.SingleResults | AllowedTypes.ClassDistributedResults);
             selectResTypeDialog.MaxPeriods = _analysisArea.PlanningHorizon;
             selectResTypeDialog.MaxNumPrograms = _analysisArea.MaxNumPrograms;
             selectResTypeDialog.DiscountRate = _analysisArea.DiscountRate;

@@ -141,7 +141,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
 
 
                 TacticalPlanningSettings settings = new TacticalPlanningSettings();
-                settings.ResultControl.Mode = ResultControl.SelectionMode.MultipleProperty;
+                settings.ResultControl.Mode = ResultControl.SelectionMode.MultipleProperties;
                 settings.ResultControl.Properties = default(ResultCollection.AllowedProperties);
                 settings.ResultControl.Types = ResultCollection.AllowedTypes.Areas | ResultCollection.AllowedTypes.Stands |
                                                ResultCollection.AllowedTypes.TreatmentUnits;
@@ -195,7 +195,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
                 int additionalPeriods = settings.NbAdditionalResultPeriods;
                 bool periodMidPoint = settings.PeriodMiddle;
 
-                SimulationCreatorWorker creator = new SimulationCreatorWorker(_simulationManager, SimulationType.TacticalPlanning, selectedData, settings.SimulationName);
+                SimulationCreatorWorker creator = new SimulationCreatorWorker(_simulationManager, SimulationType.Tactical, selectedData, settings.SimulationName);
                 using (ProgressForm progressForm = new ProgressForm(creator))
                 {
                     // Creation is cancelled or failed before any program exists, so no simulation

@@ -161,7 +161,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
         // any user waiting; 10 s equals 100,000,000 ticks.
         long startTicks = DateTime.Now.Ticks;
         SimulationCreatorWorker worker = new SimulationCreatorWorker(SimulationManager,
-                                                                     SimulationType.StrategicTreatmentProgram,
+                                                                     SimulationType.Strategic,
                                                                      selectedTypes,
                                                                      simulationName);
         using (ProgressForm pf = new ProgressForm(worker))
@@ -487,7 +487,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
       SelectResultTypesDialog dlg = new SelectResultTypesDialog("StrategicTPG");
       dlg.ResultControl.Mode = ResultControl.SelectionMode.Parent;
       dlg.ResultControl.Properties = ResultCollection.AllowedProperties.None;
-      dlg.ResultControl.Types = ResultCollection.AllowedTypes.Inventory | ResultCollection.AllowedTypes.Treatment;
+      dlg.ResultControl.Types = ResultCollection.AllowedTypes.InitialResults | ResultCollection.AllowedTypes.TreatmentResults;
 
       dlg.MaxPeriods = AnalysisArea.PlanningHorizon;
       dlg.MaxNumPrograms = AnalysisArea.MaxNumPrograms;
