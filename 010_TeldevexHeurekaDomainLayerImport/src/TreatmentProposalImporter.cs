@@ -11,7 +11,6 @@ using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using System.Data;
 using System.Diagnostics;
 using System.ComponentModel;
-using Teldevex.Heureka.DomainLayer.Persistence.EntityExtensions.ForestDatabase;
 
 namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
 {
@@ -97,15 +96,18 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
             foreach (var data in tempData.Where(d => !isEmptyRow(d)))
                 FillRow(ds, data);
 
-            return ds.TreatmentProposal.GroupBy(row => row.TreatmentUnitGuid).ToDictionary(g => g.Key,
-                g => g.Select(row => new BaseLayer.Database.ForestDb.Models.TreatmentProposalEntity
-                {
-                    TreatmentType = row.TreatmentType,
-                    Year = row.Year,
-                    Species = row.IsSpeciesNull() ? (int?)null : row.Species,
-                    ThinningForm = row.IsThinningFormNull() ? (int?)null : row.ThinningForm,
-                    ThinningIntensity = row.IsThinningIntensityNull() ? (float?)null : row.ThinningIntensity
-                }).CreateProposalCollection());
+            // The species column holds a species code, or a negative special species as the
+            // proposal's constructor reads it.
+            return ds.TreatmentProposal.GroupBy(row => row.TreatmentUnitGuid).ToDictionary(g => g.Key, g =>
+            {
+                var proposals = new Forest.TreatmentProposalCollection();
+                foreach (var row in g)
+                    proposals.Add(new Forest.TreatmentProposal((TreatmentType)row.TreatmentType, row.Year,
+                        row.IsSpeciesNull() ? Forest.SpecialSpecies.SiteIndexSpecies : (Forest.SpecialSpecies)row.Species,
+                        row.IsThinningFormNull() ? (ThinningFormType?)null : (ThinningFormType)row.ThinningForm,
+                        row.IsThinningIntensityNull() ? (double?)null : row.ThinningIntensity));
+                return proposals;
+            });
         }
 
         internal void ImportTreatmentProposals()
