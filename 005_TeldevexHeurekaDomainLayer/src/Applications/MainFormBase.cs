@@ -789,27 +789,33 @@ namespace Teldevex.Heureka.DomainLayer.Applications
 
                     if (existingMenu != null)
                     {
-                        // Adding an item to another ToolStrip collection removes it from its
-                        // previous owner, so index 0 always holds the next unmoved item and the
-                        // loop ends once the custom menu is empty.
+                        // Each item is taken out of the custom menu before it is added (under Mono
+                        // adding does not take it from its previous owner), so index 0 always
+                        // holds the next unmoved item and the loop ends once the custom menu is
+                        // empty.
                         while (customItem.DropDownItems.Count > 0)
                         {
-                            existingMenu.DropDownItems.Add(customItem.DropDownItems[0]);
+                            ToolStripItem moved = customItem.DropDownItems[0];
+                            customItem.DropDownItems.RemoveAt(0);
+                            existingMenu.DropDownItems.Add(moved);
                         }
-                        // Re-adding the recent projects item, the exit separator and Exit moves
-                        // them to the end, so merged File items land above them. For example, two
-                        // custom items end up after Templates and Import/Export, followed by a new
-                        // separator, Recent Projects, the separator and Exit.
+                        // Taking out and re-adding the recent projects item, the exit separator and
+                        // Exit moves them to the end, so merged File items land above them. For
+                        // example, two custom items end up after Templates and Import/Export,
+                        // followed by a new separator, Recent Projects, the separator and Exit.
                         if (existingMenu == fileToolStripMenuItem)
                         {
                             existingMenu.DropDownItems.Add(new ToolStripSeparator());
-                            existingMenu.DropDownItems.Add(recentProjectsToolStripMenuItem);
-                            existingMenu.DropDownItems.Add(exitToolStripSeparator);
-                            existingMenu.DropDownItems.Add(exitToolStripMenuItem);
+                            foreach (ToolStripItem last in new ToolStripItem[] { recentProjectsToolStripMenuItem, exitToolStripSeparator, exitToolStripMenuItem })
+                            {
+                                existingMenu.DropDownItems.Remove(last);
+                                existingMenu.DropDownItems.Add(last);
+                            }
                         }
                     }
                     else
                     {
+                        customItem.Owner?.Items.Remove(customItem);
                         _baseMenuStrip.Items.Insert(_baseMenuStrip.Items.IndexOf(toolsToolStripMenuItem), customItem);
                     }
                 }
