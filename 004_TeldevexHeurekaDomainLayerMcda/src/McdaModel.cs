@@ -15,7 +15,7 @@ namespace Teldevex.Heureka.DomainLayer.Mcda
 	/// stakeholders who weight it and their groups, and the weight methods of goals and plans.
 	/// </summary>
 	[Serializable]
-	public class McdaModel : UndoablePropertyChangedBase, IProjectItem
+	public partial class McdaModel : UndoablePropertyChangedBase, IProjectItem
 	{
 		private string _name;
 		private readonly List<IPlan> _plans = new List<IPlan>();
@@ -23,6 +23,7 @@ namespace Teldevex.Heureka.DomainLayer.Mcda
 		private readonly List<IStakeholder> _groups = new List<IStakeholder>();
 		private WeightMethod _goalWeightMethod = WeightMethod.Ahp;
 		private WeightMethod _planWeightMethod = WeightMethod.Ahp;
+		private readonly Dictionary<Guid, Dictionary<Guid, ValueFunction>> _valueFunctions = new Dictionary<Guid, Dictionary<Guid, ValueFunction>>();
 		[NonSerialized]
 		private List<IStakeholder> _temporaryStakeholders = new List<IStakeholder>();
 		[NonSerialized]
@@ -99,6 +100,16 @@ namespace Teldevex.Heureka.DomainLayer.Mcda
 
 		#endregion
 		#region Stakeholders
+
+		/// <summary>
+		/// The stakeholder's value function with this guid (a node's WeightManager names it); null if the stakeholder has none such.
+		/// </summary>
+		public ValueFunction GetValueFunction(IStakeholder stakeholder, Guid guid)
+		{
+			Dictionary<Guid, ValueFunction> functions;
+			ValueFunction function;
+			return _valueFunctions.TryGetValue(stakeholder.Guid, out functions) && functions.TryGetValue(guid, out function) ? function : null;
+		}
 
 		/// <summary>
 		/// The model's own stakeholders, the master stakeholder first.

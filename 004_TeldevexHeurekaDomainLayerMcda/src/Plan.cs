@@ -3,6 +3,7 @@ using Teldevex.Heureka.BaseLayer.DbHandling;
 using Teldevex.Heureka.BaseLayer.SerializationManagement;
 using Teldevex.Heureka.DomainLayer.MonteCarlo;
 using Teldevex.Heureka.DomainLayer.ResultHandling;
+using Teldevex.Heureka.DomainLayer.ResultHandling.OptimizationHandling;
 
 using System;
 using System.Collections.Generic;
@@ -193,9 +194,9 @@ namespace Teldevex.Heureka.DomainLayer.Mcda
 		/// <summary>
 		/// Nature of the Monte Carlo simulation.
 		/// </summary>
-		/// <remarks>This simulation is the baseline, outside MCS. Hence MonteCarloType.none will apply.
+		/// <remarks>This simulation is the baseline, outside MCS. Hence MonteCarloType.RegularSimulation will apply.
 		/// This is also true if the plan is an optimization, one of teh alternatives sets come form an MCS externaly.</remarks>
-		public MonteCarloType MonteCarloType { get { return MonteCarloType.none; } }
+		public MonteCarloType MonteCarloType { get { return MonteCarloType.RegularSimulation; } }
 
 		/// <summary>
 		/// Related plan raping index within MCS simulation (if relevant)

@@ -4,6 +4,7 @@ using System.Runtime.CompilerServices;
 using CurveFitting;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.BaseLayer.SerializationManagement;
+using JetBrains.Annotations;
 using System.Runtime.Serialization;
 
 namespace Teldevex.Heureka.DomainLayer.Mcda

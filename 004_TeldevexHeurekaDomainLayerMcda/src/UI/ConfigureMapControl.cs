@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.Forest.ResultCollection;
+using static Teldevex.Heureka.DomainLayer.Forest.ResultCollection;
 using Teldevex.Heureka.DomainLayer.ResultHandling.UI;
 
 namespace Teldevex.Heureka.DomainLayer.Mcda.UI
@@ -17,7 +17,7 @@ namespace Teldevex.Heureka.DomainLayer.Mcda.UI
 		public ConfigureMapControl()
 		{
 			InitializeComponent();
-			selectVariableControl.SelectionMode = AllowedProperties.None;
+			selectVariableControl.SelectionMode = AllowedProperties.Default;
 		}
 
 

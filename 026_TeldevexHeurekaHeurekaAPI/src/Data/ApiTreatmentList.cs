@@ -35,7 +35,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Data
             Treatment treatment;
             // Only cutting kinds get default details; the mask also keeps the two raw flag values
             // 64 and 32768, so a type carrying either bit takes the details branch too.
-            var t = treatmentType & (TreatmentType.FinalFelling | TreatmentType.FirstFinalFelling | TreatmentType.SelectionFelling | TreatmentType.Thinning | (TreatmentType)64 | (TreatmentType)32768);
+            var t = treatmentType & (TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees | TreatmentType.Selection | TreatmentType.Thinning | (TreatmentType)64 | (TreatmentType)32768);
             // Any overlap with the mask is enough, so a combined flag value that includes one
             // cutting bit also gets default details.
             if (t > 0)
@@ -62,14 +62,14 @@ namespace Teldevex.Heureka.HeurekaAPI.Data
         }
 
         /// <summary>
-        /// Returns null for any type that is not exactly FinalFelling, FirstFinalFelling, Thinning
-        /// or SelectionFelling, so combined flag values reach the Treatment with null details.
+        /// Returns null for any type that is not exactly FinalFelling, FinalFellingSeedTrees, Thinning
+        /// or Selection, so combined flag values reach the Treatment with null details.
         /// </summary>
         private Treatment.ITreatmentDetails getDefaultDetails(TreatmentType trmt)
         {
-            // Stays NA unless the type is a thinning and the compartment has been initialized,
+            // Stays Unknown unless the type is a thinning and the compartment has been initialized,
             // since the engine only exists after Initialize.
-            ThinningNumber tn = ThinningNumber.NA;
+            ThinningNumber tn = ThinningNumber.Unknown;
             
             // Calculate thinning number
             if (TreatmentCollection.IsThinning(trmt) && _compartment?.TreatmentUnitEngine != null)
@@ -77,25 +77,25 @@ namespace Teldevex.Heureka.HeurekaAPI.Data
 
                 FirstThinningThresholds firstThinningThresholds =
                     _compartment.TreatmentUnitEngine.Configuration?.FirstThinningThresholds;
-                // A missing threshold configuration gives -1, which the switch below maps to NA.
+                // A missing threshold configuration gives -1, which the switch below maps to Unknown.
                 var nThinnings = firstThinningThresholds == null ? -1 : ThinningGuideBase.GetNumberOfThinnings(
                     _compartment.TreatmentUnitObject, firstThinningThresholds, 
                     _compartment.TreatmentUnitObject.CurrentPeriod);
-                // Counts already done map to the next thinning: 0 done gives N1, 1 gives N2, 2
-                // gives N3; three or more, or -1, give NA.
+                // Counts already done map to the next thinning: 0 done gives First, 1 gives Second, 2
+                // gives Later; three or more, or -1, give Unknown.
                 switch (nThinnings)
                 {
                     case 0:
-                        tn = ThinningNumber.N1;
+                        tn = ThinningNumber.First;
                         break;
                     case 1:
-                        tn = ThinningNumber.N2;
+                        tn = ThinningNumber.Second;
                         break;
                     case 2:
-                        tn = ThinningNumber.N3;
+                        tn = ThinningNumber.Later;
                         break;
                     default:
-                        tn = ThinningNumber.NA;
+                        tn = ThinningNumber.Unknown;
                         break;
                 }
             }
@@ -110,10 +110,10 @@ namespace Teldevex.Heureka.HeurekaAPI.Data
                 if (trmt == TreatmentType.FinalFelling)
                 {
                     return new Treatment.CuttingTreatmentDetails(mctbl.MinDiameterFinalFelling,
-                                                                 fctbl.ForestFuelExtractionFinalFelling);
+                                                                 fctbl.ForestFuelExtractionFinalFelling, false, 0);
                 }
 
-                if (trmt == TreatmentType.FirstFinalFelling)
+                if (trmt == TreatmentType.FinalFellingSeedTrees)
                 {
                     // Unlike FinalFelling, the first final felling passes false and 0 explicitly
                     // for the thinning arguments.
@@ -126,7 +126,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Data
                                                                  fctbl.ForestFuelExtractionThinning,
                                                                  mctbl.ThinningType,tn);
 
-                if (trmt == TreatmentType.SelectionFelling)
+                if (trmt == TreatmentType.Selection)
                     return new Treatment.CuttingTreatmentDetails(mctbl.MinDiameterThinning,
                                                                  fctbl.ForestFuelExtractionSelectionFelling,
                                                                  mctbl.ThinningType,tn);
@@ -136,16 +136,16 @@ namespace Teldevex.Heureka.HeurekaAPI.Data
             {
                 // Fallback defaults when no growth calculator is attached yet.
                 if (trmt == TreatmentType.FinalFelling)
-                    return new Treatment.CuttingTreatmentDetails(0, false);
+                    return new Treatment.CuttingTreatmentDetails(0, false, false, 0);
 
-                if (trmt == TreatmentType.FirstFinalFelling)
-                    return new Treatment.CuttingTreatmentDetails(0, false);
+                if (trmt == TreatmentType.FinalFellingSeedTrees)
+                    return new Treatment.CuttingTreatmentDetails(0, false, false, 0);
 
                 if (trmt == TreatmentType.Thinning)
-                    return new Treatment.CuttingTreatmentDetails(0, false, ThinningSystem.SmallTree,ThinningNumber.NA);
+                    return new Treatment.CuttingTreatmentDetails(0, false, ThinningSystem.NotSpecified,ThinningNumber.Unknown);
 
-                if (trmt == TreatmentType.SelectionFelling)
-                    return new Treatment.CuttingTreatmentDetails(0, false, ThinningSystem.SmallTree,ThinningNumber.NA);
+                if (trmt == TreatmentType.Selection)
+                    return new Treatment.CuttingTreatmentDetails(0, false, ThinningSystem.NotSpecified,ThinningNumber.Unknown);
 
             }
 
