@@ -9,6 +9,7 @@ using Teldevex.Heureka.DomainLayer.TreeListSimulation;
 using Teldevex.Heureka.HeurekaAPI.Data;
 using Teldevex.Heureka.HeurekaAPI.Factories;
 using System;
+using Distribution = Teldevex.Heureka.DomainLayer.TreeListSimulation.Distribution;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -32,7 +33,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Calculators
             _tEngine = tEngine;
             // Without a control category, a new default ControlCategory is used. The production
             // table and Production below are built from it.
-            _controlCategory = controlCategory ?? new DomainLayer.ProjectHandling.ControlCategory();
+            _controlCategory = controlCategory ?? new DomainLayer.ProjectHandling.ControlCategory(null, ControlCategoryType.ControlCategory, true);
             _prodModel = (ProductionModelControlTable)ControlCategory.GetControlTable(typeof(ProductionModelControlTable), true);
             _prod = new Production(ControlCategory);
         }
@@ -75,9 +76,9 @@ namespace Teldevex.Heureka.HeurekaAPI.Calculators
                     _pu.SiteData.SetInitialAgeManually(siteData.InitialAgeTotal);
 
                     if (compartment.InitialState.TreeLayers.Any(s => s.LayerType == ApiLayerType.Trees))
-                        _pu.BeforeArray[0].PlotType = PlotTypes.Tree;
+                        _pu.BeforeArray[0].PlotType = PlotTypes.Trees;
                     if (compartment.InitialState.TreeLayers.Any(s => s.LayerType == ApiLayerType.Saplings))
-                        _pu.BeforeArray[0].PlotType |= PlotTypes.Sapling;
+                        _pu.BeforeArray[0].PlotType |= PlotTypes.Saplings;
                 }
             }
             else
@@ -169,7 +170,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Calculators
                         _pu,
                         overstoreyData.BasalAreaPerSpecies,
                         overstoreyData.MeanAge, plotArea, 10, overstoreyData.DiamDistType.Values.Last(),
-                        TreeLayerTypeCode.Overstorey,
+                        TreeLayerTypeCode.OverstoreyLayer,
                         overstoreyData.StemsPerSpecies, null,
                         ControlCategory, _prodModel, heightCalibrationWeight);
 

@@ -1,4 +1,5 @@
 using System;
+using SeasonCalculator = Teldevex.Heureka.DomainLayer.ProductionModel.SeasonCalculator;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -228,7 +229,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Calculators
                             tmpRegSetting.Add(new RegenerationInfo(null, null, null, Enumerable.Empty<SoilMoistureType>(), Enumerable.Empty<VegetationType>(),
                                 TypeOfFinalFelling.NotSpecified,
                                 getRegMethod(apiTreatment.Treatment.RegenerationDetails.RegenerationType),
-                                SoilPreparationTreatmentCode.NoSoilPreparation, apiTreatment.Treatment.RegenerationDetails.NumberOfSaplings,
+                                SoilPreparationTreatmentCode.None, apiTreatment.Treatment.RegenerationDetails.NumberOfSaplings,
                                 apiTreatment.Treatment.RegenerationDetails.SpeciesGroup, 0));
                             treatControls.RegenerationSettingsManager.RegenerationInfos = tmpRegSetting;
                         }

@@ -1,4 +1,5 @@
 using System;
+using Distribution = Teldevex.Heureka.DomainLayer.TreeListSimulation.Distribution;
 using System.Collections.Generic;
 using System.Linq;
 using Teldevex.Heureka.BaseLayer.Utilities;
@@ -295,7 +296,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Calculators {
             // sapling flag with Overstory or Generated still gives Saplings; the order of these
             // checks decides the result.
             if (((TreeType.New_Saplings | TreeType.Potential_Trees | TreeType.Sapling | TreeType.Valid) & resType)>0) return ApiLayerType.Saplings;
-            if (resType.HasFlag(TreeType.Overstory))
+            if (resType.HasFlag(TreeType.Overstorey))
                 return ApiLayerType.Overstorey;
             if (resType.HasFlag(TreeType.Generated))
                 return ApiLayerType.Trees | ApiLayerType.RetainedTrees;

@@ -29,13 +29,13 @@ namespace Teldevex.Heureka.HeurekaAPI.ConfigurationHandling
 
         public IControlCategory CreateControlCategory()
         {
-            var retValue = new ControlCategory(null, true, ControlCategoryType.ControlCategory) { UseServices = false };
-            retValue.GetControlTable<TreatmentModelControlTable>().RemoveExistingOverstorey = RemoveExistingOverstoreyStrategy.DoNotRemove;
+            var retValue = new ControlCategory(null, ControlCategoryType.ControlCategory, true) { UseServices = false };
+            retValue.GetControlTable<TreatmentModelControlTable>().RemoveExistingOverstorey = RemoveExistingOverstoreyStrategy.Leave;
             return retValue;
         }
         public IControlCategory CreateDomainCategory()
         {
-            return new ControlCategory(null, true, ControlCategoryType.DomainSettingsCategory);
+            return new ControlCategory(null, ControlCategoryType.DomainSettingsCategory, true);
         }
     }
 }

@@ -77,7 +77,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Data
             DomainCommon.SpeciesGroupCode? mainSpecies = null, 
             ProjectionInfo projection = null,
             DomainCommon.GroundLayerType? bottomFieldLayer = null,
-            DomainCommon.SoilDepth? soilDepth = DomainCommon.SoilDepth.Medium,
+            DomainCommon.SoilDepth? soilDepth = DomainCommon.SoilDepth.RatherShallow,
             bool ditch = false,
             bool peat = false,
             DomainCommon.TextureType? soilTexture = null,
@@ -99,7 +99,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Data
                 altitude, 
                 siSpecies,
                 siteIndex, 
-                mainSpecies ?? DomainCommon.SpeciesGroupCode.NoSpecies,
+                mainSpecies ?? DomainCommon.SpeciesGroupCode.Unknown,
                 bottomFieldLayer, 
                 soilDepth, 
                 soilTexture,
@@ -233,7 +233,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Data
 
             // SiteData is read here before the null check below, so a null SiteData throws on this
             // line.
-            if (SiteData.RegenerationSpecies != DomainCommon.SpeciesGroupCode.NoSpecies)
+            if (SiteData.RegenerationSpecies != DomainCommon.SpeciesGroupCode.Unknown)
                 InitialState.MainSpecies = SiteData.RegenerationSpecies;
             
             if (SiteData != null)
@@ -251,7 +251,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Data
                 InitialState.AddTreeLayer(layer);
             }
 
-            if (SiteData.RegenerationSpecies != DomainCommon.SpeciesGroupCode.NoSpecies)
+            if (SiteData.RegenerationSpecies != DomainCommon.SpeciesGroupCode.Unknown)
                 InitialState.MainSpecies = SiteData.RegenerationSpecies;
             
             if (SiteData != null)
@@ -266,7 +266,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Data
         {
             InitialState.AddTreeLayer(layer);
 
-            if (SiteData.RegenerationSpecies != DomainCommon.SpeciesGroupCode.NoSpecies)
+            if (SiteData.RegenerationSpecies != DomainCommon.SpeciesGroupCode.Unknown)
                 InitialState.MainSpecies = SiteData.RegenerationSpecies;
             
             if (SiteData != null)
@@ -375,12 +375,12 @@ namespace Teldevex.Heureka.HeurekaAPI.Data
 
                 var siteData = SiteData;
                 // Regeneration species or main species must be set to something reasonable.
-                if (SiteData.RegenerationSpecies == DomainCommon.SpeciesGroupCode.NoSpecies)
+                if (SiteData.RegenerationSpecies == DomainCommon.SpeciesGroupCode.Unknown)
                 {
                     var mctbl = controlCategory.GetControlTable<TreatmentModelControlTable>();
                     // 800.0 is the conifer criterion used when the control category has no
                     // treatment model table.
-                    var species = HeurekaObjectFactory.GetRegenerationSpecies(this, mctbl?.ConiferCriteria ?? 800.0);
+                    var species = HeurekaObjectFactory.GetRegenerationSpecies(this, mctbl?.ConiferCriteria ?? 800);
                     SiteData.SetRegenerationSpecies(species);
                     InitialState.MainSpecies = species;
                 }

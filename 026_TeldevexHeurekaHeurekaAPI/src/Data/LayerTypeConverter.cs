@@ -11,18 +11,18 @@ namespace Teldevex.Heureka.HeurekaAPI.Data
         {
             // Checks run in this order, so a combined value with Trees is a tree plot even if
             // Saplings is also set.
-            if (layerType.HasFlag(ApiLayerType.Trees)) return PlotTypes.TreePlot;
-            if (layerType.HasFlag(ApiLayerType.Saplings)) return PlotTypes.SaplingPlot;
-            if (layerType.HasFlag(ApiLayerType.IngrownTrees)) return PlotTypes.TreePlot;
-            if (layerType.HasFlag(ApiLayerType.Overstorey)) return PlotTypes.TreePlot;
-            return PlotTypes.NA;
+            if (layerType.HasFlag(ApiLayerType.Trees)) return PlotTypes.Trees;
+            if (layerType.HasFlag(ApiLayerType.Saplings)) return PlotTypes.Saplings;
+            if (layerType.HasFlag(ApiLayerType.IngrownTrees)) return PlotTypes.Trees;
+            if (layerType.HasFlag(ApiLayerType.Overstorey)) return PlotTypes.Trees;
+            return PlotTypes.Unknown;
         }
 
         public static ApiLayerType ToApiPlotType(this PlotTypes plotType)
         {
-            if (plotType == PlotTypes.TreePlot) return ApiLayerType.Trees;
-            if (plotType == PlotTypes.SaplingPlot) return ApiLayerType.Saplings;
-            // Any plot type other than tree or sapling plot, including NA, maps to Trees.
+            if (plotType == PlotTypes.Trees) return ApiLayerType.Trees;
+            if (plotType == PlotTypes.Saplings) return ApiLayerType.Saplings;
+            // Any plot type other than tree or sapling plot, including Unknown, maps to Trees.
             return ApiLayerType.Trees;
         }
     }

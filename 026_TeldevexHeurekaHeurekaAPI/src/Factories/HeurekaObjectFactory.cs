@@ -92,7 +92,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Factories
             var propSaplings = saplingStems.Clone(); propSaplings.Multiply(1 / stemsSaplings);
             var propTrees = treeVolume.Clone(); propTrees.Multiply(1 / totalVol);
             var propConifers = SpeciesCodeConverter.Conifers.Sum(sp => isSaplingPlot ? propSaplings[sp] : propTrees[sp]);
-            var dom = SpeciesGroupCode.NA;
+            var dom = SpeciesGroupCode.Unknown;
             // if we have sufficient amount of conifers in the plot, go for them
             if (totalStemsConifers >= Math.Max(1, coniferCriteria) ||
                 propConifers >= .5)
@@ -100,8 +100,8 @@ namespace Teldevex.Heureka.HeurekaAPI.Factories
                 // On a sapling plot with no conifer saplings, tree volume and then basal area are
                 // tried so that conifers found in the tree layers are still chosen.
                 dom = getHighestSpecies(refSpecies, SpeciesCodeConverter.Conifers);
-                if (dom == SpeciesGroupCode.NA && isSaplingPlot) dom = getHighestSpecies(treeVolume, SpeciesCodeConverter.Conifers);
-                if (dom == SpeciesGroupCode.NA && isSaplingPlot) dom = getHighestSpecies(treeBasalArea, SpeciesCodeConverter.Conifers);
+                if (dom == SpeciesGroupCode.Unknown && isSaplingPlot) dom = getHighestSpecies(treeVolume, SpeciesCodeConverter.Conifers);
+                if (dom == SpeciesGroupCode.Unknown && isSaplingPlot) dom = getHighestSpecies(treeBasalArea, SpeciesCodeConverter.Conifers);
             }
             // otherwise go for the dominating species on the plot or proportion of not too many conifers are present
             if (dom == 0)
@@ -115,7 +115,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Factories
         /// </summary>
         private static SpeciesGroupCode getHighestSpecies(SpeciesCollection col, System.Collections.Generic.IEnumerable<SpeciesGroupCode> speciesFilter)
         {
-            SpeciesGroupCode res = SpeciesGroupCode.NA;
+            SpeciesGroupCode res = SpeciesGroupCode.Unknown;
             double max = 0;
             foreach (var species in speciesFilter)
             {
@@ -153,7 +153,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Factories
             if (compartment.InitialState.TreeLayers.Any(s => s.LayerType.HasFlag(ApiLayerType.Saplings)))
             {
                 // SapingPlot anropas PlotType = 2
-                predictionUnit.BeforeArray[0].PlotType = Teldevex.Heureka.DomainLayer.CommonForestModels.PlotTypes.SaplingPlot;
+                predictionUnit.BeforeArray[0].PlotType = Teldevex.Heureka.DomainLayer.CommonForestModels.PlotTypes.Saplings;
                 // The retyping must come before GetTreeList, which reads these layers.
                 foreach (var tl in compartment.InitialState.TreeLayers.Where(s =>
                              s.LayerType.HasFlag(ApiLayerType.Trees)))
@@ -162,7 +162,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Factories
             else if (compartment.InitialState.TreeLayers.Any(s => s.LayerType.HasFlag(ApiLayerType.Trees)))
             {
                 // inventeringsYta anropas PlotType = 1
-                predictionUnit.BeforeArray[0].PlotType = Teldevex.Heureka.DomainLayer.CommonForestModels.PlotTypes.TreePlot;
+                predictionUnit.BeforeArray[0].PlotType = Teldevex.Heureka.DomainLayer.CommonForestModels.PlotTypes.Trees;
             }
 
             Teldevex.Heureka.DomainLayer.Forest.PredictionUnitCollection predictionUnitCollection = new Teldevex.Heureka.DomainLayer.Forest.PredictionUnitCollection();

@@ -53,9 +53,9 @@ namespace Teldevex.Heureka.HeurekaAPI.GIS {
 
             var result = new List<ClimateCode>();
             foreach (var zone in zones) {
-                // Points outside every polygon map to Undefined.
+                // Points outside every polygon map to Other.
                 if (string.IsNullOrEmpty(zone))
-                    result.Add(ClimateCode.Undefined);
+                    result.Add(ClimateCode.Other);
                 else {
                     // The column text must be a ClimateCode name or number, otherwise Enum.Parse
                     // throws ArgumentException.
@@ -79,7 +79,7 @@ namespace Teldevex.Heureka.HeurekaAPI.GIS {
 
             var zones = GetZoneCodes(new List<Point> { new Point(eastCoord, northCoord) }, CLIMATE_SHAPEFILE, CLIMATE_COLNAME);
 
-            var climateCode = ClimateCode.Undefined;
+            var climateCode = ClimateCode.Other;
             // GetZoneCodes gives one entry per point, so a single point yields exactly one entry.
             var zone = zones.First();
             if (!string.IsNullOrEmpty(zone)) {
@@ -105,7 +105,7 @@ namespace Teldevex.Heureka.HeurekaAPI.GIS {
             var result = new List<CountyCode>();
             foreach (var zone in zones) {
                 if (string.IsNullOrEmpty(zone))
-                    result.Add(CountyCode.Unknown);
+                    result.Add(CountyCode.Undefined);
                 else {
                     var code = (CountyCode)System.Enum.Parse(typeof(CountyCode), zone);
                     result.Add(code);
@@ -126,7 +126,7 @@ namespace Teldevex.Heureka.HeurekaAPI.GIS {
 
             var zones = GetZoneCodes(new List<Point> { new Point(eastCoord, northCoord) }, COUNTIES_SHAPEFILE, COUNTIES_COLNAME);
 
-            var countyCode = CountyCode.Unknown;
+            var countyCode = CountyCode.Undefined;
             var zone = zones.First();
             if (!string.IsNullOrEmpty(zone)) {
                 countyCode = (CountyCode)System.Enum.Parse(typeof(CountyCode), zone);
