@@ -146,22 +146,22 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
 		public static double CrownDiameter( SpeciesGroupCode sgc, double diameter, PartOfSweden p ) 
 		{
 			double cd = 0;
-			// The region number only selects between the two coefficient sets below; NORTH takes
+			// The region number only selects between the two coefficient sets below; North takes
 			// the second set.
-			int region = p == PartOfSweden.NORTH ? 63 : 61;
+			int region = p == PartOfSweden.North ? 63 : 61;
 			if( region < 62 ) 
 			{
 				switch( sgc )
 				{
-					case SpeciesGroupCode.Pinus:
-					case SpeciesGroupCode.OtherBroadleaves:
-					case SpeciesGroupCode.OtherDeciduous:
+					case SpeciesGroupCode.Pine:
+					case SpeciesGroupCode.OtherBroadleaf:
+					case SpeciesGroupCode.SouthernBroadleaf:
 						cd = 10.7 + 1.14 * diameter;
 						break;
-					case SpeciesGroupCode.Picea:
+					case SpeciesGroupCode.Spruce:
 						cd = 15.5 + 1.06 * diameter;
 						break;
-					case SpeciesGroupCode.Betula:
+					case SpeciesGroupCode.Birch:
 						cd = 12.8 + 1.51 * diameter;
 						break;
 					default:
@@ -173,15 +173,15 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
 			{
 				switch( sgc ) 
 				{
-					case SpeciesGroupCode.Pinus:
-					case SpeciesGroupCode.OtherBroadleaves:
-					case SpeciesGroupCode.OtherDeciduous:
+					case SpeciesGroupCode.Pine:
+					case SpeciesGroupCode.OtherBroadleaf:
+					case SpeciesGroupCode.SouthernBroadleaf:
 						cd = 8.0 + 1.19 * diameter;
 						break;
-					case SpeciesGroupCode.Picea:
+					case SpeciesGroupCode.Spruce:
 						cd = 13.3 + 0.96 * diameter;
 						break;
-					case SpeciesGroupCode.Betula:
+					case SpeciesGroupCode.Birch:
 						cd = 12.2 + 1.4 * diameter;
 						break;
 					default:

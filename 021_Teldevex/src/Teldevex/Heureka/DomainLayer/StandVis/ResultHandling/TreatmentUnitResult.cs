@@ -89,7 +89,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.ResultHandling
 
         public Teldevex.Heureka.DomainLayer.MonteCarlo.MonteCarloType MonteCarloType
         {
-            get { return Teldevex.Heureka.DomainLayer.MonteCarlo.MonteCarloType.None; }
+            get { return Teldevex.Heureka.DomainLayer.MonteCarlo.MonteCarloType.RegularSimulation; }
         }
 
         public int MonteCarloIndex

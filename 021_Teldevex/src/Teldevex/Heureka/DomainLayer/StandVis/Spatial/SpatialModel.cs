@@ -4,7 +4,7 @@ using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.Forest.Interpolation;
-using Teldevex.Heureka.DomainLayer.Forest.TreeCollection;
+using static Teldevex.Heureka.DomainLayer.Forest.TreeCollection;
 using Teldevex.Heureka.DomainLayer.ProductionModel;
 using Teldevex.Heureka.DomainLayer.ProductionModel.LowProductive;
 using Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand;
@@ -207,7 +207,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
                     {
                         // Trees that are cut or worse, or that have no remaining stems, are
                         // skipped entirely.
-                        if (tree.TreeCategoryResidual < TreeCategoryType.Cut && tree.StemsResidual > 0)
+                        if (tree.TreeCategoryResidual < TreeCategoryType.RemovedTree && tree.StemsResidual > 0)
                         {
                             PointF pos = new PointF((float)tree.GPSEast, (float)tree.GPSNorth);
                             List<VisualTree> treeList = _visualForest.VisualTrees.GetVisualTrees(tree);
@@ -220,7 +220,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
                                 {
                                     _outputPane.OutputString("The tree in position[" + tree.GPSEast + "," + (float)tree.GPSNorth + "] is not inside the the polygon");
                                     // Cut the tree from the prediction unit
-                                    tree.TreeCategory = TreeCategoryType.Cut;
+                                    tree.TreeCategory = TreeCategoryType.RemovedTree;
                                     tree.Stems = 0;
                                 }
                                 else
@@ -293,7 +293,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
 
                     foreach (Tree tree in pU.Trees.Valid)
                     {
-                        if (tree.TreeCategoryResidual < TreeCategoryType.Cut && tree.StemsResidual > 0f)
+                        if (tree.TreeCategoryResidual < TreeCategoryType.RemovedTree && tree.StemsResidual > 0f)
                         {
                             VisualTree vTree = _visualForest.VisualTrees.GetVisualTrees(tree)[0];
                             
@@ -304,10 +304,10 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
                             {
                                 _outputPane.OutputString("The tree in position[" + tree.GPSEast + "," + (float)tree.GPSNorth + "] is not inside the the polygon");
                                 // Cut the tree from the prediction unit
-                                tree.TreeCategory = TreeCategoryType.Cut;
+                                tree.TreeCategory = TreeCategoryType.RemovedTree;
                                 tree.Stems = 0f;
                             }
-                            else if (tree.TreeCategoryResidual == TreeCategoryType.Normal)
+                            else if (tree.TreeCategoryResidual == TreeCategoryType.Tree)
                             {
                                 // The after-state of the whole unit is refreshed before each
                                 // tree's growth. The growth functions read after-values that
@@ -423,7 +423,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
                             // Mortality < 0.5 leaves out trees just marked dead (1) by the removal
                             // step, so only surviving trees are calibrated.
                             if (tree.TreeCategory != TreeCategoryType.Missing &&
-                                            tree.TreeCategoryResidual < TreeCategoryType.Cut &&
+                                            tree.TreeCategoryResidual < TreeCategoryType.RemovedTree &&
                                             tree.StemsResidual > double.Epsilon && tree.Mortality < 0.5)
                             {
                                 // The plot reused here is the one cached on the visual tree during
@@ -482,7 +482,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
             {
                 // Only living trees without a visual representation are added, so the method can
                 // be called repeatedly without creating duplicates.
-                if (t.TreeCategoryResidual < TreeCategoryType.Cut && t.StemsResidual > 0 && _visualForest.VisualTrees.GetVisualTrees(t).Count == 0)
+                if (t.TreeCategoryResidual < TreeCategoryType.RemovedTree && t.StemsResidual > 0 && _visualForest.VisualTrees.GetVisualTrees(t).Count == 0)
                     _vfManager.AddVisualTree(t);
             }
         }
@@ -708,7 +708,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
 
                 foreach (Tree tree in predictionUnit.Trees.SaplingsOnly)
                 {
-                    if (tree.TreeCategoryResidual < TreeCategoryType.Cut && tree.StemsResidual > 0f)
+                    if (tree.TreeCategoryResidual < TreeCategoryType.RemovedTree && tree.StemsResidual > 0f)
                     {
                         VisualTree vTree = _visualForest.VisualTrees.GetVisualTrees(tree)[0];
 
@@ -719,7 +719,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
                         {
                             _outputPane.OutputString("The tree in position[" + tree.GPSEast + "," + (float)tree.GPSNorth + "] is not inside the the polygon");
                             // Cut the tree from the prediction unit
-                            tree.TreeCategory = TreeCategoryType.Cut;
+                            tree.TreeCategory = TreeCategoryType.RemovedTree;
                             tree.Stems = 0;
                         }
                         else
@@ -786,7 +786,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
 
                 foreach (Tree tree in predictionUnit.Trees.Valid)
                 {
-                    if (tree.TreeCategoryResidual < TreeCategoryType.Cut && tree.StemsResidual > 0f)
+                    if (tree.TreeCategoryResidual < TreeCategoryType.RemovedTree && tree.StemsResidual > 0f)
                     {
                         VisualTree vTree = _visualForest.VisualTrees.GetVisualTrees(tree)[0];
 
@@ -797,7 +797,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
                         {
                             _outputPane.OutputString("The tree in position[" + tree.GPSEast + "," + (float)tree.GPSNorth + "] is not inside the the polygon");
                             // Cut the tree from the prediction unit
-                            tree.TreeCategory = TreeCategoryType.Cut;
+                            tree.TreeCategory = TreeCategoryType.RemovedTree;
                             tree.Stems = 0;
                         }
                         else
@@ -805,7 +805,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
                             // The plot's before-state is refreshed so that the height, diameter
                             // and volume functions see current neighbours.
                             tempPredictionUnit.UpdateBefore();
-                            if (tree.TreeCategory == TreeCategoryType.Normal)
+                            if (tree.TreeCategory == TreeCategoryType.Tree)
                             {
                                 // Assign height
                                 tree.Height = (float)heightFunction.GetTreeHeight(tree, 5);
@@ -978,8 +978,8 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
                     // The tree is created in the next period as ingrowth, and its residual
                     // category for that period is set to Normal, so that it grows on as a normal
                     // tree.
-                    Tree tree = Tree.CreateTree(tu.PredictionUnits[0], treeSpecies, ingrowthSizes[chosenSize][treeSpecies], 1, TreeType.Undefined, TreeCategoryType.Ingrowth, currentPeriod);
-                    tree.TreeCategoryResidualArray[currentPeriod] = TreeCategoryType.Normal;
+                    Tree tree = Tree.CreateTree(tu.PredictionUnits[0], treeSpecies, ingrowthSizes[chosenSize][treeSpecies], 1, TreeType.Undefined, TreeCategoryType.IngrownTree, currentPeriod);
+                    tree.TreeCategoryResidualArray[currentPeriod] = TreeCategoryType.Tree;
                     tu.PredictionUnits[0].Trees.Add(tree);
 
                     // The ring repeats its first corner at the end, because a closed LinearRing

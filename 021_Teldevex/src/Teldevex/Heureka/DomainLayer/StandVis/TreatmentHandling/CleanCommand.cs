@@ -26,7 +26,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
 
             double stemAfterCleaning;
 
-            if (ct.CleaningModelType == CleaningModelType.Heureka)
+            if (ct.CleaningModelType == CleaningModelType.HeurekaCleaning)
             {
                 // Clears the species settings before the dialog opens, so it starts from the
                 // default settings only.

@@ -58,13 +58,13 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
                     return false;
                 case TreatmentManagement.STRICT_FINAL:
                     return true;
-                case TreatmentManagement.CONTINUOUS_COVER_FORESTRY:
+                case TreatmentManagement.Continuous:
                     // Settings are loaded from and saved to a store of their own so the dialog
                     // reopens with the last values.
                     ConfigurationStore treatmentConfigStore = config.GetStore("GrowToFinalCommandSelection");
                     sf = ThinningForm.LoadThinningFormFromStore(
                         treatmentConfigStore, tmct,
-                        TreatmentType.SELECTION, false);
+                        TreatmentType.Selection, false);
 
                     // The settings are saved only when confirmed.
                     DialogResult dr = sf.ShowDialog();
@@ -73,12 +73,12 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
                     return dr == DialogResult.OK;
                 // This branch collects thinning, final felling and planting settings, and runs the
                 // even-aged simulation below.
-                case TreatmentManagement.UNEVEN_AGED_SELECTION:
+                case TreatmentManagement.SingleTreeSelection:
                     //Ask User for details
                     ConfigurationStore finalTreatmentConfigStore = config.GetStore("GrowToFinalCommandThinning");
                     tf = ThinningForm.LoadThinningFormFromStore(
                         finalTreatmentConfigStore, tmct,
-                        TreatmentType.THINNING, true);
+                        TreatmentType.Thinning, true);
 
                     if (tf.ShowDialog() == DialogResult.OK)
                     {
@@ -119,7 +119,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
                 case TreatmentManagement.STRICT_FINAL:
                     _treatmentManager.GrowToFinalPeriod();
                     break;
-                case TreatmentManagement.CONTINUOUS_COVER_FORESTRY:
+                case TreatmentManagement.Continuous:
                     // Copies the dialog settings into the working control tables before
                     // simulating.
                     if (tmct != null) sf.TransferSettings(tmct, tmct.ThinningConfigurationManager.SelectionFellingConfiguration);
@@ -129,7 +129,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
                         ccTemp,
                         sf.GetSelectionSpecification(tu, tue.GetSelectionGuide(tu)));
                     break;
-                case TreatmentManagement.UNEVEN_AGED_SELECTION:
+                case TreatmentManagement.SingleTreeSelection:
                     // tmct is used here before its null check further down.
                     FinalFellingSpecification ffSpec =
                         new FinalFellingSpecification(

@@ -35,7 +35,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
             ConfigurationStore treatmentConfigStore = config.GetStore("SelectionCommand");
             ThinningForm thinningForm = ThinningForm.LoadThinningFormFromStore(
                 treatmentConfigStore, tmct,
-                TreatmentType.SELECTION, false);
+                TreatmentType.Selection, false);
 
             //Show form
             //If selection out of guide, only continue if user gave a selection manually

@@ -35,7 +35,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
             ConfigurationStore threatmentConfigStore = config.GetStore("ThinCommand");
             ThinningForm thinningForm = ThinningForm.LoadThinningFormFromStore(
                 threatmentConfigStore, tmct,
-                TreatmentType.THINNING, false);
+                TreatmentType.Thinning, false);
 
             // The forest fuel choice from the caller overrides any value loaded from the store.
             thinningForm.ExtractForestFuel = _forestFuelDuringThinning;

@@ -17,7 +17,7 @@ using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest.Interpolation;
 using Teldevex.Heureka.DomainLayer.Forest.SpeciesClass;
-using Teldevex.Heureka.DomainLayer.Forest.TreeCollection;
+using static Teldevex.Heureka.DomainLayer.Forest.TreeCollection;
 using Teldevex.Heureka.DomainLayer.ForestDomainHandling;
 using Teldevex.Heureka.DomainLayer.HabitatModel;
 using Teldevex.Heureka.DomainLayer.ProductionModel;
@@ -290,7 +290,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
             {
                 throw new ApplicationException("Invalid configuration");
             }
-            _useIngrowth = cc.IngrowthModel != IngrowthModelType.NoIngrowth;
+            _useIngrowth = cc.IngrowthModel != IngrowthModelType.None;
         }
 
         private void getStandWiseSettings(IProject p)
@@ -479,7 +479,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
             StormConfigurationHandler.ClearCache();
             if (_tUnit != null)
             {
-                _tUnit.ManagementSystem = TreatmentManagement.Deactivated;
+                _tUnit.ManagementSystem = TreatmentManagement.Unmanaged;
                 // The loop grows one period at a time until CurrentPeriod + 1 reaches MaxPeriods.
                 // The management system is deactivated first so that no automatic treatments are
                 // applied on the way.
@@ -557,7 +557,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
         {
             if (_tUnit != null)
             {
-                _tUnit.ManagementSystem = TreatmentManagement.ContinuousCover;
+                _tUnit.ManagementSystem = TreatmentManagement.Continuous;
 
 
                 var cc2 = ControlCategory.GetDefault(Project, ControlCategoryType.ControlCategory);
@@ -752,7 +752,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
             if (_tUnit != null)
             {
                 _tUnitEngine.DoFinalFelling(_tUnit, specification);
-                OnTreatmentUnitChanged(TreatmentType.ClearCutFinalFelling);
+                OnTreatmentUnitChanged(TreatmentType.FinalFelling);
             }
         }
 
@@ -830,14 +830,14 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
                 _fellingToolTipText = "No stems on the treatment unit";
                 return false;
             }
-            if (_tUnit.CurrentLandUseCode == LandUseCode.NP)
+            if (_tUnit.CurrentLandUseCode == LandUseCode.ForestNonProductive)
             {
                 _fellingToolTipText = "Treatment unit is non-productive. Felling can not be performed";
                 return false;
             }
             // This looks for fellings from period 1 on. Finding any felling blocks another
             // thinning or clearcut.
-            int index = _tUnit.Treatments.Find(TreatmentType.Felling | TreatmentType.ClearCutFinalFelling | TreatmentType.ThinningFromAbove, 1, false);
+            int index = _tUnit.Treatments.Find(TreatmentType.Felling | TreatmentType.FinalFelling | TreatmentType.ThinningFromAbove, 1, false);
             if (index > -1)
             {
                 _fellingToolTipText = "A felling treatment has already been performed";
@@ -879,7 +879,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
                 _cleaningToolTipText = "Clean";
                 return false;
             }
-            if (_tUnit.CurrentLandUseCode == LandUseCode.NP)
+            if (_tUnit.CurrentLandUseCode == LandUseCode.ForestNonProductive)
             {
                 _cleaningToolTipText = "Cleaning can not be performed on non-productive treatment unit";
                 return false;
@@ -933,11 +933,11 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
             // Planting needs an empty, productive unit that can still grow forward. It is then
             // refused if soil preparation or any regeneration cut has already been done since
             // period 1.
-            bool possible = project != null && _tUnit != null && _tUnit.After != null && _tUnit.After.NoOfStems <= 0.0 && ForwardPossible(project) && !(_tUnit.CurrentLandUseCode == LandUseCode.NP);
+            bool possible = project != null && _tUnit != null && _tUnit.After != null && _tUnit.After.NoOfStems <= 0.0 && ForwardPossible(project) && !(_tUnit.CurrentLandUseCode == LandUseCode.ForestNonProductive);
             if (possible)
             {
-                var mask = TreatmentType.SoilPreparation | TreatmentType.Clearcut |
-                           TreatmentType.ClearcutSeedTrees | TreatmentType.GroupWiseSelectionCut;
+                var mask = TreatmentType.SoilPreparation | TreatmentType.FinalFelling |
+                           TreatmentType.FinalFellingSeedTrees | TreatmentType.GroupWiseSelectionCut;
                 possible = _tUnit.Treatments.Find(mask, 1, false) == -1;
             }
             return possible;
@@ -948,7 +948,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
             _fertilizationToolTipText = "Fertilize";
             if (project != null && _tUnit != null && _tUnit.After != null && _tUnit.After.NoOfStems > 0.0)
             {
-                if (_tUnit.CurrentLandUseCode == LandUseCode.NP)
+                if (_tUnit.CurrentLandUseCode == LandUseCode.ForestNonProductive)
                 {
                     _fertilizationToolTipText = "Fertilization can not be performed on non-productive treatment unit";
                     return false;
@@ -1024,7 +1024,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
             _intensiveFertilizationToolTipText = "Fertilize Intensive";
             if (project != null && _tUnit != null && _tUnit.After != null && _tUnit.After.NoOfStems > 0.0)
             {
-                if (_tUnit.CurrentLandUseCode == LandUseCode.NP)
+                if (_tUnit.CurrentLandUseCode == LandUseCode.ForestNonProductive)
                 {
                     _intensiveFertilizationToolTipText = "Intensive fertilization can not be performed on non-productive treatment unit";
                     return false;
@@ -1037,8 +1037,8 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
                 // This searches for a fertilization since the most recent regeneration treatment.
                 // Any match blocks intensive fertilization.
                 int index = _tUnit.Treatments.Find(TreatmentType.Fertilization, TreatmentType.SoilPreparation |
-                                                                                TreatmentType.Clearcut |
-                                                                                TreatmentType.ClearcutSeedTrees |
+                                                                                TreatmentType.FinalFelling |
+                                                                                TreatmentType.FinalFellingSeedTrees |
                            TreatmentType.GroupWiseSelectionCut, false);
                 if (index >= 0)
                 {
@@ -1210,7 +1210,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
 
             if (_project != null)
             {
-                var pricelist = ControlCategory.GetDefault(_project, ControlCategoryType.ControlCategory).GetPricelist(TreatmentType.ClearCutFinalFelling, false);
+                var pricelist = ControlCategory.GetDefault(_project, ControlCategoryType.ControlCategory).GetPricelist(TreatmentType.FinalFelling, false);
                 // Value results are dropped when the final felling pricelist is missing or not
                 // calculated, and always when there is no project.
                 if (pricelist == null || !pricelist.IsPricelistCalculated())
