@@ -300,7 +300,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
                 {
                     foreach (Tree t in pu.Trees)
                     {
-                        if (t.TreeCategoryResidual < TreeCategoryType.CutOrDead)
+                        if (t.TreeCategoryResidual < TreeCategoryType.RemovedTree)
                         {
                             double stemDiam = t.Diameter / 100;
                             // Crown diameter always uses the latitude of the unit's first
@@ -387,7 +387,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
                                 // Only trees that died without being cut this period are kept as
                                 // dead 3D trees.
                                 if (t.Stems == t.StemsResidual &&
-                                    t.TreeCategoryResidual == TreeCategoryType.CutOrDead)
+                                    t.TreeCategoryResidual == TreeCategoryType.RemovedTree)
                                 {
                                     tree3D.Dead = true;
                                     _vforest3D.DeadTrees.Add(tree3D);
@@ -489,10 +489,10 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
                 {
                     // Tree coordinates outside the boundary envelope are ignored and the tree is
                     // placed at random.
-                    if (t.GPSEast < _vforest.PolygonBoundary.Geometry.EnvelopeInternal.Minimum.X ||
-                        t.GPSEast > _vforest.PolygonBoundary.Geometry.EnvelopeInternal.Maximum.X ||
-                        t.GPSNorth < _vforest.PolygonBoundary.Geometry.EnvelopeInternal.Minimum.Y ||
-                        t.GPSNorth > _vforest.PolygonBoundary.Geometry.EnvelopeInternal.Maximum.Y)
+                    if (t.GPSEast < _vforest.PolygonBoundary.Geometry.EnvelopeInternal.MinX ||
+                        t.GPSEast > _vforest.PolygonBoundary.Geometry.EnvelopeInternal.MaxX ||
+                        t.GPSNorth < _vforest.PolygonBoundary.Geometry.EnvelopeInternal.MinY ||
+                        t.GPSNorth > _vforest.PolygonBoundary.Geometry.EnvelopeInternal.MaxY)
                     {
                         position = TreatmentUnitTreePlacer.getRandomTreePosition(_vforest.PolygonBoundary,
                             _smallestDistanceBetweenTrees - 0.0001,
@@ -502,8 +502,8 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
                     {
                         // Converts to local coordinates with the origin at the top left: x grows
                         // east, y grows downward from MaxY.
-                        position = new PointF((float) (t.GPSEast - _vforest.PolygonBoundary.Geometry.EnvelopeInternal.Minimum.X),
-                            (float) (_vforest.PolygonBoundary.Geometry.EnvelopeInternal.Maximum.Y - t.GPSNorth));
+                        position = new PointF((float) (t.GPSEast - _vforest.PolygonBoundary.Geometry.EnvelopeInternal.MinX),
+                            (float) (_vforest.PolygonBoundary.Geometry.EnvelopeInternal.MaxY - t.GPSNorth));
                     }
                 }
             }

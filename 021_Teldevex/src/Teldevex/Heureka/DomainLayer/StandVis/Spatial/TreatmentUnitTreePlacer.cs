@@ -254,8 +254,8 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
             if (random == null)
                 random = new Random();
             // radomize picture of forestpicture where to put
-            double minimumX = poly.Geometry.EnvelopeInternal.Minimum.X;
-            double minimumY = poly.Geometry.EnvelopeInternal.Minimum.Y;
+            double minimumX = poly.Geometry.EnvelopeInternal.MinX;
+            double minimumY = poly.Geometry.EnvelopeInternal.MinY;
             PointF p = new PointF(0f, 0f);
             for (int i = 0; i < 100; i++)
             {
@@ -289,8 +289,8 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
             if (random == null)
                 random = new Random();
             // radomize picture of forestpicture where to put
-            double minimumX = poly.Geometry.EnvelopeInternal.Minimum.X;
-            double minimumY = poly.Geometry.EnvelopeInternal.Minimum.Y;
+            double minimumX = poly.Geometry.EnvelopeInternal.MinX;
+            double minimumY = poly.Geometry.EnvelopeInternal.MinY;
             minimumY -= poly.Geometry.EnvelopeInternal.Height;
 
             PointF p = new PointF(0f, 0f);

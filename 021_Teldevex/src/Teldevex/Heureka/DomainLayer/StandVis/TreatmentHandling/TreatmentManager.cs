@@ -717,7 +717,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
 
                 if (_tUnitEngine.Thin(_tUnit, thinningSpecification, null, updateSpecification:updateSpecification))
                 {
-                    OnTreatmentUnitChanged(TreatmentType.PreCommercialThinning);
+                    OnTreatmentUnitChanged(TreatmentType.Thinning);
                 }
                 // The thinning ran with the caller's control category. Restoring the default stops
                 // later treatments from inheriting it, whether or not Thin reported a change.
@@ -761,7 +761,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
             if (_tUnit != null)
             {
                 _tUnitEngine.DoFinalFellingSeedTree(_tUnit, specification);
-                OnTreatmentUnitChanged(TreatmentType.FinalFellingSeedTree);
+                OnTreatmentUnitChanged(TreatmentType.FinalFellingSeedTrees);
             }
         }
 
