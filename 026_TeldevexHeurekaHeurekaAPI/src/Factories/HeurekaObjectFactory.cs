@@ -324,7 +324,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Factories
                 bottomFieldLayer,
                 null,
                 CoordinateType.Actual,
-                MaturityClassRISType.None,
+                MaturityClassRISType.Unknown,
                 null,
                 null,
                 null,
@@ -345,7 +345,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Factories
         {
             // before picks the category of the state before treatment, otherwise the residual
             // after treatment.
-            if ((before ? heuTree.TreeCategoryArray[heurekaPeriod] : heuTree.TreeCategoryResidualArray[heurekaPeriod]) >= TreeCategory.Missing)
+            if ((before ? heuTree.TreeCategoryArray[heurekaPeriod] : heuTree.TreeCategoryResidualArray[heurekaPeriod]) >= TreeCategoryType.InvalidTree)
                 return null;
 
             var predUnit = heuTree.PredictionUnit;

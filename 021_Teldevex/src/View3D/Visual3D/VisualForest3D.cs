@@ -103,9 +103,9 @@ namespace View3D.Visual3D
                 }
             }
 
-            // Trees are drawn only in the Alive3d state; in any other state just the ground is
+            // Trees are drawn only in the Normal state; in any other state just the ground is
             // rendered.
-            if (_viewState == ViewState.Alive3d)
+            if (_viewState == ViewState.Normal)
             {
                 //Alpha
                 trees.Sort();

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using DotSpatial.Data;
+using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.StandVis.Visual;
 using NetTopologySuite.Geometries;
@@ -133,7 +134,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
                     // snapshot instead of the live collection.
                     foreach (Tree tree in new List<Tree>(predictionUnit.Trees)) //new list prevents exception in following foreach
                     {
-                        if ((tree.TreeCategoryResidual & TreeCategory.HarvestTree) > 0 || (tree.TreeCategoryResidual & TreeCategory.PlantedTree) > 0)
+                        if ((tree.TreeCategoryResidual & TreeCategoryType.RemovedTree) > 0 || (tree.TreeCategoryResidual & TreeCategory.PlantedTree) > 0)
                         {
                             // The stem count is taken for the period after the current one, since
                             // that is where planted trees appear.

@@ -55,7 +55,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
 
             // A unit counts toward the number of plots that can be cleaned only when it has
             // saplings. A warning is shown if some units have none.
-            if ((status & CleaningGuideStatus.Clean) > 0)
+            if ((status & CleaningGuideStatus.OK) > 0)
             {
                 int notClean = 0;
                 foreach (PredictionUnit pu in tu.PredictionUnits)
@@ -80,9 +80,9 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
             {
                 // The flag is set here only to choose which of the two messages is shown.
                 if (_treatmentManager.TreatmentUnit.Before.NoOfStems - stemAfterCleaning < engineConfig.MinStemsCleaned)
-                    status |= CleaningGuideStatus.NoOfStemsCleanedLessThanMinimumRequired;
+                    status |= CleaningGuideStatus.NotEnoughStems;
 
-                System.Windows.Forms.MessageBox.Show((status & CleaningGuideStatus.NoOfStemsCleanedLessThanMinimumRequired) > 0 ? "Cleaning was not simulated, since number of stems cleaned is less than minimum required (see 'Min Stems Cleaned' in Cleaning Settings in control table Treatment Model)" : string.Format("Cleaning was not simulated, since the treatment unit does not fulfill the requirements for cleaning (see Cleaning Settings in controltable Treatment Model),code = {0}", status),
+                System.Windows.Forms.MessageBox.Show((status & CleaningGuideStatus.NotEnoughStems) > 0 ? "Cleaning was not simulated, since number of stems cleaned is less than minimum required (see 'Min Stems Cleaned' in Cleaning Settings in control table Treatment Model)" : string.Format("Cleaning was not simulated, since the treatment unit does not fulfill the requirements for cleaning (see Cleaning Settings in controltable Treatment Model),code = {0}", status),
                     System.Windows.Forms.Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
         }

@@ -48,7 +48,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
                     // has been applied yet.
                     if (rf.ShowDialog() == DialogResult.OK)
                     {
-                        if (fff.FinalFellingType == TypeOfFinalFelling.Clearcut)
+                        if (fff.FinalFellingType == TypeOfFinalFelling.Ordinary)
                         {
                             _treatmentManager.DoFinalFelling(specification);
                         }
@@ -72,7 +72,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
                 else
                 {
                     // Without regeneration the stand is felled and left at the current period.
-                    if (fff.FinalFellingType == TypeOfFinalFelling.Clearcut)
+                    if (fff.FinalFellingType == TypeOfFinalFelling.Ordinary)
                     {
                         _treatmentManager.DoFinalFelling(specification);
                     }

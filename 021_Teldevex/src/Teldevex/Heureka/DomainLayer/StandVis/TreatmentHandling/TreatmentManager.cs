@@ -531,7 +531,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
                 var regenerationAndRotationPeriod = MinimumFinalFellingAge.GetAdjustedMinimumFinalFellingAge(_tUnit, controlTable);
                 TreatmentProgramGenerator.TreatmentProgramGenerator.GenerateEvenAgedTreatmentPrograms(false, _analysisArea.MaxPeriods,
                     false, TreatmentProgramGenerator.TreatmentProgramGenerator.MandatoryResultTypes, tempCc, cc2, _tUnit, regenerationAndRotationPeriod,
-                    1, specification, _analysisArea.ForestDb, thinningSpecification);
+                    1, specification, _analysisArea.ForestDb, thinningSpecification, null);
 
                 // The generator may leave the unit past the last allowed period. In that case the
                 // unit is stepped back to MaxPeriods - 1 before growing.
@@ -571,7 +571,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
                 // is just grown untreated to the last period.
                 if (
                     TreatmentProgramGenerator.TreatmentProgramGenerator.GenerateContinuousPrograms(_analysisArea.MaxPeriods, TreatmentProgramGenerator.TreatmentProgramGenerator.MandatoryResultTypes, cc, cc2, _tUnit, 1, _analysisArea.ForestDb,
-                        selectionSpecification) == null)
+                        selectionSpecification, null) == null)
                 {
                     GrowToFinalPeriod();
                 }

@@ -6,6 +6,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
     using System.Drawing;
     using System.Linq;
     using System.Text;
+    using BitMiracle.LibTiff.Classic;
 
     /// <summary>
     /// Handler of .tiff formatted image
@@ -391,25 +392,25 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
         /// <returns>Color array for images containing the pixels with specific RGB</returns>
         private Color[] getPixels(TiffDirectory dir)
         {
-            DirectoryEntry? compress = dir.GetDirectory((int)TagName.Compression);
+            DirectoryEntry? compress = dir.GetDirectory((int)TiffTag.COMPRESSION);
             if (compress.HasValue && (int)compress.Value.Values[0] != 5 && (int)compress.Value.Values[0] > 1)
             {
                 throw new Exception("Compression type unhandled");
             }
 
             
-            var imageWidth = dir.GetDirectory((int)TagName.ImageWidth);
-            var imageHeight = dir.GetDirectory((int)TagName.ImageLength);
-            var rowStripHeight = dir.GetDirectory((int)TagName.RowsPerStrip);
+            var imageWidth = dir.GetDirectory((int)TiffTag.IMAGEWIDTH);
+            var imageHeight = dir.GetDirectory((int)TiffTag.IMAGELENGTH);
+            var rowStripHeight = dir.GetDirectory((int)TiffTag.ROWSPERSTRIP);
 
-            var stripOffsets = dir.GetDirectory((int)TagName.StripOffsets); // For byte order
-            var stripByteCounts = dir.GetDirectory((int)TagName.StripByteCounts); // For byte order
+            var stripOffsets = dir.GetDirectory((int)TiffTag.STRIPOFFSETS); // For byte order
+            var stripByteCounts = dir.GetDirectory((int)TiffTag.STRIPBYTECOUNTS); // For byte order
 
-            var bitsPerSample = dir.GetDirectory((int)TagName.BitsPerSample);
+            var bitsPerSample = dir.GetDirectory((int)TiffTag.BITSPERSAMPLE);
 
-            var photoType = dir.GetDirectory((int)TagName.PhotometricInterpretation);
+            var photoType = dir.GetDirectory((int)TiffTag.PHOTOMETRIC);
 
-            var samplesPerPixel = dir.GetDirectory((int)TagName.SamplesPerPixel);
+            var samplesPerPixel = dir.GetDirectory((int)TiffTag.SAMPLESPERPIXEL);
 
             
             if (this.containsGeoKeyDirectory(dir))
@@ -482,7 +483,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
         /// <returns>Boulean</returns>
         private bool containsGeoKeyDirectory(TiffDirectory dir)
         {
-            return dir.GetDirectory((int)TagName.GeoKeyDirectory).HasValue;
+            return dir.GetDirectory((int)TiffTag.GEOTIFF_GEOKEYDIRECTORYTAG).HasValue;
         }
 
 
@@ -493,7 +494,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
         /// <returns>Dictionary to the geokey directory</returns>
         private Dictionary<int, DirectoryEntry> getGeoKeyDirectory(TiffDirectory dir)
         {
-            DirectoryEntry? entry = dir.GetDirectory((int)TagName.GeoKeyDirectory);
+            DirectoryEntry? entry = dir.GetDirectory((int)TiffTag.GEOTIFF_GEOKEYDIRECTORYTAG);
             if (!entry.HasValue)
             {
                 throw new Exception("No GeoKey Directory found");

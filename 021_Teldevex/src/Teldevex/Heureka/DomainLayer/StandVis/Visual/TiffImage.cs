@@ -1,4 +1,5 @@
 using System.Drawing;
+using BitMiracle.LibTiff.Classic;
 
 namespace Teldevex.Heureka.DomainLayer.StandVis.Visual {
 	/// <summary>
@@ -15,12 +16,12 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual {
 			_pixels = pixels;
 			_imagefileDirectory = imagefileDirectory;
 
-			DirectoryEntry? widthDirEntry = _imagefileDirectory.GetDirectory(TIFF.TAG_IMAGEWIDTH);
+			DirectoryEntry? widthDirEntry = _imagefileDirectory.GetDirectory((int)TiffTag.IMAGEWIDTH);
 			// A missing width or height tag leaves that dimension at 0, which makes GetPixel read
 			// only the first row.
 			if (widthDirEntry.HasValue)
 				_width = (int)widthDirEntry.Value.Values[0];
-			DirectoryEntry? heightDirEntry = _imagefileDirectory.GetDirectory(TIFF.TAG_IMAGELENGTH);
+			DirectoryEntry? heightDirEntry = _imagefileDirectory.GetDirectory((int)TiffTag.IMAGELENGTH);
 			if (heightDirEntry.HasValue)
 				_height = (int)heightDirEntry.Value.Values[0];
 		}

@@ -282,7 +282,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling.UI
             }
         }
 
-        private IProject CurrentProject => Services.Service<IProjectService>.Get()
+        private IProject CurrentProject => BaseLayer.Services.Service<IProjectService>.Get()
                                                                            .ActiveProject;
 
         #endregion
