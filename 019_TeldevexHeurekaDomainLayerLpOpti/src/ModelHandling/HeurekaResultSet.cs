@@ -62,25 +62,19 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
 					base.DataType = DataType.Integer;
 					base.DataMode = DataMode.SpannedInteger;
 
-					System.Data.DataTable allTUData = new System.Data.DataTable();
-
-					foreach(Simulation simulation in base.ParentModel.Simulations)
-					{
-						allTUData.Merge(simulation.GetTreatmentUnitData());
-					}
+					var allTUData = base.ParentModel.Simulations.SelectMany(simulation => simulation.GetTreatmentUnitData()).ToList();
 
 					// The span is one index per treatment unit, e.g. 3 units give 0..2.
-					setSpan(0, allTUData.Rows.Count-1);
+					setSpan(0, allTUData.Count-1);
 
 					Dictionary<Guid, string> tuNameLookup = new Dictionary<Guid, string>();
 
-					foreach(System.Data.DataRow row in allTUData.Rows)
+					foreach(var unit in allTUData)
 					{
-						// Column 0 is expected to hold the unit name and column 1 its Guid.
-						string name = row[0].ToString();
-						Guid id = (Guid)row[1];
+						string name = unit.Description ?? string.Empty;
+						Guid id = unit.TreatmentUnitGuid;
 						// A unit present in more than one simulation throws, because the merged
-						// table keeps every row.
+						// list keeps every unit.
 						if (tuNameLookup.ContainsKey(id) == true)
 						{
 							throw new ArgumentException(String.Format(Resources.The_treatment_unit_with_name_was_found_included_more_than_once, name));

@@ -4,6 +4,7 @@ using System.Linq;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.MonteCarlo;
 using Teldevex.Heureka.DomainLayer.ResultHandling;
+using Teldevex.Heureka.DomainLayer.ResultHandling.OptimizationHandling;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.BaseLayer.Projects;
@@ -131,7 +132,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
             // Monte Carlo simulation numbers are divided by 10000 before display, e.g. 30007 shows
             // as 3. Description must not be null here, or Length throws.
             get{ return (Description.Length > 0 ? Description : "Optimization") + 
-                        " (" + (SimulationNo/(MonteCarloType == MonteCarloType.MonteCarlo ? 10000 : 1)).ToString() + ") " + 
+                        " (" + (SimulationNo/(MonteCarloType == MonteCarloType.MonteCarloChild ? 10000 : 1)).ToString() + ") " + 
                         OptimizationDate.ToShortDateString() + " " + OptimizationDate.ToShortTimeString(); } 
         }
 
