@@ -132,15 +132,26 @@ namespace PlanStart.Tests
         [Fact]
         public async Task ImportWithoutTheBundledDataFailsAndRemovesTheNewDatabase()
         {
-            // The bundled data lies in ForestDB beside the program; the test runner's folder has none.
-            var forestInfo = new DBInfo(DatabaseType.ForestDb, DbProvider.SQLite, sqlite("import"));
-            using (var db = forestInfo.CreateForestContext()) await db.CreateDatabaseAsync();
+            // The bundled data lies in ForestDB beside the program (here the test runner); a test that
+            // puts it there for the import leaves it, so it is set aside for this test.
+            var bundle = Path.Combine(System.Windows.Forms.Application.StartupPath, "ForestDB", "ForestDbDefaultData.db");
+            var aside = bundle + ".aside";
+            if (File.Exists(bundle)) File.Move(bundle, aside);
+            try
+            {
+                var forestInfo = new DBInfo(DatabaseType.ForestDb, DbProvider.SQLite, sqlite("import"));
+                using (var db = forestInfo.CreateForestContext()) await db.CreateDatabaseAsync();
 
-            var result = await DatabaseDataImporter.ImportData(forestInfo, includeDemoData: false);
+                var result = await DatabaseDataImporter.ImportData(forestInfo, includeDemoData: false);
 
-            Assert.False(result.IsSuccess);
-            Assert.IsType<FileNotFoundException>(result.Error);
-            Assert.False(forestInfo.DatabaseExists());
+                Assert.False(result.IsSuccess);
+                Assert.IsType<FileNotFoundException>(result.Error);
+                Assert.False(forestInfo.DatabaseExists());
+            }
+            finally
+            {
+                if (File.Exists(aside)) File.Move(aside, bundle);
+            }
         }
 
         [Fact]

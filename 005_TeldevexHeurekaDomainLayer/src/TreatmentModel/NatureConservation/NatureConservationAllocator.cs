@@ -33,7 +33,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.NatureConservation
         public NatureConservationAllocator(NatureConservationControlTable natureConservationTable, TreatmentModelControlTable treatmentModelTable)
         {
             _natureConservationTable = natureConservationTable;
-            _treatmentModelTable = treatmentModelTable ?? throw new ArgumentNullException(nameof(treatmentModelTable));
+            _treatmentModelTable = treatmentModelTable;
         }
 
         /// <summary>
