@@ -119,7 +119,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
                             // For spruce the step is shortened by the fertilisation time gain;
                             // with g0 = 1.25 the 5-year step is modelled as 4 years. The stored
                             // age still advances by the full 5 years.
-                            double g0 = IntensiveFertilizor.GetTimeGain(pUnit); // returnerar hur länge backåt olika åldrar har antagits leva om intensivfertilisering i unga år istället skulle ha antagits göras. 
+                            double g0 = IntensiveFertilizer.GetTimeGain(pUnit); // returnerar hur länge backåt olika åldrar har antagits leva om intensivfertilisering i unga år istället skulle ha antagits göras. 
                             age = age / g0;                                     // Här antas i praktiken gång g0 med kortare åldersintervall 
                         }
 

@@ -218,6 +218,13 @@ namespace Teldevex.Heureka.BaseLayer.ConfigurationHandling
             {
                 return GetEnum(key, (Enum)defaultValue);
             }
+            else if (defaultValue != null)
+            {
+                // Read as the default's own type (a Color, a list), as SetObject wrote it from the
+                // value's runtime type; read as object the stored text would come back as a string.
+                return typeof(ConfigurationStore).GetMethod(nameof(GetObject)).MakeGenericMethod(defaultValue.GetType())
+                    .Invoke(this, new[] { key, defaultValue });
+            }
             else
             {
                 return GetObject(key, defaultValue);
