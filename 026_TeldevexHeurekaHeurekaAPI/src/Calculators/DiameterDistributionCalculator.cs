@@ -302,7 +302,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Calculators
 
             protected override RegenerationMethodCode GetRegenerationMethod()
             {
-                return RegenerationMethodCode.NaturalRegeneration;
+                return RegenerationMethodCode.SeedTrees;
             }
 
             /// <summary>

@@ -292,22 +292,22 @@ namespace Teldevex.Heureka.HeurekaAPI.Calculators
         private RegenerationMethodCode getRegMethod(RegenerationType regType)
         {
             // Maps API regeneration types onto the model's regeneration method codes. Any type not
-            // listed here falls back to Artificial.
+            // listed here falls back to Planting.
             switch (regType)
             {
                 case RegenerationType.NaturalGrowth:
                 case RegenerationType.Replanting:
                 case RegenerationType.ReplantingAndPlow:
                 case RegenerationType.SingleTreePlanting:
-                    return RegenerationMethodCode.Artificial;
+                    return RegenerationMethodCode.Planting;
                 case RegenerationType.MixedRegeneration:
-                    return RegenerationMethodCode.Natural;
+                    return RegenerationMethodCode.SeedTrees;
                 case RegenerationType.AbovegroundSeeds:
-                    return RegenerationMethodCode.HandSown;
+                    return RegenerationMethodCode.Sowing;
                 case RegenerationType.Coppice:
                     return RegenerationMethodCode.Coppice;
             }
-            return RegenerationMethodCode.Artificial;
+            return RegenerationMethodCode.Planting;
         }
 
         /// <summary>

@@ -205,17 +205,17 @@ namespace Teldevex.Heureka.HeurekaAPI.Data
             // 11 CleanedBirch = 10 Birch and 21 CleanedContorta = 20 Contorta
             if (speciesCode == SpeciesCode.CleanedBirch && _treeLayers.All(s => s.LayerSpeciesCode != speciesCode))
             {
-                speciesCode = SpeciesCode.Birch;
+                speciesCode = SpeciesCode.Betula;
             }
-            if (speciesCode == SpeciesCode.Birch && _treeLayers.All(s => s.LayerSpeciesCode != speciesCode))
+            if (speciesCode == SpeciesCode.Betula && _treeLayers.All(s => s.LayerSpeciesCode != speciesCode))
             {
                 speciesCode = SpeciesCode.CleanedBirch;
             }
             if (speciesCode == SpeciesCode.CleanedContorta && _treeLayers.All(s => s.LayerSpeciesCode != speciesCode))
             {
-                speciesCode = SpeciesCode.Contorta;
+                speciesCode = SpeciesCode.PinusContorta;
             }
-            if (speciesCode == SpeciesCode.Contorta && _treeLayers.All(s => s.LayerSpeciesCode != speciesCode))
+            if (speciesCode == SpeciesCode.PinusContorta && _treeLayers.All(s => s.LayerSpeciesCode != speciesCode))
             {
                 speciesCode = SpeciesCode.CleanedContorta;
             }
