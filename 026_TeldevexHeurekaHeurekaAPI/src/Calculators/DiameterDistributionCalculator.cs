@@ -120,7 +120,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Calculators
                         _pu,
                         treeData.BasalAreaPerSpecies,
                         treeData.MeanAge, plotArea, 10, treeData.DiamDistType.Values.Last(),
-                        TreeLayerTypeCode.Regular,
+                        TreeLayerTypeCode.MainLayerOrOneLayer,
                         treeData.StemsPerSpecies, treeData.MeanHeightPerSpecies,
                         ControlCategory, _prodModel, heightCalibrationWeight);
 
