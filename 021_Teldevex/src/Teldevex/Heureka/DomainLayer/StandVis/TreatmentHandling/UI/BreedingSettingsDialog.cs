@@ -5,6 +5,7 @@ using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.DomainLayer.ProductionModel;
 using Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
+using Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration;
 using Teldevex.Heureka.DomainLayer.ValueModel;
 using Teldevex.Heureka.BaseLayer;
 
@@ -81,7 +82,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling.UI
     {
       //this implementation omits all other settings such as mixtures since there is not UI support for it (and bt intelligence)
 
-      BreedingSpecification bs = new BreedingSpecification(SpeciesGroupCode.None);
+      BreedingSpecification bs = new BreedingSpecification(SpeciesGroupCode.Unknown);
       BreedingDistribution bd = new BreedingDistribution();
       bd.ProvenanceGain = 0; bd.HighGeneticGain = 0;
       // Needs a selected type, which the BreedingSpecification setter provides.
