@@ -6,6 +6,7 @@ using Teldevex.Heureka.DomainLayer.ProductionModel;
 using Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration;
+using BreedingDistribution = Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration.BreedingDistribution;
 using Teldevex.Heureka.DomainLayer.ValueModel;
 using Teldevex.Heureka.BaseLayer;
 
