@@ -422,7 +422,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
                         {
                             // Mortality < 0.5 leaves out trees just marked dead (1) by the removal
                             // step, so only surviving trees are calibrated.
-                            if (tree.TreeCategory != TreeCategoryType.Missing &&
+                            if (tree.TreeCategory != TreeCategoryType.InvalidTree &&
                                             tree.TreeCategoryResidual < TreeCategoryType.RemovedTree &&
                                             tree.StemsResidual > double.Epsilon && tree.Mortality < 0.5)
                             {
