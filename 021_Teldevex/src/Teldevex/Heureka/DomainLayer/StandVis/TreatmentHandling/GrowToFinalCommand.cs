@@ -56,7 +56,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
                 // Management systems not listed below are not run.
                 default:
                     return false;
-                case TreatmentManagement.STRICT_FINAL:
+                case TreatmentManagement.Unmanaged:
                     return true;
                 case TreatmentManagement.Continuous:
                     // Settings are loaded from and saved to a store of their own so the dialog
@@ -73,7 +73,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
                     return dr == DialogResult.OK;
                 // This branch collects thinning, final felling and planting settings, and runs the
                 // even-aged simulation below.
-                case TreatmentManagement.SingleTreeSelection:
+                case TreatmentManagement.EvenAged:
                     //Ask User for details
                     ConfigurationStore finalTreatmentConfigStore = config.GetStore("GrowToFinalCommandThinning");
                     tf = ThinningForm.LoadThinningFormFromStore(
@@ -116,7 +116,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
                 //Start simulation
                 default:
                     return;
-                case TreatmentManagement.STRICT_FINAL:
+                case TreatmentManagement.Unmanaged:
                     _treatmentManager.GrowToFinalPeriod();
                     break;
                 case TreatmentManagement.Continuous:
@@ -129,7 +129,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
                         ccTemp,
                         sf.GetSelectionSpecification(tu, tue.GetSelectionGuide(tu)));
                     break;
-                case TreatmentManagement.SingleTreeSelection:
+                case TreatmentManagement.EvenAged:
                     // tmct is used here before its null check further down.
                     FinalFellingSpecification ffSpec =
                         new FinalFellingSpecification(
