@@ -329,7 +329,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
                                 mortality[num] = mh;
                                 num++;
                             }
-                            else if (tree.TreeCategoryResidual == TreeCategoryType.Plant)
+                            else if (tree.TreeCategoryResidual == TreeCategoryType.Sapling)
                             {
                                 tempPredictionUnit.Trees.UpdateAfter();
                                 pModel.PlantHeightGrowthFunction.AssignSaplingHeightGrowth(tempPredictionUnit, null, tree, 5);
@@ -812,7 +812,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
                                 // Assign volume
                                 tree.Volume = (float)pModel.VolumeFunction.GetTreeVolume(tree);
                             }
-                            else if (tree.TreeCategory == TreeCategoryType.Plant)
+                            else if (tree.TreeCategory == TreeCategoryType.Sapling)
                             {
                                 //Assign diameter
                                 pModel.PlantDiameterFunction.AssignSaplingDiameter(tempPredictionUnit, tree);
