@@ -4,7 +4,9 @@ using System.Windows.Forms;
 using Microsoft.Extensions.DependencyInjection;
 using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.DomainLayer.Applications;
+using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
+using Teldevex.Heureka.DomainLayer.ResultHandling;
 
 namespace Teldevex.Heureka.ApplicationLayer.PlanStart
 {
@@ -39,6 +41,10 @@ namespace Teldevex.Heureka.ApplicationLayer.PlanStart
             ServiceManager serviceManager = ServiceLocator.GetServiceManager();
             serviceManager.LoadServices(Assembly.GetExecutingAssembly());
             serviceManager.ActivateServices();
+            // PlanStart's projects hold a forest and its results: the new project page offers
+            // both databases and each new project gets its analysis area and result configuration.
+            Service<IForestService>.Get().IncludeInNewProjects = true;
+            Service<IResultService>.Get().IncludeInNewProjects = true;
             ControlTableManager.LoadControlTables();
             ProgramBase.LoadCulture();
             return new MainForm();
