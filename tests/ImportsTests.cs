@@ -6,7 +6,12 @@ using System.Drawing.Imaging;
 using System.Linq;
 using System.Collections.Generic;
 using System.Reflection;
+using Teldevex.Heureka.BaseLayer.Database.Common;
+using Teldevex.Heureka.BaseLayer.DbHandling;
+using Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration;
+using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 using Teldevex.Heureka.DomainLayer.Forest.DB;
+using Teldevex.Heureka.DomainLayer.Import.ClimateScenario;
 using Teldevex.Heureka.DomainLayer.Import.TreeList;
 using Teldevex.Heureka.DomainLayer.Import;
 using Teldevex.Heureka.DomainLayer.Import.GIS.Map;
@@ -42,6 +47,15 @@ namespace PlanStart.Tests
             {
                 Environment.CurrentDirectory = cwd;
             }
+        }
+
+        /// <summary>A SQLite forest database as the program creates it.</summary>
+        internal static DBInfo NewForestDb()
+        {
+            var info = new DBInfo(DatabaseType.ForestDb, DbProvider.SQLite,
+                DbConnectionStringBuilder.Sqlite(Path.Combine(Path.GetTempPath(), $"planstart-imports-{Guid.NewGuid():N}.db")));
+            using (var db = info.CreateForestContext()) db.CreateDatabaseAsync().Wait();
+            return info;
         }
 
         [Fact]
@@ -182,6 +196,47 @@ namespace PlanStart.Tests
             finally
             {
                 Directory.Delete(dir, true);
+            }
+        }
+
+        /// <summary>
+        /// Climate scenario import (ImportDialog's OK): a header, then one SCENARIOCELL row a run of
+        /// equal cell ids and one SCENARIOBIOMASSEFFECT row a line, in a SQLite forest database the
+        /// program creates; twelve columns make a version 2 scenario. A line whose species is no
+        /// number stops the import and nothing of it is written.
+        /// </summary>
+        [Fact]
+        public void ClimateScenario_CellsAndEffectsInOneTransaction_AndABadLineWritesNothing()
+        {
+            var info = NewForestDb();
+            var file = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllLines(file, new[]
+                {
+                    "CellId;North;East;TSChangeFactor;Species;SoilMoisture;a;b;c;aCo2;bCo2;cCo2",
+                    "1;6700000;1500000;1,1;1;2;0,5;0,1;0,01;1;2;3",
+                    "1;6700000;1500000;1,1;2;2;0,6;0,2;0,02;1;2;3",
+                    "2;6710000;1510000;1,2;1;3;0,7;0,3;0,03;1;2;3",
+                });
+                new ScenarioImporter().Import(file, info, "RCP 4.5");
+
+                File.WriteAllLines(file, new[] { "3;6720000;1520000;1,3;pine;2;0,5;0,1;0,01" });
+                Assert.Throws<Teldevex.Heureka.HeurekaIOErrorException>(() => new ScenarioImporter().Import(file, info, "broken"));
+
+                using (var db = info.CreateForestContext())
+                {
+                    var scenario = db.Scenarios.Single();
+                    Assert.Equal(("RCP 4.5", (int?)2), (scenario.Description, scenario.Version));
+                    Assert.Equal(new double?[] { 1.1, 1.2 }, db.ScenarioCells.Where(c => c.ScenarioGuid == scenario.ScenarioGuid).Select(c => c.TSChangeFactor).ToList().OrderBy(t => t));
+                    var first = db.ScenarioCells.Single(c => c.TSChangeFactor == 1.1).ScenarioCellGuid;
+                    Assert.Equal(new[] { 1, 2 }, db.ScenarioBiomassEffects.Where(e => e.ScenarioCellGuid == first).Select(e => e.Species).ToList().OrderBy(x => x));
+                    Assert.Equal(3, db.ScenarioBiomassEffects.Count());
+                }
+            }
+            finally
+            {
+                File.Delete(file);
             }
         }
 
