@@ -41,7 +41,8 @@ namespace Teldevex.Heureka.DomainLayer.Imputation
                     continue;
                 }
                 var values = Enumerable.Range(1, StandObjectColumns.Length).Select(i => Convert.ToDouble(row[i])).ToArray();
-                _referenceUnits.Add(new KeyValuePair<Guid, double[]>((Guid)row[0], values));
+                // SQLite hands a guid column back as text.
+                _referenceUnits.Add(new KeyValuePair<Guid, double[]>(Guid.Parse(row[0].ToString()), values));
             }
 
             for (int i = 0; i < _scale.Length; i++)
