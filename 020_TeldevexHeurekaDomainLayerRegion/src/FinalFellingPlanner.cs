@@ -471,7 +471,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             FinalFellingSpecification ffSpec = new FinalFellingSpecification(false, false);
             // Seed-tree cutting is used only on stands without storm damage; storm-damaged stands
             // always get a plain final felling.
-            if (regenerationSpec.RegenerationMethod == RegenerationType.SeedTree && aTClass.WindThrownTreatment == WindThrowTreatment.NoWindThrow)
+            if (regenerationSpec.RegenerationMethod == RegenerationMethodCode.SeedTrees && aTClass.WindThrownTreatment == WindThrowTreatment.NoWindThrow)
             {
                 ok = treatmentUnitEngine.DoFinalFellingSeedTree(aTUnit, ffSpec, enforced);
             }

@@ -56,7 +56,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             }
 
             // Skip units already regenerated since the last such treatment
-            int lastRegenerationPeriod = aTClass.GetLastPeriod(TreatmentType.Regeneration);
+            int lastRegenerationPeriod = aTClass.GetLastPeriod((TreatmentType.Planting | TreatmentType.Sowing | TreatmentType.NaturalRegeneration));
             // A regeneration in the same period as the felling also counts as done.
             if (lastRegenerationPeriod >= 0 && lastPeriodPerformingTreatment <= lastRegenerationPeriod)
             {
@@ -93,7 +93,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             // in its treatments.
             bool isBareland(TreatmentClass tc) =>
                 !(tc.TreatmentUnit.GetGrowthAdjusters(0).OfType<RegenerationSimulatorBase.PlantGrowthAdjuster>().Any()
-                || tc.TreatmentUnit.Treatments.Find(TreatmentType.Regeneration) == 0)
+                || tc.TreatmentUnit.Treatments.Find((TreatmentType.Planting | TreatmentType.Sowing | TreatmentType.NaturalRegeneration)) == 0)
                 && tc.TreatmentUnit.SiteData.MaturityClass == MaturityClassRISType.Nonforest;
 
             List<TreatmentClass> bareland = new List<TreatmentClass>();
@@ -135,7 +135,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
 
                 if (reservedIntensFert)
                 {
-                     TreatmentUnitEngine.SimulateRegenerationForIntensiveFertilization(tUnit, specification, TreatmentModelControlTable.HeightTargetRegenerationModels[RegenerationType.RegenerationAssisted], _yearsToStartPeriod);
+                     TreatmentUnitEngine.SimulateRegenerationForIntensiveFertilization(tUnit, specification, TreatmentModelControlTable.HeightTargetRegenerationModels[RegenerationType.SprucePlantation], _yearsToStartPeriod);
                 }
                 else
                 {
@@ -145,7 +145,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                 // Added after simulation so the next unit's cap check includes this unit.
                 addToContortaAreaSum(specification, tUnit, ref contortaAreaHa);
 
-                SetPriorityOnExecutedTreatment(TreatmentType.Regeneration, tUnit, aTClass.PrioritizingFactor);
+                SetPriorityOnExecutedTreatment((TreatmentType.Planting | TreatmentType.Sowing | TreatmentType.NaturalRegeneration), tUnit, aTClass.PrioritizingFactor);
                 // Records the planting period and marks the unit as planted for later steps.
                 aTClass.NewPlantPeriod = aTClass.CurrentPeriod;
                 aTClass.ExecutedTreatment |= TreatmentType.Planting;
@@ -189,7 +189,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             var speciesToPlant = GetSpeciesToPlant(
                     TreatmentModelControlTable,
                     tUnit,
-                    RegenerationMethodCode.NoScarification,
+                    RegenerationMethodCode.Extensive,
                     Random.NextDouble(),
                     tUnit.Before.SiteIndex,
                     tUnit.PredictionUnits[0].SiteData.SoilMoistCode);
@@ -218,7 +218,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             foreach (TreatmentUnit treatmentUnit in treatmentUnitCollection.Select(tc => tc.TreatmentUnit))
             {
                 List<Treatment> contortaPlantings = treatmentUnit.Treatments
-                    .FindAllTreatmentsOfType(TreatmentType.Regeneration)
+                    .FindAllTreatmentsOfType((TreatmentType.Planting | TreatmentType.Sowing | TreatmentType.NaturalRegeneration))
                     .Where(treatment => treatment.RegenerationDetails.SpeciesGroup == SpeciesGroupCode.Contorta)
                     .ToList();
 
@@ -288,7 +288,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             if (treatmentUnit.IsReservedForIntensiveFertilization())
             {
                 treatmentUnitEngine.SimulateRegenerationForIntensiveFertilization(treatmentUnit, specification,
-                    treatmentModelControl.HeightTargetRegenerationModels[RegenerationType.RegenerationAssisted],
+                    treatmentModelControl.HeightTargetRegenerationModels[RegenerationType.SprucePlantation],
                     yearsToStartPeriod);
             }
             else
@@ -301,31 +301,31 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
         {
             regenerationType = getRegenerationType(treatmentModelControl, random, soil, enoughPineForSeedTree, ref speciesToPlant);
 
-            if (regenerationType == RegenerationType.FinalFellingSeedTrees)
+            if (regenerationType == RegenerationType.Extensive)
             {
-                return RegenerationMethodCode.NoScarification;
+                return RegenerationMethodCode.Extensive;
             }
             else if (regenerationType == RegenerationType.NaturalRegeneration)
             {
                 return RegenerationMethodCode.SeedTrees;
             }
-            else if (regenerationType == RegenerationType.SitePreparation)
+            else if (regenerationType == RegenerationType.Sown)
             {
                 // Site preparation with seed trees forces pine; without enough pine it falls back
                 // to no scarification.
                 if (enoughPineForSeedTree)
                 {
                     speciesToPlant = SpeciesGroupCode.Pine;
-                    return RegenerationMethodCode.ScarificationSeedTree;
+                    return RegenerationMethodCode.Sowing;
                 }
                 else
                 {
-                    return RegenerationMethodCode.NoScarification;
+                    return RegenerationMethodCode.Extensive;
                 }
             }
             else
             {
-                return RegenerationMethodCode.ScarificationNormal;
+                return RegenerationMethodCode.Planting;
             }
         }
 
@@ -336,19 +336,19 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             // scarification 0.5, natural 0.2 and seed tree 0.1: r > 0.8 gives seed trees. r in
             // 0.7–0.8 gives site preparation, but only with enough pine and pine to plant. r in
             // 0.5–0.7 gives natural regeneration. Anything else falls to planting by species.
-            double scarificationProb = trntConfig.RegenerationSchema[soil, RegenerationMethodCode.ScarificationNormal];
+            double scarificationProb = trntConfig.RegenerationSchema[soil, RegenerationMethodCode.Planting];
             double etta = trntConfig.RegenerationSchema[soil, RegenerationMethodCode.SeedTrees];
-            double punta = trntConfig.RegenerationSchema[soil, RegenerationMethodCode.ScarificationSeedTree];
+            double punta = trntConfig.RegenerationSchema[soil, RegenerationMethodCode.Sowing];
 
             //regime 3
             if (random > (etta + scarificationProb + punta))
             {
-                regenerationType = RegenerationType.FinalFellingSeedTrees;
+                regenerationType = RegenerationType.Extensive;
             }
             //regime 4
             else if (random > (etta + scarificationProb) && enoughPineForSeedTree && speciesToPlant == SpeciesGroupCode.Pine)
             {
-                regenerationType = RegenerationType.SitePreparation;
+                regenerationType = RegenerationType.Sown;
             }
             //regime 2
             else if (random > scarificationProb && etta > double.Epsilon && random < (etta + scarificationProb))
@@ -358,22 +358,22 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             // regime 5a
             else if (speciesToPlant == SpeciesGroupCode.Spruce)
             {
-                regenerationType = RegenerationType.RegenerationAssisted;
+                regenerationType = RegenerationType.SprucePlantation;
             }
             // regime 5b
             else if (speciesToPlant == SpeciesGroupCode.Pine || speciesToPlant == SpeciesGroupCode.MutatedPine)
             {
-                regenerationType = RegenerationType.RegenerationAssistedRisk;
+                regenerationType = RegenerationType.PinePlantation;
             }
             // regime 5c
             else if (speciesToPlant == SpeciesGroupCode.Contorta)
             {
-                regenerationType = RegenerationType.RegenerationAssistedContorta;
+                regenerationType = RegenerationType.ContortaPlantation;
             }
             // regime 5d
             else
             {
-                regenerationType = RegenerationType.RegenerationAssistedBroadleaves;
+                regenerationType = RegenerationType.DeciduousPlantation;
             }
 
             return regenerationType;
@@ -408,11 +408,11 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             }
             // Without scarification contorta gets zero weight. Seed-tree regeneration leaves only
             // pine, before the weights are normalised.
-            if (regenCode == RegenerationMethodCode.NoScarification)
+            if (regenCode == RegenerationMethodCode.Extensive)
             {
                 coll[SpeciesGroupCode.Contorta] = 0;
             }
-            else if (regenCode == RegenerationMethodCode.ScarificationSeedTree)
+            else if (regenCode == RegenerationMethodCode.Sowing)
             {
                 coll[SpeciesGroupCode.Contorta] = 0;
                 coll[SpeciesGroupCode.Spruce] = 0;
@@ -465,7 +465,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
         {
             // Both seed-tree types read the seed-tree row of the scarification table; all others
             // read the normal row.
-            RegenerationMethodCode method = (regenerationType == RegenerationType.SitePreparation || regenerationType == RegenerationType.FinalFellingSeedTrees) ? RegenerationMethodCode.ScarificationSeedTree : RegenerationMethodCode.ScarificationNormal;
+            RegenerationMethodCode method = (regenerationType == RegenerationType.Sown || regenerationType == RegenerationType.Extensive) ? RegenerationMethodCode.Sowing : RegenerationMethodCode.Planting;
             double probBurn = trmtConfig.SoilScarification[soilType, method, SoilPreparationTreatmentCode.ControlledBurning];
             double probSoilPreparation = trmtConfig.SoilScarification[soilType, method, SoilPreparationTreatmentCode.SoilScarification];
             // Burn and soil preparation are cumulative bands. With burn 0.1 and preparation 0.6: r
@@ -493,7 +493,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             switch (regenerationMethodCode)
             {
                 // Only seed-tree regeneration has a precondition; every other method passes.
-                case RegenerationMethodCode.ScarificationSeedTree:
+                case RegenerationMethodCode.Sowing:
                     {
                         checkOk = FinalFellingSeedTrees.IsFinalFellingApplicable(treatmentUnit,
                             treatmentConfiguration.FinalFellingSeedTrees);
@@ -512,10 +512,10 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
         {
             // Seed-tree regeneration is put first so it claims units before the other methods.
             // Units the seed-tree pass leaves are the only ones the later methods can draw.
-            List<RegenerationMethodCode> regenerationMethods = new List<RegenerationMethodCode> { RegenerationMethodCode.ScarificationSeedTree };
+            List<RegenerationMethodCode> regenerationMethods = new List<RegenerationMethodCode> { RegenerationMethodCode.Sowing };
             foreach (RegenerationMethodCode executableTreatmentCode in Enum.GetValues(typeof(RegenerationMethodCode)))
             {
-                if (executableTreatmentCode != RegenerationMethodCode.ScarificationSeedTree)
+                if (executableTreatmentCode != RegenerationMethodCode.Sowing)
                 {
                     regenerationMethods.Add(executableTreatmentCode);
                 }
@@ -605,17 +605,17 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                         // picks for this soil class in this pass.
                         if (speciesToPlant.IsDeciduousSpeciesSpecial())
                         {
-                            currentRegenerationMethodCode = RegenerationMethodCode.ScarificationNormal;
+                            currentRegenerationMethodCode = RegenerationMethodCode.Planting;
                             currentKey = new Tuple<int, RegenerationMethodCode>(soilMoistureClass, currentRegenerationMethodCode);
                             ignoreTargetAreaConstraint = true; // Force assignment
                         }
 
                         // Seed-tree regeneration always plants pine, whatever species was drawn.
-                        if (currentRegenerationMethodCode == RegenerationMethodCode.ScarificationSeedTree)
+                        if (currentRegenerationMethodCode == RegenerationMethodCode.Sowing)
                         {
                             speciesToPlant = SpeciesGroupCode.Pine;
                         }
-                        else if (currentRegenerationMethodCode == RegenerationMethodCode.NoScarification
+                        else if (currentRegenerationMethodCode == RegenerationMethodCode.Extensive
                             && speciesToPlant == SpeciesGroupCode.Contorta)
                         {
                             System.Console.WriteLine();
@@ -675,7 +675,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                     tuClass.RegenerationSpecification = GetRegenerationSpecification(tuClass.TreatmentUnit, trmtConfig, simConfig, random);
                     if (tuClass.RegenerationSpecification.SpeciesToPlant.IsDeciduousSpeciesSpecial())
                     {
-                        tuClass.RegenerationSpecification.RegenerationMethod = RegenerationMethodCode.ScarificationNormal;
+                        tuClass.RegenerationSpecification.RegenerationMethod = RegenerationMethodCode.Planting;
                     }
                     Tuple<int, RegenerationMethodCode> currentKey = new Tuple<int, RegenerationMethodCode>(SoilMoistMapping()[tuClass.TreatmentUnit.SiteData.SoilMoistCode], tuClass.RegenerationSpecification.RegenerationMethod);
                     currentAreas[currentKey] += tuClass.TreatmentUnit.AdjustedAreaFactor;
@@ -693,7 +693,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                 return new RegenerationSpecification(
                     treatmentConfiguration.NumberOfSeedTrees,
                     simConfiguration.NoOfPlantsIntensiveFertilization,
-                    RegenerationMethodCode.ScarificationNormal,
+                    RegenerationMethodCode.Planting,
                     SpeciesGroupCode.Spruce,
                     SoilPreparationTreatmentCode.SoilScarification,
                     false, //ScarificationGreenSpots
@@ -731,7 +731,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                 return new RegenerationSpecification(
                     treatmentConfiguration.NumberOfSeedTrees,
                     simConfiguration.NoOfPlantsIntensiveFertilization,
-                    RegenerationMethodCode.ScarificationNormal,
+                    RegenerationMethodCode.Planting,
                     SpeciesGroupCode.Spruce,
                     SoilPreparationTreatmentCode.SoilScarification,
                     false, //ScarificationGreenSpots
@@ -777,12 +777,12 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
         /// </summary>
         public static IDictionary<SoilMoistureType, int> SoilMoistMapping() => new Dictionary<SoilMoistureType, int>
         {
-            {  SoilMoistureType.XeowetShallow, 0 },
-            {  SoilMoistureType.XeowetDeep, 1 },
-            {  SoilMoistureType.MesowetShallow, 1 },
-            {  SoilMoistureType.MesowetDeep, 2 },
-            {  SoilMoistureType.Marsh, 2 },
-            {  SoilMoistureType.NotDefined, 1 }
+            {  SoilMoistureType.Dry, 0 },
+            {  SoilMoistureType.Mesic, 1 },
+            {  SoilMoistureType.MesicMoist, 1 },
+            {  SoilMoistureType.Moist, 2 },
+            {  SoilMoistureType.Wet, 2 },
+            {  SoilMoistureType.Unknown, 1 }
         };
     }
 }

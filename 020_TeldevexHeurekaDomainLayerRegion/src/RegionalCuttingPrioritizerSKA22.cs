@@ -452,7 +452,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                 // tree lists, not from the stand summary.
                 St100 = treesResults.stemsOver10;
                 St1002_100 = St100 * St100 / (double)100;
-                Torr = treatmentUnit.SiteData.SoilMoistCode == SoilMoistureType.DryOrSemiDry ? 1 : 0;
+                Torr = treatmentUnit.SiteData.SoilMoistCode == SoilMoistureType.Dry ? 1 : 0;
                 Vol0 = treatmentUnit.Before.VolumeExclOverstorey;
                 // The volume per unit basal area is set to 0 for a stand with no basal area, which
                 // avoids division by zero.

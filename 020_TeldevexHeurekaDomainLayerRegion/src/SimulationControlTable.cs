@@ -15,7 +15,6 @@ using Teldevex.Heureka.BaseLayer.SerializationManagement;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
 using Teldevex.Heureka.DomainLayer.RegionalFramework.Design;
-using Teldevex.Heureka.DomainLayer.RegionalFramework.GrowthFunctions;
 using Teldevex.Heureka.DomainLayer.TreatmentModel;
 using Teldevex.Heureka.DomainLayer.TreatmentModel.Fertilization;
 

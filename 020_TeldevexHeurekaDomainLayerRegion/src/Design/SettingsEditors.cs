@@ -170,4 +170,49 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework.Design
             return value;
         }
     }
+
+    /// <summary>
+    /// Edits a list of numbers, one value a period, in a grid where rows can be added and removed;
+    /// the edited list replaces the old one on OK.
+    /// </summary>
+    public class NumericListEditor : UITypeEditor
+    {
+        public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
+        {
+            return UITypeEditorEditStyle.Modal;
+        }
+
+        public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
+        {
+            var list = value as BindingList<double>;
+            if (list == null)
+                return value;
+
+            using (var form = new HeurekaForm { Text = context?.PropertyDescriptor?.DisplayName ?? "Values", Width = 320, Height = 400, StartPosition = FormStartPosition.CenterParent })
+            {
+                var grid = new DataGridView { Dock = DockStyle.Fill };
+                grid.Columns.Add(new DataGridViewTextBoxColumn { Name = "Value", HeaderText = "Value", ValueType = typeof(double) });
+                foreach (double v in list)
+                    grid.Rows.Add(v);
+                var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Right };
+                var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Dock = DockStyle.Right };
+                var buttons = new Panel { Dock = DockStyle.Bottom, Height = 30 };
+                buttons.Controls.Add(ok);
+                buttons.Controls.Add(cancel);
+                form.Controls.Add(grid);
+                form.Controls.Add(buttons);
+                form.AcceptButton = ok;
+                form.CancelButton = cancel;
+                if (form.ShowDialog() != DialogResult.OK)
+                    return value;
+                var edited = new BindingList<double>();
+                foreach (DataGridViewRow row in grid.Rows)
+                {
+                    if (!row.IsNewRow && row.Cells[0].Value != null)
+                        edited.Add(Convert.ToDouble(row.Cells[0].Value));
+                }
+                return edited;
+            }
+        }
+    }
 }
