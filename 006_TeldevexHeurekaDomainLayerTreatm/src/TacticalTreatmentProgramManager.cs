@@ -872,7 +872,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                                 // Preparation, regeneration and selection harvest stay in the
                                 // period that contains their year. Other treatments snap to the
                                 // nearest breakpoint.
-                                if ((TreatmentType.SoilPreparation | TreatmentType.Regeneration | TreatmentType.Selection).HasFlag(proposal.TreatmentType))//regen is to be bounded to its year
+                                if ((TreatmentType.SoilPreparation | (TreatmentType.Planting | TreatmentType.Sowing | TreatmentType.NaturalRegeneration) | TreatmentType.Selection).HasFlag(proposal.TreatmentType))//regen is to be bounded to its year
                                 {
                                     treatmentYear = periodBreakpointForYear(proposal.TreatmentYear, _nbTacticalPeriods);
                                 }

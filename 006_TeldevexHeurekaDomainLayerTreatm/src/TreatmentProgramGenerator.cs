@@ -1257,7 +1257,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
         public bool enoughTimeSinceHistoricFertilization(TreatmentUnit tUnit)
             {
             var time = timeSinceHistoricFertilization(tUnit);
-            return time is null or >= _tpgControlTable.FertilizationInterval;
+            return time == null || time >= _tpgControlTable.FertilizationInterval;
         }
 
         private double? timeSinceHistoricFertilization(TreatmentUnit tUnit)
@@ -2557,7 +2557,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
         {
             // An enforced first thinning moves back one period when the previous period still had
             // regeneration plots.
-            if (period > 0 && tUnit.GetAfter(period - 1).PlotTypes.HasFlag(PlotType.Regeneration)) {
+            if (period > 0 && tUnit.GetAfter(period - 1).PlotTypes.HasFlag(PlotTypes.Saplings)) {
                 return period - 1;
             }
             return period;

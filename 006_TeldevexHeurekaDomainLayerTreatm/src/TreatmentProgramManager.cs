@@ -701,7 +701,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
 
                         // Cancel is checked right after each unit is generated and again after its
                         // programs are saved.
-                        IList<TreatmentProgram> programs = programGenerator.GenerateTreatmentPrograms(tu, controlCategoryGenerationSteps, domainSettingsCategory, fellingPrograms);
+                        IList<TreatmentProgram> programs = programGenerator.GenerateTreatmentPrograms(tu, controlCategoryGenerationSteps.ToList(), domainSettingsCategory, fellingPrograms);
 
                         if (Cancelled())
                         {

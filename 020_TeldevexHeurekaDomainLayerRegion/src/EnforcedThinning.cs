@@ -81,7 +81,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                 // zero.
                 if (_areaMatrix[ageClass][baClass] > double.Epsilon)
                 {
-                    if (ThinningPlanner.ExecuteThinning(treatmentClass, _treatmentUnitEngine, _simControlTable.Thinning, ref totalVolume, verboseOutput, sbTreated, forceCommit: true))
+                    if (ThinningPlanner.ExecuteThinning(treatmentClass, _treatmentUnitEngine, _simControlTable.Thinning, ref totalVolume, verboseOutput, sbTreated, enforced: true))
                     {
                         thinnedTreatmentUnits.Add(treatmentClass.TreatmentUnit);
                     }

@@ -189,7 +189,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
 
 		static bool isFirstThinning(TreatmentUnit tUnit, int currentPeriod)
 		{
-			return tUnit.Treatments.Occurences(TreatmentType.Thinning) == 0;
+			return tUnit.Treatments.Occurences(TreatmentType.Thinning, TreatmentType.None) == 0;
 		}
 
 		public override void Execute(TreatmentClassCollection aTClassCollection)

@@ -128,6 +128,22 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
         public double ThinningVolumeNormalProduction { get; set; }
 
         /// <summary>
+        /// A copy on a clone of the treatment unit, with a copy of each period's result, so a
+        /// felling tried on it leaves the original stand and its results as they were.
+        /// </summary>
+        public TreatmentClass Clone()
+        {
+            var clone = (TreatmentClass)MemberwiseClone();
+            clone.TreatmentUnit = TreatmentUnit.Clone();
+            clone.SRCollection = new SimulationResultCollection(clone.TreatmentUnit, 0);
+            for (int i = 0; i < SRCollection.Count; i++)
+            {
+                clone.SRCollection[i] = SRCollection[i]?.Clone(clone.TreatmentUnit);
+            }
+            return clone;
+        }
+
+        /// <summary>
         /// The last period, up to the current one, in which a treatment of the given types was
         /// executed; -1 when there was none.
         /// </summary>
