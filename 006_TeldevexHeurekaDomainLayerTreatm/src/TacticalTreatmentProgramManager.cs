@@ -872,7 +872,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                                 // Preparation, regeneration and selection harvest stay in the
                                 // period that contains their year. Other treatments snap to the
                                 // nearest breakpoint.
-                                if ((TreatmentType.SoilPreparation | (TreatmentType.Planting | TreatmentType.Sowing | TreatmentType.NaturalRegeneration) | TreatmentType.Selection).HasFlag(proposal.TreatmentType))//regen is to be bounded to its year
+                                if ((TreatmentType.SoilPreparation | TreatmentCollection.Regeneration | TreatmentType.Selection).HasFlag(proposal.TreatmentType))//regen is to be bounded to its year
                                 {
                                     treatmentYear = periodBreakpointForYear(proposal.TreatmentYear, _nbTacticalPeriods);
                                 }
@@ -1082,7 +1082,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                                                                                     gen1cc,
                                                                                     domainSetting,
                                                                                     collect,
-                                                                                    numberOfContinuousPrograms);
+                                                                                    numberOfContinuousPrograms,
+                                                                                    _analysisArea.ForestDb, null, null);
                                             if (cloneResult.Count > 0)
                                             {
                                                 treatmentProgram = (cloneResult[0], null);
@@ -1096,7 +1097,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                                                 _resultTypes,
                                                 gen1cc,
                                                 domainSetting,
-                                                collect);
+                                                collect, _analysisArea.ForestDb, null);
                                             if (cloneResult.Count > 0)
                                             {
                                                 treatmentProgram = (cloneResult[0], null);
@@ -1228,7 +1229,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                                                         domainSettings,
                                                         tUnit,
                                                         numberOfContinuousPrograms,
-                                                        _analysisArea.ForestDb);
+                                                        _analysisArea.ForestDb, null, null);
             }
             else //unmanaged:
             {
@@ -1239,7 +1240,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                     gen1cc,
                     domainSettings,
                     tUnit,
-                    _analysisArea.ForestDb);
+                    _analysisArea.ForestDb, null);
             }
             return programs.Count > 0 ? programs[0] : null;
         }

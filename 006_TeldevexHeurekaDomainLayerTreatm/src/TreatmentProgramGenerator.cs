@@ -175,7 +175,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                 initUnit();
                 IList<TreatmentProgram> result;
                 var treatment = tUnit.Treatments.Find(TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees,
-                                                      TreatmentType.FirstRemainingOrHarvest, false);
+                                                      (TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees | TreatmentType.RemovalOfOverstorey), false);
                 if (treatment == 0 || treatment == 1)
                 {
                     result = programGenerator.newEvenAgedGeneration(tUnit, maxAlternatives, null, initUnit);
@@ -731,7 +731,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                 _planVisTreatmentControlTable.FirstThinningThresholds, tUnit.CurrentPeriod);
             bool hasThinnings = noOfThinning > 0;
             
-            int lastThinningTime = tUnit.Treatments.Find(TreatmentType.Thinning | TreatmentType.Selection, TreatmentType.FirstRemainingOrHarvest);
+            int lastThinningTime = tUnit.Treatments.Find(TreatmentType.Thinning | TreatmentType.Selection, (TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees | TreatmentType.RemovalOfOverstorey));
             // Find returns how many periods back the last thinning was, so this turns it into an
             // absolute period; -1000 marks "no thinning" and stays far below any real period in
             // the interval checks.
@@ -1074,7 +1074,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                 if (removeSeedTrees) {
                     // The unit keeps growing until the seed-tree removal has been done, adding
                     // five periods whenever it reaches its simulated limit.
-                    while (tUnit.Treatments.Find(TreatmentType.FirstRemainingPeriod, 1, false) < 0) {
+                    while (tUnit.Treatments.Find(TreatmentType.RemovalOfOverstorey, 1, false) < 0) {
                         if (tUnit.MaxPeriod <= tUnit.CurrentPeriod + 1) {
                             tUnit.IncreaseMaxPeriod(tUnit.MaxPeriod + 5);
                         }
@@ -1243,11 +1243,11 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
             }
             var thinGuide = _treatmentUnitEngine.GetThinningGuide(tUnit);
             var thinningTransferTime = tUnit.Treatments.Occurences(TreatmentType.Thinning | TreatmentType.Selection,
-                TreatmentType.FirstRemainingOrHarvest);
+                (TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees | TreatmentType.RemovalOfOverstorey));
             // Occurences counts thinnings; only when there is at least one is Find used to get how
             // many periods back the last one was.
             var lastThinningPeriod = thinningTransferTime > 0
-                ? tUnit.CurrentPeriod - tUnit.Treatments.Find(TreatmentType.Thinning | TreatmentType.Selection, TreatmentType.FirstRemainingOrHarvest)
+                ? tUnit.CurrentPeriod - tUnit.Treatments.Find(TreatmentType.Thinning | TreatmentType.Selection, (TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees | TreatmentType.RemovalOfOverstorey))
                 : -1000;
             var firstThinningPeriod = tUnit.CurrentPeriod;
             return thinGuide.IsThinningApplicable() == ThinningGuideStatus.OK &&
@@ -1605,7 +1605,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
             int lastPeriodAllowedForFirstSelection = _planningHorizon - 1;
             List<TreatmentProgram> result = new List<TreatmentProgram>();
             GoToPeriod(tUnit, firstActionPeriod);
-            var thinningTransferTime = tUnit.Treatments.Occurences(TreatmentType.Selection, TreatmentType.FirstRemainingOrHarvest);
+            var thinningTransferTime = tUnit.Treatments.Occurences(TreatmentType.Selection, (TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees | TreatmentType.RemovalOfOverstorey));
             bool hasThinnings = thinningTransferTime > 0;
             var lastThinningPeriod = hasThinnings
                 ? tUnit.CurrentPeriod - tUnit.Treatments.Find(TreatmentType.Selection, false)
@@ -2536,7 +2536,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
         private bool isFinalFellingApplicable(TreatmentUnit tUnit, double minFinalFellingDelayMinYears, bool checkAge = false)
         {
             int d;
-            Treatment ft = tUnit.Treatments.FindTreatment(tUnit.CurrentPeriod, TreatmentType.Thinning, tUnit.CurrentPeriod + 1, TreatmentType.FirstRemainingOrHarvest, out d);
+            Treatment ft = tUnit.Treatments.FindTreatment(tUnit.CurrentPeriod, TreatmentType.Thinning, tUnit.CurrentPeriod + 1, (TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees | TreatmentType.RemovalOfOverstorey), out d);
             // Final felling must wait at least CcWait years after the last thinning, counting the
             // thinning's year offset.
             if (ft != null && tUnit.GetYear(tUnit.CurrentPeriod) - tUnit.GetYear(tUnit.CurrentPeriod - d) - ft.YearOffset < _tpgControlTable.CcWait) {

@@ -13,6 +13,8 @@ using System.Threading.Tasks;
 
 using Teldevex.Heureka.BaseLayer;
 
+using Teldevex.Heureka.DomainLayer.ValueModel;
+
 using Teldevex.Heureka.DomainLayer.TreatmentModel.NatureConservation;
 
 using Teldevex.Heureka.BaseLayer.AppSettings;

@@ -56,7 +56,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             }
 
             // Skip units already regenerated since the last such treatment
-            int lastRegenerationPeriod = aTClass.GetLastPeriod((TreatmentType.Planting | TreatmentType.Sowing | TreatmentType.NaturalRegeneration));
+            int lastRegenerationPeriod = aTClass.GetLastPeriod(TreatmentCollection.Regeneration);
             // A regeneration in the same period as the felling also counts as done.
             if (lastRegenerationPeriod >= 0 && lastPeriodPerformingTreatment <= lastRegenerationPeriod)
             {
@@ -93,7 +93,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             // in its treatments.
             bool isBareland(TreatmentClass tc) =>
                 !(tc.TreatmentUnit.GetGrowthAdjusters(0).OfType<RegenerationSimulatorBase.PlantGrowthAdjuster>().Any()
-                || tc.TreatmentUnit.Treatments.Find((TreatmentType.Planting | TreatmentType.Sowing | TreatmentType.NaturalRegeneration)) == 0)
+                || tc.TreatmentUnit.Treatments.Find(TreatmentCollection.Regeneration) == 0)
                 && tc.TreatmentUnit.SiteData.MaturityClass == MaturityClassRISType.Nonforest;
 
             List<TreatmentClass> bareland = new List<TreatmentClass>();
@@ -145,7 +145,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                 // Added after simulation so the next unit's cap check includes this unit.
                 addToContortaAreaSum(specification, tUnit, ref contortaAreaHa);
 
-                SetPriorityOnExecutedTreatment((TreatmentType.Planting | TreatmentType.Sowing | TreatmentType.NaturalRegeneration), tUnit, aTClass.PrioritizingFactor);
+                SetPriorityOnExecutedTreatment(TreatmentCollection.Regeneration, tUnit, aTClass.PrioritizingFactor);
                 // Records the planting period and marks the unit as planted for later steps.
                 aTClass.NewPlantPeriod = aTClass.CurrentPeriod;
                 aTClass.ExecutedTreatment |= TreatmentType.Planting;
@@ -218,7 +218,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             foreach (TreatmentUnit treatmentUnit in treatmentUnitCollection.Select(tc => tc.TreatmentUnit))
             {
                 List<Treatment> contortaPlantings = treatmentUnit.Treatments
-                    .FindAllTreatmentsOfType((TreatmentType.Planting | TreatmentType.Sowing | TreatmentType.NaturalRegeneration))
+                    .FindAllTreatmentsOfType(TreatmentCollection.Regeneration)
                     .Where(treatment => treatment.RegenerationDetails.SpeciesGroup == SpeciesGroupCode.Contorta)
                     .ToList();
 

@@ -368,7 +368,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
                     ret[id] = new TreatmentUnitAlternative(id, alternativeNo, 1);
             }
 
-            ((SimulationReader)reader).GetSimulationTreatments(ret.Values);
+            ((SimulationReader)reader).GetSimulationTreatments(ret.Values, out _);
             return ret;
         }
 
