@@ -864,10 +864,10 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
 
                 // Create treatment program
                 TpgControlTable ccDataTest = tempControlCategory.GetControlTable<TpgControlTable>();
-                // ShelterwoodSeedTree is the management system when the category has no
+                // Even-aged (shelterwood/seed-tree) management is used when the category has no
                 // TpgControlTable.
                 var tManag = ccDataTest == null
-                    ? TreatmentManagement.ShelterwoodSeedTree
+                    ? TreatmentManagement.EvenAged
                     : ccDataTest.ManagementSystem;
                 // Grows period by period; for example, a horizon of 20 grows until CurrentPeriod
                 // reaches 19.

@@ -159,7 +159,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
                 // simulation.
                 long start = DateTime.Now.Ticks;
                 Simulation result;
-                SimulationCreatorWorker worker = new SimulationCreatorWorker(_simulationManager, SimulationType.CustomTreatmentProgram, selectedResults, simulationName);
+                SimulationCreatorWorker worker = new SimulationCreatorWorker(_simulationManager, SimulationType.PredefinedTreatments, selectedResults, simulationName);
                 using (ProgressForm form = new ProgressForm(worker))
                 {
                     // If creation is cancelled or fails, no simulation has been produced, so there
