@@ -60,7 +60,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                     if (tu.Before.NoOfStemsSaplings > recStem)
                         tCollection.Add(aTClass);
                     else // if nr_i <= n_min 
-                        aTClass.CleaningApplicabilityStatus = CleaningGuideStatus.ConstraintMinStemsCleaned;
+                        aTClass.CleaningApplicabilityStatus = CleaningGuideStatus.NotEnoughStems;
                 }
             }
             //Order collection by PrioritizingFactor
@@ -90,7 +90,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
 
             // Units already treated this period are excluded.
             if (aTClass.ExecutedTreatment != 0)
-                return CleaningGuideStatus.ConstraintExecutedTreatment;
+                return CleaningGuideStatus.AnotherTreatmentAlreadyApplied;
 
             //Get recstems dependent on management system.
             double recStem = TreatmentUnitEngine.GetRecStem(theUnit);
