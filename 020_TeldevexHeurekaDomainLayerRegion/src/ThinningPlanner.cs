@@ -208,7 +208,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
 			{
 				foreach (var tc in aTClassCollection)
 				{
-					if (tc.WindThrownTreatment == WindThrowTreatment.Both)
+					if (tc.WindThrownTreatment == WindThrowTreatment.Thinning)
 					{
 						var proportion = Math.Max(0, 1 - tmCT.DeadWoodProportionAfterStorm);
 						treatedVolumeAllTunits +=
@@ -438,7 +438,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
 
 			// Storm-damaged units get a Hugin-model specification. All other units get the
 			// standard configuration with the given intensity.
-			ThinningSpecification thinningSpecification = aTClass.WindThrownTreatment == WindThrowTreatment.Both ?
+			ThinningSpecification thinningSpecification = aTClass.WindThrownTreatment == WindThrowTreatment.Thinning ?
 				getStormTriggeredThinningSpecification(tUnit, aTClass.ThinningGrade, extractForestFuelDuringThinning,
 					treatmentUnitEngine.Configuration, guide) : 
 				getThinningSpecification(tUnit, aTClass.ThinningGrade, extractForestFuelDuringThinning,

@@ -181,7 +181,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework {
 
             // Only units with no land-use code in the previous period count; the set can differ
             // from the units summed for the current period.
-            foreach (TreatmentClass treatmentClass in _aTCCollection.Where(tc => tc.TreatmentUnit.GetLandUseCode(previousPeriod - 1) == LandUseCode.None)) {
+            foreach (TreatmentClass treatmentClass in _aTCCollection.Where(tc => tc.TreatmentUnit.GetLandUseCode(previousPeriod - 1) == LandUseCode.ForestProductive)) {
                 totalGrowth += treatmentClass.TreatmentUnit.AdjustedAreaFactor * treatmentClass.SRCollection[previousPeriod - 1].TotalAnnualGrowth;
             }
             //Quick check for invalid data
