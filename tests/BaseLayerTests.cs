@@ -505,5 +505,19 @@ namespace PlanStart.Tests
                 MessageBoxManager.Cancel = "Cancel";
             }
         }
+
+        [Fact]
+        public void SettingsStoreReadsAnObjectBackAsTheDefaultsType()
+        {
+            // What AppSettingsCategorySimple does for each property: Set on save, Get<object> with
+            // the property's default on load.
+            var store = Teldevex.Heureka.BaseLayer.ConfigurationHandling.Configuration.Instance.GetStore("PlanStartTests" + Guid.NewGuid().ToString("N"));
+            store.Set("GroundColor", System.Drawing.Color.FromArgb(164, 178, 164));
+            store.Set("Directories", new List<string> { "a", "b" });
+
+            Assert.Equal(System.Drawing.Color.FromArgb(164, 178, 164), store.Get<object>("GroundColor", System.Drawing.Color.Empty));
+            Assert.Equal(new List<string> { "a", "b" }, store.Get<object>("Directories", new List<string>()));
+            Assert.Equal(System.Drawing.Color.Red, store.Get<object>("Missing", System.Drawing.Color.Red));
+        }
     }
 }
