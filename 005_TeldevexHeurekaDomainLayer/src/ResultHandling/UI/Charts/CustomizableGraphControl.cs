@@ -192,6 +192,9 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI.Charts
             }
         }
 
+        /// <summary>The class template of the X axis, or null when none is chosen.</summary>
+        public XAxisClassTemplate XAxisClass => _xAxisComboBox.SelectedItem as XAxisClassTemplate;
+
         public string XAxisLabel
         {
             get
