@@ -23,6 +23,25 @@ namespace PlanStart.Tests
             return info;
         }
 
+        // Two stand registers with one stand object each; a treatment unit is made from the first.
+        private static (Guid unit, Guid removed, Guid kept) addStandRegisters(DBInfo info)
+        {
+            var removed = new StandObjectEntity { StandObjectGuid = Guid.NewGuid(), StandRegisterId = 1, StandId = "1" };
+            var kept = new StandObjectEntity { StandObjectGuid = Guid.NewGuid(), StandRegisterId = 2, StandId = "1" };
+            var unit = new TreatmentUnitEntity { TreatmentUnitGuid = Guid.NewGuid(), Description = "1", StandObjectGuid = removed.StandObjectGuid };
+            using (var db = info.CreateForestContext())
+            {
+                db.StandRegisters.Add(new StandRegisterEntity { StandRegisterId = 1, Description = "One" });
+                db.StandRegisters.Add(new StandRegisterEntity { StandRegisterId = 2, Description = "Two" });
+                db.StandObjects.AddRange(removed, kept);
+                var area = new AreaEntity { AreaGuid = Guid.NewGuid(), Description = "Area" };
+                area.TreatmentUnits.Add(unit);
+                db.Areas.Add(area);
+                db.SaveChanges();
+            }
+            return (unit.TreatmentUnitGuid, removed.StandObjectGuid, kept.StandObjectGuid);
+        }
+
         private static Guid[] addStands(DBInfo info, params string[] standIds)
         {
             var units = standIds.Select(id => new TreatmentUnitEntity { TreatmentUnitGuid = Guid.NewGuid(), Description = id }).ToList();
@@ -93,6 +112,38 @@ namespace PlanStart.Tests
             Assert.StartsWith("Error on line 2", importer.ImportException.Message);
             Assert.Equal(0, importer.NumberOfLinks);
             Assert.Null(setAsideWithin(info, units[1]));
+        }
+
+        [Fact]
+        public void RemovingAStandRegisterDeletesItsStandObjectsAndUnlinksTheirUnits()
+        {
+            var info = newForestDb();
+            var (unit, _, kept) = addStandRegisters(info);
+
+            new StandRegisterDeleter(info, 1, null).DoWork();
+
+            using var db = info.CreateForestContext();
+            Assert.Equal(new[] { 2 }, db.StandRegisters.Select(r => r.StandRegisterId).ToArray());
+            Assert.Equal(new[] { kept }, db.StandObjects.Select(s => s.StandObjectGuid).ToArray());
+            Assert.Null(db.TreatmentUnits.Single(t => t.TreatmentUnitGuid == unit).StandObjectGuid);
+        }
+
+        [Fact]
+        public void AStandRegisterRemovalCancelledAfterItsFirstStepLeavesTheDatabaseAsItWas()
+        {
+            var info = newForestDb();
+            var (unit, removed, _) = addStandRegisters(info);
+            var deleter = new StandRegisterDeleter(info, 1, null);
+            int steps = 0;
+            deleter.ProgressChanged += (s, e) => e.Cancel = ++steps == 2;
+
+            deleter.DoWork();
+
+            using var db = info.CreateForestContext();
+            Assert.Equal(2, steps);
+            Assert.Equal(2, db.StandRegisters.Count());
+            Assert.Equal(2, db.StandObjects.Count());
+            Assert.Equal(removed, db.TreatmentUnits.Single(t => t.TreatmentUnitGuid == unit).StandObjectGuid);
         }
     }
 }
