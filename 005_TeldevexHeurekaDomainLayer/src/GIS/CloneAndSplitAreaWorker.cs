@@ -426,7 +426,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                 // productive row gets 8 and the NC row gets 2.
                 newTreatmentUnitRow.Area *= otherProportion;
                 newTreatmentUnitRow.AreaFactor *= otherProportion;
-                newTreatmentUnitRow.SetAsideType = (int)SetAsideType.ParentStand;
+                newTreatmentUnitRow.SetAsideType = (int)SetAsideType.WithinStand;
 
                 ncTreatmentUnit.TreatmentUnitGuid = Guid.NewGuid();
 
