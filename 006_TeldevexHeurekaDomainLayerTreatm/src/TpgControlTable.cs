@@ -123,7 +123,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
         [FilterEnumParams(TreatmentManagement.Unmanaged,
                           TreatmentManagement.Continuous,
                           TreatmentManagement.EvenAged,
-                          TreatmentManagement.Checkerboard)]
+                          TreatmentManagement.StrategicForesight)]
         public TreatmentManagement ManagementSystem
         {
             get
@@ -969,7 +969,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
 
             // Even-aged timing, final felling and tactical settings are shown only for short-term
             // closed forest and strategic foresight.
-            if ((_treatmentManagement != TreatmentManagement.EvenAged) && (_treatmentManagement != TreatmentManagement.Checkerboard))
+            if ((_treatmentManagement != TreatmentManagement.EvenAged) && (_treatmentManagement != TreatmentManagement.StrategicForesight))
             {
                 list.Add(nameof(ForestFuelExtractionFinalFelling));
                 list.Add(nameof(ForestFuelExtractionThinning));
@@ -1017,7 +1017,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                 }
             }
 
-            if (_treatmentManagement != TreatmentManagement.Checkerboard)
+            if (_treatmentManagement != TreatmentManagement.StrategicForesight)
             {
                 list.Add(nameof(CheckerboardKeepAsSeparate));
             }
