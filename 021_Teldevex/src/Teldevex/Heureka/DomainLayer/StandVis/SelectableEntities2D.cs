@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Drawing;
 using Teldevex.Heureka.DomainLayer.Forest;
-using View3D.Visual3D;
+using Teldevex.Heureka.DomainLayer.StandVis.Visual3D;
 using Teldevex.Heureka.BaseLayer.Geometry2d;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
 

@@ -35,7 +35,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
         private Random _random = new Random();
         private IProjectService _projectService;
         private VisualForest _vforest = null;
-        private View3D.Visual3D.VisualForest3D _vforest3D = null;
+        private Visual3D.VisualForest3D _vforest3D = null;
         private  int _ingrowthRasterCellsize;
         private  int _ingrowthAffectingRadius;
         private  double _smallestDistanceBetweenTrees;
@@ -148,7 +148,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
             _removedVisualTrees = new Dictionary<int, Dictionary<Guid, List<VisualTree>>>();
             _vforest.VisualTrees.VisualTreeRemoved += VisualTrees_VisualTreeRemoved;
             // The 3D ground takes the boundary envelope size, truncated to whole units.
-            _vforest3D = new View3D.Visual3D.VisualForest3D(new Size((int)polyboundary.Geometry.EnvelopeInternal.Width,
+            _vforest3D = new Visual3D.VisualForest3D(new Size((int)polyboundary.Geometry.EnvelopeInternal.Width,
                 (int)polyboundary.Geometry.EnvelopeInternal.Height));
 
             foreach (PredictionUnit pu in _treatmentManager.TreatmentUnit.PredictionUnits)
@@ -237,7 +237,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
             get { return _vforest; }
         }
 
-        public View3D.Visual3D.VisualForest3D VisualForest3D
+        public Visual3D.VisualForest3D VisualForest3D
         {
             get { return _vforest3D; }
         }
@@ -338,7 +338,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
                                         VisualTree visualTree = _vforest.VisualTrees.removeVisualTreeRepresentations(t);
                                         if (visualTree != null)
                                         {
-                                            View3D.Visual3D.VisualTree3D visualTree3D = visualTree.Tree3D;
+                                            Visual3D.VisualTree3D visualTree3D = visualTree.Tree3D;
                                             _vforest3D.VisualTrees.Remove(visualTree3D);
 
                                             // A representation is lost with no thinning this
@@ -370,7 +370,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
                                     visualTree.Stem.Center.Y,
                                     (float)stemDiam / 2);
 
-                                View3D.Visual3D.VisualTree3D tree3D = visualTree.Tree3D;
+                                Visual3D.VisualTree3D tree3D = visualTree.Tree3D;
                                 tree3D.CrownDiameter = (float)crownDiam;
                                 // Height is scaled by 10, while stem diameter above is scaled by
                                 // 100.
@@ -381,7 +381,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
                         {
                             foreach (VisualTree visualTree in _vforest.VisualTrees.RemoveAllVisualTreeRepresentations(t))
                             {
-                                View3D.Visual3D.VisualTree3D tree3D = visualTree.Tree3D;
+                                Visual3D.VisualTree3D tree3D = visualTree.Tree3D;
                                 _vforest3D.VisualTrees.Remove(tree3D);
 
                                 // Only trees that died without being cut this period are kept as
@@ -405,7 +405,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
                     if (tree.Tree.TreeCategoryResidual == TreeCategoryType.RegenerationCut ||
                         (back && tree.Tree.TreeCategory == TreeCategoryType.RegenerationCut))
                     {
-                        View3D.Visual3D.VisualTree3D visualTree3D = _vforest.VisualTrees[i].Tree3D;
+                        Visual3D.VisualTree3D visualTree3D = _vforest.VisualTrees[i].Tree3D;
                         _vforest.VisualTrees.RemoveAt(i);
                         _vforest3D.VisualTrees.Remove(visualTree3D);
                     }
@@ -453,7 +453,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
                                 visTree.Stem = new CircleF(visTree.X, visTree.Y, (float)stemDiam / 2);
                                 visTree.TreeColor = GetTreeColor(t.SpeciesGroup);
                                 // Add tree to the 3D view
-                                View3D.Visual3D.VisualTree3D visTree3D = visTree.Tree3D;
+                                Visual3D.VisualTree3D visTree3D = visTree.Tree3D;
                                 visTree3D.Height = (float)t.Height / 10;
                                 visTree3D.CrownDiameter = (float)crownDiam;
                                 visTree3D.Dead = false;
@@ -517,7 +517,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
             }
             Cell cell2 = _vforest.Raster.GetCell(position);
 
-            View3D.Visual3D.VisualTree3D visTree3D2 = new View3D.Visual3D.VisualTree3D(t);
+            Visual3D.VisualTree3D visTree3D2 = new Visual3D.VisualTree3D(t);
             VisualTree visTree2 = new VisualTree(
                 visTree3D2, t,
                 position.X, position.Y, (float)(crownDiam / 2), (float)(stemDiam / 2),
