@@ -344,8 +344,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                 {
                     return false;
                 }
-                if (treatments.ContainsKey(TreatmentType.Regeneration) &&
-                   treatments[TreatmentType.Cleaning] >= treatments[TreatmentType.Regeneration])
+                if (treatments.ContainsKey(TreatmentCollection.Regeneration) &&
+                   treatments[TreatmentType.Cleaning] >= treatments[TreatmentCollection.Regeneration])
                 { return false; }
                 foreach (var key in treatments.Keys)
                 {
