@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using Teldevex.Heureka.BaseLayer;
+using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.DomainLayer.Applications;
@@ -354,6 +355,9 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling
                 else
                     pi.SetValue(controlTable, dva.Value, null);
             }
+            // An object default (ObjectDefaultValues) is a new object of its type for each table.
+            else if (Attribute.GetCustomAttribute(pi, typeof(ObjectDefaultValuesAttribute)) is ObjectDefaultValuesAttribute oda)
+                pi.SetValue(controlTable, oda.Value, null);
         }
 
         public static List<PropertyInfo> GetSerializableProperties(Type t, bool read)
