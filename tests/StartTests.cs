@@ -30,6 +30,8 @@ namespace PlanStart.Tests
         {
             _service.ActiveProject?.Dispose();
             Directory.Delete(_folder, true);
+            // Later tests get no project service: a main window closed there would ask about this test's project.
+            ServiceLocator.ConfigureRootProvider(new ServiceCollection().AddSingleton<ServiceManager>().BuildServiceProvider(), desktopMode: true);
         }
 
         [Fact]
