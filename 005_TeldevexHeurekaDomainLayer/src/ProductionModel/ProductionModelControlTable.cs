@@ -378,9 +378,11 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
             {
                 throw new HeurekaConfigurationErrorException(string.Format("The model '{0}' of '{1}' in the production model control table is not available.", name, propertyName));
             }
+            // The fullest constructor first: ConstructInstance takes the first that fits, and a model
+            // built without its control table reads none of its settings.
             var parameters = controlCategory == null
-                ? new[] { new object[0], new object[] { this } }
-                : new[] { new object[0], new object[] { this }, new object[] { controlCategory }, new object[] { this, controlCategory } };
+                ? new[] { new object[] { this }, new object[0] }
+                : new[] { new object[] { this, controlCategory }, new object[] { controlCategory }, new object[] { this }, new object[0] };
             return ConstructPluginInstance<T>(plugin.GetType(), parameters, propertyName);
         }
 

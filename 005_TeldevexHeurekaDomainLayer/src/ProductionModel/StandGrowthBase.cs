@@ -128,7 +128,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
 
         public virtual void PreparePeriod(int period, IEnumerable<TreatmentUnit> treatmentUnits) { }
 
-        public string Name
+        public virtual string Name
         {
             get
             {

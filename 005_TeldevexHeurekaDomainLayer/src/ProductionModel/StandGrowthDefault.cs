@@ -15,7 +15,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
         /// <summary>
         /// Name of the stand growth model.
         /// </summary>
-        public string Name
+        public override string Name
         {
             get
             {

@@ -96,7 +96,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
             AdjustTreeGrowth(pUnit, vb, v, overstoryLayer, _minDiameter, new[] { t });
         }
 
-        public string Name
+        public override string Name
         {
             get
             {
