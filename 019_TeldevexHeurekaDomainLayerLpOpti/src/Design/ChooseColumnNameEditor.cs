@@ -28,8 +28,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Design
                 form.StartPosition = FormStartPosition.CenterParent;
                 resultControl.Dock = DockStyle.Fill;
                 resultControl.MultipleSimulations = false;
-                resultControl.Properties = ResultCollection.AllowedProperties.TreatmentUnit;
                 resultControl.ResultVariables.Populate();
+                resultControl.ResultVariables.Add(typeof(TreatmentUnit), null);
                 resultControl.BuildTree(null, null, null);
                 okButton.Text = "OK";
                 okButton.Dock = DockStyle.Bottom;
