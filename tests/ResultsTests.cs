@@ -1,6 +1,13 @@
+using System.Data;
 using System.IO;
 using System.Linq;
+using Microsoft.EntityFrameworkCore;
+using Teldevex.Heureka;
+using Teldevex.Heureka.BaseLayer.Database.Common;
+using Teldevex.Heureka.BaseLayer.DbHandling;
+using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 using Teldevex.Heureka.DomainLayer.ReportHandling;
+using Teldevex.Heureka.DomainLayer.ResultHandling;
 using Xunit;
 
 namespace PlanStart.Tests
@@ -43,5 +50,25 @@ namespace PlanStart.Tests
             Assert.Equal(new[] { "Growth" }, new ReportFolder(new DirectoryInfo(directory), new ReportFolder[0]).ReportDefinitions.Select(r => r.Name));
             Assert.Throws<ArgumentException>(() => reread.Delete(stored));
         }
-    }
+
+        [Fact]
+        public void TheResultServiceChecksASqliteResultDatabaseTableByTableAndNamesAMissingOne()
+        {
+            // As the new project page hands the project its result database: the service checks the tables it was told.
+            var info = new DBInfo(DatabaseType.ResultDb, DbProvider.SQLite,
+                DbConnectionStringBuilder.Sqlite(Path.Combine(Path.GetTempPath(), $"planstart-result-{Guid.NewGuid():N}.db")));
+            string held;
+            using (var context = info.CreateResultContext())
+            {
+                context.CreateDatabase();
+                held = context.Model.GetEntityTypes().First().GetTableName();
+            }
+            var service = new ResultService();
+            service.AddRequiredResultsTables(new[] { new DataTable(held) });
+            service.InitializeDatabase(info);
+            service.AddRequiredResultsTables(new[] { new DataTable("NoSuchResultTable") });
+            var e = Assert.Throws<HeurekaDBErrorException>(() => service.InitializeDatabase(info));
+            Assert.Contains("NoSuchResultTable", e.Message);
+        }
+}
 }

@@ -8,6 +8,7 @@
  */
 using Microsoft.EntityFrameworkCore;
 using System.Data;
+using System.Data.Common;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.BaseLayer.Database.BulkOperations;
 using Teldevex.Heureka.BaseLayer.Database.ResultDb;
@@ -78,10 +79,16 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
             context.Database.OpenConnection();
             try
             {
-                var existing = connection.GetSchema("Tables").Rows.Cast<DataRow>().Select(r => r["TABLE_NAME"].ToString()).ToList();
+                // Asked table by table, as ForestManager checks the forest database: SQLite has no "Tables" schema collection.
                 foreach (var table in requiredTables)
                 {
-                    if (!existing.Contains(table.TableName, StringComparer.OrdinalIgnoreCase))
+                    using var command = connection.CreateCommand();
+                    command.CommandText = "SELECT COUNT(*) FROM " + table.TableName + " WHERE 1 = 0";
+                    try
+                    {
+                        command.ExecuteScalar();
+                    }
+                    catch (DbException)
                     {
                         throw new HeurekaDBErrorException($"The result database lacks the table {table.TableName}.");
                     }
