@@ -103,6 +103,9 @@ namespace PlanStart.Tests
         public void ControlCategoriesKeepTheirTablesThroughTheProjectFileAndTakeDefaultOnlyTablesFromTheDefault()
         {
             ControlTableManager.LoadControlTables();
+            // The program's tables may be loaded already (by its start, in another test): these tests' own join them.
+            ControlTableManager.AddControlTable(typeof(ThinningTable));
+            ControlTableManager.AddControlTable(typeof(SpeciesTable));
             string file = Path.Combine(_folder, "C", "C.HeuLTP");
             var project = (Project)_service.NewProject(file);
             var defaults = ControlCategory.GetDefault(project);
@@ -161,6 +164,10 @@ namespace PlanStart.Tests
         public void CategoryExplorerFollowsTheActiveProjectAndItsCategories()
         {
             ControlTableManager.LoadControlTables();
+            // The program's tables may be loaded already (by its start, in another test): these tests' own join them.
+            ControlTableManager.AddControlTable(typeof(ThinningTable));
+            ControlTableManager.AddControlTable(typeof(SpeciesTable));
+            Func<string, bool> ownTable = text => text == "Species table" || text == nameof(ThinningTable);
             using (var form = new System.Windows.Forms.Form())
             {
                 var explorer = new CategoryExplorerControl { OnlyDefaultControlTables = false };
@@ -175,16 +182,16 @@ namespace PlanStart.Tests
                 Assert.Equal(new[] { "Control Categories", "Domain Settings" }, tree.Nodes.Select(n => n.Text));
                 var defaults = tree.Nodes[0].Nodes.Single();
                 Assert.Same(ControlCategory.GetDefault(project), defaults.Tag);
-                Assert.Equal(new[] { "Species table", nameof(ThinningTable) }, defaults.Nodes.Select(n => n.Text));
+                Assert.Equal(new[] { "Species table", nameof(ThinningTable) }, defaults.Nodes.Select(n => n.Text).Where(ownTable));
 
                 project.AddItem(new ControlCategory("Thin", ControlCategoryType.ControlCategory, false));
                 Assert.Equal(new[] { "Default", "Thin" }, tree.Nodes[0].Nodes.Select(n => n.Text));
                 // A category of its own holds only the tables that are not the default's alone.
-                Assert.Equal(new[] { nameof(ThinningTable) }, tree.Nodes[0].Nodes[1].Nodes.Select(n => n.Text));
+                Assert.Equal(new[] { nameof(ThinningTable) }, tree.Nodes[0].Nodes[1].Nodes.Select(n => n.Text).Where(ownTable));
 
                 object selected = null;
                 explorer.SelectedItemChanged += (s, e) => selected = e.Object;
-                tree.SelectedNode = tree.Nodes[0].Nodes[0].Nodes[1];
+                tree.SelectedNode = tree.Nodes[0].Nodes[0].Nodes.Cast<Crownwood.DotNetMagic.Controls.Node>().Single(n => n.Text == nameof(ThinningTable));
                 Assert.Same(ControlCategory.GetDefault(project).GetControlTable<ThinningTable>(), selected);
 
                 _service.ActiveProject = null;

@@ -58,6 +58,13 @@ namespace PlanStart.Tests
         }
 
         [Fact]
+        public void TheStandViewersSettingsAreAControlTableTheManagerMakes()
+        {
+            // A new project's default category makes each [ControlTable] of the program, the stand viewer's among them.
+            Assert.IsType<Teldevex.Heureka.DomainLayer.StandVis.VisualSettings>(ControlTableManager.CreateControlTable(typeof(Teldevex.Heureka.DomainLayer.StandVis.VisualSettings)));
+        }
+
+        [Fact]
         public void TheStartGivesTheMainWindowWhoseNewProjectWizardRefusesAnEmptyName()
         {
             _form.Show();

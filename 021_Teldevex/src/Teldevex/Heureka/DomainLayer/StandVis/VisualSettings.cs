@@ -10,7 +10,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis {
     /// </summary>
     [ControlTable(UserEditable = false, Category = ControlCategoryType.ControlCategory)]
     [Description("Visual Settings")]
-    public class VisualSettings : UndoablePropertyChangedBase {
+    public class VisualSettings : ControlTable {
         private const string _COLOR_CATEGORY = "Colors";
         private const string _PLOTTING_RESTRICTIONS_CATEGORY = "Plotting restrictions";
 
@@ -26,6 +26,10 @@ namespace Teldevex.Heureka.DomainLayer.StandVis {
         public VisualSettings() {
             _maxAreaPlotted = 1;
             _maxStemsPlotted = 10000;
+        }
+
+        public override int GetLatestVersion() {
+            return 1;
         }
 
 
