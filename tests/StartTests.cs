@@ -127,8 +127,9 @@ namespace PlanStart.Tests
             Assert.Same(loadedDefault.GetControlTable<SpeciesTable>(), loadedThin.GetControlTable<SpeciesTable>());
             Assert.Equal("Pine", loadedThin.GetControlTable<SpeciesTable>().Species);
             var changed = ControlCategory.GetNonDefaultSettings(loaded, new HashSet<string> { "Species table" });
-            Assert.Equal(new[] { "MinimumAge" }, changed[loadedDefault].Single().Value);
-            Assert.False(changed.ContainsKey(loadedThin));
+            // Among these tests' own tables (the program's may be loaded too).
+            Assert.Equal(new[] { "MinimumAge" }, changed[loadedDefault].Single(t => t.Key is ThinningTable || t.Key is SpeciesTable).Value);
+            Assert.False(changed.TryGetValue(loadedThin, out var thinChanges) && thinChanges.Keys.Any(t => t is ThinningTable || t is SpeciesTable));
         }
 
         [Fact]
