@@ -128,28 +128,6 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual3D
             public static readonly VertexFormat Format = VertexFormat.Position | VertexFormat.Texture1 ;
         }
         /// <summary>
-        /// Draw Position, Normal and color (the lit, vertex-coloured ground of View3D's GroundGeometry).
-        /// </summary>
-        public struct PositionNormalColored
-        {
-            /// <summary>
-            /// Layout follows Format: Position at 0, Normal at 12, Color at 24.
-            /// </summary>
-            public Vector3 Position;
-            public Vector3 Normal;
-            public int Color;
-
-            /// <summary>
-            /// The size of a PositionNormalColored vertex.
-            /// </summary>
-            public static readonly int SizeInBytes = (Vector3.SizeInBytes*2 + 4);
-            /// <summary>
-            /// The FVF flags for a PositionNormalColored vertex.
-            /// </summary>
-            public static readonly VertexFormat Format = VertexFormat.Position | VertexFormat.Normal | VertexFormat.Diffuse;
-        }
-
-        /// <summary>
         /// Draw Position,Normal ,color and texture 
         /// </summary>
         public struct PositionNormalColoredTextured
