@@ -16,10 +16,13 @@ namespace Teldevex.Heureka.BaseLayer.CommandHandling
     /// ICustomTypeDescriptor for UI visibility filtering and ISupportInitialize for
     /// storing up and aggregating change notifications during an initialization phase.
     /// </summary>
+    [Serializable]
     public abstract class UndoablePropertyChangedBase : MarshalByRefObject, IUndoablePropertyChanged, INotifyPropertyChanged, ICustomTypeDescriptor, ISupportInitialize
     {
         bool _undoing;
+        [NonSerialized]
         Dictionary<IUndoablePropertyChanged, List<ExtendedPropertyChangedEventArgs>> _extendedChangeEventsDuringInitialization;
+        [NonSerialized]
         Dictionary<object, List<string>> _propertiesChangedDuringInitialization;
 
         /// <summary>
@@ -43,11 +46,13 @@ namespace Teldevex.Heureka.BaseLayer.CommandHandling
         /// handler delegate which in addition to all the arguments from Properychanged also contains the previous property 
         /// value.
         /// </summary>
+        [field: NonSerialized]
         public event ExtendedPropertyChangedEvent ExtendedPropertyChanged;
 
         /// <summary>
         /// The standard PropertyChanged event used in the Heureka codebase.
         /// </summary>
+        [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
