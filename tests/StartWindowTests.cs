@@ -1,7 +1,9 @@
 using System.IO;
 using System.Windows.Forms;
 using Teldevex.Heureka.ApplicationLayer.PlanStart;
+using Teldevex.Heureka.BaseLayer.Database.Common;
 using Teldevex.Heureka.BaseLayer.Projects;
+using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
 using Teldevex.Heureka.DomainLayer.ProjectHandling.ProjectWizard;
@@ -20,9 +22,16 @@ namespace PlanStart.Tests
         // What the program's error dialogs showed; each is closed.
         private readonly List<string> _errors = new List<string>();
 
+        private static readonly System.Reflection.FieldInfo[] ControlTableFields = new[] { "_controlTables", "_controlTableInstances" }
+            .Select(f => typeof(ControlTableManager).GetField(f, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)).ToArray();
+        private readonly IServiceProvider _savedProvider = ServiceLocator.IsConfigured ? ServiceLocator.Provider : null;
+        private readonly object[] _savedTables = ControlTableFields.Select(f => f.GetValue(null)).ToArray();
+
         public StartWindowTests()
         {
             Directory.CreateDirectory(_folder);
+            foreach (var field in ControlTableFields)
+                field.SetValue(null, null);
             _form = Program.Start();
             // Each tick looks for the dialog the current step answers and posts the answer, so a
             // dialog opened by the answer runs its own modal loop while the ticks go on.
@@ -54,6 +63,11 @@ namespace PlanStart.Tests
             _driver.Dispose();
             _form.Dispose();
             Program.Stop();
+            // The start put the program's own services and control tables into static state; the
+            // other tests find them as they were before it.
+            ServiceLocator.ConfigureRootProvider(_savedProvider, desktopMode: true);
+            for (int i = 0; i < ControlTableFields.Length; i++)
+                ControlTableFields[i].SetValue(null, _savedTables[i]);
             Directory.Delete(_folder, true);
         }
 
@@ -64,8 +78,31 @@ namespace PlanStart.Tests
             Assert.IsType<Teldevex.Heureka.DomainLayer.StandVis.VisualSettings>(ControlTableManager.CreateControlTable(typeof(Teldevex.Heureka.DomainLayer.StandVis.VisualSettings)));
         }
 
+        // The whole File menu round.
         [Fact]
-        public void TheStartGivesTheMainWindowWhoseNewProjectWizardRefusesAnEmptyName()
+        public void FileMenuMakesAProjectThroughTheWizardSavesClosesAndOpensIt()
+        {
+            // A new forest database copies its default data from ForestDB beside the program; under the
+            // test runner that is the runner's folder, so the program's copy is put there for this test.
+            string forestData = Path.Combine(Application.StartupPath, "ForestDB", "ForestDbDefaultData.db");
+            bool copied = !File.Exists(forestData);
+            if (copied)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(forestData));
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ForestDB", "ForestDbDefaultData.db"), forestData);
+            }
+            try
+            {
+                fileMenuRound();
+            }
+            finally
+            {
+                if (copied)
+                    File.Delete(forestData);
+            }
+        }
+
+        private void fileMenuRound()
         {
             _form.Show();
             Application.DoEvents();
@@ -77,7 +114,7 @@ namespace PlanStart.Tests
             _driver.Start();
 
             // New: a blank project; the wizard's own check refuses an empty name and keeps its
-            // page; then the wizard is cancelled and no project is open.
+            // page, then the project is made on a new SQLite forest database.
             var refusedOn = new List<int>();
             bool busy = false;
             _step = () =>
@@ -87,11 +124,14 @@ namespace PlanStart.Tests
                     return false;
                 var pages = Find<Crownwood.DotNetMagic.Controls.WizardControl>(wizard).Single();
                 var box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible);
+                var tiny = Open<Teldevex.Heureka.BaseLayer.HeurekaForms.CreateForestDBTinyDialog>();
                 if (box != null)
                 {
                     refusedOn.Add(pages.SelectedIndex);
                     Post(box, () => box.Close());
                 }
+                else if (tiny != null)
+                    Post(tiny, () => Find<Button>(tiny).Single(b => b.DialogResult == DialogResult.Yes).PerformClick());
                 else if (!busy)
                 {
                     if (pages.SelectedIndex == 0)
@@ -99,9 +139,9 @@ namespace PlanStart.Tests
                     if (pages.SelectedIndex == 1)
                     {
                         Find<ComboBox>(wizard).Single(c => c.Name == "locationComboBox").Text = _folder;
-                        Find<TextBox>(wizard).Single(t => t.Name == "nameTextBox").Text = "";
+                        Find<TextBox>(wizard).Single(t => t.Name == "nameTextBox").Text = refusedOn.Count == 0 ? "" : "North";
                     }
-                    string button = _errors.Count > 0 || refusedOn.Count > 0 ? "Cancel" : "Next >";
+                    string button = _errors.Count > 0 ? "Cancel" : pages.SelectedIndex == pages.WizardPages.Count - 1 ? "Finish" : "Next >";
                     busy = true;
                     Post(wizard, () =>
                     {
@@ -112,9 +152,41 @@ namespace PlanStart.Tests
                 return false;
             };
             Click(file, "newToolStripMenuItem");
-            Assert.Empty(_errors);
+            Assert.True(_errors.Count == 0, string.Join("\n----\n", _errors));
             Assert.Equal(new[] { 1 }, refusedOn);
+            var project = (Project)projects.ActiveProject;
+            Assert.Equal("North", project.Name);
+            string forestDb = Path.Combine(_folder, "North", "Databases", "ForestDb.db");
+            Assert.Equal(DbProvider.SQLite, project.GetItem<AnalysisArea>().ForestDb.Provider);
+            Assert.True(File.Exists(forestDb));
+
+            // Save writes the project file; Close leaves no project open.
+            Click(file, "saveToolStripMenuItem");
+            Assert.True(_errors.Count == 0, string.Join("\n----\n", _errors));
+            Assert.True(File.Exists(project.FileName));
+            Assert.Equal(".HeuLTP", Path.GetExtension(project.FileName));
+            Assert.False(project.IsChanged());
+            Click(file, "closeToolStripMenuItem");
             Assert.Null(projects.ActiveProject);
+
+            // Open reads it back from the file the user picks.
+            _step = () =>
+            {
+                // Mono's file dialog: the editable combo box takes the file name, Open opens it.
+                var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && Find<Button>(f).Any(b => b.Text.Replace("&", "") == "Open"));
+                if (dialog == null)
+                    return false;
+                Find<ComboBox>(dialog).Single(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = project.FileName;
+                Post(dialog, () => Find<Button>(dialog).Single(b => b.Text.Replace("&", "") == "Open").PerformClick());
+                return true;
+            };
+            Click(file, "openToolStripMenuItem");
+            Assert.True(_errors.Count == 0, string.Join("\n----\n", _errors));
+            var opened = (Project)projects.ActiveProject;
+            Assert.NotSame(project, opened);
+            Assert.Equal(project.FileName, opened.FileName);
+            Assert.Equal(project.ProjectGuid, opened.ProjectGuid);
+            Assert.Equal(forestDb, new Microsoft.Data.Sqlite.SqliteConnectionStringBuilder(opened.GetItem<AnalysisArea>().ForestDb.ConnectionString).DataSource);
         }
 
         private static void Click(ToolStripMenuItem menu, string item) => ((ToolStripMenuItem)menu.DropDownItems[item]).PerformClick();
