@@ -1,0 +1,177 @@
+using System.IO;
+using System.Windows.Forms;
+using Teldevex.Heureka.ApplicationLayer.PlanStart;
+using Teldevex.Heureka.BaseLayer.Projects;
+using Teldevex.Heureka.BaseLayer.Services;
+using Teldevex.Heureka.DomainLayer.ProjectHandling;
+using Teldevex.Heureka.DomainLayer.ProjectHandling.ProjectWizard;
+using Xunit;
+
+namespace PlanStart.Tests
+{
+    // PlanStart as its Main starts it (014 Program.Start), for tests that run a job from the main
+    // window: its menus, a project made through File › New, and a driver that answers the dialogs
+    // a click opens. The program's static services and control tables are put back afterwards.
+    public abstract class ProgramHarness : IDisposable
+    {
+        protected readonly string Folder = Path.Combine(Path.GetTempPath(), "PlanStartWindowTests", Guid.NewGuid().ToString());
+        protected readonly MainForm Form;
+        // What the program's error dialogs showed; each is closed.
+        protected readonly List<string> Errors = new List<string>();
+        // The step the driver runs on each tick while a click's dialogs are open; true ends it.
+        protected Func<bool> Step;
+        private readonly System.Windows.Forms.Timer _driver = new System.Windows.Forms.Timer { Interval = 100 };
+
+        private static readonly System.Reflection.FieldInfo[] ControlTableFields = new[] { "_controlTables", "_controlTableInstances" }
+            .Select(f => typeof(ControlTableManager).GetField(f, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)).ToArray();
+        private readonly IServiceProvider _savedProvider = ServiceLocator.IsConfigured ? ServiceLocator.Provider : null;
+        private readonly object[] _savedTables = ControlTableFields.Select(f => f.GetValue(null)).ToArray();
+        // A new forest database copies its default data from ForestDB beside the program; under the
+        // test runner that is the runner's folder, so the program's copy is put there.
+        private readonly string _forestData = Path.Combine(Application.StartupPath, "ForestDB", "ForestDbDefaultData.db");
+        private readonly bool _copiedForestData;
+
+        protected ProgramHarness()
+        {
+            Directory.CreateDirectory(Folder);
+            _copiedForestData = !File.Exists(_forestData);
+            if (_copiedForestData)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(_forestData));
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ForestDB", "ForestDbDefaultData.db"), _forestData);
+            }
+            foreach (var field in ControlTableFields)
+                field.SetValue(null, null);
+            Form = Program.Start();
+            // Each tick looks for the dialog the current step answers and posts the answer, so a
+            // dialog opened by the answer runs its own modal loop while the ticks go on.
+            _driver.Tick += (s, e) =>
+            {
+                var error = Open<Teldevex.Heureka.BaseLayer.HeurekaForms.ErrorDialog>();
+                if (error != null)
+                {
+                    Errors.Add(string.Join(" | ", Find<Control>(error).Select(c => c.Text).Where(t => !string.IsNullOrEmpty(t))));
+                    Post(error, () => error.Close());
+                }
+                else if (Step != null && Step())
+                    Step = null;
+            };
+            Form.Show();
+            Application.DoEvents();
+            _driver.Start();
+        }
+
+        public virtual void Dispose()
+        {
+            // Leaving the program asks about unsaved changes of a project left open: no.
+            Step = () =>
+            {
+                var box = MessageBox();
+                if (box != null)
+                    Post(box, () => Find<Button>(box).Single(b => b.Text.Replace("&", "") == "No").PerformClick());
+                return false;
+            };
+            Form.Close();
+            _driver.Dispose();
+            Form.Dispose();
+            Program.Stop();
+            ServiceLocator.ConfigureRootProvider(_savedProvider, desktopMode: true);
+            for (int i = 0; i < ControlTableFields.Length; i++)
+                ControlTableFields[i].SetValue(null, _savedTables[i]);
+            if (_copiedForestData)
+                File.Delete(_forestData);
+            Directory.Delete(Folder, true);
+        }
+
+        protected IProjectService Projects => Service<IProjectService>.Get();
+
+        // The main window's top menu of this text ("File", "Tools", ...).
+        protected ToolStripMenuItem Menu(string text) =>
+            Find<MenuStrip>(Form).First(m => m.Visible).Items.OfType<ToolStripMenuItem>().First(i => i.Text == text);
+
+        // Clicks the item of this name (or text) under the menu, through any submenus between.
+        protected void Click(ToolStripMenuItem menu, string item)
+        {
+            var found = Items(menu).First(i => i.Name == item || i.Text.Replace("&", "") == item);
+            found.PerformClick();
+            Application.DoEvents();
+        }
+
+        private static IEnumerable<ToolStripMenuItem> Items(ToolStripMenuItem menu)
+        {
+            foreach (var item in menu.DropDownItems.OfType<ToolStripMenuItem>())
+            {
+                yield return item;
+                foreach (var inner in Items(item))
+                    yield return inner;
+            }
+        }
+
+        // The wizard pages on which File › New's wizard refused what was typed (its message closed).
+        protected readonly List<int> Refused = new List<int>();
+
+        // File › New, a blank project named so on a new SQLite forest database in Folder; with
+        // emptyNameFirst the name is left empty until the wizard has refused it once.
+        protected Project NewProject(string name, bool emptyNameFirst = false)
+        {
+            bool busy = false;
+            Step = () =>
+            {
+                var wizard = Open<NewProjectWizard>();
+                if (wizard == null)
+                    return false;
+                var pages = Find<Crownwood.DotNetMagic.Controls.WizardControl>(wizard).Single();
+                var box = MessageBox();
+                var tiny = Open<Teldevex.Heureka.BaseLayer.HeurekaForms.CreateForestDBTinyDialog>();
+                if (box != null)
+                {
+                    Refused.Add(pages.SelectedIndex);
+                    Post(box, () => box.Close());
+                }
+                else if (tiny != null)
+                    Post(tiny, () => Find<Button>(tiny).Single(b => b.DialogResult == DialogResult.Yes).PerformClick());
+                else if (!busy)
+                {
+                    if (pages.SelectedIndex == 0)
+                        Find<RadioButton>(wizard).Single(r => r.Text == "Blank project").Checked = true;
+                    if (pages.SelectedIndex == 1)
+                    {
+                        Find<ComboBox>(wizard).Single(c => c.Name == "locationComboBox").Text = Folder;
+                        Find<TextBox>(wizard).Single(t => t.Name == "nameTextBox").Text = emptyNameFirst && Refused.Count == 0 ? "" : name;
+                    }
+                    string button = Errors.Count > 0 ? "Cancel" : pages.SelectedIndex == pages.WizardPages.Count - 1 ? "Finish" : "Next >";
+                    busy = true;
+                    Post(wizard, () =>
+                    {
+                        Find<Button>(pages).Single(b => b.Text == button).PerformClick();
+                        busy = false;
+                    });
+                }
+                return false;
+            };
+            Click(Menu("File"), "newToolStripMenuItem");
+            Step = null;
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            return (Project)Projects.ActiveProject;
+        }
+
+        protected static void Post(Control control, Action action) => control.BeginInvoke(action);
+
+        protected static T Open<T>() where T : Form => Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+
+        // The program's own message box (HeurekaMessageBox), if one is showing.
+        protected static Form MessageBox() =>
+            Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible);
+
+        protected static IEnumerable<T> Find<T>(Control parent) where T : Control
+        {
+            foreach (Control c in parent.Controls)
+            {
+                if (c is T t)
+                    yield return t;
+                foreach (T inner in Find<T>(c))
+                    yield return inner;
+            }
+        }
+    }
+}
