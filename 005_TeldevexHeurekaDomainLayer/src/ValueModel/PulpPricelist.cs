@@ -6,16 +6,16 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel
     /// <summary>
     /// Pulpwood prices (SEK/m3fub) by the assortments pulp mills buy: pine, spruce, birch, aspen and
     /// other broadleaves. Contorta and larch sell as pine; oak, beech and the other broadleaf
-    /// groups as other broadleaves.
+    /// groups as other broadleaves. A new list holds no prices: the user enters them.
     /// </summary>
     [Serializable]
     public class PulpPricelist : ICloneable
     {
-        public double Pine { get; set; } = 250;
-        public double Spruce { get; set; } = 270;
-        public double Birch { get; set; } = 260;
-        public double Aspen { get; set; } = 220;
-        public double OtherBroadleaves { get; set; } = 220;
+        public double Pine { get; set; }
+        public double Spruce { get; set; }
+        public double Birch { get; set; }
+        public double Aspen { get; set; }
+        public double OtherBroadleaves { get; set; }
 
         public double GetPulpwoodPrice(SpeciesGroupCode species)
         {

@@ -749,8 +749,11 @@ namespace Teldevex.Heureka.DomainLayer.Diagram.UI
 
       private void initExcelContextMenu()
       {
-         // The menu item is shown only when the Excel ProgID is registered on this machine.
-         Type type = Type.GetTypeFromProgID("Excel.Application");
+         // The menu item is shown only when the Excel ProgID is registered on this machine
+         // (Mono has no COM activation and throws instead: no Excel there either).
+         Type type;
+         try { type = Type.GetTypeFromProgID("Excel.Application"); }
+         catch (NotImplementedException) { type = null; }
          _excelInstalled = (type != null);
 
          openInExcelToolStripMenuItem.Visible = _excelInstalled;

@@ -153,8 +153,11 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI.Charts
             }
 
             // Returns null when no COM class is registered under this ProgID, which hides the
-            // Excel menu entry and keeps it disabled when the menu opens.
-            var appType = Type.GetTypeFromProgID("Excel.Application");
+            // Excel menu entry and keeps it disabled when the menu opens. Mono has no COM
+            // activation and throws instead: no Excel there either.
+            Type appType;
+            try { appType = Type.GetTypeFromProgID("Excel.Application"); }
+            catch (NotImplementedException) { appType = null; }
             if (appType == null)
                 this._openInExcelToolStripMenuItem.Visible = false;
             _excelInstalled = appType != null;
