@@ -12,6 +12,10 @@ using SlimDX;
 using Teldevex.Heureka.BaseLayer.Database.Common;
 using Teldevex.Heureka.BaseLayer.Database.ForestDb;
 using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
+using Teldevex.Heureka.BaseLayer.DbHandling;
+using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
+using Teldevex.Heureka;
+using Teldevex.Heureka.DomainLayer.ResultHandling.InitialStateHandling;
 using Teldevex.Heureka.DomainLayer.Inventory.DbHandlingMobile;
 using Camera = Teldevex.Heureka.DomainLayer.StandVis.Visual3D.Camera;
 using Xunit;
@@ -19,8 +23,8 @@ using Xunit;
 namespace PlanStart.Tests
 {
     // The replacements of outside libraries (stubs/) that do real work, under the program's code:
-    // SlimDX's maths (the 3D view's camera and frustum culling), EF Core 7's ExecuteDelete (on the
-    // forest database), SQL Server Compact (the mobile inventory database) and SqlGeometry.
+    // SlimDX's maths (the 3D view's camera and frustum culling), EF Core 7's ExecuteDelete (the
+    // initial-state delete on a forest database), SQL Server Compact (the mobile inventory database) and SqlGeometry.
     public class OutsideLibrariesTests : IDisposable
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "outside-" + Guid.NewGuid().ToString("N"));
@@ -53,33 +57,35 @@ namespace PlanStart.Tests
         }
 
         [Fact]
-        public void ExecuteDeleteRemovesTheMatchedRowsInsideTheContextsTransaction()
+        public void InitialStateDeleterRemovesTheChosenUnitsRowsFromEveryTableOrNoneOnCancel()
         {
-            var connection = "Data Source=" + Path.Combine(_dir, "forest.db");
+            var forest = new DBInfo(DatabaseType.ForestDb, DbProvider.SQLite, "Data Source=" + Path.Combine(_dir, "forest.db"));
             var kept = Guid.NewGuid();
-            var removed = Guid.NewGuid();
-            using (var db = ForestDbContextFactory.CreateDbContext(DbProvider.SQLite, connection))
+            // 950 units need more than one DELETE statement (900 parameters each).
+            var removed = Enumerable.Range(0, 950).Select(_ => Guid.NewGuid()).ToList();
+            using (var db = forest.CreateForestContext())
             {
                 db.CreateDatabase();
-                // 950 matched rows need more than one DELETE statement (900 parameters each).
-                db.CorrectionFactors.AddRange(Enumerable.Range(0, 950).Select(i => new CorrectionFactorEntity { TreatmentUnitGuid = removed, SpeciesGroup = i, CorrectionFactor = 1.1 }));
-                db.CorrectionFactors.Add(new CorrectionFactorEntity { TreatmentUnitGuid = kept, CorrectionFactor = 0.9 });
+                var area = new AreaEntity { AreaGuid = Guid.NewGuid() };
+                foreach (var unit in removed.Append(kept))
+                    area.TreatmentUnits.Add(new TreatmentUnitEntity { TreatmentUnitGuid = unit, InitialState_SiteData = new InitialState_SiteData { SiteIndex = 24 }, InitialState_TreatmentUnit = new InitialState_TreatmentUnit { Area = 1 } });
+                db.Areas.Add(area);
                 db.SaveChanges();
             }
 
-            using (var db = ForestDbContextFactory.CreateDbContext(DbProvider.SQLite, connection))
-            {
-                var guidsToRemove = new HashSet<Guid> { removed };
-                using (var transaction = db.Database.BeginTransaction())
-                {
-                    Assert.Equal(950, db.CorrectionFactors.Where(cf => guidsToRemove.Contains(cf.TreatmentUnitGuid)).ExecuteDelete());
-                    Assert.Equal(1, db.CorrectionFactors.Count());
-                    transaction.Rollback();
-                }
-                Assert.Equal(951, db.CorrectionFactors.Count());
+            // A cancel asked for after the first table rolls the whole delete back.
+            var cancelled = new InitialStateDeleter(forest, removed);
+            cancelled.ProgressChanged += (s, e) => e.Cancel = true;
+            Assert.Throws<HeurekaDBErrorException>(() => cancelled.DoWork());
+            using (var db = forest.CreateForestContext())
+                Assert.Equal(951, db.InitialState_SiteData.Count());
 
-                Assert.Equal(950, db.CorrectionFactors.Where(cf => guidsToRemove.Contains(cf.TreatmentUnitGuid)).ExecuteDeleteAsync().Result);
-                Assert.Equal(kept, db.CorrectionFactors.Single().TreatmentUnitGuid);
+            new InitialStateDeleter(forest, removed).DoWork();
+            using (var db = forest.CreateForestContext())
+            {
+                Assert.Equal(kept, db.InitialState_SiteData.Single().TreatmentUnitGuid);
+                Assert.Equal(kept, db.InitialState_TreatmentUnits.Single().TreatmentUnitGuid);
+                Assert.Equal(951, db.TreatmentUnits.Count());
             }
         }
 
