@@ -109,4 +109,39 @@ namespace PlanStart.Tests
             Assert.Equal(0.25, goal.GetEvaluatedValue(_plans[1].Guid, all, null).Value, 9);
         }
     }
+
+    // The MCDA model as PlanStart carries it: the service scan starts McdaModelService, which gives
+    // each new project its model; the criteria tree is saved with the project and read back.
+    public class McdaProgramTests : ProgramHarness
+    {
+        [Fact]
+        public void ANewProjectsCriteriaTreeIsSavedAndOpenedWithIt()
+        {
+            var project = NewProject("Criteria");
+            var model = project.GetItem<McdaModel>();
+            model.RootNode.AddGCNode("Timber").AddGCNode("Sawlogs");
+            model.RootNode.AddGCNode("Nature");
+            Assert.True(project.IsChanged());
+
+            Click(Menu("File"), "saveToolStripMenuItem");
+            Click(Menu("File"), "closeToolStripMenuItem");
+            Step = () =>
+            {
+                var dialog = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().FirstOrDefault(f => f.Visible && Find<System.Windows.Forms.Button>(f).Any(b => b.Text.Replace("&", "") == "Open"));
+                if (dialog == null)
+                    return false;
+                Find<System.Windows.Forms.ComboBox>(dialog).Single(c => c.GetType() == typeof(System.Windows.Forms.ComboBox) && c.DropDownStyle == System.Windows.Forms.ComboBoxStyle.DropDown).Text = project.FileName;
+                Post(dialog, () => Find<System.Windows.Forms.Button>(dialog).Single(b => b.Text.Replace("&", "") == "Open").PerformClick());
+                return true;
+            };
+            Click(Menu("File"), "openToolStripMenuItem");
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+
+            var opened = Projects.ActiveProject.GetItem<McdaModel>();
+            Assert.NotSame(model, opened);
+            Assert.Same(opened, McdaModel.GetCurrentMcdaModel());
+            Assert.Equal(new[] { "Timber", "Nature" }, opened.RootNode.ChildNodes.Select(n => n.Name));
+            Assert.Equal("Sawlogs", opened.RootNode.ChildNodes[0].ChildNodes.Single().Name);
+        }
+    }
 }
