@@ -347,7 +347,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
                                             // then shown as a dead tree.
                                             if (tUnit.CurrentPeriod > 0 &&
                                                 t.Stems == t.StemsResidual &&
-                                                t.TreeCategoryArray[tUnit.CurrentPeriod - 1] != TreeCategoryType.RegenerationCut)
+                                                t.TreeCategoryArray[tUnit.CurrentPeriod - 1] != TreeCategoryType.RemovedTree)
                                             {
                                                 visualTree3D.Dead = true;
                                                 _vforest3D.DeadTrees.Add(visualTree3D);
@@ -402,8 +402,8 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
                     VisualTree tree = _vforest.VisualTrees[i];
                     // Regeneration-cut trees are removed here in any category pass. When stepping
                     // back, the category before the step is checked too.
-                    if (tree.Tree.TreeCategoryResidual == TreeCategoryType.RegenerationCut ||
-                        (back && tree.Tree.TreeCategory == TreeCategoryType.RegenerationCut))
+                    if (tree.Tree.TreeCategoryResidual == TreeCategoryType.RemovedTree ||
+                        (back && tree.Tree.TreeCategory == TreeCategoryType.RemovedTree))
                     {
                         Visual3D.VisualTree3D visualTree3D = _vforest.VisualTrees[i].Tree3D;
                         _vforest.VisualTrees.RemoveAt(i);

@@ -134,7 +134,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
                     // snapshot instead of the live collection.
                     foreach (Tree tree in new List<Tree>(predictionUnit.Trees)) //new list prevents exception in following foreach
                     {
-                        if ((tree.TreeCategoryResidual & TreeCategoryType.RemovedTree) > 0 || (tree.TreeCategoryResidual & TreeCategory.PlantedTree) > 0)
+                        if ((tree.TreeCategoryResidual & TreeCategoryType.RemovedTree) > 0 || tree.IsTypeOf(TreeType.PlantedSapling))
                         {
                             // The stem count is taken for the period after the current one, since
                             // that is where planted trees appear.

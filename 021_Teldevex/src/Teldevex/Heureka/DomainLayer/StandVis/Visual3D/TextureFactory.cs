@@ -230,18 +230,12 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual3D
         {
             switch (species)
             {
-                case SpeciesGroupCode.OtherBroadleaf_Continental:
+                // The broadleaves share one set of textures, that of the other broadleaves.
                 case SpeciesGroupCode.Aspen:
                 case SpeciesGroupCode.Birch:
-                case SpeciesGroupCode.CommonAlder:
-                case SpeciesGroupCode.IncanaAlder:
-                    return SpeciesGroupCode.BroadLeaf;
-                
-                    //OtherBroadleaf_Alpine => OtherBroadleaf_Continental
-                case SpeciesGroupCode.OtherBroadleaf_Alpine:
-                    return SpeciesGroupCode.OtherBroadleaf_Continental;
+                    return SpeciesGroupCode.OtherBroadleaf;
 
-                case SpeciesGroupCode.ContortaPine:
+                case SpeciesGroupCode.Contorta:
                     return SpeciesGroupCode.Pine;
 
                 default:
