@@ -50,7 +50,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
                 {
                     var tempTableName = "#HARVESTCLUSTERS_TEMP";
                     db.Open();
-                    createTempTable(_clusterSet, db, tempTableName, isPermanent: true);
+                    createTempTable(_clusterSet, db, tempTableName, includeAreaColumn: true);
                     string statementText = generateClusterIsActiveQuery(tempTableName);
                     IDbCommand command = db.BuildCommandTextNoParameter(statementText);
                     // The timeout is in seconds.

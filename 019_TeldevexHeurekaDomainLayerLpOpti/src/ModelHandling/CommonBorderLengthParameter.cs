@@ -158,7 +158,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
                             var TuNeighbourTableCreator =
                                 new ProgressForm(
                                     new AdjacenciesCalculator(dbInfo,
-                                        treatmentUnitGuids, true));
+                                        BaseLayer.Services.Service<BaseLayer.Projects.IProjectService>.Get().ActiveProject.GetItem<Forest.AnalysisArea>().Areas[0]
+                                            .AllTreatmentUnits.Where(tu => treatmentUnitGuids.Contains(tu.TreatmentUnitGuid)), true));
                             TuNeighbourTableCreator.ShowDialog();
                         }
                     }

@@ -125,12 +125,11 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
                     // once.
                     HashSet<Guid> guids = new HashSet<Guid>();
 
-					foreach(Simulation simulation in base.ParentModel.Simulations)
+					// The other version read each unit's OriginalTreatmentUnitGuid from the result database;
+					// this version's TreatmentUnitResultEntity does not keep it.
+					if (base.ParentModel.Simulations.Count > 0)
 					{
-						foreach(System.Data.DataRow row in simulation.GetTreatmentUnitData(default(AreaType?), new string[] { "OriginalTreatmentUnitGuid" }).Rows)
-						{
-							guids.Add((Guid)row["OriginalTreatmentUnitGuid"]);
-						}
+						throw new HeurekaOptimizationModelError("The result database keeps no original treatment unit of its units");
 					}
 
 					setSpan(0, guids.Count-1);

@@ -124,11 +124,10 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
                 return;
             }
             _table = new DataTable();
-            foreach (Simulation s in ParentModel.Simulations)
-            {
-                // Rows from all simulations are merged into one table.
-                _table.Merge(s.GetTreatmentUnitData(_areaType, null));
-            }
+            // The other version's result database kept a treatment unit table by area type (standing,
+            // treated, growing area); this version's (TreatmentUnitResultEntity) keeps only the unit's
+            // area and area factors, so the parameter has no data to read.
+            throw new HeurekaOptimizationModelError("The result database keeps no treatment unit areas by area type (" + _areaType + ")");
             // Records the loaded state that the early-return check compares against.
             updateLoadedSimulation();
         }

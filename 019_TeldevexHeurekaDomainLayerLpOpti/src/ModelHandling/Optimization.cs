@@ -33,11 +33,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
             ModelName = modelName;
             ModelFileName = modelFileName;
             OptimizationDate = date;
-            // Only Simulation and Elasticity runs get their type prefixed, e.g. "Elasticity Run
-            // A"; other types keep the description as given.
-            if (Simulation.SimulationType == SimulationType.Simulation || Simulation.SimulationType == SimulationType.Elasticity) {
-                Description = Simulation.SimulationType.ToString() + " " + Description;
-            }
+            // The other version prefixed the type of Simulation and Elasticity runs ("Elasticity Run A");
+            // this version's SimulationType has neither, so every description stays as given.
             // Must run after Simulation is set; it reads solver results from the model passed in,
             // not from the simulation.
             writeOptimizationMetaData(model);

@@ -62,7 +62,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelWizard
             {
                 // Standing volume uses the Standing result type, whereas the other objectives sum
                 // over actions.
-                ResultProperty resultProperty = new ResultProperty( typeof( ForestData ).GetProperty( "Volume" ), TreatmentUnitResultType.Standing, new SpeciesGroupCode[] { } );
+                ResultProperty resultProperty = new ResultProperty( typeof( ForestData ).GetProperty( "Volume" ), TreatmentUnitResultType.Before, new SpeciesGroupCode[] { } );
 
                 new HeurekaParameter( model, resultProperty, "volume", "", "Volume (incl overstorey)", true, 0, false, 0, new string[] { "i", "j", "p" } );
 
