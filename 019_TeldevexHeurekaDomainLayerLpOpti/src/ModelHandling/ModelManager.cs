@@ -548,9 +548,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
       }
       catch (Exception ex)
       {
-        // Only the inner exception is passed on; an exception thrown with no inner exception is
-        // wrapped with a null cause.
-        throw new HeurekaConfigurationErrorException("Could not initialize ModelManager", ex.InnerException);
+        // The inner exception is passed on, or the exception itself when it has none.
+        throw new HeurekaConfigurationErrorException("Could not initialize ModelManager", ex.InnerException ?? ex);
       }
     }
 

@@ -22,9 +22,10 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
         private Panel cancelPanel;
         private Panel okPanel;
         /// <summary>
-        ///     Constructor.
+        ///     Constructor for the designer; the program opens the form on a formula (below), without
+        ///     which closing it has no model item to compare.
         /// </summary>
-        public DefinitionForm()
+        private DefinitionForm()
         {
             //
             // Required for Windows Form Designer support
