@@ -116,7 +116,8 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
             List<DbDataAdapter> da = new List<DbDataAdapter>();
             // Only this adapter loads existing rows. The others use an always-false filter to load
             // just the table schema, so the dataset holds nothing but new rows to insert.
-            DbDataAdapter adptInvReport = _db.BuildDbAdapter(_tx, @"SELECT * FROM Inventory WHERE InventoryGuid = '" + invGuid.ToString() + "'");
+            // The guid is written as the databases store it (upper case; SQLite compares text by case).
+            DbDataAdapter adptInvReport = _db.BuildDbAdapter(_tx, @"SELECT * FROM Inventory WHERE InventoryGuid = '" + invGuid.ToString().ToUpperInvariant() + "'");
             DbDataAdapter adptInventoryStandObject = _db.BuildDbAdapter(_tx, @"SELECT * FROM InventoryStandObject WHERE 1 = 0");
             DbDataAdapter adptInventoryPlot = _db.BuildDbAdapter(_tx, @"SELECT * FROM InventoryPlot WHERE 1 = 0");
             DbDataAdapter adptTreatmentUnit = _db.BuildDbAdapter(_tx, @"SELECT * FROM InvTreatmentUnit WHERE 1 = 0");

@@ -334,6 +334,12 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
             }
             finally
             {
+                // The ended transaction is taken off the kept adapters' commands: SqlClient forgets
+                // it by itself, SQLite's commands keep it and refuse the next connection.
+                foreach (DbDataAdapter adapter in _topDownAdapters)
+                {
+                    db.SetTransaction(adapter, null);
+                }
                 // Disposal runs on both the success path and the failure path, and only once a
                 // transaction has been started.
                 if (tran != null)
@@ -607,7 +613,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                     .AppendLine("FROM InvTreatmentUnit")
                     .AppendLine("INNER JOIN InventoryStandObject ON InvTreatmentUnit.InventoryStandObjectGuid = InventoryStandObject.InventoryStandObjectGuid")
                     .AppendLine("INNER JOIN StandObject ON InventoryStandObject.StandObjectGuid = StandObject.StandObjectGuid")
-                    .AppendFormat("WHERE InvTreatmentUnit.InventoryStandObjectGUID = '{0}'", invStandObjectGuid);
+                    .AppendFormat("WHERE InvTreatmentUnit.InventoryStandObjectGUID = '{0}'", invStandObjectGuid.ToString().ToUpperInvariant());
 
                 db.Open();
                 // The constraint and the relation are removed before the fill. The query returns
@@ -1169,7 +1175,8 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                 }
                 // Guids are written as quoted strings inside the IN list; for example, two guids
                 // give IN ('a', 'b').
-                sb.AppendFormat("'{0}'", referenceUnits[index]);
+                // In upper case, as the databases store a guid (SQLite compares text by case).
+                sb.AppendFormat("'{0}'", referenceUnits[index].ToString().ToUpperInvariant());
             }
             sb.Append(")");
 

@@ -159,13 +159,9 @@ namespace Teldevex.Heureka.DomainLayer.StratificationPackage
         if (i > 0)
         {
           // insert lower bound condition
-          var lbc = new Condition();
-          lbc.Property = Property.Property;
-          // Species are copied into each condition's own collection; null species adds none.
-          if (Property.Species != null)
-            foreach (var species in Property.Species)
-              lbc.Species.Add(species);
-          lbc.Expression.Operator = OperatorSimple.GreaterThanOrEqual;
+          // The condition gets its species (null adds none) and its expression from the
+          // constructor that makes both; the empty one has no expression.
+          var lbc = new Condition(Guid.NewGuid(), Property.Property, Property.Species, OperatorSimple.GreaterThanOrEqual, null, null);
           // Class i spans [ClassWidth*i, ClassWidth*(i+1)). The first class has no lower bound and
           // the last none upper. With width 10 and 3 classes the headers are "<10", ">=10 <20" and
           // ">=20", as rendered by the expression's ToString.
@@ -177,12 +173,7 @@ namespace Teldevex.Heureka.DomainLayer.StratificationPackage
         if (i < NumberOfClasses-1)
         {
           // insert upper bound condition
-          var ubc = new Condition();
-          ubc.Property = Property.Property;
-          if (Property.Species != null)
-            foreach (var species in Property.Species)
-              ubc.Species.Add(species);
-          ubc.Expression.Operator = OperatorSimple.LessThan;
+          var ubc = new Condition(Guid.NewGuid(), Property.Property, Property.Species, OperatorSimple.LessThan, null, null);
           ubc.Expression.ValueSimple = ClassWidth * (i + 1); 
           conditions.Add(ubc);
           if (i > 0)

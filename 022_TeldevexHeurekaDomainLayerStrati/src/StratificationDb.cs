@@ -214,6 +214,10 @@ namespace Teldevex.Heureka.DomainLayer.StratificationPackage
 			}
 			finally
 			{
+				// The ended transaction is taken off the kept adapters' commands: SqlClient forgets
+				// it by itself, SQLite's commands keep it and refuse the next connection.
+				foreach(DbDataAdapter da in _topDownAdapters)
+					db.SetTransaction(da, null);
 				if(trans != null)
 					trans.Dispose();
 				if(db != null)

@@ -331,6 +331,23 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.UI
                 return true;
             }
 
+            /// <summary>
+            /// Sets up the plots: read from the chosen plot file, or, skipped, generated as the
+            /// sample design gives each stand (PlotManager saves the inventory).
+            /// </summary>
+            protected override bool DoFinish()
+            {
+                PlotManager plotManager = Dialog._fromFileradioButton.Checked
+                    ? new PlotManager(Dialog._inventory, PlotManager.PlotManagerAction.Import, Dialog._plotFileTextBox.Text)
+                    : new PlotManager(Dialog._inventory, PlotManager.PlotManagerAction.AutoGenerate, null);
+                using (ProgressForm progressForm = new ProgressForm(plotManager))
+                {
+                    if (progressForm.ShowDialog() == DialogResult.Abort)
+                        throw progressForm.Error;
+                }
+                return true;
+            }
+
             public override WizardPage Page 
             {
               get { return Dialog._plotCoordinatesWizardPage; }

@@ -3,6 +3,7 @@ using Teldevex.Heureka.BaseLayer.SerializationManagement;
 using System;
 using System.Data;
 using System.IO;
+using System.Linq;
 
 namespace Teldevex.Heureka.DomainLayer.StratificationPackage.IO;
 
@@ -58,7 +59,13 @@ public class StratificationIOHandler
             {
                 var column = table.PrimaryKey[0].ColumnName;
                 var newGUID = Guid.NewGuid();
+                // A relation without a constraint (the sampled stands of a stratum) cascades no
+                // new key: its child rows are given it here.
+                var unconstrained = table.ChildRelations.Cast<DataRelation>().Where(dr => dr.ChildKeyConstraint == null)
+                    .SelectMany(dr => r.GetChildRows(dr).Select(child => (child, dr.ChildColumns[0]))).ToList();
                 r[column] = newGUID;
+                foreach (var (child, childColumn) in unconstrained)
+                    child[childColumn] = newGUID;
             }
         foreach (DataRow r in table.Rows)
         {

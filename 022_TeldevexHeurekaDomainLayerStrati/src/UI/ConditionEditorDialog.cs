@@ -130,10 +130,8 @@ namespace Teldevex.Heureka.DomainLayer.StratificationPackage.UI
             var item = _propertyComboBox.SelectedItem as PropertyItem;
             if (item == null || _operatorComboBox.SelectedItem == null)
                 return;
-            var condition = new Condition();
-            condition.Property = item.Property.Property;
             var op = (OperatorSimple)_operatorComboBox.SelectedItem;
-            condition.Expression.Operator = op;
+            var condition = new Condition(Guid.NewGuid(), item.Property.Property, null, op, null, null);
             if (op != OperatorSimple.IsNull && op != OperatorSimple.IsNotNull)
             {
                 try
