@@ -66,3 +66,82 @@ namespace PlanStart.Tests
         }
     }
 }
+
+namespace PlanStart.Tests
+{
+    using System.ComponentModel;
+    using System.Drawing.Design;
+    using System.Windows.Forms;
+    using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
+    using Teldevex.Heureka.DomainLayer.DeadWoodModel;
+    using Teldevex.Heureka.DomainLayer.ProductionModel;
+    using Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning;
+    using Teldevex.Heureka.DomainLayer.UserMortality;
+
+    // The model settings of a control category, edited as the properties window does: the
+    // property's editor opens its dialog, an edit is made there, OK, and the edited value is set
+    // on the control table.
+    public class ModelSettingsDialogTests : ProgramHarness
+    {
+        private sealed class GridContext : ITypeDescriptorContext
+        {
+            public GridContext(object instance, PropertyDescriptor property) { Instance = instance; PropertyDescriptor = property; }
+            public IContainer Container => null;
+            public object Instance { get; }
+            public PropertyDescriptor PropertyDescriptor { get; }
+            public object GetService(Type serviceType) => null;
+            public void OnComponentChanged() { }
+            public bool OnComponentChanging() => true;
+        }
+
+        private object edit(ControlTable table, string property, Action<Form> change)
+        {
+            var descriptor = TypeDescriptor.GetProperties(table)[property];
+            var editor = (UITypeEditor)descriptor.GetEditor(typeof(UITypeEditor));
+            bool changed = false;
+            Step = () =>
+            {
+                var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != Form && f.Visible && f.Modal);
+                if (dialog == null)
+                    return false;
+                if (!changed)
+                    change(dialog);
+                changed = true;
+                var ok = Find<Button>(dialog).First(b => b.Name == "_okButton" || b.Name == "_acceptButton");
+                Post(dialog, () => ok.PerformClick());
+                return true;
+            };
+            descriptor.SetValue(table, editor.EditValue(new GridContext(table, descriptor), null, descriptor.GetValue(table)));
+            Step = null;
+            Assert.True(changed, property + ": no dialog");
+            Assert.Empty(Errors);
+            return descriptor.GetValue(table);
+        }
+
+        [Fact]
+        public void EachModelSettingsDialogOpensAndSavesItsControlTable()
+        {
+            var category = ControlCategory.GetDefault(NewProject("Settings"));
+            var treatment = category.GetControlTable<TreatmentModelControlTable>();
+
+            var thinning = (ThinningConfigurationManager)edit(treatment, "ThinningConfigurationManager",
+                d => Find<NumericUpDown>(d).First(n => n.Name == "_largestTextBox").Value = 0.5m);
+            Assert.Equal(0.5, thinning.ThinningConfiguration.OldHuginThinningParametersFirst.ThinMoreLargeWithinLarge);
+
+            // The guide the default table uses (SKS) is the one whose coefficients the grid shows.
+            var guide = (TreatmentModelControlTable.SKSThinningGuideSettings)edit(treatment, "ThinningGuideCoefficientsSKS",
+                d => Find<DataGridView>(d).Single().Rows[0].Cells[1].Value = 2.5);
+            Assert.Equal(2.5, guide.GetConfiguration((BasalAreaCalculatorSpecies)0).CoefficientsBefore.Constant);
+
+            var factors = (AdjustmentFactorsSettingsManager)edit(category.GetControlTable<ProductionModelControlTable>(), "AdjustmentFactors",
+                d => Find<NumericUpDown>(d).First(n => n.Name == "_replacementValueNumericUpDown").Value = 1.2m);
+            Assert.Equal(1.2, factors.BasalAreaGrowthFactorsSettings.UserDefaultValue);
+
+            var deadWood = category.GetControlTable<DeadWoodControlTable>();
+            Assert.True(deadWood.UserMortalityDefinition.UseSpeciesGroups);
+            var mortality = (UserMortalityDefinition)edit(deadWood, "UserMortalityDefinition",
+                d => Find<RadioButton>(d).Single(r => r.Name == "_speciesRadio").Checked = true);
+            Assert.False(mortality.UseSpeciesGroups);
+        }
+    }
+}

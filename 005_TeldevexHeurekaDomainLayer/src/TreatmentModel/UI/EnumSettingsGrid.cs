@@ -1,7 +1,7 @@
 /*
  * A grid of settings per value of an enum (species, species groups...) with add, remove, move up
  * and move down buttons beside it. The buttons call the functions the owner sets (an unset one
- * hides its button); the owner keeps the rows' data. With createEnumColumns, the grid starts with
+ * hides its button; rows come only through them); the owner keeps the rows' data. With createEnumColumns, the grid starts with
  * one check box column per value of T.
  */
 namespace Teldevex.Heureka.DomainLayer.TreatmentModel.UI
@@ -23,7 +23,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.UI
 
         public EnumSettingsGrid(bool createEnumColumns)
         {
-            DataGrid = new DataGridView { Dock = DockStyle.Fill, SelectionMode = DataGridViewSelectionMode.FullRowSelect, MultiSelect = false };
+            DataGrid = new DataGridView { Dock = DockStyle.Fill, SelectionMode = DataGridViewSelectionMode.FullRowSelect, MultiSelect = false, AllowUserToAddRows = false };
             if (createEnumColumns)
             {
                 foreach (T value in Enum.GetValues(typeof(T)))

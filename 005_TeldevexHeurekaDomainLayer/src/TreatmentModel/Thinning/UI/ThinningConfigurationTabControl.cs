@@ -31,7 +31,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning.UI
             _oldFirst = new HuginOldParametersControl(configuration.OldHuginThinningParametersFirst) { Dock = DockStyle.Fill };
             _oldLater = new HuginOldParametersControl(configuration.OldHuginThinningParametersLater) { Dock = DockStyle.Fill };
 
-            _modelComboBox.DataSource = Enum.GetValues(typeof(ThinningModelType));
+            _modelComboBox.Items.AddRange(Enum.GetValues(typeof(ThinningModelType)).Cast<object>().ToArray());
             _modelComboBox.SelectedItem = configuration.ThinningModel;
             _useGuideCheckBox.Checked = configuration.UseThinningGuide;
             _intensityUpDown.Value = (decimal)Math.Max(0, Math.Min(1, configuration.ThinningIntensity));
