@@ -72,6 +72,13 @@ namespace PlanStart.Tests
                 return false;
             };
             Form.Close();
+            // The program's one OutputWindow outlives this start: the main window and its output pane,
+            // which it knows through its events, are taken off them, as a new start would not find them.
+            var output = Teldevex.Heureka.BaseLayer.EnvironmentHandling.OutputWindow.Instance;
+            foreach (var field in output.GetType().GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
+                field.SetValue(output, ((Delegate)field.GetValue(output))?.GetInvocationList()
+                    .Where(d => !(d.Target is Control)).Aggregate((Delegate)null, Delegate.Combine));
             _driver.Dispose();
             Form.Dispose();
             Program.Stop();
