@@ -44,25 +44,68 @@ namespace PlanStart.Tests
                 .Invoke(null, new object[] { manager.Assembly });
         }
 
-        [Fact]
-        public void GrowingAUnitFivePeriodsRaisesItsVolume()
+        // A stand of ten spruce diameter classes from smallestDiameter up (stems per class on the
+        // plot), set up by the engine under a new project's default control category as changed.
+        private (TreatmentUnitEngine engine, TreatmentUnit unit) spruceStand(double smallestDiameter, double stems, Action<TreatmentModelControlTable> settings = null)
         {
             loadControlTablesAsTheProgramDoes();
             var project = (Project)_service.NewProject(Path.Combine(_folder, "M", "M.HeuLTP"));
             var category = ControlCategory.GetDefault(project);
+            var treatments = category.GetControlTable<TreatmentModelControlTable>();
             // The legal minimum final felling ages are not in the first commit: the user's own
             // (Min Final Felling Ages) stand in, as the treatment model control table offers.
-            category.GetControlTable<TreatmentModelControlTable>().MinFinalFellingAges = new SpeciesIntCollection(70);
+            treatments.MinFinalFellingAges = new SpeciesIntCollection(70);
+            settings?.Invoke(treatments);
             var unit = new TreatmentUnit(5, 1.0, "Spruce stand");
             var plot = new PredictionUnit(5, unit);
             unit.PredictionUnits.Add(plot);
             for (int i = 0; i < 10; i++)
-                plot.Trees.Add(Tree.CreateTree(plot, SpeciesGroupCode.Spruce, 14 + i, 2, TreeType.Tree, TreeCategoryType.Tree, databaseOrigin: true));
+                plot.Trees.Add(Tree.CreateTree(plot, SpeciesGroupCode.Spruce, smallestDiameter + i, stems, TreeType.Tree, TreeCategoryType.Tree, databaseOrigin: true));
             var engine = new TreatmentUnitEngine(category);
             engine.Initialize(unit);
+            return (engine, unit);
+        }
+
+        [Fact]
+        public void GrowingAUnitOnePeriodRaisesItsVolume()
+        {
+            var (engine, unit) = spruceStand(14, 2);
             double before = unit.Before.Volume;
             engine.Grow(unit);
             Assert.True(unit.Before.Volume > before, $"{before} -> {unit.Before.Volume}");
+        }
+
+        [Fact]
+        public void AThinningFromBelowTakesMoreOfTheSmallTrees()
+        {
+            var (engine, unit) = spruceStand(14, 15, t =>
+            {
+                var configuration = t.ThinningConfigurationManager.ThinningConfiguration;
+                configuration.OldHuginThinningParametersFirst.ThinMoreFromAboveThanFromBelow = -1;
+                configuration.OldHuginThinningParametersLater.ThinMoreFromAboveThanFromBelow = -1;
+            });
+            double before = unit.Before.Volume;
+            Assert.True(engine.Thin(unit));
+            var trees = unit.PredictionUnits[0].Trees.OrderBy(t => t.Diameter).ToList();
+            Func<Tree, double> share = t => t.StemsHarvested / (t.StemsHarvested + t.StemsResidual);
+            Assert.True(share(trees.First()) > share(trees.Last()), $"{share(trees.First())} <= {share(trees.Last())}");
+            Assert.True(unit.After.Volume < before, $"{before} -> {unit.After.Volume}");
+            Assert.NotNull(unit.Treatments.FindTreatment(TreatmentType.Thinning));
+        }
+
+        [Fact]
+        public void AFinalFellingHarvestsFromTheCategorysMinimumDiameterAndLeavesTheSmallerAsLitter()
+        {
+            var (engine, unit) = spruceStand(4, 10, t => t.MinDiameterFinalFelling = 8);
+            Assert.True(engine.DoFinalFelling(unit, new Teldevex.Heureka.DomainLayer.TreatmentModel.FinalFelling.FinalFellingSpecification(false)));
+            foreach (var tree in unit.PredictionUnits[0].Trees)
+            {
+                Assert.Equal(0, tree.StemsResidual);
+                Assert.Equal(tree.Diameter < 8 ? 0 : 10, tree.StemsHarvested);
+                Assert.Equal(tree.Diameter < 8 ? 10 : 0, tree.StemsCutAndLeftInForestAsLitter);
+            }
+            Assert.Equal(0, unit.After.Volume);
+            Assert.NotNull(unit.Treatments.FindTreatment(TreatmentType.FinalFelling));
         }
     }
 }
