@@ -175,6 +175,19 @@ namespace PlanStart.Tests
             var guide = (TreatmentModelControlTable.SKSThinningGuideSettings)edit(treatment, "ThinningGuideCoefficientsSKS",
                 d => Find<DataGridView>(d).Single().Rows[0].Cells[1].Value = 2.5);
             Assert.Equal(2.5, guide.GetConfiguration((BasalAreaCalculatorSpecies)0).CoefficientsBefore.Constant);
+            // The other guides' coefficients show once their guide is chosen.
+            treatment.ThinningGuideType = ThinningGuideType.Polynomial;
+            var polynomial = (TreatmentModelControlTable.PolynomialThinningGuideSettings)edit(treatment, "ThinningGuideCoefficientsPolynomial",
+                d => Find<DataGridView>(d).Single().Rows[0].Cells[1].Value = 2.5);
+            Assert.Equal(2.5, polynomial.GetConfiguration(BasalAreaCalculatorSpecies.Pine).CoefficientsBefore.Constant);
+            treatment.ThinningGuideType = ThinningGuideType.Logarithmic;
+            var ingvar = (TreatmentModelControlTable.IngvarThinningGuideSettings)edit(treatment, "ThinningGuideCoefficientsIngvar",
+                d => Find<DataGridView>(d).Single().Rows[0].Cells[2].Value = 2.5);
+            Assert.Equal(2.5, ingvar.GetConfiguration(BasalAreaCalculatorSpecies.Pine).CoefficientsAfter.Constant);
+            treatment.ThinningGuideType = ThinningGuideType.StemDensity;
+            var stemDensity = (TreatmentModelControlTable.StemDensityThinningGuideSettings)edit(treatment, "ThinningGuideCoefficientsStemDensity",
+                d => Find<DataGridView>(d).Single().Rows[0].Cells[1].Value = 0.3);
+            Assert.Equal(0.3, stemDensity.GetConfiguration(BasalAreaCalculatorSpecies.Pine).Coefficients.Delta);
 
             var factors = (AdjustmentFactorsSettingsManager)edit(category.GetControlTable<ProductionModelControlTable>(), "AdjustmentFactors",
                 d => Find<NumericUpDown>(d).First(n => n.Name == "_replacementValueNumericUpDown").Value = 1.2m);
