@@ -49,7 +49,7 @@ namespace PlanStart.Tests
         private (TreatmentUnitEngine engine, TreatmentUnit unit) spruceStand(double smallestDiameter, double stems, Action<TreatmentModelControlTable> settings = null)
         {
             loadControlTablesAsTheProgramDoes();
-            var project = (Project)_service.NewProject(Path.Combine(_folder, "M", "M.HeuLTP"));
+            var project = (Project)_service.NewProject(Path.Combine(_folder, Guid.NewGuid().ToString("N"), "M.HeuLTP"));
             var category = ControlCategory.GetDefault(project);
             var treatments = category.GetControlTable<TreatmentModelControlTable>();
             // The legal minimum final felling ages are not in the first commit: the user's own
@@ -67,16 +67,20 @@ namespace PlanStart.Tests
         }
 
         [Fact]
-        public void GrowingAUnitOnePeriodRaisesItsVolume()
+        public void GrowingAUnitRaisesItsVolumeEachPeriodWhileMortalityTakesStems()
         {
             var (engine, unit) = spruceStand(14, 2);
-            double before = unit.Before.Volume;
-            engine.Grow(unit);
-            Assert.True(unit.Before.Volume > before, $"{before} -> {unit.Before.Volume}");
+            for (int period = 0; period < 3; period++)
+            {
+                double volume = unit.Before.Volume, stems = unit.Before.NoOfStems;
+                engine.Grow(unit);
+                Assert.True(unit.Before.Volume > volume, $"period {period}: volume {volume} -> {unit.Before.Volume}");
+                Assert.True(unit.Before.NoOfStems < stems, $"period {period}: stems {stems} -> {unit.Before.NoOfStems}");
+            }
         }
 
         [Fact]
-        public void AThinningFromBelowTakesMoreOfTheSmallTrees()
+        public void TheGuideThinsADenseStandNotAnOpenOneAndFromBelowTakesMoreOfTheSmallTrees()
         {
             var (engine, unit) = spruceStand(14, 15, t =>
             {
@@ -84,6 +88,10 @@ namespace PlanStart.Tests
                 configuration.OldHuginThinningParametersFirst.ThinMoreFromAboveThanFromBelow = -1;
                 configuration.OldHuginThinningParametersLater.ThinMoreFromAboveThanFromBelow = -1;
             });
+            // The category's thinning guide (SKS) leaves an open stand of the same trees alone.
+            var (_, open) = spruceStand(14, 2);
+            Assert.False(engine.Thin(open));
+            Assert.Null(open.Treatments.FindTreatment(TreatmentType.Thinning));
             double before = unit.Before.Volume;
             Assert.True(engine.Thin(unit));
             var trees = unit.PredictionUnits[0].Trees.OrderBy(t => t.Diameter).ToList();
