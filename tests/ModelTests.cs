@@ -67,6 +67,21 @@ namespace PlanStart.Tests
         }
 
         [Fact]
+        public void NatureConservationSetsAsideTheStandsPatchesAndEdgeZonesNotTheStandsThemselves()
+        {
+            var parent = new TreatmentUnit(5, 1.0, "Stand") { SetAsideType = SetAsideType.ParentStand };
+            var patch = new TreatmentUnit(5, 0.1, "Patch") { ParentTreatmentUnitGuid = Guid.NewGuid(), SetAsideType = SetAsideType.WithinStand };
+            var edge = new TreatmentUnit(5, 0.1, "Edge") { ParentTreatmentUnitGuid = Guid.NewGuid(), SetAsideType = SetAsideType.EdgeZone };
+            var other = new TreatmentUnit(5, 1.0, "Other");
+            var units = new List<TreatmentUnit> { patch, parent, edge, other };
+            var allocator = new Teldevex.Heureka.DomainLayer.TreatmentModel.NatureConservation.NatureConservationAllocator(null, null);
+            Assert.False(allocator.SetAside(units, out var setAsides, () => false));
+            Assert.Equal(new[] { parent, other }, units);
+            Assert.Equal(new[] { patch, edge }, setAsides);
+            Assert.True(allocator.SetAside(units, out _, () => true));
+        }
+
+        [Fact]
         public void GrowingAUnitRaisesItsVolumeEachPeriodWhileMortalityTakesStems()
         {
             var (engine, unit) = spruceStand(14, 2);

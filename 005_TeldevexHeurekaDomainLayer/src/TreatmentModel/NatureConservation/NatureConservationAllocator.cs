@@ -15,6 +15,9 @@
  *   is left to the bucking of the value model.
  * A tree belongs to the first priority naming its species, else to the first naming its species
  * group; trees of no priority are not chosen.
+ * SetAside parts the units of a domain for the treatment program managers: the set-aside parts of
+ * stands (units with a parent stand, within it or as its edge zone, as the treatment program
+ * generator recognises them) go to a list of their own, whose programs follow their parents'.
  */
 using System;
 using System.Collections.Generic;
@@ -175,6 +178,29 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.NatureConservation
                     yield return t;
                 }
             }
+        }
+
+        /// <summary>
+        /// Moves the set-aside parts of stands out of treatmentUnits into setAsides, keeping the
+        /// order of both. True when cancel says the user cancelled.
+        /// </summary>
+        public bool SetAside(List<TreatmentUnit> treatmentUnits, out List<TreatmentUnit> setAsides, Func<bool> cancel)
+        {
+            setAsides = new List<TreatmentUnit>();
+            var managed = new List<TreatmentUnit>();
+            foreach (var unit in treatmentUnits)
+            {
+                if (cancel != null && cancel())
+                {
+                    return true;
+                }
+                bool setAside = unit.ParentTreatmentUnitGuid != null &&
+                    (unit.SetAsideType == SetAsideType.WithinStand || unit.SetAsideType == SetAsideType.EdgeZone);
+                (setAside ? setAsides : managed).Add(unit);
+            }
+            treatmentUnits.Clear();
+            treatmentUnits.AddRange(managed);
+            return false;
         }
     }
 }
