@@ -44,25 +44,91 @@ namespace PlanStart.Tests
                 .Invoke(null, new object[] { manager.Assembly });
         }
 
-        [Fact]
-        public void GrowingAUnitFivePeriodsRaisesItsVolume()
+        // A stand of ten spruce diameter classes from smallestDiameter up (stems per class on the
+        // plot), set up by the engine under a new project's default control category as changed.
+        private (TreatmentUnitEngine engine, TreatmentUnit unit) spruceStand(double smallestDiameter, double stems, Action<TreatmentModelControlTable> settings = null)
         {
             loadControlTablesAsTheProgramDoes();
-            var project = (Project)_service.NewProject(Path.Combine(_folder, "M", "M.HeuLTP"));
+            var project = (Project)_service.NewProject(Path.Combine(_folder, Guid.NewGuid().ToString("N"), "M.HeuLTP"));
             var category = ControlCategory.GetDefault(project);
+            var treatments = category.GetControlTable<TreatmentModelControlTable>();
             // The legal minimum final felling ages are not in the first commit: the user's own
             // (Min Final Felling Ages) stand in, as the treatment model control table offers.
-            category.GetControlTable<TreatmentModelControlTable>().MinFinalFellingAges = new SpeciesIntCollection(70);
+            treatments.MinFinalFellingAges = new SpeciesIntCollection(70);
+            settings?.Invoke(treatments);
             var unit = new TreatmentUnit(5, 1.0, "Spruce stand");
             var plot = new PredictionUnit(5, unit);
             unit.PredictionUnits.Add(plot);
             for (int i = 0; i < 10; i++)
-                plot.Trees.Add(Tree.CreateTree(plot, SpeciesGroupCode.Spruce, 14 + i, 2, TreeType.Tree, TreeCategoryType.Tree, databaseOrigin: true));
+                plot.Trees.Add(Tree.CreateTree(plot, SpeciesGroupCode.Spruce, smallestDiameter + i, stems, TreeType.Tree, TreeCategoryType.Tree, databaseOrigin: true));
             var engine = new TreatmentUnitEngine(category);
             engine.Initialize(unit);
+            return (engine, unit);
+        }
+
+        [Fact]
+        public void NatureConservationSetsAsideTheStandsPatchesAndEdgeZonesNotTheStandsThemselves()
+        {
+            var parent = new TreatmentUnit(5, 1.0, "Stand") { SetAsideType = SetAsideType.ParentStand };
+            var patch = new TreatmentUnit(5, 0.1, "Patch") { ParentTreatmentUnitGuid = Guid.NewGuid(), SetAsideType = SetAsideType.WithinStand };
+            var edge = new TreatmentUnit(5, 0.1, "Edge") { ParentTreatmentUnitGuid = Guid.NewGuid(), SetAsideType = SetAsideType.EdgeZone };
+            var other = new TreatmentUnit(5, 1.0, "Other");
+            var units = new List<TreatmentUnit> { patch, parent, edge, other };
+            var allocator = new Teldevex.Heureka.DomainLayer.TreatmentModel.NatureConservation.NatureConservationAllocator(null, null);
+            Assert.False(allocator.SetAside(units, out var setAsides, () => false));
+            Assert.Equal(new[] { parent, other }, units);
+            Assert.Equal(new[] { patch, edge }, setAsides);
+            Assert.True(allocator.SetAside(units, out _, () => true));
+        }
+
+        [Fact]
+        public void GrowingAUnitRaisesItsVolumeEachPeriodWhileMortalityTakesStems()
+        {
+            var (engine, unit) = spruceStand(14, 2);
+            for (int period = 0; period < 3; period++)
+            {
+                double volume = unit.Before.Volume, stems = unit.Before.NoOfStems;
+                engine.Grow(unit);
+                Assert.True(unit.Before.Volume > volume, $"period {period}: volume {volume} -> {unit.Before.Volume}");
+                Assert.True(unit.Before.NoOfStems < stems, $"period {period}: stems {stems} -> {unit.Before.NoOfStems}");
+            }
+        }
+
+        [Fact]
+        public void TheGuideThinsADenseStandNotAnOpenOneAndFromBelowTakesMoreOfTheSmallTrees()
+        {
+            var (engine, unit) = spruceStand(14, 15, t =>
+            {
+                var configuration = t.ThinningConfigurationManager.ThinningConfiguration;
+                configuration.OldHuginThinningParametersFirst.ThinMoreFromAboveThanFromBelow = -1;
+                configuration.OldHuginThinningParametersLater.ThinMoreFromAboveThanFromBelow = -1;
+            });
+            // The category's thinning guide (SKS) leaves an open stand of the same trees alone.
+            var (_, open) = spruceStand(14, 2);
+            Assert.False(engine.Thin(open));
+            Assert.Null(open.Treatments.FindTreatment(TreatmentType.Thinning));
             double before = unit.Before.Volume;
-            engine.Grow(unit);
-            Assert.True(unit.Before.Volume > before, $"{before} -> {unit.Before.Volume}");
+            Assert.True(engine.Thin(unit));
+            var trees = unit.PredictionUnits[0].Trees.OrderBy(t => t.Diameter).ToList();
+            Func<Tree, double> share = t => t.StemsHarvested / (t.StemsHarvested + t.StemsResidual);
+            Assert.True(share(trees.First()) > share(trees.Last()), $"{share(trees.First())} <= {share(trees.Last())}");
+            Assert.True(unit.After.Volume < before, $"{before} -> {unit.After.Volume}");
+            Assert.NotNull(unit.Treatments.FindTreatment(TreatmentType.Thinning));
+        }
+
+        [Fact]
+        public void AFinalFellingHarvestsFromTheCategorysMinimumDiameterAndLeavesTheSmallerAsLitter()
+        {
+            var (engine, unit) = spruceStand(4, 10, t => t.MinDiameterFinalFelling = 8);
+            Assert.True(engine.DoFinalFelling(unit, new Teldevex.Heureka.DomainLayer.TreatmentModel.FinalFelling.FinalFellingSpecification(false)));
+            foreach (var tree in unit.PredictionUnits[0].Trees)
+            {
+                Assert.Equal(0, tree.StemsResidual);
+                Assert.Equal(tree.Diameter < 8 ? 0 : 10, tree.StemsHarvested);
+                Assert.Equal(tree.Diameter < 8 ? 10 : 0, tree.StemsCutAndLeftInForestAsLitter);
+            }
+            Assert.Equal(0, unit.After.Volume);
+            Assert.NotNull(unit.Treatments.FindTreatment(TreatmentType.FinalFelling));
         }
     }
 }
@@ -132,6 +198,19 @@ namespace PlanStart.Tests
             var guide = (TreatmentModelControlTable.SKSThinningGuideSettings)edit(treatment, "ThinningGuideCoefficientsSKS",
                 d => Find<DataGridView>(d).Single().Rows[0].Cells[1].Value = 2.5);
             Assert.Equal(2.5, guide.GetConfiguration((BasalAreaCalculatorSpecies)0).CoefficientsBefore.Constant);
+            // The other guides' coefficients show once their guide is chosen.
+            treatment.ThinningGuideType = ThinningGuideType.Polynomial;
+            var polynomial = (TreatmentModelControlTable.PolynomialThinningGuideSettings)edit(treatment, "ThinningGuideCoefficientsPolynomial",
+                d => Find<DataGridView>(d).Single().Rows[0].Cells[1].Value = 2.5);
+            Assert.Equal(2.5, polynomial.GetConfiguration(BasalAreaCalculatorSpecies.Pine).CoefficientsBefore.Constant);
+            treatment.ThinningGuideType = ThinningGuideType.Logarithmic;
+            var ingvar = (TreatmentModelControlTable.IngvarThinningGuideSettings)edit(treatment, "ThinningGuideCoefficientsIngvar",
+                d => Find<DataGridView>(d).Single().Rows[0].Cells[2].Value = 2.5);
+            Assert.Equal(2.5, ingvar.GetConfiguration(BasalAreaCalculatorSpecies.Pine).CoefficientsAfter.Constant);
+            treatment.ThinningGuideType = ThinningGuideType.StemDensity;
+            var stemDensity = (TreatmentModelControlTable.StemDensityThinningGuideSettings)edit(treatment, "ThinningGuideCoefficientsStemDensity",
+                d => Find<DataGridView>(d).Single().Rows[0].Cells[1].Value = 0.3);
+            Assert.Equal(0.3, stemDensity.GetConfiguration(BasalAreaCalculatorSpecies.Pine).Coefficients.Delta);
 
             var factors = (AdjustmentFactorsSettingsManager)edit(category.GetControlTable<ProductionModelControlTable>(), "AdjustmentFactors",
                 d => Find<NumericUpDown>(d).First(n => n.Name == "_replacementValueNumericUpDown").Value = 1.2m);
