@@ -124,9 +124,6 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                 
                 switch (t.TreatmentType)
                 {
-                    case TreatmentType.CLAR_SURVEY:
-                        // do nothing by intent;
-                        break;
                     case TreatmentType.Cleaning:
                         double minBarkedStemDiameter = _treatmentUnitEngine.GetRecStem(tUnit);
                         _treatmentUnitEngine.Clean(tUnit, minBarkedStemDiameter, 0);

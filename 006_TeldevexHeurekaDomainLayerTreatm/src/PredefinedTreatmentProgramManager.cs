@@ -20,6 +20,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
         private readonly IProject _project;
         private readonly Simulation _simulation;
         private readonly AnalysisArea _analysisArea;
+        // Stands are loaded and given their PlanningHorizon with 20 periods.
+        private const int _maxPeriods = 20;
         private readonly OutputWindowPane _pane;
         private PredefinedTreatmentProgramGenerator _programGenerator;
         private readonly IList<int> _logPeriods;
@@ -56,13 +58,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
 
                 _treatmentUnitLogger = new TreatmentUnitLogger();
 
-                // The generator is built with the analysis area's MaxPeriods as it is before line
-                // 63 sets it to 20; reordering these two lines changes the horizon the generator
-                // receives.
+                // The generator is built with the analysis area's MaxPeriods.
                 _programGenerator = new PredefinedTreatmentProgramGenerator(_analysisArea.MaxPeriods, _simulation.ResultTypes, _analysisArea.ForestDb);
 
-                // From here on, loading stands and setting each PlanningHorizon use 20 periods.
-                _analysisArea.MaxPeriods = 20;
 
                 List<TreatmentUnitInfo> treatmentUnitInfos = new List<TreatmentUnitInfo>();
 
@@ -73,7 +71,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
 
                 ForestManager mng = _analysisArea.GetForestManager();
                 
-                List<TreatmentUnit> treatmentUnits = mng.GetTreatmentUnits(treatmentUnitInfos, _analysisArea.MaxPeriods);
+                List<TreatmentUnit> treatmentUnits = mng.GetTreatmentUnits(treatmentUnitInfos, _maxPeriods);
 
                 StormConfigurationHandler.ClearCache();
 
@@ -150,7 +148,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
 
                 foreach (TreatmentUnit treatmentUnit in treatmentUnits)
                 {
-                    treatmentUnit.PlanningHorizon = _analysisArea.MaxPeriods;
+                    treatmentUnit.PlanningHorizon = _maxPeriods;
 
                     // Stands without trial series are reported and skipped but still count toward
                     // cancellation checks and have their results cleared.
@@ -161,7 +159,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                     else
                     {
                         _lastTreatmentUnitDescription = treatmentUnit.Description;
-                        treatmentUnit.PlanningHorizon = _analysisArea.MaxPeriods;
+                        treatmentUnit.PlanningHorizon = _maxPeriods;
                         treatmentUnit.ForestDomain = ProjectItemLoader<ForestDomainTemplate>.FindItem(_project, "Active", true).GetDefaultDomain();
 
                         TreatmentProgram treatmentProgram = _programGenerator.GenerateTreatmentProgram(treatmentUnit, doTrees, trialPlots);

@@ -217,8 +217,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                 var firstGenerationNCsetAside = tUnit.SetAsideType == SetAsideType.WithinStand && tpgTable != null &&
                     ncTable.InnerStandDependent && (ncTable.InnerStandTreatAsParentFirstGeneration || ncTable.InnerStandTreatmentType != TreatmentType.None);
                 var firstGenerationNCedge = tUnit.SetAsideType == SetAsideType.EdgeZone && tpgTable != null && ncTable.EdgeZoneTreatmentType != TreatmentType.None && ncTable.EdgeZoneDependent;
-                var firstGenerationMortalityAdjust = oldTable != null && oldTable.SetAsidesMortalityFunction == SetAsideMortalityFunction.LimitIndividualScale;
-                var doTreatmentProgramCheck = (setAsideMortalityAdjust && tUnit.SetAsideType == SetAsideType.WithinStand) || firstGenerationNCsetAside || firstGenerationNCedge || firstGenerationMortalityAdjust;
+                var doTreatmentProgramCheck = (setAsideMortalityAdjust && tUnit.SetAsideType == SetAsideType.WithinStand) || firstGenerationNCsetAside || firstGenerationNCedge;
                 if (isSetAside)
                 {
                     if (parentPrograms == null || !parentPrograms.Any() || oldTable == null || !doTreatmentProgramCheck)
@@ -813,7 +812,6 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
             // gains that vary over time all make the outcome depend on more than the
             // specification.
             if (cl.ApplyClimateResponse || !pmct.DeterministicSimulation ||
-                pmct.IngrowthModel == IngrowthModelType.Layered || pmct.MortalityModel == MortalityImplementationType.Layered ||
                 !specs.Values.All(spec =>
                 {
                     var first = spec.BreedingDistribution.First();
@@ -1192,7 +1190,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                             TreatmentSpecification priorGenerationTS = (TreatmentSpecification)tProg.TreatmentSpecificationHistory[i-1];
                             TreatmentSpecification v1;
                             v1 = tProg.TreatmentSpecificationHistory[i] as TreatmentSpecification;
-                            TreatmentType treatPriority = table != null && v1.ContainsKey(table.TreatmentPriority) ? table.TreatmentPriority : TreatmentType.FinalFelling;
+                            TreatmentType treatPriority = table != null && v1.ContainsKey((TreatmentType)table.TreatmentPriority) ? (TreatmentType)table.TreatmentPriority : TreatmentType.FinalFelling;
                             if (checkDictionary.Count == 0 || !checkDictionary.ContainsKey(priorGenerationTS) ||
                                 !checkDictionary[priorGenerationTS].Contains(v1[treatPriority])) {
                                 cachedPrograms.Add(tProg);
@@ -1376,7 +1374,6 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
             initializeTreatmentEngine();
             _tpgControlTable = (TpgControlTable)_treatmentControlCategory.GetControlTable(typeof(TpgControlTable), true);
             _planVisTreatmentControlTable.RotationAgeAdjustFactor = _tpgControlTable.RotationAgeAdjustFactor;
-            _planVisTreatmentControlTable.CcDelayMin = _tpgControlTable.CcDelayMin;
             var projectControlCategory = _treatmentControlCategory as ControlCategory;
             // Without a final-felling price list, value results are removed and NPV-based sorting
             // and best-program choice are turned off.
@@ -2149,11 +2146,11 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
             if (tUnit.IsReservedForIntensiveFertilization())
             {
                 RegenerationType method = RegenerationMethodsConverter.GetRegenerationType(regenSpec.SpeciesToPlant, regenSpec.RegenerationMethod);
-                _treatmentUnitEngine.SimulateRegenerationForIntensiveFertilization(tUnit, regenSpec, _planVisTreatmentControlTable.HeightTargetRegenerationModels[method]);
+                _treatmentUnitEngine.SimulateRegenerationForIntensiveFertilization(tUnit, regenSpec, _planVisTreatmentControlTable.HeightTargetRegenerationModels[method], new double[] { _periodMidpoint ? 2.5 : 5 });
             }
             else
             {
-                _treatmentUnitEngine.SimulateRegeneration(tUnit, regenSpec);
+                _treatmentUnitEngine.SimulateRegeneration(tUnit, regenSpec, new double[] { _periodMidpoint ? 2.5 : 5 });
             }
         }
 
@@ -2286,7 +2283,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
         {
             RegenerationSpecification regenSpec = _explicitRegenerationSpecification ?? getRegenerationSpecification(tUnit, _treatmentControlCategory);
             double[] periodLength = new double[] { _periodMidpoint ? 2.5 : 5};
-            _treatmentUnitEngine.Initialize(tUnit, initializeGrowth:true, regenerateUnregeneratedUnits: false);
+            _treatmentUnitEngine.Initialize(tUnit);
             _treatmentUnitEngine.PerformRegenerationFromStandObject(tUnit, regenSpec, periodLength);
         }
 
@@ -2373,7 +2370,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                 ClimateModelControlTable climateTable = (ClimateModelControlTable)_treatmentControlCategory.GetControlTable(typeof(ClimateModelControlTable), true);
                 _treatmentUnitEngine = !climateTable.ApplyClimateResponse ? 
                     new TreatmentUnitEngine(_treatmentControlCategory, _domainSettings, _forestDb) : 
-                    new ClimateTreatmentUnitEngine(_treatmentControlCategory, _domainSettings, _forestDb, ReferenceYearForClimateModel ?? DateTime.Now.Year, useScalingFactors: false);
+                    new ClimateTreatmentUnitEngine(_treatmentControlCategory, _domainSettings, _forestDb, ReferenceYearForClimateModel ?? DateTime.Now.Year);
             }
         }
 
@@ -2456,7 +2453,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                                 firstCleaningPeriod = p;
                             }
                         }
-                        else if ((status & ThinningGuideStatus.ExpectedRestoredFertilizationEffects) > 0)
+                        else if ((status & ThinningGuideStatus.DominantHeightTooHighFirstThinning) > 0)
                         {
                             if (!thinningFound && 
                                 _planVisTreatmentControlTable.EnforceFirstThinning &&
@@ -2496,9 +2493,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                         cleaningPeriod = p;
                         cleaningFound = true;
                     }
-                    // A flags value is never negative, so once a thinning has been found the
-                    // cleaning search stops.
-                    if ((cleaningStatus & (CleaningGuideStatus.AfterSecondThinning | CleaningGuideStatus.TreatmentHistoryCriteria)) >= 0 & thinningFound) 
+                    // Once a thinning has been found the cleaning search stops.
+                    if (thinningFound) 
                     {
                         cleaningFound = true;                        
                     }

@@ -80,7 +80,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
             _project = project;
             _activeTemplate = ProjectItemLoader<ForestDomainTemplate>.FindItem(_project, @"Active", true);
 
-            var pricelist = ControlCategory.GetDefault(_project, ControlCategoryType.ControlCategory).GetPricelist(TreatmentType.FirstTreatment, false);
+            var pricelist = ControlCategory.GetDefault(_project, ControlCategoryType.ControlCategory).GetPricelist(TreatmentType.FinalFelling, false);
             if (pricelist == null)
             {
                 _simulation.CreateOptimization(@"First treatment program");
@@ -324,7 +324,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
 
                 gen1ControlCategory = new List<IControlCategoryPerGeneration>(
                     getNatureConservationCategory(firstConnection.ControlCategory).Select(c =>
-                        new ControlCategoryConnection(c, firstConnection.ForestDomain.Clone(), firstConnection.TargetAreaList, new List<Guid> { c.Guid })).ToList());
+                        new ControlCategoryConnection((ControlCategory)c, firstConnection.ForestDomain.Clone(), firstConnection.TargetAreaList, new List<Guid> { c.Guid })).ToList());
 
                 ccs = new ControlCategorySelector(_project, tuWithoutManagement, gen1ControlCategory);
                 cancelled = generateTreatmentProgramsForTreatmentUnits(domain, domainSettings, tuWithoutManagement, ccs);
