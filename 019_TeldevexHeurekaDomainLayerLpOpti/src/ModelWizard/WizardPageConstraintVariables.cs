@@ -5,6 +5,10 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Windows.Forms.VisualStyles;
+using Teldevex.Heureka.DomainLayer.CommonForestModels;
+using Teldevex.Heureka.DomainLayer.DeadWoodModel;
+using Teldevex.Heureka.DomainLayer.Forest;
+using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling;
 
 namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelWizard
 {
@@ -133,6 +137,78 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelWizard
 
         }
 
+        /// <summary>
+        /// Adds the parameters, variables and constraints of each ticked environmental constraint,
+        /// the percentages as fractions in the definitions (5 becomes "0.05").
+        /// </summary>
+        private void addModelItems(Model model, ModelingLanguage language)
+        {
+            string fraction(PercentUpDown upDown) => (upDown.Value / 100).ToString(System.Globalization.CultureInfo.InvariantCulture);
+
+            // Total standing volume per period, which the broadleaf share and the volume increase
+            // are measured against.
+            if ((_minimumVolumeBroadleaf.Checked || _minimumIncreaseStandingVolume.Checked) && null == model.FindItem("volumeAllTrees"))
+            {
+                ResultProperty volumeAllTrees = new ResultProperty(typeof(ForestData).GetProperty("Volume"), TreatmentUnitResultType.Before, new SpeciesGroupCode[] { });
+                new HeurekaParameter(model, volumeAllTrees, "volumeAllTrees", "", "Standing volume, all trees", true, 0, false, 0, new string[] { "i", "j", "p" });
+                Variable volTot = new Variable { Name = "volTot", Description = "Total standing volume per period", Definition = { Definition = WizardModelItemDefinitions.GetDefinition("volTot", language) } };
+                volTot.Sets.Add("p");
+                model.AddOrReplaceItem(volTot);
+            }
+
+            if (_minimumVolumeBroadleaf.Checked)
+            {
+                // Birch, aspen and other broadleaves only; the southern broadleaves are not counted.
+                ResultProperty broadleaves = new ResultProperty(typeof(ForestData).GetProperty("Volume"), TreatmentUnitResultType.Before, new[] { SpeciesGroupCode.Birch, SpeciesGroupCode.Aspen, SpeciesGroupCode.OtherBroadleaf });
+                new HeurekaParameter(model, broadleaves, "volumeAllBroadleaves", "", "Standing volume, broadleaves", true, 0, false, 0, new string[] { "i", "j", "p" });
+                Variable volAllBroadleaves = new Variable { Name = "volAllBroadleaves", Description = "Standing volume of broadleaves per period", Definition = { Definition = WizardModelItemDefinitions.GetDefinition("volAllBroadleaves", language) } };
+                volAllBroadleaves.Sets.Add("p");
+                model.AddOrReplaceItem(volAllBroadleaves);
+                model.AddOrReplaceItem(new ConstraintHeureka { Name = "minVolAllBroadleaves", Description = "Minimum proportion of broadleaves of the standing volume", Definition = { Definition = String.Format(WizardModelItemDefinitions.GetDefinition("minVolAllBroadleaves", language), fraction(_minimumVolumeBroadleafPercentUpDown)) } });
+            }
+
+            if (_minimumAreaOldForest.Checked || _maximumAreaYoungForest.Checked)
+            {
+                if (null == model.FindItem("meanAge"))
+                {
+                    ResultProperty meanAge = new ResultProperty(typeof(ForestData).GetProperty("MeanAgeTotal"), TreatmentUnitResultType.Before, new SpeciesGroupCode[] { });
+                    new HeurekaParameter(model, meanAge, "meanAge", "", "Mean age", true, 0, false, 0, new string[] { "i", "j", "p" });
+                }
+                model.AddOrReplaceItem(new Variable { Name = "areaTotal", Description = "Total area", Definition = { Definition = WizardModelItemDefinitions.GetDefinition("areaTotal", language) } });
+            }
+
+            if (_minimumAreaOldForest.Checked)
+            {
+                Variable areaOldStands = new Variable { Name = "areaOldStands", Description = "Area of old forest per period", Definition = { Definition = String.Format(WizardModelItemDefinitions.GetDefinition("areaOldStands", language), _oldForestAge.Value) } };
+                areaOldStands.Sets.Add("p");
+                model.AddOrReplaceItem(areaOldStands);
+                model.AddOrReplaceItem(new ConstraintHeureka { Name = "minimumAreaProportionOldForest", Description = "Minimum proportion of old forest of the area", Definition = { Definition = String.Format(WizardModelItemDefinitions.GetDefinition("minimumAreaProportionOldForest", language), fraction(_minimumAreaOldForestPercentUpDown)) } });
+            }
+
+            if (_maximumAreaYoungForest.Checked)
+            {
+                Variable areaYoungStands = new Variable { Name = "areaYoungStands", Description = "Area of young forest per period", Definition = { Definition = String.Format(WizardModelItemDefinitions.GetDefinition("areaYoungStands", language), _youngForestAge.Value) } };
+                areaYoungStands.Sets.Add("p");
+                model.AddOrReplaceItem(areaYoungStands);
+                model.AddOrReplaceItem(new ConstraintHeureka { Name = "maximumAreaProportionYoungForest", Description = "Maximum proportion of young forest of the area", Definition = { Definition = String.Format(WizardModelItemDefinitions.GetDefinition("maximumAreaProportionYoungForest", language), fraction(_maximumAreaYoungForestPercentUpDown)) } });
+            }
+
+            if (_minimumIncreaseDownedDeadwood.Checked)
+            {
+                ResultProperty downedDeadwood = new ResultProperty(typeof(DeadWoodData).GetProperty("VolumeLying"), TreatmentUnitResultType.Before, new SpeciesGroupCode[] { });
+                new HeurekaParameter(model, downedDeadwood, "downedDeadwood", "", "Volume of downed dead wood", true, 0, false, 0, new string[] { "i", "j", "p" });
+                Variable downedDeadwoodSum = new Variable { Name = "downedDeadwoodSum", Description = "Downed dead wood per period", Definition = { Definition = WizardModelItemDefinitions.GetDefinition("downedDeadwoodSum", language) } };
+                downedDeadwoodSum.Sets.Add("p");
+                model.AddOrReplaceItem(downedDeadwoodSum);
+                model.AddOrReplaceItem(new ConstraintHeureka { Name = "minimumIncreaseDownedDeadwood", Description = "Minimum increase of downed dead wood between periods", Definition = { Definition = String.Format(WizardModelItemDefinitions.GetDefinition("minimumIncreaseDownedDeadwood", language), fraction(_minimumIncreaseDownedDeadwoodPercentUpDown)) } });
+            }
+
+            if (_minimumIncreaseStandingVolume.Checked)
+            {
+                model.AddOrReplaceItem(new ConstraintHeureka { Name = "minimumIncreaseStandingVolume", Description = "Minimum increase of standing volume between periods", Definition = { Definition = String.Format(WizardModelItemDefinitions.GetDefinition("minimumIncreaseStandingVolume", language), fraction(_minimumIncreaseStandingVolumePercentUpDown)) } });
+            }
+        }
+
         #region Implementation of IWizardPage
 
         public UserControl Content { get { return this; } }
@@ -152,7 +228,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelWizard
 
         }
 
-        public void AddModelItems(Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling.Model model, Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling.ModelingLanguage language)
+        public void AddModelItems(Model model, ModelingLanguage language)
         {
             addModelItems(model, language);
         }
