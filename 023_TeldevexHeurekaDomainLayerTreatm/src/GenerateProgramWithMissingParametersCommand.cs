@@ -71,8 +71,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
 
         private void setPreviousTpgSettings(SelectResultTypesDialog selectResTypeDialog, bool pricelistCalculated)
         {
-            selectResTypeDialog.ResultControl.Mode = ResultControl.SelectionMode.Multiple;
-            selectResTypeDialog.ResultControl.Properties = AllowedProperties.None;
+            selectResTypeDialog.ResultControl.Mode = ResultControl.SelectionMode.MultipleProperties;
+            selectResTypeDialog.ResultControl.Properties = AllowedProperties.Default;
             selectResTypeDialog.ResultControl.Types = (AllowedTypes.SingleResults | AllowedTypes.ClassDistributedResults);
 
             selectResTypeDialog.ShowSimulationNameOption(true);

@@ -412,8 +412,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
         private SelectResultTypesDialog getSelectResultTypesDialog(Pricelist pricelist)
         {
             SelectResultTypesDialog selectResTypeDialog = new SelectResultTypesDialog(_settingsKey);
-            selectResTypeDialog.ResultControl.Mode = ResultControl.SelectionMode.Multiple;
-            selectResTypeDialog.ResultControl.Properties = AllowedProperties.None;
+            selectResTypeDialog.ResultControl.Mode = ResultControl.SelectionMode.MultipleProperties;
+            selectResTypeDialog.ResultControl.Properties = AllowedProperties.Default;
             selectResTypeDialog.ResultControl.Types = (AllowedTypes.SingleResults | AllowedTypes.ClassDistributedResults);
             selectResTypeDialog.MaxPeriods = _analysisArea.PlanningHorizon;
             selectResTypeDialog.MaxNumPrograms = _analysisArea.MaxNumPrograms;

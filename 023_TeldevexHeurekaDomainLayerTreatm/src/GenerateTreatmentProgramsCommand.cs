@@ -213,8 +213,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
                   // Update needed pricelists
                   foreach (Pricelist pricelist in SimulationManager.Project.GetItems(typeof(Pricelist)).Cast<Pricelist>().ToList())
                   {
-                    ProgressForm validatePricelistPF = new ProgressForm(pricelist);
-                    validatePricelistPF.ShowDialog();
+                    new ValidatePricelistCommand(pricelist).Do();
                   }
                 }
               }
@@ -251,7 +250,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
       {
         // This runs on every exit path, including the early returns from validation. The next run
         // therefore starts without stale result definitions or cached period handlers.
-        UserResultData.ClearDefinition();
+        UserResultData.SetDefinition(UserResultDefinition.Empty());
         PeriodHandler.ClearCachedPeriodHandlers();
       }
     }
@@ -485,8 +484,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
       // The dialog is seeded from AnalysisArea, so it reopens with the values StoreSettings saved
       // last time.
       SelectResultTypesDialog dlg = new SelectResultTypesDialog("StrategicTPG");
-      dlg.ResultControl.Mode = ResultControl.SelectionMode.Parent;
-      dlg.ResultControl.Properties = ResultCollection.AllowedProperties.None;
+      dlg.ResultControl.Mode = ResultControl.SelectionMode.Types;
+      dlg.ResultControl.Properties = ResultCollection.AllowedProperties.Default;
       dlg.ResultControl.Types = ResultCollection.AllowedTypes.InitialResults | ResultCollection.AllowedTypes.TreatmentResults;
 
       dlg.MaxPeriods = AnalysisArea.PlanningHorizon;
