@@ -110,7 +110,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
             var regSpec = getRegenerationSpecification();
             // The engine is reinitialized once the visual forest exists, so the spatial model can
             // use it.
-            _tUnitEngine.Initialize(_tUnit, regSpec);
+            _tUnitEngine.Initialize(_tUnit, regSpec, new double[] { 0 });
         }
 
         private RegenerationSpecification getRegenerationSpecification()
@@ -469,7 +469,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
             // the middle of the first period.
             if (_tUnit != null && _tUnit.CurrentPeriod==0)
             {
-                _tUnitEngine.Grow(_tUnit, 2.5, InterpolationMethod.Linear, updateControlVariables: true);
+                _tUnitEngine.Grow(_tUnit, 2.5, InterpolationMethod.Linear);
                 OnTreatmentUnitChanged(TreatmentType.None);
             }
         }
@@ -644,7 +644,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
             if (_tUnit != null)
             {
                 var regSpec = getRegenerationSpecification();
-                _tUnitEngine.Initialize(_tUnit, regSpec);
+                _tUnitEngine.Initialize(_tUnit, regSpec, new double[] { 0 });
 
                 OnTreatmentUnitChanged(TreatmentType.None, true);
                 // The pending reset flag is cleared only after a reset has actually run. If no
@@ -709,7 +709,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
                 //Update for removed trees
                 foreach (var pup in _tUnit.PredictionUnits)
                 {
-                    pup.Trees.Sort(SortType.DIAMETER_ASC);
+                    pup.Trees.Sort(SortType.After, false);
                     pup.Trees.UpdateAfter();
                     pup.Trees.UpdateVolumeAfter();
                 }
@@ -775,7 +775,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
                 _tUnitEngine.SimulateRegeneration(_tUnit, 
                     new RegenerationSpecification(_tUnit, numberOfSaplings, 
                     typeOfRegeneration, speciesToPlant,
-                    soilPreparationTreatment,breeding:breeding));
+                    soilPreparationTreatment,breeding:breeding), new double[] { 0 });
                 RestoreTreatmentEngine();
                 OnTreatmentUnitChanged(TreatmentType.SoilPreparation);
             }
@@ -837,7 +837,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
             }
             // This looks for fellings from period 1 on. Finding any felling blocks another
             // thinning or clearcut.
-            int index = _tUnit.Treatments.Find(TreatmentType.Felling | TreatmentType.FinalFelling | TreatmentType.ThinningFromAbove, 1, false);
+            int index = _tUnit.Treatments.Find(TreatmentCollection.Felling | TreatmentType.FinalFelling | TreatmentType.Thinning, 1, false);
             if (index > -1)
             {
                 _fellingToolTipText = "A felling treatment has already been performed";
@@ -937,7 +937,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
             if (possible)
             {
                 var mask = TreatmentType.SoilPreparation | TreatmentType.FinalFelling |
-                           TreatmentType.FinalFellingSeedTrees | TreatmentType.GroupWiseSelectionCut;
+                           TreatmentType.FinalFellingSeedTrees;
                 possible = _tUnit.Treatments.Find(mask, 1, false) == -1;
             }
             return possible;
@@ -1038,8 +1038,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
                 // Any match blocks intensive fertilization.
                 int index = _tUnit.Treatments.Find(TreatmentType.Fertilization, TreatmentType.SoilPreparation |
                                                                                 TreatmentType.FinalFelling |
-                                                                                TreatmentType.FinalFellingSeedTrees |
-                           TreatmentType.GroupWiseSelectionCut, false);
+                                                                                TreatmentType.FinalFellingSeedTrees, false);
                 if (index >= 0)
                 {
                     _intensiveFertilizationToolTipText = "Intensive fertilization cannot be performed, since fertilization already has been made since last regeneration.";
