@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Teldevex.Heureka.BaseLayer.Projects;
 using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling;
+using Teldevex.Heureka.DomainLayer.StandVis.Visual;
 
 namespace Teldevex.Heureka.DomainLayer.StandVis
 {

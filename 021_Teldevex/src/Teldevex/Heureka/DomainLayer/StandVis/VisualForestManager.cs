@@ -19,6 +19,7 @@ using Teldevex.Heureka.DomainLayer.ProductionModel;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
 using Teldevex.Heureka.DomainLayer.StandVis.Spatial;
 using Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling;
+using Teldevex.Heureka.DomainLayer.StandVis.Visual;
 using Teldevex.Heureka.DomainLayer.TreatmentModel;
 using SlimDX;
 using DotSpatial.Data;
@@ -317,7 +318,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
                             int reps = stems >= 1 ? (int)Math.Round(stems, 0) : _random.NextDouble() < stems ? 1 : 0;
 
 
-                            List<VisualTree> repList = _vforest.VisualTrees.getVisualTreeRepresentations(t);
+                            List<VisualTree> repList = _vforest.VisualTrees.GetVisualTrees(t);
 
                             if (repList.Count < reps)
                             {
@@ -335,7 +336,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
                                         // Removes one representation per pass. This also fires
                                         // VisualTreeRemoved, which caches the tree for the current
                                         // period.
-                                        VisualTree visualTree = _vforest.VisualTrees.removeVisualTreeRepresentations(t);
+                                        VisualTree visualTree = _vforest.VisualTrees.TakeVisualTreeFrom(t);
                                         if (visualTree != null)
                                         {
                                             Visual3D.VisualTree3D visualTree3D = visualTree.Tree3D;
@@ -360,7 +361,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
 
                             // Survivors keep their positions. Only the sizes follow the tree's
                             // current diameter and height.
-                            foreach (VisualTree visualTree in _vforest.VisualTrees.getVisualTreeRepresentations(t))
+                            foreach (VisualTree visualTree in _vforest.VisualTrees.GetVisualTrees(t))
                             {
                                 visualTree.Crown = new CircleF(visualTree.Crown.Center.X,
                                     visualTree.Crown.Center.Y,
@@ -379,7 +380,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
                         }
                         else
                         {
-                            foreach (VisualTree visualTree in _vforest.VisualTrees.RemoveAllVisualTreeRepresentations(t))
+                            foreach (VisualTree visualTree in _vforest.VisualTrees.TakeAllVisualTreesFrom(t))
                             {
                                 Visual3D.VisualTree3D tree3D = visualTree.Tree3D;
                                 _vforest3D.VisualTrees.Remove(tree3D);
@@ -543,7 +544,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
                 {
                     foreach (Tree t in pu.Trees)
                     {
-                        List<VisualTree> repList = _vforest.VisualTrees.getVisualTreeRepresentations(t);
+                        List<VisualTree> repList = _vforest.VisualTrees.GetVisualTrees(t);
                         foreach (VisualTree visualTree in repList)
                         {
                             visualTree.TreeColor = GetTreeColor(t.SpeciesGroup);

@@ -281,7 +281,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
                     }
 
                     // Sort the list of trees in diameter order, to make sure planted trees grow last, esp when checking for height driven ingrowth.
-                    pU.Trees.Sort(SortType.DiameterStand, true);
+                    pU.Trees.Sort(SortType.Before, true);
 
                     // Add visual trees, if needed
                     addVisualTrees(pU);
@@ -449,14 +449,13 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
                     }
                 }
                 // Ingrowth is judged only from the first prediction unit. It is blocked while
-                // planted trees are waiting, while saplings exist, in large gaps, or when the mean
+                // planted trees are waiting, while saplings exist, or when the mean
                 // diameter is 4 or less.
                 if (t.PredictionUnits.Count > 0 && pModel.UseIngrowth && t.PredictionUnits[0].Trees.After.NoOfStems > 0
                     && t.PredictionUnits[0].Trees.After.MeanAgeTotalExclOverstorey > 0
                     && t.PredictionUnits[0].Trees.After.MeanDiameterDG > 4
                     //Ingrowth not allowed if new trees have been planted.
                     && t.PredictionUnits[0].Trees.WaitingTreesAndWaitingSaplings.Count == 0
-                    && !t.PredictionUnits[0].After.PlotType.HasFlag(PlotTypes.LargeGap)
                     && t.PredictionUnits[0].Trees.SaplingsOnly.Count == 0)
                 {
                     PerformIngrowth(pModel, t);
@@ -978,7 +977,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
                     // The tree is created in the next period as ingrowth, and its residual
                     // category for that period is set to Normal, so that it grows on as a normal
                     // tree.
-                    Tree tree = Tree.CreateTree(tu.PredictionUnits[0], treeSpecies, ingrowthSizes[chosenSize][treeSpecies], 1, TreeType.Undefined, TreeCategoryType.IngrownTree, currentPeriod);
+                    Tree tree = Tree.CreateTree(tu.PredictionUnits[0], treeSpecies, ingrowthSizes[chosenSize][treeSpecies], 1, TreeType.Tree, TreeCategoryType.IngrownTree, currentPeriod);
                     tree.TreeCategoryResidualArray[currentPeriod] = TreeCategoryType.Tree;
                     tu.PredictionUnits[0].Trees.Add(tree);
 

@@ -76,7 +76,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
                 if (checkIfCommandShouldBeExecuted())
                 {
                     // The volume removal price list is checked before any command runs.
-                    Pricelist pricelist = ControlCategory.GetDefault(_treatmentManager.Project).GetPricelist(TreatmentType.VOLUME_REMOVAL);
+                    Pricelist pricelist = ControlCategory.GetDefault(_treatmentManager.Project).GetPricelist(TreatmentCollection.Felling);
                     new ValidatePricelistCommand(pricelist).Do();
                     if (pricelist != null)
                     {  // if null, the forester has choosed to continue with no pricelist at all.

@@ -320,7 +320,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
         private void initializeTreatmentEngine(IProject p)
         {
             var cc = ControlCategory.GetDefault(p, ControlCategoryType.ControlCategory);
-            var cct = ControlCategory.GetDefault(p, ControlCategoryType.ControlCategory);
+            var cct = ControlCategory.GetDefault(p, ControlCategoryType.DomainSettingsCategory);
             _treatmentControlTable = (StandVisTreatmentControlTable)cc.GetControlTable(typeof(StandVisTreatmentControlTable));
             _productionModelControlTable = (ProductionModelControlTable)cc.GetControlTable(typeof(ProductionModelControlTable));
             if (_productionModelControlTable != null)
