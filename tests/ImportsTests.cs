@@ -272,3 +272,154 @@ namespace PlanStart.Tests
         }
     }
 }
+
+namespace PlanStart.Tests
+{
+    using System.Windows.Forms;
+    using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
+    using Teldevex.Heureka.DomainLayer.Forest;
+
+    /// <summary>
+    /// The imports as a user runs them: the started program, a project made through File › New on a
+    /// SQLite forest database, the External data or Tools menu item and its dialog filled in.
+    /// </summary>
+    public class ImportMenuTests : ProgramHarness
+    {
+        // The texts of the message boxes the dialogs showed, each answered.
+        private readonly List<string> _boxes = new List<string>();
+
+        private DBInfo ForestDb => Projects.ActiveProject.GetItem<AnalysisArea>().ForestDb;
+
+        /// <summary>
+        /// Clicks the menu's item; once its dialog T shows, act fills it in and presses its buttons
+        /// (each message box on the way is answered with answer), then the dialog is closed if the
+        /// job left it open.
+        /// </summary>
+        private void Run<T>(string menu, string item, Action<T> act, string answer = "OK") where T : Form
+        {
+            bool started = false;
+            Step = () =>
+            {
+                var box = MessageBox();
+                if (box != null)
+                {
+                    _boxes.Add(string.Join(" ", box.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
+                        .Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(box))));
+                    Post(box, () => (Find<Button>(box).FirstOrDefault(b => b.Text.Replace("&", "") == answer)
+                        ?? Find<Button>(box).First()).PerformClick());
+                }
+                else if (!started && Open<T>() is T dialog)
+                {
+                    started = true;
+                    Post(dialog, () =>
+                    {
+                        act(dialog);
+                        if (!dialog.IsDisposed && dialog.Visible)
+                            dialog.Close();
+                    });
+                }
+                return false;
+            };
+            Click(Menu(menu), item);
+            Step = null;
+        }
+
+        private static T Named<T>(Control parent, string name) where T : Control => Find<T>(parent).Single(c => c.Name == name);
+
+        private static void Press(Control parent, string name) => Named<Button>(parent, name).PerformClick();
+
+        private string File(string name, params string[] lines)
+        {
+            var path = Path.Combine(Folder, name);
+            System.IO.File.WriteAllLines(path, lines, System.Text.Encoding.GetEncoding("iso-8859-1"));
+            return path;
+        }
+
+        /// <summary>A root area of the forest database, as an import that makes one leaves it.</summary>
+        private Guid RootArea(string name)
+        {
+            var area = new AreaEntity { AreaGuid = Guid.NewGuid(), Description = name, IsRoot = true, CreatedDate = DateTime.Now };
+            using (var db = ForestDb.CreateForestContext())
+            {
+                db.Areas.Add(area);
+                db.SaveChanges();
+            }
+            return area.AreaGuid;
+        }
+
+        /// <summary>
+        /// External data › Climate scenario: a file of two cells (three lines) becomes one scenario;
+        /// the same description again is refused, and a file whose species is no number is reported
+        /// and writes nothing.
+        /// </summary>
+        [Fact]
+        public void ClimateScenario()
+        {
+            NewProject("scenario");
+            var good = File("rcp45.txt", "CellId;North;East;TSChangeFactor;Species;SoilMoisture;a;b;c",
+                "1;6700000;1500000;1,1;1;2;0,5;0,1;0,01", "1;6700000;1500000;1,1;2;2;0,6;0,2;0,02", "2;6710000;1510000;1,2;1;3;0,7;0,3;0,03");
+            var bad = File("bad.txt", "3;6720000;1520000;1,3;pine;2;0,5;0,1;0,01");
+            Action<Form, string, string> import = (dialog, path, description) =>
+            {
+                Named<TextBox>(dialog, "_pathTextBox").Text = path;
+                Named<TextBox>(dialog, "_descriptionTextBox").Text = description;
+                Press(dialog, "_okButton");
+            };
+            Run<Teldevex.Heureka.DomainLayer.Import.ClimateScenario.UI.ImportDialog>("External data", "_importClimateScenarioToolStripMenuItem",
+                d => import(d, good, "RCP 4.5"));
+            Assert.Contains(_boxes, b => b.Contains("Import of scenario succeeded"));
+            Assert.Empty(Errors);
+
+            Run<Teldevex.Heureka.DomainLayer.Import.ClimateScenario.UI.ImportDialog>("External data", "_importClimateScenarioToolStripMenuItem", d =>
+            {
+                import(d, good, "RCP 4.5");
+                import(d, bad, "RCP 8.5");
+            });
+            Assert.Contains(_boxes, b => b.Contains("already exists"));
+            Assert.Single(Errors);
+
+            using (var db = ForestDb.CreateForestContext())
+            {
+                Assert.Equal("RCP 4.5", db.Scenarios.Single().Description);
+                Assert.Equal(2, db.ScenarioCells.Count());
+                Assert.Equal(3, db.ScenarioBiomassEffects.Count());
+            }
+        }
+
+        /// <summary>
+        /// External data › Tree list: a plot file of two stands (three plots) and a tree file under a
+        /// root area give a treatment unit a stand, a reference unit and cell a plot and a tree a
+        /// line; a plot file with a plot named twice is refused with its row and writes nothing.
+        /// </summary>
+        [Fact]
+        public void TreeList()
+        {
+            NewProject("treelist");
+            RootArea("Estate");
+            var plots = File("plots.txt", "StandId;PlotId;Area;SiteIndex;East;North",
+                "S1;1;100;24;600000;6700000", "S1;2;100;24;600050;6700000", "S2;1;150;20;601000;6701000");
+            var trees = File("trees.txt", "StandId;PlotId;TreeId;Species;Diameter;Stems;Age;TreeType;Height",
+                "S1;1;1;11;250;1;60;0;210", "S1;2;1;21;180;1;50;0;160", "S2;1;1;11;300;1;80;0;240", "S2;1;2;31;120;1;40;0;130");
+            var twice = File("twice.txt", "StandId;PlotId;Area", "S3;1;100", "S3;1;100");
+            Action<Form, string> import = (dialog, plotFile) =>
+            {
+                Find<TreeView>(dialog).Single().SelectedNode = Find<TreeView>(dialog).Single().Nodes[0];
+                Find<TextBox>(dialog).ElementAt(0).Text = plotFile;
+                Find<TextBox>(dialog).ElementAt(1).Text = trees;
+                Find<Button>(dialog).Single(b => b.Text == "OK").PerformClick();
+            };
+            Run<Teldevex.Heureka.DomainLayer.Import.TreeList.UI.TreeListImporterDialog>("External data", "_treeListToolStripMenuItem", d => import(d, twice));
+            Assert.Contains(_boxes, b => b.Contains("named twice"));
+            Run<Teldevex.Heureka.DomainLayer.Import.TreeList.UI.TreeListImporterDialog>("External data", "_treeListToolStripMenuItem", d => import(d, plots));
+            Assert.True(Errors.Count == 0 && _boxes.Count == 1, string.Join("\n", Errors.Concat(_boxes)));
+
+            using (var db = ForestDb.CreateForestContext())
+            {
+                Assert.Equal(new[] { "S1", "S2" }, db.TreatmentUnits.Select(u => u.Description).OrderBy(s => s));
+                Assert.Equal(3, db.ReferenceUnits.Count());
+                Assert.Equal(3, db.Cells.Count());
+                Assert.Equal(4, db.Trees.Count());
+            }
+        }
+    }
+}

@@ -109,9 +109,9 @@ namespace Teldevex.Heureka.DomainLayer.Import.ClimateScenario.UI
                 object result = db.BuildCommand(String.Format("SELECT 1 FROM Scenario WHERE Description = '{0}'", _descriptionTextBox.Text.Trim().Replace("'", "''"))).ExecuteScalar();
                 db.Close();
 
-                // ExecuteScalar returns null when no row matches. A match is recognised only when
-                // the provider returns the literal as Int32.
-                if (result is Int32)
+                // ExecuteScalar returns null when no row matches (SQLite returns the literal as
+                // Int64, SQL Server as Int32).
+                if (result != null)
                 {
                     MessageBox.Show("Scenario with this name already exists.\r\n\r\nSpecify another name and try again.", Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return false;

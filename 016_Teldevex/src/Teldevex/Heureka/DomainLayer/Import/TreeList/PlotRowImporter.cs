@@ -94,6 +94,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.TreeList
             cell.TreatmentUnitGUID = treatmentUnitId;
             cell.ReferenceUnitGUID = unit.ReferenceUnitGUID;
             cell.Description = plotName;
+            cell.CoordinateTypeCode = (int)CoordinateType.Other;
 
             read(row, PlotFile.PlotArea, errors, rowIndex, s => CommonFunctions.AssignPositiveFloatValue(s, x => unit.PlotArea = x));
             read(row, PlotFile.PlotType, errors, rowIndex, s => CommonFunctions.AssignEnum(s, x => unit.PlotTypeCode = x, typeof(PlotTypes), (int)PlotTypes.Trees));
