@@ -18,6 +18,7 @@ using Teldevex.Heureka.DomainLayer.Import.GIS.Map;
 using Teldevex.Heureka.DomainLayer.Import.KNN;
 using Teldevex.Heureka.DomainLayer.Import.StandRegister;
 using Teldevex.Heureka.DomainLayer.Import.StandRegister.XML;
+using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 using Xunit;
 
 namespace PlanStart.Tests
@@ -276,6 +277,7 @@ namespace PlanStart.Tests
 namespace PlanStart.Tests
 {
     using System.Windows.Forms;
+    using DotSpatial.Data;
     using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
     using Teldevex.Heureka.DomainLayer.Forest;
 
@@ -368,7 +370,7 @@ namespace PlanStart.Tests
             Run<Teldevex.Heureka.DomainLayer.Import.ClimateScenario.UI.ImportDialog>("External data", "_importClimateScenarioToolStripMenuItem",
                 d => import(d, good, "RCP 4.5"));
             Assert.Contains(_boxes, b => b.Contains("Import of scenario succeeded"));
-            Assert.Empty(Errors);
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
 
             Run<Teldevex.Heureka.DomainLayer.Import.ClimateScenario.UI.ImportDialog>("External data", "_importClimateScenarioToolStripMenuItem", d =>
             {
@@ -419,6 +421,119 @@ namespace PlanStart.Tests
                 Assert.Equal(3, db.ReferenceUnits.Count());
                 Assert.Equal(3, db.Cells.Count());
                 Assert.Equal(4, db.Trees.Count());
+            }
+        }
+
+        /// <summary>
+        /// A root area of stands named so (1 ha each), taken into the project's analysis area as the
+        /// user picks areas for it.
+        /// </summary>
+        private Area Stands(params string[] names)
+        {
+            var areaGuid = RootArea("Estate");
+            using (var db = ForestDb.CreateForestContext())
+            {
+                foreach (var name in names)
+                    db.TreatmentUnits.Add(new TreatmentUnitEntity { TreatmentUnitGuid = Guid.NewGuid(), AreaGuid = areaGuid, Description = name, Area = 1, CreatedDate = DateTime.Now });
+                db.SaveChanges();
+            }
+            var analysisArea = Projects.ActiveProject.GetItem<AnalysisArea>();
+            var area = analysisArea.GetRootAreas().Single();
+            analysisArea.Areas.Add(area);
+            return area;
+        }
+
+        // A 100 m square stand whose west edge lies at x.
+        private static NetTopologySuite.Geometries.Geometry Square(double x) =>
+            new DotSpatial.Data.Extent(x, 6600000, x + 100, 6600100).ToPolygon();
+
+        /// <summary>
+        /// External data › Shape: the polygons of a shapefile become the outlines of the stands their
+        /// StandId names; one naming no stand is listed, and OK without a key field is refused.
+        /// </summary>
+        [Fact]
+        public void Shape()
+        {
+            NewProject("shape");
+            Stands("1", "2");
+            var fs = new DotSpatial.Data.FeatureSet(DotSpatial.Data.FeatureType.Polygon);
+            fs.DataTable.Columns.Add("StandId", typeof(string));
+            foreach (var (x, id) in new[] { (600000.0, "1"), (600100.0, "2"), (600200.0, "9") })
+                fs.AddFeature(Square(x)).DataRow["StandId"] = id;
+            var shp = Path.Combine(Folder, "stands.shp");
+            fs.SaveAs(shp, true);
+
+            Run<Teldevex.Heureka.DomainLayer.Import.GIS.Shape.UI.ImportFromShapeDialog>("External data", "_importShapeToolStripMenuItem", d =>
+            {
+                Named<TextBox>(d, "_pathTextBox").Text = shp;
+                Press(d, "_okButton");
+                var fields = Named<CheckedListBox>(d, "_keyFieldsListBox");
+                fields.Items.Add("StandId");
+                fields.SetItemChecked(0, true);
+                Press(d, "_okButton");
+            });
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            Assert.Contains("Select a shape file", _boxes[0]);
+            Assert.Contains("2 polygons imported", _boxes[1]);
+            Assert.Contains("match no stand: 9", _boxes[1]);
+            using (var db = ForestDb.CreateForestContext())
+            {
+                var units = db.TreatmentUnits.ToDictionary(u => u.TreatmentUnitGuid, u => u.Description);
+                var outlines = db.GIS_Polygons.ToList();
+                Assert.Equal(new[] { "1", "2" }, outlines.Select(p => units[p.TreatmentUnitGuid]).OrderBy(n => n));
+                Assert.Equal(10000, outlines.First(p => units[p.TreatmentUnitGuid] == "2").Shape.Area, 3);
+            }
+        }
+
+        /// <summary>Stands 1-3 in a row with their outlines; stand 4 has none.</summary>
+        private void StandsInARow()
+        {
+            Stands("1", "2", "3", "4");
+            using (var db = ForestDb.CreateForestContext())
+            {
+                foreach (var unit in db.TreatmentUnits.Where(u => u.Description != "4").ToList())
+                    db.GIS_Polygons.Add(new GIS_Polygon { TreatmentUnitGuid = unit.TreatmentUnitGuid, Shape = Square(600000 + 100 * (int.Parse(unit.Description) - 1)) });
+                db.SaveChanges();
+            }
+        }
+
+        /// <summary>
+        /// Tools › Update shape border: of three stands in a row the middle one borders both others
+        /// (two pairs, each stored both ways); a stand without an outline takes no part.
+        /// </summary>
+        [Fact]
+        public void ShapeBorder()
+        {
+            NewProject("borders");
+            StandsInARow();
+            Run<Teldevex.Heureka.DomainLayer.Import.GIS.Shape.UI.UpdateNeighbourBorder>("Tools", "_updateShapeBorderToolStripMenuItem", d => Press(d, "_okButton"));
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            using (var db = ForestDb.CreateForestContext())
+            {
+                var units = db.TreatmentUnits.ToDictionary(u => u.TreatmentUnitGuid, u => u.Description);
+                var pairs = db.TreatmentUnitNeighbours.ToList().Select(n => units[n.TreatmentUnitGuid] + "-" + units[n.TreatmentUnitNeighbourGuid]).OrderBy(p => p);
+                Assert.Equal(new[] { "1-2", "2-1", "2-3", "3-2" }, pairs);
+                Assert.All(db.TreatmentUnitNeighbours, n => Assert.Equal(100, n.CommonBorderLength));
+            }
+        }
+
+        /// <summary>
+        /// Tools › Find cliques and clusters on three stands in a row: two cliques (1-2, 2-3), each
+        /// a row a member stand, and the harvest clusters of the bordering stands.
+        /// </summary>
+        [Fact(Skip = "Clique and HarvestCluster are keyed by their id alone in the forest database model (one row a member under the same id fails); requested from the forest database's owner")]
+        public void CliquesAndClusters()
+        {
+            NewProject("cliques");
+            StandsInARow();
+            Run<Teldevex.Heureka.DomainLayer.Import.GIS.Shape.UI.CliquesAndClustersDialog>("Tools", "_findCliquesAndClustersToolStripMenuItem", d => Press(d, "_okButton"));
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            Assert.Contains("2 maximal cliques", _boxes.Last());
+            using (var db = ForestDb.CreateForestContext())
+            {
+                Assert.Equal(2, db.Cliques.Select(c => c.CliqueGuid).Distinct().Count());
+                Assert.Equal(4, db.Cliques.Count());
+                Assert.NotEmpty(db.HarvestClusters);
             }
         }
     }
