@@ -536,5 +536,124 @@ namespace PlanStart.Tests
                 Assert.NotEmpty(db.HarvestClusters);
             }
         }
+
+        /// <summary>
+        /// A stand register of these stand objects in the forest database, as the stand register
+        /// import leaves it (that import writes through SQL Server's bulk copy only).
+        /// </summary>
+        private int Register(string name, params StandObjectEntity[] stands)
+        {
+            var register = new StandRegisterEntity { Description = name, CreatedDate = DateTime.Now };
+            foreach (var stand in stands)
+            {
+                stand.StandObjectGuid = Guid.NewGuid();
+                stand.CreateDate = DateTime.Now;
+                register.StandObjects.Add(stand);
+            }
+            using (var db = ForestDb.CreateForestContext())
+            {
+                db.StandRegisters.Add(register);
+                db.SaveChanges();
+            }
+            return register.StandRegisterId;
+        }
+
+        /// <summary>
+        /// External data › Stand register › Link to existing: the area's treatment units get the
+        /// stand object of their stand id; a unit whose id the register lacks is listed and left.
+        /// </summary>
+        [Fact]
+        public void StandRegisterLink()
+        {
+            NewProject("link");
+            Stands("1", "2", "3");
+            Register("Register 2019", new StandObjectEntity { StandId = "1" }, new StandObjectEntity { StandId = " 2" }, new StandObjectEntity { StandId = "7" });
+            Run<Teldevex.Heureka.DomainLayer.Import.StandRegister.UI.LinkToTreatmentUnitDialog>("External data", "_standRegisterLinkToExistingToolStripMenuItem", d => Press(d, "_okButton"));
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            Assert.Contains("2 treatment units linked", _boxes.Single());
+            Assert.Contains("no stand of the same id: 3", _boxes.Single());
+            using (var db = ForestDb.CreateForestContext())
+            {
+                var stands = db.StandObjects.ToDictionary(o => o.StandObjectGuid, o => o.StandId.Trim());
+                Assert.Equal(new[] { "1:1", "2:2", "3:" }, db.TreatmentUnits.ToList()
+                    .Select(u => u.Description + ":" + (u.StandObjectGuid == null ? "" : stands[u.StandObjectGuid.Value])).OrderBy(x => x));
+            }
+        }
+
+        /// <summary>
+        /// External data › Stand register › Simulate tree list: each stand object with basal area,
+        /// stems, height, age and species becomes a treatment unit with its plot and Weibull trees
+        /// under a new area named as the register; a stand without mean age is listed and left out.
+        /// </summary>
+        [Fact]
+        public void SimulateTreeList()
+        {
+            NewProject("simulate");
+            Func<string, StandObjectEntity> stand = id => new StandObjectEntity
+            {
+                StandId = id, TotalArea = 2, ProductiveArea = 2, MeanAge = 60, SIS = 24, SiteIndexSpecies = 1, BasalArea = 24, Stems = 800,
+                MeanHeightTotal = 20, MeanDiameterTotal = 22, Proportion_Pine = 0.6f, Proportion_Spruce = 0.4f, MeanHeight_Pine = 20, MeanHeight_Spruce = 19,
+                MeanDiameter_Pine = 23, MeanDiameter_Spruce = 21, CountyCode = 5, CoordEast = 600000, CoordNorth = 6600000, Latitude = 59.5f, Altitude = 100, EvenAgedCode = 1,
+                Date = DateOnly.FromDateTime(new DateTime(2019, 6, 1)),
+            };
+            var bare = stand("3");
+            bare.MeanAge = null;
+            Register("Register 2019", stand("1"), stand("2"), bare);
+            Run<Teldevex.Heureka.DomainLayer.Import.StandRegister.UI.SimulateTreeDialog>("External data", "_simulateTreelistToolStripMenuItem", d => Press(d, "_okButton"));
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            Assert.True(_boxes.Single().Trim().StartsWith("1 stands could not be simulated"), _boxes.Single());
+            Assert.Contains("3: Value for mean age total is missing", _boxes.Single());
+            using (var db = ForestDb.CreateForestContext())
+            {
+                Assert.Equal("Register 2019", db.Areas.Single().Description);
+                Assert.Equal(new[] { "1", "2" }, db.TreatmentUnits.Select(u => u.Description).OrderBy(x => x));
+                Assert.Equal(2, db.Cells.Count());
+                var trees = db.Trees.ToList();
+                Assert.NotEmpty(trees);
+                Assert.Equal(new[] { 11, 21 }, trees.Select(t => t.SpeciesCode).Distinct().OrderBy(c => c));
+            }
+        }
+
+        /// <summary>
+        /// External data › Impute: the page it opens imputes the chosen register's stand objects from
+        /// the forest's reference units, the nearest in age, basal area and height; a stand object
+        /// without them is left out.
+        /// </summary>
+        [Fact]
+        public void Impute()
+        {
+            NewProject("impute");
+            Guid young = Guid.NewGuid(), old = Guid.NewGuid();
+            using (var db = ForestDb.CreateForestContext())
+            {
+                db.ReferenceUnits.Add(new ReferenceUnitEntity { ReferenceUnitGuid = young, MeanAgeTotal = 20, TotalBasalArea = 8, MeanHeightArithmetic = 7, SiteIndex = 24 });
+                db.ReferenceUnits.Add(new ReferenceUnitEntity { ReferenceUnitGuid = old, MeanAgeTotal = 90, TotalBasalArea = 28, MeanHeightArithmetic = 24, SiteIndex = 24 });
+                db.SaveChanges();
+            }
+            Register("Register 2019", new StandObjectEntity { StandId = "1", MeanAge = 25, BasalArea = 10, MeanHeightTotal = 8 },
+                new StandObjectEntity { StandId = "2", MeanAge = 80, BasalArea = 25, MeanHeightTotal = 22 }, new StandObjectEntity { StandId = "3" });
+            Step = () =>
+            {
+                var box = MessageBox();
+                if (box != null)
+                {
+                    _boxes.Add(string.Join(" ", box.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
+                        .Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(box))));
+                    Post(box, () => Find<Button>(box).First().PerformClick());
+                }
+                return false;
+            };
+            Click(Menu("External data"), "_imputeToolStripMenuItem");
+            var page = Find<Teldevex.Heureka.DomainLayer.Imputation.UI.ImputationControl>(Form).Single();
+            Press(page, "_imputeButton");
+            Step = null;
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            Assert.Contains("2 of 3 stand objects imputed from 2 reference units", _boxes.Single());
+            using (var db = ForestDb.CreateForestContext())
+            {
+                var stands = db.StandObjects.ToDictionary(o => o.StandObjectGuid, o => o.StandId);
+                Assert.Equal(new[] { "1:" + young, "2:" + old }, db.StandObjectCells.ToList().Select(c => stands[c.StandObjectGuid] + ":" + c.ReferenceUnitGuid).OrderBy(x => x));
+            }
+        }
     }
 }
