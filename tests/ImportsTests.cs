@@ -242,6 +242,69 @@ namespace PlanStart.Tests
         }
 
         /// <summary>
+        /// A YTOR.DAT plot line: zeros with the fields of these (start, text) set.
+        /// </summary>
+        static string Ytor(params (int, string)[] fields)
+        {
+            var line = new string('0', 143).ToCharArray();
+            foreach (var (start, text) in fields)
+                text.CopyTo(0, line, start, text.Length);
+            return new string(line);
+        }
+
+        /// <summary>
+        /// Ipak/FMPP field data (ImportFromFMPPControl's Import runs FMPPImporter): two plots of one
+        /// unit and one of another on map 1 give the top area, the map's area, two treatment units,
+        /// a reference unit and cell a plot and a tree a calipered tree (type 3 a standing dead tree), in a
+        /// SQLite forest database the program creates. A plot line with a map number that is no
+        /// number stops the import at its line and nothing is written.
+        /// </summary>
+        [Fact]
+        public void Fmpp_PlotsAndTreesOfYtor_AndABadLineWritesNothing()
+        {
+            var info = NewForestDb();
+            var dir = Path.Combine(Path.GetTempPath(), "fmpp" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                Func<string, string, string, string> plot = (unit, number, trees) => Ytor((0, "000001"), (6, "00001"), (11, unit), (12, number),
+                    (25, "190601"), (33, "0025"), (37, "595"), (40, "100"), (51, "10000"), (59, "24"), (61, "01"), (65, "045"),
+                    (75, "01"), (77, trees), (89, "010000"), (95, "0050"), (107, "24"), (129, "0600000"), (136, "6600000"));
+                File.WriteAllLines(Path.Combine(dir, "YTOR.DAT"), new[]
+                {
+                    plot("1", "01", "002"), "0000010000110000" + "25001" + "18002",
+                    plot("1", "02", "001"), "0000010000120000" + "30001",
+                    plot("2", "03", "001"), "0000010000230000" + "12033",
+                });
+                var importer = new Teldevex.Heureka.DomainLayer.Import.FMPP.FMPPImporter(info, Teldevex.Heureka.DomainLayer.Import.FMPP.HeightInitModelType.Soderberg,
+                    dir, "FMPP 2019", null, 5, 1);
+                importer.DoWork();
+
+                using (var db = info.CreateForestContext())
+                {
+                    Assert.Equal(new[] { "1", "FMPP 2019" }, db.Areas.Select(a => a.Description).OrderBy(d => d));
+                    Assert.Equal(2, db.TreatmentUnits.Count());
+                    Assert.Equal(3, db.ReferenceUnits.Count());
+                    Assert.Equal(3, db.Cells.Count());
+                    Assert.Equal(new[] { 11, 21, 11 }.OrderBy(c => c), db.Trees.Select(t => t.SpeciesCode).ToList().OrderBy(c => c));
+                    Assert.Equal(new double?[] { 18, 25, 30 }, db.Trees.Select(t => t.Diameter).ToList().OrderBy(d => d));
+                    Assert.Single(db.DeadTrees);
+                }
+
+                File.WriteAllLines(Path.Combine(dir, "YTOR.DAT"), new[] { plot("1", "01", "000").Replace("000001", "00000x") });
+                var ex = Assert.Throws<ApplicationException>(() => new Teldevex.Heureka.DomainLayer.Import.FMPP.FMPPImporter(info,
+                    Teldevex.Heureka.DomainLayer.Import.FMPP.HeightInitModelType.Soderberg, dir, "Broken", null, 5, 1).DoWork());
+                Assert.Contains("line 1 in file YTOR.DAT", ex.Message);
+                using (var db = info.CreateForestContext())
+                    Assert.Equal(2, db.Areas.Count());
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        /// <summary>
         /// The cell rules every importer rests on (CommonFunctions): a blank cell gives the default
         /// or nothing, a comma is a decimal mark, a negative number fails the positive readers, a
         /// year alone is a date, and an enum cell names a defined member by number or name.
