@@ -18,6 +18,7 @@ using Teldevex.Heureka.DomainLayer.Import.GIS.Map;
 using Teldevex.Heureka.DomainLayer.Import.KNN;
 using Teldevex.Heureka.DomainLayer.Import.StandRegister;
 using Teldevex.Heureka.DomainLayer.Import.StandRegister.XML;
+using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 using Xunit;
 
 namespace PlanStart.Tests
@@ -241,6 +242,69 @@ namespace PlanStart.Tests
         }
 
         /// <summary>
+        /// A YTOR.DAT plot line: zeros with the fields of these (start, text) set.
+        /// </summary>
+        static string Ytor(params (int, string)[] fields)
+        {
+            var line = new string('0', 143).ToCharArray();
+            foreach (var (start, text) in fields)
+                text.CopyTo(0, line, start, text.Length);
+            return new string(line);
+        }
+
+        /// <summary>
+        /// Ipak/FMPP field data (ImportFromFMPPControl's Import runs FMPPImporter): two plots of one
+        /// unit and one of another on map 1 give the top area, the map's area, two treatment units,
+        /// a reference unit and cell a plot and a tree a calipered tree (type 3 a standing dead tree), in a
+        /// SQLite forest database the program creates. A plot line with a map number that is no
+        /// number stops the import at its line and nothing is written.
+        /// </summary>
+        [Fact]
+        public void Fmpp_PlotsAndTreesOfYtor_AndABadLineWritesNothing()
+        {
+            var info = NewForestDb();
+            var dir = Path.Combine(Path.GetTempPath(), "fmpp" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                Func<string, string, string, string> plot = (unit, number, trees) => Ytor((0, "000001"), (6, "00001"), (11, unit), (12, number),
+                    (25, "190601"), (33, "0025"), (37, "595"), (40, "100"), (51, "10000"), (59, "24"), (61, "01"), (65, "045"),
+                    (75, "01"), (77, trees), (89, "010000"), (95, "0050"), (107, "24"), (129, "0600000"), (136, "6600000"));
+                File.WriteAllLines(Path.Combine(dir, "YTOR.DAT"), new[]
+                {
+                    plot("1", "01", "002"), "0000010000110000" + "25001" + "18002",
+                    plot("1", "02", "001"), "0000010000120000" + "30001",
+                    plot("2", "03", "001"), "0000010000230000" + "12033",
+                });
+                var importer = new Teldevex.Heureka.DomainLayer.Import.FMPP.FMPPImporter(info, Teldevex.Heureka.DomainLayer.Import.FMPP.HeightInitModelType.Soderberg,
+                    dir, "FMPP 2019", null, 5, 1);
+                importer.DoWork();
+
+                using (var db = info.CreateForestContext())
+                {
+                    Assert.Equal(new[] { "1", "FMPP 2019" }, db.Areas.Select(a => a.Description).OrderBy(d => d));
+                    Assert.Equal(2, db.TreatmentUnits.Count());
+                    Assert.Equal(3, db.ReferenceUnits.Count());
+                    Assert.Equal(3, db.Cells.Count());
+                    Assert.Equal(new[] { 11, 21, 11 }.OrderBy(c => c), db.Trees.Select(t => t.SpeciesCode).ToList().OrderBy(c => c));
+                    Assert.Equal(new double?[] { 18, 25, 30 }, db.Trees.Select(t => t.Diameter).ToList().OrderBy(d => d));
+                    Assert.Single(db.DeadTrees);
+                }
+
+                File.WriteAllLines(Path.Combine(dir, "YTOR.DAT"), new[] { plot("1", "01", "000").Replace("000001", "00000x") });
+                var ex = Assert.Throws<ApplicationException>(() => new Teldevex.Heureka.DomainLayer.Import.FMPP.FMPPImporter(info,
+                    Teldevex.Heureka.DomainLayer.Import.FMPP.HeightInitModelType.Soderberg, dir, "Broken", null, 5, 1).DoWork());
+                Assert.Contains("line 1 in file YTOR.DAT", ex.Message);
+                using (var db = info.CreateForestContext())
+                    Assert.Equal(2, db.Areas.Count());
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        /// <summary>
         /// The cell rules every importer rests on (CommonFunctions): a blank cell gives the default
         /// or nothing, a comma is a decimal mark, a negative number fails the positive readers, a
         /// year alone is a date, and an enum cell names a defined member by number or name.
@@ -269,6 +333,390 @@ namespace PlanStart.Tests
             CommonFunctions.AssignEnum("0", x => member = x, typeof(System.Drawing.KnownColor), 5, true);
             Assert.Equal(5, member);
             Assert.Throws<FormatException>(() => CommonFunctions.AssignEnum("99999", x => { }, typeof(System.Drawing.KnownColor), null));
+        }
+    }
+}
+
+namespace PlanStart.Tests
+{
+    using System.Windows.Forms;
+    using DotSpatial.Data;
+    using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
+    using Teldevex.Heureka.DomainLayer.Forest;
+
+    /// <summary>
+    /// The imports as a user runs them: the started program, a project made through File › New on a
+    /// SQLite forest database, the External data or Tools menu item and its dialog filled in.
+    /// </summary>
+    public class ImportMenuTests : ProgramHarness
+    {
+        // The texts of the message boxes the dialogs showed, each answered.
+        private readonly List<string> _boxes = new List<string>();
+
+        private DBInfo ForestDb => Projects.ActiveProject.GetItem<AnalysisArea>().ForestDb;
+
+        /// <summary>
+        /// Clicks the menu's item; once its dialog T shows, act fills it in and presses its buttons
+        /// (each message box on the way is answered with answer), then the dialog is closed if the
+        /// job left it open.
+        /// </summary>
+        private void Run<T>(string menu, string item, Action<T> act, string answer = "OK") where T : Form
+        {
+            bool started = false;
+            Step = () =>
+            {
+                var box = MessageBox();
+                if (box != null)
+                {
+                    _boxes.Add(string.Join(" ", box.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
+                        .Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(box))));
+                    Post(box, () => (Find<Button>(box).FirstOrDefault(b => b.Text.Replace("&", "") == answer)
+                        ?? Find<Button>(box).First()).PerformClick());
+                }
+                else if (!started && Open<T>() is T dialog)
+                {
+                    started = true;
+                    Post(dialog, () =>
+                    {
+                        act(dialog);
+                        if (!dialog.IsDisposed && dialog.Visible)
+                            dialog.Close();
+                    });
+                }
+                return false;
+            };
+            Click(Menu(menu), item);
+            Step = null;
+        }
+
+        private static T Named<T>(Control parent, string name) where T : Control => Find<T>(parent).Single(c => c.Name == name);
+
+        private static void Press(Control parent, string name) => Named<Button>(parent, name).PerformClick();
+
+        private string File(string name, params string[] lines)
+        {
+            var path = Path.Combine(Folder, name);
+            System.IO.File.WriteAllLines(path, lines, System.Text.Encoding.GetEncoding("iso-8859-1"));
+            return path;
+        }
+
+        /// <summary>A root area of the forest database, as an import that makes one leaves it.</summary>
+        private Guid RootArea(string name)
+        {
+            var area = new AreaEntity { AreaGuid = Guid.NewGuid(), Description = name, IsRoot = true, CreatedDate = DateTime.Now };
+            using (var db = ForestDb.CreateForestContext())
+            {
+                db.Areas.Add(area);
+                db.SaveChanges();
+            }
+            return area.AreaGuid;
+        }
+
+        /// <summary>
+        /// External data › Climate scenario: a file of two cells (three lines) becomes one scenario;
+        /// the same description again is refused, and a file whose species is no number is reported
+        /// and writes nothing.
+        /// </summary>
+        [Fact]
+        public void ClimateScenario()
+        {
+            NewProject("scenario");
+            var good = File("rcp45.txt", "CellId;North;East;TSChangeFactor;Species;SoilMoisture;a;b;c",
+                "1;6700000;1500000;1,1;1;2;0,5;0,1;0,01", "1;6700000;1500000;1,1;2;2;0,6;0,2;0,02", "2;6710000;1510000;1,2;1;3;0,7;0,3;0,03");
+            var bad = File("bad.txt", "3;6720000;1520000;1,3;pine;2;0,5;0,1;0,01");
+            Action<Form, string, string> import = (dialog, path, description) =>
+            {
+                Named<TextBox>(dialog, "_pathTextBox").Text = path;
+                Named<TextBox>(dialog, "_descriptionTextBox").Text = description;
+                Press(dialog, "_okButton");
+            };
+            Run<Teldevex.Heureka.DomainLayer.Import.ClimateScenario.UI.ImportDialog>("External data", "_importClimateScenarioToolStripMenuItem",
+                d => import(d, good, "RCP 4.5"));
+            Assert.Contains(_boxes, b => b.Contains("Import of scenario succeeded"));
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+
+            Run<Teldevex.Heureka.DomainLayer.Import.ClimateScenario.UI.ImportDialog>("External data", "_importClimateScenarioToolStripMenuItem", d =>
+            {
+                import(d, good, "RCP 4.5");
+                import(d, bad, "RCP 8.5");
+            });
+            Assert.Contains(_boxes, b => b.Contains("already exists"));
+            Assert.Single(Errors);
+
+            using (var db = ForestDb.CreateForestContext())
+            {
+                Assert.Equal("RCP 4.5", db.Scenarios.Single().Description);
+                Assert.Equal(2, db.ScenarioCells.Count());
+                Assert.Equal(3, db.ScenarioBiomassEffects.Count());
+            }
+        }
+
+        /// <summary>
+        /// External data › Tree list: a plot file of two stands (three plots) and a tree file under a
+        /// root area give a treatment unit a stand, a reference unit and cell a plot and a tree a
+        /// line; a plot file with a plot named twice is refused with its row and writes nothing.
+        /// </summary>
+        [Fact]
+        public void TreeList()
+        {
+            NewProject("treelist");
+            RootArea("Estate");
+            var plots = File("plots.txt", "StandId;PlotId;Area;SiteIndex;East;North",
+                "S1;1;100;24;600000;6700000", "S1;2;100;24;600050;6700000", "S2;1;150;20;601000;6701000");
+            var trees = File("trees.txt", "StandId;PlotId;TreeId;Species;Diameter;Stems;Age;TreeType;Height",
+                "S1;1;1;11;250;1;60;0;210", "S1;2;1;21;180;1;50;0;160", "S2;1;1;11;300;1;80;0;240", "S2;1;2;31;120;1;40;0;130");
+            var twice = File("twice.txt", "StandId;PlotId;Area", "S3;1;100", "S3;1;100");
+            Action<Form, string> import = (dialog, plotFile) =>
+            {
+                Find<TreeView>(dialog).Single().SelectedNode = Find<TreeView>(dialog).Single().Nodes[0];
+                Find<TextBox>(dialog).ElementAt(0).Text = plotFile;
+                Find<TextBox>(dialog).ElementAt(1).Text = trees;
+                Find<Button>(dialog).Single(b => b.Text == "OK").PerformClick();
+            };
+            Run<Teldevex.Heureka.DomainLayer.Import.TreeList.UI.TreeListImporterDialog>("External data", "_treeListToolStripMenuItem", d => import(d, twice));
+            Assert.Contains(_boxes, b => b.Contains("named twice"));
+            Run<Teldevex.Heureka.DomainLayer.Import.TreeList.UI.TreeListImporterDialog>("External data", "_treeListToolStripMenuItem", d => import(d, plots));
+            Assert.True(Errors.Count == 0 && _boxes.Count == 1, string.Join("\n", Errors.Concat(_boxes)));
+
+            using (var db = ForestDb.CreateForestContext())
+            {
+                Assert.Equal(new[] { "S1", "S2" }, db.TreatmentUnits.Select(u => u.Description).OrderBy(s => s));
+                Assert.Equal(3, db.ReferenceUnits.Count());
+                Assert.Equal(3, db.Cells.Count());
+                Assert.Equal(4, db.Trees.Count());
+            }
+        }
+
+        /// <summary>
+        /// A root area of stands named so (1 ha each), taken into the project's analysis area as the
+        /// user picks areas for it.
+        /// </summary>
+        private Area Stands(params string[] names)
+        {
+            var areaGuid = RootArea("Estate");
+            using (var db = ForestDb.CreateForestContext())
+            {
+                foreach (var name in names)
+                    db.TreatmentUnits.Add(new TreatmentUnitEntity { TreatmentUnitGuid = Guid.NewGuid(), AreaGuid = areaGuid, Description = name, Area = 1, CreatedDate = DateTime.Now });
+                db.SaveChanges();
+            }
+            var analysisArea = Projects.ActiveProject.GetItem<AnalysisArea>();
+            var area = analysisArea.GetRootAreas().Single();
+            analysisArea.Areas.Add(area);
+            return area;
+        }
+
+        // A 100 m square stand whose west edge lies at x.
+        private static NetTopologySuite.Geometries.Geometry Square(double x) =>
+            new DotSpatial.Data.Extent(x, 6600000, x + 100, 6600100).ToPolygon();
+
+        /// <summary>
+        /// External data › Shape: the polygons of a shapefile become the outlines of the stands their
+        /// StandId names; one naming no stand is listed, and OK without a key field is refused.
+        /// </summary>
+        [Fact]
+        public void Shape()
+        {
+            NewProject("shape");
+            Stands("1", "2");
+            var fs = new DotSpatial.Data.FeatureSet(DotSpatial.Data.FeatureType.Polygon);
+            fs.DataTable.Columns.Add("StandId", typeof(string));
+            foreach (var (x, id) in new[] { (600000.0, "1"), (600100.0, "2"), (600200.0, "9") })
+                fs.AddFeature(Square(x)).DataRow["StandId"] = id;
+            var shp = Path.Combine(Folder, "stands.shp");
+            fs.SaveAs(shp, true);
+
+            Run<Teldevex.Heureka.DomainLayer.Import.GIS.Shape.UI.ImportFromShapeDialog>("External data", "_importShapeToolStripMenuItem", d =>
+            {
+                Named<TextBox>(d, "_pathTextBox").Text = shp;
+                Press(d, "_okButton");
+                var fields = Named<CheckedListBox>(d, "_keyFieldsListBox");
+                fields.Items.Add("StandId");
+                fields.SetItemChecked(0, true);
+                Press(d, "_okButton");
+            });
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            Assert.Contains("Select a shape file", _boxes[0]);
+            Assert.Contains("2 polygons imported", _boxes[1]);
+            Assert.Contains("match no stand: 9", _boxes[1]);
+            using (var db = ForestDb.CreateForestContext())
+            {
+                var units = db.TreatmentUnits.ToDictionary(u => u.TreatmentUnitGuid, u => u.Description);
+                var outlines = db.GIS_Polygons.ToList();
+                Assert.Equal(new[] { "1", "2" }, outlines.Select(p => units[p.TreatmentUnitGuid]).OrderBy(n => n));
+                Assert.Equal(10000, outlines.First(p => units[p.TreatmentUnitGuid] == "2").Shape.Area, 3);
+            }
+        }
+
+        /// <summary>Stands 1-3 in a row with their outlines; stand 4 has none.</summary>
+        private void StandsInARow()
+        {
+            Stands("1", "2", "3", "4");
+            using (var db = ForestDb.CreateForestContext())
+            {
+                foreach (var unit in db.TreatmentUnits.Where(u => u.Description != "4").ToList())
+                    db.GIS_Polygons.Add(new GIS_Polygon { TreatmentUnitGuid = unit.TreatmentUnitGuid, Shape = Square(600000 + 100 * (int.Parse(unit.Description) - 1)) });
+                db.SaveChanges();
+            }
+        }
+
+        /// <summary>
+        /// Tools › Update shape border: of three stands in a row the middle one borders both others
+        /// (two pairs, each stored both ways); a stand without an outline takes no part.
+        /// </summary>
+        [Fact]
+        public void ShapeBorder()
+        {
+            NewProject("borders");
+            StandsInARow();
+            Run<Teldevex.Heureka.DomainLayer.Import.GIS.Shape.UI.UpdateNeighbourBorder>("Tools", "_updateShapeBorderToolStripMenuItem", d => Press(d, "_okButton"));
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            using (var db = ForestDb.CreateForestContext())
+            {
+                var units = db.TreatmentUnits.ToDictionary(u => u.TreatmentUnitGuid, u => u.Description);
+                var pairs = db.TreatmentUnitNeighbours.ToList().Select(n => units[n.TreatmentUnitGuid] + "-" + units[n.TreatmentUnitNeighbourGuid]).OrderBy(p => p);
+                Assert.Equal(new[] { "1-2", "2-1", "2-3", "3-2" }, pairs);
+                Assert.All(db.TreatmentUnitNeighbours, n => Assert.Equal(100, n.CommonBorderLength));
+            }
+        }
+
+        /// <summary>
+        /// Tools › Find cliques and clusters on three stands in a row: two cliques (1-2, 2-3), each
+        /// a row a member stand, and the harvest clusters of the bordering stands.
+        /// </summary>
+        [Fact(Skip = "Clique and HarvestCluster are keyed by their id alone in the forest database model (one row a member under the same id fails); requested from the forest database's owner")]
+        public void CliquesAndClusters()
+        {
+            NewProject("cliques");
+            StandsInARow();
+            Run<Teldevex.Heureka.DomainLayer.Import.GIS.Shape.UI.CliquesAndClustersDialog>("Tools", "_findCliquesAndClustersToolStripMenuItem", d => Press(d, "_okButton"));
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            Assert.Contains("2 maximal cliques", _boxes.Last());
+            using (var db = ForestDb.CreateForestContext())
+            {
+                Assert.Equal(2, db.Cliques.Select(c => c.CliqueGuid).Distinct().Count());
+                Assert.Equal(4, db.Cliques.Count());
+                Assert.NotEmpty(db.HarvestClusters);
+            }
+        }
+
+        /// <summary>
+        /// A stand register of these stand objects in the forest database, as the stand register
+        /// import leaves it (that import writes through SQL Server's bulk copy only).
+        /// </summary>
+        private int Register(string name, params StandObjectEntity[] stands)
+        {
+            var register = new StandRegisterEntity { Description = name, CreatedDate = DateTime.Now };
+            foreach (var stand in stands)
+            {
+                stand.StandObjectGuid = Guid.NewGuid();
+                stand.CreateDate = DateTime.Now;
+                register.StandObjects.Add(stand);
+            }
+            using (var db = ForestDb.CreateForestContext())
+            {
+                db.StandRegisters.Add(register);
+                db.SaveChanges();
+            }
+            return register.StandRegisterId;
+        }
+
+        /// <summary>
+        /// External data › Stand register › Link to existing: the area's treatment units get the
+        /// stand object of their stand id; a unit whose id the register lacks is listed and left.
+        /// </summary>
+        [Fact]
+        public void StandRegisterLink()
+        {
+            NewProject("link");
+            Stands("1", "2", "3");
+            Register("Register 2019", new StandObjectEntity { StandId = "1" }, new StandObjectEntity { StandId = " 2" }, new StandObjectEntity { StandId = "7" });
+            Run<Teldevex.Heureka.DomainLayer.Import.StandRegister.UI.LinkToTreatmentUnitDialog>("External data", "_standRegisterLinkToExistingToolStripMenuItem", d => Press(d, "_okButton"));
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            Assert.Contains("2 treatment units linked", _boxes.Single());
+            Assert.Contains("no stand of the same id: 3", _boxes.Single());
+            using (var db = ForestDb.CreateForestContext())
+            {
+                var stands = db.StandObjects.ToDictionary(o => o.StandObjectGuid, o => o.StandId.Trim());
+                Assert.Equal(new[] { "1:1", "2:2", "3:" }, db.TreatmentUnits.ToList()
+                    .Select(u => u.Description + ":" + (u.StandObjectGuid == null ? "" : stands[u.StandObjectGuid.Value])).OrderBy(x => x));
+            }
+        }
+
+        /// <summary>
+        /// External data › Stand register › Simulate tree list: each stand object with basal area,
+        /// stems, height, age and species becomes a treatment unit with its plot and Weibull trees
+        /// under a new area named as the register; a stand without mean age is listed and left out.
+        /// </summary>
+        [Fact]
+        public void SimulateTreeList()
+        {
+            NewProject("simulate");
+            Func<string, StandObjectEntity> stand = id => new StandObjectEntity
+            {
+                StandId = id, TotalArea = 2, ProductiveArea = 2, MeanAge = 60, SIS = 24, SiteIndexSpecies = 1, BasalArea = 24, Stems = 800,
+                MeanHeightTotal = 20, MeanDiameterTotal = 22, Proportion_Pine = 0.6f, Proportion_Spruce = 0.4f, MeanHeight_Pine = 20, MeanHeight_Spruce = 19,
+                MeanDiameter_Pine = 23, MeanDiameter_Spruce = 21, CountyCode = 5, CoordEast = 600000, CoordNorth = 6600000, Latitude = 59.5f, Altitude = 100, EvenAgedCode = 1,
+                Date = DateOnly.FromDateTime(new DateTime(2019, 6, 1)),
+            };
+            var bare = stand("3");
+            bare.MeanAge = null;
+            Register("Register 2019", stand("1"), stand("2"), bare);
+            Run<Teldevex.Heureka.DomainLayer.Import.StandRegister.UI.SimulateTreeDialog>("External data", "_simulateTreelistToolStripMenuItem", d => Press(d, "_okButton"));
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            Assert.True(_boxes.Single().Trim().StartsWith("1 stands could not be simulated"), _boxes.Single());
+            Assert.Contains("3: Value for mean age total is missing", _boxes.Single());
+            using (var db = ForestDb.CreateForestContext())
+            {
+                Assert.Equal("Register 2019", db.Areas.Single().Description);
+                Assert.Equal(new[] { "1", "2" }, db.TreatmentUnits.Select(u => u.Description).OrderBy(x => x));
+                Assert.Equal(2, db.Cells.Count());
+                var trees = db.Trees.ToList();
+                Assert.NotEmpty(trees);
+                Assert.Equal(new[] { 11, 21 }, trees.Select(t => t.SpeciesCode).Distinct().OrderBy(c => c));
+            }
+        }
+
+        /// <summary>
+        /// External data › Impute: the page it opens imputes the chosen register's stand objects from
+        /// the forest's reference units, the nearest in age, basal area and height; a stand object
+        /// without them is left out.
+        /// </summary>
+        [Fact]
+        public void Impute()
+        {
+            NewProject("impute");
+            Guid young = Guid.NewGuid(), old = Guid.NewGuid();
+            using (var db = ForestDb.CreateForestContext())
+            {
+                db.ReferenceUnits.Add(new ReferenceUnitEntity { ReferenceUnitGuid = young, MeanAgeTotal = 20, TotalBasalArea = 8, MeanHeightArithmetic = 7, SiteIndex = 24 });
+                db.ReferenceUnits.Add(new ReferenceUnitEntity { ReferenceUnitGuid = old, MeanAgeTotal = 90, TotalBasalArea = 28, MeanHeightArithmetic = 24, SiteIndex = 24 });
+                db.SaveChanges();
+            }
+            Register("Register 2019", new StandObjectEntity { StandId = "1", MeanAge = 25, BasalArea = 10, MeanHeightTotal = 8 },
+                new StandObjectEntity { StandId = "2", MeanAge = 80, BasalArea = 25, MeanHeightTotal = 22 }, new StandObjectEntity { StandId = "3" });
+            Step = () =>
+            {
+                var box = MessageBox();
+                if (box != null)
+                {
+                    _boxes.Add(string.Join(" ", box.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
+                        .Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(box))));
+                    Post(box, () => Find<Button>(box).First().PerformClick());
+                }
+                return false;
+            };
+            Click(Menu("External data"), "_imputeToolStripMenuItem");
+            var page = Find<Teldevex.Heureka.DomainLayer.Imputation.UI.ImputationControl>(Form).Single();
+            Press(page, "_imputeButton");
+            Step = null;
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            Assert.Contains("2 of 3 stand objects imputed from 2 reference units", _boxes.Single());
+            using (var db = ForestDb.CreateForestContext())
+            {
+                var stands = db.StandObjects.ToDictionary(o => o.StandObjectGuid, o => o.StandId);
+                Assert.Equal(new[] { "1:" + young, "2:" + old }, db.StandObjectCells.ToList().Select(c => stands[c.StandObjectGuid] + ":" + c.ReferenceUnitGuid).OrderBy(x => x));
+            }
         }
     }
 }
