@@ -123,5 +123,118 @@ namespace PlanStart.Tests
                 Assert.False(item.Available);
             }
         }
-}
+    }
+
+    // The results part's jobs as a user runs them from the started program: a new project's pages,
+    // dialogs and property editors in the main window.
+    public class ResultsJobTests : ProgramHarness
+    {
+        private sealed class GridContext : System.ComponentModel.ITypeDescriptorContext
+        {
+            public GridContext(object instance, System.ComponentModel.PropertyDescriptor property) { Instance = instance; PropertyDescriptor = property; }
+            public System.ComponentModel.IContainer Container => null;
+            public object Instance { get; }
+            public System.ComponentModel.PropertyDescriptor PropertyDescriptor { get; }
+            public object GetService(Type serviceType) => null;
+            public void OnComponentChanged() { }
+            public bool OnComponentChanging() => true;
+        }
+
+        // Types into a grid cell as a user does: the cell made current, edited, the edit ended.
+        private static void type(System.Windows.Forms.DataGridView grid, int row, string column, string text)
+        {
+            grid.CurrentCell = grid.Rows[row].Cells[column];
+            grid.BeginEdit(true);
+            grid.EditingControl.Text = text;
+            grid.EndEdit();
+        }
+
+        [Fact]
+        public void TheForestDataOverviewOpensItsChartsInATabOfTheMainWindow()
+        {
+            var project = NewProject("Overview");
+            var tabs = Find<Crownwood.DotNetMagic.Controls.TabbedGroups>(Form).Single();
+            // The initial state service takes the project as its callers hand it (ForestDomainTemplate).
+            var state = Teldevex.Heureka.BaseLayer.Services.Service<Teldevex.Heureka.DomainLayer.ResultHandling.InitialStateHandling.InitialStateManager>.Get();
+            state.SetProject(project);
+            new Teldevex.Heureka.BaseLayer.UICommands.OpenTabPageCommand(tabs, "Forest data",
+                () => new Teldevex.Heureka.DomainLayer.ResultHandling.UI.ForestDataOverviewControl(state)).Do();
+            System.Windows.Forms.Application.DoEvents();
+            var graph = Find<Teldevex.Heureka.DomainLayer.ResultHandling.UI.Charts.CustomizableGraphControl>(Form).Single();
+            Assert.True(graph.Visible && Errors.Count == 0, string.Join("\n", Errors));
+        }
+
+        [Fact]
+        public void NetPricesAreEnteredInTheirDialogFromTheCostTablesProperty()
+        {
+            var project = NewProject("Prices");
+            var table = ControlCategory.GetDefault(project).GetControlTable<CostControlTable>();
+            var descriptor = System.ComponentModel.TypeDescriptor.GetProperties(table)["UserNetPricesSettings"];
+            var editor = (System.Drawing.Design.UITypeEditor)descriptor.GetEditor(typeof(System.Drawing.Design.UITypeEditor));
+            Step = () =>
+            {
+                var dialog = Open<UserNetPricesSettingsManagerDialog>();
+                if (dialog == null)
+                    return false;
+                Post(dialog, () =>
+                {
+                    // A pine column beside the default one; timber at 420 for pine, 380 for the rest.
+                    Find<System.Windows.Forms.ComboBox>(dialog).Single().SelectedItem = SpeciesGroupCode.Pine;
+                    Find<System.Windows.Forms.Button>(dialog).Single(b => b.Name == "_addRemoveSpeciesButton").PerformClick();
+                    var grid = Find<System.Windows.Forms.DataGridView>(dialog).Single();
+                    type(grid, (int)ProductType.Timber, "Pine", "420");
+                    type(grid, (int)ProductType.Timber, "Default", "380");
+                    Find<System.Windows.Forms.Button>(dialog).Single(b => b.Name == "_acceptButton").PerformClick();
+                });
+                return true;
+            };
+            descriptor.SetValue(table, editor.EditValue(new GridContext(table, descriptor), null, descriptor.GetValue(table)));
+            var prices = table.UserNetPricesSettings.UserNetPricesSettings;
+            Assert.Equal((420.0, 380.0, 0.0), (prices.GetValueOrDefault(ProductType.Timber, SpeciesGroupCode.Pine),
+                prices.GetValueOrDefault(ProductType.Timber, SpeciesGroupCode.Spruce), prices.GetValueOrDefault(ProductType.Pulp, SpeciesGroupCode.Pine)));
+            Assert.Equal("Default, Pine", prices.ToString());
+        }
+
+        [Fact]
+        public void TheReportBuilderRefusesAReportWithoutNameOrColumnsWithItsOwnMessage()
+        {
+            var folder = ReportFolder.CreateEmpty(Path.Combine(Folder, "Reports"), null);
+            var messages = new List<string>();
+            using (var dialog = new Teldevex.Heureka.DomainLayer.ReportHandling.UI.ReportBuilderDialog(ReportDefinition.NewReportDefinition(), folder))
+            {
+                // The box beside the "Name" label.
+                var label = Find<System.Windows.Forms.Label>(dialog).First(l => l.Text == "Name");
+                var fields = (System.Windows.Forms.TableLayoutPanel)label.Parent;
+                var ok = Find<System.Windows.Forms.Button>(dialog).Single(b => b.Name == "_okButton");
+                int clicks = 0;
+                Step = () =>
+                {
+                    var box = MessageBox();
+                    if (box != null)
+                    {
+                        // Mono's message box draws its text: it is kept in the form's msgbox_text.
+                        messages.Add((string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box));
+                        Post(box, () => box.Close());
+                    }
+                    else if (dialog.Visible && clicks < 2)
+                    {
+                        clicks++;
+                        if (clicks == 2)
+                            fields.Controls[fields.Controls.IndexOf(label) + 1].Text = "Volume";
+                        Post(dialog, () => ok.PerformClick());
+                    }
+                    else if (dialog.Visible && messages.Count == 2)
+                    {
+                        Post(dialog, () => dialog.Close());
+                        return true;
+                    }
+                    return false;
+                };
+                dialog.ShowDialog(Form);
+            }
+            Assert.Equal(2, messages.Count);
+            Assert.Contains("Enter a name for the report.", messages[0]);
+            Assert.Contains("Add at least one column to the report.", messages[1]);
+        }
+    }
 }
