@@ -2,7 +2,8 @@
  * Net prices that the user gives instead of the price list (SEK/m3fub after harvesting costs): one
  * row per product (timber, pulpwood, fuelwood, cull) and one column per species group, with a
  * Default column (SpeciesGroupCode.Unknown) for groups without a column of their own. The editor
- * grid works on UserNetPricesSettingsHelper rows; LoadFromBindingList writes them back.
+ * grid works on UserNetPricesSettingsHelper rows; LoadFromBindingList writes them back. New settings hold
+ * no prices (0); the user enters them.
  * UserNetPricesSettingsManager is the cost control table's property that holds the settings.
  */
 using System;
@@ -21,11 +22,6 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel
     public class UserNetPricesSettings : ISerializable, ICloneable
     {
         /// <summary>Net prices a new setting starts from, per product.</summary>
-        private static readonly Dictionary<ProductType, double> _defaults = new Dictionary<ProductType, double>
-        {
-            { ProductType.Timber, 350 }, { ProductType.Pulp, 150 }, { ProductType.Fuelwood, 80 }, { ProductType.Cull, 50 }
-        };
-
         private Dictionary<ProductType, Dictionary<SpeciesGroupCode, double>> _prices = new Dictionary<ProductType, Dictionary<SpeciesGroupCode, double>>();
         private List<SpeciesGroupCode> _speciesGroupCodes = new List<SpeciesGroupCode> { SpeciesGroupCode.Unknown };
 
@@ -36,7 +32,7 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel
         public UserNetPricesSettings()
         {
             foreach (ProductType p in Enum.GetValues(typeof(ProductType)))
-                _prices[p] = new Dictionary<SpeciesGroupCode, double> { { SpeciesGroupCode.Unknown, _defaults[p] } };
+                _prices[p] = new Dictionary<SpeciesGroupCode, double> { { SpeciesGroupCode.Unknown, 0 } };
         }
 
         protected UserNetPricesSettings(SerializationInfo info, StreamingContext context) : this()
@@ -75,7 +71,7 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel
         public double GetDefaultValue(ProductType productType)
         {
             if (_prices.TryGetValue(productType, out var row) && row.TryGetValue(SpeciesGroupCode.Unknown, out double v)) return v;
-            return _defaults[productType];
+            return 0.0;
         }
 
         /// <summary>The species group's net price of the product, else the Default column's.</summary>
