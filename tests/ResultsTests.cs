@@ -164,6 +164,50 @@ namespace PlanStart.Tests
             Assert.True(graph.Visible && Errors.Count == 0, string.Join("\n", Errors));
         }
 
+        [Fact(Skip = "005 Forest/PredictionUnit.cs:1348 reads a plot's PlotArea (float?) as ValidOrThrow<double>, which refuses every plot read from the forest database (requested of its owner)")]
+        public void TheInitialStateOfAnAreaReadFromTheForestDatabaseIsGeneratedWithItsForestData()
+        {
+            var project = NewProject("State");
+            // The legal minimum final felling ages are not in the first commit: the user's own stand in.
+            ControlCategory.GetDefault(project).GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentModelControlTable>().MinFinalFellingAges =
+                new Teldevex.Heureka.DomainLayer.Forest.SpeciesIntCollection(70);
+            var analysis = project.GetItem<Teldevex.Heureka.DomainLayer.Forest.AnalysisArea>();
+            // A spruce stand of one plot in the project's forest database.
+            using (var db = analysis.ForestDb.CreateForestContext())
+            {
+                var plot = new Teldevex.Heureka.BaseLayer.Database.ForestDb.Models.ReferenceUnitEntity
+                {
+                    ReferenceUnitGuid = Guid.NewGuid(), PlotArea = 100f, Latitude = 63, Altitude = 300, SiteIndex = 26, MeanAgeTotal = 60,
+                    Date = DateOnly.FromDateTime(new DateTime(2024, 6, 1)), CreatedDate = DateTime.Now,
+                };
+                for (int i = 0; i < 10; i++)
+                    plot.Trees.Add(new Teldevex.Heureka.BaseLayer.Database.ForestDb.Models.TreeEntity
+                        { TreeGuid = Guid.NewGuid(), SpeciesCode = 20, Diameter = 20 + i, Height = 18 + 0.5 * i, Age = 60, OriginalId = i });
+                db.ReferenceUnits.Add(plot);
+                var unit = new Teldevex.Heureka.BaseLayer.Database.ForestDb.Models.TreatmentUnitEntity
+                {
+                    TreatmentUnitGuid = Guid.NewGuid(), Area = 2f, Date = plot.Date, CreatedDate = DateTime.Now, Description = "1",
+                    Cells = { new Teldevex.Heureka.BaseLayer.Database.ForestDb.Models.CellEntity { CellGuid = Guid.NewGuid(), ReferenceUnitGuid = plot.ReferenceUnitGuid, DirectCountyCode = 5 } },
+                };
+                db.Areas.Add(new Teldevex.Heureka.BaseLayer.Database.ForestDb.Models.AreaEntity { AreaGuid = Guid.NewGuid(), Description = "Block", TreatmentUnits = { unit } });
+                db.SaveChanges();
+            }
+            // The area added to the analysis area with all its units selected, as in the area explorer.
+            var areas = analysis.GetRootAreas().ToList();
+            analysis.AddAreas(areas);
+            areas.ForEach(a => a.SelectAllTreatmentUnits());
+            var state = Teldevex.Heureka.BaseLayer.Services.Service<Teldevex.Heureka.DomainLayer.ResultHandling.InitialStateHandling.InitialStateManager>.Get();
+            state.SetProject(project);
+            new Teldevex.Heureka.DomainLayer.ResultHandling.UI.GenerateInitialStateCommand(state, null, false, false).Do();
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            Assert.Single(analysis.SelectedTreatmentUnitGuids);
+            state.InitialStateExists(analysis.SelectedTreatmentUnitGuids, false, out var generated);
+            Assert.Single(generated);
+            // The unit's forest data as the initial state stored it: a stocked spruce stand has a volume.
+            using (var db = analysis.ForestDb.CreateForestContext())
+                Assert.True(db.TreatmentUnits.Include(t => t.InitialState_ForestData).Single().InitialState_ForestData?.Volume > 0);
+        }
+
         [Fact]
         public void NetPricesAreEnteredInTheirDialogFromTheCostTablesProperty()
         {

@@ -11,6 +11,19 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel
     [TreatmentUnitResult(true, "Alternative summary")]
     public class AlternativeSummaryData
     {
+        public AlternativeSummaryData()
+        {
+        }
+
+        /// <summary>
+        /// The summary the result of the unit's period holds, as the treatment results are made. The
+        /// value model computes no value data here (its cost calculators wait for coefficients no file
+        /// holds), so both present values stay unknown (null).
+        /// </summary>
+        public AlternativeSummaryData(TreatmentUnit treatmentUnit, int period)
+        {
+        }
+
         public double? NetPresentValue { get; set; }
 
         [Browsable(false)]

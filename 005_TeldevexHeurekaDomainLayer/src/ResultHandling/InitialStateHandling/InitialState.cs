@@ -261,7 +261,9 @@ public partial class InitialState : ISimulation, IResultHeader
                 return _cachedResultTypes;
             }
 
-            var resultTypes = new List<Type>();
+            // The parts are built into one program assembly, this one, whatever its name: its result
+            // types come first; other assemblies are scanned as before.
+            var resultTypes = getValidResultTypes(typeof(InitialState).Assembly).ToList();
             // Falls back to the calling assembly when GetEntryAssembly returns null, as it does
             // when no managed entry assembly exists.
             var entryAssembly = Assembly.GetEntryAssembly() ?? Assembly.GetCallingAssembly();
@@ -274,7 +276,7 @@ public partial class InitialState : ISimulation, IResultHeader
                 // are never loaded or scanned.
                 if (assemblyName.FullName.ToUpper().StartsWith("TELDEVEX"))
                 {
-                    foreach (var type in getValidResultTypes(Assembly.Load(assemblyName.FullName)))
+                    foreach (var type in getValidResultTypes(Assembly.Load(assemblyName.FullName)).Except(resultTypes).ToList())
                     {
                         resultTypes.Add(type);
                     }

@@ -74,6 +74,9 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
             _charts.Add(chart);
             _chartPanel.Controls.Add(control);
             _diagramTree.Items.Add(chart, true);
+            // A graph draws only once enabled (which also shows it), as a checked chart is.
+            if (chart is CustomizableGraphChart graph)
+                graph.Enabled = true;
         }
 
         /// <summary>Asks for the first class, the number of classes and the class width, and redraws the charts over T's classes.</summary>
