@@ -123,5 +123,162 @@ namespace PlanStart.Tests
                 Assert.False(item.Available);
             }
         }
-}
+    }
+
+    // The results part's jobs as a user runs them from the started program: a new project's pages,
+    // dialogs and property editors in the main window.
+    public class ResultsJobTests : ProgramHarness
+    {
+        private sealed class GridContext : System.ComponentModel.ITypeDescriptorContext
+        {
+            public GridContext(object instance, System.ComponentModel.PropertyDescriptor property) { Instance = instance; PropertyDescriptor = property; }
+            public System.ComponentModel.IContainer Container => null;
+            public object Instance { get; }
+            public System.ComponentModel.PropertyDescriptor PropertyDescriptor { get; }
+            public object GetService(Type serviceType) => null;
+            public void OnComponentChanged() { }
+            public bool OnComponentChanging() => true;
+        }
+
+        // Types into a grid cell as a user does: the cell made current, edited, the edit ended.
+        private static void type(System.Windows.Forms.DataGridView grid, int row, string column, string text)
+        {
+            grid.CurrentCell = grid.Rows[row].Cells[column];
+            grid.BeginEdit(true);
+            grid.EditingControl.Text = text;
+            grid.EndEdit();
+        }
+
+        [Fact]
+        public void TheForestDataOverviewOpensItsChartsInATabOfTheMainWindow()
+        {
+            var project = NewProject("Overview");
+            var tabs = Find<Crownwood.DotNetMagic.Controls.TabbedGroups>(Form).Single();
+            // The initial state service takes the project as its callers hand it (ForestDomainTemplate).
+            var state = Teldevex.Heureka.BaseLayer.Services.Service<Teldevex.Heureka.DomainLayer.ResultHandling.InitialStateHandling.InitialStateManager>.Get();
+            state.SetProject(project);
+            new Teldevex.Heureka.BaseLayer.UICommands.OpenTabPageCommand(tabs, "Forest data",
+                () => new Teldevex.Heureka.DomainLayer.ResultHandling.UI.ForestDataOverviewControl(state)).Do();
+            System.Windows.Forms.Application.DoEvents();
+            var graph = Find<Teldevex.Heureka.DomainLayer.ResultHandling.UI.Charts.CustomizableGraphControl>(Form).Single();
+            Assert.True(graph.Visible && Errors.Count == 0, string.Join("\n", Errors));
+        }
+
+        [Fact(Skip = "005 Forest/PredictionUnit.cs:1348 reads a plot's PlotArea (float?) as ValidOrThrow<double>, which refuses every plot read from the forest database (requested of its owner)")]
+        public void TheInitialStateOfAnAreaReadFromTheForestDatabaseIsGeneratedWithItsForestData()
+        {
+            var project = NewProject("State");
+            // The legal minimum final felling ages are not in the first commit: the user's own stand in.
+            ControlCategory.GetDefault(project).GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentModelControlTable>().MinFinalFellingAges =
+                new Teldevex.Heureka.DomainLayer.Forest.SpeciesIntCollection(70);
+            var analysis = project.GetItem<Teldevex.Heureka.DomainLayer.Forest.AnalysisArea>();
+            // A spruce stand of one plot in the project's forest database.
+            using (var db = analysis.ForestDb.CreateForestContext())
+            {
+                var plot = new Teldevex.Heureka.BaseLayer.Database.ForestDb.Models.ReferenceUnitEntity
+                {
+                    ReferenceUnitGuid = Guid.NewGuid(), PlotArea = 100f, Latitude = 63, Altitude = 300, SiteIndex = 26, MeanAgeTotal = 60,
+                    Date = DateOnly.FromDateTime(new DateTime(2024, 6, 1)), CreatedDate = DateTime.Now,
+                };
+                for (int i = 0; i < 10; i++)
+                    plot.Trees.Add(new Teldevex.Heureka.BaseLayer.Database.ForestDb.Models.TreeEntity
+                        { TreeGuid = Guid.NewGuid(), SpeciesCode = 20, Diameter = 20 + i, Height = 18 + 0.5 * i, Age = 60, OriginalId = i });
+                db.ReferenceUnits.Add(plot);
+                var unit = new Teldevex.Heureka.BaseLayer.Database.ForestDb.Models.TreatmentUnitEntity
+                {
+                    TreatmentUnitGuid = Guid.NewGuid(), Area = 2f, Date = plot.Date, CreatedDate = DateTime.Now, Description = "1",
+                    Cells = { new Teldevex.Heureka.BaseLayer.Database.ForestDb.Models.CellEntity { CellGuid = Guid.NewGuid(), ReferenceUnitGuid = plot.ReferenceUnitGuid, DirectCountyCode = 5 } },
+                };
+                db.Areas.Add(new Teldevex.Heureka.BaseLayer.Database.ForestDb.Models.AreaEntity { AreaGuid = Guid.NewGuid(), Description = "Block", TreatmentUnits = { unit } });
+                db.SaveChanges();
+            }
+            // The area added to the analysis area with all its units selected, as in the area explorer.
+            var areas = analysis.GetRootAreas().ToList();
+            analysis.AddAreas(areas);
+            areas.ForEach(a => a.SelectAllTreatmentUnits());
+            var state = Teldevex.Heureka.BaseLayer.Services.Service<Teldevex.Heureka.DomainLayer.ResultHandling.InitialStateHandling.InitialStateManager>.Get();
+            state.SetProject(project);
+            new Teldevex.Heureka.DomainLayer.ResultHandling.UI.GenerateInitialStateCommand(state, null, false, false).Do();
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            Assert.Single(analysis.SelectedTreatmentUnitGuids);
+            state.InitialStateExists(analysis.SelectedTreatmentUnitGuids, false, out var generated);
+            Assert.Single(generated);
+            // The unit's forest data as the initial state stored it: a stocked spruce stand has a volume.
+            using (var db = analysis.ForestDb.CreateForestContext())
+                Assert.True(db.TreatmentUnits.Include(t => t.InitialState_ForestData).Single().InitialState_ForestData?.Volume > 0);
+        }
+
+        [Fact]
+        public void NetPricesAreEnteredInTheirDialogFromTheCostTablesProperty()
+        {
+            var project = NewProject("Prices");
+            var table = ControlCategory.GetDefault(project).GetControlTable<CostControlTable>();
+            var descriptor = System.ComponentModel.TypeDescriptor.GetProperties(table)["UserNetPricesSettings"];
+            var editor = (System.Drawing.Design.UITypeEditor)descriptor.GetEditor(typeof(System.Drawing.Design.UITypeEditor));
+            Step = () =>
+            {
+                var dialog = Open<UserNetPricesSettingsManagerDialog>();
+                if (dialog == null)
+                    return false;
+                Post(dialog, () =>
+                {
+                    // A pine column beside the default one; timber at 420 for pine, 380 for the rest.
+                    Find<System.Windows.Forms.ComboBox>(dialog).Single().SelectedItem = SpeciesGroupCode.Pine;
+                    Find<System.Windows.Forms.Button>(dialog).Single(b => b.Name == "_addRemoveSpeciesButton").PerformClick();
+                    var grid = Find<System.Windows.Forms.DataGridView>(dialog).Single();
+                    type(grid, (int)ProductType.Timber, "Pine", "420");
+                    type(grid, (int)ProductType.Timber, "Default", "380");
+                    Find<System.Windows.Forms.Button>(dialog).Single(b => b.Name == "_acceptButton").PerformClick();
+                });
+                return true;
+            };
+            descriptor.SetValue(table, editor.EditValue(new GridContext(table, descriptor), null, descriptor.GetValue(table)));
+            var prices = table.UserNetPricesSettings.UserNetPricesSettings;
+            Assert.Equal((420.0, 380.0, 0.0), (prices.GetValueOrDefault(ProductType.Timber, SpeciesGroupCode.Pine),
+                prices.GetValueOrDefault(ProductType.Timber, SpeciesGroupCode.Spruce), prices.GetValueOrDefault(ProductType.Pulp, SpeciesGroupCode.Pine)));
+            Assert.Equal("Default, Pine", prices.ToString());
+        }
+
+        [Fact]
+        public void TheReportBuilderRefusesAReportWithoutNameOrColumnsWithItsOwnMessage()
+        {
+            var folder = ReportFolder.CreateEmpty(Path.Combine(Folder, "Reports"), null);
+            var messages = new List<string>();
+            using (var dialog = new Teldevex.Heureka.DomainLayer.ReportHandling.UI.ReportBuilderDialog(ReportDefinition.NewReportDefinition(), folder))
+            {
+                // The box beside the "Name" label.
+                var label = Find<System.Windows.Forms.Label>(dialog).First(l => l.Text == "Name");
+                var fields = (System.Windows.Forms.TableLayoutPanel)label.Parent;
+                var ok = Find<System.Windows.Forms.Button>(dialog).Single(b => b.Name == "_okButton");
+                int clicks = 0;
+                Step = () =>
+                {
+                    var box = MessageBox();
+                    if (box != null)
+                    {
+                        // Mono's message box draws its text: it is kept in the form's msgbox_text.
+                        messages.Add((string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box));
+                        Post(box, () => box.Close());
+                    }
+                    else if (dialog.Visible && clicks < 2)
+                    {
+                        clicks++;
+                        if (clicks == 2)
+                            fields.Controls[fields.Controls.IndexOf(label) + 1].Text = "Volume";
+                        Post(dialog, () => ok.PerformClick());
+                    }
+                    else if (dialog.Visible && messages.Count == 2)
+                    {
+                        Post(dialog, () => dialog.Close());
+                        return true;
+                    }
+                    return false;
+                };
+                dialog.ShowDialog(Form);
+            }
+            Assert.Equal(2, messages.Count);
+            Assert.Contains("Enter a name for the report.", messages[0]);
+            Assert.Contains("Add at least one column to the report.", messages[1]);
+        }
+    }
 }
