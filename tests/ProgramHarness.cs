@@ -42,6 +42,7 @@ namespace PlanStart.Tests
             }
             foreach (var field in ControlTableFields)
                 field.SetValue(null, null);
+            detachOutput();
             Form = Program.Start();
             // Each tick looks for the dialog the current step answers and posts the answer, so a
             // dialog opened by the answer runs its own modal loop while the ticks go on.
@@ -72,13 +73,7 @@ namespace PlanStart.Tests
                 return false;
             };
             Form.Close();
-            // The program's one OutputWindow outlives this start: the main window and its output pane,
-            // which it knows through its events, are taken off them, as a new start would not find them.
-            var output = Teldevex.Heureka.BaseLayer.EnvironmentHandling.OutputWindow.Instance;
-            foreach (var field in output.GetType().GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
-                field.SetValue(output, ((Delegate)field.GetValue(output))?.GetInvocationList()
-                    .Where(d => !(d.Target is Control)).Aggregate((Delegate)null, Delegate.Combine));
+            detachOutput();
             _driver.Dispose();
             Form.Dispose();
             Program.Stop();
@@ -88,6 +83,17 @@ namespace PlanStart.Tests
             if (_copiedForestData)
                 File.Delete(_forestData);
             Directory.Delete(Folder, true);
+        }
+
+        // The program's one OutputWindow outlives a start: the controls of earlier windows, which it knows
+        // through its events, are taken off them (they detach only through their explicit IDisposable).
+        private static void detachOutput()
+        {
+            var output = Teldevex.Heureka.BaseLayer.EnvironmentHandling.OutputWindow.Instance;
+            foreach (var field in output.GetType().GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
+                field.SetValue(output, ((Delegate)field.GetValue(output))?.GetInvocationList()
+                    .Where(d => !(d.Target is Control)).Aggregate((Delegate)null, Delegate.Combine));
         }
 
         protected IProjectService Projects => Service<IProjectService>.Get();

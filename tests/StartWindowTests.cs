@@ -49,18 +49,25 @@ namespace PlanStart.Tests
             Click(file, "closeToolStripMenuItem");
             Assert.Null(projects.ActiveProject);
 
-            // Open reads it back from the file the user picks.
+            // Open reads it back from the file the user picks (typed again until the dialog takes it).
+            bool busy = false;
             Step = () =>
             {
                 // Mono's file dialog: the editable combo box takes the file name, Open opens it.
                 var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && Find<Button>(f).Any(b => b.Text.Replace("&", "") == "Open"));
-                if (dialog == null)
+                if (dialog == null || busy)
                     return false;
+                busy = true;
                 Find<ComboBox>(dialog).Single(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = project.FileName;
-                Post(dialog, () => Find<Button>(dialog).Single(b => b.Text.Replace("&", "") == "Open").PerformClick());
-                return true;
+                Post(dialog, () =>
+                {
+                    Find<Button>(dialog).Single(b => b.Text.Replace("&", "") == "Open").PerformClick();
+                    busy = false;
+                });
+                return false;
             };
             Click(file, "openToolStripMenuItem");
+            Step = null;
             Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
             var opened = (Project)projects.ActiveProject;
             Assert.NotSame(project, opened);
