@@ -27,18 +27,18 @@ namespace PlanStart.Tests
         private readonly IServiceProvider _savedProvider = ServiceLocator.IsConfigured ? ServiceLocator.Provider : null;
         private readonly object[] _savedTables = ControlTableFields.Select(f => f.GetValue(null)).ToArray();
         // A new forest database copies its default data from ForestDB beside the program; under the
-        // test runner that is the runner's folder, so the program's copy is put there.
-        private readonly string _forestData = Path.Combine(Application.StartupPath, "ForestDB", "ForestDbDefaultData.db");
-        private readonly bool _copiedForestData;
+        // test runner that is the runner's folder, so the program's copy is put there and left there
+        // (test runs of other builds on this machine share the runner: each puts its own copy there).
+        private static readonly string ForestData = Path.Combine(Application.StartupPath, "ForestDB", "ForestDbDefaultData.db");
 
         protected ProgramHarness()
         {
             Directory.CreateDirectory(Folder);
-            _copiedForestData = !File.Exists(_forestData);
-            if (_copiedForestData)
+            var data = File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ForestDB", "ForestDbDefaultData.db"));
+            if (!File.Exists(ForestData) || !File.ReadAllBytes(ForestData).SequenceEqual(data))
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(_forestData));
-                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ForestDB", "ForestDbDefaultData.db"), _forestData);
+                Directory.CreateDirectory(Path.GetDirectoryName(ForestData));
+                File.WriteAllBytes(ForestData, data);
             }
             foreach (var field in ControlTableFields)
                 field.SetValue(null, null);
@@ -80,8 +80,6 @@ namespace PlanStart.Tests
             ServiceLocator.ConfigureRootProvider(_savedProvider, desktopMode: true);
             for (int i = 0; i < ControlTableFields.Length; i++)
                 ControlTableFields[i].SetValue(null, _savedTables[i]);
-            if (_copiedForestData)
-                File.Delete(_forestData);
             Directory.Delete(Folder, true);
         }
 
