@@ -27,21 +27,22 @@ namespace PlanStart.Tests
         private readonly IServiceProvider _savedProvider = ServiceLocator.IsConfigured ? ServiceLocator.Provider : null;
         private readonly object[] _savedTables = ControlTableFields.Select(f => f.GetValue(null)).ToArray();
         // A new forest database copies its default data from ForestDB beside the program; under the
-        // test runner that is the runner's folder, so the program's copy is put there.
-        private readonly string _forestData = Path.Combine(Application.StartupPath, "ForestDB", "ForestDbDefaultData.db");
-        private readonly bool _copiedForestData;
+        // test runner that is the runner's folder, so the program's copy is put there and left there
+        // (test runs of other builds on this machine share the runner: each puts its own copy there).
+        private static readonly string ForestData = Path.Combine(Application.StartupPath, "ForestDB", "ForestDbDefaultData.db");
 
         protected ProgramHarness()
         {
             Directory.CreateDirectory(Folder);
-            _copiedForestData = !File.Exists(_forestData);
-            if (_copiedForestData)
+            var data = File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ForestDB", "ForestDbDefaultData.db"));
+            if (!File.Exists(ForestData) || !File.ReadAllBytes(ForestData).SequenceEqual(data))
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(_forestData));
-                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ForestDB", "ForestDbDefaultData.db"), _forestData);
+                Directory.CreateDirectory(Path.GetDirectoryName(ForestData));
+                File.WriteAllBytes(ForestData, data);
             }
             foreach (var field in ControlTableFields)
                 field.SetValue(null, null);
+            detachOutput();
             Form = Program.Start();
             // Each tick looks for the dialog the current step answers and posts the answer, so a
             // dialog opened by the answer runs its own modal loop while the ticks go on.
@@ -72,22 +73,25 @@ namespace PlanStart.Tests
                 return false;
             };
             Form.Close();
-            // The program's one OutputWindow outlives this start: the main window and its output pane,
-            // which it knows through its events, are taken off them, as a new start would not find them.
-            var output = Teldevex.Heureka.BaseLayer.EnvironmentHandling.OutputWindow.Instance;
-            foreach (var field in output.GetType().GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
-                field.SetValue(output, ((Delegate)field.GetValue(output))?.GetInvocationList()
-                    .Where(d => !(d.Target is Control)).Aggregate((Delegate)null, Delegate.Combine));
+            detachOutput();
             _driver.Dispose();
             Form.Dispose();
             Program.Stop();
             ServiceLocator.ConfigureRootProvider(_savedProvider, desktopMode: true);
             for (int i = 0; i < ControlTableFields.Length; i++)
                 ControlTableFields[i].SetValue(null, _savedTables[i]);
-            if (_copiedForestData)
-                File.Delete(_forestData);
             Directory.Delete(Folder, true);
+        }
+
+        // The program's one OutputWindow outlives a start: the controls of earlier windows, which it knows
+        // through its events, are taken off them (they detach only through their explicit IDisposable).
+        private static void detachOutput()
+        {
+            var output = Teldevex.Heureka.BaseLayer.EnvironmentHandling.OutputWindow.Instance;
+            foreach (var field in output.GetType().GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
+                field.SetValue(output, ((Delegate)field.GetValue(output))?.GetInvocationList()
+                    .Where(d => !(d.Target is Control)).Aggregate((Delegate)null, Delegate.Combine));
         }
 
         protected IProjectService Projects => Service<IProjectService>.Get();
