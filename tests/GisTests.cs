@@ -138,3 +138,152 @@ namespace PlanStart.Tests
         }
     }
 }
+
+namespace PlanStart.Tests
+{
+    using System.Collections.Generic;
+    using System.Windows.Forms;
+    using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
+    using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
+    using Teldevex.Heureka.DomainLayer.Forest;
+    using Teldevex.Heureka.BaseLayer.EnvironmentHandling;
+    using Teldevex.Heureka.BaseLayer.Services;
+    using Teldevex.Heureka.DomainLayer.Import.GIS.Shape.UI;
+
+    // The spatial jobs as a user runs them in PlanStart: the stand polygons of a shapefile imported
+    // onto the area's stands (File › Import › Shape), then Tools › Update shape border and the
+    // stand neighbourhood on them.
+    public class GisProgramTests : ProgramHarness
+    {
+        // Clicks the menu item of this name wherever it stands in the main window's menus.
+        private void ClickItem(string name) =>
+            Click(Find<MenuStrip>(Form).First(m => m.Visible).Items.OfType<ToolStripMenuItem>().First(m => m.DropDownItems.Find(name, true).Length > 0), name);
+
+        private string closeMessage(Form box)
+        {
+            // Mono's message box draws its text itself.
+            var text = (string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box);
+            Post(box, () => box.Close());
+            return text;
+        }
+
+        [Fact]
+        public void ImportedStandPolygonsGiveTheAdjacentStandsTheBorderTheyShareAndTheirNeighbourhood()
+        {
+            var project = NewProject("Gis");
+            var analysisArea = project.GetItem<AnalysisArea>();
+            // Three stands of an area, as a stand register import leaves them, without polygons.
+            var units = new[] { "1", "2", "3" }.Select(id => new TreatmentUnitEntity { TreatmentUnitGuid = Guid.NewGuid(), Description = id }).ToList();
+            using (var db = analysisArea.ForestDb.CreateForestContext())
+            {
+                var area = new AreaEntity { AreaGuid = Guid.NewGuid(), Description = "Area" };
+                units.ForEach(area.TreatmentUnits.Add);
+                db.Areas.Add(area);
+                db.SaveChanges();
+            }
+            analysisArea.AddAreas(analysisArea.GetRootAreas());
+
+            // Stands 1 and 2 are 100 m squares side by side; stand 3 lies apart.
+            var file = Path.Combine(Folder, "stands.shp");
+            var fs = new FeatureSet(FeatureType.Polygon) { Projection = KnownCoordinateSystems.Projected.NationalGridsSweden.SWEREF99TM };
+            fs.DataTable.Columns.Add("StandId", typeof(string));
+            foreach (var (id, x) in new[] { ("1", 600000), ("2", 600100), ("3", 601000) })
+                fs.AddFeature(new Extent(x, 6600000, x + 100, 6600100).ToPolygon()).DataRow["StandId"] = id;
+            fs.SaveAs(file, true);
+
+            // Mono's file dialog rewrites ~/.recently-used without truncating it: once the list
+            // shrinks, the file keeps a broken tail and every later Open fails on it.
+            File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".recently-used"));
+            string told = null;
+            bool chosen = false, sent = false, busy = false;
+            Step = () =>
+            {
+                if (Errors.Count > 0)
+                    return true;
+                var box = MessageBox();
+                var dialog = Open<ImportFromShapeDialog>();
+                var files = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f != dialog && Find<Button>(f).Any(b => b.Text.Replace("&", "") == "Open"));
+                if (box != null)
+                {
+                    told = closeMessage(box);
+                    return true;
+                }
+                // Answered once it lists the folder: Mono's folder reader fails on a dialog closed before.
+                if (files != null && !busy && Find<ListView>(files).Any(l => l.Items.Count > 0))
+                {
+                    busy = true;
+                    Post(files, () =>
+                    {
+                        Find<ComboBox>(files).Single(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = "stands.shp";
+                        Find<Button>(files).Single(b => b.Text.Replace("&", "") == "Open").PerformClick();
+                        busy = false;
+                    });
+                }
+                else if (dialog != null && files == null && !sent)
+                {
+                    var keys = Find<CheckedListBox>(dialog).Single();
+                    if (!chosen)
+                    {
+                        chosen = true;
+                        // Mono's file dialog opens on the Desktop folder, which this machine lacks.
+                        ((OpenFileDialog)dialog.GetType().GetField("openFileDialog1", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(dialog)).InitialDirectory = Folder;
+                        Post(dialog, () => Find<Button>(dialog).Single(b => b.Name == "_selectFileButton").PerformClick());
+                    }
+                    else if (keys.Items.Count > 0)
+                    {
+                        sent = true;
+                        keys.SetItemChecked(keys.Items.IndexOf("StandId"), true);
+                        Post(dialog, () => Find<Button>(dialog).Single(b => b.Name == "_okButton").PerformClick());
+                    }
+                }
+                return false;
+            };
+            ClickItem("_importShapeToolStripMenuItem");
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Contains("3 polygons imported", told);
+
+            // The run, the counts it shows and Close in one go: after a ProgressForm has run,
+            // Mono's timers no longer tick in the dialog's loop.
+            string counted = null;
+            Step = () =>
+            {
+                var dialog = Open<UpdateNeighbourBorder>();
+                if (dialog == null)
+                    return false;
+                Post(dialog, () =>
+                {
+                    Find<Button>(dialog).Single(b => b.Name == "_okButton").PerformClick();
+                    counted = string.Join(" ", Find<Label>(dialog).Select(l => l.Text));
+                    Find<Button>(dialog).Single(b => b.Name == "_cancelButton").PerformClick();
+                });
+                return true;
+            };
+            ClickItem("_updateShapeBorderToolStripMenuItem");
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Contains("3 polygons, 2 neighbours", counted);
+            using (var db = analysisArea.ForestDb.CreateForestContext())
+            {
+                var borders = db.TreatmentUnitNeighbours.ToList();
+                Assert.Equal(2, borders.Count);
+                Assert.All(borders, b => Assert.Equal(100, b.CommonBorderLength));
+                Assert.Contains(borders, b => b.TreatmentUnitGuid == units[0].TreatmentUnitGuid && b.TreatmentUnitNeighbourGuid == units[1].TreatmentUnitGuid);
+            }
+
+            // The stand neighbourhood the optimization models read: within 50 m of stand 1 lies half
+            // of stand 2 (0.5 ha), and the other way round; stand 3 is too far.
+            var neighbourhood = new StandNeighbourhoodCommand(analysisArea.ForestDb, analysisArea, 50);
+            Service<IEnvironmentService>.Get().CommandManager.ExecuteCommand(neighbourhood);
+            Assert.True(neighbourhood.Completed);
+            using (var db = analysisArea.ForestDb.CreateForestContext())
+            {
+                var near = db.StandNeighbourhoods.ToList();
+                Assert.Equal(2, near.Count);
+                Assert.Contains(near, n => n.TreatmentUnitGuid == units[0].TreatmentUnitGuid && n.TreatmentUnitInRadiusGuid == units[1].TreatmentUnitGuid);
+                Assert.All(near, n => Assert.Equal(0.5, n.Area.Value, 3));
+            }
+
+            // Saved, so that leaving the program asks nothing.
+            ClickItem("saveToolStripMenuItem");
+        }
+    }
+}

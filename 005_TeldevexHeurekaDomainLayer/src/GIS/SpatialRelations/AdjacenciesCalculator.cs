@@ -26,7 +26,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations
     {
         private readonly DBInfo _dbInfo;
         private readonly bool _checkLinesOnly;
-        private readonly Dictionary<Guid, IFeature> _polygons = new Dictionary<Guid, IFeature>();
+        private readonly Dictionary<Guid, IFeature> _polygons;
         private readonly ConcurrentDictionary<ShapeNeighbourCommonBorder, byte> _listOfNeighbours = new ConcurrentDictionary<ShapeNeighbourCommonBorder, byte>();
         private bool _cancel;
 
@@ -34,17 +34,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations
         {
             _dbInfo = dbInfo;
             _checkLinesOnly = checkLinesOnly;
-            using (var context = dbInfo.CreateForestContext())
-            {
-                foreach (var chunk in Splitter.Split(treatmentUnits.Select(tu => tu.TreatmentUnitGuid), 100))
-                {
-                    foreach (var polygon in context.GIS_Polygons.Where(p => chunk.Contains(p.TreatmentUnitGuid)).AsNoTracking().ToList())
-                    {
-                        if (polygon.Shape != null)
-                            _polygons[polygon.TreatmentUnitGuid] = new Feature(polygon.Shape);
-                    }
-                }
-            }
+            _polygons = StandNeighbourhood.ReadPolygons(dbInfo, treatmentUnits).ToDictionary(p => p.Key, p => (IFeature)new Feature(p.Value));
         }
 
         public int NumberOfBigSteps => 2;

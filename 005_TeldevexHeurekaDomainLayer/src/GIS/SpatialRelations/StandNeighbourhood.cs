@@ -25,13 +25,23 @@ namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations
     {
         private readonly DBInfo _dbInfo;
         private readonly double _radius;
-        private readonly Dictionary<Guid, Geometry> _polygons = new Dictionary<Guid, Geometry>();
+        private readonly Dictionary<Guid, Geometry> _polygons;
         private readonly List<Tuple<Guid, Guid, double>> _neighbours = new List<Tuple<Guid, Guid, double>>();
 
         public StandNeighbourhood(DBInfo dbInfo, IEnumerable<TreatmentUnit> treatmentUnits, int radius)
         {
             _dbInfo = dbInfo;
             _radius = radius;
+            _polygons = ReadPolygons(dbInfo, treatmentUnits);
+        }
+
+        /// <summary>
+        /// The stand polygons of the given units in the forest database, read 100 units at a time; a
+        /// unit without a polygon is left out. AdjacenciesCalculator reads its polygons here too.
+        /// </summary>
+        internal static Dictionary<Guid, Geometry> ReadPolygons(DBInfo dbInfo, IEnumerable<TreatmentUnit> treatmentUnits)
+        {
+            var polygons = new Dictionary<Guid, Geometry>();
             using (var context = dbInfo.CreateForestContext())
             {
                 foreach (var chunk in Splitter.Split(treatmentUnits.Select(tu => tu.TreatmentUnitGuid), 100))
@@ -39,10 +49,11 @@ namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations
                     foreach (var polygon in context.GIS_Polygons.Where(p => chunk.Contains(p.TreatmentUnitGuid)).AsNoTracking().ToList())
                     {
                         if (polygon.Shape != null)
-                            _polygons[polygon.TreatmentUnitGuid] = polygon.Shape;
+                            polygons[polygon.TreatmentUnitGuid] = polygon.Shape;
                     }
                 }
             }
+            return polygons;
         }
 
         /// <summary>
