@@ -147,3 +147,95 @@ namespace PlanStart.Tests
         }
     }
 }
+
+namespace PlanStart.Tests
+{
+    using System.Windows.Forms;
+    using Teldevex.Heureka.BaseLayer.HeurekaForms;
+    using Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration;
+
+    // The forest jobs as a user runs them from the started program's main window.
+    public class ForestWindowTests : ProgramHarness
+    {
+        // The default data beside the runner may be another run's copy (the harness copies the program's
+        // only where none lies): the program's own is put there for these tests and the other put back.
+        private readonly string _data = Path.Combine(Application.StartupPath, "ForestDB", "ForestDbDefaultData.db");
+        private readonly byte[] _otherData;
+
+        public ForestWindowTests()
+        {
+            _otherData = File.ReadAllBytes(_data);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ForestDB", "ForestDbDefaultData.db"), _data, true);
+        }
+
+        public override void Dispose()
+        {
+            if (File.Exists(_data))
+                File.WriteAllBytes(_data, _otherData);
+            base.Dispose();
+        }
+
+        // Mono's file dialog: the editable combo box takes the file name, the button (Open, Save) confirms it.
+        private static bool answerFileDialog(string file, string button)
+        {
+            var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && Find<Button>(f).Any(b => b.Text.Replace("&", "") == button));
+            if (dialog == null)
+                return false;
+            var name = Find<ComboBox>(dialog).Single(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown);
+            name.Text = file;
+            Post(dialog, () => Find<Button>(dialog).Single(b => b.Text.Replace("&", "") == button).PerformClick());
+            return true;
+        }
+
+        [Fact]
+        public void ToolsCreateForestDatabaseMakesAForestDatabaseWithItsLookupData()
+        {
+            NewProject("Create");
+            string file = Path.Combine(Folder, "Created.db");
+            // Mono's save dialog opens on the desktop folder and refuses a save while it is missing.
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));
+            int state = 0;
+            Step = () =>
+            {
+                var select = Open<SelectDbDialog>();
+                var box = MessageBox();
+                var tiny = Open<CreateForestDBTinyDialog>();
+                if (box != null)
+                {
+                    Refused.Add(state);
+                    Post(box, () => box.Close());
+                }
+                else if (tiny != null)
+                    Post(tiny, () => Find<Button>(tiny).Single(b => b.DialogResult == DialogResult.Yes).PerformClick());
+                else if (select != null && state == 0)
+                {
+                    state = 1;
+                    Find<RadioButton>(select).Single(r => r.Name == "_createNewDbButton").Checked = true;
+                }
+                else if (select != null && state == 1 && !Find<Button>(select).Single(b => b.Name == "btnOk").Enabled)
+                {
+                    // No file named yet: the dialog's own check keeps OK from being pressed.
+                    Refused.Add(1);
+                    state = 2;
+                    Post(select, () => Find<Button>(select).Single(b => b.Name == "_browseDatabaseButton").PerformClick());
+                }
+                else if (state == 2 && !answerFileDialog(file, "Save") && Find<ComboBox>(select).Any(c => c.Text == file))
+                {
+                    state = 3;
+                    Post(select, () => Find<Button>(select).Single(b => b.Name == "btnOk").PerformClick());
+                }
+                return false;
+            };
+            Click(Menu("Tools"), "_createForestDatabaseToolStripMenuItem");
+            Step = null;
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal(new[] { 1 }, Refused);
+            var info = new Teldevex.Heureka.BaseLayer.DbHandling.DBInfo(DatabaseType.ForestDb, DbProvider.SQLite, DbConnectionStringBuilder.Sqlite(file));
+            Assert.True(ForestManager.IsValidForestDb(info));
+            // The default data's counties come with it (the stand register import lists them).
+            using var db = info.CreateForestContext();
+            Assert.Equal(31, db.Counties.Count());
+            Assert.Equal(21, db.Counties.Single(c => c.DirectCountyCode == 2).Region);
+        }
+    }
+}

@@ -26,6 +26,7 @@ public class ForestDbContext : DbContext
     public virtual DbSet<CliqueEntity> Cliques { get; set; }
     public virtual DbSet<CoastShapeEntity> CoastShapes { get; set; }
     public virtual DbSet<CorrectionFactorEntity> CorrectionFactors { get; set; }
+    public virtual DbSet<CountyEntity> Counties { get; set; }
     public virtual DbSet<DeadTreeEntity> DeadTrees { get; set; }
     public virtual DbSet<GIS_Polygon> GIS_Polygons { get; set; }
     public virtual DbSet<HarvestClusterEntity> HarvestClusters { get; set; }
@@ -92,14 +93,34 @@ public class ForestDbContext : DbContext
     public Task CreateDatabaseAsync() => Database.EnsureCreatedAsync();
 
     /// <summary>
-    /// Copies every table of this forest database into the target, each table after the tables
-    /// its rows refer to.
+    /// Copies every table this forest database holds into the target, each table after the tables
+    /// its rows refer to (a data file, such as the default data, holds only the tables it fills).
     /// </summary>
     public async Task CopyDataTo(ForestDbContext dst)
     {
-        foreach (var entityType in DatabaseCopy.InDependencyOrder(Model, AllTables))
+        foreach (var entityType in DatabaseCopy.InDependencyOrder(Model, AllTables).Where(hasTable))
         {
             await DatabaseCopy.CopyTable(this, dst, entityType);
+        }
+    }
+
+    private bool hasTable(Type entityType)
+    {
+        try
+        {
+            Database.OpenConnection();
+            using var command = Database.GetDbConnection().CreateCommand();
+            command.CommandText = $"SELECT 1 FROM \"{Model.FindEntityType(entityType).GetTableName()}\" WHERE 1 = 0";
+            command.ExecuteScalar();
+            return true;
+        }
+        catch (DbException)
+        {
+            return false;
+        }
+        finally
+        {
+            Database.CloseConnection();
         }
     }
 
@@ -194,9 +215,15 @@ public class ForestDbContext : DbContext
             e.HasKey(x => x.CellGuid);
             e.HasOne(x => x.ReferenceUnit).WithMany().HasForeignKey(x => x.ReferenceUnitGuid);
             e.HasMany(x => x.SitePositions).WithOne(x => x.Cell).HasForeignKey(x => x.CellGuid);
-            // The County reference table and its rows are not part of this schema: the county's
-            // region is read where an importer has loaded it and falls back to the county code.
+            // A cell's county is not tied to the County table (a cell may name a county code the
+            // table lacks): the county's region falls back to the county code.
             e.Ignore(x => x.DirectCountyCodeNavigation);
+        });
+        // The counties (NFI direct county codes) with their 2009 region, from the default data.
+        modelBuilder.Entity<CountyEntity>(e =>
+        {
+            e.HasKey(x => x.DirectCountyCode);
+            e.Property(x => x.DirectCountyCode).ValueGeneratedNever();
         });
         modelBuilder.Entity<SitePositionEntity>().HasKey(x => x.SitePositionGuid);
         modelBuilder.Entity<ReferenceUnitEntity>(e =>

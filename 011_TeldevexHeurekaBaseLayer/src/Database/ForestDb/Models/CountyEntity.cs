@@ -9,5 +9,6 @@ namespace Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 public class CountyEntity
 {
     public int DirectCountyCode { get; set; }
+    public string? Description { get; set; }
     public int? Region { get; set; }
 }
