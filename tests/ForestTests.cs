@@ -24,7 +24,7 @@ namespace PlanStart.Tests
         }
 
         // Two stand registers with one stand object each; a treatment unit is made from the first.
-        private static (Guid unit, Guid removed, Guid kept) addStandRegisters(DBInfo info)
+        internal static (Guid unit, Guid removed, Guid kept) addStandRegisters(DBInfo info)
         {
             var removed = new StandObjectEntity { StandObjectGuid = Guid.NewGuid(), StandRegisterId = 1, StandId = "1" };
             var kept = new StandObjectEntity { StandObjectGuid = Guid.NewGuid(), StandRegisterId = 2, StandId = "1" };
@@ -42,12 +42,12 @@ namespace PlanStart.Tests
             return (unit.TreatmentUnitGuid, removed.StandObjectGuid, kept.StandObjectGuid);
         }
 
-        private static Guid[] addStands(DBInfo info, params string[] standIds)
+        internal static Guid[] addStands(DBInfo info, params string[] standIds)
         {
             var units = standIds.Select(id => new TreatmentUnitEntity { TreatmentUnitGuid = Guid.NewGuid(), Description = id }).ToList();
             using (var db = info.CreateForestContext())
             {
-                var area = new AreaEntity { AreaGuid = Guid.NewGuid(), Description = "Area" };
+                var area = new AreaEntity { AreaGuid = Guid.NewGuid(), Description = "Area " + standIds[0] };
                 units.ForEach(area.TreatmentUnits.Add);
                 db.Areas.Add(area);
                 db.SaveChanges();
@@ -112,20 +112,6 @@ namespace PlanStart.Tests
             Assert.StartsWith("Error on line 2", importer.ImportException.Message);
             Assert.Equal(0, importer.NumberOfLinks);
             Assert.Null(setAsideWithin(info, units[1]));
-        }
-
-        [Fact]
-        public void RemovingAStandRegisterDeletesItsStandObjectsAndUnlinksTheirUnits()
-        {
-            var info = newForestDb();
-            var (unit, _, kept) = addStandRegisters(info);
-
-            new StandRegisterDeleter(info, 1, null).DoWork();
-
-            using var db = info.CreateForestContext();
-            Assert.Equal(new[] { 2 }, db.StandRegisters.Select(r => r.StandRegisterId).ToArray());
-            Assert.Equal(new[] { kept }, db.StandObjects.Select(s => s.StandObjectGuid).ToArray());
-            Assert.Null(db.TreatmentUnits.Single(t => t.TreatmentUnitGuid == unit).StandObjectGuid);
         }
 
         [Fact]
@@ -236,6 +222,109 @@ namespace PlanStart.Tests
             using var db = info.CreateForestContext();
             Assert.Equal(31, db.Counties.Count());
             Assert.Equal(21, db.Counties.Single(c => c.DirectCountyCode == 2).Region);
+        }
+        // Answers the program's message boxes (Yes where asked, else OK) and counts them.
+        private readonly HashSet<Form> _answered = new HashSet<Form>();
+        private bool answerMessage(List<string> messages)
+        {
+            var box = MessageBox();
+            if (box == null)
+                return false;
+            if (!_answered.Add(box))
+                return true;
+            messages.Add(box.Text);
+            var buttons = Find<Button>(box).ToList();
+            Post(box, () => (buttons.FirstOrDefault(b => b.Text.Replace("&", "") == "Yes") ?? buttons.First(b => b.Text.Replace("&", "") == "OK")).PerformClick());
+            return true;
+        }
+
+        [Fact]
+        public void ToolsDataRemovalRemoveForestDeletesThePickedAreaOnly()
+        {
+            var info = NewProject("RemoveForest").GetItem<AnalysisArea>().ForestDb;
+            var north = ForestTests.addStands(info, "North");
+            var south = ForestTests.addStands(info, "South");
+            var messages = new List<string>();
+            int state = 0;
+            Step = () =>
+            {
+                var dialog = Open<Teldevex.Heureka.DomainLayer.Forest.UI.RemoveForestDialog>();
+                if (answerMessage(messages) || dialog == null)
+                    return false;
+                var remove = Find<Button>(dialog).Single(b => b.Name == "_removeButton");
+                var tree = Find<TreeView>(dialog).Single();
+                if (state == 0 && tree.Nodes.Count == 2)
+                {
+                    // No area picked: the dialog says so and removes nothing.
+                    state = 1;
+                    tree.SelectedNode = null;
+                    Post(dialog, () => remove.PerformClick());
+                }
+                else if (state == 1 && messages.Count == 1)
+                {
+                    state = 2;
+                    tree.SelectedNode = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == "Area North");
+                    Post(dialog, () => remove.PerformClick());
+                }
+                else if (state == 2 && messages.Count == 3)
+                {
+                    Post(dialog, () => Find<Button>(dialog).Single(b => b.Name == "_closeButton").PerformClick());
+                    return true;
+                }
+                return false;
+            };
+            Click(Menu("Tools"), "_removeForestToolStripMenuItem");
+            Step = null;
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal(3, messages.Count);
+            using var db = info.CreateForestContext();
+            Assert.Equal(new[] { "Area South" }, db.Areas.Select(a => a.Description).ToArray());
+            Assert.Equal(south, db.TreatmentUnits.Select(t => t.TreatmentUnitGuid).ToArray());
+        }
+
+        [Fact]
+        public void ToolsDataRemovalRemoveStandRegisterDeletesThePickedRegister()
+        {
+            var info = NewProject("RemoveRegister").GetItem<AnalysisArea>().ForestDb;
+            var (unit, _, kept) = ForestTests.addStandRegisters(info);
+            var messages = new List<string>();
+            // Delete with the register of this id picked (none: 0).
+            void delete(int id)
+            {
+                bool posted = false;
+                Step = () =>
+                {
+                    var dialog = Open<Teldevex.Heureka.DomainLayer.Forest.UI.RemoveStandRegisterDialog>();
+                    if (answerMessage(messages) || dialog == null || posted)
+                        return false;
+                    var grid = Find<DataGridView>(dialog).Single();
+                    if (grid.Rows.Count != 2)
+                        return false;
+                    posted = true;
+                    grid.ClearSelection();
+                    if (id > 0)
+                        grid.Rows.Cast<DataGridViewRow>().Single(r => Convert.ToInt32(r.Cells[0].Value) == id).Selected = true;
+                    Post(dialog, () =>
+                    {
+                        Find<Button>(dialog).Single(b => b.Name == "_deleteButton").PerformClick();
+                        if (dialog.Visible)
+                            Find<Button>(dialog).Single(b => b.Name == "_closeButton").PerformClick();
+                    });
+                    return false;
+                };
+            }
+            // None picked: the dialog says so (and closes, as its Delete button is its cancel).
+            delete(0);
+            Click(Menu("Tools"), "_removeStandRegisterToolStripMenuItem");
+            Assert.Single(messages);
+            delete(1);
+            Click(Menu("Tools"), "_removeStandRegisterToolStripMenuItem");
+            Step = null;
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            using var db = info.CreateForestContext();
+            Assert.Equal(new[] { 2 }, db.StandRegisters.Select(r => r.StandRegisterId).ToArray());
+            Assert.Equal(new[] { kept }, db.StandObjects.Select(o => o.StandObjectGuid).ToArray());
+            Assert.Null(db.TreatmentUnits.Single(t => t.TreatmentUnitGuid == unit).StandObjectGuid);
         }
     }
 }
