@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Microsoft.Extensions.DependencyInjection;
 using Teldevex.Heureka.BaseLayer.Database.Common;
 using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
@@ -11,8 +12,10 @@ using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.Inventory;
+using Teldevex.Heureka.DomainLayer.Inventory.UI;
 using Teldevex.Heureka.DomainLayer.StratificationPackage;
 using Teldevex.Heureka.DomainLayer.StratificationPackage.IO;
+using Teldevex.Heureka.DomainLayer.StratificationPackage.UI;
 using Xunit;
 
 namespace PlanStart.Tests
@@ -24,8 +27,8 @@ namespace PlanStart.Tests
     {
         // The forest model maps none of the tables 018's InventoryDb and 022's StratificationDb
         // read and write (Inventory, InvTreatmentUnit, ..., Stratification, Stratum, ...): a new
-        // forest database has none of them. Asked of the forest database's owner (h40-forest).
-        private const string NoInventoryTables = "the forest database has no inventory or sample design tables yet (ForestDbContext maps none)";
+        // forest database has none of them. Asked of the forest database's owner (h50-forest).
+        internal const string NoInventoryTables = "the forest database has no inventory or sample design tables yet (ForestDbContext maps none)";
 
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "PlanStartInventory", Guid.NewGuid().ToString("N"));
         private readonly IServiceProvider _savedProvider = ServiceLocator.IsConfigured ? ServiceLocator.Provider : null;
@@ -194,6 +197,233 @@ namespace PlanStart.Tests
                 yield return Record(Id(stand, 1, 5, (20, 23, 1), (24, 26, 1)));
                 yield return Record(Id(stand, 1, 6, (20, 21, 1), (22, 23, 1), (24, 28, " 2 30")));
                 yield return Record(Id(stand, 1, 7, (20, 21, 1), (22, 23, 1), (24, 30, " 3 20  ")));
+            }
+        }
+    }
+
+    // The Inventory menu's jobs as a user runs them in the started program: a project made through
+    // File › New, its forest database given a stand register of two stands ("1 1 1", "1 2 1").
+    public class InventoryWindowTests : ProgramHarness
+    {
+        private readonly DBInfo _db;
+
+        public InventoryWindowTests()
+        {
+            NewProject("Inventory");
+            _db = Projects.ActiveProject.GetItem<AnalysisArea>().ForestDb;
+            using (var db = _db.CreateForestContext())
+            {
+                db.StandRegisters.Add(new StandRegisterEntity { StandRegisterId = 1, Description = "Register" });
+                db.StandObjects.Add(new StandObjectEntity { StandObjectGuid = Guid.NewGuid(), StandRegisterId = 1, StandId = "1 1 1", TotalArea = 10, ProductiveArea = 9 });
+                db.StandObjects.Add(new StandObjectEntity { StandObjectGuid = Guid.NewGuid(), StandRegisterId = 1, StandId = "1 2 1", TotalArea = 20, ProductiveArea = 18 });
+                db.SaveChanges();
+            }
+        }
+
+        private static T Named<T>(Control parent, string name) where T : Control => Find<T>(parent).Single(c => c.Name == name);
+
+        private static void Press(Control parent, string name) => Named<Button>(parent, name).PerformClick();
+
+        // The wizard's Next or Finish button, pressed once the page is answered.
+        private static void Next(Form wizard, string text = "Next >") =>
+            Post(wizard, () => Find<Button>(wizard).Single(b => b.Text == text).PerformClick());
+
+        /// <summary>
+        /// Inventory › Sample design, New: the wizard's pages (name and stand register, domains,
+        /// plots per stand, plot size, strata: one new stratum of all cells, two stands allocated
+        /// and sampled), Finish saves the design, which the page lists with its sampled stands.
+        /// </summary>
+        [Fact(Skip = InventoryTests.NoInventoryTables)]
+        public void SampleDesign_NewThroughTheWizard_SavedAndListed()
+        {
+            Click(Menu("Inventory"), "_sampleDesignToolStripMenuItem");
+            var page = Find<SampleDesignStartPageControl>(Form).Single();
+            int answered = -1;
+            Step = () =>
+            {
+                var wizard = Open<SampleDesignWizard>();
+                if (wizard == null || MessageBox() != null)
+                    return false;
+                var pages = Named<Crownwood.DotNetMagic.Controls.WizardControl>(wizard, "_wizardControl1");
+                if (pages.SelectedIndex == answered)
+                    return false;
+                answered = pages.SelectedIndex;
+                switch (pages.SelectedIndex)
+                {
+                    case 0:
+                        Named<TextBox>(wizard, "_descriptionTextBox").Text = "Design";
+                        Named<ComboBox>(wizard, "_standRegisterComboBox").SelectedIndex = 0;
+                        Next(wizard);
+                        break;
+                    case 4:
+                        Press(wizard, "_newStratumButton");
+                        Named<DataGridView>(wizard, "_cellsDataGridView").SelectAll();
+                        Press(wizard, "_assignCellsButton");
+                        Named<NumericUpDown>(wizard, "_desiredTotalNumericUpDown").Value = 2;
+                        Press(wizard, "_allocateButton");
+                        Press(wizard, "_sampleStandsButton");
+                        Next(wizard, "Finish");
+                        return true;
+                    default:
+                        Next(wizard);
+                        break;
+                }
+                return false;
+            };
+            Press(page, "_newStratificationButton");
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            var design = Find<SampleDesignListControl>(page).Single().SelectedStratification;
+            Assert.Equal("Design", design.Description);
+            Assert.Equal(2, design.GetSampledStands().Count);
+
+        }
+
+        // Answers the open dialog of this type once (each tick until it is gone: false).
+        private Func<bool> Answer<T>(Action<T> answer) where T : Form
+        {
+            T answered = null;
+            return () =>
+            {
+                var dialog = Open<T>();
+                if (dialog != null && dialog != answered && MessageBox() == null)
+                {
+                    answered = dialog;
+                    Post(dialog, () => answer(dialog));
+                }
+                return answered != null && dialog == null;
+            };
+        }
+
+        // The program's or Mono's message box: its button of this text.
+        private static void Reply(string button)
+        {
+            var box = MessageBox();
+            if (box != null)
+                Post(box, () => Find<Button>(box).First(b => b.Text.Replace("&", "") == button).PerformClick());
+        }
+
+        private Inventory Selected => Teldevex.Heureka.BaseLayer.Services.Service<IInventoryService>.Get().SelectedInventory;
+
+        /// <summary>
+        /// Inventory › New inventory, on a saved sample design of two sampled stands: New
+        /// inventory's wizard (name, the design), Set up plots from a plot file, Export for plot
+        /// positioning to that file, Import field data of the two stands
+        /// (its message answered), Delete after its question: each from its button on the page.
+        /// </summary>
+        [Fact(Skip = InventoryTests.NoInventoryTables)]
+        public void Inventory_NewSetUpExportImportAndDelete_FromItsPage()
+        {
+            var design = Stratification.NewStratification(_db, "tester");
+            design.Description = "Design";
+            design.StandRegisterId = 1;
+            var domain = design.DomainList.Single();
+            var stratum = domain.NewStratum();
+            foreach (Cell cell in domain.Table)
+            {
+                cell.Stratum = stratum;
+                stratum.AddCell(cell);
+            }
+            design.DesiredTotalNoOfSamples = 2;
+            design.AllocateNoOfSampleStandsPerStratum(Stratification.AllocationMode.Proportional);
+            design.SampleStands();
+            design.Save();
+
+            Click(Menu("Inventory"), "newInventoryInventoryToolStripMenuItem");
+            var page = Find<InventoryStartPageControl>(Form).Single();
+            int answered = -1;
+            Step = () =>
+            {
+                var wizard = Open<CreateInventoryWizard>();
+                if (wizard == null || MessageBox() != null)
+                    return false;
+                var pages = Named<Crownwood.DotNetMagic.Controls.WizardControl>(wizard, "_wizardControl1");
+                if (pages.SelectedIndex == answered)
+                    return false;
+                answered = pages.SelectedIndex;
+                if (answered == 0)
+                {
+                    Named<TextBox>(wizard, "textBoxName").Text = "Inventory";
+                    Next(wizard);
+                    return false;
+                }
+                Named<RadioButton>(wizard, "_connectToSampleDesignRadio").Checked = true;
+                var designs = Find<DataGridView>(wizard).Single();
+                designs.Rows[0].Selected = true;
+                Next(wizard, "Finish");
+                return true;
+            };
+            Press(page, "_newInventoryButton");
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            var list = Find<DataGridView>(Find<InventoryListControl>(page).Single()).Single();
+            Assert.Equal(1, list.Rows.Count);
+            list.Rows[0].Selected = true;
+            Assert.Equal(("Inventory", InventoryState.UnderConstruction), (Selected.Description, Selected.State));
+
+            // Set up plots from a plot file (stand, plot and its coordinates, comma decimals).
+            string plots = Path.Combine(Folder, "plots.csv");
+            File.WriteAllLines(plots, new[] { "1 1 1", "1 2 1" }.Select(stand => Selected.InventoryGuid + ";;;" + stand + ";1;1500000,5;6500000,5"));
+            Step = Answer<ConfigureInventoryWizard>(wizard =>
+            {
+                Named<RadioButton>(wizard, "_fromFileradioButton").Checked = true;
+                Named<TextBox>(wizard, "_plotFileTextBox").Text = plots;
+                Find<Button>(wizard).Single(b => b.Text == "Finish").PerformClick();
+            });
+            Press(page, "_setupButton");
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal(InventoryState.ReadyForInventory, Selected.State);
+            Assert.Equal(new[] { 1, 1 }, Selected.Stands.Select(s => s.Plots.Count));
+
+            // Export for plot positioning offers the plot file the plots came from.
+            Step = Answer<PlotExporterForm>(form => Press(form, "_exportButton"));
+            Press(page, "_exportForPlotPositioningButton");
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            var exported = File.ReadAllLines(plots);
+            Assert.Equal("InventoryGuid;AreaLevel2;AreaLevel3;StandId;StratumNo;RepresentativeArea;PlotCount;", exported[0]);
+            Assert.StartsWith(Selected.InventoryGuid + ";;;1 1 1;1;", exported[1]);
+
+            string file = Path.Combine(Folder, "field.txt");
+            File.WriteAllLines(file, InventoryTests.FieldFile());
+            var import = Answer<ImportInventDataDialog>(dialog =>
+            {
+                Named<TextBox>(dialog, "_inventoryFileTextBox").Text = file;
+                Press(dialog, "_okButton");
+            });
+            // Its message (the number of stands imported) is answered OK, and the dialog closed.
+            Step = () =>
+            {
+                if (MessageBox() == null)
+                    return import() && false;
+                Reply("OK");
+                var dialog = Open<ImportInventDataDialog>();
+                Post(dialog, () => Press(dialog, "_closeButton"));
+                return true;
+            };
+            Press(page, "_importButton");
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal(InventoryState.ReadyForCalibration, Selected.State);
+            Assert.Equal(2L, Count("SELECT COUNT(*) FROM InvTreatmentUnit"));
+            Assert.Equal(6L, Count("SELECT COUNT(*) FROM InvTree"));
+
+            Step = () =>
+            {
+                if (MessageBox() == null)
+                    return false;
+                Reply("Yes");
+                return true;
+            };
+            Press(page, "_deleteButton");
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal(0L, Count("SELECT (SELECT COUNT(*) FROM Inventory) + (SELECT COUNT(*) FROM InvTreatmentUnit) + (SELECT COUNT(*) FROM InvTree)"));
+        }
+
+        private long Count(string sql)
+        {
+            using (var db = new Microsoft.Data.Sqlite.SqliteConnection(_db.ConnectionString))
+            {
+                db.Open();
+                var count = db.CreateCommand();
+                count.CommandText = sql;
+                return (long)count.ExecuteScalar();
             }
         }
     }

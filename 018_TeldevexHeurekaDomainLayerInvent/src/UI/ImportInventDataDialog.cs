@@ -211,8 +211,11 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.UI
 
             // show progress
             var task = new InventoryImportLongRunningOperationHandler(getForestDb(), _inventoryFileTextBox.Text, RequiresRutdr ? _rutdrFileTextBox.Text : null, _service);
-            ProgressForm pf = new ProgressForm(task);
-            pf.ShowDialog(this);
+            // Disposed here: an owned form left to the finalizer fails there under Mono.
+            using (ProgressForm pf = new ProgressForm(task))
+            {
+                pf.ShowDialog(this);
+            }
             // The outcome is read after the modal progress form closes. If no outcome property is
             // set, nothing is shown.
             if (task.Success)

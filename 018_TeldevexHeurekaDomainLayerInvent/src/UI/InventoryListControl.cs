@@ -188,8 +188,10 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.UI {
             if (disposing && (components != null)) {
                 components.Dispose();
             }
-            // Unsubscribing stops the service from calling into this control after disposal.
+            // Unsubscribing stops the service from calling into this control after disposal, and
+            // the grid (which raises SelectionChanged as it is disposed) from calling the service.
             if(_inventoryService != null) {
+                _dataGridView1.SelectionChanged -= _dataGridView1_SelectionChanged;
                 _inventoryService.InventoriesChanged -= _inventoryService_InventoriesChanged;
                 _inventoryService.SelectedInventoryChanged -= _inventoryService_SelectedInventoryChanged;
                 _inventoryService = null;

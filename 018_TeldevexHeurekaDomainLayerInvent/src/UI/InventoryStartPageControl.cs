@@ -261,8 +261,10 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.UI
 				return;
 			}
 
-			ImportInventDataDialog dlg = new ImportInventDataDialog(_manager.SelectedInventory, _manager);
-			dlg.ShowDialog(this);
+			using (ImportInventDataDialog dlg = new ImportInventDataDialog(_manager.SelectedInventory, _manager))
+			{
+				dlg.ShowDialog(this);
+			}
         }
 
 		private void _calculateCorrectionFactorsButton_Click(object sender, System.EventArgs e)
