@@ -404,6 +404,17 @@ namespace PlanStart.Tests
             Assert.Equal(2L, Count("SELECT COUNT(*) FROM InvTreatmentUnit"));
             Assert.Equal(6L, Count("SELECT COUNT(*) FROM InvTree"));
 
+            // Edit field data: the first unit ticked as checked, saved.
+            Step = Answer<EditInventoryDataForm>(form =>
+            {
+                Named<TreeView>(form, "_dataTreeView").Nodes[0].Checked = true;
+                Press(form, "_saveButton");
+                Press(form, "_closeButton");
+            });
+            Press(page, "_editFieldDataButton");
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal(1L, Count("SELECT COUNT(*) FROM InvTreatmentUnit WHERE Checked = 1"));
+
             Step = () =>
             {
                 if (MessageBox() == null)
