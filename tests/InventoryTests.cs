@@ -231,15 +231,36 @@ namespace PlanStart.Tests
         /// <summary>
         /// Inventory › Sample design, New: the wizard's pages (name and stand register, domains,
         /// plots per stand, plot size, strata: one new stratum of all cells, two stands allocated
-        /// and sampled), Finish saves the design, which the page lists with its sampled stands.
+        /// and sampled), Finish saves the design, which the page lists with its sampled stands;
+        /// Edit renames it through the same wizard.
         /// </summary>
         [Fact(Skip = InventoryTests.NoInventoryTables)]
-        public void SampleDesign_NewThroughTheWizard_SavedAndListed()
+        public void SampleDesign_NewAndEditThroughTheWizard_SavedAndListed()
         {
             Click(Menu("Inventory"), "_sampleDesignToolStripMenuItem");
             var page = Find<SampleDesignStartPageControl>(Form).Single();
+            Step = DesignWizard("Design", newStratum: true);
+            Press(page, "_newStratificationButton");
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            var list = Find<SampleDesignListControl>(page).Single();
+            Assert.Equal("Design", list.SelectedStratification.Description);
+            Assert.Equal(2, list.SelectedStratification.GetSampledStands().Count);
+
+            // Edit: the selected design renamed, its strata and samples kept.
+            Step = DesignWizard("Design 2", newStratum: false);
+            Press(page, "_editStratificationButton");
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal("Design 2", list.SelectedStratification.Description);
+            Assert.Equal(2, list.SelectedStratification.GetSampledStands().Count);
+        }
+
+        // Answers the sample design wizard's pages: the name and the first stand register; on the
+        // strata page a new design gets one new stratum of all cells, two stands allocated and
+        // sampled; Finish.
+        private Func<bool> DesignWizard(string name, bool newStratum)
+        {
             int answered = -1;
-            Step = () =>
+            return () =>
             {
                 var wizard = Open<SampleDesignWizard>();
                 if (wizard == null || MessageBox() != null)
@@ -248,34 +269,28 @@ namespace PlanStart.Tests
                 if (pages.SelectedIndex == answered)
                     return false;
                 answered = pages.SelectedIndex;
-                switch (pages.SelectedIndex)
+                if (answered == 0)
                 {
-                    case 0:
-                        Named<TextBox>(wizard, "_descriptionTextBox").Text = "Design";
-                        Named<ComboBox>(wizard, "_standRegisterComboBox").SelectedIndex = 0;
-                        Next(wizard);
-                        break;
-                    case 4:
-                        Press(wizard, "_newStratumButton");
-                        Named<DataGridView>(wizard, "_cellsDataGridView").SelectAll();
-                        Press(wizard, "_assignCellsButton");
-                        Named<NumericUpDown>(wizard, "_desiredTotalNumericUpDown").Value = 2;
-                        Press(wizard, "_allocateButton");
-                        Press(wizard, "_sampleStandsButton");
-                        Next(wizard, "Finish");
-                        return true;
-                    default:
-                        Next(wizard);
-                        break;
+                    Named<TextBox>(wizard, "_descriptionTextBox").Text = name;
+                    Named<ComboBox>(wizard, "_standRegisterComboBox").SelectedIndex = 0;
                 }
-                return false;
+                if (answered < 4)
+                {
+                    Next(wizard);
+                    return false;
+                }
+                if (newStratum)
+                {
+                    Press(wizard, "_newStratumButton");
+                    Named<DataGridView>(wizard, "_cellsDataGridView").SelectAll();
+                    Press(wizard, "_assignCellsButton");
+                    Named<NumericUpDown>(wizard, "_desiredTotalNumericUpDown").Value = 2;
+                    Press(wizard, "_allocateButton");
+                    Press(wizard, "_sampleStandsButton");
+                }
+                Next(wizard, "Finish");
+                return true;
             };
-            Press(page, "_newStratificationButton");
-            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
-            var design = Find<SampleDesignListControl>(page).Single().SelectedStratification;
-            Assert.Equal("Design", design.Description);
-            Assert.Equal(2, design.GetSampledStands().Count);
-
         }
 
         // Answers the open dialog of this type once (each tick until it is gone: false).
