@@ -165,7 +165,7 @@ namespace PlanStart.Tests
         }
 
         [Fact(Skip = "005 Forest/PredictionUnit.cs:1348 reads a plot's PlotArea (float?) as ValidOrThrow<double>, which refuses every plot read from the forest database (requested of its owner)")]
-        public void TheInitialStateOfAnAreaReadFromTheForestDatabaseIsGeneratedWithItsForestData()
+        public void TheInitialStateOfAnAreaIsGeneratedAndTheForestDataOverviewShowsItsVolumeByAgeClass()
         {
             var project = NewProject("State");
             // The legal minimum final felling ages are not in the first commit: the user's own stand in.
@@ -204,8 +204,27 @@ namespace PlanStart.Tests
             state.InitialStateExists(analysis.SelectedTreatmentUnitGuids, false, out var generated);
             Assert.Single(generated);
             // The unit's forest data as the initial state stored it: a stocked spruce stand has a volume.
+            double volume;
             using (var db = analysis.ForestDb.CreateForestContext())
-                Assert.True(db.TreatmentUnits.Include(t => t.InitialState_ForestData).Single().InitialState_ForestData?.Volume > 0);
+                volume = db.TreatmentUnits.Include(t => t.InitialState_ForestData).Single().InitialState_ForestData.Volume.Value;
+            Assert.True(volume > 0);
+
+            // The forest data overview in a tab of the main window: its graph shows the area's volume
+            // (2 ha at the unit's volume per hectare) in the unit's age class.
+            var tabs = Find<Crownwood.DotNetMagic.Controls.TabbedGroups>(Form).Single();
+            new Teldevex.Heureka.BaseLayer.UICommands.OpenTabPageCommand(tabs, "Forest data",
+                () => new Teldevex.Heureka.DomainLayer.ResultHandling.UI.ForestDataOverviewControl(state)).Do();
+            var graph = Find<Teldevex.Heureka.DomainLayer.ResultHandling.UI.Charts.CustomizableGraphControl>(Form).Single();
+            var chart = Find<System.Windows.Forms.DataVisualization.Charting.Chart>(graph).Single();
+            for (int i = 0; i < 100 && chart.Series.Count == 0; i++)
+            {
+                System.Windows.Forms.Application.DoEvents();
+                System.Threading.Thread.Sleep(100);
+            }
+            var points = chart.Series.Single().Points;
+            Assert.Equal(2 * volume, points.Sum(p => p.YValues[0]), 3);
+            Assert.Equal("61-", chart.ChartAreas[0].AxisX.CustomLabels.Single(l => l.FromPosition < points.Single(p => p.YValues[0] > 0).XValue
+                && l.ToPosition > points.Single(p => p.YValues[0] > 0).XValue).Text);
         }
 
         [Fact]

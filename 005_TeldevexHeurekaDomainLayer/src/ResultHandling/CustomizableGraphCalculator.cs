@@ -304,7 +304,7 @@ public class CustomizableGraphCalculator
             context =>
                 context.TreatmentUnits
                     .AsNoTracking()
-                    .Where(treatmentUnit => chunk.Contains(treatmentUnit.TreatmentUnitGuid))
+                    .Where(treatmentUnit => ((IEnumerable<Guid>)chunk).Contains(treatmentUnit.TreatmentUnitGuid))
                     .ApplyDistinctIncludes(properties)
                     .ToList()
         )).SelectMany(tu => tu);
