@@ -252,6 +252,22 @@ namespace PlanStart.Tests
             return new string(line);
         }
 
+        /// <summary>A plot line of map 1, department 1: its unit, plot number and number of trees.</summary>
+        static string YtorPlot(string unit, string number, string trees) => Ytor((0, "000001"), (6, "00001"), (11, unit), (12, number),
+            (25, "190601"), (33, "0025"), (37, "595"), (40, "100"), (51, "10000"), (59, "24"), (61, "01"), (65, "045"),
+            (75, "01"), (77, trees), (89, "010000"), (95, "0050"), (107, "24"), (129, "0600000"), (136, "6600000"));
+
+        /// <summary>
+        /// YTOR.DAT of two plots of unit 1 and one of unit 2, each with its tree line: diameters 25 and
+        /// 18 cm (pine, spruce), 30 cm (pine) and a standing dead birch of 12 cm.
+        /// </summary>
+        internal static void WriteYtor(string dir) => File.WriteAllLines(Path.Combine(dir, "YTOR.DAT"), new[]
+        {
+            YtorPlot("1", "01", "002"), "0000010000110000" + "25001" + "18002",
+            YtorPlot("1", "02", "001"), "0000010000120000" + "30001",
+            YtorPlot("2", "03", "001"), "0000010000230000" + "12033",
+        });
+
         /// <summary>
         /// Ipak/FMPP field data (ImportFromFMPPControl's Import runs FMPPImporter): two plots of one
         /// unit and one of another on map 1 give the top area, the map's area, two treatment units,
@@ -267,15 +283,7 @@ namespace PlanStart.Tests
             Directory.CreateDirectory(dir);
             try
             {
-                Func<string, string, string, string> plot = (unit, number, trees) => Ytor((0, "000001"), (6, "00001"), (11, unit), (12, number),
-                    (25, "190601"), (33, "0025"), (37, "595"), (40, "100"), (51, "10000"), (59, "24"), (61, "01"), (65, "045"),
-                    (75, "01"), (77, trees), (89, "010000"), (95, "0050"), (107, "24"), (129, "0600000"), (136, "6600000"));
-                File.WriteAllLines(Path.Combine(dir, "YTOR.DAT"), new[]
-                {
-                    plot("1", "01", "002"), "0000010000110000" + "25001" + "18002",
-                    plot("1", "02", "001"), "0000010000120000" + "30001",
-                    plot("2", "03", "001"), "0000010000230000" + "12033",
-                });
+                WriteYtor(dir);
                 var importer = new Teldevex.Heureka.DomainLayer.Import.FMPP.FMPPImporter(info, Teldevex.Heureka.DomainLayer.Import.FMPP.HeightInitModelType.Soderberg,
                     dir, "FMPP 2019", null, 5, 1);
                 importer.DoWork();
@@ -291,7 +299,7 @@ namespace PlanStart.Tests
                     Assert.Single(db.DeadTrees);
                 }
 
-                File.WriteAllLines(Path.Combine(dir, "YTOR.DAT"), new[] { plot("1", "01", "000").Replace("000001", "00000x") });
+                File.WriteAllLines(Path.Combine(dir, "YTOR.DAT"), new[] { YtorPlot("1", "01", "000").Replace("000001", "00000x") });
                 var ex = Assert.Throws<ApplicationException>(() => new Teldevex.Heureka.DomainLayer.Import.FMPP.FMPPImporter(info,
                     Teldevex.Heureka.DomainLayer.Import.FMPP.HeightInitModelType.Soderberg, dir, "Broken", null, 5, 1).DoWork());
                 Assert.Contains("line 1 in file YTOR.DAT", ex.Message);
@@ -357,10 +365,13 @@ namespace PlanStart.Tests
 
         /// <summary>
         /// Clicks the menu's item; once its dialog T shows, act fills it in and presses its buttons
-        /// (each message box on the way is answered with answer), then the dialog is closed if the
-        /// job left it open.
+        /// (each message box on the way is answered with the first of answer's buttons, '|' between,
+        /// that it shows), then the dialog is closed if the job left it open.
         /// </summary>
-        private void Run<T>(string menu, string item, Action<T> act, string answer = "OK") where T : Form
+        private void Run<T>(string menu, string item, Action<T> act, string answer = "OK") where T : Form =>
+            Run(menu, item, act, text => answer);
+
+        private void Run<T>(string menu, string item, Action<T> act, Func<string, string> answer) where T : Form
         {
             bool started = false;
             Step = () =>
@@ -368,17 +379,25 @@ namespace PlanStart.Tests
                 var box = MessageBox();
                 if (box != null)
                 {
-                    _boxes.Add(string.Join(" ", box.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
-                        .Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(box))));
-                    Post(box, () => (Find<Button>(box).FirstOrDefault(b => b.Text.Replace("&", "") == answer)
-                        ?? Find<Button>(box).First()).PerformClick());
+                    var text = string.Join(" ", box.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
+                        .Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(box)));
+                    _boxes.Add(text);
+                    Post(box, () => (answer(text).Split('|').Select(a => Find<Button>(box).FirstOrDefault(b => b.Text.Replace("&", "") == a))
+                        .FirstOrDefault(b => b != null) ?? Find<Button>(box).First()).PerformClick());
                 }
                 else if (!started && Open<T>() is T dialog)
                 {
                     started = true;
                     Post(dialog, () =>
                     {
-                        act(dialog);
+                        try
+                        {
+                            act(dialog);
+                        }
+                        catch (Exception e)
+                        {
+                            Errors.Add(e.ToString());
+                        }
                         if (!dialog.IsDisposed && dialog.Visible)
                             dialog.Close();
                     });
@@ -716,6 +735,38 @@ namespace PlanStart.Tests
             {
                 var stands = db.StandObjects.ToDictionary(o => o.StandObjectGuid, o => o.StandId);
                 Assert.Equal(new[] { "1:" + young, "2:" + old }, db.StandObjectCells.ToList().Select(c => stands[c.StandObjectGuid] + ":" + c.ReferenceUnitGuid).OrderBy(x => x));
+            }
+        }
+
+        /// <summary>
+        /// External data › Ipak: a folder that is not there is refused; the folder of a YTOR.DAT of
+        /// three plots in two units, confirmed for the county shown and not projected, gives a new top
+        /// area with the map's area, the units, their plots and trees.
+        /// </summary>
+        [Fact(Skip = "The forest database has no County table yet (the page's county list reads it); requested from the forest database's owner")]
+        public void Fmpp()
+        {
+            NewProject("fmpp");
+            var dir = Path.Combine(Folder, "ipak");
+            Directory.CreateDirectory(dir);
+            ImportsTests.WriteYtor(dir);
+            Run<Teldevex.Heureka.DomainLayer.Import.FMPP.UI.ImportFromFMPPDialog>("External data", "_importIpakToolStripMenuItem", d =>
+            {
+                Named<TextBox>(d, "_ytorTextBox").Text = Path.Combine(Folder, "none");
+                Press(d, "_importButton");
+                Named<TextBox>(d, "_ytorTextBox").Text = dir;
+                Named<TextBox>(d, "_descriptionTextBox").Text = "FMPP 2019";
+                Press(d, "_importButton");
+            }, text => text.Contains("future date") ? "No" : "Yes|OK");
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors.Concat(_boxes)));
+            Assert.Contains("The path was not found", _boxes[0]);
+            using (var db = ForestDb.CreateForestContext())
+            {
+                Assert.Equal(new[] { "1", "FMPP 2019" }, db.Areas.Select(a => a.Description).OrderBy(d => d));
+                Assert.Equal(2, db.TreatmentUnits.Count());
+                Assert.Equal(3, db.ReferenceUnits.Count());
+                Assert.Equal(3, db.Trees.Count());
+                Assert.Single(db.DeadTrees);
             }
         }
     }

@@ -315,8 +315,8 @@ namespace Teldevex.Heureka.DomainLayer.Import.FMPP.UI
         private int SelectedCounty
         {
             // The value comes from the DirectCountyCode column set as ValueMember in
-            // FillCountyList.
-            get { return (int)_countyComboBox.SelectedValue; }
+            // FillCountyList (an Int64 on SQLite, an Int32 on SQL Server).
+            get { return Convert.ToInt32(_countyComboBox.SelectedValue); }
         }
 
         private string SelectedCountyDescription
