@@ -743,7 +743,7 @@ namespace PlanStart.Tests
         /// three plots in two units, confirmed for the county shown and not projected, gives a new top
         /// area with the map's area, the units, their plots and trees.
         /// </summary>
-        [Fact(Skip = "The forest database has no County table yet (the page's county list reads it); requested from the forest database's owner")]
+        [Fact]
         public void Fmpp()
         {
             NewProject("fmpp");
