@@ -8,11 +8,14 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Resources;
+using System.Threading;
 using System.Windows.Forms;
 using Teldevex.Heureka.BaseLayer.DbHandling.UI;
-using Microsoft.Extensions.DependencyInjection;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
+using Teldevex.Heureka.BaseLayer.Projects;
 using Teldevex.Heureka.BaseLayer.Services;
+using Teldevex.Heureka.DomainLayer.Forest;
+using Teldevex.Heureka.DomainLayer.ProjectHandling;
 using Teldevex.Heureka.DomainLayer.Import.StandRegister.UI;
 using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI;
 using Teldevex.Heureka.DomainLayer.Inventory;
@@ -23,10 +26,13 @@ using Xunit.Abstractions;
 namespace PlanStart.Tests
 {
     // The forms and user controls that set themselves up from their .resx (ComponentResourceManager):
-    // each opens under Xvfb, its resource-placed controls lie apart and the window fits 1024x768.
-    public class FormResourcesTests
+    // each opens under Xvfb in the started program with a new project open, as their callers open
+    // them there; its resource-placed controls lie apart and the window fits 1024x768.
+    public class FormResourcesTests : ProgramHarness
     {
         private readonly ITestOutputHelper _output;
+        // The message boxes a form showed while it was made or loaded (each closed).
+        private readonly List<string> _boxes = new List<string>();
 
         public FormResourcesTests(ITestOutputHelper output)
         {
@@ -38,13 +44,6 @@ namespace PlanStart.Tests
         {
             [typeof(InventoryImportReportDialog).FullName] = () => new InventoryImportReportDialog(new InventoryImportReport()),
             [typeof(SqlDownloadDialog).FullName] = () => new SqlDownloadDialog(false),
-            // Asks the service manager, which the start configures, whether an environment service is loaded.
-            [typeof(PropertiesControl).FullName] = () =>
-            {
-                if (!ServiceLocator.IsConfigured)
-                    ServiceLocator.ConfigureRootProvider(new ServiceCollection().AddSingleton<ServiceManager>().BuildServiceProvider(), desktopMode: true);
-                return new PropertiesControl();
-            },
             [typeof(MissingParametersDialog).FullName] = () => new MissingParametersDialog("Parameters without values: p1"),
             [typeof(SelectEncodingControl).FullName] = () => new SelectEncodingControl(Path.GetTempFileName()),
             [typeof(DontShowAgainInfoBox).FullName] = () => (Control)Activator.CreateInstance(typeof(DontShowAgainInfoBox),
@@ -58,6 +57,21 @@ namespace PlanStart.Tests
         [Fact]
         public void EveryFormAndControlWithResourcesOpensWithItsControlsApart()
         {
+            var project = NewProject("Forms");
+            Step = () =>
+            {
+                var box = MessageBox();
+                if (box != null)
+                {
+                    _boxes.Add("showed " + box.Text + ": " + box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(box));
+                    Post(box, () => box.Close());
+                }
+                return false;
+            };
+            // An exception in a form's Load reaches Application.ThreadException (without a handler Mono
+            // leaves the program); it is listed as the form's failure.
+            ThreadExceptionEventHandler loadFailed = (s, e) => _boxes.Add("threw " + firstLine(e.Exception));
+            Application.ThreadException += loadFailed;
             var assembly = typeof(CreateForestDBTinyDialog).Assembly;
             var resources = new HashSet<string>(assembly.GetManifestResourceNames());
             var failures = new List<string>();
@@ -66,43 +80,93 @@ namespace PlanStart.Tests
             foreach (var type in assembly.GetTypes().Where(t => typeof(Control).IsAssignableFrom(t) && !t.IsAbstract
                 && !t.ContainsGenericParameters && resources.Contains(t.FullName + ".resources")).OrderBy(t => t.FullName))
             {
+                // The main window is the one the program opened.
+                if (type.IsInstanceOfType(Form))
+                {
+                    var problems = new List<string>();
+                    check(Form, null, problems);
+                    failures.AddRange(problems.Select(f => type.FullName + ": " + f));
+                    opened++;
+                    continue;
+                }
                 Func<Control> create;
                 if (!Factories.TryGetValue(type.FullName, out create))
                 {
-                    if (type.GetConstructor(Type.EmptyTypes) == null)
+                    // The constructor with the fewest arguments, given what the open project holds.
+                    var constructor = type.GetConstructors().OrderBy(c => c.GetParameters().Length).FirstOrDefault();
+                    if (constructor == null)
                     {
                         notCovered.Add(type.FullName);
                         continue;
                     }
-                    create = () => (Control)Activator.CreateInstance(type);
+                    create = () => (Control)constructor.Invoke(constructor.GetParameters().Select(a => argument(a.ParameterType, project)).ToArray());
                 }
                 Control control;
+                _boxes.Clear();
                 try
                 {
                     control = create();
                 }
-                catch (Exception e) when (!Factories.ContainsKey(type.FullName))
+                catch (Exception e) when (!Factories.ContainsKey(type.FullName) && !(e.GetBaseException() is MissingManifestResourceException))
                 {
-                    // Made only where the program has a project and its databases open, as its callers do.
-                    notCovered.Add(type.FullName + " (" + e.GetBaseException().GetType().Name + ")");
+                    // Needs what a new project does not hold yet, or arguments only its caller has.
+                    notCovered.Add(type.FullName + " (" + firstLine(e.GetBaseException()) + ")");
                     continue;
                 }
                 try
                 {
                     failures.AddRange(open(control, !NotShown.Contains(type.FullName)).Select(f => type.FullName + ": " + f));
-                    opened++;
+                    // What its Load did without the state its caller sets, or on a project that lacks it.
+                    if (_boxes.Any(b => b.Contains(nameof(MissingManifestResourceException))))
+                        failures.Add(type.FullName + ": " + string.Join("; ", _boxes));
+                    else if (_boxes.Count > 0)
+                        notCovered.Add(type.FullName + " (Load " + string.Join("; ", _boxes) + ")");
+                    else
+                        opened++;
                 }
                 catch (Exception e)
                 {
                     failures.Add(type.FullName + ": " + e.GetBaseException());
                 }
             }
-            _output.WriteLine(opened + " opened; not covered (no factory for their arguments yet): " + string.Join(", ", notCovered));
+            Application.ThreadException -= loadFailed;
+            _output.WriteLine(opened + " opened; not made (" + notCovered.Count + "): " + string.Join(Environment.NewLine, notCovered));
             Assert.True(failures.Count == 0, string.Join(Environment.NewLine, failures));
-            Assert.True(opened >= 5, opened + " opened");
+            Assert.True(opened >= 130, opened + " opened");
         }
 
-        private static List<string> open(Control control, bool show)
+        private static string firstLine(Exception e) => e.GetType().Name + ": " + e.Message.Split('\n')[0];
+
+        // What the program hands a form for an argument of this type: the open project, an item of it,
+        // its analysis area's forest database, an empty list, or a new object of the type.
+        private object argument(Type type, Project project)
+        {
+            var area = project.GetItem<AnalysisArea>();
+            if (type.IsInstanceOfType(project))
+                return project;
+            if (typeof(IProjectItem).IsAssignableFrom(type))
+                return project.GetItem(type);
+            if (type.IsInstanceOfType(area.ForestDb))
+                return area.ForestDb;
+            if (type.IsInstanceOfType(Form))
+                return Form;
+            if (type == typeof(string))
+                return "Forms";
+            if (type.IsArray)
+                return Array.CreateInstance(type.GetElementType(), 0);
+            if (typeof(Delegate).IsAssignableFrom(type))
+            {
+                var parameters = type.GetMethod("Invoke").GetParameters().Select(a => System.Linq.Expressions.Expression.Parameter(a.ParameterType)).ToArray();
+                return System.Linq.Expressions.Expression.Lambda(type, System.Linq.Expressions.Expression.Default(type.GetMethod("Invoke").ReturnType), parameters).Compile();
+            }
+            if (type.IsGenericType && type.IsInterface && type.GetGenericArguments().Length == 1)
+                return Activator.CreateInstance(typeof(List<>).MakeGenericType(type.GetGenericArguments()));
+            if (type.IsValueType)
+                return Activator.CreateInstance(type);
+            return type.IsAbstract || type.IsInterface || type.GetConstructor(Type.EmptyTypes) == null ? null : Activator.CreateInstance(type);
+        }
+
+        private List<string> open(Control control, bool show)
         {
             var form = control as Form ?? new Form { ClientSize = control.Size };
             if (form != control)
@@ -114,10 +178,11 @@ namespace PlanStart.Tests
             var problems = new List<string>();
             // A window that opens modally while the form loads would wait for ever under Xvfb:
             // the timer closes it and reports it.
+            var before = Application.OpenForms.Cast<Form>().ToList();
             var watchdog = new System.Windows.Forms.Timer { Interval = 3000 };
             watchdog.Tick += (s, e) =>
             {
-                foreach (var other in Application.OpenForms.Cast<Form>().Where(f => f != form).ToList())
+                foreach (var other in Application.OpenForms.Cast<Form>().Where(f => f != form && !before.Contains(f) && f.GetType().Name != "MessageBoxForm").ToList())
                 {
                     problems.Add("opened a window while loading: " + other.Text);
                     other.Close();
