@@ -326,5 +326,66 @@ namespace PlanStart.Tests
             Assert.Equal(new[] { kept }, db.StandObjects.Select(o => o.StandObjectGuid).ToArray());
             Assert.Null(db.TreatmentUnits.Single(t => t.TreatmentUnitGuid == unit).StandObjectGuid);
         }
+        [Fact]
+        public void StartPageDatabaseConnectionsSetsTheAnalysisAreasForestDatabase()
+        {
+            var area = NewProject("Select").GetItem<AnalysisArea>();
+            string other = Path.Combine(Folder, "Other.db"), notForest = Path.Combine(Folder, "NotForest.db");
+            using (var db = new DBInfo(DatabaseType.ForestDb, DbProvider.SQLite, DbConnectionStringBuilder.Sqlite(other)).CreateForestContext())
+                db.CreateDatabase();
+            using (var db = new DBInfo(DatabaseType.ResultDb, DbProvider.SQLite, DbConnectionStringBuilder.Sqlite(notForest)).CreateResultContext())
+                db.Database.EnsureCreated();
+            // Whether the analysis area takes each picked file as a forest database: first one that is none.
+            var valid = new List<bool>();
+            string file = notForest;
+            int state = 0;
+            Step = () =>
+            {
+                var dbs = Open<Teldevex.Heureka.DomainLayer.ProjectHandling.UI.SelectDatabasesDialog>();
+                var select = Open<SelectDbDialog>();
+                if (state == 2 && answerFileDialog(file, "Open"))
+                    state = 3;
+                else if (select != null && state == 1)
+                {
+                    state = 2;
+                    Find<RadioButton>(select).Single(r => r.Name == "_openExistingDatabase").Checked = true;
+                    Post(select, () => Find<Button>(select).Single(b => b.Name == "_browseDatabaseButton").PerformClick());
+                }
+                else if (select != null && state == 3 && Find<ComboBox>(select).Any(c => c.Text == file) && Find<Button>(select).Single(b => b.Name == "btnOk").Enabled)
+                {
+                    state = 4;
+                    Post(select, () => Find<Button>(select).Single(b => b.Name == "btnOk").PerformClick());
+                }
+                else if (select == null && dbs != null && (state == 0 || state == 4))
+                {
+                    if (state == 4)
+                    {
+                        valid.Add(area.ForestDbValid);
+                        if (file == other)
+                        {
+                            state = 5;
+                            Post(dbs, () => Find<Button>(dbs).Single(b => b.Name == "okButton").PerformClick());
+                            return true;
+                        }
+                        file = other;
+                    }
+                    state = 1;
+                    Post(dbs, () => clickLink(Find<LinkLabel>(dbs).Single(l => l.Name == "selectForestDbLinkLabel")));
+                }
+                return false;
+            };
+            clickLink(Find<LinkLabel>(Form).Single(l => l.Name == "_labelDbConnections"));
+            Step = null;
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal(new[] { false, true }, valid);
+            Assert.Equal(other, new Microsoft.Data.Sqlite.SqliteConnectionStringBuilder(area.ForestDb.ConnectionString).DataSource);
+        }
+
+        private static void clickLink(LinkLabel link)
+        {
+            typeof(LinkLabel).GetMethod("OnLinkClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) });
+            Application.DoEvents();
+        }
     }
 }

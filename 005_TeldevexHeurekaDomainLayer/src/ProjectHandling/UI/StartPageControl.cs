@@ -533,6 +533,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
 		private System.Windows.Forms.Panel panel2;
 		private System.Windows.Forms.Panel _activeProjectPanel;
 		private ProjectControl projectControl1;
+		private System.Windows.Forms.LinkLabel _labelDbConnections;
 		private System.Windows.Forms.SplitContainer splitContainer2;
 		private System.Windows.Forms.Panel panel3;
 		private System.Windows.Forms.WebBrowser _knownIssues;
@@ -583,6 +584,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
 			this.toolTip1 = new System.Windows.Forms.ToolTip(this.components);
 			this._recentProjectsTablePanel = new System.Windows.Forms.TableLayoutPanel();
 			this.projectControl1 = new ProjectControl();
+			this._labelDbConnections = new System.Windows.Forms.LinkLabel();
 			this._bannerPanel = new BannerPanel();
 			((System.ComponentModel.ISupportInitialize)(this.splitContainer1)).BeginInit();
 			this.splitContainer1.Panel1.SuspendLayout();
@@ -769,8 +771,17 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
 			this._activeProjectPanel.Controls.Add(this._recentProjectsPanel);
 			this._activeProjectPanel.Controls.Add(this.projectControl1);
 			this._activeProjectPanel.Controls.Add(this.panel1);
+			this._activeProjectPanel.Controls.Add(this._labelDbConnections);
 			resources.ApplyResources(this._activeProjectPanel, "_activeProjectPanel");
 			this._activeProjectPanel.Name = "_activeProjectPanel";
+			// 
+			// _labelDbConnections: the active project's forest and result databases (Select databases)
+			// 
+			this._labelDbConnections.Dock = System.Windows.Forms.DockStyle.Bottom;
+			this._labelDbConnections.Name = "_labelDbConnections";
+			this._labelDbConnections.TabStop = true;
+			this._labelDbConnections.Text = "Database connections";
+			this._labelDbConnections.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this._labelDbConnections_LinkClicked);
 			// 
 			// _recentProjectsPanel
 			// 
