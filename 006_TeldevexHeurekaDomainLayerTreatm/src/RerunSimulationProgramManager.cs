@@ -759,7 +759,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
             // A single temporary-to-felling connection, so the selector can resolve only this pair
             // for the unit.
             var ccC = new ControlCategoryConnection( 
-                tempControlCategory, null, [fellingControlCategory.Guid]
+                (ControlCategory)tempControlCategory, null, [fellingControlCategory.Guid]
             );
             ControlCategoryConnection[] ccCons =
             {
@@ -828,7 +828,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                 // Enforced manual proposals are expected to give a single program, so more than
                 // one is rejected.
                 var tPrograms =
-                    tpg.GenerateTreatmentPrograms(tUnit, controlCategory,
+                    tpg.GenerateTreatmentPrograms(tUnit, controlCategory.ToList(),
                         domain.DomainSettingsCategory);
 
                 if (tPrograms.Count > 1)
