@@ -148,7 +148,10 @@ namespace PlanStart.Tests
     using Teldevex.Heureka.DomainLayer.Forest;
     using Teldevex.Heureka.BaseLayer.EnvironmentHandling;
     using Teldevex.Heureka.BaseLayer.Services;
+    using Teldevex.Heureka.DomainLayer.GIS.UI;
+    using Teldevex.Heureka.DomainLayer.GIS2;
     using Teldevex.Heureka.DomainLayer.Import.GIS.Shape.UI;
+    using Teldevex.Heureka.DomainLayer.CommonForestModels;
 
     // The spatial jobs as a user runs them in PlanStart: the stand polygons of a shapefile imported
     // onto the area's stands (File › Import › Shape), then Tools › Update shape border and the
@@ -167,12 +170,12 @@ namespace PlanStart.Tests
             return text;
         }
 
-        [Fact]
-        public void ImportedStandPolygonsGiveTheAdjacentStandsTheBorderTheyShareAndTheirNeighbourhood()
+        // File › New, three stands of an area in its forest database, as a stand register import
+        // leaves them, and their polygons imported from a shapefile through File › Import › Shape.
+        private (AnalysisArea, List<TreatmentUnitEntity>) importStands()
         {
             var project = NewProject("Gis");
             var analysisArea = project.GetItem<AnalysisArea>();
-            // Three stands of an area, as a stand register import leaves them, without polygons.
             var units = new[] { "1", "2", "3" }.Select(id => new TreatmentUnitEntity { TreatmentUnitGuid = Guid.NewGuid(), Description = id }).ToList();
             using (var db = analysisArea.ForestDb.CreateForestContext())
             {
@@ -241,6 +244,13 @@ namespace PlanStart.Tests
             ClickItem("_importShapeToolStripMenuItem");
             Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
             Assert.Contains("3 polygons imported", told);
+            return (analysisArea, units);
+        }
+
+        [Fact]
+        public void ImportedStandPolygonsGiveTheAdjacentStandsTheBorderTheyShareAndTheirNeighbourhood()
+        {
+            var (analysisArea, units) = importStands();
 
             // The run, the counts it shows and Close in one go: after a ProgressForm has run,
             // Mono's timers no longer tick in the dialog's loop.
@@ -283,6 +293,49 @@ namespace PlanStart.Tests
             }
 
             // Saved, so that leaving the program asks nothing.
+            ClickItem("saveToolStripMenuItem");
+        }
+
+        [Fact]
+        public void TheMapOfTheAnalysisAreaDrawsItsStandsAndZoomsToThem()
+        {
+            var (analysisArea, units) = importStands();
+            // The stands chosen in the analysis area, as its control chooses them.
+            foreach (var area in analysisArea.Areas)
+                area.SelectTreatmentUnits(area.AllTreatmentUnits);
+            // The stands are in SWEREF 99 TM; asked, the map takes on their coordinate system.
+            Step = () =>
+            {
+                var reproject = Open<ReprojectDialog>();
+                if (reproject == null)
+                    return false;
+                Find<RadioButton>(reproject).Single(r => r.Text.StartsWith("Reproject the map")).Checked = true;
+                Post(reproject, () => Find<Button>(reproject).Single(b => b.Text == "OK").PerformClick());
+                return true;
+            };
+            // The map the result views open, on the project's analysis area.
+            using (var window = new System.Windows.Forms.Form { Width = 800, Height = 600 })
+            using (var map = new MapControlSingle(ResultType.Simulation) { Dock = DockStyle.Fill })
+            {
+                window.Controls.Add(map);
+                window.Show();
+                var heurekaMap = Find<HeurekaMap>(map).Single();
+                var until = DateTime.Now.AddSeconds(30);
+                while (!heurekaMap.Layers.OfType<DotSpatial.Controls.MapPolygonLayer>().Any() && DateTime.Now < until)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(50);
+                }
+                var stands = heurekaMap.Layers.OfType<DotSpatial.Controls.MapPolygonLayer>().Single();
+                Assert.Equal(3, stands.DataSet.Features.Count);
+                Assert.Equal(units.Select(u => u.TreatmentUnitGuid).OrderBy(g => g),
+                    stands.DataSet.Features.Select(f => (Guid)f.DataRow["Guid"]).OrderBy(g => g));
+                Assert.Equal(100 * 100, stands.DataSet.Features[0].Geometry.Area, 6);
+
+                heurekaMap.ZoomMapToFitWindow();
+                Assert.True(heurekaMap.ViewExtents.Contains(new Extent(600000, 6600000, 601100, 6600100)));
+                Assert.True(heurekaMap.ViewExtents.Width < 5000);
+            }
             ClickItem("saveToolStripMenuItem");
         }
     }
