@@ -222,6 +222,9 @@ namespace PlanStart.Tests
                 System.Threading.Thread.Sleep(100);
             }
             var points = chart.Series.Single().Points;
+            // Beside it, the forest data table of the same state.
+            var table = Find<System.Windows.Forms.DataGridView>(Find<Teldevex.Heureka.DomainLayer.ResultHandling.UI.Charts.ForestDataChartControl>(Form).Single()).Single();
+            Assert.NotEqual(0, table.Rows.Count);
             Assert.Equal(2 * volume, points.Sum(p => p.YValues[0]), 3);
             Assert.Equal("61-", chart.ChartAreas[0].AxisX.CustomLabels.Single(l => l.FromPosition < points.Single(p => p.YValues[0] > 0).XValue
                 && l.ToPosition > points.Single(p => p.YValues[0] > 0).XValue).Text);

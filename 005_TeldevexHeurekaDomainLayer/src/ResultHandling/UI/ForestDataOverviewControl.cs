@@ -74,9 +74,12 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
             _charts.Add(chart);
             _chartPanel.Controls.Add(control);
             _diagramTree.Items.Add(chart, true);
-            // A graph draws only once enabled (which also shows it), as a checked chart is.
+            // A graph draws only once enabled (which also shows it), as a checked chart is; the forest
+            // data table reads the initial state now (later on each change of it).
             if (chart is CustomizableGraphChart graph)
                 graph.Enabled = true;
+            else if (chart is ForestDataChart forestData)
+                forestData.UpdateData();
         }
 
         /// <summary>Asks for the first class, the number of classes and the class width, and redraws the charts over T's classes.</summary>
