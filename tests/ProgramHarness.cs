@@ -40,6 +40,9 @@ namespace PlanStart.Tests
                 Directory.CreateDirectory(Path.GetDirectoryName(ForestData));
                 File.WriteAllBytes(ForestData, data);
             }
+            // Mono's file dialogs rewrite ~/.recently-used without truncating it; once it is corrupt, Open
+            // throws in every file dialog, which then stays open.
+            File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".recently-used"));
             foreach (var field in ControlTableFields)
                 field.SetValue(null, null);
             detachOutput();
