@@ -603,7 +603,7 @@ namespace PlanStart.Tests
         /// Tools › Find cliques and clusters on three stands in a row: two cliques (1-2, 2-3), each
         /// a row a member stand, and the harvest clusters of the bordering stands.
         /// </summary>
-        [Fact(Skip = "Clique and HarvestCluster are keyed by their id alone in the forest database model (one row a member under the same id fails); requested from the forest database's owner")]
+        [Fact]
         public void CliquesAndClusters()
         {
             NewProject("cliques");

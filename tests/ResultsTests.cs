@@ -164,7 +164,7 @@ namespace PlanStart.Tests
             Assert.True(graph.Visible && Errors.Count == 0, string.Join("\n", Errors));
         }
 
-        [Fact(Skip = "005 Forest/PredictionUnit.cs:1348 reads a plot's PlotArea (float?) as ValidOrThrow<double>, which refuses every plot read from the forest database (requested of its owner)")]
+        [Fact]
         public void TheInitialStateOfAnAreaIsGeneratedAndTheForestDataOverviewShowsItsVolumeByAgeClass()
         {
             var project = NewProject("State");

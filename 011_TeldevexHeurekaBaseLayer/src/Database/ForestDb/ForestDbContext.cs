@@ -261,8 +261,8 @@ public class ForestDbContext : DbContext
             e.Ignore(x => x.County);
         });
         modelBuilder.Entity<StandObjectLayerEntity>().HasKey(x => x.StandObjectLayerGuid);
-        modelBuilder.Entity<CliqueEntity>().HasKey(x => x.CliqueGuid);
-        modelBuilder.Entity<HarvestClusterEntity>().HasKey(x => x.HarvestClusterGuid);
+        modelBuilder.Entity<CliqueEntity>().HasKey(x => new { x.CliqueGuid, x.TreatmentUnitGuid });
+        modelBuilder.Entity<HarvestClusterEntity>().HasKey(x => new { x.HarvestClusterGuid, x.TreatmentUnitGuid });
         modelBuilder.Entity<CorrectionFactorEntity>().HasKey(x => x.PrimaryId);
         modelBuilder.Entity<IpakRegionEntity>().HasKey(x => x.IpakRegion);
         modelBuilder.Entity<IpakTreatmentUnitEntity>().HasKey(x => x.TreatmentUnitGuid);

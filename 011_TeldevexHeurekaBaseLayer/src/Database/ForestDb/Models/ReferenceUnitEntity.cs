@@ -33,7 +33,7 @@ public class ReferenceUnitEntity
     public float? MeanAgeTotal { get; set; }
     public float? MeanHeightArithmetic { get; set; }
     public bool? Peat { get; set; }
-    public float? PlotArea { get; set; }
+    public double? PlotArea { get; set; }
     public int? PlotTypeCode { get; set; }
     public Guid ReferenceUnitGuid { get; set; }
     public int? RegenerationProposal { get; set; }
