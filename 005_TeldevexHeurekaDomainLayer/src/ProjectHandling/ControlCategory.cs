@@ -200,6 +200,16 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling
 
         public bool ContainsControlTable(ControlTable table) => _controlTables.Values.Contains(table);
 
+        /// <summary>
+        /// Puts the table into this category in place of the one of its type, so that a change to
+        /// it touches this category only (callers add a clone of an inherited table).
+        /// </summary>
+        public void AddControlTable(ControlTable table)
+        {
+            _controlTables[table.GetType()] = table;
+            table.PropertyChanged += table_PropertyChanged;
+        }
+
         #endregion
 
         /// <summary>
