@@ -21,6 +21,10 @@ namespace PlanStart.Tests
         // The step the driver runs on each tick while a click's dialogs are open; true ends it.
         protected Func<bool> Step;
         private readonly System.Windows.Forms.Timer _driver = new System.Windows.Forms.Timer { Interval = 100 };
+        // Every form seen open, disposed at the end: Mono's Form finalizer lays out the form's owner (a
+        // dialog's owner is the form active when it was shown), whose fonts may be finalized before it, and
+        // the runner's handler of that exception ends the whole run.
+        private readonly List<Form> _seen = new List<Form>();
 
         private static readonly System.Reflection.FieldInfo[] ControlTableFields = new[] { "_controlTables", "_controlTableInstances" }
             .Select(f => typeof(ControlTableManager).GetField(f, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)).ToArray();
@@ -51,6 +55,7 @@ namespace PlanStart.Tests
             // dialog opened by the answer runs its own modal loop while the ticks go on.
             _driver.Tick += (s, e) =>
             {
+                _seen.AddRange(Application.OpenForms.Cast<Form>().Except(_seen));
                 var error = Open<Teldevex.Heureka.BaseLayer.HeurekaForms.ErrorDialog>();
                 if (error != null)
                 {
@@ -78,6 +83,8 @@ namespace PlanStart.Tests
             Form.Close();
             detachOutput();
             _driver.Dispose();
+            foreach (var form in Enumerable.Reverse(_seen).Where(f => f != Form))
+                form.Dispose();
             Form.Dispose();
             Program.Stop();
             ServiceLocator.ConfigureRootProvider(_savedProvider, desktopMode: true);
