@@ -98,8 +98,9 @@ namespace PlanStart.Tests
             Assert.Null(message);
             Assert.Same(list, project.GetItems(typeof(Pricelist)).Single());
 
-            // The bucking table: a larger pine is worth more per m3; a saved list reads back the same.
-            list.Calculate();
+            // Validating calculates the bucking table: a larger pine is worth more per m3; a saved list reads back the same.
+            new ValidatePricelistCommand(list).Do();
+            Assert.True(list.IsPricelistCalculated());
             var region = Teldevex.Heureka.DomainLayer.ProductionModel.TaperEdgrenNylinder.EdgrenNylinderRegion.South;
             double small = list.GetBuckingResult(SpeciesGroupCode.Pine, region, 20, 18).ValuePerM3Fub;
             double large = list.GetBuckingResult(SpeciesGroupCode.Pine, region, 36, 26).ValuePerM3Fub;
