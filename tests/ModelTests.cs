@@ -92,6 +92,13 @@ namespace PlanStart.Tests
                 Assert.True(unit.Before.Volume > volume, $"period {period}: volume {volume} -> {unit.Before.Volume}");
                 Assert.True(unit.Before.NoOfStems < stems, $"period {period}: stems {stems} -> {unit.Before.NoOfStems}");
             }
+            // With the mortality model None (the spatial model's fertilization growth) no stem dies.
+            var (still, stillUnit) = spruceStand(14, 2);
+            ((Teldevex.Heureka.DomainLayer.ProductionModel.ProductionModelControlTable)still.ISetting.GetControlTable(typeof(Teldevex.Heureka.DomainLayer.ProductionModel.ProductionModelControlTable), true))
+                .MortalityModel = Teldevex.Heureka.DomainLayer.ProductionModel.MortalityImplementationType.None;
+            double before = stillUnit.Before.NoOfStems;
+            still.Grow(stillUnit);
+            Assert.Equal(before, stillUnit.Before.NoOfStems, 6);
         }
 
         [Fact]
@@ -198,7 +205,12 @@ namespace PlanStart.Tests
             var guide = (TreatmentModelControlTable.SKSThinningGuideSettings)edit(treatment, "ThinningGuideCoefficientsSKS",
                 d => Find<DataGridView>(d).Single().Rows[0].Cells[1].Value = 2.5);
             Assert.Equal(2.5, guide.GetConfiguration((BasalAreaCalculatorSpecies)0).CoefficientsBefore.Constant);
-            // The other guides' coefficients show once their guide is chosen.
+            // The other guides' coefficients show once their guide is chosen. The Hugin guide holds
+            // no function until one is entered: the one entered is kept.
+            treatment.ThinningGuideType = ThinningGuideType.Hugin;
+            var hugin = (TreatmentModelControlTable.HuginThinningGuideSettings)edit(treatment, "ThinningGuideCoefficients",
+                d => Find<Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning.UI.HuginThinningGuideCoefficientsControl>(d).First(c => c.Name == "_beforeFunc1CoefficientsControl").Constant = 20);
+            Assert.Equal(20, hugin.Pine.CoefficientsBefore.Single().Constant);
             treatment.ThinningGuideType = ThinningGuideType.Polynomial;
             var polynomial = (TreatmentModelControlTable.PolynomialThinningGuideSettings)edit(treatment, "ThinningGuideCoefficientsPolynomial",
                 d => Find<DataGridView>(d).Single().Rows[0].Cells[1].Value = 2.5);

@@ -13,7 +13,9 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
         [Description("Deterministic")]
         Deterministic = 0,
         [Description("Stochastic")]
-        Stochastic = 1
+        Stochastic = 1,
+        [Description("None")]
+        None = 2
     }
 
     /// <summary>

@@ -129,7 +129,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
 
         public bool UseIngrowth => ProdModControlTable.IngrowthModel != IngrowthModelType.None;
 
-        public bool UseMortality => ProdModControlTable.AdjustmentFactors.MortalityFactorSettings.UseCorrectionFactor();
+        public bool UseMortality => ProdModControlTable.MortalityModel != MortalityImplementationType.None && ProdModControlTable.AdjustmentFactors.MortalityFactorSettings.UseCorrectionFactor();
 
         private MortalityManager mortalityManager => _mortalityManager ?? (_mortalityManager = new MortalityManager(_controlCategory));
 
@@ -250,6 +250,18 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
             throw new HeurekaModelErrorException(string.Format(
                 "The ingrowth model '{0}' is not available; set the ingrowth model of the production model control table to None.",
                 ProdModControlTable.IngrowthModel));
+        }
+
+        /// <summary>
+        /// Per species, the probability of ingrowth, the number of ingrowth trees and their diameter
+        /// in a prediction unit (the spatial model's cells); as GetIngrowth, only the model None.
+        /// </summary>
+        public void GetIngrowth(PredictionUnit p, out SpeciesCollection probabilities, out SpeciesCollection trees, out SpeciesCollection sizes)
+        {
+            GetIngrowth(p);
+            probabilities = new SpeciesCollection();
+            trees = new SpeciesCollection();
+            sizes = new SpeciesCollection();
         }
 
         // The effect of fertilization on growth (FertilizationGrowth, called by Fertilizer) is not

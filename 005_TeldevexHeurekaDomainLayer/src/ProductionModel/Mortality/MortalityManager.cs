@@ -40,7 +40,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.Mortality
 
             // The random generator is created before this check and is not used when mortality is
             // switched off.
-            if (!_table.AdjustmentFactors.MortalityFactorSettings.UseCorrectionFactor()) return;
+            if (_table.MortalityModel == MortalityImplementationType.None || !_table.AdjustmentFactors.MortalityFactorSettings.UseCorrectionFactor()) return;
 
             // A non-null result means retained-tree rules apply, and every tree of a species gets
             // that species' rate.
@@ -93,7 +93,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.Mortality
 
         public void GetMortalityAgeNextPeriod(PredictionUnit p, Tree t, out double pOneTreeDies, out double propG, out double pTree)
         {
-            if (!_table.AdjustmentFactors.MortalityFactorSettings.UseCorrectionFactor())
+            if (_table.MortalityModel == MortalityImplementationType.None || !_table.AdjustmentFactors.MortalityFactorSettings.UseCorrectionFactor())
             {
                 pOneTreeDies = 0;
                 propG = 0;

@@ -33,8 +33,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning.UI
         #region public methods
         /// <summary>
         /// Any length other than two, including one or zero, yields only function 1. With zero
-        /// entries nothing was loaded, so the panel's Tag is still null and the array holds a
-        /// single null.
+        /// entries nothing was loaded, so function 1 is the one entered in its panel.
         /// </summary>
         public HuginThinningGuideCoefficients[] GetBefore()
         {
@@ -113,11 +112,11 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning.UI
         private HuginThinningGuideCoefficients getFunction1Before()
         {
             // Writes the panel's three values into the object stored by loadCoefficientControl and
-            // returns that same object; returns null when no object was loaded into this panel.
+            // returns that same object; a species without functions gets the one entered here.
             HuginThinningGuideCoefficients c = _beforeFunc1CoefficientsControl.Tag as HuginThinningGuideCoefficients;
             if (c == null)
             {
-                return null;
+                c = new HuginThinningGuideCoefficients(0, 0, 0);
             }
             c.Constant = _beforeFunc1CoefficientsControl.Constant;
             c.CSiteIndex = _beforeFunc1CoefficientsControl.SiteIndexCoefficient;
@@ -131,7 +130,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning.UI
             HuginThinningGuideCoefficients c = _afterFunc1CoefficientsControl.Tag as HuginThinningGuideCoefficients;
             if (c == null)
             {
-                return null;
+                c = new HuginThinningGuideCoefficients(0, 0, 0);
             }
             c.Constant = _afterFunc1CoefficientsControl.Constant;
             c.CSiteIndex = _afterFunc1CoefficientsControl.SiteIndexCoefficient;
