@@ -75,6 +75,31 @@ public class ForestDbContext : DbContext
     public virtual DbSet<TrialSerieTreatmentEntity> TrialSerieTreatments { get; set; }
     public virtual DbSet<TrialSerieTreeEntity> TrialSerieTrees { get; set; }
     public virtual DbSet<Ytor_hugin> Ytor_hugin { get; set; }
+    // The inventory (018) and sample design (022) tables, as their DataSets read and write them.
+    public virtual DbSet<InventoryEntity> Inventories { get; set; }
+    public virtual DbSet<InventoryTemplateEntity> InventoryTemplates { get; set; }
+    public virtual DbSet<InventoryStandObjectEntity> InventoryStandObjects { get; set; }
+    public virtual DbSet<InventoryPlotEntity> InventoryPlots { get; set; }
+    public virtual DbSet<InventoryTreatmentUnitEntity> InvTreatmentUnits { get; set; }
+    public virtual DbSet<InvCorrectionFactorEntity> InvCorrectionFactors { get; set; }
+    public virtual DbSet<InvReferenceUnitEntity> InvReferenceUnits { get; set; }
+    public virtual DbSet<InvReferenceUnitSiteDataEntity> InvReferenceUnitSiteData { get; set; }
+    public virtual DbSet<InvReferenceUnitTreeEntity> InvReferenceUnitTrees { get; set; }
+    public virtual DbSet<InvReferenceUnitPlantEntity> InvReferenceUnitPlants { get; set; }
+    public virtual DbSet<InvPlantBiEntity> InvPlantBis { get; set; }
+    public virtual DbSet<InvPlantMainEntity> InvPlantMains { get; set; }
+    public virtual DbSet<InvSitePositionEntity> InvSitePositions { get; set; }
+    public virtual DbSet<InvTreatmentHistoryEntity> InvTreatmentHistorys { get; set; }
+    public virtual DbSet<InvTreeEntity> InvTrees { get; set; }
+    public virtual DbSet<InvTreeDeadEntity> InvTreeDeads { get; set; }
+    public virtual DbSet<InvTreeSampleEntity> InvTreeSamples { get; set; }
+    public virtual DbSet<StratificationEntity> Stratifications { get; set; }
+    public virtual DbSet<StratificationDomainEntity> StratificationDomains { get; set; }
+    public virtual DbSet<StratumEntity> Strata { get; set; }
+    public virtual DbSet<StratumStandObjectEntity> StratumStandObjects { get; set; }
+    public virtual DbSet<ContingencyTableEntity> ContingencyTables { get; set; }
+    public virtual DbSet<ContingencyTableCellEntity> ContingencyTableCells { get; set; }
+    public virtual DbSet<ContingencyClassEntity> ClassDescriptions { get; set; }
 
     /// <summary>
     /// The entity types of every table, for copying a whole forest database.
@@ -290,6 +315,86 @@ public class ForestDbContext : DbContext
         modelBuilder.Entity<RT_DlanskodEntity>().HasKey(x => x.DLANSKOD);
         modelBuilder.Entity<RT_KlimatzonEntity>().HasKey(x => x.Id);
         modelBuilder.Entity<CoastShapeEntity>().HasKey(x => x.Id);
+
+        // The inventory and sample design tables: InvTreatmentUnit and ClassDescription keep the names the
+        // inventory's SQL gives them; StratumStandObject.RepresentativeArea is nullable, as the inventory reads it
+        // through a LEFT JOIN (SQLite tells the DataAdapter a NOT NULL column stays so there).
+        modelBuilder.Entity<InventoryEntity>().HasKey(x => x.InventoryGuid);
+        modelBuilder.Entity<InventoryTemplateEntity>().HasKey(x => new { x.InventoryGUID, x.TableName, x.ColumnName });
+        modelBuilder.Entity<InventoryStandObjectEntity>().HasKey(x => x.InventoryStandObjectGuid);
+        modelBuilder.Entity<InventoryPlotEntity>().HasKey(x => x.InventoryPlotGuid);
+        modelBuilder.Entity<InventoryTreatmentUnitEntity>().ToTable("InvTreatmentUnit").HasKey(x => x.InventoryStandObjectGuid);
+        modelBuilder.Entity<InvCorrectionFactorEntity>().HasKey(x => new { x.InventoryStandObjectGUID, x.CorrectionType, x.SpeciesGroup });
+        modelBuilder.Entity<InvReferenceUnitEntity>().HasKey(x => x.ReferenceUnitGuid);
+        modelBuilder.Entity<InvReferenceUnitSiteDataEntity>().HasKey(x => x.ReferenceUnitSiteDataGUID);
+        modelBuilder.Entity<InvReferenceUnitTreeEntity>().HasKey(x => x.ReferenceUnitTreeGuid);
+        modelBuilder.Entity<InvReferenceUnitPlantEntity>().HasKey(x => x.ReferenceUnitPlantGUID);
+        modelBuilder.Entity<InvPlantBiEntity>().HasKey(x => x.PlantGUID);
+        modelBuilder.Entity<InvPlantMainEntity>().HasKey(x => x.PlantGUID);
+        modelBuilder.Entity<InvSitePositionEntity>().HasKey(x => x.SitePositionGUID);
+        modelBuilder.Entity<InvTreatmentHistoryEntity>().HasKey(x => x.TreatmentHistoryGuid);
+        modelBuilder.Entity<InvTreeEntity>().HasKey(x => x.TreeGUID);
+        modelBuilder.Entity<InvTreeDeadEntity>().HasKey(x => x.TreeDeadGuid);
+        modelBuilder.Entity<InvTreeSampleEntity>().HasKey(x => x.TreeSampleGUID);
+        modelBuilder.Entity<StratificationEntity>().HasKey(x => x.StratificationGuid);
+        modelBuilder.Entity<StratificationDomainEntity>().HasKey(x => x.StratificationDomainGuid);
+        modelBuilder.Entity<StratumEntity>().HasKey(x => x.StratumGuid);
+        modelBuilder.Entity<StratumStandObjectEntity>().HasKey(x => new { x.StandObjectGUID, x.StratumGUID });
+        modelBuilder.Entity<ContingencyTableEntity>().HasKey(x => x.TableGuid);
+        modelBuilder.Entity<ContingencyTableCellEntity>().HasKey(x => x.CellGuid);
+        modelBuilder.Entity<ContingencyClassEntity>().ToTable("ClassDescription").HasKey(x => x.ClassGuid);
+
+        modelBuilder.Entity<InventoryEntity>(e =>
+        {
+            e.HasOne(x => x.Stratification).WithMany().HasForeignKey(x => x.StratificationGUID);
+            e.HasMany(x => x.InventoryStandObjects).WithOne().HasForeignKey(x => x.InventoryGUID);
+            e.HasMany(x => x.InvTreatmentUnits).WithOne().HasForeignKey(x => x.InventoryGUID);
+            e.HasMany(x => x.InventoryTemplates).WithOne().HasForeignKey(x => x.InventoryGUID);
+        });
+        modelBuilder.Entity<InventoryStandObjectEntity>(e =>
+        {
+            e.HasOne(x => x.StandObject).WithMany().HasForeignKey(x => x.StandObjectGuid);
+            e.HasOne(x => x.StratumStandObject).WithMany().HasForeignKey(x => new { x.StandObjectGuid, x.StratumGuid });
+            e.HasMany(x => x.InventoryPlots).WithOne().HasForeignKey(x => x.InventoryStandObjectGuid);
+        });
+        modelBuilder.Entity<InventoryTreatmentUnitEntity>(e =>
+        {
+            e.Ignore(x => x.InventoryTreatmentUnitGuid);
+            e.HasOne(x => x.InvStandObject).WithOne().HasForeignKey<InventoryTreatmentUnitEntity>(x => x.InventoryStandObjectGuid);
+            e.HasMany(x => x.InvCorrectionFactors).WithOne().HasForeignKey(x => x.InventoryStandObjectGUID);
+        });
+        modelBuilder.Entity<InvReferenceUnitEntity>(e =>
+        {
+            e.Ignore(x => x.InventoryTreatmentUnitGuid);
+            e.HasOne(x => x.InventoryTreatmentUnit).WithMany(x => x.InvReferenceUnits).HasForeignKey(x => x.InventoryStandObjectGUID);
+            e.HasMany(x => x.InvReferenceUnitPlants).WithOne().HasForeignKey(x => x.ReferenceUnitGuid);
+            e.HasMany(x => x.InvReferenceUnitSiteData).WithOne().HasForeignKey(x => x.ReferenceUnitGuid);
+            e.HasMany(x => x.InvReferenceUnitTrees).WithOne().HasForeignKey(x => x.ReferenceUnitGuid);
+            e.HasMany(x => x.InvSitePositions).WithOne().HasForeignKey(x => x.ReferenceUnitGUID);
+            e.HasMany(x => x.InvTreatmentHistories).WithOne().HasForeignKey(x => x.ReferenceUnitGuid);
+            e.HasMany(x => x.InvTreeDeads).WithOne().HasForeignKey(x => x.ReferenceUnitGuid);
+        });
+        modelBuilder.Entity<StratificationEntity>(e =>
+        {
+            e.HasOne(x => x.NoOfPlotsTable).WithMany().HasForeignKey(x => x.NoOfPlotsTableGuid);
+            e.HasOne(x => x.PlotRadiusTable).WithMany().HasForeignKey(x => x.PlotRadiusTableGuid);
+            e.HasMany(x => x.StratificationDomains).WithOne().HasForeignKey(x => x.StratificationGuid);
+        });
+        modelBuilder.Entity<StratificationDomainEntity>(e =>
+        {
+            e.HasMany(x => x.Strata).WithOne().HasForeignKey(x => x.StratificationDomainGUID);
+            e.HasOne(x => x.Table).WithMany().HasForeignKey(x => x.TableGuid);
+        });
+        modelBuilder.Entity<InvReferenceUnitSiteDataEntity>().Ignore(x => x.InvReferenceUnitSiteDataGuid);
+        modelBuilder.Entity<InvReferenceUnitPlantEntity>().Ignore(x => x.InvReferenceUnitPlantGuid);
+        modelBuilder.Entity<StratumEntity>().HasMany(x => x.StratumStandObjects).WithOne().HasForeignKey(x => x.StratumGUID);
+        modelBuilder.Entity<ContingencyTableEntity>(e =>
+        {
+            e.Ignore(x => x.ContingencyTableGuid);
+            e.HasMany(x => x.ContingencyTableCells).WithOne().HasForeignKey(x => x.TableGuid);
+            e.HasOne(x => x.RowClass).WithMany().HasForeignKey(x => x.RowClassGuid);
+            e.HasOne(x => x.ColumnClass).WithMany().HasForeignKey(x => x.ColumnClassGuid);
+        });
 
         modelBuilder.ApplyTableConventions(Database.IsNpgsql());
     }

@@ -2,7 +2,6 @@
  * A row of the forest database (EF Core entity); its members are the ones the program reads and writes.
  */
 using System;
-using System.Collections.Generic;
 
 namespace Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 
@@ -11,5 +10,10 @@ public class InvReferenceUnitTreeEntity
     public Guid ReferenceUnitTreeGuid { get; set; }
     public Guid ReferenceUnitGuid { get; set; }
     public int EvenAgedCode { get; set; }
-    public float? MeanAgeBreastHeight { get; set; }
+    public double? MeanAgeBreastHeight { get; set; }
+    public int? QualityPine { get; set; }
+    public int? QualitySpruce { get; set; }
+    public float? PlotRadiusTree { get; set; }
+    public int? LastCleaning { get; set; }
+    public int? LastThinning { get; set; }
 }

@@ -2,7 +2,6 @@
  * A row of the forest database (EF Core entity); its members are the ones the program reads and writes.
  */
 using System;
-using System.Collections.Generic;
 
 namespace Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 
@@ -10,6 +9,6 @@ public class InvTreatmentHistoryEntity
 {
     public Guid TreatmentHistoryGuid { get; set; }
     public Guid ReferenceUnitGuid { get; set; }
-    public int? TreatmentTypeCode { get; set; }
+    public int TreatmentTypeCode { get; set; }
     public int YearsSinceTreatment { get; set; }
 }

@@ -2,7 +2,6 @@
  * A row of the forest database (EF Core entity); its members are the ones the program reads and writes.
  */
 using System;
-using System.Collections.Generic;
 
 namespace Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 
@@ -10,6 +9,12 @@ public class InventoryPlotEntity
 {
     public Guid InventoryPlotGuid { get; set; }
     public Guid InventoryStandObjectGuid { get; set; }
+    public int PlotId { get; set; }
+    public double? GpsNorth { get; set; }
+    public double? GpsEast { get; set; }
+    public int? Region { get; set; }
+    public int? County { get; set; }
+    public int? Climate { get; set; }
     public float? Latitude { get; set; }
     public float? Altitude { get; set; }
     public int? DistancetoCoast { get; set; }
