@@ -14,7 +14,19 @@ using Teldevex.Heureka.BaseLayer.DbHandling.UI;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
 using Teldevex.Heureka.BaseLayer.Projects;
 using Teldevex.Heureka.BaseLayer.Services;
+using Teldevex.Heureka.DomainLayer.CommonForestModels;
+using Teldevex.Heureka.DomainLayer.CommonForestModels.UI;
 using Teldevex.Heureka.DomainLayer.Forest;
+using Teldevex.Heureka.DomainLayer.ForestDomainHandling;
+using Teldevex.Heureka.DomainLayer.Diagram;
+using Teldevex.Heureka.DomainLayer.Diagram.UI;
+using Teldevex.Heureka.DomainLayer.ResultHandling;
+using Teldevex.Heureka.DomainLayer.ResultHandling.UI;
+using Teldevex.Heureka.DomainLayer.ProjectHandling.UI;
+using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
+using Teldevex.Heureka.DomainLayer.GIS.UI;
+using Teldevex.Heureka.BaseLayer.Utilities;
+using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
 using Teldevex.Heureka.DomainLayer.Import.StandRegister.UI;
 using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI;
@@ -40,16 +52,44 @@ namespace PlanStart.Tests
         }
 
         // The arguments the callers pass, for the classes that take any.
-        private static readonly Dictionary<string, Func<Control>> Factories = new Dictionary<string, Func<Control>>
+        private static readonly Dictionary<string, Func<Project, Control>> Factories = new Dictionary<string, Func<Project, Control>>
         {
-            [typeof(InventoryImportReportDialog).FullName] = () => new InventoryImportReportDialog(new InventoryImportReport()),
-            [typeof(SqlDownloadDialog).FullName] = () => new SqlDownloadDialog(false),
-            [typeof(MissingParametersDialog).FullName] = () => new MissingParametersDialog("Parameters without values: p1"),
-            [typeof(SelectEncodingControl).FullName] = () => new SelectEncodingControl(Path.GetTempFileName()),
-            [typeof(DontShowAgainInfoBox).FullName] = () => (Control)Activator.CreateInstance(typeof(DontShowAgainInfoBox),
+            [typeof(InventoryImportReportDialog).FullName] = p => new InventoryImportReportDialog(new InventoryImportReport()),
+            [typeof(SqlDownloadDialog).FullName] = p => new SqlDownloadDialog(false),
+            [typeof(MissingParametersDialog).FullName] = p => new MissingParametersDialog("Parameters without values: p1"),
+            [typeof(SelectEncodingControl).FullName] = p => new SelectEncodingControl(Path.GetTempFileName()),
+            [typeof(DontShowAgainInfoBox).FullName] = p => (Control)Activator.CreateInstance(typeof(DontShowAgainInfoBox),
                 BindingFlags.NonPublic | BindingFlags.Instance, null,
                 new object[] { "Select the databases first.", "Set databases", "FormResourcesTests", DontShowAgainButtons.OK }, null),
+            // The most common characters of a file, as CommonCharHelper hands them.
+            [typeof(DelimiterDialog).FullName] = p => new DelimiterDialog(new[] { ';', ',', '\t' }),
+            [typeof(AddSpeciesGroupDialog).FullName] = p => new AddSpeciesGroupDialog(Enum.GetValues(typeof(SpeciesGroupCode)).Cast<SpeciesGroupCode>().ToList(), "Species group"),
+            // A variable of a result type, as MapPropertyControl lists them for its colour classes (no
+            // result type has a text variable).
+            [typeof(CreateMapPropertyBoolDialog).FullName] = p => new CreateMapPropertyBoolDialog(new Dictionary<Color, int>(), new Crownwood.DotNetMagic.Controls.Node(), resultVariable(t => t == typeof(bool)), TreatmentUnitResultType.Before),
+            [typeof(CreateMapPropertyEnumDialog).FullName] = p => new CreateMapPropertyEnumDialog(new Dictionary<Color, int>(), new Crownwood.DotNetMagic.Controls.Node(), resultVariable(t => t.IsEnum), TreatmentUnitResultType.Before, MapPropertyControl.rgbColor),
+            [typeof(CreateMapPropertyStringDialog).FullName] = p => new CreateMapPropertyStringDialog(new Dictionary<Color, int>(), new Crownwood.DotNetMagic.Controls.Node(), typeof(ForestDomain).GetProperty(nameof(ForestDomain.Name)),
+                TreatmentUnitResultType.Before, MapPropertyControl.rgbColor, new List<string> { "A", "B" }, false),
+            [typeof(DiagramSettings).FullName] = p => new DiagramSettings(new DynamicDiagram()),
+            [typeof(SelectSimulationDialog).FullName] = p => new SelectSimulationDialog(ResultConfiguration.GetResultConfiguration(p).SimulationManager, new Type[] { }),
+            // InteractiveAreaProjector: an area of the analysis area's forest database, as the forest manager reads it.
+            [typeof(AreaProjectionDialog).FullName] = p =>
+            {
+                var forestDb = p.GetItem<AnalysisArea>().ForestDb;
+                var area = new AreaEntity { AreaGuid = Guid.NewGuid(), Description = "Area" };
+                area.TreatmentUnits.Add(new TreatmentUnitEntity { TreatmentUnitGuid = Guid.NewGuid(), Description = "1", Area = 2f, Date = DateOnly.FromDateTime(new DateTime(2024, 6, 1)), CreatedDate = DateTime.Now });
+                using (var db = forestDb.CreateForestContext())
+                {
+                    db.Areas.Add(area);
+                    db.SaveChanges();
+                }
+                return new AreaProjectionDialog(new ForestManager(forestDb).GetArea(area.AreaGuid, 1));
+            },
         };
+
+        private static PropertyInfo resultVariable(Func<Type, bool> kind) => typeof(CreateForestDBTinyDialog).Assembly.GetTypes()
+            .Where(t => t.IsDefined(typeof(TreatmentUnitResultAttribute), false)).OrderBy(t => t.FullName)
+            .SelectMany(t => t.GetProperties(BindingFlags.Public | BindingFlags.Instance)).First(p => kind(p.PropertyType));
 
         // Created and laid out but not shown: its Load asks in a message box for administrator rights.
         private static readonly HashSet<string> NotShown = new HashSet<string> { typeof(SqlDownloadDialog).FullName };
@@ -90,7 +130,9 @@ namespace PlanStart.Tests
                     continue;
                 }
                 Func<Control> create;
-                if (!Factories.TryGetValue(type.FullName, out create))
+                if (Factories.TryGetValue(type.FullName, out var factory))
+                    create = () => factory(project);
+                else
                 {
                     // The constructor with the fewest arguments, given what the open project holds.
                     var constructor = type.GetConstructors().OrderBy(c => c.GetParameters().Length).FirstOrDefault();
@@ -99,7 +141,7 @@ namespace PlanStart.Tests
                         notCovered.Add(type.FullName);
                         continue;
                     }
-                    create = () => (Control)constructor.Invoke(constructor.GetParameters().Select(a => argument(a.ParameterType, project)).ToArray());
+                    create = () => (Control)constructor.Invoke(constructor.GetParameters().Select(a => a.HasDefaultValue ? a.DefaultValue : argument(a.ParameterType, project)).ToArray());
                 }
                 Control control;
                 _boxes.Clear();
@@ -138,7 +180,7 @@ namespace PlanStart.Tests
         private static string firstLine(Exception e) => e.GetType().Name + ": " + e.Message.Split('\n')[0];
 
         // What the program hands a form for an argument of this type: the open project, an item of it,
-        // its analysis area's forest database, an empty list, or a new object of the type.
+        // its analysis area's forest database, the program's service, an empty list, or a new object of the type.
         private object argument(Type type, Project project)
         {
             var area = project.GetItem<AnalysisArea>();
@@ -148,6 +190,15 @@ namespace PlanStart.Tests
                 return project.GetItem(type);
             if (type.IsInstanceOfType(area.ForestDb))
                 return area.ForestDb;
+            // A service of the program: the one it runs (Service<T>.Get() of the type or of its service interface).
+            if (typeof(IService).IsAssignableFrom(type))
+                return new[] { type }.Concat(type.GetInterfaces()).Where(typeof(IService).IsAssignableFrom).Select(i =>
+                    {
+                        try { return typeof(ServiceManager).GetMethod(nameof(ServiceManager.GetService)).MakeGenericMethod(i).Invoke(ServiceManager.Instance, null); }
+                        catch (TargetInvocationException) { return null; }
+                    }).FirstOrDefault(type.IsInstanceOfType);
+            if (type == typeof(ForestDomain))
+                return project.GetItem<ForestDomainTemplate>()?.ForestDomains.First();
             if (type.IsInstanceOfType(Form))
                 return Form;
             if (type == typeof(string))

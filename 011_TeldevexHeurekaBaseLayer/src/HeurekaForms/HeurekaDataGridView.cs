@@ -17,6 +17,14 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
         private readonly Dictionary<int, string> _filters = new Dictionary<int, string>();
 
         /// <summary>
+        /// The grid has its own context menu, to which its users add their items.
+        /// </summary>
+        public HeurekaDataGridView()
+        {
+            ContextMenuStrip = new ContextMenuStrip();
+        }
+
+        /// <summary>
         /// Remembers the width of each column by name, replacing what was stored before.
         /// </summary>
         public void StoreColumnWidths()

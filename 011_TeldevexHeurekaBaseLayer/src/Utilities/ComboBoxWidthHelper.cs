@@ -115,6 +115,8 @@ public static class ComboBoxWidthHelper
 
     private static int widthForString(string text, System.Drawing.Font font)
     {
-        return TextRenderer.MeasureText(text, font).Width;
+        // A column's cell style has no font of its own until one is set; the framework then measures with the
+        // default font, and Mono throws for a null font.
+        return TextRenderer.MeasureText(text, font ?? Control.DefaultFont).Width;
     }
 }
