@@ -381,6 +381,21 @@ namespace PlanStart.Tests
             Assert.Equal(other, new Microsoft.Data.Sqlite.SqliteConnectionStringBuilder(area.ForestDb.ConnectionString).DataSource);
         }
 
+        [Fact]
+        public void AForestDomainTemplateGivesItsProjectTheImportedCategoryConfigurations()
+        {
+            var project = NewProject("Domains");
+            var template = new Teldevex.Heureka.DomainLayer.ForestDomainHandling.ForestDomainTemplate(project);
+            var messages = new List<string>();
+            Step = () => answerMessage(messages) && false;
+            // The domain's configuration choice lists the project's imported configurations.
+            using (new Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI.ImportedCategoryConfigControl(template.ForestDomains.Single()))
+                Application.DoEvents();
+            Step = null;
+            Assert.Empty(messages);
+            Assert.NotNull(project.GetItem<Teldevex.Heureka.DomainLayer.ForestDomainHandling.CategoryConfigs.ImportedCategoryConfigs>());
+        }
+
         private static void clickLink(LinkLabel link)
         {
             typeof(LinkLabel).GetMethod("OnLinkClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)

@@ -453,6 +453,12 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
             }
 
             Project = project;
+            // The forest domains whose categories are assigned from file read them from the
+            // project's imported configurations, which a project gets with its template.
+            if (Project != null && Project.GetItem<CategoryConfigs.ImportedCategoryConfigs>() == null)
+            {
+                Project.AddItem(new CategoryConfigs.ImportedCategoryConfigs());
+            }
             checkControlCategories();
 
             if (Project != null)
