@@ -29,6 +29,9 @@ public class ForestDbContext : DbContext
     public virtual DbSet<CountyEntity> Counties { get; set; }
     public virtual DbSet<DeadTreeEntity> DeadTrees { get; set; }
     public virtual DbSet<GIS_Polygon> GIS_Polygons { get; set; }
+    public virtual DbSet<GIS_MAP_ROAD> GIS_MAP_ROAD { get; set; }
+    public virtual DbSet<GIS_MAP_TERRAIN> GIS_MAP_TERRAIN { get; set; }
+    public virtual DbSet<GIS_MAP_ORTO> GIS_MAP_ORTO { get; set; }
     public virtual DbSet<HarvestClusterEntity> HarvestClusters { get; set; }
     public virtual DbSet<HstamHugin> Hstam_hugin { get; set; }
     public virtual DbSet<InitialState_BiomassData> InitialState_BiomassData { get; set; }
@@ -233,6 +236,10 @@ public class ForestDbContext : DbContext
         modelBuilder.Entity<InitialState_StatisticsData>().HasKey(x => x.TreatmentUnitGuid);
         modelBuilder.Entity<InitialState_TreatmentUnit>().HasKey(x => x.TreatmentUnitGuid);
         modelBuilder.Entity<GIS_Polygon>().HasKey(x => x.Id);
+        // The map tiles have no key of their own (a tile imported twice is two rows): a row number keys them.
+        modelBuilder.Entity<GIS_MAP_ROAD>(e => { e.Property<int>("Id"); e.HasKey("Id"); });
+        modelBuilder.Entity<GIS_MAP_TERRAIN>(e => { e.Property<int>("Id"); e.HasKey("Id"); });
+        modelBuilder.Entity<GIS_MAP_ORTO>(e => { e.Property<int>("Id"); e.HasKey("Id"); });
         modelBuilder.Entity<TreatmentUnitExternalInfoEntity>().HasKey(x => x.TreatmentUnitGuid);
         modelBuilder.Entity<TreatmentUnitNeighbourEntity>().HasKey(x => new { x.TreatmentUnitGuid, x.TreatmentUnitNeighbourGuid });
         modelBuilder.Entity<CellEntity>(e =>
