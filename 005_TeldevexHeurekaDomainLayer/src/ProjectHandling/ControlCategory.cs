@@ -150,6 +150,15 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling
         [Browsable(false)]
         public bool Default => _default;
 
+        /// <summary>
+        /// The project's default category of treatments, or of domain settings.
+        /// </summary>
+        [Browsable(false)]
+        public bool TreatmentDefault => _default && _categoryType == ControlCategoryType.ControlCategory;
+
+        [Browsable(false)]
+        public bool DomainSettingsDefault => _default && _categoryType == ControlCategoryType.DomainSettingsCategory;
+
         [Browsable(false)]
         public bool UseServices { get; set; } = true;
 
