@@ -25,11 +25,6 @@ namespace PlanStart.Tests
     // stands ("1 1 1" and "1 2 1", named as the field file's map, department and unit ids).
     public class InventoryTests : IDisposable
     {
-        // The forest model maps none of the tables 018's InventoryDb and 022's StratificationDb
-        // read and write (Inventory, InvTreatmentUnit, ..., Stratification, Stratum, ...): a new
-        // forest database has none of them. Asked of the forest database's owner (h50-forest).
-        internal const string NoInventoryTables = "the forest database has no inventory or sample design tables yet (ForestDbContext maps none)";
-
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "PlanStartInventory", Guid.NewGuid().ToString("N"));
         private readonly IServiceProvider _savedProvider = ServiceLocator.IsConfigured ? ServiceLocator.Provider : null;
         private readonly DBInfo _db;
@@ -128,7 +123,7 @@ namespace PlanStart.Tests
         /// Set up plots generated as the design gives them; Export for plot positioning; Import
         /// field data of the two stands; read back with its units and trees; Delete removes it.
         /// </summary>
-        [Fact(Skip = NoInventoryTables)]
+        [Fact]
         public void Inventory_NewPlotsExportFieldDataAndDelete_OnTheForestDatabase()
         {
             var design = newSampleDesign();
@@ -234,7 +229,7 @@ namespace PlanStart.Tests
         /// and sampled), Finish saves the design, which the page lists with its sampled stands;
         /// Edit renames it through the same wizard.
         /// </summary>
-        [Fact(Skip = InventoryTests.NoInventoryTables)]
+        [Fact]
         public void SampleDesign_NewAndEditThroughTheWizard_SavedAndListed()
         {
             Click(Menu("Inventory"), "_sampleDesignToolStripMenuItem");
@@ -325,7 +320,7 @@ namespace PlanStart.Tests
         /// positioning to that file, Import field data of the two stands
         /// (its message answered), Delete after its question: each from its button on the page.
         /// </summary>
-        [Fact(Skip = InventoryTests.NoInventoryTables)]
+        [Fact]
         public void Inventory_NewSetUpExportImportAndDelete_FromItsPage()
         {
             var design = Stratification.NewStratification(_db, "tester");
