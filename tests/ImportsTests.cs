@@ -6,6 +6,7 @@ using System.Drawing.Imaging;
 using System.Linq;
 using System.Collections.Generic;
 using System.Reflection;
+using Microsoft.EntityFrameworkCore;
 using Teldevex.Heureka.BaseLayer.Database.Common;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 using Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration;
@@ -30,7 +31,7 @@ namespace PlanStart.Tests
     public class ImportsTests
     {
         static readonly string Bin = Path.GetDirectoryName(typeof(ImportsTests).Assembly.Location);
-        static readonly string Data = Path.GetFullPath(Path.Combine(Bin, "..", "..", "..", "Imports"));
+        internal static readonly string Data = Path.GetFullPath(Path.Combine(Bin, "..", "..", "..", "Imports"));
 
         /// <summary>
         /// XMLValidator finds its schema under the current folder (XML\Schemas, where the build puts it
@@ -385,6 +386,11 @@ namespace PlanStart.Tests
                     Post(box, () => (answer(text).Split('|').Select(a => Find<Button>(box).FirstOrDefault(b => b.Text.Replace("&", "") == a))
                         .FirstOrDefault(b => b != null) ?? Find<Button>(box).First()).PerformClick());
                 }
+                else if (Open<Teldevex.Heureka.BaseLayer.HeurekaForms.ImporterErrorDialog>() is Form listed)
+                {
+                    _boxes.Add(string.Join(" ", Find<TextBox>(listed).Select(t => t.Text)));
+                    Post(listed, () => listed.Close());
+                }
                 else if (!started && Open<T>() is T dialog)
                 {
                     started = true;
@@ -735,6 +741,117 @@ namespace PlanStart.Tests
             {
                 var stands = db.StandObjects.ToDictionary(o => o.StandObjectGuid, o => o.StandId);
                 Assert.Equal(new[] { "1:" + young, "2:" + old }, db.StandObjectCells.ToList().Select(c => stands[c.StandObjectGuid] + ":" + c.ReferenceUnitGuid).OrderBy(x => x));
+            }
+        }
+
+        /// <summary>
+        /// External data › Stand register › Import: a register file with a stand without its id is
+        /// refused with its line and writes nothing; without it, the register and its two stand
+        /// objects are written.
+        /// </summary>
+        [Fact(Skip = "until the forest model maps the stand register tables as the import writes them (requested of h50-forest)")]
+        public void StandRegister()
+        {
+            NewProject("register");
+            string header = "AreaLevel2;AreaLevel3;StandId;TotalArea;ProductiveArea;MeanAge;BasalArea;MeanHeight;SIS;CountyCode;Altitude;InventoryYear;ProportionPine;ProportionSpruce";
+            string[] stands = { "Estate;;1;2;2;60;24;20;24;5;100;2019;0.6;0.4", "Estate;;2;1.5;1.5;40;18;14;22;5;120;2019;0.2;0.8" };
+            var bad = File("bad.csv", new[] { header }.Concat(stands).Concat(new[] { "Estate;;;1;1;50;20;16;24;5;100;2019;1;0" }).ToArray());
+            var good = File("register.csv", new[] { header }.Concat(stands).ToArray());
+            Action<Form, string> import = (dialog, path) =>
+            {
+                Named<TextBox>(dialog, "_standRegisterPathTextBox").Text = path;
+                Named<TextBox>(dialog, "_standRegisterDescriptionTextBox").Text = "Register 2019";
+                Press(dialog, "_okButton");
+            };
+            Run<Teldevex.Heureka.DomainLayer.Import.StandRegister.UI.ImportStandRegisterDialog>("External data", "_importStandRegisterToolStripMenuItem", d =>
+            {
+                import(d, bad);
+                import(d, good);
+            });
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            Assert.Contains("StandId is mandatory", _boxes[0]);
+            using (var db = ForestDb.CreateForestContext())
+            {
+                Assert.Equal("Register 2019", db.StandRegisters.Single().Description);
+                Assert.Equal(new[] { "1", "2" }, db.StandObjects.Select(o => o.StandId.Trim()).OrderBy(x => x));
+                Assert.Equal(1.5, db.StandObjects.Single(o => o.StandId.Trim() == "2").TotalArea);
+            }
+        }
+
+        /// <summary>
+        /// External data › Stand register › Import of an SS 637009 file: its two living compartments
+        /// become stand objects of the register, the first with its outline; the dead wood one is
+        /// named among the parser's messages and left out.
+        /// </summary>
+        [Fact(Skip = "until the forest model maps the stand register tables as the import writes them (requested of h50-forest)")]
+        public void StandRegisterXml()
+        {
+            NewProject("xml");
+            Run<Teldevex.Heureka.DomainLayer.Import.StandRegister.UI.ImportStandRegisterDialog>("External data", "_importStandRegisterToolStripMenuItem", d =>
+            {
+                Named<TextBox>(d, "_standRegisterPathTextBox").Text = Path.Combine(ImportsTests.Data, "standregister.xml");
+                Named<TextBox>(d, "_standRegisterDescriptionTextBox").Text = "Testskogen";
+                Press(d, "_okButton");
+            }, text => text.Contains("non-contiguous") ? "No" : "Yes|OK");
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors.Concat(_boxes)));
+            Assert.Contains("No valid layer rows found for compartment 3", _boxes[0]);
+            using (var db = ForestDb.CreateForestContext())
+            {
+                Assert.Equal(new[] { "1", "2" }, db.StandObjects.Select(o => o.StandId.Trim()).OrderBy(x => x));
+                db.Database.OpenConnection();
+                using (var count = db.Database.GetDbConnection().CreateCommand())
+                {
+                    count.CommandText = "SELECT COUNT(*) FROM StandObjectShape";
+                    Assert.Equal(1L, count.ExecuteScalar());
+                }
+            }
+        }
+
+        /// <summary>
+        /// External data › kNN: the stands of a kNN file become a stand register for tree simulation;
+        /// a stand without an area is named and left out.
+        /// </summary>
+        [Fact(Skip = "until the forest model maps the stand register tables as the import writes them (requested of h50-forest)")]
+        public void KNN()
+        {
+            NewProject("knn");
+            var knn = Path.Combine(ImportsTests.Data, "knn.csv");
+            Run<Teldevex.Heureka.DomainLayer.Import.KNN.UI.ImportKNNDialog>("External data", "_importKNNToolStripMenuItem", d =>
+            {
+                Named<TextBox>(d, "_standRegisterPathTextBox").Text = knn;
+                Named<TextBox>(d, "_standRegisterDescriptionTextBox").Text = "kNN 2019";
+                Press(d, "_okButton");
+            });
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors.Concat(_boxes)));
+            Assert.Contains("Line 4: stand id or area missing", _boxes.Last());
+            using (var db = ForestDb.CreateForestContext())
+            {
+                Assert.Equal(new[] { "101", "102" }, db.StandObjects.Select(o => o.StandId.Trim()).OrderBy(x => x));
+            }
+        }
+
+        /// <summary>
+        /// External data › kNN, raster cells: each cell of 25 m becomes a stand named by its
+        /// coordinates, of 0.0625 ha; a cell without its northing is named and left out.
+        /// </summary>
+        [Fact(Skip = "until the forest model maps the stand register tables as the import writes them (requested of h50-forest)")]
+        public void KNNCells()
+        {
+            NewProject("knncells");
+            var knn = File("cells.csv", "CoordEast;CoordNorth;Age;BasalArea;Height;Diameter;VolumePine;VolumeSpruce;CountyCode;SIS;SiteIndexSpecies;Altitude",
+                "600000;6600000;45;20;165;19;120;45;5;24;T;120", "600025;6600000;80;26;215;27;30;200;5;28;G;90", "600050;;30;8;70;9;40;0;5;22;T;100");
+            Run<Teldevex.Heureka.DomainLayer.Import.KNN.UI.ImportKNNDialog2>("External data", "_importKNN2ToolStripMenuItem", d =>
+            {
+                Named<TextBox>(d, "_standRegisterPathTextBox").Text = knn;
+                Named<TextBox>(d, "_standRegisterDescriptionTextBox").Text = "kNN cells";
+                Press(d, "_okButton");
+            });
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors.Concat(_boxes)));
+            Assert.Contains("Line 4: stand id or area missing", _boxes.Last());
+            using (var db = ForestDb.CreateForestContext())
+            {
+                Assert.Equal(new[] { "600000_6600000", "600025_6600000" }, db.StandObjects.Select(o => o.StandId.Trim()).OrderBy(x => x));
+                Assert.All(db.StandObjects, o => Assert.Equal(0.0625, o.TotalArea.Value, 6));
             }
         }
 

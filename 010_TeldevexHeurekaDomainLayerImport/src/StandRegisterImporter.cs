@@ -222,10 +222,13 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
 
                var dsForest = new dsForest();
 
+               // SQL Server returns the new id in the same batch; the other engines give it through GetIdentity.
+               var conn = db.Connection as SqlConnection;
+
                //Insert the standregister row into the database
                string sql = string.Format("INSERT INTO STANDREGISTER (Description, DataUsage, " +
                                           "Note, CreatedDate, CreatedBy, Filename) VALUES (@p0, @p1, @p2, @p3, @p4, @p5) " +
-                                          "SELECT @@identity"
+                                          (conn != null ? "SELECT @@identity" : "")
                );
                var cmd = db.BuildCommand(sql, "@p0", "@p1", "@p2", "@p3", "@p4", "@p5");
 
@@ -237,7 +240,16 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
 
                // SELECT @@identity after the INSERT returns the new StandRegisterId that every
                // stand row refers to.
-               var id = Convert.ToInt32(cmd.ExecuteScalar());
+               int id;
+               if (conn != null)
+               {
+                  id = Convert.ToInt32(cmd.ExecuteScalar());
+               }
+               else
+               {
+                  cmd.ExecuteNonQuery();
+                  id = db.GetIdentity();
+               }
                db.BuildDbAdapter(tx, string.Format("SELECT * FROM STANDREGISTER WHERE StandRegisterId = {0}", id))
                   .Fill(dsForest);
 
@@ -255,8 +267,10 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                standRegAliasAdapter.Fill(dsForest);
 
 
-               db.BuildDbAdapter(tx, "SELECT * FROM STANDOBJECTLAYER WHERE 1 = 0").Fill(dsForest);
-               db.BuildDbAdapter(tx, "SELECT * FROM STANDOBJECTSHAPE WHERE 1 = 0").Fill(dsForest);
+               var layerAdapter = db.BuildDbAdapter(tx, "SELECT * FROM STANDOBJECTLAYER WHERE 1 = 0");
+               layerAdapter.Fill(dsForest);
+               var shapeAdapter = db.BuildDbAdapter(tx, "SELECT * FROM STANDOBJECTSHAPE WHERE 1 = 0");
+               shapeAdapter.Fill(dsForest);
 
                // Fills dsForest in memory only. No stand data reaches the database until the bulk
                // copies below.
@@ -286,9 +300,8 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
 
                StatusChanged(this, new StatusEventArgs(LocalizedStrings.ml_string(125, "Updating database")));
                // Aliases go through the adapter. Stand rows, layers and shapes go through
-               // SqlBulkCopy in the same transaction.
+               // SqlBulkCopy (on SQL Server) in the same transaction.
                standRegAliasAdapter.Update(dsForest);
-               var conn = db.Connection as SqlConnection;
 
                #region create nc units
 
@@ -305,10 +318,20 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                #region sql bulk copy
 
                // The bulk copies share the transaction, so a failure in any of them also undoes
-               // the register row.
-               bulkCommit(conn, tx, dsForest.StandObject);
-               bulkCommit(conn, tx, dsForest.StandObjectLayer);
-               bulkCommit(conn, tx, dsForest.StandObjectShape);
+               // the register row. SqlBulkCopy is SQL Server's; the other engines take the rows
+               // through the adapters.
+               if (conn == null)
+               {
+                  adapterCommit(standObjectAdapter, dsForest.StandObject);
+                  adapterCommit(layerAdapter, dsForest.StandObjectLayer);
+                  adapterCommit(shapeAdapter, dsForest.StandObjectShape);
+               }
+               else
+               {
+                  bulkCommit(conn, tx, dsForest.StandObject);
+                  bulkCommit(conn, tx, dsForest.StandObjectLayer);
+                  bulkCommit(conn, tx, dsForest.StandObjectShape);
+               }
 
                #endregion sql bulk copy
 
@@ -330,6 +353,24 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                db.Close();
             }
          }
+      }
+
+      /// <summary>
+      /// Writes the table's rows through the adapter. As SqlBulkCopy gives a null the column's default,
+      /// a null in a column that takes none gets its type's default, as the forest model writes an unset member.
+      /// </summary>
+      private static void adapterCommit(System.Data.Common.DbDataAdapter adapter, DataTable table)
+      {
+         var schema = new DataTable();
+         adapter.FillSchema(schema, SchemaType.Source);
+         foreach (DataColumn column in table.Columns.Cast<DataColumn>().Where(c => schema.Columns.Contains(c.ColumnName) && !schema.Columns[c.ColumnName].AllowDBNull))
+         {
+            foreach (DataRow row in table.Rows.Cast<DataRow>().Where(r => r.IsNull(column)))
+            {
+               row[column] = Activator.CreateInstance(column.DataType);
+            }
+         }
+         adapter.Update(table);
       }
 
       /// <summary>

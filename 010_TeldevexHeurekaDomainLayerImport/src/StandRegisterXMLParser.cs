@@ -1028,6 +1028,8 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                 foreach (var row in layer.Value.Rows)
                 {
                     row["StandObjectGuid"] = guid;
+                    // Each row its own key, which the layer table requires.
+                    row["StandObjectLayerGuid"] = Guid.NewGuid();
                 }
 
                 layersByGuid[guid] = layer.Value;
