@@ -617,7 +617,6 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
             {
                 return;
             }
-            treatmentCc.CcDelayMin = tpgCc.CcDelayMin;
             treatmentCc.RotationAgeAdjustFactor = tpgCc.RotationAgeAdjustFactor;
         }
 
@@ -957,9 +956,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                                         break; //we don't want to try further given a treatment program
                                     }
                                 }
-                                // Checkerboard steps are not applied here. They are kept and
+                                // Soil preparation and burning are not applied here. They are kept and
                                 // handed to the next applied proposal.
-                                if (proposal.TreatmentType == TreatmentType.CheckerboardPlan || proposal.TreatmentType == TreatmentType.CheckerboardApplication)
+                                if (proposal.TreatmentType == TreatmentType.SoilPreparation || proposal.TreatmentType == TreatmentType.Burning)
                                 {
                                     checkerboardDeferralProposal = proposal;
                                 }
@@ -1470,7 +1469,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                 return -1;
             }
             IThinningGuide thinningGuide = treatmentUnitEngine.GetThinningGuide(treatmentUnit);
-            if (thinningGuide.IsThinningApplicable(alwaysUpdateCurrentRanges: true, minFinalFellingAge: minFinalFellingAge) != ThinningGuideStatus.OK)
+            if (thinningGuide.IsThinningApplicable(minFinalFellingAge, null) != ThinningGuideStatus.OK)
             {
                 return -1;
             }

@@ -32,8 +32,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
         {
             var dialog = new SelectResultTypesDialog("MonteCarloTPG");
             dialog.ResultControl.Mode = ResultControl.SelectionMode.SingleProperty;
-            dialog.ResultControl.Properties = ResultCollection.AllowedProperties.Mean;
-            dialog.ResultControl.Types = ResultCollection.AllowedTypes.ActualYield | ResultCollection.AllowedTypes.MerchYield;
+            dialog.ResultControl.Properties = ResultCollection.AllowedProperties.NumericOnly;
+            dialog.ResultControl.Types = ResultCollection.AllowedTypes.TreatmentResults;
             dialog.MaxPeriods = AnalysisArea.PlanningHorizon;
             dialog.MaxNumPrograms = AnalysisArea.MaxNumPrograms;
             dialog.DiscountRate = AnalysisArea.DiscountRate;
@@ -92,7 +92,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
                 return base.getTreatmentProgramManager(simulation);
             }
 
-            simulation.MonteCarloType = MonteCarlo.MonteCarloType.TreatmentProgramGeneration;
+            simulation.MonteCarloType = MonteCarlo.MonteCarloType.MonteCarloHeader;
             return new MonteCarloTreatmentProgramManager(SimulationManager.Project, AnalysisArea, simulation);
         }
 

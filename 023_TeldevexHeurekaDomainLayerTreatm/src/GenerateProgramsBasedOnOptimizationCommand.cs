@@ -41,8 +41,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
         {
             var dialog = new SelectResultTypesDialog("BasedOnOptimization");
             dialog.ResultControl.Mode = ResultControl.SelectionMode.SingleProperty;
-            dialog.ResultControl.Properties = ResultCollection.AllowedProperties.Mean;
-            dialog.ResultControl.Types = ResultCollection.AllowedTypes.ActualYield | ResultCollection.AllowedTypes.MerchYield;
+            dialog.ResultControl.Properties = ResultCollection.AllowedProperties.NumericOnly;
+            dialog.ResultControl.Types = ResultCollection.AllowedTypes.TreatmentResults;
 
             dialog.ShowMaxPeriodOption(false);
             dialog.ShowSimulationNameOption(false);
@@ -84,7 +84,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
 
             string header = string.Empty;
 
-            // Only optimizations of type VoTrajectory are listed. Each entry is labelled with the
+            // Only optimizations of strategic simulations are listed. Each entry is labelled with the
             // simulation description, or its number when the description is empty, followed by the
             // optimization description, so simulation 3 with optimization "Max NPV" becomes "3 -
             // Max NPV".
@@ -93,7 +93,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
                 header = Properties.Resources.GenerateProgramsBasedOnOptimizationCommand_Select_optimization;
                 foreach (var opt in SimulationManager.GetOptimizations())
                 {
-                    if (opt.SimulationType == SimulationType.VoTrajectory)
+                    if (opt.SimulationType == SimulationType.Strategic)
                     {
                         var name = !string.IsNullOrEmpty(opt.Simulation.Description) ? opt.Simulation.Description : opt.SimulationNo.ToString();
                         simTypes.Add(new SimulationTypesContainer(name+" - "+ opt.Description, 

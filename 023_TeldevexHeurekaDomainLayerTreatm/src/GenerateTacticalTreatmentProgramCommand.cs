@@ -133,7 +133,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
                 }
 
                 // Se if pricelist has been generated
-                if (ControlCategory.GetDefault(_simulationManager.Project, ControlCategoryType.ControlCategory).GetPricelist(TreatmentType.TacticalPlanning, false) == null)
+                if (ControlCategory.GetDefault(_simulationManager.Project, ControlCategoryType.ControlCategory).GetPricelist(TreatmentType.FinalFelling, false) == null)
                 {
                     MessageBox.Show("No pricelist generated. Generate pricelist before generating tactical treatmentprograms", Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     return;
@@ -143,8 +143,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
                 TacticalPlanningSettings settings = new TacticalPlanningSettings();
                 settings.ResultControl.Mode = ResultControl.SelectionMode.MultipleProperties;
                 settings.ResultControl.Properties = default(ResultCollection.AllowedProperties);
-                settings.ResultControl.Types = ResultCollection.AllowedTypes.Areas | ResultCollection.AllowedTypes.Stands |
-                                               ResultCollection.AllowedTypes.TreatmentUnits;
+                settings.ResultControl.Types = ResultCollection.AllowedTypes.InitialResults | ResultCollection.AllowedTypes.TreatmentResults;
                 settings.ResultControl.AddPropertyFilter(typeof(StatisticsData));
                 settings.ResultControl.AbideMandatoryProperty = true;
 
