@@ -141,8 +141,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
         private bool generateTreatmentPrograms(List<TreatmentUnit> treatmentUnits, ControlCategory doTrees, ControlCategory trialPlots)
         {
             // Throws InsufficientMemoryException before the batch starts if about 100 MB cannot be
-            // reserved, rather than failing partway through.
-            using (new System.Runtime.MemoryFailPoint(100))
+            // reserved, rather than failing partway through. Mono has no memory gate (its
+            // MemoryFailPoint throws NotImplementedException), so there the batch starts at once.
+            using (Type.GetType("Mono.Runtime") == null ? new System.Runtime.MemoryFailPoint(100) : null)
             {
                 List<TreatmentUnit> tuWithResults = new List<TreatmentUnit>();
 

@@ -111,6 +111,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
         public void GenerateTreatmentPrograms()
         {
             List<TreatmentUnitInfo> treatmentUnitsInAnalysis = null;
+            Stopwatch stopwatch = Stopwatch.StartNew();
             try
             {
                 _pane.Clear();
@@ -122,7 +123,6 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                     _pane.OutputString(Resources.TreatmentProgramManager_runningTPGparallellOnNThreads, _parallelization);
                 }
 
-                Stopwatch stopwatch = Stopwatch.StartNew();
                 _saving = false;
                 _simulation.ResultsSaved += _simulation_ResultsSaved;
 
@@ -172,7 +172,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                     {
                         if (runDomain(treatmentUnitsPerForestDomain[domain], domain, maxPeriods))
                         {
-                            _pane.OutputString(Resources.TreatmentProgramManager_TPGcancelledAt, DateTime.Now.ToShortTimeString());
+                            _pane.OutputString(Resources.TreatmentProgramManager_TPGcancelledAt, DateTime.Now.ToShortDateString(), DateTime.Now.ToShortTimeString());
                             return;
                         }
                         // Each domain's list is cleared after its run so its units can be
@@ -203,7 +203,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
             }
             catch (Exception e)
             {
-                _pane.OutputString(Resources.TreatmentProgramManager_GenerateTreatmentPrograms_TPGfaliedAt, DateTime.Now.ToShortTimeString());
+                _pane.OutputString(Resources.TreatmentProgramManager_GenerateTreatmentPrograms_TPGfaliedAt, (int)stopwatch.Elapsed.TotalMinutes, stopwatch.Elapsed.Seconds);
                 _pane.OutputString(e.Message);
                 throw;
             }
@@ -660,8 +660,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
             #endregion
 
             // Throws InsufficientMemoryException before work starts if roughly 100 MB cannot be
-            // reserved.
-            using (new MemoryFailPoint(100))
+            // reserved. Mono has no memory gate (its MemoryFailPoint throws
+            // NotImplementedException), so there the work starts at once.
+            using (Type.GetType("Mono.Runtime") == null ? new MemoryFailPoint(100) : null)
             {
                 programGenerator.ProgramGenerated += (o, e) => OnWorked(e);
 
