@@ -20,6 +20,8 @@ using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.ForestDomainHandling;
 using Teldevex.Heureka.DomainLayer.Diagram;
 using Teldevex.Heureka.DomainLayer.Diagram.UI;
+using Teldevex.Heureka.DomainLayer.TreatmentModel;
+using Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning.UI;
 using Teldevex.Heureka.DomainLayer.ResultHandling;
 using Teldevex.Heureka.DomainLayer.ResultHandling.UI;
 using Teldevex.Heureka.DomainLayer.ProjectHandling.UI;
@@ -71,6 +73,15 @@ namespace PlanStart.Tests
             [typeof(CreateMapPropertyStringDialog).FullName] = p => new CreateMapPropertyStringDialog(new Dictionary<Color, int>(), new Crownwood.DotNetMagic.Controls.Node(), typeof(ForestDomain).GetProperty(nameof(ForestDomain.Name)),
                 TreatmentUnitResultType.Before, MapPropertyControl.rgbColor, new List<string> { "A", "B" }, false),
             [typeof(DiagramSettings).FullName] = p => new DiagramSettings(new DynamicDiagram()),
+            // Its host hands it the project; the thinning guide's coefficients dialog a species' configuration.
+            [typeof(ModelManagerControl).FullName] = p =>
+            {
+                var control = new ModelManagerControl();
+                control.SetProject(p);
+                return control;
+            },
+            [typeof(HuginThinningGuideSpeciesControl).FullName] = p => new HuginThinningGuideSpeciesControl(
+                ControlCategory.GetDefault(p).GetControlTable<TreatmentModelControlTable>().ThinningGuideCoefficients.Pine),
             [typeof(SelectSimulationDialog).FullName] = p => new SelectSimulationDialog(ResultConfiguration.GetResultConfiguration(p).SimulationManager, new Type[] { }),
             // InteractiveAreaProjector: an area of the analysis area's forest database, as the forest manager reads it.
             [typeof(AreaProjectionDialog).FullName] = p =>
