@@ -158,6 +158,20 @@ namespace PlanStart.Tests
     // stand neighbourhood on them.
     public class GisProgramTests : ProgramHarness
     {
+        // Mono's WindowsFormsSynchronizationContext posts through one control, made on the thread that
+        // first needed it; xunit may run this test on another, whose loop then never sees a
+        // BackgroundWorker (the map's polygon load) finish. It is made again on this thread.
+        public GisProgramTests()
+        {
+            var invoke = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            if (invoke?.GetValue(null) is Control control && control.InvokeRequired)
+            {
+                var own = new Control();
+                own.CreateControl();
+                invoke.SetValue(null, own);
+            }
+        }
+
         // Clicks the menu item of this name wherever it stands in the main window's menus.
         private void ClickItem(string name) =>
             Click(Find<MenuStrip>(Form).First(m => m.Visible).Items.OfType<ToolStripMenuItem>().First(m => m.DropDownItems.Find(name, true).Length > 0), name);
@@ -296,7 +310,7 @@ namespace PlanStart.Tests
             ClickItem("saveToolStripMenuItem");
         }
 
-        [Fact(Skip = "passes alone and in some whole runs; in others (the order of the tests changes with the test assembly) the stands layer does not come within 30 s: not yet looked into")]
+        [Fact]
         public void TheMapOfTheAnalysisAreaDrawsItsStandsAndZoomsToThem()
         {
             var (analysisArea, units) = importStands();
@@ -326,6 +340,7 @@ namespace PlanStart.Tests
                     Application.DoEvents();
                     System.Threading.Thread.Sleep(50);
                 }
+                Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
                 var stands = heurekaMap.Layers.OfType<DotSpatial.Controls.MapPolygonLayer>().Single();
                 Assert.Equal(3, stands.DataSet.Features.Count);
                 Assert.Equal(units.Select(u => u.TreatmentUnitGuid).OrderBy(g => g),
