@@ -492,6 +492,9 @@ namespace Crownwood.DotNetMagic.Controls
         public ClickExpandAction GroupDoubleClickExpand { get; set; }
         public FontStyle GroupHotFontStyle { get; set; }
         public FontStyle GroupSelectedFontStyle { get; set; }
+        public Color GroupForeColor { get; set; }
+        public bool GroupHotTrack { get; set; }
+        public System.Drawing.Text.TextRenderingHint TextRenderingHint { get; set; }
 
         /// <summary>The explorer look: no lines, the node under the mouse underlined.</summary>
         public void SetTreeControlStyle(TreeControlStyles style)
