@@ -50,6 +50,16 @@ namespace PlanStart.Tests
             foreach (var field in ControlTableFields)
                 field.SetValue(null, null);
             detachOutput();
+            // Mono's WindowsFormsSynchronizationContext posts through one control, made on the thread that
+            // first needed it; xunit may run this test on another, whose loop then never sees a
+            // BackgroundWorker finish. It is made again on this thread.
+            var invoke = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            if (invoke?.GetValue(null) is Control control && control.InvokeRequired)
+            {
+                var own = new Control();
+                own.CreateControl();
+                invoke.SetValue(null, own);
+            }
             Form = Program.Start();
             // Each tick looks for the dialog the current step answers and posts the answer, so a
             // dialog opened by the answer runs its own modal loop while the ticks go on.
