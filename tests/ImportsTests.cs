@@ -391,6 +391,8 @@ namespace PlanStart.Tests
                     _boxes.Add(string.Join(" ", Find<TextBox>(listed).Select(t => t.Text)));
                     Post(listed, () => listed.Close());
                 }
+                else if (Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "DialogForm") is Form browser)
+                    Post(browser, () => Find<Button>(browser).First(b => b.Text == "OK").PerformClick());
                 else if (!started && Open<T>() is T dialog)
                 {
                     started = true;
@@ -852,6 +854,49 @@ namespace PlanStart.Tests
             {
                 Assert.Equal(new[] { "600000_6600000", "600025_6600000" }, db.StandObjects.Select(o => o.StandId.Trim()).OrderBy(x => x));
                 Assert.All(db.StandObjects, o => Assert.Equal(0.0625, o.TotalArea.Value, 6));
+            }
+        }
+
+        /// <summary>
+        /// External data › Map: a folder whose world file lacks its image is refused; the pyramid of
+        /// two road map images (10 m pixels) is built in the chosen folder and its three tiles, two on
+        /// level 1 and one on level 2, are written to the road map table.
+        /// </summary>
+        [Fact]
+        public void Map()
+        {
+            NewProject("map");
+            string source = Path.Combine(Folder, "maps"), broken = Path.Combine(Folder, "broken"), pyramid = Path.Combine(Folder, "pyramid");
+            foreach (var dir in new[] { source, broken, pyramid })
+                Directory.CreateDirectory(dir);
+            foreach (var (name, east) in new[] { ("west", "600000"), ("east", "606000") })
+            {
+                using (var image = new Bitmap(600, 600))
+                    image.Save(Path.Combine(source, name + ".tif"), ImageFormat.Tiff);
+                System.IO.File.WriteAllLines(Path.Combine(source, name + ".tfw"), new[] { "10.0", "0", "0", "-10.0", east, "6700000" });
+            }
+            System.IO.File.Copy(Path.Combine(source, "west.tfw"), Path.Combine(broken, "west.tfw"));
+            Run<Teldevex.Heureka.DomainLayer.Import.GIS.Map.UI.ImportFromMap>("External data", "_importMapToolStripMenuItem", d =>
+            {
+                var browser = (FolderBrowserDialog)d.GetType().GetField("folderBrowserDialog1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(d);
+                Action<string, string> browse = (button, path) =>
+                {
+                    browser.SelectedPath = path;
+                    Press(d, button);
+                };
+                browse("btnSelectPath", broken);
+                browse("btnSelectPath", source);
+                Assert.Equal("Road", Named<ComboBox>(d, "cbxMapType").Text);
+                browse("btnSelectPathPyramid", pyramid);
+                Press(d, "okButton");
+                browse("buttonSelectPyramidPath", pyramid);
+                Press(d, "button1");
+            });
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors.Concat(_boxes)));
+            Assert.Equal(new[] { "One or more graphical files are missing!", "Pyramides created!", "Import succeeded" }, _boxes.Select(b => b.Split(new[] { "  " }, StringSplitOptions.None)[0].Trim()));
+            using (var db = ForestDb.CreateForestContext())
+            {
+                Assert.Equal(new short[] { 1, 1, 2 }, db.GIS_MAP_ROAD.Select(t => t.pyramidLevel).OrderBy(l => l));
             }
         }
 

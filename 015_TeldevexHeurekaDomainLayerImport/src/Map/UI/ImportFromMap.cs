@@ -274,7 +274,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map.UI
                     // type.
                     if (dirName.Name == "001")
                     {
-                        System.IO.DirectoryInfo worldFileDirectory = new System.IO.DirectoryInfo(this.textboxPyramidPath.Text.ToString() + "\\" + dirName.Name);
+                        System.IO.DirectoryInfo worldFileDirectory = new System.IO.DirectoryInfo(this.textboxPyramidPath.Text.ToString() + System.IO.Path.DirectorySeparatorChar + dirName.Name);
                         System.IO.FileInfo[] Files = worldFileDirectory.GetFiles("*.tfw");
                         List<string> worldFileList = new List<string>();
                         foreach (System.IO.FileInfo file in Files)
