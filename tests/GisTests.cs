@@ -311,6 +311,23 @@ namespace PlanStart.Tests
         }
 
         [Fact]
+        public void TheCircumferenceOfEachImportedStandIsMeasuredAndStored()
+        {
+            var (analysisArea, units) = importStands();
+            // As the optimization model's circumference parameter runs it, on the area's stands.
+            var circumference = new CircumferenceCommand(analysisArea.ForestDb, units.Select(u => u.TreatmentUnitGuid));
+            Service<IEnvironmentService>.Get().CommandManager.ExecuteCommand(circumference);
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.False(circumference.Cancelled);
+            using (var db = analysisArea.ForestDb.CreateForestContext())
+            {
+                Assert.Equal(units.Select(u => u.TreatmentUnitGuid).OrderBy(g => g), db.TreatmentUnitCircumferences.Select(c => c.TreatmentUnitGuid).ToList().OrderBy(g => g));
+                Assert.All(db.TreatmentUnitCircumferences, c => Assert.Equal(400f, c.Circumference));
+            }
+            ClickItem("saveToolStripMenuItem");
+        }
+
+        [Fact]
         public void TheMapOfTheAnalysisAreaDrawsItsStandsAndZoomsToThem()
         {
             var (analysisArea, units) = importStands();

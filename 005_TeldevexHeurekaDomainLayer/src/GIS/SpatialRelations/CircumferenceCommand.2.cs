@@ -41,8 +41,9 @@ namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations
 					// Starts out holding the whole batch. Units that already have a stored
 					// circumference are removed while the reader is read.
 					var missingGuids = new HashSet<Guid>(tuGuids);
+					// Upper case, as the forest database stores a Guid in text (SQLite).
 					var stringTuGuids = string.Join(", ", tuGuids.Select(
-						tu => $"'{tu}'"));
+						tu => $"'{tu.ToString().ToUpperInvariant()}'"));
 
 					using (IDbCommand findMissingCommand =
 						database.BuildCommand(
@@ -52,7 +53,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations
 						{
 							while (reader.Read())
 							{
-								var tUnitGuid = (Guid)reader["TreatmentUnitGuid"];
+								var tUnitGuid = reader.GetGuid(reader.GetOrdinal("TreatmentUnitGuid"));
 								missingGuids.Remove(tUnitGuid);
 								onProgressChanged();
 							}
@@ -74,7 +75,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations
 							{
 								while (reader.Read())
 								{
-									var tUnitGuid = (Guid)reader["TreatmentUnitGuid"];
+									var tUnitGuid = reader.GetGuid(reader.GetOrdinal("TreatmentUnitGuid"));
 									foundTus.Add(tUnitGuid);
 								}
 							}
@@ -109,7 +110,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations
 						// Formatted with the invariant culture so the SQL literal always uses a
 						// decimal point, whatever the user's locale.
 						var circumference = value.Value.ToString(CultureInfo.InvariantCulture);
-						sqlCommand.AppendLine($"('{missingGuid}', {circumference})");
+						sqlCommand.AppendLine($"('{missingGuid.ToString().ToUpperInvariant()}', {circumference})");
 						commaNeeded = true;
 						shouldBreak = onProgressChanged();
 						if (shouldBreak)
