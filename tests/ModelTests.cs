@@ -102,6 +102,17 @@ namespace PlanStart.Tests
         }
 
         [Fact]
+        public void AThinningEffectScalesTheGrowthOfATreeThatHardlyGrowsToNoLessThanNone()
+        {
+            // 12.8222 cm: the diameter back from its own basal area is a rounding below it.
+            var (_, unit) = spruceStand(12.8222, 2);
+            var tree = unit.PredictionUnits[0].Trees.OrderBy(t => t.Diameter).First();
+            tree.Growth = 1e-30f;
+            Teldevex.Heureka.DomainLayer.ProductionModel.Production.AdjustTreeGrowthWithAdjustmentFactors(unit.PredictionUnits[0], 0.5, null);
+            Assert.Equal(0f, tree.Growth);
+        }
+
+        [Fact]
         public void TheGuideThinsADenseStandNotAnOpenOneAndFromBelowTakesMoreOfTheSmallTrees()
         {
             var (engine, unit) = spruceStand(14, 15, t =>

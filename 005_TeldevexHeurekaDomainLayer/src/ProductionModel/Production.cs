@@ -233,7 +233,9 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
                 double basalArea = BasalAreaConverter.DiameterToBasalArea(t.Diameter);
                 double basalAreaGrowth = BasalAreaConverter.DiameterToBasalArea(t.Diameter + t.Growth) - basalArea;
                 double newDiameter = BasalAreaConverter.BasalAreaToDiameter(basalArea + Math.Max(0.0, basalAreaGrowth * factor));
-                t.Growth = (float)(newDiameter - t.Diameter);
+                // The diameter back from the basal area of a growth too small to count may fall a
+                // rounding below the tree's own: no growth.
+                t.Growth = (float)Math.Max(0.0, newDiameter - t.Diameter);
             }
         }
 
