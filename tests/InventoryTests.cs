@@ -227,10 +227,11 @@ namespace PlanStart.Tests
         /// Inventory › Sample design, New: the wizard's pages (name and stand register, domains,
         /// plots per stand, plot size, strata: one new stratum of all cells, two stands allocated
         /// and sampled), Finish saves the design, which the page lists with its sampled stands;
-        /// Edit renames it through the same wizard.
+        /// Edit renames it through the same wizard; Save to file writes it as a .strat file;
+        /// Delete removes it.
         /// </summary>
         [Fact]
-        public void SampleDesign_NewAndEditThroughTheWizard_SavedAndListed()
+        public void SampleDesign_NewEditSaveToFileAndDelete_FromItsPage()
         {
             Click(Menu("Inventory"), "_sampleDesignToolStripMenuItem");
             var page = Find<SampleDesignStartPageControl>(Form).Single();
@@ -247,6 +248,41 @@ namespace PlanStart.Tests
             Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
             Assert.Equal("Design 2", list.SelectedStratification.Description);
             Assert.Equal(2, list.SelectedStratification.GetSampledStands().Count);
+
+            // Save to file: the selected design as a .strat file, which reads back as that design.
+            string strat = Path.Combine(Folder, "design.strat");
+            Step = SaveAs(strat);
+            Press(page, "_saveToFileButton");
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal("Design 2", StratificationIOHandler.LoadStratificationFromFile(strat, _db).Description);
+
+            // Delete, after its question: the design is gone.
+            Step = () =>
+            {
+                if (MessageBox() == null)
+                    return false;
+                Reply("Yes");
+                return true;
+            };
+            Press(page, "_deleteStratificationButton");
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM Stratification"));
+        }
+
+        // Mono's save dialog: the editable combo box takes the file name, Save confirms it.
+        private Func<bool> SaveAs(string file)
+        {
+            // Mono's save dialog opens on the desktop folder and refuses a save while it is missing.
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));
+            return () =>
+            {
+                var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && Find<Button>(f).Any(b => b.Text.Replace("&", "") == "Save"));
+                if (dialog == null)
+                    return false;
+                Find<ComboBox>(dialog).Single(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
+                Post(dialog, () => Find<Button>(dialog).Single(b => b.Text.Replace("&", "") == "Save").PerformClick());
+                return true;
+            };
         }
 
         // Answers the sample design wizard's pages: the name and the first stand register; on the
@@ -314,14 +350,9 @@ namespace PlanStart.Tests
 
         private Inventory Selected => Teldevex.Heureka.BaseLayer.Services.Service<IInventoryService>.Get().SelectedInventory;
 
-        /// <summary>
-        /// Inventory › New inventory, on a saved sample design of two sampled stands: New
-        /// inventory's wizard (name, the design), Set up plots from a plot file, Export for plot
-        /// positioning to that file, Import field data of the two stands
-        /// (its message answered), Delete after its question: each from its button on the page.
-        /// </summary>
-        [Fact]
-        public void Inventory_NewSetUpExportImportAndDelete_FromItsPage()
+        // A sample design saved as its wizard's Finish saves it: all cells of the default domain in
+        // one stratum, both stands sampled.
+        private Stratification savedDesign()
         {
             var design = Stratification.NewStratification(_db, "tester");
             design.Description = "Design";
@@ -337,6 +368,19 @@ namespace PlanStart.Tests
             design.AllocateNoOfSampleStandsPerStratum(Stratification.AllocationMode.Proportional);
             design.SampleStands();
             design.Save();
+            return design;
+        }
+
+        /// <summary>
+        /// Inventory › New inventory, on a saved sample design of two sampled stands: New
+        /// inventory's wizard (name, the design), Set up plots from a plot file, Export for plot
+        /// positioning to that file, Import field data of the two stands
+        /// (its message answered), Delete after its question: each from its button on the page.
+        /// </summary>
+        [Fact]
+        public void Inventory_NewSetUpExportImportAndDelete_FromItsPage()
+        {
+            var design = savedDesign();
 
             Click(Menu("Inventory"), "newInventoryInventoryToolStripMenuItem");
             var page = Find<InventoryStartPageControl>(Form).Single();

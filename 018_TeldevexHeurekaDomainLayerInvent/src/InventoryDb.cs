@@ -8,6 +8,7 @@ using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.Forest.DB;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.BaseLayer.DbHandling;
+using Teldevex.Heureka.BaseLayer.Database.Common;
 
 namespace Teldevex.Heureka.DomainLayer.Inventory
 {
@@ -505,7 +506,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
         {
             // The treatment unit guid is matched against
             // InvTreatmentUnit.InventoryStandObjectGuid.
-            string whereCondition = $" WHERE InvTreatmentUnit.InventoryStandObjectGuid='{treatmentUnitGuid }'";
+            string whereCondition = $" WHERE InvTreatmentUnit.InventoryStandObjectGuid='{treatmentUnitGuid.ToString().ToUpperInvariant()}'";
             TreatmentUnit treatmentUnit = readTreatmentUnit(whereCondition);
             if (treatmentUnit != null)
             {
@@ -550,6 +551,18 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
     " LEFT JOIN GIS_Polygon_New ON InventoryStandObject.StandObjectGuid = GIS_Polygon_New.TreatmentUnitGuid ";
 
         /// <summary>
+        /// SqlSelectInvTreatmentUnit on SQLite, which has neither SQL Server's NEWID() and DATEFROMPARTS nor
+        /// the GIS_Polygon_New table: the same columns, the area guid a parameter, the date as its text, no shape.
+        /// </summary>
+        private static readonly string SqlSelectInvTreatmentUnitSqlite =
+    " SELECT InvTreatmentUnit.InventoryStandObjectGUID as TreatmentUnitGUID, InvTreatmentUnit.Area, InvTreatmentUnit.Description, " +
+    " @p0 as AreaGuid, NULL as OwnerType, InvTreatmentUnit.InventoryYear || '-07-01' as Date, InvTreatmentUnit.AreaFactor, " +
+    " 0 as IsSamplePlot, 0 as IsCircular, StandObject.StandObjectGuid, NULL, NULL, NULL " +
+    " FROM InvTreatmentUnit " +
+    " LEFT JOIN InventoryStandObject ON InvTreatmentUnit.InventoryStandObjectGuid = InventoryStandObject.InventoryStandObjectGuid " +
+    " LEFT JOIN StandObject ON InventoryStandObject.StandObjectGuid = StandObject.StandObjectGuid ";
+
+        /// <summary>
         /// Reads the treatment unit, including correction factors.
         /// </summary>
         private TreatmentUnit readTreatmentUnit(string whereCondition)
@@ -565,7 +578,13 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
             {
                 TreatmentUnit treatmentUnit = null;
                 db.Open();
-                using (IDataReader reader = db.BuildDbCommand(SqlSelectInvTreatmentUnit + whereCondition).ExecuteReader())
+                bool sqlite = _dbInfo.Provider == DbProvider.SQLite;
+                DbCommand command = sqlite ? db.BuildDbCommand(SqlSelectInvTreatmentUnitSqlite + whereCondition, "@p0") : db.BuildDbCommand(SqlSelectInvTreatmentUnit + whereCondition);
+                if (sqlite)
+                {
+                    db.SetParams(command, Guid.NewGuid());
+                }
+                using (IDataReader reader = command.ExecuteReader())
                 {
                     // Only the first matching row is used. If nothing matches, null is returned
                     // and GetTreatmentUnit skips filling.
@@ -660,7 +679,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                 #region where statments
                 StringBuilder whereCondition = new StringBuilder();
                 whereCondition.Append(" WHERE InvTreatmentUnit.InventoryStandObjectGUID='");
-                whereCondition.Append(treatmentUnit.OriginalTreatmentUnitGuid);
+                whereCondition.Append(treatmentUnit.OriginalTreatmentUnitGuid.ToString().ToUpperInvariant());
                 whereCondition.Append("' AND ");
                 // Trees are joined through LEFT JOINs in the prediction unit select. These IS NOT
                 // NULL checks drop the rows of a treatment unit that has no reference unit or no
@@ -669,7 +688,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                 whereCondition.Append(" InvReferenceUnit.[ReferenceUnitGUID] IS NOT NULL ");
                 StringBuilder whereConditionSitePosition = new StringBuilder();
                 whereConditionSitePosition.Append(" WHERE InvTreatmentUnit.InventoryStandObjectGUID='");
-                whereConditionSitePosition.Append(treatmentUnit.OriginalTreatmentUnitGuid);
+                whereConditionSitePosition.Append(treatmentUnit.OriginalTreatmentUnitGuid.ToString().ToUpperInvariant());
                 whereConditionSitePosition.Append("' AND ");
                 // Site positions do not join tree rows, so only the reference unit condition
                 // applies to them.
