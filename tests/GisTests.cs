@@ -154,24 +154,10 @@ namespace PlanStart.Tests
     using Teldevex.Heureka.DomainLayer.CommonForestModels;
 
     // The spatial jobs as a user runs them in PlanStart: the stand polygons of a shapefile imported
-    // onto the area's stands (File › Import › Shape), then Tools › Update shape border and the
-    // stand neighbourhood on them.
+    // onto the area's stands (File › Import › Shape), then Tools › Update shape border, the
+    // stand neighbourhood, the stands' circumference and the map on them.
     public class GisProgramTests : ProgramHarness
     {
-        // Mono's WindowsFormsSynchronizationContext posts through one control, made on the thread that
-        // first needed it; xunit may run this test on another, whose loop then never sees a
-        // BackgroundWorker (the map's polygon load) finish. It is made again on this thread.
-        public GisProgramTests()
-        {
-            var invoke = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
-            if (invoke?.GetValue(null) is Control control && control.InvokeRequired)
-            {
-                var own = new Control();
-                own.CreateControl();
-                invoke.SetValue(null, own);
-            }
-        }
-
         // Clicks the menu item of this name wherever it stands in the main window's menus.
         private void ClickItem(string name) =>
             Click(Find<MenuStrip>(Form).First(m => m.Visible).Items.OfType<ToolStripMenuItem>().First(m => m.DropDownItems.Find(name, true).Length > 0), name);
