@@ -130,31 +130,6 @@ namespace PlanStart.Tests
     // dialogs and property editors in the main window.
     public class ResultsJobTests : ProgramHarness
     {
-        // Mono's WindowsFormsSynchronizationContext posts every await's continuation through one
-        // control made on the first thread that used it, and each new control installs it again; the
-        // runner runs later tests on other threads, whose awaits (the overview's graph) would then
-        // never resume. Here they resume on the main window's thread, as in the program.
-        private sealed class FormContext : System.Threading.SynchronizationContext
-        {
-            private readonly System.Windows.Forms.Control _form;
-            public FormContext(System.Windows.Forms.Control form) { _form = form; }
-            public override void Post(System.Threading.SendOrPostCallback d, object state) => _form.BeginInvoke(d, state);
-            public override System.Threading.SynchronizationContext CreateCopy() => this;
-        }
-
-        public ResultsJobTests()
-        {
-            System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false;
-            System.Threading.SynchronizationContext.SetSynchronizationContext(new FormContext(Form));
-        }
-
-        public override void Dispose()
-        {
-            base.Dispose();
-            System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = true;
-            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
-        }
-
         private sealed class GridContext : System.ComponentModel.ITypeDescriptorContext
         {
             public GridContext(object instance, System.ComponentModel.PropertyDescriptor property) { Instance = instance; PropertyDescriptor = property; }

@@ -386,14 +386,25 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
             }.Max() ?? -1;
         }
 
+        private readonly object _resultIdLock = new object();
+        private long _lastResultId = -1;
+
         /// <summary>
-        /// One above the highest result key in the database; results of all simulations share the
-        /// key.
+        /// A new result key: one above the highest in the database on the first call, then one
+        /// above the last handed out, since a simulation takes the keys of all its results before
+        /// it saves them. Results of all simulations share the key.
         /// </summary>
         public long GetNextResultId()
         {
-            using var context = createContext();
-            return (context.Results.Max(r => (long?)r.ResultGuid) ?? 0) + 1;
+            lock (_resultIdLock)
+            {
+                if (_lastResultId < 0)
+                {
+                    using var context = createContext();
+                    _lastResultId = context.Results.Max(r => (long?)r.ResultGuid) ?? 0;
+                }
+                return ++_lastResultId;
+            }
         }
 
         #endregion
