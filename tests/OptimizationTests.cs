@@ -1,4 +1,8 @@
 using System.IO;
+using Microsoft.EntityFrameworkCore;
+using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
+using Teldevex.Heureka.DomainLayer.CommonForestModels;
+using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 using System.Windows.Forms;
 using Teldevex.Heureka.BaseLayer.PluginHandling;
 using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling;
@@ -67,6 +71,92 @@ namespace PlanStart.Tests
             result = ((ISolver)Activator.CreateInstance(plugin.GetType(), lp)).Solve();
             Assert.Equal(SolverStatus.Infeasible, result.SolverStatus);
             Assert.False(result.Feasible);
+        }
+
+        // Generate treatment programs (023's command, as a user runs it: the price list question
+        // answered Yes, the result dialog's name and horizon, OK) for one spruce stand of a
+        // project made through File › New: the new strategic simulation holds the unit and its
+        // programs over the horizon set in the dialog.
+        [Fact]
+        public void GenerateTreatmentProgramsMakesTheStandsProgramsInANewSimulation()
+        {
+            var project = NewProject("Programs");
+            // The legal minimum final felling ages are not in the first commit: the user's own, as
+            // set in the treatment model control table.
+            Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(project).GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentModelControlTable>().MinFinalFellingAges =
+                new Teldevex.Heureka.DomainLayer.Forest.SpeciesIntCollection(70);
+            var analysis = project.GetItem<Teldevex.Heureka.DomainLayer.Forest.AnalysisArea>();
+            Guid unitGuid = Guid.NewGuid();
+            using (var db = analysis.ForestDb.CreateForestContext())
+            {
+                var plot = new ReferenceUnitEntity
+                {
+                    ReferenceUnitGuid = Guid.NewGuid(), PlotArea = 100f, Latitude = 63, Altitude = 300, SiteIndex = 26, MeanAgeTotal = 60,
+                    Date = DateOnly.FromDateTime(new DateTime(2024, 6, 1)), CreatedDate = DateTime.Now,
+                };
+                for (int i = 0; i < 10; i++)
+                    plot.Trees.Add(new TreeEntity { TreeGuid = Guid.NewGuid(), SpeciesCode = 20, Diameter = 20 + i, Height = 18 + 0.5 * i, Age = 60, OriginalId = i });
+                db.ReferenceUnits.Add(plot);
+                var unit = new TreatmentUnitEntity
+                {
+                    TreatmentUnitGuid = unitGuid, Area = 2f, Date = plot.Date, CreatedDate = DateTime.Now, Description = "1",
+                    Cells = { new CellEntity { CellGuid = Guid.NewGuid(), ReferenceUnitGuid = plot.ReferenceUnitGuid, DirectCountyCode = 5 } },
+                };
+                db.Areas.Add(new AreaEntity { AreaGuid = Guid.NewGuid(), Description = "Block", TreatmentUnits = { unit } });
+                db.SaveChanges();
+            }
+            var areas = analysis.GetRootAreas().ToList();
+            analysis.AddAreas(areas);
+            areas.ForEach(a => a.SelectAllTreatmentUnits());
+            // UNTIL h50-forest's default template lands: the active template whose default domain
+            // has the default category for both generations.
+            var template = new Teldevex.Heureka.DomainLayer.ForestDomainHandling.ForestDomainTemplate(project) { Active = true };
+            template.GetType().GetMethod("AddDefaultControlCategory", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(template, null);
+            foreach (var c in template.ForestDomains.SelectMany(d => d.ControlCategoryConnections))
+                c.Generation2CategoriesGuids.Add(c.ControlCategory.Guid);
+            // UNTIL h52-results' result ids land.
+            long ids = 0;
+            Teldevex.Heureka.DomainLayer.ResultHandling.ResultConfiguration.GetResultConfiguration(project).SimulationManager.NextResultIdFunc = () => ++ids;
+            // The project's price list, as the project's price lists page adds and saves it.
+            var page = new Teldevex.Heureka.DomainLayer.ValueModel.UI.ProjectPricelistsEditorControl(project);
+            page.AddPricelist().Name = "Mill";
+            Assert.True(page.Save(out string message), message);
+
+            var questions = new List<string>();
+            Step = () =>
+            {
+                var box = MessageBox();
+                if (box != null)
+                {
+                    questions.Add(box.Text);
+                    Post(box, () => Find<Button>(box).First(b => b.Text.Replace("&", "") == "Yes" || b.Text == "OK").PerformClick());
+                }
+                var select = Open<Teldevex.Heureka.DomainLayer.Forest.UI.SelectResultTypesDialog>();
+                if (select != null)
+                {
+                    Find<TextBox>(select).Single(t => t.Name == "_simulationNameTextBox").Text = "Programs";
+                    select.MaxPeriods = 5;
+                    Post(select, () => Find<Button>(select).Single(b => b.Name == "okButton").PerformClick());
+                    return true;
+                }
+                return false;
+            };
+            new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI.GenerateTreatmentProgramsCommand(null, null).Do();
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            // The one question: the default category has no price list; Yes sets the project's.
+            Assert.Equal(new[] { "Invalid price list settings" }, questions);
+
+            var configuration = Teldevex.Heureka.DomainLayer.ResultHandling.ResultConfiguration.GetResultConfiguration(project);
+            var simulation = configuration.SimulationManager.StrategicSimulations.Single();
+            Assert.Equal("Programs", simulation.Description);
+            using (var db = configuration.TargetDb.CreateResultContext())
+            {
+                Assert.Equal(new[] { unitGuid }, db.TreatmentUnits.Where(t => t.SimulationGuid == simulation.Guid).Select(t => t.TreatmentUnitGuid).ToArray());
+                // Each program of the unit holds the five periods of the horizon.
+                var programs = db.Results.Where(r => r.SimulationGuid == simulation.Guid).ToList().GroupBy(r => r.AlternativeNo).ToList();
+                Assert.NotEmpty(programs);
+                Assert.All(programs, p => Assert.Equal(new[] { 0, 1, 2, 3, 4 }, p.Select(r => r.Period).OrderBy(n => n)));
+            }
         }
     }
 }
