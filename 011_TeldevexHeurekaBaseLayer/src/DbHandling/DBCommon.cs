@@ -370,6 +370,9 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
             public event DBBase.RowUpdatedEventHandler RowUpdated;
             public event DBBase.RowUpdatingEventHandler RowUpdating;
 
+            // The providers have no command batches: each row goes in its own statement, whatever size is asked.
+            public override int UpdateBatchSize { get => 1; set { } }
+
             protected override void OnRowUpdated(RowUpdatedEventArgs value) => RowUpdated?.Invoke(this, value);
 
             protected override void OnRowUpdating(RowUpdatingEventArgs value) => RowUpdating?.Invoke(this, value);

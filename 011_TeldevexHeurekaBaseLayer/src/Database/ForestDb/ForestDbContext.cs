@@ -58,6 +58,7 @@ public class ForestDbContext : DbContext
     public virtual DbSet<SitePositionEntity> SitePositions { get; set; }
     public virtual DbSet<SpeciesEntity> Species { get; set; }
     public virtual DbSet<StandObjectLayerEntity> StandObjectLayers { get; set; }
+    public virtual DbSet<StandObjectShapeEntity> StandObjectShapes { get; set; }
     public virtual DbSet<StandNeighbourhoodEntity> StandNeighbourhoods { get; set; }
     public virtual DbSet<StandObjectCellEntity> StandObjectCells { get; set; }
     public virtual DbSet<StandObjectEntity> StandObjects { get; set; }
@@ -293,6 +294,7 @@ public class ForestDbContext : DbContext
             e.Ignore(x => x.County);
         });
         modelBuilder.Entity<StandObjectLayerEntity>().HasKey(x => x.StandObjectLayerGuid);
+        modelBuilder.Entity<StandObjectShapeEntity>().ToTable("StandObjectShape").HasKey(x => x.Id);
         modelBuilder.Entity<CliqueEntity>().HasKey(x => new { x.CliqueGuid, x.TreatmentUnitGuid });
         modelBuilder.Entity<HarvestClusterEntity>().HasKey(x => new { x.HarvestClusterGuid, x.TreatmentUnitGuid });
         modelBuilder.Entity<CorrectionFactorEntity>().HasKey(x => x.PrimaryId);

@@ -110,6 +110,16 @@ public class StandObjectEntity
     public int? SoilWaterCode { get; set; }
     public int? Species_User { get; set; }
     public string? StandId { get; set; }
+    public string? AreaLevel2 { get; set; }
+    public string? AreaLevel3 { get; set; }
+    public int? SurveyorCode { get; set; }
+    public int? SpacingPlots { get; set; }
+    public int? RadPlants { get; set; }
+    public int? RadTrees { get; set; }
+    public int? P1 { get; set; }
+    public int? P2 { get; set; }
+    public int? P3 { get; set; }
+    public float? Strata { get; set; }
     public virtual List<StandObjectLayerEntity> StandObjectLayers { get; set; } = [];
     public int StandRegisterId { get; set; }
     public double? Stems { get; set; }

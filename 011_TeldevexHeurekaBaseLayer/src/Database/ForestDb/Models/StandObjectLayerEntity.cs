@@ -18,4 +18,6 @@ public class StandObjectLayerEntity
     public double? Stems { get; set; }
     public Guid StandObjectLayerGuid { get; set; }
     public Guid StandObjectGuid { get; set; }
+    public int? LayerNo { get; set; }
+    public int? LayerType { get; set; }
 }

@@ -15,6 +15,7 @@ public class StandRegisterEntity
     public string? Description { get; set; }
     public bool? NCUnitsCreated { get; set; }
     public string? Note { get; set; }
+    public string? Filename { get; set; }
     public virtual List<StandObjectEntity> StandObjects { get; set; } = [];
     public virtual StandRegisterColumnAliasEntity? StandRegisterColumnAlias { get; set; }
 }
