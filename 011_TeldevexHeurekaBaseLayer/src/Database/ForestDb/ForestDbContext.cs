@@ -57,6 +57,7 @@ public class ForestDbContext : DbContext
     public virtual DbSet<ScenarioEntity> Scenarios { get; set; }
     public virtual DbSet<SitePositionEntity> SitePositions { get; set; }
     public virtual DbSet<SpeciesEntity> Species { get; set; }
+    public virtual DbSet<SpeciesTypeEntity> SpeciesTypes { get; set; }
     public virtual DbSet<StandObjectLayerEntity> StandObjectLayers { get; set; }
     public virtual DbSet<StandObjectShapeEntity> StandObjectShapes { get; set; }
     public virtual DbSet<StandNeighbourhoodEntity> StandNeighbourhoods { get; set; }
@@ -301,6 +302,7 @@ public class ForestDbContext : DbContext
         modelBuilder.Entity<IpakRegionEntity>().HasKey(x => x.IpakRegion);
         modelBuilder.Entity<IpakTreatmentUnitEntity>().HasKey(x => x.TreatmentUnitGuid);
         modelBuilder.Entity<SpeciesEntity>().HasKey(x => x.SpeciesGuid);
+        modelBuilder.Entity<SpeciesTypeEntity>().HasKey(x => x.Species);
         modelBuilder.Entity<TaxReferenceUnitConverterEntity>().HasKey(x => x.ReferenceUnitGuid);
         modelBuilder.Entity<TaxTreatmentUnitConverterEntity>().HasKey(x => x.TreatmentUnitGuid);
         modelBuilder.Entity<TrialSerieRevisionEntity>(e =>
