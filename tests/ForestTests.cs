@@ -382,10 +382,13 @@ namespace PlanStart.Tests
         }
 
         [Fact]
-        public void AForestDomainTemplateGivesItsProjectTheImportedCategoryConfigurations()
+        public void ANewProjectHasAnActiveValidForestDomainTemplateAndTheImportedCategoryConfigurations()
         {
             var project = NewProject("Domains");
-            var template = new Teldevex.Heureka.DomainLayer.ForestDomainHandling.ForestDomainTemplate(project);
+            // File › New gives the project its default template: active, its domain with the default categories.
+            var template = project.GetItems<Teldevex.Heureka.DomainLayer.ForestDomainHandling.ForestDomainTemplate>().Single(t => t.Active);
+            Assert.True(template.ForestDomains.Single().IsValid());
+            Assert.All(template.ForestDomains.Single().ControlCategoryConnections, c => Assert.NotEmpty(c.Generation2CategoriesGuids));
             var messages = new List<string>();
             Step = () => answerMessage(messages) && false;
             // The domain's configuration choice lists the project's imported configurations.

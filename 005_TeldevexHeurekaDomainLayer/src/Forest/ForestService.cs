@@ -1,7 +1,8 @@
 /*
  * Adds a new AnalysisArea to each newly created project, but only while IncludeInNewProjects is
  * set. It does this by subscribing to the project service's ProjectCreated event in Activate and
- * unsubscribing in Deactivate. Stand object data is not built here; each request creates a
+ * unsubscribing in Deactivate; each new project also gets the default forest domain template.
+ * Stand object data is not built here; each request creates a
  * ForestManager for the given database and passes the register id on.
  */
 using System.Collections.Generic;
@@ -43,6 +44,9 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                 AnalysisArea aa = new();
                 e.Project.AddItem(aa);
             }
+            // Every new project gets the default forest domain template, which simulations use.
+            if (e.Project != null)
+                ForestDomainHandling.ForestDomainTemplate.CreateDefaultTemplate(e.Project);
         }
 
         bool _includeInNewProjects;

@@ -298,7 +298,8 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
         #region Control categories
 
         /// <summary>
-        /// Gives a domain without control categories the default ones, each with an equal share.
+        /// Gives a domain without control categories the default ones, each with an equal share and
+        /// itself as the second generation's category, as the domain editor seeds a first pick.
         /// </summary>
         internal void AddDefaultControlCategory(IEnumerable<ControlCategory> defaults)
         {
@@ -309,7 +310,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
             var categories = defaults.Where(cc => cc.CategoryType == ControlCategoryType.ControlCategory).ToList();
             foreach (var category in categories)
             {
-                var connection = new ControlCategoryConnection(category, this, new List<Guid>());
+                var connection = new ControlCategoryConnection(category, this, new List<Guid> { category.Guid });
                 connection.SetNumPeriods(NumberOfPeriodsInConnections);
                 for (int i = 0; i < connection.TargetAreaList.Count; i++)
                 {

@@ -67,6 +67,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
         {
             var template = new ForestDomainTemplate(items);
             template.Active = true;
+            template.AddDefaultControlCategory();
             return template;
         }
 
