@@ -2139,7 +2139,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         public enum SortType
         {
             Before,
-            After
+            After,
+            AgeStand
         }
 
         #region Inner collection trees

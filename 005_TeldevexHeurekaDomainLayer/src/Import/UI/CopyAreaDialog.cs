@@ -62,7 +62,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.UI
                     var list = areas.Select(area => new { area.AreaGuid, area.Description }).ToDictionary(x => x.AreaGuid, x => x.Description);
                     _areaComboBox.ValueMember = "Key";
                     _areaComboBox.DisplayMember = "Value";
-                    _areaComboBox.DataSource = new BindingSource(list.OrderBy(x => x.Value), null);
+                    _areaComboBox.DataSource = new BindingSource(list.OrderBy(x => x.Value).ToList(), null);
 
                     if (_areaComboBox.Items.Count > 0)
                     {
