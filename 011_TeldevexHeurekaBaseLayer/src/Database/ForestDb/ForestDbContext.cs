@@ -57,7 +57,9 @@ public class ForestDbContext : DbContext
     public virtual DbSet<ScenarioEntity> Scenarios { get; set; }
     public virtual DbSet<SitePositionEntity> SitePositions { get; set; }
     public virtual DbSet<SpeciesEntity> Species { get; set; }
+    public virtual DbSet<SpeciesTypeEntity> SpeciesTypes { get; set; }
     public virtual DbSet<StandObjectLayerEntity> StandObjectLayers { get; set; }
+    public virtual DbSet<StandObjectShapeEntity> StandObjectShapes { get; set; }
     public virtual DbSet<StandNeighbourhoodEntity> StandNeighbourhoods { get; set; }
     public virtual DbSet<StandObjectCellEntity> StandObjectCells { get; set; }
     public virtual DbSet<StandObjectEntity> StandObjects { get; set; }
@@ -293,12 +295,14 @@ public class ForestDbContext : DbContext
             e.Ignore(x => x.County);
         });
         modelBuilder.Entity<StandObjectLayerEntity>().HasKey(x => x.StandObjectLayerGuid);
+        modelBuilder.Entity<StandObjectShapeEntity>().ToTable("StandObjectShape").HasKey(x => x.Id);
         modelBuilder.Entity<CliqueEntity>().HasKey(x => new { x.CliqueGuid, x.TreatmentUnitGuid });
         modelBuilder.Entity<HarvestClusterEntity>().HasKey(x => new { x.HarvestClusterGuid, x.TreatmentUnitGuid });
         modelBuilder.Entity<CorrectionFactorEntity>().HasKey(x => x.PrimaryId);
         modelBuilder.Entity<IpakRegionEntity>().HasKey(x => x.IpakRegion);
         modelBuilder.Entity<IpakTreatmentUnitEntity>().HasKey(x => x.TreatmentUnitGuid);
         modelBuilder.Entity<SpeciesEntity>().HasKey(x => x.SpeciesGuid);
+        modelBuilder.Entity<SpeciesTypeEntity>().HasKey(x => x.Species);
         modelBuilder.Entity<TaxReferenceUnitConverterEntity>().HasKey(x => x.ReferenceUnitGuid);
         modelBuilder.Entity<TaxTreatmentUnitConverterEntity>().HasKey(x => x.TreatmentUnitGuid);
         modelBuilder.Entity<TrialSerieRevisionEntity>(e =>
