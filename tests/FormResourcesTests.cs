@@ -277,13 +277,16 @@ namespace PlanStart.Tests
             return problems;
         }
 
+        // Meant to lie over others: the forest domain preview's loader covers its grid while the evaluation runs.
+        private static readonly HashSet<string> Overlays = new HashSet<string> { "_loaderPictureBox" };
+
         // Visible siblings that both take their Location from the same .resx may not overlap.
         private static void check(Control container, HashSet<string> placed, List<string> problems)
         {
             placed = placedBy(container.GetType()) ?? placed;
             if (placed != null && !(container is TabControl) && !(container is UpDownBase))
             {
-                var children = container.Controls.Cast<Control>().Where(c => c.Visible && placed.Contains(c.Name)).ToList();
+                var children = container.Controls.Cast<Control>().Where(c => c.Visible && placed.Contains(c.Name) && !Overlays.Contains(c.Name)).ToList();
                 for (int i = 0; i < children.Count; i++)
                 {
                     for (int j = i + 1; j < children.Count; j++)
