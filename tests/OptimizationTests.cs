@@ -114,9 +114,6 @@ namespace PlanStart.Tests
             template.GetType().GetMethod("AddDefaultControlCategory", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(template, null);
             foreach (var c in template.ForestDomains.SelectMany(d => d.ControlCategoryConnections))
                 c.Generation2CategoriesGuids.Add(c.ControlCategory.Guid);
-            // UNTIL h52-results' result ids land.
-            long ids = 0;
-            Teldevex.Heureka.DomainLayer.ResultHandling.ResultConfiguration.GetResultConfiguration(project).SimulationManager.NextResultIdFunc = () => ++ids;
             // The project's price list, as the project's price lists page adds and saves it.
             var page = new Teldevex.Heureka.DomainLayer.ValueModel.UI.ProjectPricelistsEditorControl(project);
             page.AddPricelist().Name = "Mill";

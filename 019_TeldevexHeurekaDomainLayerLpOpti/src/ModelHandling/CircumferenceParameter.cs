@@ -156,9 +156,9 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
                     foreach (var guidsThisRun in guids.Split(100))
                     {
                         StringBuilder rowString = new StringBuilder();
-                        // Builds a list such as ('guid1','guid2'). The values are Guids, so each
-                        // entry has the fixed Guid text form.
-                        rowString.Append(@"(").Append(string.Join(@",", guidsThisRun.Select(g => @"'" + g.ToString() + @"'"))).Append(@")");
+                        // Builds a list such as ('GUID1','GUID2'). The values are Guids in upper case,
+                        // the text form the forest database keeps them in on SQLite.
+                        rowString.Append(@"(").Append(string.Join(@",", guidsThisRun.Select(g => @"'" + g.ToString().ToUpperInvariant() + @"'"))).Append(@")");
 
                         StringBuilder queryString = new StringBuilder();
                         queryString.AppendLine(@"SELECT TreatmentUnitGUID, Circumference")
