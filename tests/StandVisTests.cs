@@ -1,8 +1,13 @@
 using System.Windows.Forms;
 using Teldevex.Heureka.BaseLayer.AppSettings;
 using Teldevex.Heureka.BaseLayer.AppSettings.UI;
+using Teldevex.Heureka.DomainLayer.CommonForestModels;
+using Teldevex.Heureka.DomainLayer.Forest;
+using Teldevex.Heureka.DomainLayer.ForestDomainHandling;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
 using Teldevex.Heureka.DomainLayer.StandVis;
+using Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling;
+using Teldevex.Heureka.DomainLayer.TreatmentModel;
 using Xunit;
 
 namespace PlanStart.Tests
@@ -37,6 +42,51 @@ namespace PlanStart.Tests
             Click(Menu("Tools"), "settingsToolStripMenuItem1");
             Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
             Assert.True(shown);
+        }
+
+        // The viewer's commands on a spruce stand of a new project (its treatment manager as in
+        // examples/StandVis): two growth steps (ten years) add volume; grow to final, the management
+        // dialog answered "unmanaged", grows it to the analysis area's last period.
+        [Fact]
+        public void TheStandViewersGrowCommandsGrowAStandTenYearsAndToTheLastPeriod()
+        {
+            var project = NewProject("Stand");
+            var category = ControlCategory.GetDefault(project);
+            category.GetControlTable<TreatmentModelControlTable>().MinFinalFellingAges = new SpeciesIntCollection(70);
+            var domain = (project.GetItem<ForestDomainTemplate>() ?? new ForestDomainTemplate(project)).ForestDomains[0];
+            if (domain.ControlCategoryConnections.Count == 0)
+                domain.ControlCategoryConnections.Add(new ControlCategoryConnection(category, domain, new List<Guid>()));
+            var unit = new TreatmentUnit(project.GetItem<AnalysisArea>().MaxPeriods, 1.0, "Spruce stand");
+            var plot = new PredictionUnit(project.GetItem<AnalysisArea>().MaxPeriods, unit);
+            unit.PredictionUnits.Add(plot);
+            for (int i = 0; i < 10; i++)
+                plot.Trees.Add(Tree.CreateTree(plot, SpeciesGroupCode.Spruce, 14 + i, 2, TreeType.Tree, TreeCategoryType.Tree, databaseOrigin: true));
+
+            var manager = new TreatmentManager(unit, null);
+            new GrowCommand(manager, Form, false).Do();
+            double five = manager.TreatmentUnit.Before.Volume;
+            new GrowCommand(manager, Form, false).Do();
+            double ten = manager.TreatmentUnit.Before.Volume;
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.True(five > 0 && ten > five, $"{five} then {ten}");
+
+            bool answered = false;
+            Step = () =>
+            {
+                var dialog = Open<Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling.UI.TreatmentManagementForm>();
+                if (dialog == null || answered)
+                    return false;
+                answered = true;
+                Post(dialog, () =>
+                {
+                    dialog.ManagementSystem = TreatmentManagement.Unmanaged;
+                    ((Button)dialog.AcceptButton).PerformClick();
+                });
+                return true;
+            };
+            new GrowToFinalCommand(manager, Form).Do();
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal(project.GetItem<AnalysisArea>().MaxPeriods - 1, manager.TreatmentUnit.CurrentPeriod);
         }
     }
 }

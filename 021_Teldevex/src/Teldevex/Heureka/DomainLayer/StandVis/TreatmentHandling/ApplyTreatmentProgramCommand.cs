@@ -57,7 +57,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
                 proposals.Add(new TreatmentProposal(
                     tr.Treatment, 
                     tr.Year, 
-                    SpeciesCodeConverter.GetSpeciesCode(tr.RegenerationSpeciesGroup), 
+                    (SpecialSpecies)SpeciesCodeConverter.GetSpeciesCode(tr.RegenerationSpeciesGroup), 
                     null, 
                     tr.ThinningIntensity * 0.01 // In percent
                 ));
@@ -67,15 +67,14 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
 
             // Create the treatment proposals manager
             TreatmentProposalManager manager = new TreatmentProposalManager(
-                isPrognosis: false,
-                createMissingTreatmentProposals: true,
+                applyTreatmentNoneForMissingValues: true,
+                overrideMinFinalFellingAge: true, // not a prognosis: the program's fellings are applied as given
                 periodLengths: periodLengths,
-                doThinningFuelExtraction: tpg.ForestFuelExtractionThinning,
-                doSelectionThinningFuelExtraction: tpg.ForestFuelExtractionSelectionFelling,
-                doFinalFellingFuelExtraction: tpg.ForestFuelExtractionFinalFelling,
-                doFinalFellingCleaning: tpg.ForestFuelExtractionFinalFelling && pvtconfig.Utilization.Stump > 0, // Final fellings are cleaned when stumps are extracted
-                selector: null,
-                log: true
+                resThin: tpg.ForestFuelExtractionThinning,
+                resSel: tpg.ForestFuelExtractionSelectionFelling,
+                resFF: tpg.ForestFuelExtractionFinalFelling,
+                resStump: tpg.ForestFuelExtractionFinalFelling && pvtconfig.Utilization.Stump > 0, // Final fellings are cleaned when stumps are extracted
+                thinningAllowedDelegate: null
                 );
 
             // Apply the proposals

@@ -66,7 +66,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
 
                 if (tu.PredictionUnits.Count != notClean)
                 {
-                    status |= CleaningGuideStatus.SomePlotsDoNotMeetCriteria;
+                    status |= CleaningGuideStatus.NotEnoughPlots;
                     if (System.Windows.Forms.MessageBox.Show(string.Format(
                         "Only {0} out of {1} plots can be cleaned, the other plot(s) do(es) not meet cleaning criteria. The number of stems after cleaning will probably not match the given target.\r\n\r\nContinue anyway? If NO, you can step to next period and try again.",
                         notClean, tu.PredictionUnits.Count), System.Windows.Forms.Application.ProductName, MessageBoxButtons.YesNo,

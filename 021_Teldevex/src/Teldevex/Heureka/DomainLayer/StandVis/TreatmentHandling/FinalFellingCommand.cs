@@ -60,11 +60,11 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
                         _treatmentManager.Plant(rf.NumberOfPlants, rf.RegenerationMethod, rf.SpeciesToPlant, rf.SoilPreparationTreatment, rf.PlantModel, rf.ClearcutRest, rf.SoilPreparationYear, new ProductionModel.BreedingSettings(rf.UseBreeding, rf.BreedingSpecification));
 
                         // Grows period by period to the end, but stops as soon as an established
-                        // continuous cover forestry treatment is found (Find returns -1 when none
+                        // continuous cover forestry treatment (a selection felling) is found (Find returns -1 when none
                         // exists).
                         while (_treatmentManager.ForwardPossible(project))
                         {
-                            if (_treatmentManager.TreatmentUnit.Treatments.Find(TreatmentType.CONTINUOUS_COVER_FORESTRY, TreatmentLayer.ESTABLISHED, false) != -1) break;
+                            if (_treatmentManager.TreatmentUnit.Treatments.Find(TreatmentType.Selection, false) != -1) break;
                             _treatmentManager.Grow(false);
                         }
                     }

@@ -60,7 +60,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
                     var thinPossible = tg.IsThinningApplicable();
                     // Any guide status other than SELECTION_ALLOWED stops the thinning, with the
                     // guide's message shown to the planner.
-                    if (thinPossible != ThinningGuideStatus.SELECTION_ALLOWED)
+                    if (thinPossible != ThinningGuideStatus.OK)
                     {
                         MessageBox.Show(string.Format(Resources.ThinCommand_executeCommand_msgNoThinning, tg.GetThinningGuideMessage(thinPossible)),
                             Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
@@ -68,7 +68,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
                     }
                 }
                 else
-                    tmct.ThinningDecisionLevel = ThinningDecisionType.User;
+                    tmct.ThinningDecisionLevel = ThinningDecisionType.StandLevel; // the user's intensity, for the whole stand
 
                 tmct.ThinningConfigurationManager.ThinningConfiguration.ThinningModel = thinningForm.ThinningModel;
 

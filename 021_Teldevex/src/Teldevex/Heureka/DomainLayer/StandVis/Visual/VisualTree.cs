@@ -113,6 +113,21 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
                 _cell.Trees.Add(this);
         }
 
+        Visual3D.VisualTree3D _t3d;
+        /// <summary>
+        /// The tree's twin in the 3D view, when the viewer shows both.
+        /// </summary>
+        public Visual3D.VisualTree3D Tree3D
+        {
+            get { return _t3d; }
+        }
+
+        public VisualTree(Visual3D.VisualTree3D t3d, Tree t, float x, float y, float crownRadius, float stemRadius, Color col, Cell cell)
+            : this(t, x, y, crownRadius, stemRadius, col, cell)
+        {
+            _t3d = t3d;
+        }
+
         public virtual void Draw(System.Drawing.Graphics g)
         {
             // The info-object red overrides both the selection blue and the normal colour.

@@ -1,0 +1,44 @@
+// The stand viewer of 021 as its (absent) application runs it: a project with one forest domain on
+// the default control category, a spruce stand, and the viewer's TreatmentManager, which grows the
+// stand a period (five years) at a time; prints the standing volume after each step.
+using System.IO;
+using System.Reflection;
+using Microsoft.Extensions.DependencyInjection;
+using Teldevex.Heureka.BaseLayer.Services;
+using Teldevex.Heureka.DomainLayer;
+using Teldevex.Heureka.DomainLayer.CommonForestModels;
+using Teldevex.Heureka.DomainLayer.Forest;
+using Teldevex.Heureka.DomainLayer.ForestDomainHandling;
+using Teldevex.Heureka.DomainLayer.ProjectHandling;
+using Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling;
+using Teldevex.Heureka.DomainLayer.TreatmentModel;
+
+var services = new ServiceCollection();
+services.AddSingleton<ServiceManager>();
+ServiceLocator.ConfigureRootProvider(services.BuildServiceProvider(), desktopMode: true);
+var projects = new ProjectService();
+ServiceLocator.GetServiceManager().AddService(projects);
+// The program's Main loads the control tables of its own assembly.
+typeof(ControlTableManager).GetMethod("LoadControlTables", BindingFlags.NonPublic | BindingFlags.Static, null, new[] { typeof(Assembly) }, null)
+    .Invoke(null, new object[] { typeof(ControlTableManager).Assembly });
+
+var project = (Project)projects.NewProject(Path.Combine(Path.GetTempPath(), "standvis-example-" + Guid.NewGuid().ToString("N"), "Stand.HeuLTP"));
+project.AddItem(new AnalysisArea());
+var category = ControlCategory.GetDefault(project);
+category.GetControlTable<TreatmentModelControlTable>().MinFinalFellingAges = new SpeciesIntCollection(70);
+var domain = (project.GetItem<ForestDomainTemplate>() ?? new ForestDomainTemplate(project)).ForestDomains[0];
+domain.ControlCategoryConnections.Add(new ControlCategoryConnection(category, domain, new List<Guid>()));
+projects.ActiveProject = project;
+
+var unit = new TreatmentUnit(5, 1.0, "Spruce stand");
+var plot = new PredictionUnit(5, unit);
+unit.PredictionUnits.Add(plot);
+for (int i = 0; i < 10; i++)
+    plot.Trees.Add(Tree.CreateTree(plot, SpeciesGroupCode.Spruce, 14 + i, 2, TreeType.Tree, TreeCategoryType.Tree, databaseOrigin: true));
+
+var manager = new TreatmentManager(unit, null);
+for (int period = 0; period < 2; period++)
+{
+    manager.Grow(false);
+    Console.WriteLine($"Period {manager.TreatmentUnit.CurrentPeriod}: {manager.TreatmentUnit.Before.Volume:0.0} m3/ha");
+}
