@@ -314,6 +314,89 @@ namespace PlanStart.Tests
         }
 
         [Fact]
+        public void TheMapOfTheInitialStateIsExportedToAShapefileAFeatureAStand()
+        {
+            var (analysisArea, units) = importStands();
+            var project = (Teldevex.Heureka.DomainLayer.ProjectHandling.Project)Projects.ActiveProject;
+            // The legal minimum final felling ages are not in the first commit: the user's own stand in.
+            Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(project).GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentModelControlTable>().MinFinalFellingAges = new SpeciesIntCollection(70);
+            // A spruce plot of ten trees under each stand.
+            using (var db = analysisArea.ForestDb.CreateForestContext())
+            {
+                foreach (var unit in db.TreatmentUnits.ToList())
+                {
+                    var plot = new ReferenceUnitEntity { ReferenceUnitGuid = Guid.NewGuid(), PlotArea = 100f, Latitude = 63, Altitude = 300, SiteIndex = 26, MeanAgeTotal = 60,
+                        Date = DateOnly.FromDateTime(new DateTime(2024, 6, 1)), CreatedDate = DateTime.Now };
+                    for (int i = 0; i < 10; i++)
+                        plot.Trees.Add(new TreeEntity { TreeGuid = Guid.NewGuid(), SpeciesCode = 20, Diameter = 20 + i, Height = 18 + 0.5 * i, Age = 60, OriginalId = i });
+                    db.ReferenceUnits.Add(plot);
+                    unit.Area = 1f;
+                    unit.Date = plot.Date;
+                    db.Add(new CellEntity { CellGuid = Guid.NewGuid(), TreatmentUnitGuid = unit.TreatmentUnitGuid, ReferenceUnitGuid = plot.ReferenceUnitGuid, DirectCountyCode = 5 });
+                }
+                db.SaveChanges();
+            }
+            foreach (var area in analysisArea.Areas)
+                area.SelectTreatmentUnits(area.AllTreatmentUnits);
+            var state = Service<Teldevex.Heureka.DomainLayer.ResultHandling.InitialStateHandling.InitialStateManager>.Get();
+            state.SetProject(project);
+            new Teldevex.Heureka.DomainLayer.ResultHandling.UI.GenerateInitialStateCommand(state, null, false, false).Do();
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+
+            // The map of the initial state; its export button, the file typed in its dialog.
+            var file = Path.Combine(Folder, "export.shp");
+            Step = () =>
+            {
+                var reproject = Open<ReprojectDialog>();
+                if (reproject != null)
+                {
+                    Find<RadioButton>(reproject).Single(r => r.Text.StartsWith("Reproject the map")).Checked = true;
+                    Post(reproject, () => Find<Button>(reproject).Single(b => b.Text == "OK").PerformClick());
+                    return false;
+                }
+                var dialog = Open<ExportMapDialog>();
+                if (dialog == null)
+                    return false;
+                // The stands' volume ticked among the initial state's forest data.
+                IEnumerable<Crownwood.DotNetMagic.Controls.Node> nodes(Crownwood.DotNetMagic.Controls.NodeCollection list) =>
+                    list.Cast<Crownwood.DotNetMagic.Controls.Node>().SelectMany(n => new[] { n }.Concat(nodes(n.Nodes)));
+                nodes(Find<Crownwood.DotNetMagic.Controls.TreeControl>(dialog).Single().Nodes)
+                    .First(n => n.Tag is System.Reflection.PropertyInfo p && p.Name == "Volume" && p.DeclaringType.Name == "ForestData").Checked = true;
+                Find<TextBox>(dialog).Single(t => t.Name == "_outputFolderTextBox").Text = file;
+                Post(dialog, () => Find<Button>(dialog).Single(b => b.Name == "_okButton").PerformClick());
+                return true;
+            };
+            using (var window = new System.Windows.Forms.Form { Width = 800, Height = 600 })
+            using (var map = new MapControlSingle(state) { Dock = DockStyle.Fill })
+            {
+                window.Controls.Add(map);
+                window.Show();
+                var heurekaMap = Find<HeurekaMap>(map).Single();
+                var until = DateTime.Now.AddSeconds(30);
+                while (!heurekaMap.Layers.OfType<DotSpatial.Controls.MapPolygonLayer>().Any() && DateTime.Now < until)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(50);
+                }
+                Find<ToolStrip>(map).SelectMany(t => t.Items.OfType<ToolStripButton>()).Single(b => b.ToolTipText == "Export map").PerformClick();
+            }
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            var exported = FeatureSet.OpenFile(file);
+            // A feature a stand, its square, its id and the volume its initial state holds.
+            Assert.Equal(3, exported.Features.Count);
+            var volume = exported.DataTable.Columns.Cast<DataColumn>().Single(c => c.ColumnName.StartsWith("V (")).ColumnName;
+            using (var db = analysisArea.ForestDb.CreateForestContext())
+                Assert.All(exported.Features, f =>
+                {
+                    Assert.Equal(100 * 100, f.Geometry.Area, 6);
+                    var guid = new Guid(f.DataRow["GUID"].ToString());
+                    Assert.Contains(guid, units.Select(u => u.TreatmentUnitGuid));
+                    Assert.Equal(db.InitialState_ForestData.Single(d => d.TreatmentUnitGuid == guid).Volume.Value, Convert.ToDouble(f.DataRow[volume]), 2);
+                });
+            ClickItem("saveToolStripMenuItem");
+        }
+
+        [Fact]
         public void TheMapOfTheAnalysisAreaDrawsItsStandsAndZoomsToThem()
         {
             var (analysisArea, units) = importStands();
