@@ -356,7 +356,8 @@ namespace PlanStart.Tests
                     state = 4;
                     Post(select, () => Find<Button>(select).Single(b => b.Name == "btnOk").PerformClick());
                 }
-                else if (select == null && dbs != null && (state == 0 || state == 4))
+                // The area takes the picked file once the dialog's modal loop has ended.
+                else if (select == null && dbs != null && (state == 0 || state == 4 && area.ForestDb?.ConnectionString?.Contains(file) == true))
                 {
                     if (state == 4)
                     {
