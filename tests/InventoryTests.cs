@@ -481,6 +481,76 @@ namespace PlanStart.Tests
             Assert.Equal(0L, Count("SELECT (SELECT COUNT(*) FROM Inventory) + (SELECT COUNT(*) FROM InvTreatmentUnit) + (SELECT COUNT(*) FROM InvTree)"));
         }
 
+        /// <summary>
+        /// The Inventory page's last jobs on an inventory whose field data of two stands is in, the
+        /// first stand checked: Export trees of the checked stand to a file, and Save as analysis
+        /// area under a new top area (the unchecked stand's question and the import report
+        /// answered): the forest database then holds both units with their trees.
+        /// </summary>
+        [Fact]
+        public void Inventory_ExportTreesAndSaveAsArea_FromItsPage()
+        {
+            var design = savedDesign();
+            var inventory = Inventory.NewInventory(_db, "tester", "Inventory", design);
+            inventory.Save();
+            new PlotManager(inventory, PlotManager.PlotManagerAction.AutoGenerate, null).DoWork();
+            string file = Path.Combine(Folder, "field.txt");
+            File.WriteAllLines(file, InventoryTests.FieldFile());
+            new InventDataImporter(_db).Import(file, null, inventory.InventoryGuid, inventory.Stands);
+            // Ready to publish, as Correction factors leaves it (which stops here: Soderberg's form
+            // height volume functions are absent).
+            inventory.State = InventoryState.ReadyToPublish;
+            inventory.Save();
+            inventory.ResetInitializedStatus();
+            inventory.TreatmentUnits.OrderBy(t => t.Description.Trim()).First().Checked = true;
+            inventory.Save();
+
+            // The legal minimum final felling ages are not in the first commit: the user's own stand in.
+            Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(Projects.ActiveProject).GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentModelControlTable>().MinFinalFellingAges =
+                new Teldevex.Heureka.DomainLayer.Forest.SpeciesIntCollection(70);
+            Click(Menu("Inventory"), "newInventoryInventoryToolStripMenuItem");
+            var page = Find<InventoryStartPageControl>(Form).Single();
+            Find<DataGridView>(Find<InventoryListControl>(page).Single()).Single().Rows[0].Selected = true;
+
+            string trees = Path.Combine(Folder, "trees.csv");
+            Step = SaveAs(trees);
+            Press(page, "_exportTreeDataButton");
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            var lines = File.ReadAllLines(trees);
+            Assert.StartsWith("TreatmentUnitDescription;", lines[0]);
+            Assert.True(lines.Length > 1);
+            Assert.All(lines.Skip(1), l => Assert.StartsWith("1 1 1", l.TrimStart()));
+
+            var save = Answer<SaveAnalysisAreaForm>(form =>
+            {
+                Named<CheckBox>(form, "_newRootAreaCheckBox").Checked = true;
+                Named<TextBox>(form, "_nameOfRootAreaTextBox").Text = "Inventoried";
+                Press(form, "_okButton");
+            });
+            Step = () =>
+            {
+                if (MessageBox() != null)
+                    Reply("OK");
+                var report = Open<InventoryImportReportDialog>();
+                if (report != null)
+                    Post(report, report.Close);
+                return save();
+            };
+            Press(page, "_saveAsAnalysisAreaButton");
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal(InventoryState.Published, Selected.State);
+            // The forest part reads both units with their plots' trees.
+            List<Guid> units;
+            using (var db = _db.CreateForestContext())
+            {
+                Assert.Single(db.Areas.Where(a => a.Description == "Inventoried"));
+                units = db.TreatmentUnits.Select(t => t.TreatmentUnitGuid).ToList();
+            }
+            var read = units.Select(guid => new ForestManager(_db).GetTreatmentUnit(guid, 1)).ToList();
+            Assert.Equal(new[] { "1 1 1", "1 2 1" }, read.Select(t => t.Description.Trim()).OrderBy(d => d));
+            Assert.All(read, t => Assert.NotEmpty(t.PredictionUnits.Cast<Teldevex.Heureka.DomainLayer.Forest.PredictionUnit>().SelectMany(p => p.Trees.Cast<Teldevex.Heureka.DomainLayer.Forest.Tree>())));
+        }
+
         private long Count(string sql)
         {
             using (var db = new Microsoft.Data.Sqlite.SqliteConnection(_db.ConnectionString))
