@@ -82,6 +82,9 @@ namespace PlanStart.Tests
             },
             [typeof(HuginThinningGuideSpeciesControl).FullName] = p => new HuginThinningGuideSpeciesControl(
                 ControlCategory.GetDefault(p).GetControlTable<TreatmentModelControlTable>().ThinningGuideCoefficients.Pine),
+            // A simulation of the project, as the result pages hand theirs.
+            [typeof(ImportOptimizationResultDialog).FullName] = p => new ImportOptimizationResultDialog(newSimulation(p)),
+            [typeof(SimulationReportDialog).FullName] = p => new SimulationReportDialog(new[] { newSimulation(p) }),
             [typeof(SelectSimulationDialog).FullName] = p => new SelectSimulationDialog(ResultConfiguration.GetResultConfiguration(p).SimulationManager, new Type[] { }),
             // InteractiveAreaProjector: an area of the analysis area's forest database, as the forest manager reads it.
             [typeof(AreaProjectionDialog).FullName] = p =>
@@ -97,6 +100,9 @@ namespace PlanStart.Tests
                 return new AreaProjectionDialog(new ForestManager(forestDb).GetArea(area.AreaGuid, 1));
             },
         };
+
+        private static Simulation newSimulation(Project project) => ResultConfiguration.GetResultConfiguration(project).SimulationManager
+            .NewSimulation(SimulationType.Strategic, new Dictionary<Type, IList<ResultProperty>>(), "Forms", 2024, 2024);
 
         private static PropertyInfo resultVariable(Func<Type, bool> kind) => typeof(CreateForestDBTinyDialog).Assembly.GetTypes()
             .Where(t => t.IsDefined(typeof(TreatmentUnitResultAttribute), false)).OrderBy(t => t.FullName)
