@@ -85,6 +85,12 @@ namespace PlanStart.Tests
             // A simulation of the project, as the result pages hand theirs.
             [typeof(ImportOptimizationResultDialog).FullName] = p => new ImportOptimizationResultDialog(newSimulation(p)),
             [typeof(SimulationReportDialog).FullName] = p => new SimulationReportDialog(new[] { newSimulation(p) }),
+            // The inventory its page has selected, one of the analysis area's forest database.
+            [typeof(ConfigureInventoryWizard).FullName] = p => new ConfigureInventoryWizard(newInventory(p)),
+            [typeof(EditInventoryDataForm).FullName] = p => new EditInventoryDataForm(newInventory(p)),
+            [typeof(ImportInventDataDialog).FullName] = p => new ImportInventDataDialog(newInventory(p), Service<IInventoryService>.Get()),
+            [typeof(PlotExporterForm).FullName] = p => new PlotExporterForm(newInventory(p)),
+            [typeof(CalculateCorrectionFactorsDialog).FullName] = p => new CalculateCorrectionFactorsDialog(newInventory(p)),
             [typeof(SelectSimulationDialog).FullName] = p => new SelectSimulationDialog(ResultConfiguration.GetResultConfiguration(p).SimulationManager, new Type[] { }),
             // InteractiveAreaProjector: an area of the analysis area's forest database, as the forest manager reads it.
             [typeof(AreaProjectionDialog).FullName] = p =>
@@ -100,6 +106,14 @@ namespace PlanStart.Tests
                 return new AreaProjectionDialog(new ForestManager(forestDb).GetArea(area.AreaGuid, 1));
             },
         };
+
+        private static Inventory newInventory(Project project)
+        {
+            var forestDb = project.GetItem<AnalysisArea>().ForestDb;
+            var inventory = Inventory.NewInventory(forestDb, "Forms", "Inventory", Teldevex.Heureka.DomainLayer.StratificationPackage.Stratification.NewStratification(forestDb, "Forms"));
+            inventory.Save();
+            return inventory;
+        }
 
         private static Simulation newSimulation(Project project) => ResultConfiguration.GetResultConfiguration(project).SimulationManager
             .NewSimulation(SimulationType.Strategic, new Dictionary<Type, IList<ResultProperty>>(), "Forms", 2024, 2024);
