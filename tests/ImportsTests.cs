@@ -751,7 +751,7 @@ namespace PlanStart.Tests
         /// refused with its line and writes nothing; without it, the register and its two stand
         /// objects are written.
         /// </summary>
-        [Fact(Skip = "until the forest model maps the stand register tables as the import writes them (requested of h50-forest)")]
+        [Fact]
         public void StandRegister()
         {
             NewProject("register");
@@ -785,7 +785,7 @@ namespace PlanStart.Tests
         /// become stand objects of the register, the first with its outline; the dead wood one is
         /// named among the parser's messages and left out.
         /// </summary>
-        [Fact(Skip = "until the forest model maps the stand register tables as the import writes them (requested of h50-forest)")]
+        [Fact]
         public void StandRegisterXml()
         {
             NewProject("xml");
@@ -813,7 +813,7 @@ namespace PlanStart.Tests
         /// External data › kNN: the stands of a kNN file become a stand register for tree simulation;
         /// a stand without an area is named and left out.
         /// </summary>
-        [Fact(Skip = "until the forest model maps the stand register tables as the import writes them (requested of h50-forest)")]
+        [Fact]
         public void KNN()
         {
             NewProject("knn");
@@ -836,7 +836,7 @@ namespace PlanStart.Tests
         /// External data › kNN, raster cells: each cell of 25 m becomes a stand named by its
         /// coordinates, of 0.0625 ha; a cell without its northing is named and left out.
         /// </summary>
-        [Fact(Skip = "until the forest model maps the stand register tables as the import writes them (requested of h50-forest)")]
+        [Fact]
         public void KNNCells()
         {
             NewProject("knncells");
