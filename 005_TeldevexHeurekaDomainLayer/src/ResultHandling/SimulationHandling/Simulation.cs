@@ -2407,6 +2407,10 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
 
             // Clone "easy" non child fields
             _resultTypes = CloneHelper.Clone(sim._resultTypes);
+            _beforeColumnMapper = new ColumnMapper[_resultTypes.Count][];
+            _treatmentColumnMapper = new ColumnMapper[_resultTypes.Count][];
+            _afterColumnMapper = new ColumnMapper[_resultTypes.Count][];
+            _resultProperties = new PropertyInfo[_resultTypes.Count][];
             _selectedProperties = CloneHelper.Clone(sim._selectedProperties as HashSet<string>);
             
             _alternativeNumbers = new Dictionary<Guid, int>();
