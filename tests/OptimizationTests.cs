@@ -108,12 +108,6 @@ namespace PlanStart.Tests
             var areas = analysis.GetRootAreas().ToList();
             analysis.AddAreas(areas);
             areas.ForEach(a => a.SelectAllTreatmentUnits());
-            // UNTIL h50-forest's default template lands: the active template whose default domain
-            // has the default category for both generations.
-            var template = new Teldevex.Heureka.DomainLayer.ForestDomainHandling.ForestDomainTemplate(project) { Active = true };
-            template.GetType().GetMethod("AddDefaultControlCategory", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(template, null);
-            foreach (var c in template.ForestDomains.SelectMany(d => d.ControlCategoryConnections))
-                c.Generation2CategoriesGuids.Add(c.ControlCategory.Guid);
             // The project's price list, as the project's price lists page adds and saves it.
             var page = new Teldevex.Heureka.DomainLayer.ValueModel.UI.ProjectPricelistsEditorControl(project);
             page.AddPricelist().Name = "Mill";
