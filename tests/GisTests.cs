@@ -288,7 +288,8 @@ namespace PlanStart.Tests
             {
                 var near = db.StandNeighbourhoods.ToList();
                 Assert.Equal(2, near.Count);
-                Assert.Contains(near, n => n.TreatmentUnitGuid == units[0].TreatmentUnitGuid && n.TreatmentUnitInRadiusGuid == units[1].TreatmentUnitGuid);
+                // Found by the database, as the forest database keeps its ids.
+                Assert.Equal(units[1].TreatmentUnitGuid, db.StandNeighbourhoods.Single(n => n.TreatmentUnitGuid == units[0].TreatmentUnitGuid).TreatmentUnitInRadiusGuid);
                 Assert.All(near, n => Assert.Equal(0.5, n.Area.Value, 3));
             }
 

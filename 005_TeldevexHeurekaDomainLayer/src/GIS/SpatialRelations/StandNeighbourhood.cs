@@ -98,10 +98,10 @@ namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations
             using (var transaction = context.Database.BeginTransaction())
             {
                 foreach (var treatmentUnitGuid in _polygons.Keys)
-                    context.Database.ExecuteSqlRaw("DELETE FROM StandNeighbourhood WHERE TreatmentUnitGUID = {0}", treatmentUnitGuid.ToString());
+                    context.Database.ExecuteSqlRaw("DELETE FROM StandNeighbourhood WHERE TreatmentUnitGUID = {0}", treatmentUnitGuid);
                 foreach (var pair in _neighbours)
                     context.Database.ExecuteSqlRaw("INSERT INTO StandNeighbourhood (TreatmentUnitGUID, TreatmentUnitInRadiusGUID, Area) VALUES ({0}, {1}, {2})",
-                        pair.Item1.ToString(), pair.Item2.ToString(), pair.Item3);
+                        pair.Item1, pair.Item2, pair.Item3);
                 transaction.Commit();
             }
         }
