@@ -18,6 +18,7 @@ namespace PlanStart.Tests
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "PlanStartTests", Guid.NewGuid().ToString());
         private readonly ProjectService _service = new ProjectService();
+        private Project _project;
 
         public ModelTests()
         {
@@ -49,7 +50,7 @@ namespace PlanStart.Tests
         private (TreatmentUnitEngine engine, TreatmentUnit unit) spruceStand(double smallestDiameter, double stems, Action<TreatmentModelControlTable> settings = null)
         {
             loadControlTablesAsTheProgramDoes();
-            var project = (Project)_service.NewProject(Path.Combine(_folder, Guid.NewGuid().ToString("N"), "M.HeuLTP"));
+            var project = _project = (Project)_service.NewProject(Path.Combine(_folder, Guid.NewGuid().ToString("N"), "M.HeuLTP"));
             var category = ControlCategory.GetDefault(project);
             var treatments = category.GetControlTable<TreatmentModelControlTable>();
             // The legal minimum final felling ages are not in the first commit: the user's own
@@ -132,6 +133,35 @@ namespace PlanStart.Tests
             Assert.True(share(trees.First()) > share(trees.Last()), $"{share(trees.First())} <= {share(trees.Last())}");
             Assert.True(unit.After.Volume < before, $"{before} -> {unit.After.Volume}");
             Assert.NotNull(unit.Treatments.FindTreatment(TreatmentType.Thinning));
+        }
+
+        // The programs the treatment program generator makes for a stand under continuous
+        // management (unmanaged and even-aged ones need the absent crop-tree model at regeneration).
+        [Fact]
+        public void UnderContinuousManagementEachProgramFellsOnceInItsOwnPeriodAndTheStandGrowsUntilThen()
+        {
+            var (engine, unit) = spruceStand(14, 6);
+            var category = engine.ISetting;
+            ((Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TpgControlTable)category.GetControlTable(typeof(Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TpgControlTable), true))
+                .ManagementSystem = TreatmentManagement.Continuous;
+            var domainSettings = ControlCategory.GetDefault(_project, Teldevex.Heureka.BaseLayer.ConfigurationHandling.ControlCategoryType.DomainSettingsCategory);
+            var generator = new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TreatmentProgramGenerator(false, false, 4, 10, new[] { typeof(ForestData) }, null, category);
+            var programs = generator.GenerateTreatmentPrograms(unit,
+                new List<Teldevex.Heureka.BaseLayer.ConfigurationHandling.IControlCategoryPerGeneration> { new Teldevex.Heureka.DomainLayer.ForestDomainHandling.ControlCategorySet { Generation1Category = category, Generation2Categories = new List<Teldevex.Heureka.BaseLayer.ConfigurationHandling.IControlCategory> { category } } },
+                domainSettings);
+            // One program a felling period: each fells once, taking stems and volume; before it the
+            // stand grows.
+            Func<Result, bool, ForestData> data = (r, after) => (after ? r.After<ForestData>() : r.Before<ForestData>()).Single();
+            var fellings = programs.Select(p => p.Results.FindIndex(r => data(r, true).NoOfStems < data(r, false).NoOfStems)).ToList();
+            Assert.True(programs.Count > 1 && fellings.Distinct().Count() == programs.Count && !fellings.Contains(-1), string.Join(",", fellings));
+            for (int i = 0; i < programs.Count; i++)
+            {
+                var results = programs[i].Results;
+                Assert.True(data(results[fellings[i]], true).Volume < data(results[fellings[i]], false).Volume);
+                Assert.Single(results, r => data(r, true).NoOfStems < data(r, false).NoOfStems);
+                for (int period = 1; period <= fellings[i]; period++)
+                    Assert.True(data(results[period], false).Volume > data(results[period - 1], false).Volume, $"program {i}, period {period}");
+            }
         }
 
         [Fact]
