@@ -116,13 +116,13 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
 
                 initParameter();
                 // Units are queried in groups of up to 100 per IN list; each GUID is quoted with
-                // embedded quotes doubled.
+                // embedded quotes doubled, in upper case as the forest database keeps them on SQLite.
                 foreach (var guidList in treatmentUnitData.Split(100))
                 {
                     StringBuilder sqlIn = new StringBuilder();
                     sqlIn.Append("(")
                         .Append(
-                            string.Join(",", guidList.Select(g => "'" + Convert.ToString(g).Replace("'", "''") + "'")))
+                            string.Join(",", guidList.Select(g => "'" + Convert.ToString(g).ToUpperInvariant().Replace("'", "''") + "'")))
                         .Append(")");
                     StringBuilder sqlTxt = new StringBuilder();
                     sqlTxt.AppendLine("SELECT TreatmentUnitGUID, TreatmentUnitInRadiusGUID, Area")
