@@ -277,3 +277,73 @@ namespace PlanStart.Tests
         }
     }
 }
+
+namespace PlanStart.Tests
+{
+    using System.Windows.Forms;
+    using Teldevex.Heureka.BaseLayer.ComponentModel;
+    using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
+    using Teldevex.Heureka.DomainLayer.ResultHandling;
+    using Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling;
+
+    // Monte Carlo runs of the strategic simulation on a File › New project whose stands come from the
+    // program's tree list import (External data › Tree list).
+    public class MonteCarloTests : ProgramHarness
+    {
+        [Fact]
+        public void AMonteCarloRunSavesEachOfItsSimulationsWithTheStandsProgramsOverTheHorizon()
+        {
+            var project = NewProject("MonteCarlo");
+            var analysis = project.GetItem<AnalysisArea>();
+            using (var db = analysis.ForestDb.CreateForestContext())
+            {
+                db.Areas.Add(new Teldevex.Heureka.BaseLayer.Database.ForestDb.Models.AreaEntity { AreaGuid = Guid.NewGuid(), Description = "Estate", IsRoot = true, CreatedDate = DateTime.Now });
+                db.SaveChanges();
+            }
+            string file(string name, IEnumerable<string> lines) { var path = Path.Combine(Folder, name); File.WriteAllLines(path, lines); return path; }
+            var plots = file("plots.txt", new[] { "StandId;PlotId;Area;SiteIndex;East;North;CountryCode", "S1;1;100;24;600000;6700000;12", "S2;1;150;20;601000;6701000;12" });
+            var trees = file("trees.txt", new[] { "StandId;PlotId;TreeId;Species;Diameter;Stems;Age;TreeType;Height" }
+                .Concat(Enumerable.Range(0, 26).Select(i => $"S{1 + i / 13};1;{i};{11 + 10 * (i % 2)};{120 + 15 * (i % 13)};1;30;0;{140 + 10 * (i % 13)}")));
+            Step = () =>
+            {
+                var dialog = Open<Teldevex.Heureka.DomainLayer.Import.TreeList.UI.TreeListImporterDialog>();
+                if (dialog == null)
+                    return false;
+                Post(dialog, () =>
+                {
+                    Find<TreeView>(dialog).Single().SelectedNode = Find<TreeView>(dialog).Single().Nodes[0];
+                    Find<TextBox>(dialog).ElementAt(0).Text = plots;
+                    Find<TextBox>(dialog).ElementAt(1).Text = trees;
+                    Find<Button>(dialog).Single(b => b.Text == "OK").PerformClick();
+                });
+                return true;
+            };
+            Click(Menu("External data"), "_treeListToolStripMenuItem");
+            var area = analysis.GetRootAreas().Single();
+            analysis.Areas.Add(area);
+            area.SelectAllTreatmentUnits();
+            // Continuous management: even-aged programs regenerate, which needs the absent crop-tree model.
+            var category = ControlCategory.GetDefault(project);
+            category.GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TpgControlTable>().ManagementSystem = TreatmentManagement.Continuous;
+            // The legal minimum final felling ages are not in the first commit: the user's own.
+            category.GetControlTable<TreatmentModelControlTable>().MinFinalFellingAges = new SpeciesIntCollection(70);
+            analysis.PlanningHorizon = 3;
+            analysis.NumMonteCarloSimulations = 2;
+            var volume = typeof(ForestData).GetProperty("Volume");
+            var configuration = ResultConfiguration.GetResultConfiguration(project);
+            var creator = new SimulationCreatorWorker(configuration.SimulationManager, SimulationType.Strategic,
+                new Dictionary<Type, IList<ResultProperty>> { { typeof(ForestData), new List<ResultProperty> { new ResultProperty(volume, TreatmentUnitResultType.Before) } } }, "Monte Carlo");
+            creator.DoWork();
+            ((ILongRunningOperation)new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.MonteCarloTreatmentProgramManager(project, analysis, creator.Simulation)).DoWork();
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            using (var db = configuration.TargetDb.CreateResultContext())
+            {
+                var runs = db.Results.ToList().GroupBy(r => r.SimulationGuid).ToList();
+                Assert.Equal(2, runs.Count);
+                Assert.All(runs, run => Assert.All(run.GroupBy(r => (r.TreatmentUnitGuid, r.AlternativeNo)), program =>
+                    Assert.Equal(new[] { 0, 1, 2 }, program.Select(r => r.Period).OrderBy(p => p))));
+                Assert.All(runs, run => Assert.Equal(2, run.Select(r => r.TreatmentUnitGuid).Distinct().Count()));
+            }
+        }
+    }
+}
