@@ -91,6 +91,11 @@ namespace PlanStart.Tests
             [typeof(ImportInventDataDialog).FullName] = p => new ImportInventDataDialog(newInventory(p), Service<IInventoryService>.Get()),
             [typeof(PlotExporterForm).FullName] = p => new PlotExporterForm(newInventory(p)),
             [typeof(CalculateCorrectionFactorsDialog).FullName] = p => new CalculateCorrectionFactorsDialog(newInventory(p)),
+            // The stand viewer's (its window is absent): a treatment manager as examples/StandVis makes it.
+            [typeof(Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling.UI.LogTallyControl).FullName] = p =>
+                new Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling.UI.LogTallyControl(new Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling.TreatmentManager(null), new ProjectStatusHandler(), c => c.Do()),
+            [typeof(Teldevex.Heureka.DomainLayer.StandVis.Visual3D.View3DUC).FullName] = p => new Teldevex.Heureka.DomainLayer.StandVis.Visual3D.View3DUC(
+                new Teldevex.Heureka.DomainLayer.StandVis.VisualForestManager(new Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling.TreatmentManager(null), null)),
             [typeof(SelectSimulationDialog).FullName] = p => new SelectSimulationDialog(ResultConfiguration.GetResultConfiguration(p).SimulationManager, new Type[] { }),
             // InteractiveAreaProjector: an area of the analysis area's forest database, as the forest manager reads it.
             [typeof(AreaProjectionDialog).FullName] = p =>
