@@ -234,7 +234,7 @@ namespace PlanStart.Tests
                         catch (TargetInvocationException) { return null; }
                     }).FirstOrDefault(type.IsInstanceOfType);
             if (type == typeof(ForestDomain))
-                return project.GetItem<ForestDomainTemplate>()?.ForestDomains.First();
+                return project.GetItem<ForestDomainTemplate>().ForestDomains.First();
             if (type.IsInstanceOfType(Form))
                 return Form;
             if (type == typeof(string))

@@ -3,7 +3,6 @@ using Teldevex.Heureka.BaseLayer.AppSettings;
 using Teldevex.Heureka.BaseLayer.AppSettings.UI;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
-using Teldevex.Heureka.DomainLayer.ForestDomainHandling;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
 using Teldevex.Heureka.DomainLayer.StandVis;
 using Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling;
@@ -53,9 +52,6 @@ namespace PlanStart.Tests
             var project = NewProject("Stand");
             var category = ControlCategory.GetDefault(project);
             category.GetControlTable<TreatmentModelControlTable>().MinFinalFellingAges = new SpeciesIntCollection(70);
-            var domain = (project.GetItem<ForestDomainTemplate>() ?? new ForestDomainTemplate(project)).ForestDomains[0];
-            if (domain.ControlCategoryConnections.Count == 0)
-                domain.ControlCategoryConnections.Add(new ControlCategoryConnection(category, domain, new List<Guid>()));
             var unit = new TreatmentUnit(project.GetItem<AnalysisArea>().MaxPeriods, 1.0, "Spruce stand");
             var plot = new PredictionUnit(project.GetItem<AnalysisArea>().MaxPeriods, unit);
             unit.PredictionUnits.Add(plot);
