@@ -10,12 +10,13 @@ using Xunit;
 namespace PlanStart.Tests
 {
     // PlanStart as its Main starts it (014 Program.Start), for tests that run a job from the main
-    // window: its menus, a project made through File › New, and a driver that answers the dialogs
+    // window (or from another main window of the program, such as 003's ExtendedMainForm, made after
+    // that start in place of PlanStart's): its menus, a project made through File › New, and a driver that answers the dialogs
     // a click opens. The program's static services and control tables are put back afterwards.
     public abstract class ProgramHarness : IDisposable
     {
         protected readonly string Folder = Path.Combine(Path.GetTempPath(), "PlanStartWindowTests", Guid.NewGuid().ToString());
-        protected readonly MainForm Form;
+        protected readonly Teldevex.Heureka.DomainLayer.Applications.MainFormBase Form;
         // What the program's error dialogs showed; each is closed.
         protected readonly List<string> Errors = new List<string>();
         // The step the driver runs on each tick while a click's dialogs are open; true ends it.
@@ -35,7 +36,7 @@ namespace PlanStart.Tests
         // (test runs of other builds on this machine share the runner: each puts its own copy there).
         private static readonly string ForestData = Path.Combine(Application.StartupPath, "ForestDB", "ForestDbDefaultData.db");
 
-        protected ProgramHarness()
+        protected ProgramHarness(Func<Teldevex.Heureka.DomainLayer.Applications.MainFormBase> window = null)
         {
             Directory.CreateDirectory(Folder);
             var data = File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ForestDB", "ForestDbDefaultData.db"));
@@ -60,7 +61,8 @@ namespace PlanStart.Tests
                 own.CreateControl();
                 invoke.SetValue(null, own);
             }
-            Form = Program.Start();
+            Program.StartServices();
+            Form = window?.Invoke() ?? new MainForm();
             // Each tick looks for the dialog the current step answers and posts the answer, so a
             // dialog opened by the answer runs its own modal loop while the ticks go on.
             _driver.Tick += (s, e) =>

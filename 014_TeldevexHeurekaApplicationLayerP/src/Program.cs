@@ -28,12 +28,18 @@ namespace Teldevex.Heureka.ApplicationLayer.PlanStart
             Stop();
         }
 
+        public static MainForm Start()
+        {
+            StartServices();
+            return new MainForm();
+        }
+
         /// <summary>
         /// Everything the main window expects before it is made: the service locator with every
         /// [Service] of the program (the project service among them) activated, the control tables
         /// and the culture.
         /// </summary>
-        public static MainForm Start()
+        public static void StartServices()
         {
             var services = new ServiceCollection();
             services.AddSingleton<ServiceManager>();
@@ -47,7 +53,6 @@ namespace Teldevex.Heureka.ApplicationLayer.PlanStart
             Service<IResultService>.Get().IncludeInNewProjects = true;
             ControlTableManager.LoadControlTables();
             ProgramBase.LoadCulture();
-            return new MainForm();
         }
 
         public static void Stop()
