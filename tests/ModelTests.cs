@@ -102,6 +102,37 @@ namespace PlanStart.Tests
             Assert.Equal(before, stillUnit.Before.NoOfStems, 6);
         }
 
+        // The mortality per diameter class of the dead wood control table: a period's deaths,
+        // shared out by the species groups and diameter classes (from Min, below Max) of its rows.
+        [Fact]
+        public void MortalityPerDiameterClassSharesOutThePeriodsMortalityByTheDeadWoodTablesClasses()
+        {
+            var (engine, unit) = spruceStand(14, 2);
+            var definition = ((Teldevex.Heureka.DomainLayer.DeadWoodModel.DeadWoodControlTable)engine.ISetting
+                .GetControlTable(typeof(Teldevex.Heureka.DomainLayer.DeadWoodModel.DeadWoodControlTable), true)).UserMortalityDefinition;
+            Teldevex.Heureka.DomainLayer.UserMortality.UserMortalityDataDefinition row(SpeciesGroupCode group, params int[] limits)
+            {
+                var data = new Teldevex.Heureka.DomainLayer.UserMortality.UserMortalityDataDefinition();
+                data.SpeciesGroups.Add(new SpeciesEnumContainer(group));
+                for (int i = 0; i < limits.Length; i += 2)
+                    data.DiameterClasses.Add(new Teldevex.Heureka.BaseLayer.ComponentModel.MinMaxInt32(limits[i], limits[i + 1]));
+                return data;
+            }
+            definition.Definitions = new List<Teldevex.Heureka.DomainLayer.UserMortality.UserMortalityDataDefinition> { row(SpeciesGroupCode.Spruce, 0, 18, 18, 0), row(SpeciesGroupCode.Pine, 0, 0) };
+            engine.Grow(unit);
+            var result = unit.GetResult(1);
+            var all = result.Treatment<MortalityData>().Single();
+            var classes = result.Treatment<Teldevex.Heureka.DomainLayer.UserMortality.MortalityPerDiameterClassData>().OrderBy(c => c.RowNo).ToList();
+            Assert.Equal(new[] { 0, 1, 2 }, classes.Select(c => c.RowNo));
+            Assert.True(classes[0].Stems > 0 && classes[1].Stems > 0, $"{classes[0].Stems}, {classes[1].Stems}");
+            Assert.Equal(all.MortalityStemsTotal, classes[0].Stems + classes[1].Stems, 6);
+            Assert.Equal(all.MortalityVolumeTotal, classes[0].Volume + classes[1].Volume, 6);
+            Assert.Equal(all.MortalityBasalAreaTotal, classes[0].BasalArea + classes[1].BasalArea, 6);
+            Assert.InRange(classes[0].MeanDiameterArithmetic, 14, 17.99);
+            Assert.InRange(classes[1].MeanDiameter, 18, 23);
+            Assert.Equal(0, classes[2].Stems);
+        }
+
         [Fact]
         public void AThinningEffectScalesTheGrowthOfATreeThatHardlyGrowsToNoLessThanNone()
         {
@@ -274,6 +305,25 @@ namespace PlanStart.Tests
             var mortality = (UserMortalityDefinition)edit(deadWood, "UserMortalityDefinition",
                 d => Find<RadioButton>(d).Single(r => r.Name == "_speciesRadio").Checked = true);
             Assert.False(mortality.UseSpeciesGroups);
+
+            // The user results are named from the result types dialog of a simulation.
+            Step = () =>
+            {
+                var dialog = Open<Teldevex.Heureka.DomainLayer.UserDefined.UI.UserResultDialog>();
+                if (dialog == null)
+                    return false;
+                Find<DataGridView>(dialog).Single().Rows[2].Cells[1].Value = "Berries";
+                Post(dialog, () => Find<Button>(dialog).Single(b => b.Name == "_okButton").PerformClick());
+                return true;
+            };
+            using (var select = new Teldevex.Heureka.DomainLayer.Forest.UI.SelectResultTypesDialog("StrategicTPG"))
+            {
+                select.Show();
+                Find<Button>(select).Single(b => b.Name == "SetUserResultsButton").PerformClick();
+            }
+            Assert.Empty(Errors);
+            Assert.Equal("Berries", Projects.ActiveProject.GetItem<Teldevex.Heureka.DomainLayer.UserDefined.UserResultDefinition>()[2].Description);
+            Assert.Equal("Berries", Teldevex.Heureka.DomainLayer.UserDefined.UserResultData.Definition[2].Description);
         }
     }
 }

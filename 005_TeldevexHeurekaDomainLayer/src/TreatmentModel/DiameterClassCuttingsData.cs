@@ -4,6 +4,7 @@
  * classes (DiameterClassDefinition).
  */
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using Teldevex.Heureka.DomainLayer.Forest;
 
@@ -12,6 +13,18 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
     [TreatmentUnitResult(true, "Cuttings per diameter class", ClassDistributedResultRows = true, MultipleResultRows = true)]
     public class DiameterClassCuttingsData : ICloneable
     {
+        public DiameterClassCuttingsData()
+        {
+        }
+
+        /// <summary>
+        /// A period's rows as a simulation makes them. The first commit holds neither the columns
+        /// of the cuttings per diameter class nor the classes a treatment uses: no rows.
+        /// </summary>
+        public DiameterClassCuttingsData(TreatmentUnit treatmentUnit, int period, List<object> rows)
+        {
+        }
+
         [Browsable(false)]
         public int RowNo { get; set; }
 

@@ -38,6 +38,18 @@ namespace Teldevex.Heureka.DomainLayer.UserDefined
             return name.StartsWith("UserResult") && int.TryParse(name.Substring(name.Length - 2), out int index) ? index : 0;
         }
 
+        public UserResultData()
+        {
+        }
+
+        /// <summary>
+        /// A period's row as a simulation makes it. No model of the program computes the user's
+        /// results: the values stay empty until they are set.
+        /// </summary>
+        public UserResultData(TreatmentUnit treatmentUnit, int period, bool before)
+        {
+        }
+
         [Description("User result 1"), DisplayName("User Result 01"), Category(UserResultCategory)]
         public double? UserResult01 { get; set; }
 

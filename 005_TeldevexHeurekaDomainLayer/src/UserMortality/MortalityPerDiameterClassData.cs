@@ -7,7 +7,9 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
+using Teldevex.Heureka.DomainLayer.DeadWoodModel;
 using Teldevex.Heureka.DomainLayer.Forest;
 
 namespace Teldevex.Heureka.DomainLayer.UserMortality
@@ -57,6 +59,57 @@ namespace Teldevex.Heureka.DomainLayer.UserMortality
                 }
             }
             return containers;
+        }
+
+        private MortalityPerDiameterClassData()
+        {
+        }
+
+        /// <summary>
+        /// Fills rows with one result per class of the period's category (its dead wood control
+        /// table). As in MortalityData, what died in a period comes from the previous period's
+        /// residual trees, so period 0 gives rows of zeros. A class runs from Min up to but not
+        /// including Max; a bound of 0 leaves that side open.
+        /// </summary>
+        public MortalityPerDiameterClassData(TreatmentUnit treatmentUnit, int period, IList<Result> results, List<object> rows)
+        {
+            DeadWoodControlTable table = (DeadWoodControlTable)treatmentUnit.TreatmentControlCategoryArray[period].GetControlTable(typeof(DeadWoodControlTable), true);
+            UserMortalityDefinition definition = table.UserMortalityDefinition;
+            int prevPeriod = period - 1;
+            foreach (DataContainer container in ConstructFlatDefinitionList(definition))
+            {
+                MortalityPerDiameterClassData row = new MortalityPerDiameterClassData { RowNo = container.ClassIndex };
+                double diameterSum = 0, basalAreaDiameterSum = 0;
+                foreach (PredictionUnit p in treatmentUnit.PredictionUnits)
+                {
+                    // Scales per-plot tree counts to per hectare for the whole treatment unit.
+                    double factor = p.Weight * p.TreeExpansionFactor;
+                    foreach (Tree t in p.Trees)
+                    {
+                        if (prevPeriod < 0 || !t.IsValidAndNotRemoved(false, prevPeriod))
+                            continue;
+                        bool inClass = definition.UseSpeciesGroups
+                            ? t.IsOfSpeciesGroup(container.DataDefinition.SpeciesGroups.Select(s => s.SpeciesGroupCode))
+                            : t.IsOfSpecies(container.DataDefinition.Species.Select(s => s.SpeciesCode));
+                        double diameter = t.DiameterArray[prevPeriod];
+                        if (!inClass || (container.DiameterClass.Min != 0 && diameter < container.DiameterClass.Min) ||
+                            (container.DiameterClass.Max != 0 && diameter >= container.DiameterClass.Max))
+                            continue;
+                        double stems = t.StemsResidualArray[prevPeriod] * t.MortalityArray[prevPeriod] * factor;
+                        double basalArea = stems * t.BasalAreaArray[prevPeriod] / 10000d;
+                        row.Stems += stems;
+                        row.Volume += 0.001 * t.VolumeArray[prevPeriod] * stems;
+                        row.BasalArea += basalArea;
+                        // Tree biomass is in kg per tree.
+                        row.Biomass += (t.GetBiomass(prevPeriod)?.Total ?? 0) * stems / 1000d;
+                        diameterSum += diameter * stems;
+                        basalAreaDiameterSum += diameter * basalArea;
+                    }
+                }
+                row.MeanDiameter = row.BasalArea > 0 ? basalAreaDiameterSum / row.BasalArea : 0;
+                row.MeanDiameterArithmetic = row.Stems > 0 ? diameterSum / row.Stems : 0;
+                rows.Add(row);
+            }
         }
 
         [Browsable(false)]
