@@ -10,6 +10,7 @@ using Teldevex.Heureka.DomainLayer.ReportHandling;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
 using Teldevex.Heureka.DomainLayer.ResultHandling;
+using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.ValueModel;
 using Teldevex.Heureka.DomainLayer.ValueModel.UI;
 using Xunit;
@@ -148,6 +149,71 @@ namespace PlanStart.Tests
             grid.BeginEdit(true);
             grid.EditingControl.Text = text;
             grid.EndEdit();
+        }
+
+        // A File › New project whose two stands come from the tree list import (External data ›
+        // Tree list), simulated over three periods under continuous management with the forest
+        // data the result type dialog selects: volume and stems before each period's treatment.
+        private Simulation simulate(out Project project, out ResultConfiguration configuration)
+        {
+            project = NewProject("Simulated");
+            var analysis = project.GetItem<Teldevex.Heureka.DomainLayer.Forest.AnalysisArea>();
+            using (var db = analysis.ForestDb.CreateForestContext())
+            {
+                db.Areas.Add(new Teldevex.Heureka.BaseLayer.Database.ForestDb.Models.AreaEntity { AreaGuid = Guid.NewGuid(), Description = "Estate", IsRoot = true, CreatedDate = DateTime.Now });
+                db.SaveChanges();
+            }
+            string file(string name, IEnumerable<string> lines) { var path = Path.Combine(Folder, name); File.WriteAllLines(path, lines); return path; }
+            var plots = file("plots.txt", new[] { "StandId;PlotId;Area;SiteIndex;East;North;CountryCode", "S1;1;100;24;600000;6700000;12", "S2;1;150;20;601000;6701000;12" });
+            var trees = file("trees.txt", new[] { "StandId;PlotId;TreeId;Species;Diameter;Stems;Age;TreeType;Height" }
+                .Concat(Enumerable.Range(0, 26).Select(i => $"S{1 + i / 13};1;{i};{11 + 10 * (i % 2)};{120 + 15 * (i % 13)};1;30;0;{140 + 10 * (i % 13)}")));
+            Step = () =>
+            {
+                var dialog = Open<Teldevex.Heureka.DomainLayer.Import.TreeList.UI.TreeListImporterDialog>();
+                if (dialog == null)
+                    return false;
+                Post(dialog, () =>
+                {
+                    Find<System.Windows.Forms.TreeView>(dialog).Single().SelectedNode = Find<System.Windows.Forms.TreeView>(dialog).Single().Nodes[0];
+                    Find<System.Windows.Forms.TextBox>(dialog).ElementAt(0).Text = plots;
+                    Find<System.Windows.Forms.TextBox>(dialog).ElementAt(1).Text = trees;
+                    Find<System.Windows.Forms.Button>(dialog).Single(b => b.Text == "OK").PerformClick();
+                });
+                return true;
+            };
+            Click(Menu("External data"), "_treeListToolStripMenuItem");
+            var area = analysis.GetRootAreas().Single();
+            analysis.Areas.Add(area);
+            area.SelectAllTreatmentUnits();
+            var category = ControlCategory.GetDefault(project);
+            category.GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TpgControlTable>().ManagementSystem = Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentManagement.Continuous;
+            // The legal minimum final felling ages are not in the first commit: the user's own.
+            category.GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentModelControlTable>().MinFinalFellingAges = new Teldevex.Heureka.DomainLayer.Forest.SpeciesIntCollection(70);
+            analysis.PlanningHorizon = 3;
+            var forestData = typeof(Teldevex.Heureka.DomainLayer.Forest.ForestData);
+            configuration = ResultConfiguration.GetResultConfiguration(project);
+            var creator = new Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling.SimulationCreatorWorker(configuration.SimulationManager, SimulationType.Strategic,
+                new Dictionary<Type, IList<ResultProperty>> { { forestData, new List<ResultProperty> {
+                    new ResultProperty(forestData.GetProperty("Volume"), TreatmentUnitResultType.Before),
+                    new ResultProperty(forestData.GetProperty("NoOfStems"), TreatmentUnitResultType.Before) } } }, "Simulated");
+            creator.DoWork();
+            ((Teldevex.Heureka.BaseLayer.ComponentModel.ILongRunningOperation)new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TreatmentProgramManager(project, analysis, creator.Simulation)).DoWork();
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            return creator.Simulation;
+        }
+
+        [Fact]
+        public void ASimulationSavesEachPeriodsForestDataInTheResultDatabase()
+        {
+            simulate(out _, out var configuration);
+            using (var db = configuration.TargetDb.CreateResultContext())
+            {
+                var programs = db.Results.Include(r => r.ResultForestData).ToList().GroupBy(r => (r.TreatmentUnitGuid, r.AlternativeNo)).ToList();
+                Assert.NotEmpty(programs);
+                // Each program holds a volume and stems per period, and they move from period to period.
+                Assert.All(programs, p => Assert.All(p, r => Assert.True(r.ResultForestData.VolumeBefore > 0 && r.ResultForestData.NoOfStemsBefore > 0)));
+                Assert.All(programs, p => Assert.Equal(3, p.Select(r => r.ResultForestData.VolumeBefore).Distinct().Count()));
+            }
         }
 
         [Fact]

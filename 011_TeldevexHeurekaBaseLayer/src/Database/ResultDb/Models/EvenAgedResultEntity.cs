@@ -8,5 +8,6 @@ namespace Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
 
 public class EvenAgedResultEntity
 {
+    public int? EvenAgedTypeBefore { get; set; }
     public long ResultGuid { get; set; }
 }

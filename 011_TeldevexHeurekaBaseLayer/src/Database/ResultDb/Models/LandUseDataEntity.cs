@@ -8,6 +8,9 @@ namespace Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
 
 public class LandUseDataEntity
 {
+    public bool? FinishedTransitionBefore { get; set; }
     public long ResultGuid { get; set; }
     public int? LandUseBefore { get; set; }
+    public bool? StartedTransitionBefore { get; set; }
+    public float? YearOfLastChangeBefore { get; set; }
 }
