@@ -563,3 +563,93 @@ namespace PlanStart.Tests
         }
     }
 }
+
+namespace PlanStart.Tests
+{
+    // Calculate correction factors (ExtendedMainForm's menu): the dialog it opens, on the analysis
+    // area's forest database and root areas, for stands simulated from a stand register.
+    public class CorrectionFactorWindowTests : ProgramHarness
+    {
+        /// <summary>
+        /// A stand of measured heights simulated into a treatment unit with its trees (External data ›
+        /// Simulate tree list); Calculate replaces the unit's old factor by the ones its heights give,
+        /// and says so.
+        /// </summary>
+        [Fact]
+        public void RecalculateCorrectionFactors_ReplacesTheUnitsFactors()
+        {
+            NewProject("factors");
+            var area = Projects.ActiveProject.GetItem<AnalysisArea>();
+            var register = new StandRegisterEntity { Description = "Register", CreatedDate = DateTime.Now };
+            register.StandObjects.Add(new StandObjectEntity
+            {
+                StandObjectGuid = Guid.NewGuid(), CreateDate = DateTime.Now, StandId = "1", TotalArea = 2, ProductiveArea = 2, MeanAge = 60, SIS = 24, SiteIndexSpecies = 1,
+                BasalArea = 24, Stems = 800, MeanHeightTotal = 20, MeanDiameterTotal = 22, Proportion_Pine = 0.6f, Proportion_Spruce = 0.4f, MeanHeight_Pine = 25,
+                MeanHeight_Spruce = 15, MeanDiameter_Pine = 23, MeanDiameter_Spruce = 21, CountyCode = 5, CoordEast = 600000, CoordNorth = 6600000, Latitude = 59.5f,
+                Altitude = 100, EvenAgedCode = 1, Date = DateOnly.FromDateTime(new DateTime(2019, 6, 1)),
+            });
+            using (var db = area.ForestDb.CreateForestContext())
+            {
+                db.StandRegisters.Add(register);
+                db.SaveChanges();
+            }
+            bool pressed = false;
+            Step = () =>
+            {
+                var box = MessageBox();
+                var simulate = Open<Teldevex.Heureka.DomainLayer.Import.StandRegister.UI.SimulateTreeDialog>();
+                if (box != null)
+                    Post(box, () => Find<Button>(box).First().PerformClick());
+                else if (simulate != null && !pressed)
+                {
+                    pressed = true;
+                    Post(simulate, () => Find<Button>(simulate).Single(b => b.Name == "_okButton").PerformClick());
+                }
+                return pressed && simulate == null;
+            };
+            Click(Menu("External data"), "_simulateTreelistToolStripMenuItem");
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Guid unit;
+            using (var db = area.ForestDb.CreateForestContext())
+            {
+                unit = db.TreatmentUnits.Single().TreatmentUnitGuid;
+                db.CorrectionFactors.RemoveRange(db.CorrectionFactors);
+                db.CorrectionFactors.Add(new CorrectionFactorEntity { TreatmentUnitGuid = unit, CorrectionType = 1, SpeciesGroup = 1, SpeciesCode = 1, CorrectionFactor = 9.5 });
+                db.SaveChanges();
+            }
+
+            // The legal minimum final felling ages are not in the first commit: the user's own stand in.
+            Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(Projects.ActiveProject).GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentModelControlTable>().MinFinalFellingAges =
+                new Teldevex.Heureka.DomainLayer.Forest.SpeciesIntCollection(70);
+            var dialog = new Teldevex.Heureka.DomainLayer.CommonForestModels.UI.RecalculateCorrectionFactorDialog(area.ForestDb, area.GetForestManager().GetRootAreas());
+            dialog.Show();
+            string text = null;
+            Step = () =>
+            {
+                var box = MessageBox();
+                if (box == null)
+                    return false;
+                text = string.Join(" ", box.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                    .Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(box)));
+                Post(box, () => box.Close());
+                return true;
+            };
+            Find<Button>(dialog).Single(b => b.Name == "_calculateButton").PerformClick();
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (text == null && watch.Elapsed.TotalSeconds < 60)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+            dialog.Close();
+            Assert.Contains("The correction factors were recalculated.", text);
+            using (var db = area.ForestDb.CreateForestContext())
+            {
+                var factors = db.CorrectionFactors.Where(f => f.TreatmentUnitGuid == unit && f.CorrectionType == 1).ToList();
+                Assert.DoesNotContain(factors, f => f.CorrectionFactor == 9.5);
+                Assert.Contains(factors, f => f.CorrectionFactor > 1);
+                Assert.Contains(factors, f => f.CorrectionFactor < 1);
+            }
+        }
+    }
+}
