@@ -81,37 +81,7 @@ namespace PlanStart.Tests
         public void GenerateTreatmentProgramsMakesTheStandsProgramsInANewSimulation()
         {
             var project = NewProject("Programs");
-            // The legal minimum final felling ages are not in the first commit: the user's own, as
-            // set in the treatment model control table.
-            Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(project).GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentModelControlTable>().MinFinalFellingAges =
-                new Teldevex.Heureka.DomainLayer.Forest.SpeciesIntCollection(70);
-            var analysis = project.GetItem<Teldevex.Heureka.DomainLayer.Forest.AnalysisArea>();
-            Guid unitGuid = Guid.NewGuid();
-            using (var db = analysis.ForestDb.CreateForestContext())
-            {
-                var plot = new ReferenceUnitEntity
-                {
-                    ReferenceUnitGuid = Guid.NewGuid(), PlotArea = 100f, Latitude = 63, Altitude = 300, SiteIndex = 26, MeanAgeTotal = 60,
-                    Date = DateOnly.FromDateTime(new DateTime(2024, 6, 1)), CreatedDate = DateTime.Now,
-                };
-                for (int i = 0; i < 10; i++)
-                    plot.Trees.Add(new TreeEntity { TreeGuid = Guid.NewGuid(), SpeciesCode = 20, Diameter = 20 + i, Height = 18 + 0.5 * i, Age = 60, OriginalId = i });
-                db.ReferenceUnits.Add(plot);
-                var unit = new TreatmentUnitEntity
-                {
-                    TreatmentUnitGuid = unitGuid, Area = 2f, Date = plot.Date, CreatedDate = DateTime.Now, Description = "1",
-                    Cells = { new CellEntity { CellGuid = Guid.NewGuid(), ReferenceUnitGuid = plot.ReferenceUnitGuid, DirectCountyCode = 5 } },
-                };
-                db.Areas.Add(new AreaEntity { AreaGuid = Guid.NewGuid(), Description = "Block", TreatmentUnits = { unit } });
-                db.SaveChanges();
-            }
-            var areas = analysis.GetRootAreas().ToList();
-            analysis.AddAreas(areas);
-            areas.ForEach(a => a.SelectAllTreatmentUnits());
-            // The project's price list, as the project's price lists page adds and saves it.
-            var page = new Teldevex.Heureka.DomainLayer.ValueModel.UI.ProjectPricelistsEditorControl(project);
-            page.AddPricelist().Name = "Mill";
-            Assert.True(page.Save(out string message), message);
+            Guid unitGuid = oneSpruceStand(project);
 
             var questions = new List<string>();
             Step = () =>
@@ -148,6 +118,104 @@ namespace PlanStart.Tests
                 Assert.NotEmpty(programs);
                 Assert.All(programs, p => Assert.Equal(new[] { 0, 1, 2, 3, 4 }, p.Select(r => r.Period).OrderBy(n => n)));
             }
+        }
+
+        // Generate tactical treatment programs (023's command, as a user runs it: the settings
+        // dialog's simulation name, two tactical periods and one more, the empty program included,
+        // on the selected areas, OK) for the stand of a File › New project whose default category
+        // takes the project's price list: the new tactical simulation holds the unit's program.
+        [Fact]
+        public void GenerateTacticalTreatmentProgramsMakesTheStandsProgramsInANewTacticalSimulation()
+        {
+            var project = NewProject("Tactical");
+            Guid unitGuid = oneSpruceStand(project);
+            // The price lists of the category's cost table, as the user sets them in its properties.
+            var costs = Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(project).GetControlTable<Teldevex.Heureka.DomainLayer.ValueModel.CostControlTable>();
+            var mill = project.GetItem<Teldevex.Heureka.DomainLayer.ValueModel.Pricelist>();
+            costs.PricelistFinalFelling = costs.PricelistOrdinaryYoungStand = costs.PricelistOtherThinnings = mill;
+            // The stand is left unmanaged (even-aged programs regenerate, which needs the absent
+            // crop-tree model; continuous ones need two selection fellings this stand does not give).
+            Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(project).GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TpgControlTable>().ManagementSystem =
+                Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentManagement.Unmanaged;
+
+            var questions = new List<string>();
+            Step = () =>
+            {
+                var box = MessageBox();
+                if (box != null)
+                {
+                    questions.Add(box.Text);
+                    Post(box, () => Find<Button>(box).First(b => b.Text.Replace("&", "") == "No" || b.Text == "OK").PerformClick());
+                }
+                var settings = Open<Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI.TacticalPlanningSettings>();
+                if (settings != null)
+                {
+                    Find<TextBox>(settings).Single(t => t.Name == "_simulationNameTextBox").Text = "Tactical";
+                    Find<CheckBox>(settings).Single(c => c.Name == "includeEmptyProgramCheckBox").Checked = true;
+                    Find<CheckBox>(settings).Single(c => c.Name == "periodMiddleCheckBox").Checked = false;
+                    Find<NumericUpDown>(settings).Single(c => c.Name == "nbTacticalPeriodsNumericUpDown").Value = 2;
+                    Find<NumericUpDown>(settings).Single(c => c.Name == "nbAdditionalResultsPeriodsUpDown").Value = 1;
+                    Post(settings, () => Find<Button>(settings).Single(b => b.Name == "okButton").PerformClick());
+                    return true;
+                }
+                return false;
+            };
+            var configuration = Teldevex.Heureka.DomainLayer.ResultHandling.ResultConfiguration.GetResultConfiguration(project);
+            new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI.GenerateTacticalTreatmentProgramCommand(configuration.SimulationManager, null, null).Do();
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Empty(questions);
+
+            var simulation = configuration.SimulationManager.TacticalSimulations.Single();
+            Assert.Equal("Tactical", simulation.Description);
+            using (var db = configuration.TargetDb.CreateResultContext())
+            {
+                Assert.Equal(new[] { unitGuid }, db.TreatmentUnits.Where(t => t.SimulationGuid == simulation.Guid).Select(t => t.TreatmentUnitGuid).ToArray());
+                var programs = db.Results.Where(r => r.SimulationGuid == simulation.Guid).ToList().GroupBy(r => r.AlternativeNo).ToList();
+                // The one program, the empty one (the stand is unmanaged), over the two tactical
+                // periods and the one additional period set in the dialog.
+                Assert.Equal(new[] { 0, 1, 2 }, programs.Single().Select(r => r.Period).OrderBy(n => n));
+            }
+        }
+
+        // One spruce stand of 2 ha in one area of the project's analysis area, all selected, and a
+        // project price list ("Mill") saved as the project's price lists page saves it.
+        private static Guid oneSpruceStand(Teldevex.Heureka.DomainLayer.ProjectHandling.Project project)
+        {
+            // The legal minimum final felling ages are not in the first commit: the user's own, as
+            // set in the treatment model control table.
+            Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(project).GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentModelControlTable>().MinFinalFellingAges =
+                new Teldevex.Heureka.DomainLayer.Forest.SpeciesIntCollection(70);
+            var analysis = project.GetItem<Teldevex.Heureka.DomainLayer.Forest.AnalysisArea>();
+            Guid unitGuid = Guid.NewGuid();
+            using (var db = analysis.ForestDb.CreateForestContext())
+            {
+                var plot = new ReferenceUnitEntity
+                {
+                    ReferenceUnitGuid = Guid.NewGuid(), PlotArea = 100f, Latitude = 63, Altitude = 300, SiteIndex = 26, MeanAgeTotal = 60,
+                    Date = DateOnly.FromDateTime(new DateTime(2024, 6, 1)), CreatedDate = DateTime.Now,
+                };
+                for (int i = 0; i < 10; i++)
+                    plot.Trees.Add(new TreeEntity { TreeGuid = Guid.NewGuid(), SpeciesCode = 20, Diameter = 20 + i, Height = 18 + 0.5 * i, Age = 60, OriginalId = i });
+                db.ReferenceUnits.Add(plot);
+                var unit = new TreatmentUnitEntity
+                {
+                    TreatmentUnitGuid = unitGuid, Area = 2f, Date = plot.Date, CreatedDate = DateTime.Now, Description = "1",
+                    Cells = { new CellEntity { CellGuid = Guid.NewGuid(), ReferenceUnitGuid = plot.ReferenceUnitGuid, DirectCountyCode = 5 } },
+                };
+                // An area with inventory years: the tactical programs read only the units inventoried in the
+                // analysis area's years, and without them those are this year's (asked of the forest part).
+                db.Areas.Add(new AreaEntity { AreaGuid = Guid.NewGuid(), Description = "Block", HasInventoryYears = true, TreatmentUnits = { unit } });
+                db.SaveChanges();
+            }
+            var areas = analysis.GetRootAreas().ToList();
+            analysis.AddAreas(areas);
+            areas.ForEach(a => a.SelectAllTreatmentUnits());
+            // The project's price list, as the project's price lists page adds and saves it.
+            var page = new Teldevex.Heureka.DomainLayer.ValueModel.UI.ProjectPricelistsEditorControl(project);
+            page.AddPricelist().Name = "Mill";
+            Assert.True(page.Save(out string message), message);
+
+            return unitGuid;
         }
     }
 }

@@ -1527,7 +1527,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
             foreach (var prog in evenAgedPrograms)
             {
                 // The index 0 means the choice uses only the first result set of each program.
-                var avgData = (AlternativeSummaryData[])prog.Results[0].Treatment(typeof(AlternativeSummaryData));
+                var avgData = prog.Results[0].Treatment<AlternativeSummaryData>().ToArray();
                 var avgNPV = avgData[0].NetPresentValue;
                 if (avgNPV != null && avgNPV.Value > bestNPV)
                 {
