@@ -372,7 +372,13 @@ namespace PlanStart.Tests
         private void Run<T>(string menu, string item, Action<T> act, string answer = "OK") where T : Form =>
             Run(menu, item, act, text => answer);
 
-        private void Run<T>(string menu, string item, Action<T> act, Func<string, string> answer) where T : Form
+        private void Run<T>(string menu, string item, Action<T> act, Func<string, string> answer) where T : Form =>
+            Run(() => Click(Menu(menu), item), act, answer);
+
+        /// <summary>
+        /// The same for a dialog that only 003's ExtendedMainForm opens (its handler's call, open).
+        /// </summary>
+        private void Run<T>(Action open, Action<T> act, Func<string, string> answer) where T : Form
         {
             bool started = false;
             Step = () =>
@@ -412,7 +418,7 @@ namespace PlanStart.Tests
                 }
                 return false;
             };
-            Click(Menu(menu), item);
+            open();
             Step = null;
         }
 
@@ -806,6 +812,93 @@ namespace PlanStart.Tests
                     count.CommandText = "SELECT COUNT(*) FROM StandObjectShape";
                     Assert.Equal(1L, count.ExecuteScalar());
                 }
+            }
+        }
+
+        /// <summary>
+        /// 003's treatment proposal import (its menu opens the dialog as here): a file's proposals
+        /// become rows of the treatment units its stand ids name under the area, one a treatment of a
+        /// "+" list, a thinning grade of 30 as 0.3; a stand of no unit is listed and left out.
+        /// </summary>
+        [Fact(Skip = "until h50-forest lands the forest database's TreatmentProposal table and DBCommon's schema of a recursive select")]
+        public void TreatmentProposal()
+        {
+            NewProject("proposals");
+            Stands("1", "2");
+            var path = File("proposals.txt", "AreaLevel2;AreaLevel3;StandId;Treatment;Year;Species;ThinningForm;ThinningGrade",
+                "Estate;;1;Thinning;2025;;Low;30", "Estate;;2;FinalFelling+SoilPreparation;2030;auto;;", "Estate;;9;Thinning;2025;;;");
+            Run<Teldevex.Heureka.DomainLayer.Import.StandRegister.UI.TreatmentProposalDialog>(() =>
+            {
+                using (var dialog = new Teldevex.Heureka.DomainLayer.Import.StandRegister.UI.TreatmentProposalDialog())
+                    dialog.ShowDialog();
+            }, d =>
+            {
+                Named<TextBox>(d, "_pathTextBox").Text = path;
+                Press(d, "_okButton");
+            }, text => "OK");
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors.Concat(_boxes)));
+            Assert.Contains("have no treatment unit in the area: 9", _boxes.Single());
+            using (var db = ForestDb.CreateForestContext())
+            {
+                db.Database.OpenConnection();
+                using (var read = db.Database.GetDbConnection().CreateCommand())
+                {
+                    read.CommandText = "SELECT u.Description, p.TreatmentType, p.Year, p.ThinningForm, ROUND(p.ThinningIntensity, 3) FROM TreatmentProposal p" +
+                        " JOIN TreatmentUnit u ON u.TreatmentUnitGuid = p.TreatmentUnitGuid ORDER BY u.Description, p.TreatmentType DESC";
+                    var rows = new List<string>();
+                    using (var reader = read.ExecuteReader())
+                        while (reader.Read())
+                            rows.Add(string.Join(":", Enumerable.Range(0, 5).Select(i => Convert.ToString(reader[i], System.Globalization.CultureInfo.InvariantCulture))));
+                    Assert.Equal(new[] { "1:4:2025:1:0.3", "2:16:2030::", "2:8:2030::" }, rows);
+                }
+            }
+        }
+
+        /// <summary>
+        /// 003's stand register and map import (the map's buffer zone result opens the dialog as
+        /// here): the register's stands are simulated under a new area named as the register, and the
+        /// shapefile's polygons become the outlines of the stands their StandId names; one naming no
+        /// stand is left out.
+        /// </summary>
+        [Fact]
+        public void StandRegisterAndMap()
+        {
+            NewProject("registermap");
+            var register = File("buffer.csv", "AreaLevel2;AreaLevel3;StandId;TotalArea;ProductiveArea;MeanAge;BasalArea;Stems;MeanHeight;MeanDiameter;SIS;SiteIndexSpecies;CountyCode;Altitude;Latitude;CoordEast;CoordNorth;EvenAgedCode;ClimateCode;InventoryYear;ProportionPine;ProportionSpruce;MeanHeightPine;MeanHeightSpruce;MeanDiameterPine;MeanDiameterSpruce",
+                "Estate;;1;2;2;60;24;800;20;22;24;T;5;100;59.5;600000;6600000;1;1;2019;0.6;0.4;20;19;23;21",
+                "Estate;;2;1;1;40;18;900;14;17;22;G;5;120;59.5;600100;6600000;1;1;2019;0.2;0.8;15;14;18;16");
+            var fs = new DotSpatial.Data.FeatureSet(DotSpatial.Data.FeatureType.Polygon);
+            fs.DataTable.Columns.Add("StandId", typeof(string));
+            foreach (var (x, id) in new[] { (600000.0, "1"), (600100.0, "2"), (600200.0, "9") })
+                fs.AddFeature(Square(x)).DataRow["StandId"] = id;
+            var shp = Path.Combine(Folder, "buffer.shp");
+            fs.SaveAs(shp, true);
+            Run<Teldevex.Heureka.DomainLayer.Import.StandRegister.UI.ImportStandRegisterAndMapDialog>(() =>
+            {
+                // The importer asks for the area of the simulated stands: a new one.
+                var importStep = Step;
+                Step = () =>
+                {
+                    if (Open<Teldevex.Heureka.DomainLayer.Import.StandRegister.UI.SimulateTreeDialog>() is Form simulate && simulate.Tag == null)
+                    {
+                        simulate.Tag = "answered";
+                        Post(simulate, () => Press(simulate, "_okButton"));
+                        return false;
+                    }
+                    return importStep();
+                };
+                var e = new[] { shp, register, "StandId" };
+                using (var dialog = new Teldevex.Heureka.DomainLayer.Import.StandRegister.UI.ImportStandRegisterAndMapDialog(e[1], e[0], e[2]))
+                    dialog.ShowDialog();
+            }, d => Press(d, "_importBtn"), text => "Yes|OK");
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors.Concat(_boxes)));
+            Assert.Contains("Import of stand register and maps completed", _boxes.Last());
+            using (var db = ForestDb.CreateForestContext())
+            {
+                Assert.Equal("buffer", db.StandRegisters.Single().Description);
+                var units = db.TreatmentUnits.ToDictionary(u => u.TreatmentUnitGuid, u => u.Description);
+                Assert.Equal(new[] { "1", "2" }, units.Values.OrderBy(n => n));
+                Assert.Equal(new[] { "1", "2" }, db.GIS_Polygons.ToList().Select(p => units[p.TreatmentUnitGuid]).OrderBy(n => n));
             }
         }
 

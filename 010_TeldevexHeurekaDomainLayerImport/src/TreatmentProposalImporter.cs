@@ -310,7 +310,8 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
 
         /// <summary>
         /// The CTE walks down from the root area through ParentAreaGUID and yields the root and all
-        /// of its descendant areas. RootGuid stays the root for every row.
+        /// of its descendant areas. RootGuid stays the root for every row. The guid is written in upper
+        /// case, as a SQLite forest database keeps it (SQL Server compares either case).
         /// </summary>
         private string getRecursiveQuery(Guid rootGuid)
         {
@@ -331,7 +332,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
         from    rec r
         join    Area t
         on      t.ParentAreaGUID = r.AreaGuid
-        ) ", rootGuid);
+        ) ", rootGuid.ToString().ToUpperInvariant());
         }
 
         /// <summary>
@@ -351,7 +352,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
         from    rec r
         join    Area t
         on      t.ParentAreaGUID = r.AreaGuid
-        ) select * from Area where exists (select * from rec where rec.AreaGuid = Area.AreaGUID)", rootGuid);
+        ) select * from Area where exists (select * from rec where rec.AreaGuid = Area.AreaGUID)", rootGuid.ToString().ToUpperInvariant());
         }
 
         private string getTreatmentUnitGuidsQuery()
@@ -381,7 +382,10 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
             var swQuery = new StringBuilder();
             swQuery.Append(getRecursiveQuerySmall(rootAreaGuid));
             // Constraints are cleared so that Area rows whose parents lie outside the subtree can
-            // be loaded without errors.
+            // be loaded without errors. Mono's Clear refuses a unique constraint that a foreign key
+            // still uses, so the foreign keys go first.
+            foreach (var foreignKey in ds.Area.Constraints.OfType<ForeignKeyConstraint>().ToList())
+                ds.Area.Constraints.Remove(foreignKey);
             ds.Area.Constraints.Clear();
             db.BuildDbAdapter(tx, swQuery.ToString()).Fill(ds);
         }
@@ -426,7 +430,8 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                         foundPath = false;
                         break;
                     }
-                    areaGuid = areaRow.ParentAreaGUID;
+                    // A root area has no parent: the walk ends at Guid.Empty, as checked above.
+                    areaGuid = areaRow.IsParentAreaGUIDNull() ? Guid.Empty : areaRow.ParentAreaGUID;
                 }
                 if (foundPath)
                 {
