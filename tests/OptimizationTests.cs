@@ -120,6 +120,44 @@ namespace PlanStart.Tests
             }
         }
 
+        // Generate Monte Carlo treatment programs (023's command, as a user runs it: the price list
+        // question answered Yes, the dialog's name, horizon and two random simulations, OK): each
+        // run stores the stand's programs over the horizon in a simulation of its own.
+        [Fact]
+        public void GenerateMonteCarloProgramsStoresEachRunsPrograms()
+        {
+            var project = NewProject("MonteCarlo");
+            Guid unitGuid = oneSpruceStand(project);
+            Step = () =>
+            {
+                var box = MessageBox();
+                if (box != null)
+                    Post(box, () => Find<Button>(box).First(b => b.Text.Replace("&", "") == "Yes" || b.Text == "OK").PerformClick());
+                var select = Open<Teldevex.Heureka.DomainLayer.Forest.UI.SelectResultTypesDialog>();
+                if (select != null)
+                {
+                    Find<TextBox>(select).Single(t => t.Name == "_simulationNameTextBox").Text = "Monte Carlo";
+                    select.MaxPeriods = 3;
+                    select.MonteCarloSimulations = 2;
+                    Post(select, () => Find<Button>(select).Single(b => b.Name == "okButton").PerformClick());
+                    return true;
+                }
+                return false;
+            };
+            new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI.GenerateMonteCarloProgramsCommand(null, null).Do();
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+
+            var configuration = Teldevex.Heureka.DomainLayer.ResultHandling.ResultConfiguration.GetResultConfiguration(project);
+            using (var db = configuration.TargetDb.CreateResultContext())
+            {
+                var runs = db.Results.ToList().GroupBy(r => r.SimulationGuid).ToList();
+                Assert.Equal(2, runs.Count);
+                Assert.All(runs, run => Assert.Equal(new[] { unitGuid }, run.Select(r => r.TreatmentUnitGuid).Distinct()));
+                Assert.All(runs, run => Assert.All(run.GroupBy(r => r.AlternativeNo), program =>
+                    Assert.Equal(new[] { 0, 1, 2 }, program.Select(r => r.Period).OrderBy(n => n))));
+            }
+        }
+
         // Generate tactical treatment programs (023's command, as a user runs it: the settings
         // dialog's simulation name, two tactical periods and one more, the empty program included,
         // on the selected areas, OK) for the stand of a File › New project whose default category
