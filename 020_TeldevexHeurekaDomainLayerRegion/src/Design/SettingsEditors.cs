@@ -1,6 +1,7 @@
 /*
  * The property editors that the regional framework's settings name in their [Editor] attributes
- * (SimulationControlTable, RegVisTreatmentModelControlTable and the settings they hold). Settings
+ * (SimulationControlTable, RegVisTreatmentModelControlTable and the settings they hold; not the young
+ * forest's species to plant, of another version's species groups, which only the RegWise table names). Settings
  * that clone themselves are edited as a copy in the treatment model's settings dialog, which hands
  * the copy back on OK, so Cancel leaves them as they were; the regeneration schema is edited in
  * its own regenerationSchemaControl; the two enforced-treatment distributions are tables that the
@@ -50,8 +51,6 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework.Design
     public class NumberOfPlantsYoungForestEditor : CopySettingsEditor<NumberOfPlantsYoungForestConfiguration> { }
 
     public class SpeciesToPlantPetterssonEditor : CopySettingsEditor<SpeciesToPlantPettersson> { }
-
-    public class SpeciesToPlantYoungForestEditor : CopySettingsEditor<SpeciesToPlantYoungForest> { }
 
     public class TotalHarvestLevelConfigurationEditor : CopySettingsEditor<TotalHarvestLevelConfiguration> { }
 

@@ -57,7 +57,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework.UI
             int y = this.plantationLabel.Location.Y;
             // Keys must be grouped by soil, because a new column starts only when the soil
             // changes; within a column, rows follow the order of Keys.
-            SoilMoistureType lastSoil = RegenerationSchema.Keys[0].Soil;
+            SoilMoistureType lastSoil = RegenerationSchema.Keys.First().Soil;
             foreach (RegenerationSchema.Index i in RegenerationSchema.Keys)
             {
                 if(i.Soil != lastSoil)
