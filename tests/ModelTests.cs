@@ -331,19 +331,20 @@ namespace PlanStart.Tests
 namespace PlanStart.Tests
 {
     using System.Windows.Forms;
+    using Microsoft.EntityFrameworkCore;
     using Teldevex.Heureka.BaseLayer.ComponentModel;
+    using Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
     using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
     using Teldevex.Heureka.DomainLayer.ResultHandling;
     using Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling;
 
-    // Monte Carlo runs of the strategic simulation on a File › New project whose stands come from the
-    // program's tree list import (External data › Tree list).
-    public class MonteCarloTests : ProgramHarness
+    // The strategic simulation on a File › New project whose stands come from the program's tree
+    // list import (External data › Tree list): two stands of pine and spruce, 30 years old.
+    public abstract class ImportedStandsHarness : ProgramHarness
     {
-        [Fact]
-        public void AMonteCarloRunSavesEachOfItsSimulationsWithTheStandsProgramsOverTheHorizon()
+        protected (Project, AnalysisArea, ResultConfiguration) importedStands(TreatmentManagement management)
         {
-            var project = NewProject("MonteCarlo");
+            var project = NewProject("Stands");
             var analysis = project.GetItem<AnalysisArea>();
             using (var db = analysis.ForestDb.CreateForestContext())
             {
@@ -352,8 +353,9 @@ namespace PlanStart.Tests
             }
             string file(string name, IEnumerable<string> lines) { var path = Path.Combine(Folder, name); File.WriteAllLines(path, lines); return path; }
             var plots = file("plots.txt", new[] { "StandId;PlotId;Area;SiteIndex;East;North;CountryCode", "S1;1;100;24;600000;6700000;12", "S2;1;150;20;601000;6701000;12" });
-            var trees = file("trees.txt", new[] { "StandId;PlotId;TreeId;Species;Diameter;Stems;Age;TreeType;Height" }
-                .Concat(Enumerable.Range(0, 26).Select(i => $"S{1 + i / 13};1;{i};{11 + 10 * (i % 2)};{120 + 15 * (i % 13)};1;30;0;{140 + 10 * (i % 13)}")));
+            // Diameters in cm, no measured heights: the height model's throughout.
+            var trees = file("trees.txt", new[] { "StandId;PlotId;TreeId;Species;Diameter;Stems;Age;TreeType" }
+                .Concat(Enumerable.Range(0, 26).Select(i => $"S{1 + i / 13};1;{i};{11 + 10 * (i % 2)};{12 + 2 * (i % 13)};1;30;0")));
             Step = () =>
             {
                 var dialog = Open<Teldevex.Heureka.DomainLayer.Import.TreeList.UI.TreeListImporterDialog>();
@@ -372,15 +374,82 @@ namespace PlanStart.Tests
             var area = analysis.GetRootAreas().Single();
             analysis.Areas.Add(area);
             area.SelectAllTreatmentUnits();
-            // Continuous management: even-aged programs regenerate, which needs the absent crop-tree model.
             var category = ControlCategory.GetDefault(project);
-            category.GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TpgControlTable>().ManagementSystem = TreatmentManagement.Continuous;
+            category.GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TpgControlTable>().ManagementSystem = management;
             // The legal minimum final felling ages are not in the first commit: the user's own.
             category.GetControlTable<TreatmentModelControlTable>().MinFinalFellingAges = new SpeciesIntCollection(70);
             analysis.PlanningHorizon = 3;
+            return (project, analysis, ResultConfiguration.GetResultConfiguration(project));
+        }
+    }
+
+    public class SimulationTests : ImportedStandsHarness
+    {
+
+        // The simulation as the result types dialog starts it (SimulationCreatorWorker, then the
+        // treatment program manager), with forest data before each period, the treatments and the
+        // mortality per diameter class of the dead wood table, under continuous management (an
+        // even-aged program regenerates, which needs the absent crop-tree model) over three periods.
+        [Fact]
+        public void EachPeriodsResultsLandInTheResultDatabaseAsTheStandsGrowAndAreFelled()
+        {
+            var (project, analysis, configuration) = importedStands(TreatmentManagement.Continuous);
+            var deadWood = ControlCategory.GetDefault(project).GetControlTable<Teldevex.Heureka.DomainLayer.DeadWoodModel.DeadWoodControlTable>();
+            var classes = new Teldevex.Heureka.DomainLayer.UserMortality.UserMortalityDataDefinition();
+            classes.SpeciesGroups.Add(new SpeciesEnumContainer(SpeciesGroupCode.Pine));
+            classes.SpeciesGroups.Add(new SpeciesEnumContainer(SpeciesGroupCode.Spruce));
+            classes.DiameterClasses.Add(new Teldevex.Heureka.BaseLayer.ComponentModel.MinMaxInt32(0, 0));
+            deadWood.UserMortalityDefinition.Definitions.Add(classes);
+            var forestData = typeof(ForestData);
+            var treatments = typeof(Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentData);
+            var mortality = typeof(Teldevex.Heureka.DomainLayer.UserMortality.MortalityPerDiameterClassData);
+            var creator = new SimulationCreatorWorker(configuration.SimulationManager, SimulationType.Strategic, new Dictionary<Type, IList<ResultProperty>>
+            {
+                { forestData, new[] { "Volume", "NoOfStems" }.Select(p => new ResultProperty(forestData.GetProperty(p), TreatmentUnitResultType.Before)).ToList() },
+                { treatments, new[] { "Treatment", "StemsCutTotal", "ThinningForm" }.Select(p => new ResultProperty(treatments.GetProperty(p), TreatmentUnitResultType.Treatment)).ToList() },
+                { mortality, new List<ResultProperty> { new ResultProperty(mortality.GetProperty("Stems"), TreatmentUnitResultType.Treatment) } },
+            }, "Simulated");
+            creator.DoWork();
+            ((ILongRunningOperation)new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TreatmentProgramManager(project, analysis, creator.Simulation)).DoWork();
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            using (var db = configuration.TargetDb.CreateResultContext())
+            {
+                var programs = db.Results.Include(r => r.ResultForestData).Include(r => r.ResultTreatmentData).Include(r => r.ResultMortalityPerDiameterClassData).ToList()
+                    .GroupBy(r => (r.TreatmentUnitGuid, r.AlternativeNo)).Select(p => p.OrderBy(r => r.Period).ToList()).ToList();
+                Func<ResultEntity, bool> thinned = r => r.ResultTreatmentData.Any(t => t.Treatment == (int)TreatmentType.Selection);
+                Assert.Equal(3, programs[0].Count);
+                Assert.Contains(programs, p => p.Any(thinned));
+                foreach (var program in programs)
+                    for (int period = 1; period < program.Count; period++)
+                    {
+                        ResultEntity before = program[period - 1], after = program[period];
+                        // The stand grows until it is felled; a selection felling takes the stems
+                        // it cut, from above (the mean diameter cut over the one left, above 1).
+                        if (!thinned(before))
+                            Assert.True(after.ResultForestData.VolumeBefore > before.ResultForestData.VolumeBefore, $"{before.ResultForestData.VolumeBefore} -> {after.ResultForestData.VolumeBefore}");
+                        else
+                        {
+                            var felling = before.ResultTreatmentData.Single();
+                            Assert.True(felling.StemsCutTotal > 0 && felling.ThinningForm > 1, $"{felling.StemsCutTotal}, {felling.ThinningForm}");
+                            Assert.True(after.ResultForestData.NoOfStemsBefore <= before.ResultForestData.NoOfStemsBefore - felling.StemsCutTotal + 1e-3);
+                        }
+                        // What died in the period, in its one mortality class.
+                        Assert.True(after.ResultMortalityPerDiameterClassData.Single().Stems > 0);
+                    }
+            }
+        }
+    }
+
+    // Monte Carlo runs of the strategic simulation over the same stands.
+    public class MonteCarloTests : ImportedStandsHarness
+    {
+        [Fact]
+        public void AMonteCarloRunSavesEachOfItsSimulationsWithTheStandsProgramsOverTheHorizon()
+        {
+            var (project, analysis, configuration) = importedStands(TreatmentManagement.Continuous);
+            // Continuous management: even-aged programs regenerate, which needs the absent crop-tree model.
             analysis.NumMonteCarloSimulations = 2;
             var volume = typeof(ForestData).GetProperty("Volume");
-            var configuration = ResultConfiguration.GetResultConfiguration(project);
             var creator = new SimulationCreatorWorker(configuration.SimulationManager, SimulationType.Strategic,
                 new Dictionary<Type, IList<ResultProperty>> { { typeof(ForestData), new List<ResultProperty> { new ResultProperty(volume, TreatmentUnitResultType.Before) } } }, "Monte Carlo");
             creator.DoWork();
