@@ -195,6 +195,33 @@ namespace PlanStart.Tests
             }
         }
 
+        // What a regeneration plants: the treatment model table's regeneration settings give the
+        // number of plants per species and site index (rounded half up; the first rule that fits,
+        // else the last, which is the default), and the species is the unit's regeneration species.
+        [Fact]
+        public void ARegenerationPlantsTheNumberTheSettingsGiveForTheSpeciesAndRoundedSiteIndex()
+        {
+            var (engine, unit) = spruceStand(14, 10);
+            var table = (TreatmentModelControlTable)engine.ISetting.GetControlTable(typeof(TreatmentModelControlTable), true);
+            Assert.Equal(1700, table.GetNumberOfPlantsForSpeciesAndSI(SpeciesGroupCode.Spruce, 22.4).Item1);
+            Assert.Equal(2000, table.GetNumberOfPlantsForSpeciesAndSI(SpeciesGroupCode.Spruce, 22.5).Item1);
+            Assert.Equal(3000, table.GetNumberOfPlantsForSpeciesAndSI(SpeciesGroupCode.Pine, 27).Item1);
+            Assert.Equal(2000, table.GetNumberOfPlantsForSpeciesAndSI(SpeciesGroupCode.Birch, 24).Item1);
+            var specification = table.GetRegenerationSpecificationForTreatmentUnit(unit);
+            Assert.Equal(unit.Before.RegenerationSpecies, specification.SpeciesToPlant);
+            Assert.Equal(table.GetNumberOfPlantsForSpeciesAndSI(specification.SpeciesToPlant, unit.Before.SiteIndex).Item1, specification.NoOfPlants);
+            Assert.Equal(RegenerationMethodCode.Planting, specification.RegenerationMethod);
+            // The settings dialog's rules: the last is the default for what no other fits.
+            table.RegenerationSettingsManager.PlantInfos = new List<Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration.PlantsForSiteIndexSpeciesInfo>
+            {
+                new Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration.PlantsForSiteIndexSpeciesInfo(new List<SpeciesGroupCode> { SpeciesGroupCode.Birch }, 20, 30, 2500),
+                new Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration.PlantsForSiteIndexSpeciesInfo(new List<SpeciesGroupCode> { SpeciesGroupCode.Pine }, null, null, 1800),
+            };
+            Assert.Equal(2500, table.GetNumberOfPlantsForSpeciesAndSI(SpeciesGroupCode.Birch, 24).Item1);
+            Assert.Equal(1800, table.GetNumberOfPlantsForSpeciesAndSI(SpeciesGroupCode.Birch, 31).Item1);
+            Assert.Equal(1800, table.GetNumberOfPlantsForSpeciesAndSI(SpeciesGroupCode.Spruce, 24).Item1);
+        }
+
         [Fact]
         public void AFinalFellingHarvestsFromTheCategorysMinimumDiameterAndLeavesTheSmallerAsLitter()
         {
