@@ -38,7 +38,10 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
 		StrategicForesight,
 		[Description("Cutting")]
 		[Browsable(false)]
-		Cutting
+		Cutting,
+		[Description("FI management system")]
+		[Browsable(false)]
+		FI
 	}
 
 	[TypeConverter(typeof(FinalFellingTypeConverter))]
@@ -138,7 +141,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
 		[Description("Nordin & Falk 2014")]
 		HolmLundstrom2014,
 		[Description("Nordin 2021")]
-		Holm2021
+		Holm2021,
+		[Description("Periodical production")]
+		PeriodicalProduction
 	}
 
 	public enum ClimateSituationCode
