@@ -855,6 +855,51 @@ namespace PlanStart.Tests
         }
 
         /// <summary>
+        /// 003's treatment proposal editor (its menu opens the dialog as here): a thinning without its
+        /// year is refused; with it, the proposal added for a stand of the area is written on OK, its
+        /// grade in percent as a fraction.
+        /// </summary>
+        [Fact(Skip = "until h50-forest lands the forest database's TreatmentProposal table and DBCommon's schema of a recursive select")]
+        public void TreatmentProposalEditor()
+        {
+            NewProject("editor");
+            Stands("1", "2");
+            string refused = null;
+            Run<Teldevex.Heureka.DomainLayer.Import.StandRegister.UI.TreatmentProposalEditorDialog>(() =>
+            {
+                using (var dialog = new Teldevex.Heureka.DomainLayer.Import.StandRegister.UI.TreatmentProposalEditorDialog())
+                    dialog.ShowDialog();
+            }, d =>
+            {
+                var units = Named<ComboBox>(d, "_treatmentUnitComboBox");
+                units.SelectedIndex = units.Items.Count - 1;
+                var treatments = Named<ComboBox>(d, "_treatmentCombo");
+                treatments.SelectedItem = treatments.Items.Cast<Teldevex.Heureka.BaseLayer.Utilities.EnumNameValueItem<int>>().Single(t => t.Value == 4);
+                Named<ComboBox>(d, "_thinningFormComboBox").SelectedIndex = 1;
+                Named<ComboBox>(d, "_speciesComboBox").SelectedIndex = 0;
+                Named<TextBox>(d, "_thinningIntensityTextBox").Text = "25";
+                Press(d, "_addButton");
+                var errors = (ErrorProvider)d.GetType().GetField("errorProvider1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(d);
+                refused = errors.GetError(Named<Button>(d, "_addButton"));
+                Named<TextBox>(d, "_yearTextBox").Text = "2030";
+                Press(d, "_addButton");
+                Press(d, "_okButton");
+            }, text => "OK");
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors.Concat(_boxes)));
+            Assert.Equal("Invalid year", refused);
+            using (var db = ForestDb.CreateForestContext())
+            {
+                db.Database.OpenConnection();
+                using (var read = db.Database.GetDbConnection().CreateCommand())
+                {
+                    read.CommandText = "SELECT u.Description || ':' || p.TreatmentType || ':' || p.Year || ':' || p.ThinningForm || ':' || ROUND(p.ThinningIntensity, 3)" +
+                        " FROM TreatmentProposal p JOIN TreatmentUnit u ON u.TreatmentUnitGuid = p.TreatmentUnitGuid";
+                    Assert.Equal("2:4:2030:1:0.25", read.ExecuteScalar());
+                }
+            }
+        }
+
+        /// <summary>
         /// 003's stand register and map import (the map's buffer zone result opens the dialog as
         /// here): the register's stands are simulated under a new area named as the register, and the
         /// shapefile's polygons become the outlines of the stands their StandId names; one naming no

@@ -215,11 +215,21 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.UI
         {
             // Checks the schema before any fill, because filling or updating a missing table would
             // throw deep in the adapter instead of showing a readable message.
-            var command = _db.BuildDbCommand("select case when exists(select * from information_schema.tables where table_name = 'TreatmentProposal') then 1 else 0 end;");
-            command.Connection = _db.Connection;
-            // ExecuteScalar returns a boxed int here because the CASE yields the literals 1 and 0;
-            // a provider that returns another numeric type would make this cast throw.
-            if ((int)command.ExecuteScalar() != 1)
+            bool exists;
+            if (_dbInfo.Provider == BaseLayer.Database.Common.DbProvider.MsSql)
+            {
+                var command = _db.BuildDbCommand("select case when exists(select * from information_schema.tables where table_name = 'TreatmentProposal') then 1 else 0 end;");
+                command.Connection = _db.Connection;
+                // ExecuteScalar returns a boxed int here because the CASE yields the literals 1 and 0.
+                exists = (int)command.ExecuteScalar() == 1;
+            }
+            else
+            {
+                // The other engines keep their tables elsewhere; their connection validator knows where.
+                exists = BaseLayer.Database.ConnectionValidation.ConnectionValidator.Create(_dbInfo.Provider, _dbInfo.ConnectionString)
+                    .IsValid(new[] { "TreatmentProposal" }, false);
+            }
+            if (!exists)
             {
                 MessageBox.Show("Forest database is missing the required tables for this operation. Consider updating the database.",
                     "Required tables not found", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -654,6 +664,16 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.UI
                 // instead of being thrown.
                 this.dataGridView1.DataSource = proposals.OrderBy(p => sortProposal(p)).AsDataView();
             }
+            catch (PlatformNotSupportedException)
+            {
+                // Mono's LINQ to DataSet makes no such view; a view of the table gives the same rows in the
+                // same order (sortProposal: by year, a fertilization last within its year).
+                if (!_dsForest.TreatmentProposal.Columns.Contains("SortKey"))
+                {
+                    _dsForest.TreatmentProposal.Columns.Add("SortKey", typeof(double), "Year + IIF(TreatmentType = " + (int)TreatmentType.Fertilization + ", 0.01, 0)");
+                }
+                this.dataGridView1.DataSource = new DataView(_dsForest.TreatmentProposal, "TreatmentUnitGuid = '" + tuGuid + "'", "SortKey", DataViewRowState.CurrentRows);
+            }
             catch (InvalidOperationException)
             {
                 MessageBox.Show("Invalid operation exception", "Invalid operation", MessageBoxButtons.OK,
@@ -764,9 +784,12 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.UI
             // and hyphens.
             string sqlCmdText = TreatmentUnit.SqlTreatmentUnitsInHierarchyFunction +
                                 string.Format(TreatmentUnit.SqlTreatmentUnitsInHierarchyQuery,
-                                    '\'' + areaGuid.ToString() + '\'', "TreatmentUnit.TreatmentUnitGUID, TreatmentUnit.Description, Area.Description as AreaDescription");
+                                    '\'' + areaGuid.ToString().ToUpperInvariant() + '\'', "TreatmentUnit.TreatmentUnitGUID, TreatmentUnit.Description, Area.Description as AreaDescription");
 
             var tu = new DataTable();
+            // A SQLite forest database keeps a Guid as upper-case text (SQL Server compares either case),
+            // which the typed column reads back as the Guid the unit combo's value is taken as.
+            tu.Columns.Add("TreatmentUnitGUID", typeof(Guid));
             // A separate short-lived connection is used here, not _db, which is held by the open
             // transaction.
             using (DBBase db = DBFactory.GetDB(_dbInfo))
@@ -1144,7 +1167,8 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.UI
             // 
             // errorProvider1
             // 
-            this.errorProvider1.BlinkRate = 0;
+            // No BlinkRate 0: Mono's ErrorProvider takes it as its timer's interval, which must be
+            // positive; NeverBlink keeps the icon still all the same.
             this.errorProvider1.BlinkStyle = System.Windows.Forms.ErrorBlinkStyle.NeverBlink;
             this.errorProvider1.ContainerControl = this;
             // 
