@@ -551,6 +551,57 @@ namespace PlanStart.Tests
             Assert.All(read, t => Assert.NotEmpty(t.PredictionUnits.Cast<Teldevex.Heureka.DomainLayer.Forest.PredictionUnit>().SelectMany(p => p.Trees.Cast<Teldevex.Heureka.DomainLayer.Forest.Tree>())));
         }
 
+        /// <summary>
+        /// Inventory › Correction factors on an inventory whose field data of two stands is in: the
+        /// sample tree calibration's wizard runs the calibration on Next, which stops at the sample
+        /// trees' volume with the model error naming Söderberg's form height volume functions (not
+        /// in the first commit); the inventory stays ready for calibration.
+        /// </summary>
+        [Fact]
+        public void Inventory_CorrectionFactors_StopsAtTheMissingVolumeFunctions_FromItsPage()
+        {
+            var inventory = Inventory.NewInventory(_db, "tester", "Inventory", savedDesign());
+            inventory.Save();
+            new PlotManager(inventory, PlotManager.PlotManagerAction.AutoGenerate, null).DoWork();
+            string file = Path.Combine(Folder, "field.txt");
+            File.WriteAllLines(file, InventoryTests.FieldFile());
+            new InventDataImporter(_db).Import(file, null, inventory.InventoryGuid, inventory.Stands);
+            inventory.State = InventoryState.ReadyForCalibration;
+            inventory.Save();
+            Click(Menu("Inventory"), "newInventoryInventoryToolStripMenuItem");
+            var page = Find<InventoryStartPageControl>(Form).Single();
+            Find<DataGridView>(Find<InventoryListControl>(page).Single()).Single().Rows[0].Selected = true;
+
+            string text = null;
+            bool next = false;
+            Step = () =>
+            {
+                var wizard = Open<CalculateCorrectionFactorsDialog>();
+                var box = MessageBox();
+                if (box != null)
+                {
+                    text = string.Join(" ", box.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                        .Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(box)));
+                    Post(box, () => box.Close());
+                }
+                else if (wizard != null && !next)
+                {
+                    next = true;
+                    Next(wizard);
+                }
+                else if (wizard != null && text != null)
+                {
+                    Post(wizard, () => Find<Button>(wizard).Single(b => b.Text == "Cancel").PerformClick());
+                    return true;
+                }
+                return false;
+            };
+            Press(page, "_calculateCorrectionFactorsButton");
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Contains("Söderberg's form height volume functions are not available", text);
+            Assert.Equal(InventoryState.ReadyForCalibration, Selected.State);
+        }
+
         private long Count(string sql)
         {
             using (var db = new Microsoft.Data.Sqlite.SqliteConnection(_db.ConnectionString))
