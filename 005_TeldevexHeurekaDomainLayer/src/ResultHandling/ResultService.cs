@@ -31,6 +31,8 @@ public class ResultService : ServiceBase, IResultService
         if (e.Project != null && IncludeInNewProjects)
         {
             e.Project.AddItem(new ResultConfiguration(e.Project));
+            // Where the result views keep the variables the user last chose to see.
+            e.Project.AddItem(new ProjectHandling.ProjectConfiguration());
         }
     }
 
@@ -42,6 +44,10 @@ public class ResultService : ServiceBase, IResultService
         if (project != null && AddToProjectsWhenMissing && ResultConfiguration.GetResultConfiguration(project) == null)
         {
             project.AddItem(new ResultConfiguration(project));
+        }
+        if (project != null && AddToProjectsWhenMissing && project.GetItem<ProjectHandling.ProjectConfiguration>() == null)
+        {
+            project.AddItem(new ProjectHandling.ProjectConfiguration());
         }
     }
 

@@ -13,6 +13,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
     /// apply unit transform to single results and then apply total function?), the family of total aggregates does not refer to result
     /// aggregates but to single-period aggregates. This makes it impossible to "abuse" aggregates by combining them in non intended ways.
     /// </summary>
+    [System.Serializable]
     public abstract class TotalAggregate
     {
         /// <summary>

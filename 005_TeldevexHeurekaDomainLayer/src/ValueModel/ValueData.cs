@@ -25,6 +25,14 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel
             RowNo = rowNo;
         }
 
+        /// <summary>
+        /// A period's rows as a simulation makes them. The value calculation of a treatment (bucking
+        /// against the price list, harvesting costs) is not in the first commit: no rows.
+        /// </summary>
+        public ValueData(TreatmentUnit treatmentUnit, int period, IList<Result> results, List<object> resultRows)
+        {
+        }
+
         /// <summary>Zero-based number of the treatment in the period, the same as its TreatmentData row.</summary>
         [Browsable(false)]
         public int RowNo { get; private set; }

@@ -732,7 +732,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
             {
 
                 var query = context.Results.Where(result => result.SimulationGuid == this._simulationGuid)
-                    .Select(result => new { result.TreatmentUnitGuid, result.AlternativeNo }).Distinct()
+                    .Select(result => new { result.TreatmentUnitGuid, result.AlternativeNo }).Distinct().AsEnumerable()
                     .GroupBy(x => x.TreatmentUnitGuid)
                     .ToDictionary(g => g.Key, g => g.Select(y => y.AlternativeNo).OrderBy(z => z).ToList());
                 return query;
@@ -2338,7 +2338,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
             using (var context = _simulationManager.ResultDb.DbInfo.CreateResultContext())
             {
                 var diameters = context.UserMortalitySpecies
-                    .Where(e => e.SimulationGuid == this.SimulationGuid)
+                    .Where(e => e.SimulationGuid == this.SimulationGuid).AsEnumerable()
                     .GroupBy(e => e.DefIndex)
                     .ToDictionary(g => g.Key, g => g.Select(e => e.Species).ToList());
                 

@@ -1036,7 +1036,7 @@ public class SimulationReader : ResultReader
                                        .OrderBy(simTreat => simTreat.Period);
     // Groups are keyed by an anonymous type, which compares by value; the lookup keys built later
     // use the same property names, types and order, so they compile to the same type and match.
-    var dbTreatmentsByTreatmentUnit = sortedTreatmentsQuery.AsNoTracking()
+    var dbTreatmentsByTreatmentUnit = sortedTreatmentsQuery.AsNoTracking().AsEnumerable()
                                                            .GroupBy(simTreat => new { simTreat.TreatmentUnitGuid, simTreat.AlternativeNo })
                                                            .ToDictionary(simTreatGroup => simTreatGroup.Key);
 
