@@ -165,8 +165,8 @@ namespace PlanStart.Tests
             }
             string file(string name, IEnumerable<string> lines) { var path = Path.Combine(Folder, name); File.WriteAllLines(path, lines); return path; }
             var plots = file("plots.txt", new[] { "StandId;PlotId;Area;SiteIndex;East;North;CountryCode", "S1;1;100;24;600000;6700000;12", "S2;1;150;20;601000;6701000;12" });
-            var trees = file("trees.txt", new[] { "StandId;PlotId;TreeId;Species;Diameter;Stems;Age;TreeType;Height" }
-                .Concat(Enumerable.Range(0, 26).Select(i => $"S{1 + i / 13};1;{i};{11 + 10 * (i % 2)};{120 + 15 * (i % 13)};1;30;0;{140 + 10 * (i % 13)}")));
+            var trees = file("trees.txt", new[] { "StandId;PlotId;TreeId;Species;Diameter;Stems;Age;TreeType" }
+                .Concat(Enumerable.Range(0, 26).Select(i => $"S{1 + i / 13};1;{i};{11 + 10 * (i % 2)};{12 + 2 * (i % 13)};1;30;0")));
             Step = () =>
             {
                 var dialog = Open<Teldevex.Heureka.DomainLayer.Import.TreeList.UI.TreeListImporterDialog>();
@@ -195,7 +195,9 @@ namespace PlanStart.Tests
             var creator = new Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling.SimulationCreatorWorker(configuration.SimulationManager, SimulationType.Strategic,
                 new Dictionary<Type, IList<ResultProperty>> { { forestData, new List<ResultProperty> {
                     new ResultProperty(forestData.GetProperty("Volume"), TreatmentUnitResultType.Before),
-                    new ResultProperty(forestData.GetProperty("NoOfStems"), TreatmentUnitResultType.Before) } } }, "Simulated");
+                    new ResultProperty(forestData.GetProperty("NoOfStems"), TreatmentUnitResultType.Before) } },
+                  { typeof(Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentData), new List<ResultProperty> {
+                    new ResultProperty(typeof(Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentData).GetProperty("VolumeCutTotal"), TreatmentUnitResultType.Treatment) } } }, "Simulated");
             creator.DoWork();
             ((Teldevex.Heureka.BaseLayer.ComponentModel.ILongRunningOperation)new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TreatmentProgramManager(project, analysis, creator.Simulation)).DoWork();
             Assert.True(Errors.Count == 0, string.Join("\n", Errors));
@@ -214,6 +216,80 @@ namespace PlanStart.Tests
                 Assert.All(programs, p => Assert.All(p, r => Assert.True(r.ResultForestData.VolumeBefore > 0 && r.ResultForestData.NoOfStemsBefore > 0)));
                 Assert.All(programs, p => Assert.Equal(3, p.Select(r => r.ResultForestData.VolumeBefore).Distinct().Count()));
             }
+        }
+
+        [Fact]
+        public void AnAlternativesDetailsShowItsVolumeInEachPeriodAsTheResultDatabaseHoldsIt()
+        {
+            var simulation = simulate(out var project, out var configuration);
+            float[] stored;
+            using (var db = configuration.TargetDb.CreateResultContext())
+                stored = db.Results.Include(r => r.ResultForestData).Where(r => r.AlternativeNo == 1).ToList()
+                    .OrderBy(r => r.TreatmentUnitGuid).ThenBy(r => r.Period).Take(3).Select(r => r.ResultForestData.VolumeBefore.Value).ToArray();
+            // The volume the user chose to see when last viewing alternatives.
+            var volume = new ResultProperty(typeof(ForestData).GetProperty("Volume"), TreatmentUnitResultType.Before);
+            project.GetItem<Teldevex.Heureka.DomainLayer.ProjectHandling.ProjectConfiguration>().SetLastPropertiesSelection("LastSelectedTPGResults", new ResultPropertyCollection { volume });
+            // Alternative details: the simulation, its first unit and alternative 1 picked in the dialog.
+            Step = () =>
+            {
+                var dialog = Open<Teldevex.Heureka.DomainLayer.ResultHandling.UI.SelectAlternativeDialog>();
+                if (dialog == null)
+                    return false;
+                Post(dialog, () =>
+                {
+                    var tree = Find<System.Windows.Forms.TreeView>(dialog).Single(t => t.Name == "treeView1");
+                    tree.Nodes[0].Expand();
+                    var units = tree.Nodes[0].Nodes.Cast<System.Windows.Forms.TreeNode>().OrderBy(n => (Guid)n.Tag).First();
+                    units.Expand();
+                    tree.SelectedNode = units.Nodes.Cast<System.Windows.Forms.TreeNode>().Single(n => (int)n.Tag == 1);
+                    Find<System.Windows.Forms.Button>(dialog).Single(b => b.Name == "okButton").PerformClick();
+                });
+                return true;
+            };
+            var tabs = Find<Crownwood.DotNetMagic.Controls.TabbedGroups>(Form).Single();
+            new Teldevex.Heureka.DomainLayer.ResultHandling.UI.ViewAlternativeDetailsCommand(tabs).Do();
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            var grid = Find<System.Windows.Forms.DataGridView>(Find<Teldevex.Heureka.DomainLayer.ResultHandling.UI.AlternativeViewerControl>(Form).Single()).Single();
+            // One row per variable, a column per period: the volume of each period as the simulation stored it.
+            var row = grid.Rows.Cast<System.Windows.Forms.DataGridViewRow>().Single(r => r.Cells[1].FormattedValue.ToString().StartsWith("Volume"));
+            Assert.Equal(stored.Select(v => Math.Round(v, 2)), row.Cells.Cast<System.Windows.Forms.DataGridViewCell>().Skip(3).Select(c => Math.Round(Convert.ToDouble(c.Value), 2)));
+        }
+
+        [Fact]
+        public void TheTreatmentProgramsPageListsEachUnitsProgramsAndOpensOnesDetailsWithItsFelling()
+        {
+            var simulation = simulate(out var project, out var configuration);
+            var tabs = Find<Crownwood.DotNetMagic.Controls.TabbedGroups>(Form).Single();
+            new Teldevex.Heureka.DomainLayer.ResultHandling.UI.AddTreatmentProgramPagesCommand(new List<Simulation> { simulation }, tabs).Do();
+            var page = Find<Teldevex.Heureka.DomainLayer.ResultHandling.UI.TreatmentProgramsControl>(Form).Single();
+            var lists = Find<System.Windows.Forms.ListBox>(page).OrderBy(l => l.DisplayMember != "Description").ToList();
+            Assert.Equal(new[] { "S1", "S2" }, lists[0].Items.Cast<Teldevex.Heureka.BaseLayer.Database.ResultDb.Models.TreatmentUnitResultEntity>().Select(t => t.Description).OrderBy(d => d));
+            lists[0].SelectedIndex = lists[0].Items.Cast<Teldevex.Heureka.BaseLayer.Database.ResultDb.Models.TreatmentUnitResultEntity>().ToList().FindIndex(t => t.Description == "S1");
+            Assert.Equal(new[] { 1, 2 }, lists[1].Items.Cast<int>());
+            // The felled volume of alternative 1 as the simulation stored it, period by period.
+            var periods = new Dictionary<int, double>();
+            using (var db = configuration.TargetDb.CreateResultContext())
+                foreach (var r in db.Results.Include(r => r.ResultTreatmentData).Include(r => r.TreatmentUnit).Where(r => r.AlternativeNo == 1).ToList().Where(r => r.TreatmentUnit.Description == "S1"))
+                    periods[r.Period] = r.ResultTreatmentData.Sum(t => t.VolumeCutTotal ?? 0);
+            Assert.Contains(periods.Values, v => v > 0);
+            // The variables last chosen (the treatment's cut volume), then View details with alternative 1 selected.
+            project.GetItem<Teldevex.Heureka.DomainLayer.ProjectHandling.ProjectConfiguration>().SetLastPropertiesSelection("LastSelectedTPGResults", new ResultPropertyCollection {
+                new ResultProperty(typeof(Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentData).GetProperty("VolumeCutTotal"), TreatmentUnitResultType.Treatment) });
+            lists[1].SelectedItem = 1;
+            Step = () =>
+            {
+                var dialog = Open<Teldevex.Heureka.DomainLayer.ResultHandling.UI.SelectAlternativeDialog>();
+                if (dialog == null)
+                    return false;
+                Post(dialog, () => Find<System.Windows.Forms.Button>(dialog).Single(b => b.Name == "okButton").PerformClick());
+                return true;
+            };
+            Find<System.Windows.Forms.Button>(page).Single(b => b.Text == "View details").PerformClick();
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            var grid = Find<System.Windows.Forms.DataGridView>(Find<Teldevex.Heureka.DomainLayer.ResultHandling.UI.AlternativeViewerControl>(Form).Single()).Single();
+            // The alternative's page: the cut volume of each period, the felling where the simulation stored it.
+            var row = grid.Rows.Cast<System.Windows.Forms.DataGridViewRow>().Single(r => r.Cells[1].FormattedValue.ToString().StartsWith("Volume Cut"));
+            Assert.Equal(periods.OrderBy(p => p.Key).Select(p => Math.Round(p.Value, 2)), row.Cells.Cast<System.Windows.Forms.DataGridViewCell>().Skip(3).Select(c => Math.Round(Convert.ToDouble(c.Value), 2)));
         }
 
         [Fact]

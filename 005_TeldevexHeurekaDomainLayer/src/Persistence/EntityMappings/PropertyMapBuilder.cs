@@ -2,8 +2,10 @@
  * Collects, for one pair of domain and entity type, which entity column holds each domain
  * property, and for species-keyed properties which column holds each species group's slot.
  * GetEntityExpression gives back the column selector, boxed to object, for a domain property
- * found by reflection; a property that the map does not pair is read from the entity's column of
- * the same name, where there is one. The species group is a SpeciesGroupCode, held as its Enum.
+ * found by reflection; a property that the map does not pair is read from the entity's column named
+ * as the result writer names it, where there is one: the property's name, then the species group,
+ * then Before for a state result (Volume in VolumeBefore, VolumeCut of pine in VolumeCutPine).
+ * The species group is a SpeciesGroupCode, held as its Enum.
  */
 using System.Linq.Expressions;
 using System.Reflection;
@@ -35,7 +37,7 @@ public class PropertyMapBuilder<TDomain, TEntity>
 
     /// <summary>
     /// The column selector for a domain property and species group: the paired one, else the
-    /// entity's column of the same name; null when there is neither.
+    /// entity's column named after them (with Before for a state result); null when there is neither.
     /// </summary>
     public Expression<Func<TEntity, object>>? GetEntityExpression(PropertyInfo property, Enum? species)
     {
@@ -43,7 +45,7 @@ public class PropertyMapBuilder<TDomain, TEntity>
         {
             return expression;
         }
-        var column = species == null ? typeof(TEntity).GetProperty(property.Name) : null;
+        var column = typeof(TEntity).GetProperty(property.Name + species) ?? typeof(TEntity).GetProperty(property.Name + species + "Before");
         if (column == null)
         {
             return null;
