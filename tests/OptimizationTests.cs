@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Teldevex.Heureka.BaseLayer.PluginHandling;
 using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling;
 using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver;
+using Teldevex.Heureka.DomainLayer.TreatmentModel;
 using Xunit;
 
 namespace PlanStart.Tests
@@ -213,6 +214,29 @@ namespace PlanStart.Tests
                 // periods and the one additional period set in the dialog.
                 Assert.Equal(new[] { 0, 1, 2 }, programs.Single().Select(r => r.Period).OrderBy(n => n));
             }
+        }
+
+        // RegWise's scenario settings (020's SimulationControlTable) join a File › New project's
+        // default control category through the control-table scan; what the user sets there, the
+        // table's own values and those of the settings it holds, is kept when the project is saved
+        // and opened again.
+        [Fact]
+        public void ScenarioSettingsAreKeptWithTheProject()
+        {
+            var project = NewProject("Scenario");
+            var table = Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(project).GetControlTable<Teldevex.Heureka.DomainLayer.RegionalFramework.SimulationControlTable>();
+            Assert.NotNull(table);
+            table.CuttingPriorityFunction = CuttingPriorityFunction.Holm2021;
+            var harvestLevel = table.HarvestLevelAutomatic.Clone();
+            harvestLevel.HarvestLevelFactor = 0.8;
+            table.HarvestLevelAutomatic = harvestLevel;
+            new Teldevex.Heureka.DomainLayer.ProjectHandling.SaveProjectCommand(project).Do();
+
+            var loaded = Projects.LoadProject(project.FileName, true);
+            var kept = Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(loaded).GetControlTable<Teldevex.Heureka.DomainLayer.RegionalFramework.SimulationControlTable>();
+            Assert.Equal(CuttingPriorityFunction.Holm2021, kept.CuttingPriorityFunction);
+            Assert.Equal(0.8, kept.HarvestLevelAutomatic.HarvestLevelFactor);
+            Assert.Equal(table.ThinningPriority, kept.ThinningPriority);
         }
 
         // One spruce stand of 2 ha in one area of the project's analysis area, all selected, and a
