@@ -315,6 +315,48 @@ namespace PlanStart.Tests
         }
 
         [Fact]
+        public void CliquesAndClustersAreFoundOnTheStandsAfterTheAdjacenciesTheyAskFor()
+        {
+            var (analysisArea, units) = importStands();
+            // Tools › Find cliques and clusters: OK on its limits, OK to the question whether to
+            // find the adjacencies first, then its counts.
+            string told = null;
+            bool sent = false;
+            Step = () =>
+            {
+                var box = MessageBox();
+                if (box != null)
+                {
+                    var text = (string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box);
+                    if (text.Contains("found."))
+                        told = closeMessage(box);
+                    else
+                        Post(box, () => Find<Button>(box).Single(b => b.Text.Replace("&", "") == "OK").PerformClick());
+                    return told != null;
+                }
+                var dialog = Open<CliquesAndClustersDialog>();
+                if (dialog != null && !sent)
+                {
+                    sent = true;
+                    Post(dialog, () => Find<Button>(dialog).Single(b => b.Name == "_okButton").PerformClick());
+                }
+                return false;
+            };
+            ClickItem("_findCliquesAndClustersToolStripMenuItem");
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            // The one clique is the two adjacent stands (a lone stand is none); the clusters are each
+            // stand alone and the two together.
+            Assert.Equal("1 maximal cliques and 4 harvest clusters found.", told);
+            using (var db = analysisArea.ForestDb.CreateForestContext())
+            {
+                Assert.Equal(2, db.TreatmentUnitNeighbours.Count());
+                Assert.Equal(new[] { units[0].TreatmentUnitGuid, units[1].TreatmentUnitGuid }.OrderBy(g => g), db.Cliques.Select(c => c.TreatmentUnitGuid).ToList().OrderBy(g => g));
+                Assert.Equal(new[] { 1, 1, 1, 2 }, db.HarvestClusters.ToList().GroupBy(c => c.HarvestClusterGuid).Select(g => g.Count()).OrderBy(n => n));
+            }
+            ClickItem("saveToolStripMenuItem");
+        }
+
+        [Fact]
         public void TheMapOfTheInitialStateIsExportedToAShapefileAFeatureAStand()
         {
             var (analysisArea, units) = importStands();
