@@ -142,6 +142,7 @@ namespace PlanStart.Tests
 namespace PlanStart.Tests
 {
     using System.Collections.Generic;
+    using Microsoft.EntityFrameworkCore;
     using System.Windows.Forms;
     using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
     using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
@@ -352,6 +353,86 @@ namespace PlanStart.Tests
                 Assert.Equal(2, db.TreatmentUnitNeighbours.Count());
                 Assert.Equal(new[] { units[0].TreatmentUnitGuid, units[1].TreatmentUnitGuid }.OrderBy(g => g), db.Cliques.Select(c => c.TreatmentUnitGuid).ToList().OrderBy(g => g));
                 Assert.Equal(new[] { 1, 1, 1, 2 }, db.HarvestClusters.ToList().GroupBy(c => c.HarvestClusterGuid).Select(g => g.Count()).OrderBy(n => n));
+            }
+            ClickItem("saveToolStripMenuItem");
+        }
+
+        [Fact(Skip = "waits on DbBulkOperation.BulkInsert adding only the rows it is given (h50-forest)")]
+        public void CloningTheAreaSplitsEachStandIntoItsProductivePartAndItsNatureConservationPatch()
+        {
+            var (analysisArea, units) = importStands();
+            var project = (Teldevex.Heureka.DomainLayer.ProjectHandling.Project)Projects.ActiveProject;
+            // The stands of a stand register, a hectare each, and a fifth of each set aside in the
+            // domain settings.
+            using (var db = analysisArea.ForestDb.CreateForestContext())
+            {
+                db.StandRegisters.Add(new StandRegisterEntity { StandRegisterId = 1, Description = "Register", CreatedDate = DateTime.Now });
+                foreach (var unit in db.TreatmentUnits.ToList())
+                {
+                    var stand = new StandObjectEntity { StandObjectGuid = Guid.NewGuid(), StandId = unit.Description, StandRegisterId = 1, CountyCode = 5, ManagementClass = 1, CreateDate = DateTime.Now };
+                    db.Add(stand);
+                    unit.StandObjectGuid = stand.StandObjectGuid;
+                    unit.Area = 1f;
+                    unit.AreaFactor = 1;
+                }
+                db.SaveChanges();
+            }
+            Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(project, Teldevex.Heureka.BaseLayer.ConfigurationHandling.ControlCategoryType.DomainSettingsCategory)
+                .GetControlTable<Teldevex.Heureka.DomainLayer.NatureConservation.NatureConservationControlTable>().AreaProportion = 0.2;
+
+            // The clone area dialog as the main window's Clone area opens it: the copy's name, its
+            // set-asides' management class NO, OK.
+            bool sent = false;
+            string told = null;
+            Step = () =>
+            {
+                var box = MessageBox();
+                var dialog = Open<CloneAreaWithNCUnitsDialog>();
+                if (box != null || Errors.Count > 0)
+                {
+                    // A message or an error means no copy: the dialog stays open for another try.
+                    told = box == null ? null : closeMessage(box);
+                    Post(dialog, () => dialog.Close());
+                    return true;
+                }
+                if (dialog != null && !sent)
+                {
+                    sent = true;
+                    Find<TextBox>(dialog).Single().Text = "Copy";
+                    Find<CheckBox>(dialog).Single().Checked = true;
+                    Post(dialog, () => Find<Button>(dialog).Single(b => b.Text == "OK").PerformClick());
+                }
+                return sent && dialog == null;
+            };
+            using (var dialog = new CloneAreaWithNCUnitsDialog(analysisArea.ForestDb))
+            {
+                dialog.ShowDialog(Form);
+                Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+                Assert.Null(told);
+                Assert.True(dialog.Changed);
+            }
+            using (var db = analysisArea.ForestDb.CreateForestContext())
+            {
+                var copy = db.Areas.Single(a => a.Description == "Copy");
+                var split = db.TreatmentUnits.Where(u => u.AreaGuid == copy.AreaGuid).Include(u => u.GIS_Polygon).Include(u => u.StandObject).ToList();
+                Assert.Equal(6, split.Count);
+                foreach (var unit in units)
+                {
+                    var productive = split.Single(u => u.Description == unit.Description);
+                    var patch = split.Single(u => u.Description == unit.Description + "_NC");
+                    Assert.Equal(0.8f, productive.Area, 4);
+                    Assert.Equal(0.2f, patch.Area, 4);
+                    Assert.Equal(productive.TreatmentUnitGuid, patch.SetAsideWithinTreatmentUnit);
+                    // The patch is cut out of the stand's square (a fifth of it, to the cutter's
+                    // tolerance): together they are the square.
+                    Assert.Equal(0.2, patch.GIS_Polygon.Shape.Area / 10000, 2);
+                    Assert.Equal(0.8, productive.GIS_Polygon.Shape.Area / 10000, 2);
+                    Assert.Equal(10000, patch.GIS_Polygon.Shape.Union(productive.GIS_Polygon.Shape).Area, 6);
+                    Assert.Equal(0, patch.StandObject.ManagementClass);
+                    Assert.Equal(1, productive.StandObject.ManagementClass);
+                }
+                // The source stands stay as they were.
+                Assert.Equal(3, db.TreatmentUnits.Count(u => u.AreaGuid != copy.AreaGuid));
             }
             ClickItem("saveToolStripMenuItem");
         }

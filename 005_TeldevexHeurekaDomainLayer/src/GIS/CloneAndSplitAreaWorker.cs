@@ -275,6 +275,12 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                 }
             }
 
+            // A set-aside points at the unit it lies within, which has a new guid now too.
+            foreach (var treatmentUnit in _treatmentUnits.Where(tu => tu.SetAsideWithinTreatmentUnit.HasValue))
+            {
+                treatmentUnit.SetAsideWithinTreatmentUnit = _translationDictionary[treatmentUnit.SetAsideWithinTreatmentUnit!.Value];
+            }
+
             foreach (var referenceUnit in _referenceUnits)
             {
                 _translationDictionary[referenceUnit.ReferenceUnitGuid] = referenceUnit.ReferenceUnitGuid = Guid.NewGuid();
@@ -552,8 +558,8 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 
         /// <summary>
         /// Splits each distinct stand object into a productive copy and, for split units, an NC
-        /// version. Both take their areas from the matching unit row, and the new guids are written
-        /// back onto the units.
+        /// version. Both take their areas from the matching unit row, and the new stand objects are
+        /// written back onto the units, where fixEntries renumbers them.
         /// </summary>
         private IEnumerable<StandObjectEntity> addStandObjectData(
             IEnumerable<StandObjectEntity> sourceTable, IDictionary<Guid, NewCellData> cellMap)
@@ -586,6 +592,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                     newStandobject.StandObjectGuid = Guid.NewGuid();
 
                     value.NewTreatmentUnitRow.StandObjectGuid = newStandobject.StandObjectGuid;
+                    value.NewTreatmentUnitRow.StandObject = newStandobject;
 
                     yield return newStandobject;
                 }
@@ -610,6 +617,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                     newStandobject.StandObjectGuid = Guid.NewGuid();
 
                     value.NewNCUnitRow.StandObjectGuid = newStandobject.StandObjectGuid;
+                    value.NewNCUnitRow.StandObject = newStandobject;
 
                     yield return newStandobject;
                 }
@@ -623,14 +631,14 @@ namespace Teldevex.Heureka.DomainLayer.GIS
         private void fillAllAreas(ForestDbContext context, Area area)
         {
             // The entities are untracked, so their keys can be rewritten and the rows inserted as
-            // new; split queries keep the many includes from multiplying rows.
+            // new; split queries keep the many includes from multiplying rows. A unit's area is the
+            // area loaded here: its navigation back to it is a cycle, which no-tracking queries refuse.
             var areaEntities = context.Areas.Where(a => a.AreaGuid == area.AreaGuid)
                 .Include(a => a.TreatmentUnits)
                 .ThenInclude(tu => tu.Cells)
                 .ThenInclude(cell => cell.ReferenceUnit)
                 .ThenInclude(ru => ru.Trees).Include(a => a.TreatmentUnits).ThenInclude(tu => tu.GIS_Polygon)
                 .Include(a => a.TreatmentUnits).ThenInclude(tu => tu.CorrectionFactors).Include(a => a.TreatmentUnits)
-                .ThenInclude(tu => tu.AreaNavigation).Include(a => a.TreatmentUnits)
                 .ThenInclude(tu => tu.StandObject)
                 .AsSplitQuery()
                 .AsNoTracking().ToList();
