@@ -264,9 +264,7 @@ namespace PlanStart.Tests
                     TreatmentUnitGuid = unitGuid, Area = 2f, Date = plot.Date, CreatedDate = DateTime.Now, Description = "1",
                     Cells = { new CellEntity { CellGuid = Guid.NewGuid(), ReferenceUnitGuid = plot.ReferenceUnitGuid, DirectCountyCode = 5 } },
                 };
-                // An area with inventory years: the tactical programs read only the units inventoried in the
-                // analysis area's years, and without them those are this year's (asked of the forest part).
-                db.Areas.Add(new AreaEntity { AreaGuid = Guid.NewGuid(), Description = "Block", HasInventoryYears = true, TreatmentUnits = { unit } });
+                db.Areas.Add(new AreaEntity { AreaGuid = Guid.NewGuid(), Description = "Block", TreatmentUnits = { unit } });
                 db.SaveChanges();
             }
             var areas = analysis.GetRootAreas().ToList();

@@ -174,7 +174,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
             setupSimulation();
             _resultTypes = simulation.ResultTypes;
             _project = project;
-            _forestManager = new ForestManager(_analysisArea.ForestDb, _analysisArea.MinYear, _analysisArea.MaxYear);
+            // The inventory years limit the units only where the areas have them; without, the
+            // analysis area's years are this year's and would leave out every older stand.
+            _forestManager = _analysisArea.HasInventoryYears ? new ForestManager(_analysisArea.ForestDb, _analysisArea.MinYear, _analysisArea.MaxYear) : new ForestManager(_analysisArea.ForestDb);
             _activeTemplate = ProjectItemLoader<ForestDomainTemplate>.FindItem(_project, "Active", true);
             // This value holds only when the manager is built without a source plan. The other
             // constructor recomputes it from the source periods.
