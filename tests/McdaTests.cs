@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using PlanEvalWeb.Data.Data;
 using Teldevex.Heureka.DomainLayer.Mcda;
+using Teldevex.Heureka.DomainLayer.Mcda.Web;
 using Teldevex.Heureka.DomainLayer.Mcda.UI;
 using Xunit;
 
@@ -142,6 +144,62 @@ namespace PlanStart.Tests
             Assert.Same(opened, McdaModel.GetCurrentMcdaModel());
             Assert.Equal(new[] { "Timber", "Nature" }, opened.RootNode.ChildNodes.Select(n => n.Name));
             Assert.Equal("Sawlogs", opened.RootNode.ChildNodes[0].ChildNodes.Single().Name);
+        }
+
+        // Publishing to the PlanEval web database (here an in-process one, Effort): the criteria tree,
+        // the selected plans and each criterion's values; published again after a criterion is
+        // removed, the removed criterion and its values are gone.
+        [Fact]
+        public void ThePublishWritesTheCriteriaTreePlansAndValuesToTheWebDatabase()
+        {
+            var model = NewProject("Criteria").GetItem<McdaModel>();
+            var plans = new[] { new DummyPlan("A"), new DummyPlan("B") };
+            foreach (var plan in plans)
+            {
+                model.AddPlan(plan);
+                plan.SetSelected(true);
+            }
+            GCNode timber = model.RootNode.AddGCNode("Timber");
+            GCNode nature = model.RootNode.AddGCNode("Nature");
+            foreach (var (node, a, b) in new[] { (timber, 120.0, 80.0), (nature, 2.0, 5.0) })
+            {
+                node.Configuration.SelectedValueType = ValueConfiguration.ValueType.ManualValue;
+                node.Configuration.Configured = true;
+                node.Configuration.SetManualValue(plans[0], a);
+                node.Configuration.SetManualValue(plans[1], b);
+            }
+            string database = Guid.NewGuid().ToString();
+            Func<PlanEvalDbContext> open = () => new PlanEvalDbContext(Effort.DbConnectionFactory.CreatePersistent(database));
+
+            publish(model, open, 4);
+            using (var web = open())
+            {
+                Assert.Equal(new[] { "Nature:2", "Nature:5", "Timber:120", "Timber:80" },
+                    web.PlanValues.Select(v => v.Node.Name + ":" + v.Value).ToList().OrderBy(v => v));
+                Assert.Equal(new[] { (model.RootNode.Name, 0, false), ("Timber", 1, true), ("Nature", 2, true) },
+                    web.Nodes.OrderBy(n => n.NodeIndex).ToList().Select(n => (n.Name, n.NodeIndex, n.LeafNode)));
+                Assert.Equal(new[] { "A", "B" }, web.Plans.Select(p => p.Name).OrderBy(n => n));
+            }
+
+            model.RootNode.RemoveGCNode(nature);
+            publish(model, open, 2);
+            using (var web = open())
+                Assert.Equal(new[] { model.RootNode.Name, "Timber" }, web.Nodes.OrderBy(n => n.NodeIndex).Select(n => n.Name));
+        }
+
+        private void publish(McdaModel model, Func<PlanEvalDbContext> open, int values)
+        {
+            new UploadToServerHelper(open(), model).DoWork();
+            var until = DateTime.Now.AddSeconds(20);
+            bool done = false;
+            while (!done && Errors.Count == 0 && DateTime.Now < until)
+            {
+                System.Windows.Forms.Application.DoEvents();
+                using (var web = open())
+                    done = web.PlanValues.Count() == values;
+            }
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.True(done);
         }
     }
 }

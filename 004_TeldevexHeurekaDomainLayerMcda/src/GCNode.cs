@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Teldevex.Heureka.BaseLayer.CommandHandling;
+using Teldevex.Heureka.DomainLayer.ReportHandling;
+using Teldevex.Heureka.DomainLayer.ResultHandling;
 
 namespace Teldevex.Heureka.DomainLayer.Mcda
 {
@@ -216,6 +218,37 @@ namespace Teldevex.Heureka.DomainLayer.Mcda
 		}
 
 		#endregion
+		#region Values
+
+		/// <summary>
+		/// The criterion's value for the plan, as its configuration says: the value entered by hand,
+		/// the total of the plan's results (a double), or its totals per period (a DataTable of
+		/// period, year and value); null where the plan has none (a dummy plan has no results).
+		/// </summary>
+		public object GetValue(IPlan plan, out IList<PeriodAggregate> excludedAggregates, out string unitName)
+		{
+			excludedAggregates = new List<PeriodAggregate>();
+			unitName = null;
+			Plan resultPlan = plan as Plan;
+			switch (Configuration.SelectedValueType)
+			{
+				case ValueConfiguration.ValueType.ManualValue:
+					return Configuration.GetManualValue(plan);
+				case ValueConfiguration.ValueType.Aggregate:
+					unitName = Configuration.TotalAggregate.GetUnit();
+					return resultPlan?.GetResultReader().GetTotal(Configuration.TotalAggregate, out excludedAggregates);
+				case ValueConfiguration.ValueType.Chart:
+					return resultPlan?.GetResultReader().GetPeriodTotals(new[] { Configuration.ChartAggregate }, out excludedAggregates);
+				case ValueConfiguration.ValueType.PlanWiseDiagram:
+					var report = Configuration.PlanWiseObject as ReportDefinition;
+					return report == null ? null : resultPlan?.GetResultReader().GetPeriodTotals(report.PeriodAggregates.ToArray(), out excludedAggregates);
+				default:
+					return null;
+			}
+		}
+
+		#endregion
+
 		#region Evaluated values
 
 		internal void setEvaluatedValue(Tuple<string, IStakeholder> key, double value)

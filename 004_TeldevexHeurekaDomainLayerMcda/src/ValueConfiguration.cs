@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Teldevex.Heureka.DomainLayer.ResultHandling;
 
 namespace Teldevex.Heureka.DomainLayer.Mcda
 {
@@ -29,6 +30,21 @@ namespace Teldevex.Heureka.DomainLayer.Mcda
 		/// Whether the value is set up for the selected type.
 		/// </summary>
 		public bool Configured { get; set; }
+
+		/// <summary>
+		/// The total of the plan's results that an Aggregate value is.
+		/// </summary>
+		public TotalAggregate TotalAggregate { get; set; }
+
+		/// <summary>
+		/// The aggregate per period that a Chart value shows.
+		/// </summary>
+		public PeriodAggregate ChartAggregate { get; set; }
+
+		/// <summary>
+		/// The report definition that a PlanWiseDiagram value shows.
+		/// </summary>
+		public object PlanWiseObject { get; set; }
 
 		/// <summary>
 		/// Values entered by hand, keyed by the plan's guid string.
