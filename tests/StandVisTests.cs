@@ -6,6 +6,7 @@ using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
 using Teldevex.Heureka.DomainLayer.StandVis;
 using Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling;
+using Teldevex.Heureka.DomainLayer.StandVis.Visual;
 using Teldevex.Heureka.DomainLayer.TreatmentModel;
 using Xunit;
 
@@ -50,15 +51,7 @@ namespace PlanStart.Tests
         public void TheStandViewersGrowCommandsGrowAStandTenYearsAndToTheLastPeriod()
         {
             var project = NewProject("Stand");
-            var category = ControlCategory.GetDefault(project);
-            category.GetControlTable<TreatmentModelControlTable>().MinFinalFellingAges = new SpeciesIntCollection(70);
-            var unit = new TreatmentUnit(project.GetItem<AnalysisArea>().MaxPeriods, 1.0, "Spruce stand");
-            var plot = new PredictionUnit(project.GetItem<AnalysisArea>().MaxPeriods, unit);
-            unit.PredictionUnits.Add(plot);
-            for (int i = 0; i < 10; i++)
-                plot.Trees.Add(Tree.CreateTree(plot, SpeciesGroupCode.Spruce, 14 + i, 2, TreeType.Tree, TreeCategoryType.Tree, databaseOrigin: true));
-
-            var manager = new TreatmentManager(unit, null);
+            var manager = new TreatmentManager(spruceStand(project), null);
             new GrowCommand(manager, Form, false).Do();
             double five = manager.TreatmentUnit.Before.Volume;
             new GrowCommand(manager, Form, false).Do();
@@ -83,6 +76,42 @@ namespace PlanStart.Tests
             new GrowToFinalCommand(manager, Form).Do();
             Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
             Assert.Equal(project.GetItem<AnalysisArea>().MaxPeriods - 1, manager.TreatmentUnit.CurrentPeriod);
+        }
+
+        // A spruce stand of ten trees on one plot, in a project whose final felling waits until 70 years.
+        private static TreatmentUnit spruceStand(Project project)
+        {
+            ControlCategory.GetDefault(project).GetControlTable<TreatmentModelControlTable>().MinFinalFellingAges = new SpeciesIntCollection(70);
+            var unit = new TreatmentUnit(project.GetItem<AnalysisArea>().MaxPeriods, 1.0, "Spruce stand");
+            var plot = new PredictionUnit(project.GetItem<AnalysisArea>().MaxPeriods, unit);
+            unit.PredictionUnits.Add(plot);
+            for (int i = 0; i < 10; i++)
+                plot.Trees.Add(Tree.CreateTree(plot, SpeciesGroupCode.Spruce, 14 + i, 2, TreeType.Tree, TreeCategoryType.Tree, databaseOrigin: true));
+            return unit;
+        }
+
+        // The viewer's 2D view as its application docks it (VisualForestManager on the treatment
+        // manager, View2DUC on that): the stand's trees stand in the 2D forest the view draws, and a
+        // growth step gives the drawn stems their grown diameters (the thickest stem is the thicker).
+        [Fact]
+        public void TheTwoDimensionalViewShowsTheStandsTreesAndFollowsAGrowthStep()
+        {
+            var manager = new TreatmentManager(spruceStand(NewProject("Stand")), null);
+            var forests = new VisualForestManager(manager, null);
+            using (var window = new Form())
+            {
+                var view = new View2DUC(forests) { Dock = DockStyle.Fill };
+                window.Controls.Add(view);
+                window.Show();
+                Application.DoEvents();
+                int trees = forests.VisualForest.VisualTrees.Count();
+                float thickest = forests.VisualForest.VisualTrees.Max(t => t.Stem.Radius);
+                new GrowCommand(manager, Form, false).Do();
+                Application.DoEvents();
+                Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+                Assert.True(trees > 0 && view.VisualForestManager.VisualForest.VisualTrees.Count() > trees / 2);
+                Assert.True(view.VisualForestManager.VisualForest.VisualTrees.Max(t => t.Stem.Radius) > thickest);
+            }
         }
     }
 }
