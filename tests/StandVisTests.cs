@@ -6,6 +6,7 @@ using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
 using Teldevex.Heureka.DomainLayer.StandVis;
 using Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling;
+using Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling.UI;
 using Teldevex.Heureka.DomainLayer.StandVis.Visual;
 using Teldevex.Heureka.DomainLayer.TreatmentModel;
 using Xunit;
@@ -78,15 +79,15 @@ namespace PlanStart.Tests
             Assert.Equal(project.GetItem<AnalysisArea>().MaxPeriods - 1, manager.TreatmentUnit.CurrentPeriod);
         }
 
-        // A spruce stand of ten trees on one plot, in a project whose final felling waits until 70 years.
-        private static TreatmentUnit spruceStand(Project project)
+        // A spruce stand of ten trees (1 cm apart from the smallest, each of the given stems) on one plot, in a project whose final felling waits until 70 years.
+        private static TreatmentUnit spruceStand(Project project, double stems = 2, double smallest = 14)
         {
             ControlCategory.GetDefault(project).GetControlTable<TreatmentModelControlTable>().MinFinalFellingAges = new SpeciesIntCollection(70);
             var unit = new TreatmentUnit(project.GetItem<AnalysisArea>().MaxPeriods, 1.0, "Spruce stand");
             var plot = new PredictionUnit(project.GetItem<AnalysisArea>().MaxPeriods, unit);
             unit.PredictionUnits.Add(plot);
             for (int i = 0; i < 10; i++)
-                plot.Trees.Add(Tree.CreateTree(plot, SpeciesGroupCode.Spruce, 14 + i, 2, TreeType.Tree, TreeCategoryType.Tree, databaseOrigin: true));
+                plot.Trees.Add(Tree.CreateTree(plot, SpeciesGroupCode.Spruce, smallest + i, stems, TreeType.Tree, TreeCategoryType.Tree, databaseOrigin: true));
             return unit;
         }
 
@@ -112,6 +113,44 @@ namespace PlanStart.Tests
                 Assert.True(trees > 0 && view.VisualForestManager.VisualForest.VisualTrees.Count() > trees / 2);
                 Assert.True(view.VisualForestManager.VisualForest.VisualTrees.Max(t => t.Stem.Radius) > thickest);
             }
+        }
+
+        // Thinning from the viewer (ThinCommand, its dialog answered OK as it opens) in a dense young
+        // stand, which the thinning guide lets be thinned: the stand keeps fewer stems and the 2D
+        // forest draws fewer trees.
+        [Fact]
+        public void ThinningFromTheViewersDialogTakesStemsOutOfTheStandAndItsTwoDimensionalForest()
+        {
+            var project = NewProject("Stand");
+            var unit = spruceStand(project, 10, 6);
+            // Young enough for a first thinning, not due for final felling.
+            ControlCategory.GetDefault(project).GetControlTable<TreatmentModelControlTable>().MinFinalFellingAges = new SpeciesIntCollection(200);
+            var manager = new TreatmentManager(unit, null);
+            var forests = new VisualForestManager(manager, null);
+            double stems = manager.TreatmentUnit.Before.NoOfStems;
+            int trees = forests.VisualForest.VisualTrees.Count();
+            string told = null;
+            Step = () =>
+            {
+                var box = MessageBox();
+                if (box != null)
+                {
+                    told = box.Text + ": " + (string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box);
+                    Post(box, () => box.Close());
+                    return false;
+                }
+                var dialog = Open<ThinningForm>();
+                if (dialog == null)
+                    return false;
+                Post(dialog, () => ((Button)dialog.AcceptButton).PerformClick());
+                return false;
+            };
+            new ThinCommand(false, manager, Form).Do();
+            Step = null;
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.True(told == null, told);
+            Assert.True(manager.TreatmentUnit.After.NoOfStems < stems, $"{stems} then {manager.TreatmentUnit.After.NoOfStems}");
+            Assert.True(forests.VisualForest.VisualTrees.Count() < trees);
         }
     }
 }
