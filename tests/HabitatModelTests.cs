@@ -61,3 +61,75 @@ namespace PlanStart.Tests
         }
     }
 }
+
+namespace PlanStart.Tests
+{
+    using System.Windows.Forms;
+    using Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
+    using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
+    using Teldevex.Heureka.DomainLayer.HabitatModel.UI;
+    using Teldevex.Heureka.DomainLayer.ResultHandling;
+
+    // The habitat jobs of the main window's menu, on a project made with File › New.
+    public class HabitatModelProgramTests : ProgramHarness
+    {
+        [Fact(Skip = "waits on ResultDb.DeleteHabitatData(guid, modelNames): modelNames.Contains binds to the span Contains, which EF cannot evaluate (h52-results)")]
+        public void RemovingHabitatDataDeletesTheCheckedModelsOfTheChosenOptimization()
+        {
+            var project = NewProject("Habitat");
+            // An optimization of the project's simulation with the results of two habitat models,
+            // as a habitat model run leaves them.
+            var optimizationGuid = Guid.NewGuid();
+            var simulationGuid = Guid.NewGuid();
+            var habitatSimulation = new HabitatSimulationEntity { HabitatSimulationGuid = Guid.NewGuid(), OptimizationGuid = optimizationGuid, Date = DateTime.Now };
+            var models = new[] { "Capercaillie", "Tit" }.Select(name => new HabitatSimulationModelEntity
+                { HabitatSimulationModelGuid = Guid.NewGuid(), HabitatSimulationGuid = habitatSimulation.HabitatSimulationGuid, HabitatModelName = name }).ToList();
+            var target = project.GetItem<ResultConfiguration>().TargetDb;
+            using (var db = target.CreateResultContext())
+            {
+                db.Simulations.Add(new SimulationEntity { SimulationGuid = simulationGuid, ProjectGuid = project.ProjectGuid, SimNo = 1, SimulationDescription = "Simulation", SimDate = DateTime.Now });
+                db.Optimizations.Add(new OptimizationEntity { OptimizationGuid = optimizationGuid, SimulationGuid = simulationGuid, OptimizationNo = 1, Description = "Optimization", Date = DateTime.Now });
+                db.HabitatSimulations.Add(habitatSimulation);
+                db.HabitatSimulationModels.AddRange(models);
+                db.SaveChanges();
+            }
+
+            // The remove habitat data dialog as the main window opens it: the optimization chosen
+            // lists its models; Tit checked, Remove.
+            string[] listed = null, left = null;
+            Step = () =>
+            {
+                var dialog = Open<HabitatModelDataRemover>();
+                if (dialog == null)
+                    return false;
+                Post(dialog, () =>
+                {
+                    try
+                    {
+                        var list = Find<CheckedListBox>(dialog).Single();
+                        listed = list.Items.Cast<string>().ToArray();
+                        list.SetItemChecked(list.Items.IndexOf("Tit"), true);
+                        Find<Button>(dialog).Single(b => b.Text == "Remove").PerformClick();
+                        left = list.Items.Cast<string>().ToArray();
+                    }
+                    catch (Exception e)
+                    {
+                        Errors.Add(e.ToString());
+                    }
+                    dialog.Close();
+                });
+                return true;
+            };
+            using (var remover = new HabitatModelDataRemover(project))
+                remover.ShowDialog(Form);
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal(new[] { "Capercaillie", "Tit" }, listed);
+            Assert.Equal(new[] { "Capercaillie" }, left);
+            using (var db = target.CreateResultContext())
+            {
+                Assert.Equal("Capercaillie", db.HabitatSimulationModels.Single().HabitatModelName);
+                Assert.Equal(habitatSimulation.HabitatSimulationGuid, db.HabitatSimulations.Single().HabitatSimulationGuid);
+            }
+        }
+    }
+}

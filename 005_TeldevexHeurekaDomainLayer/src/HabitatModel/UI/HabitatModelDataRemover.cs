@@ -17,7 +17,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel.UI
     public class HabitatModelDataRemover : HeurekaForm
     {
         private readonly HabitatModelDbHandler _dbHandler;
-        private readonly ComboBox _optimizationComboBox = new ComboBox { Dock = DockStyle.Top, DropDownStyle = ComboBoxStyle.DropDownList };
+        private readonly ComboBox _optimizationComboBox = new ComboBox { Dock = DockStyle.Top, DropDownStyle = ComboBoxStyle.DropDownList, DisplayMember = "Description" };
         private readonly CheckedListBox _modelList = new CheckedListBox { Dock = DockStyle.Fill, CheckOnClick = true };
 
         public HabitatModelDataRemover(IProject project)
