@@ -326,6 +326,68 @@ namespace PlanStart.Tests
             Assert.Equal(new[] { kept }, db.StandObjects.Select(o => o.StandObjectGuid).ToArray());
             Assert.Null(db.TreatmentUnits.Single(t => t.TreatmentUnitGuid == unit).StandObjectGuid);
         }
+        // The dialog as the extended main window's Administration › Remove database opens it.
+        [Fact]
+        public void RemoveDatabaseDropsThePickedDatabaseAndRefusesWhenNoneIsPicked()
+        {
+            string file = Path.Combine(Folder, "Removed.db");
+            using (var db = new DBInfo(DatabaseType.ForestDb, DbProvider.SQLite, DbConnectionStringBuilder.Sqlite(file)).CreateForestContext())
+                db.CreateDatabase();
+            var messages = new List<string>();
+            int state = 0;
+            using var dialog = new Teldevex.Heureka.DomainLayer.Forest.UI.RemoveDatabaseDialog();
+            void click(Form form, string button) => Post(form, () => Find<Button>(form).Single(b => b.Name == button).PerformClick());
+            Step = () =>
+            {
+                var select = Open<SelectDbDialog>();
+                if (answerMessage(messages))
+                    return false;
+                if (state == 0 && dialog.Visible)
+                {
+                    // Nothing picked: the connection is refused and nothing removed.
+                    state = 1;
+                    click(dialog, "_removeButton");
+                }
+                else if (state == 1 && messages.Count == 1)
+                {
+                    state = 2;
+                    click(dialog, "_selectButton");
+                }
+                else if (state == 2 && select != null)
+                {
+                    state = 3;
+                    Find<RadioButton>(select).Single(r => r.Name == "_openExistingDatabase").Checked = true;
+                    click(select, "_browseDatabaseButton");
+                }
+                else if (state == 3 && answerFileDialog(file, "Open"))
+                    state = 4;
+                else if (state == 4 && select != null && Find<ComboBox>(select).Any(c => c.Text == file) && Find<Button>(select).Single(b => b.Name == "btnOk").Enabled)
+                {
+                    state = 5;
+                    click(select, "btnOk");
+                }
+                else if (state == 5 && select == null)
+                {
+                    state = 6;
+                    click(dialog, "_removeButton");
+                }
+                else if (state == 6 && messages.Count == 3)
+                {
+                    click(dialog, "_closeButton");
+                    return true;
+                }
+                return false;
+            };
+            dialog.ShowDialog(Form);
+            Step = null;
+            // The remover drops the database on its own worker.
+            for (int i = 0; i < 100 && File.Exists(file); i++)
+                System.Threading.Thread.Sleep(100);
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal(3, messages.Count);
+            Assert.False(File.Exists(file));
+        }
+
         [Fact]
         public void StartPageDatabaseConnectionsSetsTheAnalysisAreasForestDatabase()
         {
