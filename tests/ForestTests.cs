@@ -139,6 +139,7 @@ namespace PlanStart.Tests
     using System.Windows.Forms;
     using Teldevex.Heureka.BaseLayer.HeurekaForms;
     using Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration;
+    using Teldevex.Heureka.DomainLayer.CommonForestModels;
 
     // The forest jobs as a user runs them from the started program's main window.
     public class ForestWindowTests : ProgramHarness
@@ -386,6 +387,109 @@ namespace PlanStart.Tests
             Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
             Assert.Equal(3, messages.Count);
             Assert.False(File.Exists(file));
+        }
+
+        // The page as the extended main window's Register tree data opens it (in a tab of its own).
+        [Fact]
+        public void RegisterTreeDataSavesAPlotWithItsTreesAndCopiesIt()
+        {
+            var project = NewProject("Register");
+            var info = project.GetItem<AnalysisArea>().ForestDb;
+            var changed = new List<Guid?>();
+            var messages = new List<string>();
+            using var page = new Teldevex.Heureka.DomainLayer.Import.UI.TreeRegistrationControl(project, changed.Add) { Dock = DockStyle.Fill };
+            using var host = new Form { Size = new System.Drawing.Size(1100, 900) };
+            host.Controls.Add(page);
+            T named<T>(string name) where T : Control => Find<T>(page).Single(c => c.Name == name);
+            // Mono keeps an exception of a posted call to itself: it is taken as an error here.
+            void click(string button) => Post(host, () => { try { named<Button>(button).PerformClick(); } catch (Exception e) { Errors.Add(e.ToString()); } });
+            int state = 0;
+            Step = () =>
+            {
+                var area = Open<Teldevex.Heureka.DomainLayer.Import.UI.AreaCreatorControl>();
+                var name = Open<TextInputDialog>();
+                var copy = Open<Teldevex.Heureka.DomainLayer.Import.UI.CopyPlotDialog>();
+                if (answerMessage(messages))
+                    return false;
+                if (state == 0 && host.Visible)
+                {
+                    state = 1;
+                    click("_createAreaNodeButton");
+                }
+                else if (state == 1 && area != null)
+                {
+                    state = 2;
+                    Find<TextBox>(area).Single(t => t.Name == "descriptionTextBox").Text = "Registered";
+                    Post(area, () => Find<Button>(area).Single(b => b.Name == "okButton").PerformClick());
+                }
+                else if (state == 2 && area == null && named<ComboBox>("_areaNodeComboBox").Text == "Registered")
+                {
+                    state = 3;
+                    click("_createTreatmentUnitButton");
+                }
+                else if (state == 3 && name != null)
+                {
+                    // An empty name is not taken.
+                    var ok = Find<Button>(name).Single(b => b.Text == "OK");
+                    if (!ok.Enabled)
+                        Refused.Add(3);
+                    Find<TextBox>(name).Single().Text = "Unit 1";
+                    state = 4;
+                    Post(name, () => ok.PerformClick());
+                }
+                else if (state == 4 && name == null && named<ComboBox>("_treatmentUnitComboBox").Text == "Unit 1")
+                {
+                    state = 5;
+                    named<TextBox>("_plotDescriptionTextBox").Text = "Plot 1";
+                    named<NumEdit>("_areaNumEdit").Text = "100";
+                    named<NumEdit>("_latitudeNumEdit").Text = "40";
+                    named<NumEdit>("_altitudeNumEdit").Text = "150";
+                    named<NumEdit>("_siteIndexNumEdit").Text = "24";
+                    named<EnumComboBox>("_plotTypeEnumComboBox").SelectedValue = PlotTypes.Trees;
+                    var grid = Find<DataGridView>(page).Single();
+                    grid.Rows.Add(SpeciesCode.PiceaAbies, TreeType.Tree, TreeOrigin.Natural, false, 250d, 20d, 1d, 60d, null, null);
+                    grid.Rows.Add(SpeciesCode.PinusSylvestris, TreeType.Tree, TreeOrigin.Sown, true, 180d, 16d, 1d, 55d, null, null);
+                    // A latitude south of the country: the plot is refused.
+                    click("_saveButton");
+                }
+                else if (state == 5 && messages.Count == 1)
+                {
+                    state = 6;
+                    named<NumEdit>("_latitudeNumEdit").Text = "60";
+                    click("_saveButton");
+                }
+                else if (state == 6 && named<ComboBox>("_plotComboBox").Text == "Plot 1")
+                {
+                    state = 7;
+                    click("_copyButton");
+                }
+                else if (state == 7 && copy != null)
+                {
+                    state = 8;
+                    Find<TextBox>(copy).Single(t => t.Name == "_nameTextBox").Text = "Plot 2";
+                    Post(copy, () => Find<Button>(copy).Single(b => b.Name == "_okButton").PerformClick());
+                }
+                else if (state == 8 && copy == null && named<ComboBox>("_plotComboBox").Text == "Plot 2")
+                {
+                    host.Close();
+                    return true;
+                }
+                return false;
+            };
+            host.ShowDialog(Form);
+            Step = null;
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal(new[] { 3 }, Refused);
+            Assert.Single(messages);
+            using var db = info.CreateForestContext();
+            var unit = db.TreatmentUnits.Single(t => t.Description == "Unit 1");
+            Assert.Equal((int)Teldevex.Heureka.DomainLayer.Import.ImportSourceType.Manual, db.Areas.Single(a => a.AreaGuid == unit.AreaGuid).ImportSource);
+            var plots = db.Cells.Include(c => c.ReferenceUnit).ThenInclude(r => r.Trees).Where(c => c.TreatmentUnitGuid == unit.TreatmentUnitGuid).OrderBy(c => c.Description).ToList();
+            Assert.Equal(new[] { "Plot 1", "Plot 2" }, plots.Select(c => c.Description).ToArray());
+            Assert.All(plots, p => Assert.Equal(60f, p.ReferenceUnit.Latitude));
+            Assert.All(plots, p => Assert.Equal(new[] { ((int)SpeciesCode.PiceaAbies, (int?)TreeOrigin.Natural), ((int)SpeciesCode.PinusSylvestris, (int?)(TreeOrigin.Sown | TreeOrigin.Breeded)) },
+                p.ReferenceUnit.Trees.OrderBy(t => t.OriginalId).Select(t => (t.SpeciesCode, t.TreeOrigin)).ToArray()));
+            Assert.Contains(unit.TreatmentUnitGuid, changed);
         }
 
         [Fact]
