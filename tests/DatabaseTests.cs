@@ -35,6 +35,25 @@ namespace PlanStart.Tests
         private static string newDb(DatabaseType type, DbProvider provider) =>
             provider == DbProvider.SQLite ? sqlite(type.ToString()) : postgres($"planstart_{type.ToString().ToLowerInvariant()}_{Guid.NewGuid():N}");
 
+        // Npgsql's EnsureDeleted first ends the database's other sessions, which is refused for an
+        // autovacuum worker (a superuser's) that a new database may have; DROP DATABASE stops such
+        // a worker itself.
+        private static void drop(DBInfo info)
+        {
+            NpgsqlConnection.ClearAllPools();
+            using var db = info.CreateContext();
+            if (info.Provider != DbProvider.PostgreSQL)
+            {
+                db.Database.EnsureDeleted();
+                return;
+            }
+            var connection = (NpgsqlConnection)db.Database.GetDbConnection();
+            using var server = new NpgsqlConnection(new NpgsqlConnectionStringBuilder(connection.ConnectionString) { Database = "postgres" }.ConnectionString);
+            server.Open();
+            using var command = new NpgsqlCommand($"DROP DATABASE IF EXISTS \"{connection.Database}\"", server);
+            command.ExecuteNonQuery();
+        }
+
         [Theory]
         [MemberData(nameof(Engines))]
         public async Task ForestAndResultDatabasesAreCreatedAndAnAreaWithItsTreesReadsBack(DbProvider provider)
@@ -123,9 +142,8 @@ namespace PlanStart.Tests
             }
             finally
             {
-                Npgsql.NpgsqlConnection.ClearAllPools();
-                using (var db = forestContext()) db.Database.EnsureDeleted();
-                using (var db = resultContext()) db.Database.EnsureDeleted();
+                drop(forestInfo);
+                drop(resultInfo);
             }
         }
 
@@ -246,8 +264,36 @@ namespace PlanStart.Tests
             }
             finally
             {
-                Npgsql.NpgsqlConnection.ClearAllPools();
-                using (var db = forestInfo.CreateForestContext()) db.Database.EnsureDeleted();
+                drop(forestInfo);
+            }
+        }
+
+        // The stand register import's row (010 StandRegisterImporter) through the older DBBase layer:
+        // its time stamp goes in as en-US text, which each engine takes as the register's date.
+        [Theory]
+        [MemberData(nameof(Engines))]
+        public void AStandRegisterRowGivenItsTimeStampAsTextReadsBackItsDate(DbProvider provider)
+        {
+            var forestInfo = new DBInfo(DatabaseType.ForestDb, provider, newDb(DatabaseType.ForestDb, provider));
+            using (var db = forestInfo.CreateForestContext())
+                db.CreateDatabase();
+            try
+            {
+                var stamp = new DateTime(2026, 12, 19, 13, 5, 0);
+                using (var db = DBFactory.GetDB(forestInfo))
+                {
+                    db.Open();
+                    var command = db.BuildCommand("INSERT INTO STANDREGISTER (Description, DataUsage, Note, CreatedDate, CreatedBy, Filename) VALUES (@p0, @p1, @p2, @p3, @p4, @p5)",
+                        "@p0", "@p1", "@p2", "@p3", "@p4", "@p5");
+                    db.SetParams(command, "Register", 1, "", stamp.ToString(System.Globalization.CultureInfo.CreateSpecificCulture("en-US")), "user", "stands.txt");
+                    command.ExecuteNonQuery();
+                }
+                using var forest = forestInfo.CreateForestContext();
+                Assert.Equal(stamp, forest.StandRegisters.Single().CreatedDate);
+            }
+            finally
+            {
+                drop(forestInfo);
             }
         }
 
@@ -283,8 +329,7 @@ namespace PlanStart.Tests
             }
             finally
             {
-                Npgsql.NpgsqlConnection.ClearAllPools();
-                using (var db = forestInfo.CreateForestContext()) db.Database.EnsureDeleted();
+                drop(forestInfo);
             }
         }
 

@@ -263,6 +263,19 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
             return command;
         }
 
+        /// <summary>
+        /// On PostgreSQL a text value goes untyped, so that the server reads it as its column's type,
+        /// as SQL Server converts it (the importers give time stamps as text).
+        /// </summary>
+        public override void SetParams(IDbCommand command, params object[] values)
+        {
+            base.SetParams(command, values);
+            foreach (NpgsqlParameter parameter in command.Parameters.OfType<NpgsqlParameter>().Where(p => p.Value is string))
+            {
+                parameter.NpgsqlDbType = NpgsqlTypes.NpgsqlDbType.Unknown;
+            }
+        }
+
         public override IDbCommand BuildCommandTextNoParameter(string commandText)
         {
             DbCommand command = CreateCommand();
