@@ -2,7 +2,7 @@
  * The older ADO layer (DBBase) on the engines the forest and result databases run on besides
  * SQL Server: SQLite files and PostgreSQL, through their System.Data.Common providers. An adapter
  * built on a select of one table maps the default source table "Table" to that table
- * (CreateColumnMap) and, unless it only selects, gets INSERT, UPDATE and DELETE commands on the
+ * (as CreateColumnMap does) and, unless it only selects, gets INSERT, UPDATE and DELETE commands on the
  * table's key columns, as DBSql's builder makes them for SQL Server. Identifiers are quoted with
  * double quotes, which both engines take; values always travel as parameters.
  */
@@ -179,11 +179,11 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
                 return adapter;
             }
 
-            CreateColumnMap(adapter);
-            DataRow[] columns;
-            using (IDataReader reader = select.ExecuteReader(CommandBehavior.KeyInfo))
+            DataRow[] columns = schema(select);
+            // The rows go to the table of the first column, as DBSql's builder maps them.
+            if (columns.Length > 0)
             {
-                columns = reader.GetSchemaTable().Rows.Cast<DataRow>().ToArray();
+                adapter.TableMappings.Add(new DataTableMapping("Table", columns[0]["BaseTableName"] as string ?? "Table"));
             }
             if (columnToTables != null)
             {
@@ -226,6 +226,40 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
                 command.Transaction = select.Transaction;
             }
             return adapter;
+        }
+
+        /// <summary>
+        /// The select's columns as the reader's schema table gives them. Microsoft.Data.Sqlite cannot
+        /// describe a column of a recursive common table expression (SQLite names the expression as its
+        /// table: "no such table"); there the names and tables come from the statement itself.
+        /// </summary>
+        private DataRow[] schema(DbCommand select)
+        {
+            try
+            {
+                using (IDataReader reader = select.ExecuteReader(CommandBehavior.KeyInfo))
+                {
+                    return reader.GetSchemaTable().Rows.Cast<DataRow>().ToArray();
+                }
+            }
+            catch (SqliteException) when (_provider == DbProvider.SQLite)
+            {
+                var table = new DataTable();
+                table.Columns.Add("ColumnName");
+                table.Columns.Add("BaseTableName");
+                table.Columns.Add("IsKey", typeof(bool));
+                table.Columns.Add("IsAutoIncrement", typeof(bool));
+                SQLitePCL.raw.sqlite3_prepare_v2(((SqliteConnection)select.Connection).Handle, select.CommandText, out SQLitePCL.sqlite3_stmt statement);
+                using (statement)
+                {
+                    for (int i = 0; i < SQLitePCL.raw.sqlite3_column_count(statement); i++)
+                    {
+                        table.Rows.Add(SQLitePCL.raw.sqlite3_column_name(statement, i).utf8_to_string(),
+                            SQLitePCL.raw.sqlite3_column_table_name(statement, i).utf8_to_string(), false, false);
+                    }
+                }
+                return table.Rows.Cast<DataRow>().ToArray();
+            }
         }
 
         /// <summary>

@@ -69,6 +69,7 @@ public class ForestDbContext : DbContext
     public virtual DbSet<TaxTreatmentUnitConverterEntity> TaxTreatmentUnitConverters { get; set; }
     public virtual DbSet<TreatmentHistoryEntity> TreatmentHistories { get; set; }
     public virtual DbSet<TreatmentProposalEntity> TreatmentProposals { get; set; }
+    public virtual DbSet<TreatmentUnitProposalEntity> TreatmentUnitProposals { get; set; }
     public virtual DbSet<TreatmentUnitCircumferenceEntity> TreatmentUnitCircumferences { get; set; }
     public virtual DbSet<TreatmentUnitExternalInfoEntity> TreatmentUnitExternalInfos { get; set; }
     public virtual DbSet<TreatmentUnitNeighbourEntity> TreatmentUnitNeighbours { get; set; }
@@ -272,6 +273,8 @@ public class ForestDbContext : DbContext
         modelBuilder.Entity<TreatmentHistoryEntity>().HasKey(x => x.TreatmentHistoryGuid);
         // The stand register's proposals, in the table the older importers write.
         modelBuilder.Entity<TreatmentProposalEntity>().ToTable("StandObjectTreatmentProposal").HasKey(x => x.StandObjectTreatmentProposalGuid);
+        // The treatment units' proposals (TreatmentProposalImporter, TreatmentProposalEditorDialog).
+        modelBuilder.Entity<TreatmentUnitProposalEntity>().ToTable("TreatmentProposal").HasKey(x => x.TreatmentProposalGuid);
         modelBuilder.Entity<TreeLayerEntity>(e =>
         {
             e.HasKey(x => x.TreeLayerGuid);
