@@ -511,10 +511,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                 .ToLookup(r => r.TreatmentUnitGuid);
             foreach (var tUnit in tUnits)
             {
-                foreach (var revision in revisions[tUnit.TreatmentUnitGuid])
-                {
-                    tUnit.AddTrialSerieRevision(new TrialSerieRevision(revision));
-                }
+                TrialSerieFactory.AssignTrialSeries(tUnit, revisions[tUnit.TreatmentUnitGuid].OrderBy(r => r.RevisionDate));
             }
         }
 
