@@ -68,6 +68,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling
                 {
                     _items.Add(item);
                     item.ItemChanged += item_ItemChanged;
+                    listen(item, true);
                 }
             }
         }
@@ -119,6 +120,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling
         {
             _items.Add(item);
             item.ItemChanged += item_ItemChanged;
+            listen(item, true);
             _isChanged = true;
             ItemAdded?.Invoke(this, new ProjectItemEventArgs(item));
             NotifyPropertyChanged("Items");
@@ -129,9 +131,25 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling
             if (!_items.Remove(item))
                 return;
             item.ItemChanged -= item_ItemChanged;
+            listen(item, false);
             _isChanged = true;
             ItemRemoved?.Invoke(this, new ProjectItemEventArgs(item));
             NotifyPropertyChanged("Items");
+        }
+
+        /// <summary>
+        /// An item's property changes reach the project's PropertyChanged with the item as sender
+        /// (the managers watch the analysis area's ForestDb there).
+        /// </summary>
+        private void listen(IProjectItem item, bool start)
+        {
+            if (item is INotifyPropertyChanged notifying)
+            {
+                if (start)
+                    notifying.PropertyChanged += NotifyPropertyChanged;
+                else
+                    notifying.PropertyChanged -= NotifyPropertyChanged;
+            }
         }
 
         private void item_ItemChanged(object sender, EventArgs e)
