@@ -293,6 +293,29 @@ namespace PlanStart.Tests
         }
 
         [Fact]
+        public void AReportOfTheSimulationsFirstProgramsTotalsTheirVolumeEachPeriod()
+        {
+            var simulation = simulate(out var project, out var configuration);
+            var optimization = simulation.GetOptimizations().Single();
+            var definition = ReportDefinition.NewReportDefinition();
+            definition.Name = "Volume";
+            definition.PeriodAggregates.Add(new SimplePeriodAggregate(new ResultProperty(typeof(ForestData).GetProperty("Volume"), TreatmentUnitResultType.Before), AggregateType.Sum, AreaType.TotalActualArea));
+            // The report as the report page reads it for the simulation's optimization (each unit's first program).
+            var viewer = new Teldevex.Heureka.DomainLayer.ReportHandling.UI.ReportViewer(project, new ReportResult(optimization), definition);
+            viewer.DoWork();
+            // Its total each period: the chosen programs' volume per hectare times their units' area, as stored.
+            using (var db = configuration.TargetDb.CreateResultContext())
+            {
+                var chosen = db.OptimizationResults.ToList();
+                Assert.Equal(2, chosen.Count);
+                var stored = db.Results.Include(r => r.ResultForestData).Include(r => r.TreatmentUnit).ToList()
+                    .Where(r => chosen.Any(c => c.TreatmentUnitGuid == r.TreatmentUnitGuid && c.AlternativeNo == r.AlternativeNo))
+                    .GroupBy(r => r.Period).OrderBy(g => g.Key).Select(g => Math.Round(g.Sum(r => r.ResultForestData.VolumeBefore.Value * r.TreatmentUnit.Area.Value), 4));
+                Assert.Equal(stored, viewer.ReportTable.Rows.Cast<DataRow>().Select(r => Math.Round(Convert.ToDouble(r[2]), 4)));
+            }
+        }
+
+        [Fact]
         public void TheForestDataOverviewOpensItsChartsInATabOfTheMainWindow()
         {
             var project = NewProject("Overview");
