@@ -422,8 +422,8 @@ namespace Teldevex.Heureka.DomainLayer.Diagram.UI
          int max = 20;
          if (results.Rows.Count > 0)
          {
-            // The Period column is cast directly to int, so it must hold integers.
-            max = (int)results.Compute("MAX(Period)", "");
+            // The result reader's columns are typed object, which MAX(Period) does not take.
+            max = results.Rows.Cast<DataRow>().Max(r => Convert.ToInt32(r["Period"]));
          }
 
          // Adds one so that the highest period has its own slot and the axis leaves room after the
