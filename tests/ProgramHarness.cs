@@ -167,6 +167,9 @@ namespace PlanStart.Tests
                 {
                     if (pages.SelectedIndex == 0)
                         Find<RadioButton>(wizard).Single(r => r.Text == "Blank project").Checked = true;
+                    // A main window that offers importers for the new forest: none (the don't-import button).
+                    foreach (var dontImport in Find<RadioButton>(wizard).Where(r => Equals(r.Tag, -1)))
+                        dontImport.Checked = true;
                     if (pages.SelectedIndex == 1)
                     {
                         Find<ComboBox>(wizard).Single(c => c.Name == "locationComboBox").Text = Folder;
