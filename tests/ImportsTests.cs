@@ -820,7 +820,7 @@ namespace PlanStart.Tests
         /// become rows of the treatment units its stand ids name under the area, one a treatment of a
         /// "+" list, a thinning grade of 30 as 0.3; a stand of no unit is listed and left out.
         /// </summary>
-        [Fact(Skip = "until h50-forest lands the forest database's TreatmentProposal table and DBCommon's schema of a recursive select")]
+        [Fact]
         public void TreatmentProposal()
         {
             NewProject("proposals");
@@ -859,7 +859,7 @@ namespace PlanStart.Tests
         /// year is refused; with it, the proposal added for a stand of the area is written on OK, its
         /// grade in percent as a fraction.
         /// </summary>
-        [Fact(Skip = "until h50-forest lands the forest database's TreatmentProposal table and DBCommon's schema of a recursive select")]
+        [Fact]
         public void TreatmentProposalEditor()
         {
             NewProject("editor");
