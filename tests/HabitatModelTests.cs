@@ -73,7 +73,7 @@ namespace PlanStart.Tests
     // The habitat jobs of the main window's menu, on a project made with File › New.
     public class HabitatModelProgramTests : ProgramHarness
     {
-        [Fact(Skip = "waits on ResultDb.DeleteHabitatData(guid, modelNames): modelNames.Contains binds to the span Contains, which EF cannot evaluate (h52-results)")]
+        [Fact]
         public void RemovingHabitatDataDeletesTheCheckedModelsOfTheChosenOptimization()
         {
             var project = NewProject("Habitat");

@@ -573,7 +573,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
             using var context = createContext();
             var simulationGuids = context.HabitatSimulations.Where(h => h.OptimizationGuid == guid).Select(h => h.HabitatSimulationGuid).ToList();
             deleteHabitatModels(context, context.HabitatSimulationModels
-                .Where(m => simulationGuids.Contains(m.HabitatSimulationGuid) && modelNames.Contains(m.HabitatModelName)).ToList());
+                .Where(m => simulationGuids.Contains(m.HabitatSimulationGuid) && modelNames.AsEnumerable().Contains(m.HabitatModelName)).ToList());
             context.SaveChanges();
         }
 
