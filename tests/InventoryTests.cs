@@ -200,18 +200,49 @@ namespace PlanStart.Tests
     // File › New, its forest database given a stand register of two stands ("1 1 1", "1 2 1").
     public class InventoryWindowTests : ProgramHarness
     {
-        private readonly DBInfo _db;
+        private DBInfo _db;
 
         public InventoryWindowTests()
         {
             NewProject("Inventory");
             _db = Projects.ActiveProject.GetItem<AnalysisArea>().ForestDb;
+            addStands();
+        }
+
+        private void addStands()
+        {
             using (var db = _db.CreateForestContext())
             {
                 db.StandRegisters.Add(new StandRegisterEntity { StandRegisterId = 1, Description = "Register" });
                 db.StandObjects.Add(new StandObjectEntity { StandObjectGuid = Guid.NewGuid(), StandRegisterId = 1, StandId = "1 1 1", TotalArea = 10, ProductiveArea = 9 });
                 db.StandObjects.Add(new StandObjectEntity { StandObjectGuid = Guid.NewGuid(), StandRegisterId = 1, StandId = "1 2 1", TotalArea = 20, ProductiveArea = 18 });
                 db.SaveChanges();
+            }
+        }
+
+        // The project's forest database on the PostgreSQL server .ci/setup-postgres.sh starts, made as
+        // the select-database dialog makes one (its default data copied in), with the two stands.
+        private void onEngine(DbProvider provider)
+        {
+            if (provider == DbProvider.SQLite)
+                return;
+            _db = new DBInfo(DatabaseType.ForestDb, provider, DbConnectionStringBuilder.Postgres(
+                Environment.GetEnvironmentVariable("PLANSTART_PG_HOST") ?? "127.0.0.1", $"planstart_inventory_{Guid.NewGuid():N}", 0, "planstart", "planstart"));
+            Assert.True(Task.Run(() => DatabaseDataImporter.ImportData(_db, false)).Result.IsSuccess);
+            Projects.ActiveProject.GetItem<AnalysisArea>().ForestDb = _db;
+            addStands();
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            if (_db.Provider != DbProvider.PostgreSQL)
+                return;
+            Npgsql.NpgsqlConnection.ClearAllPools();
+            using (var server = new Npgsql.NpgsqlConnection(new Npgsql.NpgsqlConnectionStringBuilder(DbConnectionStringBuilder.Decrypted(_db.Provider, _db.ConnectionString)) { Database = "postgres" }.ConnectionString))
+            {
+                server.Open();
+                new Npgsql.NpgsqlCommand($"DROP DATABASE IF EXISTS \"{DBFactory.GetDB(_db).DatabaseName}\"", server).ExecuteNonQuery();
             }
         }
 
@@ -487,9 +518,12 @@ namespace PlanStart.Tests
         /// area under a new top area (the unchecked stand's question and the import report
         /// answered): the forest database then holds both units with their trees.
         /// </summary>
-        [Fact]
-        public void Inventory_ExportTreesAndSaveAsArea_FromItsPage()
+        [Theory]
+        [InlineData(DbProvider.SQLite)]
+        [InlineData(DbProvider.PostgreSQL)]
+        public void Inventory_ExportTreesAndSaveAsArea_FromItsPage(DbProvider provider)
         {
+            onEngine(provider);
             var design = savedDesign();
             var inventory = Inventory.NewInventory(_db, "tester", "Inventory", design);
             inventory.Save();
@@ -604,12 +638,10 @@ namespace PlanStart.Tests
 
         private long Count(string sql)
         {
-            using (var db = new Microsoft.Data.Sqlite.SqliteConnection(_db.ConnectionString))
+            using (var db = DBFactory.GetDB(_db))
             {
                 db.Open();
-                var count = db.CreateCommand();
-                count.CommandText = sql;
-                return (long)count.ExecuteScalar();
+                return Convert.ToInt64(db.BuildDbCommand(sql).ExecuteScalar());
             }
         }
     }

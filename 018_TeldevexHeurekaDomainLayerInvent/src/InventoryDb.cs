@@ -252,6 +252,12 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
 
         internal DBInfo DB => this._dbInfo;
 
+        /// <summary>
+        /// The SQL as this database takes it: PostgreSQL refuses SQL Server's [bracketed] names; there they
+        /// go unquoted and fold to the lower case its tables and columns have.
+        /// </summary>
+        private string sql(string text) => _dbInfo.Provider == DbProvider.PostgreSQL ? text.Replace("[", "").Replace("]", "") : text;
+
         internal void Update(Guid inventoryGuid, InventoryDataSet ds)
         {
             InitializeAdapters(inventoryGuid);
@@ -460,7 +466,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                 db.Open();
                 // Newest inventories come first. A missing stratification gives an empty
                 // description.
-                using (IDataReader reader = db.BuildDbCommand(sbSql.ToString()).ExecuteReader())
+                using (IDataReader reader = db.BuildDbCommand(sql(sbSql.ToString())).ExecuteReader())
                 {
                     while (reader.Read())
                     {
@@ -551,13 +557,13 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
     " LEFT JOIN GIS_Polygon_New ON InventoryStandObject.StandObjectGuid = GIS_Polygon_New.TreatmentUnitGuid ";
 
         /// <summary>
-        /// SqlSelectInvTreatmentUnit on SQLite, which has neither SQL Server's NEWID() and DATEFROMPARTS nor
-        /// the GIS_Polygon_New table: the same columns, the area guid a parameter, the date as its text, no shape.
+        /// SqlSelectInvTreatmentUnit on SQLite and PostgreSQL, which have neither SQL Server's NEWID() and DATEFROMPARTS
+        /// nor the GIS_Polygon_New table: the same columns, the area guid a parameter, no shape.
         /// </summary>
         private static readonly string SqlSelectInvTreatmentUnitSqlite =
     " SELECT InvTreatmentUnit.InventoryStandObjectGUID as TreatmentUnitGUID, InvTreatmentUnit.Area, InvTreatmentUnit.Description, " +
-    " @p0 as AreaGuid, NULL as OwnerType, InvTreatmentUnit.InventoryYear || '-07-01' as Date, InvTreatmentUnit.AreaFactor, " +
-    " 0 as IsSamplePlot, 0 as IsCircular, StandObject.StandObjectGuid, NULL, NULL, NULL " +
+    " @p0 as AreaGuid, NULL as OwnerType, date(InvTreatmentUnit.InventoryYear || '-07-01') as Date, InvTreatmentUnit.AreaFactor, " +
+    " FALSE as IsSamplePlot, FALSE as IsCircular, StandObject.StandObjectGuid, NULL, NULL, NULL " +
     " FROM InvTreatmentUnit " +
     " LEFT JOIN InventoryStandObject ON InvTreatmentUnit.InventoryStandObjectGuid = InventoryStandObject.InventoryStandObjectGuid " +
     " LEFT JOIN StandObject ON InventoryStandObject.StandObjectGuid = StandObject.StandObjectGuid ";
@@ -578,7 +584,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
             {
                 TreatmentUnit treatmentUnit = null;
                 db.Open();
-                bool sqlite = _dbInfo.Provider == DbProvider.SQLite;
+                bool sqlite = _dbInfo.Provider != DbProvider.MsSql;
                 DbCommand command = sqlite ? db.BuildDbCommand(SqlSelectInvTreatmentUnitSqlite + whereCondition, "@p0") : db.BuildDbCommand(SqlSelectInvTreatmentUnit + whereCondition);
                 if (sqlite)
                 {
@@ -726,8 +732,8 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                 // The condition is placed between the select and its GROUP BY, so it must be a
                 // WHERE clause only. Ordering by PlotNr fixes the order the units are added to the
                 // collection.
-                cmdPred = db.BuildDbCommand(SqlSelectInvPredictionUnit + whereCondition + SqlSelectInvPredictionUnitGroupBy + orderBy);
-                cmdSitePos = db.BuildDbCommand(SqlSelectInvPosition + whereConditionSitePosition);
+                cmdPred = db.BuildDbCommand(sql(SqlSelectInvPredictionUnit + whereCondition + SqlSelectInvPredictionUnitGroupBy + orderBy));
+                cmdSitePos = db.BuildDbCommand(sql(SqlSelectInvPosition + whereConditionSitePosition));
 
                 using (IDataReader reader = cmdPred.ExecuteReader())
                 {
@@ -1027,7 +1033,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
 
                 foreach (string selectStatement in selects)
                 {
-                    using (IDbCommand cmdProd = db.BuildCommandTextNoParameter(selectStatement + refGuidsForTrees + (!selectTreeSample ? SqlNoSampleTrees : "")))
+                    using (IDbCommand cmdProd = db.BuildCommandTextNoParameter(sql(selectStatement + refGuidsForTrees + (!selectTreeSample ? SqlNoSampleTrees : ""))))
                     {
                         // NOTE: Use 60 intead of 30 secs (default is 30) !!!
                         // Add to avoid SQL timeout exception (on old data base)!
@@ -1089,7 +1095,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                         }
                     }
 
-                    using (IDbCommand cmdProd = db.BuildCommandTextNoParameter(SqlSelectInvDeadTree + refGuidsForDeadTree))
+                    using (IDbCommand cmdProd = db.BuildCommandTextNoParameter(sql(SqlSelectInvDeadTree + refGuidsForDeadTree)))
                     {
                         cmdProd.CommandTimeout = 60;
                         using (IDataReader reader = cmdProd.ExecuteReader())
@@ -1110,7 +1116,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                         }
                     }
 
-                    using (IDbCommand cmdHistory = db.BuildCommandTextNoParameter(SqlSelectInvTreatmentHistory + refGuidsForDeadTree))
+                    using (IDbCommand cmdHistory = db.BuildCommandTextNoParameter(sql(SqlSelectInvTreatmentHistory + refGuidsForDeadTree)))
                     {
                         cmdHistory.CommandTimeout = 60;
                         using (IDataReader reader = cmdHistory.ExecuteReader())
@@ -1283,8 +1289,8 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                 // SpeciesGroup together. Only CorrectionFactor is changed on update. The parameter
                 // names in _deleteInvCorrectionFactor and _updateInvCorrectionFactor must match
                 // the ones the builder created.
-                _invCorrectionFactorAdapter.DeleteCommand.CommandText = _deleteInvCorrectionFactor;
-                _invCorrectionFactorAdapter.UpdateCommand.CommandText = _updateInvCorrectionFactor;
+                _invCorrectionFactorAdapter.DeleteCommand.CommandText = sql(_deleteInvCorrectionFactor);
+                _invCorrectionFactorAdapter.UpdateCommand.CommandText = sql(_updateInvCorrectionFactor);
 
                 //StandObject
                 _selectStandInventoryCommand = db.BuildDbCommand(_selectInventoryStandObjectAdapterBuildCommand, "@InventoryGuid");
