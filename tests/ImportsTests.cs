@@ -357,94 +357,8 @@ namespace PlanStart.Tests
     /// The imports as a user runs them: the started program, a project made through File › New on a
     /// SQLite forest database, the External data or Tools menu item and its dialog filled in.
     /// </summary>
-    public class ImportMenuTests : ProgramHarness
+    public class ImportMenuTests : ImportJobs
     {
-        // The texts of the message boxes the dialogs showed, each answered.
-        private readonly List<string> _boxes = new List<string>();
-
-        private DBInfo ForestDb => Projects.ActiveProject.GetItem<AnalysisArea>().ForestDb;
-
-        /// <summary>
-        /// Clicks the menu's item; once its dialog T shows, act fills it in and presses its buttons
-        /// (each message box on the way is answered with the first of answer's buttons, '|' between,
-        /// that it shows), then the dialog is closed if the job left it open.
-        /// </summary>
-        private void Run<T>(string menu, string item, Action<T> act, string answer = "OK") where T : Form =>
-            Run(menu, item, act, text => answer);
-
-        private void Run<T>(string menu, string item, Action<T> act, Func<string, string> answer) where T : Form =>
-            Run(() => Click(Menu(menu), item), act, answer);
-
-        /// <summary>
-        /// The same for a dialog that only 003's ExtendedMainForm opens (its handler's call, open).
-        /// </summary>
-        private void Run<T>(Action open, Action<T> act, Func<string, string> answer) where T : Form
-        {
-            bool started = false;
-            Step = () =>
-            {
-                var box = MessageBox();
-                if (box != null)
-                {
-                    var text = string.Join(" ", box.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
-                        .Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(box)));
-                    _boxes.Add(text);
-                    Post(box, () => (answer(text).Split('|').Select(a => Find<Button>(box).FirstOrDefault(b => b.Text.Replace("&", "") == a))
-                        .FirstOrDefault(b => b != null) ?? Find<Button>(box).First()).PerformClick());
-                }
-                else if (Open<Teldevex.Heureka.BaseLayer.HeurekaForms.ImporterErrorDialog>() is Form listed)
-                {
-                    _boxes.Add(string.Join(" ", Find<TextBox>(listed).Select(t => t.Text)));
-                    Post(listed, () => listed.Close());
-                }
-                else if (Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "DialogForm") is Form browser)
-                    Post(browser, () => Find<Button>(browser).First(b => b.Text == "OK").PerformClick());
-                else if (!started && Open<T>() is T dialog)
-                {
-                    started = true;
-                    Post(dialog, () =>
-                    {
-                        try
-                        {
-                            act(dialog);
-                        }
-                        catch (Exception e)
-                        {
-                            Errors.Add(e.ToString());
-                        }
-                        if (!dialog.IsDisposed && dialog.Visible)
-                            dialog.Close();
-                    });
-                }
-                return false;
-            };
-            open();
-            Step = null;
-        }
-
-        private static T Named<T>(Control parent, string name) where T : Control => Find<T>(parent).Single(c => c.Name == name);
-
-        private static void Press(Control parent, string name) => Named<Button>(parent, name).PerformClick();
-
-        private string File(string name, params string[] lines)
-        {
-            var path = Path.Combine(Folder, name);
-            System.IO.File.WriteAllLines(path, lines, System.Text.Encoding.GetEncoding("iso-8859-1"));
-            return path;
-        }
-
-        /// <summary>A root area of the forest database, as an import that makes one leaves it.</summary>
-        private Guid RootArea(string name)
-        {
-            var area = new AreaEntity { AreaGuid = Guid.NewGuid(), Description = name, IsRoot = true, CreatedDate = DateTime.Now };
-            using (var db = ForestDb.CreateForestContext())
-            {
-                db.Areas.Add(area);
-                db.SaveChanges();
-            }
-            return area.AreaGuid;
-        }
-
         /// <summary>
         /// External data › Climate scenario: a file of two cells (three lines) becomes one scenario;
         /// the same description again is refused, and a file whose species is no number is reported
@@ -521,29 +435,6 @@ namespace PlanStart.Tests
         }
 
         /// <summary>
-        /// A root area of stands named so (1 ha each), taken into the project's analysis area as the
-        /// user picks areas for it.
-        /// </summary>
-        private Area Stands(params string[] names)
-        {
-            var areaGuid = RootArea("Estate");
-            using (var db = ForestDb.CreateForestContext())
-            {
-                foreach (var name in names)
-                    db.TreatmentUnits.Add(new TreatmentUnitEntity { TreatmentUnitGuid = Guid.NewGuid(), AreaGuid = areaGuid, Description = name, Area = 1, CreatedDate = DateTime.Now });
-                db.SaveChanges();
-            }
-            var analysisArea = Projects.ActiveProject.GetItem<AnalysisArea>();
-            var area = analysisArea.GetRootAreas().Single();
-            analysisArea.Areas.Add(area);
-            return area;
-        }
-
-        // A 100 m square stand whose west edge lies at x.
-        private static NetTopologySuite.Geometries.Geometry Square(double x) =>
-            new DotSpatial.Data.Extent(x, 6600000, x + 100, 6600100).ToPolygon();
-
-        /// <summary>
         /// External data › Shape: the polygons of a shapefile become the outlines of the stands their
         /// StandId names; one naming no stand is listed, and OK without a key field is refused.
         /// </summary>
@@ -578,18 +469,6 @@ namespace PlanStart.Tests
                 var outlines = db.GIS_Polygons.ToList();
                 Assert.Equal(new[] { "1", "2" }, outlines.Select(p => units[p.TreatmentUnitGuid]).OrderBy(n => n));
                 Assert.Equal(10000, outlines.First(p => units[p.TreatmentUnitGuid] == "2").Shape.Area, 3);
-            }
-        }
-
-        /// <summary>Stands 1-3 in a row with their outlines; stand 4 has none.</summary>
-        private void StandsInARow()
-        {
-            Stands("1", "2", "3", "4");
-            using (var db = ForestDb.CreateForestContext())
-            {
-                foreach (var unit in db.TreatmentUnits.Where(u => u.Description != "4").ToList())
-                    db.GIS_Polygons.Add(new GIS_Polygon { TreatmentUnitGuid = unit.TreatmentUnitGuid, Shape = Square(600000 + 100 * (int.Parse(unit.Description) - 1)) });
-                db.SaveChanges();
             }
         }
 
@@ -631,27 +510,6 @@ namespace PlanStart.Tests
                 Assert.Equal(4, db.Cliques.Count());
                 Assert.NotEmpty(db.HarvestClusters);
             }
-        }
-
-        /// <summary>
-        /// A stand register of these stand objects in the forest database, as the stand register
-        /// import leaves it (that import writes through SQL Server's bulk copy only).
-        /// </summary>
-        private int Register(string name, params StandObjectEntity[] stands)
-        {
-            var register = new StandRegisterEntity { Description = name, CreatedDate = DateTime.Now };
-            foreach (var stand in stands)
-            {
-                stand.StandObjectGuid = Guid.NewGuid();
-                stand.CreateDate = DateTime.Now;
-                register.StandObjects.Add(stand);
-            }
-            using (var db = ForestDb.CreateForestContext())
-            {
-                db.StandRegisters.Add(register);
-                db.SaveChanges();
-            }
-            return register.StandRegisterId;
         }
 
         /// <summary>
@@ -788,8 +646,9 @@ namespace PlanStart.Tests
 
         /// <summary>
         /// External data › Stand register › Import of an SS 637009 file: its two living compartments
-        /// become stand objects of the register, the first with its outline; the dead wood one is
-        /// named among the parser's messages and left out.
+        /// become stand objects of the register, the first with its outline, and so does the infield
+        /// without trees, of its land use; the dead wood one is named among the parser's messages and
+        /// left out.
         /// </summary>
         [Fact]
         public void StandRegisterXml()
@@ -805,96 +664,13 @@ namespace PlanStart.Tests
             Assert.Contains("No valid layer rows found for compartment 3", _boxes[0]);
             using (var db = ForestDb.CreateForestContext())
             {
-                Assert.Equal(new[] { "1", "2" }, db.StandObjects.Select(o => o.StandId.Trim()).OrderBy(x => x));
+                Assert.Equal(new[] { "1:0", "2:0", "4:" + (int)Teldevex.Heureka.DomainLayer.CommonForestModels.LandUseForestand.E4_0 },
+                    db.StandObjects.ToList().Select(o => o.StandId.Trim() + ":" + o.LandUse).OrderBy(x => x));
                 db.Database.OpenConnection();
                 using (var count = db.Database.GetDbConnection().CreateCommand())
                 {
                     count.CommandText = "SELECT COUNT(*) FROM StandObjectShape";
                     Assert.Equal(1L, count.ExecuteScalar());
-                }
-            }
-        }
-
-        /// <summary>
-        /// 003's treatment proposal import (its menu opens the dialog as here): a file's proposals
-        /// become rows of the treatment units its stand ids name under the area, one a treatment of a
-        /// "+" list, a thinning grade of 30 as 0.3; a stand of no unit is listed and left out.
-        /// </summary>
-        [Fact]
-        public void TreatmentProposal()
-        {
-            NewProject("proposals");
-            Stands("1", "2");
-            var path = File("proposals.txt", "AreaLevel2;AreaLevel3;StandId;Treatment;Year;Species;ThinningForm;ThinningGrade",
-                "Estate;;1;Thinning;2025;;Low;30", "Estate;;2;FinalFelling+SoilPreparation;2030;auto;;", "Estate;;9;Thinning;2025;;;");
-            Run<Teldevex.Heureka.DomainLayer.Import.StandRegister.UI.TreatmentProposalDialog>(() =>
-            {
-                using (var dialog = new Teldevex.Heureka.DomainLayer.Import.StandRegister.UI.TreatmentProposalDialog())
-                    dialog.ShowDialog();
-            }, d =>
-            {
-                Named<TextBox>(d, "_pathTextBox").Text = path;
-                Press(d, "_okButton");
-            }, text => "OK");
-            Assert.True(Errors.Count == 0, string.Join("\n", Errors.Concat(_boxes)));
-            Assert.Contains("have no treatment unit in the area: 9", _boxes.Single());
-            using (var db = ForestDb.CreateForestContext())
-            {
-                db.Database.OpenConnection();
-                using (var read = db.Database.GetDbConnection().CreateCommand())
-                {
-                    read.CommandText = "SELECT u.Description, p.TreatmentType, p.Year, p.ThinningForm, ROUND(p.ThinningIntensity, 3) FROM TreatmentProposal p" +
-                        " JOIN TreatmentUnit u ON u.TreatmentUnitGuid = p.TreatmentUnitGuid ORDER BY u.Description, p.TreatmentType DESC";
-                    var rows = new List<string>();
-                    using (var reader = read.ExecuteReader())
-                        while (reader.Read())
-                            rows.Add(string.Join(":", Enumerable.Range(0, 5).Select(i => Convert.ToString(reader[i], System.Globalization.CultureInfo.InvariantCulture))));
-                    Assert.Equal(new[] { "1:4:2025:1:0.3", "2:16:2030::", "2:8:2030::" }, rows);
-                }
-            }
-        }
-
-        /// <summary>
-        /// 003's treatment proposal editor (its menu opens the dialog as here): a thinning without its
-        /// year is refused; with it, the proposal added for a stand of the area is written on OK, its
-        /// grade in percent as a fraction.
-        /// </summary>
-        [Fact]
-        public void TreatmentProposalEditor()
-        {
-            NewProject("editor");
-            Stands("1", "2");
-            string refused = null;
-            Run<Teldevex.Heureka.DomainLayer.Import.StandRegister.UI.TreatmentProposalEditorDialog>(() =>
-            {
-                using (var dialog = new Teldevex.Heureka.DomainLayer.Import.StandRegister.UI.TreatmentProposalEditorDialog())
-                    dialog.ShowDialog();
-            }, d =>
-            {
-                var units = Named<ComboBox>(d, "_treatmentUnitComboBox");
-                units.SelectedIndex = units.Items.Count - 1;
-                var treatments = Named<ComboBox>(d, "_treatmentCombo");
-                treatments.SelectedItem = treatments.Items.Cast<Teldevex.Heureka.BaseLayer.Utilities.EnumNameValueItem<int>>().Single(t => t.Value == 4);
-                Named<ComboBox>(d, "_thinningFormComboBox").SelectedIndex = 1;
-                Named<ComboBox>(d, "_speciesComboBox").SelectedIndex = 0;
-                Named<TextBox>(d, "_thinningIntensityTextBox").Text = "25";
-                Press(d, "_addButton");
-                var errors = (ErrorProvider)d.GetType().GetField("errorProvider1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(d);
-                refused = errors.GetError(Named<Button>(d, "_addButton"));
-                Named<TextBox>(d, "_yearTextBox").Text = "2030";
-                Press(d, "_addButton");
-                Press(d, "_okButton");
-            }, text => "OK");
-            Assert.True(Errors.Count == 0, string.Join("\n", Errors.Concat(_boxes)));
-            Assert.Equal("Invalid year", refused);
-            using (var db = ForestDb.CreateForestContext())
-            {
-                db.Database.OpenConnection();
-                using (var read = db.Database.GetDbConnection().CreateCommand())
-                {
-                    read.CommandText = "SELECT u.Description || ':' || p.TreatmentType || ':' || p.Year || ':' || p.ThinningForm || ':' || ROUND(p.ThinningIntensity, 3)" +
-                        " FROM TreatmentProposal p JOIN TreatmentUnit u ON u.TreatmentUnitGuid = p.TreatmentUnitGuid";
-                    Assert.Equal("2:4:2030:1:0.25", read.ExecuteScalar());
                 }
             }
         }
@@ -1039,9 +815,10 @@ namespace PlanStart.Tests
         }
 
         /// <summary>
-        /// External data › Ipak: a folder that is not there is refused; the folder of a YTOR.DAT of
-        /// three plots in two units, confirmed for the county shown and not projected, gives a new top
-        /// area with the map's area, the units, their plots and trees.
+        /// External data › Ipak: a YTOR.DAT whose third plot line has no map number is refused at its
+        /// line and writes nothing; the folder of a YTOR.DAT of three plots in two units, confirmed for
+        /// the county shown and not projected, gives a new top area with the map's area, the units,
+        /// their plots and trees.
         /// </summary>
         [Fact]
         public void Fmpp()
@@ -1050,16 +827,19 @@ namespace PlanStart.Tests
             var dir = Path.Combine(Folder, "ipak");
             Directory.CreateDirectory(dir);
             ImportsTests.WriteYtor(dir);
+            var broken = Path.Combine(Folder, "broken");
+            Directory.CreateDirectory(broken);
+            System.IO.File.WriteAllLines(Path.Combine(broken, "YTOR.DAT"), System.IO.File.ReadAllLines(Path.Combine(dir, "YTOR.DAT")).Select((l, i) => i == 4 ? "00000x" + l.Substring(6) : l));
             Run<Teldevex.Heureka.DomainLayer.Import.FMPP.UI.ImportFromFMPPDialog>("External data", "_importIpakToolStripMenuItem", d =>
             {
-                Named<TextBox>(d, "_ytorTextBox").Text = Path.Combine(Folder, "none");
+                Named<TextBox>(d, "_ytorTextBox").Text = broken;
+                Named<TextBox>(d, "_descriptionTextBox").Text = "Broken";
                 Press(d, "_importButton");
                 Named<TextBox>(d, "_ytorTextBox").Text = dir;
                 Named<TextBox>(d, "_descriptionTextBox").Text = "FMPP 2019";
                 Press(d, "_importButton");
             }, text => text.Contains("future date") ? "No" : "Yes|OK");
-            Assert.True(Errors.Count == 0, string.Join("\n", Errors.Concat(_boxes)));
-            Assert.Contains("The path was not found", _boxes[0]);
+            Assert.Contains("An error occured at line 5 in file YTOR.DAT", Errors.Single());
             using (var db = ForestDb.CreateForestContext())
             {
                 Assert.Equal(new[] { "1", "FMPP 2019" }, db.Areas.Select(a => a.Description).OrderBy(d => d));
@@ -1068,6 +848,246 @@ namespace PlanStart.Tests
                 Assert.Equal(3, db.Trees.Count());
                 Assert.Single(db.DeadTrees);
             }
+        }
+    }
+
+    /// <summary>
+    /// The imports that only 003's ExtendedMainForm offers, run from its Data management menu as
+    /// PlanStart's imports are run from its menus.
+    /// </summary>
+    public class DataManagementImportTests : ImportJobs
+    {
+        public DataManagementImportTests() : base(() => new Teldevex.Heureka.ApplicationLayer.Common.ExtendedMainForm())
+        {
+        }
+
+        /// <summary>
+        /// Data management › Import treatment proposals: a file's proposals become rows of the treatment
+        /// units its stand ids name under the area, one a treatment of a "+" list, a thinning grade of
+        /// 30 as 0.3; a stand of no unit is listed and left out.
+        /// </summary>
+        [Fact]
+        public void TreatmentProposal()
+        {
+            NewProject("proposals");
+            Stands("1", "2");
+            var path = File("proposals.txt", "AreaLevel2;AreaLevel3;StandId;Treatment;Year;Species;ThinningForm;ThinningGrade",
+                "Estate;;1;Thinning;2025;;Low;30", "Estate;;2;FinalFelling+SoilPreparation;2030;auto;;", "Estate;;9;Thinning;2025;;;");
+            Run<Teldevex.Heureka.DomainLayer.Import.StandRegister.UI.TreatmentProposalDialog>("Data management", "_importTreatmentProposalToolStrip", d =>
+            {
+                Named<TextBox>(d, "_pathTextBox").Text = path;
+                Press(d, "_okButton");
+            }, text => "OK");
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors.Concat(_boxes)));
+            Assert.Contains("have no treatment unit in the area: 9", _boxes.Single());
+            using (var db = ForestDb.CreateForestContext())
+            {
+                db.Database.OpenConnection();
+                using (var read = db.Database.GetDbConnection().CreateCommand())
+                {
+                    read.CommandText = "SELECT u.Description, p.TreatmentType, p.Year, p.ThinningForm, ROUND(p.ThinningIntensity, 3) FROM TreatmentProposal p" +
+                        " JOIN TreatmentUnit u ON u.TreatmentUnitGuid = p.TreatmentUnitGuid ORDER BY u.Description, p.TreatmentType DESC";
+                    var rows = new List<string>();
+                    using (var reader = read.ExecuteReader())
+                        while (reader.Read())
+                            rows.Add(string.Join(":", Enumerable.Range(0, 5).Select(i => Convert.ToString(reader[i], System.Globalization.CultureInfo.InvariantCulture))));
+                    Assert.Equal(new[] { "1:4:2025:1:0.3", "2:16:2030::", "2:8:2030::" }, rows);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Data management › Edit treatment proposals: a thinning without its year is refused; with it,
+        /// the proposal added for a stand of the area is written on OK, its grade in percent as a
+        /// fraction.
+        /// </summary>
+        [Fact]
+        public void TreatmentProposalEditor()
+        {
+            NewProject("editor");
+            Stands("1", "2");
+            string refused = null;
+            Run<Teldevex.Heureka.DomainLayer.Import.StandRegister.UI.TreatmentProposalEditorDialog>("Data management", "_editTreatmentProposalToolStrip", d =>
+            {
+                var units = Named<ComboBox>(d, "_treatmentUnitComboBox");
+                units.SelectedIndex = units.Items.Count - 1;
+                var treatments = Named<ComboBox>(d, "_treatmentCombo");
+                treatments.SelectedItem = treatments.Items.Cast<Teldevex.Heureka.BaseLayer.Utilities.EnumNameValueItem<int>>().Single(t => t.Value == 4);
+                Named<ComboBox>(d, "_thinningFormComboBox").SelectedIndex = 1;
+                Named<ComboBox>(d, "_speciesComboBox").SelectedIndex = 0;
+                Named<TextBox>(d, "_thinningIntensityTextBox").Text = "25";
+                Press(d, "_addButton");
+                var errors = (ErrorProvider)d.GetType().GetField("errorProvider1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(d);
+                refused = errors.GetError(Named<Button>(d, "_addButton"));
+                Named<TextBox>(d, "_yearTextBox").Text = "2030";
+                Press(d, "_addButton");
+                Press(d, "_okButton");
+            }, text => "OK");
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors.Concat(_boxes)));
+            Assert.Equal("Invalid year", refused);
+            using (var db = ForestDb.CreateForestContext())
+            {
+                db.Database.OpenConnection();
+                using (var read = db.Database.GetDbConnection().CreateCommand())
+                {
+                    read.CommandText = "SELECT u.Description || ':' || p.TreatmentType || ':' || p.Year || ':' || p.ThinningForm || ':' || ROUND(p.ThinningIntensity, 3)" +
+                        " FROM TreatmentProposal p JOIN TreatmentUnit u ON u.TreatmentUnitGuid = p.TreatmentUnitGuid";
+                    Assert.Equal("2:4:2030:1:0.25", read.ExecuteScalar());
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// What the import tests share: the main window made, the dialogs a menu item opens driven,
+    /// and the stands and registers a job starts from.
+    /// </summary>
+    public abstract class ImportJobs : ProgramHarness
+    {
+        protected ImportJobs(Func<Teldevex.Heureka.DomainLayer.Applications.MainFormBase> window = null) : base(window)
+        {
+        }
+
+        // The texts of the message boxes the dialogs showed, each answered.
+        protected readonly List<string> _boxes = new List<string>();
+
+        protected DBInfo ForestDb => Projects.ActiveProject.GetItem<AnalysisArea>().ForestDb;
+
+        /// <summary>
+        /// Clicks the menu's item; once its dialog T shows, act fills it in and presses its buttons
+        /// (each message box on the way is answered with the first of answer's buttons, '|' between,
+        /// that it shows), then the dialog is closed if the job left it open.
+        /// </summary>
+        protected void Run<T>(string menu, string item, Action<T> act, string answer = "OK") where T : Form =>
+            Run(menu, item, act, text => answer);
+
+        protected void Run<T>(string menu, string item, Action<T> act, Func<string, string> answer) where T : Form =>
+            Run(() => Click(Menu(menu), item), act, answer);
+
+        /// <summary>
+        /// The same for a dialog that only 003's ExtendedMainForm opens (its handler's call, open).
+        /// </summary>
+        protected void Run<T>(Action open, Action<T> act, Func<string, string> answer) where T : Form
+        {
+            bool started = false;
+            Step = () =>
+            {
+                var box = MessageBox();
+                if (box != null)
+                {
+                    var text = string.Join(" ", box.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
+                        .Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(box)));
+                    _boxes.Add(text);
+                    Post(box, () => (answer(text).Split('|').Select(a => Find<Button>(box).FirstOrDefault(b => b.Text.Replace("&", "") == a))
+                        .FirstOrDefault(b => b != null) ?? Find<Button>(box).First()).PerformClick());
+                }
+                else if (Open<Teldevex.Heureka.BaseLayer.HeurekaForms.ImporterErrorDialog>() is Form listed)
+                {
+                    _boxes.Add(string.Join(" ", Find<TextBox>(listed).Select(t => t.Text)));
+                    Post(listed, () => listed.Close());
+                }
+                else if (Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "DialogForm") is Form browser)
+                    Post(browser, () => Find<Button>(browser).First(b => b.Text == "OK").PerformClick());
+                else if (!started && Open<T>() is T dialog)
+                {
+                    started = true;
+                    Post(dialog, () =>
+                    {
+                        try
+                        {
+                            act(dialog);
+                        }
+                        catch (Exception e)
+                        {
+                            Errors.Add(e.ToString());
+                        }
+                        if (!dialog.IsDisposed && dialog.Visible)
+                            dialog.Close();
+                    });
+                }
+                return false;
+            };
+            open();
+            Step = null;
+        }
+
+        protected static T Named<T>(Control parent, string name) where T : Control => Find<T>(parent).Single(c => c.Name == name);
+
+        protected static void Press(Control parent, string name) => Named<Button>(parent, name).PerformClick();
+
+        protected string File(string name, params string[] lines)
+        {
+            var path = Path.Combine(Folder, name);
+            System.IO.File.WriteAllLines(path, lines, System.Text.Encoding.GetEncoding("iso-8859-1"));
+            return path;
+        }
+
+        /// <summary>A root area of the forest database, as an import that makes one leaves it.</summary>
+        protected Guid RootArea(string name)
+        {
+            var area = new AreaEntity { AreaGuid = Guid.NewGuid(), Description = name, IsRoot = true, CreatedDate = DateTime.Now };
+            using (var db = ForestDb.CreateForestContext())
+            {
+                db.Areas.Add(area);
+                db.SaveChanges();
+            }
+            return area.AreaGuid;
+        }
+
+        /// <summary>
+        /// A root area of stands named so (1 ha each), taken into the project's analysis area as the
+        /// user picks areas for it.
+        /// </summary>
+        protected Area Stands(params string[] names)
+        {
+            var areaGuid = RootArea("Estate");
+            using (var db = ForestDb.CreateForestContext())
+            {
+                foreach (var name in names)
+                    db.TreatmentUnits.Add(new TreatmentUnitEntity { TreatmentUnitGuid = Guid.NewGuid(), AreaGuid = areaGuid, Description = name, Area = 1, CreatedDate = DateTime.Now });
+                db.SaveChanges();
+            }
+            var analysisArea = Projects.ActiveProject.GetItem<AnalysisArea>();
+            var area = analysisArea.GetRootAreas().Single();
+            analysisArea.Areas.Add(area);
+            return area;
+        }
+
+        // A 100 m square stand whose west edge lies at x.
+        protected static NetTopologySuite.Geometries.Geometry Square(double x) =>
+            new DotSpatial.Data.Extent(x, 6600000, x + 100, 6600100).ToPolygon();
+
+        /// <summary>Stands 1-3 in a row with their outlines; stand 4 has none.</summary>
+        protected void StandsInARow()
+        {
+            Stands("1", "2", "3", "4");
+            using (var db = ForestDb.CreateForestContext())
+            {
+                foreach (var unit in db.TreatmentUnits.Where(u => u.Description != "4").ToList())
+                    db.GIS_Polygons.Add(new GIS_Polygon { TreatmentUnitGuid = unit.TreatmentUnitGuid, Shape = Square(600000 + 100 * (int.Parse(unit.Description) - 1)) });
+                db.SaveChanges();
+            }
+        }
+
+        /// <summary>
+        /// A stand register of these stand objects in the forest database, as the stand register
+        /// import leaves it (that import writes through SQL Server's bulk copy only).
+        /// </summary>
+        protected int Register(string name, params StandObjectEntity[] stands)
+        {
+            var register = new StandRegisterEntity { Description = name, CreatedDate = DateTime.Now };
+            foreach (var stand in stands)
+            {
+                stand.StandObjectGuid = Guid.NewGuid();
+                stand.CreateDate = DateTime.Now;
+                register.StandObjects.Add(stand);
+            }
+            using (var db = ForestDb.CreateForestContext())
+            {
+                db.StandRegisters.Add(register);
+                db.SaveChanges();
+            }
+            return register.StandRegisterId;
         }
     }
 }

@@ -600,7 +600,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
 
             if (landUse.HasValue)
             {
-                data[(int)StandRegisterImportFileFieldV3.LandUse] = landUse.Value;
+                data[(int)StandRegisterImportFileFieldV3.LandUse] = (int) SisEnumConverter.LandUse(landUse.Value);
             }
 
             // Every comma becomes a point, so values formatted in the current culture keep a point

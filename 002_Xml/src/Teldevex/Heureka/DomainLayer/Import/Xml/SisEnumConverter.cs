@@ -150,6 +150,28 @@ namespace Teldevex.Heureka.DomainLayer.Import.Xml
             return c == Code_SlopeDirection.E12 ? CommonForestModels.SlopeDirection.NorthEast : CommonForestModels.SlopeDirection.Other;
         }
 
+        public static LandUseForestand LandUse(Code_LandUseTrad c)
+        {
+            // Every kind of forest the traditional code names (conifer, broadleaf, mixed, clear-cut)
+            // is productive forest land; the others are impediment, infield and other land.
+            switch (c)
+            {
+                case Code_LandUseTrad.barr:
+                case Code_LandUseTrad.lov:
+                case Code_LandUseTrad.bland:
+                case Code_LandUseTrad.kal:
+                    return LandUseForestand.E1;
+                case Code_LandUseTrad.impediment:
+                    return LandUseForestand.E2_0;
+                case Code_LandUseTrad.inago:
+                    return LandUseForestand.E4_0;
+                case Code_LandUseTrad.ovrig:
+                    return LandUseForestand.E5_0;
+                default:
+                    throw new ArgumentOutOfRangeException("c");
+            }
+        }
+
         public static SoilDepth SoilDepth(Code_SoilDepth c)
         {
             // E4 maps to Varied, which is not a depth step like E1 to E3.
