@@ -268,7 +268,8 @@ namespace PlanStart.Tests
 
         private object edit(ControlTable table, string property, Action<Form> change)
         {
-            var descriptor = TypeDescriptor.GetProperties(table)[property];
+            // (or, for a property this application's grid hides, the regional application's grid)
+            var descriptor = TypeDescriptor.GetProperties(table)[property] ?? TypeDescriptor.GetProperties(table.GetType())[property];
             var editor = (UITypeEditor)descriptor.GetEditor(typeof(UITypeEditor));
             bool changed = false;
             Step = () =>
@@ -323,6 +324,11 @@ namespace PlanStart.Tests
                 d => Find<DataGridView>(d).Single().Rows[0].Cells[1].Value = 0.3);
             Assert.Equal(0.3, stemDensity.GetConfiguration(BasalAreaCalculatorSpecies.Pine).Coefficients.Delta);
 
+            // The storm exposure (its grid shows in the regional application's table; the editor is the same).
+            var storm = (Teldevex.Heureka.DomainLayer.ProductionModel.Storm.StormExposureSettings)edit(treatment, "StormExposure",
+                d => Find<DataGridView>(d).Single().Rows[0].Cells[1].Value = 7.5);
+            Assert.Equal(7.5, storm.ExposureData[0].Apatch);
+
             var factors = (AdjustmentFactorsSettingsManager)edit(category.GetControlTable<ProductionModelControlTable>(), "AdjustmentFactors",
                 d => Find<NumericUpDown>(d).First(n => n.Name == "_replacementValueNumericUpDown").Value = 1.2m);
             Assert.Equal(1.2, factors.BasalAreaGrowthFactorsSettings.UserDefaultValue);
@@ -351,6 +357,74 @@ namespace PlanStart.Tests
             Assert.Empty(Errors);
             Assert.Equal("Berries", Projects.ActiveProject.GetItem<Teldevex.Heureka.DomainLayer.UserDefined.UserResultDefinition>()[2].Description);
             Assert.Equal("Berries", Teldevex.Heureka.DomainLayer.UserDefined.UserResultData.Definition[2].Description);
+        }
+    }
+}
+
+namespace PlanStart.Tests
+{
+    using System.Windows.Forms;
+    using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
+    using Teldevex.Heureka.DomainLayer.ClimateModel;
+
+    // Data management › Remove climate scenario (003's main window) on the SQLite forest database of a
+    // File › New project: the scenario chosen goes with its cells and their biomass effects; the other stays.
+    public class ClimateScenarioRemovalTests : ProgramHarness
+    {
+        public ClimateScenarioRemovalTests() : base(() => new Teldevex.Heureka.ApplicationLayer.Common.ExtendedMainForm())
+        {
+        }
+
+        [Fact]
+        public void RemovingAClimateScenarioTakesItsCellsAndEffectsAndLeavesTheOther()
+        {
+            var forest = NewProject("Climate").GetItem<AnalysisArea>().ForestDb;
+            var file = Path.Combine(Folder, "scenario.txt");
+            File.WriteAllLines(file, new[] { "CellId;North;East;TSChangeFactor;Species;SoilMoisture;a;b;c", "1;6700000;1500000;1,1;1;2;0,5;0,1;0,01", "2;6710000;1510000;1,2;1;3;0,7;0,3;0,03" });
+            new Teldevex.Heureka.DomainLayer.Import.ClimateScenario.ScenarioImporter().Import(file, forest, "RCP 4.5");
+            new Teldevex.Heureka.DomainLayer.Import.ClimateScenario.ScenarioImporter().Import(file, forest, "RCP 8.5");
+            var titles = new List<string>();
+            var left = new List<string>();
+            bool removing = false;
+            Step = () =>
+            {
+                var box = MessageBox();
+                var dialog = Open<RemoveClimateScenarioDialog>();
+                if (box != null)
+                {
+                    titles.Add(box.Text);
+                    Post(box, () => Find<Button>(box).First().PerformClick());
+                }
+                else if (dialog != null && !removing)
+                {
+                    removing = true;
+                    var scenarios = Find<ComboBox>(dialog).Single();
+                    scenarios.SelectedItem = scenarios.Items.Cast<ClimateScenario>().Single(c => c.Description == "RCP 4.5");
+                    Post(dialog, () => Find<Button>(dialog).Single(b => b.Name == "_removeButton").PerformClick());
+                }
+                else if (dialog != null && titles.Count > 0)
+                {
+                    left.AddRange(Find<ComboBox>(dialog).Single().Items.Cast<ClimateScenario>().Select(c => c.Description));
+                    Post(dialog, () => Find<Button>(dialog).Single(b => b.Name == "_closeButton").PerformClick());
+                    return true;
+                }
+                return false;
+            };
+            Click(Find<MenuStrip>(Form).First(m => m.Visible).Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "dataManagementToolStripMenuItem"),
+                "_removeClimateScenarioToolStripMenuItem");
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            Assert.Equal(new[] { "Remove climate scenario" }, titles);
+            Assert.Equal(new[] { "RCP 8.5" }, left);
+            using (var db = forest.CreateForestContext())
+            {
+                var kept = db.Scenarios.Single();
+                Assert.Equal("RCP 8.5", kept.Description);
+                var cells = db.ScenarioCells.ToList();
+                Assert.Equal(2, cells.Count);
+                Assert.All(cells, c => Assert.Equal(kept.ScenarioGuid, c.ScenarioGuid));
+                Assert.All(db.ScenarioBiomassEffects.ToList(), e => Assert.Contains(cells, c => c.ScenarioCellGuid == e.ScenarioCellGuid));
+                Assert.Equal(2, db.ScenarioBiomassEffects.Count());
+            }
         }
     }
 }

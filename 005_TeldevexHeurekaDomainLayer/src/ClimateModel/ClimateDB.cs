@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Teldevex.Heureka.BaseLayer.Database.Common;
 using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
@@ -49,6 +50,10 @@ namespace Teldevex.Heureka.DomainLayer.ClimateModel
         /// </summary>
         public bool RemoveScenario(Guid scenarioGuid)
         {
+            if (_dbInfo.Provider != DbProvider.MsSql)
+            {
+                return removeScenarioThroughContext(scenarioGuid);
+            }
             DbTransaction tx = null;
 
             try
@@ -96,6 +101,28 @@ namespace Teldevex.Heureka.DomainLayer.ClimateModel
                 // connection, so there is nothing to roll back.
                 if (tx != null)
                     tx.Rollback();
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// The same removal on the other engines (the join delete above is SQL Server's), through
+        /// the forest database's EF Core model: one SaveChanges, one transaction.
+        /// </summary>
+        private bool removeScenarioThroughContext(Guid scenarioGuid)
+        {
+            try
+            {
+                using var context = _dbInfo.CreateForestContext();
+                var cells = context.ScenarioCells.Where(cell => cell.ScenarioGuid == scenarioGuid).Select(cell => cell.ScenarioCellGuid).ToList();
+                context.ScenarioBiomassEffects.RemoveRange(context.ScenarioBiomassEffects.Where(effect => cells.Contains(effect.ScenarioCellGuid)));
+                context.ScenarioCells.RemoveRange(context.ScenarioCells.Where(cell => cell.ScenarioGuid == scenarioGuid));
+                context.Scenarios.RemoveRange(context.Scenarios.Where(scenario => scenario.ScenarioGuid == scenarioGuid));
+                context.SaveChanges();
+                return true;
+            }
+            catch (Exception)
+            {
                 return false;
             }
         }
