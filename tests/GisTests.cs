@@ -154,16 +154,22 @@ namespace PlanStart.Tests
     using Teldevex.Heureka.DomainLayer.Import.GIS.Shape.UI;
     using Teldevex.Heureka.DomainLayer.CommonForestModels;
 
-    // The spatial jobs as a user runs them in PlanStart: the stand polygons of a shapefile imported
-    // onto the area's stands (File › Import › Shape), then Tools › Update shape border, the
-    // stand neighbourhood, the stands' circumference and the map on them.
-    public class GisProgramTests : ProgramHarness
+    // The stand polygons of a shapefile imported onto an area's stands through the main window
+    // (File › Import › Shape), for the spatial jobs run on them.
+    public abstract class GisHarness : ProgramHarness
     {
-        // Clicks the menu item of this name wherever it stands in the main window's menus.
-        private void ClickItem(string name) =>
-            Click(Find<MenuStrip>(Form).First(m => m.Visible).Items.OfType<ToolStripMenuItem>().First(m => m.DropDownItems.Find(name, true).Length > 0), name);
+        protected GisHarness(Func<Teldevex.Heureka.DomainLayer.Applications.MainFormBase> window = null) : base(window)
+        {
+        }
 
-        private string closeMessage(Form box)
+        // Clicks the menu item of this name wherever it stands in the main window's menus.
+        protected void ClickItem(string name) =>
+            Click(Find<MenuStrip>(Form).First(m => m.Visible).Items.OfType<ToolStripMenuItem>().First(m => holds(m, name)), name);
+
+        private static bool holds(ToolStripMenuItem menu, string name) =>
+            menu.DropDownItems.OfType<ToolStripMenuItem>().Any(i => i.Name == name || holds(i, name));
+
+        protected string closeMessage(Form box)
         {
             // Mono's message box draws its text itself.
             var text = (string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box);
@@ -173,7 +179,7 @@ namespace PlanStart.Tests
 
         // File › New, three stands of an area in its forest database, as a stand register import
         // leaves them, and their polygons imported from a shapefile through File › Import › Shape.
-        private (AnalysisArea, List<TreatmentUnitEntity>) importStands()
+        protected (AnalysisArea, List<TreatmentUnitEntity>) importStands()
         {
             var project = NewProject("Gis");
             var analysisArea = project.GetItem<AnalysisArea>();
@@ -247,7 +253,12 @@ namespace PlanStart.Tests
             Assert.Contains("3 polygons imported", told);
             return (analysisArea, units);
         }
+    }
 
+    // The spatial jobs as a user runs them in PlanStart: Tools › Update shape border, the stand
+    // neighbourhood, the stands' circumference and the map on the imported stands.
+    public class GisProgramTests : GisHarness
+    {
         [Fact]
         public void ImportedStandPolygonsGiveTheAdjacentStandsTheBorderTheyShareAndTheirNeighbourhood()
         {
@@ -353,86 +364,6 @@ namespace PlanStart.Tests
                 Assert.Equal(2, db.TreatmentUnitNeighbours.Count());
                 Assert.Equal(new[] { units[0].TreatmentUnitGuid, units[1].TreatmentUnitGuid }.OrderBy(g => g), db.Cliques.Select(c => c.TreatmentUnitGuid).ToList().OrderBy(g => g));
                 Assert.Equal(new[] { 1, 1, 1, 2 }, db.HarvestClusters.ToList().GroupBy(c => c.HarvestClusterGuid).Select(g => g.Count()).OrderBy(n => n));
-            }
-            ClickItem("saveToolStripMenuItem");
-        }
-
-        [Fact(Skip = "waits on DbBulkOperation.BulkInsert adding only the rows it is given (h50-forest)")]
-        public void CloningTheAreaSplitsEachStandIntoItsProductivePartAndItsNatureConservationPatch()
-        {
-            var (analysisArea, units) = importStands();
-            var project = (Teldevex.Heureka.DomainLayer.ProjectHandling.Project)Projects.ActiveProject;
-            // The stands of a stand register, a hectare each, and a fifth of each set aside in the
-            // domain settings.
-            using (var db = analysisArea.ForestDb.CreateForestContext())
-            {
-                db.StandRegisters.Add(new StandRegisterEntity { StandRegisterId = 1, Description = "Register", CreatedDate = DateTime.Now });
-                foreach (var unit in db.TreatmentUnits.ToList())
-                {
-                    var stand = new StandObjectEntity { StandObjectGuid = Guid.NewGuid(), StandId = unit.Description, StandRegisterId = 1, CountyCode = 5, ManagementClass = 1, CreateDate = DateTime.Now };
-                    db.Add(stand);
-                    unit.StandObjectGuid = stand.StandObjectGuid;
-                    unit.Area = 1f;
-                    unit.AreaFactor = 1;
-                }
-                db.SaveChanges();
-            }
-            Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(project, Teldevex.Heureka.BaseLayer.ConfigurationHandling.ControlCategoryType.DomainSettingsCategory)
-                .GetControlTable<Teldevex.Heureka.DomainLayer.NatureConservation.NatureConservationControlTable>().AreaProportion = 0.2;
-
-            // The clone area dialog as the main window's Clone area opens it: the copy's name, its
-            // set-asides' management class NO, OK.
-            bool sent = false;
-            string told = null;
-            Step = () =>
-            {
-                var box = MessageBox();
-                var dialog = Open<CloneAreaWithNCUnitsDialog>();
-                if (box != null || Errors.Count > 0)
-                {
-                    // A message or an error means no copy: the dialog stays open for another try.
-                    told = box == null ? null : closeMessage(box);
-                    Post(dialog, () => dialog.Close());
-                    return true;
-                }
-                if (dialog != null && !sent)
-                {
-                    sent = true;
-                    Find<TextBox>(dialog).Single().Text = "Copy";
-                    Find<CheckBox>(dialog).Single().Checked = true;
-                    Post(dialog, () => Find<Button>(dialog).Single(b => b.Text == "OK").PerformClick());
-                }
-                return sent && dialog == null;
-            };
-            using (var dialog = new CloneAreaWithNCUnitsDialog(analysisArea.ForestDb))
-            {
-                dialog.ShowDialog(Form);
-                Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
-                Assert.Null(told);
-                Assert.True(dialog.Changed);
-            }
-            using (var db = analysisArea.ForestDb.CreateForestContext())
-            {
-                var copy = db.Areas.Single(a => a.Description == "Copy");
-                var split = db.TreatmentUnits.Where(u => u.AreaGuid == copy.AreaGuid).Include(u => u.GIS_Polygon).Include(u => u.StandObject).ToList();
-                Assert.Equal(6, split.Count);
-                foreach (var unit in units)
-                {
-                    var productive = split.Single(u => u.Description == unit.Description);
-                    var patch = split.Single(u => u.Description == unit.Description + "_NC");
-                    Assert.Equal(0.8f, productive.Area, 4);
-                    Assert.Equal(0.2f, patch.Area, 4);
-                    Assert.Equal(productive.TreatmentUnitGuid, patch.SetAsideWithinTreatmentUnit);
-                    // The patch is cut out of the stand's square (a fifth of it, to the cutter's
-                    // tolerance): together they are the square.
-                    Assert.Equal(0.2, patch.GIS_Polygon.Shape.Area / 10000, 2);
-                    Assert.Equal(0.8, productive.GIS_Polygon.Shape.Area / 10000, 2);
-                    Assert.Equal(10000, patch.GIS_Polygon.Shape.Union(productive.GIS_Polygon.Shape).Area, 6);
-                    Assert.Equal(0, patch.StandObject.ManagementClass);
-                    Assert.Equal(1, productive.StandObject.ManagementClass);
-                }
-                // The source stands stay as they were.
-                Assert.Equal(3, db.TreatmentUnits.Count(u => u.AreaGuid != copy.AreaGuid));
             }
             ClickItem("saveToolStripMenuItem");
         }
@@ -560,6 +491,98 @@ namespace PlanStart.Tests
                 heurekaMap.ZoomMapToFitWindow();
                 Assert.True(heurekaMap.ViewExtents.Contains(new Extent(600000, 6600000, 601100, 6600100)));
                 Assert.True(heurekaMap.ViewExtents.Width < 5000);
+            }
+            ClickItem("saveToolStripMenuItem");
+        }
+    }
+
+    // The clone area job of 003's main window (Data management › Clone area) on the imported stands.
+    public class GisDataManagementTests : GisHarness
+    {
+        public GisDataManagementTests() : base(() => new Teldevex.Heureka.ApplicationLayer.Common.ExtendedMainForm())
+        {
+        }
+
+        [Fact]
+        public void CloningTheAreaSplitsEachStandIntoItsProductivePartAndItsNatureConservationPatch()
+        {
+            var (analysisArea, units) = importStands();
+            var project = (Teldevex.Heureka.DomainLayer.ProjectHandling.Project)Projects.ActiveProject;
+            // The stands of a stand register, a hectare each with a plot of one tree, and a fifth
+            // of each set aside in the domain settings.
+            using (var db = analysisArea.ForestDb.CreateForestContext())
+            {
+                db.StandRegisters.Add(new StandRegisterEntity { StandRegisterId = 1, Description = "Register", CreatedDate = DateTime.Now });
+                foreach (var unit in db.TreatmentUnits.ToList())
+                {
+                    var stand = new StandObjectEntity { StandObjectGuid = Guid.NewGuid(), StandId = unit.Description, StandRegisterId = 1, CountyCode = 5, ManagementClass = 1, CreateDate = DateTime.Now };
+                    db.Add(stand);
+                    var plot = new ReferenceUnitEntity { ReferenceUnitGuid = Guid.NewGuid(), PlotArea = 100f, Date = DateOnly.FromDateTime(new DateTime(2024, 6, 1)), CreatedDate = DateTime.Now };
+                    plot.Trees.Add(new TreeEntity { TreeGuid = Guid.NewGuid(), SpeciesCode = 20, Diameter = 20, Height = 18, Age = 60 });
+                    db.ReferenceUnits.Add(plot);
+                    db.Add(new CellEntity { CellGuid = Guid.NewGuid(), TreatmentUnitGuid = unit.TreatmentUnitGuid, ReferenceUnitGuid = plot.ReferenceUnitGuid, DirectCountyCode = 5 });
+                    unit.StandObjectGuid = stand.StandObjectGuid;
+                    unit.Area = 1f;
+                    unit.AreaFactor = 1;
+                }
+                db.SaveChanges();
+            }
+            Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(project, Teldevex.Heureka.BaseLayer.ConfigurationHandling.ControlCategoryType.DomainSettingsCategory)
+                .GetControlTable<Teldevex.Heureka.DomainLayer.NatureConservation.NatureConservationControlTable>().AreaProportion = 0.2;
+
+            // Data management › Clone area: the copy's name, its set-asides' management class NO, OK.
+            bool sent = false;
+            string told = null;
+            Step = () =>
+            {
+                var box = MessageBox();
+                var dialog = Open<CloneAreaWithNCUnitsDialog>();
+                if (box != null || Errors.Count > 0)
+                {
+                    // A message or an error means no copy: the dialog stays open for another try.
+                    told = box == null ? null : closeMessage(box);
+                    Post(dialog, () => dialog.Close());
+                    return true;
+                }
+                if (dialog != null && !sent)
+                {
+                    sent = true;
+                    Find<TextBox>(dialog).Single().Text = "Copy";
+                    Find<CheckBox>(dialog).Single().Checked = true;
+                    Post(dialog, () => Find<Button>(dialog).Single(b => b.Text == "OK").PerformClick());
+                }
+                return sent && dialog == null;
+            };
+            ClickItem("_cloneAreaToolStripMenuItem");
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Null(told);
+            using (var db = analysisArea.ForestDb.CreateForestContext())
+            {
+                var copy = db.Areas.Single(a => a.Description == "Copy");
+                var split = db.TreatmentUnits.Where(u => u.AreaGuid == copy.AreaGuid).Include(u => u.GIS_Polygon).Include(u => u.StandObject).ToList();
+                Assert.Equal(6, split.Count);
+                foreach (var unit in units)
+                {
+                    var productive = split.Single(u => u.Description == unit.Description);
+                    var patch = split.Single(u => u.Description == unit.Description + "_NC");
+                    Assert.Equal(0.8f, productive.Area, 4);
+                    Assert.Equal(0.2f, patch.Area, 4);
+                    Assert.Equal(productive.TreatmentUnitGuid, patch.SetAsideWithinTreatmentUnit);
+                    // The patch is cut out of the stand's square (a fifth of it, to the cutter's
+                    // tolerance): together they are the square.
+                    Assert.Equal(0.2, patch.GIS_Polygon.Shape.Area / 10000, 2);
+                    Assert.Equal(0.8, productive.GIS_Polygon.Shape.Area / 10000, 2);
+                    Assert.Equal(10000, patch.GIS_Polygon.Shape.Union(productive.GIS_Polygon.Shape).Area, 6);
+                    Assert.Equal(0, patch.StandObject.ManagementClass);
+                    Assert.Equal(1, productive.StandObject.ManagementClass);
+                    // Both parts stand on one copy of the stand's plot.
+                    var plots = db.Cells.Where(c => c.TreatmentUnitGuid == productive.TreatmentUnitGuid || c.TreatmentUnitGuid == patch.TreatmentUnitGuid).Select(c => c.ReferenceUnitGuid).ToList();
+                    Assert.Equal(2, plots.Count);
+                    Assert.Equal(1, db.Trees.Count(t => t.ReferenceUnitGuid == plots.Distinct().Single()));
+                }
+                Assert.Equal(6, db.ReferenceUnits.Count());
+                // The source stands stay as they were.
+                Assert.Equal(3, db.TreatmentUnits.Count(u => u.AreaGuid != copy.AreaGuid));
             }
             ClickItem("saveToolStripMenuItem");
         }

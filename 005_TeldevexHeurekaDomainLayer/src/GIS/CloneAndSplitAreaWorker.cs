@@ -148,9 +148,9 @@ namespace Teldevex.Heureka.DomainLayer.GIS
             _standObjects.AddRange(newStandObjects);
 
 
-            // Reference units and trees come from navigations on the new cells and are not copied
-            // separately; they get new guids in fixEntries.
-            _referenceUnits.AddRange(_cells.Select(tu => tu.ReferenceUnit));
+            // Reference units and trees come from navigations on the source cells (the new cells are
+            // copies without them) and are not copied separately; they get new guids in fixEntries.
+            _referenceUnits.AddRange(sourceTreatmentUnits.SelectMany(tu => tu.Cells).Select(c => c.ReferenceUnit));
             _trees.AddRange(_referenceUnits.SelectMany(ru => ru.Trees));
             _gisPolygons.AddRange(addShapeData(cellMap));
             // Must run after _standObjects is filled and before fixEntries, which renumbers the
@@ -167,17 +167,18 @@ namespace Teldevex.Heureka.DomainLayer.GIS
             {
                 var bulk = DbBulkOperation.Create(context);
                 // Every insert shares one transaction, so a failure in any of them rolls back the
-                // earlier ones and rethrows.
-                bulk.BulkInsert(_standRegisters);
-                bulk.BulkInsert(_areas);
-                bulk.BulkInsert(_treatmentUnits);
-                bulk.BulkInsert(_standObjects);
-                bulk.BulkInsert(_gisPolygons);
+                // earlier ones and rethrows. Each row goes in as a copy of its columns: the loaded
+                // rows' navigations reach the source rows and rows of the other lists.
+                bulk.BulkInsert(_standRegisters.Select(r => r.CopyEntity()));
+                bulk.BulkInsert(_areas.Select(r => r.CopyEntity()));
+                bulk.BulkInsert(_treatmentUnits.Select(r => r.CopyEntity()));
+                bulk.BulkInsert(_standObjects.Select(r => r.CopyEntity()));
+                bulk.BulkInsert(_gisPolygons.Select(r => r.CopyEntity()));
 
-                bulk.BulkInsert(_correctionFactors);
-                bulk.BulkInsert(_referenceUnits);
-                bulk.BulkInsert(_cells);
-                bulk.BulkInsert(_trees);
+                bulk.BulkInsert(_correctionFactors.Select(r => r.CopyEntity()));
+                bulk.BulkInsert(_referenceUnits.Select(r => r.CopyEntity()));
+                bulk.BulkInsert(_cells.Select(r => r.CopyEntity()));
+                bulk.BulkInsert(_trees.Select(r => r.CopyEntity()));
 
                 trans.Commit();
             }
@@ -268,10 +269,11 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 
 
                 // The polygon is re-pointed through the navigation, so it follows the unit's new
-                // guid.
+                // guid; an unsplit unit's polygon is the source row, whose key the database gives anew.
                 if (treatmentUnit.GIS_Polygon is { } piece)
                 {
                     piece.TreatmentUnitGuid = treatmentUnit.TreatmentUnitGuid;
+                    piece.Id = default;
                 }
             }
 
