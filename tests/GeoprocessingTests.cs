@@ -5,7 +5,10 @@ using System.Linq;
 using DotSpatial.Data;
 using DotSpatial.Projections;
 using NetTopologySuite.Geometries;
+using Teldevex.Heureka.DomainLayer.GIS2;
 using Teldevex.Heureka.Geoprocessing.BufferZones;
+using Teldevex.Heureka.Geoprocessing.UI.BufferZones;
+using Teldevex.Heureka.Geoprocessing.UI.Helpers;
 using Xunit;
 
 namespace PlanStart.Tests
@@ -29,7 +32,7 @@ namespace PlanStart.Tests
 
         public void Dispose() => Directory.Delete(_dir, true);
 
-        private static FeatureSet stands(params double[] westEdges)
+        internal static FeatureSet stands(params double[] westEdges)
         {
             var fs = new FeatureSet(FeatureType.Polygon) { Projection = sweref };
             fs.DataTable.Columns.Add("StandId", typeof(string));
@@ -39,7 +42,7 @@ namespace PlanStart.Tests
         }
 
         // A stream running north along x = 600100.
-        private static FeatureSet stream(string blueClass = null)
+        internal static FeatureSet stream(string blueClass = null)
         {
             var fs = new FeatureSet(FeatureType.Line) { Projection = sweref };
             fs.DataTable.Columns.Add("BlueClass", typeof(string));
@@ -96,6 +99,59 @@ namespace PlanStart.Tests
             var area = buffer.Features.Sum(f => f.Geometry.Area);
             Assert.InRange(area, 60 * 300, 60 * 300 + Math.PI * 30 * 30);
             Assert.Equal((int)BlueTargetClassEnum.VS, Convert.ToInt32(buffer.Features[0].DataRow[BlueClassBufferCreator.COLNAME_BLUETARGET]));
+        }
+    }
+
+    // The buffer-zone tool as the program's map hosts it (HeurekaMap.ConfigureBufferZoneTool): the
+    // dialog opens in the map's projection, Run splits the stand beside the stream, and once the
+    // user agrees to import, the map hands on the new stand map, register and id column.
+    [Collection(nameof(GeoprocessingTests))]
+    public class BufferZonesMapToolTests : ProgramHarness
+    {
+        [Fact]
+        public void RunFromTheMapSplitsTheStandAndTheMapHandsOnTheNewMapAndRegister()
+        {
+            NewProject("Buffer");
+            GeoprocessingTests.stands(600000, 601000).SaveAs(Path.Combine(Folder, "stands.shp"), true);
+            GeoprocessingTests.stream().SaveAs(Path.Combine(Folder, "stream.shp"), true);
+            File.WriteAllLines(Path.Combine(Folder, "register.csv"), new[] { "StandId;Layer;ProdArea;TotalArea", "1;1;2.0;2.5", "2;1;1.0;1.0" });
+            using var map = new HeurekaMap(false);
+            var tool = new BufferZonesExtension();
+            map.ConfigureBufferZoneTool(tool);
+            string[] result = null;
+            map.OnNewBufferZoneResults += (s, e) => result = e;
+            bool ran = false, told = false;
+            Step = () =>
+            {
+                var dialog = Open<BufferZonesDialog>();
+                var message = Open<ResultMessageForm>();
+                var box = MessageBox();
+                if (box != null)
+                {
+                    Post(box, () => Find<System.Windows.Forms.Button>(box).Single(b => b.Text.Replace("&", "") == "Yes").PerformClick());
+                    return true;
+                }
+                if (message != null && (told = true))
+                    Post(message, () => ((System.Windows.Forms.Button)message.AcceptButton).PerformClick());
+                else if (dialog != null && !ran)
+                {
+                    ran = true;
+                    var boxes = Find<System.Windows.Forms.TextBox>(dialog).ToDictionary(t => t.Name);
+                    boxes["standPolygonFileEdit"].Text = Path.Combine(Folder, "stands.shp");
+                    boxes["standRegisterCsvFileEdit"].Text = Path.Combine(Folder, "register.csv");
+                    boxes["outputFolderTextBox"].Text = Folder;
+                    Find<FileListSelectControl>(dialog).Single().FileList.Add(new BufferFileItem(true, Path.Combine(Folder, "stream.shp"), 20));
+                    Post(dialog, () => Find<System.Windows.Forms.Button>(dialog).Single(b => b.Name == "runButton").PerformClick());
+                }
+                else if (dialog != null && told && Find<System.Windows.Forms.Button>(dialog).Single(b => b.Name == "closeButton").Enabled)
+                    Post(dialog, () => Find<System.Windows.Forms.Button>(dialog).Single(b => b.Name == "closeButton").PerformClick());
+                return false;
+            };
+            tool.ShowBufferZonesDialog(map, null);
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal("StandId", result[2]);
+            Assert.True(File.Exists(result[0]));
+            Assert.Equal(new[] { "1", "1_BZ_1", "2" }, File.ReadAllLines(result[1]).Skip(1).Select(l => l.Split(';')[0]).OrderBy(k => k));
         }
     }
 }
