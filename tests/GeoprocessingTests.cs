@@ -102,6 +102,18 @@ namespace PlanStart.Tests
         }
     }
 
+    // The API's zone calls (026 HeurekaZones) read shapefiles of the climate zones, counties and
+    // coast that no file of the first commit holds: they stop in their own file-not-found error.
+    public class HeurekaZonesTests
+    {
+        [Fact]
+        public void ZoneCallsWithoutTheirShapefilesSayWhichFileIsMissing()
+        {
+            var e = Assert.Throws<TypeInitializationException>(() => Teldevex.Heureka.HeurekaAPI.GIS.HeurekaZones.GetClimateCode(600000, 6600000));
+            Assert.Contains("Klimat.shp", Assert.IsType<FileNotFoundException>(e.InnerException).Message);
+        }
+    }
+
     // The buffer-zone tool as the program's map hosts it (HeurekaMap.ConfigureBufferZoneTool): the
     // dialog opens in the map's projection, Run splits the stand beside the stream, and once the
     // user agrees to import, the map hands on the new stand map, register and id column.
