@@ -316,6 +316,44 @@ namespace PlanStart.Tests
         }
 
         [Fact]
+        public void ADiagramOnTheReportPageShowsTheSimulationsFirstProgramsStoredVolumeEachPeriod()
+        {
+            simulate(out var project, out var configuration);
+            // A diagram of the standing volume, saved as the diagram settings save it.
+            var diagram = new Teldevex.Heureka.DomainLayer.Diagram.DynamicDiagram { Name = $"Volume {Guid.NewGuid():N}", Header = "Volume", XAxisLabel = "Period", YAxisLabel = "m3sk", ChartType = Teldevex.Heureka.DomainLayer.Diagram.ChartType.Line };
+            diagram.YAxisColumns.Add(new Teldevex.Heureka.DomainLayer.Diagram.Column(typeof(ForestData).GetProperty("Volume"), null, TreatmentUnitResultType.Before, false));
+            diagram.Save(project);
+            try
+            {
+                // The report page in a tab: the diagram and the simulation's result checked, then View.
+                var tabs = Find<Crownwood.DotNetMagic.Controls.TabbedGroups>(Form).Single();
+                new Teldevex.Heureka.BaseLayer.UICommands.OpenTabPageCommand(tabs, "Tables and graphs",
+                    () => new Teldevex.Heureka.DomainLayer.ReportHandling.UI.ReportContainerControl(false)).Do();
+                var page = Find<Teldevex.Heureka.DomainLayer.ReportHandling.UI.ReportContainerControl>(Form).Single();
+                IEnumerable<System.Windows.Forms.TreeNode> nodes(System.Windows.Forms.TreeNodeCollection c) => c.Cast<System.Windows.Forms.TreeNode>().SelectMany(n => new[] { n }.Concat(nodes(n.Nodes)));
+                nodes(Find<System.Windows.Forms.TreeView>(page).Single().Nodes).Single(n => n.Text == diagram.Name).Checked = true;
+                var results = Find<System.Windows.Forms.CheckedListBox>(page).Single();
+                results.SetItemChecked(0, true);
+                Find<System.Windows.Forms.Button>(page).Single(b => b.Text == "View").PerformClick();
+                Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+                var curve = Find<ZedGraph.ZedGraphControl>(page).Single().MasterPane.PaneList.Single().CurveList.Single();
+                // Each period's point: the chosen programs' volume per hectare (as the reader rounds it) times their units' area, as stored.
+                using (var db = configuration.TargetDb.CreateResultContext())
+                {
+                    var chosen = db.OptimizationResults.ToList();
+                    var stored = db.Results.Include(r => r.ResultForestData).Include(r => r.TreatmentUnit).ToList()
+                        .Where(r => chosen.Any(c => c.TreatmentUnitGuid == r.TreatmentUnitGuid && c.AlternativeNo == r.AlternativeNo))
+                        .GroupBy(r => r.Period).OrderBy(g => g.Key).Select(g => Math.Round(g.Sum(r => Math.Round(r.ResultForestData.VolumeBefore.Value, 2) * r.TreatmentUnit.Area.Value), 2));
+                    Assert.Equal(stored, Enumerable.Range(0, curve.Points.Count).Select(i => Math.Round(curve.Points[i].Y, 2)));
+                }
+            }
+            finally
+            {
+                ((Teldevex.Heureka.DomainLayer.Diagram.DiagramManager)Teldevex.Heureka.BaseLayer.Services.Service<IDiagramManager>.Get()).Delete(diagram);
+            }
+        }
+
+        [Fact]
         public void TheForestDataOverviewOpensItsChartsInATabOfTheMainWindow()
         {
             var project = NewProject("Overview");

@@ -103,6 +103,10 @@ namespace Teldevex.Heureka.DomainLayer.ReportHandling.UI
             if (manager == null)
                 return;
             addFolder(_reportTree.Nodes, manager.GetDefaultReportFolder());
+            // The saved diagrams beside them, which the container opens as diagram pages.
+            var diagrams = _reportTree.Nodes.Add("Graphs");
+            foreach (var diagram in ((Diagram.DiagramManager)Service<IDiagramManager>.Get()).ExistingReports().OfType<IReportDefinition>())
+                diagrams.Nodes.Add(new TreeNode(diagram.Name) { Tag = diagram, ToolTipText = diagram.Description });
             _reportTree.ExpandAll();
         }
 

@@ -34,7 +34,9 @@ public static class ResultExtractExtensions
         IList<ColumnMetaData> multiMetadata, SpeciesGroupCode? species,
         ResultReader reader)
     {
-        bool shortDisplayNames = reader.UseShortDisplayNames;
+        // Without display names a column keeps the name GetColumnName gives, which the diagrams
+        // and maps read it by.
+        bool shortDisplayNames = reader.UseShortDisplayNames || !reader.UseDisplayNames;
         System.Reflection.PropertyInfo prop = resultExtract.ResultProperty.Property;
         string columnName;
 
