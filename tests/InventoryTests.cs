@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Teldevex.Heureka.BaseLayer.Database.Common;
 using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
@@ -167,7 +168,7 @@ namespace PlanStart.Tests
         }
 
         // A field record: each value right-aligned in its columns (1-based, inclusive).
-        private static string Record(params (int from, int to, object value)[] fields)
+        internal static string Record(params (int from, int to, object value)[] fields)
         {
             var line = Enumerable.Repeat(' ', fields.Max(f => f.to)).ToArray();
             foreach (var (from, to, value) in fields)
@@ -176,7 +177,7 @@ namespace PlanStart.Tests
         }
 
         // Map 1, department (stand), unit 1, plot, post type.
-        private static (int, int, object)[] Id(int department, int plot, int postType, params (int, int, object)[] fields) =>
+        internal static (int, int, object)[] Id(int department, int plot, int postType, params (int, int, object)[] fields) =>
             new (int, int, object)[] { (1, 6, 1), (7, 12, department), (13, 14, 1), (15, 17, plot == 0 ? "" : plot.ToString()), (18, 19, postType) }.Concat(fields).ToArray();
 
         // Two stands of one plot each: unit (1), plot (2), stems (3), sample tree (4), plant
@@ -214,8 +215,8 @@ namespace PlanStart.Tests
             using (var db = _db.CreateForestContext())
             {
                 db.StandRegisters.Add(new StandRegisterEntity { StandRegisterId = 1, Description = "Register" });
-                db.StandObjects.Add(new StandObjectEntity { StandObjectGuid = Guid.NewGuid(), StandRegisterId = 1, StandId = "1 1 1", TotalArea = 10, ProductiveArea = 9 });
-                db.StandObjects.Add(new StandObjectEntity { StandObjectGuid = Guid.NewGuid(), StandRegisterId = 1, StandId = "1 2 1", TotalArea = 20, ProductiveArea = 18 });
+                db.StandObjects.Add(new StandObjectEntity { StandObjectGuid = Guid.NewGuid(), StandRegisterId = 1, StandId = "1 1 1", TotalArea = 10, ProductiveArea = 9, CountyCode = 5 });
+                db.StandObjects.Add(new StandObjectEntity { StandObjectGuid = Guid.NewGuid(), StandRegisterId = 1, StandId = "1 2 1", TotalArea = 20, ProductiveArea = 18, CountyCode = 5 });
                 db.SaveChanges();
             }
         }
@@ -405,12 +406,17 @@ namespace PlanStart.Tests
         /// <summary>
         /// Inventory › New inventory, on a saved sample design of two sampled stands: New
         /// inventory's wizard (name, the design), Set up plots from a plot file, Export for plot
-        /// positioning to that file, Import field data of the two stands
-        /// (its message answered), Delete after its question: each from its button on the page.
+        /// positioning to that file, Import field data (a file with a record of an unknown post type:
+        /// the importer's error list names it and nothing is saved; then the two stands, its message
+        /// answered), Edit field data, Delete after its question: each from its button on the page,
+        /// on a SQLite and on a PostgreSQL forest database.
         /// </summary>
-        [Fact]
-        public void Inventory_NewSetUpExportImportAndDelete_FromItsPage()
+        [Theory]
+        [InlineData(DbProvider.SQLite)]
+        [InlineData(DbProvider.PostgreSQL)]
+        public void Inventory_NewSetUpExportImportAndDelete_FromItsPage(DbProvider provider)
         {
+            onEngine(provider);
             var design = savedDesign();
 
             Click(Menu("Inventory"), "newInventoryInventoryToolStripMenuItem");
@@ -467,8 +473,37 @@ namespace PlanStart.Tests
             Assert.StartsWith(Selected.InventoryGuid + ";;;1 1 1;1;", exported[1]);
 
             string file = Path.Combine(Folder, "field.txt");
-            File.WriteAllLines(file, InventoryTests.FieldFile());
+            // A record of an unknown post type: the importer's error list names it, nothing is saved.
+            File.WriteAllLines(file, InventoryTests.FieldFile().Concat(new[] { InventoryTests.Record(InventoryTests.Id(2, 1, 9)) }));
+            string shown = null;
             var import = Answer<ImportInventDataDialog>(dialog =>
+            {
+                Named<TextBox>(dialog, "_inventoryFileTextBox").Text = file;
+                Press(dialog, "_okButton");
+            });
+            Step = () =>
+            {
+                var errors = Open<Teldevex.Heureka.BaseLayer.HeurekaForms.ImporterErrorDialog>();
+                if (errors != null)
+                {
+                    shown = string.Join(" ", Find<TextBox>(errors).Select(t => t.Text));
+                    Post(errors, errors.Close);
+                    return false;
+                }
+                if (shown == null)
+                    return import() && false;
+                var dialog = Open<ImportInventDataDialog>();
+                Post(dialog, () => Press(dialog, "_closeButton"));
+                return true;
+            };
+            Press(page, "_importButton");
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Contains("Unknown post type: 9", shown);
+            Assert.Equal(InventoryState.ReadyForInventory, Selected.State);
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM InvTreatmentUnit"));
+
+            File.WriteAllLines(file, InventoryTests.FieldFile());
+            import = Answer<ImportInventDataDialog>(dialog =>
             {
                 Named<TextBox>(dialog, "_inventoryFileTextBox").Text = file;
                 Press(dialog, "_okButton");
@@ -516,7 +551,8 @@ namespace PlanStart.Tests
         /// The Inventory page's last jobs on an inventory whose field data of two stands is in, the
         /// first stand checked: Export trees of the checked stand to a file, and Save as analysis
         /// area under a new top area (the unchecked stand's question and the import report
-        /// answered): the forest database then holds both units with their trees.
+        /// answered); the initial state (Forest data) of the saved area is then generated from both
+        /// units' trees. On a SQLite and on a PostgreSQL forest database.
         /// </summary>
         [Theory]
         [InlineData(DbProvider.SQLite)]
@@ -573,16 +609,22 @@ namespace PlanStart.Tests
             Press(page, "_saveAsAnalysisAreaButton");
             Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
             Assert.Equal(InventoryState.Published, Selected.State);
-            // The forest part reads both units with their plots' trees.
-            List<Guid> units;
+            // A forest job on the saved area: its initial state (the forest data overview's) is
+            // generated from both units' trees, each stocked.
+            var analysis = Projects.ActiveProject.GetItem<AnalysisArea>();
+            var areas = analysis.GetRootAreas().Where(a => a.Description == "Inventoried").ToList();
+            analysis.AddAreas(areas);
+            areas.ForEach(a => a.SelectAllTreatmentUnits());
+            var state = Teldevex.Heureka.BaseLayer.Services.Service<Teldevex.Heureka.DomainLayer.ResultHandling.InitialStateHandling.InitialStateManager>.Get();
+            state.SetProject(Projects.ActiveProject);
+            new Teldevex.Heureka.DomainLayer.ResultHandling.UI.GenerateInitialStateCommand(state, null, false, false).Do();
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
             using (var db = _db.CreateForestContext())
             {
-                Assert.Single(db.Areas.Where(a => a.Description == "Inventoried"));
-                units = db.TreatmentUnits.Select(t => t.TreatmentUnitGuid).ToList();
+                var units = db.TreatmentUnits.Include(t => t.InitialState_ForestData).ToList();
+                Assert.Equal(new[] { "1 1 1", "1 2 1" }, units.Select(t => t.Description.Trim()).OrderBy(d => d));
+                Assert.All(units, t => Assert.True(t.InitialState_ForestData.Volume > 0));
             }
-            var read = units.Select(guid => new ForestManager(_db).GetTreatmentUnit(guid, 1)).ToList();
-            Assert.Equal(new[] { "1 1 1", "1 2 1" }, read.Select(t => t.Description.Trim()).OrderBy(d => d));
-            Assert.All(read, t => Assert.NotEmpty(t.PredictionUnits.Cast<Teldevex.Heureka.DomainLayer.Forest.PredictionUnit>().SelectMany(p => p.Trees.Cast<Teldevex.Heureka.DomainLayer.Forest.Tree>())));
         }
 
         /// <summary>
