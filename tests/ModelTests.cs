@@ -47,7 +47,7 @@ namespace PlanStart.Tests
 
         // A stand of ten spruce diameter classes from smallestDiameter up (stems per class on the
         // plot), set up by the engine under a new project's default control category as changed.
-        private (TreatmentUnitEngine engine, TreatmentUnit unit) spruceStand(double smallestDiameter, double stems, Action<TreatmentModelControlTable> settings = null)
+        private (TreatmentUnitEngine engine, TreatmentUnit unit) spruceStand(double smallestDiameter, double stems, Action<TreatmentModelControlTable> settings = null, float? firstHeight = null)
         {
             loadControlTablesAsTheProgramDoes();
             var project = _project = (Project)_service.NewProject(Path.Combine(_folder, Guid.NewGuid().ToString("N"), "M.HeuLTP"));
@@ -61,7 +61,7 @@ namespace PlanStart.Tests
             var plot = new PredictionUnit(5, unit);
             unit.PredictionUnits.Add(plot);
             for (int i = 0; i < 10; i++)
-                plot.Trees.Add(Tree.CreateTree(plot, SpeciesGroupCode.Spruce, smallestDiameter + i, stems, TreeType.Tree, TreeCategoryType.Tree, databaseOrigin: true));
+                plot.Trees.Add(Tree.CreateTree(plot, SpeciesGroupCode.Spruce, smallestDiameter + i, stems, TreeType.Tree, TreeCategoryType.Tree, height: i == 0 ? firstHeight : null, databaseOrigin: true));
             var engine = new TreatmentUnitEngine(category);
             engine.Initialize(unit);
             return (engine, unit);
@@ -100,6 +100,23 @@ namespace PlanStart.Tests
             double before = stillUnit.Before.NoOfStems;
             still.Grow(stillUnit);
             Assert.Equal(before, stillUnit.Before.NoOfStems, 6);
+        }
+
+        // A height measured in period 0 carries into the growth: the tree stays as much taller than
+        // the height model's as it was measured, and grows.
+        [Fact]
+        public void AHeightMeasuredInPeriodZeroCarriesIntoTheNextPeriodsGrowth()
+        {
+            var (modelEngine, modelUnit) = spruceStand(14, 2);
+            var modelTree = modelUnit.PredictionUnits[0].Trees.OrderBy(t => t.Diameter).First();
+            float measured = modelTree.Height * 1.3f;
+            var (engine, unit) = spruceStand(14, 2, firstHeight: measured);
+            var tree = unit.PredictionUnits[0].Trees.OrderBy(t => t.Diameter).First();
+            Assert.Equal(measured, tree.Height);
+            modelEngine.Grow(modelUnit);
+            engine.Grow(unit);
+            Assert.True(tree.Height > measured, $"{measured} -> {tree.Height}");
+            Assert.InRange(tree.Height / modelTree.Height, 1.25, 1.35);
         }
 
         // The mortality per diameter class of the dead wood control table: a period's deaths,

@@ -10,7 +10,8 @@
  * - Heights and volumes of trees are the model values times the treatment unit's calculated
  *   correction factor of the tree's species (overstorey and retained trees use their own
  *   factors; 1 where none is stored). In period 0, measured heights are kept when the table's
- *   InitialHeightSource is FromDatabase.
+ *   InitialHeightSource is FromDatabase; after growth such a tree keeps its ratio to the height
+ *   model (TreeHeightBase), without the unit's factor.
  * - Growth after thinning (Elfving thinning effect, when IncludeThinningEffect is on) and the
  *   user's basal area growth factors scale the basal-area growth of each tree.
  * - Crown length is the relative crown length of TreeCrownLength times the tree height; crown
@@ -292,9 +293,13 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
         {
             var model = treeHeightFor(p, false);
             model.SetupForPredictionUnit(p);
+            bool keepMeasured = ProdModControlTable.InitialHeightSource == InitialSource.FromDatabase;
             foreach (Tree t in p.Trees.TreesAndIngrownTrees)
             {
-                t.Height = (float)(model.GetTreeHeight(t, periodLength) * heightCorrection(p.TreatmentUnit, t));
+                // A tree measured in period 0 grows from its own height, as it was kept there: no
+                // unit correction factor.
+                double correction = keepMeasured && !t.IsInitialHeightNull() && t.InitialHeight > 0f ? 1.0 : heightCorrection(p.TreatmentUnit, t);
+                t.Height = (float)(model.GetTreeHeight(t, periodLength) * correction);
             }
         }
 

@@ -1,8 +1,8 @@
 /*
  * Shared part of the height models that work per tree from data common to the prediction unit.
  * GetTreeHeight returns the model height of a tree; the initial source says whether the initial
- * heights of the data are kept (FromDatabase) or replaced by the function, and the site index
- * factor scales the site index the model reads.
+ * heights of the data are kept (FromDatabase: after growth too, as the measured tree's ratio to the
+ * model) or replaced by the function, and the site index factor scales the site index the model reads.
  */
 using Teldevex.Heureka.BaseLayer.PluginHandling;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
@@ -26,6 +26,8 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
 
         protected internal abstract double calculateTreeHeight(Tree tree);
 
+        protected internal abstract double calculateTreeHeight(SpeciesGroupCode speciesGroup, double diameter, double age);
+
         protected internal abstract void getCommonData(PredictionUnit pUnit);
 
         public void SetupForPredictionUnit(PredictionUnit p)
@@ -35,7 +37,15 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
 
         public double GetTreeHeight(Tree t, double periodLength = 5.0)
         {
-            return calculateTreeHeight(t);
+            double height = calculateTreeHeight(t);
+            // A height measured in period 0 (kept, FromDatabase) carries on: the tree keeps its
+            // measured height's ratio to the model's height of the tree as it was measured.
+            if (InitialSource == InitialSource.FromDatabase && t.PredictionUnit.TreatmentUnit.CurrentPeriod > 0 &&
+                !t.IsInitialHeightNull() && t.InitialHeight > 0f && t.DiameterArray[0] > 0f)
+            {
+                height *= t.InitialHeight / calculateTreeHeight(t.SpeciesGroup, t.DiameterArray[0], t.AgeBHArray[0]);
+            }
+            return height;
         }
     }
 }

@@ -74,7 +74,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
                 tree.Diameter, 
                 tree.AgeBH);
         }
-        double calculateTreeHeight(SpeciesGroupCode speciesGroup, double diameter, double age)
+        protected internal override double calculateTreeHeight(SpeciesGroupCode speciesGroup, double diameter, double age)
         {
             // Age is clamped to at least 2 because every equation divides by it (d / A) or uses
             // 1/(A + 10). An age of 0 would make d / A infinite, and a tiny age would let that
