@@ -354,6 +354,24 @@ namespace PlanStart.Tests
         }
 
         [Fact]
+        public void TheSimulationReportShowsWhatTheSimulationStoredAndSaysSoWhereThereIsNone()
+        {
+            var simulation = simulate(out var project, out var configuration);
+            string stored;
+            using (var db = configuration.TargetDb.CreateResultContext())
+                stored = db.Simulations.Single(s => s.SimulationGuid == simulation.Guid).ReportData;
+            Assert.Contains("Discount rate", stored);
+            // Beside it a simulation not yet run, which holds no report.
+            var unrun = configuration.SimulationManager.NewSimulation(SimulationType.Strategic, new Dictionary<Type, IList<ResultProperty>>(), "Not run", 2024, 2024);
+            using (var dialog = new Teldevex.Heureka.DomainLayer.ResultHandling.UI.SimulationReportDialog(new[] { simulation, unrun }))
+            {
+                var text = Find<System.Windows.Forms.TabPage>(dialog).ToDictionary(t => t.Text, t => Find<System.Windows.Forms.TextBox>(t).Single().Text);
+                Assert.Equal(stored.Replace("\r\n", "\n"), text[simulation.DisplayName].Replace(Environment.NewLine, "\n"));
+                Assert.Equal("There is no report data.", text[unrun.DisplayName]);
+            }
+        }
+
+        [Fact]
         public void TheForestDataOverviewOpensItsChartsInATabOfTheMainWindow()
         {
             var project = NewProject("Overview");

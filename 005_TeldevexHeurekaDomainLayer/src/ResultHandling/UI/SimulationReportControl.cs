@@ -1,7 +1,7 @@
 /*
  * Shows the report text of one simulation (its settings, databases, analysis area, forest domains,
  * price lists and changed control tables, as SimulationReportWriter wrote it) read-only, and copies
- * it to the clipboard on request.
+ * it to the clipboard on request; a simulation without one says there is no report data.
  */
 using System.Drawing;
 using System.Windows.Forms;
@@ -19,7 +19,8 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
         public SimulationReportControl(Simulation simulation)
         {
             Controls.Add(_reportTextBox);
-            _reportTextBox.Text = (simulation.ReportData ?? string.Empty).Replace("\r\n", "\n").Replace("\n", Environment.NewLine);
+            _reportTextBox.Text = string.IsNullOrEmpty(simulation.ReportData) ? Properties.Resources.SimulationReportControl_No_report_data
+                : simulation.ReportData.Replace("\r\n", "\n").Replace("\n", Environment.NewLine);
         }
 
         /// <summary>
