@@ -296,13 +296,31 @@ namespace PlanStart.Tests
         public void AReportOfTheSimulationsFirstProgramsTotalsTheirVolumeEachPeriod()
         {
             var simulation = simulate(out var project, out var configuration);
-            var optimization = simulation.GetOptimizations().Single();
             var definition = ReportDefinition.NewReportDefinition();
-            definition.Name = "Volume";
             definition.PeriodAggregates.Add(new SimplePeriodAggregate(new ResultProperty(typeof(ForestData).GetProperty("Volume"), TreatmentUnitResultType.Before), AggregateType.Sum, AreaType.TotalActualArea));
-            // The report as the report page reads it for the simulation's optimization (each unit's first program).
-            var viewer = new Teldevex.Heureka.DomainLayer.ReportHandling.UI.ReportViewer(project, new ReportResult(optimization), definition);
-            viewer.DoWork();
+            // Saved in the reports folder, then opened on the report page for the simulation's optimization (each unit's first program).
+            var folder = ((ReportManager)Teldevex.Heureka.BaseLayer.Services.Service<IReportManager>.Get()).GetDefaultReportFolder();
+            definition.Name = $"Volume {Guid.NewGuid():N}";
+            folder.Add(definition);
+            folder.Save(definition);
+            Teldevex.Heureka.DomainLayer.ReportHandling.UI.ReportViewer viewer;
+            try
+            {
+                var tabs = Find<Crownwood.DotNetMagic.Controls.TabbedGroups>(Form).Single();
+                new Teldevex.Heureka.BaseLayer.UICommands.OpenTabPageCommand(tabs, "Tables and graphs",
+                    () => new Teldevex.Heureka.DomainLayer.ReportHandling.UI.ReportContainerControl(false)).Do();
+                var page = Find<Teldevex.Heureka.DomainLayer.ReportHandling.UI.ReportContainerControl>(Form).Single();
+                IEnumerable<System.Windows.Forms.TreeNode> nodes(System.Windows.Forms.TreeNodeCollection c) => c.Cast<System.Windows.Forms.TreeNode>().SelectMany(n => new[] { n }.Concat(nodes(n.Nodes)));
+                nodes(Find<System.Windows.Forms.TreeView>(page).Single().Nodes).Single(n => n.Text == definition.Name).Checked = true;
+                Find<System.Windows.Forms.CheckedListBox>(page).Single().SetItemChecked(0, true);
+                Find<System.Windows.Forms.Button>(page).Single(b => b.Text == "View").PerformClick();
+                Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+                viewer = Find<Teldevex.Heureka.DomainLayer.ReportHandling.UI.ReportViewer>(page).Single();
+            }
+            finally
+            {
+                folder.Delete(folder.ReportDefinitions.Single(r => r.Name == definition.Name));
+            }
             // Its total each period: the chosen programs' volume per hectare times their units' area, as stored.
             using (var db = configuration.TargetDb.CreateResultContext())
             {
