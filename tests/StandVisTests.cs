@@ -152,5 +152,27 @@ namespace PlanStart.Tests
             Assert.True(manager.TreatmentUnit.After.NoOfStems < stems, $"{stems} then {manager.TreatmentUnit.After.NoOfStems}");
             Assert.True(forests.VisualForest.VisualTrees.Count() < trees);
         }
+    
+        // Final felling from the viewer (FinalFellingCommand, its dialog answered OK) after a growth
+        // step: the stand keeps no stem and the felling stands in the current period.
+        [Fact]
+        public void FinalFellingFromTheViewersDialogCutsEveryStem()
+        {
+            var project = NewProject("Stand");
+            var manager = new TreatmentManager(spruceStand(project), null);
+            new GrowCommand(manager, Form, false).Do();
+            Step = () =>
+            {
+                var dialog = Open<FinalFellingForm>();
+                if (dialog != null)
+                    Post(dialog, () => ((Button)dialog.AcceptButton).PerformClick());
+                return dialog != null;
+            };
+            new FinalFellingCommand(manager, ControlCategory.GetDefault(project).GetControlTable<TreatmentModelControlTable>(), false, Form).Do();
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.True(manager.TreatmentUnit.Before.NoOfStems > 0);
+            Assert.Equal(0, manager.TreatmentUnit.After.NoOfStems);
+            Assert.Contains(manager.TreatmentUnit.Treatments[1], t => t.TreatmentType == TreatmentType.FinalFelling);
+        }
     }
 }
