@@ -216,6 +216,48 @@ namespace PlanStart.Tests
             }
         }
 
+        // Generate predefined treatment programs (023's command, as a user runs it: the dialog's name,
+        // OK) for a stand with two trial series revisions ten years apart, the second a final felling
+        // of half of each tree: the stand's program follows the revisions, the two five-year periods
+        // between them and the last revision's state.
+        [Fact]
+        public void GeneratePredefinedProgramsFollowTheStandsTrialSeriesRevisions()
+        {
+            var project = NewProject("Predefined");
+            Guid unitGuid = oneSpruceStand(project);
+            using (var db = project.GetItem<Teldevex.Heureka.DomainLayer.Forest.AnalysisArea>().ForestDb.CreateForestContext())
+            {
+                var plot = db.Cells.Single().ReferenceUnitGuid;
+                db.TrialSerieRevisions.Add(new TrialSerieRevisionEntity { TrialSerieGuid = Guid.NewGuid(), TreatmentUnitGuid = unitGuid, RevisionNumber = 1, RevisionDate = new DateTime(2024, 6, 1) });
+                var felling = new TrialSerieRevisionEntity { TrialSerieGuid = Guid.NewGuid(), TreatmentUnitGuid = unitGuid, RevisionNumber = 2, RevisionDate = new DateTime(2034, 6, 1) };
+                felling.TrialSerieTreatments.Add(new TrialSerieTreatmentEntity { TrialSerieTreatmentGuid = Guid.NewGuid(), ReferenceUnitGuid = plot, Treatment = (int)TreatmentType.FinalFelling });
+                for (int i = 0; i < 10; i++)
+                    felling.TrialSerieTrees.Add(new TrialSerieTreeEntity { TrialSerieTreeGuid = Guid.NewGuid(), ReferenceUnitGuid = plot, TreeId = i, HarvestProportion = 0.5 });
+                db.TrialSerieRevisions.Add(felling);
+                db.SaveChanges();
+            }
+            Step = () =>
+            {
+                var select = Open<Teldevex.Heureka.DomainLayer.Forest.UI.SelectResultTypesDialog>();
+                if (select == null)
+                    return false;
+                Find<TextBox>(select).Single(t => t.Name == "_simulationNameTextBox").Text = "Revisions";
+                Post(select, () => Find<Button>(select).Single(b => b.Name == "okButton").PerformClick());
+                return true;
+            };
+            new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI.GeneratePredefinedTreatmentProgramsCommand(null, null, "PredefinedTPG").Do();
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+
+            var configuration = Teldevex.Heureka.DomainLayer.ResultHandling.ResultConfiguration.GetResultConfiguration(project);
+            var simulation = configuration.SimulationManager.Simulations.Single(s => s.Description == "Revisions");
+            using (var db = configuration.TargetDb.CreateResultContext())
+            {
+                var program = db.Results.Where(r => r.SimulationGuid == simulation.Guid && r.TreatmentUnitGuid == unitGuid).OrderBy(r => r.Period).ToList();
+                Assert.Equal(new[] { 0, 1, 2 }, program.Select(r => r.Period));
+                Assert.Equal(new float?[] { 0, 5, 10 }, program.Select(r => r.PeriodYear));
+            }
+        }
+
         // RegWise's scenario settings (020's SimulationControlTable) join a File › New project's
         // default control category through the control-table scan; what the user sets there, the
         // table's own values and those of the settings it holds, is kept when the project is saved

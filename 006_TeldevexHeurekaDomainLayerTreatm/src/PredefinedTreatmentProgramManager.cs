@@ -78,7 +78,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                 // Ensure that TreatmentUnits are not removed or reloaded as a result of using another Area
                 treatmentUnits.ForEach( tu => tu.OwningArea.UnloadTreatmentUnits());
                 ControlCategory doTrees = ControlCategory.GetDefault(_project, ControlCategoryType.ControlCategory);
-                ControlCategory trialPlots = ControlCategory.GetDefault(_project, ControlCategoryType.ControlCategory);
+                ControlCategory trialPlots = ControlCategory.GetDefault(_project, ControlCategoryType.DomainSettingsCategory);
 
                 // Stands are processed twenty at a time; with 45 stands the batches start at 0, 20
                 // and 40, and the last batch holds 5. A cancelled batch returns early, so neither
