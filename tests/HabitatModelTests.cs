@@ -64,15 +64,88 @@ namespace PlanStart.Tests
 
 namespace PlanStart.Tests
 {
+    using System.Collections.Generic;
+    using System.IO;
     using System.Windows.Forms;
+    using NetTopologySuite.IO.Esri.Dbf;
+    using NetTopologySuite.IO.Esri.Dbf.Fields;
     using Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
+    using Teldevex.Heureka.BaseLayer.EnvironmentHandling;
+    using Teldevex.Heureka.BaseLayer.Services;
+    using Teldevex.Heureka.DomainLayer.CommonForestModels;
     using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
     using Teldevex.Heureka.DomainLayer.HabitatModel.UI;
     using Teldevex.Heureka.DomainLayer.ResultHandling;
 
-    // The habitat jobs of the main window's menu, on a project made with File › New.
+    // The habitat jobs of 003's main window, on a project made with File › New.
     public class HabitatModelProgramTests : ProgramHarness
     {
+        public HabitatModelProgramTests() : base(() => new Teldevex.Heureka.ApplicationLayer.Common.ExtendedMainForm())
+        {
+        }
+
+        [Fact]
+        public void ImportedHabitatValuesAreStoredAgainstTheResultsOfTheirOptimization()
+        {
+            var project = NewProject("Habitat");
+            // An optimization of a simulation of two stands over two periods.
+            var optimizationGuid = Guid.NewGuid();
+            var simulationGuid = Guid.NewGuid();
+            var stands = new[] { Guid.NewGuid(), Guid.NewGuid() };
+            var target = project.GetItem<ResultConfiguration>().TargetDb;
+            using (var db = target.CreateResultContext())
+            {
+                db.Simulations.Add(new SimulationEntity { SimulationGuid = simulationGuid, ProjectGuid = project.ProjectGuid, SimNo = 1, SimulationDescription = "Simulation", SimDate = DateTime.Now });
+                db.Optimizations.Add(new OptimizationEntity { OptimizationGuid = optimizationGuid, SimulationGuid = simulationGuid, OptimizationNo = 1, Description = "Optimization", Date = DateTime.Now });
+                foreach (var stand in stands)
+                {
+                    db.TreatmentUnits.Add(new TreatmentUnitResultEntity { SimulationGuid = simulationGuid, TreatmentUnitGuid = stand });
+                    for (int period = 0; period < 2; period++)
+                        db.Results.Add(new ResultEntity { SimulationGuid = simulationGuid, TreatmentUnitGuid = stand, Period = period });
+                }
+                db.SaveChanges();
+            }
+            // The habitat values of a tit and a species of none of these stands, as a dBase table.
+            var file = Path.Combine(Folder, "habitat.dbf");
+            using (var writer = new DbfWriter(file, new DbfField[] { new DbfCharacterField("OPTGUID", 36), new DbfCharacterField("TUGUID", 36),
+                       new DbfNumericInt32Field("PERIOD"), new DbfNumericDoubleField("TIT"), new DbfNumericDoubleField("OWL") }, System.Text.Encoding.ASCII))
+                foreach (var (stand, period, tit, owl) in new[] { (stands[0], 0, 0.25, (double?)null), (stands[0], 1, 0.5, null), (stands[1], 1, 0.75, null), (Guid.NewGuid(), 1, 1, 1) })
+                    writer.Write(new Dictionary<string, object> { ["OPTGUID"] = optimizationGuid.ToString(), ["TUGUID"] = stand.ToString(), ["PERIOD"] = period, ["TIT"] = tit, ["OWL"] = owl });
+
+            // The import: the file typed in its dialog, Import, then its message.
+            string told = null;
+            Step = () =>
+            {
+                var box = MessageBox();
+                if (box != null)
+                {
+                    told = (string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box);
+                    Post(box, () => box.Close());
+                    return true;
+                }
+                // After an error the command opens its dialog again: left empty, it ends.
+                var dialog = Open<ImportHabitatDialog>();
+                if (dialog != null)
+                {
+                    Find<TextBox>(dialog).Single().Text = Errors.Count == 0 ? file : "";
+                    Post(dialog, () => Find<Button>(dialog).Single(b => b.Text == "Import").PerformClick());
+                }
+                return Errors.Count > 0;
+            };
+            Service<IEnvironmentService>.Get().CommandManager.ExecuteCommand(
+                new ImportHabitatDataCommand(ResultType.Optimization, project.GetItem<ResultConfiguration>().SimulationManager));
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.StartsWith("Habitat data import succeeded, but the following listed species were not found in the resultDb:", told);
+            Assert.Contains("OWL", told);
+            using (var db = target.CreateResultContext())
+            {
+                var model = db.HabitatSimulationModels.Single();
+                Assert.Equal("TIT", model.HabitatModelName);
+                Assert.Equal(optimizationGuid, db.HabitatSimulations.Single(h => h.HabitatSimulationGuid == model.HabitatSimulationGuid).OptimizationGuid);
+                var values = db.HabitatSimulationResults.ToList().Join(db.Results.ToList(), h => h.ResultGuid, r => r.ResultGuid, (h, r) => (r.TreatmentUnitGuid, r.Period, h.MeanHVk)).OrderBy(v => v.MeanHVk);
+                Assert.Equal(new[] { (stands[0], 0, (double?)0.25), (stands[0], 1, 0.5), (stands[1], 1, 0.75) }, values);
+            }
+        }
         [Fact]
         public void RemovingHabitatDataDeletesTheCheckedModelsOfTheChosenOptimization()
         {
@@ -94,8 +167,7 @@ namespace PlanStart.Tests
                 db.SaveChanges();
             }
 
-            // The remove habitat data dialog as the main window opens it: the optimization chosen
-            // lists its models; Tit checked, Remove.
+            // The remove habitat data dialog: the optimization chosen lists its models; Tit checked, Remove.
             string[] listed = null, left = null;
             Step = () =>
             {
@@ -120,8 +192,8 @@ namespace PlanStart.Tests
                 });
                 return true;
             };
-            using (var remover = new HabitatModelDataRemover(project))
-                remover.ShowDialog(Form);
+            // Data management › Administration › Remove habitat data.
+            Click(Find<MenuStrip>(Form).First(m => m.Visible).Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "dataManagementToolStripMenuItem"), "_removeHabitatDataToolStripMenuItem");
             Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
             Assert.Equal(new[] { "Capercaillie", "Tit" }, listed);
             Assert.Equal(new[] { "Capercaillie" }, left);
