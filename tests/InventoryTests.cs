@@ -597,17 +597,23 @@ namespace PlanStart.Tests
                 Named<TextBox>(form, "_nameOfRootAreaTextBox").Text = "Inventoried";
                 Press(form, "_okButton");
             });
+            string counted = null;
             Step = () =>
             {
                 if (MessageBox() != null)
                     Reply("OK");
                 var report = Open<InventoryImportReportDialog>();
                 if (report != null)
+                {
+                    counted = Named<TextBox>(report, "itemCountTextBox").Text;
                     Post(report, report.Close);
+                }
                 return save();
             };
             Press(page, "_saveAsAnalysisAreaButton");
             Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            // The import report counts what was written: both units, their plots and the stems' trees.
+            Assert.StartsWith("TreatmentUnits: 2\nReferenceUnits: 2\nTrees: 6\n", counted.Replace("\r", ""));
             Assert.Equal(InventoryState.Published, Selected.State);
             // A forest job on the saved area: its initial state (the forest data overview's) is
             // generated from both units' trees, each stocked.
@@ -628,25 +634,29 @@ namespace PlanStart.Tests
         }
 
         /// <summary>
-        /// Inventory › Correction factors on an inventory whose field data of two stands is in: the
-        /// sample tree calibration's wizard runs the calibration on Next, which stops at the sample
+        /// Inventory › Set up plots, generated, on a new inventory; its field data of two stands in,
+        /// Correction factors: the sample tree calibration's wizard runs the calibration on Next, which stops at the sample
         /// trees' volume with the model error naming Söderberg's form height volume functions (not
         /// in the first commit); the inventory stays ready for calibration.
         /// </summary>
         [Fact]
-        public void Inventory_CorrectionFactors_StopsAtTheMissingVolumeFunctions_FromItsPage()
+        public void Inventory_SetUpPlotsGenerated_CorrectionFactorsStopAtTheMissingVolumeFunctions_FromItsPage()
         {
-            var inventory = Inventory.NewInventory(_db, "tester", "Inventory", savedDesign());
-            inventory.Save();
-            new PlotManager(inventory, PlotManager.PlotManagerAction.AutoGenerate, null).DoWork();
-            string file = Path.Combine(Folder, "field.txt");
-            File.WriteAllLines(file, InventoryTests.FieldFile());
-            new InventDataImporter(_db).Import(file, null, inventory.InventoryGuid, inventory.Stands);
-            inventory.State = InventoryState.ReadyForCalibration;
-            inventory.Save();
+            Inventory.NewInventory(_db, "tester", "Inventory", savedDesign()).Save();
             Click(Menu("Inventory"), "newInventoryInventoryToolStripMenuItem");
             var page = Find<InventoryStartPageControl>(Form).Single();
             Find<DataGridView>(Find<InventoryListControl>(page).Single()).Single().Rows[0].Selected = true;
+            // Set up plots, generated as the sample design gives them (the wizard's default; the
+            // design's default table gives each stand 10).
+            Step = Answer<ConfigureInventoryWizard>(wizard => Find<Button>(wizard).Single(b => b.Text == "Finish").PerformClick());
+            Press(page, "_setupButton");
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal(new[] { 10, 10 }, Selected.Stands.Select(s => s.Plots.Count));
+            string file = Path.Combine(Folder, "field.txt");
+            File.WriteAllLines(file, InventoryTests.FieldFile());
+            new InventDataImporter(_db).Import(file, null, Selected.InventoryGuid, Selected.Stands);
+            Selected.State = InventoryState.ReadyForCalibration;
+            Selected.Save();
 
             string text = null;
             bool next = false;
