@@ -206,7 +206,9 @@ namespace PlanStart.Tests
                     state = 2;
                     Post(select, () => Find<Button>(select).Single(b => b.Name == "_browseDatabaseButton").PerformClick());
                 }
-                else if (state == 2 && !answerFileDialog(file, "Save") && Find<ComboBox>(select).Any(c => c.Text == file))
+                // OK enables once the panel has checked the named file on its own worker; a click before is lost.
+                else if (state == 2 && !answerFileDialog(file, "Save") && Find<ComboBox>(select).Any(c => c.Text == file)
+                    && Find<Button>(select).Single(b => b.Name == "btnOk").Enabled)
                 {
                     state = 3;
                     Post(select, () => Find<Button>(select).Single(b => b.Name == "btnOk").PerformClick());
