@@ -179,10 +179,8 @@ namespace PlanStart.Tests
             using var src = ForestDbContextFactory.CreateDbContext(DbProvider.SQLite, sqlite("src"));
             using var dst = ForestDbContextFactory.CreateDbContext(DbProvider.SQLite, sqlite("dst"));
             src.CreateDatabase();
-            Teldevex.Heureka.BaseLayer.Database.BulkOperations.DbBulkOperation.Create(src).BulkInsert(new[]
-            {
-                new AreaEntity { AreaGuid = Guid.NewGuid(), TreatmentUnits = { new TreatmentUnitEntity { TreatmentUnitGuid = unitGuid, InitialState_SiteData = new InitialState_SiteData { SiteIndex = 24 } } } },
-            });
+            src.Areas.Add(new AreaEntity { AreaGuid = Guid.NewGuid(), TreatmentUnits = { new TreatmentUnitEntity { TreatmentUnitGuid = unitGuid, InitialState_SiteData = new InitialState_SiteData { SiteIndex = 24 } } } });
+            src.SaveChanges();
             Teldevex.Heureka.BaseLayer.Database.DatabaseMaintenance.UpdateIfNecessary(dst);
 
             src.CopyDataTo(dst).Wait();

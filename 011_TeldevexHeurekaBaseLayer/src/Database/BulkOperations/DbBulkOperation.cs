@@ -1,5 +1,6 @@
 /*
- * Writes many rows of one entity type at once through a context: the rows are added untracked by
+ * Writes many rows of one entity type at once through a context: the rows given, not the rows
+ * their navigations reach (each table is written by its own call), are added untracked by
  * later queries and saved in one SaveChanges, inside the context's current transaction when the
  * caller has begun one.
  */
@@ -24,13 +25,13 @@ public class DbBulkOperation
 
     public void BulkInsert<T>(IEnumerable<T> entities) where T : class
     {
-        _context.Set<T>().AddRange(entities);
+        add(entities);
         save();
     }
 
     public async Task BulkInsertAsync<T>(IEnumerable<T> entities, CancellationToken cancellationToken = default) where T : class
     {
-        await _context.Set<T>().AddRangeAsync(entities, cancellationToken);
+        add(entities);
         await _context.SaveChangesAsync(cancellationToken);
         forgetAll();
     }
@@ -45,6 +46,12 @@ public class DbBulkOperation
     {
         _context.Set<T>().Add(entity);
         save();
+    }
+
+    private void add<T>(IEnumerable<T> entities) where T : class
+    {
+        foreach (var entity in entities)
+            _context.Entry(entity).State = EntityState.Added;
     }
 
     /// <summary>
