@@ -65,7 +65,7 @@ namespace PlanStart.Tests
             return importer;
         }
 
-        private static Guid? setAsideWithin(DBInfo info, Guid unit)
+        internal static Guid? setAsideWithin(DBInfo info, Guid unit)
         {
             using var db = info.CreateForestContext();
             return db.TreatmentUnits.Single(t => t.TreatmentUnitGuid == unit).SetAsideWithinTreatmentUnit;
@@ -82,22 +82,6 @@ namespace PlanStart.Tests
 
             Assert.True(ForestManager.IsValidForestDb(forest));
             Assert.False(ForestManager.IsValidForestDb(incomplete));
-        }
-
-        [Fact]
-        public void RetentionPatchLinksAreWrittenToTheParentAndBadRowsAreListed()
-        {
-            var info = newForestDb();
-            var units = addStands(info, "A", "B", "C");
-
-            var importer = import(info, "A;B", "X;B", "C;C", "A;B;C");
-
-            Assert.Null(importer.ImportException);
-            Assert.Equal(1, importer.NumberOfLinks);
-            Assert.Equal(units[0], setAsideWithin(info, units[1]));
-            Assert.Null(setAsideWithin(info, units[2]));
-            Assert.Equal(new[] { "Row 2: Stand with id X could not be found", "Row 3: Parent and child can not be the same", "Row 4: Incorrect format" },
-                importer.ErrorList);
         }
 
         [Fact]
@@ -568,11 +552,142 @@ namespace PlanStart.Tests
             Assert.NotNull(project.GetItem<Teldevex.Heureka.DomainLayer.ForestDomainHandling.CategoryConfigs.ImportedCategoryConfigs>());
         }
 
+        [Fact]
+        public void AForestDomainsCategoryConfigurationIsImportedFromFileAndPreviewedPerStand()
+        {
+            var project = NewProject("Configs");
+            var area = project.GetItem<AnalysisArea>();
+            ForestTests.addStands(area.ForestDb, "S1", "S2");
+            area.AddAreas(area.GetRootAreas());
+            foreach (var stands in area.Areas)
+                stands.SelectTreatmentUnits(stands.AllTreatmentUnits);
+            var domain = project.GetItems<Teldevex.Heureka.DomainLayer.ForestDomainHandling.ForestDomainTemplate>().Single(t => t.Active).ForestDomains.Single();
+            string category = project.GetItems<Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory>().First().Name;
+            string bad = Path.Combine(Folder, "bad.csv"), good = Path.Combine(Folder, "good.csv");
+            File.WriteAllLines(bad, new[] { ";;S1;" + category });
+            File.WriteAllLines(good, new[] { "AreaLevel2;AreaLevel3;Stand;Category;Period", ";;S1;" + category + ";0", ";;S2;" + category + ";2" });
+            var messages = new List<string>();
+            var tips = new List<string>();
+            using var control = new Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI.ImportedCategoryConfigControl(domain) { Dock = DockStyle.Fill };
+            using var host = new Form();
+            host.Controls.Add(control);
+            void click(Control parent, string button) => Post(parent, () => Find<Button>(parent).Single(b => b.Name == button).PerformClick());
+            int state = 0;
+            Step = () =>
+            {
+                var import = Open<Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI.ImportCategoryConfigurationDialog>();
+                var preview = Open<Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI.CategoryAssignmentPreviewDialog>();
+                if (answerMessage(messages))
+                    return false;
+                if (state == 0 && host.Visible)
+                {
+                    state = 1;
+                    click(control, "_importButton");
+                }
+                else if (state == 1 && import != null)
+                {
+                    // A file without the period column: the import says so and adds nothing.
+                    state = 2;
+                    Find<TextBox>(import).Single().Text = bad;
+                    click(import, "_importButton");
+                }
+                else if (state == 2 && Errors.Count == 1)
+                {
+                    state = 3;
+                    Find<TextBox>(import).Single().Text = good;
+                    click(import, "_importButton");
+                }
+                else if (state == 3 && messages.Count == 1)
+                {
+                    state = 4;
+                    click(import, "_closeButton");
+                }
+                else if (state == 4 && import == null && Find<Button>(control).Single(b => b.Name == "_previewButton").Enabled)
+                {
+                    state = 5;
+                    click(control, "_previewButton");
+                }
+                // The preview fills its grid on its own workers, its loader showing meanwhile.
+                else if (state == 5 && preview != null && Find<DataGridView>(preview).Single(g => g.Name == "dataGridView1") is var grid
+                    && grid.ColumnCount > 1 && !Find<PictureBox>(preview).Single(p => p.Name == "_loaderPictureBox").Visible)
+                {
+                    foreach (DataGridViewRow row in grid.Rows.Cast<DataGridViewRow>().OrderBy(r => r.Cells[0].Value))
+                        tips.Add($"{row.Cells[0].Value}: {row.Cells[1].ToolTipText}, {row.Cells[3].ToolTipText}");
+                    state = 6;
+                    Post(preview, () => preview.Close());
+                }
+                else if (state == 6 && preview == null)
+                {
+                    host.Close();
+                    return true;
+                }
+                return false;
+            };
+            host.ShowDialog(Form);
+            Step = null;
+            Assert.Contains("Columns missing from file", Assert.Single(Errors));
+            Errors.Clear();
+            var configs = project.GetItem<Teldevex.Heureka.DomainLayer.ForestDomainHandling.CategoryConfigs.ImportedCategoryConfigs>().ConfigurationList;
+            Assert.Equal(2, Assert.Single(configs).NumRows);
+            Assert.Equal(configs[0].Guid, domain.ControlCategoryConfigurationGuid);
+            Assert.Equal(new[] { $"S1: {category}, {category}", $"S2: , {category}" }, tips);
+        }
+
         private static void clickLink(LinkLabel link)
         {
             typeof(LinkLabel).GetMethod("OnLinkClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                 .Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) });
             Application.DoEvents();
+        }
+    }
+
+    // The forest jobs of the extended main window's Data management menu.
+    public class ForestDataManagementTests : ProgramHarness
+    {
+        public ForestDataManagementTests() : base(() => new Teldevex.Heureka.ApplicationLayer.Common.ExtendedMainForm())
+        {
+        }
+
+        [Fact]
+        public void RetentionPatchLinksAreWrittenToTheParentAndBadRowsAreListed()
+        {
+            var info = NewProject("Retention").GetItem<AnalysisArea>().ForestDb;
+            var units = ForestTests.addStands(info, "A", "B", "C", "D");
+            string file = Path.Combine(Folder, "links.txt");
+            File.WriteAllLines(file, new[] { "A;B", "A;C", "X;B", "D;D", "A;B;D" });
+            var messages = new List<string>();
+            Step = () =>
+            {
+                var dialog = Open<Teldevex.Heureka.DomainLayer.Forest.UI.RetentionPatchLinkageImporterDialog>();
+                var box = MessageBox();
+                if (box != null)
+                {
+                    messages.Add((string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box));
+                    Post(box, () => box.Close());
+                    return true;
+                }
+                var import = dialog == null ? null : Find<Button>(dialog).Single(b => b.Name == "_importButton");
+                if (import != null && messages.Count == 0)
+                {
+                    // A path that names no file: Import stays off.
+                    Find<TextBox>(dialog).Single().Text = file + ".none";
+                    if (!import.Enabled)
+                        Refused.Add(0);
+                    Find<TextBox>(dialog).Single().Text = file;
+                    messages.Add(null);
+                    Post(dialog, () => import.PerformClick());
+                }
+                return false;
+            };
+            var menu = Find<MenuStrip>(Form).First(m => m.Visible).Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "dataManagementToolStripMenuItem");
+            Click(menu, "_retentionPatchToolStripMenuItem");
+            Step = null;
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal(new[] { 0 }, Refused);
+            Assert.Contains("Row 3: Stand with id X could not be found", messages[1]);
+            Assert.Contains("Row 4: Parent and child can not be the same", messages[1]);
+            Assert.Contains("Row 5: Incorrect format", messages[1]);
+            Assert.Equal(new Guid?[] { units[0], units[0], null }, units.Skip(1).Select(u => ForestTests.setAsideWithin(info, u)).ToArray());
         }
     }
 }
