@@ -897,6 +897,95 @@ namespace PlanStart.Tests
         }
 
         /// <summary>
+        /// File › New with the stand register importer: the register's two stands are imported into
+        /// the new project's forest database (no trees simulated).
+        /// </summary>
+        [Fact]
+        public void NewProjectStandRegister()
+        {
+            var path = File("register.csv", "AreaLevel2;AreaLevel3;StandId;TotalArea;ProductiveArea;MeanAge;BasalArea;Stems;MeanHeight;MeanDiameter;SIS;SiteIndexSpecies;CountyCode;Altitude;Latitude;CoordEast;CoordNorth;EvenAgedCode;ClimateCode;InventoryYear;ProportionPine;ProportionSpruce;MeanHeightPine;MeanHeightSpruce;MeanDiameterPine;MeanDiameterSpruce",
+                "Estate;;1;2;2;60;24;800;20;22;24;T;5;100;59.5;600000;6600000;1;1;2019;0.6;0.4;20;19;23;21",
+                "Estate;;2;1;1;40;18;900;14;17;22;G;5;120;59.5;600100;6600000;1;1;2019;0.2;0.8;15;14;18;16");
+            NewProject("register", "New stand register importer", page =>
+            {
+                Named<TextBox>(page, "_standRegisterPathTextBox").Text = path;
+                Named<TextBox>(page, "_standRegisterDescriptionTextBox").Text = "Register 2019";
+            }, text => text.Contains("simulate trees") ? "No" : "Yes|OK");
+            Assert.True(Errors.Count == 0 && Projects.ActiveProject != null, string.Join("\n", Errors.Concat(_boxes)));
+            using (var db = ForestDb.CreateForestContext())
+            {
+                Assert.Equal("Register 2019", db.StandRegisters.Single().Description);
+                Assert.Equal(new[] { "1", "2" }, db.StandObjects.Select(o => o.StandId.Trim()).OrderBy(x => x));
+            }
+        }
+
+        /// <summary>
+        /// File › New with the tree list importer: a plot file of two stands and its tree file become
+        /// a root area named as the plot file, with a treatment unit a stand and a tree a line.
+        /// </summary>
+        [Fact]
+        public void NewProjectTreeList()
+        {
+            var plots = File("plots.txt", "StandId;PlotId;Area;SiteIndex;East;North", "S1;1;100;24;600000;6700000", "S2;1;150;20;601000;6701000");
+            var trees = File("trees.txt", "StandId;PlotId;TreeId;Species;Diameter;Stems;Age;TreeType;Height",
+                "S1;1;1;11;250;1;60;0;210", "S2;1;1;11;300;1;80;0;240", "S2;1;2;31;120;1;40;0;130");
+            NewProject("treelist", "Tree list", page =>
+            {
+                Find<TextBox>(page).ElementAt(0).Text = plots;
+                Find<TextBox>(page).ElementAt(1).Text = trees;
+            }, text => "OK");
+            Assert.True(Errors.Count == 0 && Projects.ActiveProject != null, string.Join("\n", Errors.Concat(_boxes)));
+            using (var db = ForestDb.CreateForestContext())
+            {
+                Assert.Equal("plots", db.Areas.Single().Description);
+                Assert.Equal(new[] { "S1", "S2" }, db.TreatmentUnits.Select(u => u.Description).OrderBy(x => x));
+                Assert.Equal(3, db.Trees.Count());
+            }
+        }
+
+        /// <summary>
+        /// File › New with the FMPP importer: the folder's YTOR.DAT of three plots in two units, not
+        /// projected, gives the new project's forest its areas, units, plots and trees.
+        /// </summary>
+        [Fact]
+        public void NewProjectFmpp()
+        {
+            var dir = Path.Combine(Folder, "ipak");
+            Directory.CreateDirectory(dir);
+            ImportsTests.WriteYtor(dir);
+            NewProject("fmpp", "FMPP", page =>
+            {
+                Named<TextBox>(page, "_ytorTextBox").Text = dir;
+                Named<TextBox>(page, "_descriptionTextBox").Text = "FMPP 2019";
+            }, text => text.Contains("future date") ? "No" : "Yes|OK");
+            Assert.True(Errors.Count == 0 && Projects.ActiveProject != null, string.Join("\n", Errors.Concat(_boxes)));
+            using (var db = ForestDb.CreateForestContext())
+            {
+                Assert.Equal(2, db.TreatmentUnits.Count());
+                Assert.Equal(3, db.ReferenceUnits.Count());
+                Assert.Equal(3, db.Trees.Count());
+            }
+        }
+
+        /// <summary>
+        /// File › New with the kNN importer: the kNN file's stands become the new project's stand
+        /// register; the stand without an area is named and left out.
+        /// </summary>
+        [Fact]
+        public void NewProjectKNN()
+        {
+            NewProject("knn", "kNN", page =>
+            {
+                Named<TextBox>(page, "_standRegisterPathTextBox").Text = Path.Combine(ImportsTests.Data, "knn.csv");
+                Named<TextBox>(page, "_standRegisterDescriptionTextBox").Text = "kNN 2019";
+            }, text => text.Contains("simulate trees") ? "No" : "Yes|OK");
+            Assert.True(Errors.Count == 0 && Projects.ActiveProject != null, string.Join("\n", Errors.Concat(_boxes)));
+            Assert.Contains(_boxes, b => b.Contains("Line 4: stand id or area missing"));
+            using (var db = ForestDb.CreateForestContext())
+                Assert.Equal(new[] { "101", "102" }, db.StandObjects.Select(o => o.StandId.Trim()).OrderBy(x => x));
+        }
+
+        /// <summary>
         /// Data management › Edit treatment proposals: a thinning without its year is refused; with it,
         /// the proposal added for a stand of the area is written on OK, its grade in percent as a
         /// fraction.
@@ -972,23 +1061,7 @@ namespace PlanStart.Tests
             bool started = false;
             Step = () =>
             {
-                var box = MessageBox();
-                if (box != null)
-                {
-                    var text = string.Join(" ", box.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
-                        .Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(box)));
-                    _boxes.Add(text);
-                    Post(box, () => (answer(text).Split('|').Select(a => Find<Button>(box).FirstOrDefault(b => b.Text.Replace("&", "") == a))
-                        .FirstOrDefault(b => b != null) ?? Find<Button>(box).First()).PerformClick());
-                }
-                else if (Open<Teldevex.Heureka.BaseLayer.HeurekaForms.ImporterErrorDialog>() is Form listed)
-                {
-                    _boxes.Add(string.Join(" ", Find<TextBox>(listed).Select(t => t.Text)));
-                    Post(listed, () => listed.Close());
-                }
-                else if (Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "DialogForm") is Form browser)
-                    Post(browser, () => Find<Button>(browser).First(b => b.Text == "OK").PerformClick());
-                else if (!started && Open<T>() is T dialog)
+                if (!Answered(answer) && !started && Open<T>() is T dialog)
                 {
                     started = true;
                     Post(dialog, () =>
@@ -1008,6 +1081,81 @@ namespace PlanStart.Tests
                 return false;
             };
             open();
+            Step = null;
+        }
+
+        /// <summary>
+        /// Answers the message box, closes the list of refused rows or OKs the file browser showing,
+        /// if one is; the texts of the first two are kept.
+        /// </summary>
+        private bool Answered(Func<string, string> answer)
+        {
+            var box = MessageBox();
+            if (box != null)
+            {
+                var text = string.Join(" ", box.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(box)));
+                _boxes.Add(text);
+                Post(box, () => (answer(text).Split('|').Select(a => Find<Button>(box).FirstOrDefault(b => b.Text.Replace("&", "") == a))
+                    .FirstOrDefault(b => b != null) ?? Find<Button>(box).First()).PerformClick());
+            }
+            else if (Open<Teldevex.Heureka.BaseLayer.HeurekaForms.ImporterErrorDialog>() is Form listed)
+            {
+                _boxes.Add(string.Join(" ", Find<TextBox>(listed).Select(t => t.Text)));
+                Post(listed, () => listed.Close());
+            }
+            else if (Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "DialogForm") is Form browser)
+                Post(browser, () => Find<Button>(browser).First(b => b.Text == "OK").PerformClick());
+            else
+                return false;
+            return true;
+        }
+
+        /// <summary>
+        /// File › New of a blank project named so on a new SQLite forest database, whose forest the
+        /// importer of this name brings in: fill puts the input on its page, and each message box on
+        /// the way is answered as in Run. An import refused on its page cancels the wizard.
+        /// </summary>
+        protected void NewProject(string name, string importer, Action<Control> fill, Func<string, string> answer)
+        {
+            bool busy = false, filled = false;
+            Step = () =>
+            {
+                var wizard = Open<Teldevex.Heureka.DomainLayer.ProjectHandling.ProjectWizard.NewProjectWizard>();
+                var tiny = Open<Teldevex.Heureka.BaseLayer.HeurekaForms.CreateForestDBTinyDialog>();
+                if (tiny != null)
+                    Post(tiny, () => Find<Button>(tiny).Single(b => b.DialogResult == DialogResult.Yes).PerformClick());
+                if (Answered(answer) || tiny != null || wizard == null || busy)
+                    return false;
+                var pages = Find<Crownwood.DotNetMagic.Controls.WizardControl>(wizard).Single();
+                var page = pages.WizardPages[pages.SelectedIndex];
+                if (pages.SelectedIndex == 0)
+                    Find<RadioButton>(wizard).Single(r => r.Text == "Blank project").Checked = true;
+                if (pages.SelectedIndex == 1)
+                {
+                    Find<ComboBox>(wizard).Single(c => c.Name == "locationComboBox").Text = Folder;
+                    Find<TextBox>(wizard).Single(t => t.Name == "nameTextBox").Text = name;
+                }
+                foreach (var choice in Find<RadioButton>(page).Where(r => r.Text == importer))
+                    choice.Checked = true;
+                string button = Errors.Count > 0 ? "Cancel" : pages.SelectedIndex == pages.WizardPages.Count - 1 ? "Finish" : "Next >";
+                if (page.SubTitle != null && page.SubTitle.EndsWith(importer))
+                {
+                    if (filled)
+                        button = "Cancel";
+                    else
+                        fill(page);
+                    filled = true;
+                }
+                busy = true;
+                Post(wizard, () =>
+                {
+                    Find<Button>(pages).Single(b => b.Text == button).PerformClick();
+                    busy = false;
+                });
+                return false;
+            };
+            Click(Menu("File"), "newToolStripMenuItem");
             Step = null;
         }
 

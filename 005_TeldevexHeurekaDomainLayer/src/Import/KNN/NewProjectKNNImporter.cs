@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Forms;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
@@ -43,12 +44,17 @@ namespace Teldevex.Heureka.DomainLayer.Import.KNN
 
         public bool Import()
         {
-            var importer = new KNNImporter(DBInfo, new KNNReader());
+            var reader = new KNNReader();
+            var importer = new KNNImporter(DBInfo, reader);
             importer.Import(_fileControl.Path, _fileControl.Description, _fileControl.Note, displayMessageBox);
             if (importer.LastImportErrorSummary != null && importer.LastImportErrorSummary.HasErrors)
             {
                 new ImporterErrorDialog(importer.LastImportErrorSummary).ShowDialog();
                 return false;
+            }
+            if (reader.RejectedRows.Count > 0)
+            {
+                MessageBox.Show(_fileControl, string.Join(Environment.NewLine, reader.RejectedRows.Take(20)), Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
             return !importer.Cancelled;
         }

@@ -74,6 +74,9 @@ namespace Teldevex.Heureka.DomainLayer.Import.TreeList
             area.AreaGUID = Guid.NewGuid();
             area.Description = Path.GetFileNameWithoutExtension(_plotFileTextBox.Text);
             area.IsRoot = true;
+            area.HasInventoryYears = false;
+            area.ImportSource = (int)ImportSourceType.TreeListFile;
+            area.SamplingType = (int)CommonForestModels.SamplingType.Stand;
             area.CreatedBy = Environment.UserName;
             area.CreatedDate = DateTime.Now;
             ds.Area.AddAreaRow(area);
