@@ -390,6 +390,48 @@ namespace PlanStart.Tests
         }
 
         [Fact]
+        public void TheOptimizationResultsPageListsTheSimulationsOptimizationAndShowsItsProgramsVolumeEachPeriod()
+        {
+            var simulation = simulate(out var project, out var configuration);
+            var tabs = Find<Crownwood.DotNetMagic.Controls.TabbedGroups>(Form).Single();
+            new Teldevex.Heureka.BaseLayer.UICommands.OpenTabPageCommand(tabs, "Optimization results",
+                () => new Teldevex.Heureka.DomainLayer.ResultHandling.UI.OptimizationResultContainerControl()).Do();
+            var page = Find<Teldevex.Heureka.DomainLayer.ResultHandling.UI.OptimizationResultContainerControl>(Form).Single();
+            // The user clicks into the details tab: it builds the result list and the details.
+            var pages = Find<System.Windows.Forms.TabControl>(page).Single();
+            pages.Focus();
+            pages.SelectedIndex = 1;
+            pages.SelectedIndex = 0;
+            System.Windows.Forms.Application.DoEvents();
+            var list = Find<Teldevex.Heureka.DomainLayer.ResultHandling.UI.ResultListControl>(page).Single();
+            // The simulation, then its optimization, then View.
+            var boxes = Find<System.Windows.Forms.ListBox>(list).ToList();
+            var simulations = boxes.Single(b => b.SelectionMode == System.Windows.Forms.SelectionMode.One);
+            simulations.SelectedItem = simulations.Items.Cast<Simulation>().Single(s => s.Guid == simulation.Guid);
+            var optimizations = boxes.Single(b => b != simulations);
+            optimizations.SelectedIndex = 0;
+            Find<System.Windows.Forms.ToolStrip>(list).Single().Items.Cast<System.Windows.Forms.ToolStripItem>().Single(i => i.Text == "View optimization result details").PerformClick();
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            // The volume chosen: a row a unit (its chosen program), its volume of each period as stored.
+            var details = Find<Teldevex.Heureka.DomainLayer.ResultHandling.UI.OptimizationResultDetailsControl>(page).Single();
+            var variable = Find<System.Windows.Forms.ComboBox>(details).Single();
+            variable.SelectedItem = variable.Items.Cast<System.Reflection.PropertyInfo>().Single(p => p.DeclaringType == typeof(ForestData) && p.Name == "Volume");
+            var grid = Find<System.Windows.Forms.DataGridView>(details).Single();
+            Dictionary<string, double[]> stored;
+            using (var db = configuration.TargetDb.CreateResultContext())
+            {
+                var chosen = db.OptimizationResults.ToList();
+                stored = db.Results.Include(r => r.ResultForestData).Include(r => r.TreatmentUnit).ToList()
+                    .Where(r => chosen.Any(c => c.TreatmentUnitGuid == r.TreatmentUnitGuid && c.AlternativeNo == r.AlternativeNo))
+                    .GroupBy(r => r.TreatmentUnit.Description).ToDictionary(g => g.Key, g => g.OrderBy(r => r.Period).Select(r => Math.Round((double)r.ResultForestData.VolumeBefore.Value, 2)).ToArray());
+            }
+            Assert.Equal(stored.Keys.OrderBy(k => k), grid.Rows.Cast<System.Windows.Forms.DataGridViewRow>().Select(r => r.Cells["Description"].Value.ToString()).OrderBy(k => k));
+            foreach (System.Windows.Forms.DataGridViewRow row in grid.Rows)
+                Assert.Equal(stored[row.Cells["Description"].Value.ToString()],
+                    Enumerable.Range(0, 3).Select(p => Math.Round(Convert.ToDouble(row.Cells.Cast<System.Windows.Forms.DataGridViewCell>().Single(c => c.OwningColumn.Name.StartsWith("ForestData Volume") && c.OwningColumn.Name.EndsWith($"Period {p}")).Value), 2)));
+        }
+
+        [Fact]
         public void TheForestDataOverviewOpensItsChartsInATabOfTheMainWindow()
         {
             var project = NewProject("Overview");

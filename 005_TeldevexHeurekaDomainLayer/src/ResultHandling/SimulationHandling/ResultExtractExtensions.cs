@@ -140,6 +140,9 @@ public static class ResultExtractExtensions
                     columnName = shortDisplayNames
                         ? reader.GetColumnName(singleResult.ResultProperty)
                         : reader.GetColumnDisplayName(singleResult.ResultProperty);
+                    // A result of each period gets a column a period, as the multi-period values do.
+                    if (!singleResult.ResultProperty.SingleResult && singleResult.ResultProperty.TreatmentUnitResult != null)
+                        columnName += shortDisplayNames ? $" P{resultExtract.Period}" : $" Period {resultExtract.Period}";
                     if (!table.Columns.Contains(columnName))
                     {
                         // This column gets the DataTable default type, string, while the other
