@@ -487,6 +487,8 @@ namespace PlanStart.Tests
                 Assert.Equal(units.Select(u => u.TreatmentUnitGuid).OrderBy(g => g),
                     stands.DataSet.Features.Select(f => (Guid)f.DataRow["Guid"]).OrderBy(g => g));
                 Assert.Equal(100 * 100, stands.DataSet.Features[0].Geometry.Area, 6);
+                // Each is drawn as a chosen stand (no colour class yet).
+                Assert.All(stands.DataSet.Features, f => Assert.Equal(0, Convert.ToInt32(f.DataRow["CurrentCategory"])));
 
                 heurekaMap.ZoomMapToFitWindow();
                 Assert.True(heurekaMap.ViewExtents.Contains(new Extent(600000, 6600000, 601100, 6600100)));

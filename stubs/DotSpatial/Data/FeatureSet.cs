@@ -174,9 +174,10 @@ namespace DotSpatial.Data
             _shapeIndices = null;
         }
 
-        /// <summary>Reprojects every coordinate of every feature in place.</summary>
+        /// <summary>Reprojects every coordinate of every feature in place; without both projections, nothing.</summary>
         public void Reproject(ProjectionInfo targetProjection)
         {
+            if (Projection == null || targetProjection == null) return;
             foreach (var f in _features)
             {
                 if (f.Geometry == null) continue;

@@ -48,6 +48,8 @@ namespace Teldevex.Heureka.DomainLayer.GIS.UI
                 TreatmentUnitPolygon polygon = forestManager.GetPolygon(treatmentUnitGuid);
                 if (polygon != null)
                 {
+                    // A chosen stand of the area: the map colours it by the conditions.
+                    polygon.Selected = true;
                     polygons.Add(polygon);
                 }
             }
