@@ -174,5 +174,39 @@ namespace PlanStart.Tests
             Assert.Equal(0, manager.TreatmentUnit.After.NoOfStems);
             Assert.Contains(manager.TreatmentUnit.Treatments[1], t => t.TreatmentType == TreatmentType.FinalFelling);
         }
+    
+        // The viewer's 3D view as its application docks it (View3DUC on the forest manager): its 3D
+        // forest holds a tree for each tree of the 2D forest and follows a thinning; with no Direct3D
+        // here the view draws nothing, without an error.
+        [Fact]
+        public void TheThreeDimensionalViewsForestFollowsTheStandThroughAThinning()
+        {
+            var project = NewProject("Stand");
+            var manager = new TreatmentManager(spruceStand(project, 10, 6), null);
+            ControlCategory.GetDefault(project).GetControlTable<TreatmentModelControlTable>().MinFinalFellingAges = new SpeciesIntCollection(200);
+            var forests = new VisualForestManager(manager, null);
+            using (var window = new Form())
+            {
+                var view = new Teldevex.Heureka.DomainLayer.StandVis.Visual3D.View3DUC(forests) { Dock = DockStyle.Fill };
+                window.Controls.Add(view);
+                window.Show();
+                view.Render();
+                int trees = forests.VisualForest3D.VisualTrees.Count;
+                Assert.Equal(forests.VisualForest.VisualTrees.Count(), trees);
+                Step = () =>
+                {
+                    var dialog = Open<ThinningForm>();
+                    if (dialog != null)
+                        Post(dialog, () => ((Button)dialog.AcceptButton).PerformClick());
+                    return dialog != null;
+                };
+                new ThinCommand(false, manager, Form).Do();
+                Application.DoEvents();
+                view.Render();
+                Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+                Assert.InRange(forests.VisualForest3D.VisualTrees.Count, 1, trees - 1);
+                Assert.Equal(forests.VisualForest.VisualTrees.Count(), forests.VisualForest3D.VisualTrees.Count);
+            }
+        }
     }
 }
