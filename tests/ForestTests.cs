@@ -377,7 +377,7 @@ namespace PlanStart.Tests
 
         // The page as the extended main window's Register tree data opens it (in a tab of its own).
         [Fact]
-        public void RegisterTreeDataSavesAPlotWithItsTreesAndCopiesIt()
+        public void RegisterTreeDataSavesAPlotWithItsTreesAndCopiesItAndItsUnit()
         {
             var project = NewProject("Register");
             var info = project.GetItem<AnalysisArea>().ForestDb;
@@ -395,6 +395,7 @@ namespace PlanStart.Tests
                 var area = Open<Teldevex.Heureka.DomainLayer.Import.UI.AreaCreatorControl>();
                 var name = Open<TextInputDialog>();
                 var copy = Open<Teldevex.Heureka.DomainLayer.Import.UI.CopyPlotDialog>();
+                var copyUnit = Open<Teldevex.Heureka.DomainLayer.Import.UI.CopyAreaDialog>();
                 if (answerMessage(messages))
                     return false;
                 if (state == 0 && host.Visible)
@@ -457,6 +458,24 @@ namespace PlanStart.Tests
                 }
                 else if (state == 8 && copy == null && named<ComboBox>("_plotComboBox").Text == "Plot 2")
                 {
+                    state = 9;
+                    click("_copyTreatmentUnitButton");
+                }
+                else if (state == 9 && copyUnit != null)
+                {
+                    // An empty name: the dialog says so and stays open.
+                    state = 10;
+                    Find<TextBox>(copyUnit).Single(t => t.Name == "_nameTextBox").Text = "";
+                    Post(copyUnit, () => Find<Button>(copyUnit).Single(b => b.Name == "_okButton").PerformClick());
+                }
+                else if (state == 10 && messages.Count == 2 && copyUnit != null)
+                {
+                    state = 11;
+                    Find<TextBox>(copyUnit).Single(t => t.Name == "_nameTextBox").Text = "Unit 2";
+                    Post(copyUnit, () => Find<Button>(copyUnit).Single(b => b.Name == "_okButton").PerformClick());
+                }
+                else if (state == 11 && copyUnit == null && named<ComboBox>("_treatmentUnitComboBox").Text == "Unit 2")
+                {
                     host.Close();
                     return true;
                 }
@@ -466,9 +485,12 @@ namespace PlanStart.Tests
             Step = null;
             Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
             Assert.Equal(new[] { 3 }, Refused);
-            Assert.Single(messages);
+            Assert.Equal(2, messages.Count);
             using var db = info.CreateForestContext();
             var unit = db.TreatmentUnits.Single(t => t.Description == "Unit 1");
+            var copied = db.TreatmentUnits.Single(t => t.Description == "Unit 2");
+            Assert.Equal(unit.AreaGuid, copied.AreaGuid);
+            Assert.Equal(new[] { "Plot 1", "Plot 2" }, db.Cells.Where(c => c.TreatmentUnitGuid == copied.TreatmentUnitGuid).Select(c => c.Description).OrderBy(d => d).ToArray());
             Assert.Equal((int)Teldevex.Heureka.DomainLayer.Import.ImportSourceType.Manual, db.Areas.Single(a => a.AreaGuid == unit.AreaGuid).ImportSource);
             var plots = db.Cells.Include(c => c.ReferenceUnit).ThenInclude(r => r.Trees).Where(c => c.TreatmentUnitGuid == unit.TreatmentUnitGuid).OrderBy(c => c.Description).ToList();
             Assert.Equal(new[] { "Plot 1", "Plot 2" }, plots.Select(c => c.Description).ToArray());
