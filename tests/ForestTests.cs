@@ -655,6 +655,92 @@ namespace PlanStart.Tests
             Assert.Equal(new[] { $"S1: {category}, {category}", $"S2: , {category}" }, tips);
         }
 
+        // As the FMPP import does after its import: the imported area projected to a later date.
+        [Fact]
+        public void AnAreaProjectedToALaterDateIsANewAreaOfItsStandsAndPlots()
+        {
+            var project = NewProject("Projected");
+            var info = project.GetItem<AnalysisArea>().ForestDb;
+            var root = Guid.NewGuid();
+            using (var db = info.CreateForestContext())
+            {
+                db.Areas.Add(new AreaEntity { AreaGuid = root, Description = "Estate", IsRoot = true, CreatedDate = DateTime.Now });
+                db.SaveChanges();
+            }
+            string plots = Path.Combine(Folder, "plots.txt"), trees = Path.Combine(Folder, "trees.txt");
+            File.WriteAllLines(plots, new[] { "StandId;PlotId;Area;SiteIndex;East;North;CountryCode", "S1;1;100;24;600000;6700000;12", "S2;1;150;20;601000;6701000;12" });
+            File.WriteAllLines(trees, new[] { "StandId;PlotId;TreeId;Species;Diameter;Stems;Age;TreeType" }
+                .Concat(Enumerable.Range(0, 26).Select(i => $"S{1 + i / 13};1;{i};{11 + 10 * (i % 2)};{12 + 2 * (i % 13)};1;30;0")));
+            Step = () =>
+            {
+                var dialog = Open<Teldevex.Heureka.DomainLayer.Import.TreeList.UI.TreeListImporterDialog>();
+                if (dialog == null)
+                    return false;
+                Post(dialog, () =>
+                {
+                    Find<TreeView>(dialog).Single().SelectedNode = Find<TreeView>(dialog).Single().Nodes[0];
+                    Find<TextBox>(dialog).ElementAt(0).Text = plots;
+                    Find<TextBox>(dialog).ElementAt(1).Text = trees;
+                    Find<Button>(dialog).Single(b => b.Text == "OK").PerformClick();
+                });
+                return true;
+            };
+            Click(Menu("External data"), "_treeListToolStripMenuItem");
+            // A tree list holds no dates: the stands were measured a year ago.
+            using (var db = info.CreateForestContext())
+            {
+                var measured = DateOnly.FromDateTime(DateTime.Today.AddYears(-1));
+                db.TreatmentUnits.ToList().ForEach(t => t.Date = measured);
+                db.ReferenceUnits.ToList().ForEach(r => r.Date = measured);
+                db.SaveChanges();
+            }
+            var messages = new List<string>();
+            bool posted = false;
+            Step = () =>
+            {
+                var dialog = Open<Teldevex.Heureka.DomainLayer.ProjectHandling.UI.AreaProjectionDialog>();
+                var box = MessageBox();
+                if (box != null && _answered.Add(box))
+                {
+                    // Created; keep the original area: No.
+                    messages.Add(box.Text + ": " + box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box));
+                    var buttons = Find<Button>(box).ToList();
+                    Post(box, () => (buttons.FirstOrDefault(b => b.Text.Replace("&", "") == "No") ?? buttons.First()).PerformClick());
+                }
+                else if (dialog != null && !posted)
+                {
+                    posted = true;
+                    Find<DateTimePicker>(dialog).Single().Value = DateTime.Today.AddYears(5);
+                    Find<TextBox>(dialog).Single(t => t.Name == "_areaName").Text = "Estate in five years";
+                    Post(dialog, () => Find<Button>(dialog).Single(b => b.Name == "okButton").PerformClick());
+                }
+                return false;
+            };
+            // The legal minimum final felling ages are not in the first commit: the projection
+            // stops with the model's own message and makes no area until the user sets them.
+            Assert.Null(Teldevex.Heureka.DomainLayer.ProjectHandling.UI.InteractiveAreaProjector.Project(Form, project, root, info));
+            Assert.Contains("No minimum final felling age", Assert.Single(messages));
+            Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(project).GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentModelControlTable>()
+                .MinFinalFellingAges = new Teldevex.Heureka.DomainLayer.Forest.SpeciesIntCollection(70);
+            posted = false;
+            messages.Clear();
+            var produced = Teldevex.Heureka.DomainLayer.ProjectHandling.UI.InteractiveAreaProjector.Project(Form, project, root, info);
+            Step = null;
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.True(messages.Count == 2, string.Join("\n", messages));
+            using var check = info.CreateForestContext();
+            Assert.Equal("Estate in five years", check.Areas.Single(a => a.AreaGuid == produced).Description);
+            var units = check.TreatmentUnits.ToList();
+            // The stands, and their plots, in the original area and in the new one.
+            string stands(bool projected)
+            {
+                var area = units.Where(t => (t.AreaGuid == produced) == projected).ToList();
+                return string.Join(",", area.Select(t => t.Description).OrderBy(d => d)) + ": " + check.Cells.ToList().Count(c => area.Any(t => t.TreatmentUnitGuid == c.TreatmentUnitGuid));
+            }
+            Assert.Equal("S1,S2: 2", stands(false));
+            Assert.Equal("S1,S2: 2", stands(true));
+        }
+
         private static void clickLink(LinkLabel link)
         {
             typeof(LinkLabel).GetMethod("OnLinkClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)

@@ -594,9 +594,7 @@ public class AreaProjector : ILongRunningOperation, IBackgroundOperation
             
             foreach (var treatmentUnit in entities)
             {
-                // Rows are keyed by area GUID, so each area may hold at most one treatment unit
-                // row; a second one makes Add throw.
-                treatmentUnitEntities.Add(treatmentUnit.AreaGuid, treatmentUnit);
+                treatmentUnitEntities.Add(treatmentUnit.TreatmentUnitGuid, treatmentUnit);
             }
         }
 
@@ -604,9 +602,8 @@ public class AreaProjector : ILongRunningOperation, IBackgroundOperation
 
         foreach (var treatmentUnit in area.AllTreatmentUnitsEnumerable)
         {
-            // Throws if an in-memory treatment unit's area had no treatment unit row in the
-            // database.
-            var entity = treatmentUnitEntities[treatmentUnit.AreaGuid];
+            // Throws if an in-memory treatment unit had no row in the database.
+            var entity = treatmentUnitEntities[treatmentUnit.TreatmentUnitGuid];
 
             entity.TreatmentUnitGuid		= Guid.NewGuid();
             entity.Area						= (float) treatmentUnit.Area;
