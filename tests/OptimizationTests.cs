@@ -299,7 +299,7 @@ namespace PlanStart.Tests
                     Date = DateOnly.FromDateTime(new DateTime(2024, 6, 1)), CreatedDate = DateTime.Now,
                 };
                 for (int i = 0; i < 10; i++)
-                    plot.Trees.Add(new TreeEntity { TreeGuid = Guid.NewGuid(), SpeciesCode = 20, Diameter = 20 + i, Height = 18 + 0.5 * i, Age = 60, OriginalId = i });
+                    plot.Trees.Add(new TreeEntity { TreeGuid = Guid.NewGuid(), SpeciesCode = 20, Diameter = 20 + i, Height = 180 + 5 * i, Age = 60, OriginalId = i });
                 db.ReferenceUnits.Add(plot);
                 var unit = new TreatmentUnitEntity
                 {

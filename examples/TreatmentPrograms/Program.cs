@@ -40,12 +40,12 @@ configuration.TargetDb = new DBInfo(DatabaseType.ResultDb, DbProvider.SQLite, Db
 Service<IProjectService>.Get().ActiveProject = project;
 ControlCategory.GetDefault(project).GetControlTable<TreatmentModelControlTable>().MinFinalFellingAges = new SpeciesIntCollection(70);
 
-// The stand: ten spruces on one plot, 60 years old.
+// The stand: ten spruces on one plot, 60 years old, 20-29 cm and 18-22.5 m (the database keeps heights in dm).
 using (var db = analysis.ForestDb.CreateForestContext())
 {
     var plot = new ReferenceUnitEntity { ReferenceUnitGuid = Guid.NewGuid(), PlotArea = 100f, Latitude = 63, Altitude = 300, SiteIndex = 26, MeanAgeTotal = 60, Date = DateOnly.FromDateTime(new DateTime(2024, 6, 1)), CreatedDate = DateTime.Now };
     for (int i = 0; i < 10; i++)
-        plot.Trees.Add(new TreeEntity { TreeGuid = Guid.NewGuid(), SpeciesCode = 20, Diameter = 20 + i, Height = 18 + 0.5 * i, Age = 60, OriginalId = i });
+        plot.Trees.Add(new TreeEntity { TreeGuid = Guid.NewGuid(), SpeciesCode = 20, Diameter = 20 + i, Height = 180 + 5 * i, Age = 60, OriginalId = i });
     db.ReferenceUnits.Add(plot);
     var unit = new TreatmentUnitEntity { TreatmentUnitGuid = Guid.NewGuid(), Area = 2f, Date = plot.Date, CreatedDate = DateTime.Now, Description = "1", Cells = { new CellEntity { CellGuid = Guid.NewGuid(), ReferenceUnitGuid = plot.ReferenceUnitGuid, DirectCountyCode = 5 } } };
     db.Areas.Add(new AreaEntity { AreaGuid = Guid.NewGuid(), Description = "Block", TreatmentUnits = { unit } });
