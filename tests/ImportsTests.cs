@@ -898,7 +898,8 @@ namespace PlanStart.Tests
 
         /// <summary>
         /// File › New with the stand register importer: the register's two stands are imported into
-        /// the new project's forest database (no trees simulated).
+        /// the new project's forest database and, as the importer then offers, simulated into
+        /// treatment units with their trees.
         /// </summary>
         [Fact]
         public void NewProjectStandRegister()
@@ -910,12 +911,22 @@ namespace PlanStart.Tests
             {
                 Named<TextBox>(page, "_standRegisterPathTextBox").Text = path;
                 Named<TextBox>(page, "_standRegisterDescriptionTextBox").Text = "Register 2019";
-            }, text => text.Contains("simulate trees") ? "No" : "Yes|OK");
+            }, text => "Yes|OK", () =>
+            {
+                var simulate = Open<Teldevex.Heureka.DomainLayer.Import.StandRegister.UI.SimulateTreeDialog>();
+                if (simulate == null || simulate.Tag != null)
+                    return false;
+                simulate.Tag = "answered";
+                Post(simulate, () => Press(simulate, "_okButton"));
+                return true;
+            });
             Assert.True(Errors.Count == 0 && Projects.ActiveProject != null, string.Join("\n", Errors.Concat(_boxes)));
             using (var db = ForestDb.CreateForestContext())
             {
                 Assert.Equal("Register 2019", db.StandRegisters.Single().Description);
                 Assert.Equal(new[] { "1", "2" }, db.StandObjects.Select(o => o.StandId.Trim()).OrderBy(x => x));
+                Assert.Equal(new[] { "1", "2" }, db.TreatmentUnits.Select(u => u.Description).OrderBy(x => x));
+                Assert.NotEmpty(db.Trees);
             }
         }
 
@@ -1114,13 +1125,16 @@ namespace PlanStart.Tests
         /// <summary>
         /// File › New of a blank project named so on a new SQLite forest database, whose forest the
         /// importer of this name brings in: fill puts the input on its page, and each message box on
-        /// the way is answered as in Run. An import refused on its page cancels the wizard.
+        /// the way is answered as in Run, and any other dialog by dialogs (true when it answered one).
+        /// An import refused on its page cancels the wizard.
         /// </summary>
-        protected void NewProject(string name, string importer, Action<Control> fill, Func<string, string> answer)
+        protected void NewProject(string name, string importer, Action<Control> fill, Func<string, string> answer, Func<bool> dialogs = null)
         {
             bool busy = false, filled = false;
             Step = () =>
             {
+                if (dialogs != null && dialogs())
+                    return false;
                 var wizard = Open<Teldevex.Heureka.DomainLayer.ProjectHandling.ProjectWizard.NewProjectWizard>();
                 var tiny = Open<Teldevex.Heureka.BaseLayer.HeurekaForms.CreateForestDBTinyDialog>();
                 if (tiny != null)
