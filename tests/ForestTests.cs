@@ -655,6 +655,80 @@ namespace PlanStart.Tests
             Assert.Equal(new[] { $"S1: {category}, {category}", $"S2: , {category}" }, tips);
         }
 
+        [Fact]
+        public void ManageCategoryConfigurationsRenamesOneAndRemovesTheOther()
+        {
+            var project = NewProject("Manage");
+            var template = project.GetItems<Teldevex.Heureka.DomainLayer.ForestDomainHandling.ForestDomainTemplate>().Single(t => t.Active);
+            var configs = project.GetItem<Teldevex.Heureka.DomainLayer.ForestDomainHandling.CategoryConfigs.ImportedCategoryConfigs>();
+            foreach (var name in new[] { "first", "second" })
+            {
+                string file = Path.Combine(Folder, name + ".csv");
+                File.WriteAllLines(file, new[] { ";;S1;Default;0" });
+                configs.AddConfig(Teldevex.Heureka.DomainLayer.ForestDomainHandling.CategoryConfigs.CategoryConfig.ImportFromFile(file));
+            }
+            var removed = configs.ConfigurationList[1];
+            var messages = new List<string>();
+            using var overview = new Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI.CategoryAssignmentOverviewDialog(template);
+            void click(Form form, string button) => Post(form, () => Find<Button>(form).Single(b => b.Name == button).PerformClick());
+            int state = 0;
+            Step = () =>
+            {
+                var manage = Open<Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI.ManageCategoryConfigsDialog>();
+                var rename = Open<TextInputDialog>();
+                var grid = manage == null ? null : Find<DataGridView>(manage).Single();
+                if (answerMessage(messages))
+                    return false;
+                if (state == 0 && overview.Visible)
+                {
+                    state = 1;
+                    click(overview, "_manageConfigurationsButton");
+                }
+                else if (state == 1 && grid?.Rows.Count == 2)
+                {
+                    state = 2;
+                    grid.ClearSelection();
+                    grid.Rows[0].Cells[1].Selected = true;
+                    click(manage, "_renameButton");
+                }
+                else if (state == 2 && rename != null)
+                {
+                    // An empty name is not taken.
+                    var ok = Find<Button>(rename).Single(b => b.Text == "OK");
+                    Find<TextBox>(rename).Single().Text = "";
+                    if (!ok.Enabled)
+                        Refused.Add(2);
+                    Find<TextBox>(rename).Single().Text = "North";
+                    state = 3;
+                    Post(rename, () => ok.PerformClick());
+                }
+                else if (state == 3 && rename == null)
+                {
+                    state = 4;
+                    grid.ClearSelection();
+                    grid.Rows[1].Cells[1].Selected = true;
+                    click(manage, "_removeButton");
+                }
+                else if (state == 4 && messages.Count == 1 && grid.Rows.Count == 1)
+                {
+                    state = 5;
+                    click(manage, "_closeButton");
+                }
+                else if (state == 5 && manage == null)
+                {
+                    click(overview, "_cancelButton");
+                    return true;
+                }
+                return false;
+            };
+            overview.ShowDialog(Form);
+            Step = null;
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal(new[] { 2 }, Refused);
+            Assert.Equal("North", Assert.Single(configs.ConfigurationList).DisplayName);
+            Assert.DoesNotContain(removed, configs.ConfigurationList);
+        }
+
         // As the FMPP import does after its import: the imported area projected to a later date.
         [Fact]
         public void AnAreaProjectedToALaterDateIsANewAreaOfItsStandsAndPlots()
