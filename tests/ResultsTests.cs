@@ -464,7 +464,7 @@ namespace PlanStart.Tests
                 };
                 for (int i = 0; i < 10; i++)
                     plot.Trees.Add(new Teldevex.Heureka.BaseLayer.Database.ForestDb.Models.TreeEntity
-                        { TreeGuid = Guid.NewGuid(), SpeciesCode = 20, Diameter = 20 + i, Height = 18 + 0.5 * i, Age = 60, OriginalId = i });
+                        { TreeGuid = Guid.NewGuid(), SpeciesCode = 20, Diameter = 20 + i, Height = 180 + 5 * i, Age = 60, OriginalId = i });
                 db.ReferenceUnits.Add(plot);
                 var unit = new Teldevex.Heureka.BaseLayer.Database.ForestDb.Models.TreatmentUnitEntity
                 {
