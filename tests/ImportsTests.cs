@@ -401,7 +401,8 @@ namespace PlanStart.Tests
         /// <summary>
         /// External data › Tree list: a plot file of two stands (three plots) and a tree file under a
         /// root area give a treatment unit a stand, a reference unit and cell a plot and a tree a
-        /// line; a plot file with a plot named twice is refused with its row and writes nothing.
+        /// line (of the tree type written, an ordinary tree where none is given); a plot file with a
+        /// plot named twice is refused with its row and writes nothing.
         /// </summary>
         [Fact]
         public void TreeList()
@@ -411,7 +412,7 @@ namespace PlanStart.Tests
             var plots = File("plots.txt", "StandId;PlotId;Area;SiteIndex;East;North",
                 "S1;1;100;24;600000;6700000", "S1;2;100;24;600050;6700000", "S2;1;150;20;601000;6701000");
             var trees = File("trees.txt", "StandId;PlotId;TreeId;Species;Diameter;Stems;Age;TreeType;Height",
-                "S1;1;1;11;250;1;60;0;210", "S1;2;1;21;180;1;50;0;160", "S2;1;1;11;300;1;80;0;240", "S2;1;2;31;120;1;40;0;130");
+                "S1;1;1;11;250;1;60;;210", "S1;2;1;21;180;1;50;;160", "S2;1;1;11;300;1;80;;240", "S2;1;2;31;120;1;40;;130");
             var twice = File("twice.txt", "StandId;PlotId;Area", "S3;1;100", "S3;1;100");
             Action<Form, string> import = (dialog, plotFile) =>
             {
@@ -431,6 +432,7 @@ namespace PlanStart.Tests
                 Assert.Equal(3, db.ReferenceUnits.Count());
                 Assert.Equal(3, db.Cells.Count());
                 Assert.Equal(4, db.Trees.Count());
+                Assert.All(db.Trees, t => Assert.Equal((int)Teldevex.Heureka.DomainLayer.CommonForestModels.ExternalTreeType.OrdinaryTree, t.TypeCode));
             }
         }
 
@@ -939,7 +941,7 @@ namespace PlanStart.Tests
         {
             var plots = File("plots.txt", "StandId;PlotId;Area;SiteIndex;East;North", "S1;1;100;24;600000;6700000", "S2;1;150;20;601000;6701000");
             var trees = File("trees.txt", "StandId;PlotId;TreeId;Species;Diameter;Stems;Age;TreeType;Height",
-                "S1;1;1;11;250;1;60;0;210", "S2;1;1;11;300;1;80;0;240", "S2;1;2;31;120;1;40;0;130");
+                "S1;1;1;11;250;1;60;;210", "S2;1;1;11;300;1;80;;240", "S2;1;2;31;120;1;40;;130");
             NewProject("treelist", "Tree list", page =>
             {
                 Find<TextBox>(page).ElementAt(0).Text = plots;

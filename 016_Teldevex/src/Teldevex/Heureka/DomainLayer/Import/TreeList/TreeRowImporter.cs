@@ -76,7 +76,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.TreeList
             });
             PlotRowImporter.read(row, TreeFile.Stems, errors, rowIndex, s => CommonFunctions.AssignPositiveDoubleValue(s, x => tree.Stems = x, 1));
             PlotRowImporter.read(row, TreeFile.Age, errors, rowIndex, s => CommonFunctions.AssignPositiveDoubleValue(s, x => tree.Age = x));
-            PlotRowImporter.read(row, TreeFile.TreeType, errors, rowIndex, s => CommonFunctions.AssignEnum(s, x => tree.TypeCode = x, typeof(TreeType), (int)TreeType.Tree));
+            PlotRowImporter.read(row, TreeFile.TreeType, errors, rowIndex, s => CommonFunctions.AssignEnum(s, x => tree.TypeCode = x, typeof(ExternalTreeType), (int)ExternalTreeType.OrdinaryTree));
             PlotRowImporter.read(row, TreeFile.Height, errors, rowIndex, s => CommonFunctions.AssignDoubleValue(s, x => tree.Height = x > 0 && HeightsInMeters ? x * 10 : x, -1));
             PlotRowImporter.read(row, TreeFile.East, errors, rowIndex, s => CommonFunctions.AssignDoubleValue(s, x => tree.GPSEast = x));
             PlotRowImporter.read(row, TreeFile.North, errors, rowIndex, s => CommonFunctions.AssignDoubleValue(s, x => tree.GPSNorth = x));
