@@ -101,8 +101,7 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel
         [Browsable(false)]
         public TimberPricelistCollection Timber => _timber;
 
-        /// <summary>Pulpwood prices.</summary>
-        [Browsable(false)]
+        /// <summary>Pulpwood prices, entered in the price list's properties.</summary>
         public PulpPricelist Pulp => _pulp;
 
         /// <summary>Price of cull (SEK/m3fub).</summary>

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 
 namespace Teldevex.Heureka.DomainLayer.ValueModel
@@ -9,6 +10,7 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel
     /// groups as other broadleaves. A new list holds no prices: the user enters them.
     /// </summary>
     [Serializable]
+    [TypeConverter(typeof(ExpandableObjectConverter))]
     public class PulpPricelist : ICloneable
     {
         public double Pine { get; set; }

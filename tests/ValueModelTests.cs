@@ -1,0 +1,93 @@
+using System.Reflection;
+using System.Windows.Forms;
+using Teldevex.Heureka.DomainLayer.ValueModel;
+using Teldevex.Heureka.DomainLayer.ValueModel.UI;
+using Xunit;
+
+namespace PlanStart.Tests
+{
+    // The value model's price lists as a user runs them from 003's main window: edited in Data
+    // management › Price lists, validated before treatment programs are generated.
+    public class ValueModelJobTests : ImportJobs
+    {
+        public ValueModelJobTests() : base(() => new Teldevex.Heureka.ApplicationLayer.Common.ExtendedMainForm())
+        {
+        }
+
+        // Types a value into a row of the property grid (a row under an expanded one named by its
+        // path), as the grid's text box hands it on when the user presses Enter.
+        private static void type(PropertyGrid grid, string text, params string[] path)
+        {
+            GridItem item = grid.SelectedGridItem;
+            while (item.Parent != null)
+                item = item.Parent;
+            foreach (var label in path)
+            {
+                item = all(item).First(i => i.Label == label);
+                item.Expanded = true;
+            }
+            grid.SelectedGridItem = item;
+            var args = new object[] { text, null };
+            item.GetType().GetMethod("SetValue", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
+                new[] { typeof(object), typeof(string).MakeByRefType() }, null).Invoke(item, args);
+            Assert.Null(args[1]);
+        }
+
+        private static IEnumerable<GridItem> all(GridItem item) =>
+            item.GridItems.Cast<GridItem>().SelectMany(i => new[] { i }.Concat(all(i)));
+
+        // Data management › Price lists: Add, the list's name and pulpwood prices typed in its
+        // properties; a negative price is named in the dialog's own message, the list mended.
+        [Fact]
+        public void APriceListIsAddedAndItsPricesEnteredInDataManagementsPriceLists()
+        {
+            var project = NewProject("Prices");
+            Run<ProjectPricelistsEditorDialog>(() => Click(Menu("Data management"), "_projectPricelistsToolStripMenuItem"), d =>
+            {
+                Find<Button>(d).Single(b => b.Text == "Add").PerformClick();
+                var grid = Find<PropertyGrid>(d).Single();
+                type(grid, "Mill", "Name");
+                type(grid, "250", "Pulp", "Pine");
+                type(grid, "-270", "Pulp", "Spruce");
+                type(grid, "270", "Pulp", "Spruce");
+                type(grid, "40", "FuelWoodPrice");
+            }, text => "OK");
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            Assert.Contains("Negative pulpwood price", _boxes.Single());
+            var list = project.GetItems(typeof(Pricelist)).Cast<Pricelist>().Single();
+            Assert.Equal(("Mill", 250.0, 270.0, 40.0, true), (list.Name, list.Pulp.Pine, list.Pulp.Spruce, list.FuelWoodPrice, list.IsValid));
+        }
+
+        // Generate treatment programs validates the project's price lists first: an invalid list
+        // is named with what is wrong, nothing is calculated and no programs are generated.
+        [Fact]
+        public void GenerateTreatmentProgramsNamesAnInvalidPriceListAndGeneratesNothing()
+        {
+            var project = NewProject("Invalid");
+            Stands("1").SelectAllTreatmentUnits();
+            var list = new Pricelist("Mill");
+            list.Pulp.Spruce = -270;
+            project.AddItem(list);
+            Step = () =>
+            {
+                if (MessageBox() is Form box)
+                {
+                    _boxes.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
+                    Post(box, () => Find<Button>(box).First().PerformClick());
+                }
+                else if (Open<Teldevex.Heureka.BaseLayer.HeurekaForms.DontShowAgainInfoBox>() is Form info)
+                {
+                    Post(info, () => Find<Button>(info).First(b => b.Visible).PerformClick());
+                }
+                return false;
+            };
+            new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI.GenerateTreatmentProgramsCommand(null, null).Do();
+            Step = null;
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            Assert.Equal("Mill: Negative pulpwood price", _boxes.Single());
+            Assert.False(list.IsPricelistCalculated());
+            var configuration = Teldevex.Heureka.DomainLayer.ResultHandling.ResultConfiguration.GetResultConfiguration(project);
+            Assert.Empty(configuration.SimulationManager.StrategicSimulations);
+        }
+    }
+}
