@@ -123,9 +123,30 @@ namespace PlanStart.Tests
         [Fact]
         public void RunFromTheMapSplitsTheStandAndTheMapHandsOnTheNewMapAndRegister()
         {
+            GeoprocessingTests.stream().SaveAs(Path.Combine(Folder, "stream.shp"), true);
+            string[] result = runFromMap(new BufferFileItem(true, Path.Combine(Folder, "stream.shp"), 20));
+            Assert.Equal("StandId", result[2]);
+            Assert.True(File.Exists(result[0]));
+            Assert.Equal(new[] { "1", "1_BZ_1", "2" }, File.ReadAllLines(result[1]).Skip(1).Select(l => l.Split(';')[0]).OrderBy(k => k));
+        }
+
+        // The water layer ticked as a blue-target layer: its class (VS) gives the width (30 m, not
+        // the 20 m entered) and the edge zone carries the class and its share.
+        [Fact]
+        public void RunFromTheMapWithABlueTargetLayerBuffersByTheWatersClass()
+        {
+            GeoprocessingTests.stream("VS").SaveAs(Path.Combine(Folder, "stream.shp"), true);
+            string[] result = runFromMap(new BufferFileItem(true, Path.Combine(Folder, "stream.shp"), 20), blueTarget: true);
+            string[] zone = File.ReadAllLines(result[1]).Single(l => l.StartsWith("1_BZ_1;")).Split(';');
+            Assert.Equal(0.6, double.Parse(zone[2], System.Globalization.CultureInfo.InvariantCulture), 3);
+            Assert.Equal(((int)BlueTargetClassEnum.VS).ToString(), zone[6]);
+            Assert.Equal("100", zone[8]);
+        }
+
+        private string[] runFromMap(BufferFileItem water, bool blueTarget = false)
+        {
             NewProject("Buffer");
             GeoprocessingTests.stands(600000, 601000).SaveAs(Path.Combine(Folder, "stands.shp"), true);
-            GeoprocessingTests.stream().SaveAs(Path.Combine(Folder, "stream.shp"), true);
             File.WriteAllLines(Path.Combine(Folder, "register.csv"), new[] { "StandId;Layer;ProdArea;TotalArea", "1;1;2.0;2.5", "2;1;1.0;1.0" });
             using var map = new HeurekaMap(false);
             var tool = new BufferZonesExtension();
@@ -152,7 +173,9 @@ namespace PlanStart.Tests
                     boxes["standPolygonFileEdit"].Text = Path.Combine(Folder, "stands.shp");
                     boxes["standRegisterCsvFileEdit"].Text = Path.Combine(Folder, "register.csv");
                     boxes["outputFolderTextBox"].Text = Folder;
-                    Find<FileListSelectControl>(dialog).Single().FileList.Add(new BufferFileItem(true, Path.Combine(Folder, "stream.shp"), 20));
+                    Find<FileListSelectControl>(dialog).Single().FileList.Add(water);
+                    if (blueTarget)
+                        Find<System.Windows.Forms.DataGridView>(Find<FileListSelectControl>(dialog).Single()).Single().Rows[0].Cells[2].Value = true;
                     Post(dialog, () => Find<System.Windows.Forms.Button>(dialog).Single(b => b.Name == "runButton").PerformClick());
                 }
                 else if (dialog != null && told && Find<System.Windows.Forms.Button>(dialog).Single(b => b.Name == "closeButton").Enabled)
@@ -161,9 +184,7 @@ namespace PlanStart.Tests
             };
             tool.ShowBufferZonesDialog(map, null);
             Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
-            Assert.Equal("StandId", result[2]);
-            Assert.True(File.Exists(result[0]));
-            Assert.Equal(new[] { "1", "1_BZ_1", "2" }, File.ReadAllLines(result[1]).Skip(1).Select(l => l.Split(';')[0]).OrderBy(k => k));
+            return result;
         }
     }
 }
