@@ -267,9 +267,10 @@ namespace PlanStart.Tests
     using Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning;
     using Teldevex.Heureka.DomainLayer.UserMortality;
 
-    // The model settings of a control category, edited as the properties window does: the
-    // property's editor opens its dialog, an edit is made there, OK, and the edited value is set
-    // on the control table.
+    // The model settings of a control category, edited where the program shows them: View ›
+    // Control categories, the table's node, its property in the properties window and the
+    // property's "..." button; an edit is made in the dialog that opens, OK, and the grid sets the
+    // edited value on the control table.
     public class ModelSettingsDialogTests : ProgramHarness
     {
         private sealed class GridContext : ITypeDescriptorContext
@@ -283,11 +284,24 @@ namespace PlanStart.Tests
             public bool OnComponentChanging() => true;
         }
 
-        private object edit(ControlTable table, string property, Action<Form> change)
+        private static IEnumerable<T> all<T>(T item, Func<T, System.Collections.IEnumerable> children) =>
+            new[] { item }.Concat(children(item).Cast<T>().SelectMany(c => all(c, children)));
+
+        private object edit(ControlTable table, string property, Action<Form> change, bool hidden = false)
         {
-            // (or, for a property this application's grid hides, the regional application's grid)
-            var descriptor = TypeDescriptor.GetProperties(table)[property] ?? TypeDescriptor.GetProperties(table.GetType())[property];
-            var editor = (UITypeEditor)descriptor.GetEditor(typeof(UITypeEditor));
+            var tree = Find<Crownwood.DotNetMagic.Controls.TreeControl>(Find<Teldevex.Heureka.DomainLayer.ProjectHandling.UI.CategoryExplorerControl>(Form).Single()).Single();
+            // (its category first: a table chosen again shows the properties its last change shows)
+            var node = tree.Nodes.Cast<Crownwood.DotNetMagic.Controls.Node>().SelectMany(n => all(n, c => c.Nodes)).Single(n => n.Tag == table);
+            node.Parent.Select();
+            node.Select();
+            Application.DoEvents();
+            var grid = Find<PropertyGrid>(Form).Single();
+            Assert.Same(table, grid.SelectedObject);
+            var root = grid.SelectedGridItem;
+            while (root.Parent != null)
+                root = root.Parent;
+            var item = all(root, g => g.GridItems).FirstOrDefault(g => g.PropertyDescriptor?.Name == property);
+            Assert.True(hidden == (item == null), property + (hidden ? " shown" : " not shown"));
             bool changed = false;
             Step = () =>
             {
@@ -301,7 +315,14 @@ namespace PlanStart.Tests
                 Post(dialog, () => ok.PerformClick());
                 return true;
             };
-            descriptor.SetValue(table, editor.EditValue(new GridContext(table, descriptor), null, descriptor.GetValue(table)));
+            var descriptor = TypeDescriptor.GetProperties(table.GetType())[property];
+            if (!hidden)
+            {
+                grid.SelectedGridItem = item;
+                Find<Button>(grid).Single(b => b.Visible).PerformClick();
+            }
+            else // a property this application's grid hides: the regional application's grid runs the same editor
+                descriptor.SetValue(table, ((UITypeEditor)descriptor.GetEditor(typeof(UITypeEditor))).EditValue(new GridContext(table, descriptor), null, descriptor.GetValue(table)));
             Step = null;
             Assert.True(changed, property + ": no dialog");
             Assert.Empty(Errors);
@@ -313,6 +334,7 @@ namespace PlanStart.Tests
         {
             var category = ControlCategory.GetDefault(NewProject("Settings"));
             var treatment = category.GetControlTable<TreatmentModelControlTable>();
+            Click(Menu("View"), "_controlCategoryWindowToolStripMenuItem");
 
             var thinning = (ThinningConfigurationManager)edit(treatment, "ThinningConfigurationManager",
                 d => Find<NumericUpDown>(d).First(n => n.Name == "_largestTextBox").Value = 0.5m);
@@ -343,7 +365,7 @@ namespace PlanStart.Tests
 
             // The storm exposure (its grid shows in the regional application's table; the editor is the same).
             var storm = (Teldevex.Heureka.DomainLayer.ProductionModel.Storm.StormExposureSettings)edit(treatment, "StormExposure",
-                d => Find<DataGridView>(d).Single().Rows[0].Cells[1].Value = 7.5);
+                d => Find<DataGridView>(d).Single().Rows[0].Cells[1].Value = 7.5, hidden: true);
             Assert.Equal(7.5, storm.ExposureData[0].Apatch);
 
             var factors = (AdjustmentFactorsSettingsManager)edit(category.GetControlTable<ProductionModelControlTable>(), "AdjustmentFactors",
