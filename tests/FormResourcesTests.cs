@@ -115,7 +115,9 @@ namespace PlanStart.Tests
         private static Inventory newInventory(Project project)
         {
             var forestDb = project.GetItem<AnalysisArea>().ForestDb;
-            var inventory = Inventory.NewInventory(forestDb, "Forms", "Inventory", Teldevex.Heureka.DomainLayer.StratificationPackage.Stratification.NewStratification(forestDb, "Forms"));
+            var design = Teldevex.Heureka.DomainLayer.StratificationPackage.Stratification.NewStratification(forestDb, "Forms");
+            design.Save();
+            var inventory = Inventory.NewInventory(forestDb, "Forms", "Inventory", design);
             inventory.Save();
             return inventory;
         }
