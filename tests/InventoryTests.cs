@@ -301,6 +301,111 @@ namespace PlanStart.Tests
             Assert.Equal(0L, Count("SELECT COUNT(*) FROM Stratification"));
         }
 
+        /// <summary>
+        /// Inventory › Sample design, New, its middle pages answered: on Domains a domain of the
+        /// stands over 10 ha (its condition built in the condition editor), on Plot distribution 4
+        /// plots per stand, on Plot size trees' plots of 6 m and plants' of 5 m; on Strata each
+        /// domain's cells in a new stratum, a stand drawn from each. The saved sampled stands hold
+        /// their domain, plots and radii.
+        /// </summary>
+        [Fact]
+        public void SampleDesign_DomainsPlotsPerStandAndPlotSize_FromItsWizard()
+        {
+            // The plots per stand table classes the stands by their age too.
+            using (var db = _db.CreateForestContext())
+            {
+                db.StandObjects.ToList().ForEach(s => s.MeanAge = 60);
+                db.SaveChanges();
+            }
+            Click(Menu("Inventory"), "_sampleDesignToolStripMenuItem");
+            var page = Find<SampleDesignStartPageControl>(Form).Single();
+            int answered = -1;
+            ConditionEditorDialog answeredConditions = null;
+            Step = () =>
+            {
+                var conditions = Open<ConditionEditorDialog>();
+                if (conditions != null)
+                {
+                    if (conditions == answeredConditions)
+                        return false;
+                    answeredConditions = conditions;
+                    Post(conditions, () =>
+                    {
+                        var boxes = Find<ComboBox>(conditions).ToList();
+                        boxes[0].SelectedItem = boxes[0].Items.Cast<object>().First(i => i.ToString().Contains("Productive"));
+                        boxes[1].SelectedItem = Teldevex.Heureka.DomainLayer.ForestDomainHandling.OperatorSimple.GreaterThan;
+                        Find<TextBox>(conditions).Single().Text = "10";
+                        Find<Button>(conditions).Single(b => b.Text == "And").PerformClick();
+                        Find<Button>(conditions).Single(b => b.Text == "OK").PerformClick();
+                    });
+                    answered = -1;
+                    return false;
+                }
+                var wizard = Open<SampleDesignWizard>();
+                if (wizard == null || MessageBox() != null)
+                    return false;
+                var pages = Named<Crownwood.DotNetMagic.Controls.WizardControl>(wizard, "_wizardControl1");
+                if (pages.SelectedIndex == answered)
+                    return false;
+                answered = pages.SelectedIndex;
+                if (answered == 0)
+                {
+                    Named<TextBox>(wizard, "_descriptionTextBox").Text = "Domains";
+                    Named<ComboBox>(wizard, "_standRegisterComboBox").SelectedIndex = 0;
+                }
+                else if (answered == 1 && Find<Crownwood.DotNetMagic.Controls.TreeControl>(wizard).Single().Nodes.Count < 2)
+                {
+                    Post(wizard, () => Press(wizard, "_addButton"));
+                    return false;
+                }
+                else if (answered == 2)
+                    Edit(Named<PlotDistributionControl>(wizard, "plotDistributionControl1"), "4");
+                else if (answered == 3)
+                {
+                    Edit(Named<PlotSizeControl>(wizard, "plotSizeControl1"), "6");
+                    Named<NumericUpDown>(wizard, "_plantPlotRadiusNumericUpDown").Value = 5;
+                }
+                else if (answered == 4)
+                {
+                    var domains = Named<ComboBox>(wizard, "_domainComboBox");
+                    for (int i = 0; i < domains.Items.Count; i++)
+                    {
+                        domains.SelectedIndex = i;
+                        Press(wizard, "_newStratumButton");
+                        Named<DataGridView>(wizard, "_cellsDataGridView").SelectAll();
+                        Press(wizard, "_assignCellsButton");
+                    }
+                    Named<NumericUpDown>(wizard, "_desiredTotalNumericUpDown").Value = 2;
+                    Press(wizard, "_allocateButton");
+                    Press(wizard, "_sampleStandsButton");
+                    Next(wizard, "Finish");
+                    return true;
+                }
+                Next(wizard);
+                return false;
+            };
+            Press(page, "_newStratificationButton");
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            var design = Teldevex.Heureka.BaseLayer.Services.Service<ISampleDesignService>.Get().GetStratification(Find<SampleDesignListControl>(page).Single().SelectedStratification.Guid);
+            Assert.Equal(new[] { ("1 1 1", true), ("1 2 1", false) },
+                design.GetSampledStands().Select(s => (s.Stand.StandId, s.Stratum.Domain.IsDefault)).OrderBy(s => s.StandId));
+            Assert.All(design.GetSampledStands(), s => Assert.Equal((4, 6.0, 5.0), (s.PlotCount, s.TreePlotRadius, s.PlantPlotRadius)));
+        }
+
+        // Types this value into each cell of the control's matrix, as a user edits the grid.
+        private static void Edit(Control matrix, string value)
+        {
+            var grid = Find<DataGridView>(matrix).Single();
+            foreach (DataGridViewRow row in grid.Rows)
+                foreach (DataGridViewCell cell in row.Cells)
+                {
+                    grid.CurrentCell = cell;
+                    grid.BeginEdit(true);
+                    grid.EditingControl.Text = value;
+                    grid.EndEdit();
+                }
+        }
+
         // Mono's save dialog: the editable combo box takes the file name, Save confirms it.
         private Func<bool> SaveAs(string file)
         {
