@@ -205,3 +205,118 @@ namespace PlanStart.Tests
         }
     }
 }
+
+namespace PlanStart.Tests
+{
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Windows.Forms;
+    using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
+    using Teldevex.Heureka.BaseLayer.EnvironmentHandling;
+    using Teldevex.Heureka.BaseLayer.Services;
+    using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
+    using Teldevex.Heureka.DomainLayer.CommonForestModels;
+    using Teldevex.Heureka.DomainLayer.Forest;
+    using Teldevex.Heureka.DomainLayer.HabitatModel.UI;
+    using Teldevex.Heureka.DomainLayer.ProjectHandling;
+    using Teldevex.Heureka.DomainLayer.ResultHandling;
+
+    // The habitat model run (RunHabitatModelCommand and its dialog) on the stands of a simulation.
+    public class HabitatModelRunTests : GisHarness
+    {
+        [Fact]
+        public void AHabitatModelRunStoresEachStandsMeanHabitatValueWhereItsNeighbourhoodHoldsEnoughHabitat()
+        {
+            // The three imported stands, a hectare each: 1 and 2 side by side, 3 apart. Stands 1 and
+            // 3 hold old spruce, stand 2 young.
+            var (analysisArea, units) = importStands();
+            var project = (Project)Projects.ActiveProject;
+            using (var db = analysisArea.ForestDb.CreateForestContext())
+            {
+                foreach (var unit in db.TreatmentUnits.ToList())
+                {
+                    bool old = unit.Description != "2";
+                    var plot = new ReferenceUnitEntity { ReferenceUnitGuid = Guid.NewGuid(), PlotArea = 100f, Latitude = 63, Altitude = 300, SiteIndex = 26, MeanAgeTotal = old ? 60 : 15,
+                        Date = DateOnly.FromDateTime(new DateTime(2024, 6, 1)), CreatedDate = DateTime.Now };
+                    for (int i = 0; i < 10; i++)
+                        plot.Trees.Add(new TreeEntity { TreeGuid = Guid.NewGuid(), SpeciesCode = 20, Diameter = old ? 20 + i : 4, Height = old ? 18 + 0.5 * i : 4, Age = old ? 60 : 15, OriginalId = i });
+                    db.ReferenceUnits.Add(plot);
+                    unit.Area = 1f;
+                    unit.Date = plot.Date;
+                    db.Add(new CellEntity { CellGuid = Guid.NewGuid(), TreatmentUnitGuid = unit.TreatmentUnitGuid, ReferenceUnitGuid = plot.ReferenceUnitGuid, DirectCountyCode = 5 });
+                }
+                db.SaveChanges();
+            }
+            foreach (var area in analysisArea.Areas)
+                area.SelectTreatmentUnits(area.AllTreatmentUnits);
+            var category = ControlCategory.GetDefault(project);
+            // The legal minimum final felling ages are not in the first commit: the user's own.
+            category.GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentModelControlTable>().MinFinalFellingAges = new SpeciesIntCollection(70);
+            analysisArea.PlanningHorizon = 1;
+            // A simulation of their volume, saved with its optimization (each stand's first program).
+            var volume = new ResultProperty(typeof(ForestData).GetProperty("Volume"), TreatmentUnitResultType.Before);
+            var configuration = ResultConfiguration.GetResultConfiguration(project);
+            var creator = new Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling.SimulationCreatorWorker(configuration.SimulationManager, SimulationType.Strategic,
+                new Dictionary<Type, IList<ResultProperty>> { { typeof(ForestData), new List<ResultProperty> { volume } } }, "Simulated");
+            creator.DoWork();
+            ((Teldevex.Heureka.BaseLayer.ComponentModel.ILongRunningOperation)new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TreatmentProgramManager(project, analysisArea, creator.Simulation)).DoWork();
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+
+            // A raster model on 25 m cells: habitat score 1 where the volume exceeds 50 m3/ha, 0.5 where
+            // there is any; a cell counts only where 1.2 ha of habitat (a score 0.5 cell half) lies within 200 m.
+            var conditions = new Func<double, List<List<ConditionProperty>>>(least =>
+                new List<List<ConditionProperty>> { new List<ConditionProperty> { new ConditionProperty(volume, OperatorType.GreaterThan, least) } });
+            var model = new Teldevex.Heureka.DomainLayer.HabitatModel2.Models.HabitatModel("Capercaillie " + Guid.NewGuid().ToString("N"), Teldevex.Heureka.DomainLayer.HabitatModel2.HabitatModelType.Raster,
+                conditions(50), conditions(0), 200, 1.2, 0, 0, true, 0, 0, 25, false, null);
+            Assert.True(model.Save(false, null));
+            try
+            {
+                // Run: the model, the optimization and its period 0 checked.
+                Step = () =>
+                {
+                    var dialog = Open<HabitatModelDialog>();
+                    if (dialog == null || Application.OpenForms.OfType<Teldevex.Heureka.BaseLayer.HeurekaForms.ProgressForm>().Any())
+                        return false;
+                    var tree = Find<TreeView>(dialog).Single();
+                    var lists = Find<CheckedListBox>(dialog).ToList();
+                    if (lists[0].CheckedItems.Count == 0)
+                    {
+                        tree.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>()).Single(n => n.Tag is Teldevex.Heureka.DomainLayer.HabitatModel2.Models.HabitatModel m && m.Name == model.Name).Checked = true;
+                        lists[0].SetItemChecked(0, true);
+                    }
+                    else if (lists[1].Items.Count > 0)
+                    {
+                        lists[1].SetItemChecked(0, true);
+                        Post(dialog, () =>
+                        {
+                            Find<Button>(dialog).Single(b => b.Text == "Run").PerformClick();
+                            dialog.Close();
+                        });
+                        return true;
+                    }
+                    return false;
+                };
+                Service<IEnvironmentService>.Get().CommandManager.ExecuteCommand(new Teldevex.Heureka.DomainLayer.HabitatModel.RunHabitatModelCommand());
+            }
+            finally
+            {
+                File.Delete(Path.Combine(Teldevex.Heureka.BaseLayer.AppSettings.AppSettingsManager.Settings<Teldevex.Heureka.BaseLayer.AppSettings.DirectorySettings>().GetCommonSubDirectory("HabitatModels"), model.Name + ".HModel"));
+            }
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+
+            // Stands 1 and 2 together hold 1.5 ha of habitat (the young stand's hectare counting half,
+            // each of its 16 cells to the grid's top row): each keeps its score. Stand 3, a hectare alone: 0.
+            using (var db = configuration.TargetDb.CreateResultContext())
+            {
+                var stored = db.HabitatSimulationModels.Single();
+                Assert.Equal(model.Name, stored.HabitatModelName);
+                Assert.Equal(db.Optimizations.Single().OptimizationGuid, db.HabitatSimulations.Single().OptimizationGuid);
+                var values = db.HabitatSimulationResults.ToList().Join(db.Results.ToList(), h => h.ResultGuid, r => r.ResultGuid, (h, r) => (r.TreatmentUnitGuid, r.Period, h.MeanHVk)).ToDictionary(v => v.TreatmentUnitGuid, v => (v.Period, v.MeanHVk));
+                Assert.Equal((0, (double?)1), values[units[0].TreatmentUnitGuid]);
+                Assert.Equal((0, (double?)0.5), values[units[1].TreatmentUnitGuid]);
+                Assert.Equal((0, (double?)0), values[units[2].TreatmentUnitGuid]);
+            }
+            ClickItem("saveToolStripMenuItem");
+        }
+    }
+}

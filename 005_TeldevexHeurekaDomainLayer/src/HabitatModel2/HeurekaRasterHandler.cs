@@ -43,9 +43,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2
                 var firstCol = getFirstColIndex(feature.Geometry.EnvelopeInternal);
                 var lastCol = getLastColIndex(feature.Geometry.EnvelopeInternal);
 
-                // Both loop bounds are exclusive, and the last index is clamped to NumRows - 1.
-                // Because of this the top row and the rightmost column of the grid are never
-                // visited.
+                // Both loop bounds are exclusive; the last index is clamped to NumRows (NumColumns).
                 for (int row = firstRow; row < lastRow; row++)
                 {
                     for (int col = firstCol; col < lastCol; col++)
@@ -157,9 +155,9 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2
             // Ceiling keeps a partially covered cell in range. For example, a maximum Y of 25
             // gives row 3, which the exclusive loops treat as the stop index.
             var lastRow = (int)Math.Ceiling((polygonExtent.MaxY - Raster.MinY) / Raster.CellSize);
-            if (lastRow > Raster.NumRows - 1)
+            if (lastRow > Raster.NumRows)
             {
-                lastRow = Raster.NumRows - 1;
+                lastRow = Raster.NumRows;
             }
             return lastRow;
         }
@@ -172,9 +170,9 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2
         private int getLastColIndex(Envelope polygonExtent)
         {
             var lastCol = (int)Math.Ceiling((polygonExtent.MaxX - Raster.MinX) / Raster.CellSize);
-            if (lastCol > Raster.NumColumns - 1)
+            if (lastCol > Raster.NumColumns)
             {
-                lastCol = Raster.NumColumns - 1;
+                lastCol = Raster.NumColumns;
             }
             return lastCol;
         }

@@ -338,6 +338,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2.Models
        private bool Save(string originalName)
        {
            var fileName = System.IO.Path.Combine(AppSettingsManager.Settings<DirectorySettings>().GetCommonSubDirectory("HabitatModels"), Name + ".HModel");
+           System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(fileName));
            // Asks before overwriting only when the model was renamed onto an existing name. Saving
            // under an unchanged name overwrites the file without asking.
            if (Name != originalName && HabitatModelManager.HabitatModelExists(Name))
