@@ -95,6 +95,7 @@ namespace PlanStart.Tests
             var target = project.GetItem<ResultConfiguration>().TargetDb;
             using (var db = target.CreateResultContext())
             {
+                db.Projects.Add(new ProjectEntity { ProjectGuid = project.ProjectGuid });
                 db.Simulations.Add(new SimulationEntity { SimulationGuid = simulationGuid, ProjectGuid = project.ProjectGuid, SimNo = 1, SimulationDescription = "Simulation", SimDate = DateTime.Now });
                 db.Optimizations.Add(new OptimizationEntity { OptimizationGuid = optimizationGuid, SimulationGuid = simulationGuid, OptimizationNo = 1, Description = "Optimization", Date = DateTime.Now });
                 foreach (var stand in stands)
@@ -160,6 +161,7 @@ namespace PlanStart.Tests
             var target = project.GetItem<ResultConfiguration>().TargetDb;
             using (var db = target.CreateResultContext())
             {
+                db.Projects.Add(new ProjectEntity { ProjectGuid = project.ProjectGuid });
                 db.Simulations.Add(new SimulationEntity { SimulationGuid = simulationGuid, ProjectGuid = project.ProjectGuid, SimNo = 1, SimulationDescription = "Simulation", SimDate = DateTime.Now });
                 db.Optimizations.Add(new OptimizationEntity { OptimizationGuid = optimizationGuid, SimulationGuid = simulationGuid, OptimizationNo = 1, Description = "Optimization", Date = DateTime.Now });
                 db.HabitatSimulations.Add(habitatSimulation);

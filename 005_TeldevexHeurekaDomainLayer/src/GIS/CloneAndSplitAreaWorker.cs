@@ -171,8 +171,8 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                 // rows' navigations reach the source rows and rows of the other lists.
                 bulk.BulkInsert(_standRegisters.Select(r => r.CopyEntity()));
                 bulk.BulkInsert(_areas.Select(r => r.CopyEntity()));
-                bulk.BulkInsert(_treatmentUnits.Select(r => r.CopyEntity()));
                 bulk.BulkInsert(_standObjects.Select(r => r.CopyEntity()));
+                bulk.BulkInsert(_treatmentUnits.Select(r => r.CopyEntity()));
                 bulk.BulkInsert(_gisPolygons.Select(r => r.CopyEntity()));
 
                 bulk.BulkInsert(_correctionFactors.Select(r => r.CopyEntity()));
