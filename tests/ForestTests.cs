@@ -815,6 +815,40 @@ namespace PlanStart.Tests
             Assert.Equal("S1,S2: 2", stands(true));
         }
 
+        // External data › Tree list: each area checked in the dialog's area tree is added to the
+        // analysis area by the Add area command, which the command manager takes back.
+        [Fact]
+        public void AreasCheckedInTheAreaTreeAreAddedToTheAnalysisAreaAndTheLastIsUndone()
+        {
+            var area = NewProject("AddArea").GetItem<AnalysisArea>();
+            ForestTests.addStands(area.ForestDb, "North", "N2");
+            ForestTests.addStands(area.ForestDb, "South");
+            var held = new List<string>();
+            Step = () =>
+            {
+                var dialog = Open<Teldevex.Heureka.DomainLayer.Import.TreeList.UI.TreeListImporterDialog>();
+                var tree = dialog == null ? null : Find<TreeView>(dialog).Single();
+                if (tree?.Nodes.Count != 2)
+                    return false;
+                Post(dialog, () =>
+                {
+                    foreach (TreeNode node in tree.Nodes)
+                        node.Checked = true;
+                    held.AddRange(area.Areas.Select(a => $"{a.Description}: {a.SelectedTreatmentUnitCount}"));
+                    Find<Button>(dialog).Single(b => b.Text == "Cancel").PerformClick();
+                });
+                return true;
+            };
+            Click(Menu("External data"), "_treeListToolStripMenuItem");
+            Step = null;
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal(new[] { "Area North: 2", "Area South: 1" }, held.OrderBy(a => a));
+            var commands = Teldevex.Heureka.BaseLayer.Services.Service<Teldevex.Heureka.BaseLayer.EnvironmentHandling.IEnvironmentService>.Get().CommandManager;
+            Assert.EndsWith(held[1].Split(':')[0], commands.UndoDescription());
+            commands.Undo();
+            Assert.Equal(held[0].Split(':')[0], Assert.Single(area.Areas).Description);
+        }
+
         private static void clickLink(LinkLabel link)
         {
             typeof(LinkLabel).GetMethod("OnLinkClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)

@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
+using Teldevex.Heureka.BaseLayer.EnvironmentHandling;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
 using Teldevex.Heureka.BaseLayer.Projects;
 using Teldevex.Heureka.BaseLayer.Services;
@@ -215,11 +216,8 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
             }
             if (_selectionType == SelectionTypes.SelectSingleArea)
             {
-                _analysisArea.BeginInit();
-                _analysisArea.RemoveAreas(_analysisArea.Areas.ToList());
                 area.SelectAllTreatmentUnits();
-                _analysisArea.AddArea(area);
-                _analysisArea.EndInit();
+                addArea(area, false);
                 updateInventoryYears();
             }
             NodeSelected?.Invoke(this, EventArgs.Empty);
@@ -234,7 +232,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
             if (e.Node.Checked)
             {
                 area.SelectAllTreatmentUnits();
-                _analysisArea.AddArea(area);
+                addArea(area, true);
             }
             else
             {
@@ -244,6 +242,13 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
             updateInventoryYears();
             NodeSelected?.Invoke(this, EventArgs.Empty);
         }
+
+        /// <summary>
+        /// Adds the area through the undoable Add area command (Edit › Undo takes it back); a
+        /// single selection replaces the analysis area's areas.
+        /// </summary>
+        private void addArea(Area area, bool selectMultipleAreas) =>
+            Service<IEnvironmentService>.Get().CommandManager.ExecuteCommand(new AddAreaCommand(_analysisArea, area, selectMultipleAreas));
 
         private void updateInventoryYears()
         {
