@@ -147,7 +147,7 @@ namespace PlanStart.Tests
         }
 
         // Mono's file dialog: the editable combo box takes the file name, the button (Open, Save) confirms it.
-        private static bool answerFileDialog(string file, string button)
+        internal static bool answerFileDialog(string file, string button)
         {
             var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && Find<Button>(f).Any(b => b.Text.Replace("&", "") == button));
             if (dialog == null)
@@ -313,193 +313,6 @@ namespace PlanStart.Tests
             Assert.Equal(new[] { kept }, db.StandObjects.Select(o => o.StandObjectGuid).ToArray());
             Assert.Null(db.TreatmentUnits.Single(t => t.TreatmentUnitGuid == unit).StandObjectGuid);
         }
-        // The dialog as the extended main window's Administration › Remove database opens it.
-        [Fact]
-        public void RemoveDatabaseDropsThePickedDatabaseAndRefusesWhenNoneIsPicked()
-        {
-            string file = Path.Combine(Folder, "Removed.db");
-            using (var db = new DBInfo(DatabaseType.ForestDb, DbProvider.SQLite, DbConnectionStringBuilder.Sqlite(file)).CreateForestContext())
-                db.CreateDatabase();
-            var messages = new List<string>();
-            int state = 0;
-            using var dialog = new Teldevex.Heureka.DomainLayer.Forest.UI.RemoveDatabaseDialog();
-            void click(Form form, string button) => Post(form, () => Find<Button>(form).Single(b => b.Name == button).PerformClick());
-            Step = () =>
-            {
-                var select = Open<SelectDbDialog>();
-                if (answerMessage(messages))
-                    return false;
-                if (state == 0 && dialog.Visible)
-                {
-                    // Nothing picked: the connection is refused and nothing removed.
-                    state = 1;
-                    click(dialog, "_removeButton");
-                }
-                else if (state == 1 && messages.Count == 1)
-                {
-                    state = 2;
-                    click(dialog, "_selectButton");
-                }
-                else if (state == 2 && select != null)
-                {
-                    state = 3;
-                    Find<RadioButton>(select).Single(r => r.Name == "_openExistingDatabase").Checked = true;
-                    click(select, "_browseDatabaseButton");
-                }
-                else if (state == 3 && answerFileDialog(file, "Open"))
-                    state = 4;
-                else if (state == 4 && select != null && Find<ComboBox>(select).Any(c => c.Text == file) && Find<Button>(select).Single(b => b.Name == "btnOk").Enabled)
-                {
-                    state = 5;
-                    click(select, "btnOk");
-                }
-                else if (state == 5 && select == null)
-                {
-                    state = 6;
-                    click(dialog, "_removeButton");
-                }
-                else if (state == 6 && messages.Count == 3)
-                {
-                    click(dialog, "_closeButton");
-                    return true;
-                }
-                return false;
-            };
-            dialog.ShowDialog(Form);
-            Step = null;
-            // The remover drops the database on its own worker.
-            for (int i = 0; i < 100 && File.Exists(file); i++)
-                System.Threading.Thread.Sleep(100);
-            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
-            Assert.Equal(3, messages.Count);
-            Assert.False(File.Exists(file));
-        }
-
-        // The page as the extended main window's Register tree data opens it (in a tab of its own).
-        [Fact]
-        public void RegisterTreeDataSavesAPlotWithItsTreesAndCopiesItAndItsUnit()
-        {
-            var project = NewProject("Register");
-            var info = project.GetItem<AnalysisArea>().ForestDb;
-            var changed = new List<Guid?>();
-            var messages = new List<string>();
-            using var page = new Teldevex.Heureka.DomainLayer.Import.UI.TreeRegistrationControl(project, changed.Add) { Dock = DockStyle.Fill };
-            using var host = new Form { Size = new System.Drawing.Size(1100, 900) };
-            host.Controls.Add(page);
-            T named<T>(string name) where T : Control => Find<T>(page).Single(c => c.Name == name);
-            // Mono keeps an exception of a posted call to itself: it is taken as an error here.
-            void click(string button) => Post(host, () => { try { named<Button>(button).PerformClick(); } catch (Exception e) { Errors.Add(e.ToString()); } });
-            int state = 0;
-            Step = () =>
-            {
-                var area = Open<Teldevex.Heureka.DomainLayer.Import.UI.AreaCreatorControl>();
-                var name = Open<TextInputDialog>();
-                var copy = Open<Teldevex.Heureka.DomainLayer.Import.UI.CopyPlotDialog>();
-                var copyUnit = Open<Teldevex.Heureka.DomainLayer.Import.UI.CopyAreaDialog>();
-                if (answerMessage(messages))
-                    return false;
-                if (state == 0 && host.Visible)
-                {
-                    state = 1;
-                    click("_createAreaNodeButton");
-                }
-                else if (state == 1 && area != null)
-                {
-                    state = 2;
-                    Find<TextBox>(area).Single(t => t.Name == "descriptionTextBox").Text = "Registered";
-                    Post(area, () => Find<Button>(area).Single(b => b.Name == "okButton").PerformClick());
-                }
-                else if (state == 2 && area == null && named<ComboBox>("_areaNodeComboBox").Text == "Registered")
-                {
-                    state = 3;
-                    click("_createTreatmentUnitButton");
-                }
-                else if (state == 3 && name != null)
-                {
-                    // An empty name is not taken.
-                    var ok = Find<Button>(name).Single(b => b.Text == "OK");
-                    if (!ok.Enabled)
-                        Refused.Add(3);
-                    Find<TextBox>(name).Single().Text = "Unit 1";
-                    state = 4;
-                    Post(name, () => ok.PerformClick());
-                }
-                else if (state == 4 && name == null && named<ComboBox>("_treatmentUnitComboBox").Text == "Unit 1")
-                {
-                    state = 5;
-                    named<TextBox>("_plotDescriptionTextBox").Text = "Plot 1";
-                    named<NumEdit>("_areaNumEdit").Text = "100";
-                    named<NumEdit>("_latitudeNumEdit").Text = "40";
-                    named<NumEdit>("_altitudeNumEdit").Text = "150";
-                    named<NumEdit>("_siteIndexNumEdit").Text = "24";
-                    named<EnumComboBox>("_plotTypeEnumComboBox").SelectedValue = PlotTypes.Trees;
-                    var grid = Find<DataGridView>(page).Single();
-                    grid.Rows.Add(SpeciesCode.PiceaAbies, TreeType.Tree, TreeOrigin.Natural, false, 250d, 20d, 1d, 60d, null, null);
-                    grid.Rows.Add(SpeciesCode.PinusSylvestris, TreeType.Tree, TreeOrigin.Sown, true, 180d, 16d, 1d, 55d, null, null);
-                    // A latitude south of the country: the plot is refused.
-                    click("_saveButton");
-                }
-                else if (state == 5 && messages.Count == 1)
-                {
-                    state = 6;
-                    named<NumEdit>("_latitudeNumEdit").Text = "60";
-                    click("_saveButton");
-                }
-                else if (state == 6 && named<ComboBox>("_plotComboBox").Text == "Plot 1")
-                {
-                    state = 7;
-                    click("_copyButton");
-                }
-                else if (state == 7 && copy != null)
-                {
-                    state = 8;
-                    Find<TextBox>(copy).Single(t => t.Name == "_nameTextBox").Text = "Plot 2";
-                    Post(copy, () => Find<Button>(copy).Single(b => b.Name == "_okButton").PerformClick());
-                }
-                else if (state == 8 && copy == null && named<ComboBox>("_plotComboBox").Text == "Plot 2")
-                {
-                    state = 9;
-                    click("_copyTreatmentUnitButton");
-                }
-                else if (state == 9 && copyUnit != null)
-                {
-                    // An empty name: the dialog says so and stays open.
-                    state = 10;
-                    Find<TextBox>(copyUnit).Single(t => t.Name == "_nameTextBox").Text = "";
-                    Post(copyUnit, () => Find<Button>(copyUnit).Single(b => b.Name == "_okButton").PerformClick());
-                }
-                else if (state == 10 && messages.Count == 2 && copyUnit != null)
-                {
-                    state = 11;
-                    Find<TextBox>(copyUnit).Single(t => t.Name == "_nameTextBox").Text = "Unit 2";
-                    Post(copyUnit, () => Find<Button>(copyUnit).Single(b => b.Name == "_okButton").PerformClick());
-                }
-                else if (state == 11 && copyUnit == null && named<ComboBox>("_treatmentUnitComboBox").Text == "Unit 2")
-                {
-                    host.Close();
-                    return true;
-                }
-                return false;
-            };
-            host.ShowDialog(Form);
-            Step = null;
-            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
-            Assert.Equal(new[] { 3 }, Refused);
-            Assert.Equal(2, messages.Count);
-            using var db = info.CreateForestContext();
-            var unit = db.TreatmentUnits.Single(t => t.Description == "Unit 1");
-            var copied = db.TreatmentUnits.Single(t => t.Description == "Unit 2");
-            Assert.Equal(unit.AreaGuid, copied.AreaGuid);
-            Assert.Equal(new[] { "Plot 1", "Plot 2" }, db.Cells.Where(c => c.TreatmentUnitGuid == copied.TreatmentUnitGuid).Select(c => c.Description).OrderBy(d => d).ToArray());
-            Assert.Equal((int)Teldevex.Heureka.DomainLayer.Import.ImportSourceType.Manual, db.Areas.Single(a => a.AreaGuid == unit.AreaGuid).ImportSource);
-            var plots = db.Cells.Include(c => c.ReferenceUnit).ThenInclude(r => r.Trees).Where(c => c.TreatmentUnitGuid == unit.TreatmentUnitGuid).OrderBy(c => c.Description).ToList();
-            Assert.Equal(new[] { "Plot 1", "Plot 2" }, plots.Select(c => c.Description).ToArray());
-            Assert.All(plots, p => Assert.Equal(60f, p.ReferenceUnit.Latitude));
-            Assert.All(plots, p => Assert.Equal(new[] { ((int)SpeciesCode.PiceaAbies, (int?)TreeOrigin.Natural), ((int)SpeciesCode.PinusSylvestris, (int?)(TreeOrigin.Sown | TreeOrigin.Breeded)) },
-                p.ReferenceUnit.Trees.OrderBy(t => t.OriginalId).Select(t => (t.SpeciesCode, t.TreeOrigin)).ToArray()));
-            Assert.Contains(unit.TreatmentUnitGuid, changed);
-        }
-
         [Fact]
         public void StartPageDatabaseConnectionsSetsTheAnalysisAreasForestDatabase()
         {
@@ -653,6 +466,53 @@ namespace PlanStart.Tests
             Assert.Equal(2, Assert.Single(configs).NumRows);
             Assert.Equal(configs[0].Guid, domain.ControlCategoryConfigurationGuid);
             Assert.Equal(new[] { $"S1: {category}, {category}", $"S2: , {category}" }, tips);
+        }
+
+        // The forest domain's category connections (CategoryConnectionControl; the domain editor
+        // that hosts it is not in the first commit): a new row without a category is refused, the row
+        // given a second control category connects it, and the default's row is removed.
+        [Fact]
+        public void CategoryConnectionRowsConnectThePickedCategoryAndARowWithoutOneIsRefused()
+        {
+            var project = NewProject("Connect");
+            var domain = project.GetItems<Teldevex.Heureka.DomainLayer.ForestDomainHandling.ForestDomainTemplate>().Single(t => t.Active).ForestDomains.Single();
+            var thinned = new Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory("Thinned", Teldevex.Heureka.BaseLayer.ConfigurationHandling.ControlCategoryType.ControlCategory, false);
+            project.AddItem(thinned);
+            thinned.ProjectLoaded(project);
+            using var control = new Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI.CategoryConnectionControl(domain) { Dock = DockStyle.Fill };
+            using var host = new Form();
+            host.Controls.Add(control);
+            var grid = Find<DataGridView>(control).Single();
+            var messages = new List<string>();
+            Step = () =>
+            {
+                if (!host.Visible)
+                    return false;
+                Post(host, () =>
+                {
+                    Find<Button>(control).Single(b => b.Name == "_addButton").PerformClick();
+                    control.Validate(out string refused);
+                    messages.Add(refused);
+                    grid.CurrentCell = grid.Rows[1].Cells[0];
+                    grid.BeginEdit(false);
+                    ((ComboBox)grid.EditingControl).SelectedItem = thinned;
+                    grid.EndEdit();
+                    control.Validate(out string accepted);
+                    messages.Add(accepted);
+                    grid.CurrentCell = grid.Rows[0].Cells[0];
+                    Find<Button>(control).Single(b => b.Name == "_removeButton").PerformClick();
+                    host.Close();
+                });
+                return true;
+            };
+            host.ShowDialog(Form);
+            Step = null;
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.NotEmpty(messages[0]);
+            Assert.Equal("", messages[1]);
+            var connection = Assert.Single(domain.ControlCategoryConnections);
+            Assert.Equal(thinned.Guid, connection.ControlCategoryGuid);
+            Assert.Equal(new[] { thinned.Guid }, connection.Generation2CategoriesGuids);
         }
 
         [Fact]
@@ -864,6 +724,218 @@ namespace PlanStart.Tests
         {
         }
 
+        private ToolStripMenuItem dataManagement() =>
+            Find<MenuStrip>(Form).First(m => m.Visible).Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "dataManagementToolStripMenuItem");
+
+        // Answers the program's message boxes (Yes where asked, else OK) and counts them.
+        private readonly HashSet<Form> _answered = new HashSet<Form>();
+        private bool answerMessage(List<string> messages)
+        {
+            var box = MessageBox();
+            if (box == null)
+                return false;
+            if (_answered.Add(box))
+            {
+                messages.Add(box.Text);
+                var buttons = Find<Button>(box).ToList();
+                Post(box, () => (buttons.FirstOrDefault(b => b.Text.Replace("&", "") == "Yes") ?? buttons.First(b => b.Text.Replace("&", "") == "OK")).PerformClick());
+            }
+            return true;
+        }
+
+        // Data management › Remove database.
+        [Fact]
+        public void RemoveDatabaseDropsThePickedDatabaseAndRefusesWhenNoneIsPicked()
+        {
+            NewProject("Remove");
+            string file = Path.Combine(Folder, "Removed.db");
+            using (var db = new DBInfo(DatabaseType.ForestDb, DbProvider.SQLite, DbConnectionStringBuilder.Sqlite(file)).CreateForestContext())
+                db.CreateDatabase();
+            var messages = new List<string>();
+            int state = 0;
+            void click(Form form, string button) => Post(form, () => Find<Button>(form).Single(b => b.Name == button).PerformClick());
+            Step = () =>
+            {
+                var select = Open<SelectDbDialog>();
+                var dialog = Open<Teldevex.Heureka.DomainLayer.Forest.UI.RemoveDatabaseDialog>();
+                if (answerMessage(messages) || dialog == null)
+                    return false;
+                if (state == 0)
+                {
+                    // Nothing picked: the connection is refused and nothing removed.
+                    state = 1;
+                    click(dialog, "_removeButton");
+                }
+                else if (state == 1 && messages.Count == 1)
+                {
+                    state = 2;
+                    click(dialog, "_selectButton");
+                }
+                else if (state == 2 && select != null)
+                {
+                    state = 3;
+                    Find<RadioButton>(select).Single(r => r.Name == "_openExistingDatabase").Checked = true;
+                    click(select, "_browseDatabaseButton");
+                }
+                else if (state == 3 && ForestWindowTests.answerFileDialog(file, "Open"))
+                    state = 4;
+                else if (state == 4 && select != null && Find<ComboBox>(select).Any(c => c.Text == file) && Find<Button>(select).Single(b => b.Name == "btnOk").Enabled)
+                {
+                    state = 5;
+                    click(select, "btnOk");
+                }
+                else if (state == 5 && select == null)
+                {
+                    state = 6;
+                    click(dialog, "_removeButton");
+                }
+                else if (state == 6 && messages.Count == 3)
+                {
+                    click(dialog, "_closeButton");
+                    return true;
+                }
+                return false;
+            };
+            Click(dataManagement(), "_removeDatabaseToolStripMenuItem");
+            Step = null;
+            // The remover drops the database on its own worker.
+            for (int i = 0; i < 100 && File.Exists(file); i++)
+                System.Threading.Thread.Sleep(100);
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal(3, messages.Count);
+            Assert.False(File.Exists(file));
+        }
+
+        // Data management › Register tree data (a tab page of its own).
+        [Fact]
+        public void RegisterTreeDataSavesAPlotWithItsTreesAndCopiesItAndItsUnit()
+        {
+            var project = NewProject("Register");
+            var info = project.GetItem<AnalysisArea>().ForestDb;
+            // The window hands each changed unit on to the listeners of RefreshProjectArea.
+            var changed = new List<Guid?>();
+            ((Teldevex.Heureka.ApplicationLayer.Common.ExtendedMainForm)Form).RefreshProjectArea += (s, e) => changed.Add((Guid?)s);
+            var messages = new List<string>();
+            Click(dataManagement(), "_registerTreedataToolStripMenuItem");
+            var page = Find<Teldevex.Heureka.DomainLayer.Import.UI.TreeRegistrationControl>(Form).Single();
+            T named<T>(string name) where T : Control => Find<T>(page).Single(c => c.Name == name);
+            // Mono keeps an exception of a posted call to itself: it is taken as an error here.
+            void click(string button) => Post(page, () => { try { named<Button>(button).PerformClick(); } catch (Exception e) { Errors.Add(e.ToString()); } });
+            int state = 0;
+            Step = () =>
+            {
+                var area = Open<Teldevex.Heureka.DomainLayer.Import.UI.AreaCreatorControl>();
+                var name = Open<TextInputDialog>();
+                var copy = Open<Teldevex.Heureka.DomainLayer.Import.UI.CopyPlotDialog>();
+                var copyUnit = Open<Teldevex.Heureka.DomainLayer.Import.UI.CopyAreaDialog>();
+                if (answerMessage(messages))
+                    return false;
+                if (state == 0)
+                {
+                    state = 1;
+                    click("_createAreaNodeButton");
+                }
+                else if (state == 1 && area != null)
+                {
+                    state = 2;
+                    Find<TextBox>(area).Single(t => t.Name == "descriptionTextBox").Text = "Registered";
+                    Post(area, () => Find<Button>(area).Single(b => b.Name == "okButton").PerformClick());
+                }
+                else if (state == 2 && area == null && named<ComboBox>("_areaNodeComboBox").Text == "Registered")
+                {
+                    state = 3;
+                    click("_createTreatmentUnitButton");
+                }
+                else if (state == 3 && name != null)
+                {
+                    // An empty name is not taken.
+                    var ok = Find<Button>(name).Single(b => b.Text == "OK");
+                    if (!ok.Enabled)
+                        Refused.Add(3);
+                    Find<TextBox>(name).Single().Text = "Unit 1";
+                    state = 4;
+                    Post(name, () => ok.PerformClick());
+                }
+                else if (state == 4 && name == null && named<ComboBox>("_treatmentUnitComboBox").Text == "Unit 1")
+                {
+                    state = 5;
+                    named<TextBox>("_plotDescriptionTextBox").Text = "Plot 1";
+                    named<NumEdit>("_areaNumEdit").Text = "100";
+                    named<NumEdit>("_latitudeNumEdit").Text = "40";
+                    named<NumEdit>("_altitudeNumEdit").Text = "150";
+                    named<NumEdit>("_siteIndexNumEdit").Text = "24";
+                    named<EnumComboBox>("_plotTypeEnumComboBox").SelectedValue = PlotTypes.Trees;
+                    var grid = Find<DataGridView>(page).Single();
+                    grid.Rows.Add(SpeciesCode.PiceaAbies, TreeType.Tree, TreeOrigin.Natural, false, 250d, 20d, 1d, 60d, null, null);
+                    grid.Rows.Add(SpeciesCode.PinusSylvestris, TreeType.Tree, TreeOrigin.Sown, true, 180d, 16d, 1d, 55d, null, null);
+                    // A latitude south of the country: the plot is refused.
+                    click("_saveButton");
+                }
+                else if (state == 5 && messages.Count == 1)
+                {
+                    state = 6;
+                    named<NumEdit>("_latitudeNumEdit").Text = "60";
+                    click("_saveButton");
+                }
+                else if (state == 6 && named<ComboBox>("_plotComboBox").Text == "Plot 1")
+                {
+                    state = 7;
+                    click("_copyButton");
+                }
+                else if (state == 7 && copy != null)
+                {
+                    state = 8;
+                    Find<TextBox>(copy).Single(t => t.Name == "_nameTextBox").Text = "Plot 2";
+                    Post(copy, () => Find<Button>(copy).Single(b => b.Name == "_okButton").PerformClick());
+                }
+                else if (state == 8 && copy == null && named<ComboBox>("_plotComboBox").Text == "Plot 2")
+                {
+                    state = 9;
+                    click("_copyTreatmentUnitButton");
+                }
+                else if (state == 9 && copyUnit != null)
+                {
+                    // An empty name: the dialog says so and stays open.
+                    state = 10;
+                    Find<TextBox>(copyUnit).Single(t => t.Name == "_nameTextBox").Text = "";
+                    Post(copyUnit, () => Find<Button>(copyUnit).Single(b => b.Name == "_okButton").PerformClick());
+                }
+                else if (state == 10 && messages.Count == 2 && copyUnit != null)
+                {
+                    state = 11;
+                    Find<TextBox>(copyUnit).Single(t => t.Name == "_nameTextBox").Text = "Unit 2";
+                    Post(copyUnit, () => Find<Button>(copyUnit).Single(b => b.Name == "_okButton").PerformClick());
+                }
+                else if (state == 11 && copyUnit == null && named<ComboBox>("_treatmentUnitComboBox").Text == "Unit 2")
+                {
+                    state = 12;
+                    return true;
+                }
+                return false;
+            };
+            for (var until = DateTime.Now.AddMinutes(2); state < 12 && DateTime.Now < until;)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+            Step = null;
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal(new[] { 3 }, Refused);
+            Assert.Equal(2, messages.Count);
+            using var db = info.CreateForestContext();
+            var unit = db.TreatmentUnits.Single(t => t.Description == "Unit 1");
+            var copied = db.TreatmentUnits.Single(t => t.Description == "Unit 2");
+            Assert.Equal(unit.AreaGuid, copied.AreaGuid);
+            Assert.Equal(new[] { "Plot 1", "Plot 2" }, db.Cells.Where(c => c.TreatmentUnitGuid == copied.TreatmentUnitGuid).Select(c => c.Description).OrderBy(d => d).ToArray());
+            Assert.Equal((int)Teldevex.Heureka.DomainLayer.Import.ImportSourceType.Manual, db.Areas.Single(a => a.AreaGuid == unit.AreaGuid).ImportSource);
+            var plots = db.Cells.Include(c => c.ReferenceUnit).ThenInclude(r => r.Trees).Where(c => c.TreatmentUnitGuid == unit.TreatmentUnitGuid).OrderBy(c => c.Description).ToList();
+            Assert.Equal(new[] { "Plot 1", "Plot 2" }, plots.Select(c => c.Description).ToArray());
+            Assert.All(plots, p => Assert.Equal(60f, p.ReferenceUnit.Latitude));
+            Assert.All(plots, p => Assert.Equal(new[] { ((int)SpeciesCode.PiceaAbies, (int?)TreeOrigin.Natural), ((int)SpeciesCode.PinusSylvestris, (int?)(TreeOrigin.Sown | TreeOrigin.Breeded)) },
+                p.ReferenceUnit.Trees.OrderBy(t => t.OriginalId).Select(t => (t.SpeciesCode, t.TreeOrigin)).ToArray()));
+            Assert.Contains(unit.TreatmentUnitGuid, changed);
+        }
+
         [Fact]
         public void RetentionPatchLinksAreWrittenToTheParentAndBadRowsAreListed()
         {
@@ -895,8 +967,7 @@ namespace PlanStart.Tests
                 }
                 return false;
             };
-            var menu = Find<MenuStrip>(Form).First(m => m.Visible).Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "dataManagementToolStripMenuItem");
-            Click(menu, "_retentionPatchToolStripMenuItem");
+            Click(dataManagement(), "_retentionPatchToolStripMenuItem");
             Step = null;
             Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
             Assert.Equal(new[] { 0 }, Refused);
