@@ -36,8 +36,38 @@ namespace PlanStart.Tests
         private static IEnumerable<GridItem> all(GridItem item) =>
             item.GridItems.Cast<GridItem>().SelectMany(i => new[] { i }.Concat(all(i)));
 
+        // Types cells of a row of the timber price grid from a column on (the row below the last one
+        // is the grid's new row).
+        private static void type(DataGridView grid, int row, int column, params string[] cells)
+        {
+            for (int i = 0; i < cells.Length; i++)
+            {
+                grid.CurrentCell = grid.Rows[row].Cells[column + i];
+                grid.BeginEdit(true);
+                grid.EditingControl.Text = cells[i];
+                grid.EndEdit();
+            }
+        }
+
+        // Picks the species group in the dialog that Add timber price list opens, once it shows.
+        private static void pick(Control owner, Teldevex.Heureka.DomainLayer.CommonForestModels.SpeciesGroupCode species)
+        {
+            Post(owner, () =>
+            {
+                if (Open<Teldevex.Heureka.DomainLayer.CommonForestModels.UI.AddSpeciesGroupDialog>() is Form dialog)
+                {
+                    Find<ComboBox>(dialog).Single().SelectedItem = species;
+                    Find<Button>(dialog).Single(b => b.Name == "_okButton").PerformClick();
+                }
+                else
+                    pick(owner, species);
+            });
+        }
+
         // Data management › Price lists: Add, the list's name and pulpwood prices typed in its
-        // properties; a negative price is named in the dialog's own message, the list mended.
+        // properties, pine's timber prices in two diameter classes; a negative price is named in the
+        // dialog's own message, then mended; a birch timber list added and removed again. The pine
+        // of a calculated list is worth more than its pulpwood.
         [Fact]
         public void APriceListIsAddedAndItsPricesEnteredInDataManagementsPriceLists()
         {
@@ -51,11 +81,28 @@ namespace PlanStart.Tests
                 type(grid, "-270", "Pulp", "Spruce");
                 type(grid, "270", "Pulp", "Spruce");
                 type(grid, "40", "FuelWoodPrice");
-            }, text => "OK");
+                var timber = Find<DataGridView>(d).Single();
+                Assert.Equal("Pine", Find<ComboBox>(d).Single().Text);
+                type(timber, 0, 0, "14", "400", "350", "300");
+                type(timber, 1, 0, "20", "500", "450", "-400");
+                type(timber, 1, 3, "400");
+                pick(d, Teldevex.Heureka.DomainLayer.CommonForestModels.SpeciesGroupCode.Birch);
+                Find<Button>(d).Single(b => b.Text == "Add timber price list").PerformClick();
+                Assert.Equal("Birch", Find<ComboBox>(d).Single().Text);
+                Find<Button>(d).Single(b => b.Text == "Remove timber price list").PerformClick();
+            }, text => text.Contains("Remove timber") ? "Yes" : "OK");
             Assert.True(Errors.Count == 0, string.Join("\n", Errors));
-            Assert.Contains("Negative pulpwood price", _boxes.Single());
+            Assert.Equal(3, _boxes.Count);
+            Assert.Contains("Negative pulpwood price", _boxes[0]);
+            Assert.Contains("Pine: negative timber price in diameter class 20", _boxes[1]);
             var list = project.GetItems(typeof(Pricelist)).Cast<Pricelist>().Single();
             Assert.Equal(("Mill", 250.0, 270.0, 40.0, true), (list.Name, list.Pulp.Pine, list.Pulp.Spruce, list.FuelWoodPrice, list.IsValid));
+            Assert.Equal(new[] { "Pine", "Spruce" }, list.Timber.Select(t => t.ToString()));
+            Assert.Equal(new[] { "14: 400/350/300", "20: 500/450/400" }, list.Timber[Teldevex.Heureka.DomainLayer.CommonForestModels.SpeciesGroupCode.Pine].Prices.Select(p => p.ToString()));
+            new ValidatePricelistCommand(list).Do();
+            double value = list.GetBuckingResult(Teldevex.Heureka.DomainLayer.CommonForestModels.SpeciesGroupCode.Pine,
+                Teldevex.Heureka.DomainLayer.ProductionModel.TaperEdgrenNylinder.EdgrenNylinderRegion.South, 30, 22).ValuePerM3Fub;
+            Assert.True(list.IsPricelistCalculated() && value > 250, value.ToString());
         }
 
         // Generate treatment programs validates the project's price lists first: an invalid list

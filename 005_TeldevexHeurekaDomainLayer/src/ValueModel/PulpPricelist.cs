@@ -39,6 +39,8 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel
         }
 
         public PulpPricelist Clone() => (PulpPricelist)MemberwiseClone();
+
+        public override string ToString() => $"{Pine}/{Spruce}/{Birch}/{Aspen}/{OtherBroadleaves}";
         object ICloneable.Clone() => Clone();
     }
 }
