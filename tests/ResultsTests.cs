@@ -432,6 +432,47 @@ namespace PlanStart.Tests
         }
 
         [Fact]
+        public void DeletingASimulationFromTheResultListRemovesItsResultsAndOptimizations()
+        {
+            var simulation = simulate(out var project, out var configuration);
+            var tabs = Find<Crownwood.DotNetMagic.Controls.TabbedGroups>(Form).Single();
+            new Teldevex.Heureka.BaseLayer.UICommands.OpenTabPageCommand(tabs, "Optimization results",
+                () => new Teldevex.Heureka.DomainLayer.ResultHandling.UI.OptimizationResultContainerControl()).Do();
+            var page = Find<Teldevex.Heureka.DomainLayer.ResultHandling.UI.OptimizationResultContainerControl>(Form).Single();
+            var pages = Find<System.Windows.Forms.TabControl>(page).Single();
+            pages.Focus();
+            pages.SelectedIndex = 1;
+            pages.SelectedIndex = 0;
+            System.Windows.Forms.Application.DoEvents();
+            var list = Find<Teldevex.Heureka.DomainLayer.ResultHandling.UI.ResultListControl>(page).Single();
+            // Simulation results, the simulation chosen, Delete result, Yes.
+            var tools = Find<System.Windows.Forms.ToolStrip>(list).Single().Items.Cast<System.Windows.Forms.ToolStripItem>().ToList();
+            ((System.Windows.Forms.ToolStripComboBox)tools[0]).SelectedIndex = 0;
+            var simulations = Find<System.Windows.Forms.ListBox>(list).Single(b => b.SelectionMode == System.Windows.Forms.SelectionMode.One);
+            simulations.SelectedItem = simulations.Items.Cast<Simulation>().Single(s => s.Guid == simulation.Guid);
+            using (var db = configuration.TargetDb.CreateResultContext())
+                Assert.True(db.Results.Any(r => r.SimulationGuid == simulation.Guid) && db.OptimizationResults.Any(r => r.SimulationGuid == simulation.Guid));
+            Step = () =>
+            {
+                var box = MessageBox();
+                if (box == null)
+                    return false;
+                Post(box, () => Find<System.Windows.Forms.Button>(box).Single(b => b.Text.Replace("&", "") == "Yes").PerformClick());
+                return true;
+            };
+            tools.Single(i => i.Text == "Delete result").PerformClick();
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            Assert.Empty(simulations.Items);
+            using (var db = configuration.TargetDb.CreateResultContext())
+            {
+                Assert.False(db.Simulations.Any(s => s.SimulationGuid == simulation.Guid));
+                Assert.False(db.Results.Any(r => r.SimulationGuid == simulation.Guid));
+                Assert.False(db.Set<Teldevex.Heureka.BaseLayer.Database.ResultDb.Models.ForestDataResultEntity>().Any());
+                Assert.False(db.Optimizations.Any() || db.OptimizationResults.Any());
+            }
+        }
+
+        [Fact]
         public void TheForestDataOverviewOpensItsChartsInATabOfTheMainWindow()
         {
             var project = NewProject("Overview");

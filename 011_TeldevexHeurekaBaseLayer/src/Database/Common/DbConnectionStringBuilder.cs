@@ -16,7 +16,7 @@ public static class DbConnectionStringBuilder
 {
     public static string Sqlite(string database)
     {
-        return new SqliteConnectionStringBuilder { DataSource = database }.ConnectionString;
+        return new SqliteConnectionStringBuilder { DataSource = database, ForeignKeys = true }.ConnectionString;
     }
 
     public static string Postgres(string server, string database, int port, string userName, string password)
