@@ -1047,10 +1047,13 @@ public class SimulationReader : ResultReader
       // Runs one results query per distinct alternative number rather than one per alternative.
       foreach (var kv in sortAlternatives(alternatives))
       {
-        var resultTreatmentDataDictionary = context.Results.Where(result => result.SimulationGuid == Simulation.Guid &&
-                                                                            result.AlternativeNo == kv.Key)
-                                                   .ToDictionary(result => new { result.TreatmentUnitGuid, result.AlternativeNo },
-                                                                 result => result.ResultTreatmentData.Select(td => new { result.Period, TreatmentData = td }));
+        var resultTreatmentDataDictionary = context.Results.Include(result => result.ResultTreatmentData)
+                                                   .Where(result => result.SimulationGuid == Simulation.Guid &&
+                                                                    result.AlternativeNo == kv.Key)
+                                                   .AsEnumerable()
+                                                   .GroupBy(result => new { result.TreatmentUnitGuid, result.AlternativeNo })
+                                                   .ToDictionary(results => results.Key,
+                                                                 results => results.SelectMany(result => result.ResultTreatmentData.Select(td => new { result.Period, TreatmentData = td })));
         foreach (var alternative in kv.Value)
         {
           var alternativeAndTreatmentUnitGuid = new { TreatmentUnitGuid = alternative.Guid, alternative.AlternativeNo };
