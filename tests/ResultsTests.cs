@@ -372,6 +372,35 @@ namespace PlanStart.Tests
         }
 
         [Fact]
+        public void TheReportPageRefusesToViewWithoutAResultOrWithoutAReport()
+        {
+            simulate(out var project, out var configuration);
+            var tabs = Find<Crownwood.DotNetMagic.Controls.TabbedGroups>(Form).Single();
+            new Teldevex.Heureka.BaseLayer.UICommands.OpenTabPageCommand(tabs, "Tables and graphs",
+                () => new Teldevex.Heureka.DomainLayer.ReportHandling.UI.ReportContainerControl(false)).Do();
+            var page = Find<Teldevex.Heureka.DomainLayer.ReportHandling.UI.ReportContainerControl>(Form).Single();
+            var messages = new List<string>();
+            Step = () =>
+            {
+                var box = MessageBox();
+                if (box != null)
+                {
+                    messages.Add((string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box));
+                    Post(box, () => box.Close());
+                }
+                return false;
+            };
+            // View with nothing checked, then with the simulation's result checked but no report.
+            var view = Find<System.Windows.Forms.Button>(page).Single(b => b.Text == "View");
+            view.PerformClick();
+            Find<System.Windows.Forms.CheckedListBox>(page).Single().SetItemChecked(0, true);
+            view.PerformClick();
+            Step = null;
+            Assert.Equal(new[] { "No result selected", "No report selected" }, messages);
+            Assert.Empty(Find<Teldevex.Heureka.DomainLayer.ReportHandling.UI.ReportViewer>(page));
+        }
+
+        [Fact]
         public void TheSimulationReportShowsWhatTheSimulationStoredAndSaysSoWhereThereIsNone()
         {
             var simulation = simulate(out var project, out var configuration);
