@@ -372,6 +372,35 @@ namespace PlanStart.Tests
         }
 
         [Fact]
+        public void TheReportPageRefusesToViewWithoutAResultOrWithoutAReport()
+        {
+            simulate(out var project, out var configuration);
+            var tabs = Find<Crownwood.DotNetMagic.Controls.TabbedGroups>(Form).Single();
+            new Teldevex.Heureka.BaseLayer.UICommands.OpenTabPageCommand(tabs, "Tables and graphs",
+                () => new Teldevex.Heureka.DomainLayer.ReportHandling.UI.ReportContainerControl(false)).Do();
+            var page = Find<Teldevex.Heureka.DomainLayer.ReportHandling.UI.ReportContainerControl>(Form).Single();
+            var messages = new List<string>();
+            Step = () =>
+            {
+                var box = MessageBox();
+                if (box != null)
+                {
+                    messages.Add((string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box));
+                    Post(box, () => box.Close());
+                }
+                return false;
+            };
+            // View with nothing checked, then with the simulation's result checked but no report.
+            var view = Find<System.Windows.Forms.Button>(page).Single(b => b.Text == "View");
+            view.PerformClick();
+            Find<System.Windows.Forms.CheckedListBox>(page).Single().SetItemChecked(0, true);
+            view.PerformClick();
+            Step = null;
+            Assert.Equal(new[] { "No result selected", "No report selected" }, messages);
+            Assert.Empty(Find<Teldevex.Heureka.DomainLayer.ReportHandling.UI.ReportViewer>(page));
+        }
+
+        [Fact]
         public void TheSimulationReportShowsWhatTheSimulationStoredAndSaysSoWhereThereIsNone()
         {
             var simulation = simulate(out var project, out var configuration);
@@ -429,6 +458,47 @@ namespace PlanStart.Tests
             foreach (System.Windows.Forms.DataGridViewRow row in grid.Rows)
                 Assert.Equal(stored[row.Cells["Description"].Value.ToString()],
                     Enumerable.Range(0, 3).Select(p => Math.Round(Convert.ToDouble(row.Cells.Cast<System.Windows.Forms.DataGridViewCell>().Single(c => c.OwningColumn.Name.StartsWith("ForestData Volume") && c.OwningColumn.Name.EndsWith($"Period {p}")).Value), 2)));
+        }
+
+        [Fact]
+        public void DeletingASimulationFromTheResultListRemovesItsResultsAndOptimizations()
+        {
+            var simulation = simulate(out var project, out var configuration);
+            var tabs = Find<Crownwood.DotNetMagic.Controls.TabbedGroups>(Form).Single();
+            new Teldevex.Heureka.BaseLayer.UICommands.OpenTabPageCommand(tabs, "Optimization results",
+                () => new Teldevex.Heureka.DomainLayer.ResultHandling.UI.OptimizationResultContainerControl()).Do();
+            var page = Find<Teldevex.Heureka.DomainLayer.ResultHandling.UI.OptimizationResultContainerControl>(Form).Single();
+            var pages = Find<System.Windows.Forms.TabControl>(page).Single();
+            pages.Focus();
+            pages.SelectedIndex = 1;
+            pages.SelectedIndex = 0;
+            System.Windows.Forms.Application.DoEvents();
+            var list = Find<Teldevex.Heureka.DomainLayer.ResultHandling.UI.ResultListControl>(page).Single();
+            // Simulation results, the simulation chosen, Delete result, Yes.
+            var tools = Find<System.Windows.Forms.ToolStrip>(list).Single().Items.Cast<System.Windows.Forms.ToolStripItem>().ToList();
+            ((System.Windows.Forms.ToolStripComboBox)tools[0]).SelectedIndex = 0;
+            var simulations = Find<System.Windows.Forms.ListBox>(list).Single(b => b.SelectionMode == System.Windows.Forms.SelectionMode.One);
+            simulations.SelectedItem = simulations.Items.Cast<Simulation>().Single(s => s.Guid == simulation.Guid);
+            using (var db = configuration.TargetDb.CreateResultContext())
+                Assert.True(db.Results.Any(r => r.SimulationGuid == simulation.Guid) && db.OptimizationResults.Any(r => r.SimulationGuid == simulation.Guid));
+            Step = () =>
+            {
+                var box = MessageBox();
+                if (box == null)
+                    return false;
+                Post(box, () => Find<System.Windows.Forms.Button>(box).Single(b => b.Text.Replace("&", "") == "Yes").PerformClick());
+                return true;
+            };
+            tools.Single(i => i.Text == "Delete result").PerformClick();
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            Assert.Empty(simulations.Items);
+            using (var db = configuration.TargetDb.CreateResultContext())
+            {
+                Assert.False(db.Simulations.Any(s => s.SimulationGuid == simulation.Guid));
+                Assert.False(db.Results.Any(r => r.SimulationGuid == simulation.Guid));
+                Assert.False(db.Set<Teldevex.Heureka.BaseLayer.Database.ResultDb.Models.ForestDataResultEntity>().Any());
+                Assert.False(db.Optimizations.Any() || db.OptimizationResults.Any());
+            }
         }
 
         [Fact]
