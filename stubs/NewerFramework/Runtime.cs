@@ -6,6 +6,7 @@
 // the Resolving event over AppDomain.AssemblyResolve).
 using System.Reflection;
 using System.Reflection.Emit;
+using System.Runtime.CompilerServices;
 
 namespace System
 {
@@ -84,22 +85,32 @@ namespace System.Runtime.InteropServices
                 typeof(Dictionary<TKey, TValue>).GetMethod("FindEntry", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(TKey) }, null)
                     .CreateDelegate(typeof(Func<Dictionary<TKey, TValue>, TKey, int>));
 
-            public static readonly ValueRef<TKey, TValue> Value = createValueRef();
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+            static readonly FieldInfo entries = typeof(Dictionary<TKey, TValue>).GetField("_entries", flags) ?? typeof(Dictionary<TKey, TValue>).GetField("entries", flags);
+            static readonly IntPtr offset = valueOffset();
 
-            static ValueRef<TKey, TValue> createValueRef()
+            public static readonly ValueRef<TKey, TValue> Value = (ValueRef<TKey, TValue>)typeof(Access<TKey, TValue>).GetMethod(nameof(value), BindingFlags.Static | BindingFlags.NonPublic)
+                .MakeGenericMethod(entries.FieldType.GetElementType()).CreateDelegate(typeof(ValueRef<TKey, TValue>));
+
+            static ref TValue value<TEntry>(Dictionary<TKey, TValue> dictionary, int index) =>
+                ref Unsafe.As<TEntry, TValue>(ref Unsafe.AddByteOffset(ref ((TEntry[])entries.GetValue(dictionary))[index], offset));
+
+            /// <summary>The byte offset of the value in an entry (Mono's dynamic methods return no references).</summary>
+            static IntPtr valueOffset()
             {
-                const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-                FieldInfo entries = typeof(Dictionary<TKey, TValue>).GetField("_entries", flags) ?? typeof(Dictionary<TKey, TValue>).GetField("entries", flags);
                 Type entry = entries.FieldType.GetElementType();
-                var method = new DynamicMethod("ValueRef", typeof(TValue).MakeByRefType(), new[] { typeof(Dictionary<TKey, TValue>), typeof(int) }, typeof(Dictionary<TKey, TValue>), true);
+                var method = new DynamicMethod("ValueOffset", typeof(IntPtr), new[] { typeof(Array) }, typeof(Dictionary<TKey, TValue>), true);
                 ILGenerator il = method.GetILGenerator();
                 il.Emit(OpCodes.Ldarg_0);
-                il.Emit(OpCodes.Ldfld, entries);
-                il.Emit(OpCodes.Ldarg_1);
+                il.Emit(OpCodes.Ldc_I4_0);
                 il.Emit(OpCodes.Ldelema, entry);
                 il.Emit(OpCodes.Ldflda, entry.GetField("value", flags));
+                il.Emit(OpCodes.Ldarg_0);
+                il.Emit(OpCodes.Ldc_I4_0);
+                il.Emit(OpCodes.Ldelema, entry);
+                il.Emit(OpCodes.Sub);
                 il.Emit(OpCodes.Ret);
-                return (ValueRef<TKey, TValue>)method.CreateDelegate(typeof(ValueRef<TKey, TValue>));
+                return ((Func<Array, IntPtr>)method.CreateDelegate(typeof(Func<Array, IntPtr>)))(Array.CreateInstance(entry, 1));
             }
         }
     }
