@@ -175,6 +175,38 @@ namespace PlanStart.Tests
             Assert.Contains(manager.TreatmentUnit.Treatments[1], t => t.TreatmentType == TreatmentType.FinalFelling);
         }
     
+        // The viewer's log tally as its application docks it (LogTallyControl on the treatment
+        // manager, the project's price list chosen): a final felling is bucked into logs and its
+        // total grid holds the felled volume under bark (m3fub, below the standing volume over bark).
+        [Fact]
+        public void TheLogTallyOfAFinalFellingHoldsTheFelledVolumeUnderBark()
+        {
+            var project = NewProject("Stand");
+            project.AddItem(new Teldevex.Heureka.DomainLayer.ValueModel.Pricelist("Prices"));
+            var manager = new TreatmentManager(spruceStand(project), null);
+            using (var window = new Form())
+            {
+                var tally = new LogTallyControl(manager, new ProjectStatusHandler(), c => c.Do()) { Dock = DockStyle.Fill };
+                window.Controls.Add(tally);
+                window.Show();
+                new GrowCommand(manager, Form, false).Do();
+                double volume = manager.TreatmentUnit.Before.Volume;
+                Step = () =>
+                {
+                    var dialog = Open<FinalFellingForm>();
+                    if (dialog != null)
+                        Post(dialog, () => ((Button)dialog.AcceptButton).PerformClick());
+                    return dialog != null;
+                };
+                new FinalFellingCommand(manager, ControlCategory.GetDefault(project).GetControlTable<TreatmentModelControlTable>(), false, Form).Do();
+                Application.DoEvents();
+                Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+                DataGridView total = Find<DataGridView>(Find<LogTallyGridControl>(tally).Last()).Single();
+                DataGridViewRow sum = total.Rows[total.Rows.Count - 1];
+                Assert.InRange(Convert.ToDouble(sum.Cells[sum.Cells.Count - 1].Value), 0.8 * volume, volume);
+            }
+        }
+
         // The viewer's 3D view as its application docks it (View3DUC on the forest manager): its 3D
         // forest holds a tree for each tree of the 2D forest and follows a thinning; with no Direct3D
         // here the view draws nothing, without an error.
