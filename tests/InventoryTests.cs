@@ -653,6 +653,52 @@ namespace PlanStart.Tests
         }
 
         /// <summary>
+        /// Inventory › New inventory with no sample design (the wizard's other choice), Import field
+        /// data: the dialog then asks for the RUTDR file too, whose departments give the units their
+        /// representative areas; an InventConfig.txt beside the field file moves the units' area to
+        /// other columns.
+        /// </summary>
+        [Fact]
+        public void Inventory_NoSampleDesign_ImportFieldDataWithRutdrAndInventConfig_FromItsPage()
+        {
+            Click(Menu("Inventory"), "newInventoryInventoryToolStripMenuItem");
+            var page = Find<InventoryStartPageControl>(Form).Single();
+            Step = Answer<CreateInventoryWizard>(wizard =>
+            {
+                Named<TextBox>(wizard, "textBoxName").Text = "Unsampled";
+                Find<Button>(wizard).Single(b => b.Text == "Next >").PerformClick();
+                Find<Button>(wizard).Single(b => b.Text == "Finish").PerformClick();
+            });
+            Press(page, "_newInventoryButton");
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Find<DataGridView>(Find<InventoryListControl>(page).Single()).Single().Rows[0].Selected = true;
+
+            string file = Path.Combine(Folder, "field.txt"), rutdr = Path.Combine(Folder, "rutdr.txt");
+            File.WriteAllLines(file, InventoryTests.FieldFile().Select(l => l.Substring(17, 2) == " 1" ? l.PadRight(89) + "  25" : l));
+            File.WriteAllLines(Path.Combine(Folder, "InventConfig.txt"), new[] { "[InventTreatmentUnit]", "Area = 90-93" });
+            File.WriteAllLines(rutdr, new[] { 1, 2 }.Select(stand => InventoryTests.Record((1, 6, 1), (7, 11, stand), (12, 12, 1), (20, 25, 100 * stand), (30, 31, 1))));
+            var import = Answer<ImportInventDataDialog>(dialog =>
+            {
+                Named<TextBox>(dialog, "_inventoryFileTextBox").Text = file;
+                Named<TextBox>(dialog, "_rutdrFileTextBox").Text = rutdr;
+                Press(dialog, "_okButton");
+            });
+            Step = () =>
+            {
+                if (MessageBox() == null)
+                    return import() && false;
+                Reply("OK");
+                var dialog = Open<ImportInventDataDialog>();
+                Post(dialog, () => Press(dialog, "_closeButton"));
+                return true;
+            };
+            Press(page, "_importButton");
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal(InventoryState.ReadyForCalibration, Selected.State);
+            Assert.Equal(2L, Count("SELECT COUNT(DISTINCT RepresentativeArea) FROM InvTreatmentUnit WHERE Area = 2.5 AND RepresentativeArea IN (10, 20)"));
+        }
+
+        /// <summary>
         /// The Inventory page's last jobs on an inventory whose field data of two stands is in, the
         /// first stand checked: Export trees of the checked stand to a file, and Save as analysis
         /// area under a new top area (the unchecked stand's question and the import report
