@@ -392,6 +392,9 @@ namespace PlanStart.Tests
             Assert.All(design.GetSampledStands(), s => Assert.Equal((4, 6.0, 5.0), (s.PlotCount, s.TreePlotRadius, s.PlantPlotRadius)));
         }
 
+        private static IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes) =>
+            nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Nodes(n.Nodes)));
+
         // Types this value into each cell of the control's matrix, as a user edits the grid.
         private static void Edit(Control matrix, string value)
         {
@@ -629,16 +632,24 @@ namespace PlanStart.Tests
             Assert.Equal(2L, Count("SELECT COUNT(*) FROM InvTreatmentUnit"));
             Assert.Equal(6L, Count("SELECT COUNT(*) FROM InvTree"));
 
-            // Edit field data: the first unit ticked as checked, saved.
+            // Edit field data: the first unit ticked as checked, a tree's diameter typed into the
+            // grid of its Tree node, saved.
             Step = Answer<EditInventoryDataForm>(form =>
             {
-                Named<TreeView>(form, "_dataTreeView").Nodes[0].Checked = true;
+                var tree = Named<TreeView>(form, "_dataTreeView");
+                tree.Nodes[0].Checked = true;
+                tree.SelectedNode = Nodes(tree.Nodes).First(n => n.Text == "Tree");
+                var grid = Named<DataGridView>(form, "_dataGridView");
+                grid.CurrentCell = grid.Rows[0].Cells["Diameter"];
+                grid.BeginEdit(true);
+                grid.EditingControl.Text = "333";
                 Press(form, "_saveButton");
                 Press(form, "_closeButton");
             });
             Press(page, "_editFieldDataButton");
             Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
             Assert.Equal(1L, Count("SELECT COUNT(*) FROM InvTreatmentUnit WHERE Checked = 1"));
+            Assert.Equal(1L, Count("SELECT COUNT(*) FROM InvTree WHERE Diameter = 333"));
 
             Step = () =>
             {

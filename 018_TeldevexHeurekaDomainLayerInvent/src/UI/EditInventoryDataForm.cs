@@ -154,6 +154,11 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.UI
 			{
 				Cursor = Cursors.WaitCursor;
 				_dataGridView.EndEdit();
+				// The grid's row stays in edit until its binding ends it; only then is the value in the data set.
+				if (_dataGridView.DataSource != null)
+				{
+					BindingContext[_dataGridView.DataSource].EndCurrentEdit();
+				}
 				_inventory.Save();
 				loadTree();
 			}
