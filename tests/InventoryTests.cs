@@ -392,6 +392,9 @@ namespace PlanStart.Tests
             Assert.All(design.GetSampledStands(), s => Assert.Equal((4, 6.0, 5.0), (s.PlotCount, s.TreePlotRadius, s.PlantPlotRadius)));
         }
 
+        private static IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes) =>
+            nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Nodes(n.Nodes)));
+
         // Types this value into each cell of the control's matrix, as a user edits the grid.
         private static void Edit(Control matrix, string value)
         {
@@ -629,16 +632,24 @@ namespace PlanStart.Tests
             Assert.Equal(2L, Count("SELECT COUNT(*) FROM InvTreatmentUnit"));
             Assert.Equal(6L, Count("SELECT COUNT(*) FROM InvTree"));
 
-            // Edit field data: the first unit ticked as checked, saved.
+            // Edit field data: the first unit ticked as checked, a tree's diameter typed into the
+            // grid of its Tree node, saved.
             Step = Answer<EditInventoryDataForm>(form =>
             {
-                Named<TreeView>(form, "_dataTreeView").Nodes[0].Checked = true;
+                var tree = Named<TreeView>(form, "_dataTreeView");
+                tree.Nodes[0].Checked = true;
+                tree.SelectedNode = Nodes(tree.Nodes).First(n => n.Text == "Tree");
+                var grid = Named<DataGridView>(form, "_dataGridView");
+                grid.CurrentCell = grid.Rows[0].Cells["Diameter"];
+                grid.BeginEdit(true);
+                grid.EditingControl.Text = "333";
                 Press(form, "_saveButton");
                 Press(form, "_closeButton");
             });
             Press(page, "_editFieldDataButton");
             Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
             Assert.Equal(1L, Count("SELECT COUNT(*) FROM InvTreatmentUnit WHERE Checked = 1"));
+            Assert.Equal(1L, Count("SELECT COUNT(*) FROM InvTree WHERE Diameter = 333"));
 
             Step = () =>
             {
@@ -650,6 +661,52 @@ namespace PlanStart.Tests
             Press(page, "_deleteButton");
             Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
             Assert.Equal(0L, Count("SELECT (SELECT COUNT(*) FROM Inventory) + (SELECT COUNT(*) FROM InvTreatmentUnit) + (SELECT COUNT(*) FROM InvTree)"));
+        }
+
+        /// <summary>
+        /// Inventory › New inventory with no sample design (the wizard's other choice), Import field
+        /// data: the dialog then asks for the RUTDR file too, whose departments give the units their
+        /// representative areas; an InventConfig.txt beside the field file moves the units' area to
+        /// other columns.
+        /// </summary>
+        [Fact]
+        public void Inventory_NoSampleDesign_ImportFieldDataWithRutdrAndInventConfig_FromItsPage()
+        {
+            Click(Menu("Inventory"), "newInventoryInventoryToolStripMenuItem");
+            var page = Find<InventoryStartPageControl>(Form).Single();
+            Step = Answer<CreateInventoryWizard>(wizard =>
+            {
+                Named<TextBox>(wizard, "textBoxName").Text = "Unsampled";
+                Find<Button>(wizard).Single(b => b.Text == "Next >").PerformClick();
+                Find<Button>(wizard).Single(b => b.Text == "Finish").PerformClick();
+            });
+            Press(page, "_newInventoryButton");
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Find<DataGridView>(Find<InventoryListControl>(page).Single()).Single().Rows[0].Selected = true;
+
+            string file = Path.Combine(Folder, "field.txt"), rutdr = Path.Combine(Folder, "rutdr.txt");
+            File.WriteAllLines(file, InventoryTests.FieldFile().Select(l => l.Substring(17, 2) == " 1" ? l.PadRight(89) + "  25" : l));
+            File.WriteAllLines(Path.Combine(Folder, "InventConfig.txt"), new[] { "[InventTreatmentUnit]", "Area = 90-93" });
+            File.WriteAllLines(rutdr, new[] { 1, 2 }.Select(stand => InventoryTests.Record((1, 6, 1), (7, 11, stand), (12, 12, 1), (20, 25, 100 * stand), (30, 31, 1))));
+            var import = Answer<ImportInventDataDialog>(dialog =>
+            {
+                Named<TextBox>(dialog, "_inventoryFileTextBox").Text = file;
+                Named<TextBox>(dialog, "_rutdrFileTextBox").Text = rutdr;
+                Press(dialog, "_okButton");
+            });
+            Step = () =>
+            {
+                if (MessageBox() == null)
+                    return import() && false;
+                Reply("OK");
+                var dialog = Open<ImportInventDataDialog>();
+                Post(dialog, () => Press(dialog, "_closeButton"));
+                return true;
+            };
+            Press(page, "_importButton");
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal(InventoryState.ReadyForCalibration, Selected.State);
+            Assert.Equal(2L, Count("SELECT COUNT(DISTINCT RepresentativeArea) FROM InvTreatmentUnit WHERE Area = 2.5 AND RepresentativeArea IN (10, 20)"));
         }
 
         /// <summary>
