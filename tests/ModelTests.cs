@@ -67,20 +67,7 @@ namespace PlanStart.Tests
             return (engine, unit);
         }
 
-        [Fact]
-        public void NatureConservationSetsAsideTheStandsPatchesAndEdgeZonesNotTheStandsThemselves()
-        {
-            var parent = new TreatmentUnit(5, 1.0, "Stand") { SetAsideType = SetAsideType.ParentStand };
-            var patch = new TreatmentUnit(5, 0.1, "Patch") { ParentTreatmentUnitGuid = Guid.NewGuid(), SetAsideType = SetAsideType.WithinStand };
-            var edge = new TreatmentUnit(5, 0.1, "Edge") { ParentTreatmentUnitGuid = Guid.NewGuid(), SetAsideType = SetAsideType.EdgeZone };
-            var other = new TreatmentUnit(5, 1.0, "Other");
-            var units = new List<TreatmentUnit> { patch, parent, edge, other };
-            var allocator = new Teldevex.Heureka.DomainLayer.TreatmentModel.NatureConservation.NatureConservationAllocator(null, null);
-            Assert.False(allocator.SetAside(units, out var setAsides, () => false));
-            Assert.Equal(new[] { parent, other }, units);
-            Assert.Equal(new[] { patch, edge }, setAsides);
-            Assert.True(allocator.SetAside(units, out _, () => true));
-        }
+        // Growth
 
         [Fact]
         public void GrowingAUnitRaisesItsVolumeEachPeriodWhileMortalityTakesStems()
@@ -119,6 +106,19 @@ namespace PlanStart.Tests
             Assert.InRange(tree.Height / modelTree.Height, 1.25, 1.35);
         }
 
+        [Fact]
+        public void AThinningEffectScalesTheGrowthOfATreeThatHardlyGrowsToNoLessThanNone()
+        {
+            // 12.8222 cm: the diameter back from its own basal area is a rounding below it.
+            var (_, unit) = spruceStand(12.8222, 2);
+            var tree = unit.PredictionUnits[0].Trees.OrderBy(t => t.Diameter).First();
+            tree.Growth = 1e-30f;
+            Teldevex.Heureka.DomainLayer.ProductionModel.Production.AdjustTreeGrowthWithAdjustmentFactors(unit.PredictionUnits[0], 0.5, null);
+            Assert.Equal(0f, tree.Growth);
+        }
+
+        // Mortality
+
         // The mortality per diameter class of the dead wood control table: a period's deaths,
         // shared out by the species groups and diameter classes (from Min, below Max) of its rows.
         [Fact]
@@ -150,16 +150,7 @@ namespace PlanStart.Tests
             Assert.Equal(0, classes[2].Stems);
         }
 
-        [Fact]
-        public void AThinningEffectScalesTheGrowthOfATreeThatHardlyGrowsToNoLessThanNone()
-        {
-            // 12.8222 cm: the diameter back from its own basal area is a rounding below it.
-            var (_, unit) = spruceStand(12.8222, 2);
-            var tree = unit.PredictionUnits[0].Trees.OrderBy(t => t.Diameter).First();
-            tree.Growth = 1e-30f;
-            Teldevex.Heureka.DomainLayer.ProductionModel.Production.AdjustTreeGrowthWithAdjustmentFactors(unit.PredictionUnits[0], 0.5, null);
-            Assert.Equal(0f, tree.Growth);
-        }
+        // Thinning and felling: which stems a treatment takes
 
         [Fact]
         public void TheGuideThinsADenseStandNotAnOpenOneAndFromBelowTakesMoreOfTheSmallTrees()
@@ -182,6 +173,52 @@ namespace PlanStart.Tests
             Assert.True(unit.After.Volume < before, $"{before} -> {unit.After.Volume}");
             Assert.NotNull(unit.Treatments.FindTreatment(TreatmentType.Thinning));
         }
+
+        [Fact]
+        public void AFinalFellingHarvestsFromTheCategorysMinimumDiameterAndLeavesTheSmallerAsLitter()
+        {
+            var (engine, unit) = spruceStand(4, 10, t => t.MinDiameterFinalFelling = 8);
+            Assert.True(engine.DoFinalFelling(unit, new Teldevex.Heureka.DomainLayer.TreatmentModel.FinalFelling.FinalFellingSpecification(false)));
+            foreach (var tree in unit.PredictionUnits[0].Trees)
+            {
+                Assert.Equal(0, tree.StemsResidual);
+                Assert.Equal(tree.Diameter < 8 ? 0 : 10, tree.StemsHarvested);
+                Assert.Equal(tree.Diameter < 8 ? 10 : 0, tree.StemsCutAndLeftInForestAsLitter);
+            }
+            Assert.Equal(0, unit.After.Volume);
+            Assert.NotNull(unit.Treatments.FindTreatment(TreatmentType.FinalFelling));
+        }
+
+        // Regeneration
+
+        // What a regeneration plants: the treatment model table's regeneration settings give the
+        // number of plants per species and site index (rounded half up; the first rule that fits,
+        // else the last, which is the default), and the species is the unit's regeneration species.
+        [Fact]
+        public void ARegenerationPlantsTheNumberTheSettingsGiveForTheSpeciesAndRoundedSiteIndex()
+        {
+            var (engine, unit) = spruceStand(14, 10);
+            var table = (TreatmentModelControlTable)engine.ISetting.GetControlTable(typeof(TreatmentModelControlTable), true);
+            Assert.Equal(1700, table.GetNumberOfPlantsForSpeciesAndSI(SpeciesGroupCode.Spruce, 22.4).Item1);
+            Assert.Equal(2000, table.GetNumberOfPlantsForSpeciesAndSI(SpeciesGroupCode.Spruce, 22.5).Item1);
+            Assert.Equal(3000, table.GetNumberOfPlantsForSpeciesAndSI(SpeciesGroupCode.Pine, 27).Item1);
+            Assert.Equal(2000, table.GetNumberOfPlantsForSpeciesAndSI(SpeciesGroupCode.Birch, 24).Item1);
+            var specification = table.GetRegenerationSpecificationForTreatmentUnit(unit);
+            Assert.Equal(unit.Before.RegenerationSpecies, specification.SpeciesToPlant);
+            Assert.Equal(table.GetNumberOfPlantsForSpeciesAndSI(specification.SpeciesToPlant, unit.Before.SiteIndex).Item1, specification.NoOfPlants);
+            Assert.Equal(RegenerationMethodCode.Planting, specification.RegenerationMethod);
+            // The settings dialog's rules: the last is the default for what no other fits.
+            table.RegenerationSettingsManager.PlantInfos = new List<Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration.PlantsForSiteIndexSpeciesInfo>
+            {
+                new Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration.PlantsForSiteIndexSpeciesInfo(new List<SpeciesGroupCode> { SpeciesGroupCode.Birch }, 20, 30, 2500),
+                new Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration.PlantsForSiteIndexSpeciesInfo(new List<SpeciesGroupCode> { SpeciesGroupCode.Pine }, null, null, 1800),
+            };
+            Assert.Equal(2500, table.GetNumberOfPlantsForSpeciesAndSI(SpeciesGroupCode.Birch, 24).Item1);
+            Assert.Equal(1800, table.GetNumberOfPlantsForSpeciesAndSI(SpeciesGroupCode.Birch, 31).Item1);
+            Assert.Equal(1800, table.GetNumberOfPlantsForSpeciesAndSI(SpeciesGroupCode.Spruce, 24).Item1);
+        }
+
+        // Treatment programs and nature conservation
 
         // The programs the treatment program generator makes for a stand under continuous
         // management (unmanaged and even-aged ones need the absent crop-tree model at regeneration).
@@ -212,46 +249,19 @@ namespace PlanStart.Tests
             }
         }
 
-        // What a regeneration plants: the treatment model table's regeneration settings give the
-        // number of plants per species and site index (rounded half up; the first rule that fits,
-        // else the last, which is the default), and the species is the unit's regeneration species.
         [Fact]
-        public void ARegenerationPlantsTheNumberTheSettingsGiveForTheSpeciesAndRoundedSiteIndex()
+        public void NatureConservationSetsAsideTheStandsPatchesAndEdgeZonesNotTheStandsThemselves()
         {
-            var (engine, unit) = spruceStand(14, 10);
-            var table = (TreatmentModelControlTable)engine.ISetting.GetControlTable(typeof(TreatmentModelControlTable), true);
-            Assert.Equal(1700, table.GetNumberOfPlantsForSpeciesAndSI(SpeciesGroupCode.Spruce, 22.4).Item1);
-            Assert.Equal(2000, table.GetNumberOfPlantsForSpeciesAndSI(SpeciesGroupCode.Spruce, 22.5).Item1);
-            Assert.Equal(3000, table.GetNumberOfPlantsForSpeciesAndSI(SpeciesGroupCode.Pine, 27).Item1);
-            Assert.Equal(2000, table.GetNumberOfPlantsForSpeciesAndSI(SpeciesGroupCode.Birch, 24).Item1);
-            var specification = table.GetRegenerationSpecificationForTreatmentUnit(unit);
-            Assert.Equal(unit.Before.RegenerationSpecies, specification.SpeciesToPlant);
-            Assert.Equal(table.GetNumberOfPlantsForSpeciesAndSI(specification.SpeciesToPlant, unit.Before.SiteIndex).Item1, specification.NoOfPlants);
-            Assert.Equal(RegenerationMethodCode.Planting, specification.RegenerationMethod);
-            // The settings dialog's rules: the last is the default for what no other fits.
-            table.RegenerationSettingsManager.PlantInfos = new List<Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration.PlantsForSiteIndexSpeciesInfo>
-            {
-                new Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration.PlantsForSiteIndexSpeciesInfo(new List<SpeciesGroupCode> { SpeciesGroupCode.Birch }, 20, 30, 2500),
-                new Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration.PlantsForSiteIndexSpeciesInfo(new List<SpeciesGroupCode> { SpeciesGroupCode.Pine }, null, null, 1800),
-            };
-            Assert.Equal(2500, table.GetNumberOfPlantsForSpeciesAndSI(SpeciesGroupCode.Birch, 24).Item1);
-            Assert.Equal(1800, table.GetNumberOfPlantsForSpeciesAndSI(SpeciesGroupCode.Birch, 31).Item1);
-            Assert.Equal(1800, table.GetNumberOfPlantsForSpeciesAndSI(SpeciesGroupCode.Spruce, 24).Item1);
-        }
-
-        [Fact]
-        public void AFinalFellingHarvestsFromTheCategorysMinimumDiameterAndLeavesTheSmallerAsLitter()
-        {
-            var (engine, unit) = spruceStand(4, 10, t => t.MinDiameterFinalFelling = 8);
-            Assert.True(engine.DoFinalFelling(unit, new Teldevex.Heureka.DomainLayer.TreatmentModel.FinalFelling.FinalFellingSpecification(false)));
-            foreach (var tree in unit.PredictionUnits[0].Trees)
-            {
-                Assert.Equal(0, tree.StemsResidual);
-                Assert.Equal(tree.Diameter < 8 ? 0 : 10, tree.StemsHarvested);
-                Assert.Equal(tree.Diameter < 8 ? 10 : 0, tree.StemsCutAndLeftInForestAsLitter);
-            }
-            Assert.Equal(0, unit.After.Volume);
-            Assert.NotNull(unit.Treatments.FindTreatment(TreatmentType.FinalFelling));
+            var parent = new TreatmentUnit(5, 1.0, "Stand") { SetAsideType = SetAsideType.ParentStand };
+            var patch = new TreatmentUnit(5, 0.1, "Patch") { ParentTreatmentUnitGuid = Guid.NewGuid(), SetAsideType = SetAsideType.WithinStand };
+            var edge = new TreatmentUnit(5, 0.1, "Edge") { ParentTreatmentUnitGuid = Guid.NewGuid(), SetAsideType = SetAsideType.EdgeZone };
+            var other = new TreatmentUnit(5, 1.0, "Other");
+            var units = new List<TreatmentUnit> { patch, parent, edge, other };
+            var allocator = new Teldevex.Heureka.DomainLayer.TreatmentModel.NatureConservation.NatureConservationAllocator(null, null);
+            Assert.False(allocator.SetAside(units, out var setAsides, () => false));
+            Assert.Equal(new[] { parent, other }, units);
+            Assert.Equal(new[] { patch, edge }, setAsides);
+            Assert.True(allocator.SetAside(units, out _, () => true));
         }
     }
 }
@@ -581,14 +591,17 @@ namespace PlanStart.Tests
         }
     }
 
-    // Monte Carlo runs of the strategic simulation over the same stands.
+    // Monte Carlo runs of the strategic simulation over the same stands (started as Generate Monte
+    // Carlo treatment programs starts them): each run draws its own stochastic mortality.
     public class MonteCarloTests : ImportedStandsHarness
     {
         [Fact]
-        public void AMonteCarloRunSavesEachOfItsSimulationsWithTheStandsProgramsOverTheHorizon()
+        public void EachMonteCarloRunSavesItsProgramsOverTheHorizonWithItsOwnDraws()
         {
             var (project, analysis, configuration) = importedStands(TreatmentManagement.Continuous);
             // Continuous management: even-aged programs regenerate, which needs the absent crop-tree model.
+            ControlCategory.GetDefault(project).GetControlTable<Teldevex.Heureka.DomainLayer.ProductionModel.ProductionModelControlTable>().MortalityModel =
+                Teldevex.Heureka.DomainLayer.ProductionModel.MortalityImplementationType.Stochastic;
             analysis.NumMonteCarloSimulations = 2;
             var volume = typeof(ForestData).GetProperty("Volume");
             var creator = new SimulationCreatorWorker(configuration.SimulationManager, SimulationType.Strategic,
@@ -598,11 +611,16 @@ namespace PlanStart.Tests
             Assert.True(Errors.Count == 0, string.Join("\n", Errors));
             using (var db = configuration.TargetDb.CreateResultContext())
             {
-                var runs = db.Results.ToList().GroupBy(r => r.SimulationGuid).ToList();
+                var runs = db.Results.Include(r => r.ResultForestData).ToList().GroupBy(r => r.SimulationGuid).ToList();
                 Assert.Equal(2, runs.Count);
                 Assert.All(runs, run => Assert.All(run.GroupBy(r => (r.TreatmentUnitGuid, r.AlternativeNo)), program =>
                     Assert.Equal(new[] { 0, 1, 2 }, program.Select(r => r.Period).OrderBy(p => p))));
                 Assert.All(runs, run => Assert.Equal(2, run.Select(r => r.TreatmentUnitGuid).Distinct().Count()));
+                // The stands start alike in both runs; what died in the first period differs.
+                Func<int, IEnumerable<double>> volumes = period => runs.Select(run => run.Where(r => r.Period == period)
+                    .OrderBy(r => r.TreatmentUnitGuid).ThenBy(r => r.AlternativeNo).Sum(r => (double)r.ResultForestData.VolumeBefore)).ToList();
+                Assert.Single(volumes(0).Distinct());
+                Assert.Equal(2, volumes(1).Distinct().Count());
             }
         }
     }
