@@ -253,6 +253,47 @@ namespace PlanStart.Tests
             Assert.Contains("3 polygons imported", told);
             return (analysisArea, units);
         }
+
+        // A plot of ten trees under each stand, old spruce but under the stands named (young pine),
+        // each stand a hectare, and every stand of the area chosen.
+        protected static void plant(AnalysisArea analysisArea, params string[] young)
+        {
+            using (var db = analysisArea.ForestDb.CreateForestContext())
+            {
+                foreach (var unit in db.TreatmentUnits.ToList())
+                {
+                    bool old = !young.Contains(unit.Description);
+                    var plot = new ReferenceUnitEntity { ReferenceUnitGuid = Guid.NewGuid(), PlotArea = 100f, Latitude = 63, Altitude = 300, SiteIndex = 26, MeanAgeTotal = old ? 60 : 15,
+                        Date = DateOnly.FromDateTime(new DateTime(2024, 6, 1)), CreatedDate = DateTime.Now };
+                    for (int i = 0; i < 10; i++)
+                        plot.Trees.Add(new TreeEntity { TreeGuid = Guid.NewGuid(), SpeciesCode = old ? 20 : 10, Diameter = old ? 20 + i : 4, Height = old ? 18 + 0.5 * i : 4, Age = old ? 60 : 15, OriginalId = i });
+                    db.ReferenceUnits.Add(plot);
+                    unit.Area = 1f;
+                    unit.Date = plot.Date;
+                    db.Add(new CellEntity { CellGuid = Guid.NewGuid(), TreatmentUnitGuid = unit.TreatmentUnitGuid, ReferenceUnitGuid = plot.ReferenceUnitGuid, DirectCountyCode = 5 });
+                }
+                db.SaveChanges();
+            }
+            foreach (var area in analysisArea.Areas)
+                area.SelectTreatmentUnits(area.AllTreatmentUnits);
+            // The legal minimum final felling ages are not in the first commit: the user's own.
+            Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault((Teldevex.Heureka.DomainLayer.ProjectHandling.Project)Service<Teldevex.Heureka.BaseLayer.Projects.IProjectService>.Get().ActiveProject)
+                .GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentModelControlTable>().MinFinalFellingAges = new SpeciesIntCollection(70);
+        }
+
+        // The chosen stands simulated over the periods, the properties given stored, as the
+        // program saves a simulation with its optimization (each stand's first program).
+        protected Teldevex.Heureka.DomainLayer.ResultHandling.Simulation simulate(AnalysisArea analysisArea, int periods, params ResultProperty[] properties)
+        {
+            var project = (Teldevex.Heureka.DomainLayer.ProjectHandling.Project)Projects.ActiveProject;
+            analysisArea.PlanningHorizon = periods;
+            var creator = new Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling.SimulationCreatorWorker(Teldevex.Heureka.DomainLayer.ResultHandling.ResultConfiguration.GetResultConfiguration(project).SimulationManager,
+                Teldevex.Heureka.DomainLayer.ResultHandling.SimulationType.Strategic, properties.GroupBy(p => p.Property.DeclaringType).ToDictionary(g => g.Key, g => (IList<ResultProperty>)g.ToList()), "Simulated");
+            creator.DoWork();
+            ((Teldevex.Heureka.BaseLayer.ComponentModel.ILongRunningOperation)new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TreatmentProgramManager(project, analysisArea, creator.Simulation)).DoWork();
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            return creator.Simulation;
+        }
     }
 
     // The spatial jobs as a user runs them in PlanStart: Tools › Update shape border, the stand
@@ -373,26 +414,7 @@ namespace PlanStart.Tests
         {
             var (analysisArea, units) = importStands();
             var project = (Teldevex.Heureka.DomainLayer.ProjectHandling.Project)Projects.ActiveProject;
-            // The legal minimum final felling ages are not in the first commit: the user's own stand in.
-            Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(project).GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentModelControlTable>().MinFinalFellingAges = new SpeciesIntCollection(70);
-            // A spruce plot of ten trees under each stand.
-            using (var db = analysisArea.ForestDb.CreateForestContext())
-            {
-                foreach (var unit in db.TreatmentUnits.ToList())
-                {
-                    var plot = new ReferenceUnitEntity { ReferenceUnitGuid = Guid.NewGuid(), PlotArea = 100f, Latitude = 63, Altitude = 300, SiteIndex = 26, MeanAgeTotal = 60,
-                        Date = DateOnly.FromDateTime(new DateTime(2024, 6, 1)), CreatedDate = DateTime.Now };
-                    for (int i = 0; i < 10; i++)
-                        plot.Trees.Add(new TreeEntity { TreeGuid = Guid.NewGuid(), SpeciesCode = 20, Diameter = 20 + i, Height = 18 + 0.5 * i, Age = 60, OriginalId = i });
-                    db.ReferenceUnits.Add(plot);
-                    unit.Area = 1f;
-                    unit.Date = plot.Date;
-                    db.Add(new CellEntity { CellGuid = Guid.NewGuid(), TreatmentUnitGuid = unit.TreatmentUnitGuid, ReferenceUnitGuid = plot.ReferenceUnitGuid, DirectCountyCode = 5 });
-                }
-                db.SaveChanges();
-            }
-            foreach (var area in analysisArea.Areas)
-                area.SelectTreatmentUnits(area.AllTreatmentUnits);
+            plant(analysisArea);
             var state = Service<Teldevex.Heureka.DomainLayer.ResultHandling.InitialStateHandling.InitialStateManager>.Get();
             state.SetProject(project);
             new Teldevex.Heureka.DomainLayer.ResultHandling.UI.GenerateInitialStateCommand(state, null, false, false).Do();
@@ -452,12 +474,13 @@ namespace PlanStart.Tests
         }
 
         [Fact]
-        public void TheMapOfTheAnalysisAreaDrawsItsStandsAndZoomsToThem()
+        public void TheMapOfTheAnalysisAreaDrawsItsStandsZoomsPansAndColoursThemByTheirSimulatedRegenerationSpecies()
         {
             var (analysisArea, units) = importStands();
-            // The stands chosen in the analysis area, as its control chooses them.
-            foreach (var area in analysisArea.Areas)
-                area.SelectTreatmentUnits(area.AllTreatmentUnits);
+            // Stands 1 and 3 of old spruce, stand 2 of young pine, chosen and simulated: the species
+            // each regenerates with (its site index species) is stored with the result's forest data.
+            plant(analysisArea, "2");
+            simulate(analysisArea, 1, new ResultProperty(typeof(ForestData).GetProperty("RegenerationSpecies"), TreatmentUnitResultType.Before));
             // The stands are in SWEREF 99 TM; asked, the map takes on their coordinate system.
             Step = () =>
             {
@@ -493,6 +516,50 @@ namespace PlanStart.Tests
                 heurekaMap.ZoomMapToFitWindow();
                 Assert.True(heurekaMap.ViewExtents.Contains(new Extent(600000, 6600000, 601100, 6600100)));
                 Assert.True(heurekaMap.ViewExtents.Width < 5000);
+
+                // Pan, then a drag 100 pixels right and 50 down: the point taken stays under the
+                // mouse, the view the same size.
+                Find<ToolStrip>(map).SelectMany(t => t.Items.OfType<ToolStripButton>()).Single(b => b.Text == "Pan").PerformClick();
+                double width = heurekaMap.ViewExtents.Width, height = heurekaMap.ViewExtents.Height;
+                var taken = heurekaMap.PixelToProj(new System.Drawing.Point(200, 200));
+                foreach (var (handler, x, y) in new[] { ("OnMouseDown", 200, 200), ("OnMouseMove", 300, 250), ("OnMouseUp", 300, 250) })
+                    typeof(Control).GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(heurekaMap, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
+                var under = heurekaMap.PixelToProj(new System.Drawing.Point(300, 250));
+                Assert.Equal(taken.X, under.X, 6);
+                Assert.Equal(taken.Y, under.Y, 6);
+                Assert.Equal(width, heurekaMap.ViewExtents.Width, 6);
+                Assert.Equal(height, heurekaMap.ViewExtents.Height, 6);
+
+                // The simulation is shown; its regeneration species chosen among the variables and
+                // given the colour classes its dialog offers (OK): each species' stands in its colour.
+                Step = () =>
+                {
+                    var dialog = Open<CreateMapPropertyEnumDialog>();
+                    if (dialog == null)
+                        return false;
+                    Post(dialog, () => Find<Button>(dialog).Single(b => b.Name == "okButton").PerformClick());
+                    return true;
+                };
+                var variables = Find<MapPropertyControl>(map).Single();
+                IEnumerable<Crownwood.DotNetMagic.Controls.Node> nodes(Crownwood.DotNetMagic.Controls.NodeCollection list) =>
+                    list.Cast<Crownwood.DotNetMagic.Controls.Node>().SelectMany(n => new[] { n }.Concat(nodes(n.Nodes)));
+                var tree = Find<Crownwood.DotNetMagic.Controls.TreeControl>(variables).Single();
+                tree.SelectedNode = nodes(tree.Nodes).Single(n => n.Tag is System.Reflection.PropertyInfo p && p.Name == "RegenerationSpecies");
+                Find<ToolStrip>(variables).Single().Items[0].PerformClick();
+                // The map draws its stands as a new layer.
+                until = DateTime.Now.AddSeconds(30);
+                while (!(stands = heurekaMap.Layers.OfType<DotSpatial.Controls.MapPolygonLayer>().Single()).DataSet.Features.All(f => Convert.ToInt32(f.DataRow["CurrentCategory"]) > 0) && DateTime.Now < until)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(50);
+                }
+                Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+                var colour = stands.DataSet.Features.ToDictionary(f => (Guid)f.DataRow["Guid"], f => ((DotSpatial.Symbology.PolygonScheme)stands.Symbology).Categories
+                    .Single(c => c.FilterExpression == "[CurrentCategory] = " + f.DataRow["CurrentCategory"]).GetColor());
+                // The dialog's palette in the order of the species: unknown red, pine blue, spruce green.
+                Assert.Equal(System.Drawing.Color.Green.ToArgb(), colour[units[0].TreatmentUnitGuid].ToArgb());
+                Assert.Equal(System.Drawing.Color.Blue.ToArgb(), colour[units[1].TreatmentUnitGuid].ToArgb());
+                Assert.Equal(System.Drawing.Color.Green.ToArgb(), colour[units[2].TreatmentUnitGuid].ToArgb());
             }
             ClickItem("saveToolStripMenuItem");
         }

@@ -229,40 +229,14 @@ namespace PlanStart.Tests
         [Fact]
         public void AHabitatModelRunStoresEachStandsMeanHabitatValueWhereItsNeighbourhoodHoldsEnoughHabitat()
         {
-            // The three imported stands, a hectare each: 1 and 2 side by side, 3 apart. Stands 1 and
-            // 3 hold old spruce, stand 2 young.
+            // The three imported stands, a hectare each: 1 and 2 side by side, 3 apart; stands 1 and
+            // 3 hold old spruce, stand 2 young. A simulation of their volume.
             var (analysisArea, units) = importStands();
             var project = (Project)Projects.ActiveProject;
-            using (var db = analysisArea.ForestDb.CreateForestContext())
-            {
-                foreach (var unit in db.TreatmentUnits.ToList())
-                {
-                    bool old = unit.Description != "2";
-                    var plot = new ReferenceUnitEntity { ReferenceUnitGuid = Guid.NewGuid(), PlotArea = 100f, Latitude = 63, Altitude = 300, SiteIndex = 26, MeanAgeTotal = old ? 60 : 15,
-                        Date = DateOnly.FromDateTime(new DateTime(2024, 6, 1)), CreatedDate = DateTime.Now };
-                    for (int i = 0; i < 10; i++)
-                        plot.Trees.Add(new TreeEntity { TreeGuid = Guid.NewGuid(), SpeciesCode = 20, Diameter = old ? 20 + i : 4, Height = old ? 18 + 0.5 * i : 4, Age = old ? 60 : 15, OriginalId = i });
-                    db.ReferenceUnits.Add(plot);
-                    unit.Area = 1f;
-                    unit.Date = plot.Date;
-                    db.Add(new CellEntity { CellGuid = Guid.NewGuid(), TreatmentUnitGuid = unit.TreatmentUnitGuid, ReferenceUnitGuid = plot.ReferenceUnitGuid, DirectCountyCode = 5 });
-                }
-                db.SaveChanges();
-            }
-            foreach (var area in analysisArea.Areas)
-                area.SelectTreatmentUnits(area.AllTreatmentUnits);
-            var category = ControlCategory.GetDefault(project);
-            // The legal minimum final felling ages are not in the first commit: the user's own.
-            category.GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentModelControlTable>().MinFinalFellingAges = new SpeciesIntCollection(70);
-            analysisArea.PlanningHorizon = 1;
-            // A simulation of their volume, saved with its optimization (each stand's first program).
+            plant(analysisArea, "2");
             var volume = new ResultProperty(typeof(ForestData).GetProperty("Volume"), TreatmentUnitResultType.Before);
             var configuration = ResultConfiguration.GetResultConfiguration(project);
-            var creator = new Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling.SimulationCreatorWorker(configuration.SimulationManager, SimulationType.Strategic,
-                new Dictionary<Type, IList<ResultProperty>> { { typeof(ForestData), new List<ResultProperty> { volume } } }, "Simulated");
-            creator.DoWork();
-            ((Teldevex.Heureka.BaseLayer.ComponentModel.ILongRunningOperation)new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TreatmentProgramManager(project, analysisArea, creator.Simulation)).DoWork();
-            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            simulate(analysisArea, 1, volume);
 
             // A raster model on 25 m cells: habitat score 1 where the volume exceeds 50 m3/ha, 0.5 where
             // there is any; a cell counts only where 1.2 ha of habitat (a score 0.5 cell half) lies within 200 m.

@@ -93,6 +93,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.UI
                     ? resultDataSet.Tables["Treatment result"]
                     : resultDataSet.Tables[0];
                 string column = resultReader.GetColumnName(mapProperty.Property, mapProperty.Species, mapProperty.TreatmentUnitResultType);
+                Type type = BaseLayer.Reflection.HGeneric.ConvertNullableToUnderlyingType(mapProperty.Property.PropertyType);
                 foreach (DataRow dr in resultDataTable.Rows)
                 {
                     if (!dr.Table.Columns.Contains(column) || dr.IsNull(column)
@@ -102,9 +103,12 @@ namespace Teldevex.Heureka.DomainLayer.GIS.UI
                     }
                     Guid treatmentUnitGuid = (Guid)dr["TreatmentUnitGuid"];
                     object value = dr[column];
+                    // The reader hands values on as text; the conditions compare an enum's number or a bool.
+                    object typed = value is string text && (type.IsEnum || type == typeof(bool))
+                        ? (type.IsEnum ? Convert.ToInt32(Enum.Parse(type, text)) : bool.Parse(text)) : value;
                     foreach (MapDataTypes.MapProperty condition in MapPropertyList)
                     {
-                        if (condition.Evaluate(value) && !colors.ContainsKey(treatmentUnitGuid))
+                        if (condition.Evaluate(typed) && !colors.ContainsKey(treatmentUnitGuid))
                         {
                             colors.Add(treatmentUnitGuid, new KeyValuePair<Color, object>(condition.ImageColor, value));
                         }
