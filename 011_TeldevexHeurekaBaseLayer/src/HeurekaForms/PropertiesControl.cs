@@ -204,8 +204,10 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
 		
 			if(this.propertyGrid1.SelectedObject != null)
 			{
-				// Assigning the same object again makes the grid re-read every property value.
+				// Assigning the same object again makes the grid re-read every property value
+				// (Mono's grid ignores the same object, so it is refreshed too).
 				this.propertyGrid1.SelectedObject = this.propertyGrid1.SelectedObject;
+				this.propertyGrid1.Refresh();
 			}
 		}
 
