@@ -1,5 +1,6 @@
 using System.Reflection;
 using System.Windows.Forms;
+using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.ValueModel;
 using Teldevex.Heureka.DomainLayer.ValueModel.UI;
 using Xunit;
@@ -50,7 +51,7 @@ namespace PlanStart.Tests
         }
 
         // Picks the species group in the dialog that Add timber price list opens, once it shows.
-        private static void pick(Control owner, Teldevex.Heureka.DomainLayer.CommonForestModels.SpeciesGroupCode species)
+        private static void pick(Control owner, SpeciesGroupCode species)
         {
             Post(owner, () =>
             {
@@ -86,7 +87,7 @@ namespace PlanStart.Tests
                 type(timber, 0, 0, "14", "400", "350", "300");
                 type(timber, 1, 0, "20", "500", "450", "-400");
                 type(timber, 1, 3, "400");
-                pick(d, Teldevex.Heureka.DomainLayer.CommonForestModels.SpeciesGroupCode.Birch);
+                pick(d, SpeciesGroupCode.Birch);
                 Find<Button>(d).Single(b => b.Text == "Add timber price list").PerformClick();
                 Assert.Equal("Birch", Find<ComboBox>(d).Single().Text);
                 Find<Button>(d).Single(b => b.Text == "Remove timber price list").PerformClick();
@@ -98,9 +99,9 @@ namespace PlanStart.Tests
             var list = project.GetItems(typeof(Pricelist)).Cast<Pricelist>().Single();
             Assert.Equal(("Mill", 250.0, 270.0, 40.0, true), (list.Name, list.Pulp.Pine, list.Pulp.Spruce, list.FuelWoodPrice, list.IsValid));
             Assert.Equal(new[] { "Pine", "Spruce" }, list.Timber.Select(t => t.ToString()));
-            Assert.Equal(new[] { "14: 400/350/300", "20: 500/450/400" }, list.Timber[Teldevex.Heureka.DomainLayer.CommonForestModels.SpeciesGroupCode.Pine].Prices.Select(p => p.ToString()));
+            Assert.Equal(new[] { "14: 400/350/300", "20: 500/450/400" }, list.Timber[SpeciesGroupCode.Pine].Prices.Select(p => p.ToString()));
             new ValidatePricelistCommand(list).Do();
-            double value = list.GetBuckingResult(Teldevex.Heureka.DomainLayer.CommonForestModels.SpeciesGroupCode.Pine,
+            double value = list.GetBuckingResult(SpeciesGroupCode.Pine,
                 Teldevex.Heureka.DomainLayer.ProductionModel.TaperEdgrenNylinder.EdgrenNylinderRegion.South, 30, 22).ValuePerM3Fub;
             Assert.True(list.IsPricelistCalculated() && value > 250, value.ToString());
         }
@@ -135,6 +136,58 @@ namespace PlanStart.Tests
             Assert.False(list.IsPricelistCalculated());
             var configuration = Teldevex.Heureka.DomainLayer.ResultHandling.ResultConfiguration.GetResultConfiguration(project);
             Assert.Empty(configuration.SimulationManager.StrategicSimulations);
+        }
+    }
+
+    // The cost table of PlanStart's main window: its net prices entered as a user does, from the
+    // table's properties in View › Control categories.
+    public class CostTableJobTests : ProgramHarness
+    {
+        [Fact]
+        public void NetPricesAreEnteredFromTheCostTablesPropertiesInTheControlCategoriesWindow()
+        {
+            var table = Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(NewProject("NetPrices")).GetControlTable<CostControlTable>();
+            Click(Menu("View"), "_controlCategoryWindowToolStripMenuItem");
+            var tree = Find<Crownwood.DotNetMagic.Controls.TreeControl>(Find<Teldevex.Heureka.DomainLayer.ProjectHandling.UI.CategoryExplorerControl>(Form).Single()).Single();
+            IEnumerable<Crownwood.DotNetMagic.Controls.Node> nodes(Crownwood.DotNetMagic.Controls.NodeCollection list) =>
+                list.Cast<Crownwood.DotNetMagic.Controls.Node>().SelectMany(n => new[] { n }.Concat(nodes(n.Nodes)));
+            var node = nodes(tree.Nodes).Single(n => n.Tag == table);
+            node.Parent.Select();
+            node.Select();
+            Application.DoEvents();
+            var grid = Find<PropertyGrid>(Form).Single();
+            GridItem root = grid.SelectedGridItem;
+            while (root.Parent != null)
+                root = root.Parent;
+            IEnumerable<GridItem> items(GridItem item) => item.GridItems.Cast<GridItem>().SelectMany(i => new[] { i }.Concat(items(i)));
+            grid.SelectedGridItem = items(root).First(i => i.PropertyDescriptor?.Name == "UserNetPricesSettings");
+            Step = () =>
+            {
+                if (!(Open<UserNetPricesSettingsManagerDialog>() is Form dialog))
+                    return false;
+                Post(dialog, () =>
+                {
+                    // Timber at 420 for pine (a column beside the default one), 380 for the rest.
+                    Find<ComboBox>(dialog).Single().SelectedItem = SpeciesGroupCode.Pine;
+                    Find<Button>(dialog).Single(b => b.Name == "_addRemoveSpeciesButton").PerformClick();
+                    var prices = Find<DataGridView>(dialog).Single();
+                    foreach (var (column, text) in new[] { ("Pine", "420"), ("Default", "380") })
+                    {
+                        prices.CurrentCell = prices.Rows[(int)ProductType.Timber].Cells[column];
+                        prices.BeginEdit(true);
+                        prices.EditingControl.Text = text;
+                        prices.EndEdit();
+                    }
+                    Find<Button>(dialog).Single(b => b.Name == "_acceptButton").PerformClick();
+                });
+                return true;
+            };
+            Find<Button>(grid).Single(b => b.Visible).PerformClick();
+            Step = null;
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            var netPrices = table.UserNetPricesSettings.UserNetPricesSettings;
+            Assert.Equal((420.0, 380.0), (netPrices.GetValueOrDefault(ProductType.Timber, SpeciesGroupCode.Pine),
+                netPrices.GetValueOrDefault(ProductType.Timber, SpeciesGroupCode.Spruce)));
         }
     }
 }
