@@ -580,6 +580,28 @@ namespace PlanStart.Tests
             Assert.Equal(2 * volume, points.Sum(p => p.YValues[0]), 3);
             Assert.Equal("61-", chart.ChartAreas[0].AxisX.CustomLabels.Single(l => l.FromPosition < points.Single(p => p.YValues[0] > 0).XValue
                 && l.ToPosition > points.Single(p => p.YValues[0] > 0).XValue).Text);
+
+            // The chart templates: the area by each class on the X axis holds the unit's 2 ha (the species class shows volume).
+            var combos = Find<System.Windows.Forms.ComboBox>(graph).ToList();
+            var x = combos.Single(c => c.Name == "_xAxisComboBox");
+            var y = combos.Single(c => c.Name == "_yAxisComboBox");
+            foreach (var template in x.Items.Cast<object>().ToList())
+            {
+                x.SelectedItem = template;
+                bool species = template is Teldevex.Heureka.DomainLayer.ResultHandling.CustomizableGraphCalculator.SpeciesClass;
+                if (!species)
+                    y.SelectedIndex = 1;
+                for (int i = 0; i < 100 && (graph.UpdatingGraph || chart.Series.Count == 0); i++)
+                {
+                    System.Windows.Forms.Application.DoEvents();
+                    System.Threading.Thread.Sleep(50);
+                }
+                Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+                // The maturity (SKS) and management classes are the stand register's: a unit without one is in none.
+                bool register = template is Teldevex.Heureka.DomainLayer.ResultHandling.CustomizableGraphCalculator.MaturitySKSClass
+                    || template is Teldevex.Heureka.DomainLayer.ResultHandling.CustomizableGraphCalculator.ManagementClass;
+                Assert.Equal(species ? 2 * volume : register ? 0 : 2, chart.Series.Sum(s => s.Points.Sum(p => p.YValues[0])), 3);
+            }
         }
 
         [Fact]
