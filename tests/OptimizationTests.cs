@@ -17,7 +17,7 @@ namespace PlanStart.Tests
     public class OptimizationTests : ProgramHarness
     {
         [Fact]
-        public void SettingsOptimizationListsTheLicensedSolvers()
+        public void SettingsOptimizationListsTheLicensedSolversAndKeepsTheChoice()
         {
             string[] solvers = null;
             Step = () =>
@@ -33,11 +33,16 @@ namespace PlanStart.Tests
                     if (combo == null)
                         return false;
                     solvers = combo.Items.Cast<object>().Select(combo.GetItemText).ToArray();
+                    // The user picks lp_solve and saves the settings.
+                    combo.SelectedIndex = Array.IndexOf(solvers, "LpSolve");
                 }
-                Post(dialog, () => dialog.Close());
+                Post(dialog, () => Find<Button>(dialog).Single(b => b.Name == "_okButton").PerformClick());
                 return true;
             };
+            string before = ModelManager.Configuration.GetString("SolverName", "");
             Click(Menu("Tools"), "settingsToolStripMenuItem1");
+            string chosen = SolverManager.GetLpSolverName();
+            ModelManager.Configuration.SetString("SolverName", before);
             Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
             // lp_solve (served here) and the default CoinOR; the commercial solvers have no licence.
             Assert.Contains("LpSolve", solvers);
@@ -45,6 +50,8 @@ namespace PlanStart.Tests
             Assert.DoesNotContain(solvers, s => s.StartsWith("Gurobi") || s.StartsWith("Mosek") || s == "CPLEX" || s.StartsWith("FICO"));
             Assert.True(SolverManager.IsAvailable("LpSolve"));
             Assert.False(SolverManager.IsAvailable("Gurobi 12.0"));
+            // A solve takes the solver chosen there.
+            Assert.Equal("LpSolve", chosen);
         }
 
         [Fact]
@@ -118,6 +125,61 @@ namespace PlanStart.Tests
                 var programs = db.Results.Where(r => r.SimulationGuid == simulation.Guid).ToList().GroupBy(r => r.AlternativeNo).ToList();
                 Assert.NotEmpty(programs);
                 Assert.All(programs, p => Assert.Equal(new[] { 0, 1, 2, 3, 4 }, p.Select(r => r.Period).OrderBy(n => n)));
+            }
+        }
+
+        // Re-run a strategic simulation (023's command for programs based on an earlier run, with
+        // simulations to choose from, as a user runs it: the price list question answered Yes, the
+        // earlier simulation chosen, OK): the new simulation replays the treatments of each program,
+        // so its programs keep their periods and standing volumes.
+        [Fact]
+        public void RerunOfASimulationReplaysItsPrograms()
+        {
+            var project = NewProject("Rerun");
+            oneSpruceStand(project);
+            Step = () =>
+            {
+                var box = MessageBox();
+                if (box != null)
+                    Post(box, () => Find<Button>(box).First(b => b.Text.Replace("&", "") == "Yes" || b.Text == "OK").PerformClick());
+                var select = Open<Teldevex.Heureka.DomainLayer.Forest.UI.SelectResultTypesDialog>();
+                if (select == null)
+                    return false;
+                Find<TextBox>(select).Single(t => t.Name == "_simulationNameTextBox").Text = "Programs";
+                select.MaxPeriods = 3;
+                Post(select, () => Find<Button>(select).Single(b => b.Name == "okButton").PerformClick());
+                return true;
+            };
+            new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI.GenerateTreatmentProgramsCommand(null, null).Do();
+            var configuration = Teldevex.Heureka.DomainLayer.ResultHandling.ResultConfiguration.GetResultConfiguration(project);
+            var source = configuration.SimulationManager.StrategicSimulations.Single();
+            string[] offered = null;
+            Step = () =>
+            {
+                var box = MessageBox();
+                if (box != null)
+                    Post(box, () => Find<Button>(box).First(b => b.Text.Replace("&", "") == "Yes" || b.Text == "OK").PerformClick());
+                var select = Open<Teldevex.Heureka.DomainLayer.Forest.UI.SelectResultTypesDialog>();
+                if (select == null)
+                    return false;
+                var simulations = Find<ComboBox>(select).Single(c => c.Name == "_optimizationComboBox");
+                offered = simulations.Items.Cast<object>().Select(simulations.GetItemText).ToArray();
+                simulations.SelectedIndex = 0;
+                Post(select, () => Find<Button>(select).Single(b => b.Name == "okButton").PerformClick());
+                return true;
+            };
+            new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI.GenerateProgramsBasedOnOptimizationCommand(ResultType.Simulation, null, null).Do();
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal(new[] { source.FormattedName }, offered);
+
+            var rerun = configuration.SimulationManager.StrategicSimulations.Single(s => s.Guid != source.Guid);
+            Assert.Equal("Based on " + source.FormattedName, rerun.Description);
+            using (var db = configuration.TargetDb.CreateResultContext())
+            {
+                Func<Guid, object[]> programs = guid => db.Results.Where(r => r.SimulationGuid == guid).OrderBy(r => r.AlternativeNo).ThenBy(r => r.Period)
+                    .Select(r => new { r.AlternativeNo, r.Period, r.ResultForestData.VolumeBefore }).ToList().Select(r => (object)$"{r.AlternativeNo}/{r.Period}: {r.VolumeBefore:0.0}").ToArray();
+                Assert.NotEmpty(programs(source.Guid));
+                Assert.Equal(programs(source.Guid), programs(rerun.Guid));
             }
         }
 
