@@ -1029,12 +1029,12 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                 }
                 TypeOfFinalFelling fellingType = ((TreatmentModelControlTable) _treatmentControlCategory.GetControlTable(typeof(TreatmentModelControlTable), true)).GetTypeOfFinalFelling(tUnit);
                 treatmentSpecification.FinalFellingType = fellingType;
-                if (fellingType == TypeOfFinalFelling.Shelterwood || fellingType == TypeOfFinalFelling.Shelterwood) {
+                if (fellingType == TypeOfFinalFelling.SeedTree || fellingType == TypeOfFinalFelling.Shelterwood) {
                     if (_treatmentUnitEngine.DoFinalFellingSeedTree(tUnit, 
                             new FinalFellingSpecification(_tpgControlTable.ForestFuelExtractionFinalFelling, harvestStumps)
                             {
                                 TreeRetention = 
-                                    fellingType == TypeOfFinalFelling.Shelterwood ?
+                                    fellingType == TypeOfFinalFelling.SeedTree ?
                                         _planVisTreatmentControlTable.FinalFellingSeedTrees :
                                         _planVisTreatmentControlTable.FinalFellingShelterWood                                    
                             }))
