@@ -115,6 +115,59 @@ namespace PlanStart.Tests
             }
         }
 
+        // The 2D view's tools as a user works them, beside the viewer's info pane: Select and a
+        // drag over the view marks trees (the pane counts them), a thinning takes them out first
+        // (a strip road), and Info and a click on a tree show that tree in the pane.
+        [Fact]
+        public void TreesMarkedInTheTwoDimensionalViewShowInTheInfoPaneAndTheThinningTakesThemOut()
+        {
+            var project = NewProject("Stand");
+            var manager = new TreatmentManager(spruceStand(project, 10, 6), null);
+            ControlCategory.GetDefault(project).GetControlTable<TreatmentModelControlTable>().MinFinalFellingAges = new SpeciesIntCollection(200);
+            var forests = new VisualForestManager(manager, null);
+            using (var window = new Form { Width = 900, Height = 700 })
+            {
+                var view = new View2DUC(forests) { Dock = DockStyle.Fill };
+                var info = new ViewTreeInfoUC(forests, manager) { Dock = DockStyle.Right, Width = 250 };
+                window.Controls.Add(view);
+                window.Controls.Add(info);
+                window.Show();
+                Application.DoEvents();
+                Control area = Find<Panel>(view).Single(p => p.Name == "DrawArea");
+                ToolStripItem tool(string name) => Find<ToolStrip>(view).SelectMany(t => t.Items.Cast<ToolStripItem>()).Single(i => i.Name == name);
+                string pane(string name) => string.Join("|", Find<ListView>(info).Single(l => l.Name == name).Items.Cast<ListViewItem>().Select(i => i.SubItems[0].Text + (i.SubItems.Count > 1 ? i.SubItems[1].Text : "")));
+
+                tool("selectToolStripButton").PerformClick();
+                mouse(area, "OnMouseDown", 1, 1);
+                mouse(area, "OnMouseUp", area.Width / 3, area.Height / 3);
+                var marked = forests.VisualForest.VisualTrees.Where(t => t.Selected).ToList();
+                Assert.NotEmpty(marked);
+                Assert.Contains($"Selected trees:{marked.Count}", pane("lvwStandInfo"));
+                Step = () =>
+                {
+                    var dialog = Open<ThinningForm>();
+                    if (dialog != null)
+                        Post(dialog, () => ((Button)dialog.AcceptButton).PerformClick());
+                    return dialog != null;
+                };
+                new ThinCommand(false, manager, Form).Do();
+                Assert.Empty(forests.VisualForest.VisualTrees.Intersect(marked));
+
+                tool("infoToolStripButton").PerformClick();
+                var tree = forests.VisualForest.VisualTrees.First();
+                object zoom = typeof(View2DUC).GetField("_zoom", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(view);
+                float scale = (float)zoom.GetType().GetProperty("Scale").GetValue(zoom);
+                mouse(area, "OnMouseUp", (int)(tree.Stem.Center.X * scale), (int)(tree.Stem.Center.Y * scale));
+                Application.DoEvents();
+                Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+                Assert.Contains("Tree Id:" + tree.Tree.TreeGuid, pane("lvwTreeInfo"));
+            }
+        }
+
+        private static void mouse(Control control, string on, int x, int y) =>
+            typeof(Control).GetMethod(on, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
+
         // Thinning from the viewer (ThinCommand, its dialog answered OK as it opens) in a dense young
         // stand, which the thinning guide lets be thinned: the stand keeps fewer stems and the 2D
         // forest draws fewer trees.
@@ -153,6 +206,28 @@ namespace PlanStart.Tests
             Assert.True(forests.VisualForest.VisualTrees.Count() < trees);
         }
     
+        // Selection felling from the viewer (SelectionCommand, the thinning dialog answered OK):
+        // the selection guide takes stems out of a grown stand and the period holds the felling.
+        [Fact]
+        public void SelectionFellingFromTheViewersDialogTakesStemsOutOfTheStand()
+        {
+            var project = NewProject("Stand");
+            var manager = new TreatmentManager(spruceStand(project), null);
+            new GrowCommand(manager, Form, false).Do();
+            double stems = manager.TreatmentUnit.Before.NoOfStems;
+            Step = () =>
+            {
+                var dialog = Open<ThinningForm>();
+                if (dialog != null)
+                    Post(dialog, () => ((Button)dialog.AcceptButton).PerformClick());
+                return dialog != null;
+            };
+            new SelectionCommand(manager, Form).Do();
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.InRange(manager.TreatmentUnit.After.NoOfStems, 1, stems - 1);
+            Assert.Contains(manager.TreatmentUnit.Treatments[1], t => t.TreatmentType == TreatmentType.Selection);
+        }
+
         // Final felling from the viewer (FinalFellingCommand, its dialog answered OK) after a growth
         // step: the stand keeps no stem and the felling stands in the current period.
         [Fact]
@@ -189,6 +264,7 @@ namespace PlanStart.Tests
                 var tally = new LogTallyControl(manager, new ProjectStatusHandler(), c => c.Do()) { Dock = DockStyle.Fill };
                 window.Controls.Add(tally);
                 window.Show();
+                Application.DoEvents();
                 new GrowCommand(manager, Form, false).Do();
                 double volume = manager.TreatmentUnit.Before.Volume;
                 Step = () =>
@@ -199,11 +275,14 @@ namespace PlanStart.Tests
                     return dialog != null;
                 };
                 new FinalFellingCommand(manager, ControlCategory.GetDefault(project).GetControlTable<TreatmentModelControlTable>(), false, Form).Do();
-                Application.DoEvents();
+                // The grids are filled on a worker thread and bound when it completes.
+                DataGridView grid = Find<DataGridView>(Find<LogTallyGridControl>(tally).Last()).Single();
+                for (var until = DateTime.Now.AddSeconds(20); grid.DataSource == null && DateTime.Now < until; )
+                    Application.DoEvents();
                 Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
-                DataGridView total = Find<DataGridView>(Find<LogTallyGridControl>(tally).Last()).Single();
-                DataGridViewRow sum = total.Rows[total.Rows.Count - 1];
-                Assert.InRange(Convert.ToDouble(sum.Cells[sum.Cells.Count - 1].Value), 0.8 * volume, volume);
+                var total = (System.Data.DataTable)grid.DataSource;
+                System.Data.DataRow sum = total.Rows[total.Rows.Count - 1];
+                Assert.InRange(Convert.ToDouble(sum[total.Columns.Count - 1]), 0.8 * volume, volume);
             }
         }
 
