@@ -717,6 +717,19 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
         {
             Dictionary<Type, IList<ResultProperty>> result = new Dictionary<Type, IList<ResultProperty>>();
 
+            // In Types mode the tree holds the types without their properties: a checked type gives
+            // each property the control lists for it, a species property for every species group too.
+            if (Mode == SelectionMode.Types)
+            {
+                foreach (Type type in GetSelectedTypes())
+                {
+                    result[type] = _resultCollection.Types[type].Values.SelectMany(category => category.Values).SelectMany(pi =>
+                        (pi.PropertyType == typeof(SpeciesCollection) ? new[] { (SpeciesGroupCode[])Enum.GetValues(typeof(SpeciesGroupCode)) } : new SpeciesGroupCode[0][])
+                        .Append(new SpeciesGroupCode[0]).Select(species => ResultProperty.CreateResultProperty(pi.DeclaringType, pi.Name, species))).ToList();
+                }
+                return result;
+            }
+
             foreach (TreatmentUnitResultType type in (TreatmentUnitResultType[])Enum.GetValues(typeof(TreatmentUnitResultType)))
             {
                 foreach (Node node in getPropertyNodes(resultTypeTreeControl.Nodes, type, TreatmentUnitResultType.Treatment))
@@ -1378,10 +1391,11 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
                 node.CheckStates = NodeCheckStates.Normal;
             }
 
-            // In Types mode a type is a single node with no tag and no children, and
+            // In Types mode a type is a single node, tagged with its type, without children, and
             // removeEmptyNodes leaves it in place.
             if (Mode == SelectionMode.Types)
             {
+                node.Tag = new NodeTag(type, null);
                 return;
             }
 
