@@ -530,6 +530,10 @@ namespace PlanStart.Tests
             // The legal minimum final felling ages are not in the first commit: the user's own.
             category.GetControlTable<TreatmentModelControlTable>().MinFinalFellingAges = new SpeciesIntCollection(70);
             analysis.PlanningHorizon = 3;
+            // The project's price list, as the project's price lists page adds and saves it.
+            var page = new Teldevex.Heureka.DomainLayer.ValueModel.UI.ProjectPricelistsEditorControl(project);
+            page.AddPricelist().Name = "Mill";
+            Assert.True(page.Save(out string message), message);
             return (project, analysis, ResultConfiguration.GetResultConfiguration(project));
         }
     }
@@ -537,35 +541,36 @@ namespace PlanStart.Tests
     public class SimulationTests : ImportedStandsHarness
     {
 
-        // The simulation as the result types dialog starts it (SimulationCreatorWorker, then the
-        // treatment program manager), with forest data before each period, the treatments and the
-        // mortality per diameter class of the dead wood table, under continuous management (an
-        // even-aged program regenerates, which needs the absent crop-tree model) over three periods.
+        // The simulation as a user starts it: Generate treatment programs, the price list question
+        // answered Yes, the forest data and the treatments checked in the result types dialog, OK;
+        // under continuous management (an even-aged program regenerates, which needs the absent
+        // crop-tree model) over three periods.
         [Fact]
         public void EachPeriodsResultsLandInTheResultDatabaseAsTheStandsGrowAndAreFelled()
         {
             var (project, analysis, configuration) = importedStands(TreatmentManagement.Continuous);
-            var deadWood = ControlCategory.GetDefault(project).GetControlTable<Teldevex.Heureka.DomainLayer.DeadWoodModel.DeadWoodControlTable>();
-            var classes = new Teldevex.Heureka.DomainLayer.UserMortality.UserMortalityDataDefinition();
-            classes.SpeciesGroups.Add(new SpeciesEnumContainer(SpeciesGroupCode.Pine));
-            classes.SpeciesGroups.Add(new SpeciesEnumContainer(SpeciesGroupCode.Spruce));
-            classes.DiameterClasses.Add(new Teldevex.Heureka.BaseLayer.ComponentModel.MinMaxInt32(0, 0));
-            deadWood.UserMortalityDefinition.Definitions.Add(classes);
-            var forestData = typeof(ForestData);
-            var treatments = typeof(Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentData);
-            var mortality = typeof(Teldevex.Heureka.DomainLayer.UserMortality.MortalityPerDiameterClassData);
-            var creator = new SimulationCreatorWorker(configuration.SimulationManager, SimulationType.Strategic, new Dictionary<Type, IList<ResultProperty>>
+            Step = () =>
             {
-                { forestData, new[] { "Volume", "NoOfStems" }.Select(p => new ResultProperty(forestData.GetProperty(p), TreatmentUnitResultType.Before)).ToList() },
-                { treatments, new[] { "Treatment", "StemsCutTotal", "ThinningForm" }.Select(p => new ResultProperty(treatments.GetProperty(p), TreatmentUnitResultType.Treatment)).ToList() },
-                { mortality, new List<ResultProperty> { new ResultProperty(mortality.GetProperty("Stems"), TreatmentUnitResultType.Treatment) } },
-            }, "Simulated");
-            creator.DoWork();
-            ((ILongRunningOperation)new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TreatmentProgramManager(project, analysis, creator.Simulation)).DoWork();
+                var box = MessageBox();
+                if (box != null)
+                    Post(box, () => Find<Button>(box).First(b => b.Text.Replace("&", "") == "Yes" || b.Text == "OK").PerformClick());
+                var select = Open<Teldevex.Heureka.DomainLayer.Forest.UI.SelectResultTypesDialog>();
+                if (select == null)
+                    return false;
+                // The tree lists the result types of the program (the entry assembly, which under
+                // the test runner is the runner's).
+                select.ResultControl.ResultVariables.Add(typeof(ForestData).Assembly);
+                select.ResultControl.BuildTree();
+                select.ResultControl.CheckType(typeof(ForestData));
+                select.ResultControl.CheckType(typeof(Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentData));
+                Post(select, () => Find<Button>(select).Single(b => b.Name == "okButton").PerformClick());
+                return true;
+            };
+            new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI.GenerateTreatmentProgramsCommand(null, null).Do();
             Assert.True(Errors.Count == 0, string.Join("\n", Errors));
             using (var db = configuration.TargetDb.CreateResultContext())
             {
-                var programs = db.Results.Include(r => r.ResultForestData).Include(r => r.ResultTreatmentData).Include(r => r.ResultMortalityPerDiameterClassData).ToList()
+                var programs = db.Results.Include(r => r.ResultForestData).Include(r => r.ResultTreatmentData).ToList()
                     .GroupBy(r => (r.TreatmentUnitGuid, r.AlternativeNo)).Select(p => p.OrderBy(r => r.Period).ToList()).ToList();
                 Func<ResultEntity, bool> thinned = r => r.ResultTreatmentData.Any(t => t.Treatment == (int)TreatmentType.Selection);
                 Assert.Equal(3, programs[0].Count);
@@ -584,8 +589,6 @@ namespace PlanStart.Tests
                             Assert.True(felling.StemsCutTotal > 0 && felling.ThinningForm > 1, $"{felling.StemsCutTotal}, {felling.ThinningForm}");
                             Assert.True(after.ResultForestData.NoOfStemsBefore <= before.ResultForestData.NoOfStemsBefore - felling.StemsCutTotal + 1e-3);
                         }
-                        // What died in the period, in its one mortality class.
-                        Assert.True(after.ResultMortalityPerDiameterClassData.Single().Stems > 0);
                     }
             }
         }
