@@ -226,24 +226,21 @@ namespace PlanStart.Tests
     // The habitat model run (RunHabitatModelCommand and its dialog) on the stands of a simulation.
     public class HabitatModelRunTests : GisHarness
     {
-        [Fact]
-        public void AHabitatModelRunStoresEachStandsMeanHabitatValueWhereItsNeighbourhoodHoldsEnoughHabitat()
-        {
-            // The three imported stands, a hectare each: 1 and 2 side by side, 3 apart; stands 1 and
-            // 3 hold old spruce, stand 2 young. A simulation of their volume.
-            var (analysisArea, units) = importStands();
-            var project = (Project)Projects.ActiveProject;
-            plant(analysisArea, "2");
-            var volume = new ResultProperty(typeof(ForestData).GetProperty("Volume"), TreatmentUnitResultType.Before);
-            var configuration = ResultConfiguration.GetResultConfiguration(project);
-            simulate(analysisArea, 1, volume);
+        private static readonly ResultProperty volume = new ResultProperty(typeof(ForestData).GetProperty("Volume"), TreatmentUnitResultType.Before);
 
-            // A raster model on 25 m cells: habitat score 1 where the volume exceeds 50 m3/ha, 0.5 where
-            // there is any; a cell counts only where 1.2 ha of habitat (a score 0.5 cell half) lies within 200 m.
-            var conditions = new Func<double, List<List<ConditionProperty>>>(least =>
-                new List<List<ConditionProperty>> { new List<ConditionProperty> { new ConditionProperty(volume, OperatorType.GreaterThan, least) } });
-            var model = new Teldevex.Heureka.DomainLayer.HabitatModel2.Models.HabitatModel("Capercaillie " + Guid.NewGuid().ToString("N"), Teldevex.Heureka.DomainLayer.HabitatModel2.HabitatModelType.Raster,
-                conditions(50), conditions(0), 200, 1.2, 0, 0, true, 0, 0, 25, false, null);
+        private static List<List<ConditionProperty>> volumeIs(OperatorType operatorType, double value) =>
+            new List<List<ConditionProperty>> { new List<ConditionProperty> { new ConditionProperty(volume, operatorType, value) } };
+
+        // The three imported stands, a hectare each: 1 and 2 side by side, 3 apart; stands 1 and 3
+        // hold old spruce (89 m3/ha), stand 2 young pine (2 m3/ha). A simulation of their volume,
+        // then the model saved and run from its dialog on the optimization's period 0: each
+        // stand's mean habitat value, as stored against its result.
+        private double?[] run(Func<string, Teldevex.Heureka.DomainLayer.HabitatModel2.Models.HabitatModel> newModel)
+        {
+            var (analysisArea, units) = importStands();
+            plant(analysisArea, "2");
+            simulate(analysisArea, 1, volume);
+            var model = newModel("Capercaillie " + Guid.NewGuid().ToString("N"));
             Assert.True(model.Save(false, null));
             try
             {
@@ -279,20 +276,38 @@ namespace PlanStart.Tests
                 File.Delete(Path.Combine(Teldevex.Heureka.BaseLayer.AppSettings.AppSettingsManager.Settings<Teldevex.Heureka.BaseLayer.AppSettings.DirectorySettings>().GetCommonSubDirectory("HabitatModels"), model.Name + ".HModel"));
             }
             Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            using (var db = ResultConfiguration.GetResultConfiguration((Project)Projects.ActiveProject).TargetDb.CreateResultContext())
+            {
+                Assert.Equal(model.Name, db.HabitatSimulationModels.Single().HabitatModelName);
+                Assert.Equal(db.Optimizations.Single().OptimizationGuid, db.HabitatSimulations.Single().OptimizationGuid);
+                var values = db.HabitatSimulationResults.ToList().Join(db.Results.ToList(), h => h.ResultGuid, r => r.ResultGuid, (h, r) => (r.TreatmentUnitGuid, r.Period, h.MeanHVk)).ToDictionary(v => v.TreatmentUnitGuid);
+                Assert.All(values.Values, v => Assert.Equal(0, v.Period));
+                ClickItem("saveToolStripMenuItem");
+                return units.Select(u => values[u.TreatmentUnitGuid].MeanHVk).ToArray();
+            }
+        }
 
+        [Fact]
+        public void AHabitatModelRunStoresEachStandsMeanHabitatValueWhereItsNeighbourhoodHoldsEnoughHabitat()
+        {
+            // A raster model on 25 m cells: habitat score 1 where the volume exceeds 50 m3/ha, 0.5 where
+            // there is any; a cell counts only where 1.2 ha of habitat (a score 0.5 cell half) lies within 200 m.
+            var values = run(name => new Teldevex.Heureka.DomainLayer.HabitatModel2.Models.HabitatModel(name, Teldevex.Heureka.DomainLayer.HabitatModel2.HabitatModelType.Raster,
+                volumeIs(OperatorType.GreaterThan, 50), volumeIs(OperatorType.GreaterThan, 0), 200, 1.2, 0, 0, true, 0, 0, 25, false, null));
             // Stands 1 and 2 together hold 1.5 ha of habitat (the young stand's hectare counting half,
             // each of its 16 cells to the grid's top row): each keeps its score. Stand 3, a hectare alone: 0.
-            using (var db = configuration.TargetDb.CreateResultContext())
-            {
-                var stored = db.HabitatSimulationModels.Single();
-                Assert.Equal(model.Name, stored.HabitatModelName);
-                Assert.Equal(db.Optimizations.Single().OptimizationGuid, db.HabitatSimulations.Single().OptimizationGuid);
-                var values = db.HabitatSimulationResults.ToList().Join(db.Results.ToList(), h => h.ResultGuid, r => r.ResultGuid, (h, r) => (r.TreatmentUnitGuid, r.Period, h.MeanHVk)).ToDictionary(v => v.TreatmentUnitGuid, v => (v.Period, v.MeanHVk));
-                Assert.Equal((0, (double?)1), values[units[0].TreatmentUnitGuid]);
-                Assert.Equal((0, (double?)0.5), values[units[1].TreatmentUnitGuid]);
-                Assert.Equal((0, (double?)0), values[units[2].TreatmentUnitGuid]);
-            }
-            ClickItem("saveToolStripMenuItem");
+            Assert.Equal(new double?[] { 1, 0.5, 0 }, values);
+        }
+
+        [Fact]
+        public void AHabitatModelRunLowersTheScoreOfTheCellsAtTheEdgeOfAStandThatMeetsTheInteriorEdgeConditions()
+        {
+            // Score 1 where the volume exceeds 50 m3/ha; cells within 25 m of a stand of less than
+            // 50 m3/ha, but not in their stand's interior (25 m in from its edge), score 0.5.
+            var values = run(name => new Teldevex.Heureka.DomainLayer.HabitatModel2.Models.HabitatModel(name, Teldevex.Heureka.DomainLayer.HabitatModel2.HabitatModelType.Raster,
+                volumeIs(OperatorType.GreaterThan, 50), null, 0, 0, 0, 0, false, 0.5, 25, 25, false, volumeIs(OperatorType.LessThan, 50)));
+            // Stand 1's column of four cells beside the young stand: (12 + 4 x 0.5) / 16. Stand 3 lies apart.
+            Assert.Equal(new double?[] { 0.875, 0, 1 }, values);
         }
     }
 }

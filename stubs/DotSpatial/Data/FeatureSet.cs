@@ -212,6 +212,9 @@ namespace DotSpatial.Data
         {
             var old = f.DataRow;
             if (old != null && old.Table == _dataTable && old.RowState != DataRowState.Detached) return;
+            // A feature added to a set without columns (one made for it alone) keeps its attributes.
+            if (old != null && old.RowState != DataRowState.Deleted && _dataTable.Columns.Count == 0)
+                CopyTableSchema(old.Table);
             var row = _dataTable.NewRow();
             if (old != null && old.RowState != DataRowState.Deleted)
             {

@@ -70,7 +70,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel.UI
             foreach (HabitatModel2.Models.HabitatModel model in new HabitatModelManager().FindAllHabitatModels())
             {
                 TreeNode typeNode = model.HabitatModelType == HabitatModel2.HabitatModelType.Vector ? vectorNode : rasterNode;
-                typeNode.Nodes.Add(new TreeNode(model.ToString()) { Tag = model });
+                typeNode.Nodes.Add(new TreeNode(model.Name) { Tag = model });
             }
             _modelTree.ExpandAll();
         }
