@@ -164,9 +164,38 @@ namespace PlanStart.Tests
             }
         }
 
-        private static void mouse(Control control, string on, int x, int y) =>
+        // Strip roads drawn in the 2D view (Draw, clicks along the road, a right click ends it)
+        // mark the trees they cover; the context menu's automatic drawing lays parallel roads
+        // across the stand.
+        [Fact]
+        public void StripRoadsDrawnInTheTwoDimensionalViewMarkTheTreesTheyCover()
+        {
+            var forests = new VisualForestManager(new TreatmentManager(spruceStand(NewProject("Stand"), 10, 6), null), null);
+            using (var window = new Form { Width = 900, Height = 700 })
+            {
+                var view = new View2DUC(forests) { Dock = DockStyle.Fill };
+                window.Controls.Add(view);
+                window.Show();
+                Application.DoEvents();
+                Control area = Find<Panel>(view).Single(p => p.Name == "DrawArea");
+                Find<ToolStrip>(view).SelectMany(t => t.Items.Cast<ToolStripItem>()).Single(i => i.Name == "drawToolStripButton").PerformClick();
+                mouse(area, "OnMouseDown", 20, 20);
+                mouse(area, "OnMouseDown", area.Width - 20, area.Height - 20);
+                mouse(area, "OnMouseDown", area.Width - 20, area.Height - 20, MouseButtons.Right);
+                int marked = forests.VisualForest.VisualTrees.Count(t => t.Selected);
+                Assert.Single(forests.VisualForest.VisualStripRoads);
+                Assert.InRange(marked, 1, forests.VisualForest.VisualTrees.Count() / 2);
+
+                ((MenuItem)typeof(View2DUC).GetField("mitmAutoDraw", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(view)).PerformClick();
+                Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+                Assert.True(forests.VisualForest.VisualStripRoads.Count > 2);
+                Assert.True(forests.VisualForest.VisualTrees.Count(t => t.Selected) > marked);
+            }
+        }
+
+        private static void mouse(Control control, string on, int x, int y, MouseButtons button = MouseButtons.Left) =>
             typeof(Control).GetMethod(on, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
+                .Invoke(control, new object[] { new MouseEventArgs(button, 1, x, y, 0) });
 
         // Thinning from the viewer (ThinCommand, its dialog answered OK as it opens) in a dense young
         // stand, which the thinning guide lets be thinned: the stand keeps fewer stems and the 2D
