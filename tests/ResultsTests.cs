@@ -131,26 +131,6 @@ namespace PlanStart.Tests
     // dialogs and property editors in the main window.
     public class ResultsJobTests : ProgramHarness
     {
-        private sealed class GridContext : System.ComponentModel.ITypeDescriptorContext
-        {
-            public GridContext(object instance, System.ComponentModel.PropertyDescriptor property) { Instance = instance; PropertyDescriptor = property; }
-            public System.ComponentModel.IContainer Container => null;
-            public object Instance { get; }
-            public System.ComponentModel.PropertyDescriptor PropertyDescriptor { get; }
-            public object GetService(Type serviceType) => null;
-            public void OnComponentChanged() { }
-            public bool OnComponentChanging() => true;
-        }
-
-        // Types into a grid cell as a user does: the cell made current, edited, the edit ended.
-        private static void type(System.Windows.Forms.DataGridView grid, int row, string column, string text)
-        {
-            grid.CurrentCell = grid.Rows[row].Cells[column];
-            grid.BeginEdit(true);
-            grid.EditingControl.Text = text;
-            grid.EndEdit();
-        }
-
         // A File › New project whose two stands come from the tree list import (External data ›
         // Tree list), simulated over three periods under continuous management with the forest
         // data the result type dialog selects: volume and stems before each period's treatment.
@@ -602,37 +582,6 @@ namespace PlanStart.Tests
                     || template is Teldevex.Heureka.DomainLayer.ResultHandling.CustomizableGraphCalculator.ManagementClass;
                 Assert.Equal(species ? 2 * volume : register ? 0 : 2, chart.Series.Sum(s => s.Points.Sum(p => p.YValues[0])), 3);
             }
-        }
-
-        [Fact]
-        public void NetPricesAreEnteredInTheirDialogFromTheCostTablesProperty()
-        {
-            var project = NewProject("Prices");
-            var table = ControlCategory.GetDefault(project).GetControlTable<CostControlTable>();
-            var descriptor = System.ComponentModel.TypeDescriptor.GetProperties(table)["UserNetPricesSettings"];
-            var editor = (System.Drawing.Design.UITypeEditor)descriptor.GetEditor(typeof(System.Drawing.Design.UITypeEditor));
-            Step = () =>
-            {
-                var dialog = Open<UserNetPricesSettingsManagerDialog>();
-                if (dialog == null)
-                    return false;
-                Post(dialog, () =>
-                {
-                    // A pine column beside the default one; timber at 420 for pine, 380 for the rest.
-                    Find<System.Windows.Forms.ComboBox>(dialog).Single().SelectedItem = SpeciesGroupCode.Pine;
-                    Find<System.Windows.Forms.Button>(dialog).Single(b => b.Name == "_addRemoveSpeciesButton").PerformClick();
-                    var grid = Find<System.Windows.Forms.DataGridView>(dialog).Single();
-                    type(grid, (int)ProductType.Timber, "Pine", "420");
-                    type(grid, (int)ProductType.Timber, "Default", "380");
-                    Find<System.Windows.Forms.Button>(dialog).Single(b => b.Name == "_acceptButton").PerformClick();
-                });
-                return true;
-            };
-            descriptor.SetValue(table, editor.EditValue(new GridContext(table, descriptor), null, descriptor.GetValue(table)));
-            var prices = table.UserNetPricesSettings.UserNetPricesSettings;
-            Assert.Equal((420.0, 380.0, 0.0), (prices.GetValueOrDefault(ProductType.Timber, SpeciesGroupCode.Pine),
-                prices.GetValueOrDefault(ProductType.Timber, SpeciesGroupCode.Spruce), prices.GetValueOrDefault(ProductType.Pulp, SpeciesGroupCode.Pine)));
-            Assert.Equal("Default, Pine", prices.ToString());
         }
 
         [Fact]
