@@ -382,11 +382,21 @@ namespace PlanStart.Tests
                 d => Find<NumericUpDown>(d).First(n => n.Name == "_replacementValueNumericUpDown").Value = 1.2m);
             Assert.Equal(1.2, factors.BasalAreaGrowthFactorsSettings.UserDefaultValue);
 
+            // The dead wood table's spruce row of one class (all diameters) shows as "*"; it is split at 20 cm.
             var deadWood = category.GetControlTable<DeadWoodControlTable>();
-            Assert.True(deadWood.UserMortalityDefinition.UseSpeciesGroups);
-            var mortality = (UserMortalityDefinition)edit(deadWood, "UserMortalityDefinition",
-                d => Find<RadioButton>(d).Single(r => r.Name == "_speciesRadio").Checked = true);
-            Assert.False(mortality.UseSpeciesGroups);
+            var spruce = new UserMortalityDataDefinition();
+            spruce.SpeciesGroups.Add(new SpeciesEnumContainer(SpeciesGroupCode.Spruce));
+            spruce.DiameterClasses.Add(new Teldevex.Heureka.BaseLayer.ComponentModel.MinMaxInt32(0, 0));
+            deadWood.UserMortalityDefinition.Definitions.Add(spruce);
+            string shown = null;
+            var mortality = (UserMortalityDefinition)edit(deadWood, "UserMortalityDefinition", d =>
+            {
+                var row = Find<DataGridView>(d).Single(g => g.Visible).Rows[0];
+                shown = row.Cells[1].Value.ToString().Trim();
+                row.Cells[1].Value = "* - 20, 20 - *";
+            });
+            Assert.Equal("*", shown);
+            Assert.Equal(new[] { (0, 20), (20, 0) }, mortality.Definitions.Single().DiameterClasses.Select(c => (c.Min, c.Max)));
 
             // The user results are named from the result types dialog of a simulation.
             Step = () =>
