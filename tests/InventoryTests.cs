@@ -742,7 +742,10 @@ namespace PlanStart.Tests
                 new Teldevex.Heureka.DomainLayer.Forest.SpeciesIntCollection(70);
             Click(Menu("Inventory"), "newInventoryInventoryToolStripMenuItem");
             var page = Find<InventoryStartPageControl>(Form).Single();
-            Find<DataGridView>(Find<InventoryListControl>(page).Single()).Single().Rows[0].Selected = true;
+            var list = Find<DataGridView>(Find<InventoryListControl>(page).Single()).Single();
+            // The page's list shows the inventory's name and sample design.
+            Assert.Equal(new object[] { "Inventory", "Design" }, list.Rows[0].Cells.Cast<DataGridViewCell>().Take(2).Select(c => c.FormattedValue));
+            list.Rows[0].Selected = true;
 
             string trees = Path.Combine(Folder, "trees.csv");
             Step = SaveAs(trees);

@@ -48,12 +48,13 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.UI {
                 // Set before binding so only the five designer columns appear.
                 _dataGridView1.AutoGenerateColumns = false;
                 _inventories = _inventoryService.ListInventories();
-                _dataGridView1.DataSource = _inventories;
                 _dataGridView1.Columns[DescriptionColumn.Index].DataPropertyName = "Description";
                 _dataGridView1.Columns[SampleDesignColumn.Index].DataPropertyName = "StratificationDescription";
                 _dataGridView1.Columns[StatusColumn.Index].DataPropertyName = "StateDescription";
                 _dataGridView1.Columns[ModifiedByColumn.Index].DataPropertyName = "ModifiedBy";
                 _dataGridView1.Columns[ModifiedDateColumn.Index].DataPropertyName = "ModifiedDate";
+                // Bound once the columns name their properties: Mono's grid fills a bound row's cells only then.
+                _dataGridView1.DataSource = _inventories;
 
                 _dataGridView1.Columns[DescriptionColumn.Index].Width = 200;
                 _dataGridView1.Columns[SampleDesignColumn.Index].Width = 200;
