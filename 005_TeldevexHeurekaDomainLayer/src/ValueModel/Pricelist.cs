@@ -1,7 +1,7 @@
 /*
  * A price list, a project item: timber prices per species group (TimberPricelist), pulpwood prices
  * (PulpPricelist), flat prices for cull and fuelwood, and per species group the shares of pulpwood
- * that count as waste and as fuelwood. A new list holds default prices for pine and spruce.
+ * that count as waste and as fuelwood. A new list holds empty timber lists for pine and spruce.
  *
  * Before a simulation values trees, the list is "calculated": Calculate bucks a stem of every
  * species group with timber prices for each whole diameter (cm) and height (m) class in both taper
