@@ -515,6 +515,9 @@ namespace PlanStart.Tests
             Assert.Equal(new[] { thinned.Guid }, connection.Generation2CategoriesGuids);
         }
 
+        // The category assignment overview (no window of the first commit opens it): its Manage
+        // configurations renames one (an empty name not taken) and removes the other; the overview
+        // refuses a preview of the default assignment and hands on the domain's file configuration.
         [Fact]
         public void ManageCategoryConfigurationsRenamesOneAndRemovesTheOther()
         {
@@ -576,15 +579,30 @@ namespace PlanStart.Tests
                 }
                 else if (state == 5 && manage == null)
                 {
-                    click(overview, "_cancelButton");
+                    // The overview refuses a preview of the domain while its categories are not read from a file.
+                    state = 6;
+                    var rows = Find<DataGridView>(overview).Single();
+                    Post(overview, () => typeof(DataGridView).GetMethod("OnCellContentClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                        .Invoke(rows, new object[] { new DataGridViewCellEventArgs(3, 0) }));
+                }
+                else if (state == 6 && messages.Count == 2)
+                {
+                    var row = Find<DataGridView>(overview).Single().Rows[0];
+                    row.Cells[1].Value = Teldevex.Heureka.DomainLayer.ForestDomainHandling.CategoryAssignmentMethod.FromFile;
+                    row.Cells[2].Value = configs.ConfigurationList[0].Guid;
+                    click(overview, "_okButton");
                     return true;
                 }
                 return false;
             };
-            overview.ShowDialog(Form);
+            Assert.Equal(DialogResult.OK, overview.ShowDialog(Form));
             Step = null;
             Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
             Assert.Equal(new[] { 2 }, Refused);
+            Assert.Equal("Preview unavailable", messages[1]);
+            var chosen = Assert.Single(overview.DomainData);
+            Assert.Equal((template.ForestDomains.Single().Id, Teldevex.Heureka.DomainLayer.ForestDomainHandling.CategoryAssignmentMethod.FromFile, (Guid?)configs.ConfigurationList[0].Guid),
+                (chosen.Item1, chosen.Item2, chosen.Item3));
             Assert.Equal("North", Assert.Single(configs.ConfigurationList).DisplayName);
             Assert.DoesNotContain(removed, configs.ConfigurationList);
         }
@@ -707,6 +725,62 @@ namespace PlanStart.Tests
             Assert.EndsWith(held[1].Split(':')[0], commands.UndoDescription());
             commands.Undo();
             Assert.Equal(held[0].Split(':')[0], Assert.Single(area.Areas).Description);
+        }
+
+        // Analysis-area settings: no window of this version shows the analysis area's own settings;
+        // Generate treatment programs' dialog sets its planning horizon and discount rate. A rate of
+        // 0 is refused; the ones taken are the analysis area's, its simulation's and the saved project's.
+        [Fact]
+        public void TheTreatmentProgramsDialogSetsTheAnalysisAreasHorizonAndDiscountRate()
+        {
+            var project = NewProject("Settings");
+            var area = project.GetItem<AnalysisArea>();
+            // The legal minimum final felling ages are not in the first commit: the user's own.
+            Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(project).GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentModelControlTable>()
+                .MinFinalFellingAges = new SpeciesIntCollection(70);
+            using (var db = area.ForestDb.CreateForestContext())
+            {
+                var block = new AreaEntity { AreaGuid = Guid.NewGuid(), Description = "Block", CreatedDate = DateTime.Now };
+                foreach (var id in new[] { "1", "2" })
+                {
+                    var plot = new ReferenceUnitEntity { ReferenceUnitGuid = Guid.NewGuid(), PlotArea = 100f, Latitude = 63, Altitude = 300, SiteIndex = 26,
+                        MeanAgeTotal = 60, Date = DateOnly.FromDateTime(new DateTime(2024, 6, 1)), CreatedDate = DateTime.Now };
+                    for (int i = 0; i < 10; i++)
+                        plot.Trees.Add(new TreeEntity { TreeGuid = Guid.NewGuid(), SpeciesCode = 20, Diameter = 20 + i, Height = 180 + 5 * i, Age = 60, OriginalId = i });
+                    db.ReferenceUnits.Add(plot);
+                    block.TreatmentUnits.Add(new TreatmentUnitEntity { TreatmentUnitGuid = Guid.NewGuid(), Area = 2f, Date = plot.Date, CreatedDate = DateTime.Now,
+                        Description = id, Cells = { new CellEntity { CellGuid = Guid.NewGuid(), ReferenceUnitGuid = plot.ReferenceUnitGuid, DirectCountyCode = 5 } } });
+                }
+                db.Areas.Add(block);
+                db.SaveChanges();
+            }
+            area.AddAreas(area.GetRootAreas());
+            area.Areas.ToList().ForEach(a => a.SelectAllTreatmentUnits());
+            var prices = new Teldevex.Heureka.DomainLayer.ValueModel.UI.ProjectPricelistsEditorControl(project);
+            prices.AddPricelist().Name = "Mill";
+            Assert.True(prices.Save(out string saved), saved);
+            var messages = new List<string>();
+            int state = 0;
+            Step = () =>
+            {
+                var select = Open<Teldevex.Heureka.DomainLayer.Forest.UI.SelectResultTypesDialog>();
+                if (answerMessage(messages) || select == null || state == 1 && messages.Count < 2)
+                    return false;
+                Find<TextBox>(select).Single(t => t.Name == "_simulationNameTextBox").Text = "Settings";
+                Find<NumericUpDown>(select).Single(n => n.Name == "maxPeriodsNumericUpDown").Value = 3;
+                Find<TextBox>(select).Single(t => t.Name == "_discountRateTextBox").Text = state == 0 ? "0" : "3";
+                Post(select, () => Find<Button>(select).Single(b => b.Name == "okButton").PerformClick());
+                return ++state == 2;
+            };
+            new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI.GenerateTreatmentProgramsCommand(null, null).Do();
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            // The price list question, then the refused rate.
+            Assert.Equal(2, messages.Count);
+            Assert.Equal((3, 0.03), (area.PlanningHorizon, area.DiscountRate));
+            var simulation = Teldevex.Heureka.DomainLayer.ResultHandling.ResultConfiguration.GetResultConfiguration(project).SimulationManager.StrategicSimulations.Single();
+            Assert.Equal(0.03m, simulation.DiscountRate);
+            var loaded = Projects.LoadProject(project.FileName, true).GetItem<AnalysisArea>();
+            Assert.Equal((3, 0.03, 2), (loaded.PlanningHorizon, loaded.DiscountRate, loaded.SelectedTreatmentUnitCount));
         }
 
         private static void clickLink(LinkLabel link)

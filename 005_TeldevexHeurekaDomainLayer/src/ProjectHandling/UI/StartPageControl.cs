@@ -768,10 +768,10 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
 			// 
 			// _activeProjectPanel
 			// 
+			this._activeProjectPanel.Controls.Add(this._labelDbConnections);
 			this._activeProjectPanel.Controls.Add(this._recentProjectsPanel);
 			this._activeProjectPanel.Controls.Add(this.projectControl1);
 			this._activeProjectPanel.Controls.Add(this.panel1);
-			this._activeProjectPanel.Controls.Add(this._labelDbConnections);
 			resources.ApplyResources(this._activeProjectPanel, "_activeProjectPanel");
 			this._activeProjectPanel.Name = "_activeProjectPanel";
 			// 
