@@ -114,6 +114,28 @@ namespace PlanStart.Tests
         }
     }
 
+    // The API's configuration calls (026) on a project PlanStart saved: its default control category
+    // read from the project file, and a price list file put into that category for every felling.
+    public class HeurekaApiTests : ProgramHarness
+    {
+        [Fact]
+        public void TheApiTakesAProjectsControlCategoryAndPutsAPricelistFileIntoIt()
+        {
+            var project = NewProject("Api");
+            Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(project).GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentModelControlTable>().MinFinalFellingAges = new Teldevex.Heureka.DomainLayer.Forest.SpeciesIntCollection(77);
+            Click(Menu("File"), "saveToolStripMenuItem");
+            var pricelist = new Teldevex.Heureka.DomainLayer.ValueModel.Pricelist("Api prices") { FuelWoodPrice = 150 };
+            pricelist.Save(Path.Combine(Folder, "api.Pricelist"));
+
+            var category = Teldevex.Heureka.HeurekaAPI.ConfigurationHandling.ApiProjectManager.GetDefaultControlCategoryFromProject(project.FileName);
+            Teldevex.Heureka.HeurekaAPI.ConfigurationHandling.ApiPricelistManager.LoadPricelistIntoControlCategory(Path.Combine(Folder, "api.Pricelist"), category);
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal(77, category.GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentModelControlTable>().MinFinalFellingAges[Teldevex.Heureka.DomainLayer.CommonForestModels.SpeciesGroupCode.Spruce]);
+            var costs = category.GetControlTable<Teldevex.Heureka.DomainLayer.ValueModel.CostControlTable>();
+            Assert.Equal(new[] { "Api prices:150" }, new[] { costs.PricelistFinalFelling, costs.PricelistOrdinaryYoungStand, costs.PricelistOtherThinnings }.Select(l => l.Name + ":" + l.FuelWoodPrice).Distinct());
+        }
+    }
+
     // The buffer-zone tool as the program's map hosts it (HeurekaMap.ConfigureBufferZoneTool): the
     // dialog opens in the map's projection, Run splits the stand beside the stream, and once the
     // user agrees to import, the map hands on the new stand map, register and id column.

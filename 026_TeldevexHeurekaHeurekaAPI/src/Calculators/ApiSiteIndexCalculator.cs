@@ -20,7 +20,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Calculators
             // A new calculator is made for each call, and the site index comes from the
             // compartment's site data alone.
             var cc = new SiteIndexCalculator();
-            return cc.GetSiteIndex(compartment.SiteData);
+            return cc.GetSiteIndex(compartment.SiteData, null);
         }
 
 
@@ -47,7 +47,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Calculators
         public static double FromSpruceToPine(double siteIndexSpruce, SiteData siteData)
         {
             // Takes the same site variables as the other direction.
-            return SiteIndexConversion.ConvertSiteIndexToSpruceFromPine(siteIndexSpruce, siteData.Latitude, siteData.Altitude,
+            return SiteIndexConversion.ConvertSiteIndexToPineFromSpruce(siteIndexSpruce, siteData.Latitude, siteData.Altitude,
                                               siteData.IsContinentalClimate, siteData.SoilMoistCode, siteData.IsHerb);
         }
 
@@ -60,7 +60,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Calculators
         public static double GetSisFromSiteVariables(SiteData siteData)
         {
             var cc = new SiteIndexCalculator();
-            return cc.GetSiteIndex(siteData);
+            return cc.GetSiteIndex(siteData, null);
         }
 
         /// <summary>
