@@ -296,6 +296,10 @@ namespace PlanStart.Tests
                 Find<System.Windows.Forms.Button>(page).Single(b => b.Text == "View").PerformClick();
                 Assert.True(Errors.Count == 0, string.Join("\n", Errors));
                 viewer = Find<Teldevex.Heureka.DomainLayer.ReportHandling.UI.ReportViewer>(page).Single();
+                // Save as CSV from the table's context menu, into a file named in the save dialog.
+                Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));
+                Step = () => ForestWindowTests.answerFileDialog(Path.Combine(Folder, "Volume.csv"), "Save");
+                Find<System.Windows.Forms.DataGridView>(viewer).Single().ContextMenuStrip.Items.Cast<System.Windows.Forms.ToolStripItem>().Single(i => i.Text == "Save as CSV...").PerformClick();
             }
             finally
             {
@@ -310,6 +314,10 @@ namespace PlanStart.Tests
                     .Where(r => chosen.Any(c => c.TreatmentUnitGuid == r.TreatmentUnitGuid && c.AlternativeNo == r.AlternativeNo))
                     .GroupBy(r => r.Period).OrderBy(g => g.Key).Select(g => Math.Round(g.Sum(r => r.ResultForestData.VolumeBefore.Value * r.TreatmentUnit.Area.Value), 4));
                 Assert.Equal(stored, viewer.ReportTable.Rows.Cast<DataRow>().Select(r => Math.Round(Convert.ToDouble(r[2]), 4)));
+                // The file: a line of column names, then each period's total as shown.
+                var lines = File.ReadAllLines(Path.Combine(Folder, "Volume.csv")).Select(l => l.Split(new[] { System.Globalization.CultureInfo.CurrentCulture.TextInfo.ListSeparator }, StringSplitOptions.None)).ToList();
+                Assert.Equal(new[] { "Period", "PeriodYear" }, lines[0].Take(2));
+                Assert.Equal(stored, lines.Skip(1).Select(l => Math.Round(double.Parse(l[2]), 4)));
             }
         }
 
@@ -585,45 +593,78 @@ namespace PlanStart.Tests
         }
 
         [Fact]
-        public void TheReportBuilderRefusesAReportWithoutNameOrColumnsWithItsOwnMessage()
+        public void TheReportBuilderRenamesASavedReportAndRefusesOneWithoutNameOrColumnsWithItsOwnMessage()
         {
-            var folder = ReportFolder.CreateEmpty(Path.Combine(Folder, "Reports"), null);
+            NewProject("Reports");
+            var manager = (ReportManager)Teldevex.Heureka.BaseLayer.Services.Service<IReportManager>.Get();
+            var definition = ReportDefinition.NewReportDefinition();
+            definition.Name = $"Volume {Guid.NewGuid():N}";
+            definition.PeriodAggregates.Add(new SimplePeriodAggregate(new ResultProperty(typeof(ForestData).GetProperty("Volume"), TreatmentUnitResultType.Before), AggregateType.Sum, AreaType.TotalActualArea));
+            var folder = manager.GetDefaultReportFolder();
+            folder.Add(definition);
+            folder.Save(definition);
+            string renamed = $"Renamed {Guid.NewGuid():N}";
+            var tabs = Find<Crownwood.DotNetMagic.Controls.TabbedGroups>(Form).Single();
+            new Teldevex.Heureka.BaseLayer.UICommands.OpenTabPageCommand(tabs, "Tables and graphs",
+                () => new Teldevex.Heureka.DomainLayer.ReportHandling.UI.ReportContainerControl(false)).Do();
+            var page = Find<Teldevex.Heureka.DomainLayer.ReportHandling.UI.ReportManagerControl>(Form).Single();
+            var tree = Find<System.Windows.Forms.TreeView>(page).Single();
+            IEnumerable<System.Windows.Forms.TreeNode> nodes() => tree.Nodes.Cast<System.Windows.Forms.TreeNode>().SelectMany(n => new[] { n }.Concat(n.Nodes.Cast<System.Windows.Forms.TreeNode>()));
+            var tools = Find<System.Windows.Forms.ToolStrip>(page).Single().Items.Cast<System.Windows.Forms.ToolStripItem>().ToList();
+            // Each builder the page opens gets these answers in turn, the next one after its message is closed.
             var messages = new List<string>();
-            using (var dialog = new Teldevex.Heureka.DomainLayer.ReportHandling.UI.ReportBuilderDialog(ReportDefinition.NewReportDefinition(), folder))
+            var answers = new Queue<Action<System.Windows.Forms.Control, System.Windows.Forms.Form>>();
+            bool waiting = false;
+            Step = () =>
             {
-                // The box beside the "Name" label.
-                var label = Find<System.Windows.Forms.Label>(dialog).First(l => l.Text == "Name");
-                var fields = (System.Windows.Forms.TableLayoutPanel)label.Parent;
-                var ok = Find<System.Windows.Forms.Button>(dialog).Single(b => b.Name == "_okButton");
-                int clicks = 0;
-                Step = () =>
+                var box = MessageBox();
+                var dialog = Open<Teldevex.Heureka.DomainLayer.ReportHandling.UI.ReportBuilderDialog>();
+                if (box != null)
                 {
-                    var box = MessageBox();
-                    if (box != null)
-                    {
-                        // Mono's message box draws its text: it is kept in the form's msgbox_text.
-                        messages.Add((string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box));
-                        Post(box, () => box.Close());
-                    }
-                    else if (dialog.Visible && clicks < 2)
-                    {
-                        clicks++;
-                        if (clicks == 2)
-                            fields.Controls[fields.Controls.IndexOf(label) + 1].Text = "Volume";
-                        Post(dialog, () => ok.PerformClick());
-                    }
-                    else if (dialog.Visible && messages.Count == 2)
-                    {
-                        Post(dialog, () => dialog.Close());
-                        return true;
-                    }
-                    return false;
-                };
-                dialog.ShowDialog(Form);
+                    // Mono's message box draws its text: it is kept in the form's msgbox_text.
+                    messages.Add((string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box));
+                    Post(box, () => box.Close());
+                    waiting = false;
+                }
+                else if (dialog != null && !waiting && answers.Count > 0)
+                {
+                    // The box beside the "Name" label.
+                    var label = Find<System.Windows.Forms.Label>(dialog).First(l => l.Text == "Name");
+                    var name = label.Parent.Controls[label.Parent.Controls.IndexOf(label) + 1];
+                    var answer = answers.Dequeue();
+                    waiting = true;
+                    Post(dialog, () => answer(name, dialog));
+                }
+                return false;
+            };
+            void ok(System.Windows.Forms.Form dialog) => Find<System.Windows.Forms.Button>(dialog).Single(b => b.Name == "_okButton").PerformClick();
+            try
+            {
+                // Edit on the saved report: an empty name is refused, a new one renames the report's file.
+                tree.SelectedNode = nodes().Single(n => n.Text == definition.Name);
+                answers.Enqueue((name, dialog) => { name.Text = ""; ok(dialog); });
+                answers.Enqueue((name, dialog) => { name.Text = renamed; ok(dialog); });
+                tools.Single(i => i.Text == "Edit").PerformClick();
+                Assert.Contains(nodes(), n => n.Text == renamed);
+                Assert.Equal(new[] { renamed }, manager.GetDefaultReportFolder().ReportDefinitions.Select(r => r.Name).Where(n => n == renamed || n == definition.Name));
+                // New: a named report without columns is refused; cancelled, nothing is saved.
+                waiting = false;
+                answers.Enqueue((name, dialog) => { name.Text = "No columns"; ok(dialog); });
+                answers.Enqueue((name, dialog) => Find<System.Windows.Forms.Button>(dialog).Single(b => b.Name == "_cancelButton").PerformClick());
+                tools.Single(i => i.Text == "New").PerformClick();
+                Step = null;
+                Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+                Assert.DoesNotContain(manager.GetDefaultReportFolder().ReportDefinitions, r => r.Name == "No columns");
+                Assert.Equal(2, messages.Count);
+                Assert.Contains("Enter a name for the report.", messages[0]);
+                Assert.Contains("Add at least one column to the report.", messages[1]);
             }
-            Assert.Equal(2, messages.Count);
-            Assert.Contains("Enter a name for the report.", messages[0]);
-            Assert.Contains("Add at least one column to the report.", messages[1]);
+            finally
+            {
+                var left = manager.GetDefaultReportFolder();
+                foreach (var report in left.ReportDefinitions.Where(r => r.Name == definition.Name || r.Name == renamed).ToList())
+                    left.Delete(report);
+            }
         }
     }
 }

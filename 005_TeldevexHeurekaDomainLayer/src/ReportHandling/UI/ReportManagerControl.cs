@@ -3,7 +3,8 @@
  * checkable tree and, when ShowResults is on, the project's optimization results as a checkable
  * list, filtered by simulation type when ShowSimulationTypeControl is on. View raises ViewDiagram
  * with the checked reports and results (the default result header alone when the results are not
- * shown) for the host to open.
+ * shown) for the host to open. New and Edit open the report builder on a new report (in the
+ * selected folder) or on the selected one, and save what it made.
  */
 using System;
 using System.Collections.Generic;
@@ -33,12 +34,16 @@ namespace Teldevex.Heureka.DomainLayer.ReportHandling.UI
         {
             var viewButton = new Button { Text = "View", Dock = DockStyle.Bottom };
             var refreshButton = new Button { Text = "Refresh", Dock = DockStyle.Bottom };
+            var tools = new ToolStrip();
+            tools.Items.Add("New", null, (s, e) => editReport(true));
+            tools.Items.Add("Edit", null, (s, e) => editReport(false));
             _split.Panel1.Controls.Add(_reportTree);
             _split.Panel2.Controls.Add(_resultList);
             _split.Panel2.Controls.Add(_simulationTypeComboBox);
             Controls.Add(_split);
             Controls.Add(refreshButton);
             Controls.Add(viewButton);
+            Controls.Add(tools);
             _simulationTypeComboBox.Items.Add(_allTypes);
             foreach (SimulationType type in Enum.GetValues(typeof(SimulationType)))
                 _simulationTypeComboBox.Items.Add(type);
@@ -108,6 +113,33 @@ namespace Teldevex.Heureka.DomainLayer.ReportHandling.UI
             foreach (var diagram in ((Diagram.DiagramManager)Service<IDiagramManager>.Get()).ExistingReports().OfType<IReportDefinition>())
                 diagrams.Nodes.Add(new TreeNode(diagram.Name) { Tag = diagram, ToolTipText = diagram.Description });
             _reportTree.ExpandAll();
+        }
+
+        private void editReport(bool isNew)
+        {
+            var node = _reportTree.SelectedNode;
+            var folder = node?.Tag as ReportFolder ?? node?.Parent?.Tag as ReportFolder ?? _reportTree.Nodes.Cast<TreeNode>().FirstOrDefault()?.Tag as ReportFolder;
+            var definition = isNew ? ReportDefinition.NewReportDefinition() : node?.Tag as ReportDefinition;
+            if (folder == null || definition == null)
+                return;
+            string oldName = definition.Name;
+            try
+            {
+                using (var dialog = new ReportBuilderDialog(definition, folder))
+                    if (dialog.ShowDialog(this) != DialogResult.OK)
+                        return;
+                if (isNew)
+                    folder.Add(definition);
+                if (!isNew && oldName != definition.Name)
+                    folder.Rename(definition, oldName);
+                else
+                    folder.Save(definition);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, ex.Message, Properties.Resources.ReportManagerControl_editToolStripButton_Click_Edit_report_error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+            loadReports();
         }
 
         private static void addFolder(TreeNodeCollection nodes, ReportFolder folder)

@@ -4,13 +4,16 @@
  * chosen alternatives, through OptimizationReader.GetPeriodTotalDataTable, limited to the
  * result's forest domains when it names any. Aggregates whose results the simulation did not keep
  * come back in ExcludedAggregates. DisplayDiagram then shows the totals as the definition's
- * default view: a chart of each aggregate over the period years, a table, or both.
+ * default view: a chart of each aggregate over the period years, a table, or both. The chart's and
+ * the table's context menus save the totals to a CSV file.
  */
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Drawing;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
@@ -92,7 +95,8 @@ namespace Teldevex.Heureka.DomainLayer.ReportHandling.UI
                 Controls.Add(createGraph());
             if (view != ViewType.Graph)
             {
-                var grid = new DataGridView { DataSource = ReportTable, ReadOnly = true, AllowUserToAddRows = false, Dock = DockStyle.Fill };
+                var grid = new DataGridView { DataSource = ReportTable, ReadOnly = true, AllowUserToAddRows = false, Dock = DockStyle.Fill, ContextMenuStrip = new ContextMenuStrip() };
+                grid.ContextMenuStrip.Items.Add(saveAsCsvItem());
                 if (view == ViewType.GraphAndTable)
                 {
                     grid.Dock = DockStyle.Bottom;
@@ -102,9 +106,25 @@ namespace Teldevex.Heureka.DomainLayer.ReportHandling.UI
             }
         }
 
+        private ToolStripMenuItem saveAsCsvItem() => new ToolStripMenuItem("Save as CSV...", null, (s, e) =>
+        {
+            using (var dialog = new SaveFileDialog { Filter = Properties.Resources.ReportViewer_Csv_files, FileName = _definition.Name })
+                if (dialog.ShowDialog(this) == DialogResult.OK)
+                    saveAsCsv(dialog.FileName);
+        });
+
+        /// <summary>The totals as read, a line per period under a line of column names, in the user's list separator.</summary>
+        private void saveAsCsv(string fileName)
+        {
+            string separator = CultureInfo.CurrentCulture.TextInfo.ListSeparator;
+            File.WriteAllLines(fileName, new[] { string.Join(separator, ReportTable.Columns.Cast<DataColumn>().Select(c => c.ColumnName)) }
+                .Concat(ReportTable.Rows.Cast<DataRow>().Select(r => string.Join(separator, r.ItemArray.Select(v => Convert.ToString(v, CultureInfo.CurrentCulture))))));
+        }
+
         private ZedGraphControl createGraph()
         {
             var graph = new ZedGraphControl { Dock = DockStyle.Fill };
+            graph.ContextMenuBuilder += (sender, menu, point, state) => menu.Items.Add(saveAsCsvItem());
             var pane = graph.GraphPane;
             pane.Title.Text = string.IsNullOrEmpty(_definition.Header) ? _definition.Name : _definition.Header;
             pane.XAxis.Title.Text = "Year";
