@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
 using Teldevex.Heureka.DomainLayer.Forest;
+using Teldevex.Heureka.DomainLayer.Properties;
 
 namespace Teldevex.Heureka.DomainLayer.GIS.UI
 {
@@ -23,13 +24,21 @@ namespace Teldevex.Heureka.DomainLayer.GIS.UI
         public CloneAreaWithNCUnitsDialog(DBInfo forestDb)
         {
             _forestDb = forestDb;
-            var okButton = new Button { Text = "OK", Dock = DockStyle.Bottom };
+            Text = "Clone area";
+            var okButton = new Button { Text = "OK" };
+            var cancelButton = new Button { Text = Resources.Cancel, DialogResult = DialogResult.Cancel };
             okButton.Click += (s, e) => cloneArea();
+            var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, Height = 32 };
+            buttons.Controls.AddRange(new Control[] { cancelButton, okButton });
             Controls.Add(_changeManagementClassToNoCheckBox);
             Controls.Add(_newAreaNameTextBox);
+            Controls.Add(new Label { Text = "New area name:", Dock = DockStyle.Top, Height = 20, TextAlign = System.Drawing.ContentAlignment.BottomLeft });
             Controls.Add(_rootAreaComboBox);
-            Controls.Add(okButton);
-            Height = 180;
+            Controls.Add(new Label { Text = "Area to copy:", Dock = DockStyle.Top, Height = 20, TextAlign = System.Drawing.ContentAlignment.BottomLeft });
+            Controls.Add(buttons);
+            AcceptButton = okButton;
+            CancelButton = cancelButton;
+            ClientSize = new System.Drawing.Size(300, 150);
             foreach (Area area in new ForestManager(forestDb).GetRootAreas())
                 _rootAreaComboBox.Items.Add(area);
             if (_rootAreaComboBox.Items.Count > 0)

@@ -10,6 +10,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
 using Teldevex.Heureka.BaseLayer.Projects;
+using Teldevex.Heureka.DomainLayer.Properties;
 using Teldevex.Heureka.DomainLayer.ResultHandling;
 
 namespace Teldevex.Heureka.DomainLayer.HabitatModel.UI
@@ -23,11 +24,19 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel.UI
         public HabitatModelDataRemover(IProject project)
         {
             _dbHandler = new HabitatModelDbHandler(project);
-            var removeButton = new Button { Text = "Remove", Dock = DockStyle.Bottom };
+            Text = "Remove habitat data";
+            var removeButton = new Button { Text = "Remove" };
+            var cancelButton = new Button { Text = Resources.Cancel, DialogResult = DialogResult.Cancel };
             removeButton.Click += (s, e) => removeCheckedModels();
+            var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, Height = 32 };
+            buttons.Controls.AddRange(new Control[] { cancelButton, removeButton });
             Controls.Add(_modelList);
+            Controls.Add(new Label { Text = "Habitat models:", Dock = DockStyle.Top, Height = 20, TextAlign = System.Drawing.ContentAlignment.BottomLeft });
             Controls.Add(_optimizationComboBox);
-            Controls.Add(removeButton);
+            Controls.Add(new Label { Text = "Optimization:", Dock = DockStyle.Top, Height = 20, TextAlign = System.Drawing.ContentAlignment.BottomLeft });
+            Controls.Add(buttons);
+            CancelButton = cancelButton;
+            ClientSize = new System.Drawing.Size(300, 250);
             _optimizationComboBox.SelectedIndexChanged += (s, e) => fillModels();
             var resultConfiguration = project.GetItem<ResultConfiguration>();
             if (resultConfiguration != null)
