@@ -650,7 +650,8 @@ namespace PlanStart.Tests
         /// External data › Stand register › Import of an SS 637009 file: its two living compartments
         /// become stand objects of the register, the first with its outline, and so does the infield
         /// without trees, of its land use; the dead wood one is named among the parser's messages and
-        /// left out.
+        /// left out. The first one's key habitat half, split off as the default answer asks, becomes a
+        /// stand of its own.
         /// </summary>
         [Fact]
         public void StandRegisterXml()
@@ -661,19 +662,18 @@ namespace PlanStart.Tests
                 Named<TextBox>(d, "_standRegisterPathTextBox").Text = Path.Combine(ImportsTests.Data, "standregister.xml");
                 Named<TextBox>(d, "_standRegisterDescriptionTextBox").Text = "Testskogen";
                 Press(d, "_okButton");
-            }, text => text.Contains("non-contiguous") ? "No" : "Yes|OK");
+            }, text => text.Contains("management class") ? "No" : "Yes|OK");
             Assert.True(Errors.Count == 0, string.Join("\n", Errors.Concat(_boxes)));
             Assert.Contains("No valid layer rows found for compartment 3", _boxes[0]);
             using (var db = ForestDb.CreateForestContext())
             {
-                Assert.Equal(new[] { "1:0", "2:0", "4:" + (int)Teldevex.Heureka.DomainLayer.CommonForestModels.LandUseForestand.E4_0 },
+                Assert.Equal(new[] { "1:0", "1_NC:0", "2:0", "4:" + (int)Teldevex.Heureka.DomainLayer.CommonForestModels.LandUseForestand.E4_0 },
                     db.StandObjects.ToList().Select(o => o.StandId.Trim() + ":" + o.LandUse).OrderBy(x => x));
-                db.Database.OpenConnection();
-                using (var count = db.Database.GetDbConnection().CreateCommand())
-                {
-                    count.CommandText = "SELECT COUNT(*) FROM StandObjectShape";
-                    Assert.Equal(1L, count.ExecuteScalar());
-                }
+                // The split nature conservation part is a stand of its own, set aside within stand 1,
+                // which keeps its outline.
+                var stand1 = db.StandObjects.Single(o => o.StandId.Trim() == "1");
+                Assert.Equal(stand1.StandObjectGuid, db.StandObjects.Single(o => o.StandId.Trim() == "1_NC").SetAsideWithinParentStandObjectGuid);
+                Assert.Equal(stand1.StandObjectGuid, db.StandObjectShapes.Single().StandObjectGuid);
             }
         }
 

@@ -666,11 +666,11 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
 
                // splitNcArea edits l in place before insertStandData stores it: productive and
                // total area are reduced and the NC area is zeroed. The NC part is queued as its
-               // own line. An exception from the split is not caught here, so it ends the whole
-               // import.
+               // own line, a stand with a new guid. An exception from the split is not caught here,
+               // so it ends the whole import.
                if (_createSeparateStandsForNC && (splitNcArea(l, changeToNoClass, out string[] newLine)))
                {
-                  splitNcLines.Add(new LineData(linecount, item.Item1, newLine, true, false, true));
+                  splitNcLines.Add(new LineData(linecount, Guid.Empty, newLine, true, false, true));
                }
 
                lastStandId = l[2].Trim();
