@@ -133,6 +133,7 @@ namespace Teldevex.Heureka.DomainLayer.StratificationPackage.UI
 					_dataGridView.Rows[index].Cells[column].Value = value.HasValue ? value.Value.ToString(CultureInfo.CurrentCulture) : string.Empty;
 				}
 			}
+			_dataGridView.AutoResizeRowHeadersWidth(DataGridViewRowHeadersWidthSizeMode.AutoSizeToAllHeaders);
 		}
 
 		private void _dataGridView_CellValidating(object sender, DataGridViewCellValidatingEventArgs e)
