@@ -483,25 +483,47 @@ namespace PlanStart.Tests
             using (var db = configuration.TargetDb.CreateResultContext())
             {
                 Assert.False(db.Simulations.Any(s => s.SimulationGuid == simulation.Guid));
-                Assert.False(db.Results.Any(r => r.SimulationGuid == simulation.Guid));
+                Assert.False(db.Results.Any(r => r.SimulationGuid == simulation.Guid) || db.TreatmentUnits.Any(t => t.SimulationGuid == simulation.Guid));
                 Assert.False(db.Set<Teldevex.Heureka.BaseLayer.Database.ResultDb.Models.ForestDataResultEntity>().Any());
                 Assert.False(db.Optimizations.Any() || db.OptimizationResults.Any());
             }
         }
 
         [Fact]
-        public void TheForestDataOverviewOpensItsChartsInATabOfTheMainWindow()
+        public void TheForestDataOverviewOfASimulationOpensInATabWithItsUnitsTotalVolume()
         {
-            var project = NewProject("Overview");
+            var simulation = simulate(out var project, out var configuration);
+            var analysis = project.GetItem<Teldevex.Heureka.DomainLayer.Forest.AnalysisArea>();
+            // The simulation picked in the overview's dialog, then OK.
+            Step = () =>
+            {
+                var dialog = Open<Teldevex.Heureka.DomainLayer.ResultHandling.UI.ForestDataOverviewDialog>();
+                if (dialog == null)
+                    return false;
+                Post(dialog, () =>
+                {
+                    var grid = Find<System.Windows.Forms.DataGridView>(dialog).Single();
+                    grid.CurrentCell = grid.Rows[0].Cells.Cast<System.Windows.Forms.DataGridViewCell>().First(c => c.Visible);
+                    Find<System.Windows.Forms.Button>(dialog).Single(b => b.Name == "okButton").PerformClick();
+                });
+                return true;
+            };
             var tabs = Find<Crownwood.DotNetMagic.Controls.TabbedGroups>(Form).Single();
-            // The initial state service takes the project as its callers hand it (ForestDomainTemplate).
-            var state = Teldevex.Heureka.BaseLayer.Services.Service<Teldevex.Heureka.DomainLayer.ResultHandling.InitialStateHandling.InitialStateManager>.Get();
-            state.SetProject(project);
-            new Teldevex.Heureka.BaseLayer.UICommands.OpenTabPageCommand(tabs, "Forest data",
-                () => new Teldevex.Heureka.DomainLayer.ResultHandling.UI.ForestDataOverviewControl(state)).Do();
-            System.Windows.Forms.Application.DoEvents();
-            var graph = Find<Teldevex.Heureka.DomainLayer.ResultHandling.UI.Charts.CustomizableGraphControl>(Form).Single();
-            Assert.True(graph.Visible && Errors.Count == 0, string.Join("\n", Errors));
+            new Teldevex.Heureka.DomainLayer.ResultHandling.UI.ForestDataOverviewCommand(tabs, "Forest data ").Do();
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            // Its table: the simulation's two units and their volume, each unit's initial volume per hectare times its area.
+            var table = Find<System.Windows.Forms.DataGridView>(Find<Teldevex.Heureka.DomainLayer.ResultHandling.UI.Charts.ForestDataChartControl>(Form).Single()).Single();
+            for (int i = 0; i < 100 && table.Rows.Count == 0; i++)
+            {
+                System.Windows.Forms.Application.DoEvents();
+                System.Threading.Thread.Sleep(100);
+            }
+            string cell(string label) => table.Rows.Cast<System.Windows.Forms.DataGridViewRow>().Single(r => r.Cells[0].FormattedValue.ToString() == label).Cells[1].FormattedValue.ToString();
+            double volume;
+            using (var db = analysis.ForestDb.CreateForestContext())
+                volume = db.TreatmentUnits.Include(t => t.InitialState_ForestData).ToList().Sum(t => t.InitialState_ForestData.Volume.Value * t.Area);
+            Assert.Equal("2", cell("Number of treatment units"));
+            Assert.Equal(Math.Round(volume, 1), double.Parse(cell("Total volume")));
         }
 
         [Fact]
@@ -538,7 +560,20 @@ namespace PlanStart.Tests
             areas.ForEach(a => a.SelectAllTreatmentUnits());
             var state = Teldevex.Heureka.BaseLayer.Services.Service<Teldevex.Heureka.DomainLayer.ResultHandling.InitialStateHandling.InitialStateManager>.Get();
             state.SetProject(project);
-            new Teldevex.Heureka.DomainLayer.ResultHandling.UI.GenerateInitialStateCommand(state, null, false, false).Do();
+            // The initial state page in a tab: Calculate initial state, and OK (or Yes) to each question it asks.
+            var tabs = Find<Crownwood.DotNetMagic.Controls.TabbedGroups>(Form).Single();
+            new Teldevex.Heureka.BaseLayer.UICommands.OpenTabPageCommand(tabs, "Initial state",
+                () => new Teldevex.Heureka.DomainLayer.ResultHandling.UI.InitialStateContainerControl(state)).Do();
+            var page = Find<Teldevex.Heureka.DomainLayer.ResultHandling.UI.InitialStateContainerControl>(Form).Single();
+            Step = () =>
+            {
+                var box = MessageBox();
+                if (box != null)
+                    Post(box, () => Find<System.Windows.Forms.Button>(box).First(b => b.Text.Replace("&", "") == "OK" || b.Text.Replace("&", "") == "Yes").PerformClick());
+                return false;
+            };
+            Find<System.Windows.Forms.ToolStrip>(page).SelectMany(t => t.Items.Cast<System.Windows.Forms.ToolStripItem>()).Single(i => i.Text == "Calculate initial state").PerformClick();
+            Step = null;
             Assert.True(Errors.Count == 0, string.Join("\n", Errors));
             Assert.Single(analysis.SelectedTreatmentUnitGuids);
             state.InitialStateExists(analysis.SelectedTreatmentUnitGuids, false, out var generated);
@@ -549,21 +584,18 @@ namespace PlanStart.Tests
                 volume = db.TreatmentUnits.Include(t => t.InitialState_ForestData).Single().InitialState_ForestData.Volume.Value;
             Assert.True(volume > 0);
 
-            // The forest data overview in a tab of the main window: its graph shows the area's volume
+            // The page's forest data overview: its graph shows the area's volume
             // (2 ha at the unit's volume per hectare) in the unit's age class.
-            var tabs = Find<Crownwood.DotNetMagic.Controls.TabbedGroups>(Form).Single();
-            new Teldevex.Heureka.BaseLayer.UICommands.OpenTabPageCommand(tabs, "Forest data",
-                () => new Teldevex.Heureka.DomainLayer.ResultHandling.UI.ForestDataOverviewControl(state)).Do();
-            var graph = Find<Teldevex.Heureka.DomainLayer.ResultHandling.UI.Charts.CustomizableGraphControl>(Form).Single();
+            var graph = Find<Teldevex.Heureka.DomainLayer.ResultHandling.UI.Charts.CustomizableGraphControl>(page).Single();
             var chart = Find<System.Windows.Forms.DataVisualization.Charting.Chart>(graph).Single();
-            for (int i = 0; i < 100 && chart.Series.Count == 0; i++)
+            // Beside it, the forest data table of the same state.
+            var table = Find<System.Windows.Forms.DataGridView>(Find<Teldevex.Heureka.DomainLayer.ResultHandling.UI.Charts.ForestDataChartControl>(page).Single()).Single();
+            for (int i = 0; i < 100 && (chart.Series.Count == 0 || table.Rows.Count == 0); i++)
             {
                 System.Windows.Forms.Application.DoEvents();
                 System.Threading.Thread.Sleep(100);
             }
             var points = chart.Series.Single().Points;
-            // Beside it, the forest data table of the same state.
-            var table = Find<System.Windows.Forms.DataGridView>(Find<Teldevex.Heureka.DomainLayer.ResultHandling.UI.Charts.ForestDataChartControl>(Form).Single()).Single();
             Assert.NotEqual(0, table.Rows.Count);
             Assert.Equal(2 * volume, points.Sum(p => p.YValues[0]), 3);
             Assert.Equal("61-", chart.ChartAreas[0].AxisX.CustomLabels.Single(l => l.FromPosition < points.Single(p => p.YValues[0] > 0).XValue

@@ -48,7 +48,8 @@ public class ResultDbContext : DbContext
         {
             e.HasKey(x => x.ResultGuid);
             e.HasOne(x => x.Simulation).WithMany(x => x.Results).HasForeignKey(x => x.SimulationGuid);
-            e.HasOne(x => x.TreatmentUnit).WithMany().HasForeignKey(x => new { x.SimulationGuid, x.TreatmentUnitGuid });
+            // The simulation's delete takes its results (above) and its treatment units (below): one cascade path a row.
+            e.HasOne(x => x.TreatmentUnit).WithMany().HasForeignKey(x => new { x.SimulationGuid, x.TreatmentUnitGuid }).OnDelete(DeleteBehavior.NoAction);
             e.HasOne(x => x.ResultAlternativeSummaryData).WithOne().HasForeignKey<AlternativeSummaryDataEntity>(x => x.ResultGuid);
             e.HasOne(x => x.ResultBiomassData).WithOne().HasForeignKey<BiomassDataEntity>(x => x.ResultGuid);
             e.HasOne(x => x.ResultCarbonAndNitrogenData).WithOne().HasForeignKey<CarbonAndNitrogenDataEntity>(x => x.ResultGuid);
@@ -93,6 +94,7 @@ public class ResultDbContext : DbContext
         modelBuilder.Entity<TreatmentUnitResultEntity>(e =>
         {
             e.HasKey(x => new { x.SimulationGuid, x.TreatmentUnitGuid });
+            e.HasOne<SimulationEntity>().WithMany().HasForeignKey(x => x.SimulationGuid);
             e.HasOne(x => x.SiteData).WithOne().HasForeignKey<SiteDataResultEntity>(x => new { x.SimulationGuid, x.TreatmentUnitGuid });
             e.HasOne(x => x.StandObjectData).WithOne().HasForeignKey<StandObjectResultEntity>(x => new { x.SimulationGuid, x.TreatmentUnitGuid });
             e.HasOne(x => x.ExternalData).WithOne().HasForeignKey<TreatmentUnitExternalDataEntity>(x => new { x.SimulationGuid, x.TreatmentUnitGuid });
