@@ -45,20 +45,27 @@ namespace PlanStart.Tests
             Assert.True(shown);
         }
 
-        // The viewer's commands on a spruce stand of a new project (its treatment manager as in
-        // examples/StandVis): two growth steps (ten years) add volume; grow to final, the management
+        // The viewer's commands on a spruce stand of a new project (its treatment manager and 2D
+        // forest as in examples/StandVis): two growth steps (ten years) add volume, a step back
+        // and back to the first period give the volumes again; grow to final, the management
         // dialog answered "unmanaged", grows it to the analysis area's last period.
         [Fact]
         public void TheStandViewersGrowCommandsGrowAStandTenYearsAndToTheLastPeriod()
         {
             var project = NewProject("Stand");
             var manager = new TreatmentManager(spruceStand(project), null);
+            new VisualForestManager(manager, null);
+            double start = manager.TreatmentUnit.Before.Volume;
             new GrowCommand(manager, Form, false).Do();
             double five = manager.TreatmentUnit.Before.Volume;
             new GrowCommand(manager, Form, false).Do();
             double ten = manager.TreatmentUnit.Before.Volume;
             Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
-            Assert.True(five > 0 && ten > five, $"{five} then {ten}");
+            Assert.True(start > 0 && five > start && ten > five, $"{start}, {five} then {ten}");
+            new PreviousCommand(manager, Form).Do();
+            Assert.Equal((1, five), (manager.TreatmentUnit.CurrentPeriod, manager.TreatmentUnit.Before.Volume));
+            new FirstPeriodCommand(manager, Form).Do();
+            Assert.Equal((0, start), (manager.TreatmentUnit.CurrentPeriod, manager.TreatmentUnit.Before.Volume));
 
             bool answered = false;
             Step = () =>
