@@ -240,10 +240,18 @@ namespace PlanStart.Tests
             var (analysisArea, units) = importStands();
             plant(analysisArea, "2");
             simulate(analysisArea, 1, volume);
+            // The model is saved in this test's own common directory, out of concurrent runs' sight.
+            var directories = Teldevex.Heureka.BaseLayer.AppSettings.AppSettingsManager.Settings<Teldevex.Heureka.BaseLayer.AppSettings.DirectorySettings>();
+            var common = directories.CommonDirectory;
+            directories.CommonDirectory = Folder;
             var model = newModel("Capercaillie " + Guid.NewGuid().ToString("N"));
             Assert.True(model.Save(false, null));
             try
             {
+                // A saved model, though the designer asks no description, is a result variable.
+                var results = new ResultCollection();
+                results.Add(typeof(Teldevex.Heureka.DomainLayer.HabitatModel.HabitatData));
+                Assert.Contains(results.Types[typeof(Teldevex.Heureka.DomainLayer.HabitatModel.HabitatData)].Values.SelectMany(c => c.Values), p => p.Name == model.Name);
                 // Run: the model, the optimization and its period 0 checked.
                 Step = () =>
                 {
@@ -273,7 +281,7 @@ namespace PlanStart.Tests
             }
             finally
             {
-                File.Delete(Path.Combine(Teldevex.Heureka.BaseLayer.AppSettings.AppSettingsManager.Settings<Teldevex.Heureka.BaseLayer.AppSettings.DirectorySettings>().GetCommonSubDirectory("HabitatModels"), model.Name + ".HModel"));
+                directories.CommonDirectory = common;
             }
             Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
             using (var db = ResultConfiguration.GetResultConfiguration((Project)Projects.ActiveProject).TargetDb.CreateResultContext())

@@ -200,9 +200,11 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2.Models
 
        /// <summary>
        /// Description and display name of the model's habitat result, as the result database
-       /// stores them beside the model name; a blank display name shows the name.
+       /// stores them beside the model name; the description is the name until one is set (the
+       /// designer asks none), a blank display name shows the name.
        /// </summary>
-       public string Description { get; set; }
+       public string Description { get { return _description ?? Name; } set { _description = value; } }
+       private string _description;
 
        public string DisplayName { get; set; }
 
