@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Extensions.DependencyInjection;
+using Teldevex.Heureka.BaseLayer.HeurekaForms;
 using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.DomainLayer.Applications;
 using Teldevex.Heureka.DomainLayer.Forest;
@@ -22,6 +23,9 @@ namespace Teldevex.Heureka.ApplicationLayer.PlanStart
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             Application.AddMessageFilter(new CommaMessageFilter());
+            // Mono ends the run loop on an exception that a handler lets through; .NET shows it and
+            // goes on. PlanStart shows it in its own error dialog and goes on.
+            Application.ThreadException += (sender, e) => new ErrorDialog(e.Exception).ShowDialog();
             ProgramBase.PrimeProjectToLoadAfterApplicationStartup(args);
             ProgramBase.PreparePlatformDependentLibraries();
             Application.Run(Start());
