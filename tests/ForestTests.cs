@@ -783,6 +783,75 @@ namespace PlanStart.Tests
             Assert.Equal((3, 0.03, 2), (loaded.PlanningHorizon, loaded.DiscountRate, loaded.SelectedTreatmentUnitCount));
         }
 
+        // File › Templates › Save as template, then File › New through the wizard's template start
+        // (Expert Defined Simulation, the template picked, no forest import): the new project holds
+        // the template's control category and price list.
+        [Fact]
+        public void ANewProjectFromATemplateTakesItsControlCategoriesAndPriceLists()
+        {
+            var north = NewProject("North");
+            var thinned = new Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory("Thinned", Teldevex.Heureka.BaseLayer.ConfigurationHandling.ControlCategoryType.ControlCategory, false);
+            north.AddItem(thinned);
+            thinned.ProjectLoaded(north);
+            var prices = new Teldevex.Heureka.DomainLayer.ValueModel.UI.ProjectPricelistsEditorControl(north);
+            prices.AddPricelist().Name = "Mill";
+            Assert.True(prices.Save(out string saved), saved);
+            string template = Path.Combine(Folder, "North." + Teldevex.Heureka.DomainLayer.ProjectHandling.TemplateManager.TemplateExtension);
+            bool named = false;
+            Step = () =>
+            {
+                var include = Open<Teldevex.Heureka.DomainLayer.ProjectHandling.UI.IncludePricelistsInTemplateDialog>();
+                if (include != null)
+                    Post(include, () => Find<Button>(include).Single(b => b.Text == "OK").PerformClick());
+                else if (!named)
+                    named = answerFileDialog(template, "Save");
+                return include != null;
+            };
+            Click(Menu("File"), "_saveAsTemplateToolStripMenuItem");
+            bool picked = false, busy = false;
+            int clicks = 0;
+            Step = () =>
+            {
+                var wizard = Open<Teldevex.Heureka.DomainLayer.ProjectHandling.ProjectWizard.NewProjectWizard>();
+                var tiny = Open<CreateForestDBTinyDialog>();
+                var box = MessageBox();
+                if (box != null && _answered.Add(box))
+                    // Save North's changes? No.
+                    Post(box, () => Find<Button>(box).OrderBy(b => b.Text.Replace("&", "") != "No").First().PerformClick());
+                else if (tiny != null)
+                    Post(tiny, () => Find<Button>(tiny).Single(b => b.DialogResult == DialogResult.Yes).PerformClick());
+                else if (!picked && busy)
+                    picked = answerFileDialog(template, "Open");
+                else if (wizard != null && !busy)
+                {
+                    var pages = Find<Crownwood.DotNetMagic.Controls.WizardControl>(wizard).Single();
+                    if (pages.SelectedIndex == 0)
+                        Find<RadioButton>(wizard).Single(r => r.Text == "Expert Defined Simulation").Checked = true;
+                    if (pages.SelectedIndex == 1)
+                    {
+                        Find<ComboBox>(wizard).Single(c => c.Name == "locationComboBox").Text = Folder;
+                        Find<TextBox>(wizard).Single(t => t.Name == "nameTextBox").Text = "South";
+                    }
+                    // Finish on the last page; a wizard that stays on one page is cancelled.
+                    string button = Errors.Count > 0 || ++clicks > 8 ? "Cancel" : pages.SelectedIndex == pages.WizardPages.Count - 1 ? "Finish" : "Next >";
+                    busy = true;
+                    Post(wizard, () =>
+                    {
+                        Find<Button>(pages).Single(b => b.Text == button).PerformClick();
+                        busy = false;
+                    });
+                }
+                return false;
+            };
+            Click(Menu("File"), "newToolStripMenuItem");
+            Step = null;
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            var south = (Teldevex.Heureka.DomainLayer.ProjectHandling.Project)Projects.ActiveProject;
+            Assert.Equal("South", south.Name);
+            Assert.Contains("Thinned", south.GetItems<Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory>().Select(c => c.Name));
+            Assert.Equal(new[] { "Mill" }, south.GetItems<Teldevex.Heureka.DomainLayer.ValueModel.Pricelist>().Select(p => p.Name));
+        }
+
         private static void clickLink(LinkLabel link)
         {
             typeof(LinkLabel).GetMethod("OnLinkClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)

@@ -10,7 +10,8 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.ProjectWizard
     /// <summary>
     /// The wizard's template start: the chosen template file (price lists, control categories,
     /// forest domain templates, result configuration) is copied into the new project once the
-    /// database page has created it; the forest is imported as for a blank project.
+    /// database page has created it; the forest is imported as for a blank project, and the price
+    /// lists it brought are shown on the price list page.
     /// </summary>
     public class LoadFromTemplateStart : IProjectStart
     {
@@ -40,7 +41,9 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.ProjectWizard
 
         public bool LoadFromTemplate => true;
 
-        public bool ShowPricelistPage => false;
+        // The wizard enables Finish only on entering its last page: the forest import page, which
+        // drops the importer page after it when none is chosen, is never the last.
+        public bool ShowPricelistPage => true;
 
         public bool ShowImportForestPage => true;
     }
