@@ -104,6 +104,9 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.UI
             // DataPropertyName to a helper property of the same name.
             _correctionFactorsDataGridView.AutoGenerateColumns = false;
             _correctionFactorsDataGridView.DataSource = _dataBindingList;
+            // Mono's grid raises no RowsAdded for bound rows, and binds them again when it is shown.
+            _correctionFactorsDataGridView.DataBindingComplete += (s, e) => assignRowHeaders(_correctionFactorsDataGridView);
+            _dataBindingList.ListChanged += (s, e) => assignRowHeaders(_correctionFactorsDataGridView);
             addColumnsToDataGridView();
         }
 
