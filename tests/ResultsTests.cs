@@ -625,7 +625,7 @@ namespace PlanStart.Tests
         }
 
         [Fact]
-        public void TheReportBuilderRenamesASavedReportAndRefusesOneWithoutNameOrColumnsWithItsOwnMessage()
+        public void TheReportBuilderMakesAndRenamesReportsAndRefusesOneWithoutNameOrColumnsWithItsOwnMessage()
         {
             NewProject("Reports");
             var manager = (ReportManager)Teldevex.Heureka.BaseLayer.Services.Service<IReportManager>.Get();
@@ -635,7 +635,7 @@ namespace PlanStart.Tests
             var folder = manager.GetDefaultReportFolder();
             folder.Add(definition);
             folder.Save(definition);
-            string renamed = $"Renamed {Guid.NewGuid():N}";
+            string renamed = $"Renamed {Guid.NewGuid():N}", created = $"Area {Guid.NewGuid():N}";
             var tabs = Find<Crownwood.DotNetMagic.Controls.TabbedGroups>(Form).Single();
             new Teldevex.Heureka.BaseLayer.UICommands.OpenTabPageCommand(tabs, "Tables and graphs",
                 () => new Teldevex.Heureka.DomainLayer.ReportHandling.UI.ReportContainerControl(false)).Do();
@@ -658,6 +658,8 @@ namespace PlanStart.Tests
                     Post(box, () => box.Close());
                     waiting = false;
                 }
+                else if (dialog != null && Errors.Count > 0)
+                    Post(dialog, () => dialog.Close());
                 else if (dialog != null && !waiting && answers.Count > 0)
                 {
                     // The box beside the "Name" label.
@@ -679,14 +681,20 @@ namespace PlanStart.Tests
                 tools.Single(i => i.Text == "Edit").PerformClick();
                 Assert.Contains(nodes(), n => n.Text == renamed);
                 Assert.Equal(new[] { renamed }, manager.GetDefaultReportFolder().ReportDefinitions.Select(r => r.Name).Where(n => n == renamed || n == definition.Name));
-                // New: a named report without columns is refused; cancelled, nothing is saved.
+                // New: a named report without columns is refused; with the area sum added as its column it is saved.
                 waiting = false;
-                answers.Enqueue((name, dialog) => { name.Text = "No columns"; ok(dialog); });
-                answers.Enqueue((name, dialog) => Find<System.Windows.Forms.Button>(dialog).Single(b => b.Name == "_cancelButton").PerformClick());
+                answers.Enqueue((name, dialog) => { name.Text = created; ok(dialog); });
+                answers.Enqueue((name, dialog) =>
+                {
+                    Find<Teldevex.Heureka.BaseLayer.HeurekaForms.EnumComboBox>(dialog).Single(c => c.Name == "_aggregateComboBox").SelectedValue = AggregateType.AreaSum;
+                    Find<System.Windows.Forms.Button>(dialog).Single(b => b.Text == "Add column").PerformClick();
+                    ok(dialog);
+                });
                 tools.Single(i => i.Text == "New").PerformClick();
                 Step = null;
                 Assert.True(Errors.Count == 0, string.Join("\n", Errors));
-                Assert.DoesNotContain(manager.GetDefaultReportFolder().ReportDefinitions, r => r.Name == "No columns");
+                Assert.Contains(nodes(), n => n.Text == created);
+                Assert.IsType<AreaPeriodAggregate>(((ReportDefinition)manager.GetDefaultReportFolder().ReportDefinitions.Single(r => r.Name == created)).PeriodAggregates.Single());
                 Assert.Equal(2, messages.Count);
                 Assert.Contains("Enter a name for the report.", messages[0]);
                 Assert.Contains("Add at least one column to the report.", messages[1]);
@@ -694,7 +702,7 @@ namespace PlanStart.Tests
             finally
             {
                 var left = manager.GetDefaultReportFolder();
-                foreach (var report in left.ReportDefinitions.Where(r => r.Name == definition.Name || r.Name == renamed).ToList())
+                foreach (var report in left.ReportDefinitions.Where(r => r.Name == definition.Name || r.Name == renamed || r.Name == created).ToList())
                     left.Delete(report);
             }
         }
