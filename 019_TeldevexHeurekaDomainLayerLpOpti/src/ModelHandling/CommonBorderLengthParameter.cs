@@ -124,10 +124,11 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
                     db.Open();
                     ISet<Guid> retriedTreatmentUnits = new HashSet<Guid>();
                     // GUIDs go into the IN list in groups of up to 100 per query; 250 units give
-                    // three queries of 100, 100 and 50.
+                    // three queries of 100, 100 and 50. They are in upper case, the text form the
+                    // forest database keeps them in on SQLite.
                     foreach (var guidsThisRun in treatmentUnitGuids.Split(100))
                     {
-                        string sqlIn = "('" + string.Join("','", guidsThisRun) + "')";
+                        string sqlIn = "('" + string.Join("','", guidsThisRun).ToUpperInvariant() + "')";
                         StringBuilder sqlTxt = new StringBuilder();
                         sqlTxt.AppendLine("SELECT TreatmentUnitGUID, TreatmentUnitNeighbourGUID, CommonBorderLength")
                             .AppendLine("FROM TreatmentUnitNeighbour")
@@ -139,7 +140,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
                             {
                                 // This first pass only records which units already have at least
                                 // one neighbour row; the values are not read here.
-                                retriedTreatmentUnits.Add((Guid)r[0]);
+                                retriedTreatmentUnits.Add(r.GetGuid(0));
                             }
                         }
                     }
@@ -168,7 +169,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
                     // declined, units without rows are simply absent.
                     foreach (var guidsThisRun in treatmentUnitGuids.Split(100))
                     {
-                        string sqlIn = "('" + string.Join("','", guidsThisRun) + "')";
+                        string sqlIn = "('" + string.Join("','", guidsThisRun).ToUpperInvariant() + "')";
                         StringBuilder sqlTxt = new StringBuilder();
                         sqlTxt.AppendLine("SELECT TreatmentUnitGUID, TreatmentUnitNeighbourGUID, CommonBorderLength")
                             .AppendLine("FROM TreatmentUnitNeighbour")
