@@ -343,6 +343,60 @@ namespace PlanStart.Tests
             Assert.Equal(table.ThinningPriority, kept.ThinningPriority);
         }
 
+        // The treatment program generator's rules (006), as its managers run it on one stand of a
+        // File › New project's default category: the even-aged system fells the stand in one period
+        // a program (the next generation left unmanaged and unregenerated, as the regeneration of the
+        // felled stand needs the absent crop-tree model); the unmanaged system only grows it.
+        [Fact]
+        public void EvenAgedProgramsFellTheWholeStandOnceEachInTheirOwnPeriodAndUnmanagedOnesOnlyGrowIt()
+        {
+            var category = Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(NewProject("Rules"));
+            var programs = generatePrograms(category);
+            Assert.True(programs.Count > 1, programs.Count.ToString());
+            var fellings = programs.Select(p => p.Treatments.Single(t => t.Treatment != TreatmentType.TreatmentNotApplicable)).ToList();
+            Assert.All(fellings, f => Assert.Equal(TreatmentType.FinalFelling, f.Treatment));
+            Assert.Equal(programs.Count, fellings.Select(f => f.Period).Distinct().Count());
+            for (int i = 0; i < programs.Count; i++)
+            {
+                var results = programs[i].Results;
+                // Nothing is left standing after the felling; until it the stand stands as it grew.
+                Assert.Equal(0, volume(results[fellings[i].Period], true), 6);
+                Assert.True(volume(results[fellings[i].Period], false) > 0);
+                for (int period = 0; period < fellings[i].Period; period++)
+                    Assert.Equal(volume(results[period], false), volume(results[period], true), 6);
+            }
+
+            category.GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TpgControlTable>().ManagementSystem = TreatmentManagement.Unmanaged;
+            var unmanaged = generatePrograms(category).Single();
+            Assert.Empty(unmanaged.Treatments);
+            // The four periods of the horizon (0-3).
+            Assert.Equal(4, unmanaged.Results.Count);
+            Assert.All(unmanaged.Results, r => Assert.True(volume(r, true) > 0 && volume(r, true) == volume(r, false)));
+        }
+
+        private static double volume(Teldevex.Heureka.DomainLayer.Forest.Result result, bool after) =>
+            (after ? result.After<Teldevex.Heureka.DomainLayer.Forest.ForestData>() : result.Before<Teldevex.Heureka.DomainLayer.Forest.ForestData>()).Single().Volume;
+
+        // The programs of a spruce stand (318 stems/ha of 20-29 cm, 18-22.5 m) over four periods under
+        // the category, its next generation unmanaged and not regenerated.
+        private List<Teldevex.Heureka.DomainLayer.ResultHandling.TreatmentProgram> generatePrograms(Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory category)
+        {
+            category.GetControlTable<TreatmentModelControlTable>().MinFinalFellingAges = new Teldevex.Heureka.DomainLayer.Forest.SpeciesIntCollection(70);
+            var next = (Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory)category.Clone();
+            next.GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TpgControlTable>().ManagementSystem = TreatmentManagement.Unmanaged;
+            next.GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TpgControlTable>().RegenerateUnmanagedPlots = false;
+            var unit = new Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit(5, 1.0, "Spruce stand");
+            var plot = new Teldevex.Heureka.DomainLayer.Forest.PredictionUnit(5, unit);
+            unit.PredictionUnits.Add(plot);
+            for (int i = 0; i < 10; i++)
+                plot.Trees.Add(Teldevex.Heureka.DomainLayer.Forest.Tree.CreateTree(plot, SpeciesGroupCode.Spruce, 20 + i, 1, TreeType.Tree, TreeCategoryType.Tree, height: 180 + 5 * i, databaseOrigin: true));
+            new Teldevex.Heureka.DomainLayer.TreatmentUnitEngine(category).Initialize(unit);
+            var generator = new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TreatmentProgramGenerator(false, false, 4, 10, new[] { typeof(Teldevex.Heureka.DomainLayer.Forest.ForestData) }, null, category);
+            return generator.GenerateTreatmentPrograms(unit,
+                new List<Teldevex.Heureka.BaseLayer.ConfigurationHandling.IControlCategoryPerGeneration> { new Teldevex.Heureka.DomainLayer.ForestDomainHandling.ControlCategorySet { Generation1Category = category, Generation2Categories = new List<Teldevex.Heureka.BaseLayer.ConfigurationHandling.IControlCategory> { next } } },
+                Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(Projects.ActiveProject, Teldevex.Heureka.BaseLayer.ConfigurationHandling.ControlCategoryType.DomainSettingsCategory)).ToList();
+        }
+
         // One spruce stand of 2 ha in one area of the project's analysis area, all selected, and a
         // project price list ("Mill") saved as the project's price lists page saves it.
         private static Guid oneSpruceStand(Teldevex.Heureka.DomainLayer.ProjectHandling.Project project)
