@@ -396,6 +396,8 @@ namespace PlanStart.Tests
             using (var db = configuration.TargetDb.CreateResultContext())
                 stored = db.Simulations.Single(s => s.SimulationGuid == simulation.Guid).ReportData;
             Assert.Contains("Discount rate", stored);
+            // It names the result database the simulation wrote to, which File › New made in the project's folder.
+            Assert.Contains($"Result Database: SQLite; {Path.Combine(project.Directory, "Databases", "ResultDb.db")}", stored);
             // Beside it a simulation not yet run, which holds no report.
             var unrun = configuration.SimulationManager.NewSimulation(SimulationType.Strategic, new Dictionary<Type, IList<ResultProperty>>(), "Not run", 2024, 2024);
             using (var dialog = new Teldevex.Heureka.DomainLayer.ResultHandling.UI.SimulationReportDialog(new[] { simulation, unrun }))

@@ -59,12 +59,13 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
         #region structure
 
         /// <summary>
-        /// Creates the database and its tables when they are missing.
+        /// Creates the database and its tables when they are missing; the project's entry then names it.
         /// </summary>
         public void InitializeDatabase()
         {
             using var context = createContext();
             context.CreateDatabase();
+            DbInfo.IsDatabaseCreated = true;
         }
 
         /// <summary>
@@ -75,6 +76,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
         {
             using var context = resultDb.CreateResultContext();
             context.CreateDatabase();
+            resultDb.IsDatabaseCreated = true;
             var connection = context.Database.GetDbConnection();
             context.Database.OpenConnection();
             try
