@@ -607,90 +607,87 @@ namespace PlanStart.Tests
             Assert.DoesNotContain(removed, configs.ConfigurationList);
         }
 
-        // As the FMPP import does after its import: the imported area projected to a later date.
+        // External data › Import IPAK, and its question whether to project the new area to a later
+        // date answered Yes (InteractiveAreaProjector, AreaProjectionDialog): without the legal minimum
+        // final felling ages (not in the first commit) the projection stops with the model's own
+        // message and makes no area; with the user's ages the next import's area is projected to a new
+        // area of its stands and their plots, the original kept.
         [Fact]
         public void AnAreaProjectedToALaterDateIsANewAreaOfItsStandsAndPlots()
         {
             var project = NewProject("Projected");
             var info = project.GetItem<AnalysisArea>().ForestDb;
-            var root = Guid.NewGuid();
-            using (var db = info.CreateForestContext())
-            {
-                db.Areas.Add(new AreaEntity { AreaGuid = root, Description = "Estate", IsRoot = true, CreatedDate = DateTime.Now });
-                db.SaveChanges();
-            }
-            string plots = Path.Combine(Folder, "plots.txt"), trees = Path.Combine(Folder, "trees.txt");
-            File.WriteAllLines(plots, new[] { "StandId;PlotId;Area;SiteIndex;East;North;CountryCode", "S1;1;100;24;600000;6700000;12", "S2;1;150;20;601000;6701000;12" });
-            File.WriteAllLines(trees, new[] { "StandId;PlotId;TreeId;Species;Diameter;Stems;Age;TreeType" }
-                .Concat(Enumerable.Range(0, 26).Select(i => $"S{1 + i / 13};1;{i};{11 + 10 * (i % 2)};{12 + 2 * (i % 13)};1;30;0")));
-            Step = () =>
-            {
-                var dialog = Open<Teldevex.Heureka.DomainLayer.Import.TreeList.UI.TreeListImporterDialog>();
-                if (dialog == null)
-                    return false;
-                Post(dialog, () =>
-                {
-                    Find<TreeView>(dialog).Single().SelectedNode = Find<TreeView>(dialog).Single().Nodes[0];
-                    Find<TextBox>(dialog).ElementAt(0).Text = plots;
-                    Find<TextBox>(dialog).ElementAt(1).Text = trees;
-                    Find<Button>(dialog).Single(b => b.Text == "OK").PerformClick();
-                });
-                return true;
-            };
-            Click(Menu("External data"), "_treeListToolStripMenuItem");
-            // A tree list holds no dates: the stands were measured a year ago.
-            using (var db = info.CreateForestContext())
-            {
-                var measured = DateOnly.FromDateTime(DateTime.Today.AddYears(-1));
-                db.TreatmentUnits.ToList().ForEach(t => t.Date = measured);
-                db.ReferenceUnits.ToList().ForEach(r => r.Date = measured);
-                db.SaveChanges();
-            }
+            string dir = Path.Combine(Folder, "ipak");
+            Directory.CreateDirectory(dir);
+            ImportsTests.WriteYtor(dir);
+            // Its dead birch alive: a dead tree's volume function is not in the first commit.
+            string ytor = Path.Combine(dir, "YTOR.DAT");
+            File.WriteAllText(ytor, File.ReadAllText(ytor).Replace("000023000012033", "000023000012003"));
             var messages = new List<string>();
-            bool posted = false;
-            Step = () =>
+            void import(string name)
             {
-                var dialog = Open<Teldevex.Heureka.DomainLayer.ProjectHandling.UI.AreaProjectionDialog>();
-                var box = MessageBox();
-                if (box != null && _answered.Add(box))
+                bool started = false, projected = false;
+                Step = () =>
                 {
-                    // Created; keep the original area: No.
-                    messages.Add(box.Text + ": " + box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box));
-                    var buttons = Find<Button>(box).ToList();
-                    Post(box, () => (buttons.FirstOrDefault(b => b.Text.Replace("&", "") == "No") ?? buttons.First()).PerformClick());
-                }
-                else if (dialog != null && !posted)
-                {
-                    posted = true;
-                    Find<DateTimePicker>(dialog).Single().Value = DateTime.Today.AddYears(5);
-                    Find<TextBox>(dialog).Single(t => t.Name == "_areaName").Text = "Estate in five years";
-                    Post(dialog, () => Find<Button>(dialog).Single(b => b.Name == "okButton").PerformClick());
-                }
-                return false;
-            };
-            // The legal minimum final felling ages are not in the first commit: the projection
-            // stops with the model's own message and makes no area until the user sets them.
-            Assert.Null(Teldevex.Heureka.DomainLayer.ProjectHandling.UI.InteractiveAreaProjector.Project(Form, project, root, info));
-            Assert.Contains("No minimum final felling age", Assert.Single(messages));
+                    var dialog = Open<Teldevex.Heureka.DomainLayer.Import.FMPP.UI.ImportFromFMPPDialog>();
+                    var projection = Open<Teldevex.Heureka.DomainLayer.ProjectHandling.UI.AreaProjectionDialog>();
+                    var box = MessageBox();
+                    if (box != null && _answered.Add(box))
+                    {
+                        // Yes and OK; keep the original area: No.
+                        var text = (string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box);
+                        messages.Add(text);
+                        var buttons = Find<Button>(box).ToList();
+                        Post(box, () => (buttons.FirstOrDefault(b => b.Text.Replace("&", "") == (text.Contains("remove the original") ? "No" : "Yes"))
+                            ?? buttons.First(b => b.Text.Replace("&", "") == "OK")).PerformClick());
+                    }
+                    else if (projection != null && !projected)
+                    {
+                        projected = true;
+                        Find<DateTimePicker>(projection).Single().Value = DateTime.Today.AddYears(5);
+                        Find<TextBox>(projection).Single(t => t.Name == "_areaName").Text = name + " in five years";
+                        Post(projection, () => Find<Button>(projection).Single(b => b.Name == "okButton").PerformClick());
+                    }
+                    else if (dialog != null && !started)
+                    {
+                        started = true;
+                        Find<TextBox>(dialog).Single(t => t.Name == "_ytorTextBox").Text = dir;
+                        Find<TextBox>(dialog).Single(t => t.Name == "_descriptionTextBox").Text = name;
+                        Post(dialog, () =>
+                        {
+                            Find<Button>(dialog).Single(b => b.Name == "_importButton").PerformClick();
+                            dialog.Close();
+                        });
+                    }
+                    return false;
+                };
+                Click(Menu("External data"), "_importIpakToolStripMenuItem");
+                Step = null;
+            }
+            import("Estate");
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.True(messages.Any(m => m.Contains("No minimum final felling age")), string.Join("\n", messages));
             Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(project).GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentModelControlTable>()
                 .MinFinalFellingAges = new Teldevex.Heureka.DomainLayer.Forest.SpeciesIntCollection(70);
-            posted = false;
             messages.Clear();
-            var produced = Teldevex.Heureka.DomainLayer.ProjectHandling.UI.InteractiveAreaProjector.Project(Form, project, root, info);
-            Step = null;
+            import("Forest");
             Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
-            Assert.True(messages.Count == 2, string.Join("\n", messages));
+            Assert.True(messages.Any(m => m.Contains("remove the original")), string.Join("\n", messages));
             using var check = info.CreateForestContext();
-            Assert.Equal("Estate in five years", check.Areas.Single(a => a.AreaGuid == produced).Description);
+            var areas = check.Areas.ToList();
+            Assert.DoesNotContain(areas, a => a.Description == "Estate in five years");
             var units = check.TreatmentUnits.ToList();
-            // The stands, and their plots, in the original area and in the new one.
-            string stands(bool projected)
+            var cells = check.Cells.ToList();
+            // The stands, and their plots, in the imported area and in the new one.
+            string stands(string area)
             {
-                var area = units.Where(t => (t.AreaGuid == produced) == projected).ToList();
-                return string.Join(",", area.Select(t => t.Description).OrderBy(d => d)) + ": " + check.Cells.ToList().Count(c => area.Any(t => t.TreatmentUnitGuid == c.TreatmentUnitGuid));
+                var root = areas.Single(a => a.Description == area).AreaGuid;
+                var under = areas.Where(a => a.AreaGuid == root || a.ParentAreaGuid == root).Select(a => a.AreaGuid).ToList();
+                var held = units.Where(t => under.Contains(t.AreaGuid)).ToList();
+                return held.Count + ": " + cells.Count(c => held.Any(t => t.TreatmentUnitGuid == c.TreatmentUnitGuid));
             }
-            Assert.Equal("S1,S2: 2", stands(false));
-            Assert.Equal("S1,S2: 2", stands(true));
+            Assert.Equal("2: 3", stands("Forest"));
+            Assert.Equal("2: 3", stands("Forest in five years"));
         }
 
         // External data › Tree list: each area checked in the dialog's area tree is added to the
