@@ -98,6 +98,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning
         {
             var retained = new KeySet<SpeciesGroupCode> { retainedSpecies };
             var specification = new ThinningSpecification(1, false, minDiameter);
+            // The retained species is thinned by the felling's own share, as a thinning of that grade.
+            _standGrade = intensity;
+            _minDiameter = minDiameter;
             var felled = new List<PredictionUnit>();
             foreach (PredictionUnit pu in treatmentUnit.PredictionUnits)
             {
@@ -117,7 +120,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning
                     specification.ResetClasses();
                     specification.AddClassSpecification(retained, before, before * (1 - intensity), intensity, 1.0,
                         _parameters.ThinMoreFromAboveThanFromBelow, _parameters.ThinMoreLargeWithinLarge, _parameters.ThinMoreLargeWithinSmall);
-                    plotFelled |= Thin(pu.Trees, intensity, specification.GetClasses()[0]);
+                    _currentClass = specification.GetClasses()[0];
+                    plotFelled |= Thin(pu.Trees, intensity, _currentClass);
                 }
                 if (plotFelled)
                 {

@@ -27,9 +27,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning
             Stems
         }
 
-        private ThinningSpecification.ThinningClassSpecification _currentClass;
-        private double _minDiameter;
-        private double _standGrade;
+        protected ThinningSpecification.ThinningClassSpecification _currentClass;
+        protected double _minDiameter;
+        protected double _standGrade;
 
         protected ThinningSimulatorBase(TreatmentModelControlTable configuration)
         {
