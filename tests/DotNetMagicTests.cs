@@ -2,6 +2,7 @@ using System.Windows.Forms;
 using Crownwood.DotNetMagic.Controls;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
 using Teldevex.Heureka.BaseLayer.UICommands;
+using Teldevex.Heureka.DomainLayer.StratificationPackage.UI;
 using Xunit;
 
 namespace PlanStart.Tests
@@ -30,6 +31,41 @@ namespace PlanStart.Tests
             Assert.Equal(new[] { "A", "B" }, leaf.TabPages.Select(p => p.Title));
             Assert.Equal("A", groups.ActiveTabPage.Title);
             Assert.Equal(new[] { "A", "B", "C", "B", "A" }, changes);
+        }
+    }
+
+    // The tabs under the started program: a page closed while the window's focus is in it (Inventory ›
+    // Sample design, its New wizard cancelled) keeps the tabs in order, so File › Delete reopens the
+    // start page without an error.
+    public class DotNetMagicWindowTests : ProgramHarness
+    {
+        [Fact]
+        public void APageClosedWithTheFocusInItLeavesTheStartPageToReopen()
+        {
+            NewProject("Tabs");
+            Click(Menu("Inventory"), "_sampleDesignToolStripMenuItem");
+            Form.Activate();
+            Application.DoEvents();
+            var button = Find<Button>(Find<SampleDesignStartPageControl>(Form).Single()).Single(b => b.Name == "_newStratificationButton");
+            button.Focus();
+            Step = () =>
+            {
+                var wizard = Open<SampleDesignWizard>();
+                if (wizard != null)
+                    Post(wizard, () => Find<Button>(wizard).First(b => b.Text == "Cancel").PerformClick());
+                return wizard != null;
+            };
+            button.PerformClick();
+            Step = () =>
+            {
+                var box = MessageBox();
+                if (box != null)
+                    Post(box, () => Find<Button>(box).First(b => b.Text.Replace("&", "") == "OK" || b.Text.Replace("&", "") == "No").PerformClick());
+                return false;
+            };
+            Click(Menu("File"), "deleteToolStripMenuItem");
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal("Start page", DockingHelper.FindFirstTabGroupLeaf(Find<TabbedGroups>(Form).Single()).TabPages.Single(p => p.Selected).Title);
         }
     }
 }
