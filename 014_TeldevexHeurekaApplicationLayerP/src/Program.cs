@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Extensions.DependencyInjection;
+using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
 using Teldevex.Heureka.BaseLayer.HeurekaForms;
 using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.DomainLayer.Applications;
@@ -63,6 +64,8 @@ namespace Teldevex.Heureka.ApplicationLayer.PlanStart
         {
             ServiceLocator.GetServiceManager().DeactivateServices();
             ProgramBase.UnloadCulture();
+            // The changed configuration stores (recent projects among them) are written at the end.
+            Configuration.Instance.Save();
         }
     }
 }
