@@ -189,6 +189,21 @@ namespace PlanStart.Tests
             Assert.NotNull(unit.Treatments.FindTreatment(TreatmentType.FinalFelling));
         }
 
+        // A seed-tree final felling of a one-species stand by the category's rule (retain the dominant
+        // species) fells that species down to the share the rule leaves, not nothing.
+        [Fact]
+        public void ASeedTreeFinalFellingOfAOneSpeciesStandFellsAllButTheSeedTrees()
+        {
+            var (engine, unit) = spruceStand(10, 30);
+            var treatments = ControlCategory.GetDefault(_project).GetControlTable<TreatmentModelControlTable>();
+            double before = unit.After.SpeciesBasalAreaExclOverstorey[SpeciesGroupCode.Spruce];
+            var felling = new Treatment(TreatmentType.FinalFelling, 0, new Treatment.CuttingTreatmentDetails(0.0, false, false, 0, false));
+            Assert.True(Teldevex.Heureka.DomainLayer.TreatmentModel.FinalFelling.FinalFellingSeedTrees.DoFinalFellingSeedTrees(unit, treatments, felling, treatments.FinalFellingSeedTrees));
+            double after = unit.After.SpeciesBasalAreaExclOverstorey[SpeciesGroupCode.Spruce];
+            Assert.InRange(after, 0.01 * before, 0.9 * before);
+            Assert.Same(felling, unit.Treatments.FindTreatment(TreatmentType.FinalFelling));
+        }
+
         // Regeneration
 
         // What a regeneration plants: the treatment model table's regeneration settings give the
