@@ -99,6 +99,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
         {
             setProjectEventsOff();
             _project = project;
+            _pricelistButton.Enabled = _project != null;
             if (_project != null)
             {
                 // The defaults are made on demand, so every type has at least one category; they
@@ -197,7 +198,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
             _deleteCategoryMenuItem.Visible = ShowDefaultMenuItems && category != null;
             _deleteCategoryMenuItem.Enabled = category != null && !category.Default;
             _resetTableMenuItem.Visible = item is ControlTable;
-            e.Cancel = _project == null || !contextMenuStrip1.Items.Cast<ToolStripItem>().Any(i => i.Visible);
+            e.Cancel = _project == null || !contextMenuStrip1.Items.Cast<ToolStripItem>().Any(i => i.Available);
         }
 
         /// <summary>
@@ -304,10 +305,10 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
             contextMenuStrip1.Items.AddRange(new ToolStripItem[] {_newCategoryMenuItem, _copyCategoryMenuItem, _deleteCategoryMenuItem, _resetTableMenuItem});
             contextMenuStrip1.Opening += contextMenuStrip1_Opening;
 
-            // The project pricelists are edited in ValueModel.UI's ProjectPricelistsEditorDialog;
-            // the button opens it once that dialog is in the build.
+            // The project pricelists are edited in ValueModel.UI's ProjectPricelistsEditorDialog.
             _pricelistButton.Text = "Pricelists";
             _pricelistButton.Enabled = false;
+            _pricelistButton.Click += (s, e) => new ValueModel.UI.ProjectPricelistsEditorDialog(_project).ShowDialog(this);
             _toolStrip.Items.Add(_pricelistButton);
             _toolStrip.Dock = DockStyle.Top;
 
