@@ -374,6 +374,30 @@ namespace PlanStart.Tests
             Assert.All(unmanaged.Results, r => Assert.True(volume(r, true) > 0 && volume(r, true) == volume(r, false)));
         }
 
+        // The final felling kinds the regeneration settings give a stand: a seed-tree felling leaves
+        // the seed trees' share of basal area standing, a shelterwood felling the shelter's (here twice
+        // as much), each as its own retention sets it.
+        [Fact]
+        public void SeedTreeAndShelterwoodFellingsLeaveTheTreesOfTheirOwnRetention()
+        {
+            var category = Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(NewProject("Retention"));
+            var planVis = category.GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.PlanVisTreatmentControlTable>();
+            planVis.FinalFellingShelterWood.BasalAreaToHgvRatio = 2 * planVis.FinalFellingSeedTrees.BasalAreaToHgvRatio;
+            Func<TypeOfFinalFelling, double> left = kind =>
+            {
+                category.GetControlTable<TreatmentModelControlTable>().RegenerationSettingsManager.RegenerationInfos =
+                    new List<Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration.RegenerationInfo> { new Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration.RegenerationInfo { FinalFelling = kind } };
+                var program = generatePrograms(category).First();
+                var felling = program.Treatments.Single(t => t.Treatment != TreatmentType.TreatmentNotApplicable);
+                Assert.Equal(TreatmentType.FinalFellingSeedTrees, felling.Treatment);
+                var result = program.Results[felling.Period];
+                Assert.True(volume(result, true) > 0 && volume(result, true) < volume(result, false), $"{kind}: {volume(result, false)} -> {volume(result, true)}");
+                return volume(result, true) / volume(result, false);
+            };
+            double seedTrees = left(TypeOfFinalFelling.SeedTree), shelter = left(TypeOfFinalFelling.Shelterwood);
+            Assert.True(shelter > 1.5 * seedTrees, $"{seedTrees} {shelter}");
+        }
+
         private static double volume(Teldevex.Heureka.DomainLayer.Forest.Result result, bool after) =>
             (after ? result.After<Teldevex.Heureka.DomainLayer.Forest.ForestData>() : result.Before<Teldevex.Heureka.DomainLayer.Forest.ForestData>()).Single().Volume;
 
