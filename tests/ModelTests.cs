@@ -635,7 +635,10 @@ namespace PlanStart.Tests
             var creator = new SimulationCreatorWorker(configuration.SimulationManager, SimulationType.Strategic,
                 new Dictionary<Type, IList<ResultProperty>> { { typeof(ForestData), new List<ResultProperty> { new ResultProperty(volume, TreatmentUnitResultType.Before) } } }, "Monte Carlo");
             creator.DoWork();
-            ((ILongRunningOperation)new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.MonteCarloTreatmentProgramManager(project, analysis, creator.Simulation)).DoWork();
+            // Run as the program runs it, in its progress dialog's worker: the parallel runs write to the
+            // output window, which waits for the window's thread.
+            using (var progress = new Teldevex.Heureka.BaseLayer.HeurekaForms.ProgressForm(new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.MonteCarloTreatmentProgramManager(project, analysis, creator.Simulation)))
+                Assert.True(progress.ShowDialog(Form) == System.Windows.Forms.DialogResult.OK, progress.Error?.ToString());
             Assert.True(Errors.Count == 0, string.Join("\n", Errors));
             using (var db = configuration.TargetDb.CreateResultContext())
             {

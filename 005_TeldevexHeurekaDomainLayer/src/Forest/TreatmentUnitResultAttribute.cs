@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace Teldevex.Heureka.DomainLayer.Forest
 {
@@ -15,7 +16,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
     public class TreatmentUnitResultAttribute : Attribute
     {
         /// <summary>
-        /// Process-wide caches keyed by type. The Dictionary instances are shared with no locking.
+        /// Process-wide caches keyed by type. The methods that read and fill them run one at a time
+        /// (Monte Carlo runs in parallel fill them together).
         /// </summary>
         private static Dictionary<Type, TreatmentUnitResultAttribute> _attributes = new Dictionary<Type, TreatmentUnitResultAttribute>();
         private static Dictionary<Type, List<PropertyInfo>> _browsableProperties = new Dictionary<Type,List<PropertyInfo>>();
@@ -194,6 +196,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         /// <summary>
         /// Creates a list of the user selectable TreatmentUnitResults found in the calling assembly 
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static IList<Type> GetTypes(Assembly callingAssembly)
         {
             IList<Type> toRet = new List<Type>();
@@ -244,6 +247,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         /// <summary>
         /// method intended for caching instance of this attribute
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static TreatmentUnitResultAttribute GetAttribute(Type type)
         {
             // The cache also keeps null for types without the attribute, so each type is looked up
@@ -261,6 +265,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             return attribute;
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static ReadOnlyCollection<PropertyInfo> GetBrowsableProperties(Type type)
         {
             if (_browsableProperties.ContainsKey(type))
@@ -286,6 +291,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         /// <summary>
         /// Additional key properties
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static List<PropertyInfo> GetAdditionalKeyProperties(Type type)
         {
             if(_additionalKeys.ContainsKey(type))

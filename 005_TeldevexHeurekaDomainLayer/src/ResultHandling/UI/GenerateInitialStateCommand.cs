@@ -70,27 +70,32 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
 
         public void DoWork()
         {
-            var analysisArea = _initialStateManager.AnalysisArea;
-            var treatmentUnitGuids = new HashSet<Guid>(analysisArea.SelectedTreatmentUnitGuids);
-            if (SkipRemovalAndOnlyGenerateForNewTreatmentUnits)
+            // Parallel Monte Carlo runs each generate what is missing: one at a time, so each unit's
+            // initial state is stored once.
+            lock (_initialStateManager)
             {
-                _initialStateManager.InitialStateExists(treatmentUnitGuids, false, out var unitsWithInitialState);
-                treatmentUnitGuids.ExceptWith(unitsWithInitialState);
-            }
-            else
-            {
-                _initialStateManager.DeleteInitialState(treatmentUnitGuids);
-            }
+                var analysisArea = _initialStateManager.AnalysisArea;
+                var treatmentUnitGuids = new HashSet<Guid>(analysisArea.SelectedTreatmentUnitGuids);
+                if (SkipRemovalAndOnlyGenerateForNewTreatmentUnits)
+                {
+                    _initialStateManager.InitialStateExists(treatmentUnitGuids, false, out var unitsWithInitialState);
+                    treatmentUnitGuids.ExceptWith(unitsWithInitialState);
+                }
+                else
+                {
+                    _initialStateManager.DeleteInitialState(treatmentUnitGuids);
+                }
 
-            if (treatmentUnitGuids.Count > 0)
-            {
-                generate(analysisArea, treatmentUnitGuids);
-            }
+                if (treatmentUnitGuids.Count > 0)
+                {
+                    generate(analysisArea, treatmentUnitGuids);
+                }
 
-            _initialStateManager.ClearCache();
-            if (!_rerun)
-            {
-                _initialStateManager.onInitialStateChanged();
+                _initialStateManager.ClearCache();
+                if (!_rerun)
+                {
+                    _initialStateManager.onInitialStateChanged();
+                }
             }
         }
 
