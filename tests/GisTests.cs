@@ -290,7 +290,10 @@ namespace PlanStart.Tests
             var creator = new Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling.SimulationCreatorWorker(Teldevex.Heureka.DomainLayer.ResultHandling.ResultConfiguration.GetResultConfiguration(project).SimulationManager,
                 Teldevex.Heureka.DomainLayer.ResultHandling.SimulationType.Strategic, properties.GroupBy(p => p.Property.DeclaringType).ToDictionary(g => g.Key, g => (IList<ResultProperty>)g.ToList()), "Simulated");
             creator.DoWork();
-            ((Teldevex.Heureka.BaseLayer.ComponentModel.ILongRunningOperation)new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TreatmentProgramManager(project, analysisArea, creator.Simulation)).DoWork();
+            // In the progress dialog's worker, as the program runs it: the parallel units write to the
+            // output window, which waits for the window's thread.
+            using (var progress = new Teldevex.Heureka.BaseLayer.HeurekaForms.ProgressForm(new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TreatmentProgramManager(project, analysisArea, creator.Simulation)))
+                Assert.True(progress.ShowDialog(Form) == System.Windows.Forms.DialogResult.OK, progress.Error?.ToString());
             Assert.True(Errors.Count == 0, string.Join("\n", Errors));
             return creator.Simulation;
         }

@@ -179,7 +179,10 @@ namespace PlanStart.Tests
                   { typeof(Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentData), new List<ResultProperty> {
                     new ResultProperty(typeof(Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentData).GetProperty("VolumeCutTotal"), TreatmentUnitResultType.Treatment) } } }, "Simulated");
             creator.DoWork();
-            ((Teldevex.Heureka.BaseLayer.ComponentModel.ILongRunningOperation)new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TreatmentProgramManager(project, analysis, creator.Simulation)).DoWork();
+            // In the progress dialog's worker, as the program runs it: the parallel units write to the
+            // output window, which waits for the window's thread.
+            using (var progress = new Teldevex.Heureka.BaseLayer.HeurekaForms.ProgressForm(new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TreatmentProgramManager(project, analysis, creator.Simulation)))
+                Assert.True(progress.ShowDialog(Form) == System.Windows.Forms.DialogResult.OK, progress.Error?.ToString());
             Assert.True(Errors.Count == 0, string.Join("\n", Errors));
             return creator.Simulation;
         }
