@@ -1,6 +1,6 @@
 // Calitha GOLD parser engine (com.calitha.goldparser), a plain stand-in: the compiled grammar
 // tables (.cgt) that the engine loads are not in the project and cannot be built here, so the
-// formula parsers stop in their own "grammar not loaded" path (ParserEvent.Initialize throws
+// formula parsers stop in their own path, "The supplied resource is not found" (ParserEvent.Initialize throws
 // ArgumentException when the grammar resource is missing). Should a table be given, the reader
 // refuses with the same exception. Only the members the callers use.
 using System.IO;
