@@ -151,10 +151,10 @@ namespace PlanStart.Tests
         public async Task ImportWithoutTheBundledDataFailsAndRemovesTheNewDatabase()
         {
             // The bundled data lies in ForestDB beside the program (here the test runner); a test that
-            // puts it there for the import leaves it, so it is set aside for this test.
+            // puts it there for the import leaves it, so it is set aside for this test (over one that a run cut off left).
             var bundle = Path.Combine(System.Windows.Forms.Application.StartupPath, "ForestDB", "ForestDbDefaultData.db");
             var aside = bundle + ".aside";
-            if (File.Exists(bundle)) File.Move(bundle, aside);
+            if (File.Exists(bundle)) { File.Delete(aside); File.Move(bundle, aside); }
             try
             {
                 var forestInfo = new DBInfo(DatabaseType.ForestDb, DbProvider.SQLite, sqlite("import"));
