@@ -103,6 +103,11 @@ namespace PlanStart.Tests
             for (int i = 0; i < ControlTableFields.Length; i++)
                 ControlTableFields[i].SetValue(null, _savedTables[i]);
             Directory.Delete(Folder, true);
+            // The closed windows' fonts are finalized now, not while the next test's window makes its own:
+            // libgdiplus deleting fonts on the finalizer's thread while the window's thread made fonts
+            // aborted the run now and then ("double free or corruption" in GdipDeleteFont).
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
         }
 
         // The program's one OutputWindow outlives a start: the controls of earlier windows, which it knows
