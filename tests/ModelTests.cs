@@ -432,6 +432,50 @@ namespace PlanStart.Tests
             Assert.Equal("Berries", Projects.ActiveProject.GetItem<Teldevex.Heureka.DomainLayer.UserDefined.UserResultDefinition>()[2].Description);
             Assert.Equal("Berries", Teldevex.Heureka.DomainLayer.UserDefined.UserResultData.Definition[2].Description);
         }
+
+        // Treatment Model › 05. Final Felling › Min Final Felling Ages: one row a species under the
+        // property; "65" on the property gives every species 65, "60" in the Spruce row spruce alone,
+        // and both are kept when the project is saved and opened again.
+        [Fact]
+        public void EachSpeciesMinimumFinalFellingAgeIsSetInItsRowAndKept()
+        {
+            var project = NewProject("Ages");
+            Click(Menu("View"), "_controlCategoryWindowToolStripMenuItem");
+            var tree = Find<Crownwood.DotNetMagic.Controls.TreeControl>(Find<Teldevex.Heureka.DomainLayer.ProjectHandling.UI.CategoryExplorerControl>(Form).Single()).Single();
+            var node = tree.Nodes.Cast<Crownwood.DotNetMagic.Controls.Node>().SelectMany(n => all(n, c => c.Nodes))
+                .Single(n => n.Tag == ControlCategory.GetDefault(project).GetControlTable<TreatmentModelControlTable>());
+            node.Parent.Select();
+            node.Select();
+            Application.DoEvents();
+            var grid = Find<PropertyGrid>(Form).Single();
+            GridItem row(params string[] path)
+            {
+                GridItem item = grid.SelectedGridItem;
+                while (item.Parent != null)
+                    item = item.Parent;
+                foreach (var label in path)
+                {
+                    item = all(item, i => i.GridItems).Skip(1).First(i => i.Label == label);
+                    item.Expanded = true;
+                }
+                return item;
+            }
+            void type(string text, params string[] path)
+            {
+                var args = new object[] { text, null };
+                row(path).GetType().GetMethod("SetValue", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
+                    new[] { typeof(object), typeof(string).MakeByRefType() }, null).Invoke(row(path), args);
+                Assert.Null(args[1]);
+            }
+            Assert.Equal(SpeciesCollectionBase<int>.KeysWithoutUnknown.Select(s => s.ToString()).OrderBy(s => s),
+                row("Min Final Felling Ages").GridItems.Cast<GridItem>().Select(i => i.Label).OrderBy(s => s));
+            type("65", "Min Final Felling Ages");
+            type("60", "Min Final Felling Ages", "Spruce");
+            Click(Menu("File"), "saveToolStripMenuItem");
+            Assert.Empty(Errors);
+            var ages = ControlCategory.GetDefault(Projects.LoadProject(project.FileName, true)).GetControlTable<TreatmentModelControlTable>().MinFinalFellingAges;
+            Assert.Equal((65, 60), (ages[SpeciesGroupCode.Pine], ages[SpeciesGroupCode.Spruce]));
+        }
     }
 }
 

@@ -363,8 +363,18 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
 
         #region 05. Final Felling
 
-        [Category("05. Final Felling"), Description("Minimum final felling age per species (years); empty uses the legal minimum."),
+        [Category("05. Final Felling"), Description("Minimum final felling age per species (years); a stand whose regeneration species has none (0) stops with a model error, as the legal minimum ages are not available."),
         DisplayName("Min Final Felling Ages"), PropertyOrder(10), ObjectDefaultValues(typeof(SpeciesIntCollection))]
+        [Species(SpeciesGroupCode.Pine, 0)]
+        [Species(SpeciesGroupCode.Spruce, 0)]
+        [Species(SpeciesGroupCode.Birch, 0)]
+        [Species(SpeciesGroupCode.Aspen, 0)]
+        [Species(SpeciesGroupCode.Oak, 0)]
+        [Species(SpeciesGroupCode.Beech, 0)]
+        [Species(SpeciesGroupCode.SouthernBroadleaf, 0)]
+        [Species(SpeciesGroupCode.Contorta, 0)]
+        [Species(SpeciesGroupCode.OtherBroadleaf, 0)]
+        [Species(SpeciesGroupCode.Larch, 0)]
         public SpeciesIntCollection MinFinalFellingAges
         {
             get { return _minFinalFellingAges; }
