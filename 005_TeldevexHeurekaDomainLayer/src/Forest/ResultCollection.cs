@@ -116,7 +116,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
         /// <summary>
         /// When custom properties were registered, only their types are added; otherwise every
-        /// result type found in the entry assembly is added.
+        /// result type found in the program assembly is added (the parts are built into one, which
+        /// every start references: PlanStart's, or the one of 003's ExtendedMainForm).
         /// </summary>
         public void Populate()
         {
@@ -126,7 +127,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             }
             else
             {
-                this.Add(Assembly.GetEntryAssembly());
+                this.Add(typeof(ResultCollection).Assembly);
             }
         }
 
