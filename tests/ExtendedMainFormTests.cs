@@ -5,7 +5,7 @@ using Xunit;
 namespace PlanStart.Tests
 {
     // 003's ExtendedMainForm, the main window that hosts the data management jobs, made after
-    // PlanStart's start in place of PlanStart's window.
+    // PlanStart's start in place of PlanStart's window, as ExtendedStart's Main makes it.
     public class ExtendedMainFormTests : ProgramHarness
     {
         public ExtendedMainFormTests() : base(() => new ExtendedMainForm())
