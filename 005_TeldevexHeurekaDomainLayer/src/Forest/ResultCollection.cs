@@ -116,8 +116,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
         /// <summary>
         /// When custom properties were registered, only their types are added; otherwise every
-        /// result type found in the program assembly is added (the parts are built into one, which
-        /// every start references: PlanStart's, or the one of 003's ExtendedMainForm).
+        /// result type found in the entry assembly is added.
         /// </summary>
         public void Populate()
         {
@@ -127,7 +126,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             }
             else
             {
-                this.Add(typeof(ResultCollection).Assembly);
+                this.Add(Assembly.GetEntryAssembly());
             }
         }
 
