@@ -1,0 +1,174 @@
+// With no one at the screen: the window's menu run item by item, each dialog answered as a user
+// would, and what each page then shows printed.
+using System.Windows.Forms;
+using Teldevex.Heureka.BaseLayer.Services;
+using Teldevex.Heureka.DomainLayer.CommonForestModels;
+using Teldevex.Heureka.DomainLayer.Diagram;
+using Teldevex.Heureka.DomainLayer.Forest;
+using Teldevex.Heureka.DomainLayer.ProjectHandling;
+using Teldevex.Heureka.DomainLayer.ReportHandling;
+using Teldevex.Heureka.DomainLayer.ReportHandling.UI;
+using Teldevex.Heureka.DomainLayer.ResultHandling;
+using Teldevex.Heureka.DomainLayer.ResultHandling.UI;
+
+class ResultsScript
+{
+    private readonly ResultsWindow _window;
+    private readonly Project _project;
+    // The answer to each kind of dialog (the latest first), given once to each dialog that opens.
+    private readonly List<(Func<Form, bool> Which, Action<Form> Answer)> _answers = new List<(Func<Form, bool>, Action<Form>)>();
+    private readonly HashSet<Form> _answered = new HashSet<Form>();
+    private readonly System.Windows.Forms.Timer _driver = new System.Windows.Forms.Timer { Interval = 100 };
+
+    public ResultsScript(ResultsWindow window, Project project)
+    {
+        _window = window;
+        _project = project;
+        _driver.Tick += (s, e) =>
+        {
+            foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f != _window && !_answered.Contains(f)).ToList())
+            {
+                var answer = _answers.FirstOrDefault(a => a.Which(form)).Answer;
+                if (answer == null)
+                    continue;
+                _answered.Add(form);
+                form.BeginInvoke(new Action(() => answer(form)));
+            }
+        };
+    }
+
+    public void Run()
+    {
+        _driver.Start();
+        try
+        {
+            // Mono's message box (MessageBoxForm): Yes, else OK.
+            answer(f => f.GetType().Name == "MessageBoxForm", box =>
+            {
+                Console.WriteLine("  asked: " + box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(box));
+                button(box, b => b.Text.Replace("&", "") == "Yes" || b.Text == "OK").PerformClick();
+            });
+            answer<Teldevex.Heureka.BaseLayer.HeurekaForms.ErrorDialog>(dialog =>
+            {
+                Console.WriteLine("  error: " + string.Join(" | ", find<Control>(dialog).Select(c => c.Text).Where(t => !string.IsNullOrEmpty(t))));
+                dialog.Close();
+            });
+
+            Console.WriteLine("Treatment programs › Generate treatment programs: the simulation \"Example\" over three periods");
+            answer<Teldevex.Heureka.DomainLayer.Forest.UI.SelectResultTypesDialog>(dialog =>
+            {
+                find<TextBox>(dialog).Single(t => t.Name == "_simulationNameTextBox").Text = "Example";
+                dialog.MaxPeriods = 3;
+                // The forest data and the treatments ticked in its tree of results.
+                dialog.ResultControl.CheckType(typeof(ForestData));
+                dialog.ResultControl.CheckType(typeof(Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentData));
+                button(dialog, b => b.Name == "okButton").PerformClick();
+            });
+            click("Generate treatment programs...");
+            Console.WriteLine("  " + _window.Status.Text);
+
+            Console.WriteLine("Results › Optimization results: the result list");
+            click("Optimization results");
+            var page = shown<OptimizationResultContainerControl>();
+            var pages = find<TabControl>(page).Single();
+            pages.SelectedIndex = 1;
+            pages.SelectedIndex = 0;
+            Application.DoEvents();
+            var list = find<ResultListControl>(page).Single();
+            var boxes = find<ListBox>(list).ToList();
+            var simulations = boxes.Single(b => b.SelectionMode == SelectionMode.One);
+            foreach (var simulation in simulations.Items.Cast<object>())
+                Console.WriteLine("  " + simulations.GetItemText(simulation));
+            // The simulation, its optimization (each stand's first program), View details, the standing volume.
+            simulations.SelectedIndex = 0;
+            var optimizations = boxes.Single(b => b != simulations);
+            optimizations.SelectedIndex = 0;
+            Console.WriteLine("  its optimization " + optimizations.GetItemText(optimizations.SelectedItem) + ", View optimization result details, Volume:");
+            find<ToolStrip>(list).Single().Items.Cast<ToolStripItem>().Single(i => i.Text == "View optimization result details").PerformClick();
+            var details = find<OptimizationResultDetailsControl>(page).Single();
+            var variable = find<ComboBox>(details).Single();
+            variable.SelectedItem = variable.Items.Cast<System.Reflection.PropertyInfo>().Single(p => p.DeclaringType == typeof(ForestData) && p.Name == "Volume");
+            print(find<DataGridView>(details).Single());
+
+            Console.WriteLine("Results › Tables and graphs: the report \"Standing volume\" and a diagram of it, as the report builder and the diagram settings save them, for the simulation's optimization");
+            var report = ReportDefinition.NewReportDefinition();
+            report.Name = "Standing volume (example)";
+            report.PeriodAggregates.Add(new SimplePeriodAggregate(new ResultProperty(typeof(ForestData).GetProperty("Volume"), TreatmentUnitResultType.Before), AggregateType.Sum, AreaType.TotalActualArea));
+            var folder = ((ReportManager)Service<IReportManager>.Get()).GetDefaultReportFolder();
+            folder.Add(report);
+            folder.Save(report);
+            var diagram = new DynamicDiagram { Name = "Standing volume (example)", Header = "Volume", XAxisLabel = "Period", YAxisLabel = "m3sk", ChartType = Teldevex.Heureka.DomainLayer.Diagram.ChartType.Line };
+            diagram.YAxisColumns.Add(new Column(typeof(ForestData).GetProperty("Volume"), null, TreatmentUnitResultType.Before, false));
+            diagram.Save(_project);
+            try
+            {
+                click("Tables and graphs");
+                var reports = shown<ReportContainerControl>();
+                var tree = find<TreeView>(reports).Single();
+                IEnumerable<TreeNode> nodes(TreeNodeCollection c) => c.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(nodes(n.Nodes)));
+                nodes(tree.Nodes).Single(n => n.Text == report.Name && n.Tag is ReportDefinition).Checked = true;
+                find<CheckedListBox>(reports).Single().SetItemChecked(0, true);
+                button(reports, b => b.Text == "View").PerformClick();
+                var viewer = find<ReportViewer>(reports).Single();
+                Console.WriteLine("  the report's table:");
+                print(find<DataGridView>(viewer).Single());
+                nodes(tree.Nodes).Single(n => n.Text == report.Name && n.Tag is ReportDefinition).Checked = false;
+                nodes(tree.Nodes).Single(n => n.Text == diagram.Name && !(n.Tag is ReportDefinition)).Checked = true;
+                button(reports, b => b.Text == "View").PerformClick();
+                var curve = find<ZedGraph.ZedGraphControl>(reports).Last().MasterPane.PaneList.Single().CurveList.Single();
+                Console.WriteLine("  the diagram's curve: " + string.Join("  ", Enumerable.Range(0, curve.Points.Count).Select(i => $"{curve.Points[i].X}: {curve.Points[i].Y:0.0}")));
+            }
+            finally
+            {
+                folder.Delete(report);
+                ((DiagramManager)Service<IDiagramManager>.Get()).Delete(diagram);
+            }
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine(e);
+            Environment.ExitCode = 1;
+        }
+        finally
+        {
+            _driver.Stop();
+            _window.Close();
+        }
+    }
+
+    private void answer(Func<Form, bool> which, Action<Form> action) => _answers.Insert(0, (which, action));
+
+    private void answer<T>(Action<T> action) where T : Form => answer(f => f is T, f => action((T)f));
+
+    // Clicks the menu item of this text; it returns when its command has ended.
+    private void click(string text)
+    {
+        _window.Menu.Items.Cast<ToolStripMenuItem>().SelectMany(m => m.DropDownItems.Cast<ToolStripItem>()).Single(i => i.Text == text).PerformClick();
+        Application.DoEvents();
+    }
+
+    // A grid as it shows: its header, then each row.
+    private static void print(DataGridView grid)
+    {
+        var columns = grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).OrderBy(c => c.DisplayIndex).ToList();
+        Console.WriteLine("    " + string.Join(" | ", columns.Select(c => c.HeaderText)));
+        foreach (DataGridViewRow row in grid.Rows)
+            Console.WriteLine("    " + string.Join(" | ", columns.Select(c => row.Cells[c.Index].FormattedValue)));
+    }
+
+    // The page of this kind in the tab shown.
+    private T shown<T>() where T : Control => find<T>(_window.Tabs.ActiveTabPage).First();
+
+    private static Button button(Control parent, Func<Button, bool> which) => find<Button>(parent).First(which);
+
+    private static IEnumerable<T> find<T>(Control parent) where T : Control
+    {
+        foreach (Control c in parent.Controls)
+        {
+            if (c is T t)
+                yield return t;
+            foreach (T inner in find<T>(c))
+                yield return inner;
+        }
+    }
+}
