@@ -187,6 +187,14 @@ namespace PlanStart.Tests
             return creator.Simulation;
         }
 
+        // Ticks the variable in a dialog's tree of result variables, as the user does.
+        private static void tick(System.Windows.Forms.Form dialog, Type type, string name)
+        {
+            IEnumerable<Crownwood.DotNetMagic.Controls.Node> nodes(Crownwood.DotNetMagic.Controls.NodeCollection list) =>
+                list.Cast<Crownwood.DotNetMagic.Controls.Node>().SelectMany(n => new[] { n }.Concat(nodes(n.Nodes)));
+            nodes(Find<Crownwood.DotNetMagic.Controls.TreeControl>(dialog).Single().Nodes).First(n => n.Tag is System.Reflection.PropertyInfo p && p.Name == name && p.DeclaringType == type).Checked = true;
+        }
+
         [Fact]
         public void ASimulationSavesEachPeriodsForestDataInTheResultDatabase()
         {
@@ -209,10 +217,7 @@ namespace PlanStart.Tests
             using (var db = configuration.TargetDb.CreateResultContext())
                 stored = db.Results.Include(r => r.ResultForestData).Where(r => r.AlternativeNo == 1).ToList()
                     .OrderBy(r => r.TreatmentUnitGuid).ThenBy(r => r.Period).Take(3).Select(r => r.ResultForestData.VolumeBefore.Value).ToArray();
-            // The volume the user chose to see when last viewing alternatives.
-            var volume = new ResultProperty(typeof(ForestData).GetProperty("Volume"), TreatmentUnitResultType.Before);
-            project.GetItem<Teldevex.Heureka.DomainLayer.ProjectHandling.ProjectConfiguration>().SetLastPropertiesSelection("LastSelectedTPGResults", new ResultPropertyCollection { volume });
-            // Alternative details: the simulation, its first unit and alternative 1 picked in the dialog.
+            // Alternative details: the simulation, its first unit and alternative 1 picked in the dialog, the volume ticked among its variables.
             Step = () =>
             {
                 var dialog = Open<Teldevex.Heureka.DomainLayer.ResultHandling.UI.SelectAlternativeDialog>();
@@ -225,6 +230,7 @@ namespace PlanStart.Tests
                     var units = tree.Nodes[0].Nodes.Cast<System.Windows.Forms.TreeNode>().OrderBy(n => (Guid)n.Tag).First();
                     units.Expand();
                     tree.SelectedNode = units.Nodes.Cast<System.Windows.Forms.TreeNode>().Single(n => (int)n.Tag == 1);
+                    tick(dialog, typeof(ForestData), "Volume");
                     Find<System.Windows.Forms.Button>(dialog).Single(b => b.Name == "okButton").PerformClick();
                 });
                 return true;
@@ -255,16 +261,18 @@ namespace PlanStart.Tests
                 foreach (var r in db.Results.Include(r => r.ResultTreatmentData).Include(r => r.TreatmentUnit).Where(r => r.AlternativeNo == 1).ToList().Where(r => r.TreatmentUnit.Description == "S1"))
                     periods[r.Period] = r.ResultTreatmentData.Sum(t => t.VolumeCutTotal ?? 0);
             Assert.Contains(periods.Values, v => v > 0);
-            // The variables last chosen (the treatment's cut volume), then View details with alternative 1 selected.
-            project.GetItem<Teldevex.Heureka.DomainLayer.ProjectHandling.ProjectConfiguration>().SetLastPropertiesSelection("LastSelectedTPGResults", new ResultPropertyCollection {
-                new ResultProperty(typeof(Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentData).GetProperty("VolumeCutTotal"), TreatmentUnitResultType.Treatment) });
+            // View details with alternative 1 selected, the treatment's cut volume ticked in the dialog.
             lists[1].SelectedItem = 1;
             Step = () =>
             {
                 var dialog = Open<Teldevex.Heureka.DomainLayer.ResultHandling.UI.SelectAlternativeDialog>();
                 if (dialog == null)
                     return false;
-                Post(dialog, () => Find<System.Windows.Forms.Button>(dialog).Single(b => b.Name == "okButton").PerformClick());
+                Post(dialog, () =>
+                {
+                    tick(dialog, typeof(Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentData), "VolumeCutTotal");
+                    Find<System.Windows.Forms.Button>(dialog).Single(b => b.Name == "okButton").PerformClick();
+                });
                 return true;
             };
             Find<System.Windows.Forms.Button>(page).Single(b => b.Text == "View details").PerformClick();

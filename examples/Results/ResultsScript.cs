@@ -123,6 +123,53 @@ class ResultsScript
                 folder.Delete(report);
                 ((DiagramManager)Service<IDiagramManager>.Get()).Delete(diagram);
             }
+
+            // The alternative dialog: the simulation's stand 1 and its program 1 chosen (unless the page
+            // chose them), the standing volume ticked among the variables, OK.
+            answer<SelectAlternativeDialog>(dialog =>
+            {
+                var tree = find<TreeView>(dialog).Single(t => t.Name == "treeView1");
+                if (tree.Nodes.Count > 0)
+                {
+                    tree.Nodes[0].Expand();
+                    var stand = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "1");
+                    stand.Expand();
+                    tree.SelectedNode = stand.Nodes.Cast<TreeNode>().Single(n => (int)n.Tag == 1);
+                }
+                tick(dialog, "Volume");
+                button(dialog, b => b.Name == "okButton").PerformClick();
+            });
+            Console.WriteLine("Results › Treatment programs: the simulations chosen (all), a page each; stand 2's programs, View details of program 1");
+            answer<SelectSimulationDialog>(dialog =>
+            {
+                find<DataGridView>(dialog).Single().SelectAll();
+                button(dialog, b => b.Name == "okButton").PerformClick();
+            });
+            click("Treatment programs...");
+            var programs = shown<TreatmentProgramsControl>();
+            var lists = find<ListBox>(programs).OrderBy(l => l.DisplayMember != "Description").ToList();
+            Console.WriteLine("  stands: " + string.Join(", ", lists[0].Items.Cast<object>().Select(lists[0].GetItemText)));
+            lists[0].SelectedIndex = lists[0].Items.Cast<object>().ToList().FindIndex(t => lists[0].GetItemText(t) == "2");
+            Console.WriteLine("  stand 2's programs: " + string.Join(", ", lists[1].Items.Cast<object>()));
+            lists[1].SelectedItem = 1;
+            button(programs, b => b.Text == "View details").PerformClick();
+            print(find<DataGridView>(shown<AlternativeViewerControl>()).Single());
+
+            Console.WriteLine("Results › Alternative details: stand 1's program 1 chosen in the dialog");
+            click("Alternative details...");
+            print(find<DataGridView>(shown<AlternativeViewerControl>()).Single());
+
+            Console.WriteLine("Results › Forest data overview: the simulation chosen in the dialog");
+            answer<ForestDataOverviewDialog>(dialog =>
+            {
+                var grid = find<DataGridView>(dialog).Single();
+                grid.CurrentCell = grid.Rows[0].Cells.Cast<DataGridViewCell>().First(c => c.Visible);
+                button(dialog, b => b.Name == "okButton").PerformClick();
+            });
+            click("Forest data overview...");
+            var overview = find<DataGridView>(find<Teldevex.Heureka.DomainLayer.ResultHandling.UI.Charts.ForestDataChartControl>(_window.Tabs.ActiveTabPage).Single()).Single();
+            wait(() => overview.Rows.Count > 0);
+            print(overview);
         }
         catch (Exception e)
         {
@@ -154,6 +201,22 @@ class ResultsScript
         Console.WriteLine("    " + string.Join(" | ", columns.Select(c => c.HeaderText)));
         foreach (DataGridViewRow row in grid.Rows)
             Console.WriteLine("    " + string.Join(" | ", columns.Select(c => row.Cells[c.Index].FormattedValue)));
+    }
+
+    // Ticks the first forest data variable of this name in the dialog's tree of variables.
+    private static void tick(Control dialog, string variable)
+    {
+        IEnumerable<Crownwood.DotNetMagic.Controls.Node> nodes(Crownwood.DotNetMagic.Controls.NodeCollection list) =>
+            list.Cast<Crownwood.DotNetMagic.Controls.Node>().SelectMany(n => new[] { n }.Concat(nodes(n.Nodes)));
+        nodes(find<Crownwood.DotNetMagic.Controls.TreeControl>(dialog).Single().Nodes)
+            .First(n => n.Tag is System.Reflection.PropertyInfo p && p.Name == variable && p.DeclaringType == typeof(ForestData)).Checked = true;
+    }
+
+    // Lets the window work until the condition holds (30 s at most).
+    private static void wait(Func<bool> condition)
+    {
+        for (var until = DateTime.Now.AddSeconds(30); !condition() && DateTime.Now < until; System.Threading.Thread.Sleep(50))
+            Application.DoEvents();
     }
 
     // The page of this kind in the tab shown.

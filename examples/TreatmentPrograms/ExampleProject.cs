@@ -1,6 +1,6 @@
 // The project the examples run on (examples/TreatmentPrograms, examples/Results compile this file): a
 // project that PlanStart's own start and File › New would make, a new forest database on SQLite with
-// its default data and a result database in the project's folder, with spruce stands in its analysis
+// its default data and a result database in the project's folder, a price list, with spruce stands in its analysis
 // area, each of one plot of ten spruces, 60 years old, 20-29 cm and 18-22.5 m (the database keeps
 // heights in dm), and a square polygon, side by side in a row.
 using System.IO;
@@ -35,6 +35,10 @@ static class ExampleProject
         analysis.ForestDb = forestDb;
         ResultConfiguration.GetResultConfiguration(project).TargetDb = new DBInfo(DatabaseType.ResultDb, DbProvider.SQLite, DbConnectionStringBuilder.Sqlite(Path.Combine(dir, "Databases", "ResultDb.db")));
         Service<IProjectService>.Get().ActiveProject = project;
+        // A price list, as File › New's price list page adds (Add) and keeps (Next) it.
+        var pricelists = new Teldevex.Heureka.DomainLayer.ValueModel.UI.ProjectPricelistsEditorControl(project);
+        pricelists.AddPricelist().Name = "Mill";
+        if (!pricelists.Save(out string invalid)) throw new InvalidOperationException(invalid);
         // The legal minimum final felling ages are not in the first commit: the user's own.
         ControlCategory.GetDefault(project).GetControlTable<TreatmentModelControlTable>().MinFinalFellingAges = new SpeciesIntCollection(70);
 

@@ -39,8 +39,9 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
 
             public void Do()
             {
+                // The variables chosen are kept where the alternative's page reads them.
                 SelectAlternativeDialog selectAlternativeDialog =
-                    new SelectAlternativeDialog(false, false, false);
+                    new SelectAlternativeDialog(false, false, false) { StoreIdentifier = "TPGResults" };
                 // Cancel, or any result other than OK, opens nothing.
                 if (selectAlternativeDialog.ShowDialog() != DialogResult.OK)
                     return;
@@ -77,7 +78,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
                 // from what the dialog returns.
                 SelectAlternativeDialog selectAlternativeDialog =
                     new SelectAlternativeDialog(true, false, false)
-                    {SelectedSimulation = _treatmentProgramsControl.Simulation};
+                    {SelectedSimulation = _treatmentProgramsControl.Simulation, StoreIdentifier = "TPGResults"};
                 if (selectAlternativeDialog.ShowDialog() != DialogResult.OK)
                     return;
                 foreach (var alt in _treatmentProgramsControl.GetSelectedAlternatives())
