@@ -2,9 +2,11 @@
 // would, and what each page then shows printed.
 using System.Windows.Forms;
 using Teldevex.Heureka.BaseLayer.Services;
+using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Diagram;
 using Teldevex.Heureka.DomainLayer.Forest;
+using Teldevex.Heureka.DomainLayer.GIS.UI;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
 using Teldevex.Heureka.DomainLayer.ReportHandling;
 using Teldevex.Heureka.DomainLayer.ReportHandling.UI;
@@ -53,6 +55,12 @@ class ResultsScript
                 Console.WriteLine("  error: " + string.Join(" | ", find<Control>(dialog).Select(c => c.Text).Where(t => !string.IsNullOrEmpty(t))));
                 dialog.Close();
             });
+            // The stands are in SWEREF 99 TM: asked, the map takes on their coordinate system.
+            answer<Teldevex.Heureka.DomainLayer.GIS2.ReprojectDialog>(dialog =>
+            {
+                find<RadioButton>(dialog).Single(r => r.Text.StartsWith("Reproject the map")).Checked = true;
+                button(dialog, b => b.Text == "OK").PerformClick();
+            });
 
             Console.WriteLine("Treatment programs › Generate treatment programs: the simulation \"Example\" over three periods");
             answer<Teldevex.Heureka.DomainLayer.Forest.UI.SelectResultTypesDialog>(dialog =>
@@ -89,6 +97,19 @@ class ResultsScript
             var variable = find<ComboBox>(details).Single();
             variable.SelectedItem = variable.Items.Cast<System.Reflection.PropertyInfo>().Single(p => p.DeclaringType == typeof(ForestData) && p.Name == "Volume");
             print(find<DataGridView>(details).Single());
+            // Its map tab: the stands coloured by their dominant species, with the colour classes its dialog offers (OK).
+            var detailTabs = find<TabControl>(shown<OptimizationResultDetailsContainerControl>()).First(t => t.TabPages.ContainsKey("_mapTabPage"));
+            detailTabs.Focus();
+            detailTabs.SelectedTab = detailTabs.TabPages["_mapTabPage"];
+            var resultMap = find<MapControlSingle>(detailTabs).Single();
+            var coloured = standsOf(resultMap);
+            answer<CreateMapPropertyEnumDialog>(dialog => button(dialog, b => b.Name == "okButton").PerformClick());
+            var variables = find<MapPropertyControl>(resultMap).Single();
+            find<Crownwood.DotNetMagic.Controls.TreeControl>(variables).Single().SelectedNode = variableNodes(variables).First(n => n.Tag is System.Reflection.PropertyInfo p && p.Name == "DominantSpecies");
+            find<ToolStrip>(variables).Single().Items[0].PerformClick();
+            wait(() => (coloured = standsOf(resultMap)).DataSet.Features.All(f => Convert.ToInt32(f.DataRow["CurrentCategory"]) > 0));
+            var categories = ((DotSpatial.Symbology.PolygonScheme)coloured.Symbology).Categories;
+            Console.WriteLine("  its map, coloured by dominant species: " + string.Join(", ", coloured.DataSet.Features.Select(f => $"stand {f.DataRow["StandId"]} {(SpeciesGroupCode)Convert.ToInt32(f.DataRow["Value"])} " + System.Drawing.ColorTranslator.ToHtml(categories.Single(c => c.FilterExpression == "[CurrentCategory] = " + f.DataRow["CurrentCategory"]).GetColor()))));
 
             Console.WriteLine("Results › Tables and graphs: the report \"Standing volume\" and a diagram of it, as the report builder and the diagram settings save them, for the simulation's optimization");
             var report = ReportDefinition.NewReportDefinition();
@@ -170,6 +191,37 @@ class ResultsScript
             var overview = find<DataGridView>(find<Teldevex.Heureka.DomainLayer.ResultHandling.UI.Charts.ForestDataChartControl>(_window.Tabs.ActiveTabPage).Single()).Single();
             wait(() => overview.Rows.Count > 0);
             print(overview);
+
+            Console.WriteLine("Results › Initial state: Calculate initial state (OK to each question), then its overview and map tabs");
+            click("Initial state");
+            var state = shown<InitialStateContainerControl>();
+            find<ToolStrip>(state).SelectMany(t => t.Items.Cast<ToolStripItem>()).Single(i => i.Text == "Calculate initial state").PerformClick();
+            var initial = find<DataGridView>(find<Teldevex.Heureka.DomainLayer.ResultHandling.UI.Charts.ForestDataChartControl>(state).Single()).Single();
+            wait(() => initial.Rows.Count > 0);
+            print(initial);
+            find<TabControl>(state).Single(t => t.Name == "tabControl1").SelectedIndex = 1;
+            var map = find<MapControlSingle>(state).Single();
+            var stands = standsOf(map);
+            Console.WriteLine($"  the map: {stands.DataSet.Features.Count} stands, " + string.Join(", ", stands.DataSet.Features.Select(f => $"{f.Geometry.Area / 10000:0.0} ha")));
+            // Export map: the stands' volume ticked, the file named.
+            var file = Path.Combine(_project.Directory, "InitialState.shp");
+            answer<ExportMapDialog>(dialog =>
+            {
+                tick(dialog, "Volume");
+                find<TextBox>(dialog).Single(t => t.Name == "_outputFolderTextBox").Text = file;
+                button(dialog, b => b.Name == "_okButton").PerformClick();
+            });
+            find<ToolStrip>(map).SelectMany(t => t.Items.OfType<ToolStripButton>()).Single(b => b.ToolTipText == "Export map").PerformClick();
+            var exported = DotSpatial.Data.FeatureSet.OpenFile(file);
+            var volumeColumn = exported.DataTable.Columns.Cast<System.Data.DataColumn>().Single(c => c.ColumnName.StartsWith("V ("));
+            Console.WriteLine($"  Export map: {file}, {exported.Features.Count} stands, {volumeColumn.ColumnName} " + string.Join(", ", exported.Features.Select(f => $"{f.DataRow[volumeColumn]:0.0}")));
+
+            Console.WriteLine("Stands › Stand neighbourhood (50 m): what lies within 50 m of each stand");
+            click("Stand neighbourhood (50 m)");
+            var forest = _project.GetItem<AnalysisArea>().ForestDb;
+            using (var db = forest.CreateForestContext())
+                foreach (var near in db.StandNeighbourhoods.ToList())
+                    Console.WriteLine($"  stand {db.TreatmentUnits.Find(near.TreatmentUnitGuid).Description}: {near.Area:0.00} ha of stand {db.TreatmentUnits.Find(near.TreatmentUnitInRadiusGuid).Description}");
         }
         catch (Exception e)
         {
@@ -206,10 +258,23 @@ class ResultsScript
     // Ticks the first forest data variable of this name in the dialog's tree of variables.
     private static void tick(Control dialog, string variable)
     {
+        variableNodes(dialog).First(n => n.Tag is System.Reflection.PropertyInfo p && p.Name == variable && p.DeclaringType == typeof(ForestData)).Checked = true;
+    }
+
+    // The nodes of the tree of result variables in this control.
+    private static IEnumerable<Crownwood.DotNetMagic.Controls.Node> variableNodes(Control parent)
+    {
         IEnumerable<Crownwood.DotNetMagic.Controls.Node> nodes(Crownwood.DotNetMagic.Controls.NodeCollection list) =>
             list.Cast<Crownwood.DotNetMagic.Controls.Node>().SelectMany(n => new[] { n }.Concat(nodes(n.Nodes)));
-        nodes(find<Crownwood.DotNetMagic.Controls.TreeControl>(dialog).Single().Nodes)
-            .First(n => n.Tag is System.Reflection.PropertyInfo p && p.Name == variable && p.DeclaringType == typeof(ForestData)).Checked = true;
+        return nodes(find<Crownwood.DotNetMagic.Controls.TreeControl>(parent).Single().Nodes);
+    }
+
+    // The stands layer of the map, once drawn.
+    private static DotSpatial.Controls.MapPolygonLayer standsOf(MapControlSingle map)
+    {
+        var heurekaMap = find<Teldevex.Heureka.DomainLayer.GIS2.HeurekaMap>(map).Single();
+        wait(() => heurekaMap.Layers.OfType<DotSpatial.Controls.MapPolygonLayer>().Any());
+        return heurekaMap.Layers.OfType<DotSpatial.Controls.MapPolygonLayer>().Single();
     }
 
     // Lets the window work until the condition holds (30 s at most).
