@@ -31,7 +31,7 @@ using Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI;
 Application.EnableVisualStyles();
 Application.ThreadException += (sender, e) => new ErrorDialog(e.Exception).ShowDialog();
 PlanStart.StartServices();
-var project = args.Length > 0 ? (Project)Service<IProjectService>.Get().LoadProject(Path.GetFullPath(args[0]), false, false, null, true) : ExampleProject.Create("Results", 1f, 1f, 2f);
+var project = args.Length > 0 ? (Project)Service<IProjectService>.Get().LoadProject(Path.GetFullPath(args[0]), false, false, null, true) : ExampleProject.Create("Results", 1f, 1f, 2.25f);
 // The initial state pages and the map work on the project the manager is set to.
 Service<InitialStateManager>.Get().SetProject(project);
 var window = new ResultsWindow(project);

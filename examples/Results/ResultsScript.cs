@@ -1,6 +1,8 @@
 // With no one at the screen: the window's menu run item by item, each dialog answered as a user
 // would, and what each page then shows printed.
 using System.Windows.Forms;
+using Microsoft.EntityFrameworkCore;
+using Teldevex.Heureka.BaseLayer.AppSettings;
 using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
@@ -222,6 +224,55 @@ class ResultsScript
             using (var db = forest.CreateForestContext())
                 foreach (var near in db.StandNeighbourhoods.ToList())
                     Console.WriteLine($"  stand {db.TreatmentUnits.Find(near.TreatmentUnitGuid).Description}: {near.Area:0.00} ha of stand {db.TreatmentUnits.Find(near.TreatmentUnitInRadiusGuid).Description}");
+
+            Console.WriteLine("Stands › Run habitat model: a raster model on 25 m cells (score 1 where the volume exceeds 50 m3/ha, 0.5 where there is any,");
+            Console.WriteLine("  a cell counting where 1.2 ha of habitat lies within 200 m), as its designer saves it, run on the optimization's period 0");
+            var directories = AppSettingsManager.Settings<DirectorySettings>();
+            var common = directories.CommonDirectory;
+            directories.CommonDirectory = _project.Directory;
+            try
+            {
+                var volumeAbove = new Func<double, List<List<ConditionProperty>>>(v => new List<List<ConditionProperty>> { new List<ConditionProperty> { new ConditionProperty(new ResultProperty(typeof(ForestData).GetProperty("Volume"), TreatmentUnitResultType.Before), OperatorType.GreaterThan, v) } });
+                var model = new Teldevex.Heureka.DomainLayer.HabitatModel2.Models.HabitatModel("Capercaillie", Teldevex.Heureka.DomainLayer.HabitatModel2.HabitatModelType.Raster,
+                    volumeAbove(50), volumeAbove(0), 200, 1.2, 0, 0, true, 0, 0, 25, false, null);
+                model.Save(false, null);
+                answer<Teldevex.Heureka.DomainLayer.HabitatModel.UI.HabitatModelDialog>(dialog =>
+                {
+                    var lists = find<CheckedListBox>(dialog).ToList();
+                    find<TreeView>(dialog).Single().Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>()).Single(n => n.Text == model.Name).Checked = true;
+                    lists[0].SetItemChecked(0, true);
+                    wait(() => lists[1].Items.Count > 0);
+                    lists[1].SetItemChecked(0, true);
+                    button(dialog, b => b.Text == "Run").PerformClick();
+                    dialog.Close();
+                });
+                click("Run habitat model...");
+            }
+            finally
+            {
+                directories.CommonDirectory = common;
+            }
+            printHabitat();
+
+            Console.WriteLine("Stands › Import habitat data: a dBase table of the optimization's stands, period 1, from another habitat model (TIT: 0.1 x the stand's number)");
+            var target = ResultConfiguration.GetResultConfiguration(_project).TargetDb;
+            var habitatFile = Path.Combine(_project.Directory, "habitat.dbf");
+            using (var db = target.CreateResultContext())
+            using (var writer = new NetTopologySuite.IO.Esri.Dbf.DbfWriter(habitatFile, new NetTopologySuite.IO.Esri.Dbf.Fields.DbfField[] { new NetTopologySuite.IO.Esri.Dbf.Fields.DbfCharacterField("OPTGUID", 36),
+                new NetTopologySuite.IO.Esri.Dbf.Fields.DbfCharacterField("TUGUID", 36), new NetTopologySuite.IO.Esri.Dbf.Fields.DbfNumericInt32Field("PERIOD"), new NetTopologySuite.IO.Esri.Dbf.Fields.DbfNumericDoubleField("TIT") }, System.Text.Encoding.ASCII))
+                foreach (var stand in db.TreatmentUnits.ToList())
+                    writer.Write(new Dictionary<string, object> { ["OPTGUID"] = db.Optimizations.First().OptimizationGuid.ToString(), ["TUGUID"] = stand.TreatmentUnitGuid.ToString(), ["PERIOD"] = 1, ["TIT"] = 0.1 * int.Parse(stand.Description) });
+            answer<Teldevex.Heureka.DomainLayer.HabitatModel.UI.ImportHabitatDialog>(dialog =>
+            {
+                find<TextBox>(dialog).Single().Text = habitatFile;
+                button(dialog, b => b.Text == "Import").PerformClick();
+            });
+            click("Import habitat data...");
+            printHabitat();
+
+            // Saved (File › Save), to be opened again: Results.exe <file>, or in PlanStart.
+            new SaveProjectCommand(_project).Do();
+            Console.WriteLine("Project saved: " + _project.FileName);
         }
         catch (Exception e)
         {
@@ -244,6 +295,16 @@ class ResultsScript
     {
         _window.Menu.Items.Cast<ToolStripMenuItem>().SelectMany(m => m.DropDownItems.Cast<ToolStripItem>()).Single(i => i.Text == text).PerformClick();
         Application.DoEvents();
+    }
+
+    // The habitat values the result database holds: each model's mean habitat value of each stand and period.
+    private void printHabitat()
+    {
+        using var db = ResultConfiguration.GetResultConfiguration(_project).TargetDb.CreateResultContext();
+        foreach (var model in db.HabitatSimulationModels.ToList())
+            Console.WriteLine($"  {model.HabitatModelName}: " + string.Join(", ", db.HabitatSimulationResults.Where(h => h.HabitatSimulationModelGuid == model.HabitatSimulationModelGuid).ToList()
+                .Join(db.Results.Include(r => r.TreatmentUnit).ToList(), h => h.ResultGuid, r => r.ResultGuid, (h, r) => (r.TreatmentUnit.Description, r.Period, h.MeanHVk))
+                .OrderBy(v => v.Description).Select(v => $"stand {v.Description} period {v.Period}: {v.MeanHVk:0.###}")));
     }
 
     // A grid as it shows: its header, then each row.
