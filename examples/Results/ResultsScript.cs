@@ -49,7 +49,7 @@ class ResultsScript
             // Mono's message box (MessageBoxForm): Yes, else OK.
             answer(f => f.GetType().Name == "MessageBoxForm", box =>
             {
-                Console.WriteLine("  asked: " + box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(box));
+                Console.WriteLine("  asked: " + box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(box)?.ToString().Replace(Environment.NewLine, " ").Replace("\n", " "));
                 button(box, b => b.Text.Replace("&", "") == "Yes" || b.Text == "OK").PerformClick();
             });
             answer<Teldevex.Heureka.BaseLayer.HeurekaForms.ErrorDialog>(dialog =>
@@ -57,7 +57,7 @@ class ResultsScript
                 Console.WriteLine("  error: " + string.Join(" | ", find<Control>(dialog).Select(c => c.Text).Where(t => !string.IsNullOrEmpty(t))));
                 dialog.Close();
             });
-            // The stands are in SWEREF 99 TM: asked, the map takes on their coordinate system.
+            // Asked, the map takes on the coordinate system of the stands.
             answer<Teldevex.Heureka.DomainLayer.GIS2.ReprojectDialog>(dialog =>
             {
                 find<RadioButton>(dialog).Single(r => r.Text.StartsWith("Reproject the map")).Checked = true;

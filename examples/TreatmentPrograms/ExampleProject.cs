@@ -54,7 +54,7 @@ static class ExampleProject
                 db.ReferenceUnits.Add(plot);
                 var unit = new TreatmentUnitEntity { TreatmentUnitGuid = Guid.NewGuid(), Area = stands[s], Date = plot.Date, CreatedDate = DateTime.Now, Description = (s + 1).ToString(), Cells = { new CellEntity { CellGuid = Guid.NewGuid(), ReferenceUnitGuid = plot.ReferenceUnitGuid, DirectCountyCode = 5 } } };
                 block.TreatmentUnits.Add(unit);
-                // In SWEREF 99 TM metres, in northern Sweden.
+                // Metre coordinates in the range of SWEREF 99 TM (the polygons carry no coordinate system).
                 double side = Math.Sqrt(stands[s] * 10000);
                 db.GIS_Polygons.Add(new GIS_Polygon { TreatmentUnitGuid = unit.TreatmentUnitGuid, Shape = new NetTopologySuite.Geometries.GeometryFactory().CreatePolygon(new[] { (0, 0), (1, 0), (1, 1), (0, 1), (0, 0) }.Select(c => new NetTopologySuite.Geometries.Coordinate(600000 + x + side * c.Item1, 7000000 + side * c.Item2)).ToArray()) });
                 x += side;
