@@ -126,10 +126,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             }
             else
             {
-                // The parts are built into one program assembly, this one, whatever its name: its
-                // result types, and the entry assembly's as before.
-                foreach (var assembly in new[] { typeof(ResultCollection).Assembly, Assembly.GetEntryAssembly() }.Distinct())
-                    this.Add(assembly);
+                this.Add(Assembly.GetEntryAssembly());
             }
         }
 
