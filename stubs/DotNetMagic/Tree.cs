@@ -13,8 +13,8 @@ namespace Crownwood.DotNetMagic.Controls
     public enum CheckState
     {
         Unchecked,
-        Checked,
         Indeterminate,
+        Checked,
         UnChecked = Unchecked
     }
 
