@@ -957,19 +957,23 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
 
         /// <summary>
         /// BeforeCheck is detached so its vetoes, for mandatory or non-property nodes, cannot
-        /// cancel the forced check state; the finally block always reattaches it.
+        /// cancel the forced check state, and AfterCheck so a type node checked in SingleProperty
+        /// mode is not taken for the selected property (disableNode sets the whole type itself);
+        /// the finally block always reattaches them.
         /// </summary>
         public void DisableType(Type type, bool check)
         {
             try
             {
                 resultTypeTreeControl.BeforeCheck -= resultTypeTreeControl_BeforeCheck;
+                resultTypeTreeControl.AfterCheck -= resultTypeTreeControl_AfterCheck;
                 Node node = findNode(resultTypeTreeControl.Nodes, type);
                 disableNode(node, check);
             }
             finally
             {
                 resultTypeTreeControl.BeforeCheck += resultTypeTreeControl_BeforeCheck;
+                resultTypeTreeControl.AfterCheck += resultTypeTreeControl_AfterCheck;
             }
         }
 
