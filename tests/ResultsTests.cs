@@ -187,6 +187,15 @@ namespace PlanStart.Tests
             return creator.Simulation;
         }
 
+        [Fact]
+        public void TheResultVariablesOfferedAreTheProgramsWhateverItsEntryAssembly()
+        {
+            // Under the test runner, as under ExtendedStart or the Results example, the entry assembly is not the program's.
+            var variables = new Teldevex.Heureka.DomainLayer.Forest.ResultCollection();
+            variables.Populate();
+            Assert.Contains(typeof(ForestData), variables.Types.Keys);
+        }
+
         // Ticks the variable in a dialog's tree of result variables, as the user does.
         private static void tick(System.Windows.Forms.Form dialog, Type type, string name)
         {

@@ -69,10 +69,7 @@ class ResultsScript
             {
                 find<TextBox>(dialog).Single(t => t.Name == "_simulationNameTextBox").Text = "Example";
                 dialog.MaxPeriods = 3;
-                // The forest data and the treatments ticked in its tree of results. The tree lists the
-                // result types of the entry assembly, this example's, not the program's: they are added.
-                dialog.ResultControl.ResultVariables.Add(typeof(ForestData).Assembly);
-                dialog.ResultControl.BuildTree();
+                // The forest data and the treatments ticked in its tree of results.
                 dialog.ResultControl.CheckType(typeof(ForestData));
                 dialog.ResultControl.CheckType(typeof(Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentData));
                 button(dialog, b => b.Name == "okButton").PerformClick();

@@ -126,7 +126,9 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             }
             else
             {
-                this.Add(Assembly.GetEntryAssembly());
+                // The parts are built into one program assembly, this one: its result types too.
+                foreach (var assembly in new[] { typeof(ResultCollection).Assembly, Assembly.GetEntryAssembly() }.Distinct())
+                    this.Add(assembly);
             }
         }
 
