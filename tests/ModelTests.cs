@@ -626,10 +626,6 @@ namespace PlanStart.Tests
                 var select = Open<Teldevex.Heureka.DomainLayer.Forest.UI.SelectResultTypesDialog>();
                 if (select == null)
                     return false;
-                // The tree lists the result types of the program (the entry assembly, which under
-                // the test runner is the runner's).
-                select.ResultControl.ResultVariables.Add(typeof(ForestData).Assembly);
-                select.ResultControl.BuildTree();
                 select.ResultControl.CheckType(typeof(ForestData));
                 select.ResultControl.CheckType(typeof(Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentData));
                 Post(select, () => Find<Button>(select).Single(b => b.Name == "okButton").PerformClick());
