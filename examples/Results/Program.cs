@@ -32,11 +32,15 @@ Application.EnableVisualStyles();
 Application.ThreadException += (sender, e) => new ErrorDialog(e.Exception).ShowDialog();
 PlanStart.StartServices();
 var project = args.Length > 0 ? (Project)Service<IProjectService>.Get().LoadProject(Path.GetFullPath(args[0]), false, false, null, true) : ExampleProject.Create("Results", 1f, 1f, 2.25f);
-// The initial state pages and the map work on the project the manager is set to.
-Service<InitialStateManager>.Get().SetProject(project);
 var window = new ResultsWindow(project);
-if (args.Length == 0)
-    window.Shown += (s, e) => window.BeginInvoke(new Action(() => new ResultsScript(window, project).Run()));
+// The initial state pages and the map work on the project the manager is set to (set in the window's loop,
+// so that a model's stop while it makes the initial state shows in the error dialog).
+window.Shown += (s, e) => window.BeginInvoke(new Action(() =>
+{
+    Service<InitialStateManager>.Get().SetProject(project);
+    if (args.Length == 0)
+        new ResultsScript(window, project).Run();
+}));
 Application.Run(window);
 PlanStart.Stop();
 
