@@ -1,8 +1,5 @@
 using System;
-using System.Windows.Forms;
 using Teldevex.Heureka.ApplicationLayer.Common;
-using Teldevex.Heureka.BaseLayer.HeurekaForms;
-using Teldevex.Heureka.DomainLayer.Applications;
 
 namespace Teldevex.Heureka.ApplicationLayer.ExtendedStart
 {
@@ -13,17 +10,10 @@ namespace Teldevex.Heureka.ApplicationLayer.ExtendedStart
     public static class Program
     {
         [STAThread]
-        public static void Main(string[] args)
+        public static void Main(string[] args) => PlanStart.Program.Run(args, () =>
         {
-            Application.EnableVisualStyles();
-            Application.SetCompatibleTextRenderingDefault(false);
-            Application.AddMessageFilter(new CommaMessageFilter());
-            Application.ThreadException += (sender, e) => new ErrorDialog(e.Exception).ShowDialog();
-            ProgramBase.PrimeProjectToLoadAfterApplicationStartup(args);
-            ProgramBase.PreparePlatformDependentLibraries();
             PlanStart.Program.StartServices();
-            Application.Run(new ExtendedMainForm());
-            PlanStart.Program.Stop();
-        }
+            return new ExtendedMainForm();
+        });
     }
 }

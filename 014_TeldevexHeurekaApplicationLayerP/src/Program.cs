@@ -19,7 +19,13 @@ namespace Teldevex.Heureka.ApplicationLayer.PlanStart
     public static class Program
     {
         [STAThread]
-        public static void Main(string[] args)
+        public static void Main(string[] args) => Run(args, Start);
+
+        /// <summary>
+        /// Runs the main window that start makes as PlanStart runs its own (ExtendedStart runs 003's
+        /// window through it).
+        /// </summary>
+        public static void Run(string[] args, Func<Form> start)
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
@@ -29,7 +35,7 @@ namespace Teldevex.Heureka.ApplicationLayer.PlanStart
             Application.ThreadException += (sender, e) => new ErrorDialog(e.Exception).ShowDialog();
             ProgramBase.PrimeProjectToLoadAfterApplicationStartup(args);
             ProgramBase.PreparePlatformDependentLibraries();
-            Application.Run(Start());
+            Application.Run(start());
             Stop();
         }
 

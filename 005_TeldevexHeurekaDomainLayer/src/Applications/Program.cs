@@ -139,7 +139,7 @@ namespace Teldevex.Heureka.DomainLayer.Applications
     /// Message filter that turns the numeric keypad decimal key into the decimal separator of the
     /// current culture.
     /// </summary>
-    public class CommaMessageFilter : IMessageFilter
+    class CommaMessageFilter : IMessageFilter
     {
         /// <summary>
         /// Win32 WM_KEYDOWN message id.
