@@ -345,8 +345,8 @@ namespace PlanStart.Tests
 
         // The treatment program generator's rules (006), as its managers run it on one stand of a
         // File › New project's default category: the even-aged system fells the stand in one period
-        // a program (the next generation left unmanaged and unregenerated, as the regeneration of the
-        // felled stand needs the absent crop-tree model); the unmanaged system only grows it.
+        // a program (the next generation left unmanaged and unregenerated); the unmanaged system only
+        // grows it.
         [Fact]
         public void EvenAgedProgramsFellTheWholeStandOnceEachInTheirOwnPeriodAndUnmanagedOnesOnlyGrowIt()
         {
@@ -372,6 +372,22 @@ namespace PlanStart.Tests
             // The four periods of the horizon (0-3).
             Assert.Equal(4, unmanaged.Results.Count);
             Assert.All(unmanaged.Results, r => Assert.True(volume(r, true) > 0 && volume(r, true) == volume(r, false)));
+        }
+
+        // A felled stand regenerates as its next generation's category says (even-aged, regenerated):
+        // it is planted in the period of its felling, and the saplings grow into a stand that has
+        // volume again within the ten-period horizon.
+        [Fact]
+        public void AFelledStandIsPlantedAndItsNextGenerationGrows()
+        {
+            var category = Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(NewProject("Regeneration"));
+            var program = generatePrograms(category, 10, true).First(p => p.Treatments.Any(t => t.Treatment == TreatmentType.FinalFelling && t.Period <= 2));
+            int felled = program.Treatments.First(t => t.Treatment == TreatmentType.FinalFelling).Period;
+            Assert.Contains(program.Treatments, t => t.Treatment == TreatmentType.Planting && t.Period == felled);
+            Assert.True(volume(program.Results[felled], true) < 0.01 * volume(program.Results[felled], false), volume(program.Results[felled], true).ToString());
+            for (int period = felled + 2; period < 10; period++)
+                Assert.True(volume(program.Results[period], false) > volume(program.Results[period - 1], false), $"period {period}: {volume(program.Results[period], false)}");
+            Assert.True(volume(program.Results[9], false) > 10, volume(program.Results[9], false).ToString());
         }
 
         // The final felling kinds the regeneration settings give a stand: a seed-tree felling leaves
@@ -401,21 +417,25 @@ namespace PlanStart.Tests
         private static double volume(Teldevex.Heureka.DomainLayer.Forest.Result result, bool after) =>
             (after ? result.After<Teldevex.Heureka.DomainLayer.Forest.ForestData>() : result.Before<Teldevex.Heureka.DomainLayer.Forest.ForestData>()).Single().Volume;
 
-        // The programs of a spruce stand (318 stems/ha of 20-29 cm, 18-22.5 m) over four periods under
-        // the category, its next generation unmanaged and not regenerated.
-        private List<Teldevex.Heureka.DomainLayer.ResultHandling.TreatmentProgram> generatePrograms(Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory category)
+        // The programs of a spruce stand (318 stems/ha of 20-29 cm, 18-22.5 m) over four periods (or
+        // the given horizon) under the category, its next generation unmanaged and not regenerated
+        // (or as the category itself), with the treatments (a mandatory result).
+        private List<Teldevex.Heureka.DomainLayer.ResultHandling.TreatmentProgram> generatePrograms(Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory category, int periods = 4, bool regenerated = false)
         {
             category.GetControlTable<TreatmentModelControlTable>().MinFinalFellingAges = new Teldevex.Heureka.DomainLayer.Forest.SpeciesIntCollection(70);
             var next = (Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory)category.Clone();
-            next.GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TpgControlTable>().ManagementSystem = TreatmentManagement.Unmanaged;
-            next.GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TpgControlTable>().RegenerateUnmanagedPlots = false;
+            if (!regenerated)
+            {
+                next.GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TpgControlTable>().ManagementSystem = TreatmentManagement.Unmanaged;
+                next.GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TpgControlTable>().RegenerateUnmanagedPlots = false;
+            }
             var unit = new Teldevex.Heureka.DomainLayer.Forest.TreatmentUnit(5, 1.0, "Spruce stand");
             var plot = new Teldevex.Heureka.DomainLayer.Forest.PredictionUnit(5, unit);
             unit.PredictionUnits.Add(plot);
             for (int i = 0; i < 10; i++)
                 plot.Trees.Add(Teldevex.Heureka.DomainLayer.Forest.Tree.CreateTree(plot, SpeciesGroupCode.Spruce, 20 + i, 1, TreeType.Tree, TreeCategoryType.Tree, height: 180 + 5 * i, databaseOrigin: true));
             new Teldevex.Heureka.DomainLayer.TreatmentUnitEngine(category).Initialize(unit);
-            var generator = new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TreatmentProgramGenerator(false, false, 4, 10, new[] { typeof(Teldevex.Heureka.DomainLayer.Forest.ForestData) }, null, category);
+            var generator = new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TreatmentProgramGenerator(false, false, periods, 10, new[] { typeof(Teldevex.Heureka.DomainLayer.Forest.ForestData), typeof(Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentData) }, null, category);
             return generator.GenerateTreatmentPrograms(unit,
                 new List<Teldevex.Heureka.BaseLayer.ConfigurationHandling.IControlCategoryPerGeneration> { new Teldevex.Heureka.DomainLayer.ForestDomainHandling.ControlCategorySet { Generation1Category = category, Generation2Categories = new List<Teldevex.Heureka.BaseLayer.ConfigurationHandling.IControlCategory> { next } } },
                 Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(Projects.ActiveProject, Teldevex.Heureka.BaseLayer.ConfigurationHandling.ControlCategoryType.DomainSettingsCategory)).ToList();

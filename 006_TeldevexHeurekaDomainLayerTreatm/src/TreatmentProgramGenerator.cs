@@ -814,7 +814,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
             if (cl.ApplyClimateResponse || !pmct.DeterministicSimulation ||
                 !specs.Values.All(spec =>
                 {
-                    var first = spec.BreedingDistribution.First();
+                    var first = spec.BreedingDistribution.FirstOrDefault();
                     return spec.BreedingDistribution.Skip(1).All(breedingDistribution => breedingDistribution.Equals(first));
                 }))
             {

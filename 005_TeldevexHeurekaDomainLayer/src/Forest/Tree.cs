@@ -1151,8 +1151,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         #endregion
 
         /// <summary>
-        /// Copies every per-period value from one period to another. The biomass entry is cloned,
-        /// which needs it to be non-null in from. Bark thickness and wind mortality are not copied.
+        /// Copies every per-period value from one period to another. The biomass entry is cloned
+        /// (none where no biomass was computed). Bark thickness and wind mortality are not copied.
         /// Basal area is then rebuilt from the copied diameter.
         /// </summary>
         public void CopyValues(int from, int to)
@@ -1166,7 +1166,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             _stems[to] = _stems[from];
             _growth[to] = _growth[from];
             _heightGrowth[to] = _heightGrowth[from];
-            _biomass[to] = _biomass[from].Clone();
+            _biomass[to] = _biomass[from]?.Clone();
             _basalArea[to] = _basalArea[from];
             _bal[to] = _bal[from];
             _treeCategory[to] = _treeCategory[from];

@@ -1,9 +1,8 @@
 /*
  * The single-tree basal-area growth model of Elfving, which TreeGrowthMatsala uses for every
  * species other than pine, spruce and birch. Its equations and coefficients are not in the first
- * commit, so this class holds only the name the callers use: a tree that would need it (one with
- * stems and basal area) stops the simulation with a model error that names the missing model,
- * instead of growing by invented numbers. Trees without stems or basal area grow 0, as in
+ * commit, so this class is a plain stand-in that lets such trees be simulated without a growth of
+ * their own: their diameter does not grow (0 cm a period), as trees without stems or basal area in
  * TreeGrowthMatsala.
  */
 using Teldevex.Heureka.BaseLayer.PluginHandling;
@@ -22,13 +21,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
 
         public double GetTreeGrowth(ITree tree)
         {
-            if (tree.StemsResidual <= 0f || tree.BasalArea <= double.Epsilon)
-            {
-                return 0;
-            }
-            throw new HeurekaModelErrorException(string.Format(
-                "No growth model for {0} in {1}: the Elfving single-tree growth model (used for species other than pine, spruce and birch) is not available.",
-                tree.SpeciesGroup, tree.PredictionUnit?.TreatmentUnit));
+            return 0;
         }
     }
 }

@@ -1,11 +1,14 @@
 /*
- * The Hugin model of the probability that a sapling becomes a crop tree, given the recommended
- * number of stems per hectare. SaplingGrowthCalculator, CleaningSimulator and the production model
- * call it to weight the main saplings. Its equations and coefficients are not in the first
- * commit, so this class holds only the call the callers use: with saplings to weight it stops with
- * a model error that names the missing model; an empty list gives an empty result.
+ * The probability that a sapling becomes a crop tree, given the recommended number of stems per
+ * hectare. SaplingGrowthCalculator, CleaningSimulator and the production model call it to weight
+ * the main saplings. Hugin's equations and coefficients are not in the first commit, so this class
+ * is a plain stand-in that lets young stands be simulated: the tallest saplings up to the
+ * recommended number of stems are the crop trees (probability 1), the sapling that reaches that
+ * number has the share of its stems that fits, the shorter ones 0; the same for the residual stems.
  */
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using Teldevex.Heureka.DomainLayer.Forest;
 
 namespace Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand
@@ -13,17 +16,28 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand
     public class CropTreeProbabilityHugin
     {
         /// <summary>
-        /// Sets Tree.CropTreeProbablity of each sapling and returns the probabilities in the
-        /// order of the list.
+        /// Sets Tree.CropTreeProbablity and Tree.CropTreeProbablityResidual of each sapling and
+        /// returns the probabilities in the order of the list.
         /// </summary>
         public double[] SetCropTreeProbabilities(IList<Tree> saplings, double recommendedStemsPerHa)
         {
-            if (saplings == null || saplings.Count == 0)
+            var probabilities = new double[saplings?.Count ?? 0];
+            double stemsAbove = 0, residualStemsAbove = 0;
+            foreach (var index in Enumerable.Range(0, probabilities.Length).OrderByDescending(i => saplings[i].Height))
             {
-                return new double[0];
+                var sapling = saplings[index];
+                probabilities[index] = share(recommendedStemsPerHa - stemsAbove, sapling.Stems);
+                sapling.CropTreeProbablity = (float)probabilities[index];
+                sapling.CropTreeProbablityResidual = (float)share(recommendedStemsPerHa - residualStemsAbove, sapling.StemsResidual);
+                stemsAbove += sapling.Stems;
+                residualStemsAbove += sapling.StemsResidual;
             }
-            throw new HeurekaModelErrorException(
-                "The Hugin crop tree probability model for saplings is not available, so young stands cannot be simulated.");
+            return probabilities;
+        }
+
+        private static double share(double stemsLeft, double stems)
+        {
+            return stems > 0 ? Math.Max(0, Math.Min(1, stemsLeft / stems)) : 0;
         }
     }
 }

@@ -1,10 +1,15 @@
 /*
  * Heureka's cleaning model: per species it leaves the configured number of stems, with the mean
  * height and height variation after cleaning that HeurekaCleaningParameterCalculator gives. How the
- * saplings to remove are picked to reach those targets is not in the first commit, so this class
- * holds only the name the engine creates: a cleaning stops with a model error that names the missing
- * model, instead of removing stems by an invented rule.
+ * saplings to remove are picked to reach those targets is not in the first commit, so this class is
+ * a plain stand-in that lets young stands be cleaned: on each sapling plot the tallest saplings up
+ * to the recommended number of stems stay, the shorter stems are cut (the crop trees of
+ * CropTreeProbabilityHugin).
  */
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
 
 namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Cleaning
@@ -25,8 +30,26 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Cleaning
 
         public override bool Clean(TreatmentUnit treatmentUnit, double recStem, double yearOffset = 0.0)
         {
-            throw new HeurekaModelErrorException(string.Format(
-                "No cleaning for {0}: the Heureka cleaning selection of saplings is not available.", treatmentUnit));
+            var cleaned = new List<PredictionUnit>();
+            foreach (var pu in treatmentUnit.PredictionUnits.Where(p => p.Before.PlotType.HasFlag(PlotTypes.Saplings)))
+            {
+                double stemsAbove = 0;
+                bool cut = false;
+                foreach (var sapling in pu.Trees.SaplingsOnly.OrderByDescending(t => t.Height).ToList())
+                {
+                    float keep = (float)Math.Max(0, Math.Min(sapling.StemsResidual, recStem - stemsAbove));
+                    stemsAbove += sapling.StemsResidual;
+                    if (keep < sapling.StemsResidual)
+                    {
+                        sapling.SetStemsResidual(keep, Tree.CutStemsDestination.None);
+                        cut = true;
+                    }
+                }
+                if (cut)
+                    cleaned.Add(pu);
+            }
+            UpdateAfterCleaning(treatmentUnit, cleaned, recStem, yearOffset);
+            return cleaned.Count > 0;
         }
     }
 }
