@@ -130,8 +130,8 @@ namespace PlanStart.Tests
 
         // Re-run a strategic simulation (023's command for programs based on an earlier run, with
         // simulations to choose from, as a user runs it: the price list question answered Yes, the
-        // earlier simulation chosen, OK): the new simulation replays the treatments of each program,
-        // so its programs keep their periods and standing volumes.
+        // earlier simulation chosen, OK): the new simulation replays the treatments of each unit's
+        // program 1 (a simulation source gives alternative 1), so it keeps its periods and volumes.
         [Fact]
         public void RerunOfASimulationReplaysItsPrograms()
         {
@@ -179,7 +179,7 @@ namespace PlanStart.Tests
                 Func<Guid, object[]> programs = guid => db.Results.Where(r => r.SimulationGuid == guid).OrderBy(r => r.AlternativeNo).ThenBy(r => r.Period)
                     .Select(r => new { r.AlternativeNo, r.Period, r.ResultForestData.VolumeBefore }).ToList().Select(r => (object)$"{r.AlternativeNo}/{r.Period}: {r.VolumeBefore:0.0}").ToArray();
                 Assert.NotEmpty(programs(source.Guid));
-                Assert.Equal(programs(source.Guid), programs(rerun.Guid));
+                Assert.Equal(programs(source.Guid).Where(p => ((string)p).StartsWith("1/")), programs(rerun.Guid));
             }
         }
 
@@ -455,7 +455,7 @@ namespace PlanStart.Tests
             {
                 var plot = new ReferenceUnitEntity
                 {
-                    ReferenceUnitGuid = Guid.NewGuid(), PlotArea = 100f, Latitude = 63, Altitude = 300, SiteIndex = 26, MeanAgeTotal = 60,
+                    ReferenceUnitGuid = Guid.NewGuid(), PlotArea = 100f, PlotTypeCode = 1, Latitude = 63, Altitude = 300, SiteIndex = 26, MeanAgeTotal = 60,
                     Date = DateOnly.FromDateTime(new DateTime(2024, 6, 1)), CreatedDate = DateTime.Now,
                 };
                 for (int i = 0; i < 10; i++)

@@ -52,7 +52,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
         private readonly double _startYear;
         private readonly DBInfo _forestDb;
         private readonly OutputWindowPane _pane;
-        public static readonly Type[] MandatoryResultTypes = new Type[] { typeof(ForestDomainData) };
+        public static readonly Type[] MandatoryResultTypes = new Type[] { typeof(ForestDomainData), typeof(TreatmentData) };
         private RegenerationSpecification _explicitRegenerationSpecification;
         private List<TreatmentSpecification> _treatmentSpecificationHistory;
         private ThinningSpecification _thinningSpecification;

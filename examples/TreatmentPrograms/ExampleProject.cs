@@ -1,7 +1,7 @@
 // The project the examples run on (examples/TreatmentPrograms, examples/Results compile this file): a
 // project that PlanStart's own start and File › New would make, a new forest database on SQLite with
 // its default data and a result database in the project's folder, a price list, with spruce stands in its analysis
-// area, each of one plot of ten spruces, 60 years old, 20-29 cm and 18-22.5 m (the database keeps
+// area, each of one plot (a tree plot, as a tree list gives it) of ten spruces, 60 years old, 20-29 cm and 18-22.5 m (the database keeps
 // heights in dm), and a square polygon, side by side in a row.
 using System.IO;
 using Teldevex.Heureka.BaseLayer.Database.Common;
@@ -48,7 +48,7 @@ static class ExampleProject
             double x = 0;
             for (int s = 0; s < stands.Length; s++)
             {
-                var plot = new ReferenceUnitEntity { ReferenceUnitGuid = Guid.NewGuid(), PlotArea = 100f, Latitude = 63, Altitude = 300, SiteIndex = 26, MeanAgeTotal = 60, Date = DateOnly.FromDateTime(new DateTime(2024, 6, 1)), CreatedDate = DateTime.Now };
+                var plot = new ReferenceUnitEntity { ReferenceUnitGuid = Guid.NewGuid(), PlotArea = 100f, PlotTypeCode = 1, Latitude = 63, Altitude = 300, SiteIndex = 26, MeanAgeTotal = 60, Date = DateOnly.FromDateTime(new DateTime(2024, 6, 1)), CreatedDate = DateTime.Now };
                 for (int i = 0; i < 10; i++)
                     plot.Trees.Add(new TreeEntity { TreeGuid = Guid.NewGuid(), SpeciesCode = 20, Diameter = 20 + i, Height = 180 + 5 * i, Age = 60, OriginalId = i });
                 db.ReferenceUnits.Add(plot);
