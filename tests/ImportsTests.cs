@@ -554,7 +554,14 @@ namespace PlanStart.Tests
             };
             var bare = stand("3");
             bare.MeanAge = null;
-            Register("Register 2019", stand("1"), stand("2"), bare);
+            var first = stand("1");
+            Register("Register 2019", first, stand("2"), bare);
+            // Stand 1's outline as the register keeps it (east north pairs of a ring).
+            using (var db = ForestDb.CreateForestContext())
+            {
+                db.StandObjectShapes.Add(new StandObjectShapeEntity { StandObjectGuid = first.StandObjectGuid, Shape = "600000 6600000 600100 6600000 600100 6600100 600000 6600000", Hole = false });
+                db.SaveChanges();
+            }
             Run<Teldevex.Heureka.DomainLayer.Import.StandRegister.UI.SimulateTreeDialog>("External data", "_simulateTreelistToolStripMenuItem", d => Press(d, "_okButton"));
             Assert.True(Errors.Count == 0, string.Join("\n", Errors));
             Assert.True(_boxes.Single().Trim().StartsWith("1 stands could not be simulated"), _boxes.Single());
@@ -567,6 +574,8 @@ namespace PlanStart.Tests
                 var trees = db.Trees.ToList();
                 Assert.NotEmpty(trees);
                 Assert.Equal(new[] { 11, 21 }, trees.Select(t => t.SpeciesCode).Distinct().OrderBy(c => c));
+                Assert.Equal("1", db.TreatmentUnits.Single(u => u.GIS_Polygon != null).Description);
+                Assert.Equal(5000, db.GIS_Polygons.Single().Shape.Area);
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Teldevex.Heureka.BaseLayer.Database.ForestDb.Models;
 using Teldevex.Heureka.BaseLayer.DbHandling;
@@ -130,6 +131,21 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                 CreatedBy = user
             };
             context.TreatmentUnits.Add(treatmentUnit);
+            // The register's outline of the stand (StandObjectShape: rings of east north pairs as
+            // text, each hole after its ring) is the treatment unit's polygon, which the map draws.
+            var factory = new NetTopologySuite.Geometries.GeometryFactory();
+            var polygons = new List<NetTopologySuite.Geometries.Polygon>();
+            foreach (StandObjectShapeEntity shape in context.StandObjectShapes.Where(s => s.StandObjectGuid == data.Guid).OrderBy(s => s.Id).ToList())
+            {
+                double[] xy = shape.Shape.Split((char[])null, StringSplitOptions.RemoveEmptyEntries).Select(v => double.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+                var ring = factory.CreateLinearRing(Enumerable.Range(0, xy.Length / 2).Select(i => new NetTopologySuite.Geometries.Coordinate(xy[2 * i], xy[2 * i + 1])).ToArray());
+                if (shape.Hole == true && polygons.Count > 0)
+                    polygons[polygons.Count - 1] = factory.CreatePolygon(polygons[polygons.Count - 1].Shell, polygons[polygons.Count - 1].Holes.Concat(new[] { ring }).ToArray());
+                else
+                    polygons.Add(factory.CreatePolygon(ring));
+            }
+            if (polygons.Count > 0)
+                context.GIS_Polygons.Add(new GIS_Polygon { TreatmentUnitGuid = treatmentUnit.TreatmentUnitGuid, Shape = polygons.Count == 1 ? polygons[0] : factory.CreateMultiPolygon(polygons.ToArray()) });
 
             for (int plot = 1; plot <= NumberOfPlots; plot++)
             {
