@@ -91,7 +91,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
 
                 // The properties pane width is read before the tree pane collapses, then used as
                 // the whole form width so the form shrinks to the properties alone.
-                int controlWidth = this.splitContainer1.Panel2.Width;
+                int controlWidth = this.splitContainer1.Panel2.Size.Width;
 
                 this.splitContainer1.Panel1Collapsed = true;
 
