@@ -272,6 +272,7 @@ namespace PlanStart.Tests
             Assert.Contains(periods.Values, v => v > 0);
             // View details with alternative 1 selected, the treatment's cut volume ticked in the dialog.
             lists[1].SelectedItem = 1;
+            bool okShown = false;
             Step = () =>
             {
                 var dialog = Open<Teldevex.Heureka.DomainLayer.ResultHandling.UI.SelectAlternativeDialog>();
@@ -279,6 +280,9 @@ namespace PlanStart.Tests
                     return false;
                 Post(dialog, () =>
                 {
+                    // The dialog opens at its properties pane's width, its OK button inside it.
+                    var ok = Find<System.Windows.Forms.Button>(dialog).Single(b => b.Name == "okButton");
+                    okShown = dialog.ClientRectangle.Contains(dialog.RectangleToClient(ok.RectangleToScreen(ok.ClientRectangle)));
                     tick(dialog, typeof(Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentData), "VolumeCutTotal");
                     Find<System.Windows.Forms.Button>(dialog).Single(b => b.Name == "okButton").PerformClick();
                 });
@@ -286,6 +290,7 @@ namespace PlanStart.Tests
             };
             Find<System.Windows.Forms.Button>(page).Single(b => b.Text == "View details").PerformClick();
             Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            Assert.True(okShown);
             var grid = Find<System.Windows.Forms.DataGridView>(Find<Teldevex.Heureka.DomainLayer.ResultHandling.UI.AlternativeViewerControl>(Form).Single()).Single();
             // The alternative's page: the cut volume of each period, the felling where the simulation stored it.
             var row = grid.Rows.Cast<System.Windows.Forms.DataGridViewRow>().Single(r => r.Cells[1].FormattedValue.ToString().StartsWith("Volume Cut"));
