@@ -419,7 +419,7 @@ namespace PlanStart.Tests
 
         // The programs of a spruce stand (318 stems/ha of 20-29 cm, 18-22.5 m) over four periods (or
         // the given horizon) under the category, its next generation unmanaged and not regenerated
-        // (or as the category itself), with the treatments (a mandatory result).
+        // (or as the category itself).
         private List<Teldevex.Heureka.DomainLayer.ResultHandling.TreatmentProgram> generatePrograms(Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory category, int periods = 4, bool regenerated = false)
         {
             category.GetControlTable<TreatmentModelControlTable>().MinFinalFellingAges = new Teldevex.Heureka.DomainLayer.Forest.SpeciesIntCollection(70);
@@ -435,7 +435,7 @@ namespace PlanStart.Tests
             for (int i = 0; i < 10; i++)
                 plot.Trees.Add(Teldevex.Heureka.DomainLayer.Forest.Tree.CreateTree(plot, SpeciesGroupCode.Spruce, 20 + i, 1, TreeType.Tree, TreeCategoryType.Tree, height: 180 + 5 * i, databaseOrigin: true));
             new Teldevex.Heureka.DomainLayer.TreatmentUnitEngine(category).Initialize(unit);
-            var generator = new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TreatmentProgramGenerator(false, false, periods, 10, new[] { typeof(Teldevex.Heureka.DomainLayer.Forest.ForestData), typeof(Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentData) }, null, category);
+            var generator = new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TreatmentProgramGenerator(false, false, periods, 10, new[] { typeof(Teldevex.Heureka.DomainLayer.Forest.ForestData) }, null, category);
             return generator.GenerateTreatmentPrograms(unit,
                 new List<Teldevex.Heureka.BaseLayer.ConfigurationHandling.IControlCategoryPerGeneration> { new Teldevex.Heureka.DomainLayer.ForestDomainHandling.ControlCategorySet { Generation1Category = category, Generation2Categories = new List<Teldevex.Heureka.BaseLayer.ConfigurationHandling.IControlCategory> { next } } },
                 Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(Projects.ActiveProject, Teldevex.Heureka.BaseLayer.ConfigurationHandling.ControlCategoryType.DomainSettingsCategory)).ToList();

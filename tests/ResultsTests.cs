@@ -284,7 +284,7 @@ namespace PlanStart.Tests
                     var ok = Find<System.Windows.Forms.Button>(dialog).Single(b => b.Name == "okButton");
                     okShown = dialog.ClientRectangle.Contains(dialog.RectangleToClient(ok.RectangleToScreen(ok.ClientRectangle)));
                     tick(dialog, typeof(Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentData), "VolumeCutTotal");
-                    Find<System.Windows.Forms.Button>(dialog).Single(b => b.Name == "okButton").PerformClick();
+                    ok.PerformClick();
                 });
                 return true;
             };
