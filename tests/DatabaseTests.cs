@@ -172,6 +172,37 @@ namespace PlanStart.Tests
             }
         }
 
+        // "Include demo data" (File › New, the database selection dialog): the sample data file, read from ForestDB
+        // beside the program (here the test runner, where the program's copy is put), fills the new database.
+        [Fact]
+        public async Task ANewForestDatabaseWithDemoDataHoldsTheSampleAreasStandsPlotsAndTrees()
+        {
+            var bundle = Path.Combine(System.Windows.Forms.Application.StartupPath, "ForestDB", "ForestDbSampleData.db");
+            var data = File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ForestDB", "ForestDbSampleData.db"));
+            Directory.CreateDirectory(Path.GetDirectoryName(bundle));
+            if (!File.Exists(bundle) || !File.ReadAllBytes(bundle).SequenceEqual(data))
+                File.WriteAllBytes(bundle, data);
+            var forestInfo = new DBInfo(DatabaseType.ForestDb, DbProvider.SQLite, sqlite("demo"));
+            try
+            {
+                var result = await DatabaseDataImporter.ImportData(forestInfo, includeDemoData: true);
+
+                Assert.True(result.IsSuccess, result.Error?.ToString());
+                using var db = forestInfo.CreateForestContext();
+                var area = db.Areas.Include(a => a.TreatmentUnits).ThenInclude(t => t.Cells).ThenInclude(c => c.ReferenceUnit).ThenInclude(r => r.Trees).Single();
+                Assert.Equal("Sample area", area.Description);
+                Assert.Equal(new[] { "1", "2", "3" }, area.TreatmentUnits.Select(u => u.Description).OrderBy(d => d));
+                var plots = area.TreatmentUnits.SelectMany(u => u.Cells).Select(c => c.ReferenceUnit).ToList();
+                Assert.Equal(6, plots.Count);
+                Assert.Equal(30, plots.Sum(p => p.Trees.Count));
+                Assert.Equal(31, db.Counties.Count());
+            }
+            finally
+            {
+                drop(forestInfo);
+            }
+        }
+
         [Fact]
         public void ForestDataIsCopiedIntoANewDatabaseParentsFirst()
         {
