@@ -48,7 +48,7 @@ PlanStart.Stop();
 class ResultsWindow : Form
 {
     public readonly MenuStrip Menu = new MenuStrip();
-    public readonly TabbedGroups Tabs = new TabbedGroups { Dock = DockStyle.Fill };
+    public readonly TabbedGroups Tabs = new TabbedGroups { Dock = DockStyle.Fill, AtLeastOneLeaf = true };
     public readonly ToolStripStatusLabel Status = new ToolStripStatusLabel();
 
     public ResultsWindow(Project project)
