@@ -946,15 +946,13 @@ namespace PlanStart.Tests
             Assert.False(File.Exists(file));
         }
 
-        // Data management › Register tree data (a tab page of its own).
+        // Data management › Register tree data (a tab page of its own), with no listener of the
+        // window's RefreshProjectArea, as ExtendedStart runs it.
         [Fact]
         public void RegisterTreeDataSavesAPlotWithItsTreesAndCopiesItAndItsUnit()
         {
             var project = NewProject("Register");
             var info = project.GetItem<AnalysisArea>().ForestDb;
-            // The window hands each changed unit on to the listeners of RefreshProjectArea.
-            var changed = new List<Guid?>();
-            ((Teldevex.Heureka.ApplicationLayer.Common.ExtendedMainForm)Form).RefreshProjectArea += (s, e) => changed.Add((Guid?)s);
             var messages = new List<string>();
             Click(dataManagement(), "_registerTreedataToolStripMenuItem");
             var page = Find<Teldevex.Heureka.DomainLayer.Import.UI.TreeRegistrationControl>(Form).Single();
@@ -1005,9 +1003,28 @@ namespace PlanStart.Tests
                     named<NumEdit>("_altitudeNumEdit").Text = "150";
                     named<NumEdit>("_siteIndexNumEdit").Text = "24";
                     named<EnumComboBox>("_plotTypeEnumComboBox").SelectedValue = PlotTypes.Trees;
+                    // Each tree typed into the grid's new row as a user does: origin, species and
+                    // type picked from their lists (the origin first), the breeding ticked, the
+                    // numbers typed.
                     var grid = Find<DataGridView>(page).Single();
-                    grid.Rows.Add(SpeciesCode.PiceaAbies, TreeType.Tree, TreeOrigin.Natural, false, 250d, 20d, 1d, 60d, null, null);
-                    grid.Rows.Add(SpeciesCode.PinusSylvestris, TreeType.Tree, TreeOrigin.Sown, true, 180d, 16d, 1d, 55d, null, null);
+                    foreach (var tree in new[] { new object[] { SpeciesCode.PiceaAbies, TreeType.Tree, TreeOrigin.Natural, false, 250, 20, 1, 60 },
+                        new object[] { SpeciesCode.PinusSylvestris, TreeType.Tree, TreeOrigin.Sown, true, 180, 16, 1, 55 } })
+                    {
+                        int row = grid.NewRowIndex;
+                        foreach (int column in new[] { 2, 0, 1, 3, 4, 5, 6, 7 })
+                        {
+                            grid.CurrentCell = grid[column, row];
+                            grid.BeginEdit(true);
+                            if (grid.EditingControl is ComboBox list)
+                                list.SelectedItem = tree[column];
+                            else if (grid.EditingControl != null)
+                                grid.EditingControl.Text = tree[column].ToString();
+                            else
+                                ((IDataGridViewEditingCell)grid.CurrentCell).EditingCellFormattedValue = tree[column];
+                            grid.NotifyCurrentCellDirty(true);
+                            grid.EndEdit();
+                        }
+                    }
                     // A latitude south of the country: the plot is refused.
                     click("_saveButton");
                 }
@@ -1071,9 +1088,8 @@ namespace PlanStart.Tests
             var plots = db.Cells.Include(c => c.ReferenceUnit).ThenInclude(r => r.Trees).Where(c => c.TreatmentUnitGuid == unit.TreatmentUnitGuid).OrderBy(c => c.Description).ToList();
             Assert.Equal(new[] { "Plot 1", "Plot 2" }, plots.Select(c => c.Description).ToArray());
             Assert.All(plots, p => Assert.Equal(60f, p.ReferenceUnit.Latitude));
-            Assert.All(plots, p => Assert.Equal(new[] { ((int)SpeciesCode.PiceaAbies, (int?)TreeOrigin.Natural), ((int)SpeciesCode.PinusSylvestris, (int?)(TreeOrigin.Sown | TreeOrigin.Breeded)) },
-                p.ReferenceUnit.Trees.OrderBy(t => t.OriginalId).Select(t => (t.SpeciesCode, t.TreeOrigin)).ToArray()));
-            Assert.Contains(unit.TreatmentUnitGuid, changed);
+            Assert.All(plots, p => Assert.Equal(new[] { ((int)SpeciesCode.PiceaAbies, (int?)TreeOrigin.Natural, (double?)250), ((int)SpeciesCode.PinusSylvestris, (int?)(TreeOrigin.Sown | TreeOrigin.Breeded), (double?)180) },
+                p.ReferenceUnit.Trees.OrderBy(t => t.OriginalId).Select(t => (t.SpeciesCode, t.TreeOrigin, t.Diameter)).ToArray()));
         }
 
         [Fact]

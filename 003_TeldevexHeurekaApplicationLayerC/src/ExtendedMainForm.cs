@@ -562,11 +562,11 @@ namespace Teldevex.Heureka.ApplicationLayer.Common
         }
         /// <summary>
         /// Raises RefreshProjectArea with the treatment unit id passed as the sender, so listeners
-        /// have to read the id from the sender argument.
+        /// have to read the id from the sender argument; without a listener nothing is raised.
         /// </summary>
         private void AreaControlChanged(Guid? treatmentUnit)
         {
-            RefreshProjectArea(treatmentUnit, new EventArgs());
+            RefreshProjectArea?.Invoke(treatmentUnit, new EventArgs());
         }
 
         #endregion // Refreshing

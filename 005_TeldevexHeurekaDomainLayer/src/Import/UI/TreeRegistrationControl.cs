@@ -49,7 +49,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.UI
                 // A row with no origin yet counts as not allowed, so the tick is undone until an
                 // allowed origin is chosen.
                 if (dataGridView1[_treeOriginColumn.Index, e.RowIndex].Value == null ||
-                    !TreeOriginHelper.BreededAllowed((TreeOrigin?)dataGridView1[_treeOriginColumn.Index, e.RowIndex].Value))
+                    !TreeOriginHelper.BreededAllowed((TreeOrigin?)value(dataGridView1[_treeOriginColumn.Index, e.RowIndex])))
                 {
                     dataGridView1[_breededColumn.Index, e.RowIndex].Value = false;
                     // EndEdit commits the forced false, so the cell's pending checkbox edit does
@@ -725,15 +725,15 @@ namespace Teldevex.Heureka.DomainLayer.Import.UI
                         TreeGuid = Guid.NewGuid(),
                         ReferenceUnitGuid = plot.ReferenceUnitGuid,
                         OriginalId = r.Index + 1,
-                        SpeciesCode = Convert.ToInt32(r.Cells[SpeciesCodeColumn.Index].Value),
-                        TypeCode = Convert.ToInt32(r.Cells[TypeCodeColumn.Index].Value),
-                        TreeOrigin = Convert.ToInt32(r.Cells[_treeOriginColumn.Index].Value) | (true.Equals(r.Cells[_breededColumn.Index].Value) ? (int)TreeOrigin.Breeded : 0),
-                        Diameter = r.Cells[DiameterColumn.Index].Value as double?,
-                        Height = r.Cells[HeightColumn.Index].Value as double?,
-                        Stems = r.Cells[StemsColumn.Index].Value as double?,
-                        Age = r.Cells[AgeColumn.Index].Value as double?,
-                        GPSEast = r.Cells[GPSEastColumn.Index].Value as double?,
-                        GPSNorth = r.Cells[GPSNorthColumn.Index].Value as double?
+                        SpeciesCode = Convert.ToInt32(value(r.Cells[SpeciesCodeColumn.Index])),
+                        TypeCode = Convert.ToInt32(value(r.Cells[TypeCodeColumn.Index])),
+                        TreeOrigin = Convert.ToInt32(value(r.Cells[_treeOriginColumn.Index])) | (true.Equals(r.Cells[_breededColumn.Index].Value) ? (int)TreeOrigin.Breeded : 0),
+                        Diameter = value(r.Cells[DiameterColumn.Index]) as double?,
+                        Height = value(r.Cells[HeightColumn.Index]) as double?,
+                        Stems = value(r.Cells[StemsColumn.Index]) as double?,
+                        Age = value(r.Cells[AgeColumn.Index]) as double?,
+                        GPSEast = value(r.Cells[GPSEastColumn.Index]) as double?,
+                        GPSNorth = value(r.Cells[GPSNorthColumn.Index]) as double?
                     }));
                 }
                 context.SaveChanges();
@@ -775,8 +775,8 @@ namespace Teldevex.Heureka.DomainLayer.Import.UI
         private void _checkSISButton_Click(object sender, EventArgs e)
         {
             SpeciesGroupCode species = (SpeciesGroupCode)(code(_siteIndexSpeciesEnumComboBox) ?? 0);
-            var heights = dataGridView1.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow && r.Cells[SpeciesCodeColumn.Index].Value is SpeciesCode s
-                && s.GetSpeciesGroupCode() == species).Select(r => r.Cells[HeightColumn.Index].Value as double?).Where(h => h.HasValue).ToList();
+            var heights = dataGridView1.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow && value(r.Cells[SpeciesCodeColumn.Index]) is SpeciesCode s
+                && s.GetSpeciesGroupCode() == species).Select(r => value(r.Cells[HeightColumn.Index]) as double?).Where(h => h.HasValue).ToList();
             double? age = num(_meanAgeNumEdit);
             if (heights.Count > 0 && age.HasValue)
             {
@@ -810,13 +810,16 @@ namespace Teldevex.Heureka.DomainLayer.Import.UI
         }
 
         /// <summary>
-        /// A new origin that allows no breeding clears the breeding tick.
+        /// A new origin that allows no breeding clears the breeding tick. Not through the tick's own
+        /// click handler: its EndEdit commits the origin being committed again under Mono, which
+        /// raises this event again without end.
         /// </summary>
         private void dataGridView1_CellValueChanged(object sender, DataGridViewCellEventArgs e)
         {
-            if (e.RowIndex >= 0 && e.ColumnIndex == _treeOriginColumn.Index)
+            if (e.RowIndex >= 0 && e.ColumnIndex == _treeOriginColumn.Index
+                && !TreeOriginHelper.BreededAllowed(value(dataGridView1[e.ColumnIndex, e.RowIndex]) as TreeOrigin?))
             {
-                dataGridView1_CellContentClick(sender, new DataGridViewCellEventArgs(_breededColumn.Index, e.RowIndex));
+                dataGridView1[_breededColumn.Index, e.RowIndex].Value = false;
             }
         }
 
@@ -865,12 +868,24 @@ namespace Teldevex.Heureka.DomainLayer.Import.UI
                 {
                     continue;
                 }
-                object[] values = dataGridView1.Columns.Cast<DataGridViewColumn>().Zip(cells, (column, text) => text.Length == 0 ? null
-                    : column.ValueType.IsEnum ? Enum.Parse(column.ValueType, text)
-                    : column.ValueType == typeof(bool) ? (object)bool.Parse(text) : double.Parse(text, CultureInfo.CurrentCulture)).ToArray();
+                object[] values = dataGridView1.Columns.Cast<DataGridViewColumn>().Zip(cells, parse).ToArray();
                 dataGridView1.Rows.Add(values);
             }
         }
+
+        /// <summary>
+        /// A cell's text as its column's type: an empty text is no value.
+        /// </summary>
+        private static object parse(DataGridViewColumn column, string text) => text.Length == 0 ? null
+            : column.ValueType.IsEnum ? Enum.Parse(column.ValueType, text)
+            : column.ValueType == typeof(bool) ? (object)bool.Parse(text) : double.Parse(text, CultureInfo.CurrentCulture);
+
+        /// <summary>
+        /// A tree cell's value as its column's type. Under Mono a cell picked or typed can hold its
+        /// text instead (a combo cell takes the name of the item picked, a new row's cell the text
+        /// typed), which is read as a paste reads it.
+        /// </summary>
+        private static object value(DataGridViewCell cell) => cell.Value is string text ? parse(cell.OwningColumn, text) : cell.Value;
 
         #endregion
 
