@@ -872,8 +872,9 @@ namespace PlanStart.Tests
     {
         /// <summary>
         /// A stand of measured heights simulated into a treatment unit with its trees (External data ›
-        /// Simulate tree list); Calculate replaces the unit's old factor by the ones its heights give,
-        /// and says so.
+        /// Simulate tree list), beside a unit of a plot registered as tree data (no stand object);
+        /// Calculate replaces the stand's old factor by the ones its heights give, passes the
+        /// registered unit by, and says so.
         /// </summary>
         [Fact]
         public void RecalculateCorrectionFactors_ReplacesTheUnitsFactors()
@@ -915,6 +916,15 @@ namespace PlanStart.Tests
                 unit = db.TreatmentUnits.Single().TreatmentUnitGuid;
                 db.CorrectionFactors.RemoveRange(db.CorrectionFactors);
                 db.CorrectionFactors.Add(new CorrectionFactorEntity { TreatmentUnitGuid = unit, CorrectionType = 1, SpeciesGroup = 1, SpeciesCode = 1, CorrectionFactor = 9.5 });
+                // A plot of two trees under a unit of an area node of its own, as Register tree data writes them.
+                var registered = new AreaEntity { AreaGuid = Guid.NewGuid(), Description = "Registered", ImportSource = (int)Teldevex.Heureka.DomainLayer.Import.ImportSourceType.Manual, IsRoot = true, CreatedDate = DateTime.Now };
+                registered.TreatmentUnits.Add(new TreatmentUnitEntity { TreatmentUnitGuid = Guid.NewGuid(), Description = "Unit 1", Area = 1, AreaFactor = 1, CreatedDate = DateTime.Now });
+                var plot = new ReferenceUnitEntity { ReferenceUnitGuid = Guid.NewGuid(), PlotArea = 100, Latitude = 60, Altitude = 150, SiteIndex = 24, PlotTypeCode = 1, CreatedDate = DateTime.Now };
+                plot.Trees.Add(new TreeEntity { TreeGuid = Guid.NewGuid(), OriginalId = 1, SpeciesCode = 21, TreeOrigin = 1, Diameter = 250, Height = 20, Stems = 1, Age = 60 });
+                plot.Trees.Add(new TreeEntity { TreeGuid = Guid.NewGuid(), OriginalId = 2, SpeciesCode = 11, TreeOrigin = 1, Diameter = 180, Height = 16, Stems = 1, Age = 55 });
+                db.Areas.Add(registered);
+                db.ReferenceUnits.Add(plot);
+                db.Cells.Add(new CellEntity { CellGuid = Guid.NewGuid(), TreatmentUnitGuid = registered.TreatmentUnits.Single().TreatmentUnitGuid, ReferenceUnitGuid = plot.ReferenceUnitGuid, Description = "Plot 1" });
                 db.SaveChanges();
             }
 
@@ -949,6 +959,7 @@ namespace PlanStart.Tests
                 Assert.DoesNotContain(factors, f => f.CorrectionFactor == 9.5);
                 Assert.Contains(factors, f => f.CorrectionFactor > 1);
                 Assert.Contains(factors, f => f.CorrectionFactor < 1);
+                Assert.Empty(db.CorrectionFactors.Where(f => f.TreatmentUnitGuid != unit));
             }
         }
     }

@@ -339,9 +339,10 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
             {
                 errorHasOccured = await tUs.RunInParallelAsync(async (tu, cancelAction) =>
                 {
-                    // Units that have neither a total measured height nor any per-species measured
-                    // height are skipped entirely and report no progress.
-                    if (tu.StandObjectData.MeanHeightTotal.HasValue || !tu.StandObjectData.MeanHeight.GetTotal().Equals(0d))
+                    // Units without a stand object (plots registered as tree data), and units that
+                    // have neither a total measured height nor any per-species measured height, are
+                    // skipped entirely and report no progress.
+                    if (tu.StandObjectData != null && (tu.StandObjectData.MeanHeightTotal.HasValue || !tu.StandObjectData.MeanHeight.GetTotal().Equals(0d)))
                     {
                         // Remove all corr fac for this tu
                         tu.CorrectionFactors.Clear();
