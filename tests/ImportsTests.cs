@@ -1047,6 +1047,46 @@ namespace PlanStart.Tests
                 }
             }
         }
+
+        /// <summary>
+        /// Data management › Edit treatment proposals on a stand's two proposals as the import writes
+        /// them: the grid names their treatments and species; Remove of the one picked takes it off the
+        /// grid and, on OK, out of the forest database.
+        /// </summary>
+        [Fact]
+        public void TreatmentProposalEditorRemovesTheProposalPicked()
+        {
+            NewProject("remove");
+            Stands("1");
+            using (var db = ForestDb.CreateForestContext())
+            {
+                var unit = db.TreatmentUnits.Single().TreatmentUnitGuid;
+                db.TreatmentUnitProposals.Add(new TreatmentUnitProposalEntity { TreatmentProposalGuid = Guid.NewGuid(), TreatmentUnitGuid = unit, TreatmentType = 4, Year = 2025, Species = -1, ThinningForm = 1, ThinningIntensity = 0.3f });
+                db.TreatmentUnitProposals.Add(new TreatmentUnitProposalEntity { TreatmentProposalGuid = Guid.NewGuid(), TreatmentUnitGuid = unit, TreatmentType = 8, Year = 2040, Species = -1 });
+                db.SaveChanges();
+            }
+            string[] shown = null, left = null;
+            Run<Teldevex.Heureka.DomainLayer.Import.StandRegister.UI.TreatmentProposalEditorDialog>("Data management", "_editTreatmentProposalToolStrip", d =>
+            {
+                var units = Named<ComboBox>(d, "_treatmentUnitComboBox");
+                units.SelectedIndex = units.Items.Count - 1;
+                var grid = Named<DataGridView>(d, "dataGridView1");
+                shown = grid.Rows.Cast<DataGridViewRow>().SelectMany(r => new[] { r.Cells["TreatmentTypeColumn"].FormattedValue, r.Cells["SpeciesColumn"].FormattedValue })
+                    .Select(v => v.ToString()).ToArray();
+                // The final felling picked, while the thinning is the current row.
+                grid.CurrentCell = grid[0, 0];
+                grid.ClearSelection();
+                grid.Rows[1].Selected = true;
+                Press(d, "_removeButton");
+                left = grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["YearColumn"].FormattedValue.ToString()).ToArray();
+                Press(d, "_okButton");
+            }, text => "OK");
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors.Concat(_boxes)));
+            Assert.Equal(new[] { "Thinning", "Auto", "Final felling", "Auto" }, shown);
+            Assert.Equal(new[] { "2025" }, left);
+            using (var db = ForestDb.CreateForestContext())
+                Assert.Equal(new[] { 2025 }, db.TreatmentUnitProposals.Select(p => p.Year).ToArray());
+        }
     }
 
     /// <summary>

@@ -335,6 +335,16 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.UI
                     e.Value = string.Empty;
                 }
             }
+
+            // A code is shown by the name of its item in the column, as its DisplayMember and
+            // ValueMember say (Mono's combo cells show the code itself).
+            var column = dataGridView1.Columns[e.ColumnIndex] as DataGridViewComboBoxColumn;
+            var item = column?.Items.Cast<object>().FirstOrDefault(i => Equals(TypeDescriptor.GetProperties(i)[column.ValueMember].GetValue(i), e.Value));
+            if (item != null)
+            {
+                e.Value = TypeDescriptor.GetProperties(item)[column.DisplayMember].GetValue(item);
+                e.FormattingApplied = true;
+            }
         }
 
         private void setCellEnabled(DataGridViewCell plantCell, bool enabled)
@@ -521,8 +531,9 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.UI
                     dataGridView1.CurrentCell = null;
                 }
 
-                // Removing a bound row deletes its DataRow, so the adapter sends a DELETE on OK.
-                dataGridView1.Rows.Remove(row);
+                // Deleting the bound row's DataRow drops it from the view, and so from the grid,
+                // and the adapter sends a DELETE on OK (Mono's grid removes only its own row).
+                ((DataRowView)row.DataBoundItem).Delete();
             }
         }
 
