@@ -576,12 +576,13 @@ namespace PlanStart.Tests
         }
 
         [Fact]
-        public void CloningTheAreaSplitsEachStandIntoItsProductivePartAndItsNatureConservationPatch()
+        public void CloningTheAreaSplitsEachStandIntoItsProductivePartAndItsPatchAndASetAsideFollowsItsParent()
         {
             var (analysisArea, units) = importStands();
             var project = (Teldevex.Heureka.DomainLayer.ProjectHandling.Project)Projects.ActiveProject;
             // The stands of a stand register, a hectare each with a plot of one tree, and a fifth
-            // of each set aside in the domain settings.
+            // of each set aside in the domain settings; stand 3 is set aside within stand 2, as Import
+            // retention patches writes it.
             using (var db = analysisArea.ForestDb.CreateForestContext())
             {
                 db.StandRegisters.Add(new StandRegisterEntity { StandRegisterId = 1, Description = "Register", CreatedDate = DateTime.Now });
@@ -597,6 +598,7 @@ namespace PlanStart.Tests
                     unit.Area = 1f;
                     unit.AreaFactor = 1;
                 }
+                db.TreatmentUnits.Single(u => u.Description == "3").SetAsideWithinTreatmentUnit = units[1].TreatmentUnitGuid;
                 db.SaveChanges();
             }
             Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(project, Teldevex.Heureka.BaseLayer.ConfigurationHandling.ControlCategoryType.DomainSettingsCategory)
@@ -632,8 +634,12 @@ namespace PlanStart.Tests
             {
                 var copy = db.Areas.Single(a => a.Description == "Copy");
                 var split = db.TreatmentUnits.Where(u => u.AreaGuid == copy.AreaGuid).Include(u => u.GIS_Polygon).Include(u => u.StandObject).ToList();
-                Assert.Equal(6, split.Count);
-                foreach (var unit in units)
+                Assert.Equal(5, split.Count);
+                // The set-aside is copied whole, within the copy of the productive part of stand 2.
+                var setAside = split.Single(u => u.Description == "3");
+                Assert.Equal(1f, setAside.Area);
+                Assert.Equal(split.Single(u => u.Description == "2").TreatmentUnitGuid, setAside.SetAsideWithinTreatmentUnit);
+                foreach (var unit in units.Take(2))
                 {
                     var productive = split.Single(u => u.Description == unit.Description);
                     var patch = split.Single(u => u.Description == unit.Description + "_NC");

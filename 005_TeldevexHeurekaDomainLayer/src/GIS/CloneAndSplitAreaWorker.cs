@@ -249,8 +249,9 @@ namespace Teldevex.Heureka.DomainLayer.GIS
             foreach (var treatmentUnit in _treatmentUnits)
             {
                 treatmentUnit.AreaGuid = _translationDictionary[treatmentUnit.AreaGuid];
-                // The guid being replaced is the one set while splitting, which is also the guid
-                // cells, correction factors and stand objects were linked to.
+                // The guid being replaced is the source unit's (the set-aside part's is the one set
+                // while splitting), which is also the guid cells, correction factors and stand
+                // objects were linked to.
                 _translationDictionary[treatmentUnit.TreatmentUnitGuid] = treatmentUnit.TreatmentUnitGuid = Guid.NewGuid();
                 var standObject = treatmentUnit.StandObject;
                 // The stand object guid is translated only once; a later unit with the same guid
@@ -427,8 +428,9 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                 var otherProportion = 1 - proportion;
                 var newTreatmentUnitRow = originalTreatmentUnit.CopyEntity();
                 var ncTreatmentUnit = originalTreatmentUnit.CopyEntity();
+                // The productive copy keeps the source guid until fixEntries gives it its new one,
+                // so that a set-aside within the source unit is pointed at the copy too.
                 var originalTreatmentUnitGuid = newTreatmentUnitRow.TreatmentUnitGuid;
-                newTreatmentUnitRow.TreatmentUnitGuid = Guid.NewGuid();
 
                 // Area and AreaFactor are split by the share: with Area 10 and share 0.2 the
                 // productive row gets 8 and the NC row gets 2.
@@ -442,8 +444,8 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                 ncTreatmentUnit.AreaFactor *= proportion;
                 ncTreatmentUnit.Description = ncTreatmentUnit.Description.Trim() + "_NC";
                 ncTreatmentUnit.SetAsideType = (int)SetAsideType.WithinStand;
-                // Links the set-aside unit to the productive unit it was split from, using the
-                // guid assigned above.
+                // Links the set-aside unit to the productive unit it was split from, by the
+                // source guid that unit still has.
                 ncTreatmentUnit.SetAsideWithinTreatmentUnit = newTreatmentUnitRow.TreatmentUnitGuid;
 
 
