@@ -433,6 +433,18 @@ namespace PlanStart.Tests
             }
         }
 
+        // The project saved and opened again: its new simulation manager reads the simulation back from
+        // the result database with the result types and variables it was saved with.
+        [Fact]
+        public void ASimulationReadBackFromAReopenedProjectHasTheResultTypesAndVariablesItWasSavedWith()
+        {
+            var simulation = simulate(out var project, out _);
+            new SaveProjectCommand(project).Do();
+            var read = ResultConfiguration.GetResultConfiguration(Projects.LoadProject(project.FileName, true)).SimulationManager.Simulations.Single(s => s.Guid == simulation.Guid);
+            Assert.Equal(simulation.ResultTypes.OrderBy(t => t.Name), read.ResultTypes.OrderBy(t => t.Name));
+            Assert.Equal(simulation.SelectedProperties.OrderBy(p => p), read.SelectedProperties.OrderBy(p => p));
+        }
+
         [Fact]
         public void TheOptimizationResultsPageListsTheSimulationsOptimizationAndShowsItsProgramsVolumeEachPeriod()
         {

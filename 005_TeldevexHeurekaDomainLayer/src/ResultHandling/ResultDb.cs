@@ -7,8 +7,12 @@
  * its own context on DbInfo, with the command timeout given at construction.
  */
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Metadata;
+using Microsoft.EntityFrameworkCore.Storage;
 using System.Data;
 using System.Data.Common;
+using System.Linq.Expressions;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.BaseLayer.Database.BulkOperations;
 using Teldevex.Heureka.BaseLayer.Database.ResultDb;
@@ -16,7 +20,9 @@ using Teldevex.Heureka.BaseLayer.Database.ResultDb.Models;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
+using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.MonteCarlo;
+using Teldevex.Heureka.DomainLayer.Persistence.EntityMappings;
 using Teldevex.Heureka.DomainLayer.Persistence.EntityExtensions.ResultDatabase;
 using Teldevex.Heureka.DomainLayer.ResultHandling.OptimizationHandling;
 using Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling;
@@ -32,6 +38,12 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
         /// </summary>
         private const TreatmentType HarvestTreatments = TreatmentType.Thinning | TreatmentType.FinalFelling | TreatmentType.OtherFelling |
             TreatmentType.Selection | TreatmentType.FinalFellingSeedTrees | TreatmentType.RemovalOfOverstorey;
+
+        /// <summary>
+        /// The result types that simulations store, each in its own table: the program's generated results.
+        /// </summary>
+        private static readonly Lazy<List<Type>> GeneratedResultTypes = new(() =>
+            TreatmentUnitResultAttribute.GetTypes(typeof(ResultDb).Assembly).Where(t => TreatmentUnitResultAttribute.GetAttribute(t).GeneratedResult).ToList());
 
         private readonly Guid _projectGuid;
         private readonly int _commandTimeout;
@@ -146,6 +158,56 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
             return context.Simulations.Where(s => s.MonteCarloParentSimulation == parentSimulationGuid).ToList()
                 .Where(s => simulationType == null || s.SimulationType == (int)simulationType)
                 .OrderBy(s => s.MonteCarloIndex).Select(s => s.ToDomain(simulationManager)).ToList();
+        }
+
+        /// <summary>
+        /// Gives a simulation read from the database the result types whose tables hold rows of it,
+        /// and as its selected variables those whose columns hold a value of it (a species variable
+        /// also under each species that has one), named as the simulation named them when it saved.
+        /// </summary>
+        internal void ReadResultTypes(Simulation simulation)
+        {
+            using var context = createContext();
+            var results = context.Model.FindEntityType(typeof(ResultEntity));
+            string column(IEntityType table, string property) => $"\"{table.GetTableName()}\".\"{table.FindProperty(property).GetColumnName()}\"";
+            context.Database.OpenConnection();
+            try
+            {
+                foreach (var type in GeneratedResultTypes.Value)
+                {
+                    var table = results.FindNavigation(((MemberExpression)ResultDatabaseTableMapping.GetEntityTableExpression(type.Name).Body).Member.Name).GetTargetType();
+                    var columns = table.GetProperties().ToList();
+                    using var command = context.Database.GetDbConnection().CreateCommand();
+                    var counts = columns.Select(c => c.IsNullable ? $"COUNT({column(table, c.Name)})" : $"COUNT(NULLIF({column(table, c.Name)}, 0))");
+                    command.CommandText = $"SELECT COUNT(*), {string.Join(", ", counts)} FROM \"{table.GetTableName()}\" JOIN \"{results.GetTableName()}\" " +
+                        $"ON {column(results, nameof(ResultEntity.ResultGuid))} = {column(table, nameof(ResultEntity.ResultGuid))} WHERE {column(results, nameof(ResultEntity.SimulationGuid))} = @simulation";
+                    command.Parameters.Add(context.GetService<IRelationalTypeMappingSource>().FindMapping(typeof(Guid)).CreateParameter(command, "@simulation", simulation.SimulationGuid));
+                    using var reader = command.ExecuteReader();
+                    reader.Read();
+                    if (Convert.ToInt64(reader.GetValue(0)) == 0)
+                    {
+                        continue;
+                    }
+                    simulation.AddResultType(type);
+                    // The column of a variable is named as the simulation's column mappers name it, without underscores;
+                    // a column without nulls (Treatment, RegenerationSpeciesGroup) holds 0 where nothing was written.
+                    var stored = new HashSet<string>(columns.Where((c, i) => Convert.ToInt64(reader.GetValue(i + 1)) > 0).Select(c => c.Name), StringComparer.OrdinalIgnoreCase);
+                    string postfix = TreatmentUnitResultAttribute.GetAttribute(type).TreatmentResult ? "" : TreatmentUnitResultType.Before.ToString();
+                    foreach (var property in TreatmentUnitResultAttribute.GetBrowsableProperties(type))
+                    {
+                        var species = SpeciesCollection.Keys.Where(s => property.PropertyType == typeof(SpeciesCollection) && stored.Contains(property.Name + s + postfix)).ToList();
+                        if (species.Count > 0 || stored.Contains(property.Name + postfix))
+                        {
+                            simulation.AddPropertyFromDb(property.DbName());
+                        }
+                        species.ForEach(s => simulation.AddPropertyFromDb(property.DbName(s)));
+                    }
+                }
+            }
+            finally
+            {
+                context.Database.CloseConnection();
+            }
         }
 
         public int GetTotalNumberOfSimulations()

@@ -243,7 +243,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
             if (_planningPeriods == 0)
             {
                 int? getMaxPeriod = _simulationManager.ResultDb.DbInfo.UsingResultContext(context =>
-                    context.Results.Where(res => res.SimulationGuid == _simulationGuid).Select(res => res.Period).Max()
+                    context.Results.Where(res => res.SimulationGuid == _simulationGuid).Select(res => (int?)res.Period).Max()
                 );
                 if (getMaxPeriod.HasValue)
                 {

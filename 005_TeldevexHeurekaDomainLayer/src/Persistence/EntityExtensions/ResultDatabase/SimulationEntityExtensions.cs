@@ -62,6 +62,7 @@ internal static class SimulationEntityExtensions
             simModel.NativeToProject = true;
         }
 
+        resultManager.ResultDb.ReadResultTypes(simModel);
         return simModel;
     }
 
