@@ -132,6 +132,8 @@ namespace PlanStart.Tests
         // simulations to choose from, as a user runs it: the price list question answered Yes, the
         // earlier simulation chosen, OK): the new simulation replays the treatments of each unit's
         // program 1 (a simulation source gives alternative 1), so it keeps its periods and volumes.
+        // The earlier run saves the forest data and the data per species (whose volumes are mandatory):
+        // the re-run's dialog ticks their variables again, and the re-run records the data per species.
         [Fact]
         public void RerunOfASimulationReplaysItsPrograms()
         {
@@ -147,6 +149,8 @@ namespace PlanStart.Tests
                     return false;
                 Find<TextBox>(select).Single(t => t.Name == "_simulationNameTextBox").Text = "Programs";
                 select.MaxPeriods = 3;
+                select.ResultControl.CheckType(typeof(Teldevex.Heureka.DomainLayer.Forest.ForestData));
+                select.ResultControl.CheckType(typeof(Teldevex.Heureka.DomainLayer.Forest.SpeciesData));
                 Post(select, () => Find<Button>(select).Single(b => b.Name == "okButton").PerformClick());
                 return true;
             };
@@ -174,6 +178,10 @@ namespace PlanStart.Tests
 
             var rerun = configuration.SimulationManager.StrategicSimulations.Single(s => s.Guid != source.Guid);
             Assert.Equal("Based on " + source.FormattedName, rerun.Description);
+            // The data per species that the earlier run saved (but the unknown species, which no dialog offers).
+            var perSpecies = source.SelectedProperties.Where(p => p.Contains(".SpeciesData.") && !p.EndsWith(".Unknown")).ToList();
+            Assert.NotEmpty(perSpecies);
+            Assert.Empty(perSpecies.Except(rerun.SelectedProperties));
             using (var db = configuration.TargetDb.CreateResultContext())
             {
                 Func<Guid, object[]> programs = guid => db.Results.Where(r => r.SimulationGuid == guid).OrderBy(r => r.AlternativeNo).ThenBy(r => r.Period)
@@ -191,6 +199,7 @@ namespace PlanStart.Tests
         {
             var project = NewProject("MonteCarlo");
             Guid unitGuid = oneSpruceStand(project);
+            List<string> ticked = null;
             Step = () =>
             {
                 var box = MessageBox();
@@ -202,6 +211,13 @@ namespace PlanStart.Tests
                     Find<TextBox>(select).Single(t => t.Name == "_simulationNameTextBox").Text = "Monte Carlo";
                     select.MaxPeriods = 3;
                     select.MonteCarloSimulations = 2;
+                    // Forest Data ticked ticks its variables; spruce unticked under the mandatory volume per species.
+                    select.ResultControl.CheckType(typeof(Teldevex.Heureka.DomainLayer.Forest.ForestData));
+                    ticked = select.ResultControl.GetSelectedResultProperties().Select(p => p.Property.Name).ToList();
+                    IEnumerable<Crownwood.DotNetMagic.Controls.Node> nodes(Crownwood.DotNetMagic.Controls.NodeCollection list) =>
+                        list.Cast<Crownwood.DotNetMagic.Controls.Node>().SelectMany(n => new[] { n }.Concat(nodes(n.Nodes)));
+                    nodes(select.ResultControl.TreeControl.Nodes).Single(n => n.Tag is System.Reflection.PropertyInfo p && p.DeclaringType == typeof(Teldevex.Heureka.DomainLayer.Forest.SpeciesData) && p.Name == "Volume")
+                        .Nodes.Cast<Crownwood.DotNetMagic.Controls.Node>().Single(n => n.Tag is SpeciesGroupCode.Spruce).Checked = false;
                     Post(select, () => Find<Button>(select).Single(b => b.Name == "okButton").PerformClick());
                     return true;
                 }
@@ -209,6 +225,7 @@ namespace PlanStart.Tests
             };
             new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI.GenerateMonteCarloProgramsCommand(null, null).Do();
             Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Contains("DominantHeight", ticked);
 
             var configuration = Teldevex.Heureka.DomainLayer.ResultHandling.ResultConfiguration.GetResultConfiguration(project);
             using (var db = configuration.TargetDb.CreateResultContext())

@@ -31,7 +31,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
         protected override SelectResultTypesDialog getSelectResultTypesDialog(bool pricelistCalculated)
         {
             var dialog = new SelectResultTypesDialog("MonteCarloTPG");
-            dialog.ResultControl.Mode = ResultControl.SelectionMode.SingleProperty;
+            dialog.ResultControl.Mode = ResultControl.SelectionMode.MultipleProperties;
             dialog.ResultControl.Properties = ResultCollection.AllowedProperties.NumericOnly;
             dialog.ResultControl.Types = ResultCollection.AllowedTypes.TreatmentResults;
             dialog.MaxPeriods = AnalysisArea.PlanningHorizon;

@@ -40,7 +40,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
         protected override SelectResultTypesDialog getSelectResultTypesDialog(bool pricelistCalculated)
         {
             var dialog = new SelectResultTypesDialog("BasedOnOptimization");
-            dialog.ResultControl.Mode = ResultControl.SelectionMode.SingleProperty;
+            dialog.ResultControl.Mode = ResultControl.SelectionMode.MultipleProperties;
             dialog.ResultControl.Properties = ResultCollection.AllowedProperties.NumericOnly;
             dialog.ResultControl.Types = ResultCollection.AllowedTypes.TreatmentResults;
 

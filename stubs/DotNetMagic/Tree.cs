@@ -1,7 +1,8 @@
 // Replacement for the Crownwood DotNetMagic tree control, written from the program's calls (not
 // the library's code): the program's nodes are shown through a Windows Forms TreeView, one view
 // node for each visible node, and the view's selection, check and label edits come back as the
-// control's events. Setting a node's check state raises BeforeCheck and AfterCheck as a click does.
+// control's events. Setting a node's check state raises BeforeCheck and AfterCheck as a click does
+// (but not BeforeCheck again for what its BeforeCheck handler sets on that node).
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Drawing;
@@ -94,6 +95,7 @@ namespace Crownwood.DotNetMagic.Controls
         private CheckState _checkState;
         private NodeCheckStates _checkStates;
         internal bool Expanded;
+        internal bool InBeforeCheck;
         internal NodeCollection Collection;
         internal TreeNode View;
 
@@ -527,8 +529,19 @@ namespace Crownwood.DotNetMagic.Controls
 
         internal bool RaiseBeforeCheck(Node node)
         {
+            // What the node's own BeforeCheck handler sets on it is not put to the handler again.
+            if (node.InBeforeCheck)
+                return true;
             var e = new CancelNodeEventArgs(node);
-            BeforeCheck?.Invoke(this, e);
+            node.InBeforeCheck = true;
+            try
+            {
+                BeforeCheck?.Invoke(this, e);
+            }
+            finally
+            {
+                node.InBeforeCheck = false;
+            }
             return !e.Cancel;
         }
 
