@@ -156,6 +156,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
             _discountRateTextBox.Leave += discountRate_Leave;
             _additionalPeriods.KeyPress += InputHelper.KeyPress_ensureInteger;
             Resize += Dialog_Resize;
+            // The tree is sized when the dialog opens too, for a dialog whose height no option changed.
+            Load += Dialog_Resize;
             _simulationNameTextBox.Select();
         }
 
