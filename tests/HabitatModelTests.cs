@@ -252,7 +252,8 @@ namespace PlanStart.Tests
                 var results = new ResultCollection();
                 results.Add(typeof(Teldevex.Heureka.DomainLayer.HabitatModel.HabitatData));
                 Assert.Contains(results.Types[typeof(Teldevex.Heureka.DomainLayer.HabitatModel.HabitatData)].Values.SelectMany(c => c.Values), p => p.Name == model.Name);
-                // Run: the model, the optimization and its period 0 checked.
+                // Run: the model, the optimization (listed by its name) and its period 0 checked.
+                string listed = null;
                 Step = () =>
                 {
                     var dialog = Open<HabitatModelDialog>();
@@ -264,6 +265,7 @@ namespace PlanStart.Tests
                     {
                         tree.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>()).Single(n => n.Tag is Teldevex.Heureka.DomainLayer.HabitatModel2.Models.HabitatModel m && m.Name == model.Name).Checked = true;
                         lists[0].SetItemChecked(0, true);
+                        listed = lists[0].GetItemText(lists[0].Items[0]);
                     }
                     else if (lists[1].Items.Count > 0)
                     {
@@ -278,6 +280,7 @@ namespace PlanStart.Tests
                     return false;
                 };
                 Service<IEnvironmentService>.Get().CommandManager.ExecuteCommand(new Teldevex.Heureka.DomainLayer.HabitatModel.RunHabitatModelCommand());
+                Assert.Equal(ResultConfiguration.GetResultConfiguration((Project)Projects.ActiveProject).SimulationManager.GetOptimizations().Single().DisplayName, listed);
             }
             finally
             {

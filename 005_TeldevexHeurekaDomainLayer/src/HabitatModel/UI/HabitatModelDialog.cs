@@ -25,7 +25,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel.UI
     public class HabitatModelDialog : HeurekaForm
     {
         private readonly TreeView _modelTree = new TreeView { Dock = DockStyle.Fill, CheckBoxes = true };
-        private readonly CheckedListBox _optimizationList = new CheckedListBox { Dock = DockStyle.Fill, CheckOnClick = true };
+        private readonly CheckedListBox _optimizationList = new CheckedListBox { Dock = DockStyle.Fill, CheckOnClick = true, DisplayMember = nameof(IResultHeader.DisplayName) };
         private readonly CheckedListBox _periodList = new CheckedListBox { Dock = DockStyle.Fill, CheckOnClick = true };
         private readonly CheckBox _speedOverAccuracy = new CheckBox { Dock = DockStyle.Bottom, Text = Resources.HabitatModelDialog_HabitatModelDialog_Speed_over_accuracy };
         private readonly IProject _project;
@@ -82,7 +82,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel.UI
             if (resultConfiguration == null)
                 return;
             foreach (IOptimization optimization in resultConfiguration.SimulationManager.GetOptimizations())
-                _optimizationList.Items.Add(new ReportResult(optimization));
+                _optimizationList.Items.Add(optimization);
         }
 
         /// <summary>
@@ -92,11 +92,11 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel.UI
         {
             var checkedPeriods = _periodList.CheckedItems.Cast<int>().ToList();
             _periodList.Items.Clear();
-            var optimizations = _optimizationList.CheckedItems.Cast<ReportResult>().ToList();
+            var optimizations = _optimizationList.CheckedItems.Cast<IOptimization>().ToList();
             if (optimizations.Count == 0)
                 return;
             var dbHandler = new HabitatModelDbHandler(_project);
-            int maxPeriod = optimizations.Min(o => dbHandler.GetMaxPeriod(o.ResultHeader.Guid));
+            int maxPeriod = optimizations.Min(o => dbHandler.GetMaxPeriod(o.Guid));
             for (int period = 0; period <= maxPeriod; period++)
                 _periodList.Items.Add(period, checkedPeriods.Contains(period));
         }
@@ -159,7 +159,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel.UI
 
         private void run()
         {
-            var workData = new ModelWorkData(_project, _optimizationList.CheckedItems.Cast<ReportResult>().ToList(),
+            var workData = new ModelWorkData(_project, _optimizationList.CheckedItems.Cast<IOptimization>().Select(o => new ReportResult(o)).ToList(),
                 _periodList.CheckedItems.Cast<int>().ToList(), checkedModels().Cast<IHabitatModel>().ToList());
             if (workData.OptimizationList.Count == 0 || workData.PeriodList.Count == 0 || workData.ModelsList.Count == 0)
                 return;
