@@ -6,10 +6,9 @@
  * drops the areas picked from the previous one. Adding or removing areas raises AreaChanged and a
  * change of Areas; between BeginInit and EndInit the notifications wait for EndInit. The random
  * seed helpers give every model the seed of the active project's analysis area, or the seed a
- * Monte Carlo thread was given, plus the model's own salt.
+ * Monte Carlo run was given on its thread and in the tasks it starts, plus the model's own salt.
  */
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
@@ -39,10 +38,11 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         private const int VERSION = 1;
 
         /// <summary>
-        /// Seeds given to Monte Carlo threads; a thread listed here uses its own seed instead of
-        /// the project's.
+        /// Seeds given to Monte Carlo threads; a thread given one, and the tasks and threads it
+        /// starts (the treatment program generator's parallel units), use it instead of the
+        /// project's.
         /// </summary>
-        private static readonly ConcurrentDictionary<Thread, int> _randomSeedPerThread = new ConcurrentDictionary<Thread, int>();
+        private static readonly AsyncLocal<int?> _randomSeedPerThread = new AsyncLocal<int?>();
 
         private string _name = "Default";
         private Guid _guid = Guid.NewGuid();
@@ -762,7 +762,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         /// </summary>
         public static int GetRandomSeedFromCurrentProject(RandomSeedSalt salt)
         {
-            if (!_randomSeedPerThread.TryGetValue(Thread.CurrentThread, out int seed))
+            if (!(_randomSeedPerThread.Value is int seed))
             {
                 var project = ServiceLocator.GetServiceManager().IsServiceLoaded<IProjectService>()
                     ? Service<IProjectService>.Get().ActiveProject
@@ -783,12 +783,12 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
         public static void AddRandomSeedPerThread(Thread thread, int seed)
         {
-            _randomSeedPerThread[thread] = seed;
+            _randomSeedPerThread.Value = seed;
         }
 
         public static void ClearRandomSeedPerThread()
         {
-            _randomSeedPerThread.Clear();
+            _randomSeedPerThread.Value = null;
         }
 
         #endregion
