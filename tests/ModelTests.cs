@@ -668,8 +668,12 @@ namespace PlanStart.Tests
         {
             var (project, analysis, configuration) = importedStands(TreatmentManagement.Continuous);
             // Continuous management: even-aged programs regenerate, which needs the absent crop-tree model.
-            ControlCategory.GetDefault(project).GetControlTable<Teldevex.Heureka.DomainLayer.ProductionModel.ProductionModelControlTable>().MortalityModel =
-                Teldevex.Heureka.DomainLayer.ProductionModel.MortalityImplementationType.Stochastic;
+            var production = ControlCategory.GetDefault(project).GetControlTable<Teldevex.Heureka.DomainLayer.ProductionModel.ProductionModelControlTable>();
+            production.MortalityModel = Teldevex.Heureka.DomainLayer.ProductionModel.MortalityImplementationType.Stochastic;
+            // Ten times the model's mortality (the user's mortality factor): at the model's own rates of
+            // 1-40 % a tree both runs kill the same trees in the first period one time in eleven, at ten
+            // times them one time in 19000.
+            production.AdjustmentFactors.MortalityFactorSettings = new Teldevex.Heureka.DomainLayer.ProductionModel.AdjustmentFactorsSettings(10);
             analysis.NumMonteCarloSimulations = 2;
             var volume = typeof(ForestData).GetProperty("Volume");
             var creator = new SimulationCreatorWorker(configuration.SimulationManager, SimulationType.Strategic,
@@ -687,8 +691,9 @@ namespace PlanStart.Tests
                 Assert.All(runs, run => Assert.All(run.GroupBy(r => (r.TreatmentUnitGuid, r.AlternativeNo)), program =>
                     Assert.Equal(new[] { 0, 1, 2 }, program.Select(r => r.Period).OrderBy(p => p))));
                 Assert.All(runs, run => Assert.Equal(2, run.Select(r => r.TreatmentUnitGuid).Distinct().Count()));
-                // The stands start alike in both runs; what died in the first period differs.
-                Func<int, IEnumerable<double>> volumes = period => runs.Select(run => run.Where(r => r.Period == period)
+                // The stands start alike in both runs; what died in the first period differs. Each stand's
+                // first program: how many more a run makes depends on its draws.
+                Func<int, IEnumerable<double>> volumes = period => runs.Select(run => run.Where(r => r.Period == period && r.AlternativeNo == 1)
                     .OrderBy(r => r.TreatmentUnitGuid).ThenBy(r => r.AlternativeNo).Sum(r => (double)r.ResultForestData.VolumeBefore)).ToList();
                 Assert.Single(volumes(0).Distinct());
                 Assert.Equal(2, volumes(1).Distinct().Count());
