@@ -67,5 +67,37 @@ namespace PlanStart.Tests
             Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
             Assert.Equal("Start page", DockingHelper.FindFirstTabGroupLeaf(Find<TabbedGroups>(Form).Single()).TabPages.Single(p => p.Selected).Title);
         }
+
+        // Generate tactical treatment programs' result types, whose tree is built again when the dialog opens and
+        // then hides Habitat Data (no user results are named) below the rows in sight: a click at each type's row,
+        // as the view finds the row's node, is on that type, not on the one under it.
+        [Fact]
+        public void AClickAtAResultTypesRowHitsThatType()
+        {
+            var project = NewProject("Rows");
+            // A price list, the default control category's for final felling.
+            var pricelists = new Teldevex.Heureka.DomainLayer.ValueModel.UI.ProjectPricelistsEditorControl(project);
+            var mill = pricelists.AddPricelist();
+            mill.Name = "Mill";
+            Assert.True(pricelists.Save(out string invalid), invalid);
+            Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(project).GetControlTable<Teldevex.Heureka.DomainLayer.ValueModel.CostControlTable>().PricelistFinalFelling = mill;
+            List<string> drawn = null, hit = null;
+            Step = () =>
+            {
+                var settings = Open<Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI.TacticalPlanningSettings>();
+                if (settings == null)
+                    return false;
+                var view = Find<TreeView>(settings.ResultControl.TreeControl).Single();
+                drawn = view.Nodes.Cast<TreeNode>().Select(n => n.Text).ToList();
+                hit = view.Nodes.Cast<TreeNode>().Select(n => view.GetNodeAt(n.Bounds.X, n.Bounds.Y + 1)?.Text).ToList();
+                Post(settings, () => settings.Close());
+                return true;
+            };
+            var simulations = Teldevex.Heureka.DomainLayer.ResultHandling.ResultConfiguration.GetResultConfiguration(project).SimulationManager;
+            new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI.GenerateTacticalTreatmentProgramCommand(simulations, null, null).Do();
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.DoesNotContain("Habitat Data", drawn);
+            Assert.Equal(drawn, hit);
+        }
     }
 }

@@ -7,6 +7,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 
 namespace Crownwood.DotNetMagic.Controls
@@ -365,8 +366,13 @@ namespace Crownwood.DotNetMagic.Controls
         {
             if (item.View == null)
                 return;
+            TreeView view = item.View.TreeView;
+            TreeNode before = item.View.PrevNode ?? item.View.Parent;
             item.View.Remove();
             item.DropView();
+            // Mono's view numbers its rows again after a removal only when the removed row was in sight: the rows
+            // under one removed out of sight were drawn a row lower than a click finds them.
+            view?.GetType().GetMethod("RecalculateVisibleOrder", BindingFlags.Instance | BindingFlags.NonPublic)?.Invoke(view, new object[] { before });
         }
     }
 
