@@ -134,6 +134,7 @@ namespace PlanStart.Tests
         // program 1 (a simulation source gives alternative 1), so it keeps its periods and volumes.
         // The earlier run saves the forest data and the data per species (whose volumes are mandatory):
         // the re-run's dialog ticks their variables again, and the re-run records the data per species.
+        // A second re-run of the same simulation is saved too, each with its optimization.
         [Fact]
         public void RerunOfASimulationReplaysItsPrograms()
         {
@@ -158,7 +159,7 @@ namespace PlanStart.Tests
             var configuration = Teldevex.Heureka.DomainLayer.ResultHandling.ResultConfiguration.GetResultConfiguration(project);
             var source = configuration.SimulationManager.StrategicSimulations.Single();
             string[] offered = null;
-            Step = () =>
+            Func<bool> answer = () =>
             {
                 var box = MessageBox();
                 if (box != null)
@@ -167,16 +168,24 @@ namespace PlanStart.Tests
                 if (select == null)
                     return false;
                 var simulations = Find<ComboBox>(select).Single(c => c.Name == "_optimizationComboBox");
-                offered = simulations.Items.Cast<object>().Select(simulations.GetItemText).ToArray();
-                simulations.SelectedIndex = 0;
+                offered ??= simulations.Items.Cast<object>().Select(simulations.GetItemText).ToArray();
+                simulations.SelectedIndex = simulations.Items.Cast<object>().Select(simulations.GetItemText).ToList().IndexOf(source.FormattedName);
                 Post(select, () => Find<Button>(select).Single(b => b.Name == "okButton").PerformClick());
                 return true;
             };
-            new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI.GenerateProgramsBasedOnOptimizationCommand(ResultType.Simulation, null, null).Do();
+            // Twice on the same simulation: each re-run keeps its best programs in an optimization of its own.
+            for (int run = 0; run < 2; run++)
+            {
+                Step = answer;
+                new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI.GenerateProgramsBasedOnOptimizationCommand(ResultType.Simulation, null, null).Do();
+            }
             Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
             Assert.Equal(new[] { source.FormattedName }, offered);
 
-            var rerun = configuration.SimulationManager.StrategicSimulations.Single(s => s.Guid != source.Guid);
+            var reruns = configuration.SimulationManager.StrategicSimulations.Where(s => s.Guid != source.Guid).ToList();
+            Assert.Equal(2, reruns.Count);
+            Assert.All(reruns, r => Assert.Single(r.GetOptimizations()));
+            var rerun = reruns[0];
             Assert.Equal("Based on " + source.FormattedName, rerun.Description);
             // The data per species that the earlier run saved (but the unknown species, which no dialog offers).
             var perSpecies = source.SelectedProperties.Where(p => p.Contains(".SpeciesData.") && !p.EndsWith(".Unknown")).ToList();

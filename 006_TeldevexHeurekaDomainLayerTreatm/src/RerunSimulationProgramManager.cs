@@ -142,12 +142,10 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
             _container = selectedSimulation;
             _sourceSimulation = selectedSimulation.Simulation;
 
-            // For an optimization source the new simulation gets an optimization record up front,
-            // so that the stored alternatives with their proportions have somewhere to go.
-            if (selectedSimulation.ProgramType == ResultType.Optimization)
-            {
-                _newSimulation.CreateOptimization("Rerun optimization");
-            }
+            // The new simulation gets an optimization record up front, as the other generators give
+            // theirs, so that its best programs (the stored alternatives with their proportions, or a
+            // simulation's program 1) have somewhere to go.
+            _newSimulation.CreateOptimization("Rerun optimization");
 
             _project = project;
             _logPeriods = logPeriods;
