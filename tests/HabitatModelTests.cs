@@ -205,6 +205,48 @@ namespace PlanStart.Tests
                 Assert.Equal(habitatSimulation.HabitatSimulationGuid, db.HabitatSimulations.Single().HabitatSimulationGuid);
             }
         }
+
+        [Fact]
+        public void AHabitatModelConditionsSelectVariableOffersTheResultTypes()
+        {
+            NewProject("Habitat");
+            // Run habitat model › New; in the designer, habitat score 1's And, then Select variable…
+            // picked in the new row: the result types the Select Variable dialog offers.
+            string[] offered = null;
+            bool asked = false;
+            Step = () =>
+            {
+                var select = Open<Teldevex.Heureka.DomainLayer.Forest.UI.SelectResultTypesDialog>();
+                var designer = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && Find<Teldevex.Heureka.DomainLayer.HabitatModel2.UI.HabitatModelDesignerControl>(f).Any());
+                var dialog = Open<HabitatModelDialog>();
+                if (select != null)
+                {
+                    offered = select.ResultControl.TreeControl.Nodes.Select(n => n.Text).ToArray();
+                    Post(select, select.Close);
+                }
+                else if (designer != null && !asked)
+                {
+                    asked = true;
+                    Post(designer, () =>
+                    {
+                        var score1 = Find<Teldevex.Heureka.DomainLayer.ResultHandling.UI.ConditionPropertyContainerControl>(designer).Single(c => c.Name == "_conditionPropertyContainerControlHabitatScore1");
+                        Find<Button>(score1).Single(b => b.Text == "And").PerformClick();
+                        // The drop-down reports a pick of the item shown; setting the same SelectedIndex reports none.
+                        var variable = Find<ComboBox>(score1).Single(c => c.Name == "_conditionVariableComboBox");
+                        variable.SelectedIndex = -1;
+                        variable.SelectedIndex = 0;
+                    });
+                }
+                else if (designer != null && offered != null)
+                    Post(designer, designer.Close);
+                else if (dialog != null && designer == null)
+                    Post(dialog, () => Find<Button>(dialog).Single(b => b.Text == (asked ? "Close" : "New")).PerformClick());
+                return false;
+            };
+            Service<IEnvironmentService>.Get().CommandManager.ExecuteCommand(new Teldevex.Heureka.DomainLayer.HabitatModel.RunHabitatModelCommand());
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Contains("Forest Data", offered);
+        }
     }
 }
 

@@ -78,7 +78,9 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
 
         private void addCondition(FlowLayoutPanel group, ConditionProperty condition)
         {
-            var row = new ConditionPropertyControl(new ResultCollection());
+            var resultVariables = new ResultCollection();
+            resultVariables.Populate();
+            var row = new ConditionPropertyControl(resultVariables);
             if (condition != null)
             {
                 row.ConditionProperty = condition;
