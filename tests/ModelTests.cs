@@ -694,7 +694,7 @@ namespace PlanStart.Tests
                 // The stands start alike in both runs; what died in the first period differs. Each stand's
                 // first program: how many more a run makes depends on its draws.
                 Func<int, IEnumerable<double>> volumes = period => runs.Select(run => run.Where(r => r.Period == period && r.AlternativeNo == 1)
-                    .OrderBy(r => r.TreatmentUnitGuid).ThenBy(r => r.AlternativeNo).Sum(r => (double)r.ResultForestData.VolumeBefore)).ToList();
+                    .OrderBy(r => r.TreatmentUnitGuid).Sum(r => (double)r.ResultForestData.VolumeBefore)).ToList();
                 Assert.Single(volumes(0).Distinct());
                 Assert.Equal(2, volumes(1).Distinct().Count());
             }

@@ -189,14 +189,16 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
                         continue;
                     }
                     simulation.AddResultType(type);
-                    // The column of a variable is named as the simulation's column mappers name it, without underscores;
+                    // The column of a variable is named as the simulation reader names it, without underscores;
                     // a column without nulls (Treatment, RegenerationSpeciesGroup) holds 0 where nothing was written.
                     var stored = new HashSet<string>(columns.Where((c, i) => Convert.ToInt64(reader.GetValue(i + 1)) > 0).Select(c => c.Name), StringComparer.OrdinalIgnoreCase);
-                    string postfix = TreatmentUnitResultAttribute.GetAttribute(type).TreatmentResult ? "" : TreatmentUnitResultType.Before.ToString();
+                    var resultType = TreatmentUnitResultAttribute.GetAttribute(type).TreatmentResult ? TreatmentUnitResultType.Treatment : TreatmentUnitResultType.Before;
+                    bool isStored(string property, SpeciesGroupCode? species) =>
+                        stored.Contains(SimulationReader.GetColumnName(property, species?.ToString(), resultType).Replace("_", ""));
                     foreach (var property in TreatmentUnitResultAttribute.GetBrowsableProperties(type))
                     {
-                        var species = SpeciesCollection.Keys.Where(s => property.PropertyType == typeof(SpeciesCollection) && stored.Contains(property.Name + s + postfix)).ToList();
-                        if (species.Count > 0 || stored.Contains(property.Name + postfix))
+                        var species = SpeciesCollection.Keys.Where(s => property.PropertyType == typeof(SpeciesCollection) && isStored(property.Name, s)).ToList();
+                        if (species.Count > 0 || isStored(property.Name, null))
                         {
                             simulation.AddPropertyFromDb(property.DbName());
                         }
