@@ -25,7 +25,7 @@ namespace PlanStart.Tests
         [Theory]
         [InlineData("Teldevex.Heureka.DomainLayer.Mcda.Properties.Resources", "AddCriterionCommand", "Add criterion")]
         [InlineData("Teldevex.Heureka.DomainLayer.Properties.Resources", "ValidationCode_LatitudeLow", "Latitude is too Low")]
-        [InlineData("Teldevex.Heureka.DomainLayer.Properties.Resources", "HabitatModelDialog_AddNodesToTree_Raster", "Add nodes")]
+        [InlineData("Teldevex.Heureka.DomainLayer.Properties.Resources", "HabitatModelDialog_AddNodesToTree_Raster", "Raster")]
         [InlineData("Teldevex.Heureka.DomainLayer.AppSettings.AppSettingsResources", "DefaultControlTableSelection", "Select control tables created in the current project when base project is set.")]
         [InlineData("Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.Properties.Resources", "ControlTable_ValidationWarning_PossibleErrorAtUpdate", "Possible error occurred while updating Control Table.")]
         [InlineData("Teldevex.Heureka.DomainLayer.Import.StandRegister.Properties.Resources", "Import_Completed_Msg_Caption", "Import Complete")]

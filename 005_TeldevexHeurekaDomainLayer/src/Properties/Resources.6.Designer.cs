@@ -2,7 +2,7 @@ namespace Teldevex.Heureka.DomainLayer.Properties {
     public partial class Resources {
 
         /// <summary>
-        ///   Looks up a localized string similar to Add nodes.
+        ///   Looks up a localized string similar to Raster.
         /// </summary>
         public static string HabitatModelDialog_AddNodesToTree_Raster {
             get {
@@ -20,7 +20,7 @@ namespace Teldevex.Heureka.DomainLayer.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Add nodes.
+        ///   Looks up a localized string similar to Vector.
         /// </summary>
         public static string HabitatModelDialog_AddNodesToTree_Vector {
             get {
