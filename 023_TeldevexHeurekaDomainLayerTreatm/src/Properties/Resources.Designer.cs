@@ -237,7 +237,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tactical Treatment Program Schedules.
+        ///   Looks up a localized string similar to Monte Carlo Treatment Program Schedules.
         /// </summary>
         internal static string MonteCarloTPG_Dialog_Title {
             get {
