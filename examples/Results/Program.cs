@@ -71,8 +71,8 @@ class ResultsWindow : Form
             ("Tables and graphs", () => new OpenTabPageCommand(Tabs, "Tables and graphs", () => new ReportContainerControl(false))),
             ("Treatment programs...", () =>
             {
-                // The simulations that hold treatment data, chosen in the program's dialog.
-                using var dialog = new SelectSimulationDialog(simulations, typeof(Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentData)) { MultiSelect = true };
+                // The simulations that hold treatment data, strategic or tactical, chosen in the program's dialog.
+                using var dialog = new SelectSimulationDialog(simulations, typeof(Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentData)) { MultiSelect = true, ShowTacticalResults = true };
                 return dialog.ShowDialog(this) == DialogResult.OK ? new AddTreatmentProgramPagesCommand(dialog.GetSelectedSimulations().ToList(), Tabs) : null;
             }),
             ("Alternative details...", () => new ViewAlternativeDetailsCommand(Tabs)),
