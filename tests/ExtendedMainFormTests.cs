@@ -56,6 +56,51 @@ namespace PlanStart.Tests
             }, opened);
         }
 
+        // Data management › Select databases, the result and then the forest database on the SQLite page's
+        // preselected choice, "Create a new database in the project folder", OK: both name the project's
+        // own Databases files, as File › New made them, and the area keeps its areas.
+        [Fact]
+        public void SelectDatabasesInTheProjectFolderNamesTheProjectsDatabases()
+        {
+            var project = NewProject("North");
+            var area = project.GetItem<Teldevex.Heureka.DomainLayer.Forest.AnalysisArea>();
+            ForestTests.addStands(area.ForestDb, "S1");
+            area.AddAreas(area.GetRootAreas());
+            var areas = area.Areas.ToList();
+            string[] links = { "selectTargetLinkLabel", "selectForestDbLinkLabel" };
+            int clicked = 0, answered = 0;
+            Step = () =>
+            {
+                var dbs = Open<Teldevex.Heureka.DomainLayer.ProjectHandling.UI.SelectDatabasesDialog>();
+                var select = Open<Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration.SelectDbDialog>();
+                if (select != null && answered < clicked)
+                {
+                    answered++;
+                    Post(select, () => Find<Button>(select).Single(b => b.Name == "btnOk").PerformClick());
+                }
+                else if (select == null && dbs != null && answered == clicked)
+                {
+                    if (clicked == links.Length)
+                    {
+                        Post(dbs, () => Find<Button>(dbs).Single(b => b.Name == "okButton").PerformClick());
+                        return true;
+                    }
+                    string name = links[clicked++];
+                    var link = Find<LinkLabel>(dbs).Single(l => l.Name == name);
+                    Post(dbs, () => typeof(LinkLabel).GetMethod("OnLinkClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                        .Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) }));
+                }
+                return false;
+            };
+            Click(Menu("Data management"), "_selectDatabasesToolStripMenuItem");
+            Step = null;
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            string file(Teldevex.Heureka.BaseLayer.DbHandling.DBInfo info) => new Microsoft.Data.Sqlite.SqliteConnectionStringBuilder(info.ConnectionString).DataSource;
+            Assert.Equal(Path.Combine(project.Directory, "Databases", "ResultDb.db"), file(project.GetItem<Teldevex.Heureka.DomainLayer.ResultHandling.ResultConfiguration>().TargetDb));
+            Assert.Equal(Path.Combine(project.Directory, "Databases", "ForestDb.db"), file(area.ForestDb));
+            Assert.Equal(areas, area.Areas);
+        }
+
         private static IEnumerable<ToolStripMenuItem> leaves(ToolStripMenuItem menu) =>
             menu.DropDownItems.OfType<ToolStripMenuItem>().SelectMany(i => i.HasDropDownItems ? leaves(i) : new[] { i });
     }

@@ -8,6 +8,8 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.IO;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 
 using Teldevex.Heureka.BaseLayer.DbHandling;
@@ -16,6 +18,7 @@ using Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration;
 using Teldevex.Heureka.BaseLayer.Projects;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
 using Teldevex.Heureka.BaseLayer.Database.Common;
+using Teldevex.Heureka.BaseLayer.Database.ForestDb;
 
 namespace Teldevex.Heureka.DomainLayer.Forest.UI
 {
@@ -147,7 +150,28 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
                     ((Project)Project).PropertyChanged += _project_PropertyChanged;
                     // Only OK replaces ForestDb, with a new DBInfo built from the dialog's type,
                     // provider and connection string; cancelling changes nothing.
-                    _analysisArea.ForestDb = new DBInfo(dlg.DatabaseType, dlg.ConnectionProvider, dlg.ConnectionString);
+                    DBInfo forestDb = new DBInfo(dlg.DatabaseType, dlg.ConnectionProvider, dlg.ConnectionString);
+                    // The project-folder choice names the project's Databases/ForestDb.db, as File › New
+                    // does, and makes it as File › New does (schema and default data) where it is missing.
+                    if (dlg.DbInfo is { IsDatabaseCreated: false })
+                    {
+                        string filepath = Path.Combine(((Project)Project).Directory, "Databases",
+                                                       Path.ChangeExtension(DatabaseType.ForestDb.ToString(), "db"));
+                        forestDb.ConnectionString = DbConnectionStringBuilder.Sqlite(filepath);
+                        if (!File.Exists(filepath))
+                        {
+                            CreateForestDBTinyDialog createDialog = new CreateForestDBTinyDialog();
+                            if (createDialog.ShowDialog() != DialogResult.Yes)
+                                return;
+                            Directory.CreateDirectory(Path.GetDirectoryName(filepath));
+                            using (ForestDbContext dbContext = ForestDbContextFactory.CreateSqliteContext(filepath))
+                                dbContext.CreateDatabase();
+                            var imported = Task.Run(() => DatabaseDataImporter.ImportData(forestDb, createDialog.IncludeDemoData)).Result;
+                            if (!imported.IsSuccess)
+                                throw imported.Error;
+                        }
+                    }
+                    _analysisArea.ForestDb = forestDb;
                 }
 
             }

@@ -9,6 +9,7 @@
 using Microsoft.EntityFrameworkCore;
 using Teldevex.Heureka.BaseLayer.ComponentModel;
 using Teldevex.Heureka.BaseLayer.Database;
+using Teldevex.Heureka.BaseLayer.Database.Common;
 using Teldevex.Heureka.BaseLayer.Database.ResultDb;
 using Teldevex.Heureka.BaseLayer.DbHandling;
 using Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration;
@@ -16,6 +17,7 @@ using Teldevex.Heureka.BaseLayer.HeurekaForms;
 using Teldevex.Heureka.BaseLayer.Projects;
 using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 using System.ComponentModel;
+using System.IO;
 using System.Windows.Forms;
 using System;
 
@@ -161,6 +163,14 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
                 if (diag.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     DBInfo info = new DBInfo(diag.DatabaseType, diag.ConnectionProvider, diag.ConnectionString);
+                    // The project-folder choice names the project's Databases/ResultDb.db, as File › New
+                    // does; the TargetDb setter creates its tables where they are missing.
+                    if (diag.DbInfo is { IsDatabaseCreated: false })
+                    {
+                        string filepath = Path.Combine(((ProjectHandling.Project)Project).Directory, "Databases", Path.ChangeExtension(DatabaseType.ResultDb.ToString(), "db"));
+                        Directory.CreateDirectory(Path.GetDirectoryName(filepath));
+                        info.ConnectionString = DbConnectionStringBuilder.Sqlite(filepath);
+                    }
                     _resultConfig.TargetDb = info;
                 }
             }
