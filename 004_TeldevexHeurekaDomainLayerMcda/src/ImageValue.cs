@@ -212,9 +212,10 @@ namespace Teldevex.Heureka.DomainLayer.Mcda
             get
             {
                 if (!_cached) return null;
-                // Path.Combine throws if there is no active project, because the directory is then
-                // null.
-                return Path.Combine(getCachedImagesDirectory(), _cachedName);
+                // Returns null if there is no active project, because the directory is then null.
+                string cacheDir = getCachedImagesDirectory();
+                if (cacheDir == null || _cachedName == null) return null;
+                return Path.Combine(cacheDir, _cachedName);
             }
         }
 
@@ -240,6 +241,7 @@ namespace Teldevex.Heureka.DomainLayer.Mcda
             _path = info.GetString("Path");
             _cached = info.GetBoolean("Cached");
             _cachedName = info.GetString("CachedFilename");
+            CachingEnabled = true;
         }
 
         /// <summary>
@@ -260,7 +262,7 @@ namespace Teldevex.Heureka.DomainLayer.Mcda
         /// </summary>
         public ImageValue Clone()
         {
-            return new ImageValue(null) { _cached = _cached, _cachedName = _cachedName, _image = _image, _path = _path};
+            return new ImageValue(null) { _cached = _cached, _cachedName = _cachedName, _image = _image, _path = _path, CachingEnabled = CachingEnabled };
         }
 
 
