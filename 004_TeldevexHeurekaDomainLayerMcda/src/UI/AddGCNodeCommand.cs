@@ -31,8 +31,8 @@ namespace Teldevex.Heureka.DomainLayer.Mcda.UI
 
 		public void Do()
 		{
-			CreateCriteriaDialog dlg = new CreateCriteriaDialog(_model);
-			
+			using (CreateCriteriaDialog dlg = new CreateCriteriaDialog(_model))
+			{
 			// On cancel nothing is added and _addedNode stays null.
 			if (dlg.ShowDialog() == DialogResult.OK)
 			{
@@ -41,6 +41,7 @@ namespace Teldevex.Heureka.DomainLayer.Mcda.UI
 				{
 					stakeholder.AddIncludedNode(_addedNode.Guid);
 				}
+			}
 			}
 		}
 
