@@ -15,11 +15,10 @@ namespace Teldevex.Heureka.DomainLayer.Mcda.UI
 	{
 		private Dictionary<string, TextBox> values;
 		/// <summary>
-		/// These layout offsets are static, so every instance shares them and each constructor
-		/// resets them to zero.
+		/// These layout offsets belong to each instance, and the constructor sets them.
 		/// </summary>
-		private static int nextTop;
-		private static int vDistance;
+		private int nextTop;
+		private int vDistance;
 
 		private System.ComponentModel.Container components = null;
 		private GroupBox grpManualValues;
