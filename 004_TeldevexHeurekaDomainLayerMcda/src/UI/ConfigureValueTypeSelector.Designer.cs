@@ -80,7 +80,6 @@ namespace Teldevex.Heureka.DomainLayer.Mcda.UI
 			this.radioButton_Images.Name = "radioButton_Images";
 			this.radioButton_Images.TabStop = true;
 			this.radioButton_Images.UseVisualStyleBackColor = true;
-			this.radioButton_Images.CheckedChanged += new System.EventHandler(this.radioButton_CheckedChanged);
 			// 
 			// ConfigureValueTypeSelector
 			// 
