@@ -17,6 +17,9 @@ namespace Teldevex.Heureka.DomainLayer.Mcda.UI
     private const int ValDistX = 70;
 
     private StringWriter? _latestTable;
+    // The fonts made for this table's labels. The "[...]" markers and the labels without a font of
+    // their own show a font they share, so only these are released with the labels.
+    private readonly List<Font> _createdFonts = new List<Font>();
 
     public EvaluatedResultsTableControl()
     {
@@ -66,6 +69,7 @@ namespace Teldevex.Heureka.DomainLayer.Mcda.UI
       // The CSV delimiter follows the current culture's list separator. Numbers are also written
       // with current-culture ToString(), so the text matches the user's locale.
       _delimiter = System.Globalization.CultureInfo.CurrentCulture.TextInfo.ListSeparator;
+      disposeControls();
       Controls.Clear();
       var queue = new Queue<GCNode>();
       // Right edge of the last plan column and left edge of the consistency ratio column. With 3
@@ -123,7 +127,7 @@ namespace Teldevex.Heureka.DomainLayer.Mcda.UI
       var mcdaModel = McdaModel.GetCurrentMcdaModel();
       var selectedPlans = mcdaModel.GetSelectedPlans();
 
-      write(node.Name);
+      write(quote(node.Name));
 
       // Group boxes stack one below another. The first starts at 60, below the header and root
       // rows.
@@ -170,7 +174,7 @@ namespace Teldevex.Heureka.DomainLayer.Mcda.UI
           normalizedWeight = child.Parent.GetNormalizedChildWeight(stakeholder, child.Guid, Stakeholder.MasterStakeholder);
 
         groupBox.Controls.Add(createNewValueLabel(normalizedWeight, left, defaultTop, getValueColor(child.Parent, stakeholder, planValue: false), false));
-        write(child.Name);
+        write(quote(child.Name));
         write(_delimiter + (normalizedWeight.HasValue ? normalizedWeight.Value.ToString() : string.Empty));
         left += ValDistX;
 
@@ -263,7 +267,7 @@ namespace Teldevex.Heureka.DomainLayer.Mcda.UI
         }
 
         Controls.Add(createNewValueLabel(value, left + 10, rootText.Top, evaluatedValueColor, true));
-        write(_delimiter + (value.HasValue ? value.Value.ToString() : string.Empty));
+        write(_delimiter + (value.HasValue && !double.IsNaN(value.Value) ? value.Value.ToString() : string.Empty));
         left += valDistX;
       }
     }
@@ -283,10 +287,10 @@ namespace Teldevex.Heureka.DomainLayer.Mcda.UI
     private Label addRootNameLabel(GCNode node, int valOffsetLeft)
     {
       var nodeNameLabel = new Label { AutoSize = true, Text = node.Name, Left = 20, Top = 35 };
-      nodeNameLabel.Font = new Font(nodeNameLabel.Font, FontStyle.Bold);
+      nodeNameLabel.Font = createFont(nodeNameLabel.Font, FontStyle.Bold);
       Controls.Add(nodeNameLabel);
       adjustLongLabel(nodeNameLabel, Controls, valOffsetLeft);
-      write(node.Name);
+      write(quote(node.Name));
       write(_delimiter);
       return nodeNameLabel;
     }
@@ -302,7 +306,7 @@ namespace Teldevex.Heureka.DomainLayer.Mcda.UI
         TextAlign = ContentAlignment.TopLeft
       };
       write(_delimiter + Teldevex.Heureka.DomainLayer.Mcda.Properties.Resources.EvalResultsWeightText);
-      label.Font = new Font(label.Font, FontStyle.Bold);
+      label.Font = createFont(label.Font, FontStyle.Bold);
       Controls.Add(label);
     }
 
@@ -351,11 +355,11 @@ namespace Teldevex.Heureka.DomainLayer.Mcda.UI
           AutoSize = true,
           TextAlign = ContentAlignment.TopLeft
         };
-        label.Font = new Font(label.Font, FontStyle.Bold);
+        label.Font = createFont(label.Font, FontStyle.Bold);
         i++;
         Controls.Add(label);
 
-        write(_delimiter + plan.Alias);
+        write(_delimiter + quote(plan.Alias));
       }
     }
 
@@ -370,7 +374,7 @@ namespace Teldevex.Heureka.DomainLayer.Mcda.UI
         TextAlign = ContentAlignment.TopLeft
       };
       write(_delimiter + label.Text);
-      label.Font = new Font(label.Font, FontStyle.Bold);
+      label.Font = createFont(label.Font, FontStyle.Bold);
       Controls.Add(label);
     }
 
@@ -393,7 +397,7 @@ namespace Teldevex.Heureka.DomainLayer.Mcda.UI
       var fontstyle = FontStyle.Regular;
       if (bold)
         fontstyle |= FontStyle.Bold;
-      newValueLabel.Font = new Font(newValueLabel.Font, fontstyle);
+      newValueLabel.Font = createFont(newValueLabel.Font, fontstyle);
       return newValueLabel;
     }
 
@@ -403,6 +407,30 @@ namespace Teldevex.Heureka.DomainLayer.Mcda.UI
       if (_latestTable is null)
         return;
       _latestTable.Write(text);
+    }
+
+    private string quote(string text)
+    {
+      if (text.IndexOfAny(new[] { '"', '\r', '\n' }) < 0 && !text.Contains(_delimiter))
+        return text;
+      return "\"" + text.Replace("\"", "\"\"") + "\"";
+    }
+
+    private Font createFont(Font prototype, FontStyle style)
+    {
+      var font = new Font(prototype, style);
+      _createdFonts.Add(font);
+      return font;
+    }
+
+    private void disposeControls()
+    {
+      // Disposing a control disposes its child controls too.
+      foreach (var control in Controls.Cast<Control>().ToArray())
+        control.Dispose();
+      foreach (var font in _createdFonts)
+        font.Dispose();
+      _createdFonts.Clear();
     }
 
     private void writeLine()
