@@ -24,7 +24,8 @@ namespace Teldevex.Heureka.DomainLayer.Mcda.UI
 
 		public void Do()
 		{
-			OpenFileDialog dialog = new OpenFileDialog();
+			using (OpenFileDialog dialog = new OpenFileDialog())
+			{
 
 			dialog.Filter = "Heureka Projects|*.HeuLtp;*.HeuReg";
 
@@ -36,6 +37,7 @@ namespace Teldevex.Heureka.DomainLayer.Mcda.UI
 				// kept, so the command reports no undo support.
 				_mcdaModel.ResultProject = Service<IProjectService>.Get().LoadProject(dialog.FileName, true, true, (IProgressReporter)null, false);
 		
+			}
 			}
 
 		}
