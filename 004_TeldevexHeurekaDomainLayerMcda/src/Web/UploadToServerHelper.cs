@@ -49,22 +49,26 @@ namespace Teldevex.Heureka.DomainLayer.Mcda.Web {
 
         McdaModel _model;
 
+        List<KeyValuePair<string, string>> _registrationMails;
+
         public UploadToServerHelper(PlanEvalDbContext context, McdaModel model) {
             _context = context;
             _model = model;
         }
 
         /// <summary>
-        /// Every step only stages changes in the context, and the single SaveChangesAsync at the
+        /// Every step only stages changes in the context, and the single SaveChanges at the
         /// end writes them all together. Stale rows are removed before the tree and plans are
         /// re-added, so a failure before the save leaves the database untouched, except for image
         /// files already sent by uploadImage.
         /// </summary>
-        public async void UploadToServer(McdaModel model) {
+        public void UploadToServer(McdaModel model) {
             try {
                 _addedNodes = new Dictionary<Guid, Node>();
 
                 _addedPlans = new Dictionary<Guid, PlanEvalWeb.Models.Models.Plan>();
+
+                _registrationMails = new List<KeyValuePair<string, string>>();
 
                 onStatusChanged("Publishing project", 1);
                 _project = uploadProject(model);
@@ -87,10 +91,14 @@ namespace Teldevex.Heureka.DomainLayer.Mcda.Web {
                 onStatusChanged("Publishing Users", 1);
                 uploadUsers(model.Stakeholders);
 
-                await _context.SaveChangesAsync();
+                _context.SaveChanges();
+
+                foreach (KeyValuePair<string, string> mail in _registrationMails) {
+                    SendRegistrationLinkAsync(mail.Key, mail.Value).GetAwaiter().GetResult();
+                }
             }
             catch (DbEntityValidationException e) {
-                MessageBox.Show(string.Join("\r\n", e.EntityValidationErrors), "Data Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                MessageBox.Show(string.Join("\r\n", e.EntityValidationErrors.SelectMany(r => r.ValidationErrors).Select(v => v.PropertyName + ": " + v.ErrorMessage)), "Data Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
             catch (Exception ex) {
                 ErrorDialog ed = new ErrorDialog(ex, true);
@@ -499,17 +507,18 @@ namespace Teldevex.Heureka.DomainLayer.Mcda.Web {
 
             ServerSettings settings = AppSettingsManager.Settings<ServerSettings>();
 
-            MailMessage message = new MailMessage();
+            using (MailMessage message = new MailMessage()) {
 
-            const string subject = "Register to PlanEvalWeb";
+                const string subject = "Register to PlanEvalWeb";
 
-            message.Subject = subject;
-            message.Body = GenerateRegistrationMessageBody(TokenGenerator.GetCompleteURL(token, email));
-            message.IsBodyHtml = true;
-            message.From = new MailAddress(String.IsNullOrWhiteSpace(settings.SmtpSenderAddress) ? settings.SmtpLogin : settings.SmtpSenderAddress, settings.SmtpDisplayName);
-            message.To.Add(email);
+                message.Subject = subject;
+                message.Body = GenerateRegistrationMessageBody(TokenGenerator.GetCompleteURL(token, email));
+                message.IsBodyHtml = true;
+                message.From = new MailAddress(String.IsNullOrWhiteSpace(settings.SmtpSenderAddress) ? settings.SmtpLogin : settings.SmtpSenderAddress, settings.SmtpDisplayName);
+                message.To.Add(email);
 
-            await MailHandler.SendMailAsync(settings.SmtpServer, settings.SmtpPort, settings.SmtpSsl, settings.SmtpLogin, settings.SmtpPassword, message);
+                await MailHandler.SendMailAsync(settings.SmtpServer, settings.SmtpPort, settings.SmtpSsl, settings.SmtpLogin, settings.SmtpPassword, message);
+            }
         }
 
         /// <summary>
@@ -533,7 +542,7 @@ namespace Teldevex.Heureka.DomainLayer.Mcda.Web {
         }
 
         void addStakeholder(IStakeholder sh) {
-            Group g = _context.Groups.FirstOrDefault(g1 => g1.Guid == sh.Group);
+            Group g = _context.Groups.Local.FirstOrDefault(g1 => g1.Guid == sh.Group) ?? _context.Groups.FirstOrDefault(g1 => g1.Guid == sh.Group);
 
             if (sh is PendingWebUser pending) {
                 RegistrationToken rt = _context.RegistrationTokens.FirstOrDefault(t => t.Token == pending.RegistrationToken);
@@ -544,7 +553,7 @@ namespace Teldevex.Heureka.DomainLayer.Mcda.Web {
                     // Mail goes out only when a token is first created and only for single-use
                     // tokens. Existing tokens are updated without a new mail.
                     if (AppSettingsManager.Settings<ServerSettings>().SmtpEnableSendout && !pending.MultiUse) {
-                        SendRegistrationLinkAsync(pending.Email, pending.RegistrationToken);
+                        _registrationMails.Add(new KeyValuePair<string, string>(pending.Email, pending.RegistrationToken));
                     }
                 }
                 Permissions perm = uploadPermission(pending);
@@ -606,7 +615,7 @@ namespace Teldevex.Heureka.DomainLayer.Mcda.Web {
         #endregion
 
         public int NumberOfBigSteps {
-            get { return 5; }
+            get { return 7; }
         }
 
         public event EventHandler<StatusEventArgs> StatusChanged;
