@@ -39,6 +39,7 @@ namespace Teldevex.Heureka.DomainLayer.AppSettings.UI {
                 if (File.Exists(dllPath)) {
                     Assembly pluginAssembly = Assembly.LoadFile(dllPath);
                     Type pluginType = pluginAssembly.GetType("DotSpatial.Plugins.HeurekaWebMap.HeurekaWebMapPlugin");
+                    if (pluginType == null) break;
                     MethodInfo getAvailableMapsMethod = pluginType.GetMethod("GetAvailableWebMaps", BindingFlags.Static | BindingFlags.Public);
                     // Without that method the combo box stays empty.
                     if (getAvailableMapsMethod == null) break;
