@@ -75,7 +75,7 @@ namespace Teldevex.Heureka.DomainLayer.AppSettings.UI
                     Assembly dll = Assembly.LoadFile(file);
                     Type type = dll.GetType("DotSpatial.Plugins.HeurekaWebMap.HeurekaWebMapPlugin");
 
-                    MethodInfo method = type.GetMethod(
+                    MethodInfo method = type == null ? null : type.GetMethod(
                         "GetAvailableWebMaps",
                         BindingFlags.Public | BindingFlags.Static);
 
