@@ -166,7 +166,7 @@ namespace Teldevex.Heureka.DomainLayer.Applications {
         }
         [Description("Allow empty target database (true) or require that all defined tables must exist (false)")]
         [Category("Heureka")]
-        [DefaultValue(true)]
+        [DefaultValue(false)]
         public bool TargetCanBeEmpty {
             get {
                 return _targetCanBeEmpty;
@@ -383,6 +383,9 @@ namespace Teldevex.Heureka.DomainLayer.Applications {
                     new object[] {sender, eventArgs});
                 return;
             }
+            if (_simulationManager == null || _project == null) {
+                return;
+            }
             // A warning is shown at most once every 60 seconds, and only when the result database
             // is over 4096 MB and holds more than one simulation. The timestamp is set only when
             // the warning is actually shown, so a small database does not start the 60-second
@@ -509,9 +512,12 @@ namespace Teldevex.Heureka.DomainLayer.Applications {
         }
 
         private void updateCheckCompleted(object sender, RunWorkerCompletedEventArgs e) {
-            var result = (Tuple<ApplicationUpdateHandler, bool, Version, bool>) e.Result;
             // If the check threw an exception, Result is not available. Reading it would throw, so
-            // this null check does not cover that case.
+            // the error is checked first.
+            if (e.Error != null) {
+                return;
+            }
+            var result = (Tuple<ApplicationUpdateHandler, bool, Version, bool>) e.Result;
             if (result == null) {
                 return;
             }
@@ -890,6 +896,7 @@ namespace Teldevex.Heureka.DomainLayer.Applications {
         public void Start(int max) {
             progressBar1.Visible = true;
             progressBar1.Maximum = max;
+            progressBar1.Value = progressBar1.Minimum;
             progressBar1.Refresh();
         }
 
@@ -1018,10 +1025,11 @@ namespace Teldevex.Heureka.DomainLayer.Applications {
                     var originPath = Path.GetDirectoryName(_project.FileName);
                     var targetPath = Path.GetDirectoryName(saveFileDialog.FileName);
                     // The zip may not be saved in the project's own folder or any subfolder. The
-                    // user is asked again until they pick another folder or cancel. Note that
-                    // Contains matches anywhere in the path string.
+                    // user is asked again until they pick another folder or cancel.
                     if (targetPath != null && originPath != null &&
-                        targetPath.Contains(originPath)) {
+                        (targetPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar).StartsWith(
+                            originPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar,
+                            StringComparison.OrdinalIgnoreCase)) {
                         MessageBox.Show(Resources.MainFormBase_saveZipError_text,
                             Resources.Resources_MainFormBase_saveZipError_title, MessageBoxButtons.OK,
                             MessageBoxIcon.Warning);
@@ -1041,10 +1049,13 @@ namespace Teldevex.Heureka.DomainLayer.Applications {
                 ExecuteCommand(new SaveProjectCommand((Project)_project));
                 var project = (Project)_project;
                 // The project file stream is closed while the zipper runs and reopened afterwards.
-                // If zipping throws, the stream is not reopened.
+                // The stream is reopened even if zipping throws.
                 project.CloseFileStream();
-                new ProgressForm(new ProjectZipper((Project)_project, filename)).ShowDialog(this);
-                project.OpenFileStream();
+                try {
+                    new ProgressForm(new ProjectZipper((Project)_project, filename)).ShowDialog(this);
+                } finally {
+                    project.OpenFileStream();
+                }
             } catch (Exception exc) {
                 new ErrorDialog(exc, true).ShowDialog();
             }
@@ -1057,8 +1068,11 @@ namespace Teldevex.Heureka.DomainLayer.Applications {
             try {
                 ExecuteCommand(new SaveProjectCommand((Project)_project));
                 ((Project)_project).CloseFileStream();
-                new MailWizard(_project).ShowDialog(this);
-                ((Project)_project).OpenFileStream();
+                try {
+                    new MailWizard(_project).ShowDialog(this);
+                } finally {
+                    ((Project)_project).OpenFileStream();
+                }
             } catch (Exception exc) {
                 new ErrorDialog(exc, true).ShowDialog();
             }
