@@ -214,7 +214,7 @@ namespace Teldevex.Heureka.DomainLayer.Applications
         }
 
         [Description("Allow empty target database (true) or require that all defined tables must exist (false)")]
-        [Category("Heureka"), DefaultValue(true)]
+        [Category("Heureka"), DefaultValue(false)]
         public bool TargetCanBeEmpty
         {
             get { return _targetCanBeEmpty; }
@@ -467,6 +467,8 @@ namespace Teldevex.Heureka.DomainLayer.Applications
                 BeginInvoke(new Action<object, ResultChangedEventArgs>(SimulationManagerOnResultChanged), sender, eventArgs);
                 return;
             }
+            if (_simulationManager == null || _project == null)
+                return;
 
             // Completions within 60 seconds of the last shown warning are dropped before any
             // database work. For example, a completion 45 s after the last warning returns here,
@@ -497,14 +499,18 @@ namespace Teldevex.Heureka.DomainLayer.Applications
                 // more than one simulation must be stored.
                 if (resultSizeTask.Result > 4 * 1024 && simCountTask.Result > 1)
                 {
+                    bool showWarning;
                     lock (_warningConcLock)
                     { 
                         // The timestamp is set only when the warning is actually shown, so checks
                         // that find nothing do not start the 60-second quiet period.
-                        _lastResultDbWarningTime = DateTime.Now;
+                        showWarning = !_lastResultDbWarningTime.HasValue || (DateTime.Now-_lastResultDbWarningTime.Value).TotalSeconds >= 60;
+                        if (showWarning)
+                            _lastResultDbWarningTime = DateTime.Now;
                     }
                     // The key string identifies this message to DontShowAgainInfoBox; the
                     // formatted text receives the measured log size in MB.
+                    if (showWarning)
                     DontShowAgainInfoBox.Show(String.Format(
                              Resources.MainFormBase_Large_result_database_text, resultSizeTask.Result),
                          Resources.MainFormBase_Large_result_database_caption, "LargeResultDatabase", DontShowAgainButtons.OK, this);
@@ -1203,6 +1209,7 @@ namespace Teldevex.Heureka.DomainLayer.Applications
         {
             progressBar1.Visible = true;
             progressBar1.Maximum = max;
+            progressBar1.Value = progressBar1.Minimum;
             progressBar1.Refresh();
 
         }
@@ -1371,7 +1378,7 @@ namespace Teldevex.Heureka.DomainLayer.Applications
         private const string ProjectZipFilter = "Zip files (*.zip)|*.zip";
         /// <summary>
         /// Repeats the dialog until the user cancels or picks an allowed destination. A destination
-        /// whose folder path contains the project's folder path is rejected with a warning. For
+        /// in the project's folder or any of its subfolders is rejected with a warning. For
         /// example, a project in D:\Work cannot be zipped into D:\Work\Zips.
         /// </summary>
         private void openSaveAsZipDialog()
@@ -1394,7 +1401,7 @@ namespace Teldevex.Heureka.DomainLayer.Applications
                     var baseFolder = Path.GetDirectoryName(_project.FileName);
                     var destFolder = Path.GetDirectoryName(sf.FileName);
 
-                    if (baseFolder != null && destFolder != null && destFolder.Contains(baseFolder))
+                    if (baseFolder != null && destFolder != null && (destFolder.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar).StartsWith(baseFolder.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
                     {
                         MessageBox.Show(Resources.MainFormBase_saveZipError_text, Resources.Resources_MainFormBase_saveZipError_title,
                             MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -1425,9 +1432,14 @@ namespace Teldevex.Heureka.DomainLayer.Applications
                 Project project = (Project)_project;
                 project.CloseFileStream();
 
-                new ProgressForm(new ProjectZipper((Project)_project, filename)).ShowDialog(this);
-
-                project.OpenFileStream();
+                try
+                {
+                    new ProgressForm(new ProjectZipper((Project)_project, filename)).ShowDialog(this);
+                }
+                finally
+                {
+                    project.OpenFileStream();
+                }
             }
             catch (Exception x)
             {
@@ -1450,9 +1462,14 @@ namespace Teldevex.Heureka.DomainLayer.Applications
 
                 ((Project)_project).CloseFileStream();
 
-                new MailWizard(_project).ShowDialog(this);
-
-                ((Project)_project).OpenFileStream();
+                try
+                {
+                    new MailWizard(_project).ShowDialog(this);
+                }
+                finally
+                {
+                    ((Project)_project).OpenFileStream();
+                }
             }
             catch (Exception x)
             {
