@@ -205,12 +205,11 @@ public class BiomassData : ICloneable {
         ForestData data = before ? treatmentUnit.GetBefore(period) : treatmentUnit.GetAfter(period);
         double totalVolume = data.Volume;
         PlotTypes plotType = data.PlotTypes;
-        // stemBark only serves as a guard; the density itself divides stem mass without bark by
-        // volume.
+        // stemBark is stem mass including bark; the density divides it by volume.
         double stemBark = _biomass[(int)BiomassType.Stem].GetTotal() + _biomass[(int)BiomassType.Bark].GetTotal();
         // Null when there is no volume or no stem and bark mass, which avoids dividing by zero and
         // marks the value as absent.
-        _woodDensityTrees = (totalVolume > 0 && stemBark > 0.0) ? _biomass[(int)BiomassType.Stem].GetTotal() / totalVolume : (double?)null;
+        _woodDensityTrees = (totalVolume > 0 && stemBark > 0.0) ? stemBark / totalVolume : (double?)null;
     }
     #endregion
 
