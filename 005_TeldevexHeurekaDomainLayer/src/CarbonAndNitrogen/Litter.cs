@@ -263,9 +263,8 @@ namespace Teldevex.Heureka.DomainLayer.CarbonAndNitrogen
 
             foreach (SpeciesGroupCode sp in ModelSpecies)
             {
-                // Leftovers are read back only at the Pine and Spruce codes, so stems of other
-                // species groups are not transferred.
-                _litterAmount[LitterGroup.Ls][0][sp] += leftoverAmount[0][(int) sp] * 0.001;
+                // Leftovers of every included species group are pooled into Pine or Spruce.
+                _litterAmount[LitterGroup.Ls][0][sp] += biomassSum(leftoverAmount[0], _speciesIncluded[sp]) * 0.001;
             }
         }
 
