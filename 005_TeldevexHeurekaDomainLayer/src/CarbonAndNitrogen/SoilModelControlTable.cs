@@ -43,7 +43,7 @@ namespace Teldevex.Heureka.DomainLayer.CarbonAndNitrogen
 
         public SoilModelControlTable()
         {
-            _z = 1.19;
+            _z = 1.1905;
             _tMaxB = 13;
             _tMaxS = 60;
             // These pine and spruce values match the ObjectDefaultValues attributes on AlfaF,
