@@ -100,7 +100,10 @@ namespace Teldevex.Heureka.DomainLayer.ClimateModel
                 // tx is still null when the failure happens while getting or opening the
                 // connection, so there is nothing to roll back.
                 if (tx != null)
-                    tx.Rollback();
+                {
+                    // The connection is already disposed here, which rolls back the open transaction.
+                    try { tx.Rollback(); } catch (Exception) { }
+                }
                 return false;
             }
         }
