@@ -285,6 +285,10 @@ namespace Teldevex.Heureka.DomainLayer.ClimateModel
                     {
                         _pendingScenario = value;
                     }
+                    else
+                    {
+                        _pendingScenario = null;
+                    }
                 }
                 catch (Exception)
                 {
