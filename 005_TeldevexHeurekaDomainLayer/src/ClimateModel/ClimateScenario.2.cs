@@ -199,9 +199,11 @@ namespace Teldevex.Heureka.DomainLayer.ClimateModel
 
         public override int GetHashCode()
         {
-            // Equals compares description and version, but this hash is reference based, so equal
-            // scenarios can hash differently in hashed collections.
-            return base.GetHashCode();
+            // Equals compares description and version, so the hash is built from the same fields.
+            unchecked
+            {
+                return ((_description != null ? _description.GetHashCode() : 0) * 397) ^ Version.GetHashCode();
+            }
         }
 
         private object _thisLock = new object();
