@@ -235,7 +235,13 @@ namespace Teldevex.Heureka.DomainLayer.ClimateModel
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + (Description != null ? Description.GetHashCode() : 0);
+                hash = hash * 31 + Version.GetHashCode();
+                return hash;
+            }
         }
 
         private static double GetDistance(double x1, double y1, double x2, double y2)
