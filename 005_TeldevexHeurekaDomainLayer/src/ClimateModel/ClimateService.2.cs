@@ -67,6 +67,7 @@ namespace Teldevex.Heureka.DomainLayer.ClimateModel
 
             if (_projectService != null)
                 _projectService.ActiveProjectChanged -= new EventHandler(_projectService_ActiveProjectChanged);
+            SetProject(null);
         }
 
         private IProjectService _projectService;

@@ -72,6 +72,7 @@ namespace Teldevex.Heureka.DomainLayer.ClimateModel
                 // and target compare equal.
                 _projectService.ActiveProjectChanged -= new EventHandler(_projectService_ActiveProjectChanged);
             }
+            setProject(null);
         }
 
         private void _projectService_ActiveProjectChanged(object sender, EventArgs e)
