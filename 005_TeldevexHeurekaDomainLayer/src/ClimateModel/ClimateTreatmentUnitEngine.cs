@@ -121,8 +121,6 @@ namespace Teldevex.Heureka.DomainLayer.ClimateModel
                 return;
             }
             
-            double dts = this.GetDts(tUnit);
-
             // Steps are counted in whole 5-year periods from the base year of the scenario
             // version. Example: version 2 with reference year 2024 gives (2024-1960)/5 = 12 steps,
             // using integer division.
@@ -135,6 +133,8 @@ namespace Teldevex.Heureka.DomainLayer.ClimateModel
                 throw new ArgumentException(
                     "Cannot calculate temperature change factor for a treatment unit without coordinates");
             
+            double dts = this.GetDts(tUnit);
+
             foreach (PredictionUnit unit in tUnit.PredictionUnits)
             {
                 unit.Before.TemperatureSum = unit.SiteData.TemperatureSum + referenceStep * dts;
@@ -552,10 +552,9 @@ namespace Teldevex.Heureka.DomainLayer.ClimateModel
             
             LAI = (_modelSpeciesMappingDict[species] == SpeciesGroupCode.Pine) ? HMath.MinMax(1.5, LAI, 4.5) : HMath.MinMax(3, LAI, 9);
             
-            // Without all three CO2 parameters this returns 0. The caller then scales it to 0.95,
-            // not 1.
+            // Without all three CO2 parameters this returns 1, so the response has no effect.
             if (!p.aCarbonDioxide.HasValue || !p.bCarbonDioxide.HasValue || !p.cCarbonDioxide.HasValue)
-                return 0;
+                return 1.0;
             
             return p.aCarbonDioxide.Value * Math.Pow(LAI, 2) + p.bCarbonDioxide.Value * LAI + p.cCarbonDioxide.Value;
         }
