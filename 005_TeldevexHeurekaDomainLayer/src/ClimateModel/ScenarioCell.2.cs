@@ -135,7 +135,18 @@ namespace Teldevex.Heureka.DomainLayer.ClimateModel
             }
 
             // Read from database
-            foreach (var be in Service<IClimateService>.Get().ClimateDb.GetBiomassEffectDataTable(_cellId).Rows)
+            ScenarioDataSet.ScenarioBiomassEffectDataTable biomassEffects;
+            try
+            {
+                biomassEffects = Service<IClimateService>.Get().ClimateDb.GetBiomassEffectDataTable(_cellId);
+            }
+            catch
+            {
+                // Leave the table unbuilt so a later call loads it again.
+                _biomassEffects = null;
+                throw;
+            }
+            foreach (var be in biomassEffects.Rows)
             {
                 ScenarioDataSet.ScenarioBiomassEffectRow beRow = (ScenarioDataSet.ScenarioBiomassEffectRow)be;
                 SpeciesGroupCode speciesGroupCode = (SpeciesGroupCode)beRow.Species;
@@ -183,7 +194,10 @@ namespace Teldevex.Heureka.DomainLayer.ClimateModel
             info.AddValue("GpsNorth", _gpsNorth);
 
             //Store biomass effects through an embedded writer:
-            if (_biomassEffects == null) loadBiomassEffects();
+            lock (_thisLock)
+            {
+                if (_biomassEffects == null) loadBiomassEffects();
+            }
             using (SerializationWriter w = SerializationWriter.GetWriter())
             {
                 // Written as the count, then per entry the soil moisture as an int followed by its
