@@ -160,7 +160,17 @@ namespace Teldevex.Heureka.DomainLayer.ClimateModel
             // defaults.
             if (Guid.Empty.Equals(_cellId))
                 return;
-			ScenarioBiomassEffectEntity[] biomassEffects = Service<IClimateService>.Get().ClimateDb.GetBiomassEffectDataTable(_cellId);
+			ScenarioBiomassEffectEntity[] biomassEffects;
+			try
+			{
+				biomassEffects = Service<IClimateService>.Get().ClimateDb.GetBiomassEffectDataTable(_cellId);
+			}
+			catch
+			{
+				// Leave the table unbuilt so a later call loads it again.
+				_biomassEffects = null;
+				throw;
+			}
 			foreach (ScenarioBiomassEffectEntity row in biomassEffects)
 			{
 				SpeciesGroupCode species = (SpeciesGroupCode) row.Species;
@@ -207,8 +217,11 @@ namespace Teldevex.Heureka.DomainLayer.ClimateModel
 
             // Serialization forces the lazy load, so the stream always holds the full table rather
             // than null.
-            if (_biomassEffects == null)
-                loadBiomassEffects();
+            lock (_thisLock)
+            {
+                if (_biomassEffects == null)
+                    loadBiomassEffects();
+            }
 
 			using (SerializationWriter writer = SerializationWriter.GetWriter())
 			{
@@ -227,8 +240,8 @@ namespace Teldevex.Heureka.DomainLayer.ClimateModel
 		#endregion ISerializable Members
 
         /// <summary>
-        /// Used by GetBiomassEffectParameters to guard the lazy load; field initializers also run
-        /// for the serialization constructor, so the field is set there too.
+        /// Used by GetBiomassEffectParameters and GetObjectData to guard the lazy load; field
+        /// initializers also run for the serialization constructor, so the field is set there too.
         /// </summary>
         private object _thisLock = new object();
     }
