@@ -46,12 +46,12 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
 			SpeciesCollection value,
 			CorrectionType corrType)
 		{
-			dictionary[key] = value;
-			// The value is stored before taking the lock, so a flush triggered by this call also
-			// writes it. The lock lets only one worker flush and clear at a time, so two threads
-			// cannot bulk-write the same entries.
+			// The value is stored inside the lock, so a flush triggered by this call also
+			// writes it. The lock lets only one worker store, flush and clear at a time, so two
+			// threads cannot bulk-write the same entries.
 			lock (_lock)
 			{
+				dictionary[key] = value;
 				// Flushing only happens in batch mode, where _cfDb is set. Other callers keep
 				// every result in memory until UpdateDatabase runs. After a flush the dictionary
 				// is empty, so CorrFactor and the other properties show only the unflushed rest.
@@ -192,18 +192,18 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
 						if ((tree.TreeType & TreeType.RetentionTree) > 0)
 						{
 							heightTimesStemsTimesBasalAreaRetention[tree.SpeciesGroupCode] += .1 * tree.Height *
-							                                       tree.Stems;
+							                                       tree.Stems * r * r * Math.PI;
 							stemsTimesBasalAreaRetention[tree.SpeciesGroupCode] += r * r * Math.PI * tree.Stems;
 						}
 						else if (((int)tree.TreeType & 44) > 0)
 						{
 							heightTimesStemsTimesBasalAreaScrubs[tree.SpeciesGroupCode] += .1 * tree.Height *
-							                                       tree.Stems;
+							                                       tree.Stems * r * r * Math.PI;
 							stemsTimesBasalAreaScrubs[tree.SpeciesGroupCode] += r * r * Math.PI * tree.Stems;
 						}
 						else
 						{
-							heightTimesStemsTimesBasalAreaStand[tree.SpeciesGroupCode] += .1 * tree.Height * tree.Stems;
+							heightTimesStemsTimesBasalAreaStand[tree.SpeciesGroupCode] += .1 * tree.Height * tree.Stems * r * r * Math.PI;
 							stemsTimesBasalAreaStand[tree.SpeciesGroupCode] += r * r * Math.PI * tree.Stems;
 						}
 					}
@@ -217,8 +217,7 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
 				// the default factor 1.
 				if (stemsTimesBasalAreaScrubs[sp] > double.Epsilon)
 				{
-					meanHeightScrubs[sp] = heightTimesStemsTimesBasalAreaScrubs[sp] / stemsTimesBasalAreaScrubs[sp] *
-					                       0.0001;
+					meanHeightScrubs[sp] = heightTimesStemsTimesBasalAreaScrubs[sp] / stemsTimesBasalAreaScrubs[sp];
 				}
 				else
 				{
@@ -227,7 +226,7 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
 
 				if (stemsTimesBasalAreaRetention[sp] > double.Epsilon)
 				{
-					meanHeightRetention[sp] = heightTimesStemsTimesBasalAreaRetention[sp] / stemsTimesBasalAreaRetention[sp] * 0.0001;
+					meanHeightRetention[sp] = heightTimesStemsTimesBasalAreaRetention[sp] / stemsTimesBasalAreaRetention[sp];
 				}
 				else
 				{
@@ -236,9 +235,7 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
 
 				if (stemsTimesBasalAreaStand[sp] > double.Epsilon)
 				{
-					meanStandHeights[sp] = heightTimesStemsTimesBasalAreaStand[sp] / stemsTimesBasalAreaStand[sp] *
-					                       0.0001;
-					// Convert dm² to hectar and Height to m
+					meanStandHeights[sp] = heightTimesStemsTimesBasalAreaStand[sp] / stemsTimesBasalAreaStand[sp];
 				}
 				else
 				{
@@ -457,8 +454,7 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
 		{
 			CorrectionFactorDbHandler cfDB = new CorrectionFactorDbHandler(info);
 
-			// Removal covers main and overstorey guids. Retention factors are written but their
-			// guids are not included here.
+			// Removal covers main, overstorey and retention guids.
 			HashSet<Guid> allGuids = new HashSet<Guid>();
 			foreach (Guid guid in _corrFactor.Keys)
 			{
@@ -468,9 +464,13 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
 			{
 				allGuids.Add(guid);
 			}
+			foreach (Guid guid in _retentionCorrFactor.Keys)
+			{
+				allGuids.Add(guid);
+			}
 
 			// Removal and all writes share one transaction. Any exception rolls it all back, and
-			// the method returns silently.
+			// is passed on to the caller.
 			cfDB.BeginTransaction();
 			try
 			{
@@ -495,7 +495,7 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
 			catch (Exception)
 			{
 				cfDB.CancelTransaction();
-				return;
+				throw;
 			}
 #pragma warning restore CC0004 // Catch block cannot be empty
 			cfDB.CommitTransaction();
@@ -512,7 +512,7 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
 
 		/// <summary>
 		/// Each bulk write is committed on its own. A failure cancels the transaction and is
-		/// swallowed, so the caller is not told.
+		/// passed on to the caller.
 		/// </summary>
 		private void updateDatabaseInBulk(CorrectionFactorDbHandler cfDb, IDictionary<Guid, SpeciesCollection> dictionary,
 			CorrectionType corrType)
@@ -526,7 +526,7 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
 			catch (Exception)
 			{
 				cfDb.CancelTransaction();
-				return;
+				throw;
 			}
 #pragma warning restore CC0004 // Catch block cannot be empty
 
