@@ -66,8 +66,8 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
         private ConcurrentDictionary<Guid, SpeciesCollection> _overstoreyCorrFactor = new ConcurrentDictionary<Guid, SpeciesCollection>();
         private ConcurrentDictionary<Guid, SpeciesCollection> _retentionCorrFactor = new ConcurrentDictionary<Guid, SpeciesCollection>();
         /// <summary>
-        /// Allows one flush at a time, so the count check, the database save and the Clear of a
-        /// dictionary run as a unit.
+        /// Allows one flush at a time, so the count check, the database save and the removal of
+        /// the saved entries run as a unit.
         /// </summary>
         private readonly SemaphoreSlim _lock = new SemaphoreSlim(1, 1);
 
@@ -93,11 +93,15 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
                 // Only save to DB if we've hit our desired batch size
                 if (dictionary.Count >= 10_000)
                 {
-                    await saveCorrectionFactorsAsync(dbInfo, dictionary, corrType);                    
-                    // Clearing after a successful save keeps finishUpdateDatabaseInBulk from
-                    // inserting these units again. If the save throws, nothing is cleared and the
-                    // exception leaves this method.
-                    dictionary.Clear();
+                    var snapshot = dictionary.ToDictionary(kv => kv.Key, kv => kv.Value);
+                    await saveCorrectionFactorsAsync(dbInfo, snapshot, corrType);                    
+                    // Removing the saved entries after a successful save keeps
+                    // finishUpdateDatabaseInBulk from inserting these units again. If the save
+                    // throws, nothing is removed and the exception leaves this method.
+                    foreach (var saved in snapshot)
+                    {
+                        ((ICollection<KeyValuePair<Guid, SpeciesCollection>>)dictionary).Remove(saved);
+                    }
                 }            
             }
             finally // Ensure the lock is released even if an exception occurs
@@ -208,9 +212,8 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
         }
         /// <summary>
         /// Returns modelled heights per species for the main, overstorey and retention layers, in
-        /// that order. Each layer's sum of 0.1 times height times stems is divided by its sum of
-        /// circle area (pi times half the diameter squared, times stems), and the ratio is scaled
-        /// by 0.0001.
+        /// that order. Each layer's sum of 0.1 times height times stems times circle area is
+        /// divided by its sum of circle area (pi times half the diameter squared, times stems).
         /// </summary>
         private Tuple<SpeciesCollection, SpeciesCollection, SpeciesCollection> getMeanHeight(IList<IList<TreeAlias>> trees)
         {
@@ -240,17 +243,17 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
                         // overstorey counts only as retention.
                         if ((t.TreeType & TreeType.Retained) > 0)
                         {
-                            sumHeightRetention[t.SpeciesGroupCode] += 0.1 * t.Height * t.Stems;
+                            sumHeightRetention[t.SpeciesGroupCode] += 0.1 * t.Height * t.Stems * radius * radius * Math.PI;
                             nPerHaRetention[t.SpeciesGroupCode] += radius * radius * Math.PI * t.Stems;
                         }
                         else if ((t.TreeType & (TreeType.SeedTree | TreeType.Overstorey)) > 0)
                         {
-                            sumHeightOverstorey[t.SpeciesGroupCode] += 0.1 * t.Height * t.Stems;
+                            sumHeightOverstorey[t.SpeciesGroupCode] += 0.1 * t.Height * t.Stems * radius * radius * Math.PI;
                             nPerHaOverstorey[t.SpeciesGroupCode] += radius * radius * Math.PI * t.Stems;
                         }
                         else
                         {
-                            sumHeight[t.SpeciesGroupCode] += 0.1 * t.Height * t.Stems;
+                            sumHeight[t.SpeciesGroupCode] += 0.1 * t.Height * t.Stems * radius * radius * Math.PI;
                             nPerHa[t.SpeciesGroupCode] += radius * radius * Math.PI * t.Stems;
                         }
                     }
@@ -263,9 +266,8 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
                 if (nPerHaRetention[spc] > double.Epsilon)
                 {
                     // Example: one tree of diameter 2 with 10 stems and height 200 gives sum
-                    // 0.1*200*10 = 200 and area pi*1*1*10 = 31.42, so 200/31.42*0.0001 is about
-                    // 0.00064.
-                    meanHeightRetention[spc] = (sumHeightRetention[spc] / nPerHaRetention[spc]) * 0.0001;
+                    // 0.1*200*10*pi = 628.3 and area pi*1*1*10 = 31.42, so 628.3/31.42 is 20.
+                    meanHeightRetention[spc] = (sumHeightRetention[spc] / nPerHaRetention[spc]);
                 }
                 else
                 {
@@ -274,7 +276,7 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
 
                 if (nPerHaOverstorey[spc] > double.Epsilon)
                 {
-                    meanHeightOverstorey[spc] = (sumHeightOverstorey[spc] / nPerHaOverstorey[spc]) * 0.0001;
+                    meanHeightOverstorey[spc] = (sumHeightOverstorey[spc] / nPerHaOverstorey[spc]);
                 }
                 else
                 {
@@ -283,7 +285,7 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
 
                 if (nPerHa[spc] > double.Epsilon)
                 {
-                    meanTreeHeight[spc] = (sumHeight[spc] / nPerHa[spc]) * 0.0001;
+                    meanTreeHeight[spc] = (sumHeight[spc] / nPerHa[spc]);
                 }
                 else
                 {
