@@ -46,8 +46,8 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
         }
 
         /// <summary>
-        /// The connection is closed even when no transaction was opened, and the manual flag is
-        /// cleared only when a transaction existed.
+        /// The connection is closed and the manual flag is cleared even when no transaction was
+        /// opened.
         /// </summary>
         public void CancelTransaction()
         {
@@ -55,8 +55,8 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
             {
                 _tx.Rollback();
                 _tx = null;
-                _manualTransaction = false;
             }
+            _manualTransaction = false;
 
             _db?.Close();
         }
@@ -402,6 +402,8 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
             {
                 // On failure the shared transaction is rolled back and the connection closed.
                 _tx?.Rollback();
+                _tx = null;
+                _manualTransaction = false;
                 _db?.Close();
                 throw;
             }
