@@ -47,14 +47,13 @@ public class CorrectionFactorDbHandler
         {
             HashSet<Guid> treatmentUnitGuids = corrFactors.Select(kvp => kvp.Key).ToHashSet();
             // Loaded without tracking because the rows are written through BulkUpdate rather than
-            // SaveChanges. The dictionary is keyed by treatment unit, so one stored row is looked
-            // up per unit.
-            Dictionary<Guid, CorrectionFactorEntity> currCorrFactors = ctx.CorrectionFactors.AsNoTracking()
-                .Where(corr => treatmentUnitGuids.Contains(corr.TreatmentUnitGuid)).ToDictionary(corr => corr.TreatmentUnitGuid);
+            // SaveChanges. A treatment unit may have several stored rows.
+            List<CorrectionFactorEntity> currCorrFactors = ctx.CorrectionFactors.AsNoTracking()
+                .Where(corr => treatmentUnitGuids.Contains(corr.TreatmentUnitGuid)).ToList();
 
 
 
-            Dictionary<Guid, CorrectionFactorEntity> modCorrFactors = new(corrFactors.Count);
+            List<CorrectionFactorEntity> modCorrFactors = new(corrFactors.Count);
             // Only the first value's runtime type chooses the branch. Later values of another type
             // are skipped by the pattern checks in the loops.
             if (corrFactors.Values.ElementAt(0) is SpeciesCollection)
@@ -72,7 +71,7 @@ public class CorrectionFactorDbHandler
                         if (corrFactor.Equals(1d)) // Skip if correction factor is 1; 1 is default, i.e. nothing needs to be saved to DB.
                             continue;
 
-                        modCorrFactors.Add(guid, createCorrFactor(guid, spg, corrFactor, corrType));
+                        modCorrFactors.Add(createCorrFactor(guid, spg, corrFactor, corrType));
                     }
                 }
             }
@@ -89,7 +88,7 @@ public class CorrectionFactorDbHandler
                         if (corrFactor.Equals(1d)) // Skip if correction factor is 1; 1 is default, i.e. nothing needs to be saved to DB.
                             continue;
 
-                        modCorrFactors.Add(guid, createCorrFactor(guid, sp, corrFactor, corrType));
+                        modCorrFactors.Add(createCorrFactor(guid, sp, corrFactor, corrType));
                     }
                 }
             }
@@ -100,21 +99,19 @@ public class CorrectionFactorDbHandler
                 throw new ArgumentException($"Invalid type {typeof(T).Name}.");
             }
 
-            // Only rows already stored are written. A new factor is left out if its unit has no
-            // stored row, or if its type, group or species differ from that row.
+            // Only rows already stored are written. A new factor is left out unless a stored row
+            // of its unit has the same type, group and species.
             List<CorrectionFactorEntity> updatedCorrectionFactors = new(corrFactors.Count);
-            foreach (var kvp in currCorrFactors)
+            ILookup<Guid, CorrectionFactorEntity> modByUnit = modCorrFactors.ToLookup(c => c.TreatmentUnitGuid);
+            foreach (CorrectionFactorEntity existingCorr in currCorrFactors)
             {
-                if (modCorrFactors.TryGetValue(kvp.Key, out CorrectionFactorEntity? corr))
+                CorrectionFactorEntity? corr = modByUnit[existingCorr.TreatmentUnitGuid].FirstOrDefault(c =>
+                    c.CorrectionType == existingCorr.CorrectionType && c.SpeciesGroup == existingCorr.SpeciesGroup &&
+                    c.SpeciesCode == existingCorr.SpeciesCode);
+                if (corr != null)
                 {
-                    CorrectionFactorEntity existingCorr = kvp.Value;
-                    if (corr.TreatmentUnitGuid == existingCorr.TreatmentUnitGuid &&
-                        corr.CorrectionType == existingCorr.CorrectionType && corr.SpeciesGroup == existingCorr.SpeciesGroup &&
-                        corr.SpeciesCode == existingCorr.SpeciesCode)
-                    {
-                        existingCorr.CorrectionFactor = corr.CorrectionFactor;
-                        updatedCorrectionFactors.Add(existingCorr);
-                    }
+                    existingCorr.CorrectionFactor = corr.CorrectionFactor;
+                    updatedCorrectionFactors.Add(existingCorr);
                 }
             }
 
