@@ -126,12 +126,12 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
       double hgv = forestData.MeanHeightExclOverstorey;
       double stemsHa = forestData.NoOfStems;
       double ba = forestData.BasalAreaExclOverstorey;
-      // Null when there is no basal area but mean height exceeds 5. Saplings plots also yield
+      // Null when there is no basal area. Saplings plots also yield
       // null.
-      if (ba <= double.Epsilon && hgv > 5)
+      if (ba <= double.Epsilon)
         return null;
       
-      // With ba at or below epsilon and hgv at most 5, this divides by zero or near-zero.
+      // Basal area is above epsilon here, so the division is safe.
       double propspruce = forestData.SpeciesBasalAreaExclOverstorey[SpeciesGroupCode.Spruce] / ba;
       if((forestData.PlotTypes & PlotTypes.Saplings) == 0)
         return CalculateDominantHeightFromHgv(forestData.DominantSpecies, hgv, ba, stemsHa, propspruce);
