@@ -116,7 +116,7 @@ internal static class DominantHeight
         double stemsHa = forestData.NoOfStems;
         double basalAreaHa = forestData.BasalAreaExclOverstorey;
         
-        if (basalAreaHa <= Double.Epsilon && hgv > 5.0)
+        if (basalAreaHa <= Double.Epsilon)
             return null;
 
         double propSpruce = forestData.SpeciesBasalAreaExclOverstorey[SpeciesGroupCode.Spruce] / basalAreaHa;
