@@ -101,6 +101,8 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
             }
             if (num <= 0)
             {
+                speciesValue = new SpeciesCollection();
+                nrStems = new SpeciesCollection();
                 foreach (Tree t in pUnit.Trees)
                 {
                     num += t.Stems;
