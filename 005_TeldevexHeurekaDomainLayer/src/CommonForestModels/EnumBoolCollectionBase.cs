@@ -175,9 +175,12 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
 
     public void Clear()
     {
-      // Clear empties every key, so later indexer reads throw KeyNotFoundException until values
-      // are restored.
+      // Clear resets every key to false; the key set stays fixed.
       _dictionary = new Dictionary<T, bool>();
+      foreach (T e in Keys)
+      {
+        _dictionary.Add(e, false);
+      }
     }
 
     public int IndexOf(object value)
