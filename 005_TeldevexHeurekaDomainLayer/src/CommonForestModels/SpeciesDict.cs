@@ -50,13 +50,13 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels {
         }
 
         /// <summary>
-        /// The result holds only the keys of dict1, and a key found only in dict2 is dropped.
-        /// Reading dict2 through the indexer adds a zero entry to dict2 for each key it lacked.
+        /// The result holds the keys of both dict1 and dict2.
+        /// Reading through the indexer adds a zero entry to either dict for each key it lacked.
         /// </summary>
         private static SpeciesDict applyOperator(System.Func<double, double, double> op, SpeciesDict dict1, SpeciesDict dict2) {
             SpeciesDict newDict = new SpeciesDict();
-            foreach (var kv in dict1) {
-                newDict[kv.Key] = op(kv.Value, dict2[kv.Key]);
+            foreach (var s in dict1.Select(kv => kv.Key).Union(dict2.Select(kv => kv.Key)).ToList()) {
+                newDict[s] = op(dict1[s], dict2[s]);
             }
             return newDict;
         }
