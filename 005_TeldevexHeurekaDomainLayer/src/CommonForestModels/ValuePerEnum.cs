@@ -116,7 +116,9 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels {
         }
 
         public ValuePerEnum<TEnum, TVal> Clone() {
-            return (ValuePerEnum<TEnum, TVal>)MemberwiseClone();
+            var clone = new ValuePerEnum<TEnum, TVal>();
+            clone.AddRange(this);
+            return clone;
         }
 
         object ICloneable.Clone() {
@@ -193,6 +195,7 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels {
         private class ChangeEnumValueCommand : ICommand {
             private readonly TVal _newValue;
             private readonly TVal _oldValue;
+            private readonly bool _hadOldValue;
             private readonly TEnum _enumVal;
             private readonly ValuePerEnum<TEnum, TVal> _vpe;
 
@@ -202,7 +205,7 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels {
                 _newValue = newValue;
                 // The old value is captured when the command is created, so Undo restores the
                 // value from that moment, not from when Do ran.
-                _oldValue = _vpe[_enumVal];
+                _hadOldValue = _vpe.TryGetValue(_enumVal, out _oldValue);
             }
 
             public void Do() {
@@ -213,7 +216,10 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels {
             }
 
             public void Undo() {
-                _vpe[_enumVal] = _oldValue;
+                if (_hadOldValue)
+                    _vpe[_enumVal] = _oldValue;
+                else
+                    _vpe.Remove(_enumVal);
                 _vpe.NotifyPropertyChanged(_enumVal);
             }
 
