@@ -65,11 +65,8 @@ namespace Teldevex.Heureka.DomainLayer.DeadWoodModel
 
         /// <summary>
         /// Every property is set through its setter, so a change notification is raised for each
-        /// one during construction. Fields with no assignment here keep their language defaults
-        /// rather than the DefaultValue attributes. The four final felling rates start at 0, and
-        /// EnableAdditionalDecomposition and SimualateForRemainingClasses start false.
-        /// LastDecayClassInventoried and DeadWoodSimulationLevelForRemainingClasses start as the
-        /// enum's zero value.
+        /// one during construction. Every property starts at the value given by its DefaultValue
+        /// or ObjectDefaultValues attribute.
         /// </summary>
         public DeadWoodControlTable ()
         {
@@ -94,6 +91,12 @@ namespace Teldevex.Heureka.DomainLayer.DeadWoodModel
             #endregion
             DeadWoodSource = DeadWoodSourceType.Database;
             DeadWoodSimulationLevel = DeadWoodSimulationLevelCode.Medium;
+            LastDecayClassInventoried = DecayClassType.SlightlyDecomposed;
+            SimualateForRemainingClasses = true;
+            DeadWoodSimulationLevelForRemainingClasses = DeadWoodSimulationLevelCode.Medium;
+            AdditionalDecompositionFinalFellingNoSoilPrep = 0.080d;
+            AdditionalDecompositionFinalFellingSoilPrep = 0.560d;
+            AdditionalDecompositionSetAsideSoilPrep = 0.180d;
             // By default all five decay classes count toward total volume. This must match the
             // ObjectDefaultValues and DecayClassTypeBoolDefaultValue attributes on the property.
             DecayClassToIncludeInTotalVolume = new DecayClassTypeBoolCollection(
