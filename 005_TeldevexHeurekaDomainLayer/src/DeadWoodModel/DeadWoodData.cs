@@ -536,9 +536,9 @@ namespace Teldevex.Heureka.DomainLayer.DeadWoodModel
 #region try to get final felling from other source is None
             // The stand's own treatments in this period are checked as a second source, using the
             // same rules as the parent check above.
-            bool didFinalFelling = results[period].Treatment<TreatmentData>().Any(t => TreatmentCollection.IsFinalFelling(t.Treatment));
+            bool didFinalFelling = results[_periodIndex].Treatment<TreatmentData>().Any(t => TreatmentCollection.IsFinalFelling(t.Treatment));
 
-            bool didSoilPrep = results[period].Treatment<TreatmentData>().Any(t => TreatmentCollection.IsSoilPreparation(t.Treatment));
+            bool didSoilPrep = results[_periodIndex].Treatment<TreatmentData>().Any(t => TreatmentCollection.IsSoilPreparation(t.Treatment));
 
             if (didFinalFelling)
             {
@@ -840,7 +840,10 @@ namespace Teldevex.Heureka.DomainLayer.DeadWoodModel
             var clone = (DeadWoodData)MemberwiseClone();
             clone._volumePosition20 = (double[])_volumePosition20.Clone();
             clone._volumePosition = (double[])_volumePosition.Clone();
-            CollectedDeadwoodVolume = CollectedDeadwoodVolume.Clone();
+            clone.CollectedDeadwoodVolume = CollectedDeadwoodVolume.Clone();
+            clone._volumeDecayClass = new double[_volumeDecayClass.Length][];
+            clone._biomassDecayClass = new double[_biomassDecayClass.Length][];
+            clone._volPerSpeciesAndDecayClass = new double[_volPerSpeciesAndDecayClass.Length][];
             
             for (int i = 0; i < DeadWood.NbInternalDecayClasses; i++)
             {
