@@ -184,7 +184,14 @@ namespace Teldevex.Heureka.DomainLayer.DeadWoodModel {
         }
 
         public override int GetHashCode() {
-            return base.GetHashCode();
+            unchecked {
+                int hash = 17;
+                for (int i = 0; i < _noOfSpecies; i++) {
+                    double v = this._speciesCategory[i];
+                    hash = hash * 31 + (v == 0 ? 0 : v.GetHashCode());
+                }
+                return hash;
+            }
         }
 
         #region ICloneable Members
