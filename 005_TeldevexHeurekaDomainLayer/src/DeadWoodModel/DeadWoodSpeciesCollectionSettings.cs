@@ -293,7 +293,10 @@ namespace Teldevex.Heureka.DomainLayer.DeadWoodModel {
         }
 
         public override int GetHashCode() {
-            return base.GetHashCode();
+            int hash = 17;
+            foreach (SpeciesGroupCode code in SpeciesCollection.Keys)
+                hash = unchecked(hash * 31 + this._speciesCollection[code].GetHashCode());
+            return hash;
         }
 
         #region ICloneable Members
