@@ -175,8 +175,10 @@ namespace Teldevex.Heureka.DomainLayer.DeadWoodModel
                     return base.ConvertTo(context, culture, value, destinationType);
 
                 // The text lists only browsable classes that are set, so hidden classes never
-                // appear even when true.
-                return trueItems.ToString(GetBrowsableItems(context));
+                // appear even when true. Without a context every class that is set is listed.
+                return trueItems.ToString(context == null
+                    ? (IList<DecayClassType>)DecayClassTypeBoolCollection.getKeys()
+                    : GetBrowsableItems(context));
             }
 
             public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext context, object value, Attribute[] attributes)

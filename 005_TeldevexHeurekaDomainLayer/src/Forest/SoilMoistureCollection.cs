@@ -103,7 +103,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest {
 				var c = value as SoilMoistBoolCollection;
 				if (c == null || destinationType != typeof(string))
 					return base.ConvertTo(context, culture, value, destinationType);
-				return c.ToString(GetBrowsableItems(context));
+				// Without a context every class that is set is listed, except Unknown.
+				return c.ToString(context == null ? getKeys().Where(k => k != SoilMoistureType.Unknown).ToList() : GetBrowsableItems(context));
 			}
 
 			/// <summary>
