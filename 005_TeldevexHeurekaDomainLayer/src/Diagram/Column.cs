@@ -68,7 +68,7 @@ namespace Teldevex.Heureka.DomainLayer.Diagram
             {
                 Assembly lAssembly = Assembly.Load(info.GetString("AssemblyName"));
                 Type lType = lAssembly.GetType(info.GetString("Type"), false);
-                PropertyInfo lProperty = lType.GetProperty(info.GetString("Property"));
+                PropertyInfo lProperty = lType?.GetProperty(info.GetString("Property"));
                 if (lProperty != null)
                 {
                     SpeciesGroupCode? lSpecies;
