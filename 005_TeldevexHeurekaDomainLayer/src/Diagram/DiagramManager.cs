@@ -79,12 +79,20 @@ namespace Teldevex.Heureka.DomainLayer.Diagram
             {
                 Directory.CreateDirectory(base.DefaultPath);
             }
-            FileStream lFileStream = new FileStream(lPath, FileMode.OpenOrCreate);
-            // Truncating avoids leftover bytes when the new content is shorter than the old.
-            lFileStream.SetLength(0);
             SoapFormatter lSoapFormatter = new SoapFormatter();
-            lSoapFormatter.Serialize(lFileStream, diagram);
-            lFileStream.Close();
+            MemoryStream lBuffer = new MemoryStream();
+            lSoapFormatter.Serialize(lBuffer, diagram);
+            FileStream lFileStream = new FileStream(lPath, FileMode.OpenOrCreate);
+            try
+            {
+                // Truncating avoids leftover bytes when the new content is shorter than the old.
+                lFileStream.SetLength(0);
+                lBuffer.WriteTo(lFileStream);
+            }
+            finally
+            {
+                lFileStream.Close();
+            }
         }
 
         /// <summary>
@@ -97,11 +105,12 @@ namespace Teldevex.Heureka.DomainLayer.Diagram
             string diagramPath = System.IO.Path.Combine(base.DefaultPath, diagramFile);
             try
             {
-                // Any failure here is ignored.
+                // Any failure here is passed on to the caller.
                 File.Delete(diagramPath);
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -129,8 +138,11 @@ namespace Teldevex.Heureka.DomainLayer.Diagram
             // Throws if the old file is missing or the new name already exists.
             lFileInfo.MoveTo(lNewPath);
             diagram.Name = newName;
-            // The description is overwritten with the new name.
-            diagram.Description = newName;
+            // An empty description is set to the new name.
+            if (string.IsNullOrEmpty(diagram.Description))
+            {
+                diagram.Description = newName;
+            }
             Save(diagram);
         }
 
