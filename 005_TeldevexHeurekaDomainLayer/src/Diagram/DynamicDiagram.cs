@@ -133,8 +133,8 @@ namespace Teldevex.Heureka.DomainLayer.Diagram
             info.AddValue("Title", this._title);
             info.AddValue("ChartType", base.ChartType.ToString());
             info.AddValue("XAxisType", base.XAxisType.ToString());
-            // Calling ToString throws if the x axis label is null.
-            info.AddValue("XAxisLabel", this._xAxisLabel.ToString());
+            // The x axis label may be null and is stored as it is.
+            info.AddValue("XAxisLabel", this._xAxisLabel);
             info.AddValue("ClassCount", this._classCount.ToString());
             info.AddValue("ClassWidth", this._classWidth.ToString());
             info.AddValue("YAxisLabel", this._yAxisLabel);
