@@ -134,7 +134,11 @@ namespace Teldevex.Heureka.DomainLayer.Diagram.UI
                reader.ForestDomainFilter = forestDomainIDs;
             }
 
-            _resultsDataSet = reader.GetResultDataSet();
+            DataSet dataSet = reader.GetResultDataSet();
+            if (_resultsDataSet == null)
+               _resultsDataSet = dataSet;
+            else
+               _resultsDataSet.Merge(dataSet);
          }
 
          // Without tables no diagram is drawn. The control also does not subscribe to project
@@ -157,6 +161,8 @@ namespace Teldevex.Heureka.DomainLayer.Diagram.UI
             fillDictionariesWithColumnData(_diagram.YAxisColumns, beforeProperties, afterProperties, treatmentProperties, _speciesClassControlTable);
          fillDictionariesWithColumnData(_xAxisColumnsForClassDiagram, beforeProperties, afterProperties, treatmentProperties, _speciesClassControlTable);
 
+         _resultsDataSet = null;
+
          foreach (IResultHeader header in _result)
          {
             ResultReader reader = header.GetResultReader();
@@ -175,7 +181,11 @@ namespace Teldevex.Heureka.DomainLayer.Diagram.UI
                reader.ForestDomainFilter = forestDomainIDs;
             }
 
-            _resultsDataSet = reader.GetResultDataSet();
+            DataSet dataSet = reader.GetResultDataSet();
+            if (_resultsDataSet == null)
+               _resultsDataSet = dataSet;
+            else
+               _resultsDataSet.Merge(dataSet);
          }
 
          if (_resultsDataSet.Tables.Count == 0)
@@ -235,7 +245,7 @@ namespace Teldevex.Heureka.DomainLayer.Diagram.UI
                   {
                      // Each species code is added once per property, even when several columns
                      // share the property.
-                     if (!beforeProperties[property].Contains((SpeciesGroupCode)speciesCode))
+                     if (beforeProperties[property] != null && !beforeProperties[property].Contains((SpeciesGroupCode)speciesCode))
                         beforeProperties[property].Add((SpeciesGroupCode)speciesCode);
                   }
                }
@@ -252,7 +262,7 @@ namespace Teldevex.Heureka.DomainLayer.Diagram.UI
                {
                   foreach (int speciesCode in speciesList)
                   {
-                     if (!afterProperties[property].Contains((SpeciesGroupCode)speciesCode))
+                     if (afterProperties[property] != null && !afterProperties[property].Contains((SpeciesGroupCode)speciesCode))
                         afterProperties[property].Add((SpeciesGroupCode)speciesCode);
                   }
                }
@@ -269,7 +279,7 @@ namespace Teldevex.Heureka.DomainLayer.Diagram.UI
                {
                   foreach (int speciesCode in speciesList)
                   {
-                     if (!treatmentProperties[property].Contains((SpeciesGroupCode)speciesCode))
+                     if (treatmentProperties[property] != null && !treatmentProperties[property].Contains((SpeciesGroupCode)speciesCode))
                         treatmentProperties[property].Add((SpeciesGroupCode)speciesCode);
                   }
                }
@@ -586,9 +596,11 @@ namespace Teldevex.Heureka.DomainLayer.Diagram.UI
             foreach (string label in labels)
             {
                // Missing values count as zero. Each species column is weighted by AreaFactor
-               // before it is summed into the group value.
+               // before it is summed into the group value. The rows of every simulation of a
+               // Monte Carlo result are in the data set, so each counts by one over their number
+               // and the point is their mean.
                double d = Convert.ToDouble(r[label] == DBNull.Value ? 0 : r[label]);
-               d *= Convert.ToDouble(r["AreaFactor"]);
+               d *= Convert.ToDouble(r["AreaFactor"]) / _result.Length;
                value += d;
             }
 
@@ -653,10 +665,10 @@ namespace Teldevex.Heureka.DomainLayer.Diagram.UI
                      ) / classWidth) 
                   )
                   );
-               // DBNull in the y column counts as zero. The value is weighted by AreaFactor, the
-               // same as the period totals.
+               // DBNull in the y column counts as zero. The value is weighted by AreaFactor and
+               // by one over the number of simulations, the same as the period totals.
                double value = Convert.ToDouble(r[yAxisColumn.ColumnName].Equals(DBNull.Value) ? 0 : r[yAxisColumn.ColumnName]);
-               value *= Convert.ToDouble(r["AreaFactor"]);
+               value *= Convert.ToDouble(r["AreaFactor"]) / _result.Length;
 
                pointList[index] += value;
             }
@@ -772,6 +784,8 @@ namespace Teldevex.Heureka.DomainLayer.Diagram.UI
          {
             components.Dispose();
          }
+         if (disposing && _project != null)
+            _project.PropertyChanged -= new PropertyChangedEventHandler(_project_PropertyChanged);
          base.Dispose(disposing);
       }
 
