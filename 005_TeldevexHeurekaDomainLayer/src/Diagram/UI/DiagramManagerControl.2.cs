@@ -332,8 +332,9 @@ namespace Teldevex.Heureka.DomainLayer.Diagram.UI
                 }
                 newReport.Save(_project);
                 // Only the node list is rebuilt, without loadDiagrams, so every check is dropped
-                // and enableMenus is not called.
+                // and the menus are refreshed for the rebuilt nodes.
                 loadUserDefinedDiagrams();
+                enableMenus();
             }
         }
 
@@ -364,9 +365,9 @@ namespace Teldevex.Heureka.DomainLayer.Diagram.UI
             editToolStripButton.Enabled = isDynamic;
             renameTemplateToolStripMenuItem.Enabled = isDynamic;
             renameToolStripButton.Enabled = isDynamic;
-            // This assignment replaces the anyChecked value set above, so the delete button
-            // follows the selected node's type, not whether any node is checked.
-            deleteToolStripButton.Enabled = isDynamic;
+            // The delete button acts on checked diagrams, so it follows whether any node is
+            // checked, not the selected node's type.
+            deleteToolStripButton.Enabled = anyChecked;
             copyDiagramToolStripMenuItem.Enabled = isDynamic;
             copyToolStripButton.Enabled = isDynamic;
 
