@@ -331,8 +331,8 @@ public class DiagramManagerControl : UserControl
     /// <summary>
     /// The dialog edits the new DynamicDiagram in place. After OK it is saved only if it has at
     /// least one y-axis column; otherwise an error box appears and nothing is stored. After a save
-    /// only the list is rebuilt, so earlier check marks are dropped and enableMenus is not called
-    /// here.
+    /// only the list is rebuilt, so earlier check marks are dropped, and the menus are refreshed
+    /// for the rebuilt nodes.
     /// </summary>
     private void createNewToolStripMenuItem_Click(object sender, EventArgs e)
     {
@@ -353,6 +353,7 @@ public class DiagramManagerControl : UserControl
 
             diagram.Save(_project);
             loadUserDefinedDiagrams();
+            enableMenus();
         }
     }
 
@@ -380,7 +381,7 @@ public class DiagramManagerControl : UserControl
         editToolStripButton.Enabled = singleDiagramSelected;
         renameTemplateToolStripMenuItem.Enabled = singleDiagramSelected;
         renameToolStripButton.Enabled = singleDiagramSelected;
-        deleteToolStripButton.Enabled = singleDiagramSelected;
+        deleteToolStripButton.Enabled = anyDiagramChecked;
         copyDiagramToolStripMenuItem.Enabled = singleDiagramSelected;
         copyToolStripButton.Enabled = singleDiagramSelected;
 
