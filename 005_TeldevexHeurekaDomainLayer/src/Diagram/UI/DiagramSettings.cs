@@ -185,7 +185,7 @@ namespace Teldevex.Heureka.DomainLayer.Diagram.UI
         /// </summary>
         private void btnSetYAxisVariables_Click(object sender, EventArgs e)
         {
-            SelectColumnsForm columnSelectForm = new SelectColumnsForm(_columnManager);
+            using SelectColumnsForm columnSelectForm = new SelectColumnsForm(_columnManager);
             columnSelectForm.ShowAfterResults = _showAfterResults;
             DialogResult res = columnSelectForm.ShowDialog(this); 
             if (res == DialogResult.OK)
