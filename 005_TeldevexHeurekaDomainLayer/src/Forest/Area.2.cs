@@ -58,7 +58,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest {
     /// This set alone decides what is selected. The selected collections, counts and dates are all
     /// derived from it, so a change here must go through onSelectionChanged.
     /// </summary>
-    private readonly HashSet<Guid> _selectedTreatmentUnitsGuids = new HashSet<Guid>();
+    private HashSet<Guid> _selectedTreatmentUnitsGuids = new HashSet<Guid>();
 
     private IList<TreatmentUnitInfo> _treatmentUnitInfos;
 
@@ -173,8 +173,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest {
 
     /// <summary>
     /// Gives null for an area without inventory years. Infos whose year is 0 or less are skipped as
-    /// unset dates. The result is the earliest of this area's own infos and the children's MinDate,
-    /// so one call recurses through the whole subtree.
+    /// unset dates. The result is the earliest of this area's own infos and the children's MinDate
+    /// (MinSelectedDate for selected infos), so one call recurses through the whole subtree.
     /// </summary>
     private DateTime? minDateFromChildAreas(Area area, IEnumerable<TreatmentUnitInfo> infos) {
       if (!area.HasInventoryYears) return null;
@@ -189,7 +189,9 @@ namespace Teldevex.Heureka.DomainLayer.Forest {
       if (area.Children.Count > 0) {
         // Each child applies its own HasInventoryYears rule, so a child without inventory years
         // adds nothing.
-        DateTime? minDateFromChildAreas = area.Children.MinOrDefault(a => a.MinDate);
+        DateTime? minDateFromChildAreas = ReferenceEquals(infos, area.TreatmentUnitInfos)
+          ? area.Children.MinOrDefault(a => a.MinDate)
+          : area.Children.MinOrDefault(a => a.MinSelectedDate);
         return HMath.Min(minDate, minDateFromChildAreas);
       }
       return minDate;
@@ -209,7 +211,9 @@ namespace Teldevex.Heureka.DomainLayer.Forest {
         }
       }
       if (area.Children.Count > 0) {
-        DateTime? maxDateFromChildAreas = area.Children.MaxOrDefault(a => a.MaxDate);
+        DateTime? maxDateFromChildAreas = ReferenceEquals(infos, area.TreatmentUnitInfos)
+          ? area.Children.MaxOrDefault(a => a.MaxDate)
+          : area.Children.MaxOrDefault(a => a.MaxSelectedDate);
         return HMath.Max(maxDate, maxDateFromChildAreas);
       }
       return maxDate;
@@ -331,11 +335,14 @@ namespace Teldevex.Heureka.DomainLayer.Forest {
     }
 
     /// <summary>
-    /// Equals is overridden without GetHashCode, so hash-based collections will use reference
-    /// hashing.
+    /// Equals and GetHashCode both depend only on AreaGuid.
     /// </summary>
     public override bool Equals(object obj) {
       return obj is Area && Equals((Area)obj);
+    }
+
+    public override int GetHashCode() {
+      return _areaGuid.GetHashCode();
     }
 
     public override string ToString() {
@@ -649,11 +656,12 @@ namespace Teldevex.Heureka.DomainLayer.Forest {
     #endregion
     #region ICloneable Members
     /// <summary>
-    /// This is a shallow copy, so the clone shares the selected-guid set and the ForestManager with
-    /// the original. The child and unit collections are cloned one level deeper.
+    /// This is a shallow copy, so the clone shares the ForestManager with the original. The
+    /// selected-guid set and the child and unit collections are cloned one level deeper.
     /// </summary>
     object ICloneable.Clone() {
       Area area = (Area)MemberwiseClone();
+      area._selectedTreatmentUnitsGuids = new HashSet<Guid>(_selectedTreatmentUnitsGuids);
       area._areas = (AreaCollection)_areas?.Clone();
       area._treatmentUnits = (TreatmentUnitCollection)_treatmentUnits?.Clone();
       area._selectedTreatmentUnits = (TreatmentUnitCollection)_selectedTreatmentUnits?.Clone();
