@@ -40,7 +40,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         /// The selection state of this area: GUIDs of selected units. It can hold GUIDs that are
         /// absent from TreatmentUnitInfos, which is why two selected counts exist further down.
         /// </summary>
-        private readonly HashSet<Guid> _selectedTreatmentUnitsGuids;
+        private HashSet<Guid> _selectedTreatmentUnitsGuids;
         private Area _parent;
         /// <summary>
         /// Lazy caches: null means "not fetched yet". The first read of the matching property fills
@@ -302,7 +302,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         /// <summary>
         /// Returns null at once when this area has no inventory years, even if children have dates.
         /// Otherwise it takes the earliest valid unit date and merges it with the children's
-        /// MinDate through HMath.Min. For example, units dated 2015 and 2012 give 2012 before the
+        /// MinDate (MinSelectedDate for selected infos) through HMath.Min. For example, units dated 2015 and 2012 give 2012 before the
         /// merge. Reading each child's MinDate recurses down the tree.
         /// </summary>
         private DateTime? minDateFromChildAreas(Area area, IEnumerable<TreatmentUnitInfo> infos)
@@ -330,7 +330,9 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             // collection instead of loading again.
             if (area.Children.Count > 0)
             {
-                var minChildDate = area.Children.MinOrDefault(a => a.MinDate);
+                var minChildDate = ReferenceEquals(infos, area.TreatmentUnitInfos)
+                    ? area.Children.MinOrDefault(a => a.MinDate)
+                    : area.Children.MinOrDefault(a => a.MinSelectedDate);
                 return HMath.Min(min, minChildDate);
             }
 
@@ -339,7 +341,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
         /// <summary>
         /// Mirrors minDateFromChildAreas: null without inventory years, otherwise the latest unit
-        /// date with a Year above zero, merged with the children's MaxDate through HMath.Max.
+        /// date with a Year above zero, merged with the children's MaxDate (MaxSelectedDate for
+        /// selected infos) through HMath.Max.
         /// </summary>
         private DateTime? maxDateFromChildAreas(Area area, IEnumerable<TreatmentUnitInfo> infos)
         {
@@ -363,7 +366,9 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
             if (area.Children.Count > 0)
             {
-                var maxChildDate = area.Children.MaxOrDefault(a => a.MaxDate);
+                var maxChildDate = ReferenceEquals(infos, area.TreatmentUnitInfos)
+                    ? area.Children.MaxOrDefault(a => a.MaxDate)
+                    : area.Children.MaxOrDefault(a => a.MaxSelectedDate);
                 return HMath.Max(max, maxChildDate);
             }
 
@@ -437,6 +442,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         #region Object overrides
 
         public override bool Equals(object obj) => obj is Area a && Equals(a);
+
+        public override int GetHashCode() => _areaGuid.GetHashCode();
 
         public override string ToString() => Description;
 
@@ -800,6 +807,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                 area.SelectAllTreatmentUnits();
             }
 
+            onSelectionChanged();
             onAreaChanged();
             onTunitChanged(Guid.Empty, ListChangedType.ItemAdded);
         }
@@ -826,10 +834,11 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
         object ICloneable.Clone()
         {
-            // MemberwiseClone copies references, so the clone shares the selected-GUID set, the
-            // parent, the unit infos and any event subscribers. Only the three collections below
-            // are replaced with their Clone results.
+            // MemberwiseClone copies references, so the clone shares the parent, the unit infos
+            // and any event subscribers. The selected-GUID set is copied and the three collections
+            // below are replaced with their Clone results.
             var clone = (Area)MemberwiseClone();
+            clone._selectedTreatmentUnitsGuids = new HashSet<Guid>(_selectedTreatmentUnitsGuids);
             if (_areas != null)
             {
                 clone._areas = (AreaCollection)_areas.Clone();
