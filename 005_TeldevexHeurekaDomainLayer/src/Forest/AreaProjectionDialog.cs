@@ -68,7 +68,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 			// no treatment units.
 			DateTime minTreatmentUnitInventoryDate = area.AllTreatmentUnitInfos.Min(x => x.Date).AddDays(1);
 			MinDate = minTreatmentUnitInventoryDate;
-			_areaTitle.Text = string.Format(Resources.AreaProjectionDialog_AreaProjectionDialog__0___Inventory_date___1__, area.Description, minTreatmentUnitInventoryDate.ToShortDateString());
+			_areaTitle.Text = string.Format(Resources.AreaProjectionDialog_AreaProjectionDialog__0___Inventory_date___1__, area.Description, minTreatmentUnitInventoryDate.AddDays(-1).ToShortDateString());
 			_areaProjectionControl.DateChanged += (o, e) =>
 			{
 				if (!_userSetAreaName)

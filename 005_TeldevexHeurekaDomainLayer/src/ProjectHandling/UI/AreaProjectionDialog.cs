@@ -39,7 +39,7 @@ public class AreaProjectionDialog : Teldevex.Heureka.BaseLayer.HeurekaForms.Heur
         _areaTitle.Text = System.String.Format(
             Teldevex.Heureka.DomainLayer.Properties.Resources.AreaProjectionDialog_AreaProjectionDialog__0___Inventory_date___1__,
             area.Description,
-            maxDate.ToShortDateString()
+            maxDate.AddDays(-1).ToShortDateString()
         );
 
         // Hooked after MinDate is set; the explicit call below produces the first name.
