@@ -135,15 +135,15 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
         /// <summary>
         /// The copy gets a new GUID so that it can be stored as a separate record. The top diameter
-        /// and part length arrays are the same instances as in the source, so changing an element
-        /// through one tree shows in the other.
+        /// and part length arrays are copied, so changing an element
+        /// through one tree does not show in the other.
         /// </summary>
         public DeadTree Clone()
         {
             DeadTree ret = (DeadTree)this.MemberwiseClone();
             ret._deadTreeGuid = Guid.NewGuid();
-            ret._partLength = _partLength;
-            ret._topDiameter = _topDiameter;
+            ret._partLength = (float[])_partLength.Clone();
+            ret._topDiameter = (float[])_topDiameter.Clone();
             return ret;
         }
 
