@@ -61,7 +61,7 @@ public class DeadTree: ICloneable
     public float HeightToBreak => _heightToBreak;
     /// <summary>
     /// Both properties return the backing arrays themselves, so a caller writing into them changes
-    /// this tree and every clone that shares the arrays.
+    /// this tree.
     /// </summary>
     public float[] TopDiameter => _topDiameter;
     public float[] PartLength => _partLength;
@@ -253,10 +253,10 @@ public class DeadTree: ICloneable
         var copy = (DeadTree)MemberwiseClone();
         
         copy._deadTreeGuid = Guid.NewGuid();
-        // These assignments keep the copy pointing at the same arrays as the source, so the clone
-        // shares its top diameters and part lengths with the original.
-        copy._partLength = _partLength;
-        copy._topDiameter = _topDiameter;
+        // These assignments give the copy its own arrays, so the clone does not share its top
+        // diameters and part lengths with the original.
+        copy._partLength = (float[])_partLength.Clone();
+        copy._topDiameter = (float[])_topDiameter.Clone();
         return copy;
     }
     /// <summary>
