@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -11,7 +12,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
     {
         /// <summary>
         /// Maps an array's runtime type to a reader returning element i boxed; arrays of any other
-        /// runtime type have no entry and are skipped in rows or throw in the reflection path.
+        /// runtime type have no entry and are read through Array.GetValue in rows or throw in the
+        /// reflection path.
         /// </summary>
         private static readonly Dictionary<Type, Func<Array, int, object>> arrayCastingOperations =
         new Dictionary<Type, Func<Array, int, object>>
@@ -20,8 +22,14 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             { typeof(float[]), (arr, i) => ((float[])arr)[i] },
             { typeof(int[]), (arr, i) => ((int[])arr)[i] },
             { typeof(string[]), (arr, i) => ((string[])arr)[i] },
-            { typeof(Enum[]), (arr, i) => ((string[])arr)[i] }
+            { typeof(Enum[]), (arr, i) => arr.GetValue(i) }
         };
+
+        private static Type castingKey(Type arrayType)
+        {
+            Type elementType = arrayType.GetElementType();
+            return elementType != null && elementType.IsEnum ? typeof(Enum[]) : arrayType;
+        }
     
         /// <summary>
         /// Writes one row per tree for the given period; every per-period array on each tree must
@@ -98,22 +106,26 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                 for (int j = 0; j < trees.Count; j++)
                 {
                     StringBuilder sb = new StringBuilder();
-                    // Values are formatted with the current culture; where the decimal separator
-                    // is a comma the CSV columns shift.
-                    sb.Append(String.Format("{0},{1},{2},{3},{4},{5},{6},{7},{8}, {9},{10},{11}", treeVolume[j], treeDiameter[j], treeHeight[j],
+                    // Values are formatted with the invariant culture, so a decimal comma never
+                    // shifts the CSV columns.
+                    sb.Append(String.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3},{4},{5},{6},{7},{8}, {9},{10},{11}", treeVolume[j], treeDiameter[j], treeHeight[j],
                                 treeDUB[j], treePheightTrees[j], treeBarkThickness[j],
                                 treeBasalArea[j], treeCropTree[j], treeStems[j], treeAge[j], treeHeightFromDouble[j], treeSpeciesGroup[j]));
 
 
                     foreach (var item in optionalArraysList)
                     {
-                        // Optional arrays of unmapped types get neither a value nor a placeholder,
-                        // so that row is shorter than the header.
-                        if (arrayCastingOperations.ContainsKey(item.GetType()))
+                        // Optional arrays of unmapped types are read through Array.GetValue, so the
+                        // row keeps one field per header.
+                        if (arrayCastingOperations.ContainsKey(castingKey(item.GetType())))
                         {
-                            var castFunction = arrayCastingOperations[item.GetType()];
+                            var castFunction = arrayCastingOperations[castingKey(item.GetType())];
                             // Each optional array must have at least trees.Count elements.
-                            sb.Append(string.Format(", {0}", castFunction(item, j)));
+                            sb.Append(string.Format(CultureInfo.InvariantCulture, ", {0}", castFunction(item, j)));
+                        }
+                        else
+                        {
+                            sb.Append(string.Format(CultureInfo.InvariantCulture, ", {0}", item.GetValue(j)));
                         }
                     } // for
               
@@ -160,18 +172,18 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                         {
                             // Indexer throws KeyNotFoundException when the property's array type
                             // is not in arrayCastingOperations.
-                            var arrCast = arrayCastingOperations[val.GetType()];
+                            var arrCast = arrayCastingOperations[castingKey(val.GetType())];
                             // Array properties are read at index period, so each must have at
                             // least period + 1 elements.
-                            stringArray[i] = arrCast(val, period).ToString();
+                            stringArray[i] = Convert.ToString(arrCast(val, period), CultureInfo.InvariantCulture);
                         }
                         // A null array property leaves this tree's cell null, which prints as an
                         // empty field.
                         continue;
                     }
                     // Non-array properties are written as their current value, not the value for
-                    // period; a null value throws here.
-                    stringArray[i] = propertyInfo.GetValue(trees[i]).ToString();
+                    // period; a null value gives an empty field.
+                    stringArray[i] = Convert.ToString(propertyInfo.GetValue(trees[i]), CultureInfo.InvariantCulture);
                 }
                 // Add throws if optionalArraysDict already holds a key equal to propName,
                 // including a repeated name in propertyNames.
