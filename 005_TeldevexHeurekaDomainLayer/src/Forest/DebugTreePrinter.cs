@@ -26,8 +26,14 @@ internal static class DebugTreePrinter
         { typeof(float[]), (arr, i) => ((float[])arr)[i] },
         { typeof(int[]), (arr, i) => ((int[])arr)[i] },
         { typeof(string[]), (arr, i) => ((string[])arr)[i] },
-        { typeof(Enum[]), (arr, i) => ((string[])arr)[i] },
+        { typeof(Enum[]), (arr, i) => arr.GetValue(i) },
     };
+
+    private static Type castingKey(Type arrayType)
+    {
+        Type elementType = arrayType.GetElementType();
+        return elementType != null && elementType.IsEnum ? typeof(Enum[]) : arrayType;
+    }
 
     /// <summary>
     /// Every array in optionalArraysDict is read at each tree index, so it must hold at least
@@ -106,16 +112,20 @@ internal static class DebugTreePrinter
             for (int i = 0; i < trees.Count; i++)
             {
                 StringBuilder rowEntries = new StringBuilder();
-                rowEntries.Append($"{VArr[i]},{DArr[i]},{HDArr[i]},{DUBarr[i]},{pStemHighstumpArr[i]},{barkThicknessArr[i]},{BAArr[i]},{cropTreeArr[i]},{stemsArr[i]}, {practiceArr[i]},{HArr[i]},{speciesArr[i]}");
+                rowEntries.Append(FormattableString.Invariant($"{VArr[i]},{DArr[i]},{HDArr[i]},{DUBarr[i]},{pStemHighstumpArr[i]},{barkThicknessArr[i]},{BAArr[i]},{cropTreeArr[i]},{stemsArr[i]}, {practiceArr[i]},{HArr[i]},{speciesArr[i]}"));
 
                 foreach (var item in values)
                 {
-                    // An optional array whose type has no reader adds no field to the row, so that
-                    // row ends up with fewer fields than headers.
+                    // An optional array whose type has no reader is read through Array.GetValue, so
+                    // every row keeps one field per header.
                     if (arrayCastingOperations.ContainsKey(item.GetType()))
                     {
                         var typeCaster = arrayCastingOperations[item.GetType()];
-                        rowEntries.Append($", {typeCaster.Invoke(item, i)}");
+                        rowEntries.Append(FormattableString.Invariant($", {typeCaster.Invoke(item, i)}"));
+                    }
+                    else
+                    {
+                        rowEntries.Append(FormattableString.Invariant($", {item.GetValue(i)}"));
                     }
                 }
                 outputFile.WriteLine(rowEntries);
@@ -163,13 +173,13 @@ internal static class DebugTreePrinter
 
                     if (propInfo.GetValue(trees[i]) is Array propArray)
                     {
-                        var typeCaster = arrayCastingOperations[propArray.GetType()];
-                        propArr[i] = typeCaster.Invoke(propArray, period).ToString();
+                        var typeCaster = arrayCastingOperations[castingKey(propArray.GetType())];
+                        propArr[i] = FormattableString.Invariant($"{typeCaster.Invoke(propArray, period)}");
 
                     }
                 }
                 else
-                    propArr[i] = propInfo.GetValue(trees[i]).ToString();           
+                    propArr[i] = FormattableString.Invariant($"{propInfo.GetValue(trees[i])}");           
             }
             // Entries go into the caller's dictionary, so it still holds these columns after the
             // call. Add throws if the name is already present, for example when a property is
