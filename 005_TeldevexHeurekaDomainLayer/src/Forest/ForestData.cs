@@ -1060,6 +1060,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             b.SpeciesNoOfStemsSaplings = this.SpeciesNoOfStemsSaplings.Clone();
             b.SpeciesNoOfStemsMainSaplings = this.SpeciesNoOfStemsMainSaplings.Clone();
             b.SpeciesVolume = this.SpeciesVolume.Clone();
+            b.SpeciesVolumeExclOverstorey = this.SpeciesVolumeExclOverstorey.Clone();
             return b;
         }
 
