@@ -62,7 +62,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest {
         /// Fixed step total reported to the progress display.
         /// </summary>
         public int NumberOfBigSteps {
-            get { return 34; }
+            get { return 42; }
         }
 
         internal ForestDeleter(ForestManager forestManager, DBInfo forestDb, AreaCollection areas) {
@@ -622,7 +622,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest {
                     guid.Add(area.AreaGuid);
                     guid.AddRange(getAreaGuid(area.AllChildren));
                 } else {
-                    return guid;
+                    continue;
                 }
 
             }
@@ -740,10 +740,9 @@ namespace Teldevex.Heureka.DomainLayer.Forest {
                         tablesWhereDelReferenceUnit.Add("Cell");
                         tablesWhereDelReferenceUnit.Add("ReferenceUnit");
 
-                        // The return value is not checked here, so a cancel during these steps
-                        // does not end the loop.
+                        // A cancel during these steps ends the run.
                         foreach (string tableRefRef in tablesWhereDelReferenceUnit) {
-                            deleteFromTableJoinedToReferenceUnit(db, tx, tableRefRef);
+                            if (!deleteFromTableJoinedToReferenceUnit(db, tx, tableRefRef)) { return; }
                         }
 
                         // Each name gets the InitialState_ prefix, e.g. "ForestData" becomes
