@@ -88,7 +88,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                     }
                     else
                     {
-                        return guids;
+                        continue;
                     }
                 }
             }
@@ -145,7 +145,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         /// Callers size their progress display from this count, and every deleteEntities call in
         /// DoWork adds one step of 1.
         /// </summary>
-        public int NumberOfBigSteps => 34;
+        public int NumberOfBigSteps => 33;
 
         #endregion
 
