@@ -272,7 +272,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
             var unit = (prevPerIndex < 0) ?
                treatmentUnit.GetResult(prevPer).Treatment(typeof(TreatmentData)).OfType<TreatmentData>().ToArray() :
-               results[prevPer].Treatment(typeof(TreatmentData)).OfType<TreatmentData>().ToArray();
+               results[prevPerIndex].Treatment(typeof(TreatmentData)).OfType<TreatmentData>().ToArray();
 
             // The volume cut by every treatment of the previous period is summed per species. The
             // loop below adds this back onto the previous standing volume, so removals are not
