@@ -119,6 +119,6 @@ public static class NonLinearYearInterpolation
 
     public static void Interpolate(TreatmentUnit tu, double years, bool interpolateWaitingSaplings)
     {
-        Interpolate(tu, (float)years, interpolateWaitingSaplings);
+        Interpolate(tu, (float)years, interpolateWaitingSaplings, false, false, false);
     }
 }
