@@ -117,7 +117,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             double pStart = (additionalPeriodsPeriodMidth) ? 2.5 : 0;
             // The filler period makes the 5-year periods that follow line up with the strategic
             // grid. It is skipped when the tactical end already fits that grid.
-            double st = (maxYear - pStart)%5;
+            double st = ((maxYear - pStart)%5 + 5)%5;
             if (st > 0)
             {
                 lastYear = maxYear;
