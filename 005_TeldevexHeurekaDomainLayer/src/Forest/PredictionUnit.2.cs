@@ -96,7 +96,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         private readonly SiteData _siteData;
         private double _plotArea;
         private double _treeExpansionFactor;
-        private double _weight;
+        private double _weight = 1;
         private Guid _cellGuid;
         private readonly Guid _originalCellGuid;
         private readonly Guid _referenceUnitGuid;
@@ -122,14 +122,14 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             get
             {
                 var stems = 0.0;
-                foreach (var tree in _trees)
+                foreach (var tree in Trees)
                 {
                     if (tree.IsValidAndNotRemoved(false, CurrentPeriod))
                         stems += tree.Stems;
                 }
                 // Only trees that are valid and not removed in the current period are counted,
-                // then scaled to per hectare and by Weight. _weight is set only by AssignWeight,
-                // so this stays 0 until that is called.
+                // then scaled to per hectare and by Weight. _weight is 1 until AssignWeight
+                // changes it.
                 return stems * Weight * TreeExpansionFactor;
             }
         }
@@ -354,8 +354,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             initPredictionUnit(maxPeriods, treatmentUnit, true);
             _dataType = CommonForestModels.DataType.TreeData;
 
-            PlotArea = 10d * 10d * Math.PI;
             _siteData = siteData;
+            PlotArea = 10d * 10d * Math.PI;
             _cellGuid = Guid.NewGuid();
             _originalCellGuid = _cellGuid;
             // Here the reference unit GUID is a separate new value and is not the same as the cell
@@ -471,6 +471,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                 standObjectData.SoilBearingCapacity,
                 null
                 );
+            UpdateTreeExpansionFactor();
 
             int period = 0;
             _before[period] = new Period(_siteData, CommonForestModels.PlotTypes.Unknown, CommonForestModels.AgeType.Unknown);
@@ -652,6 +653,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                 slope,
                 surface,
                 soilBearing);
+            UpdateTreeExpansionFactor();
 
             _cellGuid = Guid.NewGuid();
             _originalCellGuid = _cellGuid;
