@@ -62,7 +62,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         /// Multiplier applied together with the expansion factor in Stems. It changes only through
         /// AssignWeight, and the clone methods carry it over unchanged.
         /// </summary>
-        private double _weight;
+        private double _weight = 1;
         /// <summary>
         /// Identity of this unit. Each clone gets a new value, while _originalCellGuid keeps the
         /// value copied from the source, so copies of copies still point at the first unit.
@@ -125,7 +125,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                 // Example: trees with 2 and 3 stems, Weight 1 and factor 31.83 give 5 × 1 × 31.83
                 // = 159.15.
                 var sum = 0.0;
-                foreach (var t in _trees)
+                foreach (var t in Trees)
                 {
                     if (t.IsValidAndNotRemoved(false, CurrentPeriod))
                     {
@@ -430,8 +430,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         {
             initPredictionUnit(maxPeriods, treatmentUnit, true);
             _dataType = DataType.TreeData;
-            PlotArea = 314.1592653589793;
             _siteData = siteData;
+            PlotArea = 314.1592653589793;
             // Unlike the import constructor, this one gives the reference unit its own new guid
             // instead of reusing the cell guid.
             _cellGuid = Guid.NewGuid();
@@ -518,6 +518,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                 standObjectData.SoilBearingCapacity,
                 null);
             _siteData = siteData;
+            UpdateTreeExpansionFactor();
 
             // Seeds period 0 the same way as the other constructors: one Period shared by before
             // and after.
@@ -742,6 +743,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                 ditch, region, eastCoord, northCoord, impedimentFraction, peat, soilMoist, distanceToCoast,
                 groundWater, null, climate, description, texture, split, groundLayer, seedTrees, coordType, maturityClass,
                 siteIndexH, damage, humidity, fieldEstBa, meanAgeTotal, meanAgeBH, slope, surface, soilBearing, null);
+            UpdateTreeExpansionFactor();
             _cellGuid = Guid.NewGuid();
             _originalCellGuid = _cellGuid;
             // Cell, original and reference-unit guid all start as the same new value.
@@ -896,9 +898,9 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             double currentAge;
 
             // In period 0 the age comes from the before aggregates, excluding overstorey trees. In
-            // later periods it is the previous after age plus the period length when a final
-            // felling is found in the current period, and the period length alone otherwise.
-            // Example: previous age 40 and period length 10 give 50 after a final felling and 10
+            // later periods it is the period length alone when a final felling is found in the
+            // current period, and the previous after age plus the period length otherwise.
+            // Example: previous age 40 and period length 10 give 10 after a final felling and 50
             // without one.
             if (currentPeriod == 0)
             {
@@ -907,8 +909,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             else
             {
                 // Find is asked for one period of final-felling or seed-tree final-felling
-                // treatments starting at the current period; any non-zero result counts as a final
-                // felling.
+                // treatments starting at the current period. It returns 0 when one is found there
+                // and -1 otherwise, so isFinalFelling is true when the current period has none.
                 bool isFinalFelling = _trees.TreatmentUnit.Treatments
                                           .Find(currentPeriod,
                                                 TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees, 1) !=
