@@ -210,7 +210,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
             if (property == null)
             {
-                throw new ArgumentException("property", "Given property name does not exist for the supplied type");
+                throw new ArgumentException("Given property name does not exist for the supplied type", "propertyName");
             }
 
             TreatmentUnitResultAttribute tuAttributes = (TreatmentUnitResultAttribute)(System.Attribute.GetCustomAttribute(type, typeof(TreatmentUnitResultAttribute)));
@@ -464,7 +464,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return (_property?.GetHashCode() ?? 0) ^ _treatmentUnitResultType.GetHashCode();
         }
 
         public override string ToString()
