@@ -327,7 +327,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
             // The new results are also copied back into originalResults, but only for types the
             // originals are missing.
-            for (int p = tUnit.StartPeriod; p < newResults.Count; p++)
+            for (int p = 0; p < newResults.Count; p++)
             {
                 Result res = newResults[p];
                 Result origRes = originalResults[p];
@@ -365,6 +365,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             _generation = original._generation;
 
             _beforeAndAfterSame = original._beforeAndAfterSame;
+            _setting = original._setting;
+            _results = original._results == null ? null : original._results.Select(r => r == original ? this : r).ToList();
 
             _treatment = deepCopyResults(original._treatment);
             _after = deepCopyResults(original._after);
