@@ -52,15 +52,15 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         }
         private AllowedProperties _includedProperties;
         /// <summary>
-        /// The field starts as TreatmentResults alone, so it does not match the DefaultValue
-        /// declared on IncludedTypes, which also sets ShowOnlyGeneratedResults.
+        /// The field starts as TreatmentResults alone, matching the DefaultValue
+        /// declared on IncludedTypes.
         /// </summary>
         private AllowedTypes _includedTypes = AllowedTypes.TreatmentResults;
 
         [TypeConverter(typeof(FlagsEnumConverter))]
         [Description("Result types to include")]
         [Category ("Heureka")]
-        [DefaultValue(AllowedTypes.TreatmentResults | AllowedTypes.ShowOnlyGeneratedResults)]
+        [DefaultValue(AllowedTypes.TreatmentResults)]
 
         public AllowedTypes IncludedTypes
         {

@@ -239,7 +239,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
         [Description("Result types to include")]
         [Category("Heureka")]
         [TypeConverter(typeof(FlagsEnumConverter))]
-        [DefaultValue(ResultCollection.AllowedTypes.TreatmentResults | ResultCollection.AllowedTypes.ShowOnlyGeneratedResults)]
+        [DefaultValue(ResultCollection.AllowedTypes.TreatmentResults)]
         public ResultCollection.AllowedTypes Types
         {
             get
