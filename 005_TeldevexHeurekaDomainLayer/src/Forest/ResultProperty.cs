@@ -215,7 +215,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
             if (propertyInfo == null)
             {
-                throw new ArgumentException("property", "Given property name does not exist for the supplied type");
+                throw new ArgumentException("Given property name does not exist for the supplied type", "propertyName");
             }
 
             TreatmentUnitResultAttribute attribute = type.GetCustomAttribute<TreatmentUnitResultAttribute>();
@@ -532,7 +532,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         /// <returns></returns>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return HashCode.Combine(TreatmentUnitResultType, _property);
         }
 
         /// <summary>
