@@ -70,8 +70,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                     // The adapter selects no rows and serves only to write back the TreatmentUnit
                     // rows changed in the dataset.
                     DbDataAdapter da = db.BuildDbAdapter(transaction, @"SELECT * FROM TREATMENTUNIT WHERE 1=0");
-                    StreamReader sr = new StreamReader(_filepath);
                     string line;
+                    using (StreamReader sr = new StreamReader(_filepath))
                     
                     while ((line = sr.ReadLine()) != null)
                     {
