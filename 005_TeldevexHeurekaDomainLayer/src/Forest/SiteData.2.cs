@@ -722,6 +722,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             double siteIndexPine = 0;
             double siteIndexSpruce = 0;
             double? siteIndexH = null;
+            double siteIndexHWeight = 0;
             Bonitet = 0;
             double vegetation = 0;
             double soilMoist = 0;
@@ -838,6 +839,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                     if (siteIndexH == null)
                         siteIndexH = 0.0;
                     siteIndexH += pu.SiteData.SiteIndexH * pu.Weight;
+                    siteIndexHWeight += pu.Weight;
                 }
                 if (pu.SiteData.SiteIndexManagement != null)
                 {
@@ -910,7 +912,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                 //Average value over prediction units
                 siteIndex = numOfSpruceSiteIndexSpecies > numOfPineSiteIndexSpecies ? siteIndexSpruce : siteIndexPine;
                 siteIndex = siteIndex / totWeight;
-                siteIndexH = siteIndexH / totWeight;
+                if (siteIndexHWeight > Double.Epsilon)
+                    siteIndexH = siteIndexH / siteIndexHWeight;
                 Bonitet = Bonitet / totWeight;
             }
 

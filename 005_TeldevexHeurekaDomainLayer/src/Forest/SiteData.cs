@@ -831,6 +831,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             // Stays null unless at least one unit has a height-based site index, so a stand of
             // units without one keeps SiteIndexH null.
             double? siteIndexHSum = null;
+            double siteIndexHWeight = 0;
             double weightSum = 0;
             double pineSiteIndexSum = 0;
             double spruceSiteIndexSum = 0;
@@ -973,9 +974,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                 }
 
                 // Summed only over units that have a height-based site index, then divided by the
-                // total weight.
+                // weight of those units.
                 if (pu.SiteData.SiteIndexH != null)
                 {
+                    siteIndexHWeight += pu.Weight;
                     siteIndexHSum ??= 0;
                     siteIndexHSum += (pu.SiteData.SiteIndexH * pu.Weight);
                 }
@@ -1055,7 +1057,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                     // Uses the dominant species' index from every unit. For example, pine indices
                     // 24 on weight 0.7 and 22 on weight 0.3 give 16.8 + 6.6 = 23.4.
                     meanSiteIndex = (spCounterSpruce > spCounterPine) ? spruceSiteIndexSum / weightSum : pineSiteIndexSum / weightSum;
-                    siteIndexHSum /= weightSum;
+                    if (siteIndexHWeight > double.Epsilon)
+                    {
+                        siteIndexHSum /= siteIndexHWeight;
+                    }
                     Bonitet /= weightSum;
 
                 }
