@@ -107,6 +107,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.SpeciesClass
                 if (_configuration != null)
                     _configuration.TotalColor = pnlTotalColor.BackColor;
             }
+            dlg.Dispose();
         }
 
         private void numericUpDown1_ValueChanged(object sender, EventArgs e)
@@ -122,7 +123,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.SpeciesClass
                 AddSpeciesClassControl(nGroups++);
 
             for (; nGroups > _configuration.NumGroups; nGroups--)
-                flowLayoutPanel1.Controls.RemoveAt(flowLayoutPanel1.Controls.Count - 1);
+                flowLayoutPanel1.Controls[flowLayoutPanel1.Controls.Count - 1].Dispose();
 
             for (int i = 0; i < flowLayoutPanel1.Controls.Count; i++)
                 defineSpeciesClassesForControl(i, (SpeciesClassControl)flowLayoutPanel1.Controls[i]);
@@ -143,7 +144,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.SpeciesClass
             // still to visit.
             for (int i = flowLayoutPanel1.Controls.Count - 1; i >= 0; i--)
                 if (flowLayoutPanel1.Controls[i] is SpeciesClassControl)
-                    flowLayoutPanel1.Controls.RemoveAt(i);
+                    flowLayoutPanel1.Controls[i].Dispose();
             for (int i = 0; i < _configuration.NumGroups; i++)
                 AddSpeciesClassControl(i);
         }
