@@ -137,7 +137,7 @@ public class SpeciesClassConfigurationEditor : UserControl
             return;
         }
 
-        ColorDialog dlg = new ColorDialog();
+        using ColorDialog dlg = new ColorDialog();
         dlg.Color = pnlTotalColor.BackColor;
         dlg.AnyColor = true;
         dlg.FullOpen = true;
@@ -179,7 +179,9 @@ public class SpeciesClassConfigurationEditor : UserControl
             // controls for indices 4 and 3.
             for (int i = oldValue; i > _configuration.NumGroups; i--)
             {
+                Control removed = flowLayoutPanel1.Controls[flowLayoutPanel1.Controls.Count - 1];
                 flowLayoutPanel1.Controls.RemoveAt(flowLayoutPanel1.Controls.Count - 1);
+                removed.Dispose();
             }
         }
 
@@ -216,7 +218,9 @@ public class SpeciesClassConfigurationEditor : UserControl
         {
             if (flowLayoutPanel1.Controls[i] is SpeciesClassControl)
             {
+                Control removed = flowLayoutPanel1.Controls[i];
                 flowLayoutPanel1.Controls.RemoveAt(i);
+                removed.Dispose();
             }
         }
 
