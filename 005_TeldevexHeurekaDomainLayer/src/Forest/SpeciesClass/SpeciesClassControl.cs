@@ -91,15 +91,17 @@ namespace Teldevex.Heureka.DomainLayer.Forest.SpeciesClass
             if (e.Button != MouseButtons.Left)
                 return;
 
-            ColorDialog dlg = new ColorDialog();
-            dlg.Color = classColorPanel.BackColor;
-            dlg.AnyColor = true;
-            dlg.FullOpen = true;
-            if (dlg.ShowDialog(this) == DialogResult.OK)
+            using (ColorDialog dlg = new ColorDialog())
             {
-                classColorPanel.BackColor = dlg.Color;
-                if (ColorChanged != null)
-                    ColorChanged(this, new EventArgs());
+                dlg.Color = classColorPanel.BackColor;
+                dlg.AnyColor = true;
+                dlg.FullOpen = true;
+                if (dlg.ShowDialog(this) == DialogResult.OK)
+                {
+                    classColorPanel.BackColor = dlg.Color;
+                    if (ColorChanged != null)
+                        ColorChanged(this, new EventArgs());
+                }
             }
         }
 
