@@ -73,9 +73,9 @@ namespace Teldevex.Heureka.DomainLayer.Forest.SpeciesClass
                     // new count.
                     if (_groups[i] >= _numGroups)
                     {
-                        _groups[i] = _numGroups - 1;
                         if(i > 1 && i != newNumGroups)                        
-                            _names[i - 1] = _names[newNumGroups - 1] + i.ToString();                        
+                            _names[_groups[i]] = _names[newNumGroups - 1] + i.ToString();                        
+                        _groups[i] = _numGroups - 1;
                     }
                 }
             }
