@@ -33,6 +33,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.SpeciesClass
             {
                 var form = new SpeciesClassEditorForm(_project, controlTable);
                 form.ShowDialog();
+                form.Dispose();
             }
             return value;
         }
