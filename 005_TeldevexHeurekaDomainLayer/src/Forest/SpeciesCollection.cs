@@ -110,7 +110,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             PropertyInfo pi = contextInstance.GetType().GetProperty(context.PropertyDescriptor.Name);
 
             List<PropertyDescriptor> attrs = new List<PropertyDescriptor>();
-            var speciesAttributes = Attribute.GetCustomAttributes(pi, typeof (SpeciesAttribute));
+            var speciesAttributes = pi != null ? Attribute.GetCustomAttributes(pi, typeof (SpeciesAttribute)) : new Attribute[0];
 
             foreach (var attribute in speciesAttributes)
             {
