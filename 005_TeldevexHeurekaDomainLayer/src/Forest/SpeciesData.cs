@@ -206,9 +206,9 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 			// by its own Clone to keep the copies independent.
 			SpeciesData clone = (SpeciesData) MemberwiseClone ();
 			clone._basalArea = _basalArea.Clone ();
-			// The result of this Clone is discarded, so the clone still shares its basal area excl
-			// overstorey collection with the original.
-			clone._basalAreaExclOverstorey.Clone ();
+			// The basal area excl overstorey collection gets its own copy as well, so the clone
+			// does not share it with the original.
+			clone._basalAreaExclOverstorey = _basalAreaExclOverstorey.Clone ();
 
 			clone._noOfStems = _noOfStems.Clone ();
 			clone._noOfStemsSaplings = _noOfStemsSaplings.Clone ();
@@ -218,9 +218,12 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
 			clone._meanAgeExclOverstorey = _meanAgeExclOverstorey.Clone ();
 			clone._realMeanAgeExclOverstorey = _realMeanAgeExclOverstorey.Clone ();
-			// The overstorey, only-overstorey and only-retention height collections are not
-			// re-cloned here and stay shared with the original.
+			// The overstorey, only-overstorey and only-retention height collections are
+			// re-cloned here as well.
 			clone._meanHeightExclOverstorey = _meanHeightExclOverstorey.Clone ();
+			clone._meanHeightOverstorey = _meanHeightOverstorey.Clone ();
+			clone._meanHeightOnlyOverstorey = _meanHeightOnlyOverstorey.Clone ();
+			clone._meanHeightOnlyRetention = _meanHeightOnlyRetention.Clone ();
 			clone._meanDiameterExclOverstorey = _meanDiameterExclOverstorey.Clone ();
 
 			clone._meanHeightMainSaplings = _meanHeightMainSaplings.Clone();
