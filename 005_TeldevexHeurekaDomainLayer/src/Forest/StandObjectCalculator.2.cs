@@ -248,9 +248,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             {
                 double age = data.MeanAge.Value;
  
-                // GetSiteIndexes returns null when SiteIndexSpecies is unset. This is not guarded
-                // here, but SIS being set does not imply a site index species.
+                // GetSiteIndexes returns null when SiteIndexSpecies is unset. SIS being set does
+                // not imply a site index species.
                 SiteIndexManager sManager = GetSiteIndexes(data, mainSpecies);
+                if (sManager == null) return -1;
                 return CalculateMeanHeight(mainSpecies, age, sManager.GetSiteIndexPine(), sManager.GetSiteIndexSpruce());
             }
 
@@ -384,13 +385,13 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                     SpeciesCode specie = getSpecies(row);
                     // Only rows whose diameter is DG (DiameterType false) are averaged. Rows with
                     // other diameter types leave ok false, unless another row is valid.
-                    if (row.MeanDiameter > 0 && !row.DiameterType)    // false == DG.
+                    if (row.MeanDiameter > 0 && !row.DiameterType && stems[specie] + row.Stems > 0)    // false == DG.
                     {
                         // Viktas med stamantal som vikt.
                         double tmpStems = stems[specie] + row.Stems;
                         // This is a running stem-weighted mean. Rows of 100 stems at 20 cm and 300
                         // stems at 24 cm give 23 cm. A row with 0 stems while the running total is
-                        // 0 divides by zero.
+                        // 0 is skipped.
                         diameter[specie] = row.MeanDiameter * row.Stems / tmpStems + diameter[specie] * stems[specie] / tmpStems;
                         stems[specie] = tmpStems;
                         ok = true;
@@ -580,7 +581,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
                     double tmpStem = row.Stems + dictStems[specie];
                     // The height is stem-weighted per species group, like the Dg average. A group
-                    // whose first row has 0 stems divides by zero.
+                    // whose first row has 0 stems skips that row.
+                    if (tmpStem <= 0) continue;
                     dict[specie] = row.MeanHeight * row.Stems / tmpStem + dict[specie] * dictStems[specie] / tmpStem;
                     dictStems[specie] = tmpStem;
                 }
