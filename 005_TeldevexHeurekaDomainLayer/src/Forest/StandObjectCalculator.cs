@@ -223,8 +223,11 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                 {
                     var age = data.MeanAge.Value;
                     var siteIndexes = GetSiteIndexes(data, mainSpecies);
-                    return CalculateMeanHeight(
-                        mainSpecies, age, siteIndexes.GetSiteIndexPine(), siteIndexes.GetSiteIndexSpruce());
+                    if (siteIndexes != null)
+                    {
+                        return CalculateMeanHeight(
+                            mainSpecies, age, siteIndexes.GetSiteIndexPine(), siteIndexes.GetSiteIndexSpruce());
+                    }
                 }
             }
 
@@ -374,9 +377,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                 foreach (StandObjectLayerEntity layer in data.TreeLayers)
                 {
                     var species = getSpecies(layer);
-                    // Only layers with a positive diameter and a false DiameterType flag
-                    // contribute, and any one of them marks the result as based on stand data.
-                    if (layer.MeanDiameter > 0 && layer.MeanDiameter != null && !layer.DiameterType)
+                    // Only layers with a positive diameter, a false DiameterType flag and stems to
+                    // weigh by contribute, and any one of them marks the result as based on stand
+                    // data.
+                    if (layer.MeanDiameter > 0 && layer.MeanDiameter != null && !layer.DiameterType && stemsSum[species] + (layer.Stems ?? 0) > 0)
                     {
                         var stemsCountLastSpec = stemsSum[species];
                         var stemsCountIncLastSpec = stemsCountLastSpec + layer.Stems ?? 0;
@@ -601,8 +605,11 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                     var stemsCountLastSpec = layer.Stems + stemsSum[species] ?? 0;
                     // Same running weighted mean as for DG: layers of 200 stems at 10 m and 300
                     // stems at 15 m give 15*300/500 + 10*200/500 = 13 m.
-                    meanHeight[species] = layer.MeanHeight.Value * layer.Stems.Value / stemsCountLastSpec
-                                          + meanHeight[species] * stemsSum[species] / stemsCountLastSpec;
+                    if (stemsCountLastSpec > 0)
+                    {
+                        meanHeight[species] = layer.MeanHeight.Value * layer.Stems.Value / stemsCountLastSpec
+                                              + meanHeight[species] * stemsSum[species] / stemsCountLastSpec;
+                    }
                     stemsSum[species] = stemsCountLastSpec;
                 }
 
