@@ -184,6 +184,9 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             _yearOffset = t._yearOffset;
             _treatedArea = t._treatedArea;
             _priority = t._priority;
+            _thinningPriority = t._thinningPriority;
+            _finalFellingPriority = t._finalFellingPriority;
+            _seedlingAge = t._seedlingAge;
             CheckerboardColor = t.CheckerboardColor;
             if (t._fertilizationDetails != null)
             {
@@ -358,6 +361,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             if (_regenerationDetails != null)
             {
                 t._regenerationDetails = (RegenerationTreatmentDetails)_regenerationDetails.Clone();
+            }
+            if (_cleaningDetails != null)
+            {
+                t._cleaningDetails = (CleaningTreatmentDetails)_cleaningDetails.Clone();
             }
             return t;
         }
