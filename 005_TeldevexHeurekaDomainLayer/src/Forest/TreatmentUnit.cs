@@ -33,7 +33,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest {
         private SortedDictionary<DateTime, TrialSerieRevision> _trialSerieRevisions = new SortedDictionary<DateTime, TrialSerieRevision>();
         private Dictionary<int, List<IGrowthAdjuster>> _growthAdjusters;
         private double _impediment;
-        private readonly List<int> _reservedForIntensiveFertilization = new List<int>();
+        private List<int> _reservedForIntensiveFertilization = new List<int>();
 
         private PredictionUnitCollection _predictionUnits;
         private PredictionUnitInfo[] _predictionUnitInfos;
@@ -1293,6 +1293,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest {
             // for InitializePredictionUnits.
             p._predictionUnits = new PredictionUnitCollection();
             p._mergedPredictionUnits = null;
+            p._predUnitCategories = null;
+            p._reservedForIntensiveFertilization = new List<int>(_reservedForIntensiveFertilization);
             p._correctionFactors = _correctionFactors.Clone();
             p._overstoreyCorrectionFactors = _overstoreyCorrectionFactors.Clone();
             p._retentionCorrectionFactors = _retentionCorrectionFactors.Clone();
