@@ -53,7 +53,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
         /// <summary>
         /// Grows by 10 slots when full, so a default collection goes 10, 20, 30. Null items are
-        /// stored, but this does not set the null flag.
+        /// stored and set the null flag.
         /// </summary>
         public void Add(TreatmentUnit aTreatmentUnit)
         {
@@ -62,6 +62,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             
             _list[_count] = aTreatmentUnit;
             _count++;
+            if (aTreatmentUnit == null)
+                _hasNullValues = true;
         }
 
         /// <summary>
@@ -127,12 +129,13 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             // array is copied. For example, a count of 5 plus a source capacity of 20 needs 25
             // slots.
             int idx = aCol._capacity + _count;
+            TreatmentUnit[] source = aCol._list;
             if (idx > _capacity)
                 increaseCapacity(idx);
             
             // Copies the source's spare null slots too. They land past the new _count, so the list
             // is unchanged.
-            aCol._list.CopyTo(_list, _count);
+            source.CopyTo(_list, _count);
             _count += aCol._count;
             updateHasNullValues();
         }
@@ -254,9 +257,9 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         }
 
         /// <summary>
-        /// No sync object is returned, so callers cannot lock on SyncRoot.
+        /// Returns the collection itself, so callers can lock on it through ICollection.
         /// </summary>
-        public object SyncRoot { get { return null; } }
+        public object SyncRoot { get { return this; } }
         #endregion
 
         #region IEnumerable<TreatmentUnit> Members
