@@ -76,6 +76,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
             _list[_count] = aTreatmentUnitInfo;
             _count++;
+            if (aTreatmentUnitInfo == null)
+                _hasNullValues = true;
         }
 
         /// <summary>
@@ -149,11 +151,12 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             // Sized from the source's capacity, not its count, because the whole source array is
             // copied, including empty tail slots.
             int tempCapacity = aCol._capacity + _count;
+            TreatmentUnitInfo[] source = aCol._list;
             if (tempCapacity > _capacity)
                 increaseCapacity(tempCapacity);
             // Copies every slot of aCol, but only aCol._count of them become live; the rest land
             // past _count as nulls.
-            aCol._list.CopyTo(_list, _count);
+            source.CopyTo(_list, _count);
             _count += aCol._count;
             updateHasNullValues();
         }
@@ -281,8 +284,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
         public object SyncRoot
         {
-            // Returns null, so callers cannot lock on this collection through ICollection.
-            get { return null; }
+            // Returns the collection itself, so callers can lock on it through ICollection.
+            get { return this; }
         }
 
         #endregion ICollection Members;
