@@ -171,8 +171,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
         /// <summary>
         /// Reads a tree for period 0 from a record laid out like SqlSelectTree, with columns in
-        /// DBCol order. AgeToBH is looked up before SpeciesGroup is assigned below, so it uses the
-        /// species group's default value. With a null p, no unit is attached.
+        /// DBCol order. AgeToBH is looked up after SpeciesGroup is assigned below, so it uses the
+        /// tree's species group. With a null p, no unit is attached.
         /// </summary>
         public Tree(int maxPeriods, PredictionUnit p, IDataRecord recTree)
         {
@@ -180,7 +180,6 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             {
                 PredictionUnit = p;
                 _tUnit = p.TreatmentUnit;
-                AgeToBH = (float)p.SiteData.AgeToBH[SpeciesGroup];
             }
 
 
@@ -196,6 +195,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             Species = (SpeciesCode)recTree.GetInt32((int)DBCol.Species);
 
             SpeciesGroup = SpeciesCodeConverter.GetSpeciesGroupCode(Species);
+            if (p != null)
+                AgeToBH = (float)p.SiteData.AgeToBH[SpeciesGroup];
 
             if (!recTree.IsDBNull((int)DBCol.Diameter))
                 _diameter[0] = Convert.ToSingle(recTree.GetValue((int)DBCol.Diameter));
@@ -1568,9 +1569,11 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         public Tree Clone()
         {
             var t = (Tree)MemberwiseClone();
-            // Bark thickness and wind mortality are not recloned, so the copy shares those two
-            // arrays with the source.
+            // Every per-period array is recloned, so the copy shares none of them with the source.
             t.TreeGuid = Guid.NewGuid();
+            t._bal = (double[])_bal.Clone();
+            t._barkThickness = (float[])_barkThickness.Clone();
+            t._windMortality = (float[])_windMortality.Clone();
             t._calculationAgeBH = (float[])_calculationAgeBH.Clone();
             t._ageBH = (float[])_ageBH.Clone();
             t._ageTotal = (float[])_ageTotal.Clone();
