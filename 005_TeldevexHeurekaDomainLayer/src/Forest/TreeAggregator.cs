@@ -41,14 +41,14 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         {
             Dictionary<string, IList<Tree>> classes = new Dictionary<string, IList<Tree>>();
 
-            // Retained trees go to the not-aggregated list but still pass into baseList, so unless
-            // they are saplings they are also aggregated.
+            // Retained trees go to the not-aggregated list and are kept out of baseList, so they
+            // are not also aggregated.
             treesNotAggregated = new List<Tree>(trees.Where(t => (t.TreeTypeArray[0] & TreeType.Retained) > 0));
 
             // We can't aggregate saplings
             float minDiameter, maxDiameter;
             // Saplings are left out entirely: neither aggregated nor returned as not aggregated.
-            List<Tree> baseList = trees.Where(t => (t.TreeTypeArray[0] & TreeType.Sapling) == 0).ToList();
+            List<Tree> baseList = trees.Where(t => (t.TreeTypeArray[0] & TreeType.Sapling) == 0 && (t.TreeTypeArray[0] & TreeType.Retained) == 0).ToList();
             Tree maxTree = findThinnestThickestTrees(baseList, out minDiameter, out maxDiameter);
 
             // The thickest tree is kept alone so the aggregate keeps the true maximum diameter.
