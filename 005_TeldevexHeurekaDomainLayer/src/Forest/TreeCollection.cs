@@ -817,13 +817,11 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                         tc._before[i] = tc._after[i];
                     }
                 }
-                // A Before entry is copied here only when the clone's slot already holds the
-                // shared copy from above, and that copy is then replaced with a separate one. Any
-                // other Before entry stays null in the clone and is rebuilt from the cloned trees
-                // when first requested.
+                // A Before entry that is not already shared with the After copy above gets its
+                // own separate copy here.
                 if (_before[i] != null)
                 {
-                    if (tc._before[i] != null)
+                    if (tc._before[i] == null)
                     {// could also check for ReferenceEquals
                         tc._before[i] = _before[i].Clone(tc);
                     }
@@ -1126,7 +1124,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             this._FirstDeadTree = Math.Min(_FirstDeadTree, this._FirstInvalidTree);
             this._FirstWaitingTree = Math.Min(_FirstWaitingTree, this._FirstDeadTree);
             this._FirstPlant = Math.Min(_FirstPlant, this._FirstWaitingTree);
-            this._FirstIngrownTree = Math.Max(_FirstIngrownTree, this._FirstPlant);
+            this._FirstIngrownTree = Math.Min(_FirstIngrownTree, this._FirstPlant);
 
             updateInnerCollections();
         }
