@@ -132,6 +132,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
 
             if (selectDB.ShowDialog() == DialogResult.OK)
             {
+                ((Project)Project).PropertyChanged -= _project_PropertyChanged;
                 ((Project)Project).PropertyChanged += _project_PropertyChanged;
                 // Assigning ForestDb raises PropertyChanged, which refreshes the text and colour
                 // through _project_PropertyChanged.
