@@ -147,6 +147,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
 
                 if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
+                    ((Project)Project).PropertyChanged -= _project_PropertyChanged;
                     ((Project)Project).PropertyChanged += _project_PropertyChanged;
                     // Only OK replaces ForestDb, with a new DBInfo built from the dialog's type,
                     // provider and connection string; cancelling changes nothing.
