@@ -2,10 +2,10 @@
  * Removes the forest data of selected areas, and of all their sub-areas, from the active project's
  * forest database after the user confirms. The constructor binds to the active project's analysis
  * area and refuses to build when that area has no usable forest database. RemoveForests expands
- * the selection into a flat list and removes those areas from the project analysis area. It then
- * runs the forest manager's deleter inside a progress form. When the deleter finishes normally,
- * both the project area and the disconnected area passed in are refreshed, so views built on
- * either reflect the deletion.
+ * the selection into a flat list and runs the forest manager's deleter on it inside a progress
+ * form. When the deleter finishes normally, those areas are removed from the project analysis
+ * area and both the project area and the disconnected area passed in are refreshed, so views built
+ * on either reflect the deletion.
  */
 using System;
 using System.Collections.Generic;
@@ -113,17 +113,15 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
                 IList<Area> collectAreaList = new List<Area>();
                 foreach (var area in areas)
                 {
-                    addAreas(area, collectAreaList);
+                    if (area != null)
+                        addAreas(area, collectAreaList);
                 }
-                // The areas are taken out of the project analysis area before the deleter is
-                // created from the same list.
-                _projectAnalysisArea.RemoveAreas(collectAreaList);
-
                 AreaCollection areaCollection = new AreaCollection();
                 areaCollection.AddRange(collectAreaList);
 
                 // The progress form runs the deleter. Cancel and Abort each return without
-                // refreshing and without the completion message.
+                // refreshing and without the completion message; the deleter rolls back, so the
+                // areas stay in the project analysis area.
                 using (ProgressForm frm = new ProgressForm(_projectAnalysisArea.GetForestManager().GetDeleter(areaCollection) ))
                 {
                     DialogResult res = frm.ShowDialog();
@@ -145,7 +143,9 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
                         return;
                     }
                 }
-                // Reached only when the progress form closed with neither Cancel nor Abort.
+                // Reached only when the progress form closed with neither Cancel nor Abort. Only
+                // then are the deleted areas taken out of the project analysis area.
+                _projectAnalysisArea.RemoveAreas(collectAreaList);
                 _projectAnalysisArea.Refresh();
                 _disconnectedAnalysisArea.Refresh();
                 MessageBox.Show(Resources.RemoveForestDialog_msg_RemovalCompleted, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Information);
