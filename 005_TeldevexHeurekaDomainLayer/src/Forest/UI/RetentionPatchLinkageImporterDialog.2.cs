@@ -65,6 +65,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
         private void _browseButton_Click(object sender, EventArgs e)
         {
             string folder = _store.GetObject(StoreName, "").ToString();
+            if (File.Exists(folder))
+                folder = Path.GetDirectoryName(folder);
             var openFileDialog = new OpenFileDialog() { Filter = Filter };
 
             if (folder.Length > 0 && new DirectoryInfo(folder).Exists)
@@ -93,8 +95,9 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
             try
             {
                 RetentionPatchLinkageImporter importer = new RetentionPatchLinkageImporter(_pathTextBox.Text,area.ForestDb);
-                var form = new ProgressForm(importer);
-                var dialogResult = form.ShowDialog();
+                System.Windows.Forms.DialogResult dialogResult;
+                using (var form = new ProgressForm(importer))
+                    dialogResult = form.ShowDialog();
 
                 // A failure recorded by the importer is rethrown so it reaches the ErrorDialog.
                 // Close is then skipped and the dialog stays open.
