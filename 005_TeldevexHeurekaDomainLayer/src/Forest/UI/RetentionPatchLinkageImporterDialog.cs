@@ -58,6 +58,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
         private void _browseButton_Click(object sender, EventArgs e)
         {
             var storedPath = _store.GetObject<string>(StoreName, "").ToString();
+            if (storedPath.Length > 0 && File.Exists(storedPath))
+                storedPath = Path.GetDirectoryName(storedPath) ?? storedPath;
             var openDialog = new OpenFileDialog { Filter = Filter };
             // The stored value is used as the starting folder only when it is non-empty and exists
             // as a directory; otherwise the file dialog picks its own start.
@@ -84,6 +86,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
                 var importer = new RetentionPatchLinkageImporter(_pathTextBox.Text, analysisArea.ForestDb);
                 var progress = new ProgressForm(importer);
                 var result = progress.ShowDialog();
+                progress.Dispose();
                 // A failure captured by the importer during the progress run is raised here so the
                 // catch block shows it, even when the progress form returned OK.
                 if (importer.ImportException != null)
