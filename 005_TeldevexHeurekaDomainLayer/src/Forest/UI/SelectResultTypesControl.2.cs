@@ -218,9 +218,9 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
 
             resultControl1.CollapseAll();
 
-            // GetCallingAssembly reports whichever assembly made the call into this method, as the
-            // runtime sees it, so the result variables added here depend on how Load is invoked.
-            Assembly myassembly = Assembly.GetCallingAssembly();
+            // GetExecutingAssembly reports the assembly that contains this control, so the result
+            // variables added here do not depend on how Load is invoked.
+            Assembly myassembly = Assembly.GetExecutingAssembly();
             
             resultControl1.ResultVariables.Add(myassembly);           
             resultControl1.BuildTree(null, null, null);
@@ -247,12 +247,14 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
             {
                 // The finally block restores the cursor even when the dialog throws.
                 Cursor = Cursors.WaitCursor;
-                UserResultDialog dlg = new UserResultDialog();
-                DialogResult dlgResult = dlg.ShowDialog(this);
-                if (dlgResult == DialogResult.OK)
+                using (UserResultDialog dlg = new UserResultDialog())
                 {
-                    // User node names are refreshed only when the dialog is confirmed with OK.
-                    resultControl1.RefreshUserNodeNames(null);
+                    DialogResult dlgResult = dlg.ShowDialog(this);
+                    if (dlgResult == DialogResult.OK)
+                    {
+                        // User node names are refreshed only when the dialog is confirmed with OK.
+                        resultControl1.RefreshUserNodeNames(null);
+                    }
                 }
             }
             finally
@@ -277,7 +279,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
             {
                 return;
             }
-            SelectSimulationDialog dlg = new SelectSimulationDialog(config.SimulationManager);
+            using (SelectSimulationDialog dlg = new SelectSimulationDialog(config.SimulationManager))
+            {
             dlg.MultiSelect = false;
             if (dlg.ShowDialog() == DialogResult.OK)
             {
@@ -298,6 +301,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
                 }
                 resultControl1.CollapseAll();
 
+            }
             }
 
         }
