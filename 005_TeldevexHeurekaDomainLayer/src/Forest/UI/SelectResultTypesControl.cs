@@ -1,7 +1,7 @@
 /*
  * Wraps a ResultControl tree and lets the user change, save and restore which result types or
- * properties are checked in it. On Load, the tree is built from the result variables of the
- * calling assembly. In MultipleProperties mode, the last selection is then restored. Selections
+ * properties are checked in it. On Load, the tree is built from the result variables of this
+ * control's assembly. In MultipleProperties mode, the last selection is then restored. Selections
  * live in two places, each keyed by a section prefix plus StoreIdentifier: the "last" selection in
  * the active project's ProjectConfiguration, and the "default" selection in the global
  * "ResultTypes" configuration store. StoreIdentifier should therefore be set before Load, and
@@ -244,9 +244,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
 
             resultControl1.CollapseAll();
 
-            // GetCallingAssembly returns the assembly of the method that invoked this handler,
-            // which is not necessarily this assembly.
-            Assembly assembly = Assembly.GetCallingAssembly();
+            // The result variables come from the assembly that contains this control.
+            Assembly assembly = typeof(SelectResultTypesControl).Assembly;
             resultControl1.ResultVariables.Add(assembly);
             resultControl1.BuildTree(null, null, null);
 
@@ -273,10 +272,12 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
                 Cursor = Cursors.WaitCursor;
                 // The finally block restores the cursor even if the dialog throws. Node names are
                 // refreshed only after OK.
-                UserResultDialog dlg = new UserResultDialog();
-                if (dlg.ShowDialog(this) == DialogResult.OK)
+                using (UserResultDialog dlg = new UserResultDialog())
                 {
-                    resultControl1.RefreshUserNodeNames(null);
+                    if (dlg.ShowDialog(this) == DialogResult.OK)
+                    {
+                        resultControl1.RefreshUserNodeNames(null);
+                    }
                 }
             }
             finally
@@ -299,7 +300,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
             if (resultConfig == null)
                 return;
 
-            SelectSimulationDialog dlg = new SelectSimulationDialog(resultConfig.SimulationManager, new Type[] { });
+            using (SelectSimulationDialog dlg = new SelectSimulationDialog(resultConfig.SimulationManager, new Type[] { }))
+            {
             dlg.MultiSelect = false;
             if (dlg.ShowDialog() == DialogResult.OK)
             {
@@ -322,6 +324,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
                 }
 
                 resultControl1.CollapseAll();
+            }
             }
         }
 
