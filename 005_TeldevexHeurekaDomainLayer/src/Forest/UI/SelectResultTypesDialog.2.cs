@@ -148,6 +148,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
 		private void setPanelVisible(Panel p, bool visible)
 		{
 
+			bool wasVisible = _visibility[p];
 			p.Visible = visible;
 			_visibility[p] = visible;
 
@@ -172,13 +173,16 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
 			minSize.Height = 278 + _panelHeight;
 			MinimumSize = minSize;
 
-			// The form grows or shrinks by exactly one panel height. This only stays right if each
-			// panel's visibility really changes, so calling this twice with the same value moves
-			// the height twice.
-			if (visible)
-				Height += p.Height;
-			else
-				Height -= p.Height;
+			// The form grows or shrinks by exactly one panel height, and only when the panel's
+			// visibility really changes, so calling this twice with the same value moves the
+			// height once.
+			if (visible != wasVisible)
+			{
+				if (visible)
+					Height += p.Height;
+				else
+					Height -= p.Height;
+			}
 		}
 
 		/// <summary>
@@ -636,10 +640,9 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
         /// </summary>
         /// <param name="show">Visible if true</param>
         public void ShowRandomSeed(bool show) {
-            // The random seed and Monte Carlo panels use setControlVisible, not setPanelVisible.
-            // Their _visibility entries stay true from the constructor, so they keep counting
-            // toward the panel height while hidden.
-            setControlVisible(_randomSeedPanel, show);             
+            // The random seed and Monte Carlo panels use setPanelVisible, so their _visibility
+            // entries follow their visibility and hidden panels do not count toward the panel height.
+            setPanelVisible(_randomSeedPanel, show);             
             referenceYearToolTip.SetToolTip(_randomSeedNumericUpDown, Resources.SelectResultTypesDialog_Random_seed_Tooltip);
 		}
 
@@ -648,7 +651,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
         /// </summary>
         /// <param name="show">Visible if true</param>
         public void ShowMonteCarloSimulations(bool show) {
-            setControlVisible(_monteCarloPanel, show);  
+            setPanelVisible(_monteCarloPanel, show);  
 		}
 		
         /// <summary>
@@ -832,7 +835,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
             _logDestinationPanel.Enabled = _logToFileCheckBox.Checked;
 			// Only an empty destination is filled from the settings, so a path the user typed is
 			// kept when logging is switched on again.
-			if (String.IsNullOrEmpty(this.LogFileDestination))
+			if (String.IsNullOrEmpty(this._destinationTextBox.Text))
 			{
 				// set the default log file path from the app settings
 				this.LogFileDestination = AppSettingsManager.Settings<LogFileSettings>().TreeLogDirectory;
