@@ -171,6 +171,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
 
         private void setPanelVisible(Panel p, bool visible)
         {
+            bool wasVisible = _visibility[p];
             p.Visible = visible;
             // The map entry is updated before the sum below, so the new state of p is already
             // counted in _panelHeight.
@@ -192,15 +193,19 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
             // the minimum becomes 278 + 160 = 438.
             minimumSize.Height = 278 + _panelHeight;
             MinimumSize = minimumSize;
-            // The form grows or shrinks by exactly the panel's height, so the space left for the
-            // result tree stays the same when panels are toggled.
-            if (visible)
+            // The form grows or shrinks by exactly the panel's height, and only when the panel's
+            // visibility really changes, so the space left for the result tree stays the same when
+            // panels are toggled or shown twice.
+            if (visible != wasVisible)
             {
-                Height += p.Height;
-            }
-            else
-            {
-                Height -= p.Height;
+                if (visible)
+                {
+                    Height += p.Height;
+                }
+                else
+                {
+                    Height -= p.Height;
+                }
             }
         }
 
@@ -582,14 +587,14 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
 
         public void ShowRandomSeed(bool show)
         {
-            setControlVisible(_randomSeedPanel, show);
+            setPanelVisible(_randomSeedPanel, show);
             // The tooltip text comes from the resources and is set on every call, whether the
             // panel is shown or hidden.
             referenceYearToolTip.SetToolTip(_randomSeedNumericUpDown, Resources.SelectResultTypesDialog_Random_seed_Tooltip);
         }
         public void ShowMonteCarloSimulations(bool show)
         {
-            setControlVisible(_monteCarloPanel, show);
+            setPanelVisible(_monteCarloPanel, show);
         }
 
         public void ShowAssignmentRandomSeedPanel(bool show)
@@ -789,9 +794,9 @@ namespace Teldevex.Heureka.DomainLayer.Forest.UI
             // ticked.
             selectPeriodsControl1.Enabled = _logToFileCheckBox.Checked;
             _logDestinationPanel.Enabled = _logToFileCheckBox.Checked;
-            // LogFileDestination reads as empty whenever logging is off. Because of that,
-            // unticking the box also reloads the stored folder into the textbox.
-            if (string.IsNullOrEmpty(LogFileDestination))
+            // Only an empty destination is filled from the settings, so a path the user typed is
+            // kept when logging is switched off and on again.
+            if (string.IsNullOrEmpty(_destinationTextBox.Text))
             {
                 LogFileDestination = AppSettingsManager.Settings<LogFileSettings>().TreeLogDirectory;
             }
