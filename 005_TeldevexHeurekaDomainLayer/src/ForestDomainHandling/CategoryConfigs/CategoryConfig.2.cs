@@ -329,8 +329,9 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.CategoryConfigs {
                 string description = entries[2].Trim();
                 string categoryName = entries[3].Trim();
                 int period;
-                // A later non-numeric period is not rejected; it becomes period 0.
-                int.TryParse(entries[4].Trim(), out period);
+                if (!int.TryParse(entries[4].Trim(), out period)) {
+                    throw new Exception("Invalid period in file: " + entries[4].Trim());
+                }
 
                 var row = new CategoryRow(areaLevel2, areaLevel3, description, categoryName, period);
                 cc._importedData.Add(row);

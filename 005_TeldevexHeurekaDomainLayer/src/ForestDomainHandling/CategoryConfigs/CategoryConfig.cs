@@ -363,7 +363,8 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.CategoryConfigs
                 string treatmentUnitDescription = parts[2].Trim();
                 string categoryName = parts[3].Trim();
                 int period;
-                int.TryParse(parts[4].Trim(), out period);
+                if (!int.TryParse(parts[4].Trim(), out period))
+                    throw new Exception("Invalid period in file: " + parts[4].Trim());
                 CategoryRow row = new CategoryRow(areaLevel2, areaLevel3, treatmentUnitDescription, categoryName, period);
 
                 cc._importedData.Add(row);
