@@ -38,9 +38,9 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling {
 
                 // Update oldCategories to contain the actual CCs instead of their areas:
                 foreach (ControlCategoryTreatmentUnits ccTus in _lastCategories) {
-                    // Percentage of the total adjusted area. If the total is zero, this gives NaN
-                    // or infinity.
-                    double percentage = 100.0 * ccTus.TreatmentUnits.Sum(t => t.AdjustedAreaFactor) / totalArea;
+                    // Percentage of the total adjusted area, counting production units only like
+                    // the total. If the total is zero, this gives NaN or infinity.
+                    double percentage = 100.0 * ccTus.TreatmentUnits.Where(t => t.TreatmentUnitType != CommonForestModels.TreatmentUnitType.NatureConservation).Sum(t => t.AdjustedAreaFactor) / totalArea;
                     oldCategories[ccTus.ControlCategory] = percentage;
                 }
 
