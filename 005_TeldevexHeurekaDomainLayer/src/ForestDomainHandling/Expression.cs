@@ -131,7 +131,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
                 }
                 else
                 {
-                    _valueList.Clear();
+                    _valueList = new List<object>();
                     foreach (object o in value)
                     {
                         if (Condition.PropertyType == typeof(Guid) && o is string)
@@ -394,6 +394,12 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
                     break;
                 case OperatorSimple.NotIn:
                     sb.Append("Not In");
+                    break;
+                case OperatorSimple.Contains:
+                    sb.Append("Contains");
+                    break;
+                case OperatorSimple.BeginsWith:
+                    sb.Append("Begins With");
                     break;
             }
         }
