@@ -174,6 +174,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
         {
             var dialog = new ImportCategoryConfigurationDialog();
             dialog.ShowDialog(this);
+            dialog.Dispose();
             // Reloads whatever the import dialog returned, so new configs appear and missing ones
             // are cleared from rows.
             loadImportedConfigs();
@@ -203,6 +204,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
                 {
                     var dialog = new CategoryAssignmentPreviewDialog(_template, domain, config);
                     dialog.ShowDialog(this);
+                    dialog.Dispose();
                 }
             }
         }
@@ -215,6 +217,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
             {
                 var manageDialog = new ManageCategoryConfigsDialog(loadedConfigs);
                 manageDialog.ShowDialog(this);
+                manageDialog.Dispose();
                 loadImportedConfigs();
             }
         }
