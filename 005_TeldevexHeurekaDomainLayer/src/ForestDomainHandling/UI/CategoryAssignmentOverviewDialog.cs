@@ -169,8 +169,8 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
 
         private void _importButton_Click(object sender, EventArgs e)
         {
-            var dlg = new ImportCategoryConfigurationDialog();
-            dlg.ShowDialog(this);
+            using (var dlg = new ImportCategoryConfigurationDialog())
+                dlg.ShowDialog(this);
 
             // Reloads whatever the import dialog's result, so newly imported configurations appear
             // in the combo list.
@@ -195,10 +195,10 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
                 // both the domain and the config must be found.
                 var config = _configs.FirstOrDefault(c => c.Guid == gridContainer.ConfigGuid);
 
-                if(forestDomain != null && config != null)
+                if(gridContainer.AssignmentMethod == CategoryAssignmentMethod.FromFile && forestDomain != null && config != null)
                 {
-                    var previewDlg = new CategoryAssignmentPreviewDialog(_template, forestDomain, config);
-                    previewDlg.ShowDialog(this);
+                    using (var previewDlg = new CategoryAssignmentPreviewDialog(_template, forestDomain, config))
+                        previewDlg.ShowDialog(this);
                 }
                
             }
@@ -209,8 +209,8 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
             var iConfigs = projectImportedConfigs();
             if (iConfigs != null)
             {
-                var dlg = new ManageCategoryConfigsDialog(iConfigs);
-                dlg.ShowDialog(this);
+                using (var dlg = new ManageCategoryConfigsDialog(iConfigs))
+                    dlg.ShowDialog(this);
 
                 // Reload so deleted configurations leave the list and rows that used them are
                 // reset.
