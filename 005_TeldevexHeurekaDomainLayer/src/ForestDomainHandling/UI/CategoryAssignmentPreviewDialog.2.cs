@@ -22,6 +22,8 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
         private ICategoryConfig _config;
         private IList<TreatmentUnitInfo> _treatmentUnits;
         private IDictionary<Guid, Color> _colorDictionary;
+        private bool _gridFillRunning;
+        private bool _gridRefillPending;
 
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.DataGridView dataGridView1;
@@ -58,15 +60,27 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
         /// </summary>
         private async void setupGrid()
         {
+            if (_gridFillRunning)
+            {
+                _gridRefillPending = true;
+                return;
+            }
+            _gridFillRunning = true;
             showLoader();
             try
             {
-                await cacheTreatmentUnits();
-                initGridColumns();
-                await fillGrid();
+                do
+                {
+                    _gridRefillPending = false;
+                    await cacheTreatmentUnits();
+                    initGridColumns();
+                    await fillGrid();
+                }
+                while (_gridRefillPending);
             }
             finally
             {
+                _gridFillRunning = false;
                 hideLoader();
             }
         }
@@ -146,6 +160,11 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
                 // project's current assignments.
                 _config.CacheFromProject(_template.Project);
             });
+
+            if (_gridRefillPending)
+            {
+                return;
+            }
 
             foreach (var treatmentUnit in _treatmentUnits)
             {
