@@ -40,6 +40,8 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
         /// any grid fill reads it through colorFromConfig.
         /// </summary>
         private IDictionary<Guid, Color> _colorDictionary;
+        private bool _gridBuilding;
+        private bool _gridRebuildPending;
 
         public CategoryAssignmentPreviewDialog(
             ForestDomainTemplate template,
@@ -64,16 +66,27 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
         /// </summary>
         private async void setupGrid()
         {
+            if (_gridBuilding)
+            {
+                _gridRebuildPending = true;
+                return;
+            }
+            _gridBuilding = true;
             showLoader();
             try
             {
-                await cacheTreatmentUnits();
-                // Columns must exist before fillGrid, which indexes cells by period position.
-                initGridColumns();
-                await fillGrid();
+                do
+                {
+                    _gridRebuildPending = false;
+                    await cacheTreatmentUnits();
+                    // Columns must exist before fillGrid, which indexes cells by period position.
+                    initGridColumns();
+                    await fillGrid();
+                } while (_gridRebuildPending);
             }
             finally
             {
+                _gridBuilding = false;
                 hideLoader();
             }
         }
@@ -135,6 +148,8 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
                 // lookup below.
                 _config.CacheFromProject(_template.Project);
             });
+            if (_gridRebuildPending)
+                return;
             foreach (var treatmentUnitInfo in _treatmentUnits)
             {
                 // After the await this loop runs back on the UI thread, so rows can be added
