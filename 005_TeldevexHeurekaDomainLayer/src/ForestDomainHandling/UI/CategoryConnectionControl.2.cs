@@ -135,12 +135,14 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
 			{
 				// When breakpoints change, the area columns are rebuilt and the rows reloaded so
 				// that the columns and TargetAreaList stay aligned.
-				_forestDomain.PeriodBreakpointsChanged += (o, e) =>
-				{
-					initTargetAreaColumns();
-					loadData();
-				};
+				_forestDomain.PeriodBreakpointsChanged += onPeriodBreakpointsChanged;
 			}
+		}
+
+		private void onPeriodBreakpointsChanged(object sender, EventArgs e)
+		{
+			initTargetAreaColumns();
+			loadData();
 		}
 
 		private void initCombos()
@@ -418,9 +420,9 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
 				}
 			}
 
-			// The sum has to hit exactly 100 within double.Epsilon, so for example 33.33 + 33.33 +
-			// 33.34 can fail through rounding even though it looks correct.
-			if (Math.Abs(area - 100.0) > double.Epsilon)
+			// The sum is rounded to the two decimals shown in the grid before it is compared with
+			// 100, so for example 33.33 + 33.33 + 33.34 passes despite floating point rounding.
+			if (Math.Abs(Math.Round(area, 2) - 100.0) > double.Epsilon)
 			{
 				message = Resources.CategoryConnectionControl_Target_Area_Sum;
 				return false;
@@ -489,6 +491,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
 							cb.SelectedItem = conCat;
 						}
 					}
+					d.Dispose();
 				}
 			}
 
@@ -498,7 +501,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
 
 		private void removeConnection(int rowindex)
 		{
-			_controlCategoryConnections.RemoveAt(rowindex);
+			_controlCategoryConnections.Remove((ControlCategoryConnection)dataGridView1.Rows[rowindex].Tag);
 		}
 
 		/*Last correct edit value is still in effect if validatingCell is cancelled */
@@ -566,10 +569,9 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
 					if (txt != null && txt.EditingControlFormattedValue != null)
 					{
 						var area = txt.EditingControlFormattedValue.ToString().Replace("%", string.Empty).Replace(",", ".");
-						// This parse uses the current culture, unlike validation, which uses the
-						// invariant culture; the list index i matches the column's position in
-						// _areaColumns.
-						cc.TargetAreaList[i] = double.TryParse(area, out double value) ? value : 0.0;
+						// This parse uses the invariant culture, like validation; the list index i
+						// matches the column's position in _areaColumns.
+						cc.TargetAreaList[i] = double.TryParse(area, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out double value) ? value : 0.0;
 					}
 				}
 			}
@@ -612,8 +614,9 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
 			var tb = e.Control as TextBox;
 			if (tb != null)
 			{
-				// KeyPress is added on every edit without being removed first, so a reused text
-				// box keeps collecting subscriptions.
+				// KeyPress is removed before it is added, so a reused text box keeps a single
+				// subscription.
+				tb.KeyPress -= InputHelper.KeyPress_ensureDecimal;
 				tb.KeyPress += InputHelper.KeyPress_ensureDecimal;
 				// The "%" suffix from formatting is removed before editing so the decimal-only key
 				// filter and the parsing see a plain number.
@@ -627,12 +630,13 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
 
 		public void RemoveEmptyRows()
 		{
-			// The grid row indices are turned into connection objects before removal, so that
+			// The grid row indices are turned into row objects before removal, so that
 			// removing items does not shift the indices still to be processed.
-			var emptyRowIdxToCC = new List<ControlCategoryConnection>(GetEmptyRows().Select(i => _controlCategoryConnections[i]));
-			foreach (var cnn in emptyRowIdxToCC)
+			var emptyRowIdxToCC = new List<DataGridViewRow>(GetEmptyRows().Select(i => dataGridView1.Rows[i]));
+			foreach (var row in emptyRowIdxToCC)
 			{
-				_controlCategoryConnections.Remove(cnn);
+				_controlCategoryConnections.Remove((ControlCategoryConnection)row.Tag);
+				dataGridView1.Rows.Remove(row);
 			}
 		}
 
@@ -702,6 +706,10 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
 			if (disposing && components != null)
 			{
 				components.Dispose();
+			}
+			if (disposing)
+			{
+				_forestDomain.PeriodBreakpointsChanged -= onPeriodBreakpointsChanged;
 			}
 			base.Dispose(disposing);
 		}
@@ -949,6 +957,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
 					MessageBox.Show("Invalid period");
 				}
 			}
+			d.Dispose();
 		}
 
 		private void _removePeriodButton_Click(object sender, EventArgs e)
@@ -959,6 +968,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
 			{
 				var d = new RemovePeriodDialog(_forestDomain);
 				d.ShowDialog(this);
+				d.Dispose();
 			}
 		}
 
