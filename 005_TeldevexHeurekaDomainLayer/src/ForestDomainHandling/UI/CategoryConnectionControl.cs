@@ -225,12 +225,14 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
             {
                 // Adding or removing a breakpoint changes the number of area columns, so the
                 // columns are rebuilt and all rows are reloaded from the connections.
-                _forestDomain.PeriodBreakpointsChanged += (o, e) =>
-                {
-                    initTargetAreaColumns();
-                    loadData();
-                };
+                _forestDomain.PeriodBreakpointsChanged += onPeriodBreakpointsChanged;
             }
+        }
+
+        private void onPeriodBreakpointsChanged(object sender, EventArgs e)
+        {
+            initTargetAreaColumns();
+            loadData();
         }
 
         /// <summary>
@@ -407,10 +409,10 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
         {
             if (dataGridView1.CurrentRow != null)
             {
-                // The connection is removed at the same index as the grid row, so the grid rows
-                // and the connection list are taken to be in the same order.
+                // The connection in the row's Tag is looked up in the connection list, since
+                // loadData may have skipped connections that get no row.
                 int index = dataGridView1.CurrentRow.Index;
-                removeConnection(index);
+                removeConnection(_controlCategoryConnections.IndexOf((ControlCategoryConnection)dataGridView1.CurrentRow.Tag));
                 dataGridView1.Rows.RemoveAt(index);
                 dataGridView1.ClearSelection();
                 onGridChanged();
@@ -669,6 +671,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
                             combo.SelectedItem = controlCategoryList;
                         }
                     }
+                    selectDialog.Dispose();
                 }
             }
 
@@ -684,8 +687,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
         /// <param name="rowindex"></param>
         private void removeConnection(int rowindex)
         {
-            // The index is a position in the connection list; the caller takes it from the grid
-            // row index.
+            // The index is a position in the connection list.
             _controlCategoryConnections.RemoveAt(rowindex);
         }
 
@@ -846,6 +848,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
 
             if (e.Control is TextBox tb)
             {
+                tb.KeyPress -= InputHelper.KeyPress_ensureDecimal;
                 tb.KeyPress += InputHelper.KeyPress_ensureDecimal;
                 // The percent sign added by CellFormatting is stripped, so the user edits the bare
                 // number.
@@ -876,12 +879,13 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
         /// </summary>
         public void RemoveEmptyRows()
         {
-            // Indexes are turned into connection objects and materialized before any removal,
-            // because removing by index would shift the positions of later rows. Only the
-            // connection list changes, and each removal raises OnGridChanged through ListChanged.
-            foreach (ControlCategoryConnection connection in GetEmptyRows().Select(i => _controlCategoryConnections[i]).ToList())
+            // Indexes are turned into rows and materialized before any removal, because removing
+            // by index would shift the positions of later rows. Each row goes with the connection
+            // in its Tag, and each removal raises OnGridChanged through ListChanged.
+            foreach (DataGridViewRow row in GetEmptyRows().Select(i => dataGridView1.Rows[i]).ToList())
             {
-                _controlCategoryConnections.Remove(connection);
+                _controlCategoryConnections.Remove((ControlCategoryConnection)row.Tag);
+                dataGridView1.Rows.Remove(row);
             }
         }
 
@@ -893,7 +897,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
         private ISet<int> GetEmptyRows()
         {
             HashSet<int> emptyRows = new HashSet<int>();
-            // RemoveEmptyRows uses these row indexes as connection list positions.
+            // RemoveEmptyRows turns these row indexes into rows before removing any.
             for (int i = 0; i < dataGridView1.RowCount; i++)
             {
                 DataGridViewRow row = dataGridView1.Rows[i];
@@ -982,6 +986,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
                     MessageBox.Show(@"Invalid period");
                 }
             }
+            textInputDialog.Dispose();
         }
 
         private void _removePeriodButton_Click(object sender, EventArgs e)
@@ -992,6 +997,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
             {
                 RemovePeriodDialog rpd = new RemovePeriodDialog(_forestDomain);
                 rpd.ShowDialog(this);
+                rpd.Dispose();
             }
         }
 
@@ -1018,6 +1024,10 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
             if (disposing && components != null)
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                _forestDomain.PeriodBreakpointsChanged -= onPeriodBreakpointsChanged;
             }
             base.Dispose(disposing);
         }
