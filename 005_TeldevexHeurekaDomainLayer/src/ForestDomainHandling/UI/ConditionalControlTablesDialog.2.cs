@@ -148,10 +148,13 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
         private void viewAssignmentsButton_Click(object sender, EventArgs e)
         {
             //try to apply the input before showing the assignments
-            Apply();
+            if (!Apply())
+            {
+                return;
+            }
 
-            // The assignment dialog is built from the clone, so it shows the current input even
-            // when Apply failed validation above.
+            // The assignment dialog is built from the clone, which Apply has just refreshed from
+            // the tabs.
             AnalysisArea analysisArea = _project.GetItem<AnalysisArea>();
             IList<TreatmentUnit> treatmentUnits = new List<TreatmentUnit>();
             Cursor = Cursors.WaitCursor;
@@ -169,8 +172,10 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
                 analysisArea.ReadWriteLock.ExitReadLock();
             }
             Cursor = Cursors.Default;
-            ConditionalControlTablesAssignmentDialog dialog = new ConditionalControlTablesAssignmentDialog(_project, _conditionalControlTables, treatmentUnits);
-            dialog.ShowDialog();
+            using (ConditionalControlTablesAssignmentDialog dialog = new ConditionalControlTablesAssignmentDialog(_project, _conditionalControlTables, treatmentUnits))
+            {
+                dialog.ShowDialog();
+            }
         }
 
         #region Apply and Cancel
