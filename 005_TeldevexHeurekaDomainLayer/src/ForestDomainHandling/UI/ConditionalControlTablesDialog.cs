@@ -172,7 +172,8 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
         private void viewAssignmentsButton_Click(object sender, EventArgs e)
         {
             //First apply the settings
-            Apply();
+            if (!Apply())
+                return;
             
             // The assignment dialog receives the clone, which Apply has just refreshed from the
             // tabs when validation passed.
@@ -195,9 +196,9 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
             // Restored only on the normal path, after the lock is released.
             this.Cursor = Cursors.Default;
 
-            ConditionalControlTablesAssignmentDialog dlg = new ConditionalControlTablesAssignmentDialog(
-                _project, _conditionalControlTables, treatmentUnits);
-            dlg.ShowDialog();
+            using (ConditionalControlTablesAssignmentDialog dlg = new ConditionalControlTablesAssignmentDialog(
+                _project, _conditionalControlTables, treatmentUnits))
+                dlg.ShowDialog();
         }
 
         /// <summary>
