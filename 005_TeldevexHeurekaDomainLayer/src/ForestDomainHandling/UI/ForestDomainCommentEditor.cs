@@ -28,7 +28,7 @@ public class ForestDomainCommentEditor : System.Drawing.Design.UITypeEditor
         }
         else
         {
-            ForestDomainCommentEditorDialog dialog = new ForestDomainCommentEditorDialog(comment);
+            using ForestDomainCommentEditorDialog dialog = new ForestDomainCommentEditorDialog(comment);
             if (dialog.ShowDialog() == DialogResult.OK)
             {
                 return dialog.Comment;
