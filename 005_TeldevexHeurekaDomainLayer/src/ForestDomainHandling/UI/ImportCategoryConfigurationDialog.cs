@@ -33,7 +33,7 @@ public partial class ImportCategoryConfigurationDialog : HeurekaForm
 
     private void _browseButton_Click(object sender, EventArgs e)
     {
-        OpenFileDialog ofd = new OpenFileDialog();
+        using OpenFileDialog ofd = new OpenFileDialog();
         ofd.Filter = "Csv files(*.csv)| *.csv|All files (*.*)|*.*";
         ofd.Multiselect = false;
         if (ofd.ShowDialog(this) == DialogResult.OK)
