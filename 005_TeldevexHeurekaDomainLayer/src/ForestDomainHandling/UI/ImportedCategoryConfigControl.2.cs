@@ -123,12 +123,14 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
 
         private void _importButton_Click(object sender, EventArgs e)
         {
-            var dialog = new ImportCategoryConfigurationDialog();
-            dialog.ShowDialog(this);
-            if (dialog.LastImportedIndex >= 0)
+            using (var dialog = new ImportCategoryConfigurationDialog())
             {
-                loadComboBox();
-                _configurationComboBox.SelectedIndex = dialog.LastImportedIndex + 1;
+                dialog.ShowDialog(this);
+                if (dialog.LastImportedIndex >= 0)
+                {
+                    loadComboBox();
+                    _configurationComboBox.SelectedIndex = dialog.LastImportedIndex + 1;
+                }
             }
         }
 
@@ -140,8 +142,10 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
                 var forestDomain =_domain.Template.ForestDomains.FirstOrDefault(d => d.DomainNo == _domain.DomainNo);
                 if (forestDomain != null)
                 {
-                    var dialog = new CategoryAssignmentPreviewDialog(_domain.Template, forestDomain, selectedConfig);
-                    dialog.ShowDialog(this);
+                    using (var dialog = new CategoryAssignmentPreviewDialog(_domain.Template, forestDomain, selectedConfig))
+                    {
+                        dialog.ShowDialog(this);
+                    }
                 }
             }
         }
