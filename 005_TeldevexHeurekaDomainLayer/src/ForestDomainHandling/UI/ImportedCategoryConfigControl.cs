@@ -86,7 +86,7 @@ public partial class ImportedCategoryConfigControl : UserControl
 
     private void _importButton_Click(object sender, EventArgs e)
     {
-        ImportCategoryConfigurationDialog dialog = new ImportCategoryConfigurationDialog();
+        using ImportCategoryConfigurationDialog dialog = new ImportCategoryConfigurationDialog();
         dialog.ShowDialog(this);
 
         if (dialog.LastImportedIndex >= 0)
@@ -109,7 +109,7 @@ public partial class ImportedCategoryConfigControl : UserControl
             ForestDomain domain = _domain.Template.ForestDomains.FirstOrDefault(d => d.DomainNo == _domain.DomainNo);
             if (domain != null)
             {
-                CategoryAssignmentPreviewDialog dialog = new CategoryAssignmentPreviewDialog(_domain.Template, domain, config);
+                using CategoryAssignmentPreviewDialog dialog = new CategoryAssignmentPreviewDialog(_domain.Template, domain, config);
                 dialog.ShowDialog(this);
             }
         }
