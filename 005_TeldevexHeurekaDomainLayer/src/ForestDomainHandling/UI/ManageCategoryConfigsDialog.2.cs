@@ -70,7 +70,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
             var selectedConfig = this.selectedConfig();
             if (selectedConfig != null)
             {
-                var dlg = new TextInputDialog(Resources.ManageCategoryConfigsDialog_Rename_Title, Resources.ManageCategoryConfigsDialog_Rename_Text, selectedConfig.DisplayName, false, null);
+                using var dlg = new TextInputDialog(Resources.ManageCategoryConfigsDialog_Rename_Title, Resources.ManageCategoryConfigsDialog_Rename_Text, selectedConfig.DisplayName, false, null);
                 if (dlg.ShowDialog(this) == DialogResult.OK)
                 {
                     selectedConfig.DisplayName = dlg.InputText;

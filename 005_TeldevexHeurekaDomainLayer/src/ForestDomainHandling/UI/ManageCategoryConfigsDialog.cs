@@ -76,13 +76,13 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI {
 		private void _renameButton_Click(object sender, EventArgs e) {
 			ICategoryConfig selected = this.selectedConfig();
 			if( selected != null ) {
-				BaseLayer.HeurekaForms.TextInputDialog dlg =
+				using( BaseLayer.HeurekaForms.TextInputDialog dlg =
 					new BaseLayer.HeurekaForms.TextInputDialog(
 					Resources.ManageCategoryConfigsDialog_Rename_Title,
 					Resources.ManageCategoryConfigsDialog_Rename_Text,
 					selected.DisplayName,
 					false,
-					null);
+					null) ) {
 
 				if( dlg.ShowDialog(
 					this) == DialogResult.OK ) {
@@ -90,6 +90,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI {
 
 					// Refresh - to show the new display name.
 					this.dataGridView1.Refresh();
+				}
 				}
 			}
 		}
