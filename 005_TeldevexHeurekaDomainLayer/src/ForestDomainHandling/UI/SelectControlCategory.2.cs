@@ -56,7 +56,11 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI {
             // Loading must come before updateOkButton so the initial OK state reflects the
             // pre-ticked categories.
             loadListBox();
-            updateOkButton();
+            if (_selectMultiple) {
+                updateOkButton();
+            } else {
+                _okButton.Enabled = (_controlCategoryListBox.SelectedNode != null);
+            }
         }
 
         private void loadListBox() {
@@ -79,9 +83,8 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI {
                     if (_selectMultiple) {
                         treeNode.Checked = true;
                     } else {
-                        // Setting SelectedNode raises AfterSelect, which enables OK in
-                        // single-select mode even though updateOkButton runs afterwards and sees
-                        // no checked nodes.
+                        // The constructor enables OK in single-select mode from this selected
+                        // node.
                         _controlCategoryListBox.SelectedNode = treeNode;
                     }
                 }

@@ -84,9 +84,16 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI
             }
             loadListBox();
 
-            // In single-select mode no node is checked, so this call disables OK, and only an
-            // AfterSelect event enables it.
-            updateOkButton();
+            // In single-select mode OK starts from the preselected node, and AfterSelect events
+            // update it afterwards.
+            if (_selectMultiple)
+            {
+                updateOkButton();
+            }
+            else
+            {
+                this._okButton.Enabled = this._controlCategoryListBox.SelectedNode != null;
+            }
 		}
 
 		private void loadListBox()
