@@ -148,7 +148,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                     {
                         var identCmd = db.BuildCommand(tx, "Select IDENT_CURRENT( 'StandRegister' )");
                         var scalar = identCmd.ExecuteScalar();
-                        foreach (var row in copyForest.StandRegister.Rows)
+                        foreach (var row in copyForest.StandObject.Rows)
                         {
                             ((DataRow)row)["StandRegisterId"] = scalar;
                         }
@@ -454,9 +454,10 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                 else
                 {
                     targetTable.ImportRow(row);
-                    // Unsplit units keep their original row and polygon, and their conservation
-                    // row and shape stay null.
-                    cellData.Add(row.TreatmentUnitGUID, new NewCellData(row, null, polygon != null ? polygon.Polygon : null, null, polygon?.Srid ?? 0));
+                    var importedRow = (dsForest.TreatmentUnitRow)targetTable.Rows[targetTable.Rows.Count - 1];
+                    // Unsplit units keep the imported copy of their row and their polygon, and
+                    // their conservation row and shape stay null.
+                    cellData.Add(row.TreatmentUnitGUID, new NewCellData(importedRow, null, polygon != null ? polygon.Polygon : null, null, polygon?.Srid ?? 0));
                 }
             }
             return cellData;
