@@ -35,6 +35,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 
         public CountyCode? GetCountyCode(double east, double north)
         {
+            PolygonShape retval;
             lock (_countyLock)
             {
                 // A missing DBInfo, table or reader leaves an empty list, and because the list is
@@ -43,11 +44,11 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                 {
                     loadCountyCodePolygons();
                 }
-            }
 
-            // The search runs outside the lock, so a preload that clears the list and refills it
-            // at the same time can race with this search.
-            PolygonShape retval = _countycodepolygons.FirstOrDefault(p => p.IsPointInside(new PointD(east, north)));
+                // The search runs inside the lock, so a preload cannot clear and refill the list
+                // while this search reads it.
+                retval = _countycodepolygons.FirstOrDefault(p => p.IsPointInside(new PointD(east, north)));
+            }
 
             if (retval == null)
             {
@@ -110,15 +111,16 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 
         public ClimateCode? GetClimateCode(double east, double north)
         {
+            PolygonShape retval;
             lock (_climateLock)
             {
                 if (_climatezonepolygons == null)
                 {
                     loadClimateZonePolygons();
                 }
-            }
 
-            PolygonShape retval = _climatezonepolygons.FirstOrDefault(p => p.IsPointInside(new PointD(east, north)));
+                retval = _climatezonepolygons.FirstOrDefault(p => p.IsPointInside(new PointD(east, north)));
+            }
 
             if (retval == null)
             {
@@ -178,10 +180,10 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                 {
                     loadCoastPolygons();
                 }
+                // A point counts as near the coast if it lies inside any coast polygon, and an empty
+                // list gives false.
+                return (_coastpolygons.FirstOrDefault(p => p.IsPointInside(new PointD(east, north))) != null);
             }
-            // A point counts as near the coast if it lies inside any coast polygon, and an empty
-            // list gives false.
-            return (_coastpolygons.FirstOrDefault(p => p.IsPointInside(new PointD(east, north))) != null);
         }
 
         private void loadCoastPolygons()
