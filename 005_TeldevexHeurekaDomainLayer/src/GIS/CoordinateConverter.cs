@@ -73,11 +73,12 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 
         private void loadCountyCodePolygons()
         {
-            // The list is assigned before the null check, so with no DBInfo it stays empty rather
-            // than null; it is never retried, and every lookup then returns null.
-            _countycodepolygons = new List<PolygonShape>();
+            // The list is built locally and assigned only when complete, so with no DBInfo it is
+            // empty rather than null; it is never retried, and every lookup then returns null.
+            List<PolygonShape> polygons = new List<PolygonShape>();
             if (_dbInfo == null)
             {
+                _countycodepolygons = polygons;
                 return;
             }
 
@@ -93,10 +94,12 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                         // the description field carries the code instead.
                         PolygonShape poly = PolygonShape.CreatePolygonShape(grid.Shape, Guid.Empty);
                         poly.TreatmentUnitDescription = grid.DLANSKOD.ToString(System.Globalization.CultureInfo.InvariantCulture);
-                        _countycodepolygons.Add(poly);
+                        polygons.Add(poly);
                     }
                 }
             }
+
+            _countycodepolygons = polygons;
         }
 
         public ClimateCode? GetClimateCode(double east, double north)
@@ -120,9 +123,10 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 
         private void loadClimateZonePolygons()
         {
-            _climatezonepolygons = new List<PolygonShape>();
+            List<PolygonShape> polygons = new List<PolygonShape>();
             if (_dbInfo == null)
             {
+                _climatezonepolygons = polygons;
                 return;
             }
 
@@ -138,11 +142,13 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                         {
                             PolygonShape poly = PolygonShape.CreatePolygonShape(climatezone.Shape, Guid.Empty);
                             poly.TreatmentUnitDescription = climatezone.KLIMATZON.Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
-                            _climatezonepolygons.Add(poly);
+                            polygons.Add(poly);
                         }
                     }
                 }
             }
+
+            _climatezonepolygons = polygons;
         }
 
         public bool GetCloseToCoast(double east, double north)
@@ -164,9 +170,10 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 
         private void loadCoastPolygons()
         {
-            _coastpolygons = new List<PolygonShape>();
+            List<PolygonShape> polygons = new List<PolygonShape>();
             if (_dbInfo == null)
             {
+                _coastpolygons = polygons;
                 return;
             }
 
@@ -177,10 +184,12 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                     if (polyByteArray != null)
                     {
                         PolygonShape poly = PolygonShape.CreatePolygonShape(polyByteArray, Guid.Empty);
-                        _coastpolygons.Add(poly);
+                        polygons.Add(poly);
                     }
                 }
             }
+
+            _coastpolygons = polygons;
         }
 
         /// <summary>
