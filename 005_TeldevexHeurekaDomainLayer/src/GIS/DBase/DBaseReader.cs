@@ -172,7 +172,6 @@ namespace Teldevex.Heureka.DomainLayer.GIS.DBase
 
                             // If field is exist add field to output data (setAttributeValue[])
 
-                            if (indexOfTarget >= 0)
                             {
                                 // Check if this field should be added to the feature row.
                                 if (objectIdField != null && sourceField == objectIdField.FieldName)
@@ -189,7 +188,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.DBase
                                     catch(OverflowException){}
                                 }
 
-                                if (sourceField == newTargetFieldName)
+                                if (indexOfTarget >= 0 && sourceField == newTargetFieldName)
                                 {
                                     if (sourceFieldType == 'F')
                                     {
