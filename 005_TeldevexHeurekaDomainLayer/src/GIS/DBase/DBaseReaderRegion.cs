@@ -34,7 +34,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.DBase
         /// </summary>
         public List<DBaseFieldRegion> GetData(string dBasePathFileName, List<DBaseProperty> listOfFieldName)
         {
-            Stream streamReader;
+            Stream streamReader = null;
             BinaryReader binReader;
             DBaseInfo DBaseInfo = new DBaseInfo();
             UInt32 numberOfRecords;
@@ -44,7 +44,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.DBase
             List<DBaseFieldRegion> listDBaseFieldRegion = new List<DBaseFieldRegion>();
             try
             {
-                // The stream is not closed if an exception is thrown before Close.
+                // The stream is also closed in the catch block if an exception is thrown before Close.
                 streamReader = File.Open(dBasePathFileName, FileMode.Open, FileAccess.Read);
                 binReader = new BinaryReader(streamReader, Encoding.GetEncoding(1252));              
 
@@ -190,11 +190,11 @@ namespace Teldevex.Heureka.DomainLayer.GIS.DBase
                         {
                             if (listOfFieldName[j].PadWithZero)
                             {
-                                d = d + attributes[j].Trim().PadLeft(Convert.ToInt32(listOfFieldName[j].FieldLength), '0');
+                                d = d + (attributes[j] ?? string.Empty).Trim().PadLeft(Convert.ToInt32(listOfFieldName[j].FieldLength), '0');
                             }
                             else
                             {
-                                d = d + attributes[j].Trim();
+                                d = d + (attributes[j] ?? string.Empty).Trim();
                             }
                         }
                     }
@@ -208,7 +208,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.DBase
             }
 
             catch (Exception exc)
-            { throw exc; }
+            { if (streamReader != null) streamReader.Close(); throw exc; }
             return listDBaseFieldRegion;
         }
 
@@ -249,15 +249,17 @@ namespace Teldevex.Heureka.DomainLayer.GIS.DBase
         }
 
         /// <summary>
-        /// Expects a form like "1.5E+03" after the separator is replaced, taking the exponent after
-        /// 'e' and its sign, then the mantissa before that. It looks only for a lowercase 'e', and
+        /// Accepts a plain decimal or a form like "1.5E+03" after the separator is replaced, taking the exponent after
+        /// 'e' and its sign, then the mantissa before that. It looks for 'e' in either case, and
         /// the result is formatted in the current culture.
         /// </summary>
         private string ConvertFloatToString(string value)
         {
-            value = Teldevex.Heureka.BaseLayer.Utilities.InputHelper.ReplaceDecimalSeparator(value.Trim());
-            int pos = Convert.ToInt32(value.Substring(value.LastIndexOf('e') + 2, value.Length - value.LastIndexOf('e') - 2));
-            return ((Convert.ToDouble(value.Substring(0, value.LastIndexOf('e') - 1)) * Math.Pow(10, pos))).ToString();
+            value = Teldevex.Heureka.BaseLayer.Utilities.InputHelper.ReplaceDecimalSeparator(value.Trim()).ToLowerInvariant();
+            if (value.LastIndexOf('e') < 0)
+                return Convert.ToDouble(value).ToString();
+            int pos = Convert.ToInt32(value.Substring(value.LastIndexOf('e') + 1));
+            return ((Convert.ToDouble(value.Substring(0, value.LastIndexOf('e'))) * Math.Pow(10, pos))).ToString();
         }
 
 
