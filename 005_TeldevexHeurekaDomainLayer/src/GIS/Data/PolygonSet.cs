@@ -91,6 +91,12 @@ namespace Teldevex.Heureka.DomainLayer.GIS.Data
             }
         }
 
+        protected override void OnClearComplete()
+        {
+            base.OnClearComplete();
+            _totalArea = 0;
+        }
+
 
         public double TotalArea
         {
