@@ -53,7 +53,8 @@ namespace Teldevex.Heureka.DomainLayer.GIS
             // Fewer decimals as the minimum grows. For example, min 0.5 gives Log10 -0.3,
             // truncated to 0, so 3 decimals. Min 250 gives 2, so 1 decimal. Min 5000 gives 3, so 0
             // decimals. The maximum uses the same count.
-            int decDigits = Math.Max( 0, 3 - (int)Math.Log10(_minValue));
+            double scale = _minValue > 0 ? _minValue : Math.Abs(_maxValue);
+            int decDigits = scale > 0 ? Math.Max( 0, 3 - (int)Math.Log10(scale)) : 3;
             string strMin = _minValue.ToString("N" + decDigits);
             string strMax = _maxValue.ToString("N" + decDigits);
 

@@ -57,8 +57,10 @@ namespace Teldevex.Heureka.DomainLayer.GIS.MapDataTypes
             String unitStr = GetUnit();
 
             // Decimals shrink as the minimum grows: 5 gives 3, 150 gives 1, 5000 gives 0. A
-            // minimum below 1 gives more decimals, and at zero the log is negative infinity.
-            int dec = Math.Max(0, 3 - (int)Math.Log10(this._minValue));
+            // minimum below 1 gives more decimals; a minimum of zero or below uses the maximum's
+            // size instead, and 3 decimals when that is zero too.
+            double scale = this._minValue > 0 ? this._minValue : Math.Abs(this._maxValue);
+            int dec = scale > 0 ? Math.Max(0, 3 - (int)Math.Log10(scale)) : 3;
             string minStr = this._minValue.ToString("N" + dec);
             string maxStr = this._maxValue.ToString("N" + dec);
 
