@@ -38,6 +38,9 @@ namespace Teldevex.Heureka.DomainLayer.GIS
         {
             // A DescriptionAttribute on the enum member takes precedence over the member name as
             // legend text.
+            if (_enumType == null)
+                return _value.ToString();
+
             string itemName = System.Enum.GetName(_enumType, _value);
 
             // try to get the description attribute

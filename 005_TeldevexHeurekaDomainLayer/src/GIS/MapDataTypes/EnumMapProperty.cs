@@ -39,7 +39,11 @@ namespace Teldevex.Heureka.DomainLayer.GIS.MapDataTypes
 
         public override string GetText()
         {
-            // Prefers the member's Description attribute as text, else the member name.
+            // Prefers the member's Description attribute as text, else the member name; with no
+            // enum type the number itself is the text.
+            if (this._enumType == null)
+                return this._value.ToString();
+
             string text = Enum.GetName(this._enumType, this._value);
 
             MemberInfo[] members = this._enumType.GetMember(text);
@@ -78,7 +82,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.MapDataTypes
             this._value = info.GetInt32("Value");
             string typeName = info.GetString("Type");
             // The type is looked up without throwing; if it can no longer be found it stays null
-            // and GetText will throw.
+            // and GetText shows the number.
             this._enumType = Type.GetType(typeName, false);
         }
 
