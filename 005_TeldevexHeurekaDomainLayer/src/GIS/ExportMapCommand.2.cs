@@ -47,7 +47,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 
         public override void Do()
         {
-            ExportMapDialog exportMapDialog = new ExportMapDialog();
+            using ExportMapDialog exportMapDialog = new ExportMapDialog();
             
             ResultReader rr = null;
             // An initial state goes to the dialog through its manager, and every other simulation

@@ -65,7 +65,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
         /// </summary>
         public override void Do()
         {
-            ExportMapDialog dialog = new ExportMapDialog();
+            using ExportMapDialog dialog = new ExportMapDialog();
 
             ResultReader reader;
             // The InitialState check comes first; every other ISimulation is cast to Simulation,
