@@ -100,8 +100,9 @@ namespace PlanStart.Tests
 
         /// <summary>
         /// The map job's first step (ImportFromMap's OK): two 600 pixel road map images of 10 m
-        /// pixels side by side give two 512 pixel tiles on level 1 and one on level 2, each with
-        /// its world file; an image without a world file is not read.
+        /// pixels side by side give three columns and two rows of 512 pixel tiles on level 1 (the
+        /// last ones partial) and two tiles on level 2, each with its world file; an image without
+        /// a world file is not read.
         /// </summary>
         [Fact]
         public void MapPyramid_TilesAndWorldFilesOnEachLevel()
@@ -126,8 +127,8 @@ namespace PlanStart.Tests
 
                 new GisMapCreatePyramid(source, pyramid, null).Create();
 
-                Assert.Equal(new[] { "1_0_0.tif", "1_0_1.tif" }, Directory.GetFiles(Path.Combine(pyramid, "001"), "*.tif").Select(Path.GetFileName).OrderBy(f => f));
-                Assert.Equal(new[] { "2_0_0.tif" }, Directory.GetFiles(Path.Combine(pyramid, "002"), "*.tif").Select(Path.GetFileName));
+                Assert.Equal(new[] { "1_0_0.tif", "1_0_1.tif", "1_0_2.tif", "1_1_0.tif", "1_1_1.tif", "1_1_2.tif" }, Directory.GetFiles(Path.Combine(pyramid, "001"), "*.tif").Select(Path.GetFileName).OrderBy(f => f));
+                Assert.Equal(new[] { "2_0_0.tif", "2_0_1.tif" }, Directory.GetFiles(Path.Combine(pyramid, "002"), "*.tif").Select(Path.GetFileName).OrderBy(f => f));
                 var world = File.ReadAllLines(Path.Combine(pyramid, "001", "1_0_1.tfw")).Select(l => double.Parse(l.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture)).ToArray();
                 Assert.Equal(new[] { 10.0, 0, 0, -10, 605120, 6700000, 512, 512 }, world);
                 Assert.Equal("20", File.ReadAllLines(Path.Combine(pyramid, "002", "2_0_0.tfw"))[0]);
@@ -784,8 +785,8 @@ namespace PlanStart.Tests
 
         /// <summary>
         /// External data › Map: a folder whose world file lacks its image is refused; the pyramid of
-        /// two road map images (10 m pixels) is built in the chosen folder and its three tiles, two on
-        /// level 1 and one on level 2, are written to the road map table.
+        /// two road map images (10 m pixels) is built in the chosen folder and its eight tiles, six on
+        /// level 1 and two on level 2, are written to the road map table.
         /// </summary>
         [Fact]
         public void Map()
@@ -821,7 +822,7 @@ namespace PlanStart.Tests
             Assert.Equal(new[] { "One or more graphical files are missing!", "Pyramides created!", "Import succeeded" }, _boxes.Select(b => b.Split(new[] { "  " }, StringSplitOptions.None)[0].Trim()));
             using (var db = ForestDb.CreateForestContext())
             {
-                Assert.Equal(new short[] { 1, 1, 2 }, db.GIS_MAP_ROAD.Select(t => t.pyramidLevel).OrderBy(l => l));
+                Assert.Equal(new short[] { 1, 1, 1, 1, 1, 1, 2, 2 }, db.GIS_MAP_ROAD.Select(t => t.pyramidLevel).OrderBy(l => l));
             }
         }
 

@@ -141,6 +141,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                         Convert.ToDouble(sr.ReadLine().Replace(Convert.ToChar(","), decSeparator).Replace(Convert.ToChar("."), decSeparator));
                     parameters.yCoordinateUpperLeftpixel =
                         Convert.ToDouble(sr.ReadLine().Replace(Convert.ToChar(","), decSeparator).Replace(Convert.ToChar("."), decSeparator));
+                    sr.Close();
 
                     // Only the first sheet is opened as a bitmap. Every sheet is given its width
                     // and height, so all sheets must share the same pixel dimensions.
@@ -149,6 +150,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                         Bitmap img = new Bitmap(parameters.fileName.Replace(".tfw", ".tif"));
                         imageHeight = img.Height;
                         imageWidth = img.Width;
+                        img.Dispose();
                     }
 
                     parameters.imageHeight = imageHeight;
@@ -232,8 +234,8 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 
 			// These tile counts decide how many level one tiles are tried and how many levels are
 			// built.
-			_numberOfColsLevelOne = Convert.ToInt32(Convert.ToDouble((_xMax - _xMin + tmpWorldFile.imageWidth)) / (pixelSize * Math.Abs(tmpWorldFile.pixelSizeXdirection)));
-			_numberOrRowsLevelOne = Convert.ToInt32(Convert.ToDouble((_yMax - _yMin + tmpWorldFile.imageHeight)) / (pixelSize * Math.Abs(tmpWorldFile.pixelSizeYdirection)));
+			_numberOfColsLevelOne = Convert.ToInt32(Math.Ceiling(Convert.ToDouble((_xMax - _xMin + tmpWorldFile.imageWidth)) / (pixelSize * Math.Abs(tmpWorldFile.pixelSizeXdirection))));
+			_numberOrRowsLevelOne = Convert.ToInt32(Math.Ceiling(Convert.ToDouble((_yMax - _yMin + tmpWorldFile.imageHeight)) / (pixelSize * Math.Abs(tmpWorldFile.pixelSizeYdirection))));
 
 			_filesPastLevel = new Hashtable();
 			_filesToImport = new ArrayList();
@@ -312,6 +314,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 							// bitmap.
 							if (tmpWorldFile.fileName.Replace(".tfw",".tif") != oldFile)
 							{
+								bmpOld.Dispose();
 								bmpOld = new Bitmap(tmpWorldFile.fileName.Replace(".tfw",".tif"));
 							}
 
@@ -354,6 +357,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 				}
 			}
 
+			bmpOld.Dispose();
 		}
 		private void createPyramidLevel(int level,int pixelSize)
 		{
@@ -399,6 +403,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 						Rectangle cropRect = new Rectangle(0,0,halfSize,halfSize);
 						bmpOld = new Bitmap(fileNameOld);
 						g.DrawImage(bmpOld,cropRect,destRect,GraphicsUnit.Pixel);
+						bmpOld.Dispose();
 
 						// firstGoThrough makes the first child found supply the base world file.
 						// Quadrants that are found later do not overwrite it.
@@ -417,6 +422,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 						Rectangle cropRect = new Rectangle(halfSize,0,halfSize,halfSize);
 						bmpOld = new Bitmap(fileNameOld);
 						g.DrawImage(bmpOld,cropRect,destRect,GraphicsUnit.Pixel);
+						bmpOld.Dispose();
 
 						if (firstGoThrough)
 						{
@@ -435,6 +441,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 						Rectangle cropRect = new Rectangle(0,halfSize,halfSize,halfSize);
 						bmpOld = new Bitmap(fileNameOld);
 						g.DrawImage(bmpOld,cropRect,destRect,GraphicsUnit.Pixel);
+						bmpOld.Dispose();
 
 						if (firstGoThrough)
 						{
@@ -454,6 +461,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 						Rectangle cropRect = new Rectangle(halfSize,halfSize,halfSize,halfSize);
 						bmpOld = new Bitmap(fileNameOld);
 						g.DrawImage(bmpOld,cropRect,destRect,GraphicsUnit.Pixel);
+						bmpOld.Dispose();
 
 						if (firstGoThrough)
 						{
@@ -495,6 +503,8 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 						lastFilesInLevel.Add(levelPathNew + System.Convert.ToString(level) + "_" + Convert.ToString(k/2) + "_" + Convert.ToString(j/2) + ".tif",levelPathNew + System.Convert.ToString(level) + "_" + Convert.ToString(k/2) + "_" + Convert.ToString(j/2) + ".tif");
 						_filesToImport.Add(levelPathNew + System.Convert.ToString(level) + "_" + Convert.ToString(k/2) + "_" + Convert.ToString(j/2) + ".tfw");
 					}
+					g.Dispose();
+					img.Dispose();
 				}
 			}
 

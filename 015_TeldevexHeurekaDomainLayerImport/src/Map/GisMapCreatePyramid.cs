@@ -164,6 +164,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
                     wldFiles.pixelSizeYdirection = System.Convert.ToDouble(sr.ReadLine().Replace(System.Convert.ToChar(","), decimalSepareter).Replace(System.Convert.ToChar("."), decimalSepareter));
                     wldFiles.xCoordinateUpperLeftpixel = System.Convert.ToDouble(sr.ReadLine().Replace(System.Convert.ToChar(","), decimalSepareter).Replace(System.Convert.ToChar("."), decimalSepareter));
                     wldFiles.yCoordinateUpperLeftpixel = System.Convert.ToDouble(sr.ReadLine().Replace(System.Convert.ToChar(","), decimalSepareter).Replace(System.Convert.ToChar("."), decimalSepareter));
+                    sr.Close();
                     // Only the first image is opened. Every other image is given the first image's
                     // width and height, so all source images must have the same pixel size.
                     if (i == 0) {
@@ -172,6 +173,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
                         Bitmap images = new Bitmap(wldFiles.fileName.Replace(".tfw", ".tif"));
                         height = images.Height;
                         width = images.Width;
+                        images.Dispose();
                     }
                     wldFiles.imageHeight = height;
                     wldFiles.imageWidth = width;
@@ -233,9 +235,9 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
             double yPixelSize = aWldFile.pixelSizeYdirection;
 
             // Example: extent 4000, image width 2000, x size 1 gives 6000 / 512 = 11.72.
-            // Convert.ToInt32 rounds to the nearest whole number, giving 12 columns.
-            _numberOfColsLevelOne = System.Convert.ToInt32(System.Convert.ToDouble(_xMax - _xMin + aWldFile.imageWidth) / (pixelSize * Math.Abs(aWldFile.pixelSizeXdirection)));
-            _numberOrRowsLevelOne = System.Convert.ToInt32(System.Convert.ToDouble(_yMax - _yMin + aWldFile.imageHeight) / (pixelSize * Math.Abs(aWldFile.pixelSizeYdirection)));
+            // Math.Ceiling rounds up, giving 12 columns, so a last partial tile is still made.
+            _numberOfColsLevelOne = System.Convert.ToInt32(Math.Ceiling(System.Convert.ToDouble(_xMax - _xMin + aWldFile.imageWidth) / (pixelSize * Math.Abs(aWldFile.pixelSizeXdirection))));
+            _numberOrRowsLevelOne = System.Convert.ToInt32(Math.Ceiling(System.Convert.ToDouble(_yMax - _yMin + aWldFile.imageHeight) / (pixelSize * Math.Abs(aWldFile.pixelSizeYdirection))));
             _filesPastLevel = new Hashtable();
             _filesToImport = new ArrayList();
 
@@ -295,6 +297,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
                             // just before. Consecutive draws from the same image reuse it, even
                             // across tiles.
                             if (aWldFile.fileName.Replace(".tfw", ".tif") != lastImageFileName) {
+                                lastImage.Dispose();
                                 lastImage = new Bitmap(aWldFile.fileName.Replace(".tfw", ".tif"));
                             }
 
@@ -334,6 +337,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
                     }
                 }
             }
+            lastImage.Dispose();
         }
 
         /// <summary>
@@ -395,6 +399,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
                         lastImage = new Bitmap(filePath);
 
                         graph.DrawImage(lastImage, srcRect, destRect, GraphicsUnit.Pixel);
+                        lastImage.Dispose();
                         if (recalulateCoordinateCurrentTile) {
                             currentWorldFile = GetCoordinateFromFile(previousLevelDestinationPath + _currenLevel.ToString() + "_" + System.Convert.ToString(row).ToString() + "_" + System.Convert.ToString(col).ToString() + ".tfw");
                             recalulateCoordinateCurrentTile = false;
@@ -411,6 +416,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
                         lastImage = new Bitmap(filePath);
 
                         graph.DrawImage(lastImage, srcRect, destRect, GraphicsUnit.Pixel);
+                        lastImage.Dispose();
                         if (recalulateCoordinateCurrentTile) {
                             currentWorldFile = GetCoordinateFromFile(previousLevelDestinationPath + _currenLevel.ToString() + "_" + System.Convert.ToString(row).ToString() + "_" + System.Convert.ToString(col + 1).ToString() + ".tfw");
                             currentWorldFile.xCoordinateUpperLeftpixel = currentWorldFile.xCoordinateUpperLeftpixel + (currentWorldFile.pixelSizeXdirection * currentWorldFile.imageWidth * 2);
@@ -428,6 +434,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
                         lastImage = new Bitmap(filePath);
 
                         graph.DrawImage(lastImage, srcRect, destRect, GraphicsUnit.Pixel);
+                        lastImage.Dispose();
                         if (recalulateCoordinateCurrentTile) {
                             currentWorldFile = GetCoordinateFromFile(previousLevelDestinationPath + _currenLevel.ToString() + "_" + System.Convert.ToString(row + 1).ToString() + "_" + System.Convert.ToString(col).ToString() + ".tfw");
                             currentWorldFile.yCoordinateUpperLeftpixel = currentWorldFile.yCoordinateUpperLeftpixel + (currentWorldFile.pixelSizeYdirection * currentWorldFile.imageHeight * 2);
@@ -445,6 +452,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
                         lastImage = new Bitmap(filePath);
 
                         graph.DrawImage(lastImage, srcRect, destRect, GraphicsUnit.Pixel);
+                        lastImage.Dispose();
                         if (recalulateCoordinateCurrentTile) {
                             currentWorldFile = GetCoordinateFromFile(previousLevelDestinationPath + _currenLevel.ToString() + "_" + System.Convert.ToString(row + 1).ToString() + "_" + System.Convert.ToString(col + 1).ToString() + ".tfw");
                             currentWorldFile.xCoordinateUpperLeftpixel = currentWorldFile.xCoordinateUpperLeftpixel + (currentWorldFile.pixelSizeXdirection * currentWorldFile.imageWidth * 2);
@@ -479,6 +487,9 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
                         graph = null;
                         System.GC.Collect();
                         System.GC.WaitForPendingFinalizers();
+                    } else {
+                        tileImage.Dispose();
+                        graph.Dispose();
                     }
                 }
             }

@@ -165,6 +165,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
                     item.pixelSizeYdirection = Convert.ToDouble(streamReader.ReadLine().Replace(Convert.ToChar(","), decimalSeparator).Replace(Convert.ToChar("."), decimalSeparator));
                     item.xCoordinateUpperLeftpixel = Convert.ToDouble(streamReader.ReadLine().Replace(Convert.ToChar(","), decimalSeparator).Replace(Convert.ToChar("."), decimalSeparator));
                     item.yCoordinateUpperLeftpixel = Convert.ToDouble(streamReader.ReadLine().Replace(Convert.ToChar(","), decimalSeparator).Replace(Convert.ToChar("."), decimalSeparator));
+                    streamReader.Close();
 
                     // Only the first image is opened. Its width and height are copied to every
                     // later entry, so all source images are taken to have the same pixel size.
@@ -174,6 +175,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
 
                         tempHeight = tempBitmap.Height;
                         tempWidth = tempBitmap.Width;
+                        tempBitmap.Dispose();
                     }
                     item.imageHeight = tempHeight;
                     item.imageWidth = tempWidth;
@@ -247,8 +249,8 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
             double pixelSizeX = parameters.pixelSizeXdirection;
             double pixelSizeY = parameters.pixelSizeYdirection;
 
-            _numberOfColsLevelOne = Convert.ToInt32(Convert.ToDouble(_xMax - _xMin + parameters.imageWidth) / (pixelSize * Math.Abs(parameters.pixelSizeXdirection)));
-            _numberOrRowsLevelOne = Convert.ToInt32(Convert.ToDouble(_yMax - _yMin + parameters.imageHeight) / (pixelSize * Math.Abs(parameters.pixelSizeYdirection)));
+            _numberOfColsLevelOne = Convert.ToInt32(Math.Ceiling(Convert.ToDouble(_xMax - _xMin + parameters.imageWidth) / (pixelSize * Math.Abs(parameters.pixelSizeXdirection))));
+            _numberOrRowsLevelOne = Convert.ToInt32(Math.Ceiling(Convert.ToDouble(_yMax - _yMin + parameters.imageHeight) / (pixelSize * Math.Abs(parameters.pixelSizeYdirection))));
 
             _filesPastLevel = new Hashtable();
             _filesToImport = new ArrayList();
@@ -320,6 +322,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
                             // one drawn last, so consecutive tiles from the same image reuse it.
                             if (parameters.fileName.Replace(".tfw", ".tif") != filename)
                             {
+                                importBitmap.Dispose();
                                 importBitmap = new Bitmap(parameters.fileName.Replace(".tfw", ".tif"));
                             }
 
@@ -353,8 +356,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
                         gra1.Dispose();
                         bitmap1 = null;
                         gra1 = null;
-                        // Forces a collection so undisposed bitmaps, which keep their source files
-                        // open, are finalized before the next tile.
+                        // Forces a full collection, and waits for finalizers, before the next tile.
                         GC.Collect();
                         GC.WaitForPendingFinalizers();
 
@@ -362,6 +364,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
                     }
                 }
             }
+            importBitmap.Dispose();
         }
 
         /// <summary>
@@ -421,6 +424,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
                         Rectangle destinationSector = new Rectangle(0, 0, newPixelSize, newPixelSize);
                         importBitmap = new Bitmap(filePath1);
                         gra1.DrawImage(importBitmap, destinationSector, imageSize, GraphicsUnit.Pixel);
+                        importBitmap.Dispose();
 
                         if (coordinateIsIncluded)
                         {
@@ -440,6 +444,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
                         Rectangle destinationSector = new Rectangle(newPixelSize, 0, newPixelSize, newPixelSize);
                         importBitmap = new Bitmap(filePath1);
                         gra1.DrawImage(importBitmap, destinationSector, imageSize, GraphicsUnit.Pixel);
+                        importBitmap.Dispose();
                         if (coordinateIsIncluded)
                         {
                             item = GetCoordinateFromFile(sourcePath + _currenLevel.ToString() + "_" + Convert.ToString(i).ToString() + "_" + Convert.ToString(j + 1).ToString() + ".tfw");
@@ -459,6 +464,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
                         Rectangle destinationSector = new Rectangle(0, newPixelSize, newPixelSize, newPixelSize);
                         importBitmap = new Bitmap(filePath1);
                         gra1.DrawImage(importBitmap, destinationSector, imageSize, GraphicsUnit.Pixel);
+                        importBitmap.Dispose();
                         if (coordinateIsIncluded)
                         {
                             item = GetCoordinateFromFile(sourcePath + _currenLevel.ToString() + "_" + Convert.ToString(i + 1).ToString() + "_" + Convert.ToString(j).ToString() + ".tfw");
@@ -475,6 +481,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
                         Rectangle destinationSector = new Rectangle(newPixelSize, newPixelSize, newPixelSize, newPixelSize);
                         importBitmap = new Bitmap(filePath1);
                         gra1.DrawImage(importBitmap, destinationSector, imageSize, GraphicsUnit.Pixel);
+                        importBitmap.Dispose();
                         if (coordinateIsIncluded)
                         {
                             item = GetCoordinateFromFile(sourcePath + _currenLevel.ToString() + "_" + Convert.ToString(i + 1).ToString() + "_" + Convert.ToString(j + 1).ToString() + ".tfw");
@@ -518,6 +525,11 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
                         gra1 = null;
                         GC.Collect();
                         GC.WaitForPendingFinalizers();
+                    }
+                    else
+                    {
+                        bitmap1.Dispose();
+                        gra1.Dispose();
                     }
                 }
             }
