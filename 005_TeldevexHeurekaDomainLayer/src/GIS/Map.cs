@@ -470,6 +470,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                                     {
                                         imageGraph.DrawPolygon(new Pen(Color.Black), myPoint);
                                         DrawSelectedPolygon(currRectangle, selectedTreatmentGraph, scaleFactor, polygon, offsetX, offsetY, myPoint, imageHeight);
+                                        polyPath.Reset();
                                     }
                                 }
                                 else // if (polygon.numparts == 1)
@@ -542,6 +543,11 @@ namespace Teldevex.Heureka.DomainLayer.GIS
             // includedTreatmentUnits, so that list must not be null here.
             numberOfMatchingGuids(ref imageGraph, includedTreatmentUnits); 
             imageGraph.DrawImage(selectedTreatmentImage, 0, 0);
+            selectedTreatmentGraph.Dispose();
+            selectedTreatmentImage.Dispose();
+            imageGraph.Dispose();
+            holePath.Dispose();
+            polyPath.Dispose();
 
             return bitmap;
         }
@@ -679,6 +685,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
             int sx = Convert.ToInt32(scaleFactor * ((scaleX / 2 - 5) * 2));
             // Lägg till text med största skalan högst upp i skalan.
             myGraphic.DrawString(sx + " m", new Font("Ariel", 8), new SolidBrush(Color.Black), scaleX, 0);
+            myGraphic.Dispose();
 
         }
 
@@ -968,13 +975,13 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                                     _selectedTreatmentUnits.Remove(polygon.Guid);
                                 }
                                 // The last clicked unit and its bounding box are kept for callers.
-                                // The box's yMax is taken from the stored minimum Y, and yMin is
-                                // that value minus the height.
+                                // The box's yMin is taken from the stored minimum Y, and yMax is
+                                // that value plus the height.
                                 _LastSelectedTratmentUnitGUID = polygon.Guid;
                                 _LastSelectedBBox.xMin = polygon.BoundingBox.X;
                                 _LastSelectedBBox.xMax = polygon.BoundingBox.X + polygon.BoundingBox.Width;
-                                _LastSelectedBBox.yMax = polygon.BoundingBox.Y;
-                                _LastSelectedBBox.yMin = polygon.BoundingBox.Y - polygon.BoundingBox.Height;
+                                _LastSelectedBBox.yMax = polygon.BoundingBox.Y + polygon.BoundingBox.Height;
+                                _LastSelectedBBox.yMin = polygon.BoundingBox.Y;
                             }
                         }
                 }
@@ -1093,9 +1100,15 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                         myPoint[pointIndex].X = (int)((polygon[numPart][pointIndex].X - _bboxMinMax.xMin + offsetX) / scaleFactor);
                         myPoint[pointIndex].Y = (int)((_bboxMinMax.yMax - polygon[numPart][pointIndex].Y + imageHeight + offsetY) / scaleFactor);
                     }
-                    // Here AddPolygon has no guard, so a degenerate part throws an
-                    // ArgumentException out of this method.
-                    polyPath.AddPolygon(myPoint);
+                    // As in GetPolygonImage, a part GDI+ cannot form a polygon from is skipped.
+                    try
+                    {
+                        polyPath.AddPolygon(myPoint);
+                    }
+                    catch (ArgumentException)
+                    {
+                        continue;
+                    }
 
                     // Every part of an included unit is filled, hole parts included. Holes
                     // therefore show as filled over their outer ring here.
@@ -1144,7 +1157,14 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                         myPoint[pointIndex].X = (int)((polygon[numPart][pointIndex].X - _bboxMinMax.xMin + offsetX) / scaleFactor);
                         myPoint[pointIndex].Y = (int)((_bboxMinMax.yMax - polygon[numPart][pointIndex].Y + imageHeight + offsetY) / scaleFactor);
                     }
-                    polyPath.AddPolygon(myPoint);
+                    try
+                    {
+                        polyPath.AddPolygon(myPoint);
+                    }
+                    catch (ArgumentException)
+                    {
+                        continue;
+                    }
 
                     // The marked unit takes priority over selection: it gets a 7-pixel purple
                     // outline, and a red outline is only drawn for selected units that are not the
@@ -1171,6 +1191,9 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 
             // As in GetPolygonImage, the scale bar goes only into the separate scale bitmap.
             if (viewScale) drawScale(scaleFactor);
+            imageGraph.Dispose();
+            holePath.Dispose();
+            polyPath.Dispose();
 
             return bitmap;
         }
