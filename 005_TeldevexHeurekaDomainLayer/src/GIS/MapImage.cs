@@ -151,15 +151,15 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                     byte[] imageArray = (byte[])maps.Tables["mapTable"].Rows[i]["mapImage"];
                     minRow = Convert.ToInt32(maps.Tables["mapTable"].Rows[i]["row"]);
                     maxCol = Convert.ToInt32(maps.Tables["mapTable"].Rows[i]["col"]);
-                    wx = (maxCol - minCol) * wy0;
-                    wy = (maxRow - minRow) * wx0;
+                    wx = (maxCol - minCol) * wx0;
+                    wy = (maxRow - minRow) * wy0;
                     // Each tile is placed by its row and column distance from the tiles found in
                     // the first pass. It is scaled from the full 512 by 512 source rectangle into
                     // the destination rectangle.
                     Rectangle destRect = new Rectangle(resX + wx, resY - wy, wx0, wy0);
-                    MemoryStream ms = new MemoryStream(imageArray);
-                    Bitmap img = new Bitmap(ms);
-                    g.DrawImage(img, destRect, srcRect, GraphicsUnit.Pixel);
+                    using (MemoryStream ms = new MemoryStream(imageArray))
+                    using (Bitmap img = new Bitmap(ms))
+                        g.DrawImage(img, destRect, srcRect, GraphicsUnit.Pixel);
                 }
                 db.Close();
                 System.Drawing.Drawing2D.GraphicsPath gp = new System.Drawing.Drawing2D.GraphicsPath(System.Drawing.Drawing2D.FillMode.Alternate);
@@ -168,8 +168,12 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                 gp.AddRectangle(r);
                 // The veil covers the whole picture. An alpha of 0 leaves the tiles unchanged and
                 // 255 paints them fully white. Color.FromArgb throws for values outside 0 to 255.
-                trgp.FillPath(new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(transparency, 255, 255, 255)), gp);
+                using (System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(transparency, 255, 255, 255)))
+                    trgp.FillPath(brush, gp);
                 gp.Reset();
+                gp.Dispose();
+                trgp.Dispose();
+                g.Dispose();
                 return image;
             }
         }
@@ -280,20 +284,24 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                     byte[] imageArray = (byte[])maps.Tables["mapTable"].Rows[i]["mapImage"];
                     minRow = Convert.ToInt32(maps.Tables["mapTable"].Rows[i]["row"]);
                     maxCol = Convert.ToInt32(maps.Tables["mapTable"].Rows[i]["col"]);
-                    wx = (maxCol - minCol) * wy0;
-                    wy = (maxRow - minRow) * wx0;
+                    wx = (maxCol - minCol) * wx0;
+                    wy = (maxRow - minRow) * wy0;
                     Rectangle destRect = new Rectangle(resX + wx, resY - wy, wx0, wy0);
-                    MemoryStream ms = new MemoryStream(imageArray);
-                    Bitmap img = new Bitmap(ms);
-                    g.DrawImage(img, destRect, srcRect, GraphicsUnit.Pixel);
+                    using (MemoryStream ms = new MemoryStream(imageArray))
+                    using (Bitmap img = new Bitmap(ms))
+                        g.DrawImage(img, destRect, srcRect, GraphicsUnit.Pixel);
                 }
                 db.Close();
                 System.Drawing.Drawing2D.GraphicsPath gp = new System.Drawing.Drawing2D.GraphicsPath(System.Drawing.Drawing2D.FillMode.Alternate);
                 System.Drawing.Graphics trgp = System.Drawing.Graphics.FromImage(image);
                 Rectangle r = new Rectangle(0, 0, mapWidth, mapHeight);
                 gp.AddRectangle(r);
-                trgp.FillPath(new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(transparency, 255, 255, 255)), gp);
+                using (System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(transparency, 255, 255, 255)))
+                    trgp.FillPath(brush, gp);
                 gp.Reset();
+                gp.Dispose();
+                trgp.Dispose();
+                g.Dispose();
                 return image;
             }
         }
@@ -398,20 +406,24 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                     byte[] imageArray = (byte[])maps.Tables["mapTable"].Rows[i]["mapImage"];
                     minRow = Convert.ToInt32(maps.Tables["mapTable"].Rows[i]["row"]);
                     maxCol = Convert.ToInt32(maps.Tables["mapTable"].Rows[i]["col"]);
-                    wx = (maxCol - minCol) * wy0;
-                    wy = (maxRow - minRow) * wx0;
+                    wx = (maxCol - minCol) * wx0;
+                    wy = (maxRow - minRow) * wy0;
                     Rectangle destRect = new Rectangle(resX + wx, resY - wy, wx0, wy0);
-                    MemoryStream ms = new MemoryStream(imageArray);
-                    Bitmap img = new Bitmap(ms);
-                    g.DrawImage(img, destRect, srcRect, GraphicsUnit.Pixel);
+                    using (MemoryStream ms = new MemoryStream(imageArray))
+                    using (Bitmap img = new Bitmap(ms))
+                        g.DrawImage(img, destRect, srcRect, GraphicsUnit.Pixel);
                 }
                 db.Close();
                 System.Drawing.Drawing2D.GraphicsPath gp = new System.Drawing.Drawing2D.GraphicsPath(System.Drawing.Drawing2D.FillMode.Alternate);
                 System.Drawing.Graphics trgp = System.Drawing.Graphics.FromImage(image);
                 Rectangle r = new Rectangle(0, 0, mapWidth, mapHeight);
                 gp.AddRectangle(r);
-                trgp.FillPath(new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(transparency, 255, 255, 255)), gp);
+                using (System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(transparency, 255, 255, 255)))
+                    trgp.FillPath(brush, gp);
                 gp.Reset();
+                gp.Dispose();
+                trgp.Dispose();
+                g.Dispose();
                 return image;
             }
         }
