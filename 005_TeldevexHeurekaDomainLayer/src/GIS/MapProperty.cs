@@ -43,7 +43,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                 return false;
 
             // compare properties
-            if (_property.Equals(other._property) && _treatmentUnitResultType.Equals(other._treatmentUnitResultType))
+            if (_property != null && _property.Equals(other._property) && _treatmentUnitResultType.Equals(other._treatmentUnitResultType))
             {
                 // compare species, both species must be set, or neither
                 if (!_species.HasValue && !other._species.HasValue)
