@@ -40,20 +40,22 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                     // formats as hex digits and dashes.
                     sql.Append(string.Join(",", subcollection.Select(g => $"'{g}'"))).Append(")");
 
-                    IDataReader dr = db.GetReader(sql.ToString());
-                    while (dr.Read())
+                    using (IDataReader dr = db.GetReader(sql.ToString()))
                     {
-                        Guid treatmentUnitGuid = dr.GetGuid(0);
-                        SqlGeometry geo = (SqlGeometry)dr.GetValue(1);
+                        while (dr.Read())
+                        {
+                            Guid treatmentUnitGuid = dr.GetGuid(0);
+                            SqlGeometry geo = (SqlGeometry)dr.GetValue(1);
 
-                        // The geometry goes through WKB to become a DotSpatial feature, and only
-                        // the first polygon feature is kept.
-                        FeatureSetPack pack = WKBFeatureReader.GetFeatureSets(geo.STAsBinary().Buffer);
+                            // The geometry goes through WKB to become a DotSpatial feature, and only
+                            // the first polygon feature is kept.
+                            FeatureSetPack pack = WKBFeatureReader.GetFeatureSets(geo.STAsBinary().Buffer);
 
-                        // Add throws if the same stand guid comes back twice in the results.
-                        retDict.Add(treatmentUnitGuid, pack.Polygons.GetFeature(0));
+                            // Add throws if the same stand guid comes back twice in the results.
+                            retDict.Add(treatmentUnitGuid, pack.Polygons.GetFeature(0));
+                        }
+                        dr.Close();
                     }
-                    dr.Close();
                 }
                 db.Close();
             }
