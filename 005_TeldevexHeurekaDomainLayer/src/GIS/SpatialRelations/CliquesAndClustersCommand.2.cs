@@ -178,7 +178,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations
                     DialogResult dr = pf.ShowDialog();
                     if (dr == DialogResult.Abort)
                     {
-                        ErrorDialog fe = new ErrorDialog(pf.Error, true);
+                        using (ErrorDialog fe = new ErrorDialog(pf.Error, true))
                         fe.ShowDialog();
                         return;
                     }
@@ -195,7 +195,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations
             }
             catch (Exception exc)
             {
-                ErrorDialog fe = new ErrorDialog(exc, true);
+                using (ErrorDialog fe = new ErrorDialog(exc, true))
                 fe.ShowDialog();
             }
         }
