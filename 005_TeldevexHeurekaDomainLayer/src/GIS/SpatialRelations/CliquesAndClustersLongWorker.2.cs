@@ -217,7 +217,12 @@ namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations {
                 dr[guidName] = Guid.Empty;
                 dt.Rows.Add(dr);
             }
-            sqlbc.WriteToServer(dt);            
+            try {
+                sqlbc.WriteToServer(dt);
+            }
+            finally {
+                sqlbc.Close();
+            }
         }
 
         /// <summary>
@@ -284,6 +289,8 @@ namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations {
 
                 guidString.Append("'" + _selectedTreatmentUnits[i].TreatmentUnitGuid.ToString() + "'");
             }
+            if (polygons.Count == 0)
+                return sortedPolygons;
             
             using (DBBase db = DBFactory.GetDB(dbi)) {
                 db.Open();
