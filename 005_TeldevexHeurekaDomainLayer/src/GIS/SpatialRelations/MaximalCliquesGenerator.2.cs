@@ -66,10 +66,11 @@ namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations {
                     // as neighbours only when CliquesDefinedAsCommonPoint is set.
                     if (_cliqueDefinedAsCommonPoint || (neighbourInfo.Value != 0)) {
                         // A neighbour must be connected to all other polygons in the current clique, to 
-                        // become part of it
+                        // become part of it (by a line unless CliquesDefinedAsCommonPoint is set)
                         bool canBeAdded = true;
                         foreach (Polygon polygon in clq) {
-                            if (!neighbour.Neighbours.ContainsKey(polygon)) {
+                            if (!neighbour.Neighbours.ContainsKey(polygon) ||
+                                (!_cliqueDefinedAsCommonPoint && neighbour.Neighbours[polygon] == 0)) {
                                 canBeAdded = false;
                                 break;
                             }

@@ -118,14 +118,14 @@ namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations
                 var n = nPair.Key;
                 if (n.Index > c.Index)
                 {
-                    // Only the link from the newest member is tested for a non-zero border. Links
-                    // to earlier members need only exist in Neighbours, whatever their length.
+                    // Unless point contact is enough, every link to a member needs a non-zero border.
                     if (this._cliqueDefinedAsCommonPoint || nPair.Value != 0)
                     {
                         var possibleClique = true;
                         foreach (var clqPolygon in clq)
                         {
-                            if (!n.Neighbours.ContainsKey(clqPolygon))
+                            if (!n.Neighbours.ContainsKey(clqPolygon) ||
+                                (!this._cliqueDefinedAsCommonPoint && n.Neighbours[clqPolygon] == 0))
                             {
                                 possibleClique = false;
                                 break;
