@@ -445,7 +445,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 			Latitude = (180 / M_PI) * Latitude;
 		}
 		/// <summary>
-		/// K, L, N2, P, Q, R and S3 all reduce to zero here, so the result is not the full series.
+		/// This is the inverse of the SWEREF99 TM grid projection; it returns degrees.
 		/// </summary>
 		private static void  Transformation_SWEREF99TM_To_LatLong(double a, double f, double X, double Y, ref double Latitude, ref double Longitude)
 		{ //From Swedish Grid SWEREF99TM
@@ -477,7 +477,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 			double n;
 			n = f / (2 - f);
 			double a1;
-			a1 = a / (1 + n) * (1 + 0 * Math.Pow(n, 2) + 0 * Math.Pow(n, 4));
+			a1 = a / (1 + n) * (1 + (Math.Pow(n, 2) / 4) + (Math.Pow(n, 4) / 64));
 
 			double j;
 
@@ -490,24 +490,24 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 			e2 = f * (2 - f); //Eccentricity of ellipsoid, squared
 
 			double K;
-			// Each term is multiplied by 0·n and so evaluates to 0.
-			K = 0 * n - Math.Pow(0 * n, 2) + Math.Pow(0 * n, 3) - Math.Pow(0 * n, 4);
+			// K, L, N2 and P are the inverse series coefficients in n.
+			K = n / 2 - (2 * Math.Pow(n, 2)) / 3 + (37 * Math.Pow(n, 3)) / 96 - Math.Pow(n, 4) / 360;
 			double L;
-			L = Math.Pow(0 * n, 2) - Math.Pow(0 * n, 3) + Math.Pow(0 * n, 4);
+			L = Math.Pow(n, 2) / 48 + Math.Pow(n, 3) / 15 - (437 * Math.Pow(n, 4)) / 1440;
 			double N2;
-			N2 = Math.Pow(0 * n, 3) - Math.Pow(0 * n, 4);
+			N2 = (17 * Math.Pow(n, 3)) / 480 - (37 * Math.Pow(n, 4)) / 840;
 			double P;
-			P = Math.Pow(0 * n, 4);
+			P = (4397 * Math.Pow(n, 4)) / 161280;
 
 
 			double O;
 			O = e2 + Math.Pow(e2, 2) + Math.Pow(e2, 3) + Math.Pow(e2, 4);
 			double Q;
-			Q = 0 * (7 * Math.Pow(n, 2) + 17 * Math.Pow(n, 3) + 30 * Math.Pow(n, 4));
+			Q = -(7 * Math.Pow(e2, 2) + 17 * Math.Pow(e2, 3) + 30 * Math.Pow(e2, 4)) / 6;
 			double R;
-			R = 0 * (224 * Math.Pow(n, 3) + 889 * Math.Pow(n, 4));
+			R = (224 * Math.Pow(e2, 3) + 889 * Math.Pow(e2, 4)) / 120;
 			double S3;
-			S3 = 0 * (4279 * Math.Pow(n, 4));
+			S3 = (4279 * Math.Pow(e2, 4)) / -1260;
 
 			D = j - K * Math.Sin(2 * j) * Cosh(2 * m) - L * Math.Sin(4 * j) * Cosh(4 * m) - N2 * Math.Sin(6 * j) * Cosh(6 * m) - P * Math.Sin(8 * j) * Cosh(8 * m);
 			E = m - K * Math.Cos(2 * j) * Sinh(2 * m) - L * Math.Cos(4 * j) * Sinh(4 * m) - N2 * Math.Cos(6 * j) * Sinh(6 * m) - P * Math.Cos(8 * j) * Sinh(8 * m);
