@@ -28,8 +28,8 @@ namespace Teldevex.Heureka.DomainLayer.GIS
         {
             TreatmentUnitGuid = guid;
 
-            // With null data the Polygon property stays null, and Clone then falls back to
-            // Polygon.Copy, which throws on null.
+            // With null data the Polygon property stays null, and Clone then leaves the
+            // clone's Polygon null as well.
             if (data != null)
             {
                 _cachedData = data;
@@ -69,7 +69,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
             }
             else
             {
-                retval.Polygon = Polygon.Copy();
+                retval.Polygon = Polygon?.Copy();
             }
             
             return retval;
