@@ -40,7 +40,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
             if (data != null)
             {
                 // Only the first polygon feature of the WKB data is kept. With null data Polygon
-                // stays null, and Clone then fails on Polygon.Copy().
+                // stays null, and a clone then has a null Polygon as well.
                 FeatureSetPack featureSetPack = WkbFeatureReader.GetFeatureSets(data);
                 Polygon = featureSetPack.Polygons.GetFeature(0);
             }
@@ -84,7 +84,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
             newPolygon.PropertyColor = PropertyColor == null ? null : (Color?)Color.FromArgb(colorToClone.Value.ToArgb());
             // The geometry is copied so that changes on one side do not reach the other.
             // CurrentProjection and PropertyValue remain shared references.
-            newPolygon.Polygon = Polygon.Copy();
+            newPolygon.Polygon = Polygon?.Copy();
             return newPolygon;
         }
     }
