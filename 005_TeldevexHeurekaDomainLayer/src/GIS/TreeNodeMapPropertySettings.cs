@@ -396,11 +396,15 @@ namespace Teldevex.Heureka.DomainLayer.GIS
             int height = 16;
 
             Bitmap tmp = new Bitmap(height, height);
-            Graphics gfx = Graphics.FromImage(tmp);
-            SolidBrush brush = new SolidBrush(col);
-            gfx.FillRectangle(new SolidBrush(Color.White), 0, 0, height, height);
-            gfx.FillRectangle(brush, 1, 1, height - 2, height - 3);
-            gfx.DrawRectangle(new Pen(Color.Black), 1, 1, height - 2, height - 2);
+            using (Graphics gfx = Graphics.FromImage(tmp))
+            using (SolidBrush brush = new SolidBrush(col))
+            using (SolidBrush whiteBrush = new SolidBrush(Color.White))
+            using (Pen pen = new Pen(Color.Black))
+            {
+                gfx.FillRectangle(whiteBrush, 0, 0, height, height);
+                gfx.FillRectangle(brush, 1, 1, height - 2, height - 3);
+                gfx.DrawRectangle(pen, 1, 1, height - 2, height - 2);
+            }
             return tmp;
 
         }
@@ -416,10 +420,12 @@ namespace Teldevex.Heureka.DomainLayer.GIS
             {
                 DictionarySerializable<Guid, TreeNodeMapPropXML> myDict =
                        new DictionarySerializable<Guid, TreeNodeMapPropXML>();
-                TextReader reader = new StreamReader(fullPath);
-                XmlSerializer serializer = new XmlSerializer(typeof(DictionarySerializable<Guid, TreeNodeMapPropXML>));
-                myDict = (DictionarySerializable<Guid, TreeNodeMapPropXML>)serializer.Deserialize(reader);
-                reader.Close();
+                using (TextReader reader = new StreamReader(fullPath))
+                {
+                    XmlSerializer serializer = new XmlSerializer(typeof(DictionarySerializable<Guid, TreeNodeMapPropXML>));
+                    myDict = (DictionarySerializable<Guid, TreeNodeMapPropXML>)serializer.Deserialize(reader);
+                    reader.Close();
+                }
                 return myDict;
             }
             return null;
@@ -427,7 +433,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 
         public bool SerialExist()
         {
-            if (File.Exists("c:\\temp\\test.xml"))
+            if (File.Exists(Path.Combine(this._defaultDirectory, FileName)))
                 return true;
             return false;
         }
