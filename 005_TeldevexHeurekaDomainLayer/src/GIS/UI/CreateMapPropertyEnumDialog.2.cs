@@ -247,7 +247,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.UI
 		{
 			// Only the colour column opens the picker, and the picker starts at the cell's current
 			// colour.
-			if (e.ColumnIndex == 1)
+			if (e.ColumnIndex == 1 && e.RowIndex >= 0)
 			{
 				ColorDialog colorDialog = new ColorDialog();
 				colorDialog.Color = dataGridView1.Rows[e.RowIndex].Cells[e.ColumnIndex].Style.BackColor;
@@ -303,7 +303,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.UI
 			}
 
 			// Get one color that is not already used
-			Color gradientColor = _rbgColor[rowIndex];
+			Color gradientColor = _rbgColor[rowIndex % _rbgColor.Length];
 			// Starts from the palette entry at the insert position and steps through later entries
 			// while that colour is already in use.
 			bool retry = true;
@@ -318,7 +318,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.UI
 
 				if (usedColors.Contains(gradientColor))
 				{
-					gradientColor = _rbgColor[dataGridView1.Rows.Count + j];
+					gradientColor = _rbgColor[(dataGridView1.Rows.Count + j) % _rbgColor.Length];
 					j++;
 				}
 				else
@@ -344,6 +344,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.UI
 				}
 			}
 			dataGridView1.Rows[rowIndex].Cells[1].Style.BackColor = property.ImageColor;
+			dataGridView1.Rows[rowIndex].Cells[1].Style.SelectionBackColor = property.ImageColor;
 
 			updateGradientButtonStatus();
 			fillAvailableEnumsList();
@@ -378,6 +379,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.UI
 				dataGridView1.Rows[i].Cells[1].Style.BackColor = gradientColor;
 				dataGridView1.Rows[i].Cells[1].Style.SelectionBackColor = gradientColor;
 			}
+			gradientImage.Dispose();
 		}
 
 		private void okButton_Click(object sender, EventArgs e)
