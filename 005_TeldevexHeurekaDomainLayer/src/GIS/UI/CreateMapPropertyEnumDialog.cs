@@ -271,7 +271,7 @@ public partial class CreateMapPropertyEnumDialog : BaseLayer.HeurekaForms.Heurek
     {
 
         // Column 1 is the colour column; the enum name column ignores clicks.
-        if (e.ColumnIndex == 1)
+        if (e.ColumnIndex == 1 && e.RowIndex >= 0)
         {
             ColorDialog dialog = new ColorDialog();
             // The picker opens on the cell's current colour.
@@ -328,7 +328,7 @@ public partial class CreateMapPropertyEnumDialog : BaseLayer.HeurekaForms.Heurek
         }
 
         // Pick new color from standard palette
-        Color newColor = _rbgColor[insertPlace];
+        Color newColor = _rbgColor[insertPlace % _rbgColor.Length];
 
         // Make sure this color is not already taken.
         // If color is taken, use next color in standard palette until a new color is found.
@@ -344,7 +344,7 @@ public partial class CreateMapPropertyEnumDialog : BaseLayer.HeurekaForms.Heurek
 
             if (rowColors.Contains(newColor))
             {
-                newColor = _rbgColor[dataGridView1.Rows.Count + count++];
+                newColor = _rbgColor[(dataGridView1.Rows.Count + count++) % _rbgColor.Length];
             }
             else
             {
@@ -376,6 +376,7 @@ public partial class CreateMapPropertyEnumDialog : BaseLayer.HeurekaForms.Heurek
         }
 
         this.dataGridView1.Rows[insertPlace].Cells[1].Style.BackColor = mapProp.ImageColor;
+        this.dataGridView1.Rows[insertPlace].Cells[1].Style.SelectionBackColor = mapProp.ImageColor;
 
         updateGradientButtonStatus();
 
@@ -410,6 +411,7 @@ public partial class CreateMapPropertyEnumDialog : BaseLayer.HeurekaForms.Heurek
             this.dataGridView1.Rows[n].Cells[1].Style.BackColor = newColor;
             this.dataGridView1.Rows[n].Cells[1].Style.SelectionBackColor = newColor;
         }
+        image.Dispose();
     }
 
     private void okButton_Click(object sender, EventArgs e)
