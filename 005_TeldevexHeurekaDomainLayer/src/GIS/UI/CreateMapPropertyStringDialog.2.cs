@@ -199,7 +199,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.UI
         {
             // Column 1 is the colour cell; its back colour and the row's tagged entry are kept in
             // step.
-            if (e.ColumnIndex == 1)
+            if (e.ColumnIndex == 1 && e.RowIndex >= 0)
             {
                 ColorDialog cd = new ColorDialog();
                 cd.Color = ((DataGridView)sender).Rows[e.RowIndex].Cells[e.ColumnIndex].Style.BackColor;
@@ -226,10 +226,9 @@ namespace Teldevex.Heureka.DomainLayer.GIS.UI
                 currentColors.Add(dataGridView1.Rows[i].Cells[1].Style.BackColor);
             }
 
-            // The colour is indexed by the current row count, so _rbgColor must hold at least one
-            // entry more than the rows, plus up to 20 more for the duplicate search; with rows at
-            // 3 the search can read up to index 23.
-            Color randomColor = _rbgColor[dataGridView1.Rows.Count];
+            // The colour is indexed by the current row count, wrapping round _rbgColor, and the
+            // duplicate search steps on through up to 20 more entries.
+            Color randomColor = _rbgColor[dataGridView1.Rows.Count % _rbgColor.Length];
             bool found = true;
             int j = 1;
             // Tries up to 20 further palette entries for a colour not already in the grid; after
@@ -243,7 +242,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.UI
 
                 if (currentColors.Contains(randomColor))
                 {
-                    randomColor = _rbgColor[dataGridView1.Rows.Count + j++];
+                    randomColor = _rbgColor[(dataGridView1.Rows.Count + j++) % _rbgColor.Length];
                 }
                 else
                 {
@@ -258,6 +257,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.UI
 
             dataGridView1.Rows[i2].Cells[0].Value = smp.Value;
             dataGridView1.Rows[i2].Cells[1].Style.BackColor = smp.ImageColor;
+            dataGridView1.Rows[i2].Cells[1].Style.SelectionBackColor = smp.ImageColor;
 
             updateGradientButtonStatus();
             fillAvailableList();
@@ -284,7 +284,9 @@ namespace Teldevex.Heureka.DomainLayer.GIS.UI
                 Color color = MapPropertyUIHelper.GetGradientColor(image, i, dataGridView1.Rows.Count);
                 ((StringMapProperty)dataGridView1.Rows[i].Tag).ImageColor = color;
                 dataGridView1.Rows[i].Cells[1].Style.BackColor = color;
+                dataGridView1.Rows[i].Cells[1].Style.SelectionBackColor = color;
             }
+            image.Dispose();
         }
 
         private void okButton_Click(object sender, EventArgs e)
