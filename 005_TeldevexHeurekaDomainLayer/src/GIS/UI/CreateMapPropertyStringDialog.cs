@@ -228,7 +228,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.UI
         {
             // Column 1 is the colour swatch: the picker opens on the current colour, and on OK it
             // updates both the cell and the row's StringMapProperty.
-            if (e.ColumnIndex == 1)
+            if (e.ColumnIndex == 1 && e.RowIndex >= 0)
             {
                 ColorDialog colorDialog = new ColorDialog();
                 colorDialog.Color = ((DataGridView)sender).Rows[e.RowIndex].Cells[e.ColumnIndex].Style.BackColor;
@@ -259,7 +259,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.UI
             // colour is already in use, trying at most 20 further entries. For example, with 3
             // rows where row 0 already uses palette[3], palette[4] is tried next. If all attempts
             // collide, the last colour tried is kept.
-            Color color = _rbgColor[dataGridView1.Rows.Count];
+            Color color = _rbgColor[dataGridView1.Rows.Count % _rbgColor.Length];
             bool newColorFound = true;
             int extraIndex = 1;
             while (newColorFound)
@@ -271,7 +271,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.UI
                 }
                 if (existingColors.Contains(color))
                 {
-                    color = _rbgColor[dataGridView1.Rows.Count + (extraIndex++)];
+                    color = _rbgColor[(dataGridView1.Rows.Count + (extraIndex++)) % _rbgColor.Length];
                 }
                 else
                     newColorFound = false;
@@ -284,6 +284,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.UI
             dataGridView1.Rows[row].Tag = mapProperty;
             dataGridView1.Rows[row].Cells[0].Value = mapProperty.Value;
             dataGridView1.Rows[row].Cells[1].Style.BackColor = mapProperty.ImageColor;
+            dataGridView1.Rows[row].Cells[1].Style.SelectionBackColor = mapProperty.ImageColor;
             updateGradientButtonStatus();
             fillAvailableList();
         }
@@ -305,12 +306,13 @@ namespace Teldevex.Heureka.DomainLayer.GIS.UI
             // Builds a 1000×10 gradient from the first row's colour to the last row's and gives
             // each row i the colour sampled for position i out of Count, so the rows shade evenly
             // in grid order.
-            var gradientImage = MapPropertyUIHelper.CreateGradientImage(1000, 10, dataGridView1.Rows[0].Cells[1].Style.BackColor, dataGridView1.Rows[dataGridView1.Rows.Count - 1].Cells[1].Style.BackColor);
+            using (var gradientImage = MapPropertyUIHelper.CreateGradientImage(1000, 10, dataGridView1.Rows[0].Cells[1].Style.BackColor, dataGridView1.Rows[dataGridView1.Rows.Count - 1].Cells[1].Style.BackColor))
             for (int i = 0; i < dataGridView1.Rows.Count; i++)
             {
                 var color = MapPropertyUIHelper.GetGradientColor(gradientImage, i, dataGridView1.Rows.Count);
                 ((StringMapProperty)dataGridView1.Rows[i].Tag).ImageColor = color;
                 dataGridView1.Rows[i].Cells[1].Style.BackColor = color;
+                dataGridView1.Rows[i].Cells[1].Style.SelectionBackColor = color;
             }
         }
 
