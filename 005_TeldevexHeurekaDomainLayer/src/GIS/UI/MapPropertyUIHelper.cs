@@ -21,14 +21,16 @@ namespace Teldevex.Heureka.DomainLayer.GIS.UI
 
 			int size = 16;
 			var bitmap = new Bitmap(size, size);
-			var graph = Graphics.FromImage(bitmap);
-			var brush = new SolidBrush(col);
-
-
-			graph.FillRectangle(new SolidBrush(Color.White), 0, 0, size, size);
-			// Fill is one pixel shorter than the border, leaving a white gap along the bottom.
-			graph.FillRectangle(brush, 1, 1, size - 2, size - 3);
-			graph.DrawRectangle(new Pen(Color.Black), 1, 1, (size - 2), (size - 2));
+			using (var graph = Graphics.FromImage(bitmap))
+			using (var brush = new SolidBrush(col))
+			using (var whiteBrush = new SolidBrush(Color.White))
+			using (var pen = new Pen(Color.Black))
+			{
+				graph.FillRectangle(whiteBrush, 0, 0, size, size);
+				// Fill is one pixel shorter than the border, leaving a white gap along the bottom.
+				graph.FillRectangle(brush, 1, 1, size - 2, size - 3);
+				graph.DrawRectangle(pen, 1, 1, (size - 2), (size - 2));
+			}
 
 			int i = imageList.Images.Count;
 			imageList.Images.Add(bitmap);
@@ -62,9 +64,11 @@ namespace Teldevex.Heureka.DomainLayer.GIS.UI
 		{
 			var bitmap = new Bitmap(width, height);
 			Rectangle rect = new Rectangle(0, 0, width,height);
-			Brush brush = new System.Drawing.Drawing2D.LinearGradientBrush(rect, minColor, maxColor, System.Drawing.Drawing2D.LinearGradientMode.Horizontal);
-				Graphics g = Graphics.FromImage(bitmap);
-			g.FillRectangle(brush, rect);
+			using (Brush brush = new System.Drawing.Drawing2D.LinearGradientBrush(rect, minColor, maxColor, System.Drawing.Drawing2D.LinearGradientMode.Horizontal))
+			using (Graphics g = Graphics.FromImage(bitmap))
+			{
+				g.FillRectangle(brush, rect);
+			}
 			return bitmap;
 
 		}
