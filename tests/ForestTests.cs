@@ -115,6 +115,64 @@ namespace PlanStart.Tests
             Assert.Equal(2, db.StandObjects.Count());
             Assert.Equal(removed, db.TreatmentUnits.Single(t => t.TreatmentUnitGuid == unit).StandObjectGuid);
         }
+
+        // A stand register's layers (StandObjectCalculator, as its import reads them): a first layer
+        // of a species without a stem count adds nothing to the species' mean height and Dg, which
+        // stay those of the layer with stems instead of becoming NaN.
+        [Fact]
+        public void AStandLayerWithoutStemsLeavesItsSpeciesMeanHeightAndDgThoseOfTheOtherLayers()
+        {
+            var spruce = Teldevex.Heureka.DomainLayer.CommonForestModels.SpeciesCodeConverter.GetSpeciesCode(Teldevex.Heureka.DomainLayer.CommonForestModels.SpeciesGroupCode.Spruce);
+            var entity = new StandObjectEntity { StandObjectGuid = Guid.NewGuid(), StandRegisterId = 1, StandId = "1" };
+            entity.StandObjectLayers.Add(new StandObjectLayerEntity { SpeciesCode = (int)spruce, MeanHeight = 10, MeanDiameter = 18 });
+            entity.StandObjectLayers.Add(new StandObjectLayerEntity { SpeciesCode = (int)spruce, Stems = 300, MeanHeight = 15, MeanDiameter = 20 });
+            var data = new StandObjectData(entity);
+
+            Assert.Equal(15, StandObjectCalculator.GetMeanHeightPerSpecies(data)[Teldevex.Heureka.DomainLayer.CommonForestModels.SpeciesGroupCode.Spruce], 6);
+            Assert.Equal(20, StandObjectCalculator.GetDGPerSpecies(data, new Teldevex.Heureka.DomainLayer.CommonForestModels.SpeciesDict())[spruce], 6);
+        }
+
+        // The inventory years of the selected stands (Area.MinSelectedDate and MaxSelectedDate, which
+        // AnalysisArea.MinYear and MaxYear read): the stands of a sub-area that are not selected
+        // play no part.
+        [Fact]
+        public void AnAreasSelectedInventoryYearsLeaveOutTheUnselectedStandsOfItsSubArea()
+        {
+            var info = newForestDb();
+            var parent = new AreaEntity { AreaGuid = Guid.NewGuid(), Description = "Parent", HasInventoryYears = true };
+            var child = new AreaEntity { AreaGuid = Guid.NewGuid(), Description = "Child", HasInventoryYears = true, ParentAreaGuid = parent.AreaGuid };
+            TreatmentUnitEntity stand(AreaEntity area, string id, int year)
+            {
+                var unit = new TreatmentUnitEntity { TreatmentUnitGuid = Guid.NewGuid(), Description = id, Date = DateOnly.FromDateTime(new DateTime(year, 6, 1)) };
+                area.TreatmentUnits.Add(unit);
+                return unit;
+            }
+            var selected = stand(parent, "1", 2015);
+            stand(child, "2", 2012);
+            stand(child, "3", 2019);
+            using (var db = info.CreateForestContext())
+            {
+                db.Areas.AddRange(parent, child);
+                db.SaveChanges();
+            }
+            var area = new ForestManager(info).GetArea(parent.AreaGuid, 1);
+
+            area.SelectTreatmentUnit(selected.TreatmentUnitGuid);
+
+            Assert.Equal(2015, area.MinSelectedDate?.Year);
+            Assert.Equal(2015, area.MaxSelectedDate?.Year);
+        }
+
+        // A category configuration whose data row names no period is refused, not read as period 0.
+        [Fact]
+        public void ACategoryConfigurationRowWithoutAPeriodNumberIsRefused()
+        {
+            var file = Path.GetTempFileName();
+            File.WriteAllLines(file, new[] { "AreaLevel2;AreaLevel3;Stand;Category;Period", ";;S1;Default;2", ";;S2;Default;two" });
+            var error = Record.Exception(() => Teldevex.Heureka.DomainLayer.ForestDomainHandling.CategoryConfigs.CategoryConfig.ImportFromFile(file));
+            File.Delete(file);
+            Assert.Contains("two", error?.Message);
+        }
     }
 }
 
@@ -854,6 +912,43 @@ namespace PlanStart.Tests
             typeof(LinkLabel).GetMethod("OnLinkClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                 .Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) });
             Application.DoEvents();
+        }
+
+        // A domain connection to a category of another type gets no row; removing the row after it
+        // removes that row's own connection and keeps the other.
+        [Fact]
+        public void RemovingACategoryConnectionRowKeepsTheConnectionThatHasNoRow()
+        {
+            var project = NewProject("Rows");
+            var domain = project.GetItems<Teldevex.Heureka.DomainLayer.ForestDomainHandling.ForestDomainTemplate>().Single(t => t.Active).ForestDomains.Single();
+            var setting = new Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory("Setting", Teldevex.Heureka.BaseLayer.ConfigurationHandling.ControlCategoryType.DomainSettingsCategory, false);
+            project.AddItem(setting);
+            setting.ProjectLoaded(project);
+            var hidden = new Teldevex.Heureka.DomainLayer.ForestDomainHandling.ControlCategoryConnection(setting, domain, new List<Guid>());
+            domain.ControlCategoryConnections.Insert(0, hidden);
+            using var control = new Teldevex.Heureka.DomainLayer.ForestDomainHandling.UI.CategoryConnectionControl(domain) { Dock = DockStyle.Fill };
+            using var host = new Form();
+            host.Controls.Add(control);
+            var grid = Find<DataGridView>(control).Single();
+            int rows = -1;
+            Step = () =>
+            {
+                if (!host.Visible)
+                    return false;
+                Post(host, () =>
+                {
+                    rows = grid.Rows.Count;
+                    grid.CurrentCell = grid.Rows[0].Cells[0];
+                    Find<Button>(control).Single(b => b.Name == "_removeButton").PerformClick();
+                    host.Close();
+                });
+                return true;
+            };
+            host.ShowDialog(Form);
+            Step = null;
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal(domain.ControlCategoryConnections.Count, rows);
+            Assert.Same(hidden, Assert.Single(domain.ControlCategoryConnections));
         }
     }
 

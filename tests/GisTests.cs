@@ -8,6 +8,7 @@ using NetTopologySuite.Geometries;
 using ProjNet.CoordinateSystems.Transformations;
 using Teldevex.Heureka.BaseLayer.GIS;
 using Teldevex.Heureka.DomainLayer.GIS.SpatialRelations;
+using Teldevex.Heureka.DomainLayer.GIS.UI;
 using Teldevex.Heureka.Geoprocessing.Helpers;
 using Xunit;
 
@@ -135,6 +136,63 @@ namespace PlanStart.Tests
             Assert.Equal(0d, CommonBorderCalculator.Calculate(west, corner));
             Assert.Null(CommonBorderCalculator.Calculate(west, corner, true));
             Assert.Null(CommonBorderCalculator.Calculate(west, apart));
+        }
+
+        /// <summary>
+        /// The program's own SWEREF 99 TM to RT90 conversion (its X the northing, its Y the
+        /// easting) lands within a metre of ProjNET's for a point in Sweden.
+        /// </summary>
+        [Fact]
+        public void Sweref99TmPointIsConvertedToTheRt90PointProjNetGives()
+        {
+            var projNet = new CoordinateTransformationFactory().CreateFromCoordinateSystems(
+                KnownCoordinateSystems.Projected.NationalGridsSweden.SWEREF99TM.CoordinateSystem,
+                KnownCoordinateSystems.Projected.NationalGridsSweden.RT9025gonV.CoordinateSystem).MathTransform;
+            var (east, north) = projNet.Transform(601000, 6600000);
+
+            var rt90 = Teldevex.Heureka.DomainLayer.GIS.Transform.SWEREF99toRT90(new Teldevex.Heureka.DomainLayer.GIS.SWEREF99 { X = 6600000, Y = 601000 });
+
+            Assert.InRange(rt90.X, north - 1, north + 1);
+            Assert.InRange(rt90.Y, east - 1, east + 1);
+        }
+
+        [Fact]
+        public void MaximalCliquesOfSharedLinesLeaveOutStandsThatMeetOnlyAtACorner()
+        {
+            // Stands 1–2 and 2–3 share a border, 1 and 3 only a corner (border length 0).
+            var p = new[] { 1, 2, 3 }.Select(i => new Teldevex.Heureka.DomainLayer.GIS.Data.Polygon(i.ToString(), 1)).ToArray();
+            foreach (var (a, b, border) in new[] { (0, 1, 100), (1, 2, 100), (0, 2, 0) })
+            {
+                p[a].AddNeighbour(p[b], border);
+                p[b].AddNeighbour(p[a], border);
+            }
+            var generator = new MaximalCliquesGenerator(new System.Collections.Generic.SortedDictionary<int, Teldevex.Heureka.DomainLayer.GIS.Data.Polygon>(p.ToDictionary(x => x.Index)));
+            generator.Generate();
+            Assert.Equal(new[] { "{1, 2}", "{2, 3}" }, generator.Cliques.Select(c => c.ToString()).OrderBy(c => c));
+        }
+
+        [Fact]
+        public void AValueOfAnEnumLongerThanThePaletteIsAddedBackToItsColourClassesWithAColour()
+        {
+            // A result variable with more values than the 10 palette colours: its last value
+            // removed from the dialog's classes and added again.
+            var property = typeof(MapPropertyControl).Assembly.GetTypes()
+                .Where(t => t.IsDefined(typeof(Teldevex.Heureka.DomainLayer.Forest.TreatmentUnitResultAttribute), false)).OrderBy(t => t.FullName)
+                .SelectMany(t => t.GetProperties()).First(p => p.PropertyType.IsEnum && Enum.GetValues(p.PropertyType).Length > MapPropertyControl.rgbColor.Length);
+            using (var dialog = new CreateMapPropertyEnumDialog(new System.Collections.Generic.Dictionary<System.Drawing.Color, int>(), new Crownwood.DotNetMagic.Controls.Node(), property, Teldevex.Heureka.DomainLayer.CommonForestModels.TreatmentUnitResultType.Before, MapPropertyControl.rgbColor))
+            {
+                var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                object field(string name) => typeof(CreateMapPropertyEnumDialog).GetField(name, flags).GetValue(dialog);
+                void call(string name, params object[] args) => typeof(CreateMapPropertyEnumDialog).GetMethod(name, flags).Invoke(dialog, args);
+                var grid = (System.Windows.Forms.DataGridView)field("dataGridView1");
+                int count = grid.Rows.Count;
+                grid.Rows.RemoveAt(count - 1);
+                call("fillAvailableEnumsList");
+                ((System.Windows.Forms.ComboBox)field("AvailableEnumsComboBox")).SelectedIndex = 0;
+                call("addButton_Click", null, EventArgs.Empty);
+                Assert.Equal(count, grid.Rows.Count);
+                Assert.Contains(grid.Rows[count - 1].Cells[1].Style.BackColor, MapPropertyControl.rgbColor);
+            }
         }
     }
 }

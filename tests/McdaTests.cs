@@ -201,5 +201,28 @@ namespace PlanStart.Tests
             Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
             Assert.True(done);
         }
+
+        // An invited web user of a group published for the first time is invited into that group.
+        [Fact]
+        public void AnInvitationPublishedWithItsNewGroupJoinsThatGroup()
+        {
+            var model = NewProject("Invitation").GetItem<McdaModel>();
+            var plan = new DummyPlan("A");
+            model.AddPlan(plan);
+            plan.SetSelected(true);
+            GCNode timber = model.RootNode.AddGCNode("Timber");
+            timber.Configuration.SelectedValueType = ValueConfiguration.ValueType.ManualValue;
+            timber.Configuration.Configured = true;
+            timber.Configuration.SetManualValue(plan, 120.0);
+            var owners = new StakeholderGroup("Owners");
+            model.Groups.Add(owners);
+            model.Stakeholders.Add(new PendingWebUser { Name = "Invited", RegistrationToken = "invitation", Group = owners.Guid });
+            string database = Guid.NewGuid().ToString();
+            Func<PlanEvalDbContext> open = () => new PlanEvalDbContext(Effort.DbConnectionFactory.CreatePersistent(database));
+
+            publish(model, open, 1);
+            using (var web = open())
+                Assert.Equal("Owners", web.RegistrationTokens.Include("GroupToJoin").Single(t => t.Token == "invitation").GroupToJoin?.Name);
+        }
     }
 }

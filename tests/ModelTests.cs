@@ -278,6 +278,30 @@ namespace PlanStart.Tests
             Assert.Equal(new[] { patch, edge }, setAsides);
             Assert.True(allocator.SetAside(units, out _, () => true));
         }
+
+        // Biomass: the wood density of the trees is their stem mass with bark per volume (over bark).
+        [Fact]
+        public void TheWoodDensityOfTheTreesIsTheirStemMassWithBarkPerVolume()
+        {
+            var (_, unit) = spruceStand(14, 2);
+            var biomass = new Teldevex.Heureka.DomainLayer.Biomass.BiomassData(unit, 0, true);
+            Assert.True(biomass.BarkBiomassAllSpecies > 0);
+            Assert.Equal((biomass.StemBiomassAllSpecies + biomass.BarkBiomassAllSpecies) / unit.GetBefore(0).Volume, biomass.WoodDensityTrees.Value, 6);
+        }
+
+        // Correction factors of a simulated stand: its trees' basal-area-weighted mean height
+        // (spruce of 20 cm, 200 dm: 20 m) blends half and half with the measured 22 m, 1.05.
+        [Fact]
+        public void ASimulatedStandsCorrectionFactorBlendsItsTreesMeanHeightWithTheMeasuredOne()
+        {
+            var stand = new StandObjectData(new Teldevex.Heureka.BaseLayer.Database.ForestDb.Models.StandObjectEntity
+                { StandObjectGuid = Guid.NewGuid(), MeanHeight_Spruce = 22, Proportion_Spruce = 1 });
+            var trees = new List<IList<TreeAlias>> { new List<TreeAlias> { new TreeAlias(SpeciesGroupCode.Spruce, TreeCategoryType.Tree, TreeType.Tree, 20, 10) { Height = 200 } } };
+            var unit = Guid.NewGuid();
+            var calculator = new CorrectionFactorCalculator();
+            Assert.True(calculator.Calculate(new[] { new Teldevex.Heureka.DomainLayer.Import.SimulatedStandData(stand, trees, PlotTypes.Trees) { TreatmentUnitGuids = new[] { unit } } }, 0.5));
+            Assert.Equal(1.05, calculator.CorrFactor[unit][SpeciesGroupCode.Spruce], 6);
+        }
     }
 }
 
@@ -655,6 +679,20 @@ namespace PlanStart.Tests
                             Assert.True(after.ResultForestData.NoOfStemsBefore <= before.ResultForestData.NoOfStemsBefore - felling.StemsCutTotal + 1e-3);
                         }
                     }
+            }
+        }
+
+        // The result types dialog, as its Load (raised by the window, not by the program) builds it,
+        // lists the program's result types to check.
+        [Fact]
+        public void TheResultTypesDialogListsTheProgramsResultTypes()
+        {
+            NewProject("Types");
+            using (var select = new Teldevex.Heureka.DomainLayer.Forest.UI.SelectResultTypesDialog("StrategicTPG"))
+            {
+                select.Show();
+                System.Windows.Forms.Application.DoEvents();
+                Assert.Contains(typeof(ForestData), select.ResultControl.GetAllTypes());
             }
         }
     }
