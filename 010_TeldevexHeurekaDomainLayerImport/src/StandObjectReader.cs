@@ -44,9 +44,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
         {
             var returnList = new List<string[]>();
             columnInfo = null;
-            var encCo = new UI.SelectEncodingControl(filePath);
-
-            var encoding = checkEncoding ? encCo.GetEncoding() : encCo.DefaultEncoding;
+            var encoding = checkEncoding ? UI.SelectEncodingControl.GetEncoding(filePath) : UI.SelectEncodingControl.DefaultEncoding;
             // A null encoding makes the method return null instead of an empty list.
             if (encoding == null) return null;
 

@@ -32,29 +32,32 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.UI
             InitializeComponent();
         }
 
-        public Encoding DefaultEncoding => EncodingTypesDict[DefaultEncodingKey];
+        public static Encoding DefaultEncoding => EncodingTypesDict[DefaultEncodingKey];
 
         /// <summary>
         /// Returns the encoding from the byte-order mark if there is one, else the encoding the
-        /// user picks in this dialog, else ISO-8859-1. Null only when the user cancels.
+        /// user picks in this dialog, else ISO-8859-1. Null only when the user cancels. The dialog
+        /// is made only to be shown, on the thread of the window it shows over: an import reads its
+        /// file on a worker thread, and a form made there measures its text beside the window
+        /// thread, which libgdiplus does not survive.
         /// </summary>
-        public Encoding GetEncoding()
+        public static Encoding GetEncoding(string filePath)
         {
             //first try to read with bom
-            var encodingFromBom = getEncodingFromBom();
+            var encodingFromBom = getEncodingFromBom(filePath);
             if (encodingFromBom != null) return encodingFromBom;
-            using (var defaultEncoding = new StreamReader(_filePath, EncodingTypesDict[DefaultEncodingKey]))
+            using (var defaultEncoding = new StreamReader(filePath, EncodingTypesDict[DefaultEncodingKey]))
             {
                 while (!defaultEncoding.EndOfStream)
                 {
                     var line = defaultEncoding.ReadLine();
                     if (line == null) continue;
                     if (!line.Any(c => c >= 256)) continue;
-                    var disaplayResult = openInUiThread();
+                    var disaplayResult = openInUiThread(filePath, out var picked);
                     if (disaplayResult == DialogResult.OK)
                     {
-                        // _encoding is set by the combo box selection handler.
-                        return _encoding;
+                        // The dialog's _encoding is set by the combo box selection handler.
+                        return picked;
                     }
                     else if (disaplayResult == DialogResult.Yes)
                     {
@@ -71,24 +74,24 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.UI
             return EncodingTypesDict[DefaultEncodingKey];
         }
 
-        private DialogResult openInUiThread()
+        private static DialogResult openInUiThread(string filePath, out Encoding picked)
         {
+            SelectEncodingControl dialog = null;
+            Func<DialogResult> showDialog = () => (dialog = new SelectEncodingControl(filePath)).ShowDialog();
             var firstForm = Application.OpenForms.Cast<Form>().FirstOrDefault();
-            if (firstForm != null)
-            {
-                // Invoke runs the modal dialog on the thread that owns the first open form and
-                // blocks until it closes, so this can be called from a worker thread.
-                return (DialogResult)firstForm.Invoke((Func<DialogResult>)ShowDialog);
-            }
-            return ShowDialog();
+            // Invoke runs the modal dialog on the thread that owns the first open form and
+            // blocks until it closes, so this can be called from a worker thread.
+            var result = firstForm != null ? (DialogResult)firstForm.Invoke(showDialog) : showDialog();
+            picked = dialog._encoding;
+            return result;
         } 
 
-        private Encoding getEncodingFromBom()
+        private static Encoding getEncodingFromBom(string filePath)
         {
             // Bytes the file does not fill stay zero, so an empty file matches no mark and yields
             // null.
             var bomBuffer = new byte[4];
-            using (var file = new FileStream(_filePath, FileMode.Open, FileAccess.Read))
+            using (var file = new FileStream(filePath, FileMode.Open, FileAccess.Read))
                 file.Read(bomBuffer, 0, 4);
 
             // The UTF-32LE mark starts with the UTF-16LE mark FF FE, so this test must stay ahead
