@@ -59,7 +59,6 @@ namespace PlanStart.Tests
             [typeof(InventoryImportReportDialog).FullName] = p => new InventoryImportReportDialog(new InventoryImportReport()),
             [typeof(SqlDownloadDialog).FullName] = p => new SqlDownloadDialog(false),
             [typeof(MissingParametersDialog).FullName] = p => new MissingParametersDialog("Parameters without values: p1"),
-            [typeof(SelectEncodingControl).FullName] = p => new SelectEncodingControl(Path.GetTempFileName()),
             [typeof(DontShowAgainInfoBox).FullName] = p => (Control)Activator.CreateInstance(typeof(DontShowAgainInfoBox),
                 BindingFlags.NonPublic | BindingFlags.Instance, null,
                 new object[] { "Select the databases first.", "Set databases", "FormResourcesTests", DontShowAgainButtons.OK }, null),

@@ -11,7 +11,6 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.UI
 {
     public partial class SelectEncodingControl : HeurekaForm
     {
-        private readonly string _filePath;
         private Encoding _encoding;
         private const string DefaultEncodingKey = "ISO-8859-1";
 
@@ -26,9 +25,8 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.UI
             { "MS-DOS", Encoding.GetEncoding(850)}
         };
 
-        public SelectEncodingControl(string filePath)
+        public SelectEncodingControl()
         {
-            _filePath = filePath;
             InitializeComponent();
         }
 
@@ -53,7 +51,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.UI
                     var line = defaultEncoding.ReadLine();
                     if (line == null) continue;
                     if (!line.Any(c => c >= 256)) continue;
-                    var disaplayResult = openInUiThread(filePath, out var picked);
+                    var disaplayResult = openInUiThread(out var picked);
                     if (disaplayResult == DialogResult.OK)
                     {
                         // The dialog's _encoding is set by the combo box selection handler.
@@ -74,10 +72,10 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.UI
             return EncodingTypesDict[DefaultEncodingKey];
         }
 
-        private static DialogResult openInUiThread(string filePath, out Encoding picked)
+        private static DialogResult openInUiThread(out Encoding picked)
         {
             SelectEncodingControl dialog = null;
-            Func<DialogResult> showDialog = () => (dialog = new SelectEncodingControl(filePath)).ShowDialog();
+            Func<DialogResult> showDialog = () => (dialog = new SelectEncodingControl()).ShowDialog();
             var firstForm = Application.OpenForms.Cast<Form>().FirstOrDefault();
             // Invoke runs the modal dialog on the thread that owns the first open form and
             // blocks until it closes, so this can be called from a worker thread.
