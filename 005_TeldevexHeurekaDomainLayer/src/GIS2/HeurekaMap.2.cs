@@ -361,20 +361,23 @@ namespace Teldevex.Heureka.DomainLayer.GIS2
             }
 
             SizeF size = e.Graphics.MeasureString(textToDraw, DefaultFont);
-            var bm = new Bitmap((int)size.Width + 10, (int)size.Height + 10);
-            using (var gr = Graphics.FromImage(bm))
+            using (var bm = new Bitmap((int)size.Width + 10, (int)size.Height + 10))
             {
-                Pen pen = new Pen(Color.Black);
-                gr.Clear(Color.PapayaWhip);
-                gr.DrawRectangle(pen, 0, 0, bm.Width - 1, bm.Height - 1);
-                gr.DrawString(textToDraw, DefaultFont, new SolidBrush(Color.Black), 5, 5);
+                using (var gr = Graphics.FromImage(bm))
+                using (Pen pen = new Pen(Color.Black))
+                using (var brush = new SolidBrush(Color.Black))
+                {
+                    gr.Clear(Color.PapayaWhip);
+                    gr.DrawRectangle(pen, 0, 0, bm.Width - 1, bm.Height - 1);
+                    gr.DrawString(textToDraw, DefaultFont, brush, 5, 5);
+                }
+                System.Drawing.Point p = PointToClient(Cursor.Position);
+
+                int x = HMath.MinMax(0, p.X, Width - bm.Width);
+                int y = HMath.MinMax(0, p.Y + 20, Height - bm.Height);
+
+                e.Graphics.DrawImage(bm, x, y);
             }
-            System.Drawing.Point p = PointToClient(Cursor.Position);
-
-            int x = HMath.MinMax(0, p.X, Width - bm.Width);
-            int y = HMath.MinMax(0, p.Y + 20, Height - bm.Height);
-
-            e.Graphics.DrawImage(bm, x, y);
         }
 
         private string getStringFromCurrentPolygon()
@@ -385,7 +388,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS2
                 return null;
             }
 
-            var layer = Layers[0] as MapPolygonLayer;
+            var layer = _standsLayer;
             if (layer != null)
             {
                 var projCoord = PixelToProj(new System.Drawing.Point(p.X, p.Y));
@@ -541,8 +544,8 @@ namespace Teldevex.Heureka.DomainLayer.GIS2
                     removeLayerListeners();
                     _loadedPolygons = polys;
 
-                    // This return still runs the finally block, which reads MapSettings.Period, so
-                    // that block needs MapSettings to be non-null.
+                    // This return still runs the finally block, which reads MapSettings.Period only
+                    // when MapSettings is set.
                     if (MapSettings == null || MapSettings.AnalysisArea == null)
                     {
                         return;
@@ -634,7 +637,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS2
                     // Reassigning ViewExtents to itself makes the map frame re-apply the current
                     // extent and redraw with the new stands layer.
                     ViewExtents = ViewExtents;
-                    _prevPeriod = MapSettings.Period;
+                    _prevPeriod = MapSettings?.Period ?? _prevPeriod;
                     // On the first draw with stands, nothing is restored and the flag is cleared.
                     // Later draws either clear the selection or reselect the stands that were
                     // selected before the layers were rebuilt, matched by their Guid.
@@ -747,10 +750,12 @@ namespace Teldevex.Heureka.DomainLayer.GIS2
                 reprojChoice = reprojChoice2;
                 return result;
             }
-            var dialog = new ReprojectDialog(layer.Projection, Projection);
-            var shouldReproject = dialog.ShowDialog(this);
-            reprojChoice = dialog.SelectedOption;
-            return shouldReproject == DialogResult.OK;
+            using (var dialog = new ReprojectDialog(layer.Projection, Projection))
+            {
+                var shouldReproject = dialog.ShowDialog(this);
+                reprojChoice = dialog.SelectedOption;
+                return shouldReproject == DialogResult.OK;
+            }
         }
 
         private static PolygonSymbolizer NormalPolygon = new PolygonSymbolizer(Color.White, Color.Black, 1);
@@ -899,9 +904,13 @@ namespace Teldevex.Heureka.DomainLayer.GIS2
             text = text.Replace("%", string.Empty);
             if (!string.IsNullOrWhiteSpace(text))
             {
-                // int.Parse throws on text that is not an integer. The KeyPress filter and
+                // Text that is not an integer gives null. The KeyPress filter and
                 // MaxLength of 4 limit what can be typed, but pasted text is not filtered.
-                var opasity = int.Parse(text);
+                int opasity;
+                if (!int.TryParse(text, out opasity))
+                {
+                    return null;
+                }
                 // The value is clamped to 0..100.
                 return HMath.MinMax(0, opasity, 100);
             }
@@ -1049,9 +1058,13 @@ namespace Teldevex.Heureka.DomainLayer.GIS2
 
             // When a worker is already looping, this call only sets _updateCalled, and that worker
             // picks it up on its next pass instead of a second worker being started.
-            if (_resultReaderUpdating)
+            lock (_cancelLock)
             {
-                return;
+                if (_resultReaderUpdating)
+                {
+                    return;
+                }
+                _resultReaderUpdating = true;
             }
             //initiate the threaded call
             var loopWorker = new BackgroundWorker();
@@ -1071,9 +1084,17 @@ namespace Teldevex.Heureka.DomainLayer.GIS2
             _resultReaderUpdating = true;
             // _updateCalled is reset before each load, so calls that arrive during a load cause
             // one more pass and only the newest polygon list is kept in _polygons.
-            while (_updateCalled)
+            while (true)
             {
-                _updateCalled = false;
+                lock (_cancelLock)
+                {
+                    if (!_updateCalled)
+                    {
+                        _resultReaderUpdating = false;
+                        break;
+                    }
+                    _updateCalled = false;
+                }
                 if (MapSettings == null)
                 {
                     continue;
@@ -1092,7 +1113,6 @@ namespace Teldevex.Heureka.DomainLayer.GIS2
                     _polygons = polygons;
                 }
             }
-            _resultReaderUpdating = false;
         }
 
         private void updateResultsReaderComplete()
@@ -1161,12 +1181,12 @@ namespace Teldevex.Heureka.DomainLayer.GIS2
             {
                 heurekaWebMapSuspendProjectionChanged.Invoke(_heurekaWebMapPlugin, null);
             }
+
+            reprojectIfUserRequire(l);
             if (heurekaWebMapResumeProjectionChanged != null)
             {
                 heurekaWebMapResumeProjectionChanged.Invoke(_heurekaWebMapPlugin, null);
             }
-
-            reprojectIfUserRequire(l);
             ProjectionChanged += OnProjectionChanged;
             // The first layer added to an empty map decides the projection shown in the combo.
             if (Layers.Count == 1)
@@ -1336,18 +1356,24 @@ namespace Teldevex.Heureka.DomainLayer.GIS2
                 targetWidth += nDigitsToRemove;
                 scaledWidth = (int)(targetWidth / scaleFactor);
             } while (scaledWidth < 120);
-            Bitmap bm = new Bitmap(scaledWidth + 48 + 2, 18);
-            Graphics image = Graphics.FromImage(bm);
-            image.Clear(Color.White);
-            // The right half of the bar is filled, and the remainder pixel goes to it for odd
-            // widths, so the two halves add up to scaledWidth.
-            image.FillRectangle(new SolidBrush(Color.Red), (48 + scaledWidth / 2), 5, scaledWidth / 2 + scaledWidth % 2, 12);
-            image.DrawRectangle((new Pen(Color.Black)), 48, 5, scaledWidth, 12);
-            image.DrawLine((new Pen(Color.Black)), 48, 2, 48, 5);
-            image.DrawLine((new Pen(Color.Black)), 48 + (scaledWidth / 2), 2, 48 + scaledWidth / 2, 17);
-            image.DrawLine((new Pen(Color.Black)), 48 + scaledWidth, 2, 48 + scaledWidth, 5);
-            image.DrawString(getScaleString(targetWidth), (new Font("Ariel", 8)), new SolidBrush(Color.Black), 1, 5);
-            graphics.DrawImage(bm, 10, 10);
+            using (Bitmap bm = new Bitmap(scaledWidth + 48 + 2, 18))
+            using (Graphics image = Graphics.FromImage(bm))
+            using (var redBrush = new SolidBrush(Color.Red))
+            using (var blackBrush = new SolidBrush(Color.Black))
+            using (var pen = new Pen(Color.Black))
+            using (var font = new Font("Ariel", 8))
+            {
+                image.Clear(Color.White);
+                // The right half of the bar is filled, and the remainder pixel goes to it for odd
+                // widths, so the two halves add up to scaledWidth.
+                image.FillRectangle(redBrush, (48 + scaledWidth / 2), 5, scaledWidth / 2 + scaledWidth % 2, 12);
+                image.DrawRectangle(pen, 48, 5, scaledWidth, 12);
+                image.DrawLine(pen, 48, 2, 48, 5);
+                image.DrawLine(pen, 48 + (scaledWidth / 2), 2, 48 + scaledWidth / 2, 17);
+                image.DrawLine(pen, 48 + scaledWidth, 2, 48 + scaledWidth, 5);
+                image.DrawString(getScaleString(targetWidth), font, blackBrush, 1, 5);
+                graphics.DrawImage(bm, 10, 10);
+            }
         }
 
         private string getScaleString(int scaleInMeters)

@@ -460,32 +460,34 @@ namespace Teldevex.Heureka.DomainLayer.GIS2
             if (string.IsNullOrEmpty(str) || this.FunctionMode != FunctionMode.Select)
                 return;
             SizeF sizeF = e.Graphics.MeasureString(str, Control.DefaultFont);
-            Bitmap tooltipBmp = new Bitmap((int)sizeF.Width + 10, (int)sizeF.Height + 10);
-            using (Graphics graphics = Graphics.FromImage((Image)tooltipBmp))
+            using (Bitmap tooltipBmp = new Bitmap((int)sizeF.Width + 10, (int)sizeF.Height + 10))
             {
-                Pen pen = new Pen(Color.Black);
-                graphics.Clear(Color.PapayaWhip);
-                graphics.DrawRectangle(pen, 0, 0, tooltipBmp.Width - 1, tooltipBmp.Height - 1);
-                graphics.DrawString(str, Control.DefaultFont, (Brush)new SolidBrush(Color.Black), 5f, 5f);
+                using (Graphics graphics = Graphics.FromImage((Image)tooltipBmp))
+                using (Pen pen = new Pen(Color.Black))
+                using (Brush brush = new SolidBrush(Color.Black))
+                {
+                    graphics.Clear(Color.PapayaWhip);
+                    graphics.DrawRectangle(pen, 0, 0, tooltipBmp.Width - 1, tooltipBmp.Height - 1);
+                    graphics.DrawString(str, Control.DefaultFont, brush, 5f, 5f);
+                }
+                Point client = this.PointToClient(Cursor.Position);
+                int x = HMath.MinMax(0, client.X, this.Width - tooltipBmp.Width);
+                int y = HMath.MinMax(0, client.Y + 20, this.Height - tooltipBmp.Height);
+                e.Graphics.DrawImage((Image)tooltipBmp, x, y);
             }
-            Point client = this.PointToClient(Cursor.Position);
-            int x = HMath.MinMax(0, client.X, this.Width - tooltipBmp.Width);
-            int y = HMath.MinMax(0, client.Y + 20, this.Height - tooltipBmp.Height);
-            e.Graphics.DrawImage((Image)tooltipBmp, x, y);
         }
 
         /// <summary>
         /// Converts the cursor to map coordinates and returns the Value column of the first feature
-        /// in Layers[0] whose geometry contains that point. Only the first layer is checked, and
-        /// only when it is a MapPolygonLayer; null comes back with no layers, no hit, no Value
-        /// column or a null value.
+        /// in the stands layer whose geometry contains that point; null comes back with no layers,
+        /// no stands layer, no hit, no Value column or a null value.
         /// </summary>
         string getStringFromCurrentPolygon()
         {
             Point curPoint = PointToClient(Cursor.Position);
             if (Layers.Count == 0)
                 return null;
-            MapPolygonLayer layer = this.Layers[0] as MapPolygonLayer;
+            MapPolygonLayer layer = _standsLayer;
             if (layer != null)
             {
                 var p = this.PixelToProj(new Point(curPoint.X, curPoint.Y));
@@ -748,7 +750,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS2
                     // Assigning the extent to itself runs the ViewExtents setter again with the
                     // current value.
                     ViewExtents = ViewExtents;
-                    _prevPeriod = MapSettings.Period;
+                    _prevPeriod = MapSettings?.Period ?? _prevPeriod;
 
                     // After the first non-empty draw the flag is cleared and nothing is
                     // reselected; on later draws each saved Guid is selected again without zoom or
@@ -872,10 +874,12 @@ namespace Teldevex.Heureka.DomainLayer.GIS2
             }
             // Modal dialog offering the layer's projection and the map's; only OK counts as
             // accepting, and SelectedOption says which side was chosen.
-            ReprojectDialog dialog = new ReprojectDialog(layer.Projection, Projection);
-            var dialogResult = dialog.ShowDialog(this);
-            reprojChoice = dialog.SelectedOption;
-            return (dialogResult == DialogResult.OK);
+            using (ReprojectDialog dialog = new ReprojectDialog(layer.Projection, Projection))
+            {
+                var dialogResult = dialog.ShowDialog(this);
+                reprojChoice = dialog.SelectedOption;
+                return (dialogResult == DialogResult.OK);
+            }
         }
 
         /// <summary>
@@ -1023,15 +1027,17 @@ namespace Teldevex.Heureka.DomainLayer.GIS2
         }
 
         /// <summary>
-        /// Removes %, parses the rest as an integer and clamps it to 0–100; blank input returns
-        /// null. Example: "40%" gives 40 and "250" gives 100.
+        /// Removes %, parses the rest as an integer and clamps it to 0–100; blank input or text
+        /// that is not an integer returns null. Example: "40%" gives 40 and "250" gives 100.
         /// </summary>
         private int? getTransparency(string text)
         {
             text = text.Replace("%", string.Empty);
             if (!string.IsNullOrWhiteSpace(text))
             {
-                int transparency = int.Parse(text);
+                int transparency;
+                if (!int.TryParse(text, out transparency))
+                    return null;
                 return HMath.MinMax(0, transparency, 100);
             }
             return null;
@@ -1195,8 +1201,12 @@ namespace Teldevex.Heureka.DomainLayer.GIS2
                     _cancelPolygonLoad.Cancel = true;
                 }
             }
-            if (_resultReaderUpdating)
-                return;
+            lock (_cancelLock)
+            {
+                if (_resultReaderUpdating)
+                    return;
+                _resultReaderUpdating = true;
+            }
             BackgroundWorker worker = new BackgroundWorker();
             worker.DoWork += (o, e) => updateResultsReaderLoop();
             worker.RunWorkerCompleted += (o, e) => updateResultsReaderComplete();
@@ -1210,10 +1220,17 @@ namespace Teldevex.Heureka.DomainLayer.GIS2
         /// </summary>
         private void updateResultsReaderLoop()
         {
-            _resultReaderUpdating = true;
-            while (_updateCalled)
+            while (true)
             {
-                _updateCalled = false;
+                lock (_cancelLock)
+                {
+                    if (!_updateCalled)
+                    {
+                        _resultReaderUpdating = false;
+                        break;
+                    }
+                    _updateCalled = false;
+                }
                 if (MapSettings != null)
                 {
                     lock (_cancelLock)
@@ -1227,7 +1244,6 @@ namespace Teldevex.Heureka.DomainLayer.GIS2
                     }
                 }
             }
-            _resultReaderUpdating = false;
         }
 
         /// <summary>
@@ -1308,14 +1324,14 @@ namespace Teldevex.Heureka.DomainLayer.GIS2
             GISHelpers.UpdateAuthorityCodeForKnowCoordinateSystem(l.Projection);
             
             ProjectionChanged -= OnProjectionChanged;
-            // When bound, the web map plugin's suspend and resume methods are called one after the
-            // other.
+            // When bound, the web map plugin is suspended while the layer is reprojected and
+            // resumed afterwards.
             if (heurekaWebMapSuspendProjectionChanged != null)
                 heurekaWebMapSuspendProjectionChanged.Invoke(_heurekaWebMapPlugin, null);
-            if (heurekaWebMapResumeProjectionChanged != null)
-                heurekaWebMapResumeProjectionChanged.Invoke(_heurekaWebMapPlugin, null);
             
             reprojectIfUserRequire(l);
+            if (heurekaWebMapResumeProjectionChanged != null)
+                heurekaWebMapResumeProjectionChanged.Invoke(_heurekaWebMapPlugin, null);
             ProjectionChanged += OnProjectionChanged;
             // Only the first layer decides the combo entry here; later layers change it only
             // through the dialog.
@@ -1497,18 +1513,23 @@ namespace Teldevex.Heureka.DomainLayer.GIS2
             } while (widthInPixels < 120);
             // The left 48 pixels hold the label, then comes the bar; its right half is filled red,
             // and ticks mark both ends and the middle.
-            Bitmap scalebar = new Bitmap(widthInPixels + 48 + 2, 18);
-            Graphics g = Graphics.FromImage(scalebar);
+            using (Bitmap scalebar = new Bitmap(widthInPixels + 48 + 2, 18))
+            using (Graphics g = Graphics.FromImage(scalebar))
+            using (Brush redBrush = new SolidBrush(Color.Red))
+            using (Brush blackBrush = new SolidBrush(Color.Black))
+            using (Pen pen = new Pen(Color.Black))
+            using (Font font = new Font("Arial", 8))
+            {
+                g.Clear(Color.White);
+                g.FillRectangle(redBrush, 48 + widthInPixels / 2, 5, widthInPixels / 2 + (widthInPixels % 2), 12);
+                g.DrawRectangle(pen, 48, 5, widthInPixels, 12);
+                g.DrawLine(pen, 48, 2, 48, 5);
+                g.DrawLine(pen, 48 + widthInPixels / 2, 2, 48 + widthInPixels / 2, 17);
+                g.DrawLine(pen, 48 + widthInPixels, 2, 48 + widthInPixels, 5);
+                g.DrawString(getScaleString(width), font, blackBrush, 1, 5);
 
-            g.Clear(Color.White);
-            g.FillRectangle(new SolidBrush(Color.Red), 48 + widthInPixels / 2, 5, widthInPixels / 2 + (widthInPixels % 2), 12);
-            g.DrawRectangle(new Pen(Color.Black), 48, 5, widthInPixels, 12);
-            g.DrawLine(new Pen(Color.Black), 48, 2, 48, 5);
-            g.DrawLine(new Pen(Color.Black), 48 + widthInPixels / 2, 2, 48 + widthInPixels / 2, 17);
-            g.DrawLine(new Pen(Color.Black), 48 + widthInPixels, 2, 48 + widthInPixels, 5);
-            g.DrawString(getScaleString(width), new Font("Arial", 8), new SolidBrush(Color.Black), 1, 5);
-
-            graphics.DrawImage(scalebar, 10, 10);
+                graphics.DrawImage(scalebar, 10, 10);
+            }
         }
 
         /// <summary>
