@@ -250,7 +250,14 @@ namespace Teldevex.Heureka.DomainLayer
             calculateMeanAnnualIncrement(period, treatmentUnit, resultPrevIndex, results);
 
 
-            calculateVolumeGrowth(resultCurrIndex, resultPrevIndex, prevPer, results);
+            if (resultPrevIndex < 0)
+            {
+                calculateVolumeGrowth(1, 0, prevPer, new List<Result> { (Result)treatmentUnit.GetResult(prevPer), results[resultCurrIndex] });
+            }
+            else
+            {
+                calculateVolumeGrowth(resultCurrIndex, resultPrevIndex, prevPer, results);
+            }
 
             calculateGrowthLargeTrees(period, prevPer, treatmentUnit);
         }

@@ -239,7 +239,14 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             // sets here.
             calculateNetAndGrossGrowth(period, treatmentUnit, periodIndex, results, prevPerIndex, prevPer);
             calculateMeanAnnualIncrement(period, treatmentUnit, prevPerIndex, results);
-            calculateVolumeGrowth(periodIndex, prevPerIndex, prevPer, results);
+            if (prevPerIndex < 0)
+            {
+                calculateVolumeGrowth(1, 0, prevPer, new List<Result> { treatmentUnit.GetResult(prevPer), results[periodIndex] });
+            }
+            else
+            {
+                calculateVolumeGrowth(periodIndex, prevPerIndex, prevPer, results);
+            }
 
             calculateGrowthLargeTrees(period, prevPer, treatmentUnit);
         }
@@ -390,8 +397,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         {
             var forData = (ForestData)results[periodIndex].Before(typeof(ForestData))[0];
 
-            // At the start period, the absolute previous period number is used as the index into
-            // results in place of the negative relative index.
+            // At the start period the constructor passes the previous period's result from the
+            // treatment unit and the current one as a two-item list, so the index is not negative.
             prevPerIndex = (prevPerIndex < 0) ? prevPer : prevPerIndex;//use before broken-year
 
             var previousForData = (ForestData)results[prevPerIndex].After(typeof(ForestData))[0];//use after broken-year if needed
