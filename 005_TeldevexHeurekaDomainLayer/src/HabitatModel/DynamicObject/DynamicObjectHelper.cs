@@ -238,9 +238,10 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel.DynamicObject
             ILGenerator getIl = getPropMthdBldr.GetILGenerator();
 		    
 
-            // Each attribute takes one string argument. A null description or display name makes
-            // createAttribute throw, because it reads each argument's runtime type.
-            CustomAttributeBuilder customAttributeBuilder = createAttribute(typeof(DescriptionAttribute), new[] { description });
+            // Each attribute takes one string argument. A null description is passed as an empty
+            // string; a null display name makes createAttribute throw, because it reads each
+            // argument's runtime type.
+            CustomAttributeBuilder customAttributeBuilder = createAttribute(typeof(DescriptionAttribute), new[] { description ?? string.Empty });
             propertyBuilder.SetCustomAttribute(customAttributeBuilder);
             CustomAttributeBuilder customAttributeBuilder2 = createAttribute(typeof(DisplayNameAttribute), new[] { displayName });
             propertyBuilder.SetCustomAttribute(customAttributeBuilder2);
