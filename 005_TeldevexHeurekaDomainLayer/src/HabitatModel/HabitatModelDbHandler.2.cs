@@ -245,8 +245,8 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel
         }
 
         /// <summary>
-        /// Empty inner lists are skipped. An " or " is still added when an earlier list was empty,
-        /// so an empty first list gives a leading " or ".
+        /// Empty inner lists are skipped. An " or " is added only between non-empty lists,
+        /// so an empty first list gives no leading " or ".
         /// </summary>
         private string conditionsToString()
         {
@@ -256,7 +256,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel
                 List<ConditionProperty> conditions = _conditionProperties[i];
                 if (conditions.Count != 0)
                 {
-                    if (i > 0)
+                    if (sb.Length > 0)
                     {
                         sb.Append(" or ");
                     }
