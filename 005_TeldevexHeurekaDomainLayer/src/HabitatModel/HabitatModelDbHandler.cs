@@ -118,7 +118,7 @@ public class HabitatModelDbHandler
                 continue;
             }
 
-            if (index > 0)
+            if (sb.Length > 0)
             {
                 sb.Append(" or ");
             }
