@@ -80,8 +80,8 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel
 
         /// <summary>
         /// Writes every cell, including unowned ones, as a square polygon in RT90 2.5 gon V. Each
-        /// feature gets a fresh random Guid rather than the cell's treatment unit, so saved ids
-        /// cannot be matched back to stands.
+        /// feature gets the Guid of the cell's treatment unit, or an empty Guid when the cell is
+        /// unowned.
         /// </summary>
         public void SaveRasterFeatureSet(string fileName)
         {
@@ -105,7 +105,8 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel
                     // carrying the set's columns exists when the fields are written.
                     fs.Features.Add(f);
                     f.DataRow[this._habScoreColumnName] = this._raster.Value[c, r];
-                    f.DataRow[this._treatmentUnitGuidColumnName] = Guid.NewGuid();
+                    Tuple<int, int> cellKey = new Tuple<int, int>(c, r);
+                    f.DataRow[this._treatmentUnitGuidColumnName] = this._raster.CellTreatmentUnitDictionary.ContainsKey(cellKey) ? this._raster.CellTreatmentUnitDictionary[cellKey] : Guid.Empty;
                 }
             }
 
@@ -113,7 +114,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel
         }
 
         /// <summary>
-        /// The ring lists four corners without repeating the first.
+        /// The ring lists four corners and repeats the first to close it.
         /// </summary>
         private static Polygon createFromCell(HeurekaRaster raster, int row, int col)
         {
@@ -123,6 +124,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel
             new Coordinate(coord[0]- 0.5 * raster.CellSize, coord[1]+ 0.5 * raster.CellSize),
             new Coordinate(coord[0]+ 0.5 * raster.CellSize, coord[1]+ 0.5 * raster.CellSize),
             new Coordinate(coord[0]+ 0.5 * raster.CellSize, coord[1]- 0.5 * raster.CellSize),
+            new Coordinate(coord[0]- 0.5 * raster.CellSize, coord[1]- 0.5 * raster.CellSize),
             }));
         }
 
@@ -237,7 +239,8 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel
         /// Distance is converted to a square window of cells. With Distance 50 and cell size 25 the
         /// window is ±2 cells. Any window cell off the grid counts as missing data at once, without
         /// the circular distance test. Inside the grid, negative values count as missing data, and
-        /// the check compares Euclidean distance in cells (dx, dy) with d in map units.
+        /// the check compares Euclidean distance in cells (dx, dy), scaled by the cell size, with d
+        /// in map units.
         /// </summary>
         private bool noDataCloseBy(int distance, int ix, int iy)
         {
@@ -257,7 +260,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel
                     {
                         int dx = ix - x;
                         int dy = iy - y;
-                        if (Math.Sqrt((dx * dx) + (dy * dy)) <= d)
+                        if (Math.Sqrt((dx * dx) + (dy * dy)) * cs <= d)
                         {
                             return true;
                         }
