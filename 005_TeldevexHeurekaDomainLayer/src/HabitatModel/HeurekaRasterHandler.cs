@@ -113,9 +113,10 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel
                     fs1.Features.Add(new Feature(polygon));
                     var lastFeature = fs1.Features.LastOrDefault();
                     lastFeature.DataRow[_habScoreColumnName] = _raster.Value[currCol, currRow];
-                    // Each output cell gets a new random Guid, not the owning treatment unit from
-                    // CellTreatmentUnitDictionary.
-                    lastFeature.DataRow[_treatmentUnitGuidColumnName] = Guid.NewGuid();
+                    // Each output cell gets its owning treatment unit from
+                    // CellTreatmentUnitDictionary, or an empty Guid when no unit owns it.
+                    Guid owner;
+                    lastFeature.DataRow[_treatmentUnitGuidColumnName] = _raster.CellTreatmentUnitDictionary.TryGetValue(new Tuple<int, int>(currCol, currRow), out owner) ? owner.ToString() : Guid.Empty.ToString();
                 }
             }
             // The second argument allows an existing file to be overwritten.
@@ -280,10 +281,10 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel
                     else if(_raster.Value[x, y] < 0)
                     {
                         // A negative value marks a cell that no feature has set. It counts only if
-                        // its offset from (ix, iy), measured in cells, is within d.
+                        // its offset from (ix, iy), measured in cells and scaled by the cell size, is within d.
                         var dx = ix - x;
                         var dy = iy - y;
-                        if (Math.Sqrt(dx*dx + dy*dy) <= d)
+                        if (Math.Sqrt(dx*dx + dy*dy) * c <= d)
                             return true;
                     }
                 }

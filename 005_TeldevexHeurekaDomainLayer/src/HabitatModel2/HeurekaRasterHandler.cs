@@ -375,9 +375,9 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2
                         var dx = ix - x;
                         var dy = iy - y;
 
-                        // dx and dy are counted in cells but compared against a distance in map
-                        // units. The two agree only when CellSize is 1.
-                        if (Math.Sqrt(dx * dx + dy * dy) <= distanceToFeature)
+                        // dx and dy are counted in cells, so they are scaled by the cell size
+                        // before being compared against a distance in map units.
+                        if (Math.Sqrt(dx * dx + dy * dy) * cellSize <= distanceToFeature)
                         {
                             loopState.Stop();
                             returnValue = true;
