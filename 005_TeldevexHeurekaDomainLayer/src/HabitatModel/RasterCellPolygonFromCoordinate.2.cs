@@ -7,7 +7,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel
     {
         /// <summary>
         /// Argument order is (row, col), matching CellToProj. Cells may be non-square because width
-        /// and height are used separately. As with the handler, the ring is not closed back to the
+        /// and height are used separately. The ring is closed back to the
         /// first corner.
         /// </summary>
         public static Polygon CreateFromCell(this IRaster raster, int row, int col)
@@ -18,6 +18,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel
             new Coordinate(coord.X- 0.5 * raster.CellWidth, coord.Y+ 0.5 * raster.CellHeight),
             new Coordinate(coord.X+ 0.5 * raster.CellWidth, coord.Y+ 0.5 * raster.CellHeight),
             new Coordinate(coord.X+ 0.5 * raster.CellWidth, coord.Y- 0.5 * raster.CellHeight),
+            new Coordinate(coord.X- 0.5 * raster.CellWidth, coord.Y- 0.5 * raster.CellHeight),
             }));
         }
     }
