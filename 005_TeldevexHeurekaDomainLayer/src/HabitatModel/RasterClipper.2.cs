@@ -67,8 +67,8 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel
             Dictionary<Tuple<int, int>, double> cellFeatureIntersectionAreaDictionary =
                 new Dictionary<Tuple<int, int>, double>();
 
-            // Here the loops use an exclusive upper bound, so the clamped last row and last column
-            // are never visited.
+            // Here the loops use an exclusive upper bound; the last indexes are clamped to the row
+            // and column counts, so the last row and last column are still visited.
             for (int row = firstRow; row < lastRow; row++)
             {
                 for (int col = firstCol; col < lastCol; col++)
@@ -212,17 +212,17 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel
         {
             // The first row comes from the polygon's top edge because row 0 sits at the raster's
             // MaxY.
-            return (int)((this._sourceRasterExtent.MaxY - polygonExtent.MaxY) / this._cellHeight);
+            return Math.Max(0, (int)((this._sourceRasterExtent.MaxY - polygonExtent.MaxY) / this._cellHeight));
         }
 
         private int getLastRowIndex(Envelope polygonExtent)
         {
             // Unlike the column version, no 1 is subtracted after Ceiling, so the bottom row
-            // reached can be one past the polygon; the clamp keeps it on the grid.
+            // reached can be one past the polygon; the clamp keeps it within the row count.
             int index = (int)Math.Ceiling((this._sourceRasterExtent.MaxY - polygonExtent.MinY) / this._cellHeight);
-            if (index > this._nbRows - 1)
+            if (index > this._nbRows)
             {
-                index = this._nbRows - 1;
+                index = this._nbRows;
             }
 
             return index;
@@ -230,15 +230,15 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel
 
         private int getFirstColIndex(Envelope polygonExtent)
         {
-            return (int)((polygonExtent.MinX - this._sourceRasterExtent.MinX) / this._cellWidth);
+            return Math.Max(0, (int)((polygonExtent.MinX - this._sourceRasterExtent.MinX) / this._cellWidth));
         }
 
         private int getLastColIndex(Envelope polygonExtent)
         {
             int index = (int)Math.Ceiling((polygonExtent.MaxX - this._sourceRasterExtent.MinX) / this._cellWidth);
-            if (index > this._nbColumns - 1)
+            if (index > this._nbColumns)
             {
-                index = this._nbColumns - 1;
+                index = this._nbColumns;
             }
 
             return index;

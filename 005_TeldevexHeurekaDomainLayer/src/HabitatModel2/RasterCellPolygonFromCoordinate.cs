@@ -232,32 +232,32 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2
         /// </summary>
         private int getFirstRowIndex(Envelope polygonExtent)
         {
-           return ((int)((_sourceRasterExtent.MaxY - polygonExtent.MaxY) / _cellHeight));
+           return Math.Max(0, (int)((_sourceRasterExtent.MaxY - polygonExtent.MaxY) / _cellHeight));
         }
 
         private int getLastRowIndex(Envelope polygonExtent)
         {
-            // The bottom edge gives the stop row. It is clamped to _nbRows - 1, which means the
-            // last raster row is never visited.
+            // The bottom edge gives the stop row. It is clamped to _nbRows, so the last raster
+            // row is still visited by the exclusive loops.
             var lastRow = (int)Math.Ceiling((_sourceRasterExtent.MaxY - polygonExtent.MinY) / _cellHeight);
-            if (lastRow > _nbRows - 1)
+            if (lastRow > _nbRows)
             {
-                lastRow = _nbRows - 1;
+                lastRow = _nbRows;
             }
             return lastRow;
         }
 
         private int getFirstColIndex(Envelope polygonExtent)
         {
-            return ( (int)((polygonExtent.MinX - _sourceRasterExtent.MinX) / _cellWidth));
+            return Math.Max(0, (int)((polygonExtent.MinX - _sourceRasterExtent.MinX) / _cellWidth));
         }
 
         private int getLastColIndex(Envelope polygonExtent)
         {
             var lastCol = (int)Math.Ceiling((polygonExtent.MaxX - _sourceRasterExtent.MinX) / _cellWidth);
-            if (lastCol > _nbColumns - 1)
+            if (lastCol > _nbColumns)
             {
-                lastCol = _nbColumns - 1;
+                lastCol = _nbColumns;
             }
             return lastCol;
         }
