@@ -227,7 +227,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel
         /// </summary>
         private int getFirstRowIndex(Envelope polygonExtent)
         {
-            int rowIndex = (int)((_sourceRasterExtent.MaxY - polygonExtent.MaxY) / _cellHeight);
+            int rowIndex = Math.Max(0, (int)((_sourceRasterExtent.MaxY - polygonExtent.MaxY) / _cellHeight));
 
             return rowIndex;
         }
@@ -238,9 +238,9 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel
             // row is included: envelope MinY 942 gives ceiling(58 / 10) = 6.
             int rowIndex = (int)Math.Ceiling((_sourceRasterExtent.MaxY - polygonExtent.MinY) / _cellHeight);
 
-            if (rowIndex > _nbRows - 1)
+            if (rowIndex > _nbRows)
             {
-                rowIndex = _nbRows - 1;
+                rowIndex = _nbRows;
             }
 
             return rowIndex;
@@ -251,7 +251,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel
 
             // Columns count right from the raster's left edge: raster MinX 0, envelope MinX 23 and
             // cell width 10 give 2.3, which truncates to column 2.
-            int colIndex = (int)((polygonExtent.MinX - _sourceRasterExtent.MinX) / _cellWidth);
+            int colIndex = Math.Max(0, (int)((polygonExtent.MinX - _sourceRasterExtent.MinX) / _cellWidth));
 
             return colIndex;
         }
@@ -259,12 +259,12 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel
         private int getLastColIndex(Envelope polygonExtent)
         {
             // This is rounded up like the end row: envelope MaxX 47 gives ceiling(4.7) = 5, which
-            // is then capped at the index of the last column.
+            // is then capped at the number of columns.
             int colIndex = (int)Math.Ceiling((polygonExtent.MaxX - _sourceRasterExtent.MinX) / _cellWidth);
 
-            if (colIndex > _nbColumns - 1)
+            if (colIndex > _nbColumns)
             {
-                colIndex = _nbColumns - 1;
+                colIndex = _nbColumns;
             }
 
             return colIndex;
