@@ -19,12 +19,12 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel
         public int InnerHeight { get; private set; }
         public int TopPadding { get; private set; }
         /// <summary>
-        /// The derived paddings compare a dimension 0 length with InnerHeight and a dimension 1
-        /// length with InnerWidth, so they rely on the width and height naming shown here.
+        /// The derived paddings compare a dimension 0 length with InnerWidth and a dimension 1
+        /// length with InnerHeight, so they rely on the width and height naming shown here.
         /// </summary>
-        public int BottomPadding { get { return Array.GetLength(0) - InnerHeight - TopPadding; } }
+        public int BottomPadding { get { return Array.GetLength(1) - InnerHeight - TopPadding; } }
         public int LeftPadding { get; private set; }
-        public int RightPadding { get { return Array.GetLength(1) - InnerWidth - LeftPadding; } }
+        public int RightPadding { get { return Array.GetLength(0) - InnerWidth - LeftPadding; } }
         public int XOffset { get; private set; }
         public int YOffset { get; private set; }
         public int TotalWidth { get { return Array.GetLength(0); } }
