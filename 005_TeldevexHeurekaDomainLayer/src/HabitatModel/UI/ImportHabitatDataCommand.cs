@@ -40,13 +40,17 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel.UI
 
                 ImportHabitatDialog dlg = new ImportHabitatDialog(_resultType, importer);
                 dlg.ShowDialog();
-
-                // Closing the dialog without importing ends the command with no message.
-                if (dlg.DoImport)
+                bool doImport = dlg.DoImport;
+                if (doImport)
                 {
                     // Must be set before the progress form runs the importer.
                     importer.ImportItems = dlg.ImportItems;
+                }
+                dlg.Dispose();
 
+                // Closing the dialog without importing ends the command with no message.
+                if (doImport)
+                {
                     // Display progress dialog
                     ProgressForm progressForm = new ProgressForm(importer);
                     progressForm.InitProgress(importer.NumberOfBigSteps);
@@ -107,14 +111,17 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel.UI
                         MessageBox.Show(str.ToString(),
                                         Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Information);
                     }
+                    progressForm.Dispose();
                 }
             }
             catch (Exception e)
             {
                 new ErrorDialog(e).ShowDialog();
-                // Restarts the whole command after any exception, so the database lookup and
-                // dialog run again with a new importer.
-                this.Do();
+                // Restarts the whole command after any exception if the user chooses to, so the
+                // database lookup and dialog run again with a new importer.
+                if (MessageBox.Show("Do you want to try again?", Application.ProductName,
+                        MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+                    this.Do();
             }
         }
         #endregion
