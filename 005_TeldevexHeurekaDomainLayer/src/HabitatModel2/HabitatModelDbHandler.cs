@@ -231,8 +231,8 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2
         {
             StringBuilder sb = new StringBuilder();
 
-            // Empty lists are skipped. The " or " separator depends on index, so a leading " or "
-            // appears if the first list is empty.
+            // Empty lists are skipped. The " or " separator is only added after text already
+            // written.
             for (int index = 0; index < _conditionProperties.Count; index++)
             {
                 List<ConditionProperty> list = _conditionProperties[index];
@@ -241,7 +241,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2
                     continue;
                 }
 
-                if (index > 0)
+                if (sb.Length > 0)
                 {
                     sb.Append(" or ");
                 }
