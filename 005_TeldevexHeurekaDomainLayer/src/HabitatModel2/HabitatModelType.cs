@@ -87,13 +87,13 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2
         public IDictionary<Tuple<int, int>, Guid> CellTreatmentUnitDictionary { get; set; }
 
         /// <summary>
-        /// Ceiling maps a point exactly on a cell's lower edge to that cell and anything past it to
-        /// the next one. Example: MinX 0, CellSize 10, X 15 gives 2, and X 10 gives 1. The result
+        /// Floor maps a point to the cell that contains it, a point on a cell's lower edge
+        /// belonging to that cell. Example: MinX 0, CellSize 10, X 15 gives 1, and X 10 gives 1. The result
         /// is {x, y}.
         /// </summary>
         public int[] getCellFromCoordinate(double X, double Y)
         {
-            return new int[] { (int)Math.Ceiling((X - MinX) / CellSize), (int)Math.Ceiling((Y - MinY) / CellSize) };
+            return new int[] { (int)Math.Floor((X - MinX) / CellSize), (int)Math.Floor((Y - MinY) / CellSize) };
         }
         /// <summary>
         /// Returns the centre of cell (x, y). Example: MinX 0, CellSize 10, x 2 gives 25.
