@@ -125,11 +125,12 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2.Models
        }
 
        /// <summary>
-       /// Matches on the first six characters of Name, not on the argument. Name must have at least
-       /// 6 characters, or Substring throws.
+       /// Matches on the first six characters of Name, not on the argument. A Name shorter than
+       /// 6 characters gives string.Empty.
        /// </summary>
        private string getTableName(string name)
        {
+           if (Name.Length < 6) return string.Empty;
            if (Name.Substring(0, 6) == "Alecto")
            {
                return "AlectoriaSarmentosa";
@@ -241,9 +242,9 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2.Models
            habitatModelString.Append("CellSizeConditionPropertiesHabitatScore 1: ");
            habitatModelString.AppendLine();
 
-           // Last() throws on an empty condition list. "Or" is written between groups, but not
+           // An empty condition list writes no groups. "Or" is written between groups, but not
            // after the group that equals the last one.
-           var lastCondition = ConditionPropertiesHabitatScore1.Last();
+           var lastCondition = ConditionPropertiesHabitatScore1.LastOrDefault();
            foreach (var conditionPropertiesHSDaccordingToCellSize in ConditionPropertiesHabitatScore1)
            {
                foreach (var conditionPropertyHSD in conditionPropertiesHSDaccordingToCellSize)
@@ -261,7 +262,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2.Models
            habitatModelString.Append("CellSizeConditionPropertiesHabitatScore 0.5 ");
            habitatModelString.AppendLine();
 
-           var lastCondition05 = ConditionPropertiesHabitatScore05.Last();
+           var lastCondition05 = ConditionPropertiesHabitatScore05.LastOrDefault();
            foreach (var conditionPropertiesHSDaccordingToCellSize in ConditionPropertiesHabitatScore05)
            {
                foreach (var conditionPropertyHSD in conditionPropertiesHSDaccordingToCellSize)
