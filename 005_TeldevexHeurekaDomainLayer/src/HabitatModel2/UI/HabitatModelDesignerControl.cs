@@ -357,7 +357,17 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel2.UI
             // 12.5 percent.
             if (NeighborhoodCriteria.Area > 0)
             {
-                _textBoxMinimumAreaPercent.Text = Math.Round(minArea / NeighborhoodCriteria.Area * 100, 2).ToString();
+                // The percent handler is detached so the rounded percent does not overwrite the
+                // minimum area.
+                _textBoxMinimumAreaPercent.TextChanged -= _textBoxMinimumAreaPercent_TextChanged;
+                try
+                {
+                    _textBoxMinimumAreaPercent.Text = Math.Round(minArea / NeighborhoodCriteria.Area * 100, 2).ToString();
+                }
+                finally
+                {
+                    _textBoxMinimumAreaPercent.TextChanged += _textBoxMinimumAreaPercent_TextChanged;
+                }
 
             }
         }
