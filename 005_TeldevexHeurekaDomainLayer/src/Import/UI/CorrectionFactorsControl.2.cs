@@ -90,6 +90,8 @@ namespace Teldevex.Heureka.DomainLayer.Import.UI
                 factors[(SpeciesGroupCode)rw["SpeciesGroup"]] = (double)rw["CorrectionFactor"];
 			}
 
+			for (int i = correctionFactorsGroupBox.Controls.Count - 1; i >= 0; i--)
+				correctionFactorsGroupBox.Controls[i].Dispose();
 			correctionFactorsGroupBox.Controls.Clear();
 
             // Labels and boxes go down in 26 pixel steps from y = 26, e.g. the third group sits at
@@ -138,7 +140,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.UI
 		private void _saveButton_Click(object sender, System.EventArgs e) 
 		{
 			saveCorrectionFactors();
-            this.DialogResult = DialogResult.OK;
+            this.DialogResult = _unsavedData ? DialogResult.None : DialogResult.OK;
 		}
 
 		private void correctionTypeComboBox_SelectedIndexChanged(object sender, System.EventArgs e) 
@@ -177,7 +179,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.UI
 
         /// <summary>
         /// Returns Ignore when nothing has changed, otherwise the user's Yes, No or Cancel; on Yes
-        /// the factors are saved before returning.
+        /// the factors are saved before returning, and Cancel is returned if that save fails.
         /// </summary>
         private DialogResult checkForSave() 
 		{
@@ -193,7 +195,11 @@ namespace Teldevex.Heureka.DomainLayer.Import.UI
 				MessageBoxIcon.Warning);
 
 			if ( result == DialogResult.Yes)
+			{
 				saveCorrectionFactors();
+				if (_unsavedData)
+					result = DialogResult.Cancel;
+			}
 
 			return result;
 		}
@@ -250,6 +256,8 @@ namespace Teldevex.Heureka.DomainLayer.Import.UI
 					if (trans != null)
 						trans.Rollback();
 					db.Close();
+
+					_unsavedData = true;
 
 					MessageBox.Show("Correction factor could not be saved to database. Reason: " + e.Message , "Insert correction factor failed", MessageBoxButtons.OK, MessageBoxIcon.Exclamation );	
 				}

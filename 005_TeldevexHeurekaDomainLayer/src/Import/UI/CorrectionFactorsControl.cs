@@ -91,8 +91,10 @@ namespace Teldevex.Heureka.DomainLayer.Import.UI
                     speciesCollection[(SpeciesGroupCode)item.SpeciesGroup] = item.CorrectionFactor;
                 }
                 
-                // Removes the previous type's labels and boxes; _textBoxes was already replaced,
-                // so it holds only the boxes built below.
+                // Removes and disposes the previous type's labels and boxes; _textBoxes was
+                // already replaced, so it holds only the boxes built below.
+                for (int i = correctionFactorsGroupBox.Controls.Count - 1; i >= 0; i--)
+                    correctionFactorsGroupBox.Controls[i].Dispose();
                 correctionFactorsGroupBox.Controls.Clear();
                 foreach (SpeciesGroupCode item in SpeciesCollection.Keys)
                 {
