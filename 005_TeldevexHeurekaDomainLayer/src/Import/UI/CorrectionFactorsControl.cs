@@ -136,7 +136,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.UI
         private void _saveButton_Click(object sender, EventArgs e)
         {
             saveCorrectionFactors();
-            DialogResult = DialogResult.OK;
+            DialogResult = _unsavedData ? DialogResult.None : DialogResult.OK;
         }
 
         private void correctionTypeComboBox_SelectedIndexChanged(object sender, EventArgs e)
@@ -173,7 +173,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.UI
         }
         /// <summary>
         /// Returns No when nothing changed, so callers go on without a prompt; otherwise returns
-        /// the user's answer, having saved on Yes.
+        /// the user's answer, having saved on Yes, or Cancel when that save fails.
         /// </summary>
         private DialogResult checkForSave()
         {
@@ -183,6 +183,8 @@ namespace Teldevex.Heureka.DomainLayer.Import.UI
                 if (dialogResult == DialogResult.Yes)
                 {
                     saveCorrectionFactors();
+                    if (_unsavedData)
+                        return DialogResult.Cancel;
                 }
                 return dialogResult;
             }
@@ -191,6 +193,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.UI
         private void saveCorrectionFactors()
         {
             int corrType;
+            _unsavedData = true;
             using (ForestDbContext context = _dbInfo.CreateForestContext())
             {
                 using (var tx = context.Database.BeginTransaction())
@@ -198,10 +201,10 @@ namespace Teldevex.Heureka.DomainLayer.Import.UI
                     try
                     {
                         corrType = (int)Enum.Parse(typeof(CorrectionType), correctionTypeComboBox.Items[_selectedIndex].ToString(), true);
-                        // Only rows whose treatment unit's area has ImportSource 4 are removed;
+                        // All of the unit's stored rows for the type are removed;
                         // ExecuteDelete runs at once inside the open transaction, so a later
                         // failure rolls it back too.
-                        context.CorrectionFactors.Where(cf => cf.TreatmentUnitGuid == _treatmentUnitGuid && cf.TreatmentUnit.AreaNavigation.ImportSource == 4 && cf.CorrectionType == corrType)
+                        context.CorrectionFactors.Where(cf => cf.TreatmentUnitGuid == _treatmentUnitGuid && cf.CorrectionType == corrType)
                                .ExecuteDelete();
                         List<CorrectionFactorEntity> corrFacs = createCorrectionFactors();
                         
