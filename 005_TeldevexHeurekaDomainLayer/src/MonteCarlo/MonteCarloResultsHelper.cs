@@ -36,7 +36,7 @@ namespace Teldevex.Heureka.DomainLayer.MonteCarlo
 
                 int column = i + skipColumns;
 
-                dataTable.Columns.Add("Mean " + sampleTable.Columns[column].ColumnName, sampleTable.Columns[column].DataType);
+                dataTable.Columns.Add("Mean " + sampleTable.Columns[column].ColumnName, typeof(double));
                 dataTable.Columns.Add("Lowest value", typeof(double));
                 dataTable.Columns.Add("Highest value", typeof(double));
                 dataTable.Columns.Add("Standard Deviation", typeof(double));
