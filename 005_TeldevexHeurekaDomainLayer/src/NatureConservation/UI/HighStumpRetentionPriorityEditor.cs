@@ -59,13 +59,15 @@ namespace Teldevex.Heureka.DomainLayer.NatureConservation.UI
             // The dialog works on a clone, so a cancelled edit leaves the original untouched.
             TreeRetentionPriority result = treeRetentionPriority.Clone();
 
-            RetentionPriorityDialog dialog = new RetentionPriorityDialog(result);
-            dialog.Text = Resources.HighStumpRetentionPriorityEditor_High_Stump_Priority;
+            using (RetentionPriorityDialog dialog = new RetentionPriorityDialog(result))
+            {
+                dialog.Text = Resources.HighStumpRetentionPriorityEditor_High_Stump_Priority;
 
-            // Only OK swaps in the edited copy; any other result returns the original instance, so
-            // the grid sees no change.
-            if (dialog.ShowDialog() == DialogResult.OK)
-                return result;
+                // Only OK swaps in the edited copy; any other result returns the original instance, so
+                // the grid sees no change.
+                if (dialog.ShowDialog() == DialogResult.OK)
+                    return result;
+            }
 
             return value;
         }
