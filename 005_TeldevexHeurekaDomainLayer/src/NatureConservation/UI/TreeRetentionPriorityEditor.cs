@@ -40,14 +40,16 @@ namespace Teldevex.Heureka.DomainLayer.NatureConservation.UI
             // returning a different object on OK also lets the property grid detect the change.
             TreeRetentionPriority clone = priority.Clone();
 
-            RetentionPriorityDialog dialog = new RetentionPriorityDialog(clone);
-            if (dialog.ShowDialog() == DialogResult.OK)
+            using (RetentionPriorityDialog dialog = new RetentionPriorityDialog(clone))
             {
-                return clone;
-            }
-            else
-            {
-                return value;
+                if (dialog.ShowDialog() == DialogResult.OK)
+                {
+                    return clone;
+                }
+                else
+                {
+                    return value;
+                }
             }
         }
     }
