@@ -1,6 +1,6 @@
 /*
  * Makes an untracked shallow copy of an entity by reflecting over its public instance properties.
- * It copies the values of those whose getter is not virtual and that are not marked
+ * It copies the values of the writable ones whose getter is not virtual and that are not marked
  * Browsable(false), and isNotVirtual supplies the virtual filter that CopyEntity uses.
  */
 using System.ComponentModel;
@@ -35,6 +35,7 @@ public static class EntityUtilityExtensions
         // GET THE PROPERTIES OF THE ENTITYCLASS, FILTER THOSE WHERE THE NAME IS NOT VIRTUAL NOR BROWSABLE. THIS REMOVES NAVIGATION PROPERTIES ETC.
         var entityProperties = typeof(TEntity).GetProperties(BindingFlags.Instance | BindingFlags.Public)
                                               .Where(isNotVirtual)
+                                              .Where(prop => prop.CanWrite)
                                               .Where(prop => prop.GetCustomAttribute<BrowsableAttribute>()?.Browsable ?? true);
 
         // Values are assigned as they are, so reference-typed properties in the copy point at the
