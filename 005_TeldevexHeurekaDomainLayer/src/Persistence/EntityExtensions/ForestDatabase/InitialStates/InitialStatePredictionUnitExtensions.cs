@@ -28,7 +28,7 @@ namespace Teldevex.Heureka.DomainLayer.Persistence.EntityExtensions.ForestDataba
             // Both guids are set, which links the record to its treatment unit as well as naming
             // the prediction unit itself.
             entity.PredictionUnitGuid = predictionUnit.PredictionUnitGuid;
-            entity.PredictionUnit = treatmentUnit.SiteData.Description;
+            entity.PredictionUnit = predictionUnit.SiteData.Description;
 
             // Site fields are read from the prediction unit's own SiteData rather than the
             // treatment unit's, so each sub-area stores its own values. Coded values are stored as
