@@ -58,15 +58,11 @@ namespace Teldevex.Heureka.DomainLayer.PluginHandling
         public static IList<IPlugin> GetPlugins<T>(bool forceRefresh = false) where T : class, IPlugin
         {
             Type type = typeof(T);
-            // This check runs outside the lock, so a caller can read the cache while another
-            // thread is rebuilding it.
-            if (!forceRefresh && _models.ContainsKey(type))
-                return _models[type];
-
-            // The lock serialises rebuilds, but two callers that both miss the cache will each
-            // scan and the later one overwrites the entry.
+            // The lock serialises cache reads and rebuilds.
             lock (_concLock)
             {
+                if (!forceRefresh && _models.ContainsKey(type))
+                    return _models[type];
                 string pluginDirectory = getPluginFolderInAssemblyDirectory();
                 // Creates the shared folder as a side effect, so an empty shared folder is normal.
                 string commonPluginDirectory = createPluginFolderInCommonDirectory();
@@ -102,6 +98,8 @@ namespace Teldevex.Heureka.DomainLayer.PluginHandling
                 {
                     foreach (FileInfo file in filepaths)
                     {
+                        try
+                        {
                         Type intfType = typeof(T);
                         Assembly assembly = Assembly.LoadFrom(file.FullName);    //load assembly with interfaces. 
                         if (assembly == null)
@@ -128,6 +126,11 @@ namespace Teldevex.Heureka.DomainLayer.PluginHandling
                                 if (instance != null)
                                     classalgTypes.Add(instance);
                             }
+                        }
+                        }
+                        catch (Exception ex)
+                        {
+                            Output($"Failed to load plugins from {file.FullName}: {ex.Message}\n");
                         }
                     }
                 }
