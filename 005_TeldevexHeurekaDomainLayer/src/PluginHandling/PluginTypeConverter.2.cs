@@ -19,7 +19,7 @@ namespace Teldevex.Heureka.DomainLayer.PluginHandling
             if (context.PropertyDescriptor!=null)
             {
                 var type = context.PropertyDescriptor.PropertyType;
-                IList<T> plugins = PluginLoader.GetPlugins<T>(allowExceptions: false);
+                IList<T> plugins = PluginLoader.GetPlugins<T>(allowExceptions: false).ToList();
                 // Walks backwards so RemoveAt does not shift the items still to be checked.
                 for (var idx = plugins.Count-1; idx >= 0; idx--)
                 {
