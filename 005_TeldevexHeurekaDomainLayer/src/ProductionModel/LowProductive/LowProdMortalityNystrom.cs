@@ -32,13 +32,14 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.LowProductive
             var coefficients = NystromMortalityCoefficients.GetCoefficients(tree.SpeciesGroup);
 
             var period = TreatmentUnit.CurrentPeriod;
-            // D1 and D2 are zero for all species, so only the mean age affects the result. Those
-            // logs must still be finite, because 0 times infinity is NaN. For example, pine at age
+            // D1 and D2 are zero for all species, so only the mean age affects the result. The
+            // diameter and basal area logs are skipped when their coefficient is zero, because 0
+            // times infinity is NaN. For example, pine at age
             // 100 gives logit = -6.2917 + 0.4341·ln 100 ≈ -4.29, which is a probability of about
             // 0.014.
             var logit = coefficients.D0
-                + coefficients.D1 * Math.Log(tree.DiameterArray[period])
-                + coefficients.D2 * Math.Log(GetBasalAreaPerHa(pUnit))
+                + (coefficients.D1 == 0 ? 0 : coefficients.D1 * Math.Log(tree.DiameterArray[period]))
+                + (coefficients.D2 == 0 ? 0 : coefficients.D2 * Math.Log(GetBasalAreaPerHa(pUnit)))
                 + coefficients.D3 * Math.Log(MeanAge(tree, period));
 
             return 1 / (1 + Math.Exp(-logit));
