@@ -106,9 +106,9 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.Mortality
 
             double step1 = mortality.GetStep1();
 
-            // With probability step1, every tree's Mortality is set to 0 and the returned array
+            // With probability 1 - step1, every tree's Mortality is set to 0 and the returned array
             // stays all zeros.
-            if (_numberGenerator.NextDouble() < step1)
+            if (_numberGenerator.NextDouble() >= step1)
             {
                 for (int i = 0; i < nT; i++)
                     trees[i].Mortality = 0;
@@ -120,9 +120,9 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.Mortality
                 // Standard deviation is the square root of step2b, which is NaN when step2b is
                 // negative.
                 double rndStokastic = this._gaussGenerator.NextDouble(Math.Sqrt(step2b));
-                // e^x is always positive, so Max(0, ...) never changes the result and the added
-                // term is strictly positive.
-                step2 += Math.Max(0, Math.Exp(rndStokastic));
+                // e^x is always positive, so Max(0, ...) never changes the result and the
+                // multiplying factor is strictly positive.
+                step2 *= Math.Max(0, Math.Exp(rndStokastic));
 
                 double ffap;
                 for (int i = 0; i < nT; i++)
