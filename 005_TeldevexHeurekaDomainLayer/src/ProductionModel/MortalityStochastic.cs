@@ -63,9 +63,9 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
                     double step1 = mFridmanStahl.GetStep1();
                     double ksi = numberGenerator.NextDouble();
 
-                    // One plot-wide draw: with probability step1 the whole plot is spared and the
+                    // One plot-wide draw: with probability 1 - step1 the whole plot is spared and the
                     // per-tree steps are skipped.
-                    if (ksi < step1)
+                    if (ksi >= step1)
                     {
                         // no tree dies
                         for (int i = 0; i < nTrees; i++)
