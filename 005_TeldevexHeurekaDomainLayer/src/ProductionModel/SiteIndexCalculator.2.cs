@@ -131,8 +131,9 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
             VegetationTypeNonPeat = VegetationTypeCode;
             SiteIndexSpecies = (SpeciesGroupCode)(standObjectRow.IsSiteIndexSpeciesNull() ? 0 : standObjectRow.SiteIndexSpecies);
             // Only a coastal flag is stored here, so it is mapped to a distance below or above the
-            // 50 threshold used for peat pine. When the flag is null, DistanceToCoast keeps its
-            // value from the previous call on this instance.
+            // 50 threshold used for peat pine. When the flag is null, DistanceToCoast is left
+            // without a value.
+            DistanceToCoast = null;
             if (!standObjectRow.IsCloseToCoastNull())
             {
                 DistanceToCoast = standObjectRow.CloseToCoast ? 1 : 100;
@@ -141,8 +142,8 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
         }
 
         /// <summary>
-        /// DistanceToCoast is not set here, so it keeps its value from the previous call on this
-        /// instance. The ground layer is also used without the lichen adjustment that the other
+        /// DistanceToCoast is not an input here, so it is cleared. The ground layer is also used
+        /// without the lichen adjustment that the other
         /// overloads apply.
         /// </summary>
         public double GetSiteIndex(double altitude, double latitude, RegionCode2009 region, ClimateCode climate, CountyCode county, bool ditch, SoilDepth soilDepth, TextureType texture, SoilMoistureType soilMoist, SoilWaterCode laterW, SlopeType slope, SlopeDirection direction, bool peat, GroundLayerType bottomlayer, VegetationType vegType, SpeciesGroupCode siteIndexSpecies)
@@ -164,6 +165,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
             GroundLayerType = bottomlayer;
             VegetationTypeNonPeat = VegetationTypeCode;
             SiteIndexSpecies = siteIndexSpecies;
+            DistanceToCoast = null;
             return CalculateSiteIndex();
         }
 

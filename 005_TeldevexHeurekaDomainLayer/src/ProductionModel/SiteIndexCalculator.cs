@@ -231,6 +231,7 @@ public class SiteIndexCalculator
         GroundLayerType = bottomlayer;
         VegetationTypeNonPeat = VegetationTypeCode;
         SiteIndexSpecies = siteIndexSpecies;
+        DistanceToCoast = null;
 
         return this.CalculateSiteIndex();
     }
