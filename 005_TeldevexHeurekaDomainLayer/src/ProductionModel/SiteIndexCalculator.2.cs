@@ -238,6 +238,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
                 else
                 {
                     _texture = 2;
+                    _textureIndex = textureIndexes[_texture];
                 }
             }
 
@@ -443,7 +444,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
             if ((int)VegetationTypeNonPeat > 9)
             {
                 int bilberry = VegetationTypeNonPeat == VegetationType.Bilberry ? 1 : 0;
-                if (SiteIndexSpecies == SpeciesGroupCode.Spruce)
+                if (SiteIndexSpecies != SpeciesGroupCode.Pine)
                 {
                     double[] spruceVariables = new double[] { _lat60n, _lat60s, _altitudeWaterRare, _altitudeWaterLonger, _waterShorter, _waterLonger, bilberry, SumpMoss };
                     _gfunk = getSI(_coefficients[6], spruceVariables);
@@ -489,7 +490,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
 
             double climateM2 = ClimateCode == ClimateCode.M2 && (Region == RegionCode2009.Reg4 || Region == RegionCode2009.Reg5) ? 1 : 0;
 
-            if (SiteIndexSpecies == SpeciesGroupCode.Spruce)
+            if (SiteIndexSpecies != SpeciesGroupCode.Pine)
             {
                 double herbHigh = VegetationTypeNonPeat == VegetationType.HerbHigh ? 1 : 0;
                 double notHerbOrGrass = VegetationTypeNonPeat == VegetationType.HerbHigh

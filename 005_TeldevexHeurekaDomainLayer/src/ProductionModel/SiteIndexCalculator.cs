@@ -195,7 +195,8 @@ public class SiteIndexCalculator
         VegetationTypeNonPeat = VegetationTypeCode;
         // true becomes distance 1 and false becomes 100, which falls on either side of the
         // under-50 test in the pine peat equation; when CloseToCoast is null, DistanceToCoast is
-        // not assigned.
+        // cleared.
+        DistanceToCoast = null;
         if (standObjectRow.CloseToCoast != null)
         {
             DistanceToCoast = standObjectRow.CloseToCoast.Value ? 1 : 100;
@@ -307,6 +308,7 @@ public class SiteIndexCalculator
             else
             {
                 _texture = 2;
+                _textureIndex = textureIndices[_texture];
             }
         }
 
@@ -540,7 +542,7 @@ public class SiteIndexCalculator
         if ((int)VegetationTypeNonPeat >= 10)
         {
             double bilb = (VegetationTypeNonPeat == VegetationType.Bilberry)? 1 : 0;
-            if (SiteIndexSpecies == SpeciesGroupCode.Spruce)
+            if (SiteIndexSpecies != SpeciesGroupCode.Pine)
             {
                 double[] sprucesiBil11 = new double[] { _lat60n, _lat60s, _altitudeWaterRare, _altitudeWaterLonger, _waterShorter, _waterLonger, bilb, SumpMoss };
                 _gfunk = getSI(_coefficients[6], sprucesiBil11);
@@ -600,7 +602,7 @@ public class SiteIndexCalculator
             // 1 only for climate M2 in region 4 or 5.
             double k3 = (ClimateCode == ClimateCode.M2 && (Region == RegionCode2009.Reg4 || Region == RegionCode2009.Reg5)) ? 1 : 0;
 
-            if (SiteIndexSpecies == SpeciesGroupCode.Spruce)
+            if (SiteIndexSpecies != SpeciesGroupCode.Pine)
             {
                 double hereh = (VegetationTypeNonPeat == VegetationType.HerbHigh) ? 1 : 0;
                 // 0 for herb and grass vegetation, 1 for all other vegetation codes under 10.
