@@ -40,7 +40,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
 
                     nTrees += p.TreeExpansionFactor * stemsPerTree;
                     stemsHA += N * stemsPerTree;
-                    var height = treeHeightAtTargetAge(t, period);
+                    var height = treeHeightAtTargetAge(t, period, null);
                     // The 0.1 factor turns the projected height into metres, as the stand-level
                     // overloads also do.
                     dominantHeightsSumm += N * stemsPerTree * 0.1 * height;
