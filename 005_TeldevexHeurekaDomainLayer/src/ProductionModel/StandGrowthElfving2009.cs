@@ -91,8 +91,14 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
         {
             bool overstoryLayer = t.IsTypeOf(
                 TreeType.Overstorey | TreeType.Retained | TreeType.SeedTree);
+            var cCommonData = new CommonData(pUnit, ProdModControlTable, overstoryLayer);
+            // A layer with no surviving stems of at least 4 cm is left unscaled.
+            if (cCommonData.noStemsSurvivedExcludingIngrowth <= double.Epsilon)
+            {
+                return;
+            }
             double v = GetBasalAreaGrowthFromSingleTreeFunction(pUnit, overstoryLayer, _minDiameter);
-            double vb = getBasalAreaGrowthFromStandFunction(pUnit, overstoryLayer);
+            double vb = GetBasalAreaGrowthFromStandFunction(cCommonData);
             AdjustTreeGrowth(pUnit, vb, v, overstoryLayer, _minDiameter, new[] { t });
         }
 
