@@ -33,24 +33,24 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.Storm
 	    /// </summary>
 	    public static void ClearCache()
 	    {
-		    _periodData = new  Dictionary<Guid,IDictionary<int, IDictionary<CountyCode, StormPeriodData>>>();
-		    _exposureData = new Dictionary<Guid, IDictionary<CountyCode, double>>();
+		    _periodData = new  ConcurrentDictionary<Guid,IDictionary<int, IDictionary<CountyCode, StormPeriodData>>>();
+		    _exposureData = new ConcurrentDictionary<Guid, IDictionary<CountyCode, double>>();
 		}
 
 		public static IDictionary<int, IDictionary<CountyCode, StormPeriodData>> GetPeriodData(TreatmentModelControlTable tmct)
 		{
 			if (!_periodData.TryGetValue(tmct.RuntimeGuid, out IDictionary<int, IDictionary<CountyCode, StormPeriodData>> pd))
 			{
-				if (!_periodConcLocks.TryGetValue(tmct.RuntimeGuid, out object preConcLock))
-				{
-					_periodConcLocks[tmct.RuntimeGuid] = preConcLock = new object();
-				}
+				object preConcLock = _periodConcLocks.GetOrAdd(tmct.RuntimeGuid, _ => new object());
 				// One lock object per RuntimeGuid, so building data for one run does not block
 				// another run.
 				lock (preConcLock)
 				{
-					preparePeriodData(tmct);
-					pd = _periodData[tmct.RuntimeGuid];
+					if (!_periodData.TryGetValue(tmct.RuntimeGuid, out pd))
+					{
+						preparePeriodData(tmct);
+						pd = _periodData[tmct.RuntimeGuid];
+					}
 				}
 			}
 			return pd;
@@ -62,14 +62,14 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.Storm
 		{
 			if (!_exposureData.TryGetValue(tmct.RuntimeGuid, out IDictionary<CountyCode, double> ed))
 			{
-				if (!_exposureConcLocks.TryGetValue(tmct.RuntimeGuid, out object exConcLock))
-				{
-					_exposureConcLocks[tmct.RuntimeGuid] = exConcLock = new object();
-				}
+				object exConcLock = _exposureConcLocks.GetOrAdd(tmct.RuntimeGuid, _ => new object());
 				lock (exConcLock)
 				{
-					prepareExposureData(tmct);
-					ed = _exposureData[tmct.RuntimeGuid];
+					if (!_exposureData.TryGetValue(tmct.RuntimeGuid, out ed))
+					{
+						prepareExposureData(tmct);
+						ed = _exposureData[tmct.RuntimeGuid];
+					}
 				}
 			}
 			return ed;

@@ -43,8 +43,8 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.Storm
         {
             // Replaces both caches with empty ones, so the next request for any run rebuilds its
             // data from that run's control table.
-            _periodData = new Dictionary<Guid, IDictionary<int, IDictionary<CountyCode, StormPeriodData>>>();
-            _exposureData = new Dictionary<Guid, IDictionary<CountyCode, double>>();
+            _periodData = new ConcurrentDictionary<Guid, IDictionary<int, IDictionary<CountyCode, StormPeriodData>>>();
+            _exposureData = new ConcurrentDictionary<Guid, IDictionary<CountyCode, double>>();
         }
 
         /// <summary>
@@ -59,14 +59,14 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.Storm
             // same instance.
             if (!_periodData.TryGetValue(tmct.RuntimeGuid, out ret))
             {
-                if(!_periodConcLocks.TryGetValue(tmct.RuntimeGuid, out var lok))
-                {
-                    lok = _periodConcLocks[tmct.RuntimeGuid] = new object();
-                }
+                var lok = _periodConcLocks.GetOrAdd(tmct.RuntimeGuid, _ => new object());
                 lock (lok)
                 {
-                    preparePeriodData(tmct);
-                    ret = _periodData[tmct.RuntimeGuid];
+                    if (!_periodData.TryGetValue(tmct.RuntimeGuid, out ret))
+                    {
+                        preparePeriodData(tmct);
+                        ret = _periodData[tmct.RuntimeGuid];
+                    }
                 }
             }
             return ret;
@@ -82,14 +82,14 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.Storm
             IDictionary<CountyCode, double> ret;
             if (!_exposureData.TryGetValue(tmct.RuntimeGuid, out ret))
             {
-                if (!_exposureConcLocks.TryGetValue(tmct.RuntimeGuid, out var lok))
-                {
-                    lok = _exposureConcLocks[tmct.RuntimeGuid] = new object();
-                }
+                var lok = _exposureConcLocks.GetOrAdd(tmct.RuntimeGuid, _ => new object());
                 lock (lok)
                 {
-                    prepareExposureData(tmct);
-                    ret = _exposureData[tmct.RuntimeGuid];
+                    if (!_exposureData.TryGetValue(tmct.RuntimeGuid, out ret))
+                    {
+                        prepareExposureData(tmct);
+                        ret = _exposureData[tmct.RuntimeGuid];
+                    }
                 }
             }
             return ret;
