@@ -25,15 +25,17 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework.Design
             if (!(value is T))
                 return value;
 
-            StormDialog<U> editor = new StormDialog<U>((IStormSettings<U>)value, s);
-            // Any result other than OK, such as Cancel or closing the window, keeps the original
-            // value.
-            switch (editor.ShowDialog())
+            using (StormDialog<U> editor = new StormDialog<U>((IStormSettings<U>)value, s))
             {
-                case DialogResult.OK:
-                    return editor.Settings;
-                default:
-                    return value;
+                // Any result other than OK, such as Cancel or closing the window, keeps the original
+                // value.
+                switch (editor.ShowDialog())
+                {
+                    case DialogResult.OK:
+                        return editor.Settings;
+                    default:
+                        return value;
+                }
             }
         }
     }

@@ -283,13 +283,15 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.Storm
             // Values that are not T are returned unchanged without opening the dialog.
             if (!(value is T)) return value;
 
-			StormDialog<U> dialog = new StormDialog<U> ((IStormSettings<U>)value, header);
-			if (dialog.ShowDialog() != DialogResult.OK)
+			using (StormDialog<U> dialog = new StormDialog<U> ((IStormSettings<U>)value, header))
 			{
-				return value;
+				if (dialog.ShowDialog() != DialogResult.OK)
+				{
+					return value;
+				}
+				// Returns the edited clone as a new instance. Cancel returns the original object.
+				return dialog.Settings;
 			}
-			// Returns the edited clone as a new instance. Cancel returns the original object.
-			return dialog.Settings;
 		}
 
 	}
