@@ -311,9 +311,9 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
 			for (int i = 0; i < numberOfSteps; i++)
 			{
 				double diameter = GetDiameter(heightLow + 0.05 + i * 0.1);
-				// Area pi/4 * d^2 times slice length 0.1, divided by 1000 to convert the diameter
-				// term, so the total is in cubic metres for a diameter in mm.
-				volume += diameter * diameter * (PI_4 / 10000.0);
+				// Area pi/4 * d^2 times slice length 0.1, divided by 10000 to convert the squared
+				// diameter term, so the total is in cubic metres for a diameter in cm.
+				volume += diameter * diameter * (PI_4 / 10000.0) * 0.1;
 			}
 
 			return volume;
