@@ -95,7 +95,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
                 var years = pUnit.PreviousTreatments.GetYearsSinceLastTreatment(TreatmentType.Thinning | TreatmentType.Selection);
                 // A debugger break is triggered when the two ways of detecting a recent thinning
                 // disagree. It has no effect without a debugger attached.
-                if (Math.Abs((years.HasValue && years <= 5 ? 1 : 0) - ThinningIndicator) > 0.000001)
+                if (System.Diagnostics.Debugger.IsAttached && Math.Abs((years.HasValue && years <= 5 ? 1 : 0) - ThinningIndicator) > 0.000001)
                 {
                     System.Diagnostics.Debugger.Break();
                 }
