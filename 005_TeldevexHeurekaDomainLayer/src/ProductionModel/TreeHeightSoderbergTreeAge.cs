@@ -149,7 +149,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
             _altitudeSqr = Math.Pow(_altitude, 2);
             _latAlt = _latitude * _altitude;
             // Basal area is capped at 80 before it is squared, so a stand of 95 is treated as 80
-            // (squared 6400). The cap also applies to the denominators for _bp and _bop, and a
+            // (squared 6400). The cap does not apply to the denominators for _bp and _bop, and a
             // basal area of 0 makes both of them NaN or Infinity.
             _baTotal = Math.Min(80, afterAggregatedValues.BasalArea);
             _baTotalSqr = Math.Pow(_baTotal, 2);
@@ -157,11 +157,9 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
             // The pine share is derived as the conifer share minus the spruce share; for example
             // 0.7 - 0.4 gives 0.3.
             _tp = afterAggregatedValues.ConiferProportionInclOverstorey - _gp;
-            // Birch and beech shares are species basal area divided by the capped total. Above 80
-            // this divides by 80 instead of the real total, so a share can exceed the true
-            // proportion.
-            _bp = afterAggregatedValues.SpeciesBasalArea[SpeciesGroupCode.Birch] / _baTotal;
-            _bop = afterAggregatedValues.SpeciesBasalArea[SpeciesGroupCode.Beech] / _baTotal;
+            // Birch and beech shares are species basal area divided by the real, uncapped total.
+            _bp = afterAggregatedValues.SpeciesBasalArea[SpeciesGroupCode.Birch] / afterAggregatedValues.BasalArea;
+            _bop = afterAggregatedValues.SpeciesBasalArea[SpeciesGroupCode.Beech] / afterAggregatedValues.BasalArea;
             _maritime = pUnit.SiteData.IsMaritimeClimate ? 1 : 0;
             _continental = pUnit.SiteData.IsContinentalClimate ? 1 : 0;
             _split = pUnit.SiteData.Split ? 1 : 0;
