@@ -36,7 +36,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
             {
                 // The correction applies only when the scaled height is below 10. It shrinks
                 // quadratically to 0 as the scaled height approaches 10.
-                corr = Math.Pow(1f - height / 10f, 2.0) * (_oakCoeffCorr[0] * d2 * height + _oakCoeffCorr[1] * diameter * height * _oakCoeffCorr[2] * diameter * s2 + _oakCoeffCorr[3] * d2);
+                corr = Math.Pow(1f - height / 10f, 2.0) * (_oakCoeffCorr[0] * d2 * height + _oakCoeffCorr[1] * diameter * height + _oakCoeffCorr[2] * diameter * s2 + _oakCoeffCorr[3] * d2);
             }
             return _oakCoeff[0] * d2 * height + _oakCoeff[1] * d2 + _oakCoeff[2] * diameter * height + corr;
         }
