@@ -206,16 +206,16 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
                     // range throws IndexOutOfRangeException.
                     int indexVegType = VegetationTypeToIndex[(int)vegetationType];
 
-                    pineCoeff = PineSouthWithLatitudeCoeff;
-                    // Element 0 of the shared static coefficient array is replaced by the
+                    pineCoeff = (double[])PineSouthWithLatitudeCoeff.Clone();
+                    // Element 0 of a copy of the shared static coefficient array is replaced by the
                     // band-specific log10 constant. The remaining exponents are shared across all
                     // bands.
                     pineCoeff[0] = PineSouthWithLatitudeConstant[indexLat];
 
-                    spruceCoeff = SpruceSouthWithVegetationTypeCoeff;
+                    spruceCoeff = (double[])SpruceSouthWithVegetationTypeCoeff.Clone();
                     spruceCoeff[0] = SpruceSouthWithVegetationTypeConstant[indexVegType];
 
-                    birchCoeff = BirchSouthWithLatitudeCoeff;
+                    birchCoeff = (double[])BirchSouthWithLatitudeCoeff.Clone();
                     birchCoeff[0] = BirchSouthWithLatitudeConstant[indexLat];
                 }
                 else
@@ -228,10 +228,10 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
                     // table.
                     int indexLat = (latitude < 63) ? 0 : (latitude < 65) ? 1 : (latitude < 67) ? 2 : 3;
 
-                    pineCoeff = PineNorthWithLatitudeCoeff;
+                    pineCoeff = (double[])PineNorthWithLatitudeCoeff.Clone();
                     pineCoeff[0] = PineNorthWithLatitudeConstant[indexLat];
 
-                    spruceCoeff = SpruceNorthWithLatitudeAndAltitudeCoeff;
+                    spruceCoeff = (double[])SpruceNorthWithLatitudeAndAltitudeCoeff.Clone();
                     spruceCoeff[0] = SpruceNorthWithLatitudeAndAltitudeConstant[indexAlt][indexLat];
 
                     // North birch has no latitude or altitude variant, so the plain north
