@@ -122,9 +122,15 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand
         /// <returns>Hashcode for object</returns>
         public override int GetHashCode()
         {
-            // The hash is by reference while Equals compares values, so two equal distributions
-            // can hash differently in a dictionary or set.
-            return base.GetHashCode();
+            // The hash is built from the three shares, the same values that Equals compares.
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + NoBreeding;
+                hash = hash * 31 + ProvenanceGain;
+                hash = hash * 31 + HighGeneticGain;
+                return hash;
+            }
         }
 
         #endregion
