@@ -252,8 +252,8 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand
                              coeff[18] * _naturalRegeneration +
                              coeff[19] * _veg +
                              coeff[20] * _inventoriedBeforeJuly;
-            // The result is the exponent of the linear predictor plus half the constant variance.
-            double d = Math.Exp(linPred) + _varianceSpt / 2;
+            // The result is the exponent of the sum of the linear predictor and half the constant variance.
+            double d = Math.Exp(linPred + _varianceSpt / 2);
             return d;
         }
 
