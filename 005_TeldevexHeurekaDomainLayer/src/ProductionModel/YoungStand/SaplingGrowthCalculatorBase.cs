@@ -284,7 +284,8 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand
                 SIH = 0.5 * (lowerLimitSI + upperLimitSI);
 
                 // All species in the sapling function..
-                _siteIndex[(int)species] = SiteProductivity.GetSiteIndexForOtherSpecies(species, SIH, SIH);
+                _siteIndex[(int)species] = SiteProductivity.GetSiteIndexForOtherSpecies(
+                    GetActualSpeciesIfPlantedSpecies(species), SIH, SIH);
 
                 // Call distributed temporarily 
                 CalculateCoefficients(species);
