@@ -106,7 +106,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand
         private const int Step2RichIndex = 7;
         private const int Step2PoorIndex = 8;
         private const int Step2SigmaSIndex = 9;
-        private const int Step2SigmaPIndex = 9;
+        private const int Step2SigmaPIndex = 10;
         private const int Step2BiasIndex = 11;
 
         #endregion
@@ -948,8 +948,8 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand
             }
             else
             {
-                // The stochastic path uses the SigmaS index, and it draws no bias.
-                result = Math.Exp(result + GetGaussRandomNumber() * Math.Sqrt(coefficients[Step2SigmaSIndex]));
+                // The stochastic path uses the SigmaP index, and it draws no bias.
+                result = Math.Exp(result + GetGaussRandomNumber() * Math.Sqrt(coefficients[Step2SigmaPIndex]));
                 pconifer = result / (1 + result);
             }
             if (pconifer < 0 || pconifer > 1)
@@ -996,9 +996,10 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand
             else
             {
                 //Check the pdom >= 0 and <= 1
+                var predictor = result;
                 do
                 {
-                    result += GetGaussRandomNumber() * Math.Sqrt(coefficients[Step3SigmaPIndex]);
+                    result = Math.Exp(predictor + GetGaussRandomNumber() * Math.Sqrt(coefficients[Step3SigmaPIndex]));
                     pdom = result / (result + 1);
                 } while (pdom < 0 || pdom > 1);
             }
@@ -1171,7 +1172,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand
 
         /// <summary>
         /// Step 5 shape parameter, taken as exp of the predictor, so it is positive except in the
-        /// early-return case of 0. It reads slots 0, 2, 3, 4 and 5. The slot-5 entry in the lambda
+        /// early-return case of 0. It reads slots 0 to 5. The slot-5 entry in the lambda
         /// arrays is commented as Sigma, yet here it is added to the predictor as a constant term.
         /// </summary>
         protected static double CalculateLambdaParameter(double heightVariation, double speciesMeanHeight, double[] coefficients)
@@ -1184,6 +1185,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand
             var lnhMean = Math.Log(speciesMeanHeight);
 
             var result = coefficients[Step5InterceptIndex]
+                    + coefficients[Step5SpHeightIndex] * speciesMeanHeight
                     + coefficients[Step5InSpHeightIndex] * lnhMean
                     + coefficients[Step5SpCvhIndex] * heightVariation
                     + coefficients[Step5InSpCvhIndex] * lnVarHeight
@@ -1204,8 +1206,8 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand
 
         /// <summary>
         /// Logistic probability in q. Deterministic mode returns the probability itself (a
-        /// fraction). Stochastic mode returns 1 only when the probability is at most the uniform
-        /// draw, so higher probabilities make 1 less likely. A q of 0 gives ln 0 = -Infinity, and
+        /// fraction). Stochastic mode returns 1 only when the uniform draw is below the
+        /// probability, so higher probabilities make 1 more likely. A q of 0 gives ln 0 = -Infinity, and
         /// the probability is then 0.
         /// </summary>
         private double calculateUdim()
@@ -1216,7 +1218,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand
             {
                 return result;
             }
-            return result <= Random.NextDouble() ? 1 : 0;
+            return Random.NextDouble() < result ? 1 : 0;
         }
 
         /// <summary>
@@ -1323,8 +1325,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand
                     return _step3CoeffPineSown;
             }
             // Deciduous plantations reach this all-zero fallback. The deterministic pdom is then
-            // 0; the stochastic loop starts from a zero predictor, so its first draw is accepted
-            // only if the noise is non-negative.
+            // 0; the stochastic loop draws its noise around a zero predictor.
             return _dummyCoeff;
         }
 
@@ -1359,8 +1360,8 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand
                         return _step4CoeffContortaPlanationSpruce;
                     }
                     // For contorta plantations every non-pine, non-spruce species uses the
-                    // pine-plantation deciduous row.
-                    return _step4CoeffPinePlantationDeciduous;
+                    // contorta-plantation deciduous row.
+                    return _step4CoeffContortaPlanationDeciduous;
                 case RegenerationType.PinePlantation:
                     if (speciesGroupCode == SpeciesGroupCode.Spruce)
                     {
