@@ -506,7 +506,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling {
             treatmentUnitExternalInfoAdapter.Fill(dsTarget);
 
             // Neighbour rows are fetched in the same batches. A neighbour GUID outside this area
-            // would fail the lookup at remapping further down.
+            // has no copy, so that relation is not carried over further down.
             foreach(var treatmentUnitGuids in remapping.Keys.Split(BLOCKSIZE)) {
                 var treatmentUnitGuidSql = guidStringify(treatmentUnitGuids);
 
@@ -559,6 +559,9 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling {
             treatmentUnitNeighbourAdapter.Fill(dsTarget);
 
             foreach(dsForest.TreatmentUnitNeighbourRow source in dsSource.TreatmentUnitNeighbour.Rows) {
+                if(!remapping.ContainsKey(source.TreatmentUnitNeighbourGuid))
+                    continue;
+
                 var target = dsTarget.TreatmentUnitNeighbour.NewTreatmentUnitNeighbourRow();
                 target.TreatmentUnitGuid = remapping[source.TreatmentUnitGuid];
                 target.TreatmentUnitNeighbourGuid = remapping[source.TreatmentUnitNeighbourGuid];
@@ -614,10 +617,14 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling {
             //Copy the site position tables
             var sitePositionAdapter = db.BuildDbAdapter(tx, "SELECT * FROM SITEPOSITION WHERE 1=0");
             sitePositionAdapter.Fill(dsTarget);
-            // The source adapter also uses WHERE 1=0, so dsSource.SitePosition gets no rows and
-            // the loop below copies nothing.
-            var sitePositionSrcAdapter = db.BuildDbAdapter(tx, "SELECT * FROM SITEPOSITION WHERE 1=0");
-            sitePositionSrcAdapter.Fill(dsSource);
+            // The source rows are loaded in blocks for the cells copied above.
+            foreach(var cellGuids in remapping.Keys.Split(BLOCKSIZE)) {
+                var names = cellGuids.Select((cellGuid, i) => "@cell" + i).ToArray();
+                var command = db.BuildCommand(tx, $"SELECT * FROM SITEPOSITION WHERE CELLGUID IN ({string.Join(", ", names)})", names);
+                for(int i = 0; i < names.Length; i++)
+                    ((IDbDataParameter)command.Parameters[i]).Value = cellGuids[i];
+                db.BuildDbAdapter(tx, command, false).Fill(dsSource);
+            }
 
             foreach(dsForest.SitePositionRow srcSitePosition in dsSource.SitePosition.Rows) {
                 var target = dsTarget.SitePosition.NewSitePositionRow();

@@ -641,10 +641,11 @@ public class AreaProjector : ILongRunningOperation, IBackgroundOperation
         }
 
         // Neighbour links are fixed in a second pass because a neighbour's new GUID is known only
-        // after every unit has been given one. The indexer throws if a neighbour lies outside the
-        // projected area.
+        // after every unit has been given one. A neighbour outside the projected area has no copy,
+        // so that link is not carried over.
         foreach (var entity in treatmentUnitEntities.Values)
         {
+            entity.TreatmentUnitNeighbours.RemoveAll(neighbour => !guidMap.ContainsKey(neighbour.TreatmentUnitNeighbourGuid));
             foreach (var neighbour in entity.TreatmentUnitNeighbours)
             {
                 neighbour.TreatmentUnitGuid	= entity.TreatmentUnitGuid;
