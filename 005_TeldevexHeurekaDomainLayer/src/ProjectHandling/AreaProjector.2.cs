@@ -499,6 +499,11 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling {
                 remapping.Add(treatmentUnit.TreatmentUnitGuid, target.TreatmentUnitGUID);
             }
 
+            // A set-aside unit is pointed at the copy of its parent unit once every unit has one.
+            foreach(dsForest.TreatmentUnitRow target in dsTarget.TreatmentUnit.Rows)
+                if(!target.IsNull("SetAsideWithinTreatmentUnit") && remapping.ContainsKey(target.SetAsideWithinTreatmentUnit))
+                    target.SetAsideWithinTreatmentUnit = remapping[target.SetAsideWithinTreatmentUnit];
+
             treatmentUnitAdapter.Update(dsTarget);
 
             //Clone dependent values

@@ -645,6 +645,12 @@ public class AreaProjector : ILongRunningOperation, IBackgroundOperation
         // so that link is not carried over.
         foreach (var entity in treatmentUnitEntities.Values)
         {
+            if (entity.SetAsideWithinTreatmentUnit.HasValue &&
+                guidMap.TryGetValue(entity.SetAsideWithinTreatmentUnit.Value, out var newParentGuid))
+            {
+                entity.SetAsideWithinTreatmentUnit = newParentGuid;
+            }
+
             entity.TreatmentUnitNeighbours.RemoveAll(neighbour => !guidMap.ContainsKey(neighbour.TreatmentUnitNeighbourGuid));
             foreach (var neighbour in entity.TreatmentUnitNeighbours)
             {
@@ -873,7 +879,7 @@ public class AreaProjector : ILongRunningOperation, IBackgroundOperation
             adjustStandObjectChildren(standObject, standObjectGuidMap);
 
             standRegisterEntityCopy.StandObjects.Add(standObject);
-            standObjects.Add(standObject.StandObjectGuid, standObject);
+            standObjects.Add(standObjectGuid, standObject);
         }
 
         // Overwrites the copied objects with values from the grown treatment units before anything
