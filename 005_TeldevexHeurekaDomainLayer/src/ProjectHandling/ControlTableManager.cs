@@ -88,12 +88,12 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling
             if (asm != null)
             {
                 // _additionalTypes joins every assembly scan, so queued types are seen at each
-                // level of the recursion and merged like found types. They are added only when
-                // their attribute has AddAutomatically set.
+                // level of the recursion and merged like found types. Scanned types are added only
+                // when their attribute has AddAutomatically set; queued types need only the attribute.
                 foreach (var type in asm.GetTypes().Union(_additionalTypes).ToList())
                 {
                     var ca = Attribute.GetCustomAttribute(type, typeof(ControlTableAttribute)) as ControlTableAttribute;
-                    if (ca != null && ca.AddAutomatically)
+                    if (ca != null && (ca.AddAutomatically || _additionalTypes.Contains(type)))
                     {
                         addControlTableToResults(result, type, ca);
                     }
