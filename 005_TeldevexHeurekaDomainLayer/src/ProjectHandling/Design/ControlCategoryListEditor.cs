@@ -28,7 +28,9 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.Design
 			// Nothing opens when the edited object is not a Project.
 			Project p= context.Instance as Project;
 			if (p != null) {
-                new ControlCategoryListControl(p).ShowDialog();
+                using (ControlCategoryListControl dlg = new ControlCategoryListControl(p)) {
+                    dlg.ShowDialog();
+                }
 			}
 			// The same value is handed back, so the grid gets no replacement; any change comes
 			// from the dialog working on the project.
