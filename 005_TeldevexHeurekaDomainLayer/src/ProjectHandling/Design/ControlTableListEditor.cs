@@ -31,7 +31,9 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.Design
 			// Nothing opens when the edited object is not a ControlCategory.
 			ControlCategory cat= context.Instance as ControlCategory;
 			if (cat != null) {
-                new ControlTableListControl(cat).ShowDialog();
+                using (ControlTableListControl dlg = new ControlTableListControl(cat)) {
+                    dlg.ShowDialog();
+                }
 			}
 			// The original value is handed back unchanged; any change comes from the dialog
 			// working on the category it was given.
