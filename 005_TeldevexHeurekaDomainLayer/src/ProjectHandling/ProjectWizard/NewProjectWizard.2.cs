@@ -112,6 +112,10 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.ProjectWizard
 					{
 						// Load data from the selected project start
 						_start.DoCustomInitialization(Project);
+
+						if (_start.LoadFromTemplate)
+							if (!loadTemplate())
+								return false;
 					}
 
 					return true;

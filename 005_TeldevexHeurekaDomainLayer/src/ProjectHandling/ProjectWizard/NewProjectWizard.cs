@@ -156,7 +156,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.ProjectWizard
                         return false; //Need to select something
                     }
                     // The template file is only chosen here; it is loaded into the project after
-                    // the database page creates it.
+                    // the database page creates it, or below for an existing project.
                     if(_start.LoadFromTemplate)
                     {
                         if(!selectTemplate())
@@ -173,10 +173,17 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.ProjectWizard
                         _wizardControl1.WizardPages.Add(_customPagePlaceholder);
                     }
                     // With an existing project there is no database page, so the start's
-                    // initialization runs here instead.
+                    // initialization and template load run here instead.
                     if(_applyToExistingProject)
                     {
                         _start.DoCustomInitialization(Project);
+                        if(_start.LoadFromTemplate)
+                        {
+                            if(!loadTemplate())
+                            {
+                                return false;
+                            }
+                        }
                     }
                     return true; //Nothing to do
                 }
