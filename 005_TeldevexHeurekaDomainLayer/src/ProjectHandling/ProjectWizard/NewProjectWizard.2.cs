@@ -136,10 +136,11 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.ProjectWizard
 					{
 						Cursor.Current = Cursors.WaitCursor;
 						bool res = createProject();
+						if (!res)
+							return false;
 
-						// Initialization runs even when createProject failed, on whatever Project
-						// holds at that moment. The template load runs before the result is
-						// returned, so a failed load keeps the user on this page.
+						// The template load runs before the result is returned, so a failed load
+						// keeps the user on this page.
 						_start.DoCustomInitialization(Project);
 
 						if (_start.LoadFromTemplate)

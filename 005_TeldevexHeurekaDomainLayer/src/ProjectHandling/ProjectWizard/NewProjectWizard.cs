@@ -206,6 +206,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.ProjectWizard
                         // Input validation decides whether the wizard moves on; a failed template
                         // load also keeps it on this page.
                         bool t = createProject();
+                        if (!t) return false;
                         _start.DoCustomInitialization(Project);
                         if(_start.LoadFromTemplate)
                         {
