@@ -28,9 +28,8 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling
         public void ZipProject(Project p, string destination)
         {
             OnStatusChanged("Preparing files", 1);
-            // The directory comes from the project given to the constructor, not from the
-            // parameter.
-            string projectDirectory = Path.GetDirectoryName(_project.FileName);
+            // The directory comes from the project given as parameter.
+            string projectDirectory = Path.GetDirectoryName(p.FileName);
             string tmpFile = null;
 
             // we always change where the files are beeing saved as this project seams to work independent from
@@ -41,11 +40,11 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling
                 // The project model type is found by name, and its file is read through reflection
                 // from a property named Filename.
                 Type pmType =
-                    _project.GetProjectItemTypes().FirstOrDefault( t => t.Name.Contains( "ProjectModel" ) );
+                    p.GetProjectItemTypes().FirstOrDefault( t => t.Name.Contains( "ProjectModel" ) );
 
                 if(pmType != null)
                 {
-                   var items = _project.GetItems(pmType);
+                   var items = p.GetItems(pmType);
                     if(items.Length > 0)
                     {
                         var projectItem = items[0];
@@ -72,6 +71,10 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling
                                         // so just ignore it.
                                     }
                                 }
+                                else
+                                {
+                                    tmpFile = null;
+                                }
                             }
                         }
                     }
@@ -80,7 +83,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling
                 // Item files stored outside the project folder are copied in so the archive holds
                 // everything it needs.
                 foreach (ICommonProjectItem item in
-                    _project.GetItems().OfType<ICommonProjectItem>().Where(i => !string.IsNullOrEmpty(i.SerializationPath) )
+                    p.GetItems().OfType<ICommonProjectItem>().Where(i => !string.IsNullOrEmpty(i.SerializationPath) )
                     )
                 {
                     if (File.Exists(item.SerializationPath))
@@ -110,7 +113,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling
                 if (!causeProgressChangedArgs.Cancel)
                 {
                     // Exclude models that have been cut out since they already exist in the Models-directory higher up in the picture.
-                    ZipDirectory(projectDirectory, _destination,
+                    ZipDirectory(projectDirectory, destination,
                                  f => (!f.Contains(@"\ModelsTemp")), true);
                 }
             }
