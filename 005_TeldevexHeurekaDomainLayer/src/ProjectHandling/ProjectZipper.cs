@@ -55,7 +55,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling
         public void ZipProject(Project p, string destination)
         {
             OnStatusChanged(Resources.ProjectZipper_ZipProject_Preparing_files, 1);
-            var path = Path.GetDirectoryName(_project.FileName);
+            var path = Path.GetDirectoryName(p.FileName);
             string newProjectModelFile = null;
             // make sure all project item paths are correct
             var itemsToBeCopied = new List<string>();
@@ -63,10 +63,10 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling
             {
                 // Handle where ProjectModel object's internal path is out of sync with actual file name
                 // and it's not linked from the GUI
-                var projectModel = _project.GetProjectItemTypes().FirstOrDefault(t => t.Name.Contains("ProjectModel"));
+                var projectModel = p.GetProjectItemTypes().FirstOrDefault(t => t.Name.Contains("ProjectModel"));
                 if (projectModel != null)
                 {
-                    var projectModelItem = _project.GetItems(projectModel).FirstOrDefault();
+                    var projectModelItem = p.GetItems(projectModel).FirstOrDefault();
                     if (projectModelItem != null)
                     {
                         var relativePathProp = projectModel.GetProperty("Filename");
@@ -77,7 +77,8 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling
                             if (path != null && pFileName != null)
                             {
                                 newProjectModelFile = Path.Combine(path, pFileName);
-                                if (fileName != newProjectModelFile)
+                                if (Path.GetFullPath(fileName) != Path.GetFullPath(newProjectModelFile))
+                                {
                                     try
                                     {
                                         File.Copy(fileName, newProjectModelFile, true);
@@ -85,12 +86,15 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling
                                     catch (IOException)
                                     {
                                     }
+                                }
+                                else
+                                    newProjectModelFile = null;
                             }
                         }
                     }
                 }
 
-                foreach (var item in _project.GetItems().OfType<ICommonProjectItem>().Where(i => !string.IsNullOrEmpty(i.SerializationPath)))
+                foreach (var item in p.GetItems().OfType<ICommonProjectItem>().Where(i => !string.IsNullOrEmpty(i.SerializationPath)))
                 {
                     if (File.Exists(item.SerializationPath))
                     {
