@@ -76,7 +76,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.SimpleUI {
     }
     public void AddPropertyToShow(Type t, string name) {
       PropertyInfo pi;
-      if ((pi = t.GetProperties(BindingFlags.Public|BindingFlags.Instance).First(p => p.Name == name)) != null) {
+      if ((pi = t.GetProperties(BindingFlags.Public|BindingFlags.Instance).FirstOrDefault(p => p.Name == name)) != null) {
         AddPropertyToShow(t, pi);
       }
     }
@@ -333,7 +333,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.SimpleUI {
       get { return _cc.Default; }
     }
     [Browsable(false)]
-    public bool UseServices { get { return _useServices; } set { _useServices = false; } }
+    public bool UseServices { get { return _useServices; } set { _useServices = value; } }
     #endregion
   }
 }
