@@ -216,7 +216,15 @@
                     {
                         var rc = loaded.GetItem<ResultConfiguration>();
                         if (rc != null && rc.LastSelectedResultProperties != null && rc.LastSelectedResultProperties.Count > 0)
-                        project.GetItem<ResultConfiguration>().LastSelectedResultProperties = new ResultPropertyCollection(rc.LastSelectedResultProperties);
+                        {
+                            var target = project.GetItem<ResultConfiguration>();
+                            if (target == null)
+                            {
+                                target = new ResultConfiguration(project);
+                                project.AddItem(target);
+                            }
+                            target.LastSelectedResultProperties = new ResultPropertyCollection(rc.LastSelectedResultProperties);
+                        }
                         continue;
                     }
 

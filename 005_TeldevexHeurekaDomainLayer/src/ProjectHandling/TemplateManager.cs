@@ -172,8 +172,16 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling
                 {
                     var l = loadProj.GetItem<ResultConfiguration>();
                     if (l != null && l.LastSelectedResultProperties != null && l.LastSelectedResultProperties.Count > 0)
-                        project.GetItem<ResultConfiguration>().LastSelectedResultProperties =
+                    {
+                        var resConfig = project.GetItem<ResultConfiguration>();
+                        if (resConfig == null)
+                        {
+                            resConfig = new ResultConfiguration(project);
+                            project.AddItem(resConfig);
+                        }
+                        resConfig.LastSelectedResultProperties =
                             new ResultPropertyCollection(l.LastSelectedResultProperties);
+                    }
                 }
                 else
                 {
