@@ -42,7 +42,7 @@
             /// </summary>
             public static string TemplateExtension
             {
-            get { return ConfigurationManager.AppSettings["ProjectFileExtension"].Replace("Heu", string.Empty) + "Tmpl"; }
+            get { return (ConfigurationManager.AppSettings["ProjectFileExtension"] ?? string.Empty).Replace("Heu", string.Empty) + "Tmpl"; }
             }
             #endregion
 
@@ -68,7 +68,7 @@
                 var ext = Path.GetExtension(templatePath);
                 if (ext != null)
                     ext = ext.Replace(".", string.Empty).ToLower();
-                var heuekaext = ConfigurationManager.AppSettings["ProjectFileExtension"].Replace(".", string.Empty);
+                var heuekaext = (ConfigurationManager.AppSettings["ProjectFileExtension"] ?? string.Empty).Replace(".", string.Empty);
                 bool res = false;
                 if (ext == TemplateExtension.ToLower())
                 {
@@ -194,6 +194,8 @@
             private static bool loadProject(IProject project, string projectPath)
             {
                 Project loaded = Project.LoadProject(projectPath, true, true);
+                try
+                {
                 foreach (var pt in _types)
                 {
                     if (pt.Type == typeof(ForestDomainTemplate) )
@@ -237,8 +239,12 @@
                         project.AddItem(item);
                     }
                 }
-                loaded.CloseFileStream();
-                loaded.Dispose();
+                }
+                finally
+                {
+                    loaded.CloseFileStream();
+                    loaded.Dispose();
+                }
                 return true;
             }
 

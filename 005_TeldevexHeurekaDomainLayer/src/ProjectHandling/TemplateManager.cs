@@ -28,7 +28,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling
         {
             get
             {
-                return ConfigurationManager.AppSettings["ProjectFileExtension"].Replace("Heu", string.Empty) + "Tmpl";
+                return (ConfigurationManager.AppSettings["ProjectFileExtension"] ?? string.Empty).Replace("Heu", string.Empty) + "Tmpl";
             }
         }
 
@@ -46,7 +46,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling
                 if (extension != null)
                     extension = extension.Replace(".", string.Empty).ToLower();
 
-                var projectExtension = ConfigurationManager.AppSettings["ProjectFileExtension"].Replace(".", string.Empty);
+                var projectExtension = (ConfigurationManager.AppSettings["ProjectFileExtension"] ?? string.Empty).Replace(".", string.Empty);
                 var loaded = false;
                 if (extension == TemplateExtension.ToLower())
                     loaded = loadTemplate(project, templatePath);
@@ -158,6 +158,8 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling
         private static bool loadProject(IProject project, string projectPath)
         {
             var loadProj = Project.LoadProject(projectPath, true, true, null);
+            try
+            {
             foreach (var t in _types)
             {
                 if (t.Type == typeof(ForestDomainTemplate))
@@ -192,8 +194,12 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling
                         project.AddItem(item);
                 }
             }
-            loadProj.CloseFileStream();
-            loadProj.Dispose();
+            }
+            finally
+            {
+                loadProj.CloseFileStream();
+                loadProj.Dispose();
+            }
             return true;
         }
 
