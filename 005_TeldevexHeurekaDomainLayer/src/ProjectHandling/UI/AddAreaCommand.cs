@@ -38,6 +38,13 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
                 }
                 else
                 {
+                    if (_removedAreas != null)
+                    {
+                        foreach (var selectedArea in _removedAreas)
+                        {
+                            AnalysisArea.RemoveArea(selectedArea);
+                        }
+                    }
                     foreach (var selectedArea in _addedAreas)
                     {
                         AddArea(_addedAreas, selectedArea);
