@@ -54,7 +54,7 @@ public class BannerPanel : Teldevex.Heureka.BaseLayer.HeurekaForms.ImagePanel
             // fails to open.
             _currentPath = path;
         }
-        catch (System.IO.IOException)
+        catch (System.Exception ex) when (ex is System.IO.IOException || ex is System.OutOfMemoryException)
         {
         }
     }
@@ -88,8 +88,10 @@ public class BannerPanel : Teldevex.Heureka.BaseLayer.HeurekaForms.ImagePanel
         // For a logo 100 wide and 60 high on an 80-pixel panel, the solid strip covers 0–140, the
         // fade covers 140–160, and the logo is drawn at (20, 10).
         int x = _logo.Width + 40;
-        g.FillRectangle(new System.Drawing.SolidBrush(color), 0, 0, x, Height);
-        g.FillRectangle(new System.Drawing.Drawing2D.LinearGradientBrush(new System.Drawing.Point(x, 0), new System.Drawing.Point(x + 20, 0), color, System.Drawing.Color.Transparent), x, 0, 20, Height);
+        using System.Drawing.SolidBrush solidBrush = new System.Drawing.SolidBrush(color);
+        using System.Drawing.Drawing2D.LinearGradientBrush fadeBrush = new System.Drawing.Drawing2D.LinearGradientBrush(new System.Drawing.Point(x, 0), new System.Drawing.Point(x + 20, 0), color, System.Drawing.Color.Transparent);
+        g.FillRectangle(solidBrush, 0, 0, x, Height);
+        g.FillRectangle(fadeBrush, x, 0, 20, Height);
         g.DrawImage(_logo, 20, (Height - _logo.Height) / 2, _logo.Width, _logo.Height);
     }
 

@@ -61,9 +61,9 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
 				Image = image;
 				_currentPath = path;
 			}
-			catch (IOException)
+			catch (Exception ex) when (ex is IOException || ex is OutOfMemoryException)
 			{
-				// file isn't available or doesn't exist, do nothing
+				// file isn't available, doesn't exist or isn't a valid image, do nothing
 			}
 		}
 
