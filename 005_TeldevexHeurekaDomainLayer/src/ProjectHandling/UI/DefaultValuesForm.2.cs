@@ -12,6 +12,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
 
         private CategoryDefaultExplorerControl _ceControl;
         private FilteredPropertyGrid _propertyGrid1;
+        private INotifyPropertyChanged _observedObject;
 
         public DefaultValuesForm()
         {
@@ -32,6 +33,13 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
             _ceControl.UseEnvironmetPropertyGrid = false;
             _ceControl.Dock = DockStyle.Fill;
             _ceControl.SelectedItemChanged += selectPropertyObject;
+            Disposed += releasePropertyObject;
+        }
+
+        private void releasePropertyObject(object sender, EventArgs e)
+        {
+            if (_observedObject != null) _observedObject.PropertyChanged -= propertyChanger_PropertyChanged;
+            _observedObject = null;
         }
 
         /// <summary>
@@ -45,6 +53,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
             _propertyGrid1.SelectedObject = e.Object;
             npc = _propertyGrid1.SelectedObject as INotifyPropertyChanged;
             if (npc != null) npc.PropertyChanged += propertyChanger_PropertyChanged;
+            _observedObject = npc;
         }
 
         private void propertyChanger_PropertyChanged(object sender, PropertyChangedEventArgs e)
