@@ -108,6 +108,10 @@ public class DefaultValuesForm : HeurekaForm
         {
             components.Dispose();
         }
+        if (disposing && _propertyGrid1?.SelectedObject is INotifyPropertyChanged propertyObject)
+        {
+            propertyObject.PropertyChanged -= propertyChanger_PropertyChanged;
+        }
         base.Dispose(disposing);
     }
 
