@@ -147,9 +147,18 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
             // form.
             if (_provider == ServiceProvider.Outlook)
             {
-                sendMail();
+                try
+                {
+                    sendMail();
+                }
+                catch (Exception ex)
+                {
+                    using (ErrorDialog ed = new ErrorDialog(ex, true))
+                        ed.ShowDialog(this);
+                    return;
+                }
             }
-            // OK is returned even if sendMail threw; an exception from Outlook leaves this handler
+            // OK is returned only after sendMail succeeded; a failed Outlook send returns above
             // before reaching these lines.
             DialogResult = DialogResult.OK;
             Close();
@@ -355,7 +364,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
             // example after going Back to correct the recipient.
             _worker = null;
 
-            _wizardControl1.EnableFinishButton = Crownwood.DotNetMagic.Controls.Status.Yes;
+            _wizardControl1.EnableFinishButton = _mailSuccessfullySent ? Crownwood.DotNetMagic.Controls.Status.Yes : Crownwood.DotNetMagic.Controls.Status.No;
             _wizardControl1.EnableBackButton = Crownwood.DotNetMagic.Controls.Status.Yes;
             _wizardControl1.EnableCancelButton = Crownwood.DotNetMagic.Controls.Status.Yes;
         }

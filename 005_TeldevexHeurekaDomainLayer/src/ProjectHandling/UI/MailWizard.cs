@@ -135,7 +135,17 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
             // have already sent from the sending page, so Finish just closes with OK.
             if (_provider == ServiceProvider.Outlook)
             {
-                sendMail();
+                try
+                {
+                    sendMail();
+                }
+                catch (Exception ex)
+                {
+                    // A failed Outlook send shows the error and leaves the wizard open.
+                    using (var errorDialog = new ErrorDialog(ex, true))
+                        errorDialog.ShowDialog(this);
+                    return;
+                }
             }
 
             this.DialogResult = System.Windows.Forms.DialogResult.OK;
@@ -313,9 +323,9 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
 
             _worker = null;
 
-            // Finish is re-enabled even after a failure; for Gmail or Hotmail it then closes with
-            // OK without sending.
-            _wizardControl1.EnableFinishButton = Status.Yes;
+            // Finish is enabled only after a successful send; after a failure, Back and Cancel
+            // remain.
+            _wizardControl1.EnableFinishButton = _mailSuccessfullySent ? Status.Yes : Status.No;
             _wizardControl1.EnableBackButton = Status.Yes;
             _wizardControl1.EnableCancelButton = Status.Yes;
         }
