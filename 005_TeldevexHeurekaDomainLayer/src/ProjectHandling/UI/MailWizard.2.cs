@@ -339,8 +339,8 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
 
                 setSendLabelFailed();
 
-                ErrorDialog ed = new ErrorDialog((Exception)progressChangedEventArgs.UserState, true);
-                ed.ShowDialog(this);
+                using (ErrorDialog ed = new ErrorDialog((Exception)progressChangedEventArgs.UserState, true))
+                    ed.ShowDialog(this);
             }
         }
 

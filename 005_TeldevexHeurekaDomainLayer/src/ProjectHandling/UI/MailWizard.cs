@@ -305,7 +305,8 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
                 // The failed label is set before the modal ErrorDialog, so it is already visible
                 // while the dialog is open.
                 setSendLabelFailed();
-                new ErrorDialog(progressChangedEventArgs.UserState as Exception, true).ShowDialog(this);
+                using (var errorDialog = new ErrorDialog(progressChangedEventArgs.UserState as Exception, true))
+                    errorDialog.ShowDialog(this);
             }
         }
 
