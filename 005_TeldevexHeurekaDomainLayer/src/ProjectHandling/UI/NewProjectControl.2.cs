@@ -161,15 +161,22 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
 				DBInfo[] recentForests = new DBInfo[] { };
 				// The list is read off the UI thread. The await resumes on the UI thread, so Items
 				// can be changed afterwards.
-				await Task.Run(() =>
+				_recentForestDbsLoaded = true;
+				try
 				{
-					recentForests = ProjectFileManager.GetRecentForestDatabases();
-					Cursor.Current = Cursors.WaitCursor;
-				});
+					await Task.Run(() =>
+					{
+						recentForests = ProjectFileManager.GetRecentForestDatabases();
+						Cursor.Current = Cursors.WaitCursor;
+					});
+				}
+				catch
+				{
+					_recentForestDbsLoaded = false;
+					throw;
+				}
 				foreach (DBInfo recent in recentForests)
 					forestDbComboBox.Items.Add(recent);
-
-				_recentForestDbsLoaded = true;
 
 				// combo initialise
 				if (forestDbComboBox.Items.Count > 0)
@@ -197,11 +204,20 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
 			{
 				resultDbComboBox.Items.Clear();
 				DBInfo[] recentTargets = new DBInfo[] { };
-				await Task.Run(() =>
+				_recentTargetDbsLoaded = true;
+				try
 				{
-					recentTargets = ProjectFileManager.GetRecentTargetDatabases();
-					Cursor.Current = Cursors.WaitCursor;
-				});
+					await Task.Run(() =>
+					{
+						recentTargets = ProjectFileManager.GetRecentTargetDatabases();
+						Cursor.Current = Cursors.WaitCursor;
+					});
+				}
+				catch
+				{
+					_recentTargetDbsLoaded = false;
+					throw;
+				}
 				
 				// extending list with more databases found recently				
 				foreach (DBInfo recent in recentTargets)
@@ -212,8 +228,6 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
 				{
 					resultDbComboBox.SelectedIndex = 0;
 				}
-
-				_recentTargetDbsLoaded = true;
 
 				// open dropdown list visible
 				resultDbComboBox.DroppedDown = false;
@@ -262,6 +276,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
 				}
 				forestDbComboBox.SelectedItem = info;
 			}
+			dlg.Dispose();
 		}
 
 		private void browseResultDbButton_Click(object sender, EventArgs e)
@@ -285,6 +300,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
 				}
 				resultDbComboBox.SelectedItem = info;
 			}
+			dlg.Dispose();
 		}
 
 		private void browseLocationButton_Click(object sender, EventArgs e)

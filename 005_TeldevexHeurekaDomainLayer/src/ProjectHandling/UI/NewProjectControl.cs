@@ -187,23 +187,34 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
         {
             if (!_recentForestDbsLoaded)
             {
+                // Set before the load starts, so opening the drop-down again while it runs does
+                // not start a second load. If the load throws, the flag is cleared again and the
+                // next drop-down tries again.
+                _recentForestDbsLoaded = true;
                 forestDbComboBox.Items.Clear();
+                DBInfo defaultDbInfo = DefaultSqlDbInfo;
+                defaultDbInfo.DbType = DatabaseType.ForestDb;
                 List<DBInfo> _loadedItems = new List<DBInfo>()
                 {
-                    DefaultSqlDbInfo           
+                    defaultDbInfo
                 };
-                await Task.Run(() =>
+                try
                 {
-                    _loadedItems.AddRange(ProjectFileManager.GetRecentForestDatabases());
-                    System.Windows.Forms.Cursor.Current = Cursors.WaitCursor;
-                });
+                    await Task.Run(() =>
+                    {
+                        _loadedItems.AddRange(ProjectFileManager.GetRecentForestDatabases());
+                        System.Windows.Forms.Cursor.Current = Cursors.WaitCursor;
+                    });
+                }
+                catch
+                {
+                    _recentForestDbsLoaded = false;
+                    throw;
+                }
                 foreach (DBInfo item in _loadedItems)
                 {
                     forestDbComboBox.Items.Add(item);
                 }
-                // Set only after the items are added, so if the load throws, the flag stays false
-                // and the next drop-down tries again.
-                _recentForestDbsLoaded = true;
 
                 if (forestDbComboBox.Items.Count > 0)
                 {
@@ -229,16 +240,25 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
 
             if (!_recentTargetDbsLoaded)
             {
+                _recentTargetDbsLoaded = true;
                 resultDbComboBox.Items.Clear();
                 List<DBInfo> _loadedItems = new List<DBInfo>()
                 {
                     DefaultSqlDbInfo
                 };
-                await Task.Run(() =>
+                try
                 {
-                    _loadedItems.AddRange(ProjectFileManager.GetRecentTargetDatabases());
-                    System.Windows.Forms.Cursor.Current = Cursors.WaitCursor;
-                });
+                    await Task.Run(() =>
+                    {
+                        _loadedItems.AddRange(ProjectFileManager.GetRecentTargetDatabases());
+                        System.Windows.Forms.Cursor.Current = Cursors.WaitCursor;
+                    });
+                }
+                catch
+                {
+                    _recentTargetDbsLoaded = false;
+                    throw;
+                }
 
                 foreach (DBInfo item in _loadedItems)
                 {
@@ -248,7 +268,6 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
                 {
                     resultDbComboBox.SelectedIndex = 0;
                 }
-                _recentTargetDbsLoaded = true;
                 //force the dropdown to refresh
                 resultDbComboBox.DroppedDown = false;
                 await Task.Delay(100);
@@ -299,6 +318,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
                 }
                 forestDbComboBox.SelectedItem = newDbInfo;
             }
+            dialog.Dispose();
         }
 
         private void browseResultDbButton_Click(object sender, EventArgs e)
@@ -324,6 +344,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
                 }
                 resultDbComboBox.SelectedItem = newDbInfo;
             }
+            dialog.Dispose();
         }
 
         private void browseLocationButton_Click(object sender, EventArgs e)
