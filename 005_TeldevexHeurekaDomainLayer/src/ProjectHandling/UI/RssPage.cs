@@ -81,6 +81,8 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
             // This runs on the thread that started the worker, so _progress can be touched when
             // the caller was the UI thread.
             _bw = null;
+            if (runWorkerCompletedEventArgs.Error != null)
+                Success = false;
             _progress.Visible = false;
             if (Success)
             {
@@ -114,7 +116,10 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
                     // unsuccessful.
                     if (i == 0 && !_webBrowser.IsDisposed)
                     {
-                        _webBrowser.DocumentText = string.Empty;
+                        if (_webBrowser.InvokeRequired)
+                            _webBrowser.Invoke(new Action(() => { _webBrowser.DocumentText = string.Empty; }));
+                        else
+                            _webBrowser.DocumentText = string.Empty;
                         Success = false;
                         return;
                     }
@@ -149,6 +154,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
                     writeDocumentText(documentText);
                 }
 
+                _webBrowser.Navigating -= WebBrowserOnNavigating;
                 _webBrowser.Navigating += WebBrowserOnNavigating;
             }
 
