@@ -50,7 +50,8 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
 					node = child.SelectSingleNode("description");
 					string description = node != null ? node.InnerText : "";
 					node = child.SelectSingleNode("pubDate");
-					var pubDate = DateTime.Parse(node != null ? node.InnerText : "", culture);
+					if (!DateTime.TryParse(node != null ? node.InnerText : "", culture, DateTimeStyles.None, out var pubDate))
+						break;
 					var days = DateTime.Today - pubDate;
 					if (days.Days > 100)
 						break;
