@@ -26,7 +26,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
         {
             try
             {
-                SelectDatabasesDialog dialog = new SelectDatabasesDialog(_project);
+                using (SelectDatabasesDialog dialog = new SelectDatabasesDialog(_project))
                 if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     // A null reporter is allowed, and an OK result then gives no message.
@@ -41,8 +41,10 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
                 // Any failure, including one from building the dialog, is shown in an error dialog
                 // and not rethrown. HelpLink is reused as its label.
                 e.HelpLink = "Database connection error";
-                ErrorDialog errorDialog = new ErrorDialog(e, true);
-                errorDialog.ShowDialog();
+                using (ErrorDialog errorDialog = new ErrorDialog(e, true))
+                {
+                    errorDialog.ShowDialog();
+                }
             }
         }
 
