@@ -21,6 +21,11 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
             {
                 components.Dispose();
             }
+            if (disposing && _projectService != null)
+            {
+                _projectService.RecentProjectsChanged -= projectService_RecentProjectsChanged;
+                _projectService.ActiveProjectChanged -= _projectService_ActiveProjectChanged;
+            }
             base.Dispose(disposing);
         }
 
@@ -72,7 +77,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
             _newProjectAction = newProjectAction;
             _progressReporter = progressReporter;
 
-            _tooltip = new System.Windows.Forms.ToolTip();
+            _tooltip = new System.Windows.Forms.ToolTip(components);
 
             InitializeRecentProjects();
 
@@ -265,8 +270,10 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
 
         void updateSplitContainerWidth()
         {
-            splitContainer1.Width = System.Math.Min(850, this.Width - _recentProjectsPanel.Width - 100);
-            splitContainer1.SplitterDistance = (int)(splitContainer1.Width * 0.55);
+            splitContainer1.Width = System.Math.Max(0, System.Math.Min(850, this.Width - _recentProjectsPanel.Width - 100));
+            int distance = (int)(splitContainer1.Width * 0.55);
+            if (distance >= splitContainer1.Panel1MinSize && distance <= splitContainer1.Width - splitContainer1.Panel2MinSize - splitContainer1.SplitterWidth)
+                splitContainer1.SplitterDistance = distance;
         }
 
         private readonly Teldevex.Heureka.BaseLayer.Projects.IProjectService _projectService;

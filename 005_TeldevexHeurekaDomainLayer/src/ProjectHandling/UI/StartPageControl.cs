@@ -80,7 +80,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
 			InitializeComponent();
             _newProjectAction = newProjectAction;
             _progressReporter = progressReporter;
-            _tooltip = new ToolTip();
+            _tooltip = new ToolTip(components);
 
             // The rows must exist before any RecentProjectsChanged event reaches
             // updateRecentProjects, which indexes into the row lists.
@@ -430,11 +430,14 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
 		private void updateSplitContainerWidth()
 		{
 			// Resize split container
-			splitContainer1.Width = Math.Min(850, Width - _recentProjectsPanel.Width - 100);
+			splitContainer1.Width = Math.Max(0, Math.Min(850, Width - _recentProjectsPanel.Width - 100));
 			// The width is capped at 850 and otherwise leaves the recent-projects panel plus 100
 			// pixels free. For example, a width of 1200 with a 300-wide panel gives min(850, 800)
-			// = 800 and a splitter at 440.
-			splitContainer1.SplitterDistance = (int) (splitContainer1.Width * 0.55);
+			// = 800 and a splitter at 440. A container too narrow for the panels' minimum sizes
+			// keeps its splitter where it is.
+			int distance = (int) (splitContainer1.Width * 0.55);
+			if (distance >= splitContainer1.Panel1MinSize && distance <= splitContainer1.Width - splitContainer1.Panel2MinSize - splitContainer1.SplitterWidth)
+				splitContainer1.SplitterDistance = distance;
 		}
 
 		private void _labelDbConnections_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
