@@ -498,6 +498,11 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
 		{
 			// components owns the designer's toolTip1; base.Dispose also disposes the child
 			// controls.
+			if (disposing && _projectService != null)
+			{
+				_projectService.RecentProjectsChanged -= projectService_RecentProjectsChanged;
+				_projectService.ActiveProjectChanged -= _projectService_ActiveProjectChanged;
+			}
 			if (disposing && (components != null))
 			{
 				components.Dispose();
