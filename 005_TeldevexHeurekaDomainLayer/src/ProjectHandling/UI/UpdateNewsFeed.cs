@@ -49,7 +49,8 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
 
                     // Parse the publication date.
                     var ci = Service<IEnvironmentService>.Get().CurrentUICulture;
-                    var date = DateTime.Parse(strDate, ci);
+                    DateTime date;
+                    DateTime.TryParse(strDate, ci, System.Globalization.DateTimeStyles.None, out date);
 
                     // Write each result out as an HTML paragraph with its own header (link) and description.
                     sb.AppendFormat("<p><h1><a href='{0}'>{1}</a></h1><br />", WebUtility.HtmlEncode(link), WebUtility.HtmlEncode(title));
