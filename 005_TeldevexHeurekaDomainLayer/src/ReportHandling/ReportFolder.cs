@@ -83,8 +83,8 @@ namespace Teldevex.Heureka.DomainLayer.ReportHandling
 
         public void Delete(ReportFolder folder)
         {
-            // The folder is removed from the in-memory list first. An IOException while deleting
-            // from disk is ignored, so the tree and the disk can disagree afterwards.
+            // The folder is removed from the in-memory list first. If deleting from disk throws an
+            // IOException, the folder is put back in the list and the exception is passed on.
             if (!_subFolders.Remove(folder))
                 throw new ArgumentException(string.Format("Folder does not exist: '{0}'", folder.Name));
 
@@ -92,7 +92,11 @@ namespace Teldevex.Heureka.DomainLayer.ReportHandling
             {
                 folder._directory.Delete(true);
             }
-            catch (IOException) { }
+            catch (IOException)
+            {
+                _subFolders.Add(folder);
+                throw;
+            }
         }
 
 		public void Rename(IReportDefinition report, string oldName)
@@ -124,21 +128,22 @@ namespace Teldevex.Heureka.DomainLayer.ReportHandling
         }
 
 		/// <summary>
-		/// The order matters: the folder is detached from its old parent, then attached to the new
-		/// one, then its paths are rebuilt. _parent is still null for a root folder, so calling
-		/// Move on a root throws. The directory itself is not moved on disk, and _reportManager
-		/// keeps the old path.
+		/// The order matters: the directory is moved on disk, the folder is detached from its old
+		/// parent, then attached to the new one, then its paths are rebuilt. _parent is still null
+		/// for a root folder, so calling Move on a root throws. _reportManager keeps the old path.
 		/// </summary>
 		public void Move(ReportFolder to)
 		{
-			_parent.Delete(this);
+			List<ReportFolder> oldSiblings = _parent._subFolders;
+			_directory.MoveTo(System.IO.Path.Combine(to.Path, this.Name));
+			oldSiblings.Remove(this);
 			to.Add(this);
             //reset path
             this._directory = new DirectoryInfo(System.IO.Path.Combine(to.Path, this.Name));
             //reset path for each report in the folder
             foreach (IReportDefinition rd in _reports)
             {
-                rd.Path = System.IO.Path.Combine(to.Path, rd.Name);
+                rd.Path = System.IO.Path.Combine(this.Path, rd.Name);
             }
             _parent = to;
 		}
