@@ -80,6 +80,7 @@ namespace Teldevex.Heureka.DomainLayer.ReportHandling.UI
                 // cancelled.
                 _store.SetObject("Location", _locationTextBox.Text);
             }
+            folderDialog.Dispose();
         }
 
         /// <summary>
