@@ -48,6 +48,7 @@ namespace Teldevex.Heureka.DomainLayer.ReportHandling.UI
 		private void helpButtonClicked(object sender, CancelEventArgs e)
 		{
 			HeurekaHelp.ShowHelp(this, Resources.ReportBuilderDialog_helpPage);
+			e.Cancel = true;
 		}
 
 		private void _okButton_Click(object sender, EventArgs e)

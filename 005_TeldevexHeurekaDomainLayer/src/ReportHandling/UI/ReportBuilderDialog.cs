@@ -85,6 +85,7 @@ namespace Teldevex.Heureka.DomainLayer.ReportHandling.UI
         private void helpButtonClicked(object sender, System.ComponentModel.CancelEventArgs e)
         {
             HeurekaHelp.ShowHelp(this, Teldevex.Heureka.DomainLayer.Properties.Resources.ReportBuilderDialog_helpPage);
+            e.Cancel = true;
         }
 
         /// <summary>
