@@ -346,9 +346,10 @@ namespace Teldevex.Heureka.DomainLayer.ReportHandling.UI
 				MessageBox.Show(Teldevex.Heureka.DomainLayer.Properties.Resources.ReportContainerControl_Missing_variable_text + "\n" + prop, Teldevex.Heureka.DomainLayer.Properties.Resources.ReportContainerControl_Missing_variable_caption, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
 				return TabPageOpenResult.Error;
 			}
-			ProgressForm progress = new ProgressForm(reportControl);
-			
-			progress.ShowDialog(this);
+			using (ProgressForm progress = new ProgressForm(reportControl))
+			{
+				progress.ShowDialog(this);
+			}
 			if (reportControl.Cancelled)
 			{
 				return TabPageOpenResult.Cancelled;
@@ -475,6 +476,10 @@ namespace Teldevex.Heureka.DomainLayer.ReportHandling.UI
 
 		protected override void Dispose(bool disposing)
 		{
+			if (disposing && (this._projectService != null))
+			{
+				this._projectService.ActiveProjectChanged -= this._projectService_ActiveProjectChanged;
+			}
 			if (disposing && (this.components != null))
 			{
 				this.components.Dispose();
