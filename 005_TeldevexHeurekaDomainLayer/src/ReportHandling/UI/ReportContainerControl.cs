@@ -399,10 +399,10 @@ namespace Teldevex.Heureka.DomainLayer.ReportHandling.UI
                 return TabPageOpenResult.Error;
             }
 
-            ProgressForm form = new ProgressForm(reportControl);
             // ShowDialog blocks until the progress form closes; Cancelled and ExcludedAggregates
             // are read from the viewer only after that.
-            form.ShowDialog(this);
+            using (ProgressForm form = new ProgressForm(reportControl))
+                form.ShowDialog(this);
 
             if (reportControl.Cancelled)
                 return TabPageOpenResult.Cancelled;
@@ -546,6 +546,8 @@ namespace Teldevex.Heureka.DomainLayer.ReportHandling.UI
             {
                 components.Dispose();
             }
+            if (disposing && _projectService != null)
+                _projectService.ActiveProjectChanged -= _projectService_ActiveProjectChanged;
             base.Dispose(disposing);
         }
 
