@@ -25,7 +25,7 @@ public static class DynamicComparator {
             return handleInOperator(left, right, op);
 
         // Get the single value out of an Enumerable for matching
-        if(right is IEnumerable rl)
+        if(right is IEnumerable rl && right is not string)
             right = rl.Cast<object>().SingleOrDefault() ?? right;
 
         var leftType = left.GetType();
@@ -45,7 +45,8 @@ public static class DynamicComparator {
 
     private static bool compileAndRunComparison(object left, object right, OperatorType op) {
         // Every exception below, including the NotSupportedException for an unlisted operator or a
-        // conversion the types don't support, is replaced by an Equals(left, right) result.
+        // conversion the types don't support, is replaced by an Equals(left, right) result for
+        // Equal, its negation for NotEqual, and false for any other operator.
         try {
             var leftConst = Expression.Constant(left);
             var rightConst = Expression.Constant(right);
@@ -73,7 +74,11 @@ public static class DynamicComparator {
         }
         catch {
             // Fallback if expression building fails
-            return Equals(left, right);
+            return op switch {
+                OperatorType.Equal => Equals(left, right),
+                OperatorType.NotEqual => !Equals(left, right),
+                _ => false
+            };
         }
     }
 
