@@ -36,13 +36,13 @@ public class ConditionProperty : ISerializable, ICloneable
     /// (int, double, SpeciesCollection, bool or enum) here.
     /// </summary>
     public ConditionProperty(ConditionLHSExpression lhsExpression, OperatorType operatorType, double value) :
-        this(lhsExpression, operatorType, null)
+        this(lhsExpression, operatorType, (Type)null)
     {
         VerifyNotCollectionOperator(operatorType);
         this._values = new object[] { value };
     }
 
-    public ConditionProperty(ResultProperty resultProperty, OperatorType operatorType, double value) : this(new ConditionLHSExpression(resultProperty), operatorType, null)
+    public ConditionProperty(ResultProperty resultProperty, OperatorType operatorType, double value) : this(new ConditionLHSExpression(resultProperty), operatorType, (Type)null)
     {
         VerifyNotCollectionOperator(operatorType);
         this._values = new object[] { value };
@@ -52,7 +52,7 @@ public class ConditionProperty : ISerializable, ICloneable
     /// In and NotIn with two doubles store a range as [min, max]; GetMinValue and GetMaxValue read
     /// index 0 and 1.
     /// </summary>
-    public ConditionProperty(ConditionLHSExpression lhsExpression, OperatorType operatorType, double minValue, double maxValue) : this(lhsExpression, operatorType, null)
+    public ConditionProperty(ConditionLHSExpression lhsExpression, OperatorType operatorType, double minValue, double maxValue) : this(lhsExpression, operatorType, (Type)null)
     {
         VerifyCollectionOperator(operatorType);
         this._values = new object[] { minValue, maxValue };
