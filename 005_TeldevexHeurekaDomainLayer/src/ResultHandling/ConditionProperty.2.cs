@@ -233,7 +233,14 @@ public class ConditionProperty : ISerializable, ICloneable
         // one.
         sb.Append(this._percentage != 0 ? " " + this._percentage + "% of" : "");
         sb.Append(" ");
-        this.addValuesToString(sb, ", ");
+        if (this._expressionType == ExpressionType.Value)
+        {
+            this.addValuesToString(sb, ", ");
+        }
+        else
+        {
+            this.addVariableToString(sb);
+        }
         return sb.ToString();
     }
 

@@ -316,7 +316,14 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
             sb.Append(" ");
             // Values are joined with ", "; for a range 2 and 8 with one property and format "{0}",
             // the result is "name In 2, 8".
-            addValuesToString(sb, ", ");
+            if (_expressionType == default(ExpressionType))
+            {
+                addValuesToString(sb, ", ");
+            }
+            else
+            {
+                addVariableToString(sb);
+            }
             return sb.ToString();
         }
 
