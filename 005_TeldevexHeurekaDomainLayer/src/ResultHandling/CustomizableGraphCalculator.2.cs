@@ -105,16 +105,18 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling {
             /// GetIndexForClassValue, which otherwise finds a null lookup.
             /// </summary>
             public override AxisClass[] GetClasses(ClassWidthSettings settings) {
+                if (_domains == null) return new AxisClass[0];
                 var classes = new AxisClass[_domains.Count];
-                _indexLookup = new Dictionary<int, int>();
+                var lookup = new Dictionary<int, int>();
                 for (int i = 0; i < _domains.Count; i++) {
                     ForestDomain domain = _domains[i];
-                    _indexLookup[domain.DomainNo] = i;
+                    lookup[domain.DomainNo] = i;
                     classes[i] = new AxisClass {
                         AxisLabel = domain.Name,
                         X = domain.DomainNo
                     };
                 }
+                _indexLookup = lookup;
                 return classes;
             }
 
@@ -514,6 +516,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling {
                 // With a domain axis but no project, the result stays empty.
                 if (domainClass != null && _initialState.InitialStateManager.Project == null) return;
                 classes = xAxis.GetClasses((ClassWidthSettings)cwSettings);
+                if (domainClass != null && classes.Length == 0) return;
                 if (xAxis.IncludeMissingValuesClass) {
                     AxisClass[] newClasses = new AxisClass[classes.Length + 1];
                     Array.Copy(classes, 0, newClasses, 1, classes.Length);
@@ -560,7 +563,14 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling {
                 // instance is used by all threads.
                 Parallel.For(0, speciesClasses.Length, spi => {
                     SpeciesGroupCode code = SpeciesCollectionBase<double>.KeysWithoutUnknown[spi];
-                    speciesClasses[spi] = xAxis.GetClasses(cwSettings.Value);
+                    var spClasses = xAxis.GetClasses(cwSettings.Value);
+                    if (xAxis.IncludeMissingValuesClass) {
+                        var withMissing = new AxisClass[spClasses.Length + 1];
+                        Array.Copy(spClasses, 0, withMissing, 1, spClasses.Length);
+                        withMissing[0] = new AxisClass { AxisLabel = capitalize(Properties.Resources.ForestDataChartControl_missing_value), X = -1, Y = 0 };
+                        spClasses = withMissing;
+                    }
+                    speciesClasses[spi] = spClasses;
                     insertValuesFromInitialState(speciesClasses[spi], xAxis, yAxis, cwSettings.Value, cancelToken, code);
                 });
             });
