@@ -77,6 +77,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling {
             /// lock guards the swap against concurrent GetValue calls.
             /// </summary>
             public void CalculateTreatmentUnitDomains() {
+                if (_template?.Project == null) return;
                 IDictionary<ForestDomain, IList<TreatmentUnitInfo>> byDomains = _template.EvaluateForestDomains(_template.Project, true, false, null);
                 lock (_concLock) {
                     _domainsPerTreatmentUnit = _template.FlipDictionary(byDomains);
@@ -92,7 +93,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling {
                 var tu = (Guid)row["TreatmentUnitGuid"];
                 lock (_concLock) {
                     ForestDomain dom;
-                    return _domainsPerTreatmentUnit.TryGetValue(tu, out dom) ? dom.DomainNo : -1;
+                    return _domainsPerTreatmentUnit != null && _domainsPerTreatmentUnit.TryGetValue(tu, out dom) ? dom.DomainNo : -1;
                 }
             }
 
@@ -124,7 +125,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling {
 
             public override int GetIndexForClassValue(object value, ClassWidthSettings settings) {
                 // DomainNo values not among the current domains give -1 and are left out.
-                return !(value is DBNull) && _indexLookup.TryGetValue((int)value, out var index) ? index : -1;
+                return !(value is DBNull) && _indexLookup != null && _indexLookup.TryGetValue((int)value, out var index) ? index : -1;
             }
 
             public override int DefaultMinValue => 0;

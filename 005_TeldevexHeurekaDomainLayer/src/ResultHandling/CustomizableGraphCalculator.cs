@@ -134,6 +134,13 @@ public class CustomizableGraphCalculator
             {
                 var species = SpeciesCollection.KeysWithoutUnknown[spi];
                 speciesClasses[spi] = xAxis.GetClasses(cwSettings.Value);
+                if (xAxis.IncludeMissingValuesClass)
+                {
+                    speciesClasses[spi] = speciesClasses[spi].Prepend(new AxisClass
+                    {
+                        AxisLabel = capitalize(Resources.ForestDataChartControl_missing_value), X = -1, Y = 0
+                    }).ToArray();
+                }
                 insertValuesFromInitialState(speciesClasses[spi], xAxis, yAxis, cwSettings.Value, cancelToken, species);
             });
         });
@@ -536,7 +543,7 @@ public class CustomizableGraphCalculator
             lock (_concLock)
             {
                 // A unit in no domain yields -1 rather than a domain number.
-                return _domainsPerTreatmentUnit!.TryGetValue(tuGuid, out var domain) ? domain?.DomainNo : -1;
+                return _domainsPerTreatmentUnit != null && _domainsPerTreatmentUnit.TryGetValue(tuGuid, out var domain) ? domain?.DomainNo : -1;
             }
         }
 
@@ -555,17 +562,18 @@ public class CustomizableGraphCalculator
             }
 
             var classes = new AxisClass[_domains.Count];
-            _indexLookup = new Dictionary<int, int>();
+            var indexLookup = new Dictionary<int, int>();
             for (var i = 0; i < _domains.Count; i++)
             {
                 var domain = _domains[i];
-                _indexLookup[domain.DomainNo] = i;
+                indexLookup[domain.DomainNo] = i;
                 classes[i] = new AxisClass
                 {
                     AxisLabel = domain.Name,
                     X = domain.DomainNo
                 };
             }
+            _indexLookup = indexLookup;
             return classes;
         }
 
@@ -575,7 +583,7 @@ public class CustomizableGraphCalculator
         {
             // Example: with domains numbered 5 and 9 in that order, a value of 9 maps to index 1.
             // A number with no domain gives -1.
-            if (value is not DBNull && _indexLookup.TryGetValue((int) value, out var index))
+            if (value is not DBNull && _indexLookup != null && _indexLookup.TryGetValue((int) value, out var index))
             {
                 return index;
             }
