@@ -35,7 +35,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
             bool hasText = chart.Series[0].ChartType == SeriesChartType.Pie;
 
             // The excel array to put into the table. WILL BE 1-BASED and not 0!!!
-            var excelArray = new object[chart.Series[0].Points.Count + 1, chart.Series.Count + 1];
+            var excelArray = new object[chart.Series.Max(s => s.Points.Count) + 1, chart.Series.Count + 1];
 
             // Create headers
             excelArray[0, 0] = chart.ChartAreas[0].AxisX.Title;
@@ -88,20 +88,26 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
                 }
             }
 
-            var valueRange = createRange(wsh, excelArray);
+            try
+            {
+                var valueRange = createRange(wsh, excelArray);
 
-            // Several series are stacked and a single series is clustered. A pie is decided by the
-            // first series alone.
-            var chartType = hasText ? XlChartType.xlPie : chart.Series.Count > 1 ? XlChartType.xlColumnStacked : XlChartType.xlColumnClustered;
-            createChart(wsh, valueRange, chartType, chart.Titles[0].Text);
+                // Several series are stacked and a single series is clustered. A pie is decided by the
+                // first series alone.
+                var chartType = hasText ? XlChartType.xlPie : chart.Series.Count > 1 ? XlChartType.xlColumnStacked : XlChartType.xlColumnClustered;
+                createChart(wsh, valueRange, chartType, chart.Titles[0].Text);
 
-            // The range is released here because no other code keeps a reference to it after the
-            // chart has been built.
-            Marshal.FinalReleaseComObject(valueRange);
+                // The range is released here because no other code keeps a reference to it after the
+                // chart has been built.
+                Marshal.FinalReleaseComObject(valueRange);
 
-            showExcel(app);
-            await checkForClose(app);
-            close(ref app, ref books, ref wb, ref sheets, ref wsh);
+                showExcel(app);
+                await checkForClose(app);
+            }
+            finally
+            {
+                close(ref app, ref books, ref wb, ref sheets, ref wsh);
+            }
         }
 
         public static async void OpenChartInExcel(GraphPane chart)

@@ -83,20 +83,25 @@ public class ExcelChartHandler
 			}
 		}
 
-		Excel.Range range = createRange( wsh, valArray );
-		
-		// More than one series gives stacked columns, and a single series gives clustered columns.
-		var chartType = ( xAxisIsDate ? Excel.XlChartType.xlPie : ( chart.Series.Count > 1 ? Excel.XlChartType.xlColumnStacked : Excel.XlChartType.xlColumnClustered ) );
-		createChart( wsh, range, chartType, chart.Titles[0].Text );
+		try
+		{
+			Excel.Range range = createRange( wsh, valArray );
+			
+			// More than one series gives stacked columns, and a single series gives clustered columns.
+			var chartType = ( xAxisIsDate ? Excel.XlChartType.xlPie : ( chart.Series.Count > 1 ? Excel.XlChartType.xlColumnStacked : Excel.XlChartType.xlColumnClustered ) );
+			createChart( wsh, range, chartType, chart.Titles[0].Text );
 
-		// Only the range is released here; the other objects are released in close.
-		Marshal.FinalReleaseComObject(range);
+			// Only the range is released here; the other objects are released in close.
+			Marshal.FinalReleaseComObject(range);
 
-		showExcel(app);
-		// Cleanup runs only after the polling sees that no workbook is active.
-		await checkForClose(app);
-
-		close( ref app, ref books, ref wb, ref sheets, ref wsh );
+			showExcel(app);
+			// Cleanup runs after the polling sees that no workbook is active, or after a failure.
+			await checkForClose(app);
+		}
+		finally
+		{
+			close( ref app, ref books, ref wb, ref sheets, ref wsh );
+		}
 	}
 
 	private static void createChart(Excel.Worksheet sheet, Excel.Range range, Excel.XlChartType chartType, string title)
