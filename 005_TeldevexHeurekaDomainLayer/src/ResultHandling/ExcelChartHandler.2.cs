@@ -193,6 +193,10 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
             xlChart.SetSourceData(Source: range, PlotBy: XlRowCol.xlColumns);
             xlChart.ChartType = chartType;
             xlChart.Rotation = 90;
+
+            Marshal.FinalReleaseComObject(xlChart);
+            Marshal.FinalReleaseComObject(xlsDiagram);
+            Marshal.FinalReleaseComObject(charts);
         }
 
 
@@ -204,6 +208,9 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
             var bottomRight = (Microsoft.Office.Interop.Excel.Range)wsh.Cells[arr.GetLength(0), arr.GetLength(1)];
             var range = wsh.Range[topLeft, bottomRight];
             range.Value2 = arr;
+
+            Marshal.FinalReleaseComObject(topLeft);
+            Marshal.FinalReleaseComObject(bottomRight);
 
             return range;
         }

@@ -41,7 +41,7 @@ public class ExcelChartHandler
 		var xAxisIsDate = chart.Series[0].ChartType == SeriesChartType.Pie;
 
 		// The outer dimension is columns, the inner dimension is rows, i.e. the first "dimension" in the array will span the columns.
-		object[,] valArray = new object[chart.Series[0].Points.Count + 1, chart.Series.Count + 1];
+		object[,] valArray = new object[chart.Series.Max( ser => ser.Points.Count ) + 1, chart.Series.Count + 1];
 		// createRange maps the first index to sheet rows. A1 holds the x-axis title, row 1 holds
 		// the legend texts and each point takes a row, so two series with three points fill A1:C4.
 		valArray[0,0] = chart.ChartAreas[0].AxisX.Title;
@@ -108,12 +108,18 @@ public class ExcelChartHandler
 	{
 		// The chart object is placed at left 200 and top 0, with a width of 500 and a height of
 		// 350.
-		Excel._Chart chart = ((Excel.ChartObjects)sheet.ChartObjects(Type.Missing)).Add( 200, 0, 500, 350 ).Chart;		
+		Excel.ChartObjects chartObjects = (Excel.ChartObjects)sheet.ChartObjects(Type.Missing);
+		Excel.ChartObject chartObject = chartObjects.Add( 200, 0, 500, 350 );
+		Excel._Chart chart = chartObject.Chart;
 		// xlColumns makes each sheet column a series, which matches the table's layout of one
 		// column per chart series.
 		chart.SetSourceData(range, Excel.XlRowCol.xlColumns);	
 		chart.ChartType = chartType;
 		chart.Rotation = 90;
+
+		Marshal.FinalReleaseComObject(chart);
+		Marshal.FinalReleaseComObject(chartObject);
+		Marshal.FinalReleaseComObject(chartObjects);
 	}
 
 	private static Excel.Range createRange(Excel.Worksheet wsh, object[,] arr)
@@ -123,6 +129,9 @@ public class ExcelChartHandler
 		Excel.Range range = (Excel.Range)wsh.Range[c1, c2];
 		
 		range.Value = arr;
+
+		Marshal.FinalReleaseComObject(c1);
+		Marshal.FinalReleaseComObject(c2);
 
 		return range;
 	}
