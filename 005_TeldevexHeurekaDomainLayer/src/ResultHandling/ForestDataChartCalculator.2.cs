@@ -109,6 +109,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
                 // forest-based aggregates are left out of the sums.
                 _forestDataExist = initialState.InitialStateManager.InitialStateExists(true, out potAreasFilter) && initialState.AnalysisArea.TreatmentUnitCountInSelectedAreas > 0 && potAreasFilter.Count > 0;
                 ICollection<ForestDataResult> results = null;
+                do
                 await Task.Run(() =>
                 {
                     // Each step is followed by a refresh check, so a request made mid-run throws
@@ -129,6 +130,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
                     }
                     while (_refresh);
                 });
+                while (_refresh);
                 return results;
             }
             finally
