@@ -494,17 +494,17 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
 
             void aggrFunc(TUnitResult res)
             {
-                // A null predicate matches all units; a unit with missing data adds its area but
-                // no value, and counts as missing.
+                // A null predicate matches all units; a unit with missing data adds neither its
+                // area nor a value, and counts as missing.
                 if (_pred == null || _pred(res))
                 {
-                    AreaSum += res.areaFactor;
                     if (_missingPredicate != null && _missingPredicate(res))
                     {
                         MissingCount++;
                     }
                     else
                     {
+                        AreaSum += res.areaFactor;
                         ValueAreaSum += _func(res)*res.areaFactor;
                     }
                 }

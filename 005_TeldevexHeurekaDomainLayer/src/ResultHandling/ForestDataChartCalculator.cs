@@ -52,6 +52,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
         private bool _forestDataExist;
         private readonly IDictionary<PropertyInfo, IList<SpeciesGroupCode>> _beforePropertyInfos;
         public bool Updating { get; private set; }
+        private readonly object _updateLock = new object();
 
         public ForestDataChartCalculator()
         {
@@ -64,14 +65,14 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
         /// </summary>
         public async System.Threading.Tasks.Task<ICollection<ForestDataResult>> CalculateValues(InitialState initialState)
         {
-            if (Updating)
+            if (!tryStartUpdate())
             {
                 //Refresh again after current calculation has finished.
-                _refresh = true;
                 return null;
             }
             else
             {
+                bool finished = false;
                 try
                 {
                     Updating = true;
@@ -102,7 +103,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
                             if (_refresh) continue;
 
                             result = createRows(results);
-                        } while (_refresh);
+                        } while (!(finished = tryFinishUpdate()));
 
                     });
                     // Rows from a pass that a refresh interrupted are overwritten by the next
@@ -111,10 +112,34 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
                 }
                 finally
                 {
-                    Updating = false;
+                    if (!finished) Updating = false;
                 }
             }
 
+        }
+
+        private bool tryStartUpdate()
+        {
+            lock (_updateLock)
+            {
+                if (Updating)
+                {
+                    _refresh = true;
+                    return false;
+                }
+                Updating = true;
+                return true;
+            }
+        }
+
+        private bool tryFinishUpdate()
+        {
+            lock (_updateLock)
+            {
+                if (_refresh) return false;
+                Updating = false;
+                return true;
+            }
         }
 
         /// <summary>
@@ -493,18 +518,18 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
 
             private void aggrFunc(TUnitResult res)
             {
-                // AreaFactor is added before the missing check, so a unit with a missing value
-                // still adds to AreaSum but not to ValueAreaSum, and increments MissingCount
+                // AreaFactor is added only when the value is present, so a unit with a missing
+                // value adds to neither AreaSum nor ValueAreaSum, and increments MissingCount
                 // instead.
                 if (_pred is null || _pred(res))
                 {
-                    AreaSum += res.AreaFactor;
                     if (_missingPredicate is not null && _missingPredicate(res))
                     {
                         MissingCount++;
                     }
                     else
                     {
+                        AreaSum += res.AreaFactor;
                         ValueAreaSum += _func(res) * res.AreaFactor;
                     }
                 }
