@@ -68,20 +68,13 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
         {
             using (DBBase db = DBFactory.GetDB(_targetDb))
             {
-                try
-                {
-                    // Every table is created or extended before any row is copied, so each bulk
-                    // copy finds its destination table in place.
-                    db.CreateOrExtendTable(treatmentUnitTable, false);
-                    db.CreateOrExtendTable(siteDataTable, false);
-                    db.CreateOrExtendTable(predictionUnitTable, false);
-                    foreach (DataTable t in results.Tables)
-                        db.CreateOrExtendTable(t, false);
-                }
-                catch (SqlException)
-                {
-                    //table already exists
-                }
+                // Every table is created or extended before any row is copied, so each bulk
+                // copy finds its destination table in place.
+                createOrExtendTable(treatmentUnitTable, db);
+                createOrExtendTable(siteDataTable, db);
+                createOrExtendTable(predictionUnitTable, db);
+                foreach (DataTable t in results.Tables)
+                    createOrExtendTable(t, db);
             }
 
             // A second database object opens its own connection for the copy; the one used for
@@ -116,6 +109,18 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
                 {
                     connection.Close();
                 }
+            }
+        }
+
+        private void createOrExtendTable(DataTable table, DBBase db)
+        {
+            try
+            {
+                db.CreateOrExtendTable(table, false);
+            }
+            catch (SqlException)
+            {
+                //table already exists
             }
         }
 
