@@ -141,6 +141,7 @@ public class InitialStateManager : ServiceBase
         if (_analysisArea?.ForestDb != null && _project != null)
         {
             ResultDb = new InitialStateDb(_analysisArea.ForestDb, _project.ProjectGuid);
+            ClearCache();
             reloadInitialState();
         }
 
@@ -215,6 +216,7 @@ public class InitialStateManager : ServiceBase
             // from _project. A cleared database sets ResultDb to null without a reload or a change
             // event.
             ResultDb = _analysisArea.ForestDb == null ? null : new InitialStateDb(_analysisArea.ForestDb, _project.ProjectGuid);
+            ClearCache();
 
             if (ResultDb != null)
             {
