@@ -69,12 +69,12 @@ public class InitialStateReader : ResultReader
 			throw new ArgumentNullException(nameof(initialState));
 		}
 
+		_initialState = initialState;
+		// The GUIDs are copied into a new list, so later changes to the InitialState's
+		// collection don't change which units are read.
+		_treatmentUnitGuids = new List<Guid>(initialState.TreatmentUnitGuids);
 		if (initialState.AnalysisArea != null)
 		{
-			_initialState = initialState;
-			// The GUIDs are copied into a new list, so later changes to the InitialState's
-			// collection don't change which units are read.
-			_treatmentUnitGuids = new List<Guid>(initialState.TreatmentUnitGuids);
 			_standRegisterColumnAliases = initialState.AnalysisArea.GetStandRegisterColumnAlias();
 			_numYears = 1;
 			// The first area with inventory years ends the scan; for example, areas [none, yes,
@@ -679,6 +679,7 @@ public class InitialStateReader : ResultReader
 		}
 		catch (Exception)
 		{
+			throw;
 		}
 		
 		// Both steps receive only the result-column metadata in [0]; the common columns have no
