@@ -136,9 +136,11 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
             var rightBinding = OperatorBinding[tree.Arguments[1].Operation];
 
             bool leftParen = treeBinding.LeftBindingPower > leftBinding.BindingPower;
-            // The right side is compared with the same left power, so a - (b - c) keeps its
-            // brackets only if the child binds less tightly.
-            bool rightParen = treeBinding.LeftBindingPower > rightBinding.BindingPower;
+            // The right side is compared with the same left power, and the right side of a
+            // subtraction or division also at equal binding, so a / (b / c) keeps its brackets.
+            bool rightParen = treeBinding.LeftBindingPower > rightBinding.BindingPower
+                || ((tree.Operation == Operation.Subtraction || tree.Operation == Operation.Division)
+                    && treeBinding.LeftBindingPower >= rightBinding.BindingPower);
 
             if (leftParen)
             {

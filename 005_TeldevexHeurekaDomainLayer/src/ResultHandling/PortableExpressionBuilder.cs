@@ -126,11 +126,14 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
       BindingDescription leftHandOperation = OperatorBinding[tree.Arguments[0].Operation];
       BindingDescription rightHandOperation = OperatorBinding[tree.Arguments[1].Operation];
 
-      // An operand is wrapped only when the parent binds more tightly on its left than the operand
-      // binds. This keeps the printed text grouped like the tree without adding brackets
+      // An operand is wrapped when the parent binds more tightly on its left than the operand
+      // binds, and a right operand of a subtraction or division is also wrapped at equal binding.
+      // This keeps the printed text grouped like the tree without adding brackets
       // everywhere.
       bool parenthesizeLeftHand = parentOperation.LeftBindingPower > leftHandOperation.BindingPower;
-      bool parenthesizeRightHand = parentOperation.LeftBindingPower > rightHandOperation.BindingPower;
+      bool parenthesizeRightHand = parentOperation.LeftBindingPower > rightHandOperation.BindingPower
+        || ((tree.Operation == Operation.Subtraction || tree.Operation == Operation.Division)
+            && parentOperation.LeftBindingPower >= rightHandOperation.BindingPower);
 
       if (parenthesizeLeftHand)
         state.ExpressionBuilder.Append('(');
