@@ -164,9 +164,8 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
                 var mapper = propertyMapper[i];
                 var propInfo = propertyInfos[i];
 
-                // A failure while reading a property or setting a column is caught and ignored.
-                // That column keeps whatever value the entity already had, and the remaining
-                // columns are still filled.
+                // A failure while reading a property or setting a column is passed on to the
+                // caller, so the remaining columns are not filled.
                 try
                 {
                     var value = propInfo.GetValue(valueObject);
@@ -174,6 +173,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
             }
         }
