@@ -190,7 +190,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
                 props[property] = species = (speciesList != null && speciesList.Count > 0) ? new List<SpeciesGroupCode>() : null;
             }
 
-            if (species != null && speciesList.Count > 0)
+            if (species != null && speciesList != null && speciesList.Count > 0)
                 ICollectionExtensions.AddRange(species, speciesList);
         }
 
