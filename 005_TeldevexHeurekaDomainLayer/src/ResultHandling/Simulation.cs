@@ -371,10 +371,10 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
         public int SimulationNo
         {
             get { return _simulationNo; }
-            // The list is reset before the new number is stored.
+            // The list is reset after the new number is stored.
             internal set { 
-                notifySimulationChanged();
                 _simulationNo = value; 
+                notifySimulationChanged();
             }
         }
 
@@ -1326,15 +1326,15 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
 
         /// <summary>
         /// Before columns get a _Before suffix, and the species name goes before it, as in
-        /// Volume_Pine_Before. Treatment and After use no suffix here, unlike mapResultColumns,
-        /// which adds _After.
+        /// Volume_Pine_Before. After columns get an _After suffix, as in mapResultColumns, and
+        /// Treatment uses no suffix.
         /// </summary>
         public String GetColumnName(PropertyInfo property, SpeciesGroupCode? species, TreatmentUnitResultType treatmentUnitResultType)
         {
             String prefix = property.Name;
             String postFix = String.Empty;
 
-            if (treatmentUnitResultType == TreatmentUnitResultType.Before)
+            if (treatmentUnitResultType == TreatmentUnitResultType.Before || treatmentUnitResultType == TreatmentUnitResultType.After)
                 postFix += "_" + treatmentUnitResultType;
 
             if (species != null)
