@@ -290,6 +290,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
             }
             else
             {
+                _resultTypes = new List<Type>();
                 _selectedProperties = new HashSet<string>();    
             }
             _beforeColumnMapper = new ColumnMapper[_resultTypes.Count][];
@@ -339,7 +340,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
 
         /// <summary>
         /// Starts a new run from a plain list of result types with an empty property selection.
-        /// Unlike the dictionary-based constructor, it allocates no after-mapper array of its own.
+        /// Like the dictionary-based constructor, it allocates all mapper arrays of its own.
         /// </summary>
         internal Simulation(SimulationManager simulationManager, SimulationType simulationType, Guid simulationGuid, int simulationNo,
             List<Type> resultTypes, int referenceYear, int startYear)
@@ -363,6 +364,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
 
             _beforeColumnMapper = new ColumnMapper[_resultTypes.Count][];
             _treatmentColumnMapper = new ColumnMapper[_resultTypes.Count][];
+            _afterColumnMapper = new ColumnMapper[_resultTypes.Count][];
             _resultProperties = new PropertyInfo[_resultTypes.Count][];
 
             _simulationGuid = simulationGuid;
@@ -398,6 +400,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
 
             _beforeColumnMapper = new ColumnMapper[_resultTypes.Count][];
             _treatmentColumnMapper = new ColumnMapper[_resultTypes.Count][];
+            _afterColumnMapper = new ColumnMapper[_resultTypes.Count][];
             _resultProperties = new PropertyInfo[_resultTypes.Count][];
 
             _simulationDate = DateTime.Now;
@@ -503,13 +506,13 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
         [ReadOnly(true)]
         public int SimulationNo
         {
-            // Notifies before assigning, so the bound list is reset while the old number is still
+            // Notifies after assigning, so the bound list is reset with the new number already
             // in place.
             get { return _simulationNo; }
             internal set
             {
-                notifySimulationChanged();
                 _simulationNo = value;
+                notifySimulationChanged();
             }
         }
 
@@ -1004,9 +1007,9 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
                         {
                             SimulationGuid = _simulationGuid,
                             ControlCategoryNo = cat.ControlCategoryNo,
-                            ControlTable = controlCategories.GetType().Name,
+                            ControlTable = ctyp.GetType().Name,
                             Property = pInfo.Name,
-                            ParameterValue = pInfo.GetValue(cat)?.ToString()
+                            ParameterValue = pInfo.GetValue(ctyp)?.ToString()
                         };
                         _resultParameters.Add(rpe);
                     }
@@ -1613,7 +1616,9 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
                     for (int i = columns.Count - 1; i >= 0; i--)
                     {
                         PropertyInfo propertyInfo = columns[i];
-                        if (!keyProperties.Contains(propertyInfo) && !selectedProperties.Contains(propertyInfo.DbName()))
+                        if (!keyProperties.Contains(propertyInfo) && !selectedProperties.Contains(propertyInfo.DbName())
+                            && !(propertyInfo.PropertyType == typeof(SpeciesCollection)
+                                && SpeciesCollection.Keys.Cast<SpeciesGroupCode>().Any(s => selectedProperties.Contains(propertyInfo.DbName(s)))))
                         {
                             columns.RemoveAt(i);
                         }
