@@ -1,9 +1,9 @@
 /*
  * Deletes one simulation from the result database inside a single read-committed transaction, and
  * for a Monte Carlo header also its child runs. It reports progress per run and lets a
- * ProgressChanged handler cancel. After the rows are gone it removes the simulation from its
- * manager's list, notifies result listeners, disposes the simulation, and deletes the project row
- * if no simulations remain for it. Only after the commit does it raise DeletedOptimizations with
+ * ProgressChanged handler cancel. After the rows are gone it deletes the project row if no
+ * simulations remain for it; after the commit it removes the simulation from its manager's list,
+ * notifies result listeners and disposes the simulation. Only after the commit does it raise DeletedOptimizations with
  * the guids of every optimization found for the deleted runs. Any failure rolls the whole
  * transaction back and surfaces as a HeurekaDBErrorException.
  */
@@ -62,11 +62,6 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling
 
         public void DoWork()
         {
-            // The announced step count is the number of entries in the table delete list, not the
-            // number of runs that will be deleted.
-            StatusChanged?.Invoke(this, new StatusEventArgs(Resources.SimulationDeleter_DoWork_deleteSimulation,
-                                                _tableDeleteActions.Count));
-
             using (ResultDbContext context = _resultDb.CreateResultContext())
             {
                 context.Database.SetCommandTimeout(DeleteTxTimeout);
@@ -95,6 +90,11 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling
 
                             simulationsToDelete.Add(_simulation);
 
+                            // The announced step count is the number of runs that will be deleted,
+                            // one progress event each.
+                            StatusChanged?.Invoke(this, new StatusEventArgs(Resources.SimulationDeleter_DoWork_deleteSimulation,
+                                                                            simulationsToDelete.Count));
+
                             foreach (Simulation sim in simulationsToDelete)
                             {
                                 // A true result means a ProgressChanged handler asked to cancel.
@@ -109,6 +109,17 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling
                             }
                         }
 
+                        if (databaseExists)
+                        {
+                            // getGuidsForOptimizationsToDelete lowers the command timeout to 60
+                            // seconds, so it is raised back to an hour before the project delete.
+                            context.Database.SetCommandTimeout(DeleteTxTimeout);
+                            // Removes the project row only when no simulation rows for it remain,
+                            // so deleting one of several runs leaves the project in place.
+                            context.Projects.Where(p => p.ProjectGuid == _simulation.ProjectGuid && p.Simulations.Count == 0).ExecuteDelete();
+                        }
+
+                        tx.Commit();
                         // Only if the simulation is in the mangers simulation list, remove it from the list.
                         SimulationManager sman = _simulation.SimulationManager;
                         // The manager's list refuses removal outside this block, so removal is
@@ -121,18 +132,6 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling
                         // The simulation is disposed only after it is out of the list and
                         // listeners have been told of the deletion.
                         _simulation.Dispose();
-
-                        if (databaseExists)
-                        {
-                            // getGuidsForOptimizationsToDelete lowers the command timeout to 60
-                            // seconds, so it is raised back to an hour before the project delete.
-                            context.Database.SetCommandTimeout(DeleteTxTimeout);
-                            // Removes the project row only when no simulation rows for it remain,
-                            // so deleting one of several runs leaves the project in place.
-                            context.Projects.Where(p => p.ProjectGuid == _simulation.ProjectGuid && p.Simulations.Count == 0).ExecuteDelete();
-                        }
-
-                        tx.Commit();
                         // Raised only after the commit, so handlers never hear of optimizations
                         // whose deletion was rolled back. The list is empty when the database did
                         // not exist.
@@ -140,8 +139,8 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling
                     }
                     catch (Exception ex)
                     {
-                        // Any exception, including one from the list removal or dispose above,
-                        // undoes every delete in this call. The original exception is kept as the
+                        // Any exception before the commit undoes every delete in this call.
+                        // The original exception is kept as the
                         // inner exception of the one thrown.
                         tx.Rollback();
                         throw new HeurekaDBErrorException(Resources.SimulationDeleter_deleteSimulationFailed, ex)
@@ -163,14 +162,14 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.SimulationHandling
             // Optimization guids are read while the simulation row still exists. They accumulate
             // across all runs deleted in one DoWork call.
             deletedOptimizations.AddRange(getGuidsForOptimizationsToDelete(context, simulationGuid));
+            context.Database.SetCommandTimeout(DeleteTxTimeout);
             context.Simulations.Where(sim => sim.SimulationGuid == simulationGuid).ExecuteDelete();
             return OnProgressChanged();
         }
 
         private static List<Guid> getGuidsForOptimizationsToDelete(ResultDbContext context, Guid simulationGuid)
         {
-            // This 60-second timeout stays set on the context for the simulation delete that
-            // follows, until DoWork raises it again.
+            // This 60-second timeout stays set on the context until the caller raises it again.
             context.Database.SetCommandTimeout(60);
             return context.Optimizations
                 .Where(optimization => optimization.SimulationGuid == simulationGuid)
