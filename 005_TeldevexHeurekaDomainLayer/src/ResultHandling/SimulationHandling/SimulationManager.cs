@@ -413,7 +413,13 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
             _simulations.RaiseListChangedEvents = false;
 
             _simulations.Clear();
-            if (_project == null) { _resultDb = null; return; }
+            if (_project == null)
+            {
+                _resultDb = null;
+                _simulations.RaiseListChangedEvents = true;
+                _simulations.ResetBindings();
+                return;
+            }
             ResultConfiguration resultconfig = (ResultConfiguration)_project.GetItem(typeof(ResultConfiguration));
 
             // Any of these leaves the manager without a result database: no ResultConfiguration,
@@ -421,6 +427,8 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
             if (resultconfig == null || resultconfig.TargetDb == null || resultconfig.TargetDb.Provider == 0 || resultconfig.TargetDb.ConnectionString.Length == 0)
             {
                 _resultDb = null;
+                _simulations.RaiseListChangedEvents = true;
+                _simulations.ResetBindings();
                 return;
             }
             else
