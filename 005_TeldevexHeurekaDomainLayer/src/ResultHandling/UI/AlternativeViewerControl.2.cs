@@ -593,6 +593,10 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
         /// </summary>
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                AppSettingsManager.Settings<InterfaceSettings>().PropertyChanged -= InterfaceSettings_OnPropertyChanged;
+            }
             if (disposing && components != null)
             {
                 components.Dispose();

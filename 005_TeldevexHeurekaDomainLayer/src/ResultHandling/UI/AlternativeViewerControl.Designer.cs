@@ -16,6 +16,10 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
         /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                Teldevex.Heureka.BaseLayer.AppSettings.AppSettingsManager.Settings<Teldevex.Heureka.BaseLayer.AppSettings.InterfaceSettings>().PropertyChanged -= InterfaceSettings_OnPropertyChanged;
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();
