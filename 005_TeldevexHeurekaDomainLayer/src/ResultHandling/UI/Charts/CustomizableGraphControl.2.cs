@@ -43,7 +43,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI.Charts
         private int _initialY;
 
         private readonly bool _excelInstalled;
-        private int _chartType;
+        private int _chartType = ColumnChartType;
         private ClassWidthSettings _classSettings;
 
         private const int PieChartType = (int)SeriesChartType.Pie;
@@ -328,14 +328,15 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI.Charts
                     {
                         _refresh = false;
                         _cancelToken = new CancellationTokenSource();
+                        calculator = new CustomizableGraphCalculator(_initialState);
                         calculator.OnlyProductiveArea = _onlyProductiveCheckbox.Checked;
                         axisClasses = await calculator.CalculateValuesForVolumeClass((XAxisClassTemplate)_xAxisComboBox.SelectedItem, (YAxisClassTemplate)_yAxisComboBox.SelectedItem, _classSettings, _cancelToken.Token);
                     }
-                    while (_refresh);
+                    while (_refresh && _yAxisComboBox.SelectedItem is VolumeSpeciesClass);
 
                     // The control can be disposed while awaiting, and drawing into a disposed
                     // chart must be avoided.
-                    if (IsDisposed || chart1.IsDisposed) return;
+                    if (IsDisposed || chart1.IsDisposed || _refresh) return;
                     loadVolumeSpeciesIntoGraph(axisClasses);
                 }
                 else
@@ -345,12 +346,13 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI.Charts
                     {
                         _refresh = false;
                         _cancelToken = new CancellationTokenSource();
+                        calculator = new CustomizableGraphCalculator(_initialState);
                         calculator.OnlyProductiveArea = _onlyProductiveCheckbox.Checked;
                         axisClasses = await calculator.CalculateValues((XAxisClassTemplate) _xAxisComboBox.SelectedItem,
                             (YAxisClassTemplate) _yAxisComboBox.SelectedItem, _classSettings, _cancelToken.Token);
-                    } while (_refresh);
+                    } while (_refresh && !(_yAxisComboBox.SelectedItem is VolumeSpeciesClass));
 
-                    if (IsDisposed || chart1.IsDisposed) return;
+                    if (IsDisposed || chart1.IsDisposed || _refresh) return;
                     loadClassesIntoGraph(axisClasses);
                 }
 
@@ -365,6 +367,11 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI.Charts
                 // Clears the busy state even when the calculation throws or the control was
                 // disposed mid-update.
                 UpdatingGraph = false;                
+                if (_refresh)
+                {
+                    _refresh = false;
+                    loadGraph();
+                }
             }
         }
         

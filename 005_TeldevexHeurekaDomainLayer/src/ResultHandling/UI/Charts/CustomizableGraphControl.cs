@@ -60,7 +60,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI.Charts
         /// A SeriesChartType stored as an int, so it can be serialized and compared with
         /// PieChartType and ColumnChartType.
         /// </summary>
-        int _chartType;
+        int _chartType = ColumnChartType;
 
         /// <summary>
         /// Class limits passed to the calculator; X-axis changes reset them to the template
@@ -448,14 +448,15 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI.Charts
                         // request cannot be reset.
                         _cancelToken = new CancellationTokenSource();
 
+                        calculator = new CustomizableGraphCalculator(_initialState);
                         // Read on every pass, so a checkbox change picks up the new filter.
                         calculator.OnlyProductiveArea = _onlyProductiveCheckbox.Checked;
                         calculateResult = await calculator.CalculateValuesForVolumeClass((XAxisClassTemplate)_xAxisComboBox.SelectedItem, (YAxisClassTemplate)_yAxisComboBox.SelectedItem, _classSettings, _cancelToken.Token);
-                    } while (_refresh);
+                    } while (_refresh && _yAxisComboBox.SelectedItem is CustomizableGraphCalculator.VolumeSpeciesClass);
 
                     // The control may have been disposed while the calculation was awaited;
                     // drawing on disposed controls must be avoided.
-                    if (this.IsDisposed || chart1.IsDisposed)
+                    if (this.IsDisposed || chart1.IsDisposed || _refresh)
                         return;
 
                     loadVolumeSpeciesIntoGraph(calculateResult);
@@ -469,11 +470,12 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI.Charts
                         _refresh = false;
                         _cancelToken = new CancellationTokenSource();
 
+                        calculator = new CustomizableGraphCalculator(_initialState);
                         calculator.OnlyProductiveArea = _onlyProductiveCheckbox.Checked;
                         calculateResult = await calculator.CalculateValues((XAxisClassTemplate)_xAxisComboBox.SelectedItem, (YAxisClassTemplate)_yAxisComboBox.SelectedItem, _classSettings, _cancelToken.Token);
-                    } while (_refresh);
+                    } while (_refresh && !(_yAxisComboBox.SelectedItem is CustomizableGraphCalculator.VolumeSpeciesClass));
 
-                    if (this.IsDisposed || chart1.IsDisposed)
+                    if (this.IsDisposed || chart1.IsDisposed || _refresh)
                         return;
 
                     loadClassesIntoGraph(calculateResult);
@@ -490,6 +492,11 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI.Charts
                 // Runs on every exit, including early returns and exceptions, so the loading
                 // picture never stays visible.
                 UpdatingGraph = false;
+                if (_refresh)
+                {
+                    _refresh = false;
+                    loadGraph();
+                }
             }
         }
 
