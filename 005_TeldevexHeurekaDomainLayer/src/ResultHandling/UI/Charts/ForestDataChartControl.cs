@@ -79,7 +79,10 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI.Charts
             ClearGrid();
             var data = await _calculator.CalculateValues(_initialState);
             if (data == null)
+            {
+                HideSpinner();
                 return;
+            }
             // Each value becomes a pair of its title and its string form, which become the two
             // cells of a row.
             var gridData = new List<Tuple<string, string>>();
@@ -168,6 +171,8 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI.Charts
             {
                 components.Dispose();
             }
+            if (disposing && _initialState?.InitialStateManager != null)
+                _initialState.InitialStateManager.InitialStateChanged -= InitialStateManagerOnInitialStateChanged;
             base.Dispose(disposing);
         }
 
