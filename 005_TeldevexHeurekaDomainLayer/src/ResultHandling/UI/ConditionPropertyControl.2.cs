@@ -319,13 +319,13 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
                         // Commas are turned into dots and the text is parsed with the invariant
                         // culture, so "1,5" and "1.5" both give 1.5. Text that does not parse
                         // leaves min at 0.
-                        double.TryParse(_minNumericUpDown.Text.Replace(",", "."), System.Globalization.NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out min);
+                        double.TryParse(_minNumericUpDown.Text.Replace(",", "."), System.Globalization.NumberStyles.AllowDecimalPoint | System.Globalization.NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out min);
                         prop = new ConditionProperty(lhs, op, min);
                         break;
                     case ArgumentType.DoubleNumeric:
                         // The range is read as typed. Min and max are not reordered here.
-                        double.TryParse(_minNumericUpDown.Text.Replace(",", "."), System.Globalization.NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out min);
-                        double.TryParse(_maxNumericUpDown.Text.Replace(",", "."), System.Globalization.NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out max);
+                        double.TryParse(_minNumericUpDown.Text.Replace(",", "."), System.Globalization.NumberStyles.AllowDecimalPoint | System.Globalization.NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out min);
+                        double.TryParse(_maxNumericUpDown.Text.Replace(",", "."), System.Globalization.NumberStyles.AllowDecimalPoint | System.Globalization.NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out max);
                         prop = new ConditionProperty(lhs, op, min, max);
                         break;
                     case ArgumentType.Boolean:
@@ -335,7 +335,10 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
                         prop = new ConditionProperty(lhs, op, _stringTextBox.Text);
                         break;
                     case ArgumentType.PercentageOf:
-                        prop = new ConditionProperty(lhs, op, Convert.ToDouble(_textAndComboBoxControl.Text), _textAndComboBoxControl.EnumComboBox.SelectedValues);
+                        double percentage;
+                        if (!double.TryParse(_textAndComboBoxControl.Text, out percentage))
+                            return null;
+                        prop = new ConditionProperty(lhs, op, percentage, _textAndComboBoxControl.EnumComboBox.SelectedValues);
                         break;
 
                     default:
@@ -669,6 +672,8 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
             // selection is neither a known expression nor a parsed text.
             if (!controlledTypeChanged)
             {
+                if (!aProjectIsSelected)
+                    _dataTypeLoadedIntoControls = null;
                 _operatorComboBox.Visible = aProjectIsSelected;
                 _viewDefinitionButton.Visible = lookupButtonVisible;
                 enableControls();

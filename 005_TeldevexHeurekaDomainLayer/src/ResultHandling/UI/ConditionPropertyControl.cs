@@ -354,15 +354,14 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
                         break;
                     case ArgumentType.SingleNumeric:
                         // A comma is replaced with a point and the text is parsed with a point as
-                        // separator, so "12,5" and "12.5" both give 12.5. AllowDecimalPoint alone
-                        // accepts no sign, spaces or group separators, so "-3" leaves the value at
-                        // 0.
-                        double.TryParse(_minNumericUpDown.Text.Replace(",", "."), System.Globalization.NumberStyles.AllowDecimalPoint, new System.Globalization.NumberFormatInfo { NumberDecimalSeparator = "." }, out minNumericValue);
+                        // separator, so "12,5" and "12.5" both give 12.5. A leading sign is accepted, so
+                        // "-3" gives -3; spaces and group separators are not.
+                        double.TryParse(_minNumericUpDown.Text.Replace(",", "."), System.Globalization.NumberStyles.AllowDecimalPoint | System.Globalization.NumberStyles.AllowLeadingSign, new System.Globalization.NumberFormatInfo { NumberDecimalSeparator = "." }, out minNumericValue);
                         prop = new ConditionProperty(leftHandSide, operatorType, minNumericValue);
                         break;
                     case ArgumentType.DoubleNumeric:
-                        double.TryParse(_minNumericUpDown.Text.Replace(",", "."), System.Globalization.NumberStyles.AllowDecimalPoint, new System.Globalization.NumberFormatInfo { NumberDecimalSeparator = "." }, out minNumericValue);
-                        double.TryParse(_maxNumericUpDown.Text.Replace(",", "."), System.Globalization.NumberStyles.AllowDecimalPoint, new System.Globalization.NumberFormatInfo { NumberDecimalSeparator = "." }, out maxNumericValue);
+                        double.TryParse(_minNumericUpDown.Text.Replace(",", "."), System.Globalization.NumberStyles.AllowDecimalPoint | System.Globalization.NumberStyles.AllowLeadingSign, new System.Globalization.NumberFormatInfo { NumberDecimalSeparator = "." }, out minNumericValue);
+                        double.TryParse(_maxNumericUpDown.Text.Replace(",", "."), System.Globalization.NumberStyles.AllowDecimalPoint | System.Globalization.NumberStyles.AllowLeadingSign, new System.Globalization.NumberFormatInfo { NumberDecimalSeparator = "." }, out maxNumericValue);
                         prop = new ConditionProperty(leftHandSide, operatorType, minNumericValue, maxNumericValue);
                         break;
                     case ArgumentType.Boolean:
