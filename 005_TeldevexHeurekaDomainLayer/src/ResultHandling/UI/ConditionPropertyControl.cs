@@ -65,7 +65,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
         };
         /// <summary>
         /// For the same numeric left-hand types, these percentage operators force the right side
-        /// into Variable mode and lock the expression-type combo.
+        /// into Value mode, where the percentage-of editor is read, and lock the expression-type combo.
         /// </summary>
         private readonly ISet<OperatorType> _operatorsRequiringProperty = new HashSet<OperatorType>
         {
@@ -373,8 +373,12 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
                     case ArgumentType.PercentageOf:
                         // The percentage is taken from the text box and the groups from the
                         // species combo's selected values.
+                        if (!double.TryParse(_textAndComboBoxControl.Text, out double percentageValue))
+                        {
+                            return null;
+                        }
                         prop = new ConditionProperty(leftHandSide, operatorType,
-                            Convert.ToDouble(_textAndComboBoxControl.Text),
+                            percentageValue,
                             _textAndComboBoxControl.EnumComboBox.SelectedValues);
                         break;
                     default: throw new ApplicationException("Unhandled argument type");
@@ -550,7 +554,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
                 // display text with the resource string.
                 if (_conditionVariableComboBox.SelectedItem.ToString() == Resources.SelectVariable)
                 {
-                    SelectResultTypesDialog form = new SelectResultTypesDialog("");
+                    using SelectResultTypesDialog form = new SelectResultTypesDialog("");
                     form.ResultControl.AlwaysShowUserResults = true;
                     form.ResultControl.Mode = ResultControl.SelectionMode.SingleProperty;
                     form.ResultControl.Properties = AllowedProperties.Default;
@@ -577,7 +581,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
                         expressionStr = ((ConditionLHSExpression)previouslySelectedItem).ToString();  
                         }
                     }
-                    var form = new ComposeExpressionDialog(expressionStr);
+                    using var form = new ComposeExpressionDialog(expressionStr);
                     form.ResultControl.AlwaysShowUserResults = true;
                     form.ResultControl.Mode = ResultControl.SelectionMode.SingleProperty;
                     form.ResultControl.Properties = AllowedProperties.Default;
@@ -766,7 +770,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
             var combo = _propertyModifierControl.PropertyComboBox;
             if (combo.SelectedIndex == 0)
             {
-                SelectResultTypesDialog form = new SelectResultTypesDialog("");
+                using SelectResultTypesDialog form = new SelectResultTypesDialog("");
                 form.ResultControl.Mode = ResultControl.SelectionMode.SingleProperty;
                 form.ResultControl.Properties = AllowedProperties.NumericOnly;
                 form.ResultControl.Types = AllowedTypes.TreatmentResults;
@@ -832,12 +836,12 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
                 return;
             }
 
-            SelectSimulationDialog selectSimulationDialog = new SelectSimulationDialog(simulationManager, new Type[] { expression.Type });
+            using SelectSimulationDialog selectSimulationDialog = new SelectSimulationDialog(simulationManager, new Type[] { expression.Type });
             if (!selectSimulationDialog.ShowDialog(this).Equals(DialogResult.OK))
             {
                 return;
             }
-            LookUpPropertyDialog lookUpPropertyDialog = new LookUpPropertyDialog(selectSimulationDialog.GetSelectedSimulation(), expression.ResultProperties[0].Property);
+            using LookUpPropertyDialog lookUpPropertyDialog = new LookUpPropertyDialog(selectSimulationDialog.GetSelectedSimulation(), expression.ResultProperties[0].Property);
             lookUpPropertyDialog.ShowDialog();
         }
 
@@ -865,8 +869,9 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
                 if (_operatorsRequiringProperty.Contains(op))
                 {
                     _expressionTypeComboBox.Enabled = false;
-                    // Percentage operators lock the combo to Variable.
-                    _expressionTypeComboBox.SelectedItem = ExpressionType.Variable;
+                    // Percentage operators lock the combo to Value: their right side is the
+                    // percentage-of editor, which only Value mode reads.
+                    _expressionTypeComboBox.SelectedItem = ExpressionType.Value;
                 }
                 else if (_operatorsAllowingProperty.Contains(op))
                 {
