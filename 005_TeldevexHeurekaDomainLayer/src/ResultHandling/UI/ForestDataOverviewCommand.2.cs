@@ -52,15 +52,15 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
                 sim = dialog.SelectedSimulation;
 
                 var simulation = (Simulation)sim;
-                // The selected simulation's number and type are appended to the stored name, and
-                // the result is kept as the name for later calls. The cast assumes the dialog
-                // returns a Simulation.
-                _name = _name + simulation.SimulationNo.ToString() + " (" + simulation.SimulationType.ToString() + ")";
+                // The selected simulation's number and type are appended to a copy of the stored
+                // name, so each call builds its title from the constructor's name. The cast
+                // assumes the dialog returns a Simulation.
+                string title = _name + simulation.SimulationNo.ToString() + " (" + simulation.SimulationType.ToString() + ")";
 
                 //adding a control to the tab
                 control = new ForestDataOverviewControl(sim);
                 // The factory delegate returns the control created here.
-                new OpenTabPageCommand(_tabbedGroups, _name, delegate () { return control; }, false, true).Do();
+                new OpenTabPageCommand(_tabbedGroups, title, delegate () { return control; }, false, true).Do();
             }
         }
     }

@@ -33,22 +33,24 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
             ForestDataOverviewControl ctrl = null;
             ISimulation simulation = null;
 
-            ForestDataOverviewDialog dlg = new ForestDataOverviewDialog();
-            // Cancelling ends the command with no tab opened and the stored name unchanged.
-            if (dlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
-                return;
+            using (ForestDataOverviewDialog dlg = new ForestDataOverviewDialog())
+            {
+                // Cancelling ends the command with no tab opened and the stored name unchanged.
+                if (dlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                    return;
 
-            simulation = dlg.SelectedSimulation;
+                simulation = dlg.SelectedSimulation;
+            }
 
-            // The suffix is appended to the stored name itself, so a second Do on the same command
-            // builds on the first run's title. Both casts require the selected simulation to be a
+            // The suffix is appended to a copy of the stored name, so each Do builds its title from
+            // the constructor's name. Both casts require the selected simulation to be a
             // Simulation.
-            _name += ((Simulation)simulation).SimulationNo.ToString() + " (" + ((Simulation)simulation).SimulationType.ToString() + ")";
+            string title = _name + ((Simulation)simulation).SimulationNo.ToString() + " (" + ((Simulation)simulation).SimulationType.ToString() + ")";
 
             ctrl = new ForestDataOverviewControl(simulation);
             // The factory lambda returns the control built just above, so the new tab shows that
             // exact instance.
-            new OpenTabPageCommand(_tabbedGroups, _name, () => ctrl, false, true).Do();
+            new OpenTabPageCommand(_tabbedGroups, title, () => ctrl, false, true).Do();
         }
     }
 }
