@@ -305,9 +305,14 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
                     _forestDomainComboBox.Items.Add(domain);
                 }
             }
-            // This resets the display only. _selectedDomains and FilterDomain are not changed
-            // here.
+            // The display returns to "all domains", and a domain filter in use is cleared to
+            // match it.
             _forestDomainComboBox.SelectedItem = allDomainsItem;
+            if (_selectedDomains != null)
+            {
+                _selectedDomains = null;
+                _initialStateManager.FilterDomain = null;
+            }
             BaseLayer.Utilities.ComboBoxWidthHelper.FixWidth(_forestDomainComboBox);
             startListenToForestDomainCombo();
         }
@@ -326,24 +331,34 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
         {
             bool doFilter = true;
             // Index 0 is the "select multiple" entry, which opens a dialog rather than filtering
-            // directly. Index 1 is "all domains", and the template's domains start at index 2.
-            if (_forestDomainComboBox.SelectedIndex == 0) //Select "multiple domains"
+            // directly when a template is active. Index 1 is "all domains", and the template's
+            // domains start at index 2.
+            if (_forestDomainComboBox.SelectedIndex == 0 && _currentTemplate != null) //Select "multiple domains"
             {
-                var dialog = new BaseLayer.HeurekaForms.SelectMultiDialog(new List<object>(_currentTemplate.ForestDomains), "Name");
-                dialog.SelectedValues = _previouslySelectedDomains;
-                if (!dialog.ShowDialog().Equals(DialogResult.OK))
+                using (var dialog = new BaseLayer.HeurekaForms.SelectMultiDialog(new List<object>(_currentTemplate.ForestDomains), "Name"))
                 {
-                    // On cancel the earlier selection is restored. The first time, this is an
-                    // empty list, so the filter becomes an empty list, not null.
-                    _selectedDomains = _previouslySelectedDomains.Cast<ForestDomainHandling.ForestDomain>().ToList();
-                }
-                else
-                {
-                    var selectedItems = dialog.SelectedValues;
-                    _selectedDomains = selectedItems.Cast<ForestDomainHandling.ForestDomain>().ToList();
-                    // The cast assumes SelectMultiDialog.SelectedValues returns a List<object>;
-                    // any other type throws here.
-                    _previouslySelectedDomains = (List<object>)selectedItems;
+                    dialog.SelectedValues = _previouslySelectedDomains;
+                    if (!dialog.ShowDialog().Equals(DialogResult.OK))
+                    {
+                        // On cancel the current filter is kept and shown again. Without a filter
+                        // the combo returns to "all domains".
+                        doFilter = false;
+                        if (_selectedDomains == null)
+                        {
+                            stopListenToForestDomainCombo();
+                            _forestDomainComboBox.SelectedIndex = 1;
+                            startListenToForestDomainCombo();
+                            return;
+                        }
+                    }
+                    else
+                    {
+                        var selectedItems = dialog.SelectedValues;
+                        _selectedDomains = selectedItems.Cast<ForestDomainHandling.ForestDomain>().ToList();
+                        // The cast assumes SelectMultiDialog.SelectedValues returns a List<object>;
+                        // any other type throws here.
+                        _previouslySelectedDomains = (List<object>)selectedItems;
+                    }
                 }
 
                 // Listening is paused while this branch changes SelectedIndex or SelectedItem.
@@ -466,6 +481,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
                 dlg.SelectPropertiesControl.SaveLastSelection();
                 loadDetails();
             }
+            dlg.Dispose();
         }
 
         /// <summary>
@@ -591,10 +607,14 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
                 }
 
                 // Handlers are detached only once, because the manager field is set to null
-                // afterwards. The project PropertyChanged and template ForestDomainChanged
-                // subscriptions are not detached here.
+                // afterwards.
                 if (_initialStateManager != null)
                 {
+                    _initialStateManager.Project.PropertyChanged -= Project_PropertyChanged;
+                    if (_currentTemplate != null)
+                    {
+                        _currentTemplate.ForestDomainChanged -= onForestDomainChanged;
+                    }
                     _initialStateViewerControl.SelectStandsModeChange -= _initialStateViewerControl_SelectStandsModeChange;
                     _initialStateManager.InitialStateChanged -= InitialStateContainerControl_InitialStateChanged;
                     _initialStateManager = null;

@@ -404,9 +404,14 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
                 }
             }
 
-            // The rebuild always shows all domains, while _selectedDomains and the manager's
-            // filter are not touched because the handler is detached.
+            // The rebuild always shows all domains, and a domain filter in use is cleared to
+            // match it.
             _forestDomainComboBox.SelectedItem = allDomainsValue;
+            if (_selectedDomains != null)
+            {
+                _selectedDomains = null;
+                _initialStateManager.FilterDomain = null;
+            }
 
             // Resizes the box to fit the newly added names.
             ComboBoxWidthHelper.FixWidth(_forestDomainComboBox);
