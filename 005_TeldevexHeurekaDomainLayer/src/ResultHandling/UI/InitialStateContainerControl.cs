@@ -437,18 +437,24 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
 
             // Index 0 opens a dialog listing the template's domains, with the last confirmed
             // choice preselected.
-            if (_forestDomainComboBox.SelectedIndex == 0)
+            if (_forestDomainComboBox.SelectedIndex == 0 && _currentTemplate != null)
             {
                 // Multi selection
                 // Select domains from a list
-                SelectMultiDialog dialog = new SelectMultiDialog(new List<object>(_currentTemplate.ForestDomains), "Name");
+                using SelectMultiDialog dialog = new SelectMultiDialog(new List<object>(_currentTemplate.ForestDomains), "Name");
                 dialog.SelectedValues = _previouslySelectedDomains;
 
                 if (!dialog.ShowDialog().Equals(DialogResult.OK))
                 {
                     // Cancel falls back to the previous confirmed choice, so the filter is set
-                    // again from that choice.
-                    _selectedDomains = _previouslySelectedDomains.Cast<ForestDomain>().ToList();
+                    // again from that choice. With no such choice the current filter is kept.
+                    if (_previouslySelectedDomains.Count > 0)
+                        _selectedDomains = _previouslySelectedDomains.Cast<ForestDomain>().ToList();
+                    else
+                    {
+                        _selectedDomains ??= _currentTemplate.ForestDomains.ToList();
+                        cont = false;
+                    }
                 }
                 else
                 {
@@ -564,7 +570,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
         private void selectColumnsToolStripButton_Click(object sender, EventArgs e)
         {
 
-            SelectInititialStateDialog dialog = new SelectInititialStateDialog();
+            using SelectInititialStateDialog dialog = new SelectInititialStateDialog();
             dialog.StoreIdentifier = storeIdentifier;
 
             // Set the user defined column alias
@@ -770,10 +776,13 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
                     components.Dispose();
                 }
 
-                // Detaches from the manager and the details control so a later manager event does
-                // not call into this disposed control; the field is then cleared.
+                // Detaches from the manager, the project, the template and the details control so a
+                // later event does not call into this disposed control; the field is then cleared.
                 if (_initialStateManager != null)
                 {
+                    ((INotifyPropertyChanged)_initialStateManager.Project).PropertyChanged -= Project_PropertyChanged;
+                    if (_currentTemplate != null)
+                        _currentTemplate.ForestDomainChanged -= onForestDomainChanged;
                     _initialStateViewerControl.SelectStandsModeChange -= _initialStateViewerControl_SelectStandsModeChange;
                     _initialStateManager.InitialStateChanged -= InitialStateContainerControl_InitialStateChanged;
                     _initialStateManager = null;
