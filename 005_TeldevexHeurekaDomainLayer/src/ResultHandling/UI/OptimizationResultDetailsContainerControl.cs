@@ -30,6 +30,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
         private ResultListControl _resultListControl;
         private TabControl tabControl1;
         private TabPage _detailsTabPage;
+        private ResultConfiguration _resultConfig;
 
         
         //Constructor
@@ -53,6 +54,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
                 // or different item throws here.
                 ResultConfiguration resultConfig = (ResultConfiguration)project.GetItem(typeof(ResultConfiguration));
                 resultConfig.SimulationManager.OptimizationsDeleted += new EventHandler<EventArgs<List<Guid>>>(_optimizationResultControl.OptimizationsDeleted);
+                _resultConfig = resultConfig;
             }
         }
 
@@ -124,6 +126,11 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing && _resultConfig != null)
+            {
+                _resultConfig.SimulationManager.OptimizationsDeleted -= new EventHandler<EventArgs<List<Guid>>>(_optimizationResultControl.OptimizationsDeleted);
+                _resultConfig = null;
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();
