@@ -24,6 +24,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
         /// </summary>
         private static object[] _aggregateTypes = new object[] { AggregateType.Sum, AggregateType.AvgOverSubset, AggregateType.AreaSum };
         private string _errorText = string.Empty;
+        private ResultProperty _previousVariable;
         /// <summary>
         /// Calls loadAggregate(null) so that a new control starts from the same defaults as a
         /// cleared one.
@@ -149,6 +150,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
                     _conditionPropertyContainerControl.ConditionProperties = aggregate.ConditionProperties;
                 }
                 var sp = (SimplePeriodAggregate)periodAggregate;
+                _previousVariable = sp.ResultProperty;
                 Variable = sp.ResultProperty;
                 _weightVariableCheckBox.Checked = sp.AvgWeightProperty != null;
                 _selectWeightVariableControl.Variable = sp.AvgWeightProperty;
@@ -184,13 +186,13 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
         }
 
         /// <summary>
-        /// Returns null and sets ErrorText when input is incomplete. ErrorText is cleared only
-        /// after the condition check and the AreaSum branch, so a stale message can survive a
-        /// successful AreaSum build.
+        /// Returns null and sets ErrorText when input is incomplete. ErrorText is cleared at the
+        /// start of each call.
         /// </summary>
         private PeriodAggregate getAggregate()
         {
             AggregateType aggregateType = Aggregate;
+            _errorText = string.Empty;
             if (!verifyConditionsComplete())
             {
                 _errorText = "One or more conditions are incomplete.";
@@ -241,12 +243,17 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
         }
 
         /// <summary>
-        /// Variable reads the same control it is compared with, so this early return is always
-        /// taken as written.
+        /// The early return is taken when the selection equals the last one seen, or when the
+        /// selection is cleared.
         /// </summary>
         private void aggregateComboBox_VariableValueChanged(object sender, EventArgs e)
         {
-            if (object.Equals(Variable, _selectVariableControl.Variable))
+            if (object.Equals(_previousVariable, _selectVariableControl.Variable))
+            {
+                return;
+            }
+            _previousVariable = _selectVariableControl.Variable;
+            if (_previousVariable == null)
             {
                 return;
             }

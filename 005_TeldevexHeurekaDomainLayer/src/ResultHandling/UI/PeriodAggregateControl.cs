@@ -220,6 +220,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
         private PeriodAggregate getAggregate()
         {
             var aggregateType = Aggregate;
+            _errorText = string.Empty;
 
             // Conditions are checked first, so incomplete conditions are reported even for an area
             // sum.
@@ -243,8 +244,6 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
             }
 
             var resultProperty = _selectVariableControl.Variable;
-            // _errorText is reset here, after the condition and area-sum checks.
-            _errorText = string.Empty;
             // An UndefinedProperty counts as no selection.
             if (resultProperty == null || resultProperty is UndefinedProperty)
             {
