@@ -202,8 +202,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
             // check.
             if (aggregateType == AggregateType.AreaSum)
             {
-                // An area aggregate carries no productive-area flag from this control.
-                return new AreaPeriodAggregate(AreaType, _conditionPropertyContainerControl.ConditionProperties, _aliasTextBox.Text) { DecimalCount = (int)_numberOfDecimalsBox.Value };
+                return new AreaPeriodAggregate(AreaType, _conditionPropertyContainerControl.ConditionProperties, _aliasTextBox.Text) { IncludeOnlyProductiveArea = _onlyProductiveAreaCheckBox.Checked, DecimalCount = (int)_numberOfDecimalsBox.Value };
             }
             ResultProperty variable = _selectVariableControl.Variable;
             _errorText = string.Empty;
@@ -222,8 +221,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
                     return null;
                 }
                 ResultProperty weightVariable = _weightVariableCheckBox.Checked ? _selectWeightVariableControl.Variable : null;
-                // The productive-area box is not applied to average aggregates, only to sums.
-                return new ConditionalPeriodAggregate(variable, aggregateType, AreaType, _conditionPropertyContainerControl.ConditionProperties, weightVariable, _aliasTextBox.Text) { DecimalCount = (int)_numberOfDecimalsBox.Value };
+                return new ConditionalPeriodAggregate(variable, aggregateType, AreaType, _conditionPropertyContainerControl.ConditionProperties, weightVariable, _aliasTextBox.Text) { IncludeOnlyProductiveArea = _onlyProductiveAreaCheckBox.Checked, DecimalCount = (int)_numberOfDecimalsBox.Value };
             }
             return new ConditionalPeriodAggregate(variable, aggregateType, AreaType, _conditionPropertyContainerControl.ConditionProperties) { UserDefinedColumnAlias = _aliasTextBox.Text, IncludeOnlyProductiveArea = _onlyProductiveAreaCheckBox.Checked, DecimalCount = (int)_numberOfDecimalsBox.Value };
         }

@@ -174,6 +174,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
                         _conditionPropertyContainerControl.ConditionProperties = cPeriodAggregate.ConditionProperties;
                     }
                     SimplePeriodAggregate simplePeriodAggregate = (SimplePeriodAggregate)periodAggregate;
+                    _lastVariable = simplePeriodAggregate.ResultProperty;
                     Variable = simplePeriodAggregate.ResultProperty;
 
                     _weightVariableCheckBox.Checked = (simplePeriodAggregate.AvgWeightProperty != null);
@@ -198,6 +199,8 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
         }
 
         private string _errorText = string.Empty;
+
+        private ResultProperty _lastVariable;
 
         /// <summary>
         /// Holds the reason for the last null returned by the PeriodAggregate getter.
@@ -238,6 +241,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
                     _conditionPropertyContainerControl.ConditionProperties,
                     _aliasTextBox.Text)
                 {
+                    IncludeOnlyProductiveArea = _onlyProductiveAreaCheckBox.Checked,
                     DecimalCount = (int)_numberOfDecimalsBox.Value
 
                 };
@@ -271,6 +275,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
                     avgVariable,
                     _aliasTextBox.Text)
                 {
+                    IncludeOnlyProductiveArea = _onlyProductiveAreaCheckBox.Checked,
                     DecimalCount = (int)_numberOfDecimalsBox.Value
                 };
             }
@@ -306,7 +311,12 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
 
         private void aggregateComboBox_VariableValueChanged(object sender, EventArgs e)
         {
-            if (Equals(Variable, _selectVariableControl.Variable))
+            if (Equals(_lastVariable, _selectVariableControl.Variable))
+            {
+                return;
+            }
+            _lastVariable = _selectVariableControl.Variable;
+            if (_lastVariable == null)
             {
                 return;
             }
