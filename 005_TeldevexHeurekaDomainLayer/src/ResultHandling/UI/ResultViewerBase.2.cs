@@ -99,7 +99,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
             }
             if (columnName.Contains("After"))
             {
-                return GetProperty(columnName , AfterProperties , "_After");
+                return AfterProperties != null ? GetProperty(columnName , AfterProperties , "_After") : null;
             }
             return GetProperty(columnName , TreatmentProperties , "");
         }

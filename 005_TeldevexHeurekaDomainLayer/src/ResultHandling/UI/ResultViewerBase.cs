@@ -155,7 +155,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
             }
             if (columnName.Contains("After"))
             {
-                return this.GetProperty(columnName, this._afterProperties, "_After");
+                return this._afterProperties != null ? this.GetProperty(columnName, this._afterProperties, "_After") : null;
             }
             return this.GetProperty(columnName, this._treatmentProperties, "");
 
