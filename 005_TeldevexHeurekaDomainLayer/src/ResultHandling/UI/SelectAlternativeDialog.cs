@@ -304,9 +304,10 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
 
             }
 
-            // Runs on every expand of a simulation node, not only the first, so the property tree
-            // is rebuilt each time a simulation is expanded.
-            this.SelectedSimulation = simulation;
+            // Runs on every expand of a simulation node, but the property tree is rebuilt only when
+            // the simulation changes and no alternative is selected, so ticks and OK's choice hold.
+            if (simulation != this._selectedSimulation && !(treeView1.SelectedNode?.Tag is int))
+                this.SelectedSimulation = simulation;
 
         }
 
