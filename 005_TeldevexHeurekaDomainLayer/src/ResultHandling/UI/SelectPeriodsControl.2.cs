@@ -209,7 +209,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI {
         private void showSpeciesDialog() {
 
             // create dialog box
-            SelectSpeciesGroupsDialog speciesSelector = new SelectSpeciesGroupsDialog();
+            using (SelectSpeciesGroupsDialog speciesSelector = new SelectSpeciesGroupsDialog()) {
             speciesSelector.SelectedSpecies = this._species;
 
             // Only OK replaces the selection and writes it to the active project. Nothing is saved
@@ -218,6 +218,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI {
 
                 _species = speciesSelector.SelectedSpecies;
                 saveSelectedSpecies();
+            }
             }
         }
 
