@@ -381,13 +381,15 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
         {
             // The dialog starts from the current set. On OK its set replaces this one and is saved
             // to the project; Cancel leaves both unchanged.
-            SelectSpeciesGroupsDialog dialog = new SelectSpeciesGroupsDialog();
+            using (SelectSpeciesGroupsDialog dialog = new SelectSpeciesGroupsDialog())
+            {
             dialog.SelectedSpecies = _species;
             if(dialog.ShowDialog(this.Parent) == DialogResult.OK)
             {
                 this._species = dialog.SelectedSpecies;
 
                 saveSelectedSpecies();
+            }
             }
         }
 
