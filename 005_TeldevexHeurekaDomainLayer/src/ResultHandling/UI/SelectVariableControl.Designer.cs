@@ -202,41 +202,43 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
             if (_variableComboBox.SelectedItem is UndefinedProperty || _variableComboBox.SelectedItem.ToString() == "Unknown Variable")
             {
                 _unitLabel.Text = string.Empty;
-                SelectResultTypesDialog dlg = new SelectResultTypesDialog(string.Empty);
-                dlg.Text = "Select " + _variableLabel.Text.Substring(0, _variableLabel.Text.IndexOf(':'));
-                dlg.ResultControl.Mode = ResultControl.SelectionMode.SingleProperty;
-                dlg.ResultControl.Properties = _selectionMode;
-                dlg.ResultControl.Types = ResultCollection.AllowedTypes.SingleResults | ResultCollection.AllowedTypes.TreatmentResults;
-                if (_showOnlyGeneratedResults)
+                using (SelectResultTypesDialog dlg = new SelectResultTypesDialog(string.Empty))
                 {
-                    dlg.ResultControl.Types |= ResultCollection.AllowedTypes.ShowOnlyGeneratedResults;
-                }
-
-                addCustomProperties(dlg.ResultControl);
-
-                dlg.ResultControl.MultipleSimulations = true;
-                dlg.ResultControl.ResultVariables.Populate();
-                dlg.ResultControl.BuildTree(null, null, null);
-
-                if (dlg.ShowDialog() == DialogResult.OK)
-                {
-                    ResultProperty resProp = dlg.ResultControl.GetSelectedResultProperty();
-                    if (resProp == null)
+                    dlg.Text = "Select " + _variableLabel.Text.Substring(0, _variableLabel.Text.IndexOf(':'));
+                    dlg.ResultControl.Mode = ResultControl.SelectionMode.SingleProperty;
+                    dlg.ResultControl.Properties = _selectionMode;
+                    dlg.ResultControl.Types = ResultCollection.AllowedTypes.SingleResults | ResultCollection.AllowedTypes.TreatmentResults;
+                    if (_showOnlyGeneratedResults)
                     {
-                        return;
+                        dlg.ResultControl.Types |= ResultCollection.AllowedTypes.ShowOnlyGeneratedResults;
                     }
 
-                    foreach (object existing in _variableComboBox.Items)
+                    addCustomProperties(dlg.ResultControl);
+
+                    dlg.ResultControl.MultipleSimulations = true;
+                    dlg.ResultControl.ResultVariables.Populate();
+                    dlg.ResultControl.BuildTree(null, null, null);
+
+                    if (dlg.ShowDialog() == DialogResult.OK)
                     {
-                        if (resProp.Equals(existing))
+                        ResultProperty resProp = dlg.ResultControl.GetSelectedResultProperty();
+                        if (resProp == null)
                         {
-                            _variableComboBox.SelectedItem = existing;
                             return;
                         }
-                    }
 
-                    _variableComboBox.Items.Add(resProp);
-                    _variableComboBox.SelectedItem = resProp;
+                        foreach (object existing in _variableComboBox.Items)
+                        {
+                            if (resProp.Equals(existing))
+                            {
+                                _variableComboBox.SelectedItem = existing;
+                                return;
+                            }
+                        }
+
+                        _variableComboBox.Items.Add(resProp);
+                        _variableComboBox.SelectedItem = resProp;
+                    }
                 }
             }
             else if (_variableComboBox.SelectedItem is ResultProperty)
