@@ -188,9 +188,11 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
 
                 // If the dialog is cancelled, or OK yields no property, the placeholder stays
                 // selected, Variable returns null and no event is raised.
-                if (dialog.ShowDialog() == DialogResult.OK)
+                DialogResult dialogResult = dialog.ShowDialog();
+                ResultProperty selected = dialogResult == DialogResult.OK ? dialog.ResultControl.GetSelectedResultProperty() : null;
+                dialog.Dispose();
+                if (dialogResult == DialogResult.OK)
                 {
-                    ResultProperty selected = dialog.ResultControl.GetSelectedResultProperty();
                     if (selected == null)
                         return;
                     // An item equal to the choice is reused so the list holds each property once;
