@@ -81,7 +81,11 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI {
 
 
         private void closeAllTabs() {
+            var pages = tabControl1.TabPages.Cast<TabPage>().ToArray();
             tabControl1.TabPages.Clear();
+            foreach (TabPage page in pages) {
+                page.Dispose();
+            }
         }
         
         /// <summary>
