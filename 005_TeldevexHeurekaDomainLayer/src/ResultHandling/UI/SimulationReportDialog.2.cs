@@ -15,6 +15,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI {
         public SimulationReportDialog(IEnumerable<Simulation> simulations) {
 
             InitializeComponent();
+            loadSizeAndPosition();
             var simArray = simulations.ToArray();
             // Orders tabs by SimulationDate, oldest first; equal dates keep no guaranteed order
             // because Array.Sort is unstable.

@@ -35,6 +35,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
         public SimulationReportDialog(IEnumerable<Simulation> simulations)
         {
             InitializeComponent();
+            loadSizeAndPosition();
 
             Simulation[] simulationsArray = simulations.ToArray();
             // Array.Sort with this comparison puts the earliest SimulationDate first; the sort is
@@ -113,7 +114,10 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
 
         void closeAllTabs()
         {
+            TabPage[] pages = tabControl1.TabPages.Cast<TabPage>().ToArray();
             tabControl1.TabPages.Clear();
+            foreach (TabPage tp in pages)
+                tp.Dispose();
         }
         void loadSizeAndPosition()
         {
