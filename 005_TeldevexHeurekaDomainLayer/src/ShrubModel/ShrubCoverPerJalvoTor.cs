@@ -106,7 +106,7 @@ namespace Teldevex.Heureka.DomainLayer.ShrubModel
 
             // Equals exp(custscript) / (1 + exp(prob)). Nothing in this line caps the result at 1.
             var preddom= Math.Exp(custscript) / (1 +Math.Exp(prob));
-            if (preddom > 1)
+            if (preddom > 1 && Debugger.IsAttached)
                 Debugger.Break();
 
             // Converts the fraction to percent. For example, 0.25 becomes 25.
