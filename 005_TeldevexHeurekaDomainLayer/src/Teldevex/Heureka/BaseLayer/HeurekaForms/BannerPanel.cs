@@ -96,8 +96,12 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
 			// transparent. For example, a 100 px logo gives a strip to 140 and a fade from 140 to
 			// 160, with the logo at x 20, vertically centred.
 			int width = _logo.Width + 40;
-			g.FillRectangle(new SolidBrush(backCol), 0, 0, width, Height);
-			g.FillRectangle(new LinearGradientBrush(new Point(width, 0), new Point(width + 20, 0), backCol, Color.Transparent), width, 0, 20, Height);
+			using (var solidBrush = new SolidBrush(backCol))
+			using (var fadeBrush = new LinearGradientBrush(new Point(width, 0), new Point(width + 20, 0), backCol, Color.Transparent))
+			{
+				g.FillRectangle(solidBrush, 0, 0, width, Height);
+				g.FillRectangle(fadeBrush, width, 0, 20, Height);
+			}
 
 			g.DrawImage(_logo, 20, (Height - _logo.Height) / 2, _logo.Width, _logo.Height);
 		}
