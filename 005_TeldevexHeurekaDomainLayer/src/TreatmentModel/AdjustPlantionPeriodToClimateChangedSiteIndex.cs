@@ -86,8 +86,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
                 if (Math.Abs(middleValue - tempValue) < 0.1) break;
                 // The two ages act as the interval bounds and can be in either order. A predicted
                 // age below the midpoint moves the baseline bound, and any other result moves the
-                // climate bound.
-                if (tempValue < middleValue)
+                // climate bound when the baseline bound is the upper one; the roles swap otherwise.
+                if ((tempValue < middleValue) == (nbYearsBaseline > nbYearsClimateAdjusted))
                 {
                     nbYearsBaseline = middleValue;
                 }
