@@ -2487,7 +2487,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                 {
                     double recStem = _treatmentUnitEngine.GetRecStem(tUnit);
                     CleaningGuideStatus cleaningStatus = getCleaningApplicabilityStatus(tUnit, recStem);
-                    if ((cleaningStatus & CleaningGuideStatus.OK) > 0) 
+                    if ((cleaningStatus & CleaningGuideStatus.OK) > 0 && (cleaningStatus & CleaningGuideStatus.NotEnoughPlots) == 0) 
                     {
                         _treatmentUnitEngine.Clean(tUnit,recStem);
                         cleaningPeriod = p;

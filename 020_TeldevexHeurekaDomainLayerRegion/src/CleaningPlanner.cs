@@ -38,7 +38,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                 var cleaningApplicabilityStatus = checkConstraints(aTClass);
                 aTClass.CleaningApplicabilityStatus = cleaningApplicabilityStatus;
 
-                if ((cleaningApplicabilityStatus & CleaningGuideStatus.OK) > 0)
+                if ((cleaningApplicabilityStatus & CleaningGuideStatus.OK) > 0 && (cleaningApplicabilityStatus & CleaningGuideStatus.NotEnoughPlots) == 0)
                 {
                     var tu = aTClass.TreatmentUnit;
 

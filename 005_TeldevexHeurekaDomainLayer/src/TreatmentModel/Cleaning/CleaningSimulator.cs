@@ -13,11 +13,12 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Cleaning {
 
         public static bool IsCleaningApplicable(TreatmentUnit treatmentUnit,
             double recStem, double minStemOut, MinMax meanHeight, double minPropWithCleaning) {
-            // Any plot-level OK flag left in the combined status counts as applicable. Later steps
-            // clear OK when the unit mean height is out of range.
-            return (GetCleaningApplicabilityStatus(treatmentUnit, recStem, minStemOut,
-                                                   meanHeight, minPropWithCleaning) &
-                    CleaningGuideStatus.OK) > 0;
+            // An OK flag counts as applicable only when the unit also has enough applicable plots.
+            // Later steps clear OK when the unit mean height is out of range.
+            CleaningGuideStatus status = GetCleaningApplicabilityStatus(treatmentUnit, recStem, minStemOut,
+                                                   meanHeight, minPropWithCleaning);
+            return (status & CleaningGuideStatus.OK) > 0 &&
+                   (status & CleaningGuideStatus.NotEnoughPlots) == 0;
         }
 
         public static CleaningGuideStatus GetCleaningApplicabilityStatus(TreatmentUnit treatmentUnit,
@@ -91,18 +92,15 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Cleaning {
                         status |= CleaningGuideStatus.NotSaplingPlot;
                 }
                 else {
-                    status |= cleaningIsApplicable(pu, recStem, minStemOut, meanHeight);
-                    // status accumulates across plots, so after the first OK plot every later
-                    // sapling plot also adds its weight. This happens even if that plot's own
-                    // check failed.
-                    if ((status & CleaningGuideStatus.OK) > 0) {
+                    var puStatus = cleaningIsApplicable(pu, recStem, minStemOut, meanHeight);
+                    status |= puStatus;
+                    // Only plots whose own check passed add their weight.
+                    // Heights are summed over the same applicable plots they are divided by.
+                    if ((puStatus & CleaningGuideStatus.OK) > 0) {
                         mApplicablePlots += pu.Weight;
+                        meanHeightSaplingPlots += pu.Weight*pu.Trees.Before.MeanHeightArithmeticAllSaplings;
+                        meanHeightMainSaplingPlots += pu.Weight*pu.Trees.Before.MeanHeightArithmeticSaplings;
                     }
-                    // Heights are summed over all sapling plots but divided only by the applicable
-                    // weight. When some plots are not applicable, the means can exceed a plain
-                    // weighted average.
-                    meanHeightSaplingPlots += pu.Weight*pu.Trees.Before.MeanHeightArithmeticAllSaplings;
-                    meanHeightMainSaplingPlots += pu.Weight*pu.Trees.Before.MeanHeightArithmeticSaplings;
                 }
             }
             // If no plot is applicable, return early. This avoids dividing by zero and leaves both
