@@ -22,10 +22,12 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Cleaning.Design
             {
                 // The dialog edits a copy, so Cancel leaves the original dictionary as it was.
                 var clone = configDict.Clone();
-                var config = new UI.HeurekaCleaningConfigurationDialog(clone);
-                if (config.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                using (var config = new UI.HeurekaCleaningConfigurationDialog(clone))
                 {
-                    return clone;
+                    if (config.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                    {
+                        return clone;
+                    }
                 }
             }
             return value;
