@@ -104,22 +104,24 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Cleaning
           Add((HeurekaCleaningSpeciesConfiguration)reader.ReadObject());
         }
         // Runs after all groups are added. A group stored with an empty species set gets the
-        // regeneration species put into both its own set and its dictionary key, so the key's hash
-        // may no longer match the bucket it was stored in.
+        // regeneration species put into both its own set and its dictionary key, and is stored
+        // again under the updated key.
         validateAllSpeciesConfigurations();
       }
     }
 
     void validateAllSpeciesConfigurations()
     {
-      foreach (var kv in _cleaningGroupConfigurations )
+      foreach (var kv in _cleaningGroupConfigurations.ToList() )
       {
         if(kv.Value.SpeciesSet.Count == 0)
         {
+          _cleaningGroupConfigurations.Remove(kv.Key);
           //should contain regeneration group as default
           var regSpec = new SpeciesEnumContainer(HeurekaCleaningConfigurationSpecies.RegenerationSpecies);
           kv.Value.SpeciesSet.Add(regSpec);
           kv.Key.Add(regSpec);
+          Add(kv.Value);
         }
       }
       
