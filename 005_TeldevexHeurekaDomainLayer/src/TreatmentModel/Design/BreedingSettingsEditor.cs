@@ -45,12 +45,14 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Design
             if (breedingSettings == null)
                 return value;
 
-            // The dialog is shown but not disposed here.
-            BreedingSpecificationsDialog dialog = new BreedingSpecificationsDialog(breedingSettings);
-            if (dialog.ShowDialog() == DialogResult.OK)
+            // The dialog is shown and disposed here.
+            using (BreedingSpecificationsDialog dialog = new BreedingSpecificationsDialog(breedingSettings))
             {
-                // The dialog's settings become the new value when OK is chosen.
-                return dialog.BreedingSettings;
+                if (dialog.ShowDialog() == DialogResult.OK)
+                {
+                    // The dialog's settings become the new value when OK is chosen.
+                    return dialog.BreedingSettings;
+                }
             }
 
             // Cancel returns the original value directly instead of calling the base editor.
