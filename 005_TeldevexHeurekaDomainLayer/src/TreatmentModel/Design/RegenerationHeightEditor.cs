@@ -44,12 +44,14 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Design
             if (height == null)
                 return value;
 
-            // The dialog is shown but not disposed here.
-            RegenerationHeightDialog dialog = new RegenerationHeightDialog(height);
-            if (dialog.ShowDialog() == DialogResult.OK)
+            // The dialog is shown and disposed here.
+            using (RegenerationHeightDialog dialog = new RegenerationHeightDialog(height))
             {
-                // The dialog's Schema becomes the new value when OK is chosen.
-                return dialog.Schema;
+                if (dialog.ShowDialog() == DialogResult.OK)
+                {
+                    // The dialog's Schema becomes the new value when OK is chosen.
+                    return dialog.Schema;
+                }
             }
 
             // Cancel returns the original value directly instead of calling the base editor.
