@@ -126,9 +126,10 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
 		/// <returns></returns>
 		public DiameterClassDefinition Clone()
 		{
-			// The parameterless constructor loads the defaults. This line feeds the defaults into
+			// The parameterless constructor loads the defaults. They are cleared from
 			// the clone before the copied classes are added.
 			DiameterClassDefinition clone = new DiameterClassDefinition();
+			clone.Clear();
 			foreach (MinMaxInt32 limits in this)
 			{
 				clone.Add(limits.Clone());
