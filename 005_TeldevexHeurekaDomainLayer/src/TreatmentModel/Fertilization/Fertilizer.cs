@@ -179,6 +179,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Fertilization
                 if (targetVol.ContainsKey(predictionUnit.OriginalPredictionUnitGuid))
                 {
                     double vol = predictionUnit.Trees.GetAfter(targetPeriod).Volume;
+                    if (vol <= 0)
+                        continue;
 
                     growthEffectFactor = targetVol[pUnitGuid] / vol;
 
