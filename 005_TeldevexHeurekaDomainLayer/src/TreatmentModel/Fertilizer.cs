@@ -107,8 +107,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
         public static bool Fertilize(TreatmentUnit treatmentUnit, IControlCategory us)
         {
             int currentPeriod = treatmentUnit.CurrentPeriod;
-            ProductionModelControlTable productionConfig = getProductionConfig(us);
-            TreatmentEngine tEngineCopy = copyTreatmentEngine(us);
+            IControlCategory forcedConfig = us.Clone();
+            ProductionModelControlTable productionConfig = getProductionConfig(forcedConfig);
+            TreatmentEngine tEngineCopy = copyTreatmentEngine(forcedConfig);
 
             // Grow the copy one period and determine growth effect of the fertilization
             Dictionary<Guid, double> targetVolE5, targetVolE;
@@ -154,9 +155,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
 
         private static ProductionModelControlTable getProductionConfig(IControlCategory us)
         {
-            // The config is cloned so that forcing ingrowth off and deterministic mortality does
-            // not alter the caller's settings.
-            IControlCategory config = us.Clone();
+            // The caller passes a cloned config, so forcing ingrowth off and deterministic mortality
+            // does not alter the caller's settings.
+            IControlCategory config = us;
             ProductionModelControlTable productionConfig = (ProductionModelControlTable)config.GetControlTable(typeof(ProductionModelControlTable));
             // Ingrowth is disabled so that newly added trees do not inflate the projected growth
             // used for the targets.
@@ -189,9 +190,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
             }
 
             Treatment tr = new Treatment(TreatmentType.Fertilization, new Treatment.FertilizationTreatmentDetails(false));
-            // The treated area is set on the per-unit adjustment treatment, not on the treatment
-            // added to the list.
-            trForAdjustments.TreatedArea = fertilizedArea;
+            // The treated area is set on the treatment added to the list, not on the per-unit
+            // adjustment treatment.
+            tr.TreatedArea = fertilizedArea;
             treatmentUnit.Treatments.Add(tr);
             treatmentUnit.UpdateAfter();
 
