@@ -158,6 +158,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
         {            
             // A null list becomes an empty array so later code never sees null.
             YearsToStartPeriod = yearsToStartPeriod ?? new double[] { };
+            _simulationType = ModelRegenerationType.Tree;
             // Runs before the early return so that UseTreeLayerInfo and the other common values
             // are set even for an empty treatment unit.
             InitCommonVariables(specification);
@@ -224,6 +225,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
         public void SimulateInitialRegenerationFromStandRegister(TreatmentUnit treatmentUnit, IList<double> yearsToStartPeriod)
         {            
             YearsToStartPeriod = yearsToStartPeriod ?? new double[] { };
+            _simulationType = ModelRegenerationType.Tree;
 
             if (treatmentUnit.PredictionUnits.Count == 0)
             {
@@ -257,13 +259,12 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
 
             double meanHeightMainSpecies = StandObjectCalculator.CalculateMeanHeight(regSpecies, age, si1, si2);
             // Raises the age one year at a time until the mean height reaches 1.5. The search
-            // gives up as soon as age passes 50. That throw happens even if the height computed at
-            // that age reached 1.5, and at once if the register mean age is already above 50.
+            // gives up once age passes 50 and the height computed at that age is still below 1.5.
             while (meanHeightMainSpecies < 1.5)
             {
                 age++;
                 meanHeightMainSpecies = StandObjectCalculator.CalculateMeanHeight(regSpecies, age, si1, si2);
-                if (age > 50)
+                if (age > 50 && meanHeightMainSpecies < 1.5)
                 {
                     throw new HeurekaModelErrorException(string.Format("Cannot calculate mean height for Species:{0}, SIPine:{1}, SISpruce{2}", regSpecies, si1, si2));
                 }
@@ -323,8 +324,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
         protected override int makeTreeList(PredictionUnit predictionUnit, BreedingLevel breedingLevel, out int plantPeriod, out Treatment plantTreatment, out int soilPreparationPeriod, out IList<Treatment> soilPreparationTreatments)
         {        
             // Stored in a field because assignSaplings reads it to decide whether planting is
-            // scheduled. The Simulate methods call assignSaplings without setting it, so there it
-            // keeps whatever value it last had.
+            // scheduled. The Simulate methods set it themselves before calling assignSaplings.
             _simulationType = getModelType(predictionUnit, UseTreeLayerInfo);
 
             List<TreeAlias> plantAliases = new List<TreeAlias>();
@@ -470,8 +470,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
             }
 
             // The stochastic branch makes one alias per tree with one stem each. A fractional
-            // count rounds up: 12.3 trees gives 13 aliases. The species code is not passed on
-            // here.
+            // count rounds up: 12.3 trees gives 13 aliases.
             for (int i = 0; i < noOfTrees; i++)
             {
                 float height = (float)weibull.GetStochasticPercentile(_random);
@@ -481,7 +480,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
                 {
                     height = (float)weibull.GetStochasticPercentile(_random);
                 }
-                saplings.Add(new TreeAlias(species, height * 10, TreeCategoryType.Sapling, TreeType.Sapling, 1f, null));
+                saplings.Add(new TreeAlias(species, height * 10, TreeCategoryType.Sapling, TreeType.Sapling, 1f, code));
             }
         }
 
