@@ -76,8 +76,11 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.NatureConservation
                 // Each parent treatment is repeated only if this unit's own guide finds it
                 // applicable, so the unit may do less than its parent but never anything extra.
                 if (treatment.HasFlag(TreatmentType.Thinning))
+                {
+                    thinGuide.SetThinningGrade(tUnit);
                     if (thinGuide.IsThinningApplicable(true) == ThinningGuideStatus.OK)
                         tEngine.Thin(tUnit);
+                }
                 if (treatment.HasFlag(TreatmentType.Selection))
                     if (sfGuide.IsSelectionApplicable())
                         tEngine.SelectionFelling(tUnit, new ThinningSpecification(1, false, 0, 0), sfGuide, true);
