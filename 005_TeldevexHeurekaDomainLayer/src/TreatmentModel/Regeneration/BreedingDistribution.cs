@@ -86,8 +86,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
             BreedingDistribution d = obj as BreedingDistribution;
             if (d == null) { return false; }
 
-            // Equality compares the three percentages, but the hash is the reference hash, so
-            // equal instances can land in different hash buckets.
+            // Equality compares the three percentages, and the hash is built from the same three
+            // values, so equal instances land in the same hash bucket.
             if (d.NoBreeding.Equals(this.NoBreeding) &&
                 d.ProvenanceGain.Equals(this.ProvenanceGain) &&
                 d.HighGeneticGain.Equals(this.HighGeneticGain))
@@ -99,7 +99,14 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + this.NoBreeding.GetHashCode();
+                hash = hash * 31 + this.ProvenanceGain.GetHashCode();
+                hash = hash * 31 + this.HighGeneticGain.GetHashCode();
+                return hash;
+            }
         }
         #endregion
 
