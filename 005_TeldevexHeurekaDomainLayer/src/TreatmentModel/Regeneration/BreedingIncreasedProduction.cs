@@ -104,7 +104,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
 
      public override int GetHashCode()
      {
-      return base.GetHashCode();
+      return Increase.GetHashCode();
      }
 
      #endregion
