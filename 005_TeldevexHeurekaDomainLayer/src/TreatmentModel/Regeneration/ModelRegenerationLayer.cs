@@ -144,10 +144,10 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
             // exactly 0.70 therefore does not qualify and ends as Mixed.
             if (System.Math.Round(_pLeaf, 2) > CutOffLimitDominant)
             {
-                proportionDeciduousOfLeaf = distribution[SpeciesGroupCode.SouthernBroadleaf] + distribution[SpeciesGroupCode.Oak] + distribution[SpeciesGroupCode.Aspen];
+                proportionDeciduousOfLeaf = (distribution[SpeciesGroupCode.SouthernBroadleaf] + distribution[SpeciesGroupCode.Oak] + distribution[SpeciesGroupCode.Aspen]) / _pLeaf;
                 // Within a broadleaf-dominated stand, a southern broadleaf, oak and aspen share
-                // below 0.5 gives Leaf, and 0.5 or more gives Deciduous. The sum is of shares of
-                // the whole stand, not of the broadleaf part.
+                // below 0.5 gives Leaf, and 0.5 or more gives Deciduous. The sum is taken as a
+                // share of the broadleaf part, not of the whole stand.
                 if (System.Math.Round(proportionDeciduousOfLeaf, 2) < CutOffLimitDeciduous)
                 {
                     return LayerForestType.Leaf;
