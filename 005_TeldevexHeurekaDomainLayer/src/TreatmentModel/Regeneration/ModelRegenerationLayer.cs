@@ -194,10 +194,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
             }
             else
             {
-                // The noise is added after exponentiation, so it sits on the original scale, with
-                // standard deviation sqrt(coefficient 8). For Pine that is sqrt(0.0962) = 0.310.
-                // The draw can push the value below zero, and the MinMax clamp below catches that.
-                double h = hMd + (getGaussRandomNumber() * System.Math.Sqrt(indCoefArray[_step1aS2EIndex]));
+                // The noise is added on the log scale, with standard deviation sqrt(coefficient 8),
+                // and the bias correction is left out. For Pine that is sqrt(0.0962) = 0.310.
+                double h = hMd * System.Math.Exp(getGaussRandomNumber() * System.Math.Sqrt(indCoefArray[_step1aS2EIndex]) - indCoefArray[_step1aBiasIndex]);
                 height = h;
             }
 

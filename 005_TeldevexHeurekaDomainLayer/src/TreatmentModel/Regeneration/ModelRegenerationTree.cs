@@ -227,8 +227,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
 			}
 			else
 			{
-				result = System.Math.Exp(ln_heightVariation) + 
-					getGaussRandomNumber() * System.Math.Sqrt(step1bCoeff[Step1bSigmaPIndex]);
+				result = System.Math.Exp(ln_heightVariation - step1bCoeff[Step1bBiasIndex] +
+					getGaussRandomNumber() * System.Math.Sqrt(step1bCoeff[Step1bSigmaPIndex]));
 			}
 
 			// Noise can push the result outside the allowed range, so it is clamped to
