@@ -84,9 +84,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
 
         public PlantsForSiteIndexSpeciesInfo Clone()
         {
-            // The species list is shared with the original, not copied, so changing the list
-            // through the clone also changes the original.
-            return new PlantsForSiteIndexSpeciesInfo(_plantedSpecies, _siMin, _siMax, _numPlants, _seedlingAge);
+            // The species list is copied, so changing the list through the clone does not
+            // change the original.
+            return new PlantsForSiteIndexSpeciesInfo(_plantedSpecies != null ? new List<SpeciesGroupCode>(_plantedSpecies) : null, _siMin, _siMax, _numPlants, _seedlingAge);
         }
 
         object ICloneable.Clone()
