@@ -811,6 +811,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
           TreeCategoryType waitCategoryBefore,
           TreeCategoryType waitCategoryAfter)
         {
+            double baseTotalNoOfYearsToInterpolate = totalNoOfYearsToInterpolate;
+            double baseNoOfYearsFromPlantation = noOfYearsToInterpolatedPeriodFromPlantation;
             for (int i1 = 0; i1 < trees.Count; ++i1)
             {
                 Tree tree = trees[i1];
@@ -819,10 +821,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
                     float num1 = 0.0f;
                     float num2 = 0.0f;
                     float whenPlantedVolumeGrowth = tree.GetDefaultAgeWhenPlanted();
-                    // These two values are raised by each tree's planting age inside the loop, so
-                    // every tree's figures rest on the values left by the trees before it.
-                    totalNoOfYearsToInterpolate += whenPlantedVolumeGrowth;
-                    double fromPlantation = noOfYearsToInterpolatedPeriodFromPlantation = noOfYearsToInterpolatedPeriodFromPlantation + whenPlantedVolumeGrowth;
+                    // These two values are the given spans raised by this tree's own planting age.
+                    totalNoOfYearsToInterpolate = baseTotalNoOfYearsToInterpolate + whenPlantedVolumeGrowth;
+                    double fromPlantation = baseNoOfYearsFromPlantation + whenPlantedVolumeGrowth;
                     double totalNoOfYearsToInterpolatedPeriod = totalNoOfYearsToInterpolate - fromPlantation;
                     // A tree younger than the full span: if it already existed in period i, both
                     // factors become 1 minus its share of the span. For example, age 8 and 4 years
