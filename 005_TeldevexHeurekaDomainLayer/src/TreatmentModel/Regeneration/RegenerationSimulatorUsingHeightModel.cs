@@ -454,11 +454,10 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
                 var key = SpeciesCodeConverter.GetSpeciesGroupCode(code);
                 double noOfTrees = model.GetNrOfCurrentTreeSpecies(key, plotArea);
 
-                // A NaN count ends the loop with break, not continue, so species listed after it
-                // get no aliases. The overload without codes skips NaN and goes on with the next
-                // species.
+                // A NaN count skips the species and goes on with the next one, as the overload
+                // without codes does.
                 if (double.IsNaN(noOfTrees))
-                    break;
+                    continue;
                 if (noOfTrees <= 0)
                     continue;
 
