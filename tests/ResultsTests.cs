@@ -125,6 +125,20 @@ namespace PlanStart.Tests
                 Assert.False(item.Available);
             }
         }
+
+        [Fact]
+        public void AnAreaSumColumnKeepsTheProductiveAreaChoiceMadeInTheColumnEditor()
+        {
+            // The column editor of the report builder: an area sum over all of the area, not only the productive area.
+            using (var editor = new Teldevex.Heureka.DomainLayer.ResultHandling.UI.PeriodAggregateControl())
+            {
+                System.Collections.Generic.IEnumerable<System.Windows.Forms.Control> all(System.Windows.Forms.Control c) => c.Controls.Cast<System.Windows.Forms.Control>().SelectMany(k => new[] { k }.Concat(all(k)));
+                all(editor).OfType<Teldevex.Heureka.BaseLayer.HeurekaForms.EnumComboBox>().Single(c => c.Name == "_aggregateComboBox").SelectedValue = AggregateType.AreaSum;
+                all(editor).OfType<System.Windows.Forms.CheckBox>().Single(c => c.Name == "_onlyProductiveAreaCheckBox").Checked = false;
+                var aggregate = Assert.IsType<AreaPeriodAggregate>(editor.PeriodAggregate);
+                Assert.False(aggregate.IncludeOnlyProductiveArea);
+            }
+        }
     }
 
     // The results part's jobs as a user runs them from the started program: a new project's pages,
