@@ -117,6 +117,29 @@ namespace PlanStart.Tests
             Assert.Equal(0f, tree.Growth);
         }
 
+        // Site index
+
+        // The site index equations on mesic soil: a species that is neither pine nor spruce takes
+        // the spruce equation (as on dry, moist and peat soil), and rocky soil with groundwater for
+        // longer periods is reckoned as gravel.
+        [Fact]
+        public void TheSiteIndexOfMesicSoilTakesTheSpruceEquationForOtherSpeciesAndGravelForWetRocks()
+        {
+            Func<TextureType, SoilWaterCode, VegetationType, SpeciesGroupCode, double> siteIndex = (texture, water, vegetation, species) =>
+                new Teldevex.Heureka.DomainLayer.ProductionModel.SiteIndexCalculator().GetSiteIndex(200, 60, RegionCode2009.Reg3, ClimateCode.Other,
+                    CountyCode.C, false, SoilDepth.Deep, texture, SoilMoistureType.Mesic, water, SlopeType.UpToTen, SlopeDirection.Other,
+                    false, GroundLayerType.FreshMoss, vegetation, species);
+            foreach (var vegetation in new[] { VegetationType.Bilberry, VegetationType.HerbLow })
+            {
+                double spruce = siteIndex(TextureType.SandMedium, SoilWaterCode.Seldom, vegetation, SpeciesGroupCode.Spruce);
+                Assert.InRange(spruce, 15, 35);
+                Assert.Equal(spruce, siteIndex(TextureType.SandMedium, SoilWaterCode.Seldom, vegetation, SpeciesGroupCode.Birch), 9);
+            }
+            double gravel = siteIndex(TextureType.Gravel, SoilWaterCode.LongerPeriods, VegetationType.Bilberry, SpeciesGroupCode.Pine);
+            Assert.NotEqual(gravel, siteIndex(TextureType.SandMedium, SoilWaterCode.LongerPeriods, VegetationType.Bilberry, SpeciesGroupCode.Pine), 6);
+            Assert.Equal(gravel, siteIndex(TextureType.Rocks, SoilWaterCode.LongerPeriods, VegetationType.Bilberry, SpeciesGroupCode.Pine), 9);
+        }
+
         // Mortality
 
         // The mortality per diameter class of the dead wood control table: a period's deaths,
