@@ -624,6 +624,23 @@ namespace PlanStart.Tests
             }
             ClickItem("saveToolStripMenuItem");
         }
+
+        [Fact]
+        public void TextPastedIntoTheMapsTransparencyBoxThatIsNoWholeNumberEmptiesTheBox()
+        {
+            NewProject("Map");
+            // Only typing is filtered: a lone sign pasted into the background transparency box
+            // empties it, and a percentage is shown clamped as a number.
+            using (var map = new HeurekaMap(false))
+            {
+                var background = map.GetCustomToolStripItems().OfType<ToolStripTextBox>().Last();
+                background.Text = "-";
+                Assert.Equal(string.Empty, background.Text);
+                background.Text = "140%";
+                Assert.Equal("100", background.Text);
+            }
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+        }
     }
 
     // The clone area job of 003's main window (Data management › Clone area) on the imported stands.
