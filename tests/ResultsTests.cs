@@ -57,6 +57,26 @@ namespace PlanStart.Tests
         }
 
         [Fact]
+        public void MovingAReportFolderKeepsItsReportFilesAndPointsThemIntoTheMovedFolder()
+        {
+            string directory = Path.Combine(Path.GetTempPath(), $"planstart-reports-{Guid.NewGuid():N}");
+            Directory.CreateDirectory(directory);
+            var root = ReportFolder.CreateEmpty(directory, null);
+            root.CreateSubFolder("Growth");
+            root.CreateSubFolder("Archive");
+            var growth = root.SubFolders.Single(f => f.Name == "Growth");
+            var volume = new Report { Name = "Volume", Description = "Standing volume", Header = "Volume per period" };
+            growth.Add(volume);
+            growth.Save(volume);
+
+            growth.Move(root.SubFolders.Single(f => f.Name == "Archive"));
+
+            string moved = Path.Combine(directory, "Archive", "Growth");
+            Assert.Equal(new[] { "Volume" }, new ReportFolder(new DirectoryInfo(moved), new ReportFolder[0]).ReportDefinitions.Select(r => r.Name));
+            Assert.Equal(Path.Combine(moved, "Volume"), volume.Path);
+        }
+
+        [Fact]
         public void TheResultServiceChecksASqliteResultDatabaseTableByTableAndNamesAMissingOne()
         {
             // As the new project page hands the project its result database: the service checks the tables it was told.
