@@ -159,6 +159,20 @@ namespace PlanStart.Tests
                 Assert.False(aggregate.IncludeOnlyProductiveArea);
             }
         }
+
+        [Fact]
+        public void AConditionsExpressionIsPrintedWithTheBracketsOfItsDivisor()
+        {
+            // The condition dialog shows the left-hand side as this text and parses the text again
+            // when the condition is made, so the brackets must stay.
+            var format = System.Globalization.CultureInfo.InvariantCulture.NumberFormat;
+            foreach (var text in new[] { "8 / (4 / 2)", "8 / (4 * 2)" })
+            {
+                var tree = Teldevex.Heureka.BaseLayer.Script.Parser.Parse(Teldevex.Heureka.BaseLayer.Script.Lexer.Tokenize(text, format));
+                string expression = PortableExpressionBuilder.Build(tree, null, out var placeholders, format);
+                Assert.Equal(text, string.Format(format, expression, placeholders.ToArray()));
+            }
+        }
     }
 
     // The results part's jobs as a user runs them from the started program: a new project's pages,
