@@ -173,6 +173,16 @@ namespace PlanStart.Tests
                 Assert.Equal(text, string.Format(format, expression, placeholders.ToArray()));
             }
         }
+
+        [Fact]
+        public void AConditionOnANameKeepsTheRowsWhoseNameIsListedAndOrdersNoNames()
+        {
+            // As the condition evaluator compares a row's value with the condition's values.
+            var names = new object[] { "Pine", "Spruce" };
+            Assert.True(Teldevex.Heureka.DomainLayer.ResultHandling.ConditionEvaluation.DynamicComparator.Evaluate("Spruce", names, OperatorType.In));
+            Assert.False(Teldevex.Heureka.DomainLayer.ResultHandling.ConditionEvaluation.DynamicComparator.Evaluate("Birch", names, OperatorType.In));
+            Assert.False(Teldevex.Heureka.DomainLayer.ResultHandling.ConditionEvaluation.DynamicComparator.Evaluate("Pine", new object[] { "Pine" }, OperatorType.GreaterThan));
+        }
     }
 
     // The results part's jobs as a user runs them from the started program: a new project's pages,
