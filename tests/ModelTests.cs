@@ -256,6 +256,53 @@ namespace PlanStart.Tests
             Assert.Equal(1800, table.GetNumberOfPlantsForSpeciesAndSI(SpeciesGroupCode.Spruce, 24).Item1);
         }
 
+        // Cleaning: a unit is applicable only when the plots that pass the cleaning checks make up
+        // the minimum share of it. Of two equal sapling plots, one with stems enough to clean and
+        // one without, the passing half falls short of a 0.7 minimum share.
+        [Fact]
+        public void ASaplingUnitWhosePassingPlotsFallShortOfTheMinimumShareIsNotCleaned()
+        {
+            var (engine, unit) = spruceStand(14, 10);
+            unit.PredictionUnits.Clear();
+            foreach (var stems in new[] { 100, 1 })
+            {
+                var plot = new PredictionUnit(5, unit);
+                unit.PredictionUnits.Add(plot);
+                for (int i = 0; i < 10; i++)
+                    plot.Trees.Add(Tree.CreateTree(plot, SpeciesGroupCode.Spruce, 0.5, stems, TreeType.Sapling, TreeCategoryType.Sapling, height: 2f, databaseOrigin: true));
+            }
+            engine.Initialize(unit);
+            foreach (var plot in unit.PredictionUnits)
+                plot.Before.PlotType = PlotTypes.Saplings;
+            Assert.True((unit.Before.PlotTypes & PlotTypes.Saplings) != 0);
+            var heights = new Teldevex.Heureka.BaseLayer.ComponentModel.MinMax(0, 100);
+            Assert.True(Teldevex.Heureka.DomainLayer.TreatmentModel.Cleaning.CleaningSimulator.IsCleaningApplicable(unit, 0, 500, heights, 0.5));
+            Assert.False(Teldevex.Heureka.DomainLayer.TreatmentModel.Cleaning.CleaningSimulator.IsCleaningApplicable(unit, 0, 500, heights, 0.7));
+        }
+
+        // A copy of a diameter class definition (as a cloned control table's dead wood classes)
+        // holds the original's classes only, not the ten default ones ahead of them.
+        [Fact]
+        public void ACloneOfADiameterClassDefinitionHoldsJustTheOriginalsClasses()
+        {
+            var classes = new DiameterClassDefinition(new[] { new Teldevex.Heureka.BaseLayer.ComponentModel.MinMaxInt32(0, 20), new Teldevex.Heureka.BaseLayer.ComponentModel.MinMaxInt32(20, 0) });
+            var clone = classes.Clone();
+            Assert.Equal(2, clone.Count);
+            Assert.Equal(classes, clone);
+        }
+
+        // A copied planting rule (as the regeneration settings dialog edits) has its own species
+        // list: a species added to the copy is not added to the original.
+        [Fact]
+        public void ASpeciesAddedToACopiedPlantingRuleLeavesTheOriginalRuleAsItWas()
+        {
+            var rule = new Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration.PlantsForSiteIndexSpeciesInfo(new List<SpeciesGroupCode> { SpeciesGroupCode.Pine }, 20, 30, 2500);
+            var copy = rule.Clone();
+            copy.PlantedSpecies.Add(SpeciesGroupCode.Spruce);
+            Assert.Equal(1, rule.PlantedSpecies.Count);
+            Assert.DoesNotContain(SpeciesGroupCode.Spruce, rule.PlantedSpecies);
+        }
+
         // Treatment programs and nature conservation
 
         // The programs the treatment program generator makes for a stand under continuous
