@@ -99,6 +99,24 @@ namespace PlanStart.Tests
             second.Dispose();
         }
 
+        // File › Zip project (ProjectZipper): a project's LP model file that already lies in the project
+        // folder stays there; only copies the zipper made itself are removed.
+        [Fact]
+        public void ZippingAProjectKeepsTheModelFileThatLiesInItsFolder()
+        {
+            string file = Path.Combine(_folder, "Z", "Z.HeuLTP");
+            var project = (Project)_service.NewProject(file);
+            project.Save();
+            string model = Path.Combine(_folder, "Z", "Default.xml");
+            File.WriteAllText(model, "model");
+            project.AddItem(new Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling.ProjectModel(project) { Filename = model });
+            string zip = Path.Combine(_folder, "Z.zip");
+            new ProjectZipper(project, zip).ZipProject();
+            Assert.True(File.Exists(zip));
+            Assert.True(File.Exists(model));
+            project.Dispose();
+        }
+
         [Fact]
         public void ControlCategoriesKeepTheirTablesThroughTheProjectFileAndTakeDefaultOnlyTablesFromTheDefault()
         {
