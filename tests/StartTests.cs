@@ -117,6 +117,24 @@ namespace PlanStart.Tests
             project.Dispose();
         }
 
+        // File › New with a saved project picked as the template (TemplateManager): the result variables
+        // last chosen in it are taken, also by a project that has no result configuration yet.
+        [Fact]
+        public void AProjectFileAsTemplateGivesItsLastChosenResultVariablesToAProjectWithoutAResultConfiguration()
+        {
+            string file = Path.Combine(_folder, "T", "T.HeuLTP");
+            var source = (Project)_service.NewProject(file);
+            var volume = new Teldevex.Heureka.DomainLayer.Forest.ResultProperty(typeof(Teldevex.Heureka.DomainLayer.Forest.ForestData).GetProperty("Volume"), Teldevex.Heureka.DomainLayer.CommonForestModels.TreatmentUnitResultType.Before);
+            source.AddItem(new Teldevex.Heureka.DomainLayer.ResultHandling.ResultConfiguration(source) { LastSelectedResultProperties = new Teldevex.Heureka.DomainLayer.Forest.ResultPropertyCollection(new[] { volume }) });
+            source.Save();
+            source.Dispose();
+            var target = (Project)_service.NewProject(Path.Combine(_folder, "U", "U.HeuLTP"));
+            Assert.Null(target.GetItem<Teldevex.Heureka.DomainLayer.ResultHandling.ResultConfiguration>());
+            Assert.True(TemplateManager.LoadFromTemplate(target, file));
+            Assert.Equal("Volume", Assert.Single(target.GetItem<Teldevex.Heureka.DomainLayer.ResultHandling.ResultConfiguration>().LastSelectedResultProperties).PropertyName);
+            target.Dispose();
+        }
+
         [Fact]
         public void ControlCategoriesKeepTheirTablesThroughTheProjectFileAndTakeDefaultOnlyTablesFromTheDefault()
         {
