@@ -782,6 +782,26 @@ namespace PlanStart.Tests
             Assert.Equal(held[0].Split(':')[0], Assert.Single(area.Areas).Description);
         }
 
+        // Single area choice (as in Remove forest's area tree): each chosen area replaces the one
+        // before. Undo brings the earlier area back, and redo replaces it again.
+        [Fact]
+        public void ASingleAreaChoiceThatIsUndoneAndRedoneHoldsOnlyTheChosenArea()
+        {
+            var area = NewProject("RedoArea").GetItem<AnalysisArea>();
+            ForestTests.addStands(area.ForestDb, "North");
+            ForestTests.addStands(area.ForestDb, "South");
+            var roots = area.GetRootAreas().OrderBy(a => a.Description).ToList();
+            var command = typeof(AnalysisArea).Assembly.GetType("Teldevex.Heureka.DomainLayer.ProjectHandling.UI.AddAreaCommand");
+            var commands = Teldevex.Heureka.BaseLayer.Services.Service<Teldevex.Heureka.BaseLayer.EnvironmentHandling.IEnvironmentService>.Get().CommandManager;
+            foreach (var chosen in roots)
+                commands.ExecuteCommand((Teldevex.Heureka.BaseLayer.CommandHandling.ICommand)Activator.CreateInstance(command, area, chosen, false));
+            Assert.Equal("Area South", Assert.Single(area.Areas).Description);
+            commands.Undo();
+            Assert.Equal("Area North", Assert.Single(area.Areas).Description);
+            commands.Redo();
+            Assert.Equal("Area South", Assert.Single(area.Areas).Description);
+        }
+
         // Analysis-area settings: no window of this version shows the analysis area's own settings;
         // Generate treatment programs' dialog sets its planning horizon and discount rate. A rate of
         // 0 is refused; the ones taken are the analysis area's, its simulation's and the saved project's.
