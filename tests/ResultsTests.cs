@@ -57,6 +57,26 @@ namespace PlanStart.Tests
         }
 
         [Fact]
+        public void MovingAReportFolderKeepsItsReportFilesAndPointsThemIntoTheMovedFolder()
+        {
+            string directory = Path.Combine(Path.GetTempPath(), $"planstart-reports-{Guid.NewGuid():N}");
+            Directory.CreateDirectory(directory);
+            var root = ReportFolder.CreateEmpty(directory, null);
+            root.CreateSubFolder("Growth");
+            root.CreateSubFolder("Archive");
+            var growth = root.SubFolders.Single(f => f.Name == "Growth");
+            var volume = new Report { Name = "Volume", Description = "Standing volume", Header = "Volume per period" };
+            growth.Add(volume);
+            growth.Save(volume);
+
+            growth.Move(root.SubFolders.Single(f => f.Name == "Archive"));
+
+            string moved = Path.Combine(directory, "Archive", "Growth");
+            Assert.Equal(new[] { "Volume" }, new ReportFolder(new DirectoryInfo(moved), new ReportFolder[0]).ReportDefinitions.Select(r => r.Name));
+            Assert.Equal(Path.Combine(moved, "Volume"), volume.Path);
+        }
+
+        [Fact]
         public void TheResultServiceChecksASqliteResultDatabaseTableByTableAndNamesAMissingOne()
         {
             // As the new project page hands the project its result database: the service checks the tables it was told.
@@ -124,6 +144,44 @@ namespace PlanStart.Tests
                     .GetField("openInExcelToolStripMenuItem", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(diagram);
                 Assert.False(item.Available);
             }
+        }
+
+        [Fact]
+        public void AnAreaSumColumnKeepsTheProductiveAreaChoiceMadeInTheColumnEditor()
+        {
+            // The column editor of the report builder: an area sum over all of the area, not only the productive area.
+            using (var editor = new Teldevex.Heureka.DomainLayer.ResultHandling.UI.PeriodAggregateControl())
+            {
+                System.Collections.Generic.IEnumerable<System.Windows.Forms.Control> all(System.Windows.Forms.Control c) => c.Controls.Cast<System.Windows.Forms.Control>().SelectMany(k => new[] { k }.Concat(all(k)));
+                all(editor).OfType<Teldevex.Heureka.BaseLayer.HeurekaForms.EnumComboBox>().Single(c => c.Name == "_aggregateComboBox").SelectedValue = AggregateType.AreaSum;
+                all(editor).OfType<System.Windows.Forms.CheckBox>().Single(c => c.Name == "_onlyProductiveAreaCheckBox").Checked = false;
+                var aggregate = Assert.IsType<AreaPeriodAggregate>(editor.PeriodAggregate);
+                Assert.False(aggregate.IncludeOnlyProductiveArea);
+            }
+        }
+
+        [Fact]
+        public void AConditionsExpressionIsPrintedWithTheBracketsOfItsDivisor()
+        {
+            // The condition dialog shows the left-hand side as this text and parses the text again
+            // when the condition is made, so the brackets must stay.
+            var format = System.Globalization.CultureInfo.InvariantCulture.NumberFormat;
+            foreach (var text in new[] { "8 / (4 / 2)", "8 / (4 * 2)" })
+            {
+                var tree = Teldevex.Heureka.BaseLayer.Script.Parser.Parse(Teldevex.Heureka.BaseLayer.Script.Lexer.Tokenize(text, format));
+                string expression = PortableExpressionBuilder.Build(tree, null, out var placeholders, format);
+                Assert.Equal(text, string.Format(format, expression, placeholders.ToArray()));
+            }
+        }
+
+        [Fact]
+        public void AConditionOnANameKeepsTheRowsWhoseNameIsListedAndOrdersNoNames()
+        {
+            // As the condition evaluator compares a row's value with the condition's values.
+            var names = new object[] { "Pine", "Spruce" };
+            Assert.True(Teldevex.Heureka.DomainLayer.ResultHandling.ConditionEvaluation.DynamicComparator.Evaluate("Spruce", names, OperatorType.In));
+            Assert.False(Teldevex.Heureka.DomainLayer.ResultHandling.ConditionEvaluation.DynamicComparator.Evaluate("Birch", names, OperatorType.In));
+            Assert.False(Teldevex.Heureka.DomainLayer.ResultHandling.ConditionEvaluation.DynamicComparator.Evaluate("Pine", new object[] { "Pine" }, OperatorType.GreaterThan));
         }
     }
 

@@ -99,6 +99,42 @@ namespace PlanStart.Tests
             second.Dispose();
         }
 
+        // File › Zip project (ProjectZipper): a project's LP model file that already lies in the project
+        // folder stays there; only copies the zipper made itself are removed.
+        [Fact]
+        public void ZippingAProjectKeepsTheModelFileThatLiesInItsFolder()
+        {
+            string file = Path.Combine(_folder, "Z", "Z.HeuLTP");
+            var project = (Project)_service.NewProject(file);
+            project.Save();
+            string model = Path.Combine(_folder, "Z", "Default.xml");
+            File.WriteAllText(model, "model");
+            project.AddItem(new Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling.ProjectModel(project) { Filename = model });
+            string zip = Path.Combine(_folder, "Z.zip");
+            new ProjectZipper(project, zip).ZipProject();
+            Assert.True(File.Exists(zip));
+            Assert.True(File.Exists(model));
+            project.Dispose();
+        }
+
+        // File › New with a saved project picked as the template (TemplateManager): the result variables
+        // last chosen in it are taken, also by a project that has no result configuration yet.
+        [Fact]
+        public void AProjectFileAsTemplateGivesItsLastChosenResultVariablesToAProjectWithoutAResultConfiguration()
+        {
+            string file = Path.Combine(_folder, "T", "T.HeuLTP");
+            var source = (Project)_service.NewProject(file);
+            var volume = new Teldevex.Heureka.DomainLayer.Forest.ResultProperty(typeof(Teldevex.Heureka.DomainLayer.Forest.ForestData).GetProperty("Volume"), Teldevex.Heureka.DomainLayer.CommonForestModels.TreatmentUnitResultType.Before);
+            source.AddItem(new Teldevex.Heureka.DomainLayer.ResultHandling.ResultConfiguration(source) { LastSelectedResultProperties = new Teldevex.Heureka.DomainLayer.Forest.ResultPropertyCollection(new[] { volume }) });
+            source.Save();
+            source.Dispose();
+            var target = (Project)_service.NewProject(Path.Combine(_folder, "U", "U.HeuLTP"));
+            Assert.Null(target.GetItem<Teldevex.Heureka.DomainLayer.ResultHandling.ResultConfiguration>());
+            Assert.True(TemplateManager.LoadFromTemplate(target, file));
+            Assert.Equal("Volume", Assert.Single(target.GetItem<Teldevex.Heureka.DomainLayer.ResultHandling.ResultConfiguration>().LastSelectedResultProperties).PropertyName);
+            target.Dispose();
+        }
+
         [Fact]
         public void ControlCategoriesKeepTheirTablesThroughTheProjectFileAndTakeDefaultOnlyTablesFromTheDefault()
         {

@@ -641,10 +641,17 @@ public class AreaProjector : ILongRunningOperation, IBackgroundOperation
         }
 
         // Neighbour links are fixed in a second pass because a neighbour's new GUID is known only
-        // after every unit has been given one. The indexer throws if a neighbour lies outside the
-        // projected area.
+        // after every unit has been given one. A neighbour outside the projected area has no copy,
+        // so that link is not carried over.
         foreach (var entity in treatmentUnitEntities.Values)
         {
+            if (entity.SetAsideWithinTreatmentUnit.HasValue &&
+                guidMap.TryGetValue(entity.SetAsideWithinTreatmentUnit.Value, out var newParentGuid))
+            {
+                entity.SetAsideWithinTreatmentUnit = newParentGuid;
+            }
+
+            entity.TreatmentUnitNeighbours.RemoveAll(neighbour => !guidMap.ContainsKey(neighbour.TreatmentUnitNeighbourGuid));
             foreach (var neighbour in entity.TreatmentUnitNeighbours)
             {
                 neighbour.TreatmentUnitGuid	= entity.TreatmentUnitGuid;
@@ -872,7 +879,7 @@ public class AreaProjector : ILongRunningOperation, IBackgroundOperation
             adjustStandObjectChildren(standObject, standObjectGuidMap);
 
             standRegisterEntityCopy.StandObjects.Add(standObject);
-            standObjects.Add(standObject.StandObjectGuid, standObject);
+            standObjects.Add(standObjectGuid, standObject);
         }
 
         // Overwrites the copied objects with values from the grown treatment units before anything

@@ -77,6 +77,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling {
             /// lock guards the swap against concurrent GetValue calls.
             /// </summary>
             public void CalculateTreatmentUnitDomains() {
+                if (_template?.Project == null) return;
                 IDictionary<ForestDomain, IList<TreatmentUnitInfo>> byDomains = _template.EvaluateForestDomains(_template.Project, true, false, null);
                 lock (_concLock) {
                     _domainsPerTreatmentUnit = _template.FlipDictionary(byDomains);
@@ -92,7 +93,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling {
                 var tu = (Guid)row["TreatmentUnitGuid"];
                 lock (_concLock) {
                     ForestDomain dom;
-                    return _domainsPerTreatmentUnit.TryGetValue(tu, out dom) ? dom.DomainNo : -1;
+                    return _domainsPerTreatmentUnit != null && _domainsPerTreatmentUnit.TryGetValue(tu, out dom) ? dom.DomainNo : -1;
                 }
             }
 
@@ -105,16 +106,18 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling {
             /// GetIndexForClassValue, which otherwise finds a null lookup.
             /// </summary>
             public override AxisClass[] GetClasses(ClassWidthSettings settings) {
+                if (_domains == null) return new AxisClass[0];
                 var classes = new AxisClass[_domains.Count];
-                _indexLookup = new Dictionary<int, int>();
+                var lookup = new Dictionary<int, int>();
                 for (int i = 0; i < _domains.Count; i++) {
                     ForestDomain domain = _domains[i];
-                    _indexLookup[domain.DomainNo] = i;
+                    lookup[domain.DomainNo] = i;
                     classes[i] = new AxisClass {
                         AxisLabel = domain.Name,
                         X = domain.DomainNo
                     };
                 }
+                _indexLookup = lookup;
                 return classes;
             }
 
@@ -122,7 +125,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling {
 
             public override int GetIndexForClassValue(object value, ClassWidthSettings settings) {
                 // DomainNo values not among the current domains give -1 and are left out.
-                return !(value is DBNull) && _indexLookup.TryGetValue((int)value, out var index) ? index : -1;
+                return !(value is DBNull) && _indexLookup != null && _indexLookup.TryGetValue((int)value, out var index) ? index : -1;
             }
 
             public override int DefaultMinValue => 0;
@@ -514,6 +517,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling {
                 // With a domain axis but no project, the result stays empty.
                 if (domainClass != null && _initialState.InitialStateManager.Project == null) return;
                 classes = xAxis.GetClasses((ClassWidthSettings)cwSettings);
+                if (domainClass != null && classes.Length == 0) return;
                 if (xAxis.IncludeMissingValuesClass) {
                     AxisClass[] newClasses = new AxisClass[classes.Length + 1];
                     Array.Copy(classes, 0, newClasses, 1, classes.Length);
@@ -560,7 +564,14 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling {
                 // instance is used by all threads.
                 Parallel.For(0, speciesClasses.Length, spi => {
                     SpeciesGroupCode code = SpeciesCollectionBase<double>.KeysWithoutUnknown[spi];
-                    speciesClasses[spi] = xAxis.GetClasses(cwSettings.Value);
+                    var spClasses = xAxis.GetClasses(cwSettings.Value);
+                    if (xAxis.IncludeMissingValuesClass) {
+                        var withMissing = new AxisClass[spClasses.Length + 1];
+                        Array.Copy(spClasses, 0, withMissing, 1, spClasses.Length);
+                        withMissing[0] = new AxisClass { AxisLabel = capitalize(Properties.Resources.ForestDataChartControl_missing_value), X = -1, Y = 0 };
+                        spClasses = withMissing;
+                    }
+                    speciesClasses[spi] = spClasses;
                     insertValuesFromInitialState(speciesClasses[spi], xAxis, yAxis, cwSettings.Value, cancelToken, code);
                 });
             });

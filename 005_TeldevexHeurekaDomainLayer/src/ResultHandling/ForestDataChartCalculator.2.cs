@@ -109,6 +109,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
                 // forest-based aggregates are left out of the sums.
                 _forestDataExist = initialState.InitialStateManager.InitialStateExists(true, out potAreasFilter) && initialState.AnalysisArea.TreatmentUnitCountInSelectedAreas > 0 && potAreasFilter.Count > 0;
                 ICollection<ForestDataResult> results = null;
+                do
                 await Task.Run(() =>
                 {
                     // Each step is followed by a refresh check, so a request made mid-run throws
@@ -129,6 +130,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
                     }
                     while (_refresh);
                 });
+                while (_refresh);
                 return results;
             }
             finally
@@ -492,17 +494,17 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
 
             void aggrFunc(TUnitResult res)
             {
-                // A null predicate matches all units; a unit with missing data adds its area but
-                // no value, and counts as missing.
+                // A null predicate matches all units; a unit with missing data adds neither its
+                // area nor a value, and counts as missing.
                 if (_pred == null || _pred(res))
                 {
-                    AreaSum += res.areaFactor;
                     if (_missingPredicate != null && _missingPredicate(res))
                     {
                         MissingCount++;
                     }
                     else
                     {
+                        AreaSum += res.areaFactor;
                         ValueAreaSum += _func(res)*res.areaFactor;
                     }
                 }

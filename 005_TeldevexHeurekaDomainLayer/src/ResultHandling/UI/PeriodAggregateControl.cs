@@ -174,6 +174,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
                         _conditionPropertyContainerControl.ConditionProperties = cPeriodAggregate.ConditionProperties;
                     }
                     SimplePeriodAggregate simplePeriodAggregate = (SimplePeriodAggregate)periodAggregate;
+                    _lastVariable = simplePeriodAggregate.ResultProperty;
                     Variable = simplePeriodAggregate.ResultProperty;
 
                     _weightVariableCheckBox.Checked = (simplePeriodAggregate.AvgWeightProperty != null);
@@ -199,6 +200,8 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
 
         private string _errorText = string.Empty;
 
+        private ResultProperty _lastVariable;
+
         /// <summary>
         /// Holds the reason for the last null returned by the PeriodAggregate getter.
         /// </summary>
@@ -220,6 +223,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
         private PeriodAggregate getAggregate()
         {
             var aggregateType = Aggregate;
+            _errorText = string.Empty;
 
             // Conditions are checked first, so incomplete conditions are reported even for an area
             // sum.
@@ -237,14 +241,13 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
                     _conditionPropertyContainerControl.ConditionProperties,
                     _aliasTextBox.Text)
                 {
+                    IncludeOnlyProductiveArea = _onlyProductiveAreaCheckBox.Checked,
                     DecimalCount = (int)_numberOfDecimalsBox.Value
 
                 };
             }
 
             var resultProperty = _selectVariableControl.Variable;
-            // _errorText is reset here, after the condition and area-sum checks.
-            _errorText = string.Empty;
             // An UndefinedProperty counts as no selection.
             if (resultProperty == null || resultProperty is UndefinedProperty)
             {
@@ -272,6 +275,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
                     avgVariable,
                     _aliasTextBox.Text)
                 {
+                    IncludeOnlyProductiveArea = _onlyProductiveAreaCheckBox.Checked,
                     DecimalCount = (int)_numberOfDecimalsBox.Value
                 };
             }
@@ -307,7 +311,12 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
 
         private void aggregateComboBox_VariableValueChanged(object sender, EventArgs e)
         {
-            if (Equals(Variable, _selectVariableControl.Variable))
+            if (Equals(_lastVariable, _selectVariableControl.Variable))
+            {
+                return;
+            }
+            _lastVariable = _selectVariableControl.Variable;
+            if (_lastVariable == null)
             {
                 return;
             }

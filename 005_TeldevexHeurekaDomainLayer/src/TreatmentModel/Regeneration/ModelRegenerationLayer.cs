@@ -144,10 +144,10 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
             // exactly 0.70 therefore does not qualify and ends as Mixed.
             if (System.Math.Round(_pLeaf, 2) > CutOffLimitDominant)
             {
-                proportionDeciduousOfLeaf = distribution[SpeciesGroupCode.SouthernBroadleaf] + distribution[SpeciesGroupCode.Oak] + distribution[SpeciesGroupCode.Aspen];
+                proportionDeciduousOfLeaf = (distribution[SpeciesGroupCode.SouthernBroadleaf] + distribution[SpeciesGroupCode.Oak] + distribution[SpeciesGroupCode.Aspen]) / _pLeaf;
                 // Within a broadleaf-dominated stand, a southern broadleaf, oak and aspen share
-                // below 0.5 gives Leaf, and 0.5 or more gives Deciduous. The sum is of shares of
-                // the whole stand, not of the broadleaf part.
+                // below 0.5 gives Leaf, and 0.5 or more gives Deciduous. The sum is taken as a
+                // share of the broadleaf part, not of the whole stand.
                 if (System.Math.Round(proportionDeciduousOfLeaf, 2) < CutOffLimitDeciduous)
                 {
                     return LayerForestType.Leaf;
@@ -194,10 +194,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
             }
             else
             {
-                // The noise is added after exponentiation, so it sits on the original scale, with
-                // standard deviation sqrt(coefficient 8). For Pine that is sqrt(0.0962) = 0.310.
-                // The draw can push the value below zero, and the MinMax clamp below catches that.
-                double h = hMd + (getGaussRandomNumber() * System.Math.Sqrt(indCoefArray[_step1aS2EIndex]));
+                // The noise is added on the log scale, with standard deviation sqrt(coefficient 8),
+                // and the bias correction is left out. For Pine that is sqrt(0.0962) = 0.310.
+                double h = hMd * System.Math.Exp(getGaussRandomNumber() * System.Math.Sqrt(indCoefArray[_step1aS2EIndex]) - indCoefArray[_step1aBiasIndex]);
                 height = h;
             }
 
