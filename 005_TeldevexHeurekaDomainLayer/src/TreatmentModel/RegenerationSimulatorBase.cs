@@ -166,7 +166,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
             // differ. In deterministic runs the mean value is returned.
             if (!deterministic)
             {
-                asinw += coeffASINW[3] * GaussRandom.nextDouble();
+                asinw += coeffASINW[coeffASINW.Length - 1] * GaussRandom.nextDouble();
             }
 
             // The quadratic value is scaled by 200 before it is returned.
@@ -910,9 +910,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
         {
             SpeciesToPlant = specification.SpeciesToPlant;
             // Burnt and GroundPrepared are 0/1 flags used directly as regression dummies.
-            // GroundPrepared is 1 only when the soil preparation method is None.
+            // GroundPrepared is 1 only when the soil preparation method is soil scarification.
             Burnt = specification.SoilPreparationMethod == SoilPreparationTreatmentCode.ControlledBurning ? 1 : 0;
-            GroundPrepared = specification.SoilPreparationMethod == SoilPreparationTreatmentCode.None ? 1 : 0;
+            GroundPrepared = specification.SoilPreparationMethod == SoilPreparationTreatmentCode.SoilScarification ? 1 : 0;
             RegenerationType = getRegenerationType(specification.SpeciesToPlant, specification.RegenerationMethod);
             RegenerationTreatmentType = getTreatmentType(specification.RegenerationMethod);
             NoOfPlants = specification.NoOfPlants;

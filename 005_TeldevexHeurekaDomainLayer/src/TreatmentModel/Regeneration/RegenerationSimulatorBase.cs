@@ -205,10 +205,10 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
             // For example, the natural set with asin = 2 gives -0.11 + 1.671 - 0.583 = 0.978,
             // which scales to 195.6.
             var returnvalue = rejuvCoeffAsinw[0] + rejuvCoeffAsinw[1] * 0.5 * asin + rejuvCoeffAsinw[2] * Math.Pow(0.5 * asin, 2.0);
-            // Only the non-deterministic path adds the coefficient-3 term times a Gauss draw. It
+            // Only the non-deterministic path adds the last coefficient times a Gauss draw. It
             // therefore advances GaussRandom, and the deterministic path leaves it untouched.
             if (!deterministic)
-                returnvalue = returnvalue + rejuvCoeffAsinw[3] * this.GaussRandom.NextDouble();
+                returnvalue = returnvalue + rejuvCoeffAsinw[rejuvCoeffAsinw.Length - 1] * this.GaussRandom.NextDouble();
             return 200.0 * returnvalue;
         }
 
