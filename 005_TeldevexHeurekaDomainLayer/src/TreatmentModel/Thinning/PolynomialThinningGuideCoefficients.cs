@@ -87,10 +87,10 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning
         /// </returns>
         public override string ToString()
         {
-            // The first dominant-height power coefficient is left out of the text, so for the
-            // default Pine array {1.2568, -0.0747, 0.0022, -0.0000252, 0} only the last four
+            // Every dominant-height power coefficient is included in the text, so for the
+            // default Pine array {1.2568, -0.0747, 0.0022, -0.0000252, 0} all five
             // values appear.
-            string s = string.Join("; ", _dominantHeightCoefficients.Skip(1).ToList());
+            string s = string.Join("; ", _dominantHeightCoefficients.ToList());
             return base.ToString() + "; " + s;
         }
 
