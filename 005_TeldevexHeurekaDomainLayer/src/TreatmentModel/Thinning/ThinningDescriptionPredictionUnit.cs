@@ -10,8 +10,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning
         /// <param name="pUnit">PredictionUnit that is thinned</param>
         /// <param name="period">The time (computation period) when the thinning takes place</param>
         /// <returns>A value where the value 1 indicates unchanged diameter. Values below 1
-        ///     indicates thinning from above, i.e. the thinned tree type is bigger than the remaining tree type.
-        ///     Values above 1 indicates thinning from below, i.e. the thinned tree type is smaller than the remaining tree type.</returns>
+        ///     indicates thinning from below, i.e. the thinned tree type is smaller than the remaining tree type.
+        ///     Values above 1 indicates thinning from above, i.e. the thinned tree type is bigger than the remaining tree type.</returns>
         public static double GetThinningForm(Forest.PredictionUnit pUnit, int period)
         {
             // The totals after thinning and the totals before it both come from the same period;
@@ -30,7 +30,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning
                     double quadMeanDiaAfter = Math.Sqrt(basalAreaAfter / noStemAfter);
                     // The ratio of quadratic mean diameters: with 4 m² taken from 200 stems and 16
                     // m² left on 400 stems, this gives sqrt(0.02)/sqrt(0.04) = 0.71, a thinning
-                    // from above.
+                    // from below.
                     thinningForm = (quadMeanDiaAfter > 0) ? (quadMeanDiaRemoved / quadMeanDiaAfter) : 1;
                 }
             if (thinningForm < 0 || double.IsNaN(thinningForm)) return 0;
@@ -43,9 +43,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning
         /// <returns>0 (zero) indicates no thinning, 1 indicates complete removal of all trees on the PredictionUnit</returns>
         public static double GetThinningIntensity(Forest.PredictionUnit pUnit, int period)
         {
-            // A before basal area of zero gives NaN or infinity, and nothing here guards against
-            // it. A full removal gives 1.
+            // A before basal area of zero gives no thinning, so 0 is returned. A full removal gives 1.
             var basalAreaBefore = pUnit.Trees.GetBefore(period).BasalArea;
+            if (basalAreaBefore <= 0) return 0;
             return (basalAreaBefore - pUnit.Trees.GetAfter(period).BasalArea) / basalAreaBefore;
         }
     }
