@@ -179,9 +179,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning
         /// <returns>true if equals</returns>
         public bool Equals(ThinningSpeciesProportionThreshold other)
         {
-            // EnableThreshold is not compared. Two instances that differ only in being enabled
-            // count as equal, and GetHashCode agrees with this.
-            return (other != null) && (this.SpeciesGroup == other.SpeciesGroup) && (this.MinProportion == other.MinProportion);
+            // EnableThreshold is compared as well. Two instances that differ only in being enabled
+            // are not equal.
+            return (other != null) && (this.EnableThreshold == other.EnableThreshold) && (this.SpeciesGroup == other.SpeciesGroup) && (this.MinProportion == other.MinProportion);
         }
 
         /// <summary>
@@ -190,7 +190,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning
         /// <returns>Hashcode</returns>
         public override int GetHashCode()
         {
-            // Combines the same two fields that Equals compares, so equal instances hash alike.
+            // Combines two of the fields that Equals compares, so equal instances hash alike.
             return ((17 * 23) + this.SpeciesGroup.GetHashCode()) * 23 + this.MinProportion.GetHashCode();
         }
     }
