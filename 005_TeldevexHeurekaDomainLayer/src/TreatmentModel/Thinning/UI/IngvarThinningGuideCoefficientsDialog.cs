@@ -155,13 +155,19 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning.UI
                 // Upper half of the doubled header, kept 2 pixels inside its border.
                 rect.Height = (rect.Height / 2) - 2;
 
-                e.Graphics.FillRectangle(new SolidBrush(dataGridView1.ColumnHeadersDefaultCellStyle.BackColor), rect);
+                using (SolidBrush backBrush = new SolidBrush(dataGridView1.ColumnHeadersDefaultCellStyle.BackColor))
+                {
+                    e.Graphics.FillRectangle(backBrush, rect);
+                }
 
-                StringFormat sf = new StringFormat();
-                sf.Alignment = StringAlignment.Center;
-                sf.LineAlignment = StringAlignment.Center;
+                using (StringFormat sf = new StringFormat())
+                using (SolidBrush foreBrush = new SolidBrush(dataGridView1.ColumnHeadersDefaultCellStyle.ForeColor))
+                {
+                    sf.Alignment = StringAlignment.Center;
+                    sf.LineAlignment = StringAlignment.Center;
 
-                e.Graphics.DrawString(_topHeaders[i / 2], dataGridView1.ColumnHeadersDefaultCellStyle.Font, new SolidBrush(dataGridView1.ColumnHeadersDefaultCellStyle.ForeColor), rect, sf);
+                    e.Graphics.DrawString(_topHeaders[i / 2], dataGridView1.ColumnHeadersDefaultCellStyle.Font, foreBrush, rect, sf);
+                }
             }
         }
 
@@ -196,6 +202,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning.UI
         private void dataGridView1_EditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
         {
             TextBox tx = e.Control as TextBox;
+            tx.KeyPress -= tx_KeyPress;
             tx.KeyPress += tx_KeyPress;
         }
 
