@@ -180,14 +180,18 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning.UI
                 int w1 = r1.Width;
                 r1.Width += (w1 - 2);
                 r1.Height = r1.Height / 2 - 2;
-                e.Graphics.FillRectangle(new SolidBrush(dataGridView1.ColumnHeadersDefaultCellStyle.BackColor), r1);
-                StringFormat format = new StringFormat();
-                format.Alignment = StringAlignment.Center;
-                format.LineAlignment = StringAlignment.Center;
-                e.Graphics.DrawString(_topHeaders[col / 2],
-                    dataGridView1.ColumnHeadersDefaultCellStyle.Font,
-                    new SolidBrush(dataGridView1.ColumnHeadersDefaultCellStyle.ForeColor),
-                    r1, format);
+                using (SolidBrush backBrush = new SolidBrush(dataGridView1.ColumnHeadersDefaultCellStyle.BackColor))
+                    e.Graphics.FillRectangle(backBrush, r1);
+                using (StringFormat format = new StringFormat())
+                using (SolidBrush foreBrush = new SolidBrush(dataGridView1.ColumnHeadersDefaultCellStyle.ForeColor))
+                {
+                    format.Alignment = StringAlignment.Center;
+                    format.LineAlignment = StringAlignment.Center;
+                    e.Graphics.DrawString(_topHeaders[col / 2],
+                        dataGridView1.ColumnHeadersDefaultCellStyle.Font,
+                        foreBrush,
+                        r1, format);
+                }
             }
         }
 
