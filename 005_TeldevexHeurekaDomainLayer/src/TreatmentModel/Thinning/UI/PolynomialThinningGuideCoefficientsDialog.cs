@@ -233,6 +233,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning.UI
             // is a TextBox whose keys go to tx_KeyPress.
             TextBox tx = e.Control as TextBox;
             // Validate numeric entry for columns 1 and above...
+            tx.KeyPress -= new KeyPressEventHandler(tx_KeyPress);
             tx.KeyPress += new KeyPressEventHandler(tx_KeyPress);
         }
 

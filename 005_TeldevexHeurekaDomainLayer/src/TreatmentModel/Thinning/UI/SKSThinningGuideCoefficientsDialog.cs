@@ -170,14 +170,18 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning.UI
                 int w1 = r1.Width;
                 r1.Width += (w1 - 2);
                 r1.Height = r1.Height / 2 - 2;
-                e.Graphics.FillRectangle(new SolidBrush(dataGridView1.ColumnHeadersDefaultCellStyle.BackColor), r1);
-                StringFormat format = new StringFormat();
-                format.Alignment = StringAlignment.Center;
-                format.LineAlignment = StringAlignment.Center;
-                e.Graphics.DrawString(_topHeaders[col / 2],
-                    dataGridView1.ColumnHeadersDefaultCellStyle.Font,
-                    new SolidBrush(dataGridView1.ColumnHeadersDefaultCellStyle.ForeColor),
-                    r1, format);
+                using (SolidBrush backBrush = new SolidBrush(dataGridView1.ColumnHeadersDefaultCellStyle.BackColor))
+                using (SolidBrush foreBrush = new SolidBrush(dataGridView1.ColumnHeadersDefaultCellStyle.ForeColor))
+                using (StringFormat format = new StringFormat())
+                {
+                    e.Graphics.FillRectangle(backBrush, r1);
+                    format.Alignment = StringAlignment.Center;
+                    format.LineAlignment = StringAlignment.Center;
+                    e.Graphics.DrawString(_topHeaders[col / 2],
+                        dataGridView1.ColumnHeadersDefaultCellStyle.Font,
+                        foreBrush,
+                        r1, format);
+                }
             }
         }
 
@@ -220,6 +224,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning.UI
             // its key presses are routed to tx_KeyPress.
             TextBox tx = e.Control as TextBox;
             // Validate numeric entry for columns 1 and above...
+            tx.KeyPress -= new KeyPressEventHandler(tx_KeyPress);
             tx.KeyPress += new KeyPressEventHandler(tx_KeyPress);
         }
 

@@ -167,6 +167,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning.UI
             var tx = e.Control as TextBox;
             // These text box columns edit through a TextBox, and the handler filters keys while a
             // cell is being edited.
+            tx.KeyPress -= new KeyPressEventHandler(tx_KeyPress);
             tx.KeyPress += new KeyPressEventHandler(tx_KeyPress);
         }
 
