@@ -26,6 +26,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
         private const string BIOMASS_WIND_PER_SPECIES = "Biomass of Storm-thrown Trees Per Species";
 
         private int _rowNo;
+        private int _treatmentIndex;
         private TreatmentType _treatment;
         private ThinningType _thinningType;
         private ThinningNumber _thinningNumber = ThinningNumber.Unknown;
@@ -1007,9 +1008,10 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
 
             // The row number counts only the treatments that are written out, while treatmentIndex
             // counts all treatments of the period. The tree filters in the cutting and biomass
-            // sums compare against this value, so it must be assigned before those calculations
-            // run.
+            // sums compare against the treatment index, so it must be assigned before those
+            // calculations run.
             _rowNo = rowNumber ?? treatmentIndex;
+            _treatmentIndex = treatmentIndex;
 
             _yearOffset = treatment.YearOffset;
             _year = treatmentUnit.GetYear(period) + _yearOffset;
@@ -1116,8 +1118,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
                     // A tree with no recorded cutting treatment, or one whose first cutting
                     // treatment matches this row, is counted. This stops a tree cut by two
                     // treatments in the same period from being added to two rows. The check
-                    // compares against _rowNo, so _rowNo must be set before this runs.
-                    if (!index.HasValue || index.Value == _rowNo)
+                    // compares against _treatmentIndex, so it must be set before this runs.
+                    if (!index.HasValue || index.Value == _treatmentIndex)
                     {
                         // output for each treatment that has cut this period
                         double stemsCut = treeExpansionFactor * stemsPerPeriod(tree, period);
@@ -1265,9 +1267,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
                     //same tree occurs in more than one treatment-object.
                     int? index = tree.IndexOfTreatmentThatCutStemsInPeriod(period);
                     // The same first-treatment rule as the biomass sum applies here, so stems,
-                    // volume and diameters of one tree land in only one row per period. _rowNo
-                    // must already be assigned when this method runs.
-                    if (!index.HasValue || index.Value == _rowNo)
+                    // volume and diameters of one tree land in only one row per period.
+                    // _treatmentIndex must already be assigned when this method runs.
+                    if (!index.HasValue || index.Value == _treatmentIndex)
                     {
                         double stemsCut = predictionUnitTreeExpansionFactor * tree.GetStemsCut(period);
                         double stemsStump = predictionUnitTreeExpansionFactor * tree.StemsHighStumpArray[period];
@@ -1418,7 +1420,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
             {
                 // The before-value is weighted by the prediction unit weight, so it is on the same
                 // scale as the after-value from the helper, which also applies the weight.
-                double basalAreaBeforeTreatment = predictionUnit.Weight * predictionUnit.Trees.GetBefore(period).BasalArea;
+                var beforeData = predictionUnit.Trees.GetBefore(period);
+                double basalAreaBeforeTreatment = predictionUnit.Weight * (includeOverstorey ? beforeData.BasalArea : beforeData.BasalAreaExclOverstorey);
                 double basalAreaAfterTreatment = basalAreaAfterOfTreesExistingAtBeginningOfPeriod(predictionUnit, period, includeOverstorey);
 
                 double diff = basalAreaBeforeTreatment - basalAreaAfterTreatment;
