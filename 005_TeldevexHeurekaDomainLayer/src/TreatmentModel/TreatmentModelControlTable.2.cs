@@ -593,7 +593,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
                 {
                     // The bounds are inclusive: 0.7 and 1.3 pass, while 0.69 or 1.31 throw before
                     // any change is made.
-                    if (value < 0.7 || value > 1.3) throw new ArgumentOutOfRangeException("Relative diameter must be between 70% and 130%");
+                    if (value < 0.7 || value > 1.3) throw new ArgumentOutOfRangeException("value", "Relative diameter must be between 70% and 130%");
                     ChangeProperty(ref _first, value, "First");
                 }
             }
@@ -607,7 +607,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
                 get { return _second; }
                 set
                 {
-                    if (value < 0.7 || value > 1.3) throw new ArgumentOutOfRangeException("Relative diameter must be between 70% and 130%");
+                    if (value < 0.7 || value > 1.3) throw new ArgumentOutOfRangeException("value", "Relative diameter must be between 70% and 130%");
                     ChangeProperty(ref _second, value, "Second");
                 }
             }

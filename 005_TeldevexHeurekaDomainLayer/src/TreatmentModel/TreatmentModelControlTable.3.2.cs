@@ -127,7 +127,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
                     // The bounds are fractions and inclusive: 0.7 and 1.3 are accepted, while 0.69
                     // or 1.31 throw. For example, 0.9 stands for 90%.
                     if (value < 0.7 || value > 1.3)
-                        throw new ArgumentOutOfRangeException("Relative diameter must be between 70% and 130%");
+                        throw new ArgumentOutOfRangeException("value", "Relative diameter must be between 70% and 130%");
 
                     this.ChangeProperty(ref this._first, value, "First");
                 }
@@ -146,7 +146,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
                     // This uses the same inclusive 0.7 to 1.3 range as First. The exception leaves
                     // the stored value unchanged.
                     if (value < 0.7 || value > 1.3)
-                        throw new ArgumentOutOfRangeException("Relative diameter must be between 70% and 130%");
+                        throw new ArgumentOutOfRangeException("value", "Relative diameter must be between 70% and 130%");
 
                     this.ChangeProperty(ref this._second, value, "Second");
                 }
