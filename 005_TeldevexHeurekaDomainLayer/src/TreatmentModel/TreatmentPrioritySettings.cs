@@ -58,6 +58,14 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
             this._priority[0] = prio1;
             this._priority[1] = prio2;
             this._priority[2] = prio3;
+            int j = 3;
+            foreach (TreatmentPriorityType t in _treatments)
+            {
+                if (j < _noOfTreatments && Array.IndexOf(this._priority, t, 0, 3) < 0)
+                {
+                    this._priority[j++] = t;
+                }
+            }
         }
         public TreatmentPrioritySettings(SerializationInfo info, StreamingContext context)
         {
