@@ -111,6 +111,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
         /// <param name="source">Which of the treatment proposal collections within the treatment unit to use.</param>
         public void ApplyTreatmentProposals(TreatmentUnit treatmentUnit, IControlCategory ccGen1, IControlCategory ccGen2, IControlCategory domainCategory, TreatmentProposalSource source = TreatmentProposalSource.StandRegister, bool growAfterLastProposal = false)
         {
+            _yearsPostponed = 0;
+            _lastFertEffectYear = 0;
             if (treatmentUnit.TreatmentProposals != null)
             {
                 // Performed flags are reset so that the same collection can be applied again. Code
@@ -1384,9 +1386,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
                 for (int i = 0; i < treatmentUnit.Treatments[treatmentUnit.CurrentPeriod - fellingPos].Length; i++)
                 {
                     Treatment t = treatmentUnit.Treatments[treatmentUnit.CurrentPeriod - fellingPos][i];
-                    // Because of the bitwise OR this test always passes, so yearOffset ends up as
-                    // the offset of the last treatment in that period.
-                    if ((t.TreatmentType | (TreatmentType.ExtensiveRegeneration | TreatmentType.TreatmentNotApplicable)) > 0)
+                    // Only extensive regeneration or not-applicable treatments match, so yearOffset
+                    // ends up as the offset of the last such treatment in that period.
+                    if ((t.TreatmentType & (TreatmentType.ExtensiveRegeneration | TreatmentType.TreatmentNotApplicable)) > 0)
                     {
                         yearOffset = t.YearOffset;
                     }
