@@ -1598,7 +1598,7 @@ namespace Teldevex.Heureka.DomainLayer
                     out int foundPeriod);
                 if (foundPeriod >= 0)
                 {
-                    if (treatment.RegenerationDetails.BreedingSettings?.UseBreeding ?? false)
+                    if (treatment.RegenerationDetails?.BreedingSettings?.UseBreeding ?? false)
                     {
                         map = new Dictionary<Guid, double>();
                         try
