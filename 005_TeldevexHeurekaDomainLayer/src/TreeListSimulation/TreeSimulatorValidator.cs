@@ -77,11 +77,12 @@ namespace Teldevex.Heureka.DomainLayer.TreeListSimulation
 
             var meanDiameterMessage = string.Empty;
             // Mean diameter and mean height write to a separate message string, so their failures
-            // never reach errorMessage. Both calls also overwrite proportionSpeciesValid through
-            // the out parameter.
-            var meanDiameterIsValid = IsMeanDiameterSpeciesValid(data, ref meanDiameterMessage, out proportionSpeciesValid);
+            // never reach errorMessage. Their species lists are kept apart from proportionSpeciesValid.
+            List<SpeciesGroupCode> meanDiameterSpeciesValid;
+            List<SpeciesGroupCode> meanHeightSpeciesValid;
+            var meanDiameterIsValid = IsMeanDiameterSpeciesValid(data, ref meanDiameterMessage, out meanDiameterSpeciesValid);
 
-            IsMeanHeightSpeciesValid(data, ref meanDiameterMessage, out proportionSpeciesValid);
+            IsMeanHeightSpeciesValid(data, ref meanDiameterMessage, out meanHeightSpeciesValid);
             
 
             var basalAreaIsValid = true;
@@ -112,18 +113,17 @@ namespace Teldevex.Heureka.DomainLayer.TreeListSimulation
             }
 
 			// When stems cannot be derived, the DG and proportion species must match.
-			// containsSameSpecies is called once only to record its message; the result comes from
-			// the second call. This overwrites every earlier failure, so a common-input error can
-			// turn back into true here.
+			// containsSameSpecies is called once; its result is combined with earlier failures,
+			// so an earlier error is kept.
 			if (!stemsIsValid)
             {
                 List<SpeciesGroupCode> dgSpeciesValid;
                 var dgIsValid = IsDGSpeciesValid(data, ref errorMessage, out dgSpeciesValid);
 
-                containsSameSpecies(proportionSpeciesValid, dgSpeciesValid, ref errorMessage);
+                var sameSpecies = containsSameSpecies(proportionSpeciesValid, dgSpeciesValid, ref errorMessage);
                 if (proportionIsValid && dgIsValid)
                 {
-                    result = containsSameSpecies(proportionSpeciesValid, dgSpeciesValid, ref errorMessage);
+                    result = result && sameSpecies;
                 }
                 else
                 {
