@@ -87,8 +87,10 @@ namespace Teldevex.Heureka.DomainLayer.TreeWoodPropertyModel {
 			_latitude = _tree.PredictionUnit.SiteData.Latitude;
 			// h1 is the height where ([2] + [3]·dbh + [4]·latitude)·exp(-([5] + [6]·dbh)·h) falls
 			// to [7]. It splits the pine curve into its exponential and linear parts.
-			h1 = -Math.Log(_barkCoefficients[spCode][7] / (_barkCoefficients[spCode][2] + _barkCoefficients[spCode][3] * dbhb_mm + _barkCoefficients[spCode][4] * _latitude)) /
-				(_barkCoefficients[spCode][5] + _barkCoefficients[spCode][6] * dbhb_mm);
+			if (spCode == SpeciesGroupCode.Pine) {
+				h1 = -Math.Log(_barkCoefficients[spCode][7] / (_barkCoefficients[spCode][2] + _barkCoefficients[spCode][3] * dbhb_mm + _barkCoefficients[spCode][4] * _latitude)) /
+					(_barkCoefficients[spCode][5] + _barkCoefficients[spCode][6] * dbhb_mm);
+			}
 		}
 
 		/// <summary>
@@ -139,7 +141,7 @@ namespace Teldevex.Heureka.DomainLayer.TreeWoodPropertyModel {
 			if (spCode == SpeciesGroupCode.Pine) {
 				// Restriction on the parabolic part
 				if (10 * height <= h1) {
-					bt = fix_part + (_barkCoefficients[spCode][2] + _barkCoefficients[spCode][3] * dbhb_mm + _barkCoefficients[spCode][4] * _latitude) * Math.Exp(-_barkCoefficients[spCode][5] + _barkCoefficients[spCode][6] * dbhb_mm * height * 10);
+					bt = fix_part + (_barkCoefficients[spCode][2] + _barkCoefficients[spCode][3] * dbhb_mm + _barkCoefficients[spCode][4] * _latitude) * Math.Exp(-(_barkCoefficients[spCode][5] + _barkCoefficients[spCode][6] * dbhb_mm) * height * 10);
 				}
 				else {
 					bt = fix_part + _barkCoefficients[spCode][7] + _barkCoefficients[spCode][8] * (10 * height - h1);
@@ -189,7 +191,7 @@ namespace Teldevex.Heureka.DomainLayer.TreeWoodPropertyModel {
 
 			// The first lower end seeds lastBarkThickness, so each section's lower value equals
 			// the previous section's upper value.
-			lastBarkThickness = calculateBarkThickness(topsHeights[0], diams[0]);
+			lastBarkThickness = calculateBarkThickness(topsHeights[0] / 10, diams[0]);
 			for (int i = 0; i < treeWoodProperties.SectionCount; ++i) {
 				double barkThickness = calculateBarkThickness(topsHeights[i+1] / 10, diams[i+1]);  // dm = 10 cm.
 				treeWoodProperties.SetProperty(new BarkThicknessProperty(barkThickness, lastBarkThickness), i);
