@@ -156,6 +156,8 @@ namespace Teldevex.Heureka.DomainLayer.TreeWoodPropertyModel {
 				bark = (double)barkProperty.ValueAtLowerEnd;
 				// Density at each section's lower end, from that end's diameter, age and bark.
 				double thisLowerCrossEndDensity = calculateDensity(diameter, age, bark);
+				upperCrossEndDensity = calculateDensity((double)diameterProperty.ValueAtUpperEnd,
+					(double)ageProperty.ValueAtUpperEnd, (double)barkProperty.ValueAtUpperEnd);
 				
 				// Set density property of the cross section to which that diameter belongs
 				DensityAtCrossSectionProperty p = new DensityAtCrossSectionProperty(upperCrossEndDensity, thisLowerCrossEndDensity);
