@@ -101,7 +101,7 @@ namespace Teldevex.Heureka.DomainLayer.TreeWoodPropertyModel {
                     heightFromGroundProperty = new HeightFromGroundProperty(currentHeight + sectionLength, currentHeight);
                 }
                 currentHeight += sectionLength; //currentHeight in dm.
-                topDiametreBarkedLast = tpEN.GetDiameter(currentHeight / 10); //Divide by ten has to be added, diameter calculation uses meter as basis.
+                topDiametreBarkedLast = tpEN.GetDiameter(Math.Min(currentHeight, _tree.Height) / 10); //Divide by ten has to be added, diameter calculation uses meter as basis.
                 // When the taper returns NaN, the loop stops without adding that section.
                 if (double.IsNaN(topDiametreBarkedLast)) {
                     break;
