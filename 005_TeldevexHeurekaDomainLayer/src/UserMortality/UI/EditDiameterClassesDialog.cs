@@ -182,7 +182,7 @@ namespace Teldevex.Heureka.DomainLayer.UserMortality.UI
 
 		private void _generateButton_Click(object sender, EventArgs e)
 		{
-			GenerateDiameterClassesDialog dlg = new GenerateDiameterClassesDialog();
+			using (GenerateDiameterClassesDialog dlg = new GenerateDiameterClassesDialog())
 			if (dlg.ShowDialog() == DialogResult.OK)
 			{
 				// Existing rows are discarded only after the generator closes with OK; cancelling
