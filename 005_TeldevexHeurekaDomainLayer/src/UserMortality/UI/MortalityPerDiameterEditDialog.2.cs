@@ -179,6 +179,7 @@ namespace Teldevex.Heureka.DomainLayer.UserMortality.UI
 					_speciesGroupCodeGrid.DataGrid.Rows[e.RowIndex].Cells[1].Value = getStringFromClasses(dialog.DiameterClasses);
 				    _speciesCodeGrid.DataGrid.Rows[e.RowIndex].Cells[1].Value = getStringFromClasses(dialog.DiameterClasses);
 				}
+				dialog.Dispose();
 			}
 		}
 
