@@ -197,6 +197,8 @@ namespace Teldevex.Heureka.DomainLayer.UserMortality.UI
                     this._speciesCodeGrid.DataGrid.Rows[e.RowIndex].Cells[1].Value =
                         this.getStringFromClasses(editDiameterClassesDialog.DiameterClasses);
                 }
+
+                editDiameterClassesDialog.Dispose();
             }
         }
 
