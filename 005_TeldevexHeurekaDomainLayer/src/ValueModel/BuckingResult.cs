@@ -160,8 +160,8 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel
             ValuePerM3Fub = HMath.InterpolateLinear(value1.ValuePerM3Fub, value2.ValuePerM3Fub, xDiff, true);
             PropVolumePerQuality = new double[CrossCutter.QualityTypeCount];
             TimberPrice = new double[CrossCutter.QualityTypeCount];
-            // Index 0 is skipped, so the blended share and price for quality 0 stay 0.
-            for (int i = 1; i < CrossCutter.QualityTypeCount; i++)
+            // Every quality, pulpwood included, gets a blended share; prices are kept for qualities 0 to 3.
+            for (int i = 0; i < CrossCutter.QualityTypeCount; i++)
             {
                 PropVolumePerQuality[i] = HMath.InterpolateLinear(value1.PropVolumePerQuality[i], value2.PropVolumePerQuality[i], xDiff, true);
                 //Use maximum timber price during thinning period
