@@ -37,11 +37,11 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel
             if (treat != null && treat.CleaningDetails != null)
             {
                 _removedNoStems = treat.CleaningDetails.StemsCutTotal;
-                _meanHeightArithmeticOfCutStems = treat.CleaningDetails.ArithmeticMeanHeightCut;
+                _meanHeightArithmeticOfCutStems = treat.CleaningDetails.ArithmeticMeanHeightCut * 0.1;
                 _meanDiameterArithmeticOfCutStems = treat.CleaningDetails.ArithmeticMeanDiameterCut;
-                // Spruce share is a percentage here, so 200 spruce of 1000 cut stems gives 20;
+                // Spruce share is a fraction here, so 200 spruce of 1000 cut stems gives 0.2;
                 // with zero stems cut this divides by zero, but Cost() returns before using it.
-                _spruceProp = (100d * treat.CleaningDetails.StemsCut[SpeciesGroupCode.Spruce]) / _removedNoStems;
+                _spruceProp = treat.CleaningDetails.StemsCut[SpeciesGroupCode.Spruce] / _removedNoStems;
             }
         }
 
@@ -93,8 +93,7 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel
 
             double sPercent;
 
-            // The bands assume a spruce share between 0 and 1, so a percentage from the
-            // constructors falls into the last band and gives the cap of 0.4.
+            // The bands assume a spruce share between 0 and 1.
             if (_spruceProp <= 0.1)
             {
                 sPercent = 0.5 * _spruceProp;
@@ -161,13 +160,16 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel
             if (treatment.CleaningDetails != null)
             {
                 _removedNoStems = treatment.CleaningDetails.StemsCutTotal;
-                // Height is scaled by 0.1 on this path only, while the unit-based constructor uses
-                // ArithmeticMeanHeightCut as it is.
+                // Height is scaled by 0.1, as in the unit-based constructor.
                 _meanHeightArithmeticOfCutStems = treatment.CleaningDetails.ArithmeticMeanHeightCut * 0.1;
                 _meanDiameterArithmeticOfCutStems = treatment.CleaningDetails.ArithmeticMeanDiameterCut;
-                // Same percentage formula as the constructor; with zero stems cut Cost() returns
+                // Same share formula as the constructor; with zero stems cut Cost() returns
                 // early before this value is used.
-                _spruceProp = (100d * treatment.CleaningDetails.StemsCut[SpeciesGroupCode.Spruce]) / _removedNoStems;
+                _spruceProp = treatment.CleaningDetails.StemsCut[SpeciesGroupCode.Spruce] / _removedNoStems;
+            }
+            else
+            {
+                _removedNoStems = 0;
             }
         }
     }
