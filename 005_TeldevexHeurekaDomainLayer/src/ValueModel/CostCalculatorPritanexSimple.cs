@@ -139,7 +139,7 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel
             // The A3 term adds per-1000 small stems below 8 cm dbh, and A4 is a flat addition
             // whenever any such stem exists. Final felling passes 0 for A3 and A4, so small stems
             // add nothing there.
-            double t1 = (A0 + A1 / HarvestedStemsTot / PropAreaHarvested + A2 * AverageVolumeOfForwardedTrees + A3 * 0.001 * StemsLessThan8cmDbh / PropAreaHarvested + A4 * (StemsLessThan8cmDbh > 0 ? 1 : 0)) * HarvestedStemsTot / PropAreaHarvested * harvesterCost / 60;
+            double t1 = (A0 + A1 / (HarvestedStemsTot / PropAreaHarvested) + A2 * AverageVolumeOfForwardedTrees + A3 * 0.001 * StemsLessThan8cmDbh / PropAreaHarvested + A4 * (StemsLessThan8cmDbh > 0 ? 1 : 0)) * HarvestedStemsTot / PropAreaHarvested * harvesterCost / 60;
             // Trees felled but left on site are costed at a fixed number of seconds each, so
             // dividing by 3600 gives hours, which are priced at the hourly harvesterCost below.
             double t2 = StemsCutNotHarvested * Configuration.HarvesterTimeToFellAndLeave / 3600;
