@@ -48,9 +48,12 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel
 					}
 					else //For backward compatibility
 					{
-						// A name that does not parse leaves returnvalue at 0, so such an entry
-						// writes 2.5 into slot 0 rather than into a named species.
-						_speciesCollection[returnvalue] = 2.5; // Default value 2.5 SEK/sapling 
+						// A name that does not parse gives no slot, so such an entry writes 2.5
+						// into every species.
+						foreach (SpeciesGroupCode spc in SpeciesCollection.Keys)
+						{
+							_speciesCollection[spc] = 2.5; // Default value 2.5 SEK/sapling 
+						}
 					}
 				}
 			}
