@@ -28,11 +28,12 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel.Design
             if (valueType == null)
                 return value;
 
-            UserNetPricesSettingsManagerDialog dlg = new UserNetPricesSettingsManagerDialog(valueType);
-
-            // On OK the dialog's manager becomes the new value; otherwise the value passed in is
-            // returned.
-            return dlg.ShowDialog() == DialogResult.OK ? dlg.UserNetPricesSettingsManager : value;
+            using (UserNetPricesSettingsManagerDialog dlg = new UserNetPricesSettingsManagerDialog(valueType))
+            {
+                // On OK the dialog's manager becomes the new value; otherwise the value passed in is
+                // returned.
+                return dlg.ShowDialog() == DialogResult.OK ? dlg.UserNetPricesSettingsManager : value;
+            }
         }
     }
 }
