@@ -221,7 +221,7 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel
 
         public object GetEditor(Type editorBaseType)
         {
-            return TypeDescriptor.GetEditor(this, typeof(int), true);
+            return TypeDescriptor.GetEditor(this, editorBaseType, true);
         }
 
         public EventDescriptorCollection GetEvents()
