@@ -15,7 +15,7 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel
     {
         private string _unit;
 
-        public MinMaxUnitInt32(int min, int max, string unit= null) : base(min, max) { }
+        public MinMaxUnitInt32(int min, int max, string unit= null) : base(min, max) { _unit = unit; }
 
         #region Min
         /// <summary>
