@@ -30,9 +30,29 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel
 
         public bool Equals(TreatmentCostTrend other)
         {
+            if (ReferenceEquals(other, null))
+            {
+                return false;
+            }
             // Double.Equals counts two NaN values as equal, unlike ==, so a stored NaN year or
             // factor still matches.
             return this.Treatment == other.Treatment && this.Year.Equals(other.Year) && this.PriceTrendFactor.Equals(other.PriceTrendFactor);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return this.Equals(obj as TreatmentCostTrend);
+        }
+
+        public override int GetHashCode()
+        {
+            unchecked
+            {
+                int hash = this.Treatment.GetHashCode();
+                hash = (hash * 397) ^ this.Year.GetHashCode();
+                hash = (hash * 397) ^ this.PriceTrendFactor.GetHashCode();
+                return hash;
+            }
         }
 
         public void GetObjectData(SerializationInfo info, StreamingContext context)
