@@ -28,9 +28,20 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel.UI
         public UserNetPricesSettingsUserControl()
         {
             InitializeComponent();
+            Disposed += (s, e) =>
+            {
+                if (_userNetPricesSettings != null)
+                {
+                    _userNetPricesSettings.RequestDataUpdateEvent -= OnUpdateRequest;
+                }
+            };
         }
         public void InitializeData(UserNetPricesSettings settings)
         {
+            if (_userNetPricesSettings != null)
+            {
+                _userNetPricesSettings.RequestDataUpdateEvent -= OnUpdateRequest;
+            }
             _userNetPricesSettings = settings;
             // Copied so that adding or removing species columns changes only this list until edits
             // are written back.
@@ -117,15 +128,15 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel.UI
         }
 
         /// <summary>
-        /// Row i is labelled with the i-th ProductType name. More rows than names would index past
-        /// the array.
+        /// Row i is labelled with the i-th ProductType name. Rows beyond the names are left
+        /// unlabelled.
         /// </summary>
         private static void assignRowHeaders(DataGridView dgv)
         {            
             string[] array = Enum.GetNames(typeof(ProductType));
             for (int i = 0; i < dgv.Rows.Count; i++)
             {
-                dgv.Rows[i].HeaderCell.Value = array[i];
+                dgv.Rows[i].HeaderCell.Value = i < array.Length ? array[i] : null;
             }
         }
 

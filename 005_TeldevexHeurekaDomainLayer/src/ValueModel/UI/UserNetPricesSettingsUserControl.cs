@@ -221,6 +221,10 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel.UI
             {
                 components.Dispose();
             }
+            if (disposing && _userNetPricesSettings != null)
+            {
+                _userNetPricesSettings.RequestDataUpdateEvent -= OnUpdateRequest;
+            }
             base.Dispose(disposing);
         }
 
