@@ -140,7 +140,7 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel.UI
             var names = Enum.GetNames<ProductType>();
             for (int i = 0; i < dgv.Rows.Count; i++)
             {
-                dgv.Rows[i].HeaderCell.Value = names[i];
+                dgv.Rows[i].HeaderCell.Value = i < names.Length ? names[i] : null;
             }
         }
 
