@@ -30,8 +30,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
 
     /// <summary>
     /// Adds the period ten years before the candidate. Nothing is added when the candidate is less
-    /// than ten years after the start period, or less than ten years after the last added
-    /// fertilization.
+    /// than ten years after the start period, or when that period is less than ten years after the
+    /// last added fertilization.
     /// </summary>
     protected void AddFertilizationPeriod(TreatmentUnit tUnit, int startPeriod, List<int> fertilizationPeriods, int candidatePeriod, bool midth = false)
     {
@@ -41,9 +41,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
 
       // Example: a candidate at year 30 gives the period containing year 20.
       int fertilizationPeriod = tUnit.GetPeriodForYear(year - 10, false);
-      // The spacing check compares the year of the last added fertilization with the candidate
-      // year, not with the fertilization year.
-      if (fertilizationPeriods.Count == 0 || (fertilizationPeriods.Count > 0 && tUnit.GetYear(fertilizationPeriods[fertilizationPeriods.Count - 1]) + 10 <= year))
+      // The spacing check compares the year of the last added fertilization with the new
+      // fertilization year, not with the candidate year.
+      if (fertilizationPeriods.Count == 0 || (fertilizationPeriods.Count > 0 && tUnit.GetYear(fertilizationPeriods[fertilizationPeriods.Count - 1]) + 10 <= tUnit.GetYear(fertilizationPeriod)))
       {
         // The applicability check uses the fertilization period, not the harvest period.
         if (Fertilizer.IsFertilizationApplicable(tUnit, fertilizationPeriod,
