@@ -90,12 +90,12 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
 
             var treatmentUnitGuids = getTreatmentUnitGuidsFromSimulationGuid();
 
-            var treatmentUnitInfo = _sourceSimulation.AnalysisArea.Areas.SelectMany(a => a.TreatmentUnits).Select(tu => new TreatmentUnitInfo(tu, false)).ToList();
+            var treatmentUnitInfo = getTreatmentUnitInfos(treatmentUnitGuids).ToList();
 
             Func<IControlCategory, TreatmentManagement> getManagementSystem = ia => ia.GetControlTable<TpgControlTable>().ManagementSystem;
             Func<IControlCategory, bool> checkerboardRemainSeparate = ib => ib.GetControlTable<TpgControlTable>().CheckerboardKeepAsSeparate;
 
-            // Units are matched against the forest database by what the analysis area holds; only
+            // Units are matched against the forest database by the source run's unit guids; only
             // a shortfall warns, and a complete miss stops the rerun before anything is saved.
             if (treatmentUnitInfo.Count < treatmentUnitGuids.Count)
             {
@@ -222,6 +222,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                                 return;
                             }
                             );
+                    }
+                    catch (OperationCanceledException)
+                    {
                     }
                     catch (AggregateException ae)
                     {

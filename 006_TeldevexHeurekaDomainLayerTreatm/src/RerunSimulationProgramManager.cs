@@ -426,6 +426,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                                     cts.Cancel();
                             });
                     }
+                    catch (OperationCanceledException)
+                    {
+                    }
                     catch (AggregateException ex)
                     {
                         // A single failure is rethrown as its own exception type; several failures
