@@ -207,12 +207,10 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
             // once.
             ICollection<Guid> treatmentUnitGuids = getTreatmentUnitGuidsFromSimulationGuid();
 
-            // Every unit currently in the analysis area, wrapped for domain classification; it is
-            // compared by count with the stored guids.
+            // The stored units that are found in the forest database, wrapped for domain
+            // classification; it is compared by count with the stored guids.
             var treatmentUnitInfos =
-                _sourceSimulation.AnalysisArea.Areas
-                    .SelectMany(a => a.TreatmentUnits)
-                    .Select(tu => new TreatmentUnitInfo(tu, false))
+                getTreatmentUnitInfos(treatmentUnitGuids)
                     .ToList();
 
             // Example: 120 stored guids but 100 units in the area gives a warning and the run
