@@ -1283,7 +1283,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
         private IList<TreatmentInfo> getBestTreatmentsWithNoTreatmentsInTacticalPeriod(TreatmentUnit tUnit)
         {
             TreatmentUnitAlternative alternative;
-            if (!_alternativeWithoutTreatments.TryGetValue(tUnit.TreatmentUnitGuid, out alternative))
+            if (!_alternativeWithoutTreatments.TryGetValue(tUnit.OriginalTreatmentUnitGuid, out alternative))
             {
                 return null;
             }
