@@ -83,6 +83,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.ClimateScenario
             // CreatedDate.
             _importTimeStamp = DateTime.Now;
             _userName = System.Environment.UserName; ;
+            _version = 0;
             IDbTransaction trans = null;
 
             using (DBBase db = DBFactory.GetDB(_dbInfo))
@@ -120,7 +121,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.ClimateScenario
 
                     // Version is set only after all rows are parsed, because each biomass effect
                     // row overwrites _version. The last row of the file therefore decides it. With
-                    // no data rows, _version keeps its previous value.
+                    // no data rows, _version stays 0.
                     var scenarioRow = ((ScenarioDataSet.ScenarioRow[])dsTarget.Scenario.Select(String.Format("ScenarioGuid = '{0}'", newGuid)))[0];
                     scenarioRow.Version = _version;
 
