@@ -100,7 +100,9 @@ namespace Teldevex.Heureka.DomainLayer.Import.FMPP
                 {
                     // Each line is name=value. The name matches a public property ignoring case,
                     // and an unknown name aborts the whole read.
+                    if (string.IsNullOrWhiteSpace(line)) continue;
                     string[] pair = line.Split('=');
+                    pair[0] = pair[0].Trim();
                     var pInfo = pType.GetProperty(pair[0],
                         BindingFlags.Instance | BindingFlags.Public | BindingFlags.IgnoreCase);
 
@@ -159,16 +161,17 @@ namespace Teldevex.Heureka.DomainLayer.Import.FMPP
                 fileName = Path.Combine(_dir, "SpeciesDef.csv");
             }
 
-            // The Ipak definition, or a missing map file, uses the shared default map and returns
-            // before the 0 and -1 fallbacks below.
-            if (!File.Exists(fileName) || SpeciesDef == FMPPSpeciesCodeDefinition.Ipak)
+            // The Ipak definition, or a missing map file outside the Heureka definition, uses the
+            // shared default map and returns before the 0 and -1 fallbacks below.
+            if ((!File.Exists(fileName) && SpeciesDef != FMPPSpeciesCodeDefinition.Heureka)
+                || SpeciesDef == FMPPSpeciesCodeDefinition.Ipak)
             {
                 SpeciesMap = _defaultSpeciesMap;
                 return;
             }
 
             SpeciesMap = new Dictionary<int, SpeciesCode?>();
-            // The Heureka definition still needs the map file to exist but never reads it. Codes
+            // The Heureka definition does not need or read the map file. Codes
             // are the enum's own values.
             if (SpeciesDef == FMPPSpeciesCodeDefinition.Heureka)
             {
@@ -188,7 +191,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.FMPP
                     if (int.TryParse(pair [0], out code))
                     {
                         SpeciesCode spCode;
-                        if (Enum.TryParse(pair [1], true, out spCode))
+                        if (pair.Length > 1 && Enum.TryParse(pair [1], true, out spCode))
                         {
                             // A repeated code throws, since Add rejects duplicate keys.
                             SpeciesMap.Add(code, spCode);
@@ -228,7 +231,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.FMPP
                     string[] pair = line.Split(new char[] { ';', '\t', ',' });
                     int code;
                     TextureType texType;
-                    if (int.TryParse(pair[0], out code) && Enum.TryParse( pair[1], true, out texType ) )
+                    if (pair.Length > 1 && int.TryParse(pair[0], out code) && Enum.TryParse( pair[1], true, out texType ) )
                     {
                         // A repeated code throws, since Add rejects duplicate keys.
                         SoilTextureTypeMap.Add(code, texType);
