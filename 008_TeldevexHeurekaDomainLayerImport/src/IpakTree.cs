@@ -88,8 +88,8 @@ namespace Teldevex.Heureka.DomainLayer.Import.FMPP
                     System.Console.WriteLine();
                 }
 
-                // A species code missing from the map throws here and stops the import.
-                if (config.SpeciesMap[InputSpeciesCode] == null)
+                // A species code missing from the map is converted by its tree type below.
+                if (config.SpeciesMap.ContainsKey(InputSpeciesCode) && config.SpeciesMap[InputSpeciesCode] == null)
                 {
                     DeadTreePosition = DeadWoodPositionType.Standing;
                     IsDead = true;
