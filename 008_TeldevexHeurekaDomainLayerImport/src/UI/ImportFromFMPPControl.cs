@@ -158,10 +158,11 @@ namespace Teldevex.Heureka.DomainLayer.Import.FMPP.UI
             DirectoryInfo di = new DirectoryInfo(selectedPath);
             foreach (FileInfo fileInfo in di.GetFiles("*.DAT"))
             {
-                // These names are compared case-sensitively, but the "*.DAT" pattern matches any
-                // case on Windows. A file named ytor.dat is accepted by the search yet left out of
-                // this list.
-                if (fileInfo.Name == "YTOR.DAT" || fileInfo.Name == "PLANT.DAT" || fileInfo.Name == "RESFI.DAT" || fileInfo.Name == "PTFI.DAT")
+                // These names are compared ignoring case, as the "*.DAT" pattern matches any
+                // case on Windows. A file named ytor.dat is accepted by the search and listed
+                // here too.
+                string upperName = fileInfo.Name.ToUpperInvariant();
+                if (upperName == "YTOR.DAT" || upperName == "PLANT.DAT" || upperName == "RESFI.DAT" || upperName == "PTFI.DAT")
                 {
                     fileList.AppendLine(fileInfo.Name);
                 }
