@@ -119,8 +119,11 @@ namespace Teldevex.Heureka.BaseLayer.Script {
 								finalizeToken(result, state, currentRow, currentColumn);
 
 								// Character will be added once we exit if statement
-								// The only thing we do here is update the tokenIsName flag
+								// Update the tokenIsName flag and start number mode if a digit begins the token
 								tokenIsName = isNameCharacter;
+								if (char.IsDigit(character)) {
+									state.ReadingNumber = true;
+								}
 							}
 						}
 					}
