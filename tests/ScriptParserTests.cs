@@ -11,7 +11,7 @@ namespace PlanStart.Tests
             Parser.Parse(Lexer.Tokenize(text, CultureInfo.InvariantCulture.NumberFormat));
 
         [Fact]
-        public void ProductBindsTighterThanSumAndSubtractionGroupsToTheRight()
+        public void ProductBindsTighterThanSumAndSubtractionGroupsToTheLeft()
         {
             var tree = parse("a + b * 2.5");
             Assert.Equal(Parser.Operation.Addition, tree.Operation);
@@ -22,7 +22,7 @@ namespace PlanStart.Tests
 
             var difference = parse("a - b - c");
             Assert.Equal(Parser.Operation.Subtraction, difference.Operation);
-            Assert.Equal(Parser.Operation.Subtraction, difference.Arguments[1].Operation);
+            Assert.Equal(Parser.Operation.Subtraction, difference.Arguments[0].Operation);
         }
 
         [Fact]

@@ -27,8 +27,8 @@ namespace Teldevex.Heureka.BaseLayer.Script {
 
 			public int BindingPower {
 				get {
-					// For example Subtract gives 10 - 1 = 9, so in "a - b - c" the inner parse
-					// takes "b - c" and the tree groups to the right.
+					// For example a right-associative power of 10 gives 10 - 1 = 9, so in a chain
+					// of such operators the inner parse takes the rest and the tree groups to the right.
 					return LeftBindingPower - (LeftAssociative ? 0 : 1);
 				}
 			}
@@ -44,7 +44,7 @@ namespace Teldevex.Heureka.BaseLayer.Script {
 			{ Lexer.Token.Name, new BindingDescription(0, true) },
 			{ Lexer.Token.Number, new BindingDescription(0, true) },
 			{ Lexer.Token.Add, new BindingDescription(10, true) },
-			{ Lexer.Token.Subtract, new BindingDescription(10, false) },
+			{ Lexer.Token.Subtract, new BindingDescription(10, true) },
 			{ Lexer.Token.Multiply, new BindingDescription(20, true) },
 			{ Lexer.Token.Divide, new BindingDescription(20, true) },
 			{ Lexer.Token.Scope, new BindingDescription(100, true) },
@@ -70,14 +70,14 @@ namespace Teldevex.Heureka.BaseLayer.Script {
 		}
 
 		/// <summary>
-		/// Returns null for an empty token list. The first token's own binding is used as the
-		/// starting power, which for a leading operator limits how far the top-level parse extends.
+		/// Returns null for an empty token list. The top-level parse starts at power 0, so any
+		/// operator may extend it.
 		/// </summary>
 		public static SyntaxTree Parse(IList<Lexer.LocatedToken> tokens) {
 			PeekableEnumerator iterator = new PeekableEnumerator(tokens.GetEnumerator());
 
 			if (iterator.MoveNext()) {
-				SyntaxTree result = ParseExpression(iterator, _tokenBinding[iterator.Current.Token]);
+				SyntaxTree result = ParseExpression(iterator, new BindingDescription(0, true));
 				Lexer.LocatedToken peekedToken = iterator.Peek();
 				if (peekedToken != null) {
 					// Leftover tokens such as an extra ')' are reported here, not inside the loop.
@@ -93,6 +93,7 @@ namespace Teldevex.Heureka.BaseLayer.Script {
 		private class PeekableEnumerator {
 			private IEnumerator<Lexer.LocatedToken> _enumerator;
 			private Lexer.LocatedToken _currentItem;
+			private bool _peekedEnd;
 
 			public PeekableEnumerator(IEnumerator<Lexer.LocatedToken> enumerator) {
 				_enumerator = enumerator;
@@ -109,6 +110,7 @@ namespace Teldevex.Heureka.BaseLayer.Script {
 					_currentItem = _enumerator.Current;
 					// If we are currently at the last snippet then there is no next, return null
 					if (!moveNextIgnoreWhiteSpace()) {
+						_peekedEnd = true;
 						return null;
 					}
 				}
@@ -121,8 +123,8 @@ namespace Teldevex.Heureka.BaseLayer.Script {
 				if (_currentItem != null) {
 					_currentItem = null;
 					// The enumerator is already on the peeked token, so releasing the parked one
-					// is the entire move.
-					return true;
+					// is the entire move, unless the peek found the end.
+					return !_peekedEnd;
 				} else {
 					// Nothing has been peeked, just move to the next value
 					return moveNextIgnoreWhiteSpace();
