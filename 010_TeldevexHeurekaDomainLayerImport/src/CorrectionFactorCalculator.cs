@@ -51,6 +51,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
             treatmentEngine.Initialize(treatmentUnit);
 
             List<string> deviatedTreatmentUnits = new List<string>();
+            _cancelled = false;
             SpeciesCollection corrFactor = getCorrectionFactors(treatmentUnit, weight, deviatedTreatmentUnits);
             if (_cancelled)
                 return false;
@@ -138,6 +139,8 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                 message.AppendLine(string.Join("\r\n", deviatedTreatmentUnits));
                 DeviatedTreatmentUnitsMessage = message.ToString();
             }
+            else
+                DeviatedTreatmentUnitsMessage = null;
 
         }
 
@@ -223,6 +226,9 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
         {
             IDbTransaction tx = null;
 
+            if (_corrFactor.Count == 0)
+                return;
+
             using (DBBase db = DBFactory.GetDB(dbInfo))
             {
                 try
@@ -239,8 +245,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
 
                     //fetch all rows in database
                     StringBuilder treatmentUnitSqlIn = new StringBuilder();
-                    // This builds an IN list from the GUIDs. If _corrFactor is empty, the query
-                    // ends up as "IN ( )".
+                    // This builds an IN list from the GUIDs. _corrFactor is never empty here.
                     treatmentUnitSqlIn.AppendLine("SELECT * FROM TreatmentUnit WHERE TreatmentUnitGUID in (");
                     bool isFirst = true;
                     foreach (Guid treatmentUnitGuid in _corrFactor.Keys)
