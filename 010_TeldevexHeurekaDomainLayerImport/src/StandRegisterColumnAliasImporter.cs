@@ -26,7 +26,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
             {
                 string columnAlias = columnAliases[index];
                 if (!string.IsNullOrEmpty(columnAlias))
-                    columnAliases[index] = columnAlias.Trim().Length >= 50 ? columnAlias.Substring(0, 50).Trim() : columnAlias.Trim();
+                    columnAliases[index] = columnAlias.Trim().Length >= 50 ? columnAlias.Trim().Substring(0, 50).Trim() : columnAlias.Trim();
             }
 
 
