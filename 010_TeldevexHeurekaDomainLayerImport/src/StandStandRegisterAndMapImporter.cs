@@ -59,12 +59,12 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                  * when existing trees are simulated and plots are generated. We do this with the SimulateTreeDialog. */
                 using (var dlg = new SimulateTreeDialog(id, _project, true))
                 {
-                    // Cancelling the area dialog marks the import cancelled and returns true here,
-                    // while the end of the method returns false for a cancelled import.
+                    // Cancelling the area dialog marks the import cancelled and returns false,
+                    // as the end of the method does for a cancelled import.
                     if (dlg.ShowDialog() == DialogResult.Cancel)
                     {
                         importer.Cancelled = true;
-                        return importer.Cancelled;
+                        return !importer.Cancelled;
                     }
                     rootArea = dlg.RootAreaGuid;
                 }
