@@ -114,9 +114,9 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                 List<SpeciesGroupCode> dg;
                 bool dgOk = IsDGSpeciesValid(data, ref errorMessage, out dg);
 
-                // This first call only adds its message when the species differ; its result is
-                // taken again below, where it decides retVal.
-                containsSameSpecies(prop, dg, ref errorMessage);
+                // This call only adds its message when the species differ; its result is used
+                // below, where it decides retVal.
+                bool sameSpecies = containsSameSpecies(prop, dg, ref errorMessage);
 
                 if (propOk && dgOk)
                 {
@@ -125,7 +125,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                     // stems - depends on dg,
                     // proportion)
                     // differs, we cannot handle plots at all.
-                    retVal = containsSameSpecies(prop, dg, ref errorMessage);
+                    retVal = retVal && sameSpecies;
                 }
                 else
                 {
