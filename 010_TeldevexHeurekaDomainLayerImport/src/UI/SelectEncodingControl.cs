@@ -50,7 +50,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.UI
                 {
                     var line = defaultEncoding.ReadLine();
                     if (line == null) continue;
-                    if (!line.Any(c => c >= 256)) continue;
+                    if (!line.Any(c => c >= 128)) continue;
                     var disaplayResult = openInUiThread(out var picked);
                     if (disaplayResult == DialogResult.OK)
                     {
