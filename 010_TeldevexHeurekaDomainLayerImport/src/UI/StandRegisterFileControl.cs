@@ -72,7 +72,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.UI
                     tmp = $"{filename} {++inc}";
                 }
                 // Only the first letter is raised, after uniqueness was checked.
-                return $"{char.ToUpper(tmp[0])}{tmp.Substring(1)}";
+                return tmp.Length == 0 ? tmp : $"{char.ToUpper(tmp[0])}{tmp.Substring(1)}";
             }
         }
 
