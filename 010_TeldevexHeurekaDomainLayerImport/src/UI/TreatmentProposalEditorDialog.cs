@@ -31,6 +31,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.UI
         private IDbDataAdapter _dataAdapter;
         private IDbTransaction _transaction;
         private bool _okPressed;
+        private bool _thinningIntensityParsed;
         private static readonly TreatmentType[] speciesTreatments = new[]
         {
             TreatmentType.Planting,
@@ -656,7 +657,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.UI
             var tuGuid = (Guid)_treatmentUnitComboBox.SelectedValue;
 
             // ensure full species info if shown since we may not always fill in the species. Also fill species to -2.
-            foreach (var row in _dsForest.TreatmentProposal.Where(x => x.TreatmentUnitGuid == tuGuid).ToList())
+            foreach (var row in _dsForest.TreatmentProposal.Where(x => x.RowState != DataRowState.Deleted && x.TreatmentUnitGuid == tuGuid).ToList())
             {
                 // Null species on a species treatment is shown as -2, so the combo cell has an
                 // item to match instead of raising DataError; this marks the row as changed, so -2
@@ -667,7 +668,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.UI
                 }
             }
 
-            var proposals = _dsForest.TreatmentProposal.Where(x => x.TreatmentUnitGuid == tuGuid);
+            var proposals = _dsForest.TreatmentProposal.Where(x => x.RowState != DataRowState.Deleted && x.TreatmentUnitGuid == tuGuid);
             try
             {
                 // Each change of unit builds a new sorted view from the LINQ result; AsDataView
@@ -831,7 +832,9 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.UI
             if (e.ColumnIndex == ThinningIntensityColumn.Index)
             {
                 var cellValue = dataGridView1.Rows[e.RowIndex].Cells[e.ColumnIndex].Value;
-                if (cellValue is float f)
+                var parsed = _thinningIntensityParsed;
+                _thinningIntensityParsed = false;
+                if (parsed && cellValue is float f)
                 {
                     // A parsed value above about 1 is taken as a percent and divided by 100, for
                     // example 40 becomes 0.4, while 0.4 stays as it is; so an intended 1 percent
@@ -866,6 +869,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister.UI
             // parsing; the CellEndEdit handler then divides the value by 100 when it is above one.
             e.Value = float.Parse(e.Value.ToString().Replace("%", "").Trim());
             e.ParsingApplied = true;
+            _thinningIntensityParsed = true;
         }
 
         #region Windows Form Designer generated code
