@@ -29,10 +29,10 @@ namespace Teldevex.Heureka.BaseLayer.AppSettings
 			if (ass.FullName.Contains("DotSpatial")) //no need to go there; only pollutes, doesnt do anything useful
 				return;
 			Type parent = typeof(AppSettingsCategory);
-			// If an assembly throws ReflectionTypeLoadException, none of its categories are added.
+			// If some types of an assembly fail to load, the categories among its loadable types are still added.
 			try
 			{
-				foreach (Type t in ass.GetTypes().Where(parent.IsAssignableFrom))
+				foreach (Type t in getLoadableTypes(ass).Where(parent.IsAssignableFrom))
 				{
 					ConstructorInfo ci = t.GetConstructor(Type.EmptyTypes);
 					// Only public parameterless constructors are found, so abstract bases with
@@ -50,6 +50,18 @@ namespace Teldevex.Heureka.BaseLayer.AppSettings
 				}
 			}
 			catch (ReflectionTypeLoadException) { }
+		}
+
+		private static IEnumerable<Type> getLoadableTypes(Assembly ass)
+		{
+			try
+			{
+				return ass.GetTypes();
+			}
+			catch (ReflectionTypeLoadException ex)
+			{
+				return ex.Types.Where(t => t != null);
+			}
 		}
 
 		#region events
