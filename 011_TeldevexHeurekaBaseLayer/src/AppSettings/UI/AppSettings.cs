@@ -58,7 +58,7 @@ namespace Teldevex.Heureka.BaseLayer.AppSettings.UI
 
             // Width is set after the controls are placed so it covers the wider of label and box,
             // plus a 10-pixel margin.
-            Width = System.Math.Max(_textBox.Width, label.Width) + 10;
+            Width = System.Math.Max(_textBox.Right, label.Right) + 10;
         }
 
         public override object GetValue()
