@@ -48,7 +48,7 @@ namespace Teldevex.Heureka.BaseLayer.AppSettings.UI
 			IList<AppSettingsCategory> categories = AppSettingsManager.GetSettingsList();
 
 			// The name-sorted list is reordered to put the general category first.
-			AppSettingsCategory general = categories.First(c => c is GeneralAppSettings);
+			AppSettingsCategory general = categories.FirstOrDefault(c => c is GeneralAppSettings);
 			if (general != null)
 			{
 				categories.Remove(general);

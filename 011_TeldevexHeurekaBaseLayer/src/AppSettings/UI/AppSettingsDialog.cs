@@ -63,7 +63,7 @@ namespace Teldevex.Heureka.BaseLayer.AppSettings.UI
 		{
 			var categories = AppSettingsManager.GetSettingsList();
 
-			var general = categories.First(c => c is GeneralAppSettings);
+			var general = categories.FirstOrDefault(c => c is GeneralAppSettings);
 			if (general != null)
 			{
 				categories.Remove(general);
