@@ -65,12 +65,14 @@ namespace Teldevex.Heureka.BaseLayer.AppSettings.UI
 
 		private Color selectColor(Color defaultColor)
 		{
-			ColorDialog dialog = new ColorDialog() { FullOpen = true, SolidColorOnly = true, Color = defaultColor };
-			if (dialog.ShowDialog() == DialogResult.OK)
+			using (ColorDialog dialog = new ColorDialog() { FullOpen = true, SolidColorOnly = true, Color = defaultColor })
 			{
-				return dialog.Color;
+				if (dialog.ShowDialog() == DialogResult.OK)
+				{
+					return dialog.Color;
+				}
+				return defaultColor;
 			}
-			return defaultColor;
 		}
 	}
 }

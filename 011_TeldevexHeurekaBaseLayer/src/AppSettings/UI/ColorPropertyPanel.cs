@@ -48,11 +48,13 @@ namespace Teldevex.Heureka.BaseLayer.AppSettings.UI
 		/// </summary>
 		Color selectColor(Color defaultColor)
 		{
-			ColorDialog dialog = new ColorDialog() { FullOpen = true, SolidColorOnly = true, Color = defaultColor };
-			if (dialog.ShowDialog() == DialogResult.OK)
-				return dialog.Color;
-			else
-				return defaultColor;
+			using (ColorDialog dialog = new ColorDialog() { FullOpen = true, SolidColorOnly = true, Color = defaultColor })
+			{
+				if (dialog.ShowDialog() == DialogResult.OK)
+					return dialog.Color;
+				else
+					return defaultColor;
+			}
 		}
 	}
 }
