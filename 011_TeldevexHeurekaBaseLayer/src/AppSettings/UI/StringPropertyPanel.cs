@@ -42,7 +42,7 @@ namespace Teldevex.Heureka.BaseLayer.AppSettings.UI
 			Height = placeDown ? 45 : 25;
 			SetValue(value);
 			// With a 400-pixel box and a 150-pixel label this gives 410.
-			Width = Math.Max(_textBox.Width, label.Width) + 10;
+			Width = Math.Max(placeDown ? _textBox.Width : _textBox.Right, label.Width) + 10;
 		}
 
 		public override object GetValue()
