@@ -324,7 +324,7 @@ namespace Teldevex.Heureka.BaseLayer.CommandHandling
         /// <returns>True if the value was actually changed.</returns>
         protected bool ChangeProperty(ref double value, double newValue, [CallerMemberName] string propertyName = null)
         {
-            if (Math.Abs(value - newValue) > Double.Epsilon)
+            if (Math.Abs(value - newValue) > Double.Epsilon || Double.IsNaN(value) != Double.IsNaN(newValue))
             {
                 Changed = true;
                 double oldValue = value;
@@ -579,6 +579,7 @@ namespace Teldevex.Heureka.BaseLayer.CommandHandling
                     }
                 }
             }
+            if (attributesFilter == null || attributesFilter.Length == 0) return true;
             if (atLeastOneAttributeSpecified) return false;
             foreach (Attribute filterAttribute in attributesFilter)
             {
