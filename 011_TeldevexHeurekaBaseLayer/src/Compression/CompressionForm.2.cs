@@ -88,14 +88,15 @@ namespace Teldevex.Heureka.BaseLayer.Compression
             // even after an earlier choice.
             _FileToDeCompressSelected = false;
 
-            // The same open dialog is shared by all three tabs, so this filter stays in place for
-            // later compress and clean selections.
+            // The same open dialog is shared by all three tabs, so this filter is cleared again
+            // before later compress and clean selections.
             openFileDialog1.Filter = "GZip files (*.gzip)| *.gzip";
             if (openFileDialog1.ShowDialog() == DialogResult.OK)
             {
                 fileToDeCompressTextBox.Text = openFileDialog1.FileName;
                 _FileToDeCompressSelected = true;
             }
+            openFileDialog1.Filter = string.Empty;
 
             enableButtonDeCompress();
         }
@@ -107,9 +108,10 @@ namespace Teldevex.Heureka.BaseLayer.Compression
         /// <param name="e"></param>
         private void buttonTargetFileDeCompress_Click(object sender, EventArgs e)
         {
-            // The save dialog is shared with the compress tab and keeps the gzip filter once that
-            // tab has set it.
+            // The save dialog is shared with the compress tab, so the gzip filter that tab sets
+            // is cleared here.
             saveFileDialog1.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+            saveFileDialog1.Filter = string.Empty;
             saveFileDialog1.RestoreDirectory = true;
             _FileTargetSelectedDeCompress = false;
 
