@@ -78,8 +78,8 @@ namespace Teldevex.Heureka.BaseLayer.Compression
             // choice and disables the button, even though the text box still shows the old path.
             _FileToDeCompressSelected = false;
 
-            // openFileDialog1 is shared, so this filter stays in effect when the compress-source
-            // and script pick buttons reuse the dialog later.
+            // openFileDialog1 is shared, so the compress-source and script pick buttons clear
+            // this filter when they reuse the dialog later.
             openFileDialog1.Filter = "GZip files (*.gzip)| *.gzip";
             if (openFileDialog1.ShowDialog() == DialogResult.OK)
             {
@@ -93,9 +93,10 @@ namespace Teldevex.Heureka.BaseLayer.Compression
 
         private void buttonTargetFileDeCompress_Click(object sender, System.EventArgs e)
         {
-            // saveFileDialog1 is shared with the compress-target pick, and no filter is set here,
-            // so any filter that pick left behind still applies.
+            // saveFileDialog1 is shared with the compress-target pick, so the filter that pick
+            // leaves behind is cleared here.
             this.saveFileDialog1.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+            this.saveFileDialog1.Filter = "";
             this.saveFileDialog1.RestoreDirectory = true;
             _FileTargetSelectedDeCompress = false;
             if (this.saveFileDialog1.ShowDialog() == DialogResult.OK)
@@ -140,6 +141,7 @@ namespace Teldevex.Heureka.BaseLayer.Compression
             // The same cancel rule applies as for the decompress source: a cancelled dialog clears
             // the flag.
             _FileToCompressSelected = false;
+            this.openFileDialog1.Filter = "";
             if (this.openFileDialog1.ShowDialog() == DialogResult.OK)
             {
                 this.fileToCompressTextBox.Text = this.openFileDialog1.FileName;
@@ -218,6 +220,7 @@ namespace Teldevex.Heureka.BaseLayer.Compression
         {
             // No flag is kept for this pick: a cancelled dialog leaves the previous path, and the
             // button state depends on the text alone.
+            this.openFileDialog1.Filter = "";
             if (this.openFileDialog1.ShowDialog() == DialogResult.OK)
             {
                 this.scriptFileToCleanTextBox.Text = this.openFileDialog1.FileName;
