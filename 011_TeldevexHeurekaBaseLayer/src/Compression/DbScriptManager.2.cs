@@ -65,9 +65,9 @@ namespace Teldevex.Heureka.BaseLayer.Compression
                 }
                 catch(Exception Ex)
                 {
-                    // The counter has already moved past the last line read successfully, so one
-                    // is subtracted.
-                    throw new Exception(string.Format("Error occurred at line {0}. See inner exception for more details",_LineNumberReaded-1),Ex);
+                    // The counter holds the number of lines read successfully, which is the
+                    // zero-based index of the line that failed.
+                    throw new Exception(string.Format("Error occurred at line {0}. See inner exception for more details",_LineNumberReaded),Ex);
                 }
             }
 

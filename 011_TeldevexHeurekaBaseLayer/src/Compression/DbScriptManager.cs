@@ -53,9 +53,9 @@ namespace Teldevex.Heureka.BaseLayer.Compression
                 }
                 catch (Exception ex)
                 {
-                    // processedRow counts the lines already read, so processedRow - 1 is the
-                    // zero-based index of the last line read successfully.
-                    throw new Exception(string.Format("Error occurred at line {0}. See inner exception for more details", processedRow - 1), ex);
+                    // processedRow counts the lines read successfully, which is the zero-based
+                    // index of the line that failed.
+                    throw new Exception(string.Format("Error occurred at line {0}. See inner exception for more details", processedRow), ex);
                 }
 
             }
