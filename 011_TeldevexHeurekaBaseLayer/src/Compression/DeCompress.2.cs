@@ -36,20 +36,33 @@ namespace Teldevex.Heureka.BaseLayer.Compression
                 // The whole input is read into one buffer, so the file size must fit in an
                 // int-sized array.
                 FileStream _InputFileStream = new FileStream(_fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
+                FileStream _Output = null;
+                GZipStream _Compress = null;
+                try
+                {
                 byte[] _Buffer = new byte[_InputFileStream.Length];
                 _InputFileStream.Read(_Buffer, 0, _Buffer.Length);
 
-                FileStream _Output = new FileStream(targetFileName,FileMode.OpenOrCreate,FileAccess.Write);
+                _Output = new FileStream(targetFileName,FileMode.OpenOrCreate,FileAccess.Write);
 
                 // The output stream is left open by the gzip stream, so both are closed
                 // explicitly; the gzip stream must be closed first so that its trailer is flushed
                 // before the file closes.
-                GZipStream _Compress = new GZipStream(_Output, CompressionMode.Compress, true);
+                _Compress = new GZipStream(_Output, CompressionMode.Compress, true);
                 _Compress.Write(_Buffer, 0, _Buffer.Length);
-
+                }
+                finally
+                {
                 _InputFileStream.Close();
-                _Compress.Close();
-                _Output.Close();
+                try
+                {
+                    if (_Compress != null) _Compress.Close();
+                }
+                finally
+                {
+                    if (_Output != null) _Output.Close();
+                }
+                }
 
 		}
 

@@ -26,16 +26,24 @@ namespace Teldevex.Heureka.BaseLayer.Compression
             }
             byte[] buffer;
             System.IO.FileStream sourceFile = new System.IO.FileStream(_fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, FileShare.Read);
-            buffer = new byte[sourceFile.Length];
-            sourceFile.Read(buffer, 0, buffer.Length);
-            System.IO.FileStream targetFile = new System.IO.FileStream(targetFileName, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write);
-            // leaveOpen is true, so targetFile needs its own Close; gsCompress is closed first so
-            // the gzip trailer is written into the still-open file.
-            GZipStream gsCompress = new GZipStream(targetFile, CompressionMode.Compress, true);
-            gsCompress.Write(buffer, 0, buffer.Length);
-            sourceFile.Close();
-            gsCompress.Close();
-            targetFile.Close();
+            System.IO.FileStream targetFile = null;
+            GZipStream gsCompress = null;
+            try
+            {
+                buffer = new byte[sourceFile.Length];
+                sourceFile.Read(buffer, 0, buffer.Length);
+                targetFile = new System.IO.FileStream(targetFileName, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write);
+                // leaveOpen is true, so targetFile needs its own Close; gsCompress is closed first so
+                // the gzip trailer is written into the still-open file.
+                gsCompress = new GZipStream(targetFile, CompressionMode.Compress, true);
+                gsCompress.Write(buffer, 0, buffer.Length);
+            }
+            finally
+            {
+                sourceFile.Close();
+                if (gsCompress != null) gsCompress.Close();
+                if (targetFile != null) targetFile.Close();
+            }
         }
 
         public void DeCompressFile(string targetFileName)
