@@ -76,7 +76,11 @@ namespace Teldevex.Heureka.BaseLayer.Compression
 			
             //Opening the compressed file
             FileStream _InputFileStream = new FileStream(_fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
-            GZipStream _DeCompress = new GZipStream(_InputFileStream, CompressionMode.Decompress, true);
+            GZipStream _DeCompress = null;
+            FileStream _OutputFileStream = null;
+            try
+            {
+            _DeCompress = new GZipStream(_InputFileStream, CompressionMode.Decompress, true);
             
             //Reading the original size.
             _Buffer = new byte[4];
@@ -112,12 +116,15 @@ namespace Teldevex.Heureka.BaseLayer.Compression
 
 
             // FileMode.Create truncates any existing target.
-            FileStream _OutputFileStream = new FileStream(targetFileName, FileMode.Create);
+            _OutputFileStream = new FileStream(targetFileName, FileMode.Create);
             _OutputFileStream.Write(_UnCompressedBuffer, 0, totalBytesRead);
-
+            }
+            finally
+            {
             _InputFileStream.Close();
-            _DeCompress.Close();
-            _OutputFileStream.Close();
+            if (_DeCompress != null) _DeCompress.Close();
+            if (_OutputFileStream != null) _OutputFileStream.Close();
+            }
 		}
 	}
 }

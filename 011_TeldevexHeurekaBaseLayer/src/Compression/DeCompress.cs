@@ -52,40 +52,48 @@ namespace Teldevex.Heureka.BaseLayer.Compression
             byte[] extraBytes;
 
             FileStream sourceFile = new FileStream(_fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
-            GZipStream decompressingStream = new GZipStream(sourceFile, CompressionMode.Decompress, true);
-
-            extraBytes = new byte[4];
-            // The last four bytes of a gzip member store the uncompressed length modulo 2^32, and
-            // that value sizes the buffer. The position is then reset to 0 so decompression starts
-            // at the header.
-            sourceFile.Position = sourceFile.Length - 4;
-            sourceFile.Read(extraBytes, 0, 4);
-            sourceFile.Position = 0;
-            // The extra 100 bytes leave room for the last 100-byte Read. For example, a 250-byte
-            // payload gets a 350-byte buffer, with reads at offsets 0, 100 and 200, then a
-            // zero-byte read at 250.
-            decompressedData = new byte[BitConverter.ToInt32(extraBytes, 0) + 100];
-
-            int offset = 0;
-            int totalRead = 0;
-
-            while (true)
+            GZipStream decompressingStream = null;
+            FileStream targetFile = null;
+            try
             {
-                int read = decompressingStream.Read(decompressedData, offset, 100);
-                if (read == 0) break;
+                decompressingStream = new GZipStream(sourceFile, CompressionMode.Decompress, true);
 
-                offset += read;
-                totalRead += read;
+                extraBytes = new byte[4];
+                // The last four bytes of a gzip member store the uncompressed length modulo 2^32, and
+                // that value sizes the buffer. The position is then reset to 0 so decompression starts
+                // at the header.
+                sourceFile.Position = sourceFile.Length - 4;
+                sourceFile.Read(extraBytes, 0, 4);
+                sourceFile.Position = 0;
+                // The extra 100 bytes leave room for the last 100-byte Read. For example, a 250-byte
+                // payload gets a 350-byte buffer, with reads at offsets 0, 100 and 200, then a
+                // zero-byte read at 250.
+                decompressedData = new byte[BitConverter.ToInt32(extraBytes, 0) + 100];
+
+                int offset = 0;
+                int totalRead = 0;
+
+                while (true)
+                {
+                    int read = decompressingStream.Read(decompressedData, offset, 100);
+                    if (read == 0) break;
+
+                    offset += read;
+                    totalRead += read;
+                }
+
+                // FileMode.Create truncates any existing target, and only totalRead bytes are written,
+                // not the padded buffer.
+                targetFile = new FileStream(targetFileName, FileMode.Create);
+
+                targetFile.Write(decompressedData, 0, totalRead);
             }
-
-            // FileMode.Create truncates any existing target, and only totalRead bytes are written,
-            // not the padded buffer.
-            FileStream targetFile = new FileStream(targetFileName, FileMode.Create);
-
-            targetFile.Write(decompressedData, 0, totalRead);
-            sourceFile.Close();
-            decompressingStream.Close();
-            targetFile.Close();
+            finally
+            {
+                sourceFile.Close();
+                if (decompressingStream != null) decompressingStream.Close();
+                if (targetFile != null) targetFile.Close();
+            }
         }
     }
 }
