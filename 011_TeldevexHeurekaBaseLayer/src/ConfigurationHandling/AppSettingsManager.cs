@@ -39,7 +39,7 @@ namespace Teldevex.Heureka.BaseLayer.ConfigurationHandling
                 // The abstract base and abstract subclasses also match here but have no callable
                 // constructor, so only concrete types with a public parameterless constructor are
                 // created.
-                foreach (Type t in ass.GetTypes().Where(interfaceType.IsAssignableFrom))
+                foreach (Type t in getLoadableTypes(ass).Where(interfaceType.IsAssignableFrom))
                 {
                     ConstructorInfo constructor = t.GetConstructor(Type.EmptyTypes);
                     if (constructor != null)
@@ -54,6 +54,18 @@ namespace Teldevex.Heureka.BaseLayer.ConfigurationHandling
             }
             catch (ReflectionTypeLoadException)
             {
+            }
+        }
+
+        private static IEnumerable<Type> getLoadableTypes(Assembly ass)
+        {
+            try
+            {
+                return ass.GetTypes();
+            }
+            catch (ReflectionTypeLoadException ex)
+            {
+                return ex.Types.Where(t => t != null);
             }
         }
 
