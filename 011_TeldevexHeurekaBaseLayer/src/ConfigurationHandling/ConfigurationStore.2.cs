@@ -90,7 +90,7 @@ namespace Teldevex.Heureka.BaseLayer.ConfigurationHandling
             }
             else if (defaultValue is float)
             {
-                return GetDouble(key, (float)defaultValue);
+                return (float)GetDouble(key, (float)defaultValue);
             }
             else  if (defaultValue is string)
             {
@@ -150,6 +150,7 @@ namespace Teldevex.Heureka.BaseLayer.ConfigurationHandling
                 if (node != null && node.ParentNode != null)
                 {
                     node.ParentNode.RemoveChild(node);
+                    elementChanged(key, null);
                 }
             }
         }

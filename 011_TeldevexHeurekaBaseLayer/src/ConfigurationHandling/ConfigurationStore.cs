@@ -232,8 +232,8 @@ namespace Teldevex.Heureka.BaseLayer.ConfigurationHandling
         }
 
         /// <summary>
-        /// Removes the first matching element but neither sets the dirty flag nor raises
-        /// ValueChanged, so the removal is written only if Save is called anyway.
+        /// Removes the first matching element, sets the dirty flag and raises ValueChanged with a
+        /// null value.
         /// </summary>
         public void Remove(String key)
         {
@@ -243,6 +243,7 @@ namespace Teldevex.Heureka.BaseLayer.ConfigurationHandling
                 if (node != null)
                 {
                     node.ParentNode?.RemoveChild(node);
+                    elementChanged(key, null);
                 }
             }
         }
