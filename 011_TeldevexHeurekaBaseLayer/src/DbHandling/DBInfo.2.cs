@@ -121,9 +121,8 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
 
 		public override int GetHashCode()
 		{
-			// Equal objects can get different hash codes, so hashed collections will not find
-			// matches by value.
-			return base.GetHashCode();
+			// Built from the same fields that Equals compares, so equal objects hash alike.
+			return this._type.GetHashCode() ^ (this._connectionString == null ? 0 : this._connectionString.GetHashCode());
 		}
 		#endregion
 
