@@ -91,9 +91,11 @@ public class DBInfo : ISerializable
             {
                 _provider = DbProvider.Unknown;
             }
-
-            // The result is the key of the first entry whose builder accepted the string.
-            _provider = potentialDbProviderSetups.First(res => res.Value).Key;
+            else
+            {
+                // The result is the key of the only entry whose builder accepted the string.
+                _provider = potentialDbProviderSetups.First(res => res.Value).Key;
+            }
         }
         catch (System.Collections.Generic.KeyNotFoundException)
         {
@@ -243,7 +245,7 @@ public class DBInfo : ISerializable
 
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        return HashCode.Combine(_provider, _connectionString);
     }
 
     // ISerializable functionality added for backwards compatability
