@@ -88,8 +88,8 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
 					_pane.OutputString(DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture) + ": " + errorMessage);
 
 					error = true;
-					// throw e resets the stack trace of the rethrown exception.
-					throw e;
+					// throw keeps the stack trace of the rethrown exception.
+					throw;
 				}
 				finally
 				{
