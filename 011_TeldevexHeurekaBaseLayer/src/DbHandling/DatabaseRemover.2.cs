@@ -28,10 +28,15 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling {
             try {
                 BackgroundWorker backgroundWorker = new BackgroundWorker();
 				// The drop runs on a background thread; its exceptions go to RunWorkerCompleted,
-				// which has no handler, so they never reach the catch below.
+				// which keeps their message for ErrorMessage; they never reach the catch below.
 				backgroundWorker.DoWork += new DoWorkEventHandler(delegate(object o, DoWorkEventArgs args){
                     using (var db = DBFactory.GetDB(info)) {
 						db.DropDatabase();
+					}
+				});
+				backgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(delegate(object o, RunWorkerCompletedEventArgs args){
+					if (args.Error != null) {
+						_errorMsg = args.Error.Message;
 					}
 				});
 				backgroundWorker.RunWorkerAsync();

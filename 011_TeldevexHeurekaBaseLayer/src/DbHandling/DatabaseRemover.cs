@@ -12,7 +12,7 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
     public class DatabaseRemover
     {
         /// <summary>
-        /// Null until RemoveDb catches an exception.
+        /// Null until RemoveDb catches an exception or the background deletion fails.
         /// </summary>
         private string _errorMsg;
         public string ErrorMessage => _errorMsg;
@@ -45,6 +45,14 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
                         // EnsureDeleted drops the database if it exists and does nothing
                         // otherwise; the using block disposes the context afterwards.
                         db.Database.EnsureDeleted();
+                    }
+                };
+                // An error of the deletion itself comes here, and its message is kept for ErrorMessage.
+                removeWorker.RunWorkerCompleted += (a, b) =>
+                {
+                    if (b.Error != null)
+                    {
+                        _errorMsg = b.Error.Message;
                     }
                 };
 
