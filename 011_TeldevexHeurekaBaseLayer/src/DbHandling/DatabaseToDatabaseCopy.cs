@@ -108,7 +108,8 @@ public class DatabaseToDatabaseCopy : ILongRunningOperation, IBackgroundOperatio
     {
         // Each element is one step; a step holds either a single table or a set of tables whose
         // foreign keys reference each other in a cycle.
-        var tablesInDependencyOrder = getTablesInDependencyOrder(_srcDbInfo.CreateContext(), Tables);
+        await using var modelContext = _srcDbInfo.CreateContext();
+        var tablesInDependencyOrder = getTablesInDependencyOrder(modelContext, Tables);
         // Shared by every step, so at most six table copies run at once.
         var semaphore = new SemaphoreSlim(6);
         // Steps are awaited one after another, so every table a step references has been committed
