@@ -418,9 +418,15 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
 
             // The connection is only needed while reading the existing key names. The DDL is built
             // offline afterwards.
-            List<string> fkNames = GetForeignKeyNames(t);
-
-            Db.Close();
+            List<string> fkNames;
+            try
+            {
+                fkNames = GetForeignKeyNames(t);
+            }
+            finally
+            {
+                Db.Close();
+            }
 
             StringBuilder output = new StringBuilder();
 
