@@ -95,7 +95,7 @@ SELECT 'OK' AS [Status], 'Success! Database upgrade to version {0}' AS [Message]
 		{
 			_forestDb = DBFactory.GetDB(dbInfo);
 			_upgradeFilePath = path ?? DbUpgradeScriptFile; 
-			_upgradeDeclined = new HashSet<string>();
+			_upgradeDeclined = _upgradeDeclined ?? new HashSet<string>();
 			// The script file is parsed once per process and shared through the static fields, and
 			// the lock keeps two instances from parsing it at the same time.
 			lock (_lock)
@@ -324,8 +324,8 @@ SELECT 'OK' AS [Status], 'Success! Database upgrade to version {0}' AS [Message]
 			}
 			catch (Exception e)
 			{
-				MessageBox.Show(String.Format("An error occured during database upgrade. " + Environment.NewLine + e.Message, 
-					DBFactory.GetDB(dbInfo).DatabaseName), "Forest Db Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				MessageBox.Show(String.Format("An error occured during database upgrade of '{0}'. {1}{2}", 
+					DBFactory.GetDB(dbInfo).DatabaseName, Environment.NewLine, e.Message), "Forest Db Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 			}
 			finally
 			{
@@ -361,7 +361,7 @@ SELECT 'OK' AS [Status], 'Success! Database upgrade to version {0}' AS [Message]
 				string statusMsg = "";
 				// Splits the script into batches on a GO that follows whitespace, so each batch
 				// can run as its own command.
-				IEnumerable<string> dbscripts = sqlscript.SplitRegex(@"\sGO\s*");
+				IEnumerable<string> dbscripts = sqlscript.SplitRegex(@"\sGO(?:\s+|$)");
 				try
 				{
 					foreach (string script in dbscripts)
@@ -408,6 +408,8 @@ SELECT 'OK' AS [Status], 'Success! Database upgrade to version {0}' AS [Message]
 								_upgradeAborted = true;
 								upgradeFailed = true;
 							}
+							if (upgradeFailed)
+								break;
 						}
 					}
 

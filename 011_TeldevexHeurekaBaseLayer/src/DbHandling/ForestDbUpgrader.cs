@@ -420,7 +420,7 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
                 string statusMsg = "";
                 try
                 {
-                    foreach (string script in _upgradeScripts[topatch.Item1].SplitRegex(@"\sGO\s*").Where(sc => !string.IsNullOrWhiteSpace(sc)))
+                    foreach (string script in _upgradeScripts[topatch.Item1].SplitRegex(@"\sGO(?:\s+|$)").Where(sc => !string.IsNullOrWhiteSpace(sc)))
                     {
                         string previousVersionString = previous.Item1.ToString();
                         for (int i = 0; i < 2; i++)
@@ -438,6 +438,8 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
                             _upgradeAborted = true;
                             upgradeFailed = true;
                         }
+                        if (upgradeFailed)
+                            break;
                     }
                     if (!upgradeFailed)
                     {
