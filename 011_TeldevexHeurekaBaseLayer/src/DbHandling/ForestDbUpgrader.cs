@@ -323,12 +323,13 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
                     opw.Clear();
                     opw.Activate();
 
-                    // Versions below this fixed minimum get an extra error message before the
-                    // progress form is shown.
+                    // Versions below this fixed minimum get an error message and are not
+                    // upgraded.
                     if (currentDbVersion.CompareTo(new Version("0.8.0.1")) < 0)
                     {
                         opw.OutputString("Database '{0}' is too old to be automatically upgraded.", databaseName);
                         MessageBox.Show(String.Format(Resource1.ForestDbUpgrader_DatabaseTooOld, databaseName), "Forest Db Upgrade Failed", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        return false;
                     }
 
                     // ShowDialog blocks until the form closes. _upgradeSucceeded, _upgradeAborted
@@ -366,7 +367,7 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
             }
             catch (Exception ex)
             {
-                MessageBox.Show(String.Format("An error occured during database upgrade. " + Environment.NewLine + ex.Message, databaseName), "Forest Db Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                MessageBox.Show(String.Format("An error occured during upgrade of database '{0}'. {1}{2}", databaseName, Environment.NewLine, ex.Message), "Forest Db Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
             // Declined, cancelled, aborted and failed upgrades, any dialog result other than OK,
             // and caught exceptions all end here with false, so the caller does not treat the
