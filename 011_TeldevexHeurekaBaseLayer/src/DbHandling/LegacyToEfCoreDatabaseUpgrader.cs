@@ -98,7 +98,7 @@ public class LegacyToEfCoreDatabaseUpgrader : ILongRunningOperation, IBackground
             // SqlClient requires a command on a connection with a pending local transaction to
             // carry that transaction, so the command is bound to the EF transaction. The timeout
             // gives each statement up to 120 seconds.
-            SqlCommand command = connection.CreateCommand();
+            using SqlCommand command = connection.CreateCommand();
             command.Transaction = (SqlTransaction)context.Database.CurrentTransaction!.GetDbTransaction();
             command.CommandTimeout = (int)TimeSpan.FromMinutes(2.0).TotalSeconds;
             
