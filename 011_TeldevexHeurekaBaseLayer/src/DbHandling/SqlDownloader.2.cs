@@ -30,6 +30,8 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
         private readonly bool _x64;
         private readonly bool _localdb;
         private string _tempPath;
+        private string _pendingDelete;
+        private readonly object _fileLock = new object();
 
         public event EventHandler<ExtDownloadProgressChangedEventArgs> DownloadProgress;
         public event EventHandler<EventArgs> DownloadComplete;
@@ -54,20 +56,24 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
                 {
                     // Only this one LocalDB instance key is checked; other LocalDB versions are
                     // not found here.
-                    var localDb = hklm.OpenSubKey(
-                        @"SOFTWARE\Microsoft\Microsoft SQL Server\MSSQL11E.LOCALDB\MSSQLServer\CurrentVersion");
-                    return localDb != null && localDb.GetValue("CurrentVersion") != null;
+                    using (var localDb = hklm.OpenSubKey(
+                        @"SOFTWARE\Microsoft\Microsoft SQL Server\MSSQL11E.LOCALDB\MSSQLServer\CurrentVersion"))
+                        return localDb != null && localDb.GetValue("CurrentVersion") != null;
                 }
                 else
                 {
-                    var instances = hklm.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names");
-                    return instances != null && instances.GetSubKeyNames().Any();
+                    using (var instances = hklm.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names"))
+                        return instances != null && instances.GetSubKeyNames().Any();
                 }
             }
             catch
             {
                 // Registry access errors count as "not installed".
                 return false;
+            }
+            finally
+            {
+                hklm.Dispose();
             }
         }
 
@@ -80,6 +86,7 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
             // starts.
             _client?.Dispose();
             _client = new WebClient();
+            lock (_fileLock) _pendingDelete = null;
 
             string downloadUrl;
             if (_localdb)
@@ -105,8 +112,8 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
 
             _client.DownloadProgressChanged += ClientOnDownloadProgressChanged;
             _client.DownloadFileCompleted += ClientOnDownloadFileCompleted;
-            // Completion also fires on error or cancel, and DownloadComplete does not tell these
-            // cases apart.
+            // Completion also fires on error or cancel; DownloadComplete is raised only on
+            // success.
             _client.DownloadFileAsync(new Uri(downloadUrl), _tempPath);
         }
 
@@ -134,6 +141,8 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
 
         private void ClientOnDownloadFileCompleted(object sender, AsyncCompletedEventArgs asyncCompletedEventArgs)
         {
+            if (asyncCompletedEventArgs.Error != null && !asyncCompletedEventArgs.Cancelled) DeleteFile();
+            if (asyncCompletedEventArgs.Cancelled || asyncCompletedEventArgs.Error != null) return;
             onDownloadComplete();
         }
 
@@ -221,7 +230,7 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show(string.Format(ex.Message), Resource1.SqlExpressDownloadDialog_Status_Installation_failed,
+                    MessageBox.Show(ex.Message, Resource1.SqlExpressDownloadDialog_Status_Installation_failed,
                         MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return false;
                 }
@@ -239,14 +248,17 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
 
         public void DeleteFile()
         {
+            lock (_fileLock) _pendingDelete = _tempPath;
             var t = new Thread(deleteFileThread);
             t.Start();
         }
 
         private void deleteFileThread()
         {
-            if (_tempPath == null) return;
-            if (!File.Exists(_tempPath)) return;
+            string path;
+            lock (_fileLock) path = _pendingDelete;
+            if (path == null) return;
+            if (!File.Exists(path)) return;
             int i = 0;
             // Up to 10 tries one second apart, then the file is left in place.
             while (i++ < 10)
@@ -255,15 +267,20 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
                 {
                     // Opening with FileShare.None checks that no other process still holds the
                     // file; an IOException means retry.
-                    using (var fs = new FileStream(_tempPath, FileMode.Open, FileAccess.ReadWrite,
-                               FileShare.None, 100))
+                    lock (_fileLock)
                     {
-                        fs.ReadByte();
-                    }
+                        if (_pendingDelete != path) return;
+                        using (var fs = new FileStream(path, FileMode.Open, FileAccess.ReadWrite,
+                                   FileShare.None, 100))
+                        {
+                            fs.ReadByte();
+                        }
 
-                    File.Delete(_tempPath);
-                    _tempPath = null;
-                    return;
+                        File.Delete(path);
+                        _pendingDelete = null;
+                        if (_tempPath == path) _tempPath = null;
+                        return;
+                    }
                 }
                 catch (IOException)
                 {

@@ -135,7 +135,7 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling {
 						return true;
 					}
 				} catch (Exception e) {
-					MessageBox.Show(string.Format(e.Message), Resource1.SqlExpressDownloadDialog_Status_Installation_failed, MessageBoxButtons.OK, MessageBoxIcon.Error);
+					MessageBox.Show(e.Message, Resource1.SqlExpressDownloadDialog_Status_Installation_failed, MessageBoxButtons.OK, MessageBoxIcon.Error);
 					return false;
 				}
 
