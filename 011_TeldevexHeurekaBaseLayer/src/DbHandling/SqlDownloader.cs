@@ -27,16 +27,18 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling {
 			_localdb = localdb;
 		}
 		public static bool SqlInstallationExists(bool localdb) {
-			RegistryKey localKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
+			using (RegistryKey localKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32))
 			try {
 				if (localdb) {
 					// localdb
-					RegistryKey version = localKey.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\MSSQL11E.LOCALDB\MSSQLServer\CurrentVersion");
-					return version != null && version.GetValue("CurrentVersion") != null;
+					using (RegistryKey version = localKey.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\MSSQL11E.LOCALDB\MSSQLServer\CurrentVersion")) {
+						return version != null && version.GetValue("CurrentVersion") != null;
+					}
 				}
 
-				RegistryKey instanceNames = localKey.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names");
-				return instanceNames != null && instanceNames.GetSubKeyNames().Any();
+				using (RegistryKey instanceNames = localKey.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names")) {
+					return instanceNames != null && instanceNames.GetSubKeyNames().Any();
+				}
 			} catch {
 				return false;
 			}
@@ -80,6 +82,14 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling {
 		}
 
 		private void ClientOnDownloadFileCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs asyncCompletedEventArgs) {
+			if (asyncCompletedEventArgs.Error != null || asyncCompletedEventArgs.Cancelled) {
+				try {
+					string path = _tempPath;
+					if (path != null) File.Delete(path);
+				} catch {
+				}
+				return;
+			}
 			onDownloadComplete();
 		}
 
