@@ -30,11 +30,11 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
 
         public static bool SqlInstallationExists()
         {
-            var localMachine = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
-
-            var microsoftSqlServer = localMachine.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names");
-
-            return microsoftSqlServer != null && microsoftSqlServer.GetSubKeyNames().Any();
+            using (var localMachine = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32))
+            using (var microsoftSqlServer = localMachine.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names"))
+            {
+                return microsoftSqlServer != null && microsoftSqlServer.GetSubKeyNames().Any();
+            }
         }
 
         public void Download()
@@ -65,6 +65,12 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
 
         private void ClientOnDownloadFileCompleted(object sender, AsyncCompletedEventArgs asyncCompletedEventArgs)
         {
+            if (asyncCompletedEventArgs.Error != null)
+            {
+                DeleteFile();
+                return;
+            }
+
             if (DownloadComplete != null)
             {
                 DownloadComplete(this, EventArgs.Empty);
