@@ -118,6 +118,7 @@ namespace Teldevex.Heureka.BaseLayer.EnvironmentHandling
 
 		public override void Deactivate()
 		{
+			Service<IProjectService>.Get().ActiveProjectChanged -= EnviromentService_ActiveProjectChanged;
 			base.Deactivate();
 		}
 
