@@ -39,8 +39,10 @@ namespace Teldevex.Heureka.BaseLayer.EnvironmentHandling {
                         // Halting may have been switched back on by another thread, so it is
                         // rechecked under the lock. Lines from one thread replay in order, but
                         // thread groups come in dictionary order.
-                        if (!_haltOutput && _cachedLines.Count > 0)
+                        if (!_haltOutput && _cachedLines.Count > 0) {
                             list = new List<IList<string>>((IEnumerable<IList<string>>) _cachedLines.Values);
+                            _cachedLines.Clear();
+                        }
                     }
                     if (list != null) {
                         foreach (IEnumerable<string> enumerable in list) {
@@ -48,7 +50,6 @@ namespace Teldevex.Heureka.BaseLayer.EnvironmentHandling {
                                 OutputString(text);
                         }
                     }
-                    _cachedLines.Clear();
                 }
             }
         }
