@@ -53,6 +53,19 @@ namespace Teldevex.Heureka.BaseLayer.EnvironmentHandling.UI
 			_outputWindow.PaneCleared += outputWindow_PaneCleared;
 			_outputWindow.PaneUpdated += outputWindow_PaneUpdated;
 			toolStrip1.WarningClicked += ToolStrip1OnWarningClicked;
+			Disposed += OutputWindowControl_Disposed;
+		}
+
+		private void OutputWindowControl_Disposed(object sender, EventArgs e)
+		{
+			if (_outputWindow != null)
+			{
+				_outputWindow.ActivePaneChanged -= outputWindow_ActivePaneChanged;
+				_outputWindow.PaneAdded -= outputWindow_PaneAdded;
+				_outputWindow.PaneRemoved -= outputWindow_PaneRemoved;
+				_outputWindow.PaneCleared -= outputWindow_PaneCleared;
+				_outputWindow.PaneUpdated -= outputWindow_PaneUpdated;
+			}
 		}
 		private void ToolStrip1OnWarningClicked(object sender, EventArgs eventArgs)
 		{
@@ -188,7 +201,10 @@ namespace Teldevex.Heureka.BaseLayer.EnvironmentHandling.UI
 
 		private void clearAllToolStripButton_Click(object sender, EventArgs e)
 		{
-			_currentPane.Clear();
+			if (_currentPane != null)
+			{
+				_currentPane.Clear();
+			}
 		}
 
 		private void copyToolStripButton_Click(object sender, EventArgs e)
