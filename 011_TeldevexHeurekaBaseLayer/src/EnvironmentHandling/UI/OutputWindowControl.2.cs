@@ -126,13 +126,12 @@ namespace Teldevex.Heureka.BaseLayer.EnvironmentHandling.UI
 
 		private void outputWindow_PaneCleared(object sender, OutputWindowEventArgs e)
 		{
-			// This check runs on the raising thread, before marshalling.
-			if (!ReferenceEquals(e.OutputWindowPane, _currentPane)) return;
 			if (InvokeRequired)
 			{
 				BeginInvoke(new EventHandler<OutputWindowEventArgs>(outputWindow_PaneCleared), sender, e);
 				return;
 			}
+			if (!ReferenceEquals(e.OutputWindowPane, _currentPane)) return;
 
 			updateAll(e.OutputWindowPane);
 		}

@@ -136,15 +136,15 @@ namespace Teldevex.Heureka.BaseLayer.EnvironmentHandling.UI
 
         private void outputWindow_PaneCleared(object sender, OutputWindowEventArgs e)
         {
-            if (e.OutputWindowPane != _currentPane)
-                return;
-
             if (InvokeRequired)
             {
                 BeginInvoke(new EventHandler<OutputWindowEventArgs>(outputWindow_PaneCleared),
                             new[] { sender, e });
                 return;
             }
+
+            if (e.OutputWindowPane != _currentPane)
+                return;
 
             // A full redraw after a clear empties the box and resets _currentLine to the pane's
             // new count.
@@ -225,7 +225,7 @@ namespace Teldevex.Heureka.BaseLayer.EnvironmentHandling.UI
         private void clearAllToolStripButton_Click(object sender, EventArgs e)
         {
             // Only the pane is cleared here; the display follows through the PaneCleared event.
-            _currentPane.Clear();
+            _currentPane?.Clear();
         }
 
         /// <summary>
@@ -290,6 +290,14 @@ namespace Teldevex.Heureka.BaseLayer.EnvironmentHandling.UI
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing && _outputWindow != null)
+            {
+                _outputWindow.ActivePaneChanged -= outputWindow_ActivePaneChanged;
+                _outputWindow.PaneAdded -= outputWindow_PaneAdded;
+                _outputWindow.PaneRemoved -= outputWindow_PaneRemoved;
+                _outputWindow.PaneCleared -= outputWindow_PaneCleared;
+                _outputWindow.PaneUpdated -= outputWindow_PaneUpdated;
             }
             base.Dispose(disposing);
         }
