@@ -96,6 +96,8 @@ namespace Teldevex.Heureka.BaseLayer.EnvironmentHandling.UI
 				e.Graphics.DrawImage(_image, _zone.X, (Height - _image.Height) / 2, 16, 16);
 
 			e.Graphics.DrawString(txt, font, brush, _zone.X + _image.Width + 2, (Height - txtsize.Height) / 2);
+			brush.Dispose();
+			font.Dispose();
 		}
 	}
 }
