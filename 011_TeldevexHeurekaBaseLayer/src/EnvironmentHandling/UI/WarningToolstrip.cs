@@ -126,6 +126,8 @@ namespace Teldevex.Heureka.BaseLayer.EnvironmentHandling.UI
                 e.Graphics.DrawImage(_image, _zone.X, (Height - _image.Height) / 2, 16, 16);
             }
             e.Graphics.DrawString(entireString, fontText, sbText, _zone.X + _image.Width + 2, (Height - entireTextDimensions.Height) / 2);
+            sbText.Dispose();
+            fontText.Dispose();
         }
     }
 }
