@@ -378,7 +378,7 @@ namespace Teldevex.Heureka.BaseLayer
 
         public EventDescriptorCollection GetEvents(Attribute[] attributes)
         {
-            return TypeDescriptor.GetEvents(this, attributes);
+            return TypeDescriptor.GetEvents(this, attributes, true);
         }
         /// <summary>
         /// Returns the events for this instance of a component, using the default type descriptor.
@@ -424,13 +424,11 @@ namespace Teldevex.Heureka.BaseLayer
                 {
                     Attris.Add(new DescriptionAttribute(_descriptions[i]));
                 }
-                // Because && binds tighter than ||, this reads as "null, or (empty and different
-                // length)". A non-null default array of a different, non-zero length takes the
-                // else branch and indexes _defValues[i], which can throw when it is shorter than
-                // _list.
+                // A missing, empty or shorter default array leaves the entry without a default
+                // value; otherwise the else branch indexes _defValues[i].
                 if (_defValues == null
                     || _defValues.Length == 0
-                    && _defValues.Length != _list.Length)
+                    || _defValues.Length < _list.Length)
                 {
                     gpd = new GenericPropertyDescriptor(
                         PropertyLabels[i],
@@ -517,7 +515,7 @@ namespace Teldevex.Heureka.BaseLayer
             public override object GetValue(object component)
             {
                 T[] values = component as T[];
-                if (values == null)
+                if (values == null || _valueIndex >= values.Length)
                     return null;
                 return values[_valueIndex];
             }
