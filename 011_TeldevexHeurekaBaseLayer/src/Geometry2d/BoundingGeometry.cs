@@ -197,12 +197,13 @@ namespace Teldevex.Heureka.BaseLayer.Geometry2d
         /// <returns>the bounding circle</returns>
         public static Circle BoundingCircleRectangle(Rectangle rec)
         {
-            // The cast to int truncates before dividing, so the radius can be slightly smaller
-            // than the true half diagonal and corners may fall just outside.
-            int radius = (int)GeomMath.Distance(new PointF(rec.Left,
-                rec.Top), new PointF(rec.Right, rec.Bottom)) / 2;
+            // The radius is rounded up from the integer centre to the farthest corner, so every
+            // corner lies inside the circle.
             int x = (rec.Left + rec.Right) / 2;
             int y = (rec.Top + rec.Bottom) / 2;
+            double dx = Math.Max(x - (double)rec.Left, rec.Right - (double)x);
+            double dy = Math.Max(y - (double)rec.Top, rec.Bottom - (double)y);
+            int radius = (int)Math.Ceiling(Math.Sqrt(dx * dx + dy * dy));
 
             return new Circle(x, y, radius);
         }
