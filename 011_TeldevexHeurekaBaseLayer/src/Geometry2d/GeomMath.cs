@@ -162,7 +162,8 @@ namespace Teldevex.Heureka.BaseLayer.Geometry2d
             }
 
             // Without an edge crossing, the circle is wholly inside or wholly outside, so the
-            // centre test decides it; this also misses a polygon lying fully inside the circle.
+            // centre test decides it; a polygon lying fully inside the circle has its end points in
+            // the circle and so counts as a crossing.
             if(!intersect) {
                 if(center) {
                     res = 1;
@@ -181,10 +182,9 @@ namespace Teldevex.Heureka.BaseLayer.Geometry2d
                 PointF p = new PointF(-1, -1);
                 for(int i = 0; i < numSamples; i++) {
                     float t = (float)(2 * Math.PI * r.NextDouble());
-                    // u is uniform in the radius, not its square, so samples cluster near the
-                    // centre and the estimate leans toward the central area rather than giving an
-                    // area-weighted share.
-                    float u = (float)(c.Radius * r.NextDouble());
+                    // u is drawn from the square root so samples are uniform over the circle's
+                    // area and the estimate gives an area-weighted share.
+                    float u = (float)(c.Radius * Math.Sqrt(r.NextDouble()));
                     p.X = c.Center.X + (float)(u * Math.Cos(t));
                     p.Y = c.Center.Y + (float)(u * Math.Sin(t));
                     if(Intersect2D.PointInPolygonF(p, poly)) { m++; }
