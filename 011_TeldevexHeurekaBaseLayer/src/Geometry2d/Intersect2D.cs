@@ -530,10 +530,12 @@ namespace Teldevex.Heureka.BaseLayer.Geometry2d
                     //intersection with left or right boundary of circle is possible
                     float x1 = Math.Min(l.P1.X, l.P2.X);
                     float x2 = Math.Max(l.P1.X, l.P2.X);
-                    // Strict bounds as in HLineSegmentCircleF: otherwise the closest point is an
-                    // end point, already tested.
-                    if(x1 < circ.Center.X) {
-                        if(x2 > circ.Center.X) {
+                    // X of the point on the line closest to the centre; it must lie strictly inside
+                    // the segment span, otherwise the closest point is an end point, already tested.
+                    double t = (((circ.Center.X - l.P1.X) * (double)xDif) + ((circ.Center.Y - l.P1.Y) * (double)yDif)) / (((double)xDif * xDif) + ((double)yDif * yDif));
+                    double footX = l.P1.X + (t * xDif);
+                    if(x1 < footX) {
+                        if(x2 > footX) {
                             //The equation of the line is y = mx + k
                             double m = yDif / xDif;
                             double k = l.P1.Y - (m * l.P1.X);
@@ -552,8 +554,10 @@ namespace Teldevex.Heureka.BaseLayer.Geometry2d
                     //intersection with top or bottom boundary of circle is possible
                     float y1 = Math.Min(l.P1.Y, l.P2.Y);
                     float y2 = Math.Max(l.P1.Y, l.P2.Y);
-                    if(y1 < circ.Center.Y) {
-                        if(y2 > circ.Center.Y) {
+                    double t = (((circ.Center.X - l.P1.X) * (double)xDif) + ((circ.Center.Y - l.P1.Y) * (double)yDif)) / (((double)xDif * xDif) + ((double)yDif * yDif));
+                    double footY = l.P1.Y + (t * yDif);
+                    if(y1 < footY) {
+                        if(y2 > footY) {
                             //The equation of the line is x = my + k
                             double m = xDif / yDif;
                             double k = l.P1.X - (m * l.P1.Y);
