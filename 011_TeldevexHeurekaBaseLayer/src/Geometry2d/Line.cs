@@ -81,6 +81,7 @@ public struct Line
     {
         // Dividing a double by zero gives infinity or NaN and does not throw, so a horizontal line
         // yields ±∞ or NaN from the division itself.
+        if (vertical) return refPoint1.X;
         try
         {
             return (y - b) / m;
