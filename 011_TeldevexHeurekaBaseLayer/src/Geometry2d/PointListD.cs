@@ -117,9 +117,9 @@ public class PointListD : IEnumerable<PointD>
         {
             points[i] = value;
 
-            // Grows the box only. If the old value at this slot was the extreme, the box stays too
-            // large.
-            updateBoundingBox(i);
+            // A full rescan is needed, because the old value at this slot may have defined an edge
+            // of the box.
+            updateBoundingBox();
         }
     }
 
