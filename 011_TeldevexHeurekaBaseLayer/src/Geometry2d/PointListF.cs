@@ -153,12 +153,13 @@ namespace Teldevex.Heureka.BaseLayer.Geometry2d
         public int Add(PointF p)
         {
             // Grows by a fixed 10 slots, so adding many points copies the array repeatedly. With
-            // maxPoints 0, an uninitialised list has points null and Array.Copy of length 0 would
-            // still be given a null source.
+            // maxPoints 0, an uninitialised list has points null, so there is nothing to copy.
             if(count >= maxPoints) {
                 PointF[] tmp = points;
                 points = new PointF[maxPoints + 10];
-                Array.Copy(tmp, points, maxPoints);
+                if(tmp != null) {
+                    Array.Copy(tmp, points, maxPoints);
+                }
                 maxPoints += 10;
             }
             points[count] = p;
