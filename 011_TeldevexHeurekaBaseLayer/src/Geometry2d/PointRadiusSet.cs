@@ -168,8 +168,7 @@ namespace Teldevex.Heureka.BaseLayer.Geometry2d
         string _treatmentUnitDescription = string.Empty;
 
         /// <summary>
-        /// Leaves the hole flags null; Add(PointListD) creates them, but Add(PointD[]) does not, so
-        /// hole queries fail on a shape built only that way.
+        /// Leaves the hole flags null; both Add overloads create them when a part is appended.
         /// </summary>
         public PolygonShape()
         {
@@ -198,7 +197,7 @@ namespace Teldevex.Heureka.BaseLayer.Geometry2d
         public PolygonShape(PolygonShape other)
         {
             // Create sets up one empty part and one hole flag per source part before they are
-            // overwritten here; part areas and the centroid are not copied.
+            // overwritten here; the centroid is not copied.
             Create(other.NumParts);
             for (int i = 0; i < other.NumParts; i++)
             {
@@ -207,6 +206,10 @@ namespace Teldevex.Heureka.BaseLayer.Geometry2d
             }
             _localSpace = other._localSpace;
             _bbox = other._bbox;
+            _bboxX = other._bboxX;
+            _bboxY = other._bboxY;
+            _bboxH = other._bboxH;
+            _partArea = other._partArea == null ? null : new List<double>(other._partArea);
         }
 
         public PointD Centroid { get { return _centroid; } set { _centroid = value; } }
@@ -275,7 +278,7 @@ namespace Teldevex.Heureka.BaseLayer.Geometry2d
 
         /// <summary>
         /// The first part with no points is filled before a new part is appended; a new part gets
-        /// no hole flag here.
+        /// a false hole flag.
         /// </summary>
         public void Add(PointD[] points)
         {
@@ -296,7 +299,7 @@ namespace Teldevex.Heureka.BaseLayer.Geometry2d
                     _vertices[pos].Add(point);
                 }
             } else {
-                _vertices.Add(new PointListD(points));
+                Add(new PointListD(points));
             }
         }
 
@@ -448,6 +451,9 @@ namespace Teldevex.Heureka.BaseLayer.Geometry2d
             for (int p = 0; p < NumParts; p++)
             {
                 int v = _vertices[p].Count;  // Number of vertices 
+                signedArea = 0.0;
+                cx = 0;
+                cy = 0;
 
                 for (int i = 0; i < v; i++)
                 {
@@ -462,7 +468,7 @@ namespace Teldevex.Heureka.BaseLayer.Geometry2d
                     cy += (y0 + y1) * (a);
                 }
 
-                // Nothing is reset between parts here, so the sums carry over from part to part.
+                // The sums are reset at the start of each part.
                 signedArea *= 0.5;
                 cx *= (1.0 / (6.0 * (signedArea)));
                 cy *= (1.0 / (6.0 * (signedArea)));
@@ -813,9 +819,8 @@ namespace Teldevex.Heureka.BaseLayer.Geometry2d
                 for (int i = 0; i < numSamples; i++)
                 {
                     double theta = r.NextDouble() * 2 * Math.PI;
-                    // Radius is uniform rather than square-root distributed, so samples crowd
-                    // toward the center and weight the inner circle more.
-                    double range = r.NextDouble() * c.Radius;
+                    // Radius is square-root distributed so samples are uniform over the circle area.
+                    double range = Math.Sqrt(r.NextDouble()) * c.Radius;
 
                     testPoint.X = c.Center.X + range * Math.Cos(theta);
                     testPoint.Y = c.Center.Y + range * Math.Sin(theta);
@@ -1005,6 +1010,10 @@ namespace Teldevex.Heureka.BaseLayer.Geometry2d
                     pts[p] = new PointD(x, y);
                 }
             }
+
+            double Cx = Centroid.X - _bboxX;
+            double Cy = _bboxH - (Centroid.Y - _bboxY);
+            Centroid = new PointD(Cx, Cy);
 
             _localSpace = true;
         }
