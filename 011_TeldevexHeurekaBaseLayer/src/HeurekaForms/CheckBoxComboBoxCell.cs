@@ -130,6 +130,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
                 BackColor = dataGridViewCellStyle.BackColor;
                 // Tick changes are routed to checkBoxChanged from here, when the grid applies the
                 // cell style during edit setup, rather than in a constructor.
+                CheckBoxCheckedChanged -= checkBoxChanged;
                 CheckBoxCheckedChanged += checkBoxChanged;
             }
 
