@@ -20,14 +20,14 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
             {
                 return base.CellTemplate;
             }
-            // Null passes the check; other values are accepted only when ComboTreeCell can be
-            // assigned to their type, which means ComboTreeCell or one of its base types, and
+            // Null passes the check; other values are accepted only when their type can be
+            // assigned to ComboTreeCell, which means ComboTreeCell or a type derived from it, and
             // anything else throws InvalidCastException.
             set
             {
                 // Ensure that the cell used for the template is a ComboTreeCell.
                 if (value != null &&
-                    !value.GetType().IsAssignableFrom(typeof(ComboTreeCell))) {
+                    !typeof(ComboTreeCell).IsAssignableFrom(value.GetType())) {
 
                     throw new System.InvalidCastException("Must be a ComboTreeCell");
                 }
