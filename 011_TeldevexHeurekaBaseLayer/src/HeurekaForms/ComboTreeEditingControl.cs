@@ -4,7 +4,7 @@
  * when the grid assigns another TreeView through EditingControlFormattedValue, and the grid reads
  * the same object back. Arrow and paging keys stay with the tree, while all others go to the grid.
  * OnValueChanged flags the edit, marks the grid's current cell dirty and raises ValueChanged,
- * whose handlers live in a static field shared across every instance.
+ * whose handlers are kept separately for each instance.
  */
 using System;
 using System.Windows.Forms;
@@ -18,10 +18,10 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
         private int rowIndex;
         private TreeView _value;
         /// <summary>
-        /// Static, so a handler added through any instance is raised by OnValueChanged on every
-        /// instance.
+        /// Per instance, so a handler added through an instance is raised only by that instance's
+        /// OnValueChanged.
         /// </summary>
-        private static event EventHandler _onValueChanged;
+        private event EventHandler _onValueChanged;
 
         public ComboTreeEditingControl()
         {
