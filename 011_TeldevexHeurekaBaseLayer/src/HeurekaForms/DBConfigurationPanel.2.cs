@@ -49,7 +49,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms {
       // the list or raise change events.
       _databaseServerComboBox.SelectedIndexChanged -= cmbSqlServerServer_SelectedIndexChanged;
       // Get last used databases, recreate combobox
-      for (int i = 0; i < 7; i++) {
+      for (int i = 0; i < 10; i++) {
         string db = configuration.GetStore("Recent Databases").GetString("RecentDb" + i.ToString(), "");
         // Server names are kept upper-case so duplicates differing only by case collapse into one
         // entry.
@@ -119,7 +119,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms {
       // SQL Server instance list.
       var view = Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32;
       using (RegistryKey hklm = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, view)) {
-        RegistryKey instance = hklm.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names\SQL", false);
+        using (RegistryKey instance = hklm.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names\SQL", false))
         if (instance != null) {
           foreach (string valueName in instance.GetValueNames()) {
             // The default instance is reached as plain LOCALHOST; named instances as
@@ -389,7 +389,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms {
       if (_isValidated == false) {
         if (userInputIsValid()) {
           ConnectionValidator validator = new ConnectionValidator(ConnectionType, ConnectionString, _configurationMode, _requiredTables, _dbCanBeEmpty);
-          ProgressForm progress = new ProgressForm(validator);
+          using (ProgressForm progress = new ProgressForm(validator))
           progress.ShowDialog();
           _connectionIsValid = validator.Status;
           _lastDbValidationError = validator.LastConnectionValidatorError;
@@ -708,6 +708,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms {
         _databaseServerComboBox.SelectedItem = selectedDbServer;
       }
       _databaseServerComboBox.SelectedIndexChanged += cmbSqlServerServer_SelectedIndexChanged;
+      OnDBChanged();
     }
 
     private void cmbSqlServerDatabase_TextChanged(object sender, System.EventArgs e) {
