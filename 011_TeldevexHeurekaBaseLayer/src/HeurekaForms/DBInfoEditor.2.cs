@@ -27,15 +27,17 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
             // MustExist is false.
             DbDescriptorAttribute attribute = (DbDescriptorAttribute)Attribute.GetCustomAttribute(context.PropertyDescriptor.PropertyType, typeof(DbDescriptorAttribute));
 
-            SelectDbDialog selector = new SelectDbDialog();
-            selector.Write = ! attribute.MustExist;
-            selector.ConnectionType = info.Type;
-            selector.ConnectionString = info.ConnectionString;
-            // OK yields a new DBInfo. Any other result returns the original instance, so the grid
-            // sees no change.
-            if (selector.ShowDialog() == System.Windows.Forms.DialogResult.OK)
-                return new DBInfo(selector.ConnectionType, selector.ConnectionString);
-            return info;
+            using (SelectDbDialog selector = new SelectDbDialog())
+            {
+                selector.Write = ! attribute.MustExist;
+                selector.ConnectionType = info.Type;
+                selector.ConnectionString = info.ConnectionString;
+                // OK yields a new DBInfo. Any other result returns the original instance, so the grid
+                // sees no change.
+                if (selector.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                    return new DBInfo(selector.ConnectionType, selector.ConnectionString);
+                return info;
+            }
         }
     }
 }

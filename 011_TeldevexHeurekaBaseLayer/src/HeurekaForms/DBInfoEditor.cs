@@ -29,18 +29,19 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
             // true turns the dialog's Write flag off.
             DbDescriptorAttribute da = (DbDescriptorAttribute)Attribute.GetCustomAttribute(context.PropertyDescriptor.PropertyType, typeof(DbDescriptorAttribute));
 
-            SelectDbDialog sdb = new SelectDbDialog();
+            using (SelectDbDialog sdb = new SelectDbDialog())
+            {
+                sdb.Write = !(da.MustExist);
+                sdb.ConnectionProvider = dbInfo.Provider;
+                sdb.ConnectionString = dbInfo.ConnectionString;
 
-            sdb.Write = !(da.MustExist);
-            sdb.ConnectionProvider = dbInfo.Provider;
-            sdb.ConnectionString = dbInfo.ConnectionString;
-
-            // Cancelling keeps the original instance; OK builds a new DBInfo from the dialog's
-            // type, provider and connection string.
-            if (sdb.ShowDialog() == System.Windows.Forms.DialogResult.OK)
-                return new DBInfo(sdb.DatabaseType, sdb.ConnectionProvider, sdb.ConnectionString);
-            else
-                return dbInfo;
+                // Cancelling keeps the original instance; OK builds a new DBInfo from the dialog's
+                // type, provider and connection string.
+                if (sdb.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                    return new DBInfo(sdb.DatabaseType, sdb.ConnectionProvider, sdb.ConnectionString);
+                else
+                    return dbInfo;
+            }
         }
     }
 }
