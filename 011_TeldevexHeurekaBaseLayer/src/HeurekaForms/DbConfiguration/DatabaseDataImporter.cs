@@ -49,7 +49,8 @@ public static class DatabaseDataImporter
 
             await using (var dataSourceDb = ForestDbContextFactory.CreateSqliteContext(inputFile))
             {
-                await using (var db = dbInfo.CreateForestContext())
+                var db = dbInfo.CreateForestContext();
+                try
                 {
                     // Both the source file and the target are updated first, so the copy runs
                     // between matching schemas.
@@ -61,6 +62,11 @@ public static class DatabaseDataImporter
                     var success = Result<ForestDbContext, Exception>.Success(db);
             
                     return success;
+                }
+                catch
+                {
+                    await db.DisposeAsync();
+                    throw;
                 }
             }
         }
