@@ -450,7 +450,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms {
 
         // The server is added to the list first so that setting SelectedItem can find it.
         addDatabaseToCombo(dataSource);
-        _databaseServerComboBox.SelectedItem = dataSource;
+        _databaseServerComboBox.SelectedItem = _databaseServerComboBox.Items.OfType<string>().FirstOrDefault(s => s.Equals(dataSource, StringComparison.OrdinalIgnoreCase));
         _userNameTextBox.Text = userName;
         _passwordTextBox.Text = password;
         // Index 0 of the authentication combo is Windows authentication and index 1 SQL Server

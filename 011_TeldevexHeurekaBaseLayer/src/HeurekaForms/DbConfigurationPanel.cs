@@ -346,7 +346,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
         bool withWindowsIntegratedSecurity;
         DBSql.ParseConnectionString(connectionString, out serverName, out databaseName, out userId, out password, out withWindowsIntegratedSecurity);
         addServerToCombo(serverName);
-        _serverComboBox.SelectedItem = serverName;
+        _serverComboBox.SelectedItem = _serverComboBox.Items.Cast<string>().FirstOrDefault(s => s.Equals(serverName, StringComparison.OrdinalIgnoreCase));
         _userNameTextBox.Text = userId;
         _passwordTextBox.Text = password;
         // Index 0 is Windows and index 1 is SQL login, matching the order of the dictionary bound
@@ -562,7 +562,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
         // If the server task was completed get the result
         _dbConfig.ServerStatus = await validateServerTask;
       }
-      catch (TaskCanceledException)
+      catch (OperationCanceledException)
       {
         validateServerTask?.Dispose();
         // Going back to Unvalidated shows the "validating" hint rather than an error. Through

@@ -521,6 +521,8 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
             if (serviceKey.GetValue("ImagePath") is not string imagePath)
                 return [];
             Match dataMatch = Regex.Match(imagePath, "-D\\s+\"([^\"]+)\"");
+            if (!dataMatch.Success)
+                return [];
             string confFile = Path.Combine(dataMatch.Success ? dataMatch.Groups[1].Value : null, "postgresql.conf");
             if (!File.Exists(confFile))
                 return [];
@@ -647,7 +649,8 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
                 _changingConnectionString = true;
                 var sb = new NpgsqlConnectionStringBuilder(connectionString);
                 addToComboBox(_serverComboBox, sb.Host);
-                _serverComboBox.SelectedItem = sb.Host;
+                _serverComboBox.SelectedItem = _serverComboBox.Items.Cast<string>().FirstOrDefault(s => s.Equals(sb.Host, StringComparison.OrdinalIgnoreCase));
+                _portTextBox.Text = sb.Port.ToString();
                 _userNameTextBox.Text = sb.Username ?? string.Empty;
                 try
                 {
@@ -686,7 +689,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
 
             if (!int.TryParse(_portTextBox.Text, out int port) || port < 0)
             {
-                LastDbValidationError = Resource1.DBConfigurationPanel_SqlAuthentication_UsernameError;
+                LastDbValidationError = "Port must be a valid number.";
                 return false;
             }
 
@@ -777,9 +780,9 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
         /// </summary>
         private async Task validateConnectionAsync()
         {
-            _cts?.Cancel();
-            _cts?.Dispose();
-            _cts = new CancellationTokenSource();
+            var oldCts = Interlocked.Exchange(ref _cts, new CancellationTokenSource());
+            oldCts?.Cancel();
+            oldCts?.Dispose();
 
             if (_dbConfig.ServerStatus == ConnectionStatus.Unvalidated)
             {
@@ -827,9 +830,10 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
                     throw new TimeoutException("Connection Failed: Database server connection attempt timed out.");
                 _dbConfig.ServerStatus = await validateServerTask;
             }
-            catch (TaskCanceledException)
+            catch (OperationCanceledException)
             {
-                validateServerTask?.Dispose();
+                if (validateServerTask?.IsCompleted == true)
+                    validateServerTask.Dispose();
                 _dbConfig.ServerStatus = ConnectionStatus.Unvalidated;
             }
             catch (Exception e)
@@ -1048,7 +1052,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
             {
                 // Insert at start of list
                 if (_serverComboBox.Items.Cast<string>().Any(listItem => listItem.Equals(item, StringComparison.InvariantCultureIgnoreCase)))
-                    _serverComboBox.Items.Remove(item);
+                    _serverComboBox.Items.Remove(_serverComboBox.Items.Cast<string>().First(listItem => listItem.Equals(item, StringComparison.InvariantCultureIgnoreCase)));
                 _serverComboBox.Items.Insert(0, item);
                 _serverComboBox.SelectedItem = item;
             }

@@ -585,7 +585,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
                 var server = csb.DataSource;
                 // The server is added to the list first so that SelectedItem can find it.
                 addToComboBox(_serverComboBox, server);
-                _serverComboBox.SelectedItem = server;
+                _serverComboBox.SelectedItem = _serverComboBox.Items.Cast<string>().FirstOrDefault(s => s.Equals(server, StringComparison.OrdinalIgnoreCase));
                 if (csb.IntegratedSecurity)
                 {
                     _authenticationComboBox.SelectedIndex = 0;
@@ -778,11 +778,11 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
 
         private async Task validateConnectionAsync()
         {
-            // Cancels the previous run's token so its polling loop stops waiting before this run
-            // replaces the shared source.
-            _cts?.Cancel();
-            _cts?.Dispose();
-            _cts = new CancellationTokenSource();
+            // Replaces the shared source, then cancels the previous run's token so its polling
+            // loop stops waiting.
+            var oldCts = Interlocked.Exchange(ref _cts, new CancellationTokenSource());
+            oldCts?.Cancel();
+            oldCts?.Dispose();
 
             // this serves two purposes: update connection status and update drop again if needed
             if (_dbConfig.ServerStatus == ConnectionStatus.Unvalidated)
@@ -849,7 +849,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
 
                 _dbConfig.ServerStatus = await validateServerTask;
             }
-            catch (TaskCanceledException)
+            catch (OperationCanceledException)
             {
                 validateServerTask?.Dispose();
                 // A cancelled run falls back to Unvalidated, so the run that replaced it validates

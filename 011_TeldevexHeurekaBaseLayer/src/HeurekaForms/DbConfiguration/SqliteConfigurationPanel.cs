@@ -543,9 +543,9 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
 
         private async Task validateConnectionAsync()
         {
-            _cts?.Cancel();
-            _cts?.Dispose();
-            _cts = new CancellationTokenSource();
+            var oldCts = Interlocked.Exchange(ref _cts, new CancellationTokenSource());
+            oldCts?.Cancel();
+            oldCts?.Dispose();
 
             // The token only keeps queued work from starting; work already running is not
             // interrupted.
