@@ -234,7 +234,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
         /// </summary>
         private bool openCreateDatabaseDialog()
         {
-            var createDialog = new CreateForestDBTinyDialog();
+            using var createDialog = new CreateForestDBTinyDialog();
             if (createDialog.ShowDialog() != DialogResult.Yes)
             {
                 return false;
