@@ -366,7 +366,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
     {
       return isWindowsAuthentication() ?
         DBSql.BuildConnectionString(server, database) :
-        DBSql.BuildConnectionString(server, database, _userNameTextBox.Text, _passwordTextBox.Text, true);
+        DBSql.BuildConnectionString(server, database, _dbConfig.UserName, _dbConfig.Password, true);
     }
 
     private string buildSqlServerConnectionString(string server)

@@ -125,7 +125,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
 
         /// <summary>
         /// Rebuilt on every read from DbConfig's server and database names and authentication mode.
-        /// The user name and password come straight from the text boxes (see
+        /// The user name and password also come from DbConfig (see
         /// buildConnectionString).
         /// </summary>
         public override string ConnectionString => buildConnectionString(_dbConfig.ServerName, _dbConfig.DatabaseName);
@@ -248,26 +248,31 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
 
         private async Task updateDatabaseNameComboBoxAsync()
         {
-            try
+            // The list can only be read from a reachable server, so any other status leaves
+            // the current items as they are.
+            if (_dbConfig.ServerStatus != ConnectionStatus.Valid)
+                return;
+            // Captured before the await so the choice in effect when the refresh began can be
+            // selected again in the new list.
+            var selectedDb = _dbConfig.DatabaseName;
+            var databases = await readDatabasesAsync();
+            removeInvalidDatabaseTypes(_dbConfig.ServerName, databases);
+            // The item update runs on the UI thread, because this method runs on a pool thread
+            // under Task.Run.
+            BeginInvoke(new Action(() =>
             {
-                removeListeners();
-                // The list can only be read from a reachable server, so any other status leaves
-                // the current items as they are.
-                if (_dbConfig.ServerStatus != ConnectionStatus.Valid)
-                    return;
-                // Captured before the await so the choice in effect when the refresh began can be
-                // selected again in the new list.
-                var selectedDb = _dbConfig.DatabaseName;
-                var databases = await readDatabasesAsync();
-                removeInvalidDatabaseTypes(_dbConfig.ServerName, databases);
-                // The item update runs on the UI thread, because this method runs on a pool thread
-                // under Task.Run.
-                BeginInvoke(new Action(() => updateDatabaseComboBox(databases, selectedDb)));
-            }
-            finally
-            {
-                addListeners();
-            }
+                try
+                {
+                    removeListeners();
+                    updateDatabaseComboBox(databases, selectedDb);
+                }
+                finally
+                {
+                    addListeners();
+                }
+                // One pass copies the refilled selection into DbConfig.
+                onDbChanged();
+            }));
         }
 
         private void enableDatabaseName(bool enabled)
@@ -622,12 +627,12 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
 
         private string buildConnectionString(string server, string database)
         {
-            // SQL login passes the text box contents as credentials. Windows login passes nulls
-            // and true for integrated security.
+            // SQL login passes the user name and password last copied into DbConfig as
+            // credentials. Windows login passes nulls and true for integrated security.
             if (!isWindowsAuthentication())
             {
-                return DbConnectionStringBuilder.SqlServer(server, database, _userNameTextBox.Text,
-                    _passwordTextBox.Text, false);
+                return DbConnectionStringBuilder.SqlServer(server, database, _dbConfig.UserName,
+                    _dbConfig.Password, false);
             }
 
             return DbConnectionStringBuilder.SqlServer(server, database, null, null, true);
@@ -851,7 +856,8 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
             }
             catch (OperationCanceledException)
             {
-                validateServerTask?.Dispose();
+                if (validateServerTask?.IsCompleted == true)
+                    validateServerTask.Dispose();
                 // A cancelled run falls back to Unvalidated, so the run that replaced it validates
                 // the server again.
                 _dbConfig.ServerStatus = ConnectionStatus.Unvalidated;
