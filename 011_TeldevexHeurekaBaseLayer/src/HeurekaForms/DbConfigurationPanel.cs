@@ -36,6 +36,9 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
     private bool _changingConnectionString; //Indicates that we are currently changing connection string, blockes the triggering of eventhandler OnDBChanged    
     private CancellationTokenSource _cts; 
 
+    private readonly object _ctsLock = new object();
+    private readonly AsyncLocal<CancellationToken> _runToken = new AsyncLocal<CancellationToken>();
+
     public DbConfigurationPanel()
     {
       InitializeComponent();
@@ -105,7 +108,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
       var config = Configuration.Instance;
       loadDefaultServers();
       //Add recent databases to combobox (they are already ordered)
-      for (int i = 0; i < 7; i++)
+      for (int i = 0; i < 10; i++)
       {
         string s = config.GetStore("Recent Databases").GetString("RecentDb" + i.ToString(), "");
         s = s.ToUpper();
@@ -172,7 +175,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
         removeInvalidDatabaseTypes(_dbConfig.ServerName, databases);
         // The combo box is filled on the UI thread. Items that no longer exist are dropped, and
         // the earlier name is reselected only if it is still in the list.
-        BeginInvoke(new Action(() => updateDatabaseComboBox(databases, selectedDb)));
+        Invoke(new Action(() => updateDatabaseComboBox(databases, selectedDb)));
       }
       finally
       {
@@ -244,7 +247,8 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
         // The key is opened read-only. Its value names are the local instance names, where
         // MSSQLSERVER is the default instance, shown as LOCALHOST, and a named instance X becomes
         // LOCALHOST\X.
-        RegistryKey instanceKey = hklm.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names\SQL", false);  //false, we are only reading it
+        using (RegistryKey instanceKey = hklm.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names\SQL", false))  //false, we are only reading it
+        {
         if (instanceKey == null)
           return sqlInstances;
 
@@ -258,6 +262,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
           {
             sqlInstances.Add("LOCALHOST" + @"\" + instanceName.ToUpper());
           }
+        }
         }
       }
       return sqlInstances;
@@ -503,16 +508,20 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
     {
       // Cancels and replaces the token of any validation still running. Each field change starts a
       // new run through OnDBChanged, and only the newest run should finish.
-      _cts?.Cancel();
-      _cts?.Dispose();
-      _cts = new CancellationTokenSource();
+      lock (_ctsLock)
+      {
+        _cts?.Cancel();
+        _cts?.Dispose();
+        _cts = new CancellationTokenSource();
+        _runToken.Value = _cts.Token;
+      }
 
       // Do not validate the server again if the server is already valid.
       if (_dbConfig.ServerStatus == ConnectionStatus.Unvalidated)
       {
         await validateServerInputAsync();
         // Start updating the possible databases.
-        await Task.Run(updateDatabaseNameComboBoxAsync, _cts.Token);
+        await Task.Run(updateDatabaseNameComboBoxAsync, _runToken.Value);
       }
 
       BeginInvoke(new Action(() =>
@@ -530,7 +539,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
       Task<ConnectionStatus> validateServerTask = null;
       try
       {
-        validateServerTask = Task.Run(isServerValid, _cts.Token);
+        validateServerTask = Task.Run(isServerValid, _runToken.Value);
         int maxTime = 5000;
         int timeStep = 200;
         int t = 0;
@@ -544,7 +553,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
           if (t >= timeStep)
             reportValidationProgress(100 * t / maxTime);
 
-          await Task.Delay(timeStep, _cts.Token);
+          await Task.Delay(timeStep, _runToken.Value);
 
           // Re-evaluates the database field's enabled state once, after the first delay, while the
           // server check is still running.
@@ -552,7 +561,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
             BeginInvoke(new Action(() =>
             { enabledDatabaseName(_dbConfig.ServerStatus == ConnectionStatus.Valid); }));
 
-          _cts.Token.ThrowIfCancellationRequested();
+          _runToken.Value.ThrowIfCancellationRequested();
         }
 
         // If the timeclock was exceeded and the task not completed inducate this
@@ -564,7 +573,8 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
       }
       catch (OperationCanceledException)
       {
-        validateServerTask?.Dispose();
+        if (validateServerTask?.IsCompleted == true)
+          validateServerTask.Dispose();
         // Going back to Unvalidated shows the "validating" hint rather than an error. Through
         // DbConfig this also resets the database status.
         _dbConfig.ServerStatus = ConnectionStatus.Unvalidated;
@@ -598,7 +608,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
       }
 
       // Check if the database exists (Asserts ServerStatus == Valid)
-      _dbConfig.DatabaseStatus = await Task.Run(DbExists, _cts.Token) ? ConnectionStatus.Valid : ConnectionStatus.ValidButNotFound;
+      _dbConfig.DatabaseStatus = await Task.Run(DbExists, _runToken.Value) ? ConnectionStatus.Valid : ConnectionStatus.ValidButNotFound;
     }
     public void ClearDatabaseNames()
     {

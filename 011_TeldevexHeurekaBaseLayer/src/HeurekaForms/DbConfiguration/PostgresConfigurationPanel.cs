@@ -357,7 +357,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
         }
 
         /// <summary>
-        /// Merges the detected local hosts with up to seven stored entries, upper-cased and
+        /// Merges the detected local hosts with up to ten stored entries, upper-cased and
         /// de-duplicated ignoring case, so a detected "localhost" and a stored "LOCALHOST" are kept
         /// only once. The first entry is then selected if the list is not empty.
         /// </summary>
@@ -365,7 +365,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
         {
             var serverSet = getServerInstances().ToHashSet(StringComparer.InvariantCultureIgnoreCase);
 
-            for (int i = 0; i < 7; ++i) // Last 7 DBs for this type
+            for (int i = 0; i < 10; ++i) // Last 10 DBs for this type
             {
                 string server = GetDatabaseFromStore(i).ToUpper();
                 if (server.Length > 0)
@@ -1003,8 +1003,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
 
         /// <summary>
         /// Stores up to the first ten server entries in list order, and the selection handlers keep
-        /// the latest choice at the front. The next construction reads back only the first seven of
-        /// them.
+        /// the latest choice at the front. The next construction reads all ten of them back.
         /// </summary>
         private void DBConfigurationPanel_Leave(object sender, EventArgs e)
         {

@@ -177,10 +177,10 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
         {
             // get instances of sql server
             var servers = getServerInstances().ToHashSet(StringComparer.InvariantCultureIgnoreCase);
-            // Reads the first seven stored recent entries. Upper-casing gives stored and registry
+            // Reads the ten stored recent entries. Upper-casing gives stored and registry
             // names one display form. The case-insensitive set drops duplicates, so "localhost"
             // from the store and "LOCALHOST" from the registry give one entry.
-            for (var i = 0; i < 7; i++)
+            for (var i = 0; i < 10; i++)
             {
                 var dbFromStore = GetDatabaseFromStore(i);
                 dbFromStore = dbFromStore.ToUpper();
@@ -336,7 +336,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
 
             using (var hklm = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, registryView))
             {
-                var key = hklm.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names\SQL", false);
+                using var key = hklm.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names\SQL", false);
                 // Without the instance key no local instance is listed, and the empty list is
                 // returned.
                 if (key == null)
@@ -1029,7 +1029,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
             var config = Teldevex.Heureka.BaseLayer.ConfigurationHandling.Configuration.Instance;
             // Saves at most the first ten servers. Index 0 holds the most recently used, because
             // selecting or leaving the box moves a server to the front. initializeServerComboBox
-            // reads back slots 0 to 6.
+            // reads back slots 0 to 9.
             for (var i = 0; i < Math.Min(10, _serverComboBox.Items.Count); i++)
                 config.GetStore(ml.ml_string(55, "Recent Databases"))
                     .SetString(GetDatabaseStoreId(i), (string) _serverComboBox.Items[i]);
