@@ -41,10 +41,13 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
                 }
                 else if (content.Control != requestedControl)
                 {
-                    // With a callback, the old control is handed to it and the content is not
-                    // reassigned here.
+                    // With a callback, the old control is handed to it and is then replaced by the
+                    // new control.
                     if (closeControl != null)
+                    {
                         closeControl(content.Control);
+                        content.Control = requestedControl;
+                    }
                     else
                     {
                         // The old control is disposed before the swap, so callers must not keep

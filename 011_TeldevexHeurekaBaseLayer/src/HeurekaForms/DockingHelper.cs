@@ -44,9 +44,12 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
 				else if (content.Control != control)
 				{
 					// With a callback, the old control is handed to it instead of being disposed,
-					// and content.Control is left unchanged here.
+					// and is then replaced by the new control.
 					if (closeControl != null)
+					{
 						closeControl.Invoke(content.Control);
+						content.Control = control;
+					}
 					else
 					{
 						content.Control.Dispose();
