@@ -33,8 +33,8 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
 
         public static DialogResult Show(String text, String caption, String settingsKey, DontShowAgainButtons buttons, IWin32Window owner = null)
         {
-            DontShowAgainInfoBox box = new DontShowAgainInfoBox(text, caption, settingsKey, buttons);
-            return box.ShowDialogOrGetLastValue(owner);
+            using (DontShowAgainInfoBox box = new DontShowAgainInfoBox(text, caption, settingsKey, buttons))
+                return box.ShowDialogOrGetLastValue(owner);
         }
 
         private DontShowAgainInfoBox(String text, String caption, String settingsKey, DontShowAgainButtons buttons)
