@@ -28,6 +28,17 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
         {
             this.dateTimePickerLeft.Format = DateTimePickerFormat.Short;
             this.dateTimePickerRight.Format = DateTimePickerFormat.Short;
+            this.dateTimePickerLeft.ValueChanged += new EventHandler(OnPickerValueChanged);
+            this.dateTimePickerRight.ValueChanged += new EventHandler(OnPickerValueChanged);
+        }
+
+        private void OnPickerValueChanged(object sender, EventArgs e)
+        {
+            valueChanged = true;
+            if (dataGridView != null)
+            {
+                dataGridView.NotifyCurrentCellDirty(true);
+            }
         }
 
         public object DateTo
@@ -162,8 +173,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
         {
             get
             {
-                // The grid sets and clears this flag. Nothing in this class raises it when a
-                // picker changes.
+                // The grid sets and clears this flag. A change in either picker also raises it.
                 return valueChanged;
             }
             set
