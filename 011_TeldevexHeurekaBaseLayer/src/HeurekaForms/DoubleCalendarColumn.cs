@@ -23,7 +23,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
             set
             {
                 // Ensure that the cell used for the template is a DoubleCalendarCell.
-                if (value != null &&!value.GetType().IsAssignableFrom(typeof(DoubleCalendarCell)))
+                if (value != null && !(value is DoubleCalendarCell))
                 {
                     throw new InvalidCastException("Must be a DoubleCalendarCell");
                 }

@@ -27,10 +27,10 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
 			set
 			{
 				// Ensure that the cell used for the template is a PropertyModifierCell.
-				if ((value != null) && !value.GetType().IsAssignableFrom(typeof(PropertyModifierCell)))
+				if ((value != null) && !(value is PropertyModifierCell))
 				{
-					// Null passes through; any other template must be of a type to which
-					// PropertyModifierCell can be assigned, otherwise this throws.
+					// Null passes through; any other template must be a PropertyModifierCell or
+					// derived from it, otherwise this throws.
 					throw new InvalidCastException("Must be a PropertyModifierCell");
 				}
 				base.CellTemplate = value;
