@@ -13,7 +13,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
     {
         DataGridView dataGridView;
         /// <summary>
-        /// Holds whatever the grid last assigned through EditingControlValueChanged.
+        /// Set when either picker's date changes, or to whatever the grid last assigned through EditingControlValueChanged.
         /// </summary>
         private bool valueChanged = false;
         int rowIndex;
@@ -23,6 +23,17 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
             // Short format shows the date only, matching the cell's "d" format.
             this.dateTimePickerLeft.Format = DateTimePickerFormat.Short;
             this.dateTimePickerRight.Format = DateTimePickerFormat.Short;
+            this.dateTimePickerLeft.ValueChanged += new EventHandler(picker_ValueChanged);
+            this.dateTimePickerRight.ValueChanged += new EventHandler(picker_ValueChanged);
+        }
+
+        private void picker_ValueChanged(object sender, EventArgs e)
+        {
+            valueChanged = true;
+            if (dataGridView != null)
+            {
+                dataGridView.NotifyCurrentCellDirty(true);
+            }
         }
 
         public object DateTo
