@@ -22,7 +22,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
         {
             base.InitializeEditingControl(rowIndex, initialFormattedValue, dataGridViewCellStyle);
 
-            (DataGridView.EditingControl as DoubleComboEditingControl).Value = "kalle";
+            (DataGridView.EditingControl as DoubleComboEditingControl).Value = initialFormattedValue as string;
         }
 
         /// <summary>
