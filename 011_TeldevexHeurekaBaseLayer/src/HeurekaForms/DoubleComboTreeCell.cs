@@ -22,7 +22,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
         {
             base.InitializeEditingControl(rowIndex, initialFormattedValue, dataGridViewCellStyle);
 
-            (DataGridView.EditingControl as DoubleComboTreeEditingControl).Value = "kalle";
+            (DataGridView.EditingControl as DoubleComboTreeEditingControl).Value = Convert.ToString(this.GetValue(rowIndex));
         }
 
         public override Type EditType
