@@ -123,7 +123,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
 					button2.Show();
 				}
 
-				_reportButton.Visible = true;
+				_reportButton.Visible = allowReport;
 			}
 			else
 			{
@@ -140,7 +140,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
 		/// </summary>
 		private void updateDetails()
 		{
-			linkLabel1.Text = textBox1.Visible ? "Hide Details" : "Show Details";
+			linkLabel1.Text = !splitContainer1.Panel2Collapsed ? "Hide Details" : "Show Details";
 
 			if (!splitContainer1.Panel2Collapsed)
 			{
@@ -179,7 +179,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
 		{
 			// Opens modally with the summary, which stays null when the dialog was built without
 			// an exception.
-			var emailReportDialog = new EmailReportDialog(_technicalDetails);
+			using var emailReportDialog = new EmailReportDialog(_technicalDetails);
 			emailReportDialog.ShowDialog();
 		}
 
