@@ -60,7 +60,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
                 char c = refined[i];
 
                 //if is a letter or digit or underscore
-                if (!((c >= '0' && c <= '9') || ( c >= 'A' && c <= 'z' ) || c == '_' ))
+                if (!((c >= '0' && c <= '9') || ( c >= 'A' && c <= 'Z' ) || ( c >= 'a' && c <= 'z' ) || c == '_' ))
                 {
                     continue;
                 }
