@@ -125,6 +125,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
 		private void initializeObjects()
 		{
 			this.comboBox1.Items.Clear();
+			this._objects.RemoveAll(delegate(object item) { return item == null; });
 
 			foreach(object _object in this._objects)
 			{
@@ -159,6 +160,11 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
 			else
 			{
 				// With no entries, no index change is raised, so the grid is cleared here.
+				System.ComponentModel.INotifyPropertyChanged shownNotifyPropertyChanged = this.propertyGrid1.SelectedObject as System.ComponentModel.INotifyPropertyChanged;
+				if(shownNotifyPropertyChanged != null)
+				{
+					shownNotifyPropertyChanged.PropertyChanged -= this.propertyChanger_PropertyChanged;
+				}
 				this.propertyGrid1.SelectedObject = null;
 			}
 		}
@@ -227,6 +233,10 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
 				if(components != null)
 				{
 					components.Dispose();
+				}
+				if(this._environmentService != null)
+				{
+					this._environmentService.SelectedObjectChanged -= this._environmentService_SelectedObjectChanged;
 				}
 			}
 			base.Dispose( disposing );
