@@ -155,11 +155,11 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
 
 		// Notify the DataGridView that the contents of the cell
 		// have changed.
-		private static event EventHandler _onValueChanged;
+		private event EventHandler _onValueChanged;
 
 		/// <summary>
-		/// Requires EditingControlDataGridView to be set. The handler list is a static field shared
-		/// by all instances, so a subscriber is called for changes in any instance.
+		/// Requires EditingControlDataGridView to be set. The handler list belongs to this instance,
+		/// so a subscriber is called only for changes in this instance.
 		/// </summary>
 		protected void OnValueChanged(EventArgs eventargs)
 		{
