@@ -209,11 +209,13 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
         /// <returns>true if the database was created</returns>
         private bool openCreateDatabaseDialog()
         {
-            var createDB = new CreateForestDBTinyDialog();
-            // The && short-circuits, so the database is created only if the user answered Yes; any
-            // other answer returns false without touching the server.
-            return (createDB.ShowDialog() == DialogResult.Yes)
-                && (createDatabase(createDB.IncludeDemoData));
+            using (var createDB = new CreateForestDBTinyDialog())
+            {
+                // The && short-circuits, so the database is created only if the user answered Yes; any
+                // other answer returns false without touching the server.
+                return (createDB.ShowDialog() == DialogResult.Yes)
+                    && (createDatabase(createDB.IncludeDemoData));
+            }
         }
 
         private bool createDatabase(bool includeDemoData)
@@ -226,7 +228,11 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
                 var scriptFolderPath = getScriptFolder();
                 // The structure script is read fully into memory before any dialog is shown, so a
                 // missing script file fails here, before any database work starts.
-                var dbStructureScript = new StreamReader(Path.Combine(scriptFolderPath, StructureFileName)).ReadToEnd();
+                string dbStructureScript;
+                using (var scriptReader = new StreamReader(Path.Combine(scriptFolderPath, StructureFileName)))
+                {
+                    dbStructureScript = scriptReader.ReadToEnd();
+                }
                 var dataSetFileName = string.Empty;
                 if (includeDemoData)
                 {
@@ -292,7 +298,10 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
                 {
                     if (error != null)
                     {
-                        new ErrorDialog(error, true).ShowDialog();
+                        using (var errorDialog = new ErrorDialog(error, true))
+                        {
+                            errorDialog.ShowDialog();
+                        }
                     }
                     else
                     {
