@@ -14,7 +14,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
         private bool valueChanged = false;
         int rowIndex;
         private TextEnumComboBox _textComboBox;
-        private static event EventHandler _onValueChanged;
+        private event EventHandler _onValueChanged;
 
         public TextAndComboBoxEditingControl()
         {
