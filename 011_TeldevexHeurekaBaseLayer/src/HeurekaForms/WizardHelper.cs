@@ -83,7 +83,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
             catch (Exception exc)
             {
                 // The error is shown modally first. Update then runs again on the earlier state.
-                new ErrorDialog(exc, true).ShowDialog();
+                using (ErrorDialog dialog = new ErrorDialog(exc, true)) dialog.ShowDialog();
                 _state = old;
                 _state.Update();
             }
@@ -100,7 +100,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
             }
             catch (Exception exc)
             {
-                new ErrorDialog(exc, true).ShowDialog();
+                using (ErrorDialog dialog = new ErrorDialog(exc, true)) dialog.ShowDialog();
                 _state = old;
                 _state.Update();
             }
@@ -117,7 +117,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
             }
             catch (Exception exc)
             {
-                new ErrorDialog(exc, true).ShowDialog();
+                using (ErrorDialog dialog = new ErrorDialog(exc, true)) dialog.ShowDialog();
                 _state = old;
                 _state.Update();
             }
