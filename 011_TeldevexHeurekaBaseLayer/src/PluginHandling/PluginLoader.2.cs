@@ -232,8 +232,8 @@ public static class PluginLoader
     }
 
     /// <summary>
-    /// Any exception while listing the folder or scanning a DLL stops the scan; plugins found
-    /// before it are still returned.
+    /// Any exception while listing the folder stops the scan; a DLL that fails to scan is skipped.
+    /// Plugins found are still returned.
     /// </summary>
     private static IList<IPlugin> LoadPluginsFromPath(Type type, string path)
     {
@@ -255,8 +255,14 @@ public static class PluginLoader
             FileInfo[] array = files;
             foreach (FileInfo fileInfo in array)
             {
-                IList<IPlugin> list = LoadPluginFromAssembly(type, fileInfo.FullName);
-                result.AddRange(list);
+                try
+                {
+                    IList<IPlugin> list = LoadPluginFromAssembly(type, fileInfo.FullName);
+                    result.AddRange(list);
+                }
+                catch (Exception ex)
+                {
+                }
             }
         }
         catch (Exception ex)
