@@ -18,6 +18,8 @@ namespace Teldevex.Heureka.BaseLayer.SerializationManagement
     {
         private static bool _ignoringVersion = false;
         private static bool _ignoreVersionConfigured = false;
+        private static readonly object _versionLock = new object();
+        private static int _versionUsers = 0;
         private static readonly ConcurrentDictionary<Type, XmlSerializer> _xmlDeserializerCache = new ConcurrentDictionary<Type, XmlSerializer>();
         public static IList<string> GetSerializedNames(this SerializationInfo info)
         {
@@ -32,8 +34,11 @@ namespace Teldevex.Heureka.BaseLayer.SerializationManagement
 
         public static void ConfigureAlwaysVersionAgnostic()
         {
-            enableVersionAgnosticDeserialization();
-            _ignoreVersionConfigured = true;
+            lock (_versionLock)
+            {
+                enableVersionAgnosticDeserialization();
+                _ignoreVersionConfigured = true;
+            }
         }
 
         public static object DeserializeAsVersionAgnostic(Stream stream, Func<Stream, object> deserializer)
@@ -54,24 +59,38 @@ namespace Teldevex.Heureka.BaseLayer.SerializationManagement
 
         private static void enableVersionAgnosticDeserialization()
         {
-            if (_ignoreVersionConfigured || _ignoringVersion)
-                return;
+            lock (_versionLock)
+            {
+                if (_ignoreVersionConfigured)
+                    return;
 
-            AssemblyLoadContext.Default.Resolving +=
-                IgnoreAssemblyVersion;
+                _versionUsers++;
 
-            _ignoringVersion = true;
+                if (_ignoringVersion)
+                    return;
+
+                AssemblyLoadContext.Default.Resolving +=
+                    IgnoreAssemblyVersion;
+
+                _ignoringVersion = true;
+            }
         }
 
         private static void disableVersionAgnosticDeserialization()
         {
-            if (_ignoreVersionConfigured || !_ignoringVersion)
-                return;
+            lock (_versionLock)
+            {
+                if (_ignoreVersionConfigured || !_ignoringVersion)
+                    return;
 
-            AssemblyLoadContext.Default.Resolving -=
-                IgnoreAssemblyVersion;
+                if (--_versionUsers > 0)
+                    return;
 
-            _ignoringVersion = false;
+                AssemblyLoadContext.Default.Resolving -=
+                    IgnoreAssemblyVersion;
+
+                _ignoringVersion = false;
+            }
         }
 
         private static Func<AssemblyLoadContext, AssemblyName, Assembly> IgnoreAssemblyVersion
