@@ -31,6 +31,7 @@ namespace Teldevex.Heureka.BaseLayer.SerializationManagement
             BinaryFormatter bf = new BinaryFormatter();
             stream.Position = 0;
             bf.Serialize(stream, serializableObject);
+            stream.SetLength(stream.Position);
             stream.Flush();
         }
 

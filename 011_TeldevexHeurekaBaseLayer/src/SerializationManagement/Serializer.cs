@@ -24,6 +24,7 @@ public static class Serializer<T> where T : class {
 		BinaryFormatter bformatter = new BinaryFormatter();
 		stream.Position = 0;
 		bformatter.Serialize(stream, serializableObject);
+		stream.SetLength(stream.Position);
 		stream.Flush();
 	}
 }
