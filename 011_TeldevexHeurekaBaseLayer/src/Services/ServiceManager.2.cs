@@ -49,10 +49,15 @@ namespace Teldevex.Heureka.BaseLayer.Services
                     if (serviceType != null)
                     {
                         loadService(serviceType, null);
+                        service = _services[_services.Count - 1];
+                        if (_activated)
+                        {
+                            service.Activate();
+                        }
                     }
                 }
 
-                if (!_typeToService.TryGetValue(typeof(T), out service))
+                if (service == null)
                 {
                     throw new HeurekaModelErrorException("Service of type " + typeof(T).Name + " not loaded");
                 }

@@ -82,11 +82,14 @@ namespace Teldevex.Heureka.BaseLayer.Services
                     foreach (Type t in TypeSearcher<ServiceAttribute>.GetTypes(System.Reflection.Assembly.GetCallingAssembly()).Keys.Where(t => typeof(T).IsAssignableFrom(t)))
                     {
                         loadService(t, null);
+                        service = _services[_services.Count - 1];
+                        if (_activated)
+                            service.Activate();
                         break;
                     }
                 }
 
-                if (!_typeToService.TryGetValue(typeof(T), out service))
+                if (service == null)
                 {
                     throw new HeurekaModelErrorException(String.Format("Service of type {0} not loaded", typeof(T).Name));
                 }
