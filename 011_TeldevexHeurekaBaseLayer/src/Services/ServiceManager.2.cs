@@ -25,7 +25,10 @@ namespace Teldevex.Heureka.BaseLayer.Services
 
         public void AddService(IService service)
         {
-            loadService(service.GetType(), service);
+            lock (_lock)
+            {
+                loadService(service.GetType(), service);
+            }
         }
 
         public bool IsServiceLoaded<T>()
@@ -173,10 +176,12 @@ namespace Teldevex.Heureka.BaseLayer.Services
 
             IService prevService = null;
 
-            if (_typeToService.TryGetValue(interfaceType, out prevService)
-                && prevService != serviceToAdd)
+            if (_typeToService.TryGetValue(interfaceType, out prevService))
             {
-                prevService.Deactivate();
+                if (prevService != serviceToAdd)
+                {
+                    prevService.Deactivate();
+                }
                 _services.Remove(prevService);
             }
             _services.Add(serviceToAdd);

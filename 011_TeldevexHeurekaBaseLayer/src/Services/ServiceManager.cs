@@ -48,7 +48,10 @@ namespace Teldevex.Heureka.BaseLayer.Services
         /// <param name="service">The service to add.</param>
         public void AddService(IService service)
         {
-            loadService(service.GetType(), service);
+            lock (_lock)
+            {
+                loadService(service.GetType(), service);
+            }
         }
 
 
@@ -221,8 +224,8 @@ namespace Teldevex.Heureka.BaseLayer.Services
                 if (!Object.ReferenceEquals(existingService, serviceToAdd))
                 {
                     existingService.Deactivate();
-                    _services.Remove(existingService);
                 }
+                _services.Remove(existingService);
             }
 
             _services.Add(serviceToAdd);
