@@ -171,6 +171,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB
 
                     if (result == DialogResult.OK)
                     {
+                        result = DialogResult.Cancel;
+                    }
+                    else if (result == DialogResult.Cancel)
+                    {
                         result = DialogResult.OK;
                     }
                 }
@@ -234,7 +238,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest.DB
             {
                 // Any exception, including one thrown during init, is shown to the user and ends
                 // in the false return below.
-                MessageBox.Show(String.Format("An error occured during database upgrade. " + Environment.NewLine + ex.Message, DBFactory.GetDB(dbInfo).DatabaseName),
+                MessageBox.Show(String.Format("An error occured during database upgrade. " + Environment.NewLine + "{1}", DBFactory.GetDB(dbInfo).DatabaseName, ex.Message),
                         "Forest Db Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
             finally
