@@ -59,11 +59,11 @@ namespace Teldevex.Heureka.BaseLayer.UICommands {
             if (!tabPageExists || _newTab) {
                 if(parentTabGroupLeaf != null) {
                     addPage(parentTabGroupLeaf, tabPage);
-                    // Selects by name, which finds the first page with that name in the leaf.
-                    parentTabGroupLeaf.TabPages[_tabName].Selected = true;
+                    // Selects the page that was just added.
+                    tabPage.Selected = true;
                 } else {
                     addPage(tabGroupLeaf, tabPage);
-                    tabGroupLeaf.TabPages[_tabName].Selected = true;
+                    tabPage.Selected = true;
                 }
             }
             else {

@@ -96,12 +96,12 @@ namespace Teldevex.Heureka.BaseLayer.UICommands
                 if (parentTabGroup != null)
                 {
                     addPage(parentTabGroup, tabPage);
-                    parentTabGroup.TabPages[_tabName].Selected = true;
+                    tabPage.Selected = true;
                 }
                 else
                 {
                     addPage(rootTabGroup, tabPage);
-                    rootTabGroup.TabPages[_tabName].Selected = true;
+                    tabPage.Selected = true;
                 }
             }
             else
