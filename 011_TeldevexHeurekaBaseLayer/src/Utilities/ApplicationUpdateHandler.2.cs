@@ -170,17 +170,19 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
 
         private Version getLatestVersionMSI()
         {
-            WebClient fileRead = new WebClient();
+            using (WebClient fileRead = new WebClient())
             try
             {
 
-                StreamReader strIn = new StreamReader(fileRead.OpenRead(VersionXMLUrl));
-                string processType = getProcessType();
+                using (StreamReader strIn = new StreamReader(fileRead.OpenRead(VersionXMLUrl)))
+                {
+                    string processType = getProcessType();
 
-                string strText = strIn.ReadToEnd();
-                int startStr = strText.IndexOf("<" + processType + ">", 0, StringComparison.InvariantCulture) + 5;
-                int length = strText.IndexOf("</" + processType + ">", 0, StringComparison.InvariantCulture) - startStr;
-                return new Version(strText.Substring(startStr, length));
+                    string strText = strIn.ReadToEnd();
+                    int startStr = strText.IndexOf("<" + processType + ">", 0, StringComparison.InvariantCulture) + 5;
+                    int length = strText.IndexOf("</" + processType + ">", 0, StringComparison.InvariantCulture) - startStr;
+                    return new Version(strText.Substring(startStr, length));
+                }
 
             }
             catch
@@ -229,6 +231,8 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
         {
             // This triggers when the update has been installed, the application is then restarted.
             _clickOnceUpdateInProgress = false;
+            if (e.Cancelled || e.Error != null)
+                return;
             Application.Restart();
         }
 

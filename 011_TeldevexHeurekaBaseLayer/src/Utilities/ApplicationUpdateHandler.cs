@@ -163,6 +163,8 @@ public class ApplicationUpdateHandler : ILongRunningOperation, IBackgroundOperat
     private void clickOnceUpdate_UpdateCompleted(object sender, AsyncCompletedEventArgs e)
     {
         _clickOnceUpdateInProgress = false;
+        if (e.Cancelled || e.Error != null)
+            return;
         Application.Restart();
     }
 
