@@ -99,10 +99,10 @@ public class ApplicationUpdateHandler : ILongRunningOperation, IBackgroundOperat
 
     private Version getLatestVersionMSI()
     {
-        var webClient = new WebClient();
+        using var webClient = new WebClient();
         try
         {
-            var reader = new StreamReader(webClient.OpenRead(VersionXMLUrl));
+            using var reader = new StreamReader(webClient.OpenRead(VersionXMLUrl));
             var processType = getProcessType();
             var str2 = reader.ReadToEnd();
             int startIndex = str2.IndexOf("<" + processType + ">", 0, StringComparison.InvariantCulture) + 5;
