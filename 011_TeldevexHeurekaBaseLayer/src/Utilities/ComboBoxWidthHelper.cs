@@ -92,8 +92,12 @@ public static class ComboBoxWidthHelper
             var displayProp = obj.GetType().GetProperty(displayMemberName);
             if (displayProp != null)
             {
-                var displayStr = displayProp.GetValue(obj, new object[0]).ToString();
+                var displayStr = displayProp.GetValue(obj, new object[0])?.ToString() ?? string.Empty;
                 maxWidth = Math.Max(maxWidth, widthForString(displayStr, combo.DefaultCellStyle.Font));
+            }
+            else if (string.IsNullOrEmpty(displayMemberName))
+            {
+                maxWidth = Math.Max(maxWidth, widthForString(obj?.ToString() ?? string.Empty, combo.DefaultCellStyle.Font));
             }
         }
 
@@ -104,7 +108,7 @@ public static class ComboBoxWidthHelper
                 var displayProp = obj.GetType().GetProperty(displayMemberName);
                 if (displayProp != null)
                 {
-                    var displayStr = displayProp.GetValue(obj, new object[0]).ToString();
+                    var displayStr = displayProp.GetValue(obj, new object[0])?.ToString() ?? string.Empty;
                     maxWidth = Math.Max(maxWidth, widthForString(displayStr, combo.DefaultCellStyle.Font));
                 }
             }
