@@ -12,7 +12,7 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
         {
             using (StreamReader reader = new StreamReader(filePath, Encoding.GetEncoding("iso-8859-1")))
             {
-                return FindMostCommonCharsInString(reader.ReadLine());
+                return FindMostCommonCharsInString(reader.ReadLine() ?? string.Empty);
             }
         }
 
