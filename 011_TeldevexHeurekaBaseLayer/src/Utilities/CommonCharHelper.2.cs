@@ -33,9 +33,11 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
                 {
                     // Opens a modal Windows Forms dialog, so this must run on a UI thread.
                     // Cancelling the dialog keeps ';'.
-                    DelimiterDialog delimiterDialog = new DelimiterDialog(commonChars.Select(t => t.Item1).ToArray());
-                    if (delimiterDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
-                        delimiter = delimiterDialog.SelectedDelimiter;
+                    using (DelimiterDialog delimiterDialog = new DelimiterDialog(commonChars.Select(t => t.Item1).ToArray()))
+                    {
+                        if (delimiterDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                            delimiter = delimiterDialog.SelectedDelimiter;
+                    }
                 }
             }
                 

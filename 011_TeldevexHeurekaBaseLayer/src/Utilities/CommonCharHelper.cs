@@ -46,7 +46,7 @@ public static class CommonCharHelper
         }
         else
         {
-            var dlg = new DelimiterDialog(commonChars.Select(t => t.Item1).ToArray());
+            using var dlg = new DelimiterDialog(commonChars.Select(t => t.Item1).ToArray());
             if (dlg.ShowDialog() == DialogResult.OK)
                 delim = dlg.SelectedDelimiter;
         }
