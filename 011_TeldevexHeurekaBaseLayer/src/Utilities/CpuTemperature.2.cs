@@ -18,9 +18,11 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
                 
                 // Runs a new WMI query on every read of the property; the result is an empty list
                 // when there are no thermal zones.
-                ManagementObjectSearcher query = new ManagementObjectSearcher("root\\WMI",
-                "SELECT * " + "FROM MSAcpi_ThermalZoneTemperature");
-                foreach (System.Management.ManagementObject result in query.Get())
+                using (ManagementObjectSearcher query = new ManagementObjectSearcher("root\\WMI",
+                "SELECT * " + "FROM MSAcpi_ThermalZoneTemperature"))
+                using (ManagementObjectCollection results = query.Get())
+                foreach (System.Management.ManagementObject result in results)
+                using (result)
                 {
                     double tempCelcius = Convert.ToDouble(result["CurrentTemperature"].ToString());
                     // The WMI value is in tenths of a kelvin. Example: 3032 gives (3032-2732)/10 =

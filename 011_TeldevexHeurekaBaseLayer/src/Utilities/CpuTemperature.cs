@@ -15,6 +15,7 @@ public class CpuTemperature
             var list = new List<CpuTemperature>();
             var objects = new ManagementObjectSearcher("root\\WMI", "SELECT * FROM MSAcpi_ThermalZoneTemperature").Get();
             foreach (var obj2 in objects)
+            using (obj2)
             {
                 var num = System.Convert.ToDouble(obj2["CurrentTemperature"].ToString());
                 num = (num - 2732) / 10.0;
