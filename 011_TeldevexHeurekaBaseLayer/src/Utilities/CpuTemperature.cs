@@ -13,7 +13,8 @@ public class CpuTemperature
         get
         {
             var list = new List<CpuTemperature>();
-            var objects = new ManagementObjectSearcher("root\\WMI", "SELECT * FROM MSAcpi_ThermalZoneTemperature").Get();
+            using var searcher = new ManagementObjectSearcher("root\\WMI", "SELECT * FROM MSAcpi_ThermalZoneTemperature");
+            using var objects = searcher.Get();
             foreach (var obj2 in objects)
             using (obj2)
             {
