@@ -29,16 +29,24 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
 
         public CsvReader(Stream stream, string[] columnHeaders = null, CsvHeaderMode headerMode = CsvHeaderMode.AutoDetectHeader, char? delimiter = null)
         {
-            _reader = new StreamReader(stream, Encoding.GetEncoding("iso-8859-1"));
-            _firstLine = _reader.ReadLine();
-            _columnHeaders = columnHeaders;
-            _headerMode = headerMode;
-            // An explicit delimiter skips detection. Detection returns '\0' when the first line
-            // has none of the candidate characters, and that falls back to ';'.
-            Delimiter = delimiter ?? autoDetectDelimiter();
+            try
+            {
+                _reader = new StreamReader(stream, Encoding.GetEncoding("iso-8859-1"));
+                _firstLine = _reader.ReadLine();
+                _columnHeaders = columnHeaders;
+                _headerMode = headerMode;
+                // An explicit delimiter skips detection. Detection returns '\0' when the first line
+                // has none of the candidate characters, and that falls back to ';'.
+                Delimiter = delimiter ?? autoDetectDelimiter();
 
-            if(Delimiter == '\0')
-                Delimiter = ';';
+                if(Delimiter == '\0')
+                    Delimiter = ';';
+            }
+            catch
+            {
+                stream?.Dispose();
+                throw;
+            }
         }
 
         /// <summary>
@@ -184,7 +192,7 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
             
             foreach (char c in input)
             {  
-                if (fieldIndex == 0 && Char.IsWhiteSpace(c)) continue;
+                if (fieldIndex == 0 && Char.IsWhiteSpace(c) && (c != Delimiter || c == ' ')) continue;
                 
                 if (c == '"')
                 {
@@ -220,7 +228,7 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
             var delimiters = new char[] { ';', ',', '\t', '|', ' ' };
             var dict= new Dictionary<char, int>();
 
-            foreach (char c in _firstLine)
+            foreach (char c in _firstLine ?? string.Empty)
             {
                 foreach (char s in delimiters)
                 {
