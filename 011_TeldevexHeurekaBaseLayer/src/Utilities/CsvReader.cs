@@ -54,7 +54,7 @@ public class CsvReader : IDisposable
         _columnHeaders = columnHeaders;
         _headerMode = headerMode;
 
-        Delimiter = delimiter ?? autoDetectDelimiter();
+        Delimiter = delimiter ?? (_firstLine == null ? '\0' : autoDetectDelimiter());
         if (Delimiter == '\0')
             Delimiter = ';';
     }
@@ -102,7 +102,7 @@ public class CsvReader : IDisposable
         if (headerMode == CsvHeaderMode.FirstLineIsData)
         {
             for (int i = 0; i < columnMappings.Length; i++)
-                columnMappings[i] = i;
+                columnMappings[i] = i < _columnHeaders.Length ? i : -1;
             return columnMappings;
         }
            
@@ -126,6 +126,8 @@ public class CsvReader : IDisposable
         }
 
         // Partial matches
+        if (header.Length == 0)
+            return -1;
         for (int i = 0; i < _columnHeaders.Length; i++)
         {
             if (_columnHeaders[i].StartsWith(header, StringComparison.InvariantCultureIgnoreCase) ||
@@ -151,7 +153,7 @@ public class CsvReader : IDisposable
 
         for (int i = 0; i < dataArr.Length; i++)
         {
-            if (columnMappings[i] >= 0)
+            if (i < columnMappings.Length && columnMappings[i] >= 0)
                 orderedRow[columnMappings[i]] = dataArr[i];
         }
         return orderedRow;
@@ -188,7 +190,7 @@ public class CsvReader : IDisposable
         bool leadingWhiteSpace = true;
         foreach (char c in input)
         {
-            if (leadingWhiteSpace && char.IsWhiteSpace(c))
+            if (leadingWhiteSpace && char.IsWhiteSpace(c) && (c != Delimiter || c == ' '))
                 continue;
 
             if (c == '\"')
