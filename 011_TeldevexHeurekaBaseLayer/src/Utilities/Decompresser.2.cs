@@ -57,9 +57,15 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
 			OnStatusChanged(message, 1);
 
 			FileStream fs = GetFileStream();
-			BinaryFormatter formatter = new BinaryFormatter();
-			_dataSet = formatter.Deserialize(fs) as DataSet;
-			fs.Close();
+			try
+			{
+				BinaryFormatter formatter = new BinaryFormatter();
+				_dataSet = formatter.Deserialize(fs) as DataSet;
+			}
+			finally
+			{
+				fs.Close();
+			}
 		}
 
 		private class CloseEventFileStream : FileStream
