@@ -31,9 +31,18 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
 		public FileStream GetFileStream()
 		{            // Decompress the file to a temporary location
 			string pathTemporaryUnpackedFile = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid().ToString() + ".dat");
-			DeCompress deCompressor = new DeCompress(_pathDataFile);
-			deCompressor.DeCompressFile(pathTemporaryUnpackedFile);
-            CloseEventFileStream fs = new CloseEventFileStream(pathTemporaryUnpackedFile, FileMode.Open);
+			CloseEventFileStream fs;
+			try
+			{
+				DeCompress deCompressor = new DeCompress(_pathDataFile);
+				deCompressor.DeCompressFile(pathTemporaryUnpackedFile);
+				fs = new CloseEventFileStream(pathTemporaryUnpackedFile, FileMode.Open);
+			}
+			catch
+			{
+				File.Delete(pathTemporaryUnpackedFile);
+				throw;
+			}
 			fs.CloseEvent += new System.EventHandler(onClose);
 			return fs;
 		}

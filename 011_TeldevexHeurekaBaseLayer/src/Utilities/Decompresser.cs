@@ -39,9 +39,18 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
     public FileStream GetFileStream()
     {
       string tempPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".dat");
-      DeCompress decompresser = new DeCompress(_pathDataFile);
-      decompresser.DeCompressFile(tempPath);
-      CloseEventFileStream fileStream = new CloseEventFileStream(tempPath, FileMode.Open);
+      CloseEventFileStream fileStream;
+      try
+      {
+        DeCompress decompresser = new DeCompress(_pathDataFile);
+        decompresser.DeCompressFile(tempPath);
+        fileStream = new CloseEventFileStream(tempPath, FileMode.Open);
+      }
+      catch
+      {
+        File.Delete(tempPath);
+        throw;
+      }
       fileStream.CloseEvent += onClose;
 
       return fileStream;
@@ -68,9 +77,15 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
 
       FileStream fileStream = GetFileStream();
 
-      BinaryFormatter formatter = new BinaryFormatter();
-      _dataSet = formatter.Deserialize(fileStream) as DataSet;
-      fileStream.Close();
+      try
+      {
+        BinaryFormatter formatter = new BinaryFormatter();
+        _dataSet = formatter.Deserialize(fileStream) as DataSet;
+      }
+      finally
+      {
+        fileStream.Close();
+      }
     }
 
     public override int NumberOfBigSteps
