@@ -26,6 +26,10 @@ namespace Teldevex.Heureka.BaseLayer.Utilities {
             Excel.Worksheet oSheet = (Excel.Worksheet) oSheets[1];
             if (oSheet == null) {
                 System.Windows.Forms.MessageBox.Show("An error occurred when opening Excel");
+                Marshal.ReleaseComObject(oSheets);
+                Marshal.ReleaseComObject(oWB);
+                Marshal.ReleaseComObject(oWBs);
+                Marshal.ReleaseComObject(oXL);
                 return;
             }
 
@@ -88,7 +92,8 @@ namespace Teldevex.Heureka.BaseLayer.Utilities {
 
             //Create chart, select data from cells
             Excel.ChartObjects xlCharts = (Excel.ChartObjects)oSheet.ChartObjects(Type.Missing);
-            Excel.Chart myChart = xlCharts.Add(200, 0, 500, 350).Chart;  //Where/how large to place chart on Excel sheet
+            Excel.ChartObject xlChartObject = xlCharts.Add(200, 0, 500, 350);  //Where/how large to place chart on Excel sheet
+            Excel.Chart myChart = xlChartObject.Chart;
             // Read by columns, so each series becomes one Excel series and column A gives the
             // categories.
             myChart.SetSourceData(selectionRange, Excel.XlRowCol.xlColumns);
@@ -100,7 +105,8 @@ namespace Teldevex.Heureka.BaseLayer.Utilities {
 
             //Rotate chart 90 degrees
             myChart.Rotation = 90;
-            if (myChart.HasTitle && chart.Titles.Count > 0) {
+            if (chart.Titles.Count > 0) {
+                myChart.HasTitle = true;
                 myChart.ChartTitle.Text = chart.Titles[0].Text;
             }
 
@@ -109,6 +115,12 @@ namespace Teldevex.Heureka.BaseLayer.Utilities {
             oXL.ActiveWindow.Activate();
 
             // Releasing the COM references lets the Excel process end once the user closes it.
+            Marshal.ReleaseComObject(firstCell);
+            Marshal.ReleaseComObject(lastCell);
+            Marshal.ReleaseComObject(selectionRange);
+            Marshal.ReleaseComObject(myChart);
+            Marshal.ReleaseComObject(xlChartObject);
+            Marshal.ReleaseComObject(xlCharts);
             Marshal.ReleaseComObject(oWBs);
             Marshal.ReleaseComObject(oWB);
             Marshal.ReleaseComObject(oSheets);
