@@ -19,7 +19,7 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
             GridItem root = grid.SelectedGridItem;
 
             // loop, just in case the selected item is next to root
-            while (root.Parent != null)
+            while (root != null && root.Parent != null)
             {
                 root = root.Parent;
             }
@@ -53,11 +53,10 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
         /// </summary>
         public static void ExpandProperty(this PropertyGrid propertyGrid, string categoryName, string propertyName)
         {
-            // Needs a selected item; without one this throws before the null check below is
-            // reached.
+            // Without a selected item nothing is expanded.
             GridItem root = propertyGrid.SelectedGridItem;
             // loop, just in case the selected item is next to root
-            while (root.Parent != null)
+            while (root != null && root.Parent != null)
             {
                 root = root.Parent;
             }

@@ -19,7 +19,7 @@ if (grid == null)
 yield break;
 
 var root = grid.SelectedGridItem;
-while (root.Parent != null)
+while (root != null && root.Parent != null)
 root = root.Parent;
 
 foreach (var maybe in root.EnumerateAllItems())
@@ -45,7 +45,7 @@ yield return maybe;
 public static void ExpandProperty(this PropertyGrid propertyGrid, string categoryName, string propertyName)
 {
 GridItem root = propertyGrid.SelectedGridItem;
-while (root.Parent != null)
+while (root != null && root.Parent != null)
 root = root.Parent;
 
 if (root == null)
