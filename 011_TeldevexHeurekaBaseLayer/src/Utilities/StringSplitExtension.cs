@@ -6,8 +6,8 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
     public static class StringSplitExtension
     {
         /// <summary>
-        /// Each piece keeps its trailing token, and text after the last token is dropped; "a,b,c"
-        /// on "," gives "a," and "b,".
+        /// Each piece keeps its trailing token, and text after the last token comes last; "a,b,c"
+        /// on "," gives "a,", "b," and "c".
         /// </summary>
         public static IEnumerable<string> Split(this string str, string token)
         {
@@ -20,6 +20,9 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
                 yield return str.Substring(start, pos - start);
                 start = pos;
             }
+
+            if (start < str.Length)
+                yield return str.Substring(start);
         }
 
         public static IEnumerable<string> SplitRegex(this string str, string token)
@@ -59,7 +62,7 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
                 }
 
                 // Find lastspace that matches wanted length        
-                if (System.Math.Abs((length + lastpos) - previousSpace) < System.Math.Abs((length + lastpos) - lastSpace))
+                if (previousSpace > lastpos && System.Math.Abs((length + lastpos) - previousSpace) < System.Math.Abs((length + lastpos) - lastSpace))
                 {
                     lastSpace = previousSpace;
                 }

@@ -9,7 +9,8 @@ namespace Teldevex.Heureka.BaseLayer.Utilities.Extensions
 public static class StringSplitExtension
 {
 /// <summary>
-/// Each piece keeps the token at its end, so "a,b," with "," yields "a," and then "b,".
+/// Each piece keeps the token at its end, so "a,b," with "," yields "a," and then "b,"; text after
+/// the last token comes as a last piece, so "a,b" yields "a," and then "b".
 /// </summary>
 public static IEnumerable<string> Split(this string str, string token)
 {
@@ -21,6 +22,9 @@ pos += token.Length;
 yield return str.Substring(previousPos, pos - previousPos);
 previousPos = pos;
 }
+
+if (previousPos < str.Length)
+yield return str.Substring(previousPos);
 }
 
 public static IEnumerable<string> SplitRegex(this string str, string token)
@@ -51,7 +55,7 @@ lastSpace = str.IndexOf(delimiter, lastSpace + 1, StringComparison.Ordinal);
 if (lastSpace == -1)
 lastSpace = str.Length;
 
-if (Math.Abs(length + lastPos - previousSpace) < Math.Abs(length + lastPos - lastSpace))
+if (previousSpace > lastPos && Math.Abs(length + lastPos - previousSpace) < Math.Abs(length + lastPos - lastSpace))
 {
 lastSpace = previousSpace;
 }
