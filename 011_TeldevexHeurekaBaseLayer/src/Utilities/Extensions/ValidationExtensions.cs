@@ -120,9 +120,9 @@ object? valA = prop.GetValue(a);
 object? valB = prop.GetValue(b);
 
 // structural compare if they’re sequences
-if (valA is IEnumerable<object> seqA && valB is IEnumerable<object> seqB && prop.PropertyType != typeof(string))
+if (valA is System.Collections.IEnumerable seqA && valB is System.Collections.IEnumerable seqB && prop.PropertyType != typeof(string))
 {
-if (!seqA.SequenceEqual(seqB))
+if (!seqA.Cast<object>().SequenceEqual(seqB.Cast<object>()))
 failures.Add(new PropertyDifference { Index = index, PropertyName = prop.Name, ValueA = valA, ValueB = valB });
 continue;
 }
