@@ -42,7 +42,9 @@ namespace Teldevex.Heureka.BaseLayer.Utilities {
         var req = (FtpWebRequest)WebRequest.Create(_url);
 
         req.Method = WebRequestMethods.Ftp.GetFileSize;
-        _fileSize = (int)req.GetResponse().ContentLength;
+        using (var resp = req.GetResponse()) {
+          _fileSize = (int)resp.ContentLength;
+        }
       }
       return _fileSize.Value;
     }
@@ -90,6 +92,7 @@ namespace Teldevex.Heureka.BaseLayer.Utilities {
 
       var totalRead = 0;
      
+      using (stream)
       using (var file = File.Create(path)) {
         var buffer = new byte[8192];
         int read;
