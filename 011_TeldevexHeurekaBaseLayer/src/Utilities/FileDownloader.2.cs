@@ -56,13 +56,16 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
                     rqFile.Method = WebRequestMethods.Ftp.GetFileSize;
                     // The length is cast to int, so this class reports sizes only up to
                     // int.MaxValue bytes.
-                    _fileSize = (int)rqFile.GetResponse().ContentLength;
+                    using (WebResponse rsFile = rqFile.GetResponse())
+                        _fileSize = (int)rsFile.ContentLength;
                 }
                 else
                 {
                     rqFile.Method = WebRequestMethods.Http.Head;
                     // int.Parse throws when the server sends no Content-Length header.
-                    string fileSize = rqFile.GetResponse().Headers.Get("Content-Length");
+                    string fileSize;
+                    using (WebResponse rsFile = rqFile.GetResponse())
+                        fileSize = rsFile.Headers.Get("Content-Length");
                     _fileSize = int.Parse(fileSize);
                 }
             }
@@ -82,7 +85,9 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
         {
             // GetTempFileName creates an empty .tmp file; the download is written under the same
             // name with the URL's extension instead.
-            string path = changeExtension(Path.GetTempFileName());
+            string tempFile = Path.GetTempFileName();
+            File.Delete(tempFile);
+            string path = changeExtension(tempFile);
             if (!DownloadFileToPath(path))
                 return null;
 
@@ -134,6 +139,7 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
                 throw new Exception("Could not get response stream");
 
             int totalBytesRead = 0;
+            using (stFile)
             using (FileStream fs = File.Create(path))
             {
                 byte[] buffer = new byte[8192];
