@@ -63,12 +63,15 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
         if (_ftp)
         {
           request.Method = WebRequestMethods.Ftp.GetFileSize;
-          _fileSize = (int)request.GetResponse().ContentLength;
+          using (WebResponse response = request.GetResponse())
+            _fileSize = (int)response.ContentLength;
         }
         else
         {
           request.Method = "HEAD";
-          string size = request.GetResponse().Headers.Get("Content-Length");
+          string size;
+          using (WebResponse response = request.GetResponse())
+            size = response.Headers.Get("Content-Length");
           _fileSize = int.Parse(size);
         }
       }
@@ -92,7 +95,9 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
     /// <returns></returns>
     public string DownloadFileToTemp()
     {
-      string unchecked_url_path = changeExtension(Path.GetTempFileName());
+      string temp_path = Path.GetTempFileName();
+      File.Delete(temp_path);
+      string unchecked_url_path = changeExtension(temp_path);
 
       if (!DownloadFileToPath(unchecked_url_path))
         return null;
@@ -150,6 +155,7 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
 
       int bytesDownloaded = 0;
       // download the file
+      using (fileStream)
       using (FileStream fs = File.Create(path))
       {
         byte[] buffer = new byte[8192]; // 8K at a time.
