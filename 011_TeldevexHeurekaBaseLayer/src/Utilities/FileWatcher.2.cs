@@ -11,6 +11,7 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
     public class FileWatcher
     {
         private Dictionary<string, FileWatchInfo> _fileWatchers = new Dictionary<string, FileWatchInfo>();
+        private readonly object _syncRoot = new object();
 
         public delegate void FileWatcherEventHandler(object sender, FileSystemEventArgs e, object userData);
         public event FileWatcherEventHandler Changed;
@@ -19,6 +20,8 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
         {
             var fi = new FileInfo(path);
             FileWatchInfo fw = null;
+            lock (_syncRoot)
+            {
             // Watchers are keyed by full directory path; a second file in the same directory adds
             // an entry to the existing watcher.
             if (!_fileWatchers.TryGetValue(fi.Directory.FullName, out fw))
@@ -41,12 +44,15 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
             // Dictionary.Add throws when the same file is watched twice.
             fw.Entries.Add(fi.Name, fe);
             fw.Watcher.EnableRaisingEvents = true;
+            }
         }
 
         void FileWatcher_Changed(object sender, FileSystemEventArgs e)
         {
             var fi = new FileInfo(e.FullPath);
             Entry fe = null;
+            lock (_syncRoot)
+            {
             // Changes to files in the directory that were not passed to Watch are ignored.
             if (_fileWatchers[fi.Directory.FullName].Entries.TryGetValue(fi.Name, out fe))
             {
@@ -58,6 +64,7 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
                     // The stored time advances only when Changed fires.
                     fe.LastModified = fi.LastWriteTime;
                 }
+            }
             }
         }
 

@@ -17,6 +17,8 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
       FileInfo fi = new FileInfo(path);
       FileWatchInfo fileWatchInfo = null;
 
+      lock (_syncRoot)
+      {
       if (!_fileWatchers.TryGetValue(fi.Directory.FullName, out fileWatchInfo))
       {
         fileWatchInfo = new FileWatchInfo();
@@ -39,6 +41,7 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
       fileWatchInfo.Entries.Add(fi.Name, entry);
 
       fileWatchInfo.Watcher.EnableRaisingEvents = true;
+      }
     }
 
     private void FileWatcher_Changed(object sender, FileSystemEventArgs e)
@@ -46,6 +49,8 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
       FileInfo fi = new FileInfo(e.FullPath);
 
       Entry entry;
+      lock (_syncRoot)
+      {
       if (_fileWatchers[fi.Directory.FullName].Entries.TryGetValue(fi.Name, out entry))
       {
         if (entry.LastModified.AddSeconds(1).CompareTo(fi.LastWriteTime) < 0)
@@ -54,6 +59,7 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
          
           entry.LastModified = fi.LastWriteTime;
         }
+      }
       }
     }
 
@@ -72,6 +78,7 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
     }
 
     private Dictionary<string, FileWatchInfo> _fileWatchers = new Dictionary<string, FileWatchInfo>();
+    private readonly object _syncRoot = new object();
 
     #endregion Private
   }
