@@ -88,7 +88,8 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
             if (decimalSeparatorIsDot && DecimalSeparator.Equals(","))
             {
                 // Error prevention, has no effect on DotSpatial
-                n = n.Replace(",", CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator);
+                n = string.Join(CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator,
+                    n.Split(',').Select(p => p.Replace(".", DecimalSeparator)).ToArray());
             }
 
             /* Replace decimal separator */
@@ -98,7 +99,8 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
                 n = n.Replace(",", DecimalSeparator);
             }
             /* b) dot to comma */
-            n = n.Replace(".", DecimalSeparator);
+            if (!(decimalSeparatorIsDot && DecimalSeparator.Equals(",")))
+                n = n.Replace(".", DecimalSeparator);
 
             /* Replace white space with group separator */
             if (groupSeparatorIsWhiteSpace && DecimalSeparator.Equals("."))
