@@ -58,12 +58,14 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
       string retVal = s;
 
       if (isEnglish && DecimalSeparator == ",")
-        retVal = retVal.Replace(",", CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator);
+        retVal = string.Join(CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator,
+          retVal.Split(',').Select(part => part.Replace(".", DecimalSeparator)).ToArray());
 
       if (!isEnglish)
         retVal = retVal.Replace(",", DecimalSeparator);
 
-      retVal = retVal.Replace(".", DecimalSeparator);
+      if (!(isEnglish && DecimalSeparator == ","))
+        retVal = retVal.Replace(".", DecimalSeparator);
 
       if (noDoubleSpaces && DecimalSeparator == ".")
         retVal = retVal.Trim().Replace(" ", CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator);
