@@ -181,13 +181,15 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
             string password,
             MailMessage message)
         {
-            var smtpClient = new SmtpClient(server, port)
+            using (var smtpClient = new SmtpClient(server, port)
             {
                 EnableSsl = ssl,
                 Credentials = new NetworkCredential(username, password),
                 DeliveryMethod = SmtpDeliveryMethod.Network,
-            };
-            await smtpClient.SendMailAsync(message);
+            })
+            {
+                await smtpClient.SendMailAsync(message);
+            }
         }
     }
 }

@@ -145,7 +145,7 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
 
     public static async Task SendMailAsync(string server, int port, bool ssl, string username, string password, MailMessage message)
     {
-      var smtp = new SmtpClient(server, port)
+      using var smtp = new SmtpClient(server, port)
       {
         EnableSsl = ssl,
         Credentials = new NetworkCredential(username, password),
