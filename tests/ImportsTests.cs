@@ -581,6 +581,34 @@ namespace PlanStart.Tests
         }
 
         /// <summary>
+        /// Simulate tree list: a stand object without basal area and stems has nothing to compute
+        /// its stems from, so it is listed and left out although its diameters and proportions name
+        /// the same species.
+        /// </summary>
+        [Fact]
+        public void SimulateTreeListLeavesOutAStandWithoutBasalAreaAndStems()
+        {
+            NewProject("simulate");
+            Func<string, StandObjectEntity> stand = id => new StandObjectEntity
+            {
+                StandId = id, TotalArea = 2, ProductiveArea = 2, MeanAge = 60, SIS = 24, SiteIndexSpecies = 1, BasalArea = 24, Stems = 800,
+                MeanHeightTotal = 20, MeanDiameterTotal = 22, Proportion_Pine = 0.6f, Proportion_Spruce = 0.4f, MeanHeight_Pine = 20, MeanHeight_Spruce = 19,
+                MeanDiameter_Pine = 23, MeanDiameter_Spruce = 21, CountyCode = 5, CoordEast = 600000, CoordNorth = 6600000, Latitude = 59.5f, Altitude = 100, EvenAgedCode = 1,
+                Date = DateOnly.FromDateTime(new DateTime(2019, 6, 1)),
+            };
+            var empty = stand("2");
+            empty.BasalArea = null;
+            empty.Stems = null;
+            Register("Register 2019", stand("1"), empty);
+            Run<Teldevex.Heureka.DomainLayer.Import.StandRegister.UI.SimulateTreeDialog>("External data", "_simulateTreelistToolStripMenuItem", d => Press(d, "_okButton"));
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            Assert.True(_boxes.Single().Trim().StartsWith("1 stands could not be simulated"), _boxes.Single());
+            Assert.Contains("2: Basal area is missing", _boxes.Single());
+            using (var db = ForestDb.CreateForestContext())
+                Assert.Equal(new[] { "1" }, db.TreatmentUnits.Select(u => u.Description));
+        }
+
+        /// <summary>
         /// External data › Impute: the page it opens imputes the chosen register's stand objects from
         /// the forest's reference units, the nearest in age, basal area and height; a stand object
         /// without them is left out.
