@@ -197,6 +197,23 @@ namespace PlanStart.Tests
             Assert.NotNull(unit.Treatments.FindTreatment(TreatmentType.Thinning));
         }
 
+        // The thinning grade of the thinned plots leaves the overstorey out before as after the
+        // thinning, as the stand's thinning grade does: on a stand of one plot the two are equal.
+        [Fact]
+        public void TheThinningGradeOfThinnedPlotsLeavesTheOverstoreyOutAsTheStandsGradeDoes()
+        {
+            var (engine, unit) = spruceStand(14, 15);
+            var plot = unit.PredictionUnits[0];
+            plot.Trees.Add(Tree.CreateTree(plot, SpeciesGroupCode.Pine, 40, 2, TreeType.Overstorey, TreeCategoryType.Tree, databaseOrigin: true));
+            engine.Initialize(unit);
+            Assert.True(engine.Thin(unit));
+            var rows = new List<object>();
+            new TreatmentData(unit, unit.CurrentPeriod, rows);
+            var row = rows.Cast<TreatmentData>().Single(r => r.Treatment == TreatmentType.Thinning);
+            Assert.True(row.ThinningIntensity > 0, $"{row.ThinningIntensity}");
+            Assert.Equal(row.ThinningIntensity, row.ThinningGradeThinnedPlotsOnly, 6);
+        }
+
         [Fact]
         public void AFinalFellingHarvestsFromTheCategorysMinimumDiameterAndLeavesTheSmallerAsLitter()
         {
