@@ -26,6 +26,14 @@ namespace PlanStart.Tests
         }
 
         [Fact]
+        public void NumberRightAfterAnOperatorKeepsItsDecimals()
+        {
+            var product = parse("b*2.5");
+            Assert.Equal(Parser.Operation.Multiplication, product.Operation);
+            Assert.Equal(2.5, System.Convert.ToDouble(product.Arguments[1].Value));
+        }
+
+        [Fact]
         public void LeftoverClosingBracketIsReportedWithItsPosition()
         {
             var error = Assert.Throws<ScriptException>(() => parse("(a + b))"));
