@@ -189,5 +189,47 @@ namespace PlanStart.Tests
             Assert.Equal((420.0, 380.0), (netPrices.GetValueOrDefault(ProductType.Timber, SpeciesGroupCode.Pine),
                 netPrices.GetValueOrDefault(ProductType.Timber, SpeciesGroupCode.Spruce)));
         }
+
+        // Cancel leaves the table's net prices as they were, also when they are read later on.
+        [Fact]
+        public void NetPricesTypedAndCancelledAreNotTakenIntoTheCostTable()
+        {
+            var table = Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(NewProject("NetPricesCancel")).GetControlTable<CostControlTable>();
+            var netPrices = table.UserNetPricesSettings.UserNetPricesSettings;
+            double before = netPrices.GetValueOrDefault(ProductType.Timber, SpeciesGroupCode.Spruce);
+            Click(Menu("View"), "_controlCategoryWindowToolStripMenuItem");
+            var tree = Find<Crownwood.DotNetMagic.Controls.TreeControl>(Find<Teldevex.Heureka.DomainLayer.ProjectHandling.UI.CategoryExplorerControl>(Form).Single()).Single();
+            IEnumerable<Crownwood.DotNetMagic.Controls.Node> nodes(Crownwood.DotNetMagic.Controls.NodeCollection list) =>
+                list.Cast<Crownwood.DotNetMagic.Controls.Node>().SelectMany(n => new[] { n }.Concat(nodes(n.Nodes)));
+            var node = nodes(tree.Nodes).Single(n => n.Tag == table);
+            node.Parent.Select();
+            node.Select();
+            Application.DoEvents();
+            var grid = Find<PropertyGrid>(Form).Single();
+            GridItem root = grid.SelectedGridItem;
+            while (root.Parent != null)
+                root = root.Parent;
+            IEnumerable<GridItem> items(GridItem item) => item.GridItems.Cast<GridItem>().SelectMany(i => new[] { i }.Concat(items(i)));
+            grid.SelectedGridItem = items(root).First(i => i.PropertyDescriptor?.Name == "UserNetPricesSettings");
+            Step = () =>
+            {
+                if (!(Open<UserNetPricesSettingsManagerDialog>() is Form dialog))
+                    return false;
+                Post(dialog, () =>
+                {
+                    var prices = Find<DataGridView>(dialog).Single();
+                    prices.CurrentCell = prices.Rows[(int)ProductType.Timber].Cells["Default"];
+                    prices.BeginEdit(true);
+                    prices.EditingControl.Text = (before + 100).ToString();
+                    prices.EndEdit();
+                    Find<Button>(dialog).Single(b => b.Name == "_cancelButton").PerformClick();
+                });
+                return true;
+            };
+            Find<Button>(grid).Single(b => b.Visible).PerformClick();
+            Step = null;
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            Assert.Equal(before, table.UserNetPricesSettings.UserNetPricesSettings.GetValueOrDefault(ProductType.Timber, SpeciesGroupCode.Spruce));
+        }
     }
 }
