@@ -1116,6 +1116,40 @@ namespace PlanStart.Tests
             using (var db = ForestDb.CreateForestContext())
                 Assert.Equal(new[] { 2025 }, db.TreatmentUnitProposals.Select(p => p.Year).ToArray());
         }
+
+        /// <summary>
+        /// Data management › Edit treatment proposals: after Remove of a stand's proposal, picking the
+        /// other stand shows its proposal, and OK deletes only the one removed.
+        /// </summary>
+        [Fact]
+        public void TreatmentProposalEditorShowsAnotherStandAfterARemove()
+        {
+            NewProject("other");
+            Stands("1", "2");
+            using (var db = ForestDb.CreateForestContext())
+            {
+                foreach (var unit in db.TreatmentUnits.ToList())
+                    db.TreatmentUnitProposals.Add(new TreatmentUnitProposalEntity { TreatmentProposalGuid = Guid.NewGuid(), TreatmentUnitGuid = unit.TreatmentUnitGuid, TreatmentType = 8, Year = 2030 + int.Parse(unit.Description), Species = -1 });
+                db.SaveChanges();
+            }
+            string[] shown = null;
+            Run<Teldevex.Heureka.DomainLayer.Import.StandRegister.UI.TreatmentProposalEditorDialog>("Data management", "_editTreatmentProposalToolStrip", d =>
+            {
+                var units = Named<ComboBox>(d, "_treatmentUnitComboBox");
+                units.SelectedIndex = units.Items.Count - 1;
+                var grid = Named<DataGridView>(d, "dataGridView1");
+                grid.CurrentCell = grid[0, 0];
+                grid.Rows[0].Selected = true;
+                Press(d, "_removeButton");
+                units.SelectedIndex = 0;
+                shown = grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["YearColumn"].FormattedValue.ToString()).ToArray();
+                Press(d, "_okButton");
+            }, text => "OK");
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors.Concat(_boxes)));
+            Assert.Equal(new[] { "2031" }, shown);
+            using (var db = ForestDb.CreateForestContext())
+                Assert.Equal(new[] { 2031 }, db.TreatmentUnitProposals.Select(p => p.Year).ToArray());
+        }
     }
 
     /// <summary>
