@@ -258,6 +258,17 @@ namespace PlanStart.Tests
             Assert.Throws<ArgumentOutOfRangeException>(() => ConnectionValidator.Create(DbProvider.Unknown, "x"));
         }
 
+        // A PostgreSQL connection kept with another port than the panel's default, opened again in the
+        // select-database dialog's panel: the connection the panel hands back keeps that port.
+        [Fact]
+        public void AStoredPostgresConnectionKeepsItsPortInTheConfigurationPanel()
+        {
+            var stored = DbConnectionStringBuilder.Postgres(Environment.GetEnvironmentVariable("PLANSTART_PG_HOST") ?? "127.0.0.1", "forest", 5433, "planstart", "planstart");
+            using var panel = new PostgresConfigurationPanel();
+            panel.SetConnection(stored);
+            Assert.Equal(5433, new NpgsqlConnectionStringBuilder(panel.ConnectionString).Port);
+        }
+
         // 007's climate scenario import, as the Import menu runs it: the older DataSet path through
         // DBFactory's DBBase (the adapters' "Table" mapping and their insert commands, one
         // transaction) into a forest database that the program's EF Core model made.
