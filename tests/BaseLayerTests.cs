@@ -295,6 +295,29 @@ namespace PlanStart.Tests
             Assert.False(PercentTypeConverter.PercentStringToFraction(null, out fraction));
         }
 
+        [Fact]
+        public void ANumberPastedWithAGroupMarkAndADecimalPointIntoANumericGridUnderACommaDecimalCultureKeepsItsValue()
+        {
+            // A number copied as "1,234.5" and pasted where the decimal mark is a comma and the
+            // group mark a dot reads as 1234.5.
+            var saved = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                using (var grid = new HeurekaNumericEditingDataGridView { AllowUserToAddRows = false })
+                {
+                    grid.Columns.Add(new DataGridViewTextBoxColumn { ValueType = typeof(double) });
+                    grid.Rows.Add();
+                    grid.Paste("1,234.5");
+                    Assert.Equal(1234.5, Convert.ToDouble(grid.Rows[0].Cells[0].Value));
+                }
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = saved;
+            }
+        }
+
         private class Named
         {
             public string SpecialName { get; set; }
