@@ -32,6 +32,19 @@ namespace PlanStart.Tests
             Assert.Equal("A", groups.ActiveTabPage.Title);
             Assert.Equal(new[] { "A", "B", "C", "B", "A" }, changes);
         }
+
+        [Fact]
+        public void ASecondPageOfTheSameTitleOpensSelected()
+        {
+            // A new tab asked for under a title that is open is added beside it and shown.
+            var groups = new TabbedGroups { AtLeastOneLeaf = true };
+            new OpenTabPageCommand(groups, "A", () => new Label()).Do();
+            var second = new Label();
+            new OpenTabPageCommand(groups, "A", () => second, true).Do();
+            TabGroupLeaf leaf = DockingHelper.FindFirstTabGroupLeaf(groups);
+            Assert.Equal(new[] { "A", "A" }, leaf.TabPages.Select(p => p.Title));
+            Assert.Same(second, groups.ActiveTabPage.Control);
+        }
     }
 
     // The tabs under the started program: a page closed while the window's focus is in it (Inventory ›
