@@ -581,6 +581,34 @@ namespace PlanStart.Tests
         }
 
         /// <summary>
+        /// Simulate tree list: a stand object without basal area and stems has nothing to compute
+        /// its stems from, so it is listed and left out although its diameters and proportions name
+        /// the same species.
+        /// </summary>
+        [Fact]
+        public void SimulateTreeListLeavesOutAStandWithoutBasalAreaAndStems()
+        {
+            NewProject("simulate");
+            Func<string, StandObjectEntity> stand = id => new StandObjectEntity
+            {
+                StandId = id, TotalArea = 2, ProductiveArea = 2, MeanAge = 60, SIS = 24, SiteIndexSpecies = 1, BasalArea = 24, Stems = 800,
+                MeanHeightTotal = 20, MeanDiameterTotal = 22, Proportion_Pine = 0.6f, Proportion_Spruce = 0.4f, MeanHeight_Pine = 20, MeanHeight_Spruce = 19,
+                MeanDiameter_Pine = 23, MeanDiameter_Spruce = 21, CountyCode = 5, CoordEast = 600000, CoordNorth = 6600000, Latitude = 59.5f, Altitude = 100, EvenAgedCode = 1,
+                Date = DateOnly.FromDateTime(new DateTime(2019, 6, 1)),
+            };
+            var empty = stand("2");
+            empty.BasalArea = null;
+            empty.Stems = null;
+            Register("Register 2019", stand("1"), empty);
+            Run<Teldevex.Heureka.DomainLayer.Import.StandRegister.UI.SimulateTreeDialog>("External data", "_simulateTreelistToolStripMenuItem", d => Press(d, "_okButton"));
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+            Assert.True(_boxes.Single().Trim().StartsWith("1 stands could not be simulated"), _boxes.Single());
+            Assert.Contains("2: Basal area is missing", _boxes.Single());
+            using (var db = ForestDb.CreateForestContext())
+                Assert.Equal(new[] { "1" }, db.TreatmentUnits.Select(u => u.Description));
+        }
+
+        /// <summary>
         /// External data › Impute: the page it opens imputes the chosen register's stand objects from
         /// the forest's reference units, the nearest in age, basal area and height; a stand object
         /// without them is left out.
@@ -1087,6 +1115,40 @@ namespace PlanStart.Tests
             Assert.Equal(new[] { "2025" }, left);
             using (var db = ForestDb.CreateForestContext())
                 Assert.Equal(new[] { 2025 }, db.TreatmentUnitProposals.Select(p => p.Year).ToArray());
+        }
+
+        /// <summary>
+        /// Data management › Edit treatment proposals: after Remove of a stand's proposal, picking the
+        /// other stand shows its proposal, and OK deletes only the one removed.
+        /// </summary>
+        [Fact]
+        public void TreatmentProposalEditorShowsAnotherStandAfterARemove()
+        {
+            NewProject("other");
+            Stands("1", "2");
+            using (var db = ForestDb.CreateForestContext())
+            {
+                foreach (var unit in db.TreatmentUnits.ToList())
+                    db.TreatmentUnitProposals.Add(new TreatmentUnitProposalEntity { TreatmentProposalGuid = Guid.NewGuid(), TreatmentUnitGuid = unit.TreatmentUnitGuid, TreatmentType = 8, Year = 2030 + int.Parse(unit.Description), Species = -1 });
+                db.SaveChanges();
+            }
+            string[] shown = null;
+            Run<Teldevex.Heureka.DomainLayer.Import.StandRegister.UI.TreatmentProposalEditorDialog>("Data management", "_editTreatmentProposalToolStrip", d =>
+            {
+                var units = Named<ComboBox>(d, "_treatmentUnitComboBox");
+                units.SelectedIndex = units.Items.Count - 1;
+                var grid = Named<DataGridView>(d, "dataGridView1");
+                grid.CurrentCell = grid[0, 0];
+                grid.Rows[0].Selected = true;
+                Press(d, "_removeButton");
+                units.SelectedIndex = 0;
+                shown = grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["YearColumn"].FormattedValue.ToString()).ToArray();
+                Press(d, "_okButton");
+            }, text => "OK");
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors.Concat(_boxes)));
+            Assert.Equal(new[] { "2031" }, shown);
+            using (var db = ForestDb.CreateForestContext())
+                Assert.Equal(new[] { 2031 }, db.TreatmentUnitProposals.Select(p => p.Year).ToArray());
         }
     }
 

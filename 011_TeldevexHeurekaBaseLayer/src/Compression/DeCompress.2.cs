@@ -36,20 +36,33 @@ namespace Teldevex.Heureka.BaseLayer.Compression
                 // The whole input is read into one buffer, so the file size must fit in an
                 // int-sized array.
                 FileStream _InputFileStream = new FileStream(_fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
+                FileStream _Output = null;
+                GZipStream _Compress = null;
+                try
+                {
                 byte[] _Buffer = new byte[_InputFileStream.Length];
                 _InputFileStream.Read(_Buffer, 0, _Buffer.Length);
 
-                FileStream _Output = new FileStream(targetFileName,FileMode.OpenOrCreate,FileAccess.Write);
+                _Output = new FileStream(targetFileName,FileMode.OpenOrCreate,FileAccess.Write);
 
                 // The output stream is left open by the gzip stream, so both are closed
                 // explicitly; the gzip stream must be closed first so that its trailer is flushed
                 // before the file closes.
-                GZipStream _Compress = new GZipStream(_Output, CompressionMode.Compress, true);
+                _Compress = new GZipStream(_Output, CompressionMode.Compress, true);
                 _Compress.Write(_Buffer, 0, _Buffer.Length);
-
+                }
+                finally
+                {
                 _InputFileStream.Close();
-                _Compress.Close();
-                _Output.Close();
+                try
+                {
+                    if (_Compress != null) _Compress.Close();
+                }
+                finally
+                {
+                    if (_Output != null) _Output.Close();
+                }
+                }
 
 		}
 
@@ -63,7 +76,11 @@ namespace Teldevex.Heureka.BaseLayer.Compression
 			
             //Opening the compressed file
             FileStream _InputFileStream = new FileStream(_fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
-            GZipStream _DeCompress = new GZipStream(_InputFileStream, CompressionMode.Decompress, true);
+            GZipStream _DeCompress = null;
+            FileStream _OutputFileStream = null;
+            try
+            {
+            _DeCompress = new GZipStream(_InputFileStream, CompressionMode.Decompress, true);
             
             //Reading the original size.
             _Buffer = new byte[4];
@@ -99,12 +116,15 @@ namespace Teldevex.Heureka.BaseLayer.Compression
 
 
             // FileMode.Create truncates any existing target.
-            FileStream _OutputFileStream = new FileStream(targetFileName, FileMode.Create);
+            _OutputFileStream = new FileStream(targetFileName, FileMode.Create);
             _OutputFileStream.Write(_UnCompressedBuffer, 0, totalBytesRead);
-
+            }
+            finally
+            {
             _InputFileStream.Close();
-            _DeCompress.Close();
-            _OutputFileStream.Close();
+            if (_DeCompress != null) _DeCompress.Close();
+            if (_OutputFileStream != null) _OutputFileStream.Close();
+            }
 		}
 	}
 }

@@ -48,7 +48,10 @@ namespace Teldevex.Heureka.BaseLayer.Services
         /// <param name="service">The service to add.</param>
         public void AddService(IService service)
         {
-            loadService(service.GetType(), service);
+            lock (_lock)
+            {
+                loadService(service.GetType(), service);
+            }
         }
 
 
@@ -82,11 +85,14 @@ namespace Teldevex.Heureka.BaseLayer.Services
                     foreach (Type t in TypeSearcher<ServiceAttribute>.GetTypes(System.Reflection.Assembly.GetCallingAssembly()).Keys.Where(t => typeof(T).IsAssignableFrom(t)))
                     {
                         loadService(t, null);
+                        service = _services[_services.Count - 1];
+                        if (_activated)
+                            service.Activate();
                         break;
                     }
                 }
 
-                if (!_typeToService.TryGetValue(typeof(T), out service))
+                if (service == null)
                 {
                     throw new HeurekaModelErrorException(String.Format("Service of type {0} not loaded", typeof(T).Name));
                 }
@@ -218,8 +224,8 @@ namespace Teldevex.Heureka.BaseLayer.Services
                 if (!Object.ReferenceEquals(existingService, serviceToAdd))
                 {
                     existingService.Deactivate();
-                    _services.Remove(existingService);
                 }
+                _services.Remove(existingService);
             }
 
             _services.Add(serviceToAdd);

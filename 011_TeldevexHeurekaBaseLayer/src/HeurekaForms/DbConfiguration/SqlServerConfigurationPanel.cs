@@ -125,7 +125,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
 
         /// <summary>
         /// Rebuilt on every read from DbConfig's server and database names and authentication mode.
-        /// The user name and password come straight from the text boxes (see
+        /// The user name and password also come from DbConfig (see
         /// buildConnectionString).
         /// </summary>
         public override string ConnectionString => buildConnectionString(_dbConfig.ServerName, _dbConfig.DatabaseName);
@@ -177,10 +177,10 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
         {
             // get instances of sql server
             var servers = getServerInstances().ToHashSet(StringComparer.InvariantCultureIgnoreCase);
-            // Reads the first seven stored recent entries. Upper-casing gives stored and registry
+            // Reads the ten stored recent entries. Upper-casing gives stored and registry
             // names one display form. The case-insensitive set drops duplicates, so "localhost"
             // from the store and "LOCALHOST" from the registry give one entry.
-            for (var i = 0; i < 7; i++)
+            for (var i = 0; i < 10; i++)
             {
                 var dbFromStore = GetDatabaseFromStore(i);
                 dbFromStore = dbFromStore.ToUpper();
@@ -248,26 +248,31 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
 
         private async Task updateDatabaseNameComboBoxAsync()
         {
-            try
+            // The list can only be read from a reachable server, so any other status leaves
+            // the current items as they are.
+            if (_dbConfig.ServerStatus != ConnectionStatus.Valid)
+                return;
+            // Captured before the await so the choice in effect when the refresh began can be
+            // selected again in the new list.
+            var selectedDb = _dbConfig.DatabaseName;
+            var databases = await readDatabasesAsync();
+            removeInvalidDatabaseTypes(_dbConfig.ServerName, databases);
+            // The item update runs on the UI thread, because this method runs on a pool thread
+            // under Task.Run.
+            BeginInvoke(new Action(() =>
             {
-                removeListeners();
-                // The list can only be read from a reachable server, so any other status leaves
-                // the current items as they are.
-                if (_dbConfig.ServerStatus != ConnectionStatus.Valid)
-                    return;
-                // Captured before the await so the choice in effect when the refresh began can be
-                // selected again in the new list.
-                var selectedDb = _dbConfig.DatabaseName;
-                var databases = await readDatabasesAsync();
-                removeInvalidDatabaseTypes(_dbConfig.ServerName, databases);
-                // The item update runs on the UI thread, because this method runs on a pool thread
-                // under Task.Run.
-                BeginInvoke(new Action(() => updateDatabaseComboBox(databases, selectedDb)));
-            }
-            finally
-            {
-                addListeners();
-            }
+                try
+                {
+                    removeListeners();
+                    updateDatabaseComboBox(databases, selectedDb);
+                }
+                finally
+                {
+                    addListeners();
+                }
+                // One pass copies the refilled selection into DbConfig.
+                onDbChanged();
+            }));
         }
 
         private void enableDatabaseName(bool enabled)
@@ -331,7 +336,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
 
             using (var hklm = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, registryView))
             {
-                var key = hklm.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names\SQL", false);
+                using var key = hklm.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names\SQL", false);
                 // Without the instance key no local instance is listed, and the empty list is
                 // returned.
                 if (key == null)
@@ -585,7 +590,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
                 var server = csb.DataSource;
                 // The server is added to the list first so that SelectedItem can find it.
                 addToComboBox(_serverComboBox, server);
-                _serverComboBox.SelectedItem = server;
+                _serverComboBox.SelectedItem = _serverComboBox.Items.Cast<string>().FirstOrDefault(s => s.Equals(server, StringComparison.OrdinalIgnoreCase));
                 if (csb.IntegratedSecurity)
                 {
                     _authenticationComboBox.SelectedIndex = 0;
@@ -622,12 +627,12 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
 
         private string buildConnectionString(string server, string database)
         {
-            // SQL login passes the text box contents as credentials. Windows login passes nulls
-            // and true for integrated security.
+            // SQL login passes the user name and password last copied into DbConfig as
+            // credentials. Windows login passes nulls and true for integrated security.
             if (!isWindowsAuthentication())
             {
-                return DbConnectionStringBuilder.SqlServer(server, database, _userNameTextBox.Text,
-                    _passwordTextBox.Text, false);
+                return DbConnectionStringBuilder.SqlServer(server, database, _dbConfig.UserName,
+                    _dbConfig.Password, false);
             }
 
             return DbConnectionStringBuilder.SqlServer(server, database, null, null, true);
@@ -778,11 +783,11 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
 
         private async Task validateConnectionAsync()
         {
-            // Cancels the previous run's token so its polling loop stops waiting before this run
-            // replaces the shared source.
-            _cts?.Cancel();
-            _cts?.Dispose();
-            _cts = new CancellationTokenSource();
+            // Replaces the shared source, then cancels the previous run's token so its polling
+            // loop stops waiting.
+            var oldCts = Interlocked.Exchange(ref _cts, new CancellationTokenSource());
+            oldCts?.Cancel();
+            oldCts?.Dispose();
 
             // this serves two purposes: update connection status and update drop again if needed
             if (_dbConfig.ServerStatus == ConnectionStatus.Unvalidated)
@@ -849,9 +854,10 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
 
                 _dbConfig.ServerStatus = await validateServerTask;
             }
-            catch (TaskCanceledException)
+            catch (OperationCanceledException)
             {
-                validateServerTask?.Dispose();
+                if (validateServerTask?.IsCompleted == true)
+                    validateServerTask.Dispose();
                 // A cancelled run falls back to Unvalidated, so the run that replaced it validates
                 // the server again.
                 _dbConfig.ServerStatus = ConnectionStatus.Unvalidated;
@@ -1023,7 +1029,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
             var config = Teldevex.Heureka.BaseLayer.ConfigurationHandling.Configuration.Instance;
             // Saves at most the first ten servers. Index 0 holds the most recently used, because
             // selecting or leaving the box moves a server to the front. initializeServerComboBox
-            // reads back slots 0 to 6.
+            // reads back slots 0 to 9.
             for (var i = 0; i < Math.Min(10, _serverComboBox.Items.Count); i++)
                 config.GetStore(ml.ml_string(55, "Recent Databases"))
                     .SetString(GetDatabaseStoreId(i), (string) _serverComboBox.Items[i]);
