@@ -537,6 +537,16 @@ namespace PlanStart.Tests
             }
         }
 
+        // A stand object with all that Simulate tree list needs: area, age, site index, basal area,
+        // stems, and the heights, diameters and proportions of pine and spruce.
+        private static StandObjectEntity simulatedStand(string id) => new StandObjectEntity
+        {
+            StandId = id, TotalArea = 2, ProductiveArea = 2, MeanAge = 60, SIS = 24, SiteIndexSpecies = 1, BasalArea = 24, Stems = 800,
+            MeanHeightTotal = 20, MeanDiameterTotal = 22, Proportion_Pine = 0.6f, Proportion_Spruce = 0.4f, MeanHeight_Pine = 20, MeanHeight_Spruce = 19,
+            MeanDiameter_Pine = 23, MeanDiameter_Spruce = 21, CountyCode = 5, CoordEast = 600000, CoordNorth = 6600000, Latitude = 59.5f, Altitude = 100, EvenAgedCode = 1,
+            Date = DateOnly.FromDateTime(new DateTime(2019, 6, 1)),
+        };
+
         /// <summary>
         /// External data › Stand register › Simulate tree list: each stand object with basal area,
         /// stems, height, age and species becomes a treatment unit with its plot and Weibull trees
@@ -546,17 +556,10 @@ namespace PlanStart.Tests
         public void SimulateTreeList()
         {
             NewProject("simulate");
-            Func<string, StandObjectEntity> stand = id => new StandObjectEntity
-            {
-                StandId = id, TotalArea = 2, ProductiveArea = 2, MeanAge = 60, SIS = 24, SiteIndexSpecies = 1, BasalArea = 24, Stems = 800,
-                MeanHeightTotal = 20, MeanDiameterTotal = 22, Proportion_Pine = 0.6f, Proportion_Spruce = 0.4f, MeanHeight_Pine = 20, MeanHeight_Spruce = 19,
-                MeanDiameter_Pine = 23, MeanDiameter_Spruce = 21, CountyCode = 5, CoordEast = 600000, CoordNorth = 6600000, Latitude = 59.5f, Altitude = 100, EvenAgedCode = 1,
-                Date = DateOnly.FromDateTime(new DateTime(2019, 6, 1)),
-            };
-            var bare = stand("3");
+            var bare = simulatedStand("3");
             bare.MeanAge = null;
-            var first = stand("1");
-            Register("Register 2019", first, stand("2"), bare);
+            var first = simulatedStand("1");
+            Register("Register 2019", first, simulatedStand("2"), bare);
             // Stand 1's outline as the register keeps it (east north pairs of a ring).
             using (var db = ForestDb.CreateForestContext())
             {
@@ -589,17 +592,10 @@ namespace PlanStart.Tests
         public void SimulateTreeListLeavesOutAStandWithoutBasalAreaAndStems()
         {
             NewProject("simulate");
-            Func<string, StandObjectEntity> stand = id => new StandObjectEntity
-            {
-                StandId = id, TotalArea = 2, ProductiveArea = 2, MeanAge = 60, SIS = 24, SiteIndexSpecies = 1, BasalArea = 24, Stems = 800,
-                MeanHeightTotal = 20, MeanDiameterTotal = 22, Proportion_Pine = 0.6f, Proportion_Spruce = 0.4f, MeanHeight_Pine = 20, MeanHeight_Spruce = 19,
-                MeanDiameter_Pine = 23, MeanDiameter_Spruce = 21, CountyCode = 5, CoordEast = 600000, CoordNorth = 6600000, Latitude = 59.5f, Altitude = 100, EvenAgedCode = 1,
-                Date = DateOnly.FromDateTime(new DateTime(2019, 6, 1)),
-            };
-            var empty = stand("2");
+            var empty = simulatedStand("2");
             empty.BasalArea = null;
             empty.Stems = null;
-            Register("Register 2019", stand("1"), empty);
+            Register("Register 2019", simulatedStand("1"), empty);
             Run<Teldevex.Heureka.DomainLayer.Import.StandRegister.UI.SimulateTreeDialog>("External data", "_simulateTreelistToolStripMenuItem", d => Press(d, "_okButton"));
             Assert.True(Errors.Count == 0, string.Join("\n", Errors));
             Assert.True(_boxes.Single().Trim().StartsWith("1 stands could not be simulated"), _boxes.Single());

@@ -143,10 +143,10 @@ namespace PlanStart.Tests
     // table's properties in View › Control categories.
     public class CostTableJobTests : ProgramHarness
     {
-        [Fact]
-        public void NetPricesAreEnteredFromTheCostTablesPropertiesInTheControlCategoriesWindow()
+        // Opens the net prices dialog as a user does, from the cost table's properties in View ›
+        // Control categories, and hands the open dialog to work; returns when the dialog is closed.
+        private void editNetPrices(CostControlTable table, Action<Form> work)
         {
-            var table = Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(NewProject("NetPrices")).GetControlTable<CostControlTable>();
             Click(Menu("View"), "_controlCategoryWindowToolStripMenuItem");
             var tree = Find<Crownwood.DotNetMagic.Controls.TreeControl>(Find<Teldevex.Heureka.DomainLayer.ProjectHandling.UI.CategoryExplorerControl>(Form).Single()).Single();
             IEnumerable<Crownwood.DotNetMagic.Controls.Node> nodes(Crownwood.DotNetMagic.Controls.NodeCollection list) =>
@@ -165,25 +165,32 @@ namespace PlanStart.Tests
             {
                 if (!(Open<UserNetPricesSettingsManagerDialog>() is Form dialog))
                     return false;
-                Post(dialog, () =>
-                {
-                    // Timber at 420 for pine (a column beside the default one), 380 for the rest.
-                    Find<ComboBox>(dialog).Single().SelectedItem = SpeciesGroupCode.Pine;
-                    Find<Button>(dialog).Single(b => b.Name == "_addRemoveSpeciesButton").PerformClick();
-                    var prices = Find<DataGridView>(dialog).Single();
-                    foreach (var (column, text) in new[] { ("Pine", "420"), ("Default", "380") })
-                    {
-                        prices.CurrentCell = prices.Rows[(int)ProductType.Timber].Cells[column];
-                        prices.BeginEdit(true);
-                        prices.EditingControl.Text = text;
-                        prices.EndEdit();
-                    }
-                    Find<Button>(dialog).Single(b => b.Name == "_acceptButton").PerformClick();
-                });
+                Post(dialog, () => work(dialog));
                 return true;
             };
             Find<Button>(grid).Single(b => b.Visible).PerformClick();
             Step = null;
+        }
+
+        [Fact]
+        public void NetPricesAreEnteredFromTheCostTablesPropertiesInTheControlCategoriesWindow()
+        {
+            var table = Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(NewProject("NetPrices")).GetControlTable<CostControlTable>();
+            editNetPrices(table, dialog =>
+            {
+                // Timber at 420 for pine (a column beside the default one), 380 for the rest.
+                Find<ComboBox>(dialog).Single().SelectedItem = SpeciesGroupCode.Pine;
+                Find<Button>(dialog).Single(b => b.Name == "_addRemoveSpeciesButton").PerformClick();
+                var prices = Find<DataGridView>(dialog).Single();
+                foreach (var (column, text) in new[] { ("Pine", "420"), ("Default", "380") })
+                {
+                    prices.CurrentCell = prices.Rows[(int)ProductType.Timber].Cells[column];
+                    prices.BeginEdit(true);
+                    prices.EditingControl.Text = text;
+                    prices.EndEdit();
+                }
+                Find<Button>(dialog).Single(b => b.Name == "_acceptButton").PerformClick();
+            });
             Assert.True(Errors.Count == 0, string.Join("\n", Errors));
             var netPrices = table.UserNetPricesSettings.UserNetPricesSettings;
             Assert.Equal((420.0, 380.0), (netPrices.GetValueOrDefault(ProductType.Timber, SpeciesGroupCode.Pine),
@@ -197,37 +204,15 @@ namespace PlanStart.Tests
             var table = Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(NewProject("NetPricesCancel")).GetControlTable<CostControlTable>();
             var netPrices = table.UserNetPricesSettings.UserNetPricesSettings;
             double before = netPrices.GetValueOrDefault(ProductType.Timber, SpeciesGroupCode.Spruce);
-            Click(Menu("View"), "_controlCategoryWindowToolStripMenuItem");
-            var tree = Find<Crownwood.DotNetMagic.Controls.TreeControl>(Find<Teldevex.Heureka.DomainLayer.ProjectHandling.UI.CategoryExplorerControl>(Form).Single()).Single();
-            IEnumerable<Crownwood.DotNetMagic.Controls.Node> nodes(Crownwood.DotNetMagic.Controls.NodeCollection list) =>
-                list.Cast<Crownwood.DotNetMagic.Controls.Node>().SelectMany(n => new[] { n }.Concat(nodes(n.Nodes)));
-            var node = nodes(tree.Nodes).Single(n => n.Tag == table);
-            node.Parent.Select();
-            node.Select();
-            Application.DoEvents();
-            var grid = Find<PropertyGrid>(Form).Single();
-            GridItem root = grid.SelectedGridItem;
-            while (root.Parent != null)
-                root = root.Parent;
-            IEnumerable<GridItem> items(GridItem item) => item.GridItems.Cast<GridItem>().SelectMany(i => new[] { i }.Concat(items(i)));
-            grid.SelectedGridItem = items(root).First(i => i.PropertyDescriptor?.Name == "UserNetPricesSettings");
-            Step = () =>
+            editNetPrices(table, dialog =>
             {
-                if (!(Open<UserNetPricesSettingsManagerDialog>() is Form dialog))
-                    return false;
-                Post(dialog, () =>
-                {
-                    var prices = Find<DataGridView>(dialog).Single();
-                    prices.CurrentCell = prices.Rows[(int)ProductType.Timber].Cells["Default"];
-                    prices.BeginEdit(true);
-                    prices.EditingControl.Text = (before + 100).ToString();
-                    prices.EndEdit();
-                    Find<Button>(dialog).Single(b => b.Name == "_cancelButton").PerformClick();
-                });
-                return true;
-            };
-            Find<Button>(grid).Single(b => b.Visible).PerformClick();
-            Step = null;
+                var prices = Find<DataGridView>(dialog).Single();
+                prices.CurrentCell = prices.Rows[(int)ProductType.Timber].Cells["Default"];
+                prices.BeginEdit(true);
+                prices.EditingControl.Text = (before + 100).ToString();
+                prices.EndEdit();
+                Find<Button>(dialog).Single(b => b.Name == "_cancelButton").PerformClick();
+            });
             Assert.True(Errors.Count == 0, string.Join("\n", Errors));
             Assert.Equal(before, table.UserNetPricesSettings.UserNetPricesSettings.GetValueOrDefault(ProductType.Timber, SpeciesGroupCode.Spruce));
         }
