@@ -72,7 +72,7 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
                 // Accepts either a drive letter path (with Swedish letters allowed as drive
                 // letters) or a UNC path starting with two backslashes, and rejects reserved
                 // characters after the prefix.
-                if (!Regex.IsMatch(path, @"(([a-zA-Zå-öÅ-Ö]:\\[^/:\*\?<>" + "\"" + @"\|]+)|(\\{2}[^/:\*\?<>" + "\"" + @"\|]+))$"))
+                if (!Regex.IsMatch(path, @"^(([a-zA-Zå-öÅ-Ö]:\\[^/:\*\?<>" + "\"" + @"\|]+)|(\\{2}[^/:\*\?<>" + "\"" + @"\|]+))$"))
                 {
                     errorMessage = "Path is not a valid path";
                     return false;
@@ -233,6 +233,14 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
                 // signal used here.
                 fileStream =
                     new FileStream(filename, FileMode.Open, FileAccess.ReadWrite, FileShare.None);
+            }
+            catch (FileNotFoundException)
+            {
+                return false;
+            }
+            catch (DirectoryNotFoundException)
+            {
+                return false;
             }
             catch (IOException)
             {
