@@ -65,10 +65,10 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
         /// <returns></returns>
         private static IEnumerable<PropertyInfo> GetPublicProperties(object item)
         {
-            // Excludes read-only, write-only and opted-out properties; indexed properties are not
-            // filtered here and would fail in GetValue.
+            // Excludes read-only, write-only, indexed and opted-out properties.
             return item.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(x =>
                                                                                               x.CanRead && x.CanWrite 
+                                                                                            && x.GetIndexParameters().Length == 0
                                                                                             && IsSerializableProperty(x)
                                                                                             );
 
