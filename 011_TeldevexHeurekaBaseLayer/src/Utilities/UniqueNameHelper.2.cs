@@ -17,7 +17,7 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
         /// <returns></returns>
         public static string FindUniqueName(string baseName, ICollection<string> nameList, bool ignoreCase = true, bool numberInParenthesis = false, Func<string, int, string> formatFunc = null)
         {
-            // An empty or blank base name throws below, since the last character is read.
+            // An empty or blank base name is not inspected for a number.
             baseName = baseName.Trim();
 
             //Find any possible number at end of the basename      
@@ -26,7 +26,7 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
             var currCharNumber = baseName.Length;
             bool hasNumber = false;
             // With parentheses mode on, only a name ending in ")" is inspected for a number.
-            if (!numberInParenthesis || baseName[currCharNumber - 1] == ')')
+            if (currCharNumber > 0 && (!numberInParenthesis || baseName[currCharNumber - 1] == ')'))
             {
 
                 if (numberInParenthesis) currCharNumber--;

@@ -39,9 +39,9 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
             int pos = baseName.Length;
             bool previousNameEndsInNumber = false;
 
-            // Plain suffixes are always scanned. In parenthesis mode the scan runs only when the
+            // Plain suffixes of a non-empty name are always scanned. In parenthesis mode the scan runs only when the
             // name ends with ')', and pos first steps past that character.
-            if (!numberInParenthesis || baseName[pos - 1] == ')')
+            if (pos > 0 && (!numberInParenthesis || baseName[pos - 1] == ')'))
             {
                 // Find any number in the end of the name and expand this into the return number
                 if (numberInParenthesis)
