@@ -51,9 +51,8 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
                     if (canOverwrite)
                     {
                         Directory.CreateDirectory(Path.GetDirectoryName(newFilePath));
-                        // Entries with no compressed data, such as folder entries, only get their
-                        // directory created.
-                        if (entry.CompressedLength > 0)
+                        // Folder entries, whose Name is empty, only get their directory created.
+                        if (!string.IsNullOrEmpty(entry.Name))
                         {
                             ZipFileExtensions.ExtractToFile(entry, newFilePath, true);
                         }

@@ -67,10 +67,9 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
 
                     if (writeFile)
                     {
-                        // Entries with zero compressed length, such as directory entries, only get
-                        // their directory created.
+                        // Directory entries, whose Name is empty, only get their directory created.
                         Directory.CreateDirectory(Path.GetDirectoryName(outputFile));
-                        if (v.CompressedLength > 0)
+                        if (!string.IsNullOrEmpty(v.Name))
                         {
                             // true is passed because the decision to replace an existing file was
                             // already made above.
