@@ -68,12 +68,13 @@ namespace Teldevex.Heureka.BaseLayer.Graphics.UI
 			{
 				components.Dispose();
 			}
-			base.Dispose( disposing );
 
-			// The renderer is disposed after the base control, so the native window handle it was
-			// created with is already destroyed by then.
-			if( _renderer != null )
+			// The renderer is disposed before the base control, so the native window handle it was
+			// created with still exists by then.
+			if( disposing && _renderer != null )
 				_renderer.Dispose();
+
+			base.Dispose( disposing );
 		}
 
 
