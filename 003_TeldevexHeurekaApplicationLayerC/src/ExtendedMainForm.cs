@@ -296,10 +296,12 @@ namespace Teldevex.Heureka.ApplicationLayer.Common
 
         private void weibullToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            SimulateTreeDialog dlg = new SimulateTreeDialog();
-            if (dlg.ShowDialog() == DialogResult.OK)
+            using (SimulateTreeDialog dlg = new SimulateTreeDialog())
             {
-                AnalysisAreaChanged();
+                if (dlg.ShowDialog() == DialogResult.OK)
+                {
+                    AnalysisAreaChanged();
+                }
             }
         }
 
@@ -357,8 +359,10 @@ namespace Teldevex.Heureka.ApplicationLayer.Common
             try
             {
                 Cursor = Cursors.WaitCursor;
-                ImportDialog dialog = new ImportDialog();
-                dialog.ShowDialog();
+                using (ImportDialog dialog = new ImportDialog())
+                {
+                    dialog.ShowDialog();
+                }
             }
             finally
             {
@@ -410,10 +414,12 @@ namespace Teldevex.Heureka.ApplicationLayer.Common
         {
             try
             {
-                TreeListImporterDialog dialog = new TreeListImporterDialog();
-                if (dialog.ShowDialog() == DialogResult.OK)
+                using (TreeListImporterDialog dialog = new TreeListImporterDialog())
                 {
-                    AnalysisAreaChanged();
+                    if (dialog.ShowDialog() == DialogResult.OK)
+                    {
+                        AnalysisAreaChanged();
+                    }
                 }
             }
             finally

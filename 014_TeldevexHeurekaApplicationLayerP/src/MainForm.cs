@@ -314,8 +314,8 @@ namespace Teldevex.Heureka.ApplicationLayer.PlanStart
         /// </summary>
         private void weibullToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            SimulateTreeDialog f = new SimulateTreeDialog();
-            f.ShowDialog();
+            using (SimulateTreeDialog f = new SimulateTreeDialog())
+                f.ShowDialog();
 
         }
 
@@ -350,8 +350,8 @@ namespace Teldevex.Heureka.ApplicationLayer.PlanStart
             try
             {
                 Cursor = Cursors.WaitCursor;
-                ImportDialog importDialog = new ImportDialog();
-                importDialog.ShowDialog();
+                using (ImportDialog importDialog = new ImportDialog())
+                    importDialog.ShowDialog();
             }
             finally
             {
@@ -375,8 +375,8 @@ namespace Teldevex.Heureka.ApplicationLayer.PlanStart
         {
             try
             {
-                TreeListImporterDialog dlg = new TreeListImporterDialog();
-                dlg.ShowDialog();
+                using (TreeListImporterDialog dlg = new TreeListImporterDialog())
+                    dlg.ShowDialog();
             }
             finally
             {
