@@ -66,7 +66,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
 
 		private worldFile GetFileInfo(string FileName, int pyramidLevel)
 		{
-			StreamReader s;
+			StreamReader s = null;
 			char DecSeparator = Convert.ToChar(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
 
 			string worldEXT = Convert.ToString(FileName.Substring(FileName.Length - 3, 3)).ToLower();
@@ -101,7 +101,9 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
 			catch
 			{
 				// Any failure, including open, parse or missing lines, is reported as a single
-				// HeurekaIOErrorException, and the reader is not closed on that path.
+				// HeurekaIOErrorException, and the reader is closed first if it was opened.
+				if (s != null)
+					s.Close();
 				throw new HeurekaIOErrorException("Error when reading worldfile: " + FileName);
 			}
 
@@ -179,9 +181,8 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
 			try
 			{
 			FileStream fs = new FileStream(imageFile.fileName.ToString(), FileMode.Open);
-			// The buffer is one byte longer than the file, so the stored image carries one
-			// trailing zero byte.
-			byte[] image = new byte[fs.Length+1];
+			// The buffer is exactly as long as the file, so the stored image matches it.
+			byte[] image = new byte[fs.Length];
 			fs.Read(image, 0, (int)fs.Length);
 			fs.Close();
 
@@ -266,7 +267,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
 			try
 			{
 				FileStream fs = new FileStream(imageFile.fileName.ToString(), FileMode.Open);
-				byte[] image = new byte[fs.Length+1];
+				byte[] image = new byte[fs.Length];
                 fs.Read(image, 0, (int)fs.Length);
 				fs.Close();
 
@@ -343,7 +344,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
 			try
 			{
 				FileStream fs = new FileStream(imageFile.fileName.ToString(), FileMode.Open);
-				byte[] image = new byte[fs.Length+1];
+				byte[] image = new byte[fs.Length];
 				fs.Read(image, 0, (int)fs.Length);
 				fs.Close();
 
