@@ -116,7 +116,9 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map.UI
                     }
                     // The first line of a world file is the pixel size. Only its integer part
                     // picks the type: "5.000000" gives 5, which selects Terrain.
-                    int size = Convert.ToInt32(content.Substring(0, content.IndexOf(".")));
+                    int dot = content.IndexOf(".");
+                    int size;
+                    int.TryParse(dot >= 0 ? content.Substring(0, dot) : content, out size);
 
                     this.cbxMapType.Items.Clear();
                     this.cbxMapType.Items.Add("Road");
@@ -183,13 +185,22 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map.UI
 
             // Runs on the UI thread, so the dialog does not respond until Create returns. The
             // dialog stays open afterwards so the pyramids can be imported next.
-            GisMapCreatePyramid _GisMapCreatePyramid = new GisMapCreatePyramid(mapFilePath, pyramidFilePath, _dbInfo);
-            _GisMapCreatePyramid.Create();
-            _GisMapCreatePyramid = null;
+            try
+            {
+                GisMapCreatePyramid _GisMapCreatePyramid = new GisMapCreatePyramid(mapFilePath, pyramidFilePath, _dbInfo);
+                _GisMapCreatePyramid.Create();
+                _GisMapCreatePyramid = null;
 
-            this.Cursor = System.Windows.Forms.Cursors.Default;
-            System.Windows.Forms.MessageBox.Show("Pyramides created!", "Information",
-                System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
+                this.Cursor = System.Windows.Forms.Cursors.Default;
+                System.Windows.Forms.MessageBox.Show("Pyramides created!", "Information",
+                    System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
+            }
+            catch (Exception ex)
+            {
+                this.Cursor = System.Windows.Forms.Cursors.Default;
+                ErrorDialog ed = new ErrorDialog(ex);
+                ed.ShowDialog();
+            }
         }
 
         private void btnSelectPathPyramid_Click(object sender, EventArgs e)
@@ -327,7 +338,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map.UI
                         // The type box is locked so the imported type always follows the cell size
                         // read here.
                         this.cbxPyramidType.Enabled = false;
-                        this.button1.Enabled = true;
+                        this.button1.Enabled = this.cbxPyramidType.SelectedIndex >= 0;
                     }
                 }
             }
