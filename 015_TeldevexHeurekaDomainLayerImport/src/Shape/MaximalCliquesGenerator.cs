@@ -112,7 +112,8 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Shape
                         {
                             // The test uses only n's own neighbour list, so adjacency is assumed
                             // to be recorded on both polygons.
-                            if (!n.Neighbours.ContainsKey(polygon))
+                            if (!n.Neighbours.ContainsKey(polygon)
+                                || (!_cliqueDefinedAsCommonPoint && n.Neighbours[polygon] == 0))
                             {
                                 canAdd = false;
                                 break;
