@@ -132,11 +132,11 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Shape
                 {
                     j = listOfDots.Count - 1;
                 }
-                // The strict Y tests skip horizontal edges, which also keeps the division below
+                // The half-open Y tests skip horizontal edges, which also keeps the division below
                 // from having a zero denominator.
                 if
                 (
-                    (listOfDots[i].Y < currentPos.Y & currentPos.Y < listOfDots[j].Y | listOfDots[j].Y < currentPos.Y & currentPos.Y < listOfDots[i].Y) &&
+                    (listOfDots[i].Y < currentPos.Y & currentPos.Y <= listOfDots[j].Y | listOfDots[j].Y < currentPos.Y & currentPos.Y <= listOfDots[i].Y) &&
                      currentPos.X < (listOfDots[j].X - listOfDots[i].X) * (currentPos.Y - listOfDots[i].Y) / (listOfDots[j].Y - listOfDots[i].Y) + listOfDots[i].X
                 )
                 {
