@@ -221,7 +221,8 @@ namespace Teldevex.Heureka.DomainLayer.Imputation
                     trans = DB.BeginTransaction(IsolationLevel.ReadCommitted);
                     DbDataAdapter StandObjectCellAdapter = DB.BuildDbAdapter(trans, "SELECT * FROM StandObjectCell");
                     StandObjectCellAdapter.Fill(_dsImputation.StandObjectCell);
-                    _dsImputation.StandObjectCell.Clear();
+                    foreach (DataRow row in _dsImputation.StandObjectCell.Select())
+                        row.Delete();
                     res = StandObjectCellAdapter.Update(_dsImputation.StandObjectCell);
                     trans.Commit();
                     DB.Close();
