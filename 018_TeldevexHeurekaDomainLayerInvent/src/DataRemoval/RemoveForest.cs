@@ -867,7 +867,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.DataRemoval
                         this.getAreaGuid(area.AllChildren);
                     }
                     else
-                        break;
+                        continue;
                 }
             }
         }
