@@ -86,8 +86,10 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.DataRemoval.UI
 					}
 					else if(result == DialogResult.Abort)
 					{
-						ErrorDialog errDlg = new ErrorDialog( progressForm.Error, true );
-						errDlg.ShowDialog();
+						using(ErrorDialog errDlg = new ErrorDialog( progressForm.Error, true ))
+						{
+							errDlg.ShowDialog();
+						}
 						return;
 					}
 				}
