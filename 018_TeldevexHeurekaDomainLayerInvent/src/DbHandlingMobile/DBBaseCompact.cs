@@ -130,6 +130,9 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.DbHandlingMobile
             }
             finally
             {
+                if (_sqlTransaction != null)
+                    _sqlTransaction.Dispose();
+                _command.Dispose();
                 _connection.Close();
             }
         }
