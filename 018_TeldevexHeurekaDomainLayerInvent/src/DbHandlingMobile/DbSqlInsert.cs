@@ -28,6 +28,8 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.DbHandlingMobile
             SqlCeCommand cmd = new SqlCeCommand();
             cmd.Connection = con;
             cmd.CommandText = insertStatement;
+            try
+            {
 
             // ColumnOrder is 1-based and follows the list order, so the first column gets 1 and a
             // ten-column table ends at 10.
@@ -180,7 +182,13 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.DbHandlingMobile
                 // Clears the parameters so the next column starts again at the first position.
                 cmd.Parameters.Clear();
             }
-            con.Close();
+            }
+            finally
+            {
+                cmd.Dispose();
+                con.Close();
+                con.Dispose();
+            }
         }
 
         private void appendToLoggFile(string value)
