@@ -45,7 +45,9 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.Functions
             D[2] = posB;
             D[3] = posC;
 
-            Dist(XP, YP, D, ref X, ref Y, ref X0, ref Y0, ref IFEL, ref MFEL, ref CORR);
+            Dist(XP, YP, D, ref X0, ref Y0, ref X, ref Y, ref IFEL, ref MFEL, ref CORR);
+            // When the iteration fails (X and Y left at -99, or NaN), the start estimate is used.
+            if (IFEL != 0 || double.IsNaN(X) || double.IsNaN(Y)) { X = X0; Y = Y0; }
             _PosEastDME = X;
             _PosNorthDME = Y;
             AdjustPos(X, Y, treeDiameter);
