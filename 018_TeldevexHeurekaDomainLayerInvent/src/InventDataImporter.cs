@@ -490,9 +490,9 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                         string val;
                         // A row shorter than the field's end keeps only what is present: a field
                         // at 40-45 on a 42-character row reads the three characters from 40 to the
-                        // end. A field that starts exactly at the last character takes the other
-                        // branch and reads its full length from there.
-                        if (attrib.EndPos > datastring.Length && attrib.StartPos < datastring.Length)
+                        // end. A field that starts exactly at the last character reads that one
+                        // character.
+                        if (attrib.EndPos > datastring.Length && attrib.StartPos <= datastring.Length)
                             val = datastring.Substring(attrib.StartPos - 1, datastring.Length - attrib.StartPos + 1);
                         else
                             val = datastring.Substring(attrib.StartPos - 1, attrib.Length);
