@@ -696,9 +696,13 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                 whereConditionSitePosition.Append(" WHERE InvTreatmentUnit.InventoryStandObjectGUID='");
                 whereConditionSitePosition.Append(treatmentUnit.OriginalTreatmentUnitGuid.ToString().ToUpperInvariant());
                 whereConditionSitePosition.Append("' AND ");
-                // Site positions do not join tree rows, so only the reference unit condition
-                // applies to them.
+                // Site positions inner join their tree rows, so only the reference unit condition
+                // is needed for them; rows lacking a code SitePosition reads (the field file import
+                // stores no position type) are left out.
                 whereConditionSitePosition.Append(" InvReferenceUnit.[ReferenceUnitGUID] IS NOT NULL ");
+                whereConditionSitePosition.Append(" AND InvReferenceUnitSiteData.[PositionTypeCode1] IS NOT NULL ");
+                whereConditionSitePosition.Append(" AND InvReferenceUnitSiteData.[Direction] IS NOT NULL ");
+                whereConditionSitePosition.Append(" AND InvTreatmentUnit.[MaturityClassCode] IS NOT NULL ");
                 #endregion
                 string whereConditionString = whereCondition.ToString();
                 string whereConditionSitePositionSting = whereConditionSitePosition.ToString();
@@ -907,7 +911,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
             " AND InvTree.IsSampleTree = 0 ";
 
         private static readonly string SqlSelectInvPosition =
-            " SELECT InvReferenceUnit.[InventoryStandObjectGUID] AS CellGuid, " +
+            " SELECT InvReferenceUnitTree.[ReferenceUnitTreeGUID] AS CellGuid, " +
             " InvReferenceUnitSiteData.[PositionTypeCode1] AS PositionTypeCode, " +
             " InvReferenceUnitSiteData.[Direction] AS Direction, " +
             " InvTreatmentUnit.[MaturityClassCode] AS MaturityClassCode, " +
@@ -916,7 +920,9 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
             " INNER JOIN InvReferenceUnit ON " +
             " InvReferenceUnit.[InventoryStandObjectGUID] = InvTreatmentUnit.[InventoryStandObjectGUID] " +
             " INNER JOIN InvReferenceUnitSiteData ON " +
-            " InvReferenceUnitSiteData.[ReferenceUnitGUID] = InvReferenceUnit.[ReferenceUnitGUID] ";
+            " InvReferenceUnitSiteData.[ReferenceUnitGUID] = InvReferenceUnit.[ReferenceUnitGUID] " +
+            " INNER JOIN InvReferenceUnitTree ON " +
+            " InvReferenceUnitTree.[ReferenceUnitGUID] = InvReferenceUnit.[ReferenceUnitGUID] ";
 
         /// <summary>
         /// Reads the correction factors
