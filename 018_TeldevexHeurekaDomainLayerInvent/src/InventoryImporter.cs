@@ -209,8 +209,8 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
             int treatmentUnitReadCount = 1;
             
             // Reset per import so area levels are shared between treatment units of this run only.
-            // Keys are the area level text alone, so equal level-3 names under different level-2
-            // areas map to the same area.
+            // Level-3 keys include the parent area, so equal level-3 names under different level-2
+            // areas map to different areas.
             _standObjectAreaLevelToArea = new Dictionary<string, Guid>();
             if (!_rootAreaGuid.HasValue)
             {
@@ -373,8 +373,8 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                 }
 
                 // An empty level is skipped, so the area stays at the level above. A null level is
-                // not equal to "", so it goes on and is used as a dictionary key, which throws and
-                // is wrapped below.
+                // not equal to "", so it goes on and is used in a dictionary key; for level 2 this
+                // throws and is wrapped below.
                 if (areaLevel2 != "")
                 {
                     if (!_standObjectAreaLevelToArea.TryGetValue(areaLevel2, out areaLevel2Guid))
@@ -386,12 +386,12 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                 }
                 if (areaLevel3 != "")
                 {
-                    if (!_standObjectAreaLevelToArea.TryGetValue(areaLevel3, out areaLevel3Guid))
+                    string areaLevel3Key = areaGuid.ToString() + "/" + areaLevel3;
+                    if (!_standObjectAreaLevelToArea.TryGetValue(areaLevel3Key, out areaLevel3Guid))
                     {
-                        // If level 2 was empty, areaLevel2Guid is still Guid.Empty and the level-3
-                        // area gets that as its parent.
-                        areaLevel3Guid = insertArea(dsTarget, areaLevel3, areaLevel2Guid);
-                        _standObjectAreaLevelToArea.Add(areaLevel3, areaLevel3Guid);
+                        // If level 2 was empty, the level-3 area gets the root area as its parent.
+                        areaLevel3Guid = insertArea(dsTarget, areaLevel3, areaGuid);
+                        _standObjectAreaLevelToArea.Add(areaLevel3Key, areaLevel3Guid);
                     }
                     areaGuid = areaLevel3Guid;
                 }
@@ -668,8 +668,8 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                     else if (inventoryReferenceUnit.SampleTrees.Any())
                     {
                         // Fallback when no mean breast-height age was given: the average of sample
-                        // tree ages, with a missing age counted as 0, which pulls the mean down.
-                        forestDbReferenceUnit.MeanAgeBreastHeight = (float)inventoryReferenceUnit.SampleTrees.Average(x => x.Age ?? 0);
+                        // tree ages, skipping missing ages; 0 when no sample tree has an age.
+                        forestDbReferenceUnit.MeanAgeBreastHeight = (float)(inventoryReferenceUnit.SampleTrees.Average(x => x.Age) ?? 0);
                     }
                 }
                 else
