@@ -808,12 +808,15 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
         }
         internal void addRowToDataset()
         {
-            // Only adds when the row is absent or deleted. A new site data row is always created
+            // Only adds when the row is absent; a deleted row is restored instead. A new site data row is always created
             // with a fresh GUID, linked by ReferenceUnitGUID, and it replaces any current
             // _siteRow.
             if (!rowExists())
             {
-                _inventory.DataSet.InvReferenceUnit.AddInvReferenceUnitRow(_row);
+                if (_row.RowState == DataRowState.Deleted)
+                    _row.RejectChanges();
+                else
+                    _inventory.DataSet.InvReferenceUnit.AddInvReferenceUnitRow(_row);
                 _siteRow = _inventory.DataSet.InvReferenceUnitSiteData.NewInvReferenceUnitSiteDataRow();
                 _siteRow.ReferenceUnitGUID = _row.ReferenceUnitGUID;
                 _siteRow.ReferenceUnitSiteDataGUID = Guid.NewGuid();
