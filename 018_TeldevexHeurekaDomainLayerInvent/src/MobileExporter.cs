@@ -123,7 +123,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                 innerSB.Append(sc.StratumStandObject.TreePlotRadius.ToString().Replace(",", ".") + ", ");
                 innerSB.Append(createDate.Year.ToString() + ",");
                 innerSB.Append("0,");
-                innerSB.Append("0, '" + createDate.ToString() + "'");
+                innerSB.Append("0, '" + createDate.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "'");
                 innerSB.Append(")");
                 Commands.Add(innerSB.ToString());
                 // Cancelling while building returns before anything is inserted, leaving the
