@@ -143,7 +143,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
             templateTablesToSync.Add(createTableFromTemplate(_inventory.TemplateTable(InventoryTableType.TreeDead)));
             templateTablesToSync.Add(createTableFromTemplate(_inventory.TemplateTable(InventoryTableType.TreeSample)));
 
-            OnStatusChanged("Updating inventoried data...", mobileTablesToSync.Count * 2);
+            OnStatusChanged("Updating inventoried data...", mobileTablesToSync.Count);
 
             // Existing inventory rows are loaded first so that Rows.Find can match them by key. An
             // imported row then updates its match instead of being added a second time.
