@@ -11,7 +11,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.Models
     [InventField(3, 5)]
     public int MeanHeight { get; set; }
 
-    [InventField(3, 5)]
+    [InventField(6, 7)]
     public int NumberOfPlants { get; set; }
   }
 }

@@ -71,10 +71,7 @@ namespace Teldevex.Heureka.DomainLayer.StratificationPackage.Import
         [InventField(3, 5)]
         public int MeanHeight { get; set; }
 
-        /// <summary>
-        /// Shares columns 3 to 5 with MeanHeight, so both properties receive the same value.
-        /// </summary>
-        [InventField(3, 5)]
+        [InventField(6, 7)]
         public int NumberOfPlants { get; set; }
     }
 
