@@ -22,6 +22,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
         private Inventory _inventory;
         private PlotManagerAction _action;
         private string _filename;
+        private bool _cancelled;
 
         public PlotManager(Inventory inventory, PlotManagerAction action, string filename)
         {
@@ -123,7 +124,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                 {
                     throw new HeurekaIOErrorException("One or more stands is missing in the plot file, first missing stand: " + stand.StratumStandObject.Stand.ToString());
                 }
-                if (OnProgressChanged()) return;
+                if (OnProgressChanged()) { _cancelled = true; return; }
             }
 
             OnStatusChanged(global::MultiLang.ml.ml_string(120, "Creating plots..."), _inventory.Stands.Count);
@@ -141,8 +142,8 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                 }
 
                 // Returning here leaves earlier stands replaced and later ones unchanged, with
-                // State and PlotFileName not updated. DoWork still saves afterwards.
-                if (OnProgressChanged()) return;
+                // State and PlotFileName not updated. DoWork then skips the save.
+                if (OnProgressChanged()) { _cancelled = true; return; }
             }
             _inventory.State = InventoryState.ReadyForInventory;
             _inventory.PlotFileName = _filename;
@@ -205,7 +206,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                     inventoryStandObject.AddPlot(inventoryPlot);
                 }
 
-                if (OnProgressChanged()) return;
+                if (OnProgressChanged()) { _cancelled = true; return; }
             }
             _inventory.State = InventoryState.ReadyForInventory;
         }
@@ -239,6 +240,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
 
         public override void DoWork()
         {
+            _cancelled = false;
             switch (_action)
             {
                 case PlotManagerAction.Import:
@@ -254,8 +256,9 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                     break;
             }
 
-            // Runs after every action, including after an action that returned early on
-            // cancellation.
+            // Runs after every action, except after an import or auto-generate that returned
+            // early on cancellation.
+            if (_cancelled) return;
             OnStatusChanged(global::MultiLang.ml.ml_string(119, "Saving..."), 1);
             _inventory.Save();
         }
