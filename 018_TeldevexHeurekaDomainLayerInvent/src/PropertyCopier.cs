@@ -93,7 +93,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
 		/// <param name="defaultValue">Default value</param>
 		public void AddPropertyWithDefault(String propName, Object defaultValue)
 		{
-			AddProperty(propName, propName, propName, defaultValue);
+			AddProperty(propName, propName, _defaultObject != null ? propName : null, defaultValue);
 		}
 
 		/// <summary>
