@@ -91,8 +91,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.SummaryInventory
           // this prediction unit's per-species collections by its GUID.
           SpeciesCollection[] results = ((Biomass.BiomassData)((object[])treatmentUnit.Result.Before(typeof(Biomass.BiomassData)))[0])
             .GetPredictionUnitBiomass(predUnit.PredictionUnitGuid);
-          // Pine, spruce, birch and leaf add collections 0 and 1; contorta reads only collection
-          // 0.
+          // Pine, spruce, birch, leaf and contorta add collections 0 and 1.
           double bioPine = Math.Round(results[0][SpeciesGroupCode.Pine] + results[1][SpeciesGroupCode.Pine], 2);
           double bioSpruce = Math.Round(results[0][SpeciesGroupCode.Spruce] + results[1][SpeciesGroupCode.Spruce], 2);
           double bioBirch = Math.Round(results[0][SpeciesGroupCode.Birch] + results[1][SpeciesGroupCode.Birch], 2);
@@ -101,7 +100,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.SummaryInventory
             + results[0][SpeciesGroupCode.Beech] + results[1][SpeciesGroupCode.Beech]
             + results[0][SpeciesGroupCode.SouthernBroadleaf] + results[1][SpeciesGroupCode.SouthernBroadleaf]
             + results[0][SpeciesGroupCode.OtherBroadleaf] + results[1][SpeciesGroupCode.OtherBroadleaf], 2);
-          double bioContorta = Math.Round(results[0][SpeciesGroupCode.Contorta], 2);
+          double bioContorta = Math.Round(results[0][SpeciesGroupCode.Contorta] + results[1][SpeciesGroupCode.Contorta], 2);
 
           // Values must follow the column order defined in initDataTable exactly; Rows.Add matches
           // by position, not by name.
