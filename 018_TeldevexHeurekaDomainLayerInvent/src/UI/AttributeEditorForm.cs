@@ -98,10 +98,12 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.UI
 
         private void checkFields()
         {
-            // Each checkName call sets buttonSave.Enabled directly. The description call runs
-            // last, so its result is the one Save keeps.
+            // Each checkName call sets buttonSave.Enabled directly. Save stays enabled only when
+            // both name checks pass.
             checkName(textBoxName);
+            bool nameOk = buttonSave.Enabled;
             checkName(textBoxDescription);
+            buttonSave.Enabled = nameOk && buttonSave.Enabled;
             checkValues();
         }
 
@@ -524,6 +526,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.UI
                     comboBoxFieldType.SelectedIndex = 1;
                     break;
                 case "nvarchar":
+                    comboBoxLength.Enabled = true;
                     comboBoxFieldType.Enabled = false;
                     comboBoxAllowNull.Enabled = true;
                     comboBoxNumberOfdecimals.Enabled = false;
