@@ -155,14 +155,16 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.UI
 
         private void _browseButton_Click(object sender, EventArgs e)
         {
-            var open = new OpenFileDialog();
-            open.CheckFileExists = true;
-            open.Multiselect = false;
-            open.Filter =
-                @"Supported files (*.dat; *.txt; *.csv)|*.dat;*.txt;*.csv|All files (*.*)|*.*";
-            if (open.ShowDialog(this) == DialogResult.OK)
+            using (var open = new OpenFileDialog())
             {
-                _stratumTextBox.Text = open.FileName;
+                open.CheckFileExists = true;
+                open.Multiselect = false;
+                open.Filter =
+                    @"Supported files (*.dat; *.txt; *.csv)|*.dat;*.txt;*.csv|All files (*.*)|*.*";
+                if (open.ShowDialog(this) == DialogResult.OK)
+                {
+                    _stratumTextBox.Text = open.FileName;
+                }
             }
         }
 
@@ -668,8 +670,10 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.UI
                 catch (Exception e)
                 {
                     // File and parse errors land here and keep the wizard on the import page.
-                    var dialog = new ErrorDialog(e, true);
-                    dialog.ShowDialog(Dialog);
+                    using (var dialog = new ErrorDialog(e, true))
+                    {
+                        dialog.ShowDialog(Dialog);
+                    }
                 }
             }
 
@@ -691,9 +695,9 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.UI
 
             private void assignStratumFromFile(string file)
             {
-                // Only a lowercase ".csv" extension selects the CSV reader. Every other file,
-                // including ".CSV", is parsed as fixed-width text.
-                var assignmentDictionary = Path.GetExtension(file) == ".csv"
+                // A ".csv" extension, in any case, selects the CSV reader. Every other file is
+                // parsed as fixed-width text.
+                var assignmentDictionary = string.Equals(Path.GetExtension(file), ".csv", StringComparison.OrdinalIgnoreCase)
                     ? getAssignmentsFromCsvData(file)
                     : getAssignmentsFromDatData(file);
 
@@ -730,7 +734,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.UI
             private IDictionary<Tuple<int, int>, int> getAssignmentsFromCsvData(string file)
             {
                 var dictionary = new Dictionary<Tuple<int, int>, int>();
-                if (Path.GetExtension(file) != ".csv")
+                if (!string.Equals(Path.GetExtension(file), ".csv", StringComparison.OrdinalIgnoreCase))
                 {
                     throw new Exception("File is not of type 'csv'");
                 }
