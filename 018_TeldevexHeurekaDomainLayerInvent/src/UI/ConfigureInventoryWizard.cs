@@ -311,12 +311,11 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.UI
             }
 
             /// <summary>
-            /// Changing the option only updates navigation; the error icon is refreshed on the next
-            /// text change.
+            /// Changing the option refreshes the error icon and updates navigation.
             /// </summary>
             private void radioButton_CheckedChanged(object sender, EventArgs e)
             {
-                updateNextStatus();
+                checkIfFilenameIsValid();
             }
 
             protected override bool IsNextAllowed()
@@ -327,8 +326,8 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.UI
 
             protected override bool IsFinishAllowed()
             {
-                // Finishing is allowed even when the file name is invalid.
-                return true;
+                // Finishing is allowed when skip is selected or the file name is valid.
+                return _fileNameValid || Dialog._skipRadioButton.Checked;
             }
 
             /// <summary>
