@@ -64,6 +64,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.UI
 					if (progressForm.ShowDialog() == DialogResult.Abort) 
 					{
 						new ErrorDialog(progressForm.Error, true).ShowDialog();
+						return;
 					}
 						// The user canceled the export; keep this dialog open
 					else if (progressForm.DialogResult == DialogResult.Cancel)
