@@ -68,6 +68,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.UI
                projectAreaControl1.Enabled = true;
                _nameOfRootAreaTextBox.Enabled = false;
             }
+            enableOkButton();
         }
 
         private void _okButton_Click(object sender, EventArgs e)
