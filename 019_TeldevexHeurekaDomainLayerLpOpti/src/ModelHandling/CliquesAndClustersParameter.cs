@@ -228,7 +228,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
             // Resolves the cluster and clique sets again, because the model's sets may have
             // changed since construction.
             initParameter();
-            _dataDictionary = new Dictionary<object[], object>();
+            _dataDictionary = new Dictionary<object[], object>(new KeyComparer());
             foreach (string index in Sets)
             {
                 DatabaseSet set = (DatabaseSet)ParentModel.FindSet(index);
@@ -598,8 +598,34 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
         }
         public override string GetValue(object[] row)
         {
-            // Every row reports the value "1", whatever is stored in the dictionary.
-            return "1";
+            // Reports the stored value, which is the last element of the row.
+            return Convert.ToString(row[row.Length - 1]);
+        }
+        [Serializable()]
+        private class KeyComparer : IEqualityComparer<object[]>
+        {
+            public bool Equals(object[] x, object[] y)
+            {
+                if (ReferenceEquals(x, y)) return true;
+                if (x == null || y == null || x.Length != y.Length) return false;
+                for (int i = 0; i < x.Length; i++)
+                {
+                    if (!object.Equals(x[i], y[i])) return false;
+                }
+                return true;
+            }
+            public int GetHashCode(object[] key)
+            {
+                unchecked
+                {
+                    int hash = 17;
+                    foreach (object part in key)
+                    {
+                        hash = hash * 31 + (part == null ? 0 : part.GetHashCode());
+                    }
+                    return hash;
+                }
+            }
         }
         private static void initSpecialNames()
         {            
