@@ -45,6 +45,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
         {
             foreach (Simulation simulation in ParentModel.Simulations)
             {
+                if (ParentModel.Simulations.Cast<Simulation>().TakeWhile(s => s != simulation).Any(s => Equals(s.TargetDatabase, simulation.TargetDatabase))) continue;
                 DBBase db = DBFactory.GetDB(simulation.TargetDatabase);
                 try
                 {
@@ -52,7 +53,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
                     db.Open();
                     createTempTable(_clusterSet, db, tempTableName, includeAreaColumn: true);
                     string statementText = generateClusterIsActiveQuery(tempTableName);
-                    IDbCommand command = db.BuildCommandTextNoParameter(statementText);
+                    using (IDbCommand command = db.BuildCommandTextNoParameter(statementText))
+                    {
                     // The timeout is in seconds.
                     command.CommandTimeout = 60;
                     using (IDataReader reader = command.ExecuteReader())
@@ -64,9 +66,10 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
                             addData(new object[] { reader.GetGuid(0), reader.GetInt32(1).ToString(), 1 });
                         }
                     }
+                    }
                     // Drops the temp table before the loop reuses the same name for the next
                     // simulation.
-                    db.BuildCommandTextNoParameter("DROP TABLE " + tempTableName).ExecuteNonQuery();
+                    using (IDbCommand dropCommand = db.BuildCommandTextNoParameter("DROP TABLE " + tempTableName)) { dropCommand.ExecuteNonQuery(); }
                 }
                 finally { if (db != null) { db.Dispose(); } }
             }
