@@ -193,10 +193,13 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
             }
             
             // The "subject to <name>" header is added only when the user's text does not already
-            // start with it, ignoring case and whitespace.
+            // start with it, ignoring case and whitespace. The colon is added only when the text
+            // starts with neither an indexing set "{...}:" nor its own colon.
             if (!StartsWithTargetString(s, ("subjectto"+Name).ToLower())) {
                 textWriter.Write("subject to ");
                 textWriter.Write(Name.ToLower());
+                if (FirstCharacter(s) != '{' && FirstCharacter(s) != ':')
+                    textWriter.Write(" : ");
             }
             textWriter.WriteLine(s.ToLower());
         }
