@@ -594,7 +594,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
                 }
             }
 
-            if(lang == ModelingLanguage.Ampl)
+            if(lang == ModelingLanguage.Ampl && anyOriginalValues)
             {
                 valueSB.Append(";"); // add the end symbol to each parameter file
             }
@@ -609,7 +609,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
             // first named member of each set ("0" if none) and the default, e.g. 1;"pine";0.
             if (!anyOriginalValues)
             {
-                if (!IncludeDefaultValue)
+                if (!IncludeDefaultValue || !_defaultValue.HasValue)
                 {
                     throw new ArgumentNullException(Name + " has no values.\n Preview the parameter, and check the datasource. ");
                 }
@@ -644,6 +644,10 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
                 // decimal comma into a period.
                 textWriter.Write(formatValue(_defaultValue.ToString()));
                 textWriter.WriteLine();
+                if (lang == ModelingLanguage.Ampl)
+                {
+                    textWriter.Write(";");
+                }
             }
         }
 
