@@ -213,7 +213,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
                             }
                             
                             // check validity of indices
-                            for (var i = 0; i < item.IndexDomain.Count; i++)
+                            for (var i = 0; i < item.IndexDomain.Count && i < indexedId.Indices.Count; i++)
                             {
                                 var indexValue = indexedId.Indices[i];
                                 // check default index of database sets
@@ -429,17 +429,22 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
             var end = index + oldValue.Length;
             // Null marks the end of the definition, which counts as a delimiter.
             var next = end < _definition.Length ? _definition.Substring(end, 1) : null;
+            // Null marks the start of the definition, which counts as a delimiter as well.
+            var prev = index > 0 ? _definition.Substring(index - 1, 1) : null;
 
             // go through delimiter-chars to check whether the next character is a delimiter
             var done = next == null;
+            var startDone = prev == null;
             foreach (var c in _delimiterChars)
             {
                 if (c.ToString() == next)
                     done = true;
+                if (c.ToString() == prev)
+                    startDone = true;
             }
 
             // if it is a delimiter we found one!
-            if (done)
+            if (done && startDone)
             {
                 // Each call replaces at most one occurrence, and Replace calls this once per
                 // matching identifier. Searching always starts at 0, so a new name that contains
@@ -495,7 +500,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
         private int _definitionOffset;
 
         // Chars that can never be part of a Set, Parameter, Variable or Constraint identifier
-        private static readonly char[] _delimiterChars = new char[]{ ' ', ',', '.', ':', '\t', '(', ')', '[', ']', '+', '-', '*', '^', '='};
+        private static readonly char[] _delimiterChars = new char[]{ ' ', ',', '.', ':', '\t', '(', ')', '[', ']', '+', '-', '*', '^', '=', '/', '<', '>', ';', '\n', '\r', '{', '}'};
 
         private class identifierCollector
         {
