@@ -83,7 +83,20 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
         public Formula Definition
         {
             get { return _definition; }
-            set { _definition = value; }
+            set
+            {
+                if (_definition != null)
+                {
+                    _definition.PropertyChanged -= base.NotifyPropertyChanged;
+                    _definition.ExtendedPropertyChanged -= base.NotifyExtendedPropertyChanged;
+                }
+                _definition = value;
+                if (_definition != null)
+                {
+                    _definition.ModelItem = this;
+                    addEventHandlers();
+                }
+            }
         }
 
         [Category("4. More information")]
