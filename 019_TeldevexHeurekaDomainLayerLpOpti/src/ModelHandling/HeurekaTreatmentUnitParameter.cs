@@ -43,6 +43,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
                     // and the new area type.
                     AreaType at = _areaType;
                     _areaType = value;
+                    _table = null;
                     NotifyPropertyChanged(at, value, "AreaType");
                     // Validation runs after the field is assigned because it checks the stored
                     // value.
