@@ -85,7 +85,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
 			addListEventHandlers();
 			createFolders();
 
-			if (_appVersion == null)
+			if (string.IsNullOrEmpty(_appVersion))
 			{
 				FileInfo asmInfo = new FileInfo(Assembly.GetEntryAssembly().Location);
 				_appVersion = "Version: " + Application.ProductVersion + Environment.NewLine +
@@ -979,6 +979,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
 				_parameters = info.GetValue("Parameters", typeof(ExtendedBindingList<ParameterBase>)) as ExtendedBindingList<ParameterBase>;
 			if (keys.Contains("AppVersion"))
 				_appVersion = info.GetString("AppVersion");
+			if (keys.Contains("Description"))
+				_description = info.GetString("Description");
 
 			// When the key is absent, the field initializer keeps Zimpl. A stored None is also
 			// mapped to Zimpl.
@@ -1029,17 +1031,16 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
 
 		#region IDeserializationCallback Members
 		/// <summary>
-		/// Runs once the whole object graph is deserialized. The list handlers must be attached
-		/// before the sets are re-added below, so that each re-added set passes through
-		/// _sets_ListChanged.
+		/// Runs once the whole object graph is deserialized. The list handlers are attached
+		/// after the sets are re-added below, so that they listen to the new set list.
 		/// </summary>
 		void IDeserializationCallback.OnDeserialization(object sender)
 		{
-			addListEventHandlers();
 			var tempSets = _sets;
 			_sets = new ExtendedBindingList<Set>(true);
 			foreach (var s in tempSets)
 				_sets.Add(s);
+			addListEventHandlers();
 
 			// Parameters, variables and constraints do not go through a list handler here, so
 			// their ParentModel is assigned directly.
