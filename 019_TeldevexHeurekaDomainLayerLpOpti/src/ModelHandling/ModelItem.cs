@@ -139,7 +139,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
 					copy._parent = parentModel;
 					// Renaming against the new parent gives the copy a distinct name, for example
 					// "x" becomes "x_1" when "x" already exists there.
-					copy.Name = copy.GetValidName(parentModel, null, copy.Name);
+					copy._name = copy.GetValidName(parentModel, null, copy.Name);
 				}
 				return copy;
 			}
@@ -624,7 +624,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
 					FormulaParameter param = (FormulaParameter)parameter;
 					if (param.Definition != null && param.Definition.Definition != null)
 					{
-						param.Definition.Definition.Replace(OldValue, NewValue);
+						param.Definition.Replace(OldValue, NewValue);
 					}
 				}
 				else if (parameter != null)
@@ -801,6 +801,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
             }
 
             // Subscribed here because this constructor does not chain to the default one.
+            _indexDomain.ListChanged += new ListChangedEventHandler(_indexDomain_ListChanged);
             PropertyChanged += new PropertyChangedEventHandler(ModelItem_PropertyChanged);
         }
 
