@@ -262,6 +262,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
 
                 if (this.Definition != null && this.Definition.Definition != null)
                     textWriter.Write(this.Definition.Definition.ToLower());
+
+                this._constraint = null;
                 
             }
             else
