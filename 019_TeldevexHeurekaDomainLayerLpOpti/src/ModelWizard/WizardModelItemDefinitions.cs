@@ -33,11 +33,11 @@ end ;" },
  area[i] * npv[i,j] * x[i,j];" },
 
                 { ("valuetot", ModelingLanguage.Ampl), @"sum {i in Treatmentunits, j in Alternatives, p in Periods, k in Treatments: altIncluded[i,j] == 1} area[i] * net[i,j,p,k] * x[i,j];" },
-                { ("valuetot", ModelingLanguage.Zimpl), @"SUM <i,j,p,k> IN treatmentUnits * alternatives * periods * treatments :
+                { ("valuetot", ModelingLanguage.Zimpl), @"SUM <i,j,p,k> IN treatmentUnits * alternatives * periods * treatments WITH altIncluded[i,j] >= 1 :
         net[i,j,p,k] * area[i] * x[i,j];" },
 
                 { ("netgrowthtot", ModelingLanguage.Ampl), @"sum {i in Treatmentunits, j in Alternatives, p in Periods: altIncluded[i,j] == 1} area[i] * netGrowth[i,j,p] * x[i,j];" },
-                { ("netgrowthtot", ModelingLanguage.Zimpl), @"SUM <i,j,p> IN treatmentUnits * alternatives * periods :
+                { ("netgrowthtot", ModelingLanguage.Zimpl), @"SUM <i,j,p> IN treatmentUnits * alternatives * periods WITH altIncluded[i,j] >= 1 :
         netGrowth[i,j,p] * area[i] * x[i,j];" },
 
                 { ("sumvoltot", ModelingLanguage.Ampl), @"sum {i in Treatmentunits, j in Alternatives, p in Periods: altIncluded[i,j] == 1} area[i] * volume[i,j,p] * x[i,j];" },
@@ -64,13 +64,13 @@ end ;" },
                 { ("minvolallbroadleaves", ModelingLanguage.Ampl), @"{{p in (p1+1)..numberOfPeriods}}:
      volAllBroadleaves[p] >= {0} * volTot[p] ;
 #Avser här endast s.k. triviallöv, för ädellöv (Oak, Beech and Other Southern Broadleaves) gäller ofta andra restriktioner" },
-                { ("minvolallbroadleaves", ModelingLanguage.Zimpl), @"FORALL <p> IN periods WITH p >= p1 :
+                { ("minvolallbroadleaves", ModelingLanguage.Zimpl), @"FORALL <p> IN periods WITH p > p1 :
 volAllBroadleaves[p] >= {0} * volTot[p] ;
 #Avser här endast s.k. triviallöv, för ädellöv (Oak, Beech and Other Southern Broadleaves) gäller ofta andra restriktioner" },
 
                 { ("minimumareaproportionoldforest", ModelingLanguage.Ampl), @"{{p in (p1+1)..numberOfPeriods}}:
      areaOldStands[p] >= {0} * areaTotal;" },
-                { ("minimumareaproportionoldforest", ModelingLanguage.Zimpl), @"FORALL <p> IN periods WITH p >= p1 :
+                { ("minimumareaproportionoldforest", ModelingLanguage.Zimpl), @"FORALL <p> IN periods WITH p > p1 :
 areaOldStands[p] >= {0} * areaTotal;" },
 
                 { ("areaoldstands", ModelingLanguage.Ampl), @"{{p in Periods}}:
@@ -89,7 +89,7 @@ area[i] * x[i,j] == areaYoungStands[p];" },
 
                 { ("maximumareaproportionyoungforest", ModelingLanguage.Ampl), @"{{p in (p1+1)..numberOfPeriods}}:
      areaYoungStands[p] <= {0} * areaTotal;" },
-                { ("maximumareaproportionyoungforest", ModelingLanguage.Zimpl), @"FORALL <p> IN periods WITH p >= p1 :
+                { ("maximumareaproportionyoungforest", ModelingLanguage.Zimpl), @"FORALL <p> IN periods WITH p > p1 :
 areaYoungStands[p] <= {0} * areaTotal;" },
 
                 { ("downeddeadwoodsum", ModelingLanguage.Ampl), @"{p in Periods}:
