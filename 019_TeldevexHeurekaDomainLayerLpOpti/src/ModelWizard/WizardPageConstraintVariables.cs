@@ -254,7 +254,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelWizard
             var yLocation = _checkBoxesTopLeftYLoc;
             // Only CheckBox children are placed here. Their labels and up-downs are reached
             // through the Tag array.
-            foreach (var element in Controls.Cast<Control>().OrderBy(x => TabIndex).OfType<CheckBox>())
+            foreach (var element in Controls.Cast<Control>().OrderBy(x => x.TabIndex).OfType<CheckBox>())
             {
                 element.Location = new Point(28, yLocation);
                 if (element.Tag is Control [] controls)
