@@ -193,7 +193,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelWizard
                 var checkBox
                 in Controls
                     .Cast<Control>()
-                    .OrderBy(x => TabIndex)
+                    .OrderBy(x => x.TabIndex)
                     .OfType<CheckBox>())
             {
                 // Each checkbox is placed at the running y position before the height of its panel
