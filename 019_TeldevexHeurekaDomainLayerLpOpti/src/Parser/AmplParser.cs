@@ -126,11 +126,19 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Parser
         {
             await Task.Run(() =>
             {
-                while (!_parseCompleted)
+                while (!_parseCompleted && _cts == cancelSource)
                 {
                     if (checkForCancel())
                     {
-                        cancelSource.Cancel();
+                        try
+                        {
+                            cancelSource.Cancel();
+                        }
+                        catch (ObjectDisposedException)
+                        {
+                            // Parsing already finished and released the source.
+                        }
+
                         return;
                     }
 

@@ -281,11 +281,19 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Parser
             {
                 // The loop polls every 500 ms, so a cancel request takes effect up to half a
                 // second late, and only at the next per-item check in the workers.
-                while (this._parseCompleted == false)
+                while (this._parseCompleted == false && this._cts == cancelSource)
                 {
                     if (this.checkForCancel())
                     {
-                        cancelSource.Cancel();
+                        try
+                        {
+                            cancelSource.Cancel();
+                        }
+                        catch (ObjectDisposedException)
+                        {
+                            // Parsing already finished and released the source.
+                        }
+
                         return;
                     }
 
