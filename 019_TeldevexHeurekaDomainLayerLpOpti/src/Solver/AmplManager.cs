@@ -286,34 +286,39 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             DllCallers.CoinMP.CoinGetVersion();
             _hProb = DllCallers.CoinMP.CoinCreateProblem("Heureka");
 
-            // The handle is already created when this check throws, and it is never unloaded on
-            // that path.
-            if (!File.Exists(_problemFile))
+            try
             {
-                throw new HeurekaOptimizationModelError(".lp-file not found!");
+                // The handle is already created when this check throws; the finally block
+                // unloads it.
+                if (!File.Exists(_problemFile))
+                {
+                    throw new HeurekaOptimizationModelError(".lp-file not found!");
+                }
+                DllCallers.CoinMP.CoinReadFile(_hProb, (int)DllCallers.CoinMP.CoinFileMode.Lp_File, _problemFile);
+                // The read time covers init, problem creation and file read.
+                var timeReadModel = DateTime.Now - timeStart;
+
+                //Solve the problem
+                //Setting the solver parameters
+                DllCallers.CoinMP.CoinSetRealOption(_hProb, (int)DllCallers.CoinMP.CoinExtraRealOptions.Time_Limit_Total, TimeLimit);
+                DllCallers.CoinMP.CoinSetRealOption(_hProb, (int)DllCallers.CoinMP.CoinExtraRealOptions.Time_Limit_CPU_Branch_and_Bound, TimeLimit);
+                DllCallers.CoinMP.CoinSetRealOption(_hProb, (int)DllCallers.CoinMP.CoinMipRealOptions.Allowable_Gap, AbsoluteMipGap);
+                DllCallers.CoinMP.CoinSetRealOption(_hProb, (int)DllCallers.CoinMP.CoinMipRealOptions.Allowable_ratioGap, RelativeMipGap);
+                //Gap update intervall in percent for MIP 
+                DllCallers.CoinMP.CoinSetRealOption(_hProb, (int)DllCallers.CoinMP.CoinMipRealOptions.Gap_Update_Interval, 50.0);
+
+                DllCallers.CoinMP.CoinOptimizeProblem(_hProb);
+
+                // The solving time is measured from the same start, so it includes the read time.
+                var solvingTime = DateTime.Now - timeStart;
+                var result = createResultVariables(solvingTime, timeReadModel);
+
+                return result;
             }
-            DllCallers.CoinMP.CoinReadFile(_hProb, (int)DllCallers.CoinMP.CoinFileMode.Lp_File, _problemFile);
-            // The read time covers init, problem creation and file read.
-            var timeReadModel = DateTime.Now - timeStart;
-
-            //Solve the problem
-            //Setting the solver parameters
-            DllCallers.CoinMP.CoinSetRealOption(_hProb, (int)DllCallers.CoinMP.CoinExtraRealOptions.Time_Limit_Total, TimeLimit);
-            DllCallers.CoinMP.CoinSetRealOption(_hProb, (int)DllCallers.CoinMP.CoinExtraRealOptions.Time_Limit_CPU_Branch_and_Bound, TimeLimit);
-            DllCallers.CoinMP.CoinSetRealOption(_hProb, (int)DllCallers.CoinMP.CoinMipRealOptions.Allowable_Gap, AbsoluteMipGap);
-            DllCallers.CoinMP.CoinSetRealOption(_hProb, (int)DllCallers.CoinMP.CoinMipRealOptions.Allowable_ratioGap, RelativeMipGap);
-            //Gap update intervall in percent for MIP 
-            DllCallers.CoinMP.CoinSetRealOption(_hProb, (int)DllCallers.CoinMP.CoinMipRealOptions.Gap_Update_Interval, 50.0);
-
-            DllCallers.CoinMP.CoinOptimizeProblem(_hProb);
-
-            // The solving time is measured from the same start, so it includes the read time.
-            var solvingTime = DateTime.Now - timeStart;
-            var result = createResultVariables(solvingTime, timeReadModel);
-
-            DllCallers.CoinMP.CoinUnloadProblem(_hProb);
-
-            return result;
+            finally
+            {
+                DllCallers.CoinMP.CoinUnloadProblem(_hProb);
+            }
         }
 
         protected override bool DoAbort()
