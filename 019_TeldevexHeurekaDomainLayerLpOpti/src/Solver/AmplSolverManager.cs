@@ -91,6 +91,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
         public SolverResult Solve()
         {
             var timeStart = DateTime.Now;
+            _errorThrown = false;
+            _errorMsg = null;
 
             var environment = CreateAmplEnvironment(AmplExecutableFilename);
             if (environment == null)
@@ -110,7 +112,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 
                 _amplInstance.Output += handleOutput;
                 _amplInstance.Error += handleErrorAndWarnings;
-                _amplInstance.Warning += handleErrorAndWarnings;
+                _amplInstance.Warning += handleWarning;
 
 
                 _pane.Activate();
@@ -119,7 +121,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                 _amplInstance.SetOption("solver", solver);
 
                 // Errors arrive through the handler, so each step checks _errorThrown before going
-                // on. A warning also sets the flag, which stops the solve.
+                // on. A warning is only logged and does not stop the solve.
                 _amplInstance.Read(_modelFilepath);
                 if (!_errorThrown)
                     _amplInstance.ReadData(_dataFilepath);
@@ -153,6 +155,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 
         public SolverResult Eval(string printCommand)
         {
+            _errorThrown = false;
+            _errorMsg = null;
             var environment = CreateAmplEnvironment(AmplExecutableFilename);
             if (environment == null)
             {
@@ -165,7 +169,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                 _amplInstance.EnableOutputRouting();
 
                 _amplInstance.Error += handleErrorAndWarnings;
-                _amplInstance.Warning += handleErrorAndWarnings;
+                _amplInstance.Warning += handleWarning;
 
                 _pane.Activate();
 
@@ -208,14 +212,19 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 
 
         /// <summary>
-        /// _errorThrown is never reset, so after one error every later Solve or Eval on this
-        /// manager reports failure.
+        /// _errorThrown is reset at the start of each Solve or Eval, so an error only fails the
+        /// run in which it occurred.
         /// </summary>
         private void handleErrorAndWarnings(AMPLException ex)
         {
             _errorThrown = true;
             _pane.OutputString($"AMPL: {DateTime.Now}: Error/Warning: {ex.Message}");
                 _errorMsg = ex.Message;
+        }
+
+        private void handleWarning(AMPLException ex)
+        {
+            _pane.OutputString($"AMPL: {DateTime.Now}: Warning: {ex.Message}");
         }
 
         private void handleOutput(Kind kind, String msg)
