@@ -189,7 +189,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver.DllC
                         valueSet = true;
                         variableValue = Double.NegativeInfinity;
                     }
-                    else if (Double.TryParse(splitLine[position], NumberStyles.Number, CultureInfo.GetCultureInfo("en-GB"), out variableValue))
+                    else if (Double.TryParse(splitLine[position], NumberStyles.Number | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo("en-GB"), out variableValue))
                     {
                         valueSet = true;
                     }
