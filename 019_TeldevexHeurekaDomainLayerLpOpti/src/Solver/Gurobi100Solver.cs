@@ -55,6 +55,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                 // so the IIS query below has to finish before Solve returns.
                 env = new GRBEnv();
 
+                var start = DateTime.Now;
                 // Read model from file
                 model = new GRBModel(env, _problemFile);
 
@@ -63,8 +64,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                 _aborter = new Aborter();
                 model.SetCallback(_aborter);
                 // Compute read model 
-                var start = DateTime.Now;
-                // start is taken after the model is read, so this value is close to zero.
+                // start is taken before the model is read, so this value covers reading it.
                 var readModelTime = DateTime.Now - start;
 
                 // Set solver parameters
@@ -154,7 +154,16 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                                 "Infeasible solution", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) ==
                             DialogResult.Yes)
                         {
-                            gModel.ComputeIIS();
+                            try
+                            {
+                                gModel.ComputeIIS();
+                            }
+                            catch (GRBException)
+                            {
+                                // No IIS exists for a model that is feasible (unbounded), so the
+                                // status text is kept.
+                                return;
+                            }
 
                             // set stating "the following constraints could not be satisfied"
                             var sb = new StringBuilder();
