@@ -46,12 +46,14 @@ namespace Gurobi
 
     public class GRBVar
     {
+        public int Get(GRB.IntAttr attr) => throw GRBException.NoLicense();
     }
 
     public class GRBConstr
     {
         public int IISConstr => throw GRBException.NoLicense();
         public string ConstrName => throw GRBException.NoLicense();
+        public int Get(GRB.IntAttr attr) => throw GRBException.NoLicense();
     }
 
     public abstract class GRBCallback
@@ -67,7 +69,7 @@ namespace Gurobi
         public const int MAX_STRLEN = 512;
 
         public enum DoubleParam { TimeLimit, MIPGap, MIPGapAbs, OptimalityTol }
-        public enum IntAttr { NumConstrs, NumVars, NumIntVars, NumBinVars, Status, SolCount }
+        public enum IntAttr { NumConstrs, NumVars, NumIntVars, NumBinVars, Status, SolCount, IISConstr, IISLB, IISUB }
         public enum DoubleAttr { ObjVal, MIPGap, X }
         public enum StringAttr { VarName }
 

@@ -55,6 +55,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                 env = new GRBEnv();
 
                 // Read model from file
+                var start = DateTime.Now;
                 model = new GRBModel(env, _problemFile);
 
                 // The callback is set before Optimize so that DoAbort can interrupt a solve that
@@ -62,8 +63,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                 _aborter = new Aborter();
                 model.SetCallback(_aborter);
                 // Compute read model 
-                var start = DateTime.Now;
-                // start is taken after the model is read, so this value is close to zero.
+                // start is taken before the model is read, so this value covers the read.
                 var readModelTime = DateTime.Now - start;
 
                 // Set solver parameters
@@ -145,9 +145,23 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                     "Infeasible solution", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) ==
                 DialogResult.Yes)
             {
-                // Computing the IIS only annotates the model; the outcome is not copied into the
-                // result.
-                gModel.ComputeIIS();
+                // Computing the IIS annotates the model; the outcome is shown to the user and not
+                // copied into the result.
+                try
+                {
+                    gModel.ComputeIIS();
+                    var iisConstrs = gModel.GetConstrs().Count(c => c.Get(GRB.IntAttr.IISConstr) == 1);
+                    var iisBounds = gModel.GetVars().Count(v =>
+                        v.Get(GRB.IntAttr.IISLB) == 1 || v.Get(GRB.IntAttr.IISUB) == 1);
+                    MessageBox.Show(
+                        $"Irreducible inconsistent subsystem: {iisConstrs} constraints, {iisBounds} variable bounds.",
+                        "Infeasibility analysis", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                }
+                catch (GRBException e)
+                {
+                    MessageBox.Show($"Infeasibility analysis failed. Gurobi error code: {e.ErrorCode}. {e.Message}",
+                        "Infeasibility analysis", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                }
             }
             if (result.Feasible)
             {
