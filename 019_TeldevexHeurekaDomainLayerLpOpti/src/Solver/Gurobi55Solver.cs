@@ -36,16 +36,16 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 			try
 			{
 			    env = new GRBEnv();
-				gModel = new GRBModel(env, _problemFile);
-			    // Registering the aborter lets AbortSolver, called from another thread, stop
-			    // Optimize at the solver's next callback.
-			    gModel.SetCallback(_aborter);
-				DateTime now = DateTime.Now;
-				TimeSpan readModelTime = DateTime.Now - now;
-
 				env.Set(GRB.DoubleParam.MIPGapAbs, AbsoluteMipGap);
 				env.Set(GRB.DoubleParam.MIPGap, RelativeMipGap);
 				env.Set(GRB.DoubleParam.TimeLimit, (double)TimeLimit);
+
+				DateTime now = DateTime.Now;
+				gModel = new GRBModel(env, _problemFile);
+				TimeSpan readModelTime = DateTime.Now - now;
+			    // Registering the aborter lets AbortSolver, called from another thread, stop
+			    // Optimize at the solver's next callback.
+			    gModel.SetCallback(_aborter);
 
 				now = DateTime.Now;
 				gModel.Optimize();
@@ -123,7 +123,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 			{
 					DialogResult answer = MessageBox.Show("Infeasible or unbounded solution. Run infeasibility analysis?", "Infeasible solution",
 					                                      MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
-					if (answer == DialogResult.Yes) { gModel.ComputeIIS(); }
+					// No IIS exists for a feasible (unbounded) model; then nothing is written.
+					if (answer == DialogResult.Yes) { try { gModel.ComputeIIS(); gModel.Write(System.IO.Path.ChangeExtension(_problemFile, ".ilp")); } catch (GRBException) { } }
 			}
 
 			//if the status is ok we get the results

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Forms;
 using Gurobi;
 using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling;
@@ -83,17 +84,18 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                 try
                 {
                         env = new GRBEnv();
+                    // Limits are set on the environment before the model is created from it, as the
+                    // model keeps its own copy of the environment.
+                    env.Set(GRB.DoubleParam.MIPGapAbs, AbsoluteMipGap);
+                    env.Set(GRB.DoubleParam.MIPGap, RelativeMipGap);
+                    env.Set(GRB.DoubleParam.TimeLimit, TimeLimit);
+                    DateTime lastTime = DateTime.Now;
                         m = new GRBModel(env, _problemFile);
                     _aborter = new Aborter();
                     // The callback is attached before Optimize so an abort request can interrupt
                     // that run.
                     m.SetCallback(_aborter);
-                    DateTime lastTime = DateTime.Now;
                     TimeSpan readModelTime = DateTime.Now - lastTime;
-                    // Limits are set on the environment only after the model is created from it.
-                    env.Set(GRB.DoubleParam.MIPGapAbs, AbsoluteMipGap);
-                    env.Set(GRB.DoubleParam.MIPGap, RelativeMipGap);
-                    env.Set(GRB.DoubleParam.TimeLimit, TimeLimit);
                     lastTime = DateTime.Now;
                     m.Optimize();
                     var solveTime = DateTime.Now - lastTime;
@@ -173,7 +175,20 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                 if (MessageBox.Show("Infeasible or unbounded solution. Run infeasibility analysis?", "Infeasible solution",
                     MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
                 {
-                    gModel.ComputeIIS();
+                    try
+                    {
+                        gModel.ComputeIIS();
+                        var iisConstrs = gModel.GetConstrs().Count(c => c.Get(GRB.IntAttr.IISConstr) == 1);
+                        var iisBounds = gModel.GetVars().Count(v =>
+                            v.Get(GRB.IntAttr.IISLB) == 1 || v.Get(GRB.IntAttr.IISUB) == 1);
+                        MessageBox.Show("Irreducible inconsistent subsystem: " + iisConstrs + " constraints, " + iisBounds + " variable bounds.",
+                            "Infeasibility analysis", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    }
+                    catch (GRBException e)
+                    {
+                        MessageBox.Show("Infeasibility analysis failed. Gurobi error code: " + e.ErrorCode + ". " + e.Message,
+                            "Infeasibility analysis", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    }
                 }
             }
             // Variable values are read only for statuses that carry a solution; an aborted run
