@@ -5,11 +5,11 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver {
     /// <summary>
     /// An interface to the Gurobi 5.6 LP solver
     /// </summary>
-    internal partial class Gurobi56Solver : ISolver {
+    partial class Gurobi56Solver : ISolver {
 
         #region Inner classes
 
-        public partial class Aborter : global::Gurobi.GRBCallback {
+        partial class Aborter : global::Gurobi.GRBCallback {
             /// <summary>
             /// Gurobi calls this at its own callback points during a solve, so a requested stop
             /// takes effect only at the next such point, not immediately.
