@@ -2,8 +2,8 @@ using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement;
 using Gurobi;
 
 namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver {
-	internal partial class Gurobi60Solver : ISolver {
-		public partial class Aborter : GRBCallback {
+	partial class Gurobi60Solver : ISolver {
+		partial class Aborter : GRBCallback {
 
 			/// <summary>
 			/// Gurobi invokes this periodically during optimization; a pending stop request takes

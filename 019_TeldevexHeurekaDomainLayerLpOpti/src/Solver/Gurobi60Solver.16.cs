@@ -8,11 +8,11 @@ using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.LpModel;
 
 namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 {
-    internal partial class Gurobi60Solver : ISolver
+    partial class Gurobi60Solver : ISolver
     {
         #region Nested class(es)
 
-        public partial class Aborter : GRBCallback
+        partial class Aborter : GRBCallback
         {
             /// <summary>
             /// Gurobi invokes this repeatedly while optimizing; once the flag is set, the next
