@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
+using System.Linq;
 using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling;
 using Gurobi;
 using System.Windows.Forms;
@@ -53,12 +54,12 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             {
                 gEnv = new GRBEnv();
                 
+                DateTime stamp = System.DateTime.Now;
                 gModel = new GRBModel(gEnv, _problemFile);//Define callback and assosiated objects
                 // A new Aborter per solve keeps DoAbort bound to the current model.
                 _aborter = new Aborter();
                 gModel.SetCallback(_aborter);
 
-                DateTime stamp = System.DateTime.Now;
                 TimeSpan readingModelTime = System.DateTime.Now - stamp;
 
                 // Limits must go on the model's own environment copy. gEnv does not affect an
@@ -148,12 +149,22 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 
             if (isSolutionInfeasibleOrUnbounded(status))
             {
-                // Blocks on a modal dialog. The computed IIS is not returned in the result.
+                // Blocks on a modal dialog. The computed IIS is shown, not returned in the result.
                 DialogResult res = MessageBox.Show("Infeasible or unbounded solution. Run infeasibility analysis?", "Infeasible solution", MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
 
                 if (res == DialogResult.Yes)
                 {
-                    gModel.ComputeIIS();
+                    try
+                    {
+                        gModel.ComputeIIS();
+                        int iisConstrs = gModel.GetConstrs().Count(c => c.Get(GRB.IntAttr.IISConstr) == 1);
+                        int iisBounds = gModel.GetVars().Count(v => v.Get(GRB.IntAttr.IISLB) == 1 || v.Get(GRB.IntAttr.IISUB) == 1);
+                        MessageBox.Show(string.Format("Irreducible inconsistent subsystem: {0} constraints, {1} variable bounds.", iisConstrs, iisBounds), "Infeasibility analysis", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    }
+                    catch (GRBException)
+                    {
+                        // No IIS exists for a feasible (unbounded) model.
+                    }
                 }
             }
 
