@@ -10,11 +10,11 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
     /// goes through the nested Aborter.
     /// </summary>
     [Export(typeof(ISolver))]
-    public class Gurobi65Solver : SolverBase
+    public partial class Gurobi65Solver : SolverBase
     {
         #region environment handling
 
-        private class Aborter : GRBCallback
+        private partial class Aborter : GRBCallback
         {
             /// <summary>
             /// Gurobi calls this repeatedly during optimization, so a pending request is acted on
