@@ -9,13 +9,13 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
     /// Solver base class for the LpModel class. Solves the LpModel by using gurobi 6.5
     /// </summary>
     [Export(typeof(ISolver))]
-    public class Gurobi65Solver : SolverBase
+    public partial class Gurobi65Solver : SolverBase
     {
         /// <summary>
         /// Gurobi calls Callback at intervals during the solve, so a stop request only takes effect
         /// at the next callback, not immediately.
         /// </summary>
-        class Aborter : GRBCallback
+        partial class Aborter : GRBCallback
         {
             protected override void Callback()
             {
