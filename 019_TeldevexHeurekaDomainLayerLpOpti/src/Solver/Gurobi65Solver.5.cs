@@ -5,13 +5,13 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 {
     [Export(typeof(ISolver))]
     // ReSharper disable once InconsistentNaming
-    public class Gurobi65Solver : SolverBase
+    public partial class Gurobi65Solver : SolverBase
     {
         /// <summary>
         /// This callback is polled by Gurobi during the solve. AbortSolver only sets a flag, and
         /// the abort happens at the next callback.
         /// </summary>
-        private class Aborter : GRBCallback
+        private partial class Aborter : GRBCallback
         {
             protected override void Callback()
             {
