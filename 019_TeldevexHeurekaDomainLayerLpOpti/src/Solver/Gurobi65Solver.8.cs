@@ -5,9 +5,9 @@ using System.ComponentModel.Composition;
 namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 {
     [Export(typeof(ISolver))]
-    public class Gurobi65Solver : SolverBase
+    public partial class Gurobi65Solver : SolverBase
     {
-        private class Aborter : GRBCallback
+        private partial class Aborter : GRBCallback
         {
             /// <summary>
             /// Gurobi calls this repeatedly during a solve; calling Abort here stops optimization
