@@ -5,7 +5,7 @@ using System.ComponentModel.Composition;
 namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 {
     [Export(typeof(ISolver))]
-    public class Gurobi70Solver : SolverBase
+    public partial class Gurobi70Solver : SolverBase
     {
         private class Aborter : GRBCallback
         {
