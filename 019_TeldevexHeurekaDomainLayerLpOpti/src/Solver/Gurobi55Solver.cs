@@ -109,7 +109,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 			int status = gModel.Get(GRB.IntAttr.Status);
 
 			//Create solver result instance
-			SolverResult result = new SolverResult(SolverType.Gurobi55, isSolutionFeasible(status))
+			SolverResult result = new SolverResult(SolverType.Gurobi55, isSolutionFeasible(status) || (status == GRB.Status.TIME_LIMIT && gModel.Get(GRB.IntAttr.SolCount) > 0))
 			{
 				ReadModelTime = readModelTime,
 				SolvingTime = solveTime,
@@ -168,8 +168,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 		}
 
 		/// <summary>
-		/// TIME_LIMIT is not in this list, so a solve stopped by the time limit returns no variable
-		/// values.
+		/// TIME_LIMIT is not in this list; the caller counts a solve stopped by the time limit as
+		/// feasible only when it found an incumbent.
 		/// </summary>
 		private bool isSolutionFeasible(int status)
 		{

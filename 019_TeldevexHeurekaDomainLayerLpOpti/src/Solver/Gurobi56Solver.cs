@@ -157,7 +157,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
         private Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling.SolverResult createResultVariables(GRBModel gModel, TimeSpan solveTime, TimeSpan readModelTime)
         {
             var status = gModel.Get(GRB.IntAttr.Status);
-            var result = new Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling.SolverResult(Name, isSolutionFeasible(status),
+            var result = new Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling.SolverResult(Name, isSolutionFeasible(status) || (status == GRB.Status.TIME_LIMIT && gModel.Get(GRB.IntAttr.SolCount) > 0),
                 status == GRB.Status.OPTIMAL ? SolverStatus.Optimal
                 : status == GRB.Status.INFEASIBLE ? SolverStatus.Infeasible
                 : status == GRB.Status.SUBOPTIMAL ? SolverStatus.Suboptimal

@@ -50,12 +50,12 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             {
                 gEnv = new GRBEnv();
 
+                DateTime stamp = System.DateTime.Now;
                 gModel = new GRBModel(gEnv, _problemFile);//Define callback and assosiated objects
                 // A fresh Aborter for each solve ties DoAbort to the current model's callback.
                 _aborter = new Aborter();
                 gModel.SetCallback(_aborter);
 
-                DateTime stamp = System.DateTime.Now;
                 TimeSpan readingModelTime = System.DateTime.Now - stamp;
 
                 // The limits go on the model's own environment copy. Setting them on gEnv would
@@ -138,7 +138,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             string statusString = getStatusString(gModel, out solverStatus);
            
             //Create return object
-            SolverResult returnValue = new SolverResult(Name, isSolutionFeasible(status), solverStatus)
+            SolverResult returnValue = new SolverResult(Name, isSolutionFeasible(status) || (status == GRB.Status.TIME_LIMIT && gModel.Get(GRB.IntAttr.SolCount) > 0), solverStatus)
             {
                 ReadModelTime = readModelTime,
                 SolvingTime = solveTime,
@@ -217,8 +217,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 
         private bool isSolutionFeasible(int status)
         {
-            // SOLUTION_LIMIT is feasible but maps to Undefined. TIME_LIMIT maps to Timeout yet
-            // yields no values.
+            // SOLUTION_LIMIT is feasible but maps to Undefined. TIME_LIMIT maps to Timeout and
+            // yields values only when the caller finds an incumbent.
             return ((status == GRB.Status.OPTIMAL) || (status == GRB.Status.SUBOPTIMAL) || (status == GRB.Status.SOLUTION_LIMIT));
         }
 

@@ -56,13 +56,13 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             {
                 gEnv = new GRBEnv();
 
+                DateTime stamp = System.DateTime.Now;
                 gModel = new GRBModel(gEnv, _problemFile);//Define callback and assosiated objects
                 // A new Aborter is created for every solve so DoAbort reaches the callback of the
                 // current model.
                 _aborter = new Aborter();
                 gModel.SetCallback(_aborter);
 
-                DateTime stamp = System.DateTime.Now;
                 TimeSpan readingModelTime = System.DateTime.Now - stamp;
 
                 // GRBModel works on its own copy of the environment, so the limits must be set on
