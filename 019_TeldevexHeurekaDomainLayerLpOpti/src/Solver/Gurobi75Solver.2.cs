@@ -10,7 +10,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
     /// Abort is requested only through the nested Aborter.
     /// </summary>
     [Export(typeof(ISolver))]
-    public class Gurobi75Solver : SolverBase
+    public partial class Gurobi75Solver : SolverBase
     {
         #region environment handling
 
