@@ -9,7 +9,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
     /// Solver base class for the LpModel class. Solves the LpModel by using gurobi 7.5
     /// </summary>
     [Export(typeof(ISolver))]
-    public class Gurobi75Solver : SolverBase
+    public partial class Gurobi75Solver : SolverBase
     {
         /// <summary>
         /// Gurobi calls Callback at intervals during the solve, so a stop request only takes effect
