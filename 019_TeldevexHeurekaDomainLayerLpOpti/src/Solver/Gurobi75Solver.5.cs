@@ -5,7 +5,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 {
     [Export(typeof(ISolver))]
     // ReSharper disable once InconsistentNaming
-    public class Gurobi75Solver : SolverBase
+    public partial class Gurobi75Solver : SolverBase
     {
 
         /// <summary>
