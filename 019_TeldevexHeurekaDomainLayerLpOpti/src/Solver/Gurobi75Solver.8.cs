@@ -5,7 +5,7 @@ using System.ComponentModel.Composition;
 namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 {
     [Export(typeof(ISolver))]
-    public class Gurobi75Solver : SolverBase
+    public partial class Gurobi75Solver : SolverBase
     {
         private class Aborter : GRBCallback
         {
