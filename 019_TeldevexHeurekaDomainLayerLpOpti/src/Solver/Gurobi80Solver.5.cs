@@ -5,7 +5,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 {
     [Export(typeof(ISolver))]
     // ReSharper disable once InconsistentNaming
-    public class Gurobi80Solver : SolverBase
+    public partial class Gurobi80Solver : SolverBase
     {
 
         /// <summary>
