@@ -149,7 +149,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             string statusString = getStatusString(gModel, out solverStatus);
            
             //Create return object
-            SolverResult returnValue = new SolverResult(Name, isSolutionFeasible(status), solverStatus)
+            SolverResult returnValue = new SolverResult(Name, isSolutionFeasible(status) || (status == GRB.Status.TIME_LIMIT && gModel.Get(GRB.IntAttr.SolCount) > 0), solverStatus)
             {
                 ReadModelTime = readModelTime,
                 SolvingTime = solveTime,
@@ -231,7 +231,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 
         /// <summary>
         /// SOLUTION_LIMIT counts as feasible here but maps to SolverStatus.Undefined. TIME_LIMIT
-        /// maps to Timeout but is not feasible, so no values are read for it.
+        /// maps to Timeout and counts as feasible only with an incumbent, checked by the caller.
         /// </summary>
         private bool isSolutionFeasible(int status)
         {

@@ -114,7 +114,9 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             SolverStatus solverStatus;
             string statusString = getStatusString(gModel, out solverStatus);
 
-            result = new SolverResult(Name, isSolutionFeasible(optimizationStatus), solverStatus)
+            bool feasible = isSolutionFeasible(optimizationStatus)
+                            || (optimizationStatus == GRB.Status.TIME_LIMIT && gModel.Get(GRB.IntAttr.SolCount) > 0);
+            result = new SolverResult(Name, feasible, solverStatus)
                      {ReadModelTime = readModelTime, SolvingTime = solveTime, Status = statusString};
 
             // The dialog only appears for infeasible or unbounded statuses, and it blocks the
