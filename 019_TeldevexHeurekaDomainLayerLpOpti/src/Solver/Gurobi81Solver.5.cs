@@ -5,7 +5,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 {
     [Export(typeof(ISolver))]
     // ReSharper disable once InconsistentNaming
-    public class Gurobi81Solver : SolverBase
+    public partial class Gurobi81Solver : SolverBase
     {
         /// <summary>
         /// This callback is polled by Gurobi during the solve. AbortSolver only sets a flag, and
