@@ -42,18 +42,18 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                 // Environment and model are disposed in the finally block whether solving succeeds
                 // or throws, so no native Gurobi handle outlives this call.
                 env = new GRBEnv();
+                var readModelStart = DateTime.Now;
                 gModel = new GRBModel(env, _problemFile);
+                var readModelTime = DateTime.Now - readModelStart;
                 _aborter = new Aborter();
                 // The callback has to be attached before Optimize, because DoAbort signals this
                 // instance and it only reaches a running solve through the callback.
                 gModel.SetCallback(_aborter);
-                var readModelStart = DateTime.Now;
-                var readModelTime = DateTime.Now - readModelStart;
-                // The parameters are set on the environment after the model was created from it;
-                // whether the model picks them up depends on Gurobi, not on this code.
-                env.Set(GRB.DoubleParam.OptimalityTol, AbsoluteMipGap);
-                env.Set(GRB.DoubleParam.MIPGap, RelativeMipGap);
-                env.Set(GRB.DoubleParam.TimeLimit, TimeLimit);
+                // The parameters are set on the model, because the model holds its own copy of
+                // the environment it was created from.
+                gModel.Set(GRB.DoubleParam.MIPGapAbs, AbsoluteMipGap);
+                gModel.Set(GRB.DoubleParam.MIPGap, RelativeMipGap);
+                gModel.Set(GRB.DoubleParam.TimeLimit, TimeLimit);
 
                 var solveStart = DateTime.Now;
                 gModel.Optimize();
