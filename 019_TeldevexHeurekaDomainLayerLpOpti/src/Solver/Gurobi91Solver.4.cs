@@ -12,7 +12,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
     /// Exported as ISolver so MEF composition can discover this adapter at runtime.
     /// </summary>
     [Export(typeof(ISolver))]
-    public class Gurobi91Solver : SolverBase
+    public partial class Gurobi91Solver : SolverBase
     {
         /// <summary>
         /// Gurobi invokes this callback repeatedly during a solve, which is where a cancel request
