@@ -10,7 +10,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
     /// through the nested Aborter.
     /// </summary>
     [Export(typeof(ISolver))]
-    public class Gurobi91Solver:SolverBase
+    public partial class Gurobi91Solver:SolverBase
     {
         #region environment handling
 
