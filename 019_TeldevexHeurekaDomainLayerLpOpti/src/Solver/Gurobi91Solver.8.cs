@@ -9,7 +9,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
     /// Solver base class for the LpModel class. Solves the LpModel utilizing Gurobi library version 9.1
     /// </summary>
     [Export(typeof(ISolver))]
-    public class Gurobi91Solver : SolverBase
+    public partial class Gurobi91Solver : SolverBase
     {
         /// <summary>
         /// Gurobi calls Callback at intervals during the solve, so a stop request only takes effect
