@@ -48,15 +48,14 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             try
             {
                 env = new GRBEnv();
+                var readModelTime = DateTime.Now;
                 model = new GRBModel(env, _problemFile);
                 _aborter = new Aborter();
                 // The aborter is created fresh for every solve, so a stop request made before this
                 // point goes to the previous instance.
                 model.SetCallback(_aborter);
 
-                var readModelTime = DateTime.Now;
-                // Both readings are taken back to back, so the reported read time is close to
-                // zero; the file is already loaded by the model constructor.
+                // The read time covers the model constructor, which loads the file.
                 TimeSpan elapsedReadTime = DateTime.Now - readModelTime;
 
                 model.Set(GRB.DoubleParam.TimeLimit, TimeLimit);
@@ -145,7 +144,14 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                 {
                     // The IIS is computed on the model but nothing from it is copied into the
                     // result.
-                    gModel.ComputeIIS();
+                    try
+                    {
+                        gModel.ComputeIIS();
+                    }
+                    catch (GRBException)
+                    {
+                        // No IIS exists for a feasible (unbounded) model.
+                    }
                 }
                 
             }
