@@ -12,13 +12,13 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
     /// Exported as ISolver so MEF composition can discover this adapter at runtime.
     /// </summary>
     [Export(typeof(ISolver))]
-    public class Gurobi95Solver : SolverBase
+    public partial class Gurobi95Solver : SolverBase
     {
         /// <summary>
         /// Gurobi invokes this callback repeatedly during a solve, which is where a cancel request
         /// can take effect.
         /// </summary>
-        private class Aborter : GRBCallback
+        private partial class Aborter : GRBCallback
         {
             protected override void Callback()
             {
