@@ -10,7 +10,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
     /// goes through the nested Aborter.
     /// </summary>
     [Export(typeof(ISolver))]
-    public class Gurobi95Solver:SolverBase
+    public partial class Gurobi95Solver:SolverBase
     {
         #region environment handling
 
