@@ -59,9 +59,9 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 
         protected override bool DoAbort()
         {
-            // Relies on Solve having created the aborter; the abort is only requested and always
-            // reported as accepted.
-            _aborter.AbortSolver();
+            // Before Solve has created the aborter the request is ignored; the abort is only
+            // requested and always reported as accepted.
+            _aborter?.AbortSolver();
             return true;
         }
 

@@ -26,11 +26,11 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
         }
 
         /// <summary>
-        /// Relies on _aborter, which is only created within Solve.
+        /// _aborter is only created within Solve; a request made before that is ignored.
         /// </summary>
         protected override bool DoAbort()
         {
-            _aborter.AbortSolver();
+            _aborter?.AbortSolver();
             return true;
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.ComponentModel.Composition;
 using System.Windows.Forms;
 using Gurobi;
@@ -21,7 +22,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 
         protected override bool DoAbort()
         {
-            _aborter.AbortSolver();
+            _aborter?.AbortSolver();
             return true;
         }
 
@@ -128,7 +129,17 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                     "Infeasible or unbounded solution. Run infeasibility analysis?", "Infeasible solution", MessageBoxButtons.YesNo, MessageBoxIcon.Warning)
                 == DialogResult.Yes)
             {
-                gModel.ComputeIIS();
+                try
+                {
+                    gModel.ComputeIIS();
+                    int iisConstrs = gModel.GetConstrs().Count(c => c.Get(GRB.IntAttr.IISConstr) == 1);
+                    int iisBounds = gModel.GetVars().Count(v => v.Get(GRB.IntAttr.IISLB) == 1 || v.Get(GRB.IntAttr.IISUB) == 1);
+                    MessageBox.Show(string.Format("Irreducible inconsistent subsystem: {0} constraints, {1} variable bounds.", iisConstrs, iisBounds), "Infeasibility analysis", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                }
+                catch (GRBException)
+                {
+                    // No IIS exists for a feasible (unbounded) model.
+                }
             }
             
             // Values are read only for feasible statuses, because reading X or ObjVal from a model

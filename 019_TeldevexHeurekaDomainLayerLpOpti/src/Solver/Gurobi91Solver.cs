@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.ComponentModel.Composition;
 using System.Threading;
 using System.Windows.Forms;
@@ -31,7 +32,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
         /// </summary>
         protected override bool DoAbort()
         {
-            _aborter.AbortSolver();
+            _aborter?.AbortSolver();
             return true;
         }
 
@@ -142,11 +143,14 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                     MessageBox.Show("Infeasible or unbounded solution. Run infeasibility analysis?",
                         "Infeasible solution", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
                 {
-                    // The IIS is computed on the model but nothing from it is copied into the
+                    // The IIS is computed on the model and shown; nothing from it is copied into the
                     // result.
                     try
                     {
                         gModel.ComputeIIS();
+                        int iisConstrs = gModel.GetConstrs().Count(c => c.Get(GRB.IntAttr.IISConstr) == 1);
+                        int iisBounds = gModel.GetVars().Count(v => v.Get(GRB.IntAttr.IISLB) == 1 || v.Get(GRB.IntAttr.IISUB) == 1);
+                        MessageBox.Show(string.Format("Irreducible inconsistent subsystem: {0} constraints, {1} variable bounds.", iisConstrs, iisBounds), "Infeasibility analysis", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     }
                     catch (GRBException)
                     {

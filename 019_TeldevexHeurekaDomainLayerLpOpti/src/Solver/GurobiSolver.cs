@@ -1,6 +1,7 @@
 namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 {
     using System;
+    using System.Linq;
     using System.Windows.Forms;
     using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling;
     using Gurobi;
@@ -177,7 +178,17 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                 if (MessageBox.Show("Infeasible or unbounded solution. Run infeasibility analysis?", "Infeasible solution",
                                     MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
                 {
-                    gModel.ComputeIIS();
+                    try
+                    {
+                        gModel.ComputeIIS();
+                        int iisConstrs = gModel.GetConstrs().Count(c => c.Get(GRB.IntAttr.IISConstr) == 1);
+                        int iisBounds = gModel.GetVars().Count(v => v.Get(GRB.IntAttr.IISLB) == 1 || v.Get(GRB.IntAttr.IISUB) == 1);
+                        MessageBox.Show(string.Format("Irreducible inconsistent subsystem: {0} constraints, {1} variable bounds.", iisConstrs, iisBounds), "Infeasibility analysis", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    }
+                    catch (GRBException)
+                    {
+                        // No IIS exists for a feasible (unbounded) model.
+                    }
                 }
             }
 
