@@ -50,24 +50,22 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                 env = new GRBEnv();
 
                 // Read model
+                var readModelStart = DateTime.Now;
                 model = new GRBModel(env, _problemFile);
+                var readModelTime = DateTime.Now - readModelStart;
                 // The aborter must be attached before Optimize so a stop request made while
                 // solving is seen by the callback.
                 model.SetCallback(_aborter);
-                var readModelStart = DateTime.Now;
-                // This span is taken right after the start time, so it is always close to zero;
-                // the file has already been read by the model constructor.
-                var readModelTime = DateTime.Now - readModelStart;
 
                 // Set solution parameters 
-                env.Set(GRB.DoubleParam.MIPGapAbs, AbsoluteMipGap); // Absolute
+                model.Set(GRB.DoubleParam.MIPGapAbs, AbsoluteMipGap); // Absolute
                 // Both gaps are in force together, and the search stops as soon as either one is
                 // met; for example, a relative gap of 0.01 allows an objective within 1% of the
                 // best bound.
-                env.Set(GRB.DoubleParam.MIPGap, RelativeMipGap); // Relative
+                model.Set(GRB.DoubleParam.MIPGap, RelativeMipGap); // Relative
                 // The integer seconds become a double parameter, so 0 gives no time at all for
                 // solving.
-                env.Set(GRB.DoubleParam.TimeLimit, TimeLimit);
+                model.Set(GRB.DoubleParam.TimeLimit, TimeLimit);
                 
                 // Solve
                 var startSolving = DateTime.Now;
@@ -164,7 +162,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
         private SolverResult createResultVariables(GRBModel gModel, TimeSpan solveTime, TimeSpan readModelTime)
         {
             var status = gModel.Get(GRB.IntAttr.Status);
-            var result = new SolverResult(SolverType.Gurobi, isSolutionFeasible(status))
+            var result = new SolverResult(SolverType.Gurobi, isSolutionFeasible(status)
+                            || (status == GRB.Status.TIME_LIMIT && gModel.Get(GRB.IntAttr.SolCount) > 0))
                         {
                             ReadModelTime = readModelTime,
                             SolvingTime = solveTime,
@@ -249,7 +248,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                     return true;
             }
             // Stopping at the solution limit still leaves a usable incumbent, so that status
-            // counts as feasible; TIME_LIMIT does not.
+            // counts as feasible; TIME_LIMIT counts only with an incumbent, checked by the caller.
             return status == GRB.Status.SOLUTION_LIMIT;
         }
 
