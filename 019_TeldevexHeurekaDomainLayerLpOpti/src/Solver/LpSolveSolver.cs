@@ -110,23 +110,32 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                 // passed must match the flag.
                 LpSolve.set_mip_gap(_lpPtr, _useAbsoluteMipGap ? (byte) 1 : (byte) 0, mipGapLimit);
                 LpSolve.set_timeout(_lpPtr, TimeLimit);
+                presolve();
                  
                 retval = LpSolve.solve(_lpPtr);
             }
             catch (Exception e)
             {
+                LpSolve.delete_lp(_lpPtr);
+                _lpPtr = IntPtr.Zero;
                 throw new HeurekaOptimizationModelError("Could not solve model!", e);
             }
             TimeSpan solveTime = DateTime.Now - solveStart;
 
             // The result is built before delete_lp, because it reads names and values through
-            // _lpPtr; if solve throws, the lp is never freed.
-            result = createResultVariables(retval, solveTime, readModelTime);
-            if (_lpPtr != IntPtr.Zero)
+            // _lpPtr; the lp is freed even if solve or result extraction throws.
+            try
             {
-                LpSolve.delete_lp(_lpPtr);
-                _lpPtr = IntPtr.Zero;
-            }         
+                result = createResultVariables(retval, solveTime, readModelTime);
+            }
+            finally
+            {
+                if (_lpPtr != IntPtr.Zero)
+                {
+                    LpSolve.delete_lp(_lpPtr);
+                    _lpPtr = IntPtr.Zero;
+                }
+            }
             
             return result;
         }
@@ -242,10 +251,12 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 
         private IntPtr readModelFromFile(string inputFile, string dataFile, string options, int verbose)
         {
-            // This lp is overwritten by read_XLI below without being deleted.
+            // This lp is deleted before it is overwritten by read_XLI below.
             IntPtr lp = LpSolve.make_lp(0, 0);
             try
             {
+                if (lp != IntPtr.Zero)
+                    LpSolve.delete_lp(lp);
                 lp = LpSolve.read_XLI(_xliCplex, inputFile, dataFile, options, verbose);
             }
             catch (StackOverflowException e)
