@@ -3,9 +3,9 @@ using System.ComponentModel.Composition;
 namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 {
     [Export(typeof(ISolver))]
-    class Mosek7Solver : SolverBase
+    partial class Mosek7Solver : SolverBase
     {
-        private class Aborter : mosek.Progress
+        private partial class Aborter : mosek.Progress
         {
             /// <summary>
             /// MOSEK calls this during optimization. Returning nonzero asks it to stop, and
