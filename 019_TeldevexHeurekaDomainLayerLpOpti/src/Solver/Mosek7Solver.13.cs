@@ -5,7 +5,7 @@ using System.ComponentModel.Composition;
 namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 {
     [Export(typeof(ISolver))]
-    internal class Mosek7Solver : SolverBase
+    internal partial class Mosek7Solver : SolverBase
     {
         private class Aborter : Progress
         {
