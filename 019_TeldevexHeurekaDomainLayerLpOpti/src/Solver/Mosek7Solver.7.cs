@@ -11,7 +11,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
     /// stopped through the nested Aborter.
     /// </summary>
     [Export(typeof(ISolver))]
-    class Mosek7Solver : SolverBase
+    partial class Mosek7Solver : SolverBase
     {
         #region environment handling
 

@@ -11,7 +11,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
     /// Solver base class for the LpModel class. Solves the LpModel utilizing Mosek library version 7.0
     /// </summary>
     [Export(typeof(ISolver))]
-    class Mosek7Solver : SolverBase
+    partial class Mosek7Solver : SolverBase
     {
         /// <summary>
         /// MOSEK calls progressCB repeatedly while it optimises, and the return value tells it
