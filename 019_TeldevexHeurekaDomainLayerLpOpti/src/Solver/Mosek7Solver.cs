@@ -70,11 +70,10 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 
                 // read optimization task file
                 DateTime t1 = DateTime.Now;
-                // Measured right after t1 is taken, so the reported read time is near zero and
-                // does not cover readdata.
-                TimeSpan ts2 = DateTime.Now - t1;
-
                 task.readdata(_problemFile);
+
+                // Measured after readdata, so the reported read time covers reading the model.
+                TimeSpan ts2 = DateTime.Now - t1;
 
                 t1 = DateTime.Now;
 
@@ -136,8 +135,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
         }
 
         /// <summary>
-        /// Near-optimal statuses are not listed here and fall through to Undefined, although
-        /// isSolutionFeasible accepts them.
+        /// Near-optimal statuses are reported as Suboptimal, matching isSolutionFeasible.
         /// </summary>
         private SolverStatus getSolverStatus(mosek.solsta solutionStatus)
         {
@@ -150,6 +148,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                 case mosek.solsta.prim_feas:
                 case mosek.solsta.dual_feas:
                 case mosek.solsta.prim_and_dual_feas:
+                case mosek.solsta.near_optimal:
+                case mosek.solsta.near_integer_optimal:
                     return SolverStatus.Suboptimal;
 
                 case mosek.solsta.dual_infeas_cer:
@@ -264,7 +264,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                 case mosek.solsta.dual_infeas_cer:
                 case mosek.solsta.near_prim_infeas_cer:
                 case mosek.solsta.near_dual_infeas_cer:
-                    return responseCodeString + "Primal or dual infeasibility." + responseCodeString;
+                    return "Primal or dual infeasibility. " + responseCodeString;
 
                 case mosek.solsta.unknown:
                     return "Unknown solution status." + responseCodeString;
