@@ -3,7 +3,7 @@ using System.ComponentModel.Composition;
 namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 {
     [Export(typeof(ISolver))]
-    class Mosek81Solver : SolverBase
+    partial class Mosek81Solver : SolverBase
     {
         private class Aborter : mosek.Progress
         {

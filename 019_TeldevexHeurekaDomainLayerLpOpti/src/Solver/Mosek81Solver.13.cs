@@ -4,7 +4,7 @@ using System.ComponentModel.Composition;
 namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 {
     [Export(typeof(ISolver))]
-    internal class Mosek81Solver : SolverBase
+    internal partial class Mosek81Solver : SolverBase
     {
         private class Aborter : Progress
         {

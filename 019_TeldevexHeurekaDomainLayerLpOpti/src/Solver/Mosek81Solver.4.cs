@@ -13,7 +13,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
     /// Exported as ISolver so MEF composition can discover this adapter at runtime.
     /// </summary>
     [Export(typeof(ISolver))]
-    internal class Mosek81Solver : SolverBase
+    internal partial class Mosek81Solver : SolverBase
     {
         /// <summary>
         /// MOSEK calls this progress callback during a solve; its return value decides whether the

@@ -12,7 +12,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
     /// stopped through the nested Aborter.
     /// </summary>
     [Export(typeof(ISolver))]
-    class Mosek81Solver : SolverBase
+    partial class Mosek81Solver : SolverBase
     {
 
         #region environment handling

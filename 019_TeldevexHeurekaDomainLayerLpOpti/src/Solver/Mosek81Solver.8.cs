@@ -11,7 +11,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
     /// Solver base class for the LpModel class. Solves the LpModel utilizing Mosek library version 8.1
     /// </summary>
     [Export(typeof(ISolver))]
-    class Mosek81Solver : SolverBase
+    partial class Mosek81Solver : SolverBase
     {
         /// <summary>
         /// MOSEK calls progressCB repeatedly while it optimises, and the return value tells it
