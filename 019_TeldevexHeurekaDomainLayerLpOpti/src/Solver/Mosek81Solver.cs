@@ -39,12 +39,12 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             using (mosek.Task t = new mosek.Task(env, 0, 0))
             {
                 //Callback
-                t.ProgressCB = _aborter;
                 try
                 {
-                    // The progress callback was attached before this assignment, so the task holds
-                    // the aborter from the previous solve or none.
+                    // The progress callback is attached right after this assignment, so the task
+                    // holds the aborter of this solve.
                     _aborter = new Aborter();
+                    t.ProgressCB = _aborter;
                     
                     //Parameters
                     t.putdouparam(mosek.dparam.mio_tol_abs_gap, AbsoluteMipGap);
@@ -54,11 +54,11 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                     t.putintparam(mosek.iparam.log_mio, 2);
 
                     var readModelTime = DateTime.Now;
-                    // Both readings are taken back to back, so the reported read time is close to
-                    // zero.
+                    // The readings are taken around the file read, so the reported read time covers
+                    // it.
+                    t.readdata(_problemFile);
                     TimeSpan elapsedReadTime = DateTime.Now - readModelTime;
 
-                    t.readdata(_problemFile);
                     readModelTime = DateTime.Now;
                     mosek.rescode trmcode;
                     int numintvar;
@@ -113,10 +113,12 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             switch (solutionStatus)
             {
             // Feasible but not proven optimal is reported as Suboptimal, although
-            // isSolutionFeasible does not accept these statuses.
+            // isSolutionFeasible accepts only the near-optimal ones.
             case mosek.solsta.prim_feas:
             case mosek.solsta.dual_feas:
             case mosek.solsta.prim_and_dual_feas:
+            case mosek.solsta.near_optimal:
+            case mosek.solsta.near_integer_optimal:
                 return SolverStatus.Suboptimal;
             case mosek.solsta.prim_infeas_cer:
             case mosek.solsta.dual_infeas_cer:
@@ -227,7 +229,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             case mosek.solsta.dual_infeas_cer:
             case mosek.solsta.near_prim_infeas_cer:
             case mosek.solsta.near_dual_infeas_cer:
-                return rescode+ "Primal or dual infeasibility." + rescode;
+                return "Primal or dual infeasibility. " + rescode;
             
             case mosek.solsta.unknown:
                 return "Unknown solution status." + rescode;
