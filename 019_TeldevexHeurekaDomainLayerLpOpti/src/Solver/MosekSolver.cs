@@ -56,9 +56,9 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                 
                 // Read problem (.opf file)
                 var readModelStart = DateTime.Now;
-                // Measured before readdata runs, so this time is always close to zero.
-                var readModelTime = DateTime.Now - readModelStart;
                 task.readdata(_problemFile);
+                // Measured around readdata.
+                var readModelTime = DateTime.Now - readModelStart;
 
                 // Solve
                 var startSolving = DateTime.Now;
@@ -95,9 +95,9 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
         {
             solsta solutionStatus;
             prosta problemStatus;
-            // Only the basic solution is queried; integer results are stored under a different
-            // solution type.
-            task.getsolutionstatus(soltype.bas, out problemStatus, out solutionStatus);
+            // The integer solution is queried for models with integer variables, otherwise the
+            // basic solution.
+            task.getsolutionstatus(getSolutionType(task), out problemStatus, out solutionStatus);
 
             // Feasibility depends only on the solution status, while the response code affects
             // just the status text.
@@ -116,12 +116,20 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             return result;
         }
 
+        private soltype getSolutionType(Task task)
+        {
+            int numIntVars;
+            task.getnumintvar(out numIntVars);
+            return numIntVars > 0 ? soltype.itg : soltype.bas;
+        }
+
         private void getOptimizationResults(Task task, SolverResult result)
         {
 
+            var solType = getSolutionType(task);
             int numVars = task.getnumvar();
             double[] x = new double[numVars];
-            task.getsolutionslice(soltype.bas, solitem.xx, 0, numVars, x);
+            task.getsolutionslice(solType, solitem.xx, 0, numVars, x);
 
             result.NumberOfVariables = numVars;
             result.NumberOfConstraints = task.getnumcon();
@@ -130,7 +138,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             task.getnumintvar(out intVars);
             result.NumberOfBinaryVariables = intVars;
 
-            double obj = task.getprimalobj(soltype.bas);
+            double obj = task.getprimalobj(solType);
             long name;
             string objName = task.getobjname(out name);
             if (string.IsNullOrEmpty(objName)) { objName = "objfunc"; }
@@ -210,12 +218,10 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                 case solsta.near_optimal:           return "Optimal primal solution. " + responseString;
                 case solsta.integer_optimal:        return "Optimal integer solution. " + responseString;
                 case solsta.near_integer_optimal:   return "Optimal integer solution. " + responseString;
-                // For infeasibility certificates the response text appears both before and after
-                // the message.
-                case solsta.dual_infeas_cer:        return responseString + "Primal or dual infeasibility." + responseString;
-                case solsta.near_dual_infeas_cer:   return responseString + "Primal or dual infeasibility." + responseString;
-                case solsta.near_prim_infeas_cer:   return responseString + "Primal or dual infeasibility." + responseString;
-                case solsta.prim_infeas_cer:        return responseString + "Primal or dual infeasibility." + responseString;
+                case solsta.dual_infeas_cer:        return "Primal or dual infeasibility. " + responseString;
+                case solsta.near_dual_infeas_cer:   return "Primal or dual infeasibility. " + responseString;
+                case solsta.near_prim_infeas_cer:   return "Primal or dual infeasibility. " + responseString;
+                case solsta.prim_infeas_cer:        return "Primal or dual infeasibility. " + responseString;
                 case solsta.unknown:                return "Unknown solution status." + responseString;
                 default:                            return "Other solution status" + responseString;
             }
