@@ -35,6 +35,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 
             string firstRow = null;
             List<Optimization> optimizations = new List<Optimization>();
+            Dictionary<string, double> roundedResults = null;
             
             foreach(var simulation in model.Simulations)
             {
@@ -63,8 +64,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                 // Integer rounding changes the values in result.Variables, so every later read
                 // sees 0 or 1 for rounded decision variables.
                 bool roundToInteger = aa != null && aa.OptimizationRoundToInteger;
-                Dictionary<string, double> roundedResults = null;
-                if (roundToInteger)
+                if (roundToInteger && roundedResults == null)
                 {
                     roundedResults = RoundResultToInteger(model, result);
                 }
