@@ -31,6 +31,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
         private Dictionary<string, double> _resultVariables;
         private Process _proc;
         private ScipSoplexSettings _control;
+        private readonly object _outputLock = new object();
 
         private ConfigurationStore _config;
 
@@ -113,6 +114,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             // Output parsing fills this dictionary while the process runs, so it is reset before
             // starting.
             _resultVariables = new Dictionary<string, double>();
+            _status = "unknown";
+            _currentSection = null;
             writeScipSettings();
 
             string arguments = string.Format(@"-f ""{0}"" -s ""{1}""", _problemFileName, Path.Combine(_filePath, _scipSettingsFile));
@@ -121,7 +124,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             var runScipEndTime = DateTime.Now;
             
             // The status strings are parsed after the process exits; with no "SCIP Status" line
-            // _status is null and these calls throw.
+            // _status stays "unknown".
             SolverResult res = new SolverResult(Name, isSolutionFeasible(), getSolverStatusCode());
             foreach(var kvp in _resultVariables)
             {
@@ -171,9 +174,9 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
         private bool isSolutionFeasible()
         {
             var status = _status.ToLower();
-            // Gap or time limit statuses are counted as not feasible even if a solution was
+            // Time limit statuses are counted as not feasible even if a solution was
             // printed.
-            return status.Contains("optimal solution found") || status.Contains("problem is solved");
+            return status.Contains("optimal solution found") || status.Contains("problem is solved") || status.Contains("gap limit reached");
         }
 
         private SolverStatus getSolverStatusCode()
@@ -217,6 +220,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                 // Standard output and error both arrive here and are echoed in arrival order.
                 OutputWindow.Instance.GetPane(_scipOutputWindowTitle).OutputString(e.Data);
             }
+            lock (_outputLock)
+            {
             // A null line marks the end of a stream.
             if (e.Data == null)
                 return;
@@ -276,7 +281,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                     valueIsNumeric = true;
                     varValue = Double.NegativeInfinity;
                 }
-                else if (Double.TryParse(variables[startInd], NumberStyles.Number, CultureInfo.GetCultureInfo("en-GB"), out varValue))
+                else if (Double.TryParse(variables[startInd], NumberStyles.Number | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo("en-GB"), out varValue))
                 {
                     valueIsNumeric = true;
                 }
@@ -287,6 +292,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             }
             // Kept so the next "===" row can take this row as the section name.
             _lastRow = e.Data;
+            }
 
         }
 
