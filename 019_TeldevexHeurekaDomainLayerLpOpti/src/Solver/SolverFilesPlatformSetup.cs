@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 
 namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
@@ -12,19 +13,23 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
     {
         private static readonly List<String> SolverFiles = new List<string>(){"lpsolve55", "msvcp100", "msvcr100"};
         private static Int32 firstRun = 0;
+        private static readonly object syncRoot = new object();
         private const string BaseDir = "UnmanagedCode";
         private const string Extension = ".dll";
         private const string X86Extension = "_x86.dll";
         private const string X64Extension = "_x64.dll";
         /// <summary>
-        /// Interlocked.Exchange lets only the first caller copy the files. Later or concurrent
-        /// callers return at once, possibly before that copy has finished.
+        /// Interlocked.Exchange lets only the first caller copy the files. Concurrent
+        /// callers wait until that copy has finished.
         /// </summary>
         public static void VerifyFilesAvailable()
         {
-            int initializedThisRun = Interlocked.Exchange(ref firstRun, 1);
-            if (initializedThisRun == 1) return;
-            SolverFiles.ForEach(verifyFile);
+            lock (syncRoot)
+            {
+                int initializedThisRun = Interlocked.Exchange(ref firstRun, 1);
+                if (initializedThisRun == 1) return;
+                SolverFiles.ForEach(verifyFile);
+            }
         }
 
         private static void verifyFile(string fileName)
@@ -37,8 +42,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             string platSpecificPath = Path.Combine(BaseDir, fileName + platSpecificExtension);
             FileInfo fiTarget = new FileInfo(pathTarget);
 
-            // An existing target is never replaced, even if it was copied for the other platform.
-            if (! fiTarget.Exists)
+            // An existing target is replaced when a platform specific file exists and its contents differ.
+            if (! fiTarget.Exists || (File.Exists(platSpecificPath) && ! File.ReadAllBytes(pathTarget).SequenceEqual(File.ReadAllBytes(platSpecificPath))))
             {
                 copyFile(platSpecificPath, pathTarget);
             }
