@@ -85,6 +85,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
         public override SolverResult Solve()
         {
             SolverResult result = null;            
+            _abortPending = false;
             
             DateTime readModelStart = DateTime.Now;
             // The read time covers both reading the model and registering the callbacks.

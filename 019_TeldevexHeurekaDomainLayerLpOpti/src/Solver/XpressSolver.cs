@@ -36,12 +36,13 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             SolverResult result;
             try
             {
+                _abortPending = false;
                 Optimizer.XPRS.Init("");
                 _prob = new Optimizer.XPRSprob();
-                _prob.ReadProb(_problemFile);
                 var readModelTime = DateTime.Now;
-                // Both readings are taken back to back, so the reported read time is close to
-                // zero; the file is already read above.
+                _prob.ReadProb(_problemFile);
+                // The start reading is taken before the file is read, so the reported read time
+                // covers reading the problem file.
                 TimeSpan elapsedReadTime = DateTime.Now - readModelTime;
                 _prob.GloballogCallbacks += interrruptCallback;
                 _prob.MIPAbsStop = AbsoluteMipGap;
