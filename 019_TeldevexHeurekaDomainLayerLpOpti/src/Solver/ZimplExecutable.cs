@@ -124,6 +124,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             // end of file, so sb is complete before it is read below.
             _process.WaitForExit();
             _process.Close();
+            _process = null;
 
             if (sb.Length > 0)
             {
