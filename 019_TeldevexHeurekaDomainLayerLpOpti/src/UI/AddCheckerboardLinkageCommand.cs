@@ -146,7 +146,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
                                          + " and " + altIncluded.Name + "[" + treatmentMeasures.DefaultIndex + ", " 
                                          + alternatives.DefaultIndex + "] == 1:\r\n" // " == 1" is needed to handle result databases
                          
-                     +"  if CheckerboardColor[i] > 0 then x["+ treatmentMeasures.DefaultIndex +", "
+                     +"  if " + CheckerboardParameterName + "[" + treatmentMeasures.DefaultIndex + "] > 0 then x["+ treatmentMeasures.DefaultIndex +", "
                     +alternatives.DefaultIndex + "]*0.5 else x["+ treatmentMeasures.DefaultIndex+", "+alternatives.DefaultIndex+"] end == " + 
                                          VariableName + "[" + originalTreatmentUnits.DefaultIndex + "]; ");
                     //Add variable for sum of declared treatment unit proportions
