@@ -94,7 +94,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
 
         public override void Do()
         {
-            AddOpeningSizeConstraintsDialog dlg = new AddOpeningSizeConstraintsDialog();
+            using (AddOpeningSizeConstraintsDialog dlg = new AddOpeningSizeConstraintsDialog())
+            {
             // Nothing is added to the model unless the dialog is confirmed.
             if (dlg.ShowDialog() != DialogResult.OK) return;
 
@@ -120,6 +121,10 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
                 cliquesSet.SpecialName = cliquesSpecialName;
                 _model.Sets.Add(cliquesSet);
             }
+            else
+            {
+                cliquesDefaultIndex = ((DatabaseSet)_model.Sets.Find("SpecialName", cliquesSpecialName)).DefaultIndex;
+            }
             if (_model.Sets.Find("SpecialName", harvestClustersSpecialName) == null)
             {
                 harvestClustersSet = new HeurekaForestSet("harvestClusters", harvestClustersDefaultIndex, HeurekaForestSet.HeurekaSetType.HarvestClusters, _model);
@@ -131,6 +136,10 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
                 harvestClustersSet.DataType = DataType.Integer;
                 harvestClustersSet.SpecialName = harvestClustersSpecialName;
                 _model.Sets.Add(harvestClustersSet);
+            }
+            else
+            {
+                harvestClustersDefaultIndex = ((DatabaseSet)_model.Sets.Find("SpecialName", harvestClustersSpecialName)).DefaultIndex;
             }
 
             // Create cliques and clusters parameters
@@ -243,6 +252,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
                 constraint.Definition.Definition = string.Format(WizardModelItemDefinitions.GetDefinition("preventadjacentclusters", modelingLanguage),
                     cliquesDefaultIndex, harvestClustersDefaultIndex, periodsDefaultIndex, periodsAlternativeIndex);
                 _model.Constraints.Add(constraint);
+            }
             }
         }
     }
