@@ -58,10 +58,10 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
 
     private void _amplExecutableBrowseButton_Click(object sender, EventArgs e)
     {
-      var openFileDialog = new OpenFileDialog
+      using (var openFileDialog = new OpenFileDialog
                              {
                                Filter = "Executables (*.exe)|*.exe"
-                             };
+                             })
       if (openFileDialog.ShowDialog() == DialogResult.OK)
       {
         if (verifyAmplExecutablePath(openFileDialog.FileName))
