@@ -22,6 +22,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
 		/// Required designer variable.
 		/// </summary>
 		private System.ComponentModel.IContainer components = null;
+		private Font _italicFont = null;
+		private Font _underlineFont = null;
 
 		/// <summary>
 		/// Constructor.
@@ -229,7 +231,10 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
 			this._rtbFormula.ScrollBars=RichTextBoxScrollBars.Both;	
 			this._rtbFormula.FilterAutoComplete=false;
 			
-			Font italic = new Font(this._rtbFormula.Font,FontStyle.Italic);
+			// Made once and kept until Dispose: the text box keeps using the fonts set on its text.
+			if (_italicFont==null)
+				_italicFont = new Font(this._rtbFormula.Font,FontStyle.Italic);
+			Font italic = _italicFont;
 			Font normal = this._rtbFormula.Font;
 			
 			// Text from # to the end of the line is shown as a comment.
@@ -287,7 +292,9 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
 					if (_definition.LastErrorPosition>=0 && _definition.LastErrorPosition<  this._rtbFormula.TextLength)
 					{
 						this._rtbFormula.Select(_definition.LastErrorPosition,_definition.LastErrorLength);
-						this._rtbFormula.SelectionFont=new Font(this._rtbFormula.Font,FontStyle.Underline);
+						if (_underlineFont==null)
+							_underlineFont=new Font(this._rtbFormula.Font,FontStyle.Underline);
+						this._rtbFormula.SelectionFont=_underlineFont;
 						this._rtbFormula.SelectionColor=Color.Red;
 					}
 				}
@@ -351,6 +358,16 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
 				if(components != null)
 				{
 					components.Dispose();
+				}
+				if (_italicFont!=null)
+				{
+					_italicFont.Dispose();
+					_italicFont=null;
+				}
+				if (_underlineFont!=null)
+				{
+					_underlineFont.Dispose();
+					_underlineFont=null;
 				}
 			}
 			// Done regardless of disposing, so the definition no longer holds a reference to this
