@@ -134,8 +134,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
         /// <returns></returns>
         public bool CheckForUnsavedChanges()
         {
-            // The result feeds FormClosing's Cancel. It is true only when the user picks Cancel.
-            // Yes saves and returns false, and No returns false, leaving the model item untouched.
+            // The result feeds FormClosing's Cancel. It is true when the user picks Cancel or the save fails.
+            // Yes saves and returns false if the save took, and No returns false, leaving the model item untouched.
             // An unchanged definition never prompts.
             if(((IFormulaItem)_modelItem).Definition.Definition != _formula.Definition)
             {
@@ -143,6 +143,10 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
                 if(res == DialogResult.Yes)
                 {
                     saveDefinition();
+                    if(((IFormulaItem)_modelItem).Definition.Definition != _formula.Definition)
+                    {
+                        return true;
+                    }
                 }
                 else if(res == DialogResult.Cancel)
                 {
