@@ -953,8 +953,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
                 newDirectory = _commonFolder;
             }
 
-            // Bumps n while "Model n" (or "WizardModel n") exists anywhere in the common tree,
-            // then while it exists in the project tree. count is post-incremented, so the first
+            // Bumps n while "Model n" (or "WizardModel n") exists anywhere in the common tree
+            // or in the project tree. count is post-incremented, so the first
             // try uses 1. Example: with "Model 1" and "Model 2" in the common tree, the name
             // becomes "Model 3".
             int count = 1;
@@ -964,12 +964,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
 
             // Check if model with name already exist, increment number if it do
             // Create new incremented name
-            while (fileExistInTree(_commonFolder, name + "." + ModelManager.ModelExtension))
-            {
-                string s1 = e.WizardModel ? "WizardModel " : "Model ";
-                name = s1 + count++;
-            }
-            while (fileExistInTree(_projectModelsFolder, name + "." + ModelManager.ModelExtension))
+            while ((_commonFolder != null && fileExistInTree(_commonFolder, name + "." + ModelManager.ModelExtension))
+                || (_projectModelsFolder != null && fileExistInTree(_projectModelsFolder, name + "." + ModelManager.ModelExtension)))
             {
                 string s1 = e.WizardModel ? "WizardModel " : "Model ";
                 name = s1 + count++;
@@ -1138,8 +1134,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
                         targetNode = targetNode.Parent;
                     }
 
-                    // Move the dragged node when the target node is a directory.
-                    if (isFolder(targetNode) || isRootFolder(targetNode))
+                    // Move the dragged model node when the target node is a directory.
+                    if (isModel(droppedNode) && (isFolder(targetNode) || isRootFolder(targetNode)))
                     {
                         FileInfo oldFile = new FileInfo(droppedNode.Tag as string ?? throw new InvalidOperationException());
                             DirectoryInfo newDirInfo = new DirectoryInfo(targetNode.Tag as string ?? throw new InvalidOperationException());
