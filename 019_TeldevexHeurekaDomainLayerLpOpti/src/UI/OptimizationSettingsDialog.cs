@@ -49,7 +49,20 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
                 return;
             }
 
-            saveValues();
+            try
+            {
+                saveValues();
+            }
+            catch (FormatException ex)
+            {
+                MessageBox.Show(ex.Message);
+                return;
+            }
+            catch (OverflowException ex)
+            {
+                MessageBox.Show(ex.Message);
+                return;
+            }
             
             // Setting DialogResult closes the modal dialog.
             DialogResult = DialogResult.OK; 
@@ -118,6 +131,9 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
         private void saveValues()
         {
 			var config = ModelManager.Configuration;
+            double absoluteMipGap = Convert.ToDouble(_absoluteMipGapNumEdit.Text);
+            double relativeMipGap = Convert.ToDouble(_relativeMipGapNumEdit.Text);
+            int timeLimit = Convert.ToInt32(_timeLimitNumEdit.Text);
 			config.SetBoolean("PresolveDefault", _presolveCheckBox1.Checked);
             config.SetBoolean("ExportLp", _exportLp);
             config.SetBoolean("ExportLpt", _exportLpt);
@@ -132,16 +148,16 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
                 _relativeMipGapRadio.Checked);
 
             config.SetDouble(CommonSolveParametersEnum.AbsoluteMipGap.ToString(),
-                Convert.ToDouble(_absoluteMipGapNumEdit.Text));
+                absoluteMipGap);
 
             config.SetDouble(CommonSolveParametersEnum.RelativeMipGap.ToString(),
-                Convert.ToDouble(_relativeMipGapNumEdit.Text));
+                relativeMipGap);
 
             // Convert uses the current culture, matching the ToString calls in loadValues. Empty
-            // or non-numeric text throws here, after the earlier keys have already been set and
+            // or non-numeric text throws at the top of this method, before any key is set and
             // before DialogResult is assigned.
             config.SetInt32(CommonSolveParametersEnum.TimeLimit.ToString(),
-                Convert.ToInt32(_timeLimitNumEdit.Text));
+                timeLimit);
         }
 
         private void btnCancel_Click(object sender, EventArgs e)
