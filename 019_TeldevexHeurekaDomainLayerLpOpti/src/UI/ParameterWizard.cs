@@ -23,6 +23,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI {
         private DatabaseSet _periodSet;
         private DatabaseSet _rowNoSet;
         string _generatedParameterName;
+        private ResultPropertyState _resultPropertyState;
 
         public ParameterWizard(Model activeModel) {
             if (activeModel == null) {
@@ -282,6 +283,10 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI {
 
         private class ResultPropertyState : ParameterWizardStateBase {
             public ResultPropertyState(ParameterWizardStateBase previousState) : base(previousState.Wizard, previousState) {
+                if (Wizard._resultPropertyState != null) {
+                    Wizard.resultControl1.SelectionChanged -= new EventHandler(Wizard._resultPropertyState.resultControl1_SelectionChanged);
+                }
+                Wizard._resultPropertyState = this;
                 Wizard.resultControl1.SelectionChanged += new EventHandler(resultControl1_SelectionChanged);
             }
             void resultControl1_SelectionChanged(object sender, EventArgs e) {
