@@ -491,6 +491,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
                 if (selectedItem == null)
                     return;
                 int page = int.Parse(selectedItem);
+                if (bgWorkerLoadData.IsBusy)
+                    return;
                 // The loading image stays visible until RunWorkerCompleted hides it.
                 pictureBox1.Visible = true;
                 bgWorkerLoadData.RunWorkerAsync(page);
