@@ -64,29 +64,32 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
                     else
                     {
                         ModelManager m = (ModelManager) Service<IOptimizationService>.Get();
-                        SaveFileDialog dlg = new SaveFileDialog();
-                        dlg.DefaultExt = ModelManager.ModelExtension;
-                        // _projectModel is never null here because the constructor rejects null,
-                        // so the directory always comes from the current filename.
-                        dlg.InitialDirectory = _projectModel != null ? System.IO.Path.GetDirectoryName(_projectModel.Filename) : m.DefaultPath;
-                        dlg.Filter = String.Format("Optimization model|*.{0}", ModelManager.ModelExtension);
-                        if (dlg.ShowDialog() == DialogResult.OK)
+                        using (SaveFileDialog dlg = new SaveFileDialog())
                         {
-                            _projectModel.Model.Save(dlg.FileName);
-                            // The filename is updated only after Save returns, so a failed save
-                            // leaves the project model pointing at its previous file.
-                            _projectModel.Filename = dlg.FileName;
-                        }
-                        else
-                        {
-                            // Cancelling ends the loop even when an earlier attempt failed, so
-                            // Failed can be true together with Cancelled.
-                            _cancelled = true;
+                            dlg.DefaultExt = ModelManager.ModelExtension;
+                            // _projectModel is never null here because the constructor rejects null,
+                            // so the directory always comes from the current filename.
+                            dlg.InitialDirectory = _projectModel != null ? System.IO.Path.GetDirectoryName(_projectModel.Filename) : m.DefaultPath;
+                            dlg.Filter = String.Format("Optimization model|*.{0}", ModelManager.ModelExtension);
+                            if (dlg.ShowDialog() == DialogResult.OK)
+                            {
+                                _projectModel.Model.Save(dlg.FileName);
+                                // The filename is updated only after Save returns, so a failed save
+                                // leaves the project model pointing at its previous file.
+                                _projectModel.Filename = dlg.FileName;
+                            }
+                            else
+                            {
+                                // Cancelling ends the loop even when an earlier attempt failed, so
+                                // Failed can be true together with Cancelled.
+                                _cancelled = true;
+                            }
                         }
                     }
-                    // Reset on every pass so a success after an earlier failure reports Failed as
-                    // false.
-                    _failed = false;
+                    // Reset on every pass that is not cancelled so a success after an earlier
+                    // failure reports Failed as false.
+                    if (!_cancelled)
+                        _failed = false;
                 }
                 catch (Exception ex)
                 {
