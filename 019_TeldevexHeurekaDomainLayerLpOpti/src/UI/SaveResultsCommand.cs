@@ -88,17 +88,19 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
         /// <summary>Save the optimization results</summary>
         public override void Do()
         {
-            SelectOptimizationNameDialog dlg = new SelectOptimizationNameDialog();
-            // The first result's description is offered as the default name for the whole set.
-            dlg.OptimizationName = _optimizationResult[0].Description;
-            if (dlg.ShowDialog() == DialogResult.OK)
+            using (SelectOptimizationNameDialog dlg = new SelectOptimizationNameDialog())
             {
-                _name = dlg.OptimizationName;
-                using (ProgressForm form = new ProgressForm(this))
+                // The first result's description is offered as the default name for the whole set.
+                dlg.OptimizationName = _optimizationResult[0].Description;
+                if (dlg.ShowDialog() == DialogResult.OK)
                 {
-                    DialogResult result = form.ShowDialog();
-                    if (result == DialogResult.Abort)
-                        return;
+                    _name = dlg.OptimizationName;
+                    using (ProgressForm form = new ProgressForm(this))
+                    {
+                        DialogResult result = form.ShowDialog();
+                        if (result == DialogResult.Abort)
+                            return;
+                    }
                 }
             }
         }
