@@ -216,20 +216,27 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
             SelectedNodeCollection selectedNodes = treeViewTrash.SelectedNodes;
             List<TrashNode> tNodesToDelete = new List<TrashNode>();
 
-            foreach (Node n in selectedNodes)
-            {
-                foreach (TrashNode t in _trashCan)
-                {
-                    // The trash tree holds clones, so selected nodes are matched to trash entries
-                    // by Text. Every entry sharing a selected node's text is removed.
-                    if (t.Node.Text == n.Text)
-                        tNodesToDelete.Add(t);
-                }
-            }
+            // The trash tree holds clones, so selected nodes are matched to trash entries
+            // by their position in the trash tree.
+            tNodesToDelete.AddRange(selectedTrashNodes());
             foreach (TrashNode t in tNodesToDelete)
                 _trashCan.Remove(t);
 
             bindtreeViewTrash();
+        }
+
+        /// <summary>
+        /// Trash entries whose clones are selected; root clones are bound in the same order as _trashCan
+        /// </summary>
+        /// <returns>selected trash entries</returns>
+        private List<TrashNode> selectedTrashNodes()
+        {
+            List<TrashNode> result = new List<TrashNode>();
+            foreach (Node n in treeViewTrash.SelectedNodes)
+                for (int i = 0; i < treeViewTrash.Nodes.Count && i < _trashCan.Count; i++)
+                    if (treeViewTrash.Nodes[i] == n && !result.Contains(_trashCan[i]))
+                        result.Add(_trashCan[i]);
+            return result;
         }
 
         /// <summary>
@@ -271,13 +278,13 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
         private void recoverSelectedToolStripMenuItem_Click(object sender, EventArgs e)
         {
             TreeControl tv = null;
+            // Selected entries are resolved before sorting changes the trash tree order.
+            List<TrashNode> selected = selectedTrashNodes();
             foreach (TrashNode t in _trashCan)
             {
-                foreach (Node n in treeViewTrash.SelectedNodes)
                 {
-                    // Matching is by Text for the same reason as in removeNodes. Entries with
-                    // equal text are all recovered when one of them is selected.
-                    if (t.Node.Text == n.Text)
+                    // Matching is by position for the same reason as in removeNodes.
+                    if (selected.Contains(t))
                     {
                         string path = t.FullPath;
                         tv = t.TreeView;
@@ -504,18 +511,22 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
             // The folder is detached before its children are processed. On failure it is re-added
             // at the end of its former parent's collection, not at its old position.
             folder.Remove();
-            // Each pass either removes Nodes[0] from this folder or returns; termination depends
-            // on that.
-            while (folder.Nodes.Count > 0)
+            // Each pass either removes Nodes[idx] from this folder, skips past it, or returns;
+            // termination depends on that.
+            int idx = 0;
+            while (folder.Nodes.Count > idx)
             {
-                Node node = folder.Nodes[0];
+                Node node = folder.Nodes[idx];
                 if (node.Tag is Folder)
                 {
                     // A successful recursive call detaches the subfolder, which shrinks
                     // folder.Nodes.
                     bool success = clearAndDeleteFolder(node); //recursion to delete all subfolders and items
                     if (!success)
+                    {
+                        tempParent?.Nodes.Add(folder);
                         return false;
+                    }
                 }
                 else
                 {
@@ -537,6 +548,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
                             return false;
                         }
                     }
+                    else idx++;
                 }
             }
             return true;
