@@ -81,7 +81,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                     _areaArray[ageClassIndex] -= selectedTC.TreatmentUnit.AdjustedAreaFactor;
                 }
 
-                availableTreatmentClasses.Remove(selectedTC);
+                availableTreatmentClasses.RemoveAt(index);
             }
 
             return ffTreatmentClasses;
