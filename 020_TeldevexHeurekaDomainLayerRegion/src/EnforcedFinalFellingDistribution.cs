@@ -69,9 +69,10 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             }
 
             // Data with no version, or with any version other than the current one, is ignored and
-            // the dictionary stays empty without defaults being set.
+            // the dictionary is filled with defaults.
             if (version != currentSerializationVersion)
             {
+                SetDefaultValues();
                 return;
             }
 
