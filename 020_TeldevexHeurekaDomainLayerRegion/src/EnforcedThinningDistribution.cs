@@ -102,10 +102,10 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                 version = info.GetInt32("Version");
             }
 
-            // Any version other than the current one leaves _distribution null, so Distribution
-            // returns null and Clone or GetObjectData would throw.
+            // Any version other than the current one gets default values.
             if (version != currentSerializationVersion)
             {
+                SetDefaultValues();
                 return;
             }
 
@@ -209,9 +209,8 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
 
             for (int i = 0; i < _distribution.Length; i++)
             {
-                // Arrays are compared by reference, so two separate matrices with the same values
-                // are unequal.
-                if (!_distribution[i].Equals(rps._distribution[i]))
+                // Rows are compared element by element.
+                if (!_distribution[i].SequenceEqual(rps._distribution[i]))
                 {
                     return false;
                 }
