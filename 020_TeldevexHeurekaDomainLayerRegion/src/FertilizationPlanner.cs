@@ -207,7 +207,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                 // The check happens before the next stand is added, so the last stand fertilized
                 // can take the total over the limit.
                 if (area_fert_accumulated >= maxTreatmentArea) {
-                    return;
+                    break;
                 }
 
                 var tUnit = treatmentClass.TreatmentUnit;
