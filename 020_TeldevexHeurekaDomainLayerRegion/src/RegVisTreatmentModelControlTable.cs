@@ -43,6 +43,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
             // Argument order is pine A, pine B, spruce A, spruce B. It must match the
             // ObjectDefaultValues attribute on NumberOfPlantsYoungForest.
             _numberOfPlantsYoungForest = new NumberOfPlantsYoungForestConfiguration(82, 650, 65, 425);
+            _contortaAreaLimit = 1000d;
         }
 
         #endregion
