@@ -281,7 +281,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
         /// </summary>
         public bool Equals(RegenerationSchema other)
         {
-            if (_schema.Count != other._schema.Count)
+            if (other == null || _schema.Count != other._schema.Count)
             {
                 return false;
             }
