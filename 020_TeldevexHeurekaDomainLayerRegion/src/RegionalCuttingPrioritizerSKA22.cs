@@ -518,7 +518,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                 Simbald = data.SIMxBALD;
                 Simhjd = data.SIMxHJD;
                 TeldevexPer1 = data.NyTeldevexF1;
-                TeldevexPer2 = data.NyTeldevexF1;
+                TeldevexPer2 = data.NyTeldevexF2;
                 St100 = data.St100;
                 St1002_100 = data.ST1002_div_100;
                 Torr = data.ITorr;
