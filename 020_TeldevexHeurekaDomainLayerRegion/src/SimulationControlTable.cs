@@ -2772,6 +2772,10 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                 smSettings.ReferenceProduction = _referenceProduction.Clone();
             if (_thinningPriority != null) smSettings.ThinningPriority = _thinningPriority.Clone();
             if (_thinningVolume != null) smSettings.ThinningVolume = _thinningVolume.Clone();
+            if (_thinningDistribution != null)
+                smSettings.ThinningDistribution = _thinningDistribution.Clone();
+            if (_selectionFellingVolume != null)
+                smSettings.SelectionFellingVolume = _selectionFellingVolume.Clone();
 
             if (_thinningGradeSettings != null)
                 smSettings.ThinningGrade = (ThinningGradeSettings)_thinningGradeSettings.Clone();
