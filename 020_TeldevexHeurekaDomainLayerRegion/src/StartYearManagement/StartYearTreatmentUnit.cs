@@ -26,8 +26,8 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework.StartYearManagement
             TreatmentUnitGuid = datarow.TreatmentUnitGuid;
             ControlCategoryId = datarow.ControlCategoryGuid;
             DomainControlCategoryId = datarow.DomainControlCategoryGuid;
-            // The value passes through float, so some precision of the stored double can be lost.
-            NCFraction = datarow.IsNCFractionNull() ? (float?)null : (float)datarow.NCFraction;
+            // The stored value is kept at full double precision.
+            NCFraction = datarow.IsNCFractionNull() ? (double?)null : (double)datarow.NCFraction;
             NCControlCategoryId = datarow.IsNCControlCategoryGuidNull() ? (Guid?)null : datarow.NCControlCategoryGuid;
             IntensiveFertilizationPeriod = datarow.IsIntensiveFertilizationPeriodNull() ? (int?)null : datarow.IntensiveFertilizationPeriod;
 
@@ -107,9 +107,8 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework.StartYearManagement
             // add activities after endpoint
             if (endRot)
             {
-                // Starts again at CurrentPeriod, so a felling in that period that was already
-                // recorded above can be added a second time.
-                for (int p = period; p < treatmentUnit.MaxPeriod; p++)
+                // Starts after CurrentPeriod, whose fellings were already recorded above.
+                for (int p = period + 1; p < treatmentUnit.MaxPeriod; p++)
                 {
                     foreach (var tr in treatmentUnit.Treatments[p])
                     {
