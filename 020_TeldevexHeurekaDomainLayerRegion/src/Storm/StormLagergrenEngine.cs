@@ -424,15 +424,16 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework.Storm
 
                 // The scan walks the keys in enumeration order, looking for the interval that
                 // contains num.
-                while (cumulativeDamage[selected_puid] - damageProportion[selected_puid] > num
-                       && (cumulativeDamage[selected_puid] <= num && i < cumulativeDamage.Count))
+                while ((cumulativeDamage[selected_puid] - damageProportion[selected_puid] > num
+                        || cumulativeDamage[selected_puid] <= num) && i < cumulativeDamage.Count)
                 {
                     selected_puid = cumulativeDamage.Keys.ElementAt(i++);
                 }
 
                 // Removed units leave gaps in the cumulative bounds. A draw that lands in no
                 // remaining interval selects nothing, and the outer loop draws again.
-                if (cumulativeDamage[selected_puid] >= num)
+                if (cumulativeDamage[selected_puid] - damageProportion[selected_puid] <= num
+                    && cumulativeDamage[selected_puid] > num)
                 {
                     TreatmentUnit curTU = tucol.GetTreatmentUnitByGuid(selected_puid);
                     double mrandom = this._random.NextDouble();
