@@ -128,8 +128,8 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
 			double HTlall = SpeciesCodeConverter.Conifers.Sum(sp => bf.SpeciesBasalAreaExclOverstorey[sp]);
 			double Total = bf.BasalAreaExclOverstorey;
 			// This is the broadleaf share of basal area excluding overstorey. The guard tests
-			// total BasalArea, while the divisor is the share excluding overstorey.
-			double tmp_tallandel = bf.BasalArea > Double.Epsilon ? 1.0 - HTlall/Total : 0;
+			// the same basal area excluding overstorey that is used as the divisor.
+			double tmp_tallandel = Total > Double.Epsilon ? 1.0 - HTlall/Total : 0;
 	                 
             //Choose weight for deciduous proportion
             double DeciduousProportionWeight = tmp_tallandel < Configuration.ThinningPriority.DeciduousLimit ? Configuration.ThinningPriority.Gamma2 : Configuration.ThinningPriority.Gamma1;
