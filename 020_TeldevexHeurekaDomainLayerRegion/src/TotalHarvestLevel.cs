@@ -52,7 +52,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework {
                 //3.3 Remaining area not yet regenareted exept areas growing into RF (will be available in next 5yr period)
                 //3.4 Remaining area growing into RF the coming 20 years
                 //Calculate areas
-                double currentVolume = GetCurrentVolume(aTCCollection);
+                double currentVolume = GetCurrentVolume(_aTCCollection);
                 double goalVolume = getGoalVolume(currentPeriod);
                 calculateAvailableArea(currentPeriod);
 
