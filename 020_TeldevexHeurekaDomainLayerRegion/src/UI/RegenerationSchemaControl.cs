@@ -45,7 +45,15 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework.UI
 
 		public void LoadSchema(RegenerationSchema schema)
 		{
-            InitializeComponent();
+            if (_textBoxes != null)
+            {
+                foreach (NumEdit old in _textBoxes.Values)
+                {
+                    old.TextChanged -= new EventHandler(regenerationSchema_TextChanged);
+                    this.Controls.Remove(old);
+                    old.Dispose();
+                }
+            }
 			// The control edits a clone, so the caller's schema changes only through Schema.
 			_schema = schema.Clone();
             _textBoxes = new Dictionary<RegenerationSchema.Index,NumEdit>();
