@@ -28,8 +28,9 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
         }
         public void Resize(int width, int height)
         {
-            // The old Graphics is not disposed here while its bitmap is; only the new one is valid
+            // The old Graphics is disposed here along with its bitmap; only the new one is valid
             // after Resize.
+            _g.Dispose();
             _bmp.Dispose();
             _bmp = new Bitmap(width, height);
             _g = Graphics.FromImage(_bmp);

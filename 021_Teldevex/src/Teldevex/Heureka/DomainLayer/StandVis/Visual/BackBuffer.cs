@@ -44,6 +44,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
         /// <param name="height">New Height of the cached image</param>
         public void Resize(int width, int height)
         {
+            this._g.Dispose();
             this._bmp.Dispose();
             this._bmp = new Bitmap(width, height);
             this._g = Graphics.FromImage(this._bmp);
