@@ -72,11 +72,10 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
         {
             _row =      row;
             _column =   column;
-            // Edges are set from the row and column indices without multiplying by cellSize, so
-            // they match pixel space only when cellSize is 1.
-            _left   =   _column;
+            // Edges are set from the row and column indices multiplied by cellSize.
+            _left   =   _column * cellSize;
             _right  =   _left + cellSize;
-            _top    =   _row;
+            _top    =   _row * cellSize;
             _bottom =   _top + cellSize;
             // -1 marks the centre as not yet set; StandRaster overwrites it with the real cell
             // centre.

@@ -81,9 +81,9 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
         {
             _row = row;
             _column = column;
-            _left = _column;
+            _left = _column * cellSize;
             _right = _left + cellSize;
-            _top = _row;
+            _top = _row * cellSize;
             _bottom = _top + cellSize;
             X = -1;
             Y = -1;
