@@ -23,6 +23,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
 
 		public bool ReadForestBoundary(Guid tuGuid, DBInfo dbInfo)
 		{
+			_polygon = null;
 			// set up specialized forest object based on db type
 			using (DBBase f = DBFactory.GetDB(dbInfo, null))
 			{
