@@ -468,8 +468,8 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.NetPresentValueHandling
             // Details is empty, the result is treated as stale.
             _isInSync = details == _details.Count && _details.Count > 0 && Math.Abs(npvRate - _details[_details.Count - 1].AccumulatedTotalWithRate) < 0.1;
 
-            // Check if stop update since we were in sync
-            if (_stopUpdate && !_isInSync) updateValues();
+            // Restart if a newer request arrived while the update was running
+            if (_stopUpdate) updateValues();
         }
 
         private void updateValues()
