@@ -38,7 +38,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.ResultHandling
             if (rConfig != null)
             {
                 SimulationManager simMan = rConfig.SimulationManager;
-                TextInputDialog dlg = new TextInputDialog(Properties.Resources.SaveTreatmentUnitResultCommand_Simulation_name, Properties.Resources.SaveTreatmentUnitResultCommand_Simulation_name_text);
+                using (TextInputDialog dlg = new TextInputDialog(Properties.Resources.SaveTreatmentUnitResultCommand_Simulation_name, Properties.Resources.SaveTreatmentUnitResultCommand_Simulation_name_text))
                 if (dlg.ShowDialog() == DialogResult.OK)
                 {
                     SimulationType type = SimulationType.FirstThinningPrescription;
