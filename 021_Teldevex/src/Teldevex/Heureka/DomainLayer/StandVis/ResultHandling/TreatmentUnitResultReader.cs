@@ -132,7 +132,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.ResultHandling
                 DataColumn dc = new DataColumn(pa.GetColumnName(this));
                 ResultProperty rp = this.getResultProperty(pa);
                 if (rp != null)
-                    dc.DataType = rp.Property.PropertyType;
+                    dc.DataType = typeof(double);
                 dt.Columns.Add(dc);
             }
             return dt;
