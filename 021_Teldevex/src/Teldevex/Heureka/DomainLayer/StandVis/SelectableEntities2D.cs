@@ -485,7 +485,10 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
             }
             if (vt.PredictionUnit != null)
             {
+                System.Collections.Generic.List<Tree> treesOfPU = new System.Collections.Generic.List<Tree>();
                 foreach (Tree treeOfPU in vt.PredictionUnit.Trees)
+                    treesOfPU.Add(treeOfPU);
+                foreach (Tree treeOfPU in treesOfPU)
                     if (_treeToVisualTree.ContainsKey(treeOfPU))
                         foreach (VisualTree vtr in _treeToVisualTree[treeOfPU])
                             if (vtr.PredictionUnit != null)

@@ -302,7 +302,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
 
             if (vt.PredictionUnit != null)
             {
-                foreach (Tree tree in vt.PredictionUnit.Trees)
+                foreach (Tree tree in new List<Tree>(vt.PredictionUnit.Trees))
                 {
                     if (_treeToVisualTree.ContainsKey(tree))
                     {
