@@ -288,6 +288,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
 
                     double[] cumulativeTreeVolumeFractions = new double[pU.Trees.TreesAndIngrownTrees.Count];
                     double[] mortality = new double[pU.Trees.TreesAndIngrownTrees.Count];
+                    Dictionary<Tree, int> normalTreeIndex = new Dictionary<Tree, int>();
                     int num = 0;
                     int progressStep = 0;
 
@@ -327,6 +328,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
                                 // than the number of trees.
                                 cumulativeTreeVolumeFractions[num] = mt * ms * tempPredictionUnit.Trees.After.BasalArea;
                                 mortality[num] = mh;
+                                normalTreeIndex[tree] = num;
                                 num++;
                             }
                             else if (tree.TreeCategoryResidual == TreeCategoryType.Sapling)
@@ -355,40 +357,42 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
                     {
                         // Mortality relates to trees only, thus normalise to 1 and add accumulated probablities as mortality array value.
                         double sumMnRel = 0d;
-                        // The array is sized to all trees, but only the first num entries are
-                        // filled. The entries from num onward stay 0, and findNextTreeToRemove
-                        // reaches them only if the draw is above every filled entry.
+                        // The array is sized to all trees and follows the order of pU.Trees.
+                        // Trees that are not normal add nothing to the cumulative value.
                         double[] mortality_pTreeRel = new double[pU.Trees.Count];
                         double sumMortality = 0d;
+                        int drawableTrees = 0;
                         foreach (var mort in mortality)
                         {
                             sumMortality += mort;
+                            if (mort > 0)
+                                drawableTrees++;
                         }
 
                         for (int i = 0; i < num; i++)
                         {
                             sumMnRel += cumulativeTreeVolumeFractions[i];
+                        }
 
-                            if (i == 0)
-                            {
-                                // Each tree's mh is divided by the sum of all mh, so a filled
-                                // prefix of num trees ends at 1. For example, mh values of 1, 1
-                                // and 2 give 0.25, 0.5 and 1.0.
-                                mortality_pTreeRel[i] = mortality[i] / sumMortality;
-                            }
+                        for (int i = 0; i < pU.Trees.Count; i++)
+                        {
+                            // Each tree's mh is divided by the sum of all mh, so the
+                            // distribution ends at 1. For example, mh values of 1, 1
+                            // and 2 give 0.25, 0.5 and 1.0.
+                            int k;
+                            double previous = i == 0 ? 0d : mortality_pTreeRel[i - 1];
+                            if (normalTreeIndex.TryGetValue(pU.Trees[i], out k))
+                                mortality_pTreeRel[i] = previous + mortality[k] / sumMortality;
                             else
-                            {
-                                mortality_pTreeRel[i] = mortality_pTreeRel[i - 1] + mortality[i] / sumMortality;
-                            }
-
+                                mortality_pTreeRel[i] = previous;
                         }
 
                         // Basal area of trees should have no mortality during the time-step (the 5 year mortality is subtracted)
                         double mortalityBasalArea;
-                        // The summed fractions are averaged over num - 1 trees. With a single tree
+                        // The summed fractions are averaged over num trees. With a single tree
                         // or none, the sum is used as it is.
                         if (num > 1)
-                            mortalityBasalArea = sumMnRel / (num - 1);
+                            mortalityBasalArea = sumMnRel / num;
                         else
                             mortalityBasalArea = sumMnRel;  // One tree or less
                         // The averaged basal area is scaled by the treatment unit area times
@@ -401,13 +405,18 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
                         double basalAreaOfNextTreeToRemove;
                         int nextTree = findNextTreeToRemove(pU, mortality_pTreeRel, Random, sumBasalAreaToRemove, sumBasalAreaRemoved, out diffBefore, out diffAfter, out basalAreaOfNextTreeToRemove);
                         // Trees are drawn repeatedly and marked dead until the next draw would
-                        // overshoot the target more than it would leave undershot. The same tree
-                        // can be drawn again, which adds its basal area to the removed total a
-                        // second time.
-                        while (diffBefore > diffAfter) // find previous tree based on mortality distribution until the two differences changes place
+                        // overshoot the target more than it would leave undershot. A tree drawn
+                        // again after it is already dead is not counted a second time, and the
+                        // drawing ends once every drawable tree is dead.
+                        int treesRemoved = 0;
+                        while (diffBefore > diffAfter && treesRemoved < drawableTrees) // find previous tree based on mortality distribution until the two differences changes place
                         {
-                            pU.Trees[nextTree].Mortality = 1f;
-                            sumBasalAreaRemoved += basalAreaOfNextTreeToRemove;
+                            if (pU.Trees[nextTree].Mortality < 1f)
+                            {
+                                pU.Trees[nextTree].Mortality = 1f;
+                                sumBasalAreaRemoved += basalAreaOfNextTreeToRemove;
+                                treesRemoved++;
+                            }
                             nextTree = findNextTreeToRemove(pU, mortality_pTreeRel, Random, sumBasalAreaToRemove, sumBasalAreaRemoved, out diffBefore, out diffAfter, out basalAreaOfNextTreeToRemove);
                         }
                     }
@@ -961,7 +970,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
 
                 // Calculate the total size for stands
                 double totalIngrowth = meanIngrowthHa * tu.Area;
-                Random rnd = new Random();
+                Random rnd = Random;
                 tu.PredictionUnits[0].Trees.BeginInit();
                 for (int i = 0; i < RandomRound.getRandomRound(totalIngrowth, rnd); i++)
                 {
