@@ -55,6 +55,11 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
                     for (int j = 0; j < n; j++)
                     {
                         Tree newT = tree.Clone(pu);
+                        if (j > 0)
+                        {
+                            newT.GPSEast = 0;
+                            newT.GPSNorth = 0;
+                        }
                         pu.Trees.Add(newT);
                     }
                 }
@@ -139,7 +144,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
                             // The stem count is taken for the period after the current one, since
                             // that is where planted trees appear.
                             int n = RandomRound.getRandomRound(filledUnit.Area * tree.StemsArray[filledUnit.CurrentPeriod + 1] * predictionUnit.TreeExpansionFactor / filledUnit.PredictionUnits.Count, rnd);
-                            pu.Trees.Remove(tree);
+                            predictionUnit.Trees.Remove(tree);
                             for (int j = 0; j < n; j++)
                             {
                                 // The first copy reuses the original tree object, so any position
@@ -282,8 +287,8 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
 
         /// <summary>
         /// Draws points until one lies inside the polygon and away from other trees. After 100
-        /// tries the envelope centre is returned. Y is not flipped here, and minimumY is shifted
-        /// down by the height.
+        /// tries the envelope centre is returned. The point is drawn directly in the flipped
+        /// representation, with (0, 0) at the top left of the envelope.
         /// </summary>
         public static PointF getRandomIngrowthTreePosition(IFeature poly, double dist, StandRaster raster)
         {
@@ -292,7 +297,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
             // radomize picture of forestpicture where to put
             double minimumX = poly.Geometry.EnvelopeInternal.MinX;
             double minimumY = poly.Geometry.EnvelopeInternal.MinY;
-            minimumY -= poly.Geometry.EnvelopeInternal.Height;
+            minimumY += poly.Geometry.EnvelopeInternal.Height;
 
             PointF p = new PointF(0f, 0f);
 
@@ -305,7 +310,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
                     return new PointF((float)(poly.Geometry.EnvelopeInternal.Width / 2.0), (float)(poly.Geometry.EnvelopeInternal.Height / 2.0));
                 }
                 p = new PointF((float)(random.NextDouble() * poly.Geometry.EnvelopeInternal.Width), (float)(random.NextDouble() * poly.Geometry.EnvelopeInternal.Height));
-            } while (!VisualForestManager.CurrentPolygon.IsPointInside(new BaseLayer.Geometry2d.PointD(minimumX + p.X, minimumY + p.Y)) || getDistanceToClosestTree(p, dist, raster) <= dist);
+            } while (!VisualForestManager.CurrentPolygon.IsPointInside(new BaseLayer.Geometry2d.PointD(minimumX + p.X, minimumY - p.Y)) || getDistanceToClosestTree(p, dist, raster) <= dist);
 
             return p;
         }
