@@ -52,7 +52,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
                 if (Math.Abs(periodLength - 0.0) > 0.001)
                 {
                     periodLengths.Add(periodLength);
-                    previousYear = tr.Year;
+                    previousYear = tr.Year - tr.YearOffset;
                 }
                 proposals.Add(new TreatmentProposal(
                     tr.Treatment, 
