@@ -142,11 +142,11 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
             using (MailMessage mail = new MailMessage())
             {
                 mail.From = new MailAddress(login);
-                // The recipient must not be null; empty parts left by a trailing ';' make
-                // MailAddressCollection.Add throw.
+                // The recipient must not be null; empty parts left by a trailing ';' are
+                // skipped.
                 foreach (string item in recipient.Split(';'))
                 {
-                    mail.To.Add(item.Trim());
+                    if (!string.IsNullOrWhiteSpace(item)) mail.To.Add(item.Trim());
                 }
 
                 if (string.IsNullOrWhiteSpace(subject))

@@ -112,7 +112,7 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
         string[] recipients = recipient.Split(';');
         foreach (string mail in recipients)
         {
-          message.To.Add(mail.Trim());
+          if (!string.IsNullOrWhiteSpace(mail)) message.To.Add(mail.Trim());
         }
 
         if (string.IsNullOrWhiteSpace(subject))
