@@ -147,7 +147,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                     // and height, so all sheets must share the same pixel dimensions.
                     if (i == 0)
                     {
-                        Bitmap img = new Bitmap(parameters.fileName.Replace(".tfw", ".tif"));
+                        Bitmap img = new Bitmap(Path.ChangeExtension(parameters.fileName, ".tif"));
                         imageHeight = img.Height;
                         imageWidth = img.Width;
                         img.Dispose();
@@ -234,8 +234,8 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 
 			// These tile counts decide how many level one tiles are tried and how many levels are
 			// built.
-			_numberOfColsLevelOne = Convert.ToInt32(Math.Ceiling(Convert.ToDouble((_xMax - _xMin + tmpWorldFile.imageWidth)) / (pixelSize * Math.Abs(tmpWorldFile.pixelSizeXdirection))));
-			_numberOrRowsLevelOne = Convert.ToInt32(Math.Ceiling(Convert.ToDouble((_yMax - _yMin + tmpWorldFile.imageHeight)) / (pixelSize * Math.Abs(tmpWorldFile.pixelSizeYdirection))));
+			_numberOfColsLevelOne = Convert.ToInt32(Math.Ceiling((_xMax - _xMin) / (pixelSize * Math.Abs(tmpWorldFile.pixelSizeXdirection))));
+			_numberOrRowsLevelOne = Convert.ToInt32(Math.Ceiling((_yMax - _yMin) / (pixelSize * Math.Abs(tmpWorldFile.pixelSizeYdirection))));
 
 			_filesPastLevel = new Hashtable();
 			_filesToImport = new ArrayList();
@@ -315,7 +315,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 							if (tmpWorldFile.fileName.Replace(".tfw",".tif") != oldFile)
 							{
 								bmpOld.Dispose();
-								bmpOld = new Bitmap(tmpWorldFile.fileName.Replace(".tfw",".tif"));
+								bmpOld = new Bitmap(Path.ChangeExtension(tmpWorldFile.fileName, ".tif"));
 							}
 
 							// This is the offset of the tile's corner inside the sheet, in pixels.

@@ -168,9 +168,9 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
                     // Only the first image is opened. Every other image is given the first image's
                     // width and height, so all source images must have the same pixel size.
                     if (i == 0) {
-                        // The image path comes from a case-sensitive replace, so a file ending in
-                        // ".TFW" keeps its name here.
-                        Bitmap images = new Bitmap(wldFiles.fileName.Replace(".tfw", ".tif"));
+                        // The image path is the world file path with its extension changed to
+                        // ".tif".
+                        Bitmap images = new Bitmap(System.IO.Path.ChangeExtension(wldFiles.fileName, ".tif"));
                         height = images.Height;
                         width = images.Width;
                         images.Dispose();
@@ -234,10 +234,10 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
             double xPixelSize = aWldFile.pixelSizeXdirection;
             double yPixelSize = aWldFile.pixelSizeYdirection;
 
-            // Example: extent 4000, image width 2000, x size 1 gives 6000 / 512 = 11.72.
-            // Math.Ceiling rounds up, giving 12 columns, so a last partial tile is still made.
-            _numberOfColsLevelOne = System.Convert.ToInt32(Math.Ceiling(System.Convert.ToDouble(_xMax - _xMin + aWldFile.imageWidth) / (pixelSize * Math.Abs(aWldFile.pixelSizeXdirection))));
-            _numberOrRowsLevelOne = System.Convert.ToInt32(Math.Ceiling(System.Convert.ToDouble(_yMax - _yMin + aWldFile.imageHeight) / (pixelSize * Math.Abs(aWldFile.pixelSizeYdirection))));
+            // Example: extent 4000, x size 1 gives 4000 / 512 = 7.81.
+            // Math.Ceiling rounds up, giving 8 columns, so a last partial tile is still made.
+            _numberOfColsLevelOne = System.Convert.ToInt32(Math.Ceiling((_xMax - _xMin) / (pixelSize * Math.Abs(aWldFile.pixelSizeXdirection))));
+            _numberOrRowsLevelOne = System.Convert.ToInt32(Math.Ceiling((_yMax - _yMin) / (pixelSize * Math.Abs(aWldFile.pixelSizeYdirection))));
             _filesPastLevel = new Hashtable();
             _filesToImport = new ArrayList();
 
@@ -298,7 +298,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
                             // across tiles.
                             if (aWldFile.fileName.Replace(".tfw", ".tif") != lastImageFileName) {
                                 lastImage.Dispose();
-                                lastImage = new Bitmap(aWldFile.fileName.Replace(".tfw", ".tif"));
+                                lastImage = new Bitmap(System.IO.Path.ChangeExtension(aWldFile.fileName, ".tif"));
                             }
 
                             // These are pixel offsets of the tile's upper-left corner inside the
@@ -376,8 +376,8 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
             int numberOfRows = ((System.Convert.ToInt32(_numberOrRowsLevelOne / (Math.Pow(2, level - 1)))) + 1) * 2;
             int numberOfCols = ((System.Convert.ToInt32(_numberOfColsLevelOne / (Math.Pow(2, level - 1)))) + 1) * 2;
 
-            Bitmap tileImage = new Bitmap(1, 1);
-            Graphics graph = Graphics.FromImage(tileImage);
+            Bitmap tileImage;
+            Graphics graph;
 
             for (int row = 0; row < numberOfRows; row += 2) {
                 for (int col = 0; col < numberOfCols; col += 2) {
@@ -499,8 +499,6 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
             _filesPastLevel = filesMadeFiles;
             _currenLevel++;
 
-            tileImage.Dispose();
-            graph.Dispose();
             lastImage.Dispose();
         }
 
