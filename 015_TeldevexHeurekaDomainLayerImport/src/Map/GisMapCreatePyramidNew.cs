@@ -171,7 +171,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
                     // later entry, so all source images are taken to have the same pixel size.
                     if (i == 0)
                     {
-                        Bitmap tempBitmap = new Bitmap(item.fileName.Replace(".tfw", ".tif"));
+                        Bitmap tempBitmap = new Bitmap(Path.ChangeExtension(item.fileName, ".tif"));
 
                         tempHeight = tempBitmap.Height;
                         tempWidth = tempBitmap.Width;
@@ -249,8 +249,8 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
             double pixelSizeX = parameters.pixelSizeXdirection;
             double pixelSizeY = parameters.pixelSizeYdirection;
 
-            _numberOfColsLevelOne = Convert.ToInt32(Math.Ceiling(Convert.ToDouble(_xMax - _xMin + parameters.imageWidth) / (pixelSize * Math.Abs(parameters.pixelSizeXdirection))));
-            _numberOrRowsLevelOne = Convert.ToInt32(Math.Ceiling(Convert.ToDouble(_yMax - _yMin + parameters.imageHeight) / (pixelSize * Math.Abs(parameters.pixelSizeYdirection))));
+            _numberOfColsLevelOne = Convert.ToInt32(Math.Ceiling(Convert.ToDouble(_xMax - _xMin + parameters.imageWidth * Math.Abs(parameters.pixelSizeXdirection)) / (pixelSize * Math.Abs(parameters.pixelSizeXdirection))));
+            _numberOrRowsLevelOne = Convert.ToInt32(Math.Ceiling(Convert.ToDouble(_yMax - _yMin + parameters.imageHeight * Math.Abs(parameters.pixelSizeYdirection)) / (pixelSize * Math.Abs(parameters.pixelSizeYdirection))));
 
             _filesPastLevel = new Hashtable();
             _filesToImport = new ArrayList();
@@ -323,7 +323,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
                             if (parameters.fileName.Replace(".tfw", ".tif") != filename)
                             {
                                 importBitmap.Dispose();
-                                importBitmap = new Bitmap(parameters.fileName.Replace(".tfw", ".tif"));
+                                importBitmap = new Bitmap(Path.ChangeExtension(parameters.fileName, ".tif"));
                             }
 
                             // Pixel offset of the tile's top-left corner inside the source image.
