@@ -145,6 +145,33 @@ namespace PlanStart.Tests
         }
 
         /// <summary>
+        /// The map job's first step on one 2100 by 100 pixel image: a row of five level 1 tiles, whose
+        /// last cell holds a tile also on levels 2 and 3, and no level above the third.
+        /// </summary>
+        [Fact]
+        public void MapPyramid_ARowOfFiveTilesGivesThreeLevels()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "pyramid" + Guid.NewGuid().ToString("N"));
+            var source = Path.Combine(dir, "maps");
+            var pyramid = Path.Combine(dir, "pyramid");
+            Directory.CreateDirectory(source);
+            try
+            {
+                using (var image = new Bitmap(2100, 100))
+                    image.Save(Path.Combine(source, "strip.tif"), ImageFormat.Tiff);
+                File.WriteAllLines(Path.Combine(source, "strip.tfw"), new[] { "10", "0", "0", "-10", "600000", "6700000" });
+
+                new GisMapCreatePyramid(source, pyramid, null).Create();
+
+                Assert.Equal(new[] { 5, 3, 2 }, Directory.GetDirectories(pyramid).OrderBy(d => d).Select(d => Directory.GetFiles(d, "*.tif").Length));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        /// <summary>
         /// Trial series (the tree list job's revision and tree files, read by header name): each
         /// revision of a stand becomes a TrialSerieRevision row on its treatment unit, each tree line
         /// a TrialSerieTree row of its revision and plot; a tree of a revision the file lacks and a
