@@ -55,5 +55,24 @@ namespace PlanStart.Tests
                 Assert.Equal(old, cells[oldStand]);
             }
         }
+
+        /// <summary>
+        /// The page's Delete button: every stored result row is deleted from the database.
+        /// </summary>
+        [Fact]
+        public void DeleteAllResultsDeletesEveryStoredRow()
+        {
+            var register = ImportsTests.NewForestDb();
+            using (var db = register.CreateForestContext())
+            {
+                for (int i = 0; i < 2; i++)
+                    db.StandObjectCells.Add(new StandObjectCellEntity { CellGuid = Guid.NewGuid(), StandObjectGuid = Guid.NewGuid(), ReferenceUnitGuid = Guid.NewGuid() });
+                db.SaveChanges();
+            }
+
+            Assert.Equal(2, new DatabaseManager(register).DeleteAllResults());
+            using (var db = register.CreateForestContext())
+                Assert.Empty(db.StandObjectCells);
+        }
     }
 }
