@@ -118,6 +118,23 @@ namespace PlanStart.Tests
         }
 
         /// <summary>
+        /// Import field data: a unit record of an older, shorter form that ends on the first
+        /// column of its county (a one-digit county) is read, not refused as a row error.
+        /// </summary>
+        [Fact]
+        public void FieldFile_UnitRecordEndingOnItsCountysFirstColumn_IsRead()
+        {
+            string file = Path.Combine(_folder, "field.txt");
+            var lines = FieldFile().ToList();
+            lines[0] = lines[0].Substring(0, 72) + "5";
+            File.WriteAllLines(file, lines);
+            var importer = new InventDataImporter(null);
+            importer.Import(file, null, Guid.Empty, new ReadOnlyCollection<InventoryStandObject>(new InventoryStandObject[0]));
+            Assert.False(importer.ImportErrors.HasErrors, importer.ImportErrors.ToString());
+            Assert.Equal(2, importer.NumTreatmentUnitsImported);
+        }
+
+        /// <summary>
         /// The inventory's round on the forest database, as its start page runs it: the sample
         /// design saved (wizard Finish) and to a .strat file, read back as a new design of the
         /// same strata; New inventory on it (one inventory stand a sample stand);
