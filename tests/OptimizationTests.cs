@@ -81,6 +81,36 @@ namespace PlanStart.Tests
             Assert.False(result.Feasible);
         }
 
+        // SCIP chosen as solver, where its run prints no status line (a failed start; here an
+        // executable that prints nothing): the solve ends with an undefined result, not a crash.
+        [Fact]
+        public void ScipSoplexRunWithoutAStatusLineGivesAnUndefinedResult()
+        {
+            string lp = Path.Combine(Folder, "TempOptFile.lp");
+            File.WriteAllText(lp, "max: x;\nc1: x <= 3;\n");
+            var plugin = PluginLoader.GetPlugin<ISolver>("ScipSoplex");
+            var solver = (ISolver)Activator.CreateInstance(plugin.GetType(), lp, Folder);
+            string before = ModelManager.Configuration.GetString("ScipExecutable", "");
+            bool shown = ModelManager.Configuration.GetBoolean("ShowScipOutput", true);
+            ModelManager.Configuration.SetString("ScipExecutable", "/bin/true");
+            // Output hidden: the pane would be written from the output thread while this (the
+            // window's) thread waits for SCIP to end.
+            ModelManager.Configuration.SetBoolean("ShowScipOutput", false);
+            SolverResult result;
+            try
+            {
+                plugin.GetType().GetMethod("LoadSettings").Invoke(solver, new object[] { ModelManager.Configuration });
+                result = solver.Solve();
+            }
+            finally
+            {
+                ModelManager.Configuration.SetString("ScipExecutable", before);
+                ModelManager.Configuration.SetBoolean("ShowScipOutput", shown);
+            }
+            Assert.Equal(SolverStatus.Undefined, result.SolverStatus);
+            Assert.False(result.Feasible);
+        }
+
         // Generate treatment programs (023's command, as a user runs it: the price list question
         // answered Yes, the result dialog's name and horizon, OK) for one spruce stand of a
         // project made through File › New: the new strategic simulation holds the unit and its
