@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Forms;
 using Gurobi;
 using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling;
@@ -58,9 +59,9 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 
         protected override bool DoAbort()
         {
-            // Relies on Solve having created the aborter; the abort is only requested and always
-            // reported as accepted.
-            _aborter.AbortSolver();
+            // Before Solve has created the aborter the request is ignored; the abort is only
+            // requested and always reported as accepted.
+            _aborter?.AbortSolver();
             return true;
         }
 
@@ -83,17 +84,18 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                 try
                 {
                         env = new GRBEnv();
+                    // Limits are set on the environment before the model is created from it, as the
+                    // model keeps its own copy of the environment.
+                    env.Set(GRB.DoubleParam.MIPGapAbs, AbsoluteMipGap);
+                    env.Set(GRB.DoubleParam.MIPGap, RelativeMipGap);
+                    env.Set(GRB.DoubleParam.TimeLimit, TimeLimit);
+                    DateTime lastTime = DateTime.Now;
                         m = new GRBModel(env, _problemFile);
                     _aborter = new Aborter();
                     // The callback is attached before Optimize so an abort request can interrupt
                     // that run.
                     m.SetCallback(_aborter);
-                    DateTime lastTime = DateTime.Now;
                     TimeSpan readModelTime = DateTime.Now - lastTime;
-                    // Limits are set on the environment only after the model is created from it.
-                    env.Set(GRB.DoubleParam.MIPGapAbs, AbsoluteMipGap);
-                    env.Set(GRB.DoubleParam.MIPGap, RelativeMipGap);
-                    env.Set(GRB.DoubleParam.TimeLimit, TimeLimit);
                     lastTime = DateTime.Now;
                     m.Optimize();
                     var solveTime = DateTime.Now - lastTime;
@@ -155,7 +157,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
         private Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling.SolverResult createResultVariables(GRBModel gModel, TimeSpan solveTime, TimeSpan readModelTime)
         {
             var status = gModel.Get(GRB.IntAttr.Status);
-            var result = new Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling.SolverResult(Name, isSolutionFeasible(status),
+            var result = new Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling.SolverResult(Name, isSolutionFeasible(status) || (status == GRB.Status.TIME_LIMIT && gModel.Get(GRB.IntAttr.SolCount) > 0),
                 status == GRB.Status.OPTIMAL ? SolverStatus.Optimal
                 : status == GRB.Status.INFEASIBLE ? SolverStatus.Infeasible
                 : status == GRB.Status.SUBOPTIMAL ? SolverStatus.Suboptimal
@@ -173,7 +175,20 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                 if (MessageBox.Show("Infeasible or unbounded solution. Run infeasibility analysis?", "Infeasible solution",
                     MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
                 {
-                    gModel.ComputeIIS();
+                    try
+                    {
+                        gModel.ComputeIIS();
+                        var iisConstrs = gModel.GetConstrs().Count(c => c.Get(GRB.IntAttr.IISConstr) == 1);
+                        var iisBounds = gModel.GetVars().Count(v =>
+                            v.Get(GRB.IntAttr.IISLB) == 1 || v.Get(GRB.IntAttr.IISUB) == 1);
+                        MessageBox.Show("Irreducible inconsistent subsystem: " + iisConstrs + " constraints, " + iisBounds + " variable bounds.",
+                            "Infeasibility analysis", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    }
+                    catch (GRBException e)
+                    {
+                        MessageBox.Show("Infeasibility analysis failed. Gurobi error code: " + e.ErrorCode + ". " + e.Message,
+                            "Infeasibility analysis", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    }
                 }
             }
             // Variable values are read only for statuses that carry a solution; an aborted run

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
+using System.Linq;
 using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling;
 using Gurobi;
 using System.Windows.Forms;
@@ -25,11 +26,11 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
         }
 
         /// <summary>
-        /// Relies on _aborter, which is only created within Solve.
+        /// _aborter is only created within Solve; a request made before that is ignored.
         /// </summary>
         protected override bool DoAbort()
         {
-            _aborter.AbortSolver();
+            _aborter?.AbortSolver();
             return true;
         }
 
@@ -53,12 +54,12 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             {
                 gEnv = new GRBEnv();
 
+                DateTime stamp = System.DateTime.Now;
                 gModel = new GRBModel(gEnv, _problemFile);//Define callback and assosiated objects
                 // A new Aborter per solve keeps DoAbort bound to the current model.
                 _aborter = new Aborter();
                 gModel.SetCallback(_aborter);
 
-                DateTime stamp = System.DateTime.Now;
                 TimeSpan readingModelTime = System.DateTime.Now - stamp;
 
                 // The model holds its own environment copy, so the limits must be set through
@@ -139,7 +140,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             string statusString = getStatusString(gModel, out solverStatus);
            
             //Create return object
-            SolverResult returnValue = new SolverResult(Name, isSolutionFeasible(status), solverStatus)
+            SolverResult returnValue = new SolverResult(Name, isSolutionFeasible(status) || (status == GRB.Status.TIME_LIMIT && gModel.Get(GRB.IntAttr.SolCount) > 0), solverStatus)
             {
                 ReadModelTime = readModelTime,
                 SolvingTime = solveTime,
@@ -149,12 +150,22 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 
             if (isSolutionInfeasibleOrUnbounded(status))
             {
-                // Blocks on a modal dialog. The computed IIS is not returned in the result.
+                // Blocks on a modal dialog. The computed IIS is shown, not returned in the result.
                 DialogResult res = MessageBox.Show("Infeasible or unbounded solution. Run infeasibility analysis?", "Infeasible solution", MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
 
                 if(res == DialogResult.Yes)
                 {
-                    gModel.ComputeIIS();
+                    try
+                    {
+                        gModel.ComputeIIS();
+                        int iisConstrs = gModel.GetConstrs().Count(c => c.Get(GRB.IntAttr.IISConstr) == 1);
+                        int iisBounds = gModel.GetVars().Count(v => v.Get(GRB.IntAttr.IISLB) == 1 || v.Get(GRB.IntAttr.IISUB) == 1);
+                        MessageBox.Show(string.Format("Irreducible inconsistent subsystem: {0} constraints, {1} variable bounds.", iisConstrs, iisBounds), "Infeasibility analysis", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    }
+                    catch (GRBException)
+                    {
+                        // No IIS exists for a feasible (unbounded) model.
+                    }
                 }
             }
 
@@ -210,8 +221,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 
         private bool isSolutionFeasible(int status)
         {
-            // SOLUTION_LIMIT is feasible but maps to Undefined. TIME_LIMIT maps to Timeout without
-            // values.
+            // SOLUTION_LIMIT is feasible but maps to Undefined. TIME_LIMIT maps to Timeout and
+            // yields values only when the caller finds an incumbent.
             return ((status == GRB.Status.OPTIMAL) || (status == GRB.Status.SUBOPTIMAL) || (status == GRB.Status.SOLUTION_LIMIT));
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.ComponentModel.Composition;
 using Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling;
 using Gurobi;
@@ -31,7 +32,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
         /// </summary>
         protected override bool DoAbort()
         {
-            _aborter.AbortSolver();
+            _aborter?.AbortSolver();
             return true;
         }
 
@@ -56,13 +57,13 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             {
                 gEnv = new GRBEnv();
 
+                DateTime stamp = System.DateTime.Now;
                 gModel = new GRBModel(gEnv, _problemFile);//Define callback and assosiated objects
                 // A new Aborter is created for every solve so DoAbort reaches the callback of the
                 // current model.
                 _aborter = new Aborter();
                 gModel.SetCallback(_aborter);
 
-                DateTime stamp = System.DateTime.Now;
                 TimeSpan readingModelTime = System.DateTime.Now - stamp;
 
                 // GRBModel works on its own copy of the environment, so the limits must be set on
@@ -149,7 +150,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             string statusString = getStatusString(gModel, out solverStatus);
            
             //Create return object
-            SolverResult returnValue = new SolverResult(Name, isSolutionFeasible(status), solverStatus)
+            SolverResult returnValue = new SolverResult(Name, isSolutionFeasible(status) || (status == GRB.Status.TIME_LIMIT && gModel.Get(GRB.IntAttr.SolCount) > 0), solverStatus)
             {
                 ReadModelTime = readModelTime,
                 SolvingTime = solveTime,
@@ -158,14 +159,24 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 
 
             // This shows a modal dialog, so it blocks the calling thread until the user answers.
-            // The IIS is computed on the live model and is not copied into the result.
+            // The IIS is computed on the live model and shown, not copied into the result.
             if (isSolutionInfeasibleOrUnbounded(status))
             {
                 DialogResult res = MessageBox.Show("Infeasible or unbounded solution. Run infeasibility analysis?", "Infeasible solution", MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
 
                 if(res == DialogResult.Yes)
                 {
-                    gModel.ComputeIIS();
+                    try
+                    {
+                        gModel.ComputeIIS();
+                        int iisConstrs = gModel.GetConstrs().Count(c => c.Get(GRB.IntAttr.IISConstr) == 1);
+                        int iisBounds = gModel.GetVars().Count(v => v.Get(GRB.IntAttr.IISLB) == 1 || v.Get(GRB.IntAttr.IISUB) == 1);
+                        MessageBox.Show(string.Format("Irreducible inconsistent subsystem: {0} constraints, {1} variable bounds.", iisConstrs, iisBounds), "Infeasibility analysis", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    }
+                    catch (GRBException)
+                    {
+                        // No IIS exists for a feasible (unbounded) model.
+                    }
                 }
             }
 
@@ -231,7 +242,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 
         /// <summary>
         /// SOLUTION_LIMIT counts as feasible here but maps to SolverStatus.Undefined. TIME_LIMIT
-        /// maps to Timeout but is not feasible, so no values are read for it.
+        /// maps to Timeout and counts as feasible only with an incumbent, checked by the caller.
         /// </summary>
         private bool isSolutionFeasible(int status)
         {

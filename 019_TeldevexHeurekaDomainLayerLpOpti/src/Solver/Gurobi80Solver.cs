@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.ComponentModel.Composition;
 using System.Windows.Forms;
 using Gurobi;
@@ -21,7 +22,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 
         protected override bool DoAbort()
         {
-            _aborter.AbortSolver();
+            _aborter?.AbortSolver();
             return true;
         }
 
@@ -44,18 +45,18 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                 // Environment and model are disposed in the finally block whether solving succeeds
                 // or throws, so no native Gurobi handle outlives this call.
                 env = new GRBEnv();
+                var readModelStart = DateTime.Now;
                 gModel = new GRBModel(env, _problemFile);
+                var readModelTime = DateTime.Now - readModelStart;
                 _aborter = new Aborter();
                 // The callback has to be attached before Optimize, because DoAbort signals this
                 // instance and it only reaches a running solve through the callback.
                 gModel.SetCallback(_aborter);
-                var readModelStart = DateTime.Now;
-                var readModelTime = DateTime.Now - readModelStart;
-                // The parameters are set on the environment after the model was created from it;
-                // whether the model picks them up depends on Gurobi, not on this code.
-                env.Set(GRB.DoubleParam.OptimalityTol, AbsoluteMipGap);
-                env.Set(GRB.DoubleParam.MIPGap, RelativeMipGap);
-                env.Set(GRB.DoubleParam.TimeLimit, TimeLimit);
+                // The parameters are set on the model, because the model holds its own copy of
+                // the environment it was created from.
+                gModel.Set(GRB.DoubleParam.MIPGapAbs, AbsoluteMipGap);
+                gModel.Set(GRB.DoubleParam.MIPGap, RelativeMipGap);
+                gModel.Set(GRB.DoubleParam.TimeLimit, TimeLimit);
 
                 var solveStart = DateTime.Now;
                 gModel.Optimize();
@@ -116,7 +117,9 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             SolverStatus solverStatus;
             string statusString = getStatusString(gModel, out solverStatus);
 
-            result = new SolverResult(Name, isSolutionFeasible(optimizationStatus), solverStatus)
+            bool feasible = isSolutionFeasible(optimizationStatus)
+                            || (optimizationStatus == GRB.Status.TIME_LIMIT && gModel.Get(GRB.IntAttr.SolCount) > 0);
+            result = new SolverResult(Name, feasible, solverStatus)
                      {ReadModelTime = readModelTime, SolvingTime = solveTime, Status = statusString};
 
             // The dialog only appears for infeasible or unbounded statuses, and it blocks the
@@ -126,7 +129,17 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                     "Infeasible or unbounded solution. Run infeasibility analysis?", "Infeasible solution", MessageBoxButtons.YesNo, MessageBoxIcon.Warning)
                 == DialogResult.Yes)
             {
-                gModel.ComputeIIS();
+                try
+                {
+                    gModel.ComputeIIS();
+                    int iisConstrs = gModel.GetConstrs().Count(c => c.Get(GRB.IntAttr.IISConstr) == 1);
+                    int iisBounds = gModel.GetVars().Count(v => v.Get(GRB.IntAttr.IISLB) == 1 || v.Get(GRB.IntAttr.IISUB) == 1);
+                    MessageBox.Show(string.Format("Irreducible inconsistent subsystem: {0} constraints, {1} variable bounds.", iisConstrs, iisBounds), "Infeasibility analysis", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                }
+                catch (GRBException)
+                {
+                    // No IIS exists for a feasible (unbounded) model.
+                }
             }
             
             // Values are read only for feasible statuses, because reading X or ObjVal from a model
