@@ -18,7 +18,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
         {
             // No final felling type is passed, since planting here does not follow a felling in
             // the same command.
-            RegenerationForm regForm = new RegenerationForm(_treatmentManager.TreatmentUnit, null);
+            using (RegenerationForm regForm = new RegenerationForm(_treatmentManager.TreatmentUnit, null))
             // Nothing is planted if the dialog is cancelled.
             if (regForm.ShowDialog() == DialogResult.OK)
             {
