@@ -322,11 +322,15 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
             var cc = ControlCategory.GetDefault(p, ControlCategoryType.ControlCategory);
             var cct = ControlCategory.GetDefault(p, ControlCategoryType.DomainSettingsCategory);
             _treatmentControlTable = (StandVisTreatmentControlTable)cc.GetControlTable(typeof(StandVisTreatmentControlTable));
+            if (_productionModelControlTable != null)
+            {
+                _productionModelControlTable.PropertyChanged -= productionModelControlTableOnPropertyChanged;
+            }
             _productionModelControlTable = (ProductionModelControlTable)cc.GetControlTable(typeof(ProductionModelControlTable));
             if (_productionModelControlTable != null)
             {
-                // The handler is added again each time the engine is initialized and is never
-                // removed. If the same table instance is returned again, it fires more than once.
+                // The handler is added each time the engine is initialized, after being removed
+                // from the previous table, so it is subscribed only once.
                 _productionModelControlTable.PropertyChanged += productionModelControlTableOnPropertyChanged;
             }
 
@@ -459,7 +463,8 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
 
         public void TriggerChange()
         {
-            OnTreatmentUnitChanged(TreatmentType.None);
+            if (_tUnit != null)
+                OnTreatmentUnitChanged(TreatmentType.None);
 
         }
 
@@ -682,7 +687,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
                         if (sr > tree.StemsResidual)
                             sr = tree.StemsResidual;
                         tree.StemsResidual-= sr;
-                        strip += tree.BasalArea * sr * pu.TreeExpansionFactor*pu.Weight;
+                        strip += tree.BasalArea * sr * pu.TreeExpansionFactor*pu.Weight * _tUnit.Area;
                         treesToRemove.Add(vt);
                     }
                 }
@@ -727,12 +732,15 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
 
         public void Selection(ControlCategory cc, ThinningSpecification specification, bool updateSpecification)
         {
+            if (_tUnit == null)
+                return;
             _tUnitEngine.ISetting = cc;
 
             if (_tUnitEngine.SelectionFelling(_tUnit, specification, updateSpecification))
             {
                 OnTreatmentUnitChanged(TreatmentType.Selection);
             }
+            RestoreTreatmentEngine();
         }
 
         public void Clean(ControlCategory cc, double recStem)
@@ -744,6 +752,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
                 {
                     OnTreatmentUnitChanged(TreatmentType.Cleaning);
                 }
+                RestoreTreatmentEngine();
             }
         }
 
