@@ -126,8 +126,8 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling.UI
             {
                 // This keeps the previous selection after the data source is rebound. It falls
                 // back to the first item when nothing was selected (-1). If the list has shrunk,
-                // the old index may no longer be valid.
-                _pricelistComboBox.SelectedIndex = Math.Max(0, index);
+                // an index past its end falls back to the last item.
+                _pricelistComboBox.SelectedIndex = Math.Min(Math.Max(0, index), _pricelistComboBox.Items.Count - 1);
             }
         }
 
@@ -156,15 +156,15 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling.UI
                 ControlCategory cc = ControlCategory.GetDefault(project);
                 var dwcc = cc.GetControlTable<DeadWoodControlTable>();
 
-                // This is the number of periods since the final felling started. A negative value
-                // means the felling lies ahead of the current period, so the grids are neither
-                // refreshed nor given the emptied section list.
+                // FindTreatment gives the number of periods since the final felling, so this is the
+                // felling's period. A negative value means the felling lies in the unit's history
+                // before period 0, so the grids are refreshed with the emptied section list.
                 _period = tUnit.CurrentPeriod - treatmentStartTimStep;
                 _sections = new List<CrossCutSection>();
-                // This returns before refreshGrids, so the grids and label keep what they showed
-                // before even though _sections has been emptied.
+                // This refreshes the grids and label with the emptied _sections before returning.
                 if (_period < 0)
                 {
+                    refreshGrids();
                     return;
                 }
 
