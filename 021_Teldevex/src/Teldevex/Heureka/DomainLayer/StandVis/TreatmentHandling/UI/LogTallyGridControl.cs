@@ -22,6 +22,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling.UI
 
     private System.ComponentModel.IContainer components;
     private Teldevex.Heureka.BaseLayer.HeurekaForms.HeurekaDataGridView _valueGrid;
+    private int _fillGeneration;
 
     public LogTallyGridControl()
     {
@@ -45,6 +46,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling.UI
                          )
     {
       _valueGrid.DataSource = null;
+      _fillGeneration++;
 
       // For null or empty input the grid is left without a data source.
       if ((sections == null) || (sections.Count == 0))
@@ -186,6 +188,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling.UI
       int totalColumnIndex = table.Columns.Count - 1;
 
       System.ComponentModel.BackgroundWorker fillGridWorker = new System.ComponentModel.BackgroundWorker();
+      int generation = _fillGeneration;
 
       fillGridWorker.DoWork += (o, e) =>
       {
@@ -230,6 +233,10 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling.UI
       {
         // Raised through the starting thread's synchronization context, so binding happens on the
         // UI thread when FillGrid runs there.
+        if (generation != _fillGeneration)
+        {
+          return;
+        }
         _valueGrid.DataSource = table;
         _valueGrid.AutoResizeColumns(DataGridViewAutoSizeColumnsMode.AllCells);
       };
