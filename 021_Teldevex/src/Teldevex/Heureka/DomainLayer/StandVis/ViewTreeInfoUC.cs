@@ -339,6 +339,9 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
                     infoTreesList.Add(getTreeProperties(vt));
                 }
 
+                while (lvwTreeInfo.Columns.Count < infoTreesList.Count + 1)
+                    lvwTreeInfo.Columns.Add(string.Empty, lvwTreeInfo.Columns[1].Width);
+
                 // Row labels come from the first info tree's keys. Every dictionary from
                 // getTreeProperties has the same keys, so each marked tree adds one value column
                 // per row.
