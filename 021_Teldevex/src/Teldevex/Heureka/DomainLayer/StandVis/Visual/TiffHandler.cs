@@ -35,6 +35,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
         private bool _littleEndian;
         private byte[] _fileData; //_fileData contains the data of the read image
         private byte[] _previousStripBytes;
+        private int _imageWidth;
         
 
         /// <summary>
@@ -194,7 +195,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
             // Values are more than 32 bits then have to have an offset
             {
                 // Convert the bytes to integer.
-                offset = BitConverter.ToInt32(valueOrOffset, 0);
+                offset = this.getInt(valueOrOffset, 0, 4);
 
                 if (offset < 0 || offset > this._fileData.Length - totalBytes)
                 {
@@ -393,7 +394,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
         private Color[] getPixels(TiffDirectory dir)
         {
             DirectoryEntry? compress = dir.GetDirectory((int)TiffTag.COMPRESSION);
-            if (compress.HasValue && (int)compress.Value.Values[0] != 5 && (int)compress.Value.Values[0] > 1)
+            if (compress.HasValue && (int)compress.Value.Values[0] > 1)
             {
                 throw new Exception("Compression type unhandled");
             }
@@ -429,6 +430,8 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
                 {
                     throw new InvalidDataException("Invalid image dimensions");
                 }
+
+                this._imageWidth = width;
 
                 //Image array
                 Color[] pixels = new Color[checked(width * height)];
@@ -601,6 +604,10 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
                     foreach (int color in colors)
                     {
                         pixels[currentOffset++] = Color.FromArgb(color, color, color);
+                        if (currentOffset % this._imageWidth == 0)
+                        {
+                            break;
+                        }
                     }
                 }
                 else
@@ -615,10 +622,14 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
                     {
                         pixels[currentOffset++] = Color.FromArgb(pixelValues[0], pixelValues[1], pixelValues[2]);
                     }
-                    else if (samplesPerPixel == 4) // alpha, red, green, blue
+                    else if (samplesPerPixel == 4) // red, green, blue, alpha
                     {
                         pixels[currentOffset++] = Color.
-                            FromArgb(pixelValues[0], pixelValues[1], pixelValues[2], pixelValues[3]);
+                            FromArgb(pixelValues[3], pixelValues[0], pixelValues[1], pixelValues[2]);
+                    }
+                    else
+                    {
+                        throw new Exception("Photometric interpretation unhandled");
                     }
                 }
             }
@@ -640,11 +651,11 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
                 int retvalSize = 8 / bitsPerSample;
                 int[] retval = new int[retvalSize];
                 byte currentByte = stripBytes[offset];
-                double colorDepth = 256.0 / (1 << bitsPerSample);
+                double colorDepth = 255.0 / ((1 << bitsPerSample) - 1);
 
                 for (int i = 0; i < retvalSize; i++)
                 {
-                    int colorBlock = (currentByte >> (i * bitsPerSample)) & ((1 << bitsPerSample) - 1);
+                    int colorBlock = (currentByte >> ((retvalSize - 1 - i) * bitsPerSample)) & ((1 << bitsPerSample) - 1);
                     colorBlock = Math.Min(255, (int)(colorDepth * colorBlock));
                     if (invertedColors)
                     {
@@ -667,10 +678,10 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
                 for (int i = 0; i < colorBytes; i++)
                 {
                     byte conByte = stripBytes[offset + i];
-                    color |= conByte << (8 * i);
+                    color |= conByte << (8 * (this._littleEndian ? i : colorBytes - 1 - i));
                 }
 
-                return new int[] { color };
+                return new int[] { (int)((uint)color >> (8 * (colorBytes - 1))) };
             }
 
             throw new Exception("Cannot handle color depth > 32");
