@@ -840,7 +840,8 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
 		public void ClearDrawArea()
 		{
 			_backBuffer.Graphics.Clear(Color.White);
-			DrawArea.CreateGraphics().Clear(Color.White);
+			using (Graphics g = DrawArea.CreateGraphics())
+				g.Clear(Color.White);
 		}
 
 		private void DrawVisualForest(Graphics g, VisualForest vforest)
@@ -957,6 +958,8 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
 						_pointList.Add(new PointF(e.X / _zoom.Scale, e.Y / _zoom.Scale));
 						_mousePosOnClick = curPoint;
 					}
+					p.Dispose();
+					canvas.Dispose();
 				}
 				else // Create the strip road on right button clicked
 				{
@@ -1158,6 +1161,9 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
 				vfBitmap.Save(fDialog.FileName, System.Drawing.Imaging.ImageFormat.Jpeg);
 				_ImageSaveCount++;
 			}
+			fDialog.Dispose();
+			g.Dispose();
+			vfBitmap.Dispose();
 		}
 
 		private void DrawScaleInfo()
@@ -1174,14 +1180,18 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
 				g.DrawLine(p, 100, 2, 100, 6);
 
 				Font f = new System.Drawing.Font("Arial", 8);
-				// The bar is 90 px long (from x 10 to 100), but the label is 100 px divided by the
-				// scale. At scale 2 the label reads 50 m.
-				float scaleInMeter = (float)100 / _zoom.Scale;
+				// The bar is 90 px long (from x 10 to 100), and the label is 90 px divided by the
+				// scale. At scale 2 the label reads 45 m.
+				float scaleInMeter = (float)90 / _zoom.Scale;
 
 				String txt = String.Format("{0:N} m", scaleInMeter);
 
 				g.DrawString(txt, f, sb, new Point(40, 8));
+				f.Dispose();
+				p.Dispose();
+				sb.Dispose();
 			}
+			g.Dispose();
 		}
 
 		private void mitmClearSel_Click(object sender, System.EventArgs e)
@@ -1201,7 +1211,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
 
 		private void mitmAutoDraw_Click(object sender, System.EventArgs e)
 		{
-			if (_visualForestManager != null)
+			if (_visualForestManager != null && _visualForestManager.VisualForest != null)
 			{
 				// direction and distance for the strip roads we want to draw
 				float stripDir = -_visualForestManager.VisualForest.StripRoadAutoDirection;
