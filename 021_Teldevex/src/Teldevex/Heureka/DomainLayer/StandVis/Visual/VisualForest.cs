@@ -211,6 +211,8 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
                 }
             }
 
+            pen.Dispose();
+
             for (var i=0; i<_treeList.Count; i++)
             {
                 _treeList[i].Draw(g);
