@@ -267,8 +267,8 @@ namespace View3D.Visual3D
                         {
                             int pixelX = Math.Min(width - 1, offsetX + (int)(col * stepX));
                             // Rows are read from the bottom of the image, matching the origin
-                            // moved to the bottom edge above; Min keeps row 0 inside the raster.
-                            int pixelY = Math.Min(height - 1, height - (offsetY + (int)(row * stepY)));
+                            // moved to the bottom edge above; row 0 reads the last row.
+                            int pixelY = Math.Max(0, Math.Min(height - 1, height - 1 - (offsetY + (int)(row * stepY))));
                             Color pixel = Color.FromArgb(raster[pixelX + pixelY * width]);
                             // Integer division: the grey value is truncated before scaling.
                             // Example: R, G, B = 100, 101, 103 gives 101, times 1 times 0.1 =

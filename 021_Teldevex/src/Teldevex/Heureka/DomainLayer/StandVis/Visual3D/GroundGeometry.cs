@@ -171,6 +171,8 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual3D
             // origin of zero, so a plain TIFF with no GeoTIFF tags is read as one unit per pixel.
             using (Tiff tiff = Tiff.Open(filename, "r"))
             {
+            if (tiff == null)
+                return;
             _scale = new Vector3(1, 1, 1);
             _rasterOrigin = new Vector3(0, 0, 0);
             _modelOrigin = new Vector3();
@@ -247,9 +249,8 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual3D
                     {
                         int x2 = Math.Min(width - 1, startX + (int)(x * xs));
                         // The row is counted from the bottom of the image so that tile row 0 is
-                        // the lower edge. At y = 0 this gives height, which Math.Min clamps to the
-                        // last row.
-                        int y2 = Math.Min(height - 1, height - (startY + (int)(y  * ys)));
+                        // the lower edge. At y = 0 this gives the last row.
+                        int y2 = Math.Max(0, Math.Min(height - 1, height - 1 - (startY + (int)(y  * ys))));
                         System.Drawing.Color c = System.Drawing.Color.FromArgb(pixels[x2 + y2 * width]);
 
                         // The height is the integer mean of the R, G and B channels, so a grey
