@@ -263,7 +263,9 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual3D
         public Texture DeadTexture(Tree t, out Vector2 textureSize)
         {
             // A negative OriginalId is made positive so the modulo gives a valid index. The array
-            // here is null if loadDeadTextures found no files.
+            // here is null if loadDeadTextures found no files, and then the living tree texture is used.
+            if (_textureDead == null || _textureDeadSizes == null)
+                return Texture(t, out textureSize);
             textureSize = _textureDeadSizes[Math.Abs(t.OriginalId) % _textureDead.Length];
             return _textureDead[Math.Abs(t.OriginalId) % _textureDead.Length];
         }
