@@ -181,7 +181,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual3D
                     // Cylinder intersects with plane
                     if (m < 0)
                     {
-                        if (dist <= m)
+                        if (dist >= m)
                         {
                             sphereVsPlane = axisLengthSqr * dist * dist >= radiusSqr * (axisLengthSqr - dp * dp);
                         }
