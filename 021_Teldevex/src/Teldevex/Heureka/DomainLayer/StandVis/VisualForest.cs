@@ -153,8 +153,8 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
                 _raster.Draw(g);
             }
 
-            // A negative width is passed straight to the pen. Nothing in this method disposes the
-            // pen.
+            // A negative width is passed straight to the pen. The pen is disposed once the
+            // boundary rings are drawn.
             System.Drawing.Pen polyPen = new System.Drawing.Pen(System.Drawing.Color.Orange, -1);
             polyPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
 
@@ -188,6 +188,8 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
                     }
                 }
             }
+
+            polyPen.Dispose();
 
             //iterate through our list of trees and draw them
             for (int i = 0; i < _treeList.Count; i++)
