@@ -158,7 +158,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
                 double predictionUnitEastCoordinate = pu.SiteData.EastCoordinate ?? 0;
                 double predictionUnitNorthCoordinate = pu.SiteData.NorthCoordinate ?? 0;
                 VisualPredictionUnit plot = new VisualPredictionUnit((float)(predictionUnitEastCoordinate - polyboundary.Geometry.EnvelopeInternal.MinX),
-                                                                      (float)(polyboundary.Geometry.EnvelopeInternal.Height - (predictionUnitNorthCoordinate - polyboundary.Geometry.EnvelopeInternal.MaxY)),
+                                                                      (float)(polyboundary.Geometry.EnvelopeInternal.MaxY - predictionUnitNorthCoordinate),
                                                                       (float)Math.Sqrt(pu.PlotArea / Math.PI));
                 _vforest.AddPredictionUnit(plot);
             }
