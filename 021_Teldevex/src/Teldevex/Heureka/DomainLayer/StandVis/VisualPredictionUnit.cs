@@ -19,8 +19,8 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
         public VisualPredictionUnit(float x, float y, float radius)
         {
             _circ = new CircleF(x, y, radius);
-            // A single pen is created per plot and reused for every Draw.
-            _drawPen = new Pen(Color.Black, -1f);
+            // A single pen is shared by all plots and reused for every Draw.
+            if (_drawPen == null) _drawPen = new Pen(Color.Black, -1f);
         }
         public virtual void Draw(Graphics g)
         {
@@ -28,7 +28,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
         }
 
         private CircleF _circ;
-        private Pen _drawPen;
+        private static Pen _drawPen;
     }
 
     /// <summary>
