@@ -92,18 +92,22 @@ namespace Teldevex.Heureka.DomainLayer.StandVis {
         /// change.
         /// </summary>
         private void _okButton_Click(object sender, EventArgs e) {
+            // Both numbers are parsed before anything is written; on empty or non-numeric text
+            // nothing is changed and DialogResult is not set.
+            double maxArea;
+            int maxStems;
+            if (!Double.TryParse(_maxAreaNumEdit.Text, out maxArea) || !int.TryParse(_maxStemsNumEdit.Text, out maxStems)) {
+                return;
+            }
             if (_visualSettings.IngrowthTreeColor != _ingrownTreePanel.BackColor) {
                 _visualSettings.IngrowthTreeColor = _ingrownTreePanel.BackColor;
             }
             if (_visualSettings.GroundColor != _groundColorPanel.BackColor) {
                 _visualSettings.GroundColor = _groundColorPanel.BackColor;
             }
-            // Parse throws on empty or non-numeric text, and then DialogResult is never set.
-            double maxArea = Double.Parse(_maxAreaNumEdit.Text);
             if (_visualSettings.MaxAreaPlotted != maxArea) {
                 _visualSettings.MaxAreaPlotted = maxArea;
             }
-            int maxStems = int.Parse(_maxStemsNumEdit.Text);
             if (_visualSettings.MaxStemsPlotted != maxStems) {
                 _visualSettings.MaxStemsPlotted = maxStems;
             }
