@@ -201,6 +201,8 @@ namespace View3D.Visual3D
             // _stateOk is set, so the flat ground stays in place.
             using (Tiff tiff = Tiff.Open(filename, "r"))
             {
+                if (tiff == null)
+                    return;
                 _scale = new Vector3(1f, 1f, 1f);
                 _rasterOrigin = new Vector3(0f, 0f, 0f);
                 _modelOrigin = new Vector3();
@@ -260,6 +262,8 @@ namespace View3D.Visual3D
                     // Guards against a zero or missing Z scale, which would flatten every height
                     // to 0.
                     float heightScale = _scale.Z < double.Epsilon ? 1f : _scale.Z;
+                    _minHeight = float.MaxValue;
+                    _maxHeight = float.MinValue;
 
                     for (int row = 0; row < _numTilesY; row++)
                     {
@@ -291,7 +295,7 @@ namespace View3D.Visual3D
                             float value = _heightMap[row, col];
                             // Heights at or near zero are left alone, so no-data areas stay at
                             // zero instead of going negative.
-                            if (value > 1e-06)
+                            if (value > 1e-06 && _minHeight != float.MaxValue)
                                 value -= _minHeight;
                             _heightMap[row, col] = value;
                         }
@@ -408,8 +412,8 @@ namespace View3D.Visual3D
             float fracY = 1f - (gridY - row);
 
             // Chooses which of the tile's two triangles holds the point, by comparing against the
-            // diagonal, with the tile's aspect ratio taken into account.
-            if (fracY >= fracX * _scale.X / _scale.Y)
+            // diagonal in normalized tile coordinates.
+            if (fracY >= fracX)
             {
                 Vector3 edge = _grid[row + 1, col] + (_grid[row, col] - _grid[row + 1, col]) * fracY;
                 Vector3 diagonal = _grid[row + 1, col] + (_grid[row, col + 1] - _grid[row + 1, col]) * fracY;
@@ -459,7 +463,7 @@ namespace View3D.Visual3D
             DataStream ds = vb.Lock(0, 0, LockFlags.None);
             CustomVertex.PositionNormalColored[] verts = new CustomVertex.PositionNormalColored[PrimitiveCount * 3];
             Color groundColor = AppSettingsManager.Settings<AppSettingsVisual>().GroundColor;
-            Vector3[] faceNormals = new Vector3[PrimitiveCount];
+            Vector3[] faceNormals = new Vector3[PrimitiveCount + 2];
 
             // The mean runs over tiles only, so the last row and column of grid vertices are left
             // out; it is the midpoint of the colour gradient.
@@ -521,21 +525,21 @@ namespace View3D.Visual3D
                 {
                     int v = (col + _numTilesX * row) * 6;
                     int tri = (col + _numTilesX * row) * 2;
-                    // Neighbour indices wrap around modulo the tile count, so normals on the
-                    // border also take in faces from the opposite edge.
-                    int prevCol = (col + _numTilesX - 1) % _numTilesX;
-                    int nextCol = (col + _numTilesX + 1) % _numTilesX;
-                    int prevRow = (row + _numTilesY - 1) % _numTilesY;
-                    int nextRow = (row + _numTilesY + 1) % _numTilesY;
+                    // Neighbours outside the grid map to two zero normals past the last face,
+                    // so normals on the border take in only existing faces.
+                    int prevCol = col - 1;
+                    int nextCol = col + 1;
+                    int prevRow = row - 1;
+                    int nextRow = row + 1;
 
-                    int leftTri = 2 * (prevCol + row * _numTilesX);
-                    int rightTri = 2 * (nextCol + row * _numTilesX);
-                    int prevRowTri = 2 * (col + prevRow * _numTilesX);
-                    int nextRowTri = 2 * (col + nextRow * _numTilesX);
-                    int prevRowLeftTri = 2 * (prevCol + prevRow * _numTilesX);
-                    int nextRowLeftTri = 2 * (prevCol + nextRow * _numTilesX);
-                    int prevRowRightTri = 2 * (nextCol + prevRow * _numTilesX);
-                    int nextRowRightTri = 2 * (nextCol + nextRow * _numTilesX);
+                    int leftTri = neighbourTri(prevCol, row);
+                    int rightTri = neighbourTri(nextCol, row);
+                    int prevRowTri = neighbourTri(col, prevRow);
+                    int nextRowTri = neighbourTri(col, nextRow);
+                    int prevRowLeftTri = neighbourTri(prevCol, prevRow);
+                    int nextRowLeftTri = neighbourTri(prevCol, nextRow);
+                    int prevRowRightTri = neighbourTri(nextCol, prevRow);
+                    int nextRowRightTri = neighbourTri(nextCol, nextRow);
 
                     // Each corner's normal adds up the faces that share that grid point; vertices
                     // at the same position share a normal, so shading stays smooth across tiles.
@@ -559,6 +563,13 @@ namespace View3D.Visual3D
         #endregion
         
         #region Support Methods for Clean Code
+
+        private int neighbourTri(int c, int r)
+        {
+            if (c < 0 || c >= _numTilesX || r < 0 || r >= _numTilesY)
+                return PrimitiveCount;
+            return 2 * (c + r * _numTilesX);
+        }
 
         private int getGradientColor(float y, float avgPoint, Color groundColor)
         {

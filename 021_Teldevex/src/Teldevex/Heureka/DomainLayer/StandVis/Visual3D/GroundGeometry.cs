@@ -241,6 +241,8 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual3D
                 int startY = 0;
                 // A zero or missing Z scale would flatten every height, so 1 is used instead.
                 float heightScale = (_scale.Z < Single.Epsilon) ? 1.0f : _scale.Z;
+                _minHeight = Single.MaxValue;
+                _maxHeight = Single.MinValue;
 
                 //cache heights
                 for (int y = 0; y < _numTilesY; y++)
@@ -277,7 +279,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual3D
                         // Heights at or near zero, which are the no-data pixels, stay at zero. All
                         // other heights are shifted down by the minimum so the lowest real terrain
                         // sits at zero.
-                        if (h > 1e-6)
+                        if (h > 1e-6 && _minHeight != Single.MaxValue)
                             h -= _minHeight;
                         _heightMap[y, x] = h;        
                     }
@@ -406,10 +408,11 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual3D
 
             float px = xIndex - column;
             // py is flipped so it is measured down from the tile's upper row. The diagonal test
-            // below uses it to pick which of the two triangles holds the point.
+            // below uses it, in normalized tile coordinates, to pick which of the two triangles
+            // holds the point.
             float py = 1.0f - (yIndex - row);
 
-            if (py >= px*(float)_scale.X / (float)_scale.Y)
+            if (py >= px)
             {
                 //Line1
                 Vector3 v11 = _grid[row + 1, column] + (_grid[row, column] - _grid[row + 1, column]) * py;
@@ -475,7 +478,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual3D
             DataStream data = vb.Lock(0, 0, LockFlags.None);
             CustomVertex.PositionNormalColoredTextured[] v = new CustomVertex.PositionNormalColoredTextured[PrimitiveCount*3];
           
-            Vector3[] norm = new Vector3[PrimitiveCount];
+            Vector3[] norm = new Vector3[PrimitiveCount + 2];
 
             //compute average height
             float avgHeight = 0.0f;
@@ -557,17 +560,16 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual3D
                     int ii = (x + _numTilesX * y) * 6;
                     int i = (x + _numTilesX * y) * 2;
 
-                    // Neighbour tile indices wrap around with a modulo. Tiles on the border
-                    // therefore borrow normals from the opposite side of the grid instead of going
-                    // out of range.
-                    int i_m1 = 2 * ((x + _numTilesX - 1) % _numTilesX + y * _numTilesX);
-                    int i_p1 = 2 * ((x + _numTilesX + 1) % _numTilesX + y * _numTilesX);
-                    int j_m1 = 2 * (x + ((y + _numTilesY - 1) % _numTilesY) *_numTilesX);
-                    int j_p1 = 2 * (x + ((y + _numTilesY + 1) % _numTilesY) *_numTilesX);
-                    int ij_m1_m1 = 2 * ((x + _numTilesX - 1) % _numTilesX + ((y + _numTilesY - 1) % _numTilesY) * _numTilesX);
-                    int ij_m1_p1 = 2 * ((x + _numTilesX - 1) % _numTilesX + ((y + _numTilesY + 1) % _numTilesY) * _numTilesX);
-                    int ij_p1_m1 = 2 * ((x + _numTilesX + 1) % _numTilesX + ((y + _numTilesY - 1) % _numTilesY) * _numTilesX);
-                    int ij_p1_p1 = 2 * ((x + _numTilesX + 1) % _numTilesX + ((y + _numTilesY + 1) % _numTilesY) * _numTilesX);
+                    // Neighbour tiles outside the grid map to two zero normals past the last
+                    // face, so tiles on the border take in only existing faces.
+                    int i_m1 = neighbourTri(x - 1, y);
+                    int i_p1 = neighbourTri(x + 1, y);
+                    int j_m1 = neighbourTri(x, y - 1);
+                    int j_p1 = neighbourTri(x, y + 1);
+                    int ij_m1_m1 = neighbourTri(x - 1, y - 1);
+                    int ij_m1_p1 = neighbourTri(x - 1, y + 1);
+                    int ij_p1_m1 = neighbourTri(x + 1, y - 1);
+                    int ij_p1_p1 = neighbourTri(x + 1, y + 1);
 
 
                     v[ii].Normal = norm[i] + norm[i + 1] + norm[i_m1 + 1] + norm[j_p1] + norm[ij_m1_p1] + norm[ij_m1_p1 + 1];
@@ -599,6 +601,13 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual3D
             data.WriteRange<CustomVertex.PositionNormalColoredTextured>(v);
 
             vb.Unlock();
+        }
+
+        private int neighbourTri(int x, int y)
+        {
+            if (x < 0 || x >= _numTilesX || y < 0 || y >= _numTilesY)
+                return PrimitiveCount;
+            return 2 * (x + y * _numTilesX);
         }
 
 
