@@ -72,7 +72,8 @@ namespace View3D.Visual3D
             if (_textureDead != null)
             {
                 foreach (Texture t in _textureDead)
-                    t.Dispose();
+                    if (t != null)
+                        t.Dispose();
                 _textureDead = null;
             }
 
@@ -216,8 +217,10 @@ namespace View3D.Visual3D
         /// <returns>A texture suitable for use as a dead tree billboard</returns>
         public Texture DeadTexture(Tree t, out Vector2 textureSize)
         {
-            // Throws when no dead textures were loaded, because _textureDead is then null.
+            // Falls back to the living-tree texture when no dead textures were loaded.
             // Math.Abs of int.MinValue also overflows.
+            if (_textureDead == null)
+                return this.Texture(t, out textureSize);
             textureSize = _textureDeadSizes[Math.Abs(t.OriginalId) % _textureDead.Length];
             return _textureDead[Math.Abs(t.OriginalId) % _textureDead.Length];
         }

@@ -79,7 +79,8 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual3D
             {
                 foreach (Texture texture in _textureDead)
                 {
-                    texture.Dispose();
+                    if (texture != null)
+                        texture.Dispose();
                 }
                 _textureDead = null;
             }
