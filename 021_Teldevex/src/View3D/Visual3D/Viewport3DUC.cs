@@ -41,6 +41,7 @@ namespace View3D.Visual3D
         private Control _loadingControl;
         private bool _deviceLost;
         private bool _texturesLoadingStarted = false;
+        private Thread _loadingThread;
         private System.ComponentModel.IContainer components = null;
 
         private event EventHandler TexturesLoaded;
@@ -112,8 +113,10 @@ namespace View3D.Visual3D
                 // the device itself.
                 if (_device != null)
                 {
+                    WaitForTextureLoading();
                     TheGeometryFactory.Instance().DisposeGeometries();
                     TextureFactory.Instance().DisposeTextures();
+                    _texturesLoadingStarted = false;
                     _device.Dispose();
                     _device = null;
                     
@@ -150,6 +153,7 @@ namespace View3D.Visual3D
 
         private void SetupDevice()
         {
+            WaitForTextureLoading();
             _device.RenderState.CullMode = Cull.None;
 
             _device.RenderState.Lighting = true;
@@ -177,8 +181,17 @@ namespace View3D.Visual3D
                 // second loader.
                 _texturesLoadingStarted = true;
                 ShowLoadingControl();
-                Thread loadingTread = new Thread(new ThreadStart(loadTextures));
-                loadingTread.Start();
+                _loadingThread = new Thread(new ThreadStart(loadTextures));
+                _loadingThread.Start();
+            }
+        }
+
+        private void WaitForTextureLoading()
+        {
+            if (_loadingThread != null)
+            {
+                _loadingThread.Join();
+                _loadingThread = null;
             }
         }
 
@@ -223,6 +236,7 @@ namespace View3D.Visual3D
                 // TestCooperativeLevel reports the device state by throwing, and each exception
                 // below corresponds to one state.
                 _device.TestCooperativeLevel();
+                _deviceLost = false;
             }
             catch (DeviceLostException)
             {
@@ -234,7 +248,7 @@ namespace View3D.Visual3D
                 // Lost but we can reset it now.
                 try
                 {
-                    _device.Reset(new PresentParameters[] { _present });
+                    _device.Reset(new PresentParameters[] { presentParams });
                     _deviceLost = false;
                 }
                 catch (DeviceLostException)
@@ -474,6 +488,9 @@ namespace View3D.Visual3D
             string fileName = "shot3d" + "_" + _ImageSaveCount.ToString("D4") + ".jpg";
             TextureLoader.Save(fileName, ImageFileFormat.Jpg, imageTexture);
             _ImageSaveCount++;
+            imageSurface.Dispose();
+            imageTexture.Dispose();
+            renderToSurface.Dispose();
 
         }
         #endregion Image Capture
@@ -782,6 +799,21 @@ namespace View3D.Visual3D
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                if (_vfmanager != null)
+                {
+                    _vfmanager.VisualForestChanged -= _vfmanager_VisualForestChanged;
+                }
+                if (_device != null)
+                {
+                    WaitForTextureLoading();
+                    TheGeometryFactory.Instance().DisposeGeometries();
+                    TextureFactory.Instance().DisposeTextures();
+                    _device.Dispose();
+                    _device = null;
+                }
             }
             base.Dispose(disposing);
         }

@@ -53,6 +53,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual3D
         private Control _loadingControl;
         private bool _deviceLost;
         private bool _texturesLoadingStarted;
+        private Thread _loadingThread;
         private System.ComponentModel.IContainer components;
         
         // Methods
@@ -142,9 +143,11 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual3D
                 if (_device != null)
                 {
                     // Geometries and textures were created on the old device, so they are released
-                    // before it.
+                    // before it, and the textures load again on the new one.
+                    WaitForTextureLoading();
                     TheGeometryFactory.Instance().DisposeGeometries();
                     TextureFactory.Instance().DisposeTextures();
+                    _texturesLoadingStarted = false;
                     _device.Dispose();
                     _device = null;
                 }
@@ -186,6 +189,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual3D
 
         private void SetupDevice()
         {
+            WaitForTextureLoading();
             _device.SetRenderState(RenderState.CullMode, Cull.None);
             _device.SetRenderState(RenderState.Lighting, true);
             _device.SetRenderState(RenderState.ZEnable, true);
@@ -204,16 +208,25 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual3D
                 TheGeometryFactory.Instance().BuildGeometries(_device, _vfmanager, _project);
             }
 
-            // Textures are loaded at most once per control. Render draws nothing until
+            // Textures are loaded once per device. Render draws nothing until
             // TextureFactory reports them loaded.
             if (!_texturesLoadingStarted)
             {
                 _texturesLoadingStarted = true;
                 this.ShowLoadingControl();
-                Thread threadLoader = new Thread(loadTextures);
-                threadLoader.Start();
+                _loadingThread = new Thread(loadTextures);
+                _loadingThread.Start();
             }
         } // End, SetupDevice
+
+        private void WaitForTextureLoading()
+        {
+            if (_loadingThread != null)
+            {
+                _loadingThread.Join();
+                _loadingThread = null;
+            }
+        }
 
         /// <summary>
         /// Occurs when the textures are loaded.
@@ -466,6 +479,9 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual3D
             BaseTexture.ToFile(outTexture, fileName, ImageFileFormat.Jpg);
                
             _ImageSaveCount++;
+            surface.Dispose();
+            outTexture.Dispose();
+            renderToSurface.Dispose();
         } // End, View3DUC_SaveImage
 
         private void View3DUC_KeyPress(object sender, KeyPressEventArgs e)
@@ -730,6 +746,21 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual3D
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                if (_vfmanager != null)
+                {
+                    _vfmanager.VisualForestChanged -= _vfmanager_VisualForestChanged;
+                }
+                if (_device != null)
+                {
+                    WaitForTextureLoading();
+                    TheGeometryFactory.Instance().DisposeGeometries();
+                    TextureFactory.Instance().DisposeTextures();
+                    _device.Dispose();
+                    _device = null;
+                }
             }
             base.Dispose(disposing);
         }
