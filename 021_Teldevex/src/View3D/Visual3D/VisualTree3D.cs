@@ -141,7 +141,7 @@ namespace View3D.Visual3D
                     float endInside = startInside + dirDotNorm;
                     if (endInside < 0)
                     {
-                        if (startInside <= endInside)
+                        if (startInside >= endInside)
                             culled = endDistanceSq * startInside * startInside >= radiusSq * (endDistanceSq - dirDotNorm * dirDotNorm);
                         else
                             culled = endDistanceSq * endInside * endInside >= radiusSq * (endDistanceSq - dirDotNorm * dirDotNorm);
