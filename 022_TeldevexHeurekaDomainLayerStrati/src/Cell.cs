@@ -184,18 +184,18 @@ namespace Teldevex.Heureka.DomainLayer.StratificationPackage {
             }
             set {
                 if (value != Stratum) {
-                    _stratum = value;
-
                     if (value == null) {
+                        _stratum = value;
                         _row.SetStratumGuidNull();
                     } else {
                         // A stratum is accepted only when it belongs to the same domain as the
-                        // table owner; the cached field is assigned before this check.
+                        // table owner; the cached field is assigned only after this check.
                         if (value.Domain != _table.Owner) {
                             throw new ArgumentException(
                                 "Cannot set a stratum that belongs "+
                                 "to another domain");
                         } else {
+                            _stratum = value;
                             _row.StratumGuid = value.Guid;
                         }
                     }
