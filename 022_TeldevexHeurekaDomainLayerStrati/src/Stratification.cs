@@ -68,7 +68,7 @@ namespace Teldevex.Heureka.DomainLayer.StratificationPackage
 
          StratificationDataSet.StratificationRow row = dataSet.Stratification[0];
          Stratification stratification = new Stratification(db, dataSet, row, false);
-         stratification.Locked = locked;
+         stratification._locked = locked;
 
          return stratification;
       }
@@ -174,13 +174,13 @@ namespace Teldevex.Heureka.DomainLayer.StratificationPackage
 
          if (property.Property == null)
          {
-            throw new ArgumentException("property", "property info must be assigned to the result property");
+            throw new ArgumentException("property info must be assigned to the result property", "property");
          }
 
          if (property.Property.DeclaringType != typeof(StandObjectData))
          {
-            throw new ArgumentException("property", 
-               "Declaring type of the result property must be StandObjectData");
+            throw new ArgumentException(
+               "Declaring type of the result property must be StandObjectData", "property");
          }
       }
       
