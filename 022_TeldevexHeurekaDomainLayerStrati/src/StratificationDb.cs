@@ -175,13 +175,16 @@ namespace Teldevex.Heureka.DomainLayer.StratificationPackage
 					// first : removed rows
 					DataRow[] drc = ds.Tables[da.TableMappings[0].DataSetTable].Select("","",DataViewRowState.Deleted);
 					// ContinueUpdateOnError lets the remaining deletes run when one row fails; the
-					// error is recorded on the row instead of throwing out of the transaction.
+					// error is recorded on the row, and any error but a concurrency violation is thrown below.
 					da.ContinueUpdateOnError = true;
 					da.Update(drc);
 					// delete of rows that have already been deleted should not cause a rollback of the transaction
 					foreach (DataRow dr in drc) 
 						if (dr.HasErrors && dr.RowError.Contains("Concurrency violation")) 
 							dr.ClearErrors(); 
+						else if (dr.HasErrors)
+							throw new DataException(dr.RowError);
+					da.ContinueUpdateOnError = false;
 				}
 
 				// Inserts run parent-first, so that a referenced row already exists when its child
