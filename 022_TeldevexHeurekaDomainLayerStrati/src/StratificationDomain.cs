@@ -637,7 +637,7 @@ namespace Teldevex.Heureka.DomainLayer.StratificationPackage
       _row.TableGuid = this.Table.Guid;
       _row.DomainData = getDomainBytes(this);
       _row.Name = Name;
-      _row.HasDefaultTable = _stratification.DomainList.Any(d => d.Table != null && d.IsDefault);
+      _row.HasDefaultTable = HasDefaultTable;
     }
 
     internal void addRowToDataset()
