@@ -569,7 +569,7 @@ namespace Teldevex.Heureka.DomainLayer.StratificationPackage
                 Σyi += yi;
             }
 
-            _variance = Math.Sqrt(Σmi * Σ__ - Σyi);
+            _variance = Math.Sqrt(Σmi * Σ__ - Σyi * Σyi);
             _total = Σyi;
             // A null DesiredNoOfSamples counts as 0, which leaves the expected standard error NaN.
             if (DesiredNoOfSamples.GetValueOrDefault() > double.Epsilon)
