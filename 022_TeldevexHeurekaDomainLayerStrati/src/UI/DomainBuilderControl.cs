@@ -54,7 +54,9 @@ namespace Teldevex.Heureka.DomainLayer.StratificationPackage.UI
         {
             if (sender is Stratification && e.PropertyName == "StandRegisterId")
             {
+                _clickedNode = null;
                 loadDomains();
+                enableControls();
             }
         }
 
