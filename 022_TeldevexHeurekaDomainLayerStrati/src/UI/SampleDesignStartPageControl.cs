@@ -45,14 +45,13 @@ namespace Teldevex.Heureka.DomainLayer.StratificationPackage.UI
 
             initializeManager();
 
+            // Edit and delete start disabled; only a selection change to an unlocked design
+            // enables them.
+            enableButtons(false);
             // Subscribed before the first load so that selection changes the load causes update
             // the buttons.
             sampleDesignListControl1.DataGridView.SelectionChanged += new EventHandler(_dataGridView1_SelectionChanged);
             sampleDesignListControl1.LoadSampleDesigns();
-
-            // Edit and delete start disabled; only a selection change to an unlocked design
-            // enables them.
-            enableButtons(false);
         }
 
         private void initializeManager()
@@ -83,10 +82,12 @@ namespace Teldevex.Heureka.DomainLayer.StratificationPackage.UI
 
         private void _newStratificationButton_Click(object sender, EventArgs e)
         {
-            SampleDesignWizard wizard = new SampleDesignWizard(_dbInfo);
-            if (wizard.ShowDialog() == DialogResult.OK)
+            using (SampleDesignWizard wizard = new SampleDesignWizard(_dbInfo))
             {
-                sampleDesignListControl1.LoadSampleDesigns();
+                if (wizard.ShowDialog() == DialogResult.OK)
+                {
+                    sampleDesignListControl1.LoadSampleDesigns();
+                }
             }
         }
 
@@ -133,8 +134,10 @@ namespace Teldevex.Heureka.DomainLayer.StratificationPackage.UI
                 return;
             }
 
-            SampleDesignWizard wizard = new SampleDesignWizard(stratification, _dbInfo);
-            wizard.ShowDialog();
+            using (SampleDesignWizard wizard = new SampleDesignWizard(stratification, _dbInfo))
+            {
+                wizard.ShowDialog();
+            }
             // Reloaded whatever the dialog result, unlike the new-design path, which reloads only
             // on OK.
             sampleDesignListControl1.LoadSampleDesigns();
