@@ -122,7 +122,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
 
         /// <summary>
         /// The base class would overwrite the random seed settings, so they are saved first and
-        /// restored afterwards; this run takes its seed from the chosen run instead.
+        /// restored afterwards; this run takes its seed from the chosen run instead. The log
+        /// settings are stored here, as only this dialog shows them.
         /// </summary>
         protected override void StoreSettings(SelectResultTypesDialog selectResTypeDialog)
         {
@@ -132,6 +133,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
             base.StoreSettings(selectResTypeDialog);
             AnalysisArea.RandomSeedPickedByUser = oldSetting;
             AnalysisArea.RandomSeed = seed;
+            AnalysisArea.LogToFile = selectResTypeDialog.LogToFile;
+            AnalysisArea.LogPeriods = selectResTypeDialog.LogPeriods;
+            AnalysisArea.LogSpecies = selectResTypeDialog.LogSpecies;
         }
 
         /// <summary>

@@ -126,7 +126,10 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
                 SelectResultTypesDialog selectResTypeDialog = getSelectResultTypesDialog(pricelist); 
                 
                 if (selectResTypeDialog.ShowDialog() == DialogResult.Cancel)
+                {
+                    selectResTypeDialog.Dispose();
                     return;
+                }
 
                 string simulationName = selectResTypeDialog.SimulationName;
 
@@ -137,9 +140,12 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
                 _analysisArea.DiscountRate = selectResTypeDialog.DiscountRate;
                 _analysisArea.PeriodMidth = selectResTypeDialog.PeriodMidth;
                 _analysisArea.UseTreatmentProposals = selectResTypeDialog.UseTreatmentProposals;
-                _analysisArea.LogToFile = selectResTypeDialog.LogToFile; 
-                _analysisArea.LogPeriods = selectResTypeDialog.LogPeriods;
-                _analysisArea.LogSpecies = selectResTypeDialog.LogSpecies;
+                if (ShowLogOption)
+                {
+                    _analysisArea.LogToFile = selectResTypeDialog.LogToFile; 
+                    _analysisArea.LogPeriods = selectResTypeDialog.LogPeriods;
+                    _analysisArea.LogSpecies = selectResTypeDialog.LogSpecies;
+                }
 
                 Project project = (Project)_simulationManager.Project;
 
@@ -149,6 +155,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
                     new SaveProjectCommand((Project)_simulationManager.Project).Do();
 
                 IDictionary<Type, IList<ResultProperty>> selectedResults = selectResTypeDialog.ResultControl.GetSelectedTypesAndResultProperties(); 
+                selectResTypeDialog.Dispose();
                 
                 // The output window is opened before the long operations so their output is
                 // visible while they run.
@@ -434,8 +441,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
             selectResTypeDialog.ShowLogOptions(ShowLogOption, true);
             selectResTypeDialog.ShowRandomSeed(ShowRandomSeed);
             
-            // Log settings are loaded only when the log options are shown; when hidden, the dialog
-            // values still overwrite the analysis area in Do.
+            // Log settings are loaded only when the log options are shown; when hidden, the
+            // analysis area keeps its own values in Do.
             if (ShowLogOption)
             {
                 selectResTypeDialog.LogToFile = _analysisArea.LogToFile;

@@ -77,6 +77,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
         /// </summary>           
         public override void Do()
         {
+            TacticalPlanningSettings settings = null;
             try
             {
                 if (_analysisArea == null)
@@ -140,7 +141,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
                 }
 
 
-                TacticalPlanningSettings settings = new TacticalPlanningSettings();
+                settings = new TacticalPlanningSettings();
                 settings.ResultControl.Mode = ResultControl.SelectionMode.MultipleProperties;
                 settings.ResultControl.Properties = default(ResultCollection.AllowedProperties);
                 settings.ResultControl.Types = ResultCollection.AllowedTypes.InitialResults | ResultCollection.AllowedTypes.TreatmentResults;
@@ -340,6 +341,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
                 // Cached period handlers depend on the period settings of this run and are cleared
                 // on every exit path, including early returns.
                 PeriodHandler.ClearCachedPeriodHandlers();
+                settings?.Dispose();
             }
         }
 

@@ -73,6 +73,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
 
     public override void Do()
     {
+      SelectResultTypesDialog selectResTypeDialog = null;
       try
       {
         if (!ValidateAnalysisArea())
@@ -126,7 +127,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
           return;
         }
 
-        SelectResultTypesDialog selectResTypeDialog = getSelectResultTypesDialog(pricelistsCalculated);
+        selectResTypeDialog = getSelectResultTypesDialog(pricelistsCalculated);
 
         if (selectResTypeDialog.ShowDialog() == DialogResult.Cancel)
         {
@@ -252,6 +253,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
         // therefore starts without stale result definitions or cached period handlers.
         UserResultData.SetDefinition(UserResultDefinition.Empty());
         PeriodHandler.ClearCachedPeriodHandlers();
+        selectResTypeDialog?.Dispose();
       }
     }
 
@@ -264,9 +266,6 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
       AnalysisArea.PeriodMidth = selectResTypeDialog.PeriodMidth;
       AnalysisArea.UseTreatmentProposals = selectResTypeDialog.UseTreatmentProposals;
       AnalysisArea.RandomSeedPickedByUser = selectResTypeDialog.RandomSeed;
-      AnalysisArea.LogToFile = selectResTypeDialog.LogToFile;
-      AnalysisArea.LogPeriods = selectResTypeDialog.LogPeriods;
-      AnalysisArea.LogSpecies = selectResTypeDialog.LogSpecies;
       AnalysisArea.NumMonteCarloSimulations = selectResTypeDialog.MonteCarloSimulations;
     }
 
