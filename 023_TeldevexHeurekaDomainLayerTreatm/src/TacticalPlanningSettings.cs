@@ -157,6 +157,15 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
                 return;
             }
 
+            if (!double.TryParse(_discountRate.Text, out _)) {
+                MessageBox.Show(
+                    "Enter discount rate",
+                    Application.ProductName,
+                    MessageBoxButtons.OK,
+                    MessageBoxIcon.Exclamation);
+                return;
+            }
+
             // These properties are only set when OK succeeds and stay 0 or false until then. The
             // control limits keep them at 1–20 tactical periods, 1–5 period length and 0–20
             // additional periods.
