@@ -205,7 +205,10 @@ namespace Teldevex.Heureka.Geoprocessing.BufferZones
 
         public static IList<string> GetColumnNames(string shapeFileName, bool numericOnly = false, bool stringAndIntegerOnly = false)
         {
-            return GetColumnNames(FeatureSet.OpenFile(shapeFileName), numericOnly, stringAndIntegerOnly);
+            IFeatureSet featureSet = FeatureSet.OpenFile(shapeFileName);
+            IList<string> names = GetColumnNames(featureSet, numericOnly, stringAndIntegerOnly);
+            featureSet.Close();
+            return names;
         }
 
         /// <summary>
@@ -222,9 +225,7 @@ namespace Teldevex.Heureka.Geoprocessing.BufferZones
                 : stringAndIntegerOnly
                 ? featureSet.GetColumns().Where(s => s.DataType == typeof(string) || s.DataType == typeof(char) || s.DataType == typeof(int) || s.DataType == typeof(byte)).Select(s => s.Caption).ToList()
                 : featureSet.GetColumns().Select(s => s.Caption).ToList();
-            // Closes the feature set passed in, so callers cannot keep using it afterwards;
-            // GetColNameCandidates reopens nothing between its two calls.
-            featureSet.Close();
+            // The feature set passed in is left open; the caller owns it.
             // Identifier and geometry-measure columns are never offered as candidates, compared
             // case-insensitively.
             var ignore = new List<string>() { "objectid", "oid", "fid", "shape_len", "shape_area", "avdid", "standid" };
