@@ -96,7 +96,7 @@ namespace Teldevex.Heureka.Geoprocessing.BufferZones
             var po = new ParallelOptions();
             po.CancellationToken = _cts.Token;
 
-            var resultsDictionary = new ConcurrentDictionary<int, IFeature>();
+            var resultsDictionary = new ConcurrentDictionary<Tuple<int, int>, IFeature>();
 
             #region Find the total of features to be processed
 
@@ -125,8 +125,8 @@ namespace Teldevex.Heureka.Geoprocessing.BufferZones
 
             _current = 0;
 
-            // Unlike the serial path, this path does not apply the IsWithinDistanceOf test against
-            // the stands. It relies only on the extent preselection in getBufferFeatures.
+            // Like the serial path, this path applies the IsWithinDistanceOf test against the
+            // stands after the extent preselection in getBufferFeatures.
             Parallel.ForEach(inputs, po, (item, loopState) =>
             {
                 var count = item.Value.Count;
@@ -135,10 +135,11 @@ namespace Teldevex.Heureka.Geoprocessing.BufferZones
                 Parallel.For(0, count, i =>
                 {
                     var feature = item.Value[i];
+                    if (_standPolygons != null && !feature.IsWithinDistanceOf(_standPolygons, distance)) return;
                     var geometry = distance > 0 ? feature.NTSBuffer(distance) : (IFeature)feature.Clone();
-                    // The results are keyed by Fid, and Fids restart in each layer. With TryAdd, a
-                    // feature from a later layer that shares an Fid is silently dropped.
-                    resultsDictionary.TryAdd(feature.Fid, geometry);
+                    // The results are keyed by layer and Fid, since Fids restart in each layer, so
+                    // features of different layers sharing an Fid are all kept.
+                    resultsDictionary.TryAdd(Tuple.Create(item.Key, feature.Fid), geometry);
                 });
 
                 // Cancellation is checked only after a whole layer has been buffered, so a cancel
@@ -320,9 +321,9 @@ namespace Teldevex.Heureka.Geoprocessing.BufferZones
             {
                 _standPolygons.UpdateExtent();
                 extent = _standPolygons.Extent;
-                // This is a fixed margin of 50 map units. For example, a 100 by 100 stand extent
-                // becomes 200 by 200, widened by 50 on every side.
-                extent.ExpandBy(50);  //if to close to the buffer, the buffer will not cover the standpolygon
+                // The margin is 50 map units, or the buffer width when that is larger. For example,
+                // with a small width a 100 by 100 stand extent becomes 200 by 200, widened by 50 on every side.
+                extent.ExpandBy(Math.Max(50, bufferItem.BufferWidth));  //if to close to the buffer, the buffer will not cover the standpolygon
                 clip = true;
             }
 
@@ -334,8 +335,8 @@ namespace Teldevex.Heureka.Geoprocessing.BufferZones
 
             var bufferItems = bufferItem.FeatureSet.SelectByAttribute(filterExpression);
             if (!clip) return bufferItems;
-            // This is a coarse envelope test only. The exact distance test happens in the serial
-            // caller.
+            // This is a coarse envelope test only. The exact distance test happens in the
+            // callers.
             return bufferItems.Where(f => extent.Intersects(f.Geometry.EnvelopeInternal)).ToList();
         }
 
