@@ -103,7 +103,7 @@ namespace Teldevex.Heureka.Geoprocessing.BufferZones
             var pm = new NetTopologySuite.Geometries.PrecisionModel(1000000);
             var reducer = new GeometryPrecisionReducer(pm);
             double totalWork = _standPolygons.Features.Count;
-            double currentWork = 0;
+            int currentWork = 0;
 
             // First() throws when the buffer set is empty.
             IFeature bufferFeature = _bufferFeatureSet.Features.First();
@@ -126,6 +126,10 @@ namespace Teldevex.Heureka.Geoprocessing.BufferZones
                 // Line or point results, from stands that only touch the buffer, fail the type
                 // test below. Those stands are kept whole as not affected.
                 IGeometry intersectionGeom = partGeom.Intersection(bufferNtsGeom);
+                if (intersectionGeom != null && intersectionGeom.OgcGeometryType == OgcGeometryType.GeometryCollection)
+                {
+                    intersectionGeom = intersectionGeom.Buffer(0);
+                }
                 // Area is compared with _minArea in map units squared. With the default 10, a 9.5
                 // overlap leaves the stand untouched.
                 if (intersectionGeom != null && (intersectionGeom.OgcGeometryType == OgcGeometryType.Polygon ||
@@ -182,10 +186,9 @@ namespace Teldevex.Heureka.Geoprocessing.BufferZones
                     var otherPiece = new TempFeature(f, BufferType.NotAffected, f.Geometry.Area, f.Geometry.Area);
                     newFeatures.Add(otherPiece);
                 }
-                // currentWork++ is not atomic across parallel iterations, so progress can
-                // undercount or repeat a value.
-                currentWork++;
-                NotifyProgessChanged((int)(100 * currentWork / totalWork));
+                // currentWork is incremented atomically across parallel iterations.
+                int doneWork = Interlocked.Increment(ref currentWork);
+                NotifyProgessChanged((int)(100 * doneWork / totalWork));
                 // _cancellationPending is set from the progress handler's Cancel flag. Stop ends
                 // the loop, but parts already collected still go into the output.
                 if (po.CancellationToken.IsCancellationRequested || _cancellationPending)
@@ -260,6 +263,7 @@ namespace Teldevex.Heureka.Geoprocessing.BufferZones
             {
                 featureSet.DataTable.Columns.Remove(columnName);
             }
+            _tempColumns.Clear();
         }
 
         protected virtual IFeatureSet CreateNewFeatureSet(ConcurrentBag<TempFeature> newFeatures2)
@@ -449,12 +453,11 @@ namespace Teldevex.Heureka.Geoprocessing.BufferZones
 
             public TempFeature Merge(IList<TempFeature> features)
             {
-                // The union is made with a zero-distance buffer. PartArea then becomes the union's
-                // area plus the areas of every item after the first. Overlapping inputs are
-                // therefore counted twice.
+                // The union is made with a zero-distance buffer. PartArea then becomes the sum of
+                // the part areas of all items. Overlapping inputs are therefore counted twice.
                 Geometry = BufferCreator
                     .UnionUsingBufferOp(features.Select(s => s.Geometry).ToList(), 0);
-                PartArea = Geometry.Area;
+                PartArea = features[0].PartArea;
 
                 for (int i = 1; i < features.Count; i++)
                 {
