@@ -101,9 +101,12 @@ namespace Teldevex.Heureka.Geoprocessing.BufferZones
             try
             {
                 _doWorkEventArgs = doWorkEventArgs;
-                // The result is ignored. A missing file only raises an error notice with Cancel
-                // set, and the run still continues.
-                checkBufferInputDataLayers();
+                // A missing file raises an error notice with Cancel set, and the run stops.
+                if (!checkBufferInputDataLayers())
+                {
+                    doWorkEventArgs.Result = false;
+                    return;
+                }
                 var bufferCreator = new BufferCreator(_bufferItems, _standPolygons);
                 bufferCreator.OnProgressChanged += notifyProgessChanged;
                 bufferCreator.OnError += notifyErrorOccured;
@@ -157,7 +160,11 @@ namespace Teldevex.Heureka.Geoprocessing.BufferZones
             try
             {
                 _doWorkEventArgs = doWorkEventArgs;
-                checkBufferInputDataLayers();
+                if (!checkBufferInputDataLayers())
+                {
+                    doWorkEventArgs.Result = false;
+                    return;
+                }
                 var bufferCreator =
                     new BlueClassBufferCreator(
                         (BlueClassBufferFileItem)_bufferItems.First(s => s.IsBlueClassLayer),
