@@ -47,6 +47,7 @@ namespace Teldevex.Heureka.Geoprocessing.BufferZones {
                 if ((_fileName != value) &&
                     File.Exists(value)) {
                     _fileName = value;
+                    _originalStandRecords = null;
                     setColumnNames();
                 }
             }
@@ -61,10 +62,10 @@ namespace Teldevex.Heureka.Geoprocessing.BufferZones {
             using (StreamReader sr = new StreamReader(FileName)) {
                 firstLine = sr.ReadLine();
             }
-            // Only these two indices are reset, so _areaIndices keeps earlier entries, and reading
-            // a second file with area columns throws on the duplicate key.
+            // The indices and area columns found in any earlier file are reset.
             _standIdIndex = -1;
             _layerIndex = -1;
+            _areaIndices.Clear();
             if (!string.IsNullOrEmpty(firstLine)) {
                 // The separator is whichever of ';' or ',' occurs more often in the header; a tie
                 // picks ','.
@@ -179,7 +180,7 @@ namespace Teldevex.Heureka.Geoprocessing.BufferZones {
         }
 
         /// <summary>
-        /// Loaded once on first access and cached; setting FileName later does not clear the cache.
+        /// Loaded once on first access and cached; setting FileName to another file clears the cache.
         /// </summary>
         public Dictionary<string, StandRegisterRecord> OriginalStandRecords {
             get {
@@ -207,9 +208,8 @@ namespace Teldevex.Heureka.Geoprocessing.BufferZones {
                         rec[im] = rec[im].Replace(',', '.');
                     }
                     int layer = 0;
-                    // The layer is read only when the column exists and is not the first column;
-                    // otherwise layer stays 0.
-                    if (_layerIndex > 0 && !string.IsNullOrWhiteSpace(rec[_layerIndex])) {
+                    // The layer is read only when the column exists; otherwise layer stays 0.
+                    if (_layerIndex >= 0 && !string.IsNullOrWhiteSpace(rec[_layerIndex])) {
                         int.TryParse(rec[_layerIndex], out layer);
                     }
                     if (_addParentIdCol) {
