@@ -271,8 +271,14 @@ namespace Teldevex.Heureka.Geoprocessing.UI.BufferZones {
                         // The stand file's projection is adopted only when no projection was
                         // passed in or chosen.
                         if (StandFeatureSet != null && _selectedProjection == null) {
-                            updateInputDataProjections(StandFeatureSet.Projection);
+                            _selectedProjection = StandFeatureSet.Projection;
+                            updateProjectionTextBox();
+                            updateInputDataProjections(_selectedProjection);
                         }
+                    }
+                    else {
+                        _standShapeFile = "";
+                        populateShapeFileColumnNames();
                     }
                 }
                 else {
@@ -285,8 +291,8 @@ namespace Teldevex.Heureka.Geoprocessing.UI.BufferZones {
 
 
         private void standRegisterCsvFileEdit_TextChanged(object sender, EventArgs e) {
-            if (_standRegisterFile != standRegisterCsvFileEdit.Text && File.Exists(standRegisterCsvFileEdit.Text)) {
-                _standRegisterFile = standRegisterCsvFileEdit.Text;
+            if (_standRegisterFile != standRegisterCsvFileEdit.Text) {
+                _standRegisterFile = File.Exists(standRegisterCsvFileEdit.Text) ? standRegisterCsvFileEdit.Text : "";
                 if (_standRegisterFile != "") {
                     _csvFileMgr = new HeurekaCsvFileManager(_standRegisterFile);
                     populateStandIdPreview();
