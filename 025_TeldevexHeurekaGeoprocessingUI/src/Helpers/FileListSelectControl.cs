@@ -224,8 +224,11 @@ namespace Teldevex.Heureka.Geoprocessing.UI.Helpers
         {
             // The same missing-file check runs on newly added rows, so problems show up as soon as
             // a file is added or loaded.
-            dataGridViewOnRowValidating(sender,
-                new DataGridViewCellCancelEventArgs(1, e.RowIndex));
+            for (int rowIndex = e.RowIndex; rowIndex < e.RowIndex + e.RowCount; rowIndex++)
+            {
+                dataGridViewOnRowValidating(sender,
+                    new DataGridViewCellCancelEventArgs(1, rowIndex));
+            }
         }
 
         private void dataGridViewOnRowValidating(object sender, DataGridViewCellCancelEventArgs e)
