@@ -203,7 +203,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Calculators
                 if (saplingData.HasData)
                 {
                     // Das gibt's _jetzt_ in der API (v2.24.0)
-                    var realHeights = compartment.InitialState.TreeLayers.ToDictionary(l => l.LayerSpeciesCode,
+                    var realHeights = compartment.InitialState.TreeLayers.Where(l => l.LayerType == ApiLayerType.Saplings).ToDictionary(l => l.LayerSpeciesCode,
                                                                                        l => l.LayerMeanHeight.GetValueOrDefault());
 
                     ApiSaplingSimulator saplingSimulator = new ApiSaplingSimulator(_prod,
