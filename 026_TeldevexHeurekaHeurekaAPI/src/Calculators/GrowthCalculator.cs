@@ -70,7 +70,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Calculators
             if (fromDate == DateTime.MaxValue)
                 fromDate = new DateTime();
             // A target that is not later than the start is replaced by start plus five years. The
-            // stored projection date still takes the caller's toDate.
+            // stored projection date takes that same end date.
             var toDtDef = toDate.IsLaterThan(fromDate) ? toDate : fromDate.AddYears(5);
 
             // This is fetched before Initialize rebuilds the engines. When no state exists for
@@ -127,7 +127,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Calculators
             // The new state is appended and the projection date is moved forward. Later calls to
             // the overloads without a start date go on from here.
             compartment.ProjectedStates.Add(stateData);
-            compartment.CurrentProjectionDate = toDate;
+            compartment.CurrentProjectionDate = toDtDef;
             return stateData;
         }
 
@@ -357,8 +357,8 @@ namespace Teldevex.Heureka.HeurekaAPI.Calculators
         private ApiState getAfterState(ApiCompartment compartment, TreatmentType trmt)
         {
             // Calculate after state
-            var last = compartment.ProjectedStates.LastOrDefault();
-            // A null return here would make the caller fail when it sets the description.
+            var last = compartment.ProjectedStates.LastOrDefault() ?? compartment.InitialState;
+            // With no projected states yet, the initial state is used as the base.
             if (last == null) return null;
 
             // Initialize runs again before the unit is read, as in the growth overload.
@@ -372,9 +372,9 @@ namespace Teldevex.Heureka.HeurekaAPI.Calculators
             var calcStates = GetPrognosisResultsPerLayer(null, treeCollectionList, layers, unit.CurrentPeriod, null, false);
             var after = CreateApiStateResult(last.Date, compartment, calcStates[0], results, unit.CurrentPeriod, false);
 
-            // Takes the first recorded treatment of this type. When the same type was applied
-            // earlier, that earlier row is the one found.
-            var trmtData = unit.Result.Treatment<TreatmentData>().FirstOrDefault(s => s.Treatment == trmt);
+            // Takes the latest recorded treatment of this type. When the same type was applied
+            // earlier, the most recent row is the one found.
+            var trmtData = unit.Result.Treatment<TreatmentData>().LastOrDefault(s => s.Treatment == trmt);
             var trmtNo = -1;
 
             if (trmtData != null)
