@@ -88,7 +88,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Calculators {
                     t.MeanTreeHeight, t.BasalAreaPerHa, t.StemsPerHa, t.VolumePerHa, Distribution.CONSTANT, t.LayerType);
                 layer.SetLayerID(t.LayerGuid);
                 if (layer.LayerType == ApiLayerType.IngrownTrees) {
-                    hasIngrownTreesLayer = false;
+                    hasIngrownTreesLayer = true;
                 }
                 // Biomass is copied only when present, so the layer's own default stays in place
                 // otherwise.
@@ -180,6 +180,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Calculators {
 
                     collections[tree.LayerId].Add(tree);
                 }
+                predictionUnit.Trees.EndInit();
             }
 
             // End init for all collections
@@ -295,7 +296,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Calculators {
             // The flag test matches any of the sapling kinds, so a winning type that combines a
             // sapling flag with Overstory or Generated still gives Saplings; the order of these
             // checks decides the result.
-            if (((TreeType.New_Saplings | TreeType.Potential_Trees | TreeType.Sapling | TreeType.Valid) & resType)>0) return ApiLayerType.Saplings;
+            if (((TreeType.New_Saplings | TreeType.Potential_Trees | TreeType.Sapling) & resType)>0) return ApiLayerType.Saplings;
             if (resType.HasFlag(TreeType.Overstorey))
                 return ApiLayerType.Overstorey;
             if (resType.HasFlag(TreeType.Generated))
