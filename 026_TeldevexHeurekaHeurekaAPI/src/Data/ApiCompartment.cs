@@ -374,6 +374,8 @@ namespace Teldevex.Heureka.HeurekaAPI.Data
                 }
 
                 var siteData = SiteData;
+                if (siteData == null)
+                    throw new Exception("SiteData cannot be null");
                 // Regeneration species or main species must be set to something reasonable.
                 if (SiteData.RegenerationSpecies == DomainCommon.SpeciesGroupCode.Unknown)
                 {
@@ -440,8 +442,8 @@ namespace Teldevex.Heureka.HeurekaAPI.Data
                     return ProjectedStates[i];
             }
 
-            // If none is found, no previous state exists
-            return null;
+            // If none is found, the initial state is the previous state if it is earlier
+            return InitialState.Date.IsEarlierThan(date) ? InitialState : null;
         }
 
         /// <summary>
