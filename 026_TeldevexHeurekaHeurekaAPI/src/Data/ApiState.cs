@@ -300,13 +300,16 @@ namespace Teldevex.Heureka.HeurekaAPI.Data
         {
             var ret = (ApiState)this.MemberwiseClone();
             // The clone drops its compartment link, so calls on it that reach the compartment,
-            // such as UpdateTotals or SumTrees, fail. Layers are deep-copied, but the ingrown
-            // layer field still points at the source's layer object.
+            // such as UpdateTotals or SumTrees, fail. Layers are deep-copied, and the ingrown
+            // layer field points at the clone's copy of that layer.
             ret._apiCompartment = null;
             ret._treeLayers = new HashSet<ApiTreeLayerData>();
             foreach (var s in _treeLayers)
             {
-                ret._treeLayers.Add(s.DeepClone());
+                var layerCopy = s.DeepClone();
+                ret._treeLayers.Add(layerCopy);
+                if (ReferenceEquals(s, _ingrownTreesLayer))
+                    ret._ingrownTreesLayer = layerCopy;
             }
             return ret;
         }
