@@ -75,7 +75,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Data
             LayerType = layerType;
         }
 
-        public ApiTreeLayerData(IList<ApiTree> allTrees, IList<SpeciesGroupCode> spList = null)
+        public ApiTreeLayerData(IList<ApiTree> allTrees, IList<SpeciesGroupCode> spList = null) : this()
         {
             var trees = spList == null ? allTrees : allTrees.Where(s => spList.Contains(s.SpeciesGroup)).ToList();
             if (!trees.Any()) return;
@@ -88,9 +88,9 @@ namespace Teldevex.Heureka.HeurekaAPI.Data
             if (LayerBasalAreaPerHa > 0)
             {
                 LayerMeanDiameterDg = Math.Sqrt((LayerBasalAreaPerHa.Value * 4) / LayerStemsPerHa.Value / Math.PI) * 100.0;
-                LayerMeanDiameterDgv = trees.Sum(t => t.StemsPerHa * t.Diameter * t.BasalArea) / LayerBasalAreaPerHa;
-                LayerMeanHeight = trees.Sum(t => t.StemsPerHa * t.Height * t.BasalArea) / LayerBasalAreaPerHa;
-                LayerMeanAge = trees.Sum(t => t.StemsPerHa * t.AgeTotal * t.BasalArea) / LayerBasalAreaPerHa.Value;
+                LayerMeanDiameterDgv = trees.Sum(t => t.StemsPerHa * t.Diameter * t.BasalArea) / 10000 / LayerBasalAreaPerHa;
+                LayerMeanHeight = trees.Sum(t => t.StemsPerHa * t.Height * t.BasalArea) / 10000 / LayerBasalAreaPerHa;
+                LayerMeanAge = trees.Sum(t => t.StemsPerHa * t.AgeTotal * t.BasalArea) / 10000 / LayerBasalAreaPerHa.Value;
             }
             else
             {
