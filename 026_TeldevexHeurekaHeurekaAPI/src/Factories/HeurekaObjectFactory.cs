@@ -360,7 +360,7 @@ namespace Teldevex.Heureka.HeurekaAPI.Factories
                 Height = heuTree.HeightArray[heurekaPeriod],
                 Volume = heuTree.VolumeArray[heurekaPeriod],
                 BarkThickness = heuTree.BarkThicknessArray[heurekaPeriod],
-                StemsPerHa = heuTree.Stems * predUnit.TreeExpansionFactor,
+                StemsPerHa = heuTree.StemsArray[heurekaPeriod] * predUnit.TreeExpansionFactor,
                 StemsOnPlot = heuTree.StemsArray[heurekaPeriod],
                 Stems = heuTree.StemsArray[heurekaPeriod],
                 StemsResidual = heuTree.StemsArray[heurekaPeriod],
