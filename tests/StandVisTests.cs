@@ -322,6 +322,28 @@ namespace PlanStart.Tests
             }
         }
 
+        // The log tally's price list box with the last price list chosen: removing a price list
+        // from the project rebuilds the box, which keeps the last one chosen.
+        [Fact]
+        public void TheLogTallyKeepsThePriceListChosenWhenAnEarlierOneIsRemoved()
+        {
+            var project = NewProject("Stand");
+            var first = new Teldevex.Heureka.DomainLayer.ValueModel.Pricelist("First");
+            project.AddItem(first);
+            project.AddItem(new Teldevex.Heureka.DomainLayer.ValueModel.Pricelist("Last"));
+            using (var window = new Form())
+            {
+                var tally = new LogTallyControl(new TreatmentManager(spruceStand(project), null), new ProjectStatusHandler(), c => c.Do());
+                window.Controls.Add(tally);
+                window.Show();
+                var box = Find<ComboBox>(tally).Single();
+                box.SelectedIndex = box.Items.Count - 1;
+                project.RemoveItem(first);
+                Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+                Assert.Equal("Last", tally.CurrentPricelist.Name);
+            }
+        }
+
         // The viewer's 3D view as its application docks it (View3DUC on the forest manager): its 3D
         // forest holds a tree for each tree of the 2D forest and follows a thinning; with no Direct3D
         // here the view draws nothing, without an error.
