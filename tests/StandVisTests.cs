@@ -200,6 +200,25 @@ namespace PlanStart.Tests
             }
         }
 
+        // The viewer with no stand chosen (its manager has no unit, so no 2D forest): the context
+        // menu's automatic strip roads do nothing.
+        [Fact]
+        public void AutomaticStripRoadsInTheTwoDimensionalViewWithoutAStandDoNothing()
+        {
+            NewProject("Stand");
+            var forests = new VisualForestManager(new TreatmentManager((Teldevex.Heureka.BaseLayer.UICommands.IProgressReporter)null), null);
+            using (var window = new Form())
+            {
+                var view = new View2DUC(forests) { Dock = DockStyle.Fill };
+                window.Controls.Add(view);
+                window.Show();
+                Application.DoEvents();
+                ((MenuItem)typeof(View2DUC).GetField("mitmAutoDraw", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(view)).PerformClick();
+                Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+                Assert.Null(forests.VisualForest);
+            }
+        }
+
         private static void mouse(Control control, string on, int x, int y, MouseButtons button = MouseButtons.Left) =>
             typeof(Control).GetMethod(on, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                 .Invoke(control, new object[] { new MouseEventArgs(button, 1, x, y, 0) });
