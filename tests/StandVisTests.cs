@@ -396,5 +396,32 @@ namespace PlanStart.Tests
                 Assert.Equal(forests.VisualForest.VisualTrees.Count(), forests.VisualForest3D.VisualTrees.Count);
             }
         }
+
+        // A height map loaded into the 3D view's ground (its GroundGeometry on the stand's forest;
+        // no device here): a grey that rises by one per image row gives tile row y the height
+        // 0.1 y (each tile row its own image row, the lowest at zero); 10.5 rows in lies halfway
+        // between the grid points 10 and 11 (means of the rows beside them, raised by 1.5): 1.5.
+        // A second, brighter map of the same slope stands as high.
+        [Fact]
+        public void HeightMapsLoadedIntoTheThreeDimensionalGroundRiseWithTheirRows()
+        {
+            var forests = new VisualForestManager(new TreatmentManager(spruceStand(NewProject("Stand")), null), null);
+            var ground = new Teldevex.Heureka.DomainLayer.StandVis.Visual3D.GroundGeometry(null, forests, null);
+            int size = (int)Math.Ceiling(Math.Max(forests.VisualForest.Size.Width, forests.VisualForest.Size.Height)) + 2;
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".tif");
+            foreach (int lowest in new[] { 10, 50 })
+            {
+                using (var map = new System.Drawing.Bitmap(size, size))
+                {
+                    for (int y = 0; y < size; y++)
+                        for (int x = 0; x < size; x++)
+                            map.SetPixel(x, y, System.Drawing.Color.FromArgb(lowest + y, lowest + y, lowest + y));
+                    map.Save(file, System.Drawing.Imaging.ImageFormat.Tiff);
+                }
+                ground.LoadHeightData(file);
+                File.Delete(file);
+                Assert.Equal(1.5f, ground.GetHeightAt(ground.SizeX / 2, 10.5f), 3);
+            }
+        }
     }
 }
