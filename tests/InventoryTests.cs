@@ -89,6 +89,31 @@ namespace PlanStart.Tests
         }
 
         /// <summary>
+        /// Sample design, the strata page: a stratum of both stands, its variance of the allocation
+        /// variable (volume, 90 in each) over their productive areas (9 and 18 ha):
+        /// Σm·Σ(y²/m) − (Σy)² = 27·1350 − 180².
+        /// </summary>
+        [Fact]
+        public void SampleDesign_StratumVarianceOfTheStandsVolumes()
+        {
+            using (var db = _db.CreateForestContext())
+            {
+                db.StandObjects.ToList().ForEach(s => s.Volume = 90);
+                db.SaveChanges();
+            }
+            var design = Stratification.NewStratification(_db, "tester");
+            design.StandRegisterId = 1;
+            var domain = design.DomainList.Single();
+            var stratum = domain.NewStratum();
+            foreach (Cell cell in domain.Table)
+            {
+                cell.Stratum = stratum;
+                stratum.AddCell(cell);
+            }
+            Assert.Equal(Math.Sqrt(4050), stratum.Variance, 6);
+        }
+
+        /// <summary>
         /// Import field data, reading alone (no inventory given): post types 1 to 7 of two stands
         /// are read without error; InventConfig.txt beside the file moves a field (the unit's area
         /// to empty columns, which its check then refuses); a record of an unknown post type is a
