@@ -344,6 +344,20 @@ namespace PlanStart.Tests
         }
 
         /// <summary>
+        /// Inventory › Sample design on a saved, unlocked design: the page opens with it selected and
+        /// offers its Edit and Delete.
+        /// </summary>
+        [Fact]
+        public void SampleDesign_SavedDesignSelectedAndEditableWhenThePageOpens()
+        {
+            savedDesign();
+            Click(Menu("Inventory"), "_sampleDesignToolStripMenuItem");
+            var page = Find<SampleDesignStartPageControl>(Form).Single();
+            Assert.NotNull(Find<SampleDesignListControl>(page).Single().SelectedStratification);
+            Assert.True(Named<Button>(page, "_editStratificationButton").Enabled && Named<Button>(page, "_deleteStratificationButton").Enabled);
+        }
+
+        /// <summary>
         /// Inventory › Sample design, New, its middle pages answered: on Domains a domain of the
         /// stands over 10 ha (its condition built in the condition editor), on Plot distribution 4
         /// plots per stand, on Plot size trees' plots of 6 m and plants' of 5 m; on Strata each
