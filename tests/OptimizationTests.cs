@@ -334,6 +334,40 @@ namespace PlanStart.Tests
             }
         }
 
+        // The tactical settings dialog with its discount rate cleared: OK asks for the rate and
+        // keeps the dialog open (the user then cancels), rather than closing for the command to
+        // fail on the empty rate.
+        [Fact]
+        public void TacticalSettingsWithoutADiscountRateAskForIt()
+        {
+            var project = NewProject("NoRate");
+            oneSpruceStand(project);
+            Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(project).GetControlTable<Teldevex.Heureka.DomainLayer.ValueModel.CostControlTable>().PricelistFinalFelling =
+                project.GetItem<Teldevex.Heureka.DomainLayer.ValueModel.Pricelist>();
+            var messages = new List<string>();
+            Step = () =>
+            {
+                var box = MessageBox();
+                if (box != null)
+                {
+                    messages.Add((string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box));
+                    Post(box, () => Find<Button>(box).First(b => b.Text == "OK").PerformClick());
+                    return false;
+                }
+                var settings = Open<Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI.TacticalPlanningSettings>();
+                if (settings == null)
+                    return false;
+                Find<TextBox>(settings).Single(t => t.Name == "_discountRate").Text = "";
+                Post(settings, () => Find<Button>(settings).Single(b => b.Name == (messages.Count == 0 ? "okButton" : "cancelButton")).PerformClick());
+                return messages.Count > 0;
+            };
+            var configuration = Teldevex.Heureka.DomainLayer.ResultHandling.ResultConfiguration.GetResultConfiguration(project);
+            new Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI.GenerateTacticalTreatmentProgramCommand(configuration.SimulationManager, null, null).Do();
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal(new[] { "Enter discount rate" }, messages);
+            Assert.Empty(configuration.SimulationManager.TacticalSimulations);
+        }
+
         // Generate predefined treatment programs (023's command, as a user runs it: the dialog's name,
         // OK) for a stand with two trial series revisions ten years apart, the second a final felling
         // of half of each tree: the stand's program follows the revisions, the two five-year periods
