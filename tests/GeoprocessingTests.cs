@@ -75,6 +75,22 @@ namespace PlanStart.Tests
         }
 
         [Fact]
+        public void BufferLayerMissingItsIndexFileStopsTheRun()
+        {
+            stands(600000).SaveAs(Path.Combine(_dir, "stands.shp"), true);
+            stream().SaveAs(Path.Combine(_dir, "stream.shp"), true);
+            File.Delete(Path.Combine(_dir, "stream.shx"));
+            var csv = Path.Combine(_dir, "register.csv");
+            File.WriteAllLines(csv, new[] { "StandId;Layer;ProdArea", "1;1;2.0" });
+            var manager = new HeurekaBufferManager(new List<BufferFileItem> { new BufferFileItem(true, Path.Combine(_dir, "stream.shp"), 20) },
+                FeatureSet.OpenFile(Path.Combine(_dir, "stands.shp")), csv, "StandId", _dir, 10);
+            var args = new System.ComponentModel.DoWorkEventArgs(0);
+            manager.Execute(this, args);
+            Assert.Equal(false, args.Result);
+            Assert.False(File.Exists(manager.OutputCsvFileName));
+        }
+
+        [Fact]
         public void RemainderUnderTheMinimumAreaLeavesTheWholeStandAsEdgeZone()
         {
             var zone = new FeatureSet(FeatureType.Polygon) { Projection = sweref };
