@@ -104,6 +104,19 @@ namespace PlanStart.Tests
             Assert.Equal(1.0, (double)f.DataRow[BufferSplitter.PROP_ORIGINAL_AREA_FIELD_NAME], 6);
         }
 
+        // The zone overlaps the stand's east 20 m and touches its west edge: the intersection holds
+        // a polygon and a line.
+        [Fact]
+        public void StandOverlappingTheZoneAndTouchingItElsewhereIsSplit()
+        {
+            var zone = new FeatureSet(FeatureType.Polygon) { Projection = sweref };
+            zone.AddFeature(new GeometryFactory().CreateMultiPolygon(new[] { new Extent(600080, 6600000, 600120, 6600100).ToPolygon(), new Extent(599950, 6600000, 600000, 6600100).ToPolygon() }));
+
+            var result = new BufferSplitter(zone, stands(600000), "StandId", 10).Execute();
+
+            Assert.Equal(new[] { 2000.0, 8000.0 }, result.Features.Select(f => Math.Round(f.Geometry.Area)).OrderBy(a => a));
+        }
+
         [Fact]
         public void BlueClassLayerBuffersEachWaterByItsClassWidth()
         {
