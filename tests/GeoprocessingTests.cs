@@ -41,12 +41,12 @@ namespace PlanStart.Tests
             return fs;
         }
 
-        // A stream running north along x = 600100.
-        internal static FeatureSet stream(string blueClass = null)
+        // A stream running north along x = 600100, or the x given.
+        internal static FeatureSet stream(string blueClass = null, double x = 600100)
         {
             var fs = new FeatureSet(FeatureType.Line) { Projection = sweref };
             fs.DataTable.Columns.Add("BlueClass", typeof(string));
-            var line = new GeometryFactory().CreateLineString(new[] { new Coordinate(600100, 6599900), new Coordinate(600100, 6600200) });
+            var line = new GeometryFactory().CreateLineString(new[] { new Coordinate(x, 6599900), new Coordinate(x, 6600200) });
             fs.AddFeature(line).DataRow["BlueClass"] = blueClass;
             return fs;
         }
@@ -128,6 +128,28 @@ namespace PlanStart.Tests
             var area = buffer.Features.Sum(f => f.Geometry.Area);
             Assert.InRange(area, 60 * 300, 60 * 300 + Math.PI * 30 * 30);
             Assert.Equal((int)BlueTargetClassEnum.VS, Convert.ToInt32(buffer.Features[0].DataRow[BlueClassBufferCreator.COLNAME_BLUETARGET]));
+        }
+
+        // Each layer numbers its features from 0: both streams' buffers make the zone.
+        [Fact]
+        public void ZoneHoldsTheBuffersOfEveryLayer()
+        {
+            var layers = new List<BufferFileItem> { new BufferFileItem(true, "east.shp", 20) { FeatureSet = stream() }, new BufferFileItem(true, "west.shp", 20) { FeatureSet = stream(x: 600000) } };
+
+            var zone = new BufferCreator(layers, stands(600000)).Run(BufferCreator.BufferCreatorAlt.Parallell_ver1);
+
+            Assert.Equal(2, zone.Features.Single().Geometry.NumGeometries);
+        }
+
+        // A stream 70 m east of the stand, buffered 100 m, reaches 30 m into it.
+        [Fact]
+        public void ZoneTakesAStreamFartherThan50mWithinItsWidth()
+        {
+            var layer = new BufferFileItem(true, "far.shp", 100) { FeatureSet = stream(x: 600170) };
+
+            var zone = new BufferCreator(new List<BufferFileItem> { layer }, stands(600000)).Run(BufferCreator.BufferCreatorAlt.Parallell_ver1);
+
+            Assert.NotNull(zone);
         }
     }
 
