@@ -41,12 +41,12 @@ namespace PlanStart.Tests
             return fs;
         }
 
-        // A stream running north along x = 600100.
-        internal static FeatureSet stream(string blueClass = null)
+        // A stream running north along x = 600100, or the x given.
+        internal static FeatureSet stream(string blueClass = null, double x = 600100)
         {
             var fs = new FeatureSet(FeatureType.Line) { Projection = sweref };
             fs.DataTable.Columns.Add("BlueClass", typeof(string));
-            var line = new GeometryFactory().CreateLineString(new[] { new Coordinate(600100, 6599900), new Coordinate(600100, 6600200) });
+            var line = new GeometryFactory().CreateLineString(new[] { new Coordinate(x, 6599900), new Coordinate(x, 6600200) });
             fs.AddFeature(line).DataRow["BlueClass"] = blueClass;
             return fs;
         }
@@ -75,6 +75,22 @@ namespace PlanStart.Tests
         }
 
         [Fact]
+        public void BufferLayerMissingItsIndexFileStopsTheRun()
+        {
+            stands(600000).SaveAs(Path.Combine(_dir, "stands.shp"), true);
+            stream().SaveAs(Path.Combine(_dir, "stream.shp"), true);
+            File.Delete(Path.Combine(_dir, "stream.shx"));
+            var csv = Path.Combine(_dir, "register.csv");
+            File.WriteAllLines(csv, new[] { "StandId;Layer;ProdArea", "1;1;2.0" });
+            var manager = new HeurekaBufferManager(new List<BufferFileItem> { new BufferFileItem(true, Path.Combine(_dir, "stream.shp"), 20) },
+                FeatureSet.OpenFile(Path.Combine(_dir, "stands.shp")), csv, "StandId", _dir, 10);
+            var args = new System.ComponentModel.DoWorkEventArgs(0);
+            manager.Execute(this, args);
+            Assert.Equal(false, args.Result);
+            Assert.False(File.Exists(manager.OutputCsvFileName));
+        }
+
+        [Fact]
         public void RemainderUnderTheMinimumAreaLeavesTheWholeStandAsEdgeZone()
         {
             var zone = new FeatureSet(FeatureType.Polygon) { Projection = sweref };
@@ -88,6 +104,19 @@ namespace PlanStart.Tests
             Assert.Equal(1.0, (double)f.DataRow[BufferSplitter.PROP_ORIGINAL_AREA_FIELD_NAME], 6);
         }
 
+        // The zone overlaps the stand's east 20 m and touches its west edge: the intersection holds
+        // a polygon and a line.
+        [Fact]
+        public void StandOverlappingTheZoneAndTouchingItElsewhereIsSplit()
+        {
+            var zone = new FeatureSet(FeatureType.Polygon) { Projection = sweref };
+            zone.AddFeature(new GeometryFactory().CreateMultiPolygon(new[] { new Extent(600080, 6600000, 600120, 6600100).ToPolygon(), new Extent(599950, 6600000, 600000, 6600100).ToPolygon() }));
+
+            var result = new BufferSplitter(zone, stands(600000), "StandId", 10).Execute();
+
+            Assert.Equal(new[] { 2000.0, 8000.0 }, result.Features.Select(f => Math.Round(f.Geometry.Area)).OrderBy(a => a));
+        }
+
         [Fact]
         public void BlueClassLayerBuffersEachWaterByItsClassWidth()
         {
@@ -99,6 +128,28 @@ namespace PlanStart.Tests
             var area = buffer.Features.Sum(f => f.Geometry.Area);
             Assert.InRange(area, 60 * 300, 60 * 300 + Math.PI * 30 * 30);
             Assert.Equal((int)BlueTargetClassEnum.VS, Convert.ToInt32(buffer.Features[0].DataRow[BlueClassBufferCreator.COLNAME_BLUETARGET]));
+        }
+
+        // Each layer numbers its features from 0: both streams' buffers make the zone.
+        [Fact]
+        public void ZoneHoldsTheBuffersOfEveryLayer()
+        {
+            var layers = new List<BufferFileItem> { new BufferFileItem(true, "east.shp", 20) { FeatureSet = stream() }, new BufferFileItem(true, "west.shp", 20) { FeatureSet = stream(x: 600000) } };
+
+            var zone = new BufferCreator(layers, stands(600000)).Run(BufferCreator.BufferCreatorAlt.Parallell_ver1);
+
+            Assert.Equal(2, zone.Features.Single().Geometry.NumGeometries);
+        }
+
+        // A stream 70 m east of the stand, buffered 100 m, reaches 30 m into it.
+        [Fact]
+        public void ZoneTakesAStreamFartherThan50mWithinItsWidth()
+        {
+            var layer = new BufferFileItem(true, "far.shp", 100) { FeatureSet = stream(x: 600170) };
+
+            var zone = new BufferCreator(new List<BufferFileItem> { layer }, stands(600000)).Run(BufferCreator.BufferCreatorAlt.Parallell_ver1);
+
+            Assert.NotNull(zone);
         }
     }
 

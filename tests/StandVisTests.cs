@@ -200,6 +200,25 @@ namespace PlanStart.Tests
             }
         }
 
+        // The viewer with no stand chosen (its manager has no unit, so no 2D forest): the context
+        // menu's automatic strip roads do nothing.
+        [Fact]
+        public void AutomaticStripRoadsInTheTwoDimensionalViewWithoutAStandDoNothing()
+        {
+            NewProject("Stand");
+            var forests = new VisualForestManager(new TreatmentManager((Teldevex.Heureka.BaseLayer.UICommands.IProgressReporter)null), null);
+            using (var window = new Form())
+            {
+                var view = new View2DUC(forests) { Dock = DockStyle.Fill };
+                window.Controls.Add(view);
+                window.Show();
+                Application.DoEvents();
+                ((MenuItem)typeof(View2DUC).GetField("mitmAutoDraw", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(view)).PerformClick();
+                Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+                Assert.Null(forests.VisualForest);
+            }
+        }
+
         private static void mouse(Control control, string on, int x, int y, MouseButtons button = MouseButtons.Left) =>
             typeof(Control).GetMethod(on, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                 .Invoke(control, new object[] { new MouseEventArgs(button, 1, x, y, 0) });
@@ -322,6 +341,28 @@ namespace PlanStart.Tests
             }
         }
 
+        // The log tally's price list box with the last price list chosen: removing a price list
+        // from the project rebuilds the box, which keeps the last one chosen.
+        [Fact]
+        public void TheLogTallyKeepsThePriceListChosenWhenAnEarlierOneIsRemoved()
+        {
+            var project = NewProject("Stand");
+            var first = new Teldevex.Heureka.DomainLayer.ValueModel.Pricelist("First");
+            project.AddItem(first);
+            project.AddItem(new Teldevex.Heureka.DomainLayer.ValueModel.Pricelist("Last"));
+            using (var window = new Form())
+            {
+                var tally = new LogTallyControl(new TreatmentManager(spruceStand(project), null), new ProjectStatusHandler(), c => c.Do());
+                window.Controls.Add(tally);
+                window.Show();
+                var box = Find<ComboBox>(tally).Single();
+                box.SelectedIndex = box.Items.Count - 1;
+                project.RemoveItem(first);
+                Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+                Assert.Equal("Last", tally.CurrentPricelist.Name);
+            }
+        }
+
         // The viewer's 3D view as its application docks it (View3DUC on the forest manager): its 3D
         // forest holds a tree for each tree of the 2D forest and follows a thinning; with no Direct3D
         // here the view draws nothing, without an error.
@@ -353,6 +394,33 @@ namespace PlanStart.Tests
                 Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
                 Assert.InRange(forests.VisualForest3D.VisualTrees.Count, 1, trees - 1);
                 Assert.Equal(forests.VisualForest.VisualTrees.Count(), forests.VisualForest3D.VisualTrees.Count);
+            }
+        }
+
+        // A height map loaded into the 3D view's ground (its GroundGeometry on the stand's forest;
+        // no device here): a grey that rises by one per image row gives tile row y the height
+        // 0.1 y (each tile row its own image row, the lowest at zero); 10.5 rows in lies halfway
+        // between the grid points 10 and 11 (means of the rows beside them, raised by 1.5): 1.5.
+        // A second, brighter map of the same slope stands as high.
+        [Fact]
+        public void HeightMapsLoadedIntoTheThreeDimensionalGroundRiseWithTheirRows()
+        {
+            var forests = new VisualForestManager(new TreatmentManager(spruceStand(NewProject("Stand")), null), null);
+            var ground = new Teldevex.Heureka.DomainLayer.StandVis.Visual3D.GroundGeometry(null, forests, null);
+            int size = (int)Math.Ceiling(Math.Max(forests.VisualForest.Size.Width, forests.VisualForest.Size.Height)) + 2;
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".tif");
+            foreach (int lowest in new[] { 10, 50 })
+            {
+                using (var map = new System.Drawing.Bitmap(size, size))
+                {
+                    for (int y = 0; y < size; y++)
+                        for (int x = 0; x < size; x++)
+                            map.SetPixel(x, y, System.Drawing.Color.FromArgb(lowest + y, lowest + y, lowest + y));
+                    map.Save(file, System.Drawing.Imaging.ImageFormat.Tiff);
+                }
+                ground.LoadHeightData(file);
+                File.Delete(file);
+                Assert.Equal(1.5f, ground.GetHeightAt(ground.SizeX / 2, 10.5f), 3);
             }
         }
     }
