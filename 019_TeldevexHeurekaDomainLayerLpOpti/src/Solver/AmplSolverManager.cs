@@ -111,7 +111,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                 _amplInstance.EnableOutputRouting();
 
                 _amplInstance.Output += handleOutput;
-                _amplInstance.Error += handleErrorAndWarnings;
+                _amplInstance.Error += handleError;
                 _amplInstance.Warning += handleWarning;
 
 
@@ -168,7 +168,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                 _amplInstance.EnableErrorAndWarningRouting();
                 _amplInstance.EnableOutputRouting();
 
-                _amplInstance.Error += handleErrorAndWarnings;
+                _amplInstance.Error += handleError;
                 _amplInstance.Warning += handleWarning;
 
                 _pane.Activate();
@@ -215,10 +215,10 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
         /// _errorThrown is reset at the start of each Solve or Eval, so an error only fails the
         /// run in which it occurred.
         /// </summary>
-        private void handleErrorAndWarnings(AMPLException ex)
+        private void handleError(AMPLException ex)
         {
             _errorThrown = true;
-            _pane.OutputString($"AMPL: {DateTime.Now}: Error/Warning: {ex.Message}");
+            _pane.OutputString($"AMPL: {DateTime.Now}: Error: {ex.Message}");
                 _errorMsg = ex.Message;
         }
 

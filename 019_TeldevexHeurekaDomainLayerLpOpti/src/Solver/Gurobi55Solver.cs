@@ -109,7 +109,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 			int status = gModel.Get(GRB.IntAttr.Status);
 
 			//Create solver result instance
-			SolverResult result = new SolverResult(SolverType.Gurobi55, isSolutionFeasible(status) || (status == GRB.Status.TIME_LIMIT && gModel.Get(GRB.IntAttr.SolCount) > 0))
+			SolverResult result = new SolverResult(SolverType.Gurobi55, isSolutionFeasible(status, gModel))
 			{
 				ReadModelTime = readModelTime,
 				SolvingTime = solveTime,
@@ -168,14 +168,14 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 		}
 
 		/// <summary>
-		/// TIME_LIMIT is not in this list; the caller counts a solve stopped by the time limit as
-		/// feasible only when it found an incumbent.
+		/// A solve stopped by the time limit counts as feasible only when it found an incumbent.
 		/// </summary>
-		private bool isSolutionFeasible(int status)
+		private bool isSolutionFeasible(int status, GRBModel gModel)
 		{
 			return status == GRB.Status.OPTIMAL
 				|| status == GRB.Status.SUBOPTIMAL
-				|| status == GRB.Status.SOLUTION_LIMIT;
+				|| status == GRB.Status.SOLUTION_LIMIT
+				|| (status == GRB.Status.TIME_LIMIT && gModel.Get(GRB.IntAttr.SolCount) > 0);
 		}
 		
 		private string getStatusString(GRBModel gModel)

@@ -157,7 +157,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
         private Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling.SolverResult createResultVariables(GRBModel gModel, TimeSpan solveTime, TimeSpan readModelTime)
         {
             var status = gModel.Get(GRB.IntAttr.Status);
-            var result = new Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling.SolverResult(Name, isSolutionFeasible(status) || (status == GRB.Status.TIME_LIMIT && gModel.Get(GRB.IntAttr.SolCount) > 0),
+            var result = new Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandling.SolverResult(Name, isSolutionFeasible(status, gModel),
                 status == GRB.Status.OPTIMAL ? SolverStatus.Optimal
                 : status == GRB.Status.INFEASIBLE ? SolverStatus.Infeasible
                 : status == GRB.Status.SUBOPTIMAL ? SolverStatus.Suboptimal
@@ -232,11 +232,12 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             }
         }
 
-        private bool isSolutionFeasible(int status)
+        private bool isSolutionFeasible(int status, GRBModel gModel)
         {
             // SUBOPTIMAL and SOLUTION_LIMIT count as feasible because a usable solution exists
-            // even if not proven optimal.
-            return status == GRB.Status.OPTIMAL || status == GRB.Status.SUBOPTIMAL || status == GRB.Status.SOLUTION_LIMIT;
+            // even if not proven optimal; TIME_LIMIT only when an incumbent was found.
+            return status == GRB.Status.OPTIMAL || status == GRB.Status.SUBOPTIMAL || status == GRB.Status.SOLUTION_LIMIT
+                || (status == GRB.Status.TIME_LIMIT && gModel.Get(GRB.IntAttr.SolCount) > 0);
         }
 
         /// <summary>

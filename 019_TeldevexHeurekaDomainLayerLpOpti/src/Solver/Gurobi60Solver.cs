@@ -139,7 +139,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             string statusString = getStatusString(gModel, out solverStatus);
            
             //Create return object
-            SolverResult returnValue = new SolverResult(Name, isSolutionFeasible(status) || (status == GRB.Status.TIME_LIMIT && gModel.Get(GRB.IntAttr.SolCount) > 0), solverStatus)
+            SolverResult returnValue = new SolverResult(Name, isSolutionFeasible(status, gModel), solverStatus)
             {
                 ReadModelTime = readModelTime,
                 SolvingTime = solveTime,
@@ -216,11 +216,12 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             }
         }
 
-        private bool isSolutionFeasible(int status)
+        private bool isSolutionFeasible(int status, GRBModel gModel)
         {
             // SOLUTION_LIMIT is feasible but maps to Undefined. TIME_LIMIT maps to Timeout and
-            // yields values only when the caller finds an incumbent.
-            return ((status == GRB.Status.OPTIMAL) || (status == GRB.Status.SUBOPTIMAL) || (status == GRB.Status.SOLUTION_LIMIT));
+            // is feasible only when an incumbent was found.
+            return ((status == GRB.Status.OPTIMAL) || (status == GRB.Status.SUBOPTIMAL) || (status == GRB.Status.SOLUTION_LIMIT)
+                || (status == GRB.Status.TIME_LIMIT && gModel.Get(GRB.IntAttr.SolCount) > 0));
         }
 
         /// <summary>

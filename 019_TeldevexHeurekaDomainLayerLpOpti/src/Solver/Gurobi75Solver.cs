@@ -150,7 +150,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             string statusString = getStatusString(gModel, out solverStatus);
            
             //Create return object
-            SolverResult returnValue = new SolverResult(Name, isSolutionFeasible(status) || (status == GRB.Status.TIME_LIMIT && gModel.Get(GRB.IntAttr.SolCount) > 0), solverStatus)
+            SolverResult returnValue = new SolverResult(Name, isSolutionFeasible(status, gModel), solverStatus)
             {
                 ReadModelTime = readModelTime,
                 SolvingTime = solveTime,
@@ -242,11 +242,12 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 
         /// <summary>
         /// SOLUTION_LIMIT counts as feasible here but maps to SolverStatus.Undefined. TIME_LIMIT
-        /// maps to Timeout and counts as feasible only with an incumbent, checked by the caller.
+        /// maps to Timeout and counts as feasible only with an incumbent.
         /// </summary>
-        private bool isSolutionFeasible(int status)
+        private bool isSolutionFeasible(int status, GRBModel gModel)
         {
-            return ((status == GRB.Status.OPTIMAL) || (status == GRB.Status.SUBOPTIMAL) || (status == GRB.Status.SOLUTION_LIMIT));
+            return ((status == GRB.Status.OPTIMAL) || (status == GRB.Status.SUBOPTIMAL) || (status == GRB.Status.SOLUTION_LIMIT)
+                || (status == GRB.Status.TIME_LIMIT && gModel.Get(GRB.IntAttr.SolCount) > 0));
         }
 
         /// <summary>

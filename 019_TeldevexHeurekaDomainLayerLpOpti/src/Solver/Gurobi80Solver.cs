@@ -117,9 +117,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             SolverStatus solverStatus;
             string statusString = getStatusString(gModel, out solverStatus);
 
-            bool feasible = isSolutionFeasible(optimizationStatus)
-                            || (optimizationStatus == GRB.Status.TIME_LIMIT && gModel.Get(GRB.IntAttr.SolCount) > 0);
-            result = new SolverResult(Name, feasible, solverStatus)
+            result = new SolverResult(Name, isSolutionFeasible(optimizationStatus, gModel), solverStatus)
                      {ReadModelTime = readModelTime, SolvingTime = solveTime, Status = statusString};
 
             // The dialog only appears for infeasible or unbounded statuses, and it blocks the
@@ -197,12 +195,13 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 
         /// <summary>
         /// SOLUTION_LIMIT is treated as feasible because the solver stopped after finding a
-        /// solution.
+        /// solution; TIME_LIMIT only when an incumbent was found.
         /// </summary>
-        private bool isSolutionFeasible(int status)
+        private bool isSolutionFeasible(int status, GRBModel gModel)
         {
             if (status == GRB.Status.OPTIMAL || status == GRB.Status.SUBOPTIMAL 
-                || status == GRB.Status.SOLUTION_LIMIT)
+                || status == GRB.Status.SOLUTION_LIMIT
+                || (status == GRB.Status.TIME_LIMIT && gModel.Get(GRB.IntAttr.SolCount) > 0))
             {
                 return true;
             }

@@ -162,8 +162,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
         private SolverResult createResultVariables(GRBModel gModel, TimeSpan solveTime, TimeSpan readModelTime)
         {
             var status = gModel.Get(GRB.IntAttr.Status);
-            var result = new SolverResult(SolverType.Gurobi, isSolutionFeasible(status)
-                            || (status == GRB.Status.TIME_LIMIT && gModel.Get(GRB.IntAttr.SolCount) > 0))
+            var result = new SolverResult(SolverType.Gurobi, isSolutionFeasible(status, gModel))
                         {
                             ReadModelTime = readModelTime,
                             SolvingTime = solveTime,
@@ -239,7 +238,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             }
         }
 
-        private bool isSolutionFeasible(int status)
+        private bool isSolutionFeasible(int status, GRBModel gModel)
         {
             switch (status)
             {
@@ -248,8 +247,9 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                     return true;
             }
             // Stopping at the solution limit still leaves a usable incumbent, so that status
-            // counts as feasible; TIME_LIMIT counts only with an incumbent, checked by the caller.
-            return status == GRB.Status.SOLUTION_LIMIT;
+            // counts as feasible; TIME_LIMIT counts only with an incumbent.
+            return status == GRB.Status.SOLUTION_LIMIT
+                || (status == GRB.Status.TIME_LIMIT && gModel.Get(GRB.IntAttr.SolCount) > 0);
         }
 
         private string getStatusString(GRBModel gModel)

@@ -252,12 +252,9 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 
         private IntPtr readModelFromFile(string inputFile, string dataFile, string options, int verbose)
         {
-            // This lp is deleted before it is overwritten by read_XLI below.
-            IntPtr lp = LpSolve.make_lp(0, 0);
+            IntPtr lp = IntPtr.Zero;
             try
             {
-                if (lp != IntPtr.Zero)
-                    LpSolve.delete_lp(lp);
                 lp = LpSolve.read_XLI(_xliCplex, inputFile, dataFile, options, verbose);
             }
             catch (StackOverflowException e)

@@ -97,7 +97,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             prosta problemStatus;
             // The integer solution is queried for models with integer variables, otherwise the
             // basic solution.
-            task.getsolutionstatus(getSolutionType(task), out problemStatus, out solutionStatus);
+            var solType = getSolutionType(task);
+            task.getsolutionstatus(solType, out problemStatus, out solutionStatus);
 
             // Feasibility depends only on the solution status, while the response code affects
             // just the status text.
@@ -110,7 +111,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             
             if (result.Feasible)
             {
-                getOptimizationResults(task, result);
+                getOptimizationResults(task, result, solType);
             }
 
             return result;
@@ -123,10 +124,9 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
             return numIntVars > 0 ? soltype.itg : soltype.bas;
         }
 
-        private void getOptimizationResults(Task task, SolverResult result)
+        private void getOptimizationResults(Task task, SolverResult result, soltype solType)
         {
 
-            var solType = getSolutionType(task);
             int numVars = task.getnumvar();
             double[] x = new double[numVars];
             task.getsolutionslice(solType, solitem.xx, 0, numVars, x);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 
 namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 {
@@ -19,15 +18,15 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
         private const string X86Extension = "_x86.dll";
         private const string X64Extension = "_x64.dll";
         /// <summary>
-        /// Interlocked.Exchange lets only the first caller copy the files. Concurrent
+        /// The lock lets only the first caller copy the files. Concurrent
         /// callers wait until that copy has finished.
         /// </summary>
         public static void VerifyFilesAvailable()
         {
             lock (syncRoot)
             {
-                int initializedThisRun = Interlocked.Exchange(ref firstRun, 1);
-                if (initializedThisRun == 1) return;
+                if (firstRun == 1) return;
+                firstRun = 1;
                 SolverFiles.ForEach(verifyFile);
             }
         }
