@@ -312,10 +312,11 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 							// A sheet is loaded again only when it differs from the one drawn
 							// last, so neighbouring tiles cut from one sheet reuse the loaded
 							// bitmap.
-							if (tmpWorldFile.fileName.Replace(".tfw",".tif") != oldFile)
+							string imagePath = Path.ChangeExtension(tmpWorldFile.fileName, ".tif");
+							if (imagePath != oldFile)
 							{
 								bmpOld.Dispose();
-								bmpOld = new Bitmap(Path.ChangeExtension(tmpWorldFile.fileName, ".tif"));
+								bmpOld = new Bitmap(imagePath);
 							}
 
 							// This is the offset of the tile's corner inside the sheet, in pixels.
@@ -328,7 +329,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 							Rectangle destRect = new Rectangle(0,0,pixelSize,pixelSize);
 							g.DrawImage(bmpOld,destRect,cropRect,GraphicsUnit.Pixel);
 
-							oldFile = tmpWorldFile.fileName.Replace(".tfw",".tif");
+							oldFile = imagePath;
 						}
 						// The key set lists which level one tiles exist; the next level looks
 						// files up here by full path. Hashtable.Add throws on a duplicate key, and

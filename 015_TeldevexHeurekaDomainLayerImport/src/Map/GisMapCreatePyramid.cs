@@ -296,9 +296,10 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
                             // The bitmap is reloaded only when the file changes from the one drawn
                             // just before. Consecutive draws from the same image reuse it, even
                             // across tiles.
-                            if (aWldFile.fileName.Replace(".tfw", ".tif") != lastImageFileName) {
+                            string imagePath = System.IO.Path.ChangeExtension(aWldFile.fileName, ".tif");
+                            if (imagePath != lastImageFileName) {
                                 lastImage.Dispose();
-                                lastImage = new Bitmap(System.IO.Path.ChangeExtension(aWldFile.fileName, ".tif"));
+                                lastImage = new Bitmap(imagePath);
                             }
 
                             // These are pixel offsets of the tile's upper-left corner inside the
@@ -314,7 +315,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
 
                             graph.DrawImage(lastImage, destRect, srcRect, GraphicsUnit.Pixel);
 
-                            lastImageFileName = aWldFile.fileName.Replace(".tfw", ".tif");
+                            lastImageFileName = imagePath;
                         }
                         // Save the image.
 
@@ -483,8 +484,6 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
                         // cleanup
                         tileImage.Dispose();
                         graph.Dispose();
-                        tileImage = null;
-                        graph = null;
                         System.GC.Collect();
                         System.GC.WaitForPendingFinalizers();
                     } else {

@@ -249,8 +249,8 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
             double pixelSizeX = parameters.pixelSizeXdirection;
             double pixelSizeY = parameters.pixelSizeYdirection;
 
-            _numberOfColsLevelOne = Convert.ToInt32(Math.Ceiling(Convert.ToDouble(_xMax - _xMin + parameters.imageWidth * Math.Abs(parameters.pixelSizeXdirection)) / (pixelSize * Math.Abs(parameters.pixelSizeXdirection))));
-            _numberOrRowsLevelOne = Convert.ToInt32(Math.Ceiling(Convert.ToDouble(_yMax - _yMin + parameters.imageHeight * Math.Abs(parameters.pixelSizeYdirection)) / (pixelSize * Math.Abs(parameters.pixelSizeYdirection))));
+            _numberOfColsLevelOne = Convert.ToInt32(Math.Ceiling((_xMax - _xMin) / (pixelSize * Math.Abs(parameters.pixelSizeXdirection))));
+            _numberOrRowsLevelOne = Convert.ToInt32(Math.Ceiling((_yMax - _yMin) / (pixelSize * Math.Abs(parameters.pixelSizeYdirection))));
 
             _filesPastLevel = new Hashtable();
             _filesToImport = new ArrayList();
@@ -320,10 +320,11 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
                             parameters = (worldFile)aktueltArray[a];
                             // The source bitmap is reloaded only when the image changes from the
                             // one drawn last, so consecutive tiles from the same image reuse it.
-                            if (parameters.fileName.Replace(".tfw", ".tif") != filename)
+                            string imagePath = Path.ChangeExtension(parameters.fileName, ".tif");
+                            if (imagePath != filename)
                             {
                                 importBitmap.Dispose();
-                                importBitmap = new Bitmap(Path.ChangeExtension(parameters.fileName, ".tif"));
+                                importBitmap = new Bitmap(imagePath);
                             }
 
                             // Pixel offset of the tile's top-left corner inside the source image.
@@ -334,7 +335,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
                             Rectangle sectorToCopy = new Rectangle(xStart, yStart, pixelSize, pixelSize);
                             Rectangle destinationSector = new Rectangle(0, 0, pixelSize, pixelSize);
                             gra1.DrawImage(importBitmap, destinationSector, sectorToCopy, GraphicsUnit.Pixel);
-                            filename = parameters.fileName.Replace(".tfw", ".tif");
+                            filename = imagePath;
                         }
                         // Keys are full paths. The next level checks these keys to decide which
                         // child tiles exist, so this path format must match the one built in

@@ -41,9 +41,10 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
         }
 
         /// <summary>
-        /// Reads the index names used by the Periods, TreatmentUnits and Alternatives sets so
-        /// generated constraint text matches the model. Periods needs a second index besides its
-        /// default, because the adjacency constraint ranges over two periods at once.
+        /// Reads the index names used by the Periods, TreatmentUnits, Alternatives, Cliques and
+        /// HarvestClusters sets so generated constraint text matches the model. Periods needs a
+        /// second index besides its default, because the adjacency constraint ranges over two
+        /// periods at once.
         /// </summary>
         private void findDefaultIndices()
         {
@@ -90,6 +91,16 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
             {
                 alternativesDefaultIndex = currentSet.DefaultIndex;
             }
+            currentSet = (DatabaseSet)_model.Sets.Find("SpecialName", cliquesSpecialName);
+            if (currentSet != null)
+            {
+                cliquesDefaultIndex = currentSet.DefaultIndex;
+            }
+            currentSet = (DatabaseSet)_model.Sets.Find("SpecialName", harvestClustersSpecialName);
+            if (currentSet != null)
+            {
+                harvestClustersDefaultIndex = currentSet.DefaultIndex;
+            }
         }
 
         public override void Do()
@@ -121,10 +132,6 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
                 cliquesSet.SpecialName = cliquesSpecialName;
                 _model.Sets.Add(cliquesSet);
             }
-            else
-            {
-                cliquesDefaultIndex = ((DatabaseSet)_model.Sets.Find("SpecialName", cliquesSpecialName)).DefaultIndex;
-            }
             if (_model.Sets.Find("SpecialName", harvestClustersSpecialName) == null)
             {
                 harvestClustersSet = new HeurekaForestSet("harvestClusters", harvestClustersDefaultIndex, HeurekaForestSet.HeurekaSetType.HarvestClusters, _model);
@@ -136,10 +143,6 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
                 harvestClustersSet.DataType = DataType.Integer;
                 harvestClustersSet.SpecialName = harvestClustersSpecialName;
                 _model.Sets.Add(harvestClustersSet);
-            }
-            else
-            {
-                harvestClustersDefaultIndex = ((DatabaseSet)_model.Sets.Find("SpecialName", harvestClustersSpecialName)).DefaultIndex;
             }
 
             // Create cliques and clusters parameters

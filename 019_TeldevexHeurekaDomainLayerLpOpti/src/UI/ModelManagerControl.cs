@@ -899,11 +899,13 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
         }
 
         /// <summary>
-        /// Searches parentFolder and all its subfolders for fileName. Path.Combine throws on a null
-        /// parentFolder, so the folder must already be set.
+        /// Searches parentFolder and all its subfolders for fileName. A null parentFolder (a folder
+        /// not set) holds no file.
         /// </summary>
         private static bool fileExistInTree(string parentFolder, string fileName)
         {
+            if (parentFolder == null) return false;
+
             // Check if file exist in parent directory
             if (File.Exists(Path.Combine(parentFolder, fileName)))
             {
@@ -964,11 +966,10 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
 
             // Check if model with name already exist, increment number if it do
             // Create new incremented name
-            while ((_commonFolder != null && fileExistInTree(_commonFolder, name + "." + ModelManager.ModelExtension))
-                || (_projectModelsFolder != null && fileExistInTree(_projectModelsFolder, name + "." + ModelManager.ModelExtension)))
+            while (fileExistInTree(_commonFolder, name + "." + ModelManager.ModelExtension)
+                || fileExistInTree(_projectModelsFolder, name + "." + ModelManager.ModelExtension))
             {
-                string s1 = e.WizardModel ? "WizardModel " : "Model ";
-                name = s1 + count++;
+                name = s + count++;
             }
 
             newModel.FileName = Path.Combine(newDirectory, name + "." + ModelManager.ModelExtension);

@@ -131,6 +131,9 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
         private void saveValues()
         {
 			var config = ModelManager.Configuration;
+            // Convert uses the current culture, matching the ToString calls in loadValues. Empty
+            // or non-numeric text throws here, before any key is set and before DialogResult is
+            // assigned.
             double absoluteMipGap = Convert.ToDouble(_absoluteMipGapNumEdit.Text);
             double relativeMipGap = Convert.ToDouble(_relativeMipGapNumEdit.Text);
             int timeLimit = Convert.ToInt32(_timeLimitNumEdit.Text);
@@ -153,9 +156,6 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
             config.SetDouble(CommonSolveParametersEnum.RelativeMipGap.ToString(),
                 relativeMipGap);
 
-            // Convert uses the current culture, matching the ToString calls in loadValues. Empty
-            // or non-numeric text throws at the top of this method, before any key is set and
-            // before DialogResult is assigned.
             config.SetInt32(CommonSolveParametersEnum.TimeLimit.ToString(),
                 timeLimit);
         }

@@ -23,7 +23,6 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI {
         private DatabaseSet _periodSet;
         private DatabaseSet _rowNoSet;
         string _generatedParameterName;
-        private ResultPropertyState _resultPropertyState;
 
         public ParameterWizard(Model activeModel) {
             if (activeModel == null) {
@@ -283,11 +282,11 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI {
 
         private class ResultPropertyState : ParameterWizardStateBase {
             public ResultPropertyState(ParameterWizardStateBase previousState) : base(previousState.Wizard, previousState) {
-                if (Wizard._resultPropertyState != null) {
-                    Wizard.resultControl1.SelectionChanged -= new EventHandler(Wizard._resultPropertyState.resultControl1_SelectionChanged);
-                }
-                Wizard._resultPropertyState = this;
                 Wizard.resultControl1.SelectionChanged += new EventHandler(resultControl1_SelectionChanged);
+            }
+            protected override void DoBack() {
+                Wizard.resultControl1.SelectionChanged -= new EventHandler(resultControl1_SelectionChanged);
+                base.DoBack();
             }
             void resultControl1_SelectionChanged(object sender, EventArgs e) {
                 updateFinishStatus();

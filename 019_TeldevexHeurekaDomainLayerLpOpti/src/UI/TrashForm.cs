@@ -213,13 +213,9 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
         /// <param name="treeControl"></param>
         private void removeNodes(TreeControl treeControl)
         {
-            SelectedNodeCollection selectedNodes = treeViewTrash.SelectedNodes;
-            List<TrashNode> tNodesToDelete = new List<TrashNode>();
-
             // The trash tree holds clones, so selected nodes are matched to trash entries
             // by their position in the trash tree.
-            tNodesToDelete.AddRange(selectedTrashNodes());
-            foreach (TrashNode t in tNodesToDelete)
+            foreach (TrashNode t in selectedTrashNodes())
                 _trashCan.Remove(t);
 
             bindtreeViewTrash();
@@ -233,9 +229,11 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
         {
             List<TrashNode> result = new List<TrashNode>();
             foreach (Node n in treeViewTrash.SelectedNodes)
-                for (int i = 0; i < treeViewTrash.Nodes.Count && i < _trashCan.Count; i++)
-                    if (treeViewTrash.Nodes[i] == n && !result.Contains(_trashCan[i]))
-                        result.Add(_trashCan[i]);
+            {
+                int i = treeViewTrash.Nodes.IndexOf(n);
+                if (i >= 0 && i < _trashCan.Count)
+                    result.Add(_trashCan[i]);
+            }
             return result;
         }
 
@@ -282,17 +280,15 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
             List<TrashNode> selected = selectedTrashNodes();
             foreach (TrashNode t in _trashCan)
             {
+                // Matching is by position for the same reason as in removeNodes.
+                if (selected.Contains(t))
                 {
-                    // Matching is by position for the same reason as in removeNodes.
-                    if (selected.Contains(t))
-                    {
-                        string path = t.FullPath;
-                        tv = t.TreeView;
-                        SuspendLayout();
-                        recoverNode(path, tv, t);
-                        sortTreeView(treeViewTrash.Nodes);
-                        ResumeLayout();
-                    }
+                    string path = t.FullPath;
+                    tv = t.TreeView;
+                    SuspendLayout();
+                    recoverNode(path, tv, t);
+                    sortTreeView(treeViewTrash.Nodes);
+                    ResumeLayout();
                 }
             }
             _trashCan.RemoveAll(MarkedRecovered);
