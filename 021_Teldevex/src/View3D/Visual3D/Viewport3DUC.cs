@@ -109,18 +109,7 @@ namespace View3D.Visual3D
             {
                 // cheap trick to clear view
                 _lastCameraPosition = Vector3.Empty;
-                // Geometries and textures belong to the old device, so they are disposed before
-                // the device itself.
-                if (_device != null)
-                {
-                    WaitForTextureLoading();
-                    TheGeometryFactory.Instance().DisposeGeometries();
-                    TextureFactory.Instance().DisposeTextures();
-                    _texturesLoadingStarted = false;
-                    _device.Dispose();
-                    _device = null;
-                    
-                }
+                ReleaseDevice();
                 presentParams.Windowed = true;
                 presentParams.SwapEffect = SwapEffect.Discard;
                 presentParams.EnableAutoDepthStencil = true;
@@ -192,6 +181,21 @@ namespace View3D.Visual3D
             {
                 _loadingThread.Join();
                 _loadingThread = null;
+            }
+        }
+
+        private void ReleaseDevice()
+        {
+            // Geometries and textures belong to the old device, so they are disposed before
+            // the device itself.
+            if (_device != null)
+            {
+                WaitForTextureLoading();
+                TheGeometryFactory.Instance().DisposeGeometries();
+                TextureFactory.Instance().DisposeTextures();
+                _texturesLoadingStarted = false;
+                _device.Dispose();
+                _device = null;
             }
         }
 
@@ -806,14 +810,7 @@ namespace View3D.Visual3D
                 {
                     _vfmanager.VisualForestChanged -= _vfmanager_VisualForestChanged;
                 }
-                if (_device != null)
-                {
-                    WaitForTextureLoading();
-                    TheGeometryFactory.Instance().DisposeGeometries();
-                    TextureFactory.Instance().DisposeTextures();
-                    _device.Dispose();
-                    _device = null;
-                }
+                ReleaseDevice();
             }
             base.Dispose(disposing);
         }

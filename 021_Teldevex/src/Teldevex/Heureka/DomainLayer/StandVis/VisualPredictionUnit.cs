@@ -19,8 +19,6 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
         public VisualPredictionUnit(float x, float y, float radius)
         {
             _circ = new CircleF(x, y, radius);
-            // A single pen is shared by all plots and reused for every Draw.
-            if (_drawPen == null) _drawPen = new Pen(Color.Black, -1f);
         }
         public virtual void Draw(Graphics g)
         {
@@ -28,7 +26,8 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
         }
 
         private CircleF _circ;
-        private static Pen _drawPen;
+        // A single pen is shared by all plots and reused for every Draw.
+        private static readonly Pen _drawPen = new Pen(Color.Black, -1f);
     }
 
     /// <summary>

@@ -296,8 +296,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
                 random = new Random();
             // radomize picture of forestpicture where to put
             double minimumX = poly.Geometry.EnvelopeInternal.MinX;
-            double minimumY = poly.Geometry.EnvelopeInternal.MinY;
-            minimumY += poly.Geometry.EnvelopeInternal.Height;
+            double maximumY = poly.Geometry.EnvelopeInternal.MaxY;
 
             PointF p = new PointF(0f, 0f);
 
@@ -310,7 +309,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
                     return new PointF((float)(poly.Geometry.EnvelopeInternal.Width / 2.0), (float)(poly.Geometry.EnvelopeInternal.Height / 2.0));
                 }
                 p = new PointF((float)(random.NextDouble() * poly.Geometry.EnvelopeInternal.Width), (float)(random.NextDouble() * poly.Geometry.EnvelopeInternal.Height));
-            } while (!VisualForestManager.CurrentPolygon.IsPointInside(new BaseLayer.Geometry2d.PointD(minimumX + p.X, minimumY - p.Y)) || getDistanceToClosestTree(p, dist, raster) <= dist);
+            } while (!VisualForestManager.CurrentPolygon.IsPointInside(new BaseLayer.Geometry2d.PointD(minimumX + p.X, maximumY - p.Y)) || getDistanceToClosestTree(p, dist, raster) <= dist);
 
             return p;
         }

@@ -35,7 +35,6 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
         private bool _littleEndian;
         private byte[] _fileData; //_fileData contains the data of the read image
         private byte[] _previousStripBytes;
-        private int _imageWidth;
         
 
         /// <summary>
@@ -431,8 +430,6 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
                     throw new InvalidDataException("Invalid image dimensions");
                 }
 
-                this._imageWidth = width;
-
                 //Image array
                 Color[] pixels = new Color[checked(width * height)];
 
@@ -469,7 +466,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
               
                     Array.Copy(this._fileData, offset, stripBytes, 0, byteCount);
                     this.insertPixelData(pixels, stripBytes, ref currentpixeloffset,
-                                            bitsPerSampleValue, samplesPerPixel1, photoTypeValue);
+                                            bitsPerSampleValue, samplesPerPixel1, photoTypeValue, width);
                 }
 
 
@@ -587,9 +584,10 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
         /// <param name="bitsPerSample"></param>
         /// <param name="samplesPerPixel"></param>
         /// <param name="photoType"></param>
+        /// <param name="width"></param>
         private void insertPixelData(
             Color[] pixels, byte[] stripBytes, ref int currentOffset, int bitsPerSample, 
-            int samplesPerPixel, int photoType)
+            int samplesPerPixel, int photoType, int width)
         {
             bool invertColors = photoType == 0;
             bool isGrayScale = photoType < 2;
@@ -604,7 +602,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
                     foreach (int color in colors)
                     {
                         pixels[currentOffset++] = Color.FromArgb(color, color, color);
-                        if (currentOffset % this._imageWidth == 0)
+                        if (currentOffset % width == 0)
                         {
                             break;
                         }

@@ -265,7 +265,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual3D
         {
             // A negative OriginalId is made positive so the modulo gives a valid index. The array
             // here is null if loadDeadTextures found no files, and then the living tree texture is used.
-            if (_textureDead == null || _textureDeadSizes == null)
+            if (_textureDead == null)
                 return Texture(t, out textureSize);
             textureSize = _textureDeadSizes[Math.Abs(t.OriginalId) % _textureDead.Length];
             return _textureDead[Math.Abs(t.OriginalId) % _textureDead.Length];

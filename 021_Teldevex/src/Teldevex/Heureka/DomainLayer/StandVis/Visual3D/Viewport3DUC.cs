@@ -140,17 +140,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual3D
             try
             {
                 _lastCameraPosition = Vector3.Zero;
-                if (_device != null)
-                {
-                    // Geometries and textures were created on the old device, so they are released
-                    // before it, and the textures load again on the new one.
-                    WaitForTextureLoading();
-                    TheGeometryFactory.Instance().DisposeGeometries();
-                    TextureFactory.Instance().DisposeTextures();
-                    _texturesLoadingStarted = false;
-                    _device.Dispose();
-                    _device = null;
-                }
+                ReleaseDevice();
 
                 _presentParams.Windowed = true;
                 _presentParams.SwapEffect = SwapEffect.Discard;
@@ -225,6 +215,21 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual3D
             {
                 _loadingThread.Join();
                 _loadingThread = null;
+            }
+        }
+
+        private void ReleaseDevice()
+        {
+            if (_device != null)
+            {
+                // Geometries and textures were created on the old device, so they are released
+                // before it, and the textures load again on a new one.
+                WaitForTextureLoading();
+                TheGeometryFactory.Instance().DisposeGeometries();
+                TextureFactory.Instance().DisposeTextures();
+                _texturesLoadingStarted = false;
+                _device.Dispose();
+                _device = null;
             }
         }
 
@@ -753,14 +758,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual3D
                 {
                     _vfmanager.VisualForestChanged -= _vfmanager_VisualForestChanged;
                 }
-                if (_device != null)
-                {
-                    WaitForTextureLoading();
-                    TheGeometryFactory.Instance().DisposeGeometries();
-                    TextureFactory.Instance().DisposeTextures();
-                    _device.Dispose();
-                    _device = null;
-                }
+                ReleaseDevice();
             }
             base.Dispose(disposing);
         }
