@@ -637,7 +637,6 @@ namespace Teldevex.Heureka.DomainLayer.StratificationPackage
       _row.TableGuid = this.Table.Guid;
       _row.DomainData = getDomainBytes(this);
       _row.Name = Name;
-      _row.HasDefaultTable = HasDefaultTable;
     }
 
     internal void addRowToDataset()

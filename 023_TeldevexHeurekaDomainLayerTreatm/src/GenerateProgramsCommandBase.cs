@@ -101,6 +101,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
         #region Interface Implementations
         public override void Do()
         {
+            SelectResultTypesDialog selectResTypeDialog = null;
             try
             {
                 // The checks run in this order and stop at the first failure; each failing check
@@ -123,13 +124,10 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
                 if (!TargetDbIsValid())
                     return;
 
-                SelectResultTypesDialog selectResTypeDialog = getSelectResultTypesDialog(pricelist); 
+                selectResTypeDialog = getSelectResultTypesDialog(pricelist); 
                 
                 if (selectResTypeDialog.ShowDialog() == DialogResult.Cancel)
-                {
-                    selectResTypeDialog.Dispose();
                     return;
-                }
 
                 string simulationName = selectResTypeDialog.SimulationName;
 
@@ -155,7 +153,6 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
                     new SaveProjectCommand((Project)_simulationManager.Project).Do();
 
                 IDictionary<Type, IList<ResultProperty>> selectedResults = selectResTypeDialog.ResultControl.GetSelectedTypesAndResultProperties(); 
-                selectResTypeDialog.Dispose();
                 
                 // The output window is opened before the long operations so their output is
                 // visible while they run.
@@ -226,6 +223,10 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.UI
                 if (_updateStatus != null)
                     _updateStatus("Treatment Program Generation Failed");
                 new ErrorDialog(e, true).ShowDialog();
+            }
+            finally
+            {
+                selectResTypeDialog?.Dispose();
             }
         }
 

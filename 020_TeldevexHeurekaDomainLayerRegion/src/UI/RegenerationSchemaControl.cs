@@ -49,8 +49,6 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework.UI
             {
                 foreach (NumEdit old in _textBoxes.Values)
                 {
-                    old.TextChanged -= new EventHandler(regenerationSchema_TextChanged);
-                    this.Controls.Remove(old);
                     old.Dispose();
                 }
             }

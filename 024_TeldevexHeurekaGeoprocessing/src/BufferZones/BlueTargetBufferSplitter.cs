@@ -77,11 +77,7 @@ namespace Teldevex.Heureka.Geoprocessing.BufferZones
                     {
                         IGeometry buffer_geom = gpr.Reduce(buffer.Geometry);
 
-                        IGeometry intersection = stand_geom.Intersection(buffer_geom);
-                        if (intersection != null && intersection.OgcGeometryType == OgcGeometryType.GeometryCollection)
-                        {
-                            intersection = intersection.Buffer(0);
-                        }
+                        IGeometry intersection = polygonalIntersection(stand_geom, buffer_geom);
                         if (intersection != null)
                         {
                             // Point or line intersections from touching edges are dropped; only

@@ -125,11 +125,7 @@ namespace Teldevex.Heureka.Geoprocessing.BufferZones
 
                 // Line or point results, from stands that only touch the buffer, fail the type
                 // test below. Those stands are kept whole as not affected.
-                IGeometry intersectionGeom = partGeom.Intersection(bufferNtsGeom);
-                if (intersectionGeom != null && intersectionGeom.OgcGeometryType == OgcGeometryType.GeometryCollection)
-                {
-                    intersectionGeom = intersectionGeom.Buffer(0);
-                }
+                IGeometry intersectionGeom = polygonalIntersection(partGeom, bufferNtsGeom);
                 // Area is compared with _minArea in map units squared. With the default 10, a 9.5
                 // overlap leaves the stand untouched.
                 if (intersectionGeom != null && (intersectionGeom.OgcGeometryType == OgcGeometryType.Polygon ||
@@ -332,6 +328,20 @@ namespace Teldevex.Heureka.Geoprocessing.BufferZones
         }
 
         /// <summary>
+        /// Intersection of a and b. A GeometryCollection result is turned into polygons with a
+        /// zero-distance buffer, which drops its point and line parts.
+        /// </summary>
+        protected static IGeometry polygonalIntersection(IGeometry a, IGeometry b)
+        {
+            IGeometry intersection = a.Intersection(b);
+            if (intersection != null && intersection.OgcGeometryType == OgcGeometryType.GeometryCollection)
+            {
+                intersection = intersection.Buffer(0);
+            }
+            return intersection;
+        }
+
+        /// <summary>
         /// With no handler attached, only the message is rethrown; the original type and stack
         /// trace are lost.
         /// </summary>
@@ -457,12 +467,7 @@ namespace Teldevex.Heureka.Geoprocessing.BufferZones
                 // the part areas of all items. Overlapping inputs are therefore counted twice.
                 Geometry = BufferCreator
                     .UnionUsingBufferOp(features.Select(s => s.Geometry).ToList(), 0);
-                PartArea = features[0].PartArea;
-
-                for (int i = 1; i < features.Count; i++)
-                {
-                    PartArea += features[i].PartArea;
-                }
+                PartArea = features.Sum(f => f.PartArea);
                 return this;
             }
 

@@ -264,21 +264,15 @@ namespace Teldevex.Heureka.Geoprocessing.UI.BufferZones {
             // path, which empties the combo and disables Run.
             if (_standShapeFile != standPolygonFileEdit.Text) {
                 _standFeatureSet = null;
-                if (File.Exists(standPolygonFileEdit.Text)) {
+                if (File.Exists(standPolygonFileEdit.Text) && string.IsNullOrEmpty(ShapeFilesExists.CheckMissingFiles(standPolygonFileEdit.Text))) {
                     _standShapeFile = standPolygonFileEdit.Text;
-                    if (string.IsNullOrEmpty(ShapeFilesExists.CheckMissingFiles(_standShapeFile))) {
-                        populateShapeFileColumnNames();
-                        // The stand file's projection is adopted only when no projection was
-                        // passed in or chosen.
-                        if (StandFeatureSet != null && _selectedProjection == null) {
-                            _selectedProjection = StandFeatureSet.Projection;
-                            updateProjectionTextBox();
-                            updateInputDataProjections(_selectedProjection);
-                        }
-                    }
-                    else {
-                        _standShapeFile = "";
-                        populateShapeFileColumnNames();
+                    populateShapeFileColumnNames();
+                    // The stand file's projection is adopted only when no projection was
+                    // passed in or chosen.
+                    if (StandFeatureSet != null && _selectedProjection == null) {
+                        _selectedProjection = StandFeatureSet.Projection;
+                        updateProjectionTextBox();
+                        updateInputDataProjections(_selectedProjection);
                     }
                 }
                 else {
@@ -298,7 +292,6 @@ namespace Teldevex.Heureka.Geoprocessing.UI.BufferZones {
                     populateStandIdPreview();
                 }
                 else {
-                    _standRegisterFile = "";
                     _csvFileMgr = null;
                 }
             }

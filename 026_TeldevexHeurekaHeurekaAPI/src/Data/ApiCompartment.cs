@@ -387,9 +387,6 @@ namespace Teldevex.Heureka.HeurekaAPI.Data
                     InitialState.MainSpecies = species;
                 }
 
-                if (siteData == null)
-                    throw new Exception("SiteData cannot be null");
-
                 
                 
                 // If climate is applied we need a special treatment unit engine
