@@ -342,9 +342,10 @@ namespace PlanStart.Tests
         }
 
         // The log tally's price list box with the last price list chosen: removing a price list
-        // from the project rebuilds the box, which keeps the last one chosen.
+        // from the project rebuilds the box, and the old index, now past its end, falls back to
+        // the last price list.
         [Fact]
-        public void TheLogTallyKeepsThePriceListChosenWhenAnEarlierOneIsRemoved()
+        public void TheLogTallyFallsBackToTheLastPriceListWhenTheListShrinks()
         {
             var project = NewProject("Stand");
             var first = new Teldevex.Heureka.DomainLayer.ValueModel.Pricelist("First");
