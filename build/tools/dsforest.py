@@ -14,7 +14,7 @@ import os, re, sys
 sys.path.insert(0, os.path.dirname(os.path.abspath(__file__)))
 import typeddataset as t
 
-D = '005_TeldevexHeurekaDomainLayer/src/Forest/DB/'
+D = 'Teldevex.Heureka.DomainLayer/src/Forest/DB/'
 SLICES = [D + 'dsForest.cs', D + 'dsForest.Designer.cs', D + 'dsForest.2.Designer.cs', D + 'dsForest.3.Designer.cs']
 slice_members = t.slice_members
 

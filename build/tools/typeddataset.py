@@ -25,17 +25,17 @@ ROOT = os.path.normpath(os.path.join(os.path.dirname(os.path.abspath(__file__)),
 
 # (xsd, C# namespace, output file, first-commit slices of the same class)
 DATASETS = [
-    ('007_TeldevexHeurekaDomainLayerImport/src/DB/ScenarioDataSet.xsd', 'Teldevex.Heureka.DomainLayer.ClimateModel.DB',
-     '007_TeldevexHeurekaDomainLayerImport/src/DB/ScenarioDataSet.Designer.cs', []),
-    ('015_TeldevexHeurekaDomainLayerImport/src/Map/dsGis.xsd', 'Teldevex.Heureka.DomainLayer',
-     '015_TeldevexHeurekaDomainLayerImport/src/Map/dsGis.Designer.cs', []),
-    ('017_TeldevexHeurekaDomainLayerImputa/src/ImputationDataSet.xsd', 'Teldevex.Heureka.DomainLayer.Imputation',
-     '017_TeldevexHeurekaDomainLayerImputa/src/ImputationDataSet.Tables.Designer.cs',
-     ['017_TeldevexHeurekaDomainLayerImputa/src/ImputationDataSet.Designer.cs']),
-    ('018_TeldevexHeurekaDomainLayerInvent/src/InventoryDataSet.xsd', 'Teldevex.Heureka.DomainLayer.Inventory',
-     '018_TeldevexHeurekaDomainLayerInvent/src/InventoryDataSet.Designer.cs', []),
-    ('022_TeldevexHeurekaDomainLayerStrati/src/StratificationDataSet.xsd', 'Teldevex.Heureka.DomainLayer.StratificationPackage',
-     '022_TeldevexHeurekaDomainLayerStrati/src/StratificationDataSet.Designer.cs', []),
+    ('Teldevex.Heureka.DomainLayer.Import.ClimateScenario/src/DB/ScenarioDataSet.xsd', 'Teldevex.Heureka.DomainLayer.ClimateModel.DB',
+     'Teldevex.Heureka.DomainLayer.Import.ClimateScenario/src/DB/ScenarioDataSet.Designer.cs', []),
+    ('Teldevex.Heureka.DomainLayer.Import.GIS/src/Map/dsGis.xsd', 'Teldevex.Heureka.DomainLayer',
+     'Teldevex.Heureka.DomainLayer.Import.GIS/src/Map/dsGis.Designer.cs', []),
+    ('Teldevex.Heureka.DomainLayer.Imputation/src/ImputationDataSet.xsd', 'Teldevex.Heureka.DomainLayer.Imputation',
+     'Teldevex.Heureka.DomainLayer.Imputation/src/ImputationDataSet.Tables.Designer.cs',
+     ['Teldevex.Heureka.DomainLayer.Imputation/src/ImputationDataSet.Designer.cs']),
+    ('Teldevex.Heureka.DomainLayer.Inventory/src/InventoryDataSet.xsd', 'Teldevex.Heureka.DomainLayer.Inventory',
+     'Teldevex.Heureka.DomainLayer.Inventory/src/InventoryDataSet.Designer.cs', []),
+    ('Teldevex.Heureka.DomainLayer.StratificationPackage/src/StratificationDataSet.xsd', 'Teldevex.Heureka.DomainLayer.StratificationPackage',
+     'Teldevex.Heureka.DomainLayer.StratificationPackage/src/StratificationDataSet.Designer.cs', []),
 ]
 
 XS = '{http://www.w3.org/2001/XMLSchema}'
