@@ -1,10 +1,10 @@
 #!/usr/bin/env python3
-"""Build tool (not part of the program): writes the rest of the typed DataSet dsForest (005
-Forest/DB) with build/tools/typeddataset.py. Run from the repository root:
+"""Build tool (not part of the program): writes the rest of the typed DataSet dsForest (the domain
+layer's Forest/DB) with build/tools/typeddataset.py. Run from the repository root:
 
     python3 build/tools/dsforest.py
 
-dsForest.xsd holds the tables and columns; the first-commit slices (dsForest.cs and
+dsForest.xsd holds the tables and columns; the slices the source holds (dsForest.cs and
 dsForest*.Designer.cs) hold the DataSet's InitClass, InitVars, ReadXmlSerializable, the
 ShouldSerialize methods and a part of the StandObject table, so these are left out of the output.
 The relations that InitClass builds get their fields in dsForest.Relations.Designer.cs.

@@ -6,7 +6,7 @@ from the repository root:
     python3 build/tools/typeddataset.py             # every DataSet of DATASETS below
     python3 build/tools/typeddataset.py X.xsd       # that one
 
-Where the first commit already holds a slice of a DataSet's generated code, the slice's file is
+Where the source already holds a slice of a DataSet's generated code, the slice's file is
 named in DATASETS: the members and attributes it declares are left out of the output, which then
 holds the rest of the class as a second partial file.
 
@@ -23,7 +23,7 @@ import xml.etree.ElementTree as ET
 
 ROOT = os.path.normpath(os.path.join(os.path.dirname(os.path.abspath(__file__)), '..', '..'))
 
-# (xsd, C# namespace, output file, first-commit slices of the same class)
+# (xsd, C# namespace, output file, slices of the same class that the source holds)
 DATASETS = [
     ('Teldevex.Heureka.DomainLayer.Import.ClimateScenario/src/DB/ScenarioDataSet.xsd', 'Teldevex.Heureka.DomainLayer.ClimateModel.DB',
      'Teldevex.Heureka.DomainLayer.Import.ClimateScenario/src/DB/ScenarioDataSet.Designer.cs', []),
@@ -187,7 +187,7 @@ def read(xsd):
 
 
 def slice_members(paths):
-    """The (class, member) pairs the first-commit slices declare; class '' is the DataSet itself."""
+    """The (class, member) pairs the source's slices declare; class '' is the DataSet itself."""
     have = set()
     for p in paths:
         cls = ''
