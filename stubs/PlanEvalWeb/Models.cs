@@ -1,6 +1,6 @@
 // Part of the PlanEvalWeb replacement: the web application's tables that the program publishes an
 // MCDA model to (a project, its criteria tree, plans and their values, images, the groups and users
-// allowed to weight it, and their invitations), written from 004's upload.
+// allowed to weight it, and their invitations), written from the MCDA part's upload.
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations.Schema;
 using Microsoft.AspNet.Identity.EntityFramework;
