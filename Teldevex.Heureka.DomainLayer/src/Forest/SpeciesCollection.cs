@@ -1,184 +1,243 @@
 using System;
-using System.Collections.Generic;
+using System.Runtime.Serialization;
 using System.ComponentModel;
-using System.Collections;
-using System.Globalization;
-using System.Linq;
-using System.Reflection;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 
 namespace Teldevex.Heureka.DomainLayer.Forest
 {
-    /// <summary>
-    /// Displays each visible species value as a whole percentage joined by semicolons, for example
-    /// 0.25 and 0.5 become "25%;50%".
-    /// </summary>
-    public class SpeciesCollectionPercentageConverter: SpeciesCollectionConverter<double>
-    {
-        public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
-        {
-            var obj = value as SpeciesCollectionBase<double>;
-            if (obj == null || destinationType != typeof(string))
-            {
-                return base.ConvertTo(context, culture, value, destinationType);
-            }
-            return this.percentageString(obj, this.GetBrowsableSpecies(context));
-        }
+	[TypeConverter (typeof (SpeciesCollectionConverter<double>))]
+	[Serializable]
+	public sealed class SpeciesCollection : SpeciesCollectionBase<double>, System.ICloneable
+	{
+		/// <summary> Initializes all species to 1(one). </summary>
+		public static readonly SpeciesCollection One = new SpeciesCollection (1);
 
-        public string percentageString (SpeciesCollectionBase<double> col, IList<SpeciesGroupCode> speciesGroups)
-        {
-            // Pattern 1 puts the percent sign right after the number with no space, as in "25%"
-            // and "-25%".
-            var format = new System.Globalization.NumberFormatInfo() { PercentPositivePattern = 1, PercentNegativePattern = 1 };
-            return string.Join(";", speciesGroups.Select(k => string.Format(col[k].ToString("P0", format))));
-        }
-    }
+		/// <summary> Initializes all species to 0 (zero). </summary>
+		public static readonly SpeciesCollection Zero = new SpeciesCollection ();
 
-    public class SpeciesCollectionConverter<T> : ExpandableObjectConverter where T : struct
-    {
-        public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
-        {
-            if (sourceType == typeof(string) && typeof(T) == typeof(double))
-            {
-                return true;
-            }
-            if (sourceType == typeof(string) && typeof(T) == typeof(int))
-            {
-                return true;
-            }
-            return base.CanConvertFrom(context, sourceType);
-        }
+		/// <summary> Initializes a new instance with all species initialized to 0 (zero). </summary>
+		public SpeciesCollection () : base ()
+		{
+		}
 
-        /// <summary>
-        /// Decimal commas are turned into points before parsing, so "1,5" and "1.5" both read as
-        /// 1.5. One number fills every species; text that does not parse gives null.
-        /// </summary>
-        public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
-        {
-            string value2;
-            if ((value2 = (value as string)) != null)
-            {
-                if (typeof(T) == typeof(double))
-                {
-                    value2 = value2.Replace(",", ".");
-                    double num;
-                    if (double.TryParse(value2, System.Globalization.NumberStyles.Any, CultureInfo.InvariantCulture, out num))
-                    {
-                        return new SpeciesCollection(num);
-                    }
-                }
-                if (typeof(T) == typeof(int))
-                {
-                    int num2;
-                    if (int.TryParse(value2, System.Globalization.NumberStyles.Any, CultureInfo.InvariantCulture, out num2))
-                    {
-                        return new SpeciesIntCollection(num2);
-                    }
-                }
-            }
-            return null;
-        }
+		/// <summary> Initializes a new instance with all species initialized to the same value. </summary>
+		/// <param name="val"> Value of all species items. </param>
+		public SpeciesCollection (double val) : base (val)
+		{
+		}
 
-        public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
-        {
-            var obj = value as SpeciesCollectionBase<T>;
-            if (obj == null || destinationType != typeof(string))
-            {
-                return base.ConvertTo(context, culture, value, destinationType);
-            }
-            return obj.ToString(this.GetBrowsableSpecies(context));
-        }
+		/// <summary> Initializes a new instance as a copy of another instance. </summary>
+		/// <param name="original"> Instance to copy. </param>
+		public SpeciesCollection (SpeciesCollection original) : base (original)
+		{
+		}
 
-        /// <summary>
-        /// Builds one child property per Species attribute on the owning property, sorted by
-        /// descriptor name. The default value is passed only when AllSpecies is set or a default
-        /// exists.
-        /// </summary>
-        public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext context, object value, Attribute[] attributes)
-        {
-            var cm = Teldevex.Heureka.BaseLayer.Services.ServiceManager.Instance.IsServiceLoaded<Teldevex.Heureka.BaseLayer.EnvironmentHandling.IEnvironmentService>() ? Teldevex.Heureka.BaseLayer.Services.Service<Teldevex.Heureka.BaseLayer.EnvironmentHandling.IEnvironmentService>.Get().CommandManager : null;
+		/// <summary> Initializes a new instance from lists of species and values. </summary>
+		/// <param name="species"> Array of species keys. </param>
+		/// <param name="values"> Array of species values </param>
+		public SpeciesCollection (SpeciesGroupCode[] species, double[] values) : base (species, values)
+		{
+		}
 
-            var contextInstance = context.Instance;
-            ICustomTypeDescriptor descriptor = context.Instance as ICustomTypeDescriptor;
-            if (descriptor != null)
-            {
-                // Property grids can wrap the real object; the owner is unwrapped so reflection
-                // looks at the declaring type.
-                contextInstance = descriptor.GetPropertyOwner(null);
-            }
-           
-            PropertyInfo pi = contextInstance.GetType().GetProperty(context.PropertyDescriptor.Name);
+		/// <summary> Initializes a new instance from a serialized instance. </summary>
+		/// <param name="info"> Serialization info. </param>
+		/// <param name="context"> Serialization context. </param>
+		private SpeciesCollection (SerializationInfo info, StreamingContext context)
+			: base (info, context)
+		{
+		}
 
-            List<PropertyDescriptor> attrs = new List<PropertyDescriptor>();
-            var speciesAttributes = pi != null ? Attribute.GetCustomAttributes(pi, typeof (SpeciesAttribute)) : new Attribute[0];
+		/// <summary> Multiplies all items with a real number. </summary>
+		/// <param name="factor"> Real number to multiply with. </param>
+		public void Multiply (double factor)
+		{
+			// Loops by index over the fixed species count, so every instance has the same number
+			// of slots in the same order.
+			for (int i = 0; i < SpeciesCount; ++i)
+				Values[i] *= factor;
+		}
 
-            foreach (var attribute in speciesAttributes)
-            {
-                var sa = attribute as SpeciesAttribute;
-                if (sa != null)
-                {
-                    TypeConverterAttribute percentConvertAttribute = sa.ShowAsPercentage ? new TypeConverterAttribute(typeof(Teldevex.Heureka.BaseLayer.ComponentModel.PercentTypeConverter)) : null;
-                        attrs.Add(new SpeciesCollectionBase<T>.SpeciesPropertyDescriptor(sa.Species, (T?)(sa.AllSpecies || sa.DefaultValue!=null ? sa.DefaultValue : null), cm, percentConvertAttribute));
-                }
-            }
-            var propertyArray = new string[attrs.Count];
-            var array2 = new PropertyDescriptorCollection(attrs.ToArray());
-            for (int i = 0; i < attrs.Count; i++)
-            {
-                var descriptor2 = attrs[i];
-                propertyArray[i] = descriptor2.Name;
-            }
-            return array2.Sort(propertyArray);
-        }
+		/// <summary> Multiplies each item with the corresponding items in an other SpeciesColleciton instance and a multiplication factor. </summary>
+		/// <param name="col"> Collection to multiply with. </param>
+		/// <param name="factor"> Real number to multiply with. </param>
+		public void Multiply (SpeciesCollection col, double factor)
+		{
+			// Index access on col assumes it has the same species layout as this instance; with
+			// col = One and factor 2, every value doubles.
+			for (int i = 0; i < SpeciesCount; ++i)
+				Values[i] *= col[i] * factor;
+		}
 
-        public override bool GetPropertiesSupported(ITypeDescriptorContext context)
-        {
-            return true;
-        }
+		/// <summary> Gets the sum of all items. </summary>
+		/// <returns> The sum of all items. </returns>
+		public double GetTotal ()
+		{
+			double sum = 0;
+			for (int i = 0; i < SpeciesCount; ++i)
+				sum += Values[i];
+			return sum;
+		}
 
-        // Returns the species to show
-        public virtual IList<SpeciesGroupCode> GetBrowsableSpecies(ITypeDescriptorContext context)
-        {
-            var contextInstance = context.Instance;
-            ICustomTypeDescriptor descriptor = context.Instance as ICustomTypeDescriptor;
-            if (descriptor != null)
-            {
-                contextInstance = descriptor.GetPropertyOwner(null);
-            }
+		/// <summary> Adds the values of the items in an other SpeciesColleciton instance to the ones in this instance. </summary>
+		/// <param name="col"> SpeciesCollection to add to this instance. </param>
+		public void Add (SpeciesCollection col)
+		{
+			// Pairs values by index, relying on the shared species ordering of all instances.
+			for (int i = 0; i < SpeciesCount; ++i)
+				Values[i] += col.Values[i];
+		}
 
-            PropertyInfo pi = contextInstance.GetType().GetProperty(context.PropertyDescriptor.Name);
+		/// <summary> Adds the values of the items in an other SpeciesColleciton instance (multiplied with a real number) to the ones in this instance. </summary>
+		/// <param name="col"> SpeciesCollection to add to this instance. </param>
+		/// <param name="factor"> Real number to multiplu the values with. </param>
+		public void Add (SpeciesCollection col, double factor)
+		{
+			for (int i = 0; i < SpeciesCount; ++i)
+				Values[i] += col.Values[i] * factor;
+		}
 
-            Attribute[] speciesAttributes = new Attribute[0];
+		/// <summary> Gets the key of the species with the highest value. </summary>
+		/// <returns> The key value of an item in the SpeciesCollection. </returns>
+		public SpeciesGroupCode GetSpeciesWithHighestValue ()
+		{
+			// Only strictly positive values can win: if every value is zero or negative the result
+			// stays Unknown, and on ties the first key in Keys order is kept.
+			SpeciesGroupCode res = SpeciesGroupCode.Unknown;
+			double highestVal = 0;
 
-            if (pi != null)
-                speciesAttributes = Attribute.GetCustomAttributes(pi, typeof(SpeciesAttribute));
+			foreach (SpeciesGroupCode sp in Keys)
+			{
+				double val = this[sp];
+				if (val > highestVal)
+				{
+					res = sp;
+					highestVal = val;
+				}
+			}
+			return res;
+		}
 
-            List<SpeciesGroupCode> speciesList = new List<SpeciesGroupCode>();
-            if (speciesAttributes.Length == 0)
-            {
-                // Starts at index 1, so the first key is never listed when the property has no
-                // Species attributes.
-                for (int i = 1; i < SpeciesCollectionBase<T>.Keys.Length; i++)
-                {
-                    speciesList.Add(SpeciesCollectionBase<T>.Keys[i]);
-                }
-            }
-            else
-            {
-                foreach (var attribute in speciesAttributes)
-                {
-                    var sa = attribute as SpeciesAttribute;
-                    if (sa != null)
-                    {
-                        if (sa.Browsable)
-                        {
-                            speciesList.Add(sa.Species);
-                        }
-                    }
-                }
-            }
-            return speciesList;
-        }
+		/// <summary>
+		///     Adds each pair of corresponding items in 2 SpeciesCollection instances and stores the results in a third.
+		/// </summary>
+		/// <param name="c1"> One SpeciesCollection instance. </param>
+		/// <param name="c2"> The other SpeciesCollection instance. </param>
+		/// <returns> A new SpeciesCollection instance. </returns>
+		public static SpeciesCollection operator + (SpeciesCollection c1, SpeciesCollection c2)
+		{
+			var setSum = new SpeciesCollection ();
+			for (int i = 0; i < SpeciesCount; ++i)
+				setSum.Values[i] = c1.Values[i] + c2.Values[i];
+			return setSum;
+		}
 
-    }
+		/// <summary>
+		///     Subtracts each pair of corresponding items in 2 SpeciesCollection instances and stores the results in a third.
+		/// </summary>
+		/// <param name="c1"> One SpeciesCollection instance to base the result on. </param>
+		/// <param name="c2"> The other SpeciesCollection instance to subtract. </param>
+		/// <returns> A new SpeciesCollection instance. </returns>
+		public static SpeciesCollection operator - (SpeciesCollection c1, SpeciesCollection c2)
+		{
+			var setSum = new SpeciesCollection ();
+			for (int i = 0; i < SpeciesCount; ++i)
+				setSum.Values[i] = c1.Values[i] - c2.Values[i];
+			return setSum;
+		}
+
+		/// <summary>
+		///     Multiplies each pair of corresponding items in 2 SpeciesCollection instances and stores the results in a third.
+		/// </summary>
+		/// <param name="c1"> One SpeciesCollection instance. </param>
+		/// <param name="c2"> The other SpeciesCollection instance. </param>
+		/// <returns> A new SpeciesCollection instance. </returns>
+		public static SpeciesCollection operator * (SpeciesCollection c1, SpeciesCollection c2)
+		{
+			var setSum = new SpeciesCollection ();
+			for (int i = 0; i < SpeciesCount; ++i)
+				setSum.Values[i] = c1.Values[i] * c2.Values[i];
+			return setSum;
+		}
+
+		/// <summary>
+		///     Multiplies all items in a SpeciesCollections instance with a real number and store the results in a third.
+		/// </summary>
+		/// <param name="c1"> One SpeciesCollection instance. </param>
+		/// <param name="factor"> The real number to multiply with. </param>
+		/// <returns> A new SpeciesCollection instance. </returns>
+		public static SpeciesCollection operator * (SpeciesCollection c1, double factor)
+		{
+			var setSum = new SpeciesCollection ();
+			for (int i = 0; i < SpeciesCount; ++i)
+				setSum.Values[i] = c1.Values[i] * factor;
+			return setSum;
+		}
+
+		/// <summary>
+		///     Divides each pair of corresponding items in 2 SpeciesCollection instances and stores the results in a third.
+		/// </summary>
+		/// <param name="c1"> One SpeciesCollection instance to divide. </param>
+		/// <param name="c2"> The other SpeciesCollection instance to divide with. </param>
+		/// <returns> A new SpeciesCollection instance. </returns>
+		public static SpeciesCollection operator / (SpeciesCollection c1, SpeciesCollection c2)
+		{
+			var setSum = new SpeciesCollection ();
+			for (int i = 0; i < SpeciesCount; ++i)
+				setSum.Values[i] = (c2.Values[i] > 0) ? c1.Values[i] / c2.Values[i] : 0;
+			return setSum;
+		}
+
+		/// <summary>
+		///     Divides all pairs of corresponding items in a SpeciesCollection instance with a real number and stores the results in a second.
+		/// </summary>
+		/// <param name="col"> The SpeciesCollection instance to divide. </param>
+		/// <param name="divisor"> The real number to divide with. </param>
+		/// <returns> A new SpeciesCollection instance. </returns>
+		public static SpeciesCollection operator / (SpeciesCollection col, double divisor)
+		{
+			var setSum = new SpeciesCollection ();
+			for (int i = 0; i < SpeciesCount; ++i)
+				setSum.Values[i] = (divisor > 0) ? col.Values[i] / divisor : 0;
+			return setSum;
+		}
+
+		/// <summary> Makes a new SpeciesCollection instance with items having copied values of this instance. </summary>
+		/// <returns> A new instance with the same values as this one. </returns>
+		public SpeciesCollection Clone ()
+		{
+			return new SpeciesCollection (this);
+		}
+
+		/// <summary> Makes a copy of this and divides each item with the total sulm of all items. </summary>
+		/// <returns> A new instance with the same proportional distribution of items as this one. </returns>
+		public SpeciesCollection Normalize ()
+		{
+			double total = GetTotal ();
+			// An exact total of 1 returns an unchanged copy; for any other total each value is
+			// divided by it, so {2, 6} becomes {0.25, 0.75}.
+			if (total.Equals (1))
+				return Clone ();
+
+			// A total of 0 is not guarded here, so an all-zero collection divides 0 by 0 and
+			// produces NaN values.
+			SpeciesCollection copy = new SpeciesCollection ();
+			foreach (SpeciesGroupCode sp in Keys)
+				copy[sp] = this[sp] / total;
+
+			return copy;
+		}
+
+		#region ICloneable Members
+
+		/// <summary>
+		/// The explicit interface method forwards to the typed Clone so both paths return the same
+		/// independent copy.
+		/// </summary>
+		object System.ICloneable.Clone ()
+		{
+			return Clone ();
+		}
+
+		#endregion
+	}
 }
