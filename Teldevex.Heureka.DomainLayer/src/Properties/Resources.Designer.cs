@@ -9,7 +9,7 @@ namespace Teldevex.Heureka.DomainLayer.Properties {
     // class via a tool like ResGen or Visual Studio.
     // To add or remove a member, edit your .ResX file then rerun ResGen
     // with the /str option, or rebuild your VS project.
-    // Resources.2, .3, .4 and .6.Designer.cs hold the other members of this one class; this
+    // Resources.HToM, .MToR, .RToT and .TToV.Designer.cs hold the other members of this one class; this
     // part holds its header and the members that no slice holds.
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "17.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
