@@ -22,7 +22,7 @@ using Xunit;
 
 namespace PlanStart.Tests
 {
-    // The base layer's rules (011): HMath, KeySet, the serialization writer/reader pair, the
+    // The base layer's rules: HMath, KeySet, the serialization writer/reader pair, the
     // converters that the property grids and models rest on, the wizards' page states and the
     // message boxes' captions.
     public class BaseLayerTests

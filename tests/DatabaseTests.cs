@@ -17,7 +17,7 @@ using Xunit;
 
 namespace PlanStart.Tests
 {
-    // The EF Core database layer of 011: forest and result databases made through the program's
+    // The base layer's EF Core database code: forest and result databases made through the program's
     // DBInfo and DbInfoExtensions, as the select-database dialog and the new-project page make
     // them, on a SQLite file and on the PostgreSQL server that .ci/setup-postgres.sh starts.
     public class DatabaseTests
@@ -269,7 +269,7 @@ namespace PlanStart.Tests
             Assert.Equal(5433, new NpgsqlConnectionStringBuilder(panel.ConnectionString).Port);
         }
 
-        // 007's climate scenario import, as the Import menu runs it: the older DataSet path through
+        // The climate scenario import, as the Import menu runs it: the older DataSet path through
         // DBFactory's DBBase (the adapters' "Table" mapping and their insert commands, one
         // transaction) into a forest database that the program's EF Core model made.
         [Theory]
@@ -308,7 +308,7 @@ namespace PlanStart.Tests
             }
         }
 
-        // The stand register import's row (010 StandRegisterImporter) through the older DBBase layer:
+        // The stand register import's row (StandRegisterImporter) through the older DBBase layer:
         // its time stamp goes in as en-US text, which each engine takes as the register's date.
         [Theory]
         [MemberData(nameof(Engines))]
@@ -337,7 +337,7 @@ namespace PlanStart.Tests
             }
         }
 
-        // 017's imputation results (Tools > Impute), saved and removed through its DatabaseManager:
+        // The imputation part's results (Tools > Impute), saved and removed through its DatabaseManager:
         // the adapter fills the rows already stored, then its insert and key-based delete commands
         // write only what changed.
         [Theory]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace PlanStart.Tests
 {
-    // The DotNetMagic replacement (stubs/DotNetMagic) under the program's tab commands of 011.
+    // The DotNetMagic replacement (stubs/DotNetMagic) under the base layer's tab commands.
     public class DotNetMagicTests
     {
         [Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace PlanStart.Tests
 {
-    // 003's ExtendedMainForm, the main window that hosts the data management jobs, made after
+    // The common application layer's ExtendedMainForm, the main window that hosts the data management jobs, made after
     // PlanStart's start in place of PlanStart's window, as ExtendedStart's Main makes it.
     public class ExtendedMainFormTests : ProgramHarness
     {

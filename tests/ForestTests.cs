@@ -11,7 +11,7 @@ using Xunit;
 
 namespace PlanStart.Tests
 {
-    // The forest part (005 Forest, ForestDomainHandling, ForestDB, Import): each job through the
+    // The forest part (the domain layer's Forest, ForestDomainHandling, ForestDB, Import): each job through the
     // class its dialog or command runs, on a SQLite forest database the program creates.
     public class ForestTests
     {

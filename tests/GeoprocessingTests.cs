@@ -20,7 +20,7 @@ namespace PlanStart.Tests
     {
     }
 
-    // The buffer-zone split of 024: stands beside a stream are cut into an edge zone and the rest,
+    // The buffer-zone split of the geoprocessing part: stands beside a stream are cut into an edge zone and the rest,
     // and the stand register follows with new ids and areas in proportion.
     [Collection(nameof(GeoprocessingTests))]
     public class GeoprocessingTests : IDisposable
@@ -153,7 +153,7 @@ namespace PlanStart.Tests
         }
     }
 
-    // The API's zone calls (026 HeurekaZones) read shapefiles of the climate zones, counties and
+    // The API's zone calls (the HeurekaAPI part's HeurekaZones) read shapefiles of the climate zones, counties and
     // coast that no file of the first commit holds: they stop in their own file-not-found error.
     public class HeurekaZonesTests
     {
@@ -165,7 +165,7 @@ namespace PlanStart.Tests
         }
     }
 
-    // The API's configuration calls (026) on a project PlanStart saved: its default control category
+    // The API's configuration calls (the HeurekaAPI part) on a project PlanStart saved: its default control category
     // read from the project file, and a price list file put into that category for every felling.
     public class HeurekaApiTests : ProgramHarness
     {

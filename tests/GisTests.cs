@@ -15,7 +15,7 @@ using Xunit;
 namespace PlanStart.Tests
 {
     // Shapefiles and reprojection: the DotSpatial replacement (stubs/DotSpatial) under the
-    // program's GIS code (011 GIS, 024 helpers).
+    // program's GIS code (the base layer's GIS, the geoprocessing part's helpers).
     public class GisTests : IDisposable
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "gis-" + Guid.NewGuid().ToString("N"));
@@ -643,7 +643,7 @@ namespace PlanStart.Tests
         }
     }
 
-    // The clone area job of 003's main window (Data management › Clone area) on the imported stands.
+    // The clone area job of ExtendedMainForm (Data management › Clone area) on the imported stands.
     public class GisDataManagementTests : GisHarness
     {
         public GisDataManagementTests() : base(() => new Teldevex.Heureka.ApplicationLayer.Common.ExtendedMainForm())

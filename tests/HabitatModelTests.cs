@@ -7,7 +7,7 @@ using Xunit;
 
 namespace PlanStart.Tests
 {
-    // The habitat models' raster (005 HabitatModel): stands are laid on the cells whose centres
+    // The habitat models' raster (the domain layer's HabitatModel): stands are laid on the cells whose centres
     // they hold, which is what a model's scores and neighbourhood are counted on.
     public class HabitatModelTests
     {
@@ -77,7 +77,7 @@ namespace PlanStart.Tests
     using Teldevex.Heureka.DomainLayer.HabitatModel.UI;
     using Teldevex.Heureka.DomainLayer.ResultHandling;
 
-    // The habitat jobs of 003's main window, on a project made with File › New.
+    // The habitat jobs of ExtendedMainForm, on a project made with File › New.
     public class HabitatModelProgramTests : ProgramHarness
     {
         public HabitatModelProgramTests() : base(() => new Teldevex.Heureka.ApplicationLayer.Common.ExtendedMainForm())

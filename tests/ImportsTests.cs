@@ -25,7 +25,7 @@ using Xunit;
 namespace PlanStart.Tests
 {
     /// <summary>
-    /// The import parts (002, 007, 008, 010, 015, 016, 017), each job through the importer that its
+    /// The import parts (XML, climate scenario, FMPP, stand register, GIS, tree list, imputation), each job through the importer that its
     /// dialog runs. Input files lie in tests/Imports.
     /// </summary>
     public class ImportsTests
@@ -739,7 +739,7 @@ namespace PlanStart.Tests
         }
 
         /// <summary>
-        /// 003's stand register and map import (the map's buffer zone result opens the dialog as
+        /// The common application layer's stand register and map import (the map's buffer zone result opens the dialog as
         /// here): the register's stands are simulated under a new area named as the register, and the
         /// shapefile's polygons become the outlines of the stands their StandId names; one naming no
         /// stand is left out.
@@ -915,7 +915,7 @@ namespace PlanStart.Tests
     }
 
     /// <summary>
-    /// The imports that only 003's ExtendedMainForm offers, run from its Data management menu as
+    /// The imports that only ExtendedMainForm offers, run from its Data management menu as
     /// PlanStart's imports are run from its menus.
     /// </summary>
     public class DataManagementImportTests : ImportJobs
@@ -1202,7 +1202,7 @@ namespace PlanStart.Tests
             Run(() => Click(Menu(menu), item), act, answer);
 
         /// <summary>
-        /// The same for a dialog that only 003's ExtendedMainForm opens (its handler's call, open).
+        /// The same for a dialog that only ExtendedMainForm opens (its handler's call, open).
         /// </summary>
         protected void Run<T>(Action open, Action<T> act, Func<string, string> answer) where T : Form
         {

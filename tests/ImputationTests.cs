@@ -7,7 +7,7 @@ using Xunit;
 namespace PlanStart.Tests
 {
     /// <summary>
-    /// Imputation (017), as its page's Impute button runs it: the stand objects of a stand register
+    /// Imputation, as its page's Impute button runs it: the stand objects of a stand register
     /// get the nearest reference unit of the reference database, stored as StandObjectCell rows.
     /// </summary>
     public class ImputationTests

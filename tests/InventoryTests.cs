@@ -21,7 +21,7 @@ using Xunit;
 
 namespace PlanStart.Tests
 {
-    // Inventory (018) and sample design (022): each job through the class its page, wizard or
+    // Inventory (the inventory part) and sample design (the stratification package): each job through the class its page, wizard or
     // dialog runs, on a SQLite forest database the program creates, with one stand register of two
     // stands ("1 1 1" and "1 2 1", named as the field file's map, department and unit ids).
     public class InventoryTests : IDisposable

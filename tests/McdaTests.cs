@@ -9,7 +9,7 @@ using Xunit;
 
 namespace PlanStart.Tests
 {
-    // The MCDA model of 004: AHP priorities and their consistency, and the evaluation that scores
+    // The MCDA part's model: AHP priorities and their consistency, and the evaluation that scores
     // the plans through the criteria tree.
     public class McdaTests
     {

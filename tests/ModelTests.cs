@@ -12,7 +12,7 @@ using Xunit;
 
 namespace PlanStart.Tests
 {
-    // The forest models the simulation runs (005): a treatment unit grown by the engine that the
+    // The forest models the simulation runs (the domain layer): a treatment unit grown by the engine that the
     // treatment program generator drives, under a new project's default control category.
     public class ModelTests : IDisposable
     {
@@ -596,7 +596,7 @@ namespace PlanStart.Tests
     using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
     using Teldevex.Heureka.DomainLayer.ClimateModel;
 
-    // Data management › Remove climate scenario (003's main window) on the SQLite forest database of a
+    // Data management › Remove climate scenario (ExtendedMainForm) on the SQLite forest database of a
     // File › New project: the scenario chosen goes with its cells and their biomass effects; the other stays.
     public class ClimateScenarioRemovalTests : ProgramHarness
     {

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace PlanStart.Tests
 {
-    // 019's solvers as PlanStart reaches them: Tools › Settings › Optimization lists the solver
+    // The LP model management part's solvers as PlanStart reaches them: Tools › Settings › Optimization lists the solver
     // plug-ins that have a licence, and the solver chosen there solves the LP file of a model.
     public class OptimizationTests : ProgramHarness
     {
@@ -111,7 +111,7 @@ namespace PlanStart.Tests
             Assert.False(result.Feasible);
         }
 
-        // Generate treatment programs (023's command, as a user runs it: the price list question
+        // Generate treatment programs (the treatment program generator UI's command, as a user runs it: the price list question
         // answered Yes, the result dialog's name and horizon, OK) for one spruce stand of a
         // project made through File › New: the new strategic simulation holds the unit and its
         // programs over the horizon set in the dialog.
@@ -158,7 +158,7 @@ namespace PlanStart.Tests
             }
         }
 
-        // Re-run a strategic simulation (023's command for programs based on an earlier run, with
+        // Re-run a strategic simulation (the treatment program generator UI's command for programs based on an earlier run, with
         // simulations to choose from, as a user runs it: the price list question answered Yes, the
         // earlier simulation chosen, OK): the new simulation replays the treatments of each unit's
         // program 1 (a simulation source gives alternative 1), so it keeps its periods and volumes.
@@ -230,7 +230,7 @@ namespace PlanStart.Tests
             }
         }
 
-        // Generate Monte Carlo treatment programs (023's command, as a user runs it: the price list
+        // Generate Monte Carlo treatment programs (the treatment program generator UI's command, as a user runs it: the price list
         // question answered Yes, the dialog's name, horizon and two random simulations, OK): each
         // run stores the stand's programs over the horizon in a simulation of its own.
         [Fact]
@@ -277,7 +277,7 @@ namespace PlanStart.Tests
             }
         }
 
-        // Generate tactical treatment programs (023's command, as a user runs it: the settings
+        // Generate tactical treatment programs (the treatment program generator UI's command, as a user runs it: the settings
         // dialog's simulation name, two tactical periods and one more, the empty program included,
         // on the selected areas, OK) for the stand of a File › New project whose default category
         // takes the project's price list: the new tactical simulation holds the unit's program.
@@ -368,7 +368,7 @@ namespace PlanStart.Tests
             Assert.Empty(configuration.SimulationManager.TacticalSimulations);
         }
 
-        // Generate predefined treatment programs (023's command, as a user runs it: the dialog's name,
+        // Generate predefined treatment programs (the treatment program generator UI's command, as a user runs it: the dialog's name,
         // OK) for a stand with two trial series revisions ten years apart, the second a final felling
         // of half of each tree: the stand's program follows the revisions, the two five-year periods
         // between them and the last revision's state.
@@ -410,7 +410,7 @@ namespace PlanStart.Tests
             }
         }
 
-        // RegWise's scenario settings (020's SimulationControlTable) join a File › New project's
+        // RegWise's scenario settings (the regional framework's SimulationControlTable) join a File › New project's
         // default control category through the control-table scan; what the user sets there, the
         // table's own values and those of the settings it holds, is kept when the project is saved
         // and opened again.
@@ -433,7 +433,7 @@ namespace PlanStart.Tests
             Assert.Equal(table.ThinningPriority, kept.ThinningPriority);
         }
 
-        // The treatment program generator's rules (006), as its managers run it on one stand of a
+        // The treatment program generator's rules, as its managers run it on one stand of a
         // File › New project's default category: the even-aged system fells the stand in one period
         // a program (the next generation left unmanaged and unregenerated); the unmanaged system only
         // grows it.

@@ -9,8 +9,8 @@ using Xunit;
 
 namespace PlanStart.Tests
 {
-    // PlanStart as its Main starts it (014 Program.Start), for tests that run a job from the main
-    // window (or from another main window of the program, such as 003's ExtendedMainForm, made after
+    // PlanStart as its Main starts it (Program.Start), for tests that run a job from the main
+    // window (or from another main window of the program, such as the common application layer's ExtendedMainForm, made after
     // that start in place of PlanStart's): its menus, a project made through File › New, and a driver that answers the dialogs
     // a click opens. The program's static services and control tables are put back afterwards.
     public abstract class ProgramHarness : IDisposable

@@ -17,7 +17,7 @@ using Xunit;
 
 namespace PlanStart.Tests
 {
-    // The results part (005 ResultHandling, ReportHandling, Diagram, ValueModel): each job through
+    // The results part (the domain layer's ResultHandling, ReportHandling, Diagram, ValueModel): each job through
     // the classes its dialog or page runs.
     public class ResultsTests
     {

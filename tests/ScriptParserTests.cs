@@ -4,7 +4,7 @@ using Xunit;
 
 namespace PlanStart.Tests
 {
-    // The expression lexer and parser of 009, which 005 uses for the left-hand side of conditions.
+    // The expression lexer and parser of the script part (Teldevex.Heureka.BaseLayer.Script), which the domain layer uses for the left-hand side of conditions.
     public class ScriptParserTests
     {
         private static Parser.SyntaxTree parse(string text) =>

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace PlanStart.Tests
 {
-    // The stand viewer's (021) settings as PlanStart takes them in: its production model control
+    // The stand viewer's (StandVis) settings as PlanStart takes them in: its production model control
     // table through the control-table scan, its visual settings through the settings scan.
     public class StandVisTests : ProgramHarness
     {

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace PlanStart.Tests
 {
-    // The start's project handling: the project file and the project service (005 ProjectHandling).
+    // The start's project handling: the project file and the project service (the domain layer's ProjectHandling).
     public class StartTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "PlanStartTests", Guid.NewGuid().ToString());

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace PlanStart.Tests
 {
-    // PlanStart as its Main starts it (014 Program.Start) and the new project job of its File menu,
+    // PlanStart as its Main starts it (Program.Start) and the new project job of its File menu,
     // clicked on the main window and answered in the dialogs it opens.
     public class StartWindowTests : ProgramHarness
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace PlanStart.Tests
 {
-    // The value model's price lists as a user runs them from 003's main window: edited in Data
+    // The value model's price lists as a user runs them from ExtendedMainForm: edited in Data
     // management › Price lists, validated before treatment programs are generated.
     public class ValueModelJobTests : ImportJobs
     {
