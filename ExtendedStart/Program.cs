@@ -4,8 +4,8 @@ using Teldevex.Heureka.ApplicationLayer.Common;
 namespace Teldevex.Heureka.ApplicationLayer.ExtendedStart
 {
     /// <summary>
-    /// The start of 003's ExtendedMainForm (PlanStart's menus and the Data management menu): PlanStart's
-    /// start (014 Program) with that window in place of PlanStart's.
+    /// The start of the common application layer's ExtendedMainForm (PlanStart's menus and the Data management menu): PlanStart's
+    /// start (the PlanStart part's Program) with that window in place of PlanStart's.
     /// </summary>
     public static class Program
     {

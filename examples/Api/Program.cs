@@ -1,4 +1,4 @@
-// The API's configuration calls (026) as an outside program makes them: it opens a saved project
+// The API's configuration calls (the HeurekaAPI part) as an outside program makes them: it opens a saved project
 // (ApiProjectManager), reads its control categories, puts a price list file into one
 // (ApiPricelistManager), saves that category to a file of its own and opens it again
 // (ApiControlTableManager), printing what it read back. Without an argument the project is one

@@ -1,4 +1,4 @@
-// The buffer-zone split of 024 as its dialog runs it (HeurekaBufferManager): a 100 m square stand
+// The buffer-zone split of the geoprocessing part as its dialog runs it (HeurekaBufferManager): a 100 m square stand
 // with a stream along its east edge, a 20 m buffer; prints the new stand register.
 using System.IO;
 using DotSpatial.Data;

@@ -1,4 +1,4 @@
-// The MCDA jobs of 004 as its (absent) application runs them: a criteria tree under the goal, three
+// The MCDA part's jobs as its (absent) application runs them: a criteria tree under the goal, three
 // plans, the master stakeholder's AHP comparisons of the criteria and of the plans under each
 // criterion, and the evaluation that scores the plans; prints the weights, their consistency and
 // the plans' scores.

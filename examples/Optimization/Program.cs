@@ -1,4 +1,4 @@
-// The optimization model job (019) as its host application starts it, as far as it runs here: the
+// The optimization model job (the LP model management part) as its host application starts it, as far as it runs here: the
 // model manager loaded as the optimization service by PlanStart's start, a new project, the solver
 // plug-ins as Settings › Optimization lists them and the LP solver a solve would use. A new model
 // (ModelManager.CreateDefaultIOptimizationModel) checks each item's formula with the GOLD parser,

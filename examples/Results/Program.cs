@@ -1,5 +1,5 @@
-// The result screens and the simulation commands (005 ResultHandling, ReportHandling, Diagram, GIS and
-// habitat model, 006 run by 023's commands) in the window of the planning application they were made
+// The result screens and the simulation commands (the domain layer's ResultHandling, ReportHandling, Diagram, GIS and
+// habitat model, the treatment program generator run by its UI part's commands) in the window of the planning application they were made
 // for, which is absent: PlanStart's start, the project named on the command line (one made in
 // PlanStart, with stands in its analysis area), and one window whose menu runs the program's own
 // commands and opens its result pages in tabs (OpenTabPageCommand into TabbedGroups, as the program

@@ -1,4 +1,4 @@
-// The stand viewer of 021 as its (absent) application runs it: a project with one forest domain on
+// The stand viewer (StandVis) as its (absent) application runs it: a project with one forest domain on
 // the default control category, a spruce stand, and the viewer's TreatmentManager, which grows the
 // stand a period (five years) at a time; prints the standing volume at the start and after each step.
 using System.IO;

@@ -1,4 +1,4 @@
-// Treatment program generation (006's managers, as 023's commands run them once their dialogs are
+// Treatment program generation (the treatment program generator's managers, as its UI part's commands run them once their dialogs are
 // answered) on a project that PlanStart's own start and File › New would make (ExampleProject.cs,
 // which examples/Results shares): one spruce stand of 2 ha, with two trial series revisions. Runs the
 // strategic generation, the Monte Carlo one (two runs) over five periods and the predefined programs
@@ -50,7 +50,7 @@ run("Monte Carlo treatment programs", s =>
 });
 run("Predefined treatment programs", s => new PredefinedTreatmentProgramManager(project, analysis, s, new List<int>(), new HashSet<SpeciesGroupCode>()), SimulationType.PredefinedTreatments);
 
-// As 023's commands run the job once their dialog is answered: a new strategic simulation, then the manager.
+// As the UI part's commands run the job once their dialog is answered: a new strategic simulation, then the manager.
 void run(string name, Func<Simulation, ILongRunningOperation> manager, SimulationType type = SimulationType.Strategic)
 {
     var creator = new SimulationCreatorWorker(configuration.SimulationManager, type, selected, name);
