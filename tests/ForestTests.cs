@@ -527,7 +527,7 @@ namespace PlanStart.Tests
         }
 
         // The forest domain's category connections (CategoryConnectionControl; the domain editor
-        // that hosts it is not in the first commit): a new row without a category is refused, the row
+        // that hosts it is not among the program's files): a new row without a category is refused, the row
         // given a second control category connects it, and the default's row is removed.
         [Fact]
         public void CategoryConnectionRowsConnectThePickedCategoryAndARowWithoutOneIsRefused()
@@ -573,7 +573,7 @@ namespace PlanStart.Tests
             Assert.Equal(new[] { thinned.Guid }, connection.Generation2CategoriesGuids);
         }
 
-        // The category assignment overview (no window of the first commit opens it): its Manage
+        // The category assignment overview (no window of the program opens it): its Manage
         // configurations renames one (an empty name not taken) and removes the other; the overview
         // refuses a preview of the default assignment and hands on the domain's file configuration.
         [Fact]
@@ -667,7 +667,7 @@ namespace PlanStart.Tests
 
         // External data › Import IPAK, and its question whether to project the new area to a later
         // date answered Yes (InteractiveAreaProjector, AreaProjectionDialog): without the legal minimum
-        // final felling ages (not in the first commit) the projection stops with the model's own
+        // final felling ages (not among the program's files) the projection stops with the model's own
         // message and makes no area; with the user's ages the next import's area is projected to a new
         // area of its stands and their plots, the original kept.
         [Fact]
@@ -678,7 +678,7 @@ namespace PlanStart.Tests
             string dir = Path.Combine(Folder, "ipak");
             Directory.CreateDirectory(dir);
             ImportsTests.WriteYtor(dir);
-            // Its dead birch alive: a dead tree's volume function is not in the first commit.
+            // Its dead birch alive: a dead tree's volume function is not among the program's files.
             string ytor = Path.Combine(dir, "YTOR.DAT");
             File.WriteAllText(ytor, File.ReadAllText(ytor).Replace("000023000012033", "000023000012003"));
             var messages = new List<string>();
@@ -810,7 +810,7 @@ namespace PlanStart.Tests
         {
             var project = NewProject("Settings");
             var area = project.GetItem<AnalysisArea>();
-            // The legal minimum final felling ages are not in the first commit: the user's own.
+            // The legal minimum final felling ages are not among the program's files: the user's own.
             Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(project).GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentModelControlTable>()
                 .MinFinalFellingAges = new SpeciesIntCollection(70);
             using (var db = area.ForestDb.CreateForestContext())

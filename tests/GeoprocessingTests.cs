@@ -154,7 +154,7 @@ namespace PlanStart.Tests
     }
 
     // The API's zone calls (the HeurekaAPI part's HeurekaZones) read shapefiles of the climate zones, counties and
-    // coast that no file of the first commit holds: they stop in their own file-not-found error.
+    // coast that are not among the program's files: they stop in their own file-not-found error.
     public class HeurekaZonesTests
     {
         [Fact]

@@ -334,7 +334,7 @@ namespace PlanStart.Tests
             }
             foreach (var area in analysisArea.Areas)
                 area.SelectTreatmentUnits(area.AllTreatmentUnits);
-            // The legal minimum final felling ages are not in the first commit: the user's own.
+            // The legal minimum final felling ages are not among the program's files: the user's own.
             Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault((Teldevex.Heureka.DomainLayer.ProjectHandling.Project)Service<Teldevex.Heureka.BaseLayer.Projects.IProjectService>.Get().ActiveProject)
                 .GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentModelControlTable>().MinFinalFellingAges = new SpeciesIntCollection(70);
         }

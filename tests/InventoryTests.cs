@@ -793,7 +793,7 @@ namespace PlanStart.Tests
             inventory.TreatmentUnits.OrderBy(t => t.Description.Trim()).First().Checked = true;
             inventory.Save();
 
-            // The legal minimum final felling ages are not in the first commit: the user's own stand in.
+            // The legal minimum final felling ages are not among the program's files: the user's own stand in.
             Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(Projects.ActiveProject).GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentModelControlTable>().MinFinalFellingAges =
                 new Teldevex.Heureka.DomainLayer.Forest.SpeciesIntCollection(70);
             Click(Menu("Inventory"), "newInventoryInventoryToolStripMenuItem");
@@ -858,7 +858,7 @@ namespace PlanStart.Tests
         /// Inventory › Set up plots, generated, on a new inventory; its field data of two stands in,
         /// Correction factors: the sample tree calibration's wizard runs the calibration on Next, which stops at the sample
         /// trees' volume with the model error naming Söderberg's form height volume functions (not
-        /// in the first commit); the inventory stays ready for calibration.
+        /// among the program's files); the inventory stays ready for calibration.
         /// </summary>
         [Fact]
         public void Inventory_SetUpPlotsGenerated_CorrectionFactorsStopAtTheMissingVolumeFunctions_FromItsPage()
@@ -984,7 +984,7 @@ namespace PlanStart.Tests
                 db.SaveChanges();
             }
 
-            // The legal minimum final felling ages are not in the first commit: the user's own stand in.
+            // The legal minimum final felling ages are not among the program's files: the user's own stand in.
             Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(Projects.ActiveProject).GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentModelControlTable>().MinFinalFellingAges =
                 new Teldevex.Heureka.DomainLayer.Forest.SpeciesIntCollection(70);
             var dialog = new Teldevex.Heureka.DomainLayer.CommonForestModels.UI.RecalculateCorrectionFactorDialog(area.ForestDb, area.GetForestManager().GetRootAreas());

@@ -53,7 +53,7 @@ namespace PlanStart.Tests
             var project = _project = (Project)_service.NewProject(Path.Combine(_folder, Guid.NewGuid().ToString("N"), "M.HeuLTP"));
             var category = ControlCategory.GetDefault(project);
             var treatments = category.GetControlTable<TreatmentModelControlTable>();
-            // The legal minimum final felling ages are not in the first commit: the user's own
+            // The legal minimum final felling ages are not among the program's files: the user's own
             // (Min Final Felling Ages) stand in, as the treatment model control table offers.
             treatments.MinFinalFellingAges = new SpeciesIntCollection(70);
             settings?.Invoke(treatments);
@@ -707,7 +707,7 @@ namespace PlanStart.Tests
             area.SelectAllTreatmentUnits();
             var category = ControlCategory.GetDefault(project);
             category.GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TpgControlTable>().ManagementSystem = management;
-            // The legal minimum final felling ages are not in the first commit: the user's own.
+            // The legal minimum final felling ages are not among the program's files: the user's own.
             category.GetControlTable<TreatmentModelControlTable>().MinFinalFellingAges = new SpeciesIntCollection(70);
             analysis.PlanningHorizon = 3;
             // The project's price list, as the project's price lists page adds and saves it.

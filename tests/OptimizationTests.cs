@@ -535,7 +535,7 @@ namespace PlanStart.Tests
         // project price list ("Mill") saved as the project's price lists page saves it.
         private static Guid oneSpruceStand(Teldevex.Heureka.DomainLayer.ProjectHandling.Project project)
         {
-            // The legal minimum final felling ages are not in the first commit: the user's own, as
+            // The legal minimum final felling ages are not among the program's files: the user's own, as
             // set in the treatment model control table.
             Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory.GetDefault(project).GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentModelControlTable>().MinFinalFellingAges =
                 new Teldevex.Heureka.DomainLayer.Forest.SpeciesIntCollection(70);

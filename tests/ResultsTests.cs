@@ -225,7 +225,7 @@ namespace PlanStart.Tests
             area.SelectAllTreatmentUnits();
             var category = ControlCategory.GetDefault(project);
             category.GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.TpgControlTable>().ManagementSystem = Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentManagement.Continuous;
-            // The legal minimum final felling ages are not in the first commit: the user's own.
+            // The legal minimum final felling ages are not among the program's files: the user's own.
             category.GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentModelControlTable>().MinFinalFellingAges = new Teldevex.Heureka.DomainLayer.Forest.SpeciesIntCollection(70);
             analysis.PlanningHorizon = 3;
             var forestData = typeof(Teldevex.Heureka.DomainLayer.Forest.ForestData);
@@ -627,7 +627,7 @@ namespace PlanStart.Tests
         public void TheInitialStateOfAnAreaIsGeneratedAndTheForestDataOverviewShowsItsVolumeByAgeClass()
         {
             var project = NewProject("State");
-            // The legal minimum final felling ages are not in the first commit: the user's own stand in.
+            // The legal minimum final felling ages are not among the program's files: the user's own stand in.
             ControlCategory.GetDefault(project).GetControlTable<Teldevex.Heureka.DomainLayer.TreatmentModel.TreatmentModelControlTable>().MinFinalFellingAges =
                 new Teldevex.Heureka.DomainLayer.Forest.SpeciesIntCollection(70);
             var analysis = project.GetItem<Teldevex.Heureka.DomainLayer.Forest.AnalysisArea>();

@@ -9,8 +9,8 @@ using Xunit;
 namespace PlanStart.Tests
 {
     // The string resources: each part's Resources class and MultiLang table, read through the
-    // program's own classes (most are internal, so through reflection), give the text of the first
-    // commit's designer comments and ml_string calls.
+    // program's own classes (most are internal, so through reflection), give the text of the
+    // program's designer comments and ml_string calls.
     public class StringResourcesTests
     {
         private static readonly Assembly program = typeof(Teldevex.Heureka.DomainLayer.Properties.Resources).Assembly;

@@ -39,7 +39,7 @@ static class ExampleProject
         var pricelists = new Teldevex.Heureka.DomainLayer.ValueModel.UI.ProjectPricelistsEditorControl(project);
         pricelists.AddPricelist().Name = "Mill";
         if (!pricelists.Save(out string invalid)) throw new InvalidOperationException(invalid);
-        // The legal minimum final felling ages are not in the first commit: the user's own.
+        // The legal minimum final felling ages are not among the program's files: the user's own.
         ControlCategory.GetDefault(project).GetControlTable<TreatmentModelControlTable>().MinFinalFellingAges = new SpeciesIntCollection(70);
 
         using (var db = analysis.ForestDb.CreateForestContext())
