@@ -916,9 +916,9 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
         /// </summary>
         /// <param name="condition">The condition.</param>
         /// <param name="value">The value.</param>
-        /// <param name="value2">The value2.</param>
+        /// <param name="conditionValue">The value to compare with.</param>
         /// <returns></returns>
-        private static bool checkConditionInt(Condition condition, object value, object value2)
+        private static bool checkConditionInt(Condition condition, object value, object conditionValue)
         {
             // Range bounds are parsed with the application's decimal separator, not the current
             // culture. For example, with "," as separator, "2,5" parses as 2.5.
@@ -938,7 +938,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
                 // For In and NotIn, the second value is ignored. The bounds come from the first
                 // two list entries.
                 if (expression.Operator != OperatorSimple.In && expression.Operator != OperatorSimple.NotIn)
-                    intCondValue = Convert.ToInt32(value2);
+                    intCondValue = Convert.ToInt32(conditionValue);
             }
             catch
             {
@@ -998,9 +998,9 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
         /// </summary>
         /// <param name="condition">The condition.</param>
         /// <param name="value">The value.</param>
-        /// <param name="value2">The value2.</param>
+        /// <param name="conditionValue">The value to compare with.</param>
         /// <returns></returns>
-        private static bool checkConditionDouble(Condition condition, object value, object value2)
+        private static bool checkConditionDouble(Condition condition, object value, object conditionValue)
         {
 
             // The same parsing rule for range bounds applies as in the int checker.
@@ -1018,7 +1018,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
             {
                 doubleValue = Convert.ToDouble(value);
                 if (expression.Operator != OperatorSimple.In && expression.Operator != OperatorSimple.NotIn)
-                    doubleCondValue = Convert.ToDouble(value2);
+                    doubleCondValue = Convert.ToDouble(conditionValue);
             }
             catch
             {
@@ -1085,10 +1085,10 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
         /// </summary>
         /// <param name="condition">The condition.</param>
         /// <param name="value">The value.</param>
-        /// <param name="value2">The value2.</param>
+        /// <param name="conditionValue">The value to compare with.</param>
         /// <param name="getValueOfProperty">The method to use to get the actual value of the property.</param>
         /// <returns></returns>
-        private static bool checkConditionSpeciesCollection(Condition condition, object value, object value2, Func<PropertyInfo, IList<SpeciesGroupCode>, object> getValueOfProperty)
+        private static bool checkConditionSpeciesCollection(Condition condition, object value, object conditionValue, Func<PropertyInfo, IList<SpeciesGroupCode>, object> getValueOfProperty)
         {
             // Range bounds are parsed with the application's decimal separator.
             NumberFormatInfo numberFormatInfo = new NumberFormatInfo { NumberDecimalSeparator = InputHelper.DecimalSeparator };
@@ -1113,10 +1113,10 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
             {
                 // Every non-range operator, including the percentage ones, needs a double in the
                 // comparison value. An int there is rejected.
-                if (!(value2 is double))
+                if (!(conditionValue is double))
                     throw new HeurekaModelErrorException("Wrong type in Condition, expected double, condition: " +
                                                          condition);
-                valToCheck = (double)value2;
+                valToCheck = (double)conditionValue;
             }
             // The value compared is the sum over the selected species only. No selected species
             // gives 0.
@@ -1230,9 +1230,9 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
         /// </summary>
         /// <param name="condition">The condition.</param>
         /// <param name="value">The value.</param>
-        /// <param name="value2">The value2.</param>
+        /// <param name="conditionValue">The value to compare with.</param>
         /// <returns></returns>
-        private static bool checkConditionIComparable(Condition condition, object value, object value2)
+        private static bool checkConditionIComparable(Condition condition, object value, object conditionValue)
         {
             NumberFormatInfo numberFormatInfo = new NumberFormatInfo { NumberDecimalSeparator = InputHelper.DecimalSeparator };
 
@@ -1254,7 +1254,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
                 // would then throw ArgumentException during the comparison.
                 iCompValue = (IComparable)value;
                 if (expression.Operator != OperatorSimple.In && expression.Operator != OperatorSimple.NotIn)
-                    iCompCondValue = (IComparable)value2;
+                    iCompCondValue = (IComparable)conditionValue;
             }
             catch
             {
