@@ -55,24 +55,24 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         /// </summary>
         public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
         {
-            string value2;
-            if ((value2 = (value as string)) != null)
+            string text;
+            if ((text = (value as string)) != null)
             {
                 if (typeof(T) == typeof(double))
                 {
-                    value2 = value2.Replace(",", ".");
-                    double num;
-                    if (double.TryParse(value2, System.Globalization.NumberStyles.Any, CultureInfo.InvariantCulture, out num))
+                    text = text.Replace(",", ".");
+                    double doubleValue;
+                    if (double.TryParse(text, System.Globalization.NumberStyles.Any, CultureInfo.InvariantCulture, out doubleValue))
                     {
-                        return new SpeciesCollection(num);
+                        return new SpeciesCollection(doubleValue);
                     }
                 }
                 if (typeof(T) == typeof(int))
                 {
-                    int num2;
-                    if (int.TryParse(value2, System.Globalization.NumberStyles.Any, CultureInfo.InvariantCulture, out num2))
+                    int intValue;
+                    if (int.TryParse(text, System.Globalization.NumberStyles.Any, CultureInfo.InvariantCulture, out intValue))
                     {
-                        return new SpeciesIntCollection(num2);
+                        return new SpeciesIntCollection(intValue);
                     }
                 }
             }
@@ -122,13 +122,13 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                 }
             }
             var propertyArray = new string[attrs.Count];
-            var array2 = new PropertyDescriptorCollection(attrs.ToArray());
+            var descriptors = new PropertyDescriptorCollection(attrs.ToArray());
             for (int i = 0; i < attrs.Count; i++)
             {
-                var descriptor2 = attrs[i];
-                propertyArray[i] = descriptor2.Name;
+                var speciesDescriptor = attrs[i];
+                propertyArray[i] = speciesDescriptor.Name;
             }
-            return array2.Sort(propertyArray);
+            return descriptors.Sort(propertyArray);
         }
 
         public override bool GetPropertiesSupported(ITypeDescriptorContext context)
