@@ -90,14 +90,14 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
       if (!(obj is EnumBoolCollectionBase<T>))
         return false;
 
-      EnumBoolCollectionBase<T> obj2 = obj as EnumBoolCollectionBase<T>;
+      EnumBoolCollectionBase<T> other = obj as EnumBoolCollectionBase<T>;
 
       // Compares the other's count with this key set, then checks each of this collection's keys.
       // A missing key throws.
-      if (obj2.Count != Keys.Length)
+      if (other.Count != Keys.Length)
         return false;
 
-      return Keys.All(key => obj2._dictionary[key] == _dictionary[key]);
+      return Keys.All(key => other._dictionary[key] == _dictionary[key]);
 
     }
 
