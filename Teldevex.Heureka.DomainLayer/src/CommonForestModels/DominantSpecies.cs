@@ -15,33 +15,33 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
         {
             SpeciesCollection speciesValue = null;
             SpeciesCollection numberOfStems = null;
-            double num = 0;
+            double total = 0;
             // Normal plots are ranked by volume outside the overstorey, other plots by main
             // sapling stems. Both fall back to total stems when the total is 0.
             if ((forestData.PlotTypes & PlotTypes.Trees) > 0)
             {
-                num = forestData.VolumeExclOverstorey;
+                total = forestData.VolumeExclOverstorey;
                 speciesValue = forestData.SpeciesVolumeExclOverstorey.Clone();
                 numberOfStems = forestData.SpeciesNoOfStems;
             }
             else
             {
-                num = forestData.NoOfStemsMainSaplings;
+                total = forestData.NoOfStemsMainSaplings;
                 speciesValue = forestData.SpeciesNoOfStemsMainSaplings.Clone();
                 numberOfStems = forestData.SpeciesNoOfStemsMainSaplings;
             }
-            if (num <= 0)
+            if (total <= 0)
             {
-                num = forestData.NoOfStems;
+                total = forestData.NoOfStems;
                 speciesValue = forestData.SpeciesNoOfStems.Clone();
                 numberOfStems = forestData.SpeciesNoOfStems;
             }
-            if (num <= 0)
+            if (total <= 0)
                 return SpeciesGroupCode.Unknown;
 
             // Each value becomes a share of the total, so 0.5 means half. Clone keeps the stand's
             // own collection unscaled.
-            speciesValue.Multiply(1 / num);
+            speciesValue.Multiply(1 / total);
 
             double stemSum = 0;
             foreach (SpeciesGroupCode sp in SpeciesCodeConverter.Conifers)
@@ -79,13 +79,13 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
         {
             SpeciesCollection speciesValue = new SpeciesCollection();
             SpeciesCollection nrStems = new SpeciesCollection();
-            double num = 0;
+            double total = 0;
             if ((pUnit.Before.PlotType & PlotTypes.Trees) > 0)
             {
                 foreach (Tree t in pUnit.Trees.Where(t => !t.IsOverstoreyTree()))
                 {
                     double basalArea = BasalAreaConverter.DiameterToBasalArea(t.Diameter) * t.Stems;
-                    num += basalArea;
+                    total += basalArea;
                     speciesValue[t.SpeciesGroup] += basalArea;
                     nrStems[t.SpeciesGroup] += t.Stems;
                 }
@@ -94,27 +94,27 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
             {
                 foreach (Tree t in pUnit.Trees.SaplingsOnly)
                 {
-                    num += t.Stems;
+                    total += t.Stems;
                     speciesValue[t.SpeciesGroup] += t.Stems;
                     nrStems[t.SpeciesGroup] += t.Stems;
                 }
             }
-            if (num <= 0)
+            if (total <= 0)
             {
                 speciesValue = new SpeciesCollection();
                 nrStems = new SpeciesCollection();
                 foreach (Tree t in pUnit.Trees)
                 {
-                    num += t.Stems;
+                    total += t.Stems;
                     speciesValue[t.SpeciesGroup] += t.Stems;
                     nrStems[t.SpeciesGroup] += t.Stems;
                 }
             }
 
-            if (num <= 0)
+            if (total <= 0)
                 return SpeciesGroupCode.Unknown;
 
-            speciesValue.Multiply(1 / num);
+            speciesValue.Multiply(1 / total);
 
             double stemSum = 0;
             foreach (SpeciesGroupCode sp in SpeciesCodeConverter.Conifers)
