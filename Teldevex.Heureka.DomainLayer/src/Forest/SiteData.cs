@@ -1981,13 +1981,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         private bool getSouthEastFromCounty(CountyCode county)
         {
             // True for county O, county H and the counties K, L, M and N (the letters J to N).
-            bool flag = county == CountyCode.O || county == CountyCode.K || county == CountyCode.L || county == CountyCode.M || county == CountyCode.N || county == CountyCode.H;
-            bool result = false;
-            if (flag)
-            {
-                result = true;
-            }
-            return result;
+            return county == CountyCode.O || county == CountyCode.K || county == CountyCode.L || county == CountyCode.M || county == CountyCode.N || county == CountyCode.H;
         }
 
         /// <summary>
