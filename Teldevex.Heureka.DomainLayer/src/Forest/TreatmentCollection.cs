@@ -789,7 +789,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             // stop treatment is met, treatments later in that same period are already counted and
             // the stop itself is counted if it also matches. Earlier treatments in that period,
             // and all earlier periods, are not counted.
-            int num = 0;
+            int occurrences = 0;
 
             int cHistoryStartPeriod = startPeriod + cHistoryOffset;
             int end = -1;
@@ -799,7 +799,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                 for (int i = _list[period].Length - 1; i >= 0; --i)
                 {
                     if (((int)_list[period][i].TreatmentType & (int)treatment) > 0)
-                        num++;
+                        occurrences++;
                     if (((int)_list[period][i].TreatmentType & (int)stopTreatment) > 0)
                     {
                         // Setting end to period + 1 makes the outer loop condition fail after the
@@ -810,7 +810,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                 }
                 --period;
             }
-            return num;
+            return occurrences;
         }
 
         public TreatmentCollection Clone(TreatmentUnit cloneTreatmentUnit)
