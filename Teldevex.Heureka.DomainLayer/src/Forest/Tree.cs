@@ -211,9 +211,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             if (!recTree.IsDBNull((int)DBCol.TreeOrigin))
                 this.TreeOrigin = (TreeOrigin)recTree.GetInt32((int)DBCol.TreeOrigin);
 
-            float num = Convert.ToSingle(recTree.GetValue((int)DBCol.NumStems));
-
-            _stems[0] = num;
+            _stems[0] = Convert.ToSingle(recTree.GetValue((int)DBCol.NumStems));
             _stemsResidual[0] = _stems[0];
 
             #region GIS
