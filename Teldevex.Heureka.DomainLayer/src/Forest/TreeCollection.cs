@@ -336,8 +336,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             // The new trees are appended after all existing entries, including any removed and
             // invalid ones. No boundary or inner collection is updated here, so the new trees
             // appear in no segment until Sort runs.
-            int num = ingrownTrees.Count;
-            int originalCount = num + this._count;
+            int ingrownCount = ingrownTrees.Count;
+            int originalCount = ingrownCount + this._count;
             if (originalCount > _capacity)
             {
                 // Grows to exactly the needed size. For example, 12 existing trees plus 5 ingrown
@@ -346,7 +346,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             }
 
             int oldCount = _count;
-            _count = _count + num;
+            _count = _count + ingrownCount;
             // ingrownTrees.CopyTo needs _list to have room from oldCount on, which the growth
             // above ensures.
             ingrownTrees.CopyTo(_list, oldCount);
