@@ -87,14 +87,14 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
                 .Select(p => p.Name)
                 .ToList();
             int i = 1;
-            string temp;
+            string candidate;
             do
             {
-                temp = "Forest Domain Template " + i;
+                candidate = "Forest Domain Template " + i;
                 i++;
-            } while (names.Contains(temp));
+            } while (names.Contains(candidate));
 
-            _name = temp;
+            _name = candidate;
         }
 
         private ForestDomainTemplate(SerializationInfo info, StreamingContext context)
@@ -114,8 +114,8 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
                 if (reader.ReadBoolean())
                 {
                     ForestDomains = new List<ForestDomain>();
-                    int temp = reader.ReadInt32();
-                    for (int i = 0; i < temp; i++)
+                    int domainCount = reader.ReadInt32();
+                    for (int i = 0; i < domainCount; i++)
                     {
                         var node = (ForestDomain)reader.ReadObject();
                         node.Template = this;
@@ -293,12 +293,12 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
 
         internal void NotifyForestDomainMoved(ForestDomain forestDomain, int newIndex, int oldIndex)
         {
-            var temp = ForestDomainChanged;
+            var handler = ForestDomainChanged;
             ResetEvaluationUpToDate();
             Changed = true;
-            if (temp != null)
+            if (handler != null)
             {
-                temp(this, new ForestDomainChangedEventArgs(forestDomain, ListChangedType.ItemMoved, newIndex, oldIndex));
+                handler(this, new ForestDomainChangedEventArgs(forestDomain, ListChangedType.ItemMoved, newIndex, oldIndex));
             }
             onItemChanged();
         }
