@@ -97,10 +97,10 @@ namespace Teldevex.Heureka.DomainLayer.GIS
             if (selectedTableNode.Parent == null)
             {
                 // endast dennya node
-                List<TreeNodeMapPropXML> test123 = new List<TreeNodeMapPropXML>();
+                List<TreeNodeMapPropXML> newEntries = new List<TreeNodeMapPropXML>();
                 foreach (TreeNode treeNode in selectedTableNode.Nodes)
                 {
-                    test123 = new List<TreeNodeMapPropXML>();
+                    newEntries = new List<TreeNodeMapPropXML>();
                     foreach (TreeNodeMapProperty node in treeNode.Nodes)
                     {
                         
@@ -120,16 +120,16 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                                 MaxValue = node.MaxValue,
                                 TreeNodeGUID = node.TreeNodeGUID
                             };
-                            test123.Add(value);
+                            newEntries.Add(value);
                             this._treeNodeMapProperty.Add(value);
                         }
                     }
 
                     // Entries are added in reverse of tree order; the file therefore lists each
                     // column's classes in reverse.
-                    for (int i = test123.Count - 1; i >= 0; i--)
+                    for (int i = newEntries.Count - 1; i >= 0; i--)
                     {
-                        myDict.Add(test123[i].TreeNodeGUID, test123[i]);
+                        myDict.Add(newEntries[i].TreeNodeGUID, newEntries[i]);
                     }
                 }
             }
@@ -189,9 +189,9 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 
             if (selectedColumnNode.Parent != null)
             {
-                List<TreeNodeMapPropXML> test123 = new List<TreeNodeMapPropXML>();
+                List<TreeNodeMapPropXML> newEntries = new List<TreeNodeMapPropXML>();
               
-                test123 = new List<TreeNodeMapPropXML>();
+                newEntries = new List<TreeNodeMapPropXML>();
                 // Unlike SaveTable, GUIDs are not checked here; two child nodes sharing a GUID
                 // make Add throw before the file is written.
                 foreach (TreeNodeMapProperty node in selectedColumnNode.Nodes)
@@ -208,13 +208,13 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                         MaxValue = node.MaxValue,
                         TreeNodeGUID = node.TreeNodeGUID
                     };
-                    test123.Add(value);
+                    newEntries.Add(value);
                     this._treeNodeMapProperty.Add(value);
                 }
 
-                for (int i = test123.Count - 1; i >= 0; i--)
+                for (int i = newEntries.Count - 1; i >= 0; i--)
                 {
-                    myDict.Add(test123[i].TreeNodeGUID, test123[i]);
+                    myDict.Add(newEntries[i].TreeNodeGUID, newEntries[i]);
                 }
 
             }
@@ -238,7 +238,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
             this._treeNodeMapProperty = new List<TreeNodeMapPropXML>();
             this._treeNodeMapPropertyDict = new DictionarySerializable<Guid, TreeNodeMapPropXML>();
 
-            List<Guid> test123 = new List<Guid>();
+            List<Guid> existingGuids = new List<Guid>();
 
             DictionarySerializable<Guid, TreeNodeMapPropXML> myDict = GetCurrentSetting(this._defaultDirectory);
             if (myDict == null)
@@ -268,7 +268,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                     {
                         if (treeNode.Parent.Text.ToString() == selectedTableNode.Text.ToString())
                         {
-                            test123.Add(node.TreeNodeGUID);
+                            existingGuids.Add(node.TreeNodeGUID);
                         }
                     }
 
@@ -278,13 +278,13 @@ namespace Teldevex.Heureka.DomainLayer.GIS
             {
                 foreach (TreeNodeMapProperty xmlProperty in selectedColumnNode.Nodes)
                 {
-                    test123.Add(xmlProperty.TreeNodeGUID);
+                    existingGuids.Add(xmlProperty.TreeNodeGUID);
                 }
 
             }
 
             // Radera markerade noder
-            if (test123.Count > 0)
+            if (existingGuids.Count > 0)
             {
                 foreach (TreeNode treeNode in selectedTableNode.Nodes)
                 {
@@ -300,31 +300,31 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                 foreach (TreeNode treeNode in selectedTableNode.Nodes)
                 {
 
-                    String tmp = treeNode.Tag.ToString();
-                    String tmp1 = selectedTableNode.Tag.ToString();
+                    String columnName = treeNode.Tag.ToString();
+                    String tableName = selectedTableNode.Tag.ToString();
                 
-                    foreach (TreeNodeMapPropXML xmlvalue1 in myDict.Values)
+                    foreach (TreeNodeMapPropXML storedProperty in myDict.Values)
                    {
                         // Stored entries match on column tag and table tag; an entry whose names
                         // no longer match any column is kept in the file but not shown.
-                        if ((tmp == xmlvalue1.ColumnName) && (tmp1 == xmlvalue1.TableName))
+                        if ((columnName == storedProperty.ColumnName) && (tableName == storedProperty.TableName))
                         {
                             TreeNodeMapProperty propNode = new TreeNodeMapProperty();
-                            propNode.Text = xmlvalue1.MinValue.ToString() + " - " + xmlvalue1.MaxValue.ToString();
-                            propNode.Tag = (xmlvalue1.MinValue.ToString() + " - " + xmlvalue1.MaxValue.ToString());
-                            propNode.MinValue = xmlvalue1.MinValue;
-                            propNode.MaxValue = xmlvalue1.MaxValue;
-                            propNode.ColumnName = xmlvalue1.ColumnName;
-                            propNode.TableName = xmlvalue1.TableName;
+                            propNode.Text = storedProperty.MinValue.ToString() + " - " + storedProperty.MaxValue.ToString();
+                            propNode.Tag = (storedProperty.MinValue.ToString() + " - " + storedProperty.MaxValue.ToString());
+                            propNode.MinValue = storedProperty.MinValue;
+                            propNode.MaxValue = storedProperty.MaxValue;
+                            propNode.ColumnName = storedProperty.ColumnName;
+                            propNode.TableName = storedProperty.TableName;
                             // One new image is appended per restored class, so the image list
                             // grows on every restore and the node points at the last index.
-                            imgList.Images.Add(createColorImage(Color.FromArgb((int)xmlvalue1.ImageColorA, (int)xmlvalue1.ImageColorR,
-                                                        (int)xmlvalue1.ImageColorG, (int)xmlvalue1.ImageColorB)));
-                            propNode.ImageColor = Color.FromArgb((int)xmlvalue1.ImageColorA, (int)xmlvalue1.ImageColorR,
-                                (int)xmlvalue1.ImageColorG, (int)xmlvalue1.ImageColorB);
+                            imgList.Images.Add(createColorImage(Color.FromArgb((int)storedProperty.ImageColorA, (int)storedProperty.ImageColorR,
+                                                        (int)storedProperty.ImageColorG, (int)storedProperty.ImageColorB)));
+                            propNode.ImageColor = Color.FromArgb((int)storedProperty.ImageColorA, (int)storedProperty.ImageColorR,
+                                (int)storedProperty.ImageColorG, (int)storedProperty.ImageColorB);
                             propNode.ImageIndex = imgList.Images.Count - 1;
                             propNode.SelectedImageIndex = imgList.Images.Count - 1;
-                            propNode.TreeNodeGUID = xmlvalue1.TreeNodeGUID;
+                            propNode.TreeNodeGUID = storedProperty.TreeNodeGUID;
                             treeNode.Nodes.Add(propNode);
                         }
                     }
@@ -342,16 +342,16 @@ namespace Teldevex.Heureka.DomainLayer.GIS
             this._treeNodeMapProperty = new List<TreeNodeMapPropXML>();
             this._treeNodeMapPropertyDict = new DictionarySerializable<Guid, TreeNodeMapPropXML>();
 
-            List<Guid> test123 = new List<Guid>();
+            List<Guid> existingGuids = new List<Guid>();
 
             DictionarySerializable<Guid, TreeNodeMapPropXML> myDict = GetCurrentSetting(this._defaultDirectory);
 
             foreach (TreeNodeMapProperty xmlProperty in selectedColumnNode.Nodes)
             {
-                test123.Add(xmlProperty.TreeNodeGUID);
+                existingGuids.Add(xmlProperty.TreeNodeGUID);
             }
 
-           if (test123.Count > 0)
+           if (existingGuids.Count > 0)
             {
                 for (int i = selectedColumnNode.Nodes.Count - 1; i >= 0; i--)
                 {
@@ -361,26 +361,26 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 
             if (myDict != null)
             {
-                foreach (TreeNodeMapPropXML xmlvalue1 in myDict.Values)
+                foreach (TreeNodeMapPropXML storedProperty in myDict.Values)
                 {
-                    if ((selectedColumnNode.ColumnName == xmlvalue1.ColumnName) && 
-                        (selectedColumnNode.TableName == xmlvalue1.TableName))
+                    if ((selectedColumnNode.ColumnName == storedProperty.ColumnName) && 
+                        (selectedColumnNode.TableName == storedProperty.TableName))
                     {
                         TreeNodeMapProperty propNode = new TreeNodeMapProperty();
-                        propNode.Text = xmlvalue1.MinValue.ToString() + " - " + xmlvalue1.MaxValue.ToString();
-                        propNode.Tag = (xmlvalue1.MinValue.ToString() + " - " + xmlvalue1.MaxValue.ToString());
-                        propNode.MinValue = xmlvalue1.MinValue;
-                        propNode.MaxValue = xmlvalue1.MaxValue;
+                        propNode.Text = storedProperty.MinValue.ToString() + " - " + storedProperty.MaxValue.ToString();
+                        propNode.Tag = (storedProperty.MinValue.ToString() + " - " + storedProperty.MaxValue.ToString());
+                        propNode.MinValue = storedProperty.MinValue;
+                        propNode.MaxValue = storedProperty.MaxValue;
 
-                        propNode.ColumnName = xmlvalue1.ColumnName;
-                        propNode.TableName = xmlvalue1.TableName;
-                        imgList.Images.Add(createColorImage(Color.FromArgb((int)xmlvalue1.ImageColorA, (int)xmlvalue1.ImageColorR,
-                                                    (int)xmlvalue1.ImageColorG, (int)xmlvalue1.ImageColorB)));
-                        propNode.ImageColor = Color.FromArgb((int)xmlvalue1.ImageColorA, (int)xmlvalue1.ImageColorR,
-                            (int)xmlvalue1.ImageColorG, (int)xmlvalue1.ImageColorB);
+                        propNode.ColumnName = storedProperty.ColumnName;
+                        propNode.TableName = storedProperty.TableName;
+                        imgList.Images.Add(createColorImage(Color.FromArgb((int)storedProperty.ImageColorA, (int)storedProperty.ImageColorR,
+                                                    (int)storedProperty.ImageColorG, (int)storedProperty.ImageColorB)));
+                        propNode.ImageColor = Color.FromArgb((int)storedProperty.ImageColorA, (int)storedProperty.ImageColorR,
+                            (int)storedProperty.ImageColorG, (int)storedProperty.ImageColorB);
                         propNode.ImageIndex = imgList.Images.Count - 1;
                         propNode.SelectedImageIndex = imgList.Images.Count - 1;
-                        propNode.TreeNodeGUID = xmlvalue1.TreeNodeGUID;
+                        propNode.TreeNodeGUID = storedProperty.TreeNodeGUID;
                         selectedColumnNode.Nodes.Add(propNode);
                       }
                 }
@@ -395,8 +395,8 @@ namespace Teldevex.Heureka.DomainLayer.GIS
         {
             int height = 16;
 
-            Bitmap tmp = new Bitmap(height, height);
-            using (Graphics gfx = Graphics.FromImage(tmp))
+            Bitmap image = new Bitmap(height, height);
+            using (Graphics gfx = Graphics.FromImage(image))
             using (SolidBrush brush = new SolidBrush(col))
             using (SolidBrush whiteBrush = new SolidBrush(Color.White))
             using (Pen pen = new Pen(Color.Black))
@@ -405,7 +405,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                 gfx.FillRectangle(brush, 1, 1, height - 2, height - 3);
                 gfx.DrawRectangle(pen, 1, 1, height - 2, height - 2);
             }
-            return tmp;
+            return image;
 
         }
 
