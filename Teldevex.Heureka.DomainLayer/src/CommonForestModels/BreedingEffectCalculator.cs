@@ -1,6 +1,6 @@
 /*
  * The production increase of bred plants in a prediction unit, from the regeneration's breeding
- * settings and the control table's breeding specifications. The first commit holds no model that
+ * settings and the control table's breeding specifications. The program has no model that
  * turns a production increase into a raised site index, so AdjustSiteIndex, which the young
  * stand and site index code call when an increase applies, reports that model as missing;
  * without breeding (the default) it is never reached.

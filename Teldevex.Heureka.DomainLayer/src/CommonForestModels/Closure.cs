@@ -1,7 +1,7 @@
 /*
  * Closure (sv. slutenhet) of a prediction unit, which ForestData averages over the treatment unit
  * weighted by basal area and the spruce bark beetle risk index weights by. The closure function and
- * its coefficients are not in the first commit, so this class holds only the name its callers use:
+ * its coefficients are not among the program's files, so this class holds only the name its callers use:
  * it gives no value (NaN) instead of an invented one, and the result shows closure as missing.
  */
 using Teldevex.Heureka.DomainLayer.Forest;
