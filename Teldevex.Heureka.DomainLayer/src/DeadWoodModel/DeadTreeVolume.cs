@@ -1,8 +1,8 @@
 /*
  * The volume of a recorded dead tree (standing or lying, possibly broken) from its diameter,
  * height, height to the break and measured parts. The dead wood model and the production model
- * call it for the dead trees of the inventory. The volume function itself is not in the first
- * commit: a dead tree that already carries a volume keeps it; one without a volume stops with a
+ * call it for the dead trees of the inventory. The volume function itself is not among the
+ * program's files: a dead tree that already carries a volume keeps it; one without a volume stops with a
  * model error that names the missing model, instead of getting an invented volume.
  */
 using Teldevex.Heureka.DomainLayer.Forest;
