@@ -199,7 +199,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest {
     public void GetObjectData(SerializationInfo info, StreamingContext context) {
       // Version 1 is the form the deserializing constructor reads in full. Changing the stored
       // fields means raising this number and keeping a branch for the older data.
-      info.AddValue("Version", (int)1);
+      info.AddValue("Version", 1);
       info.AddValue("Expression", Expression);
       info.AddCollection("Placeholders", _placeholders);
       info.AddValue("SQLFormatExpression", SQLFormatExpression);
