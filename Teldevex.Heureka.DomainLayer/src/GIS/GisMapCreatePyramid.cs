@@ -323,8 +323,8 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 							// For example, a tile at x 1000 on a sheet starting at 900 with 0.5
 							// pixels gives 200. The y offset uses the absolute size because sheet
 							// y decreases downward.
-							xPixel = (int)(((double)xMinTile - tmpWorldFile.xCoordinateUpperLeftpixel) / tmpWorldFile.pixelSizeXdirection);
-							yPixel = (int)((tmpWorldFile.yCoordinateUpperLeftpixel - (double)yMaxTile) / Math.Abs (tmpWorldFile.pixelSizeYdirection));
+							xPixel = (int)((xMinTile - tmpWorldFile.xCoordinateUpperLeftpixel) / tmpWorldFile.pixelSizeXdirection);
+							yPixel = (int)((tmpWorldFile.yCoordinateUpperLeftpixel - yMaxTile) / Math.Abs (tmpWorldFile.pixelSizeYdirection));
 							Rectangle cropRect = new Rectangle(xPixel,yPixel,pixelSize,pixelSize);
 							Rectangle destRect = new Rectangle(0,0,pixelSize,pixelSize);
 							g.DrawImage(bmpOld,destRect,cropRect,GraphicsUnit.Pixel);
