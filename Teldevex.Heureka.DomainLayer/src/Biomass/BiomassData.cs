@@ -229,11 +229,11 @@ public class BiomassData : ICloneable {
         foreach (Guid pid in _predictionUnitMasses.Keys)
         {
             SpeciesCollection[] bio = _predictionUnitMasses[pid];
-            SpeciesCollection[] tmpArr = new SpeciesCollection[bio.Length];
-            data._predictionUnitMasses.Add(pid, tmpArr);
-            for (int i = 0; i < tmpArr.Length; i++)
+            SpeciesCollection[] masses = new SpeciesCollection[bio.Length];
+            data._predictionUnitMasses.Add(pid, masses);
+            for (int i = 0; i < masses.Length; i++)
             {
-                tmpArr[i] = bio[i].Clone();
+                masses[i] = bio[i].Clone();
             }
         }
         return data;
