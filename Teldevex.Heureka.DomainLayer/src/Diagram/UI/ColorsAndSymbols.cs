@@ -77,7 +77,7 @@ namespace Teldevex.Heureka.DomainLayer.Diagram.UI
             SymbolType[] symbols =
             {SymbolType.Diamond, SymbolType.Circle, SymbolType.Triangle, SymbolType.TriangleDown, SymbolType.Square};
 
-            List<ColorsAndSymbols> temp = new List<ColorsAndSymbols>();
+            List<ColorsAndSymbols> result = new List<ColorsAndSymbols>();
             bool fill;
             DashStyle lineStyle;
             // Colours repeat once per pass, so entries 0 to 21 use each colour once before any
@@ -95,10 +95,10 @@ namespace Teldevex.Heureka.DomainLayer.Diagram.UI
                     // together.
                     fill = (idx % 2) == 0;
                     lineStyle = ((idx % 2) == 0 ? DashStyle.Solid : DashStyle.Dash);
-                    temp.Add(new ColorsAndSymbols(col[i], symbols[idx], fill, lineStyle));
+                    result.Add(new ColorsAndSymbols(col[i], symbols[idx], fill, lineStyle));
                 }
             }
-                return temp;
+                return result;
         }
 
         #endregion
