@@ -309,8 +309,8 @@ namespace Teldevex.Heureka.DomainLayer.GIS
             // ten.
             while (existingNames.Contains(newName))
             {
-                string num = (++number).ToString();
-                newName = originalName.Substring(0, Math.Min(originalName.Length, 10 - num.Length)) + num;
+                string suffix = (++number).ToString();
+                newName = originalName.Substring(0, Math.Min(originalName.Length, 10 - suffix.Length)) + suffix;
             }
 
             return newName;
