@@ -456,24 +456,24 @@ namespace Teldevex.Heureka.DomainLayer.GIS2
         /// </summary>
         private void DrawToolTip(object sender, PaintEventArgs e)
         {
-            string str = this.getStringFromCurrentPolygon();
-            if (string.IsNullOrEmpty(str) || this.FunctionMode != FunctionMode.Select)
+            string tooltipText = this.getStringFromCurrentPolygon();
+            if (string.IsNullOrEmpty(tooltipText) || this.FunctionMode != FunctionMode.Select)
                 return;
-            SizeF sizeF = e.Graphics.MeasureString(str, Control.DefaultFont);
+            SizeF sizeF = e.Graphics.MeasureString(tooltipText, Control.DefaultFont);
             using (Bitmap tooltipBmp = new Bitmap((int)sizeF.Width + 10, (int)sizeF.Height + 10))
             {
-                using (Graphics graphics = Graphics.FromImage((Image)tooltipBmp))
+                using (Graphics graphics = Graphics.FromImage(tooltipBmp))
                 using (Pen pen = new Pen(Color.Black))
                 using (Brush brush = new SolidBrush(Color.Black))
                 {
                     graphics.Clear(Color.PapayaWhip);
                     graphics.DrawRectangle(pen, 0, 0, tooltipBmp.Width - 1, tooltipBmp.Height - 1);
-                    graphics.DrawString(str, Control.DefaultFont, brush, 5f, 5f);
+                    graphics.DrawString(tooltipText, Control.DefaultFont, brush, 5f, 5f);
                 }
                 Point client = this.PointToClient(Cursor.Position);
                 int x = HMath.MinMax(0, client.X, this.Width - tooltipBmp.Width);
                 int y = HMath.MinMax(0, client.Y + 20, this.Height - tooltipBmp.Height);
-                e.Graphics.DrawImage((Image)tooltipBmp, x, y);
+                e.Graphics.DrawImage(tooltipBmp, x, y);
             }
         }
 
