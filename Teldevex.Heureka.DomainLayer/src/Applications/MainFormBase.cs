@@ -1024,7 +1024,7 @@ namespace Teldevex.Heureka.DomainLayer.Applications
 
             _checkUpdateToolStripMenuItem.Visible = true;
 
-            DockingHelper.LoadDocking((Form)this, _dockingManager);
+            DockingHelper.LoadDocking(this, _dockingManager);
 
             OverrideDocking();
 

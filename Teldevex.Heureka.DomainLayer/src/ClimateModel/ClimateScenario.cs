@@ -291,7 +291,7 @@ namespace Teldevex.Heureka.DomainLayer.ClimateModel
 
         object ICloneable.Clone()
         {
-            return (ICloneable)Clone();
+            return Clone();
         }
         #endregion
     }

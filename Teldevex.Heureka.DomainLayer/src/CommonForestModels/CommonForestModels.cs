@@ -836,7 +836,7 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
       {
         return SpeciesType.Leaf;
       }
-      throw new ArgumentException(string.Format("Can not convert speciesGroupCode without a corresponding SpeciesType. {0}", (object)speciesGroupCode));
+      throw new ArgumentException(string.Format("Can not convert speciesGroupCode without a corresponding SpeciesType. {0}", speciesGroupCode));
     }
 
     /// <summary>
