@@ -128,10 +128,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             // Room is sized from the source's capacity, not its count, because the whole source
             // array is copied. For example, a count of 5 plus a source capacity of 20 needs 25
             // slots.
-            int idx = aCol._capacity + _count;
+            int neededCapacity = aCol._capacity + _count;
             TreatmentUnit[] source = aCol._list;
-            if (idx > _capacity)
-                increaseCapacity(idx);
+            if (neededCapacity > _capacity)
+                increaseCapacity(neededCapacity);
             
             // Copies the source's spare null slots too. They land past the new _count, so the list
             // is unchanged.

@@ -150,10 +150,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         {
             // Sized from the source's capacity, not its count, because the whole source array is
             // copied, including empty tail slots.
-            int tempCapacity = aCol._capacity + _count;
+            int neededCapacity = aCol._capacity + _count;
             TreatmentUnitInfo[] source = aCol._list;
-            if (tempCapacity > _capacity)
-                increaseCapacity(tempCapacity);
+            if (neededCapacity > _capacity)
+                increaseCapacity(neededCapacity);
             // Copies every slot of aCol, but only aCol._count of them become live; the rest land
             // past _count as nulls.
             source.CopyTo(_list, _count);
