@@ -387,10 +387,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             {
                 var propertyType = HGeneric.ConvertNullableToUnderlyingType(property.PropertyType);
 
-                var stuff = (TreatmentUnitResultAttribute)System.Attribute.GetCustomAttribute(t, typeof(TreatmentUnitResultAttribute));
+                var resultAttribute = (TreatmentUnitResultAttribute)System.Attribute.GetCustomAttribute(t, typeof(TreatmentUnitResultAttribute));
                 // The flag is read from MultipleResultRows, so the bool and string exception in
                 // OnlyNumericsBoolsAndTreatments applies to types without multiple result rows.
-                bool isSingleRow = stuff!=null ? stuff.MultipleResultRows : false; 
+                bool isSingleRow = resultAttribute!=null ? resultAttribute.MultipleResultRows : false; 
 
                 // The three nested conditions each apply only when their own AllowedProperties
                 // mode is selected; in Default and UserDefinedSpeciesGroups every type passes.
