@@ -388,9 +388,9 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                 var propertyType = HGeneric.ConvertNullableToUnderlyingType(property.PropertyType);
 
                 var resultAttribute = (TreatmentUnitResultAttribute)System.Attribute.GetCustomAttribute(t, typeof(TreatmentUnitResultAttribute));
-                // The flag is read from MultipleResultRows, so the bool and string exception in
-                // OnlyNumericsBoolsAndTreatments applies to types without multiple result rows.
-                bool isSingleRow = resultAttribute!=null ? resultAttribute.MultipleResultRows : false; 
+                // The bool and string exception in OnlyNumericsBoolsAndTreatments applies to types
+                // without multiple result rows.
+                bool hasMultipleRows = resultAttribute!=null ? resultAttribute.MultipleResultRows : false; 
 
                 // The three nested conditions each apply only when their own AllowedProperties
                 // mode is selected; in Default and UserDefinedSpeciesGroups every type passes.
@@ -400,7 +400,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                         propertyType == typeof(int) ||
                         propertyType == typeof(Teldevex.Heureka.DomainLayer.Forest.SpeciesCollection) ||
                         propertyType == typeof(Teldevex.Heureka.DomainLayer.CommonForestModels.TreatmentType) ||
-                        (!isSingleRow && (propertyType == typeof(bool) || propertyType == typeof(string))))
+                        (!hasMultipleRows && (propertyType == typeof(bool) || propertyType == typeof(string))))
                     if (_includedProperties != AllowedProperties.AllButStrings || propertyType != typeof (string))
                     {
                         BrowsableAttribute browsable = (BrowsableAttribute)System.Attribute.GetCustomAttribute(property, typeof(System.ComponentModel.BrowsableAttribute));
