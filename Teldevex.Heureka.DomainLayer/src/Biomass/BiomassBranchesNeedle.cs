@@ -37,8 +37,7 @@ namespace Teldevex.Heureka.DomainLayer.Biomass
             // Scaled by the ratio of measured to estimated means to correct the overestimate
             // described above. For pine that ratio is 0.665/0.659, about 1.009. At a height of 0
             // the result is b0 times that ratio.
-            var prop = (c[B0INDEX] + c[B1INDEX] * temp * c[CFINDEX]) * (c[MEANMEASURED] / c[MEANESTIMATED]);
-            return prop;
+            return (c[B0INDEX] + c[B1INDEX] * temp * c[CFINDEX]) * (c[MEANMEASURED] / c[MEANESTIMATED]);
         }
         private static double[] getCoefficient(SpeciesGroupCode species)
         {

@@ -338,8 +338,7 @@ namespace Teldevex.Heureka.DomainLayer.ClimateModel
             IList<ClimateScenario> scenarios = service.GetScenarios();
             ClimateScenario[] arr = new ClimateScenario[scenarios.Count];
             scenarios.CopyTo(arr, 0);
-            StandardValuesCollection vals = new StandardValuesCollection(arr);
-            return vals;
+            return new StandardValuesCollection(arr);
         }
         #endregion
     }

@@ -31,8 +31,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         public static UnitAttribute Get(System.Reflection.PropertyInfo property)
         {
             Attribute a = Attribute.GetCustomAttribute(property, typeof(UnitAttribute));
-            UnitAttribute unattr = a as UnitAttribute;
-            return unattr;
+            return a as UnitAttribute;
         }
     }
 }

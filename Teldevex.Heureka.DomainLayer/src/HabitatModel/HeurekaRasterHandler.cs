@@ -146,8 +146,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel
             // Truncates to the cell holding MinY: a raster MinY of 0, a cell size of 10 and a
             // polygon MinY of 25 give row 2. There is no clamp at zero, so polygons are expected
             // to start inside the raster.
-            var fRow = (int)((polygonExtent.MinY - _raster.MinY) / _raster.CellSize);
-            return fRow;
+            return (int)((polygonExtent.MinY - _raster.MinY) / _raster.CellSize);
         }
 
         private int getLastRowIndex(Envelope polygonExtent)
@@ -166,8 +165,7 @@ namespace Teldevex.Heureka.DomainLayer.HabitatModel
         private int getFirstColIndex(Envelope polygonExtent)
         {
             // Uses the same truncation as the first row, applied to x.
-            int fCol = (int)((polygonExtent.MinX - _raster.MinX) / _raster.CellSize);
-            return fCol;
+            return (int)((polygonExtent.MinX - _raster.MinX) / _raster.CellSize);
         }
 
         private int getLastColIndex(Envelope polygonExtent)
