@@ -35,26 +35,26 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         {
             // This is null unless data.Stems is positive, so a stem total estimated from basal
             // area never reaches the share test and totalStems stays 0.
-            var tmpStems = getStemsFromStandObjectData(data);
+            var stems = getStemsFromStandObjectData(data);
             var regSpec = SpeciesGroupCode.Unknown;
-            var totalStems = tmpStems?.GetTotal() ?? 0;
+            var totalStems = stems?.GetTotal() ?? 0;
             if (totalStems > 500)
             {
                 // Divides every species by the total, giving shares that sum to 1 when the
                 // proportions do.
-                var tmpProportions = tmpStems / totalStems;
+                var proportions = stems / totalStems;
 
                 var conifers = SpeciesCodeConverter.Conifers;
                 var coniferStems = 0.0;
                 var coniferShareOfWood = 0.0;
                 foreach (var conifer in conifers)
                 {
-                    if (tmpStems != null)
+                    if (stems != null)
                     {
-                        coniferStems += tmpStems[conifer];
+                        coniferStems += stems[conifer];
                     }
 
-                    coniferShareOfWood += tmpProportions[conifer];
+                    coniferShareOfWood += proportions[conifer];
                 }
 
                 double highestShareOfAllWood = 0;
@@ -70,10 +70,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                 // zero share never replaces Unknown.
                 foreach (var key in keysToIterate)
                 {
-                    if (tmpProportions[key] > highestShareOfAllWood)
+                    if (proportions[key] > highestShareOfAllWood)
                     {
                         regSpec = key;
-                        highestShareOfAllWood = tmpProportions[key];
+                        highestShareOfAllWood = proportions[key];
                     }
                 }
 
@@ -89,7 +89,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                 // The stored regeneration species is accepted only when there are no stems at all
                 // or when that species has a non-zero stem count. This keeps it from naming a
                 // species absent from a stand that has stems.
-                if (totalStems <= 0 || tmpStems[regenerationSpecies] != 0)
+                if (totalStems <= 0 || stems[regenerationSpecies] != 0)
                 {
                     return regenerationSpecies;
                 }
@@ -110,7 +110,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             var totalStems = stemsPerSpecies?.GetTotal() ?? 0;
             if (totalStems > 500)
             {
-                var tmpProportions = stemsPerSpecies / totalStems;
+                var proportions = stemsPerSpecies / totalStems;
 
                 var conifers = SpeciesCodeConverter.Conifers;
                 var coniferStems = 0.0;
@@ -124,7 +124,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                         var speciesGroup = SpeciesCodeConverter.GetSpeciesGroupCode(species);
                         if (!conifers.Contains(speciesGroup)) continue;
                         coniferStems += stemsPerSpecies[species];
-                        coniferShareOfWood += tmpProportions[species];
+                        coniferShareOfWood += proportions[species];
                     }
                 }
 
@@ -135,7 +135,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
                 // The maximum is taken per species code, not per group, so two codes of the same
                 // group compete separately rather than being pooled.
-                foreach (var species in tmpProportions.Keys)
+                foreach (var species in proportions.Keys)
                 {
                     var speciesGroup = SpeciesCodeConverter.GetSpeciesGroupCode(species);
                     if (!keysToIterate.Contains(speciesGroup))
@@ -143,13 +143,13 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                         continue;
                     }
 
-                    if (tmpProportions[species] <= highestShareOfAllWood)
+                    if (proportions[species] <= highestShareOfAllWood)
                     {
                         continue;
                     }
 
                     regSpec = speciesGroup;
-                    highestShareOfAllWood = tmpProportions[species];
+                    highestShareOfAllWood = proportions[species];
                 }
 
                 if (regSpec != SpeciesGroupCode.Unknown)
@@ -278,8 +278,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                 var totalStems = getStems(data);
                 foreach (SpeciesGroupCode species in SpeciesCollectionBase<double>.Keys)
                 {
-                    var tmpSpec = SpeciesCodeConverter.GetSpeciesCode(species);
-                    stemsPerSpecies[tmpSpec] = totalStems * (data.Proportion[species]);
+                    var speciesCode = SpeciesCodeConverter.GetSpeciesCode(species);
+                    stemsPerSpecies[speciesCode] = totalStems * (data.Proportion[species]);
                 }
             }
 
@@ -317,14 +317,14 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
         private static SpeciesCollection getStemsFromStandObjectData(StandObjectData data)
         {
-            SpeciesCollection tmpStems=null;
+            SpeciesCollection stems=null;
             var totalStems = getStems(data);
             if (data.Stems.GetValueOrDefault() > 0)
             {
-                tmpStems = data.Proportion * totalStems;
+                stems = data.Proportion * totalStems;
             }
 
-            return tmpStems;
+            return stems;
         }
 
         /// <summary>
@@ -337,8 +337,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             SpeciesCode? speciesCode = layer.SpeciesCode.ToValidEnumOrNull<SpeciesCode>();
             if (!speciesCode.HasValue)
             {
-                var tmpGrp = layer.SpeciesCode.ToValidEnumOrDefault<SpeciesGroupCode>();
-                speciesCode = SpeciesCodeConverter.GetSpeciesCode(tmpGrp);
+                var speciesGroup = layer.SpeciesCode.ToValidEnumOrDefault<SpeciesGroupCode>();
+                speciesCode = SpeciesCodeConverter.GetSpeciesCode(speciesGroup);
             }
 
             return speciesCode.GetValueOrDefault();
@@ -353,8 +353,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             SpeciesGroupCode? speciesGrpCode = layer.SpeciesGroupCode.ToValidEnumOrNull<SpeciesGroupCode>();
             if (!speciesGrpCode.HasValue)
             {
-                var tmpCode = layer.SpeciesCode.ToValidEnumOrDefault<SpeciesCode>();
-                speciesGrpCode = SpeciesCodeConverter.GetSpeciesGroupCode(tmpCode);
+                var code = layer.SpeciesCode.ToValidEnumOrDefault<SpeciesCode>();
+                speciesGrpCode = SpeciesCodeConverter.GetSpeciesGroupCode(code);
             }
 
             return speciesGrpCode.GetValueOrDefault();
@@ -403,10 +403,10 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
                     foreach (SpeciesGroupCode species in SpeciesCollectionBase<double>.Keys)
                     {
-                        var tmpSpec = SpeciesCodeConverter.GetSpeciesCode(species);
+                        var speciesCode = SpeciesCodeConverter.GetSpeciesCode(species);
                         if (data.MeanDiameter[species] > 0)
                         {
-                            dgValues[tmpSpec] = data.MeanDiameter[species];
+                            dgValues[speciesCode] = data.MeanDiameter[species];
                         }
                         else if (data.Proportion[species] > 0 && data.MeanDiameter[species] <= 0)
                         {
@@ -478,7 +478,7 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 
             // The total is computed even when layers are present, though only the proportion split
             // uses it.
-            var tmpBa = getBasalArea(data);
+            var totalBasalArea = getBasalArea(data);
             if (data.HasTreeLayers)
             {
                 foreach (StandObjectLayerEntity layer in data.TreeLayers)
@@ -491,8 +491,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             {
                 foreach (SpeciesGroupCode species in SpeciesCollectionBase<double>.Keys)
                 {
-                    var tmpSpec = SpeciesCodeConverter.GetSpeciesCode(species);
-                    basalArea[tmpSpec] = tmpBa * data.Proportion[species];
+                    var speciesCode = SpeciesCodeConverter.GetSpeciesCode(species);
+                    basalArea[speciesCode] = totalBasalArea * data.Proportion[species];
                 }
             }
             return basalArea;
@@ -509,17 +509,17 @@ namespace Teldevex.Heureka.DomainLayer.Forest
         /// </summary>
         private static double getBasalArea(StandObjectData data)
         {
-            double tmpBa = 0;
+            double basalArea = 0;
             if (isLargerThanZero(data.BasalArea))
             {
-                tmpBa = data.BasalArea.Value;
+                basalArea = data.BasalArea.Value;
             }
             else if (isLargerThanZero(data.Volume) && isLargerThanZero(data.MeanHeightTotal))
             {
-                tmpBa = (data.Volume.Value / (data.MeanHeightTotal.Value * 0.65));
+                basalArea = (data.Volume.Value / (data.MeanHeightTotal.Value * 0.65));
             }
 
-            return tmpBa;
+            return basalArea;
         }
 
         /// <summary>
@@ -632,11 +632,11 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             {
                 foreach (StandObjectLayerEntity layer in data.TreeLayers)
                 {
-                    var tmpSpec = getSpecies(layer);
+                    var speciesCode = getSpecies(layer);
                     // Species missing from the basal area dictionary get no stems.
-                    if (basalArea.TryGetValue(tmpSpec, out var speciesBasalArea))
+                    if (basalArea.TryGetValue(speciesCode, out var speciesBasalArea))
                     {
-                        stems[tmpSpec] = stems[tmpSpec] + MeanDiameterConverter.CalculateStemsFromDg(speciesBasalArea, layer.MeanDiameter.GetValueOrDefault());
+                        stems[speciesCode] = stems[speciesCode] + MeanDiameterConverter.CalculateStemsFromDg(speciesBasalArea, layer.MeanDiameter.GetValueOrDefault());
                     }
                 }
             }
@@ -646,13 +646,13 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                 {
                     foreach (SpeciesGroupCode species in SpeciesCollectionBase<double>.Keys)
                     {
-                        var tmpSpec = SpeciesCodeConverter.GetSpeciesCode(species);
-                        var dg = basalArea[tmpSpec] > 0 && data.MeanDiameter[species] > double.Epsilon
+                        var speciesCode = SpeciesCodeConverter.GetSpeciesCode(species);
+                        var dg = basalArea[speciesCode] > 0 && data.MeanDiameter[species] > double.Epsilon
                             ? data.MeanDiameter[species]
                             : data.MeanDiameterTotal;
                         if (dg > 0)
                         {
-                            stems[tmpSpec] += MeanDiameterConverter.CalculateStemsFromDg(basalArea[tmpSpec], dg.Value / 1.1);
+                            stems[speciesCode] += MeanDiameterConverter.CalculateStemsFromDg(basalArea[speciesCode], dg.Value / 1.1);
                         }
                     }
                 }
@@ -671,8 +671,8 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             {
                 if (data.Species_User.HasValue)
                 {
-                    var tmpSpec = SpeciesCodeConverter.GetSpeciesGroupCode(data.Species_User.Value);
-                    return MeanDiameterConverter.CalculateStemsFromDg(basalArea, data.MeanDiameter[tmpSpec] / 1.1);
+                    var speciesGroup = SpeciesCodeConverter.GetSpeciesGroupCode(data.Species_User.Value);
+                    return MeanDiameterConverter.CalculateStemsFromDg(basalArea, data.MeanDiameter[speciesGroup] / 1.1);
                 }
             }
 
