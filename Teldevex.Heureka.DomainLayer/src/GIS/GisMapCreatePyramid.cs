@@ -159,52 +159,52 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                     _worldFileParameters.Add(parameters);
                 }
 
-                worldFile tmpWorldFile = new worldFile();
+                worldFile sheet = new worldFile();
                 for (int i = 0; i < _worldFiles.Count; i++)
                 {
-                    tmpWorldFile = (worldFile)_worldFileParameters[i];
+                    sheet = (worldFile)_worldFileParameters[i];
                     //checks if it is the firs world file, and then initiate the coordinates
                     if (i == 0)
                     {
                         //for now we keep the image size throuhout the pyramid levlels.
-                        _xMin = tmpWorldFile.xCoordinateUpperLeftpixel;
-                        _xMax = tmpWorldFile.xCoordinateUpperLeftpixel
-							+ tmpWorldFile.imageWidth * tmpWorldFile.pixelSizeXdirection
+                        _xMin = sheet.xCoordinateUpperLeftpixel;
+                        _xMax = sheet.xCoordinateUpperLeftpixel
+							+ sheet.imageWidth * sheet.pixelSizeXdirection
 							;
                         // The y pixel size is negative for north-up sheets, so adding height times
                         // pixel size gives the bottom edge. For example, y 6500000, height 1000
                         // and size -0.5 give 6499500.
-                        _yMin = tmpWorldFile.yCoordinateUpperLeftpixel
-							+ tmpWorldFile.imageHeight * tmpWorldFile.pixelSizeYdirection
+                        _yMin = sheet.yCoordinateUpperLeftpixel
+							+ sheet.imageHeight * sheet.pixelSizeYdirection
 							;
-                        _yMax = tmpWorldFile.yCoordinateUpperLeftpixel;
+                        _yMax = sheet.yCoordinateUpperLeftpixel;
 
-						imageHeight = tmpWorldFile.imageHeight;
-						imageWidth = tmpWorldFile.imageWidth;
+						imageHeight = sheet.imageHeight;
+						imageWidth = sheet.imageWidth;
                     }
                     else
                     {
-                        if (tmpWorldFile.xCoordinateUpperLeftpixel < _xMin)
+                        if (sheet.xCoordinateUpperLeftpixel < _xMin)
                         {
-                            _xMin = tmpWorldFile.xCoordinateUpperLeftpixel;
+                            _xMin = sheet.xCoordinateUpperLeftpixel;
                         }
-                        if (tmpWorldFile.xCoordinateUpperLeftpixel
-							+ tmpWorldFile.imageWidth * tmpWorldFile.pixelSizeXdirection > _xMax)
+                        if (sheet.xCoordinateUpperLeftpixel
+							+ sheet.imageWidth * sheet.pixelSizeXdirection > _xMax)
                         {
-                            _xMax = tmpWorldFile.xCoordinateUpperLeftpixel
-								+ tmpWorldFile.imageWidth * tmpWorldFile.pixelSizeXdirection
+                            _xMax = sheet.xCoordinateUpperLeftpixel
+								+ sheet.imageWidth * sheet.pixelSizeXdirection
 								;
                         }
-                        if (tmpWorldFile.yCoordinateUpperLeftpixel
-							+ tmpWorldFile.imageHeight * tmpWorldFile.pixelSizeYdirection < _yMin)
+                        if (sheet.yCoordinateUpperLeftpixel
+							+ sheet.imageHeight * sheet.pixelSizeYdirection < _yMin)
                         {
-                            _yMin = tmpWorldFile.yCoordinateUpperLeftpixel
-								+ tmpWorldFile.imageHeight * tmpWorldFile.pixelSizeYdirection
+                            _yMin = sheet.yCoordinateUpperLeftpixel
+								+ sheet.imageHeight * sheet.pixelSizeYdirection
 								;
                         }
-                        if (tmpWorldFile.yCoordinateUpperLeftpixel > _yMax)
+                        if (sheet.yCoordinateUpperLeftpixel > _yMax)
                         {
-                            _yMax = tmpWorldFile.yCoordinateUpperLeftpixel;
+                            _yMax = sheet.yCoordinateUpperLeftpixel;
                         }
                     }
                 }
@@ -227,15 +227,15 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 
 			_currenLevel = 1;
 
-			worldFile tmpWorldFile = new worldFile();
-			tmpWorldFile = (worldFile)_worldFileParameters[0];
-			double pixelSizeX = tmpWorldFile.pixelSizeXdirection;
-			double pixelSizeY = tmpWorldFile.pixelSizeYdirection;
+			worldFile sheet = new worldFile();
+			sheet = (worldFile)_worldFileParameters[0];
+			double pixelSizeX = sheet.pixelSizeXdirection;
+			double pixelSizeY = sheet.pixelSizeYdirection;
 
 			// These tile counts decide how many level one tiles are tried and how many levels are
 			// built.
-			_numberOfColsLevelOne = Convert.ToInt32(Math.Ceiling((_xMax - _xMin) / (pixelSize * Math.Abs(tmpWorldFile.pixelSizeXdirection))));
-			_numberOrRowsLevelOne = Convert.ToInt32(Math.Ceiling((_yMax - _yMin) / (pixelSize * Math.Abs(tmpWorldFile.pixelSizeYdirection))));
+			_numberOfColsLevelOne = Convert.ToInt32(Math.Ceiling((_xMax - _xMin) / (pixelSize * Math.Abs(sheet.pixelSizeXdirection))));
+			_numberOrRowsLevelOne = Convert.ToInt32(Math.Ceiling((_yMax - _yMin) / (pixelSize * Math.Abs(sheet.pixelSizeYdirection))));
 
 			_filesPastLevel = new Hashtable();
 			_filesToImport = new ArrayList();
@@ -270,31 +270,31 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 					//find out if the tile is within a worldfile
 					for (int i=0;i<_worldFiles.Count;i++)
 					{
-						tmpWorldFile = new worldFile();
-						tmpWorldFile = (worldFile)_worldFileParameters[i];
+						sheet = new worldFile();
+						sheet = (worldFile)_worldFileParameters[i];
 
                         // On the first tile every sheet passes through this line, so
                         // _lastWorldFile ends up as the last sheet in the list. Its pixel sizes
                         // scale the coarser levels.
                         if (k == 0 & j == 0)
                         {
-                            _lastWorldFile = tmpWorldFile;
+                            _lastWorldFile = sheet;
                         }
 
 						//adjusts the sign of the world coordinates to the magnitude of the corresponding pixel
-						double sizeY = Math.Abs(tmpWorldFile.imageHeight * tmpWorldFile.pixelSizeYdirection);
-						double sizeX = Math.Abs(tmpWorldFile.imageWidth * tmpWorldFile.pixelSizeXdirection);
+						double sizeY = Math.Abs(sheet.imageHeight * sheet.pixelSizeYdirection);
+						double sizeX = Math.Abs(sheet.imageWidth * sheet.pixelSizeXdirection);
 
 						// The bounds are inclusive, so a sheet that only touches the tile edge
 						// still counts as intersecting.
 						if (
-							xMinTile <= tmpWorldFile.xCoordinateUpperLeftpixel + sizeX&
-							xMaxTile >= tmpWorldFile.xCoordinateUpperLeftpixel &
-							yMinTile <= tmpWorldFile.yCoordinateUpperLeftpixel &
-							yMaxTile >= tmpWorldFile.yCoordinateUpperLeftpixel-sizeY
+							xMinTile <= sheet.xCoordinateUpperLeftpixel + sizeX&
+							xMaxTile >= sheet.xCoordinateUpperLeftpixel &
+							yMinTile <= sheet.yCoordinateUpperLeftpixel &
+							yMaxTile >= sheet.yCoordinateUpperLeftpixel-sizeY
 							)
 						{
-							intersectFiles.Add(tmpWorldFile);
+							intersectFiles.Add(sheet);
 						}
 					}
 
@@ -308,11 +308,11 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 
 						for (int i=0;i<intersectFiles.Count;i++)
 						{
-							tmpWorldFile = (worldFile)intersectFiles[i];
+							sheet = (worldFile)intersectFiles[i];
 							// A sheet is loaded again only when it differs from the one drawn
 							// last, so neighbouring tiles cut from one sheet reuse the loaded
 							// bitmap.
-							string imagePath = Path.ChangeExtension(tmpWorldFile.fileName, ".tif");
+							string imagePath = Path.ChangeExtension(sheet.fileName, ".tif");
 							if (imagePath != oldFile)
 							{
 								bmpOld.Dispose();
@@ -323,8 +323,8 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 							// For example, a tile at x 1000 on a sheet starting at 900 with 0.5
 							// pixels gives 200. The y offset uses the absolute size because sheet
 							// y decreases downward.
-							xPixel = (int)((xMinTile - tmpWorldFile.xCoordinateUpperLeftpixel) / tmpWorldFile.pixelSizeXdirection);
-							yPixel = (int)((tmpWorldFile.yCoordinateUpperLeftpixel - yMaxTile) / Math.Abs (tmpWorldFile.pixelSizeYdirection));
+							xPixel = (int)((xMinTile - sheet.xCoordinateUpperLeftpixel) / sheet.pixelSizeXdirection);
+							yPixel = (int)((sheet.yCoordinateUpperLeftpixel - yMaxTile) / Math.Abs (sheet.pixelSizeYdirection));
 							Rectangle cropRect = new Rectangle(xPixel,yPixel,pixelSize,pixelSize);
 							Rectangle destRect = new Rectangle(0,0,pixelSize,pixelSize);
 							g.DrawImage(bmpOld,destRect,cropRect,GraphicsUnit.Pixel);
@@ -338,8 +338,8 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 						img.Save(_destinationPath + @"\001\" + "1_" + Convert.ToString(k) + "_" + Convert.ToString(j) + ".tif",ImageFormat.Tiff);
 
 						writeWorldFile(_destinationPath + @"\001\" + "1_" + Convert.ToString(k) + "_" + Convert.ToString(j) + ".tfw"
-							,tmpWorldFile.pixelSizeXdirection
-							,tmpWorldFile.pixelSizeYdirection
+							,sheet.pixelSizeXdirection
+							,sheet.pixelSizeYdirection
 							,pixelSize
 							,pixelSize
 							,xMinTile
@@ -347,7 +347,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
 							);
 						// The pixel size of the last drawn sheet is kept. Coarser levels compute
 						// their origins from it.
-						pixelSizeLevelOne = tmpWorldFile.pixelSizeXdirection;
+						pixelSizeLevelOne = sheet.pixelSizeXdirection;
 
 						_filesToImport.Add(_destinationPath + @"\001\" + "1_" + Convert.ToString(k) + "_" + Convert.ToString(j) + ".tfw");
 
