@@ -17,7 +17,7 @@
  * - Crown length is the relative crown length of TreeCrownLength times the tree height; crown
  *   diameter comes from TreeCrownDiameter.
  * Missing models are not replaced: ingrowth other than None, bark thickness and sapling damage
- * have no model in the first commit (see GetIngrowth, AssignBarkThickness, AssignPlantDamage).
+ * have no model in the program (see GetIngrowth, AssignBarkThickness, AssignPlantDamage).
  */
 using System;
 using System.Collections.Generic;
@@ -99,7 +99,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
         public ISaplingHeightGrowth PlantHeightGrowthFunction { get; }
 
         /// <summary>
-        /// The bark thickness model; none is in the first commit, so bark thickness stays as
+        /// The bark thickness model; the program has none, so bark thickness stays as
         /// recorded until one is set.
         /// </summary>
         public IBarkThickness BarkThicknessFunction { get; set; }
@@ -241,7 +241,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
         }
 
         /// <summary>
-        /// New trees growing into the unit. Only the model None is in the first commit: with any
+        /// New trees growing into the unit. The program has only the model None: with any
         /// other ingrowth model the simulation stops with a model error.
         /// </summary>
         public IList<Tree> GetIngrowth(PredictionUnit p)
@@ -268,7 +268,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
         }
 
         // The effect of fertilization on growth (FertilizationGrowth, called by Fertilizer) is not
-        // in the first commit.
+        // in the program.
         #endregion
 
         #region Heights, ages and volumes
@@ -355,8 +355,8 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
         }
 
         /// <summary>
-        /// Bark thickness at breast height (mm double bark) from BarkThicknessFunction. The first
-        /// commit holds no bark thickness model, so without one the recorded values are kept.
+        /// Bark thickness at breast height (mm double bark) from BarkThicknessFunction. The
+        /// program holds no bark thickness model, so without one the recorded values are kept.
         /// </summary>
         public void AssignBarkThickness(PredictionUnit p)
         {
@@ -434,7 +434,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
         }
 
         /// <summary>
-        /// Damage of saplings over the period. The first commit holds no sapling damage model, so
+        /// Damage of saplings over the period. The program holds no sapling damage model, so
         /// every sapling keeps the degree None that each new period starts with.
         /// </summary>
         public void AssignPlantDamage(PredictionUnit p, double years)

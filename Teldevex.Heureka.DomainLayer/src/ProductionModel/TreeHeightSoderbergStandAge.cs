@@ -2,7 +2,7 @@
  * Söderberg's tree height from the stand's total age, beside TreeHeightSoderbergTreeAge (which takes
  * the tree's breast-height age): the FMPP import sets the height of a sample tree with it when its
  * height model is HeightInitModelType.Soderberg. The stand-age equations and their coefficients are
- * not in the first commit (TreeHeightSoderbergTreeAge holds only the tree-age set), so this class
+ * not in the program (TreeHeightSoderbergTreeAge holds only the tree-age set), so this class
  * holds only the name and the call its caller uses: it stops with a model error that names the
  * missing model, instead of giving an invented height.
  */

@@ -2,7 +2,7 @@
  * Söderberg's single-tree volume from form height ("Söderberg Formheight", VolumeModelType
  * SoderbergFormHeight): the volume a tree's diameter and age give without a measured height, which
  * the inventory's sample tree calibration compares with the volume from the measured height. The
- * form-height functions and their coefficients are not in the first commit, so this class holds
+ * form-height functions and their coefficients are not in the program, so this class holds
  * only the name the callers use: a tree that would need it stops with a model error that names the
  * missing model, instead of getting an invented volume. A tree without diameter has no volume. It
  * is hidden from the volume models a control table offers.

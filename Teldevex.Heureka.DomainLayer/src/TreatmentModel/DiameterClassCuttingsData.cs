@@ -18,7 +18,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
         }
 
         /// <summary>
-        /// A period's rows as a simulation makes them. The first commit holds neither the columns
+        /// A period's rows as a simulation makes them. The program holds neither the columns
         /// of the cuttings per diameter class nor the classes a treatment uses: no rows.
         /// </summary>
         public DiameterClassCuttingsData(TreatmentUnit treatmentUnit, int period, List<object> rows)

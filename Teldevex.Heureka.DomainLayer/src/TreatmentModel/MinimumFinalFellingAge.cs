@@ -4,7 +4,7 @@
  * the maturity class from it, and StandVis plans the rotation with it. The age comes from the
  * treatment model control table's Min Final Felling Ages for the species; the site index (or the
  * management site index, when the control table says so) selects no age here, because the legal
- * minimum ages by site index and region are not in the first commit. A species without an age in
+ * minimum ages by site index and region are not in the program. A species without an age in
  * the control table therefore stops with a model error that names what is missing, instead of
  * getting an invented age. The adjusted age multiplies the base age by the control table's
  * Rotation Age Adjust Factor.

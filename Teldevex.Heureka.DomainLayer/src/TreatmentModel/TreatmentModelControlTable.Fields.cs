@@ -1,5 +1,5 @@
 /*
- * The part of the treatment model control table that the first commit's slices lack: the backing
+ * The part of the treatment model control table that its other files lack: the backing
  * fields of all its properties, the constructor that gives every property its declared default
  * (the DefaultValue and ObjectDefaultValues attributes), and the regeneration, final felling,
  * tree retention and forest fuel settings with the lookups that the regeneration, cleaning and

@@ -1,7 +1,7 @@
 /*
  * Söderberg's bark thickness at breast height (mm double bark), the model TreeWoodProperties
  * calibrates its stem sections against. The bark functions and their coefficients are not in the
- * first commit, so this class holds only the name its caller uses: a tree that needs it stops with a
+ * program, so this class holds only the name its caller uses: a tree that needs it stops with a
  * model error that names the missing model, instead of getting an invented thickness.
  */
 using Teldevex.Heureka.DomainLayer.Forest;

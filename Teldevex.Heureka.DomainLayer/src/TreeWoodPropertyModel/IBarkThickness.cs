@@ -1,6 +1,6 @@
 /*
  * A bark thickness model: the double bark thickness at breast height of a tree, in mm.
- * BarkThicknessCalculator calibrates against it; the first commit holds no model that implements it.
+ * BarkThicknessCalculator calibrates against it; the program holds no model that implements it.
  */
 using Teldevex.Heureka.DomainLayer.Forest;
 

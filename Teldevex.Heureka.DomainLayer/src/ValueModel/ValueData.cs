@@ -27,7 +27,7 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel
 
         /// <summary>
         /// A period's rows as a simulation makes them. The value calculation of a treatment (bucking
-        /// against the price list, harvesting costs) is not in the first commit: no rows.
+        /// against the price list, harvesting costs) is not in the program: no rows.
         /// </summary>
         public ValueData(TreatmentUnit treatmentUnit, int period, IList<Result> results, List<object> resultRows)
         {

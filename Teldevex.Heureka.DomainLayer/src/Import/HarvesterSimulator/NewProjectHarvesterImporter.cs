@@ -1,5 +1,6 @@
-// A plain stand-in: 003's ExtendedMainForm offers this importer in the new-project wizard, but the
-// harvester simulator's file format and reader are in no file of the first commit. It shows that,
+// A plain stand-in: the common application layer's ExtendedMainForm offers this importer in the
+// new-project wizard, but the harvester simulator's file format and reader are in none of the
+// program's files. It shows that,
 // is never valid, and imports nothing (README, build/Imports.props).
 using System.Windows.Forms;
 using Teldevex.Heureka.BaseLayer.Projects;

@@ -1,7 +1,7 @@
 /*
  * The probability that a sapling becomes a crop tree, given the recommended number of stems per
  * hectare. SaplingGrowthCalculator, CleaningSimulator and the production model call it to weight
- * the main saplings. Hugin's equations and coefficients are not in the first commit, so this class
+ * the main saplings. Hugin's equations and coefficients are not in the program, so this class
  * is a plain stand-in that lets young stands be simulated: the tallest saplings up to the
  * recommended number of stems are the crop trees (probability 1), the sapling that reaches that
  * number has the share of its stems that fits, the shorter ones 0; the same for the residual stems.

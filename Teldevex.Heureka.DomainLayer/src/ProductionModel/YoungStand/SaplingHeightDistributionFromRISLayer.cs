@@ -2,7 +2,7 @@
  * The sapling height distribution of a low main layer of the stand register (RIS): stems, species
  * distribution and mean height of the layer give the Weibull height distribution per species that
  * RegenerationSimulatorUsingHeightModel draws saplings from. The model's equations are not in the
- * first commit, so this class holds only the name its caller uses: it stops with a model error that
+ * program, so this class holds only the name its caller uses: it stops with a model error that
  * names the missing model, instead of giving invented heights.
  */
 using System;

@@ -1,7 +1,7 @@
 /*
  * Heureka's cleaning model: per species it leaves the configured number of stems, with the mean
  * height and height variation after cleaning that HeurekaCleaningParameterCalculator gives. How the
- * saplings to remove are picked to reach those targets is not in the first commit, so this class is
+ * saplings to remove are picked to reach those targets is not in the program, so this class is
  * a plain stand-in that lets young stands be cleaned: on each sapling plot the tallest saplings up
  * to the recommended number of stems stay, the shorter stems are cut (the crop trees of
  * CropTreeProbabilityHugin).

@@ -1,7 +1,7 @@
 /*
  * Hugin's cleaning model, the treatment model control table's CleaningModelType.HuginCleaning: it
  * cleans a young stand down to the recommended number of stems, deterministically or with the
- * project's random draws. The model's rules and coefficients are not in the first commit, so this
+ * project's random draws. The model's rules and coefficients are not in the program, so this
  * class holds only the name the engine creates: a cleaning that needs it stops with a model error
  * that names the missing model, instead of removing stems by an invented rule.
  */

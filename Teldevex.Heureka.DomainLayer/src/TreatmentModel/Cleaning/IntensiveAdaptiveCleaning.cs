@@ -1,6 +1,6 @@
 /*
  * The cleaning of a stand reserved for intensive fertilization (TreatmentUnitEngine.
- * CleanForIntensiveFertilization). Its rules are not in the first commit, so this class holds only
+ * CleanForIntensiveFertilization). Its rules are not in the program, so this class holds only
  * the name the engine creates: such a cleaning stops with a model error that names the missing
  * model.
  */

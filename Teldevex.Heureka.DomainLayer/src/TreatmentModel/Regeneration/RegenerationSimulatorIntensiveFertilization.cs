@@ -1,6 +1,6 @@
 /*
  * The regeneration of a stand reserved for intensive fertilization (TreatmentUnitEngine.
- * SimulateRegenerationForIntensiveFertilization). Its plant lists are not in the first commit, so
+ * SimulateRegenerationForIntensiveFertilization). Its plant lists are not in the program, so
  * this class holds only the name the engine creates: such a regeneration stops with a model error
  * that names the missing model.
  */

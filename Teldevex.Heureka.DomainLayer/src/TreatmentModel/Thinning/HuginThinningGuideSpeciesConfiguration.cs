@@ -1,7 +1,7 @@
 /*
  * The Hugin thinning guide of one species: up to two linear functions for the basal area before
- * thinning and up to two for the basal area after, the lowest of each set applying. The first
- * commit holds no default coefficients for this guide, so a new configuration starts without
+ * thinning and up to two for the basal area after, the lowest of each set applying. The
+ * program holds no default coefficients for this guide, so a new configuration starts without
  * functions (the guide then never reaches its upper curve) until coefficients are entered or
  * loaded with the control table.
  */
