@@ -14,7 +14,7 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling
 		TotalRepresentativeArea = 3,
 		/// <summary>
 		/// The area kinds of the older treatment unit tables that the LP model's treatment unit
-		/// parameters read (019): standing forest, treated area and growing area, in this order,
+		/// parameters read: standing forest, treated area and growing area, in this order,
 		/// which the parameter's validation relies on.
 		/// </summary>
 		Standing = 4,

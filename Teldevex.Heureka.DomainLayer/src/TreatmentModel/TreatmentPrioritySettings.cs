@@ -28,8 +28,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
             Thin = 4,
             FinalFelling = 8,
             Fertilization = 32,
-            // The names the treatment program generator (006) and the regional simulation (020)
-            // use: no priority, planting, and the same cleaning and thinning.
+            // The names the treatment program generator and the regional simulation use:
+            // no priority, planting, and the same cleaning and thinning.
             None = 0,
             Plantation = 1,
             Cleaning = Clean,

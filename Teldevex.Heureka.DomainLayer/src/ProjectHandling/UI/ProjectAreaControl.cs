@@ -34,7 +34,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
             /// </summary>
             Areas,
             /// <summary>
-            /// The names 008 ImportFromFMPPControl and 018 SaveAnalysisAreaForm give the single-area selection.
+            /// The names the FMPP import's ImportFromFMPPControl and the inventory part's SaveAnalysisAreaForm give the single-area selection.
             /// </summary>
             Single = SelectSingleArea,
             Area = SelectSingleArea
