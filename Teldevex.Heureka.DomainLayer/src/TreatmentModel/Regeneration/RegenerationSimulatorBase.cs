@@ -223,26 +223,26 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
           int groundPrepared,
           double noOfPlants)
         {
-            double num1 = predictionUnit.SiteData.Altitude / 100.0;
+            double altitude = predictionUnit.SiteData.Altitude / 100.0;
             int north = predictionUnit.SiteData.PartOfSweden == PartOfSweden.North ? 1 : 0;
-            double num2 = 2.5;
-            double num3 = (predictionUnit.SiteData.Latitude * 11.11 - 605.0) / 5.0;
+            double fixedLevel = 2.5;
+            double latitudeIndex = (predictionUnit.SiteData.Latitude * 11.11 - 605.0) / 5.0;
             double jonsonIndex = Bonitet.GetJonsonIndex(predictionUnit);
-            int num4 = fyType == RegenerationType.Sown ? 1 : 0;
-            int num5 = fyType == RegenerationType.SprucePlantation ? 1 : 0;
+            int sown = fyType == RegenerationType.Sown ? 1 : 0;
+            int sprucePlantation = fyType == RegenerationType.SprucePlantation ? 1 : 0;
             // A sown stand given 1 or fewer plants is treated as 2000. Every stand is then floored
             // at 500, so the square root below is never taken of zero.
-            if (num4 == 1 && noOfPlants <= 1.0)
+            if (sown == 1 && noOfPlants <= 1.0)
                 noOfPlants = 2000.0;
 
             noOfPlants = Math.Max(noOfPlants, 500.0);
             // Spacing term: 100/√plants. For example, 2500 plants give 100/50 = 2, and the floor
             // of 500 caps the term at about 4.47.
-            double num6 = 100.0 / Math.Sqrt(noOfPlants);
+            double spacing = 100.0 / Math.Sqrt(noOfPlants);
 
-            // The latitude term enters as 1/(num3 + 5), where num3 = (lat·11.11 - 605)/5. It
-            // divides by zero where lat·11.11 equals 580.
-            return _plantCoeffASINSLH[0] + _plantCoeffASINSLH[1] * num1 * (double)north + _plantCoeffASINSLH[2] * (double)north + _plantCoeffASINSLH[3] * num2 + _plantCoeffASINSLH[4] * 1.0 / (num3 + 5.0) + _plantCoeffASINSLH[5] * (double)groundPrepared + _plantCoeffASINSLH[6] * (double)burnt + _plantCoeffASINSLH[7] * jonsonIndex + _plantCoeffASINSLH[8] * num6 + _plantCoeffASINSLH[9] * (double)num4 + _plantCoeffASINSLH[10] * (double)num5;
+            // The latitude term enters as 1/(latitudeIndex + 5), where latitudeIndex is
+            // (lat·11.11 - 605)/5. It divides by zero where lat·11.11 equals 580.
+            return _plantCoeffASINSLH[0] + _plantCoeffASINSLH[1] * altitude * (double)north + _plantCoeffASINSLH[2] * (double)north + _plantCoeffASINSLH[3] * fixedLevel + _plantCoeffASINSLH[4] * 1.0 / (latitudeIndex + 5.0) + _plantCoeffASINSLH[5] * (double)groundPrepared + _plantCoeffASINSLH[6] * (double)burnt + _plantCoeffASINSLH[7] * jonsonIndex + _plantCoeffASINSLH[8] * spacing + _plantCoeffASINSLH[9] * (double)sown + _plantCoeffASINSLH[10] * (double)sprucePlantation;
         }
 
         /// <summary>
@@ -257,13 +257,13 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
           int burnt,
           int groundPrepared)
         {
-            double num1 = predictionUnit.SiteData.Altitude / 100.0;
+            double altitude = predictionUnit.SiteData.Altitude / 100.0;
             int north = predictionUnit.SiteData.PartOfSweden == PartOfSweden.North ? 1 : 0;
-            double num2 = (predictionUnit.SiteData.Latitude * 11.11 - 605.0) / 5.0;
+            double latitudeIndex = (predictionUnit.SiteData.Latitude * 11.11 - 605.0) / 5.0;
             int dry = predictionUnit.SiteData.SoilMoistCode == SoilMoistureType.Dry ? 1 : 0;
             int wet = predictionUnit.SiteData.SoilMoistCode == SoilMoistureType.Wet ? 1 : 0;
             int gotland = predictionUnit.SiteData.Gotland ? 1 : 0;
-            bool flag;
+            bool inCountyGroup;
             switch (predictionUnit.SiteData.County)
             {
                 case CountyCode.ZJamtland:
@@ -272,17 +272,17 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
                 case CountyCode.XHalsingland:
                 case CountyCode.XGavleborg:
                 case CountyCode.S:
-                    flag = true;
+                    inCountyGroup = true;
                     break;
                 default:
-                    flag = false;
+                    inCountyGroup = false;
                     break;
             }
-            int num3 = flag ? 1 : 0;
+            int countyGroup = inCountyGroup ? 1 : 0;
             int mesic = predictionUnit.SiteData.SoilMoistCode == SoilMoistureType.Mesic ? 1 : 0;
-            double num4 = 1.0 / (predictionUnit.PlotArea + 1.0);
-            double num5 = seedTrees / 100.0;
-            return _rejuvCoeffASINSLH[0] + _rejuvCoeffASINSLH[1] * num1 * num1 * (double)north + _rejuvCoeffASINSLH[2] * (double)north + _rejuvCoeffASINSLH[3] * num2 * (double)dry + _rejuvCoeffASINSLH[4] * (double)wet + _rejuvCoeffASINSLH[5] * (double)gotland + _rejuvCoeffASINSLH[6] * (double)num3 + _rejuvCoeffASINSLH[7] * (double)groundPrepared * (double)mesic + _rejuvCoeffASINSLH[8] * (double)groundPrepared + _rejuvCoeffASINSLH[9] * (double)burnt + _rejuvCoeffASINSLH[10] * (double)extensive + _rejuvCoeffASINSLH[11] * num5 + _rejuvCoeffASINSLH[12] * num4 + _rejuvCoeffASINSLH[13] * num2;
+            double inversePlotArea = 1.0 / (predictionUnit.PlotArea + 1.0);
+            double seedTreesHundreds = seedTrees / 100.0;
+            return _rejuvCoeffASINSLH[0] + _rejuvCoeffASINSLH[1] * altitude * altitude * (double)north + _rejuvCoeffASINSLH[2] * (double)north + _rejuvCoeffASINSLH[3] * latitudeIndex * (double)dry + _rejuvCoeffASINSLH[4] * (double)wet + _rejuvCoeffASINSLH[5] * (double)gotland + _rejuvCoeffASINSLH[6] * (double)countyGroup + _rejuvCoeffASINSLH[7] * (double)groundPrepared * (double)mesic + _rejuvCoeffASINSLH[8] * (double)groundPrepared + _rejuvCoeffASINSLH[9] * (double)burnt + _rejuvCoeffASINSLH[10] * (double)extensive + _rejuvCoeffASINSLH[11] * seedTreesHundreds + _rejuvCoeffASINSLH[12] * inversePlotArea + _rejuvCoeffASINSLH[13] * latitudeIndex;
         }
 
         /// <summary>
@@ -373,15 +373,15 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
             if (meanHeightMainSpeciesTarget < 1.5)
                 return;//Avoid negative heights due to adjustment with a factor
             double plantedSpeciesMeanHeight = meanHeightMainSpeciesTarget;
-            double num1 = plantCalc.GetMeanHeightStartPlantedSpecies(this.SpeciesToPlant);
+            double plantedSpeciesModelHeight = plantCalc.GetMeanHeightStartPlantedSpecies(this.SpeciesToPlant);
             // Common factor is target / modelled mean of the planted species. For example, a
             // target of 3 against a model of 2 multiplies heights by 1.5.
-            float num2 = (float)(plantedSpeciesMeanHeight / num1);
+            float heightFactor = (float)(plantedSpeciesMeanHeight / plantedSpeciesModelHeight);
             SpeciesCollection meanHeightsObserved = new SpeciesCollection();
             foreach (SpeciesGroupCode key in SpeciesCollectionBase<double>.KeysWithoutUnknown)
                 meanHeightsObserved[key] = plantCalc.GetMeanHeightStart(key);
             //If plants is small, adjust the height as usual
-            if (num1 < 1.5)
+            if (plantedSpeciesModelHeight < 1.5)
                 return;
             //Else augment only natural trees using a target value
             foreach (Tree saplings in predictionUnit.Trees.SaplingsOnly)
@@ -393,7 +393,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
                 if (saplings.TreeOrigin.HasFlag(TreeOrigin.Natural) && this.TargetHeightsPerSpecies != null && this.TargetHeightsPerSpecies.TryGetValue(saplings.Species, out meanTargetHeight) && meanTargetHeight > 0.0)
                     saplings.Height *= (float)(meanTargetHeight / meanHeightsObserved[saplings.SpeciesGroup]);
                 else
-                    saplings.Height *= num2;
+                    saplings.Height *= heightFactor;
             }
         }
 
@@ -487,19 +487,19 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
             int currentPeriod = predictionUnit.TreatmentUnit.CurrentPeriod;
             regenerationTreatment = setRegenerationTreatmentYears(predictionUnit, regenerationTreatment, plotId, breedingSettings);
             regenerationTreatment.CalculateActivationPeriod(currentPeriod);
-            int num = regenerationTreatment.ActivationPeriod;
+            int activationPeriod = regenerationTreatment.ActivationPeriod;
             // The tree arrays must reach the activation period, so MaxPeriod becomes at least
             // activation + 1.
-            if (num > predictionUnit.TreatmentUnit.MaxPeriod - 1)
-                predictionUnit.TreatmentUnit.IncreaseMaxPeriod(num + 1);
-            if (currentPeriod != num)
-                setTreeValuesInActivationPeriod(predictionUnit, currentPeriod, num);
+            if (activationPeriod > predictionUnit.TreatmentUnit.MaxPeriod - 1)
+                predictionUnit.TreatmentUnit.IncreaseMaxPeriod(activationPeriod + 1);
+            if (currentPeriod != activationPeriod)
+                setTreeValuesInActivationPeriod(predictionUnit, currentPeriod, activationPeriod);
             // RegenerationPeriod still at int.MaxValue means no regeneration period could be
             // placed, so the message names the treatment unit.
             if (regenerationTreatment.RegenerationPeriod == int.MaxValue)
                 throw new Exception(string.Format(Resources.RegenerationSimulatorBase_Plantation_period_invalid, (object)predictionUnit.TreatmentUnit.Description));
-            applyInterpolation(predictionUnit, num, saplingTrees, regenerationTreatment);
-            assignGrowth(predictionUnit, num, saplingTrees);
+            applyInterpolation(predictionUnit, activationPeriod, saplingTrees, regenerationTreatment);
+            assignGrowth(predictionUnit, activationPeriod, saplingTrees);
             predictionUnit.UpdateAfter(null);
             addRegenerationTreatmentsToPredictionUnit(predictionUnit, regenerationTreatment);
             return regenerationTreatment;
@@ -516,20 +516,20 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
             double totalNoOfYearsToInterpolate = GetNumberOfYears(_yearsToStartPeriod, regenerationTreatment.ActivationPeriod - regenerationTreatment.RegenerationPeriod, regenerationTreatment.RegenerationPeriod);
             totalNoOfYearsToInterpolate -= regenerationTreatment.RegenerationYearOffset;
             totalNoOfYearsToInterpolate += regenerationTreatment.HistoricRegenerationYear.GetValueOrDefault();
-            int i1 = regenerationTreatment.RegenerationPeriod;
-            if (i1 == int.MaxValue)
-                i1 = currentPeriod;
-            for (int i2 = activationPeriod - 1; i2 >= i1; --i2)
+            int regenerationPeriod = regenerationTreatment.RegenerationPeriod;
+            if (regenerationPeriod == int.MaxValue)
+                regenerationPeriod = currentPeriod;
+            for (int interpolatedPeriod = activationPeriod - 1; interpolatedPeriod >= regenerationPeriod; --interpolatedPeriod)
             {
-                double noOfYearsToInterpolatedPeriodFromPlantation = GetNumberOfYears(_yearsToStartPeriod, i2 - i1, i1);
+                double noOfYearsToInterpolatedPeriodFromPlantation = GetNumberOfYears(_yearsToStartPeriod, interpolatedPeriod - regenerationPeriod, regenerationPeriod);
                 noOfYearsToInterpolatedPeriodFromPlantation -= regenerationTreatment.RegenerationYearOffset;
                 noOfYearsToInterpolatedPeriodFromPlantation += regenerationTreatment.HistoricRegenerationYear.GetValueOrDefault();
-                bool currentPeriodContainsPlantationSeason = i2 == i1 && regenerationTreatment.HistoricRegenerationYear.GetValueOrDefault() <= 0.0;
-                interpolateTrees(trees, activationPeriod, i2, totalNoOfYearsToInterpolate, noOfYearsToInterpolatedPeriodFromPlantation, currentPeriodContainsPlantationSeason ? TreeCategoryType.WaitingSapling : TreeCategoryType.WaitingSapling, TreeCategoryType.WaitingSapling);
+                bool currentPeriodContainsPlantationSeason = interpolatedPeriod == regenerationPeriod && regenerationTreatment.HistoricRegenerationYear.GetValueOrDefault() <= 0.0;
+                interpolateTrees(trees, activationPeriod, interpolatedPeriod, totalNoOfYearsToInterpolate, noOfYearsToInterpolatedPeriodFromPlantation, currentPeriodContainsPlantationSeason ? TreeCategoryType.WaitingSapling : TreeCategoryType.WaitingSapling, TreeCategoryType.WaitingSapling);
             }
             // A known historic regeneration year of 0 or more passes -1 as the plant period, so no
             // period gets the stems-zeroed planting treatment below.
-            int period = regenerationTreatment.HistoricRegenerationYear.HasValue && regenerationTreatment.HistoricRegenerationYear.Value >= 0.0 ? -1 : i1;
+            int period = regenerationTreatment.HistoricRegenerationYear.HasValue && regenerationTreatment.HistoricRegenerationYear.Value >= 0.0 ? -1 : regenerationPeriod;
             setTreeValuesInPeriodsBeforeActivationPeriod(predictionUnit, period, regenerationTreatment.ActivationPeriod, trees);
         }
 
@@ -681,8 +681,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
           TreeCollection.InnerTreeCollection trees)
         {
             int currentPeriod = predictionUnit.CurrentPeriod;
-            int num = plantPeriod != activationPeriod ? plantPeriod : plantPeriod - 1;
-            for (int index1 = 0; index1 <= num && index1 < predictionUnit.TreatmentUnit.MaxPeriod; ++index1)
+            int lastPeriod = plantPeriod != activationPeriod ? plantPeriod : plantPeriod - 1;
+            for (int index1 = 0; index1 <= lastPeriod && index1 < predictionUnit.TreatmentUnit.MaxPeriod; ++index1)
             {
                 TreeCategoryType cat = index1 <= currentPeriod ? TreeCategoryType.WaitingSapling : TreeCategoryType.WaitingSapling;
                 TreeCategoryType resCat = index1 < currentPeriod ? TreeCategoryType.WaitingSapling : TreeCategoryType.WaitingSapling;
@@ -694,11 +694,11 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
                     {
                         if (index1 == plantPeriod)
                         {
-                            tree.SetStems(num, 0.0f, false, Tree.CutStemsDestination.None);
-                            tree.TreeCategoryArray[num] = cat;
-                            tree.TreeCategoryResidualArray[num] = resCat;
+                            tree.SetStems(lastPeriod, 0.0f, false, Tree.CutStemsDestination.None);
+                            tree.TreeCategoryArray[lastPeriod] = cat;
+                            tree.TreeCategoryResidualArray[lastPeriod] = resCat;
                         }
-                        else if (index1 >= 0 && index1 <= num)                            
+                        else if (index1 >= 0 && index1 <= lastPeriod)                            
                             setTreePeriodValuesToZero(index1, tree, cat, resCat);
                     }
                 }
@@ -799,8 +799,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
         }
 
         /// <summary>
-        /// Back-fills period i of each non-database tree from its state in activationPeriod. num1
-        /// scales diameter and crown, and num2 scales height, volume and biomass.
+        /// Back-fills period i of each non-database tree from its state in activationPeriod.
+        /// diameterFactor scales diameter and crown, and heightFactor scales height, volume and
+        /// biomass.
         /// </summary>
         private static void interpolateTrees(
           TreeCollection.InnerTreeCollection trees,
@@ -818,8 +819,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
                 Tree tree = trees[i1];
                 if (!tree.DatabaseOrigin)
                 {
-                    float num1 = 0.0f;
-                    float num2 = 0.0f;
+                    float diameterFactor = 0.0f;
+                    float heightFactor = 0.0f;
                     float whenPlantedVolumeGrowth = tree.GetDefaultAgeWhenPlanted();
                     // These two values are the given spans raised by this tree's own planting age.
                     totalNoOfYearsToInterpolate = baseTotalNoOfYearsToInterpolate + whenPlantedVolumeGrowth;
@@ -832,8 +833,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
                     {
                         if ((double)tree.AgeTotalArray[activationPeriod] > totalNoOfYearsToInterpolatedPeriod)
                         {
-                            num1 = 1f - (float)totalNoOfYearsToInterpolatedPeriod / tree.AgeTotalArray[activationPeriod];
-                            num2 = num1;
+                            diameterFactor = 1f - (float)totalNoOfYearsToInterpolatedPeriod / tree.AgeTotalArray[activationPeriod];
+                            heightFactor = diameterFactor;
                         }
                     }
                     else if (Math.Abs(totalNoOfYearsToInterpolate) > double.Epsilon)
@@ -841,40 +842,40 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
                         // A tree at least as old as the span: diameter shrinks in proportion to
                         // time since planting. Height and volume halve for every 5 years before
                         // activation, so 10 years back gives 1/2^2 = 0.25.
-                        num1 = (float)(fromPlantation / totalNoOfYearsToInterpolate);
-                        num2 = (float)(1.0 / Math.Pow(2.0, totalNoOfYearsToInterpolatedPeriod / 5.0));
+                        diameterFactor = (float)(fromPlantation / totalNoOfYearsToInterpolate);
+                        heightFactor = (float)(1.0 / Math.Pow(2.0, totalNoOfYearsToInterpolatedPeriod / 5.0));
                     }
                     else
                     {
-                        num1 = 1f;
-                        num2 = 1f;
+                        diameterFactor = 1f;
+                        heightFactor = 1f;
                     }
-                    // num3 is the tree's total age in period i. A negative value means the tree
+                    // ageTotal is the tree's total age in period i. A negative value means the tree
                     // did not exist yet, so its height is set to 0. A tree that did exist is never
                     // shorter than its default height when planted.
-                    float num3 = tree.AgeTotalArray[activationPeriod] - (float)totalNoOfYearsToInterpolatedPeriod;
-                    tree.HeightArray[i] = (double)num3 < 0.0 ? 0.0f : Math.Max(tree.GetDefaultHeightWhenPlanted(), tree.HeightArray[activationPeriod] * num2);
+                    float ageTotal = tree.AgeTotalArray[activationPeriod] - (float)totalNoOfYearsToInterpolatedPeriod;
+                    tree.HeightArray[i] = (double)ageTotal < 0.0 ? 0.0f : Math.Max(tree.GetDefaultHeightWhenPlanted(), tree.HeightArray[activationPeriod] * heightFactor);
                     float[] diameterArray = tree.DiameterArray;
                     int index1 = i;
-                    float num5;
+                    float diameter;
                     // Below a height of 13 the diameter is 0, so only the taller back-filled trees
                     // carry a diameter.
                     if ((double)tree.HeightArray[i] < 13.0)
                     {
-                        num5 = tree.DiameterArray[i] = 0.0f;
+                        diameter = tree.DiameterArray[i] = 0.0f;
                     }
                     else
                     {
-                        num5 = tree.DiameterArray[activationPeriod] * num1;
+                        diameter = tree.DiameterArray[activationPeriod] * diameterFactor;
                     }
-                    diameterArray[index1] = num5;
-                    tree.VolumeArray[i] = (double)tree.HeightArray[i] <= float.Epsilon ? 0.0f : tree.VolumeArray[activationPeriod] * num2;
+                    diameterArray[index1] = diameter;
+                    tree.VolumeArray[i] = (double)tree.HeightArray[i] <= float.Epsilon ? 0.0f : tree.VolumeArray[activationPeriod] * heightFactor;
                     // A tree with no height also gets a total age of 0, even if the age arithmetic
                     // gave a positive number.
                     if ((double)tree.HeightArray[i] <= float.Epsilon)
-                        num3 = 0.0f;
+                        ageTotal = 0.0f;
                     tree.SetAgeBH(i, tree.AgeBHArray[activationPeriod] - (float)totalNoOfYearsToInterpolatedPeriod);
-                    tree.AgeTotalArray[i] = num3;
+                    tree.AgeTotalArray[i] = ageTotal;
                     tree.CalculationAgeBHArray[i] = tree.CalculationAgeBHArray[activationPeriod] - (float)totalNoOfYearsToInterpolatedPeriod;
                     tree.TreeCategoryArray[i] = waitCategoryBefore;
                     tree.TreeCategoryResidualArray[i] = waitCategoryAfter;
@@ -896,10 +897,10 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
                     if (tree.BiomassArray[activationPeriod] != null)
                     {
                         for (int index2 = 0; index2 < BiomassData.BiomassTypeLength; ++index2)
-                            tree.BiomassArray[i].Values[index2] = tree.BiomassArray[activationPeriod].Values[index2] * num2;
+                            tree.BiomassArray[i].Values[index2] = tree.BiomassArray[activationPeriod].Values[index2] * heightFactor;
                     }
-                    tree.CrownDiameterArray[i] = tree.CrownDiameterArray[activationPeriod] * num1;
-                    tree.CrownLengthArray[i] = tree.CrownLengthArray[activationPeriod] * num1;
+                    tree.CrownDiameterArray[i] = tree.CrownDiameterArray[activationPeriod] * diameterFactor;
+                    tree.CrownLengthArray[i] = tree.CrownLengthArray[activationPeriod] * diameterFactor;
                 }
             }
         }
@@ -950,14 +951,14 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
             yearOffset = 0.0;
             if (numberOfYears.Equals(0.0))
                 return 0;
-            int num1 = 0;
-            double? nullable1 = new double?();
+            int periodCount = 0;
+            double? targetYear = new double?();
             foreach (PeriodRange period in PeriodHandler.GetPeriods())
             {
                 // When starting from period 0, the first point of reference is period 1. A span
                 // shorter than period 1's TreatmentYear stays in period 0, and the whole span
                 // becomes the offset.
-                if (!nullable1.HasValue && startPeriod == 0 && period.Period == 1)
+                if (!targetYear.HasValue && startPeriod == 0 && period.Period == 1)
                 {
                     if (numberOfYears < (double)period.TreatmentYear)
                     {
@@ -965,28 +966,27 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
                         yearOffset = numberOfYears;
                         return 0;
                     }
-                    nullable1 = new double?(numberOfYears);
-                    ++num1;
+                    targetYear = new double?(numberOfYears);
+                    ++periodCount;
                 }
-                if (!nullable1.HasValue && period.Period == startPeriod)
-                    nullable1 = new double?((double)period.TreatmentYear + numberOfYears);
-                if (nullable1.HasValue)
+                if (!targetYear.HasValue && period.Period == startPeriod)
+                    targetYear = new double?((double)period.TreatmentYear + numberOfYears);
+                if (targetYear.HasValue)
                 {
-                    double? nullable2 = nullable1;
                     double max = (double)period.Max;
                     // This is true only when the target has a value and lies below this period's
                     // Max. That period holds the target, and the offset is measured from its
                     // TreatmentYear.
-                    if ((nullable2.GetValueOrDefault() < max ? (nullable2.HasValue ? 1 : 0) : 0) != 0)
+                    if (targetYear < max)
                     {
                         year = (double)period.TreatmentYear;
-                        yearOffset = nullable1.Value - (double)period.TreatmentYear;
+                        yearOffset = targetYear.Value - (double)period.TreatmentYear;
                         break;
                     }
-                    ++num1;
+                    ++periodCount;
                 }
             }
-            return num1;
+            return periodCount;
         }
 
         /// <summary>
