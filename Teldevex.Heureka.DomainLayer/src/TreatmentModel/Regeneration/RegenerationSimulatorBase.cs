@@ -304,19 +304,19 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
             int currentPeriod = predictionUnit.TreatmentUnit.CurrentPeriod;
             ActivationYoungStand activationYoungStand = new YoungStandUtilities(predictionUnit.TreatmentUnit, this.SpeciesToPlant, new double?(), new double?())
             .AdjustAgeToPeriodTimePoint(currentPeriod, regenerationYear, meanAgeMainSpecies, plantAge, meanAgeFromInputData, this.YearsToStartPeriod);
-            double num = activationYoungStand.MeanAgeMainSpecies - meanAgeMainSpecies;
+            double ageDifference = activationYoungStand.MeanAgeMainSpecies - meanAgeMainSpecies;
 
             // If the aligned age falls more than half a year below the wanted age, the stand is
             // postponed one 5-year period. The difference grows by 5 to match, and a remaining gap
             // over half a year is grown.
-            if (num < -0.5)
+            if (ageDifference < -0.5)
             {
-                num += 5.0;
+                ageDifference += 5.0;
                 activationYoungStand.PostPone5years();
             }
 
-            if (num > 0.5)
-                this.GrowToTargetAge(predictionUnit, num, !this.IsInitialRegeneration);
+            if (ageDifference > 0.5)
+                this.GrowToTargetAge(predictionUnit, ageDifference, !this.IsInitialRegeneration);
             return activationYoungStand;
         }
 
@@ -545,12 +545,12 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
           BreedingSettings breedingSettings)
         {
             double soilPreparationYear = Configuration.SoilPreparationYear;
-            double num = RegenerationTreatmentType == TreatmentType.ExtensiveRegeneration ? Configuration.RegenerationYearExtensive : Configuration.RegenerationYear;
+            double configuredRegenerationYear = RegenerationTreatmentType == TreatmentType.ExtensiveRegeneration ? Configuration.RegenerationYearExtensive : Configuration.RegenerationYear;
             int numberOfPeriods1 = getNumberOfPeriods(soilPreparationYear, predictionUnit.CurrentPeriod, out double year1, out double yearOffset1);
             regenerationTreatment.SoilPreparationYear = year1 + yearOffset1;
             regenerationTreatment.SoilPreparationYearOffset = yearOffset1;
             regenerationTreatment.SoilPreparationPeriod = Math.Max(0, predictionUnit.CurrentPeriod + numberOfPeriods1);
-            int numberOfPeriods2 = getNumberOfPeriods(num, predictionUnit.CurrentPeriod, out double year2, out double yearOffset2);
+            int numberOfPeriods2 = getNumberOfPeriods(configuredRegenerationYear, predictionUnit.CurrentPeriod, out double year2, out double yearOffset2);
             regenerationTreatment.RegenerationYear = year2 + yearOffset2;
             regenerationTreatment.RegenerationYearOffset = yearOffset2;
             regenerationTreatment.RegenerationPeriod = Math.Max(0, predictionUnit.CurrentPeriod + numberOfPeriods2);
@@ -559,20 +559,18 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
             {
                 if (SaveInitialRegenerationTreatment)
                 {
-                    RegenerationTreatment regenerationTreatment1 = regenerationTreatment;
                     Treatment treatment = new Treatment(RegenerationTreatmentType, 0.0, new Treatment.RegenerationTreatmentDetails(RegenerationType, regenerationTreatment.NoOfPlants, SpeciesToPlant, plotId, breedingSettings));
-                    Treatment plantTreatment = treatment;
-                    double? nullable;
+                    double? seedlingAge;
                     // For an initial treatment, only planting keeps a seedling age.
                     if (RegenerationTreatmentType != TreatmentType.Planting)
                     {
                         regenerationYear = new double?();
-                        nullable = regenerationYear;
+                        seedlingAge = regenerationYear;
                     }
                     else
-                        nullable = Specification.SeedingAge;
-                    plantTreatment.SeedlingAge = nullable;
-                    regenerationTreatment1.PlantTreatment = treatment;
+                        seedlingAge = Specification.SeedingAge;
+                    treatment.SeedlingAge = seedlingAge;
+                    regenerationTreatment.PlantTreatment = treatment;
                 }
                 return regenerationTreatment;
             }
@@ -583,7 +581,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
                 regenerationTreatment.SoilPreparationYearOffset = yearOffset3;
                 regenerationTreatment.SoilPreparationYear = Math.Max(0.0, year3) + yearOffset3;
             }
-            if (getPeriodAndYearOffset(predictionUnit, TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees, num, out period, out double year4, out double yearOffset4))
+            if (getPeriodAndYearOffset(predictionUnit, TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees, configuredRegenerationYear, out period, out double year4, out double yearOffset4))
             {
                 regenerationTreatment.RegenerationPeriod = Math.Max(0, period);
                 regenerationTreatment.RegenerationYearOffset = yearOffset4;
@@ -591,10 +589,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
             }
             if (RegenerationTreatmentType == TreatmentType.None)
                 return regenerationTreatment;
-            RegenerationTreatment regenerationTreatment2 = regenerationTreatment;
             Treatment treatment1 = new Treatment(RegenerationTreatmentType, regenerationTreatment.RegenerationYearOffset, new Treatment.RegenerationTreatmentDetails(RegenerationType, NoOfPlants, SpeciesToPlant, plotId, breedingSettings));
             treatment1.SeedlingAge = RegenerationTreatmentType != TreatmentType.Planting ? new double?() : Specification.SeedingAge;
-            regenerationTreatment2.PlantTreatment = treatment1;
+            regenerationTreatment.PlantTreatment = treatment1;
             return regenerationTreatment;
         }
 
@@ -1422,18 +1419,18 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
                         numberOfYears -= Math.Max(0.0, HistoricRegenerationYear.Value);
                 }
 
-                int num;
+                int periodsToActivation;
                 if (numberOfYears < 0.0)
                 {
-                    num = 0;
+                    periodsToActivation = 0;
                 }
                 else
                 {
                     double year;
                     double yearOffset;
-                    num = getNumberOfPeriods(numberOfYears, RegenerationPeriod, out year, out yearOffset);
+                    periodsToActivation = getNumberOfPeriods(numberOfYears, RegenerationPeriod, out year, out yearOffset);
                 }
-                ActivationPeriod = RegenerationPeriod + num;
+                ActivationPeriod = RegenerationPeriod + periodsToActivation;
             }
 
             public void SetHistoricRegenerationYear(double? meanAgeFromRegister, int currentPeriod)
@@ -1447,17 +1444,17 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
             /// </summary>
             public double? CalculateHistoricRegeneratonYear(double? meanAgeFromRegister, int currentPeriod)
             {
-                double? nullable = new double?();
+                double? historicYear = new double?();
 
                 if (currentPeriod == 0)
                 {
                     int historicRegenerationYear = getHistoricRegenerationYear();
                     if (historicRegenerationYear >= 0)
-                        nullable = new double?(historicRegenerationYear);
+                        historicYear = new double?(historicRegenerationYear);
                     else if (meanAgeFromRegister.HasValue)
-                        nullable = new double?(Math.Max(meanAgeFromRegister.Value, 0.0));
+                        historicYear = new double?(Math.Max(meanAgeFromRegister.Value, 0.0));
                 }
-                return nullable;
+                return historicYear;
             }
 
             private int getHistoricRegenerationYear()
