@@ -1537,12 +1537,12 @@ namespace Teldevex.Heureka.DomainLayer
                     // RegenerationDetails is assumed to be present on any regeneration found here,
                     // so a regeneration treatment without details would throw.
                     var breedingSettings = initialPlanting.RegenerationDetails.BreedingSettings;
-                    var tempDetails = initialPlanting.RegenerationDetails;
+                    var regenerationDetails = initialPlanting.RegenerationDetails;
                     
                     spec = new RegenerationSpecification(0.0, 
-                        tempDetails.NumberOfSaplings, 
+                        regenerationDetails.NumberOfSaplings, 
                         RegenerationMethodCode.Planting, 
-                        tempDetails.SpeciesGroup, 
+                        regenerationDetails.SpeciesGroup, 
                         SoilPreparationTreatmentCode.None, false, breedingSettings, null);
                 }
 

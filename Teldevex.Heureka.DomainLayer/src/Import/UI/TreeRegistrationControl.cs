@@ -92,9 +92,9 @@ namespace Teldevex.Heureka.DomainLayer.Import.UI
                 {
                     // The lookups and the latitude formula below take SWEREF99 TM, so values
                     // judged to be in the other system are converted first.
-                    var tmp = GISHelpers.Sweref99TMFromRT9025gonV(new System.Drawing.PointF((float)x, (float)y));
-                    x = tmp.X;
-                    y = tmp.Y;
+                    var sweref = GISHelpers.Sweref99TMFromRT9025gonV(new System.Drawing.PointF((float)x, (float)y));
+                    x = sweref.X;
+                    y = sweref.Y;
                 }
                 //Fetches the climate and county code
                 ClimateCode? cc = _coordinateConverter.GetClimateCode(x, y);

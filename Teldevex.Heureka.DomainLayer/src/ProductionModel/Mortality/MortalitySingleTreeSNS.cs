@@ -51,19 +51,19 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.Mortality {
 
         protected double getCorrectionFactor(PredictionUnit p, IList<ITree> trees, double totalBasalArea, double pBa, double[] mort) {
             if (totalBasalArea > 0) {
-                double num = 0;
+                double mortalityBasalArea = 0;
                 int curNoTrees = mort.Length;
                 for (int i = 0; i < curNoTrees; i++) {
                     ITree aTree = trees[i];
-                    num += aTree.BasalArea * aTree.StemsResidual * mort[i];
+                    mortalityBasalArea += aTree.BasalArea * aTree.StemsResidual * mort[i];
                 }
                 // The sum is scaled by the expansion factor and 0.0001 to match the units of the
                 // stand basal area.
-                num *= p.TreeExpansionFactor * 0.0001;
+                mortalityBasalArea *= p.TreeExpansionFactor * 0.0001;
                 // If the stand has zero basal area or no weighted mortality, the factor is 0, so
                 // all tree mortalities become 0.
-                if (num > 0)
-                    return totalBasalArea * pBa / num;
+                if (mortalityBasalArea > 0)
+                    return totalBasalArea * pBa / mortalityBasalArea;
             }
             return 0;
         }

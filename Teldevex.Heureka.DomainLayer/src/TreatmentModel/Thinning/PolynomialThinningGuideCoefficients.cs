@@ -147,9 +147,9 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning
 
             // The count written ahead of the array sets its length here, so any stream whose array
             // length differs still round-trips; the read order must match the write order exactly.
-            int num = sr.ReadInt32();
-            _dominantHeightCoefficients = new double[num];
-            for (int i = 0; i < num; i++)
+            int coefficientCount = sr.ReadInt32();
+            _dominantHeightCoefficients = new double[coefficientCount];
+            for (int i = 0; i < coefficientCount; i++)
             {
                 _dominantHeightCoefficients[i] = sr.ReadDouble();
             }

@@ -28,17 +28,17 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning.Design
             }
 
             // The clone keeps a cancelled dialog from leaving half-made edits in the live object,
-            // because the dialog changes tmp in place and tmp is only returned on OK.
-            var tmp = setting.Clone();
+            // because the dialog changes the copy in place and the copy is only returned on OK.
+            var copy = setting.Clone();
 
-            var dialog = new ThinningConfigurationDialog(tmp);
+            var dialog = new ThinningConfigurationDialog(copy);
 
             if (dialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
             {
                 return value;
             }
 
-            return tmp;
+            return copy;
         }
 
     }
