@@ -63,18 +63,18 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
                 // Only the first two keys are read: the first becomes the start value and the gap
                 // to the second becomes the class span. This assumes the keys come back in
                 // ascending order and evenly spaced.
-                foreach (int value1 in _values.Keys)
+                foreach (int key in _values.Keys)
                 {
                     if (assignClassSpan)
                     {
                         // With a single key the loop ends before this line, so the previous class
                         // span is kept.
-                        _classSpan = value1 - _startValue;
+                        _classSpan = key - _startValue;
                         break;
                     }
                     else
                     {
-                        _startValue = value1;
+                        _startValue = key;
                         assignClassSpan = true;
                     }
                 }
