@@ -957,7 +957,7 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
                 // becomes the offset.
                 if (!targetYear.HasValue && startPeriod == 0 && period.Period == 1)
                 {
-                    if (numberOfYears < (double)period.TreatmentYear)
+                    if (numberOfYears < period.TreatmentYear)
                     {
                         year = 0.0;
                         yearOffset = numberOfYears;
@@ -967,17 +967,16 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
                     ++periodCount;
                 }
                 if (!targetYear.HasValue && period.Period == startPeriod)
-                    targetYear = new double?((double)period.TreatmentYear + numberOfYears);
+                    targetYear = new double?(period.TreatmentYear + numberOfYears);
                 if (targetYear.HasValue)
                 {
-                    double max = (double)period.Max;
                     // This is true only when the target has a value and lies below this period's
                     // Max. That period holds the target, and the offset is measured from its
                     // TreatmentYear.
-                    if (targetYear < max)
+                    if (targetYear < period.Max)
                     {
-                        year = (double)period.TreatmentYear;
-                        yearOffset = targetYear.Value - (double)period.TreatmentYear;
+                        year = period.TreatmentYear;
+                        yearOffset = targetYear.Value - period.TreatmentYear;
                         break;
                     }
                     ++periodCount;
