@@ -90,17 +90,17 @@ namespace Teldevex.Heureka.DomainLayer.ResultHandling.UI
         {
             Dictionary<Type, List<PropertyInfo>> variables = [];
 
-            var t1 = typeof(TreatmentData);
-            var t2 = typeof(ForestData);
+            var treatmentDataType = typeof(TreatmentData);
+            var forestDataType = typeof(ForestData);
 
-            var list1 = new List<PropertyInfo>();
-            list1.Add(t1.GetProperty(nameof(TreatmentData.VolumeCut)));
+            var treatmentDataProperties = new List<PropertyInfo>();
+            treatmentDataProperties.Add(treatmentDataType.GetProperty(nameof(TreatmentData.VolumeCut)));
 
-            var list2 = new List<PropertyInfo>();
-            list2.Add(t2.GetProperty(nameof(ForestData.Volume)));
+            var forestDataProperties = new List<PropertyInfo>();
+            forestDataProperties.Add(forestDataType.GetProperty(nameof(ForestData.Volume)));
 
-            variables.Add(t1, list1);
-            variables.Add(t2, list2);
+            variables.Add(treatmentDataType, treatmentDataProperties);
+            variables.Add(forestDataType, forestDataProperties);
 
             _selectWeightVariableControl.DisplayedProperties = variables;
         }
