@@ -818,10 +818,10 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Regeneration
                 {
                     float diameterFactor = 0.0f;
                     float heightFactor = 0.0f;
-                    float whenPlantedVolumeGrowth = tree.GetDefaultAgeWhenPlanted();
+                    float ageWhenPlanted = tree.GetDefaultAgeWhenPlanted();
                     // These two values are the given spans raised by this tree's own planting age.
-                    totalNoOfYearsToInterpolate = baseTotalNoOfYearsToInterpolate + whenPlantedVolumeGrowth;
-                    double fromPlantation = baseNoOfYearsFromPlantation + whenPlantedVolumeGrowth;
+                    totalNoOfYearsToInterpolate = baseTotalNoOfYearsToInterpolate + ageWhenPlanted;
+                    double fromPlantation = baseNoOfYearsFromPlantation + ageWhenPlanted;
                     double totalNoOfYearsToInterpolatedPeriod = totalNoOfYearsToInterpolate - fromPlantation;
                     // A tree younger than the full span: if it already existed in period i, both
                     // factors become 1 minus its share of the span. For example, age 8 and 4 years
