@@ -81,7 +81,7 @@ public class ForestDbContext : DbContext
     public virtual DbSet<TrialSerieTreatmentEntity> TrialSerieTreatments { get; set; }
     public virtual DbSet<TrialSerieTreeEntity> TrialSerieTrees { get; set; }
     public virtual DbSet<Ytor_hugin> Ytor_hugin { get; set; }
-    // The inventory (018) and sample design (022) tables, as their DataSets read and write them.
+    // The inventory and sample design (stratification package) tables, as their DataSets read and write them.
     public virtual DbSet<InventoryEntity> Inventories { get; set; }
     public virtual DbSet<InventoryTemplateEntity> InventoryTemplates { get; set; }
     public virtual DbSet<InventoryStandObjectEntity> InventoryStandObjects { get; set; }

@@ -1,6 +1,6 @@
 /*
- * A tile of a raster map pyramid (GIS_MAP_ROAD, GIS_MAP_TERRAIN, GIS_MAP_ORTO): the columns of 015's
- * dsGis, which GisMapImportPyramid writes and MapImage reads; the three tables share them.
+ * A tile of a raster map pyramid (GIS_MAP_ROAD, GIS_MAP_TERRAIN, GIS_MAP_ORTO): the columns of the GIS
+ * import part's dsGis, which GisMapImportPyramid writes and MapImage reads; the three tables share them.
  */
 using System;
 
