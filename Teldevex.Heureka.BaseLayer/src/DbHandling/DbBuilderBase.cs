@@ -80,7 +80,7 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
                     List<string> dbPks = GetPrimaryKeys(table.TableName);
                     // Marks which database key columns were matched by a DataTable key column. Any
                     // slot left false afterwards is a database key missing from the DataTable.
-                    bool[] tmp = new bool[dbPks.Count];
+                    bool[] matchedDbPks = new bool[dbPks.Count];
                     foreach (DataColumn c in table.PrimaryKey)
                     {
                         int index = -1;
@@ -98,13 +98,13 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
                         {
                             throw new InvalidOperationException(c.ColumnName + " primary key not found in database");
                         }
-                        tmp[index] = true;
+                        matchedDbPks[index] = true;
                     }
 
                     // The database has a key column that the DataTable does not declare.
-                    for (int i = 0; i < tmp.Length; i++)
+                    for (int i = 0; i < matchedDbPks.Length; i++)
                     {
-                        if (!tmp[i])
+                        if (!matchedDbPks[i])
                         {
                             throw new InvalidOperationException(dbPks[i] + " primary key not found in data table");
                         }
@@ -124,8 +124,8 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
                     // queued for conversion to REAL when changeDoubleToFloat is set.
                     foreach (DataColumn col in table.Columns)
                     {
-                        DataColumn tmpCol;
-                        if (!columns.TryGetValue(col.ColumnName.ToUpper(), out tmpCol))
+                        DataColumn dbColumn;
+                        if (!columns.TryGetValue(col.ColumnName.ToUpper(), out dbColumn))
                         {
                             string oldColumnName = null;
                             if (DbObjectLegacyNameLookupContainer.LookupObject != null)
@@ -149,7 +149,7 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
                         }
                         else
                         {
-                            if (changeDoubleToFloat && tmpCol.DataType == typeof(double))
+                            if (changeDoubleToFloat && dbColumn.DataType == typeof(double))
                             {
                                 realCols.Add(col);
                             }
@@ -250,15 +250,15 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
 
                 if (t.Constraints[i] is ForeignKeyConstraint)
                 {
-                    ForeignKeyConstraint tmp = (ForeignKeyConstraint)t.Constraints[i];
+                    ForeignKeyConstraint foreignKey = (ForeignKeyConstraint)t.Constraints[i];
                     string ixName =
-                        tmp.ConstraintName.Length == 0 ?
+                        foreignKey.ConstraintName.Length == 0 ?
                         t.TableName :
-                        tmp.ConstraintName;
+                        foreignKey.ConstraintName;
 
                     tableDefinition.AppendFormat(",\r\n   CONSTRAINT [{0}] FOREIGN KEY (", ixName);
                     bool first = true;
-                    foreach (DataColumn col in tmp.Columns)
+                    foreach (DataColumn col in foreignKey.Columns)
                     {
                         if (!first)
                             tableDefinition.Append(", ");
@@ -267,9 +267,9 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
                     }
 
                     tableDefinition.Append(") REFERENCES ");
-                    tableDefinition.Append("[" + tmp.RelatedTable.TableName + "] (");
+                    tableDefinition.Append("[" + foreignKey.RelatedTable.TableName + "] (");
                     first = true;
-                    foreach (DataColumn col in tmp.RelatedColumns)
+                    foreach (DataColumn col in foreignKey.RelatedColumns)
                     {
                         if (!first)
                             tableDefinition.Append(", ");
@@ -280,9 +280,9 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
 
                     // Only Cascade is emitted. Any other DataTable rule produces no clause, so the
                     // server default applies.
-                    if (tmp.DeleteRule == Rule.Cascade)
+                    if (foreignKey.DeleteRule == Rule.Cascade)
                         tableDefinition.Append(" ON DELETE CASCADE ");
-                    if (tmp.UpdateRule == Rule.Cascade)
+                    if (foreignKey.UpdateRule == Rule.Cascade)
                         tableDefinition.Append(" ON UPDATE CASCADE ");
                 }
 
@@ -662,11 +662,11 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
                     {
                         if (isKey[i])
                         {
-                            IDataParameter tmp = CreateParameter(parameterNames[i], colTypes[i], colSizes[i], realTableNames[i], false);
+                            IDataParameter keyParameter = CreateParameter(parameterNames[i], colTypes[i], colSizes[i], realTableNames[i], false);
                             // Delete matches on the original key values, so rows whose key was
                             // edited locally can still be found.
-                            tmp.SourceVersion = DataRowVersion.Original;
-                            delCmd.Parameters.Add(tmp);
+                            keyParameter.SourceVersion = DataRowVersion.Original;
+                            delCmd.Parameters.Add(keyParameter);
                             if (!firstCol)
                                 q += " AND ";
                             firstCol = false;
@@ -802,11 +802,11 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
             firstCol = true;
             foreach (string keyColumn in dictWhere)
             {
-                DataColumn tmpColumn = table.Columns[keyColumn];
-                if (tmpColumn != null && !tmpColumn.AutoIncrement)
+                DataColumn column = table.Columns[keyColumn];
+                if (column != null && !column.AutoIncrement)
                 {
-                    IDataParameter param = CreateParameter(tmpColumn.ColumnName, tmpColumn.DataType, tmpColumn.MaxLength,
-                        tmpColumn.ColumnName, tmpColumn.AllowDBNull);
+                    IDataParameter param = CreateParameter(column.ColumnName, column.DataType, column.MaxLength,
+                        column.ColumnName, column.AllowDBNull);
                     updateCommand.Parameters.Add(param);
                     if (!firstCol)
                     {
@@ -814,7 +814,7 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
                         v += " AND ";
                     }
                     firstCol = false;
-                    q = q + "[" + tmpColumn.ColumnName + "] = " + ParameterName(tmpColumn.ColumnName);
+                    q = q + "[" + column.ColumnName + "] = " + ParameterName(column.ColumnName);
                 }
             }
 
