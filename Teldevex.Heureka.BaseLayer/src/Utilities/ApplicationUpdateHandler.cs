@@ -79,10 +79,10 @@ public class ApplicationUpdateHandler : ILongRunningOperation, IBackgroundOperat
         var fileSize = fileDownloader.FileSize;
         this.OnStatusChanged(Resource1.ApplicationUpdateHandler_Downloading_file + Path.GetFileName(filename), (fileSize / 8192) + 1);
         fileDownloader.ProgressChanged += new EventHandler<ProgressChangedEventArgs>(downloader_ProgressChanged);
-        var str2 = fileDownloader.DownloadFileToTemp();
-        if (str2 != null)
+        var installerPath = fileDownloader.DownloadFileToTemp();
+        if (installerPath != null)
         {
-            Process.Start(new ProcessStartInfo(str2) { UseShellExecute = true });
+            Process.Start(new ProcessStartInfo(installerPath) { UseShellExecute = true });
             Process.GetCurrentProcess().Kill();
         }
     }
@@ -104,10 +104,10 @@ public class ApplicationUpdateHandler : ILongRunningOperation, IBackgroundOperat
         {
             using var reader = new StreamReader(webClient.OpenRead(VersionXMLUrl));
             var processType = getProcessType();
-            var str2 = reader.ReadToEnd();
-            int startIndex = str2.IndexOf("<" + processType + ">", 0, StringComparison.InvariantCulture) + 5;
-            int length = str2.IndexOf("</" + processType + ">", 0, StringComparison.InvariantCulture) - startIndex;
-            return new Version(str2.Substring(startIndex, length));
+            var versionXml = reader.ReadToEnd();
+            int startIndex = versionXml.IndexOf("<" + processType + ">", 0, StringComparison.InvariantCulture) + 5;
+            int length = versionXml.IndexOf("</" + processType + ">", 0, StringComparison.InvariantCulture) - startIndex;
+            return new Version(versionXml.Substring(startIndex, length));
         }
         catch
         {
@@ -148,9 +148,9 @@ public class ApplicationUpdateHandler : ILongRunningOperation, IBackgroundOperat
 
     private void downloader_ProgressChanged(object sender, ProgressChangedEventArgs e)
     {
-        bool flag = this.OnProgressChanged();
+        bool cancel = this.OnProgressChanged();
         var downloader = (FileDownloader)sender;
-        if (flag)
+        if (cancel)
         {
             downloader.Cancel();
         }
