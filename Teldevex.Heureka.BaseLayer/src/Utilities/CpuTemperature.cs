@@ -15,12 +15,12 @@ public class CpuTemperature
             var list = new List<CpuTemperature>();
             using var searcher = new ManagementObjectSearcher("root\\WMI", "SELECT * FROM MSAcpi_ThermalZoneTemperature");
             using var objects = searcher.Get();
-            foreach (var obj2 in objects)
-            using (obj2)
+            foreach (var thermalZone in objects)
+            using (thermalZone)
             {
-                var num = System.Convert.ToDouble(obj2["CurrentTemperature"].ToString());
-                num = (num - 2732) / 10.0;
-                list.Add(new CpuTemperature {CurrentValue = num, InstanceName = obj2["InstanceName"].ToString()});
+                var temperature = System.Convert.ToDouble(thermalZone["CurrentTemperature"].ToString());
+                temperature = (temperature - 2732) / 10.0;
+                list.Add(new CpuTemperature {CurrentValue = temperature, InstanceName = thermalZone["InstanceName"].ToString()});
             }
             return list;
         }
