@@ -92,13 +92,13 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
                 return new string[0];
             }
 
-            // num is the prefix length to cut, plus one for the separator when the folder has no
-            // trailing one. For example, C:\data with the file C:\data\sub\a.txt gives num 8 and
+            // prefixLength is the folder's length, plus one for the separator when the folder has no
+            // trailing one. For example, C:\data with the file C:\data\sub\a.txt gives prefixLength 8 and
             // the entry sub\a.txt.
-            int num = (string.IsNullOrEmpty(sourceFolder)) ? 0 : sourceFolder.Length;
-            if (num > 0 && sourceFolder[num - 1] != Path.DirectorySeparatorChar && sourceFolder[num - 1] != Path.AltDirectorySeparatorChar)
+            int prefixLength = (string.IsNullOrEmpty(sourceFolder)) ? 0 : sourceFolder.Length;
+            if (prefixLength > 0 && sourceFolder[prefixLength - 1] != Path.DirectorySeparatorChar && sourceFolder[prefixLength - 1] != Path.AltDirectorySeparatorChar)
             {
-                num++;
+                prefixLength++;
             }
 
             string[] entryNames = new string[names.Length];
@@ -106,7 +106,7 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
             {
                 // Every name starts with sourceFolder as given, because the names come from
                 // Directory.GetFiles on that same path.
-                entryNames[i] = names[i].Substring(num);
+                entryNames[i] = names[i].Substring(prefixLength);
             }
             return entryNames;
         }
