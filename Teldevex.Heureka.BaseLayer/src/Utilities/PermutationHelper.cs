@@ -60,7 +60,7 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
                 {
                     // Swap item i into startPos, recurse on the rest, then swap back at 285 so the
                     // list is restored for the next i.
-                    dp(list, startPos, i);
+                    swap(list, startPos, i);
                     foreach (IList<T> permutation in getPermutations(list, n - 1, startPos+1))
                     {
                         // A new list is built per result, so callers may keep results while the
@@ -69,7 +69,7 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
                         retList.AddRange(permutation);
                         yield return retList;
                     }
-                    dp(list, startPos, i);
+                    swap(list, startPos, i);
                 }
                 else
                 {
@@ -81,7 +81,7 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
         /// <summary>
         /// Swaps two positions; equal indexes are left alone.
         /// </summary>
-        internal static void dp<T>(IList<T> l, int index1, int index2)
+        internal static void swap<T>(IList<T> l, int index1, int index2)
         {
             if (index1 != index2)
             {
