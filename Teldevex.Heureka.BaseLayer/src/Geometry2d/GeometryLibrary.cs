@@ -384,8 +384,7 @@ public class GeometryLibrary
     public static double CrossProduct(PointD[] triangle)
     {
         // Twice the signed area of the triangle; positive when the vertices run counter-clockwise.
-        var a = (triangle[1].X - triangle[0].X) * (triangle[2].Y - triangle[0].Y) - (triangle[2].X - triangle[0].X) * (triangle[1].Y - triangle[0].Y);
-        return a;
+        return (triangle[1].X - triangle[0].X) * (triangle[2].Y - triangle[0].Y) - (triangle[2].X - triangle[0].X) * (triangle[1].Y - triangle[0].Y);
     }
 
     //! Check if the vertices is ordered clockwise

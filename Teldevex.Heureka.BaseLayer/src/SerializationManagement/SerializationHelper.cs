@@ -128,8 +128,7 @@ namespace Teldevex.Heureka.BaseLayer.SerializationManagement
         {
             var serializer = _xmlDeserializerCache.GetOrAdd(targetType, key =>
                 {
-                    var o4 = new XmlSerializer(key, key.IsGenericType ? key.GetGenericArguments() : null);
-                    return o4;
+                    return new XmlSerializer(key, key.IsGenericType ? key.GetGenericArguments() : null);
                 });
                 try
                 {
