@@ -83,7 +83,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
             // An empty MinimumSize means none was set. The size at load time then becomes the
             // floor, so a form opened at 600x400 can't be made smaller than that.
             if (this.MinimumSize == new System.Drawing.Size())
-                this.MinimumSize = new System.Drawing.Size((int)Size.Width, (int)Size.Height);
+                this.MinimumSize = new System.Drawing.Size(Size.Width, Size.Height);
         }
 
         public override VisualStyle Style

@@ -213,7 +213,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaMath
 			var Ftot = F[NumberOfIntervals] - F[0];
 			double[] nX = new double[NumberOfIntervals];
 			for (int i = 0; i < NumberOfIntervals; i++)
-				nX[i] = (double)_totalTotalNumberOfObservations / Ftot * (F[i + 1] - F[i]);
+				nX[i] = _totalTotalNumberOfObservations / Ftot * (F[i + 1] - F[i]);
 
 			return nX;
 		}
