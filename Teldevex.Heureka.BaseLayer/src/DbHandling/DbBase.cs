@@ -545,9 +545,9 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
 			// KeyInfo adds key and base-table columns to the schema. TOP 1 keeps the read small,
 			// and the reader is closed before returning.
 			IDataReader reader = BuildCommandTextNoParameter("SELECT TOP 1 * FROM [" + escapeIdentifier(table) + "]").ExecuteReader(CommandBehavior.KeyInfo);
-			DataTable tmpTable = reader.GetSchemaTable();
+			DataTable schema = reader.GetSchemaTable();
 			reader.Close();
-			return tmpTable;
+			return schema;
 		}
 
 		public virtual int GetIdentity()

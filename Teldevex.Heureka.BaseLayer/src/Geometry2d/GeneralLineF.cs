@@ -126,7 +126,7 @@ namespace Teldevex.Heureka.BaseLayer.Geometry2d {
         ///		}
         /// </summary>
         public PointF? PointOfIntersection(GeneralLineF line) {
-            float temp;
+            float determinant;
             // a == 0 means the line is horizontal, so x must be solved from the other line, which
             // needs line.A != 0.
             if (a == 0.0f) {
@@ -135,19 +135,19 @@ namespace Teldevex.Heureka.BaseLayer.Geometry2d {
                     return null; // there is no intersection of the lines
                 // Determinant of the two lines; zero means parallel or coincident lines, and both
                 // cases return null.
-                temp = (line.A * b) - (line.B * a);
-                if (temp == 0.0f)
+                determinant = (line.A * b) - (line.B * a);
+                if (determinant == 0.0f)
                     return null; // there is no intersection of the lines
                 // Cramer's rule for y; x is then taken from whichever line has a nonzero A.
-                float Yintersect = (line.C * a - line.A * c) / temp;
+                float Yintersect = (line.C * a - line.A * c) / determinant;
                 return new PointF(((-line.B / line.A) * Yintersect) - (line.C / line.A), Yintersect);
             }
             else {
                 // a != 0 here, so x can be solved from this line after y is known.
-                temp = (a * line.B) - (b * line.A);
-                if (temp == 0.0f)
+                determinant = (a * line.B) - (b * line.A);
+                if (determinant == 0.0f)
                     return null; // there is no intersection of the lines
-                float Yintersect = (c * line.A - a * line.C) / temp;
+                float Yintersect = (c * line.A - a * line.C) / determinant;
                 // x = (-b*y - c)/a, from this line's equation.
                 return new PointF(((-b / a) * Yintersect) - (c / a), Yintersect);
             }

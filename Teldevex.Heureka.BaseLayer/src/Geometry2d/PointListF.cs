@@ -155,10 +155,10 @@ namespace Teldevex.Heureka.BaseLayer.Geometry2d
             // Grows by a fixed 10 slots, so adding many points copies the array repeatedly. With
             // maxPoints 0, an uninitialised list has points null, so there is nothing to copy.
             if(count >= maxPoints) {
-                PointF[] tmp = points;
+                PointF[] oldPoints = points;
                 points = new PointF[maxPoints + 10];
-                if(tmp != null) {
-                    Array.Copy(tmp, points, maxPoints);
+                if(oldPoints != null) {
+                    Array.Copy(oldPoints, points, maxPoints);
                 }
                 maxPoints += 10;
             }
