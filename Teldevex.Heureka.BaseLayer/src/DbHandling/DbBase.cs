@@ -145,12 +145,12 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
 
 				foreach (IDbCommand command in commands)
 				{
-					object obj = command.ExecuteScalar();
+					object scalar = command.ExecuteScalar();
 					// The first string result decides, compared case-insensitively. An
 					// unrecognised string returns NotSpecified without trying the next lookup.
-					if (obj is string)
+					if (scalar is string)
 					{
-						string result = obj.ToString().ToLower();
+						string result = scalar.ToString().ToLower();
 						if (result == HeurekaDBType.ForestDatabase.ToString().ToLower())
 							return HeurekaDBType.ForestDatabase;
 						else if (result == HeurekaDBType.ResultDatabase.ToString().ToLower())
@@ -191,10 +191,10 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
 			string dbVersion = null;
 			foreach (IDbCommand command in commands)
 			{
-				object obj = command.ExecuteScalar();
-				if (obj is string)
+				object scalar = command.ExecuteScalar();
+				if (scalar is string)
 				{
-					dbVersion = obj as string;
+					dbVersion = scalar as string;
 					break;
 				}
 			}
