@@ -527,11 +527,11 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
 
         public override DbDataAdapter BuildDbAdapter(IDbTransaction tx, IDbCommand selectCommand, bool selectOnly, IDictionary<string, string> columnToTables)
         {
-            var del = (SqlCommand)selectCommand;
-            SqlDataAdapter adapter = new SqlDataAdapter(del);
+            var sel = (SqlCommand)selectCommand;
+            SqlDataAdapter adapter = new SqlDataAdapter(sel);
             if (tx != null)
             {
-                del.Transaction = (SqlTransaction)tx;
+                sel.Transaction = (SqlTransaction)tx;
             }
 
             if (selectOnly && columnToTables == null)
@@ -539,17 +539,17 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
                 return adapter;
             }
 
-            DbCommand del2;
+            DbCommand del;
             DbCommand ins;
             DbCommand upd;
             DataTableMapping mp;
-            DbBuilder.GenerateCommands(del, out ins, out upd, out del2, out mp, (DbTransaction)tx, columnToTables);
+            DbBuilder.GenerateCommands(sel, out ins, out upd, out del, out mp, (DbTransaction)tx, columnToTables);
 
             if (!selectOnly)
             {
                 adapter.InsertCommand = (SqlCommand)ins;
                 adapter.UpdateCommand = (SqlCommand)upd;
-                adapter.DeleteCommand = (SqlCommand)del2;
+                adapter.DeleteCommand = (SqlCommand)del;
             }
 
             adapter.TableMappings.Add(mp);
