@@ -96,7 +96,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaMath
 		}
 
 		private double[] _xValueUpperBound;  //vector xX2In in visual basic
-		private readonly double _totalTotalNumberOfObservations; //nIn in visual basic
+		private readonly double _totalNumberOfObservations; //nIn in visual basic
 		private readonly int _maxNumberOfClasses; //mMaxKlasserIn in visual basic
 		private double _numberOfTreesPerInterval; //nkIn
 		private readonly int _numberOfIntervals; //mKlasserIn
@@ -115,7 +115,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaMath
 		public Weibull(double totalNumberOfObservations, int maxNumberOfClasses, WeibullParameters weibullParam,
 			SimulatonType simulatonType)
 		{
-			_totalTotalNumberOfObservations = totalNumberOfObservations;
+			_totalNumberOfObservations = totalNumberOfObservations;
 			_maxNumberOfClasses = maxNumberOfClasses;
 
 			_scale = weibullParam.Scale;
@@ -129,7 +129,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaMath
 
 			// The observation count is rounded to a whole number before it is bounded by 1 and
 			// _maxNumberOfClasses.
-			_numberOfIntervals = HMath.MinMax(1, (int)Math.Round(_totalTotalNumberOfObservations, 0), _maxNumberOfClasses);
+			_numberOfIntervals = HMath.MinMax(1, (int)Math.Round(_totalNumberOfObservations, 0), _maxNumberOfClasses);
 			if (simulatonType == SimulatonType.EqualFintervals)
 			{
 				SetupXIntervals();
@@ -167,7 +167,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaMath
 			// Bounds are F levels spread evenly from 0.05 to 0.95. For 3 intervals dF is 0.3 and
 			// the bounds are 0.35, 0.65 and 0.95.
 			var dF = (0.9 / NumberOfIntervals);
-			_numberOfTreesPerInterval = (float)(_totalTotalNumberOfObservations / NumberOfIntervals);
+			_numberOfTreesPerInterval = (float)(_totalNumberOfObservations / NumberOfIntervals);
 
 			_xValueUpperBound = new double[NumberOfIntervals];
 
@@ -213,7 +213,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaMath
 			var Ftot = F[NumberOfIntervals] - F[0];
 			double[] nX = new double[NumberOfIntervals];
 			for (int i = 0; i < NumberOfIntervals; i++)
-				nX[i] = _totalTotalNumberOfObservations / Ftot * (F[i + 1] - F[i]);
+				nX[i] = _totalNumberOfObservations / Ftot * (F[i + 1] - F[i]);
 
 			return nX;
 		}
