@@ -161,8 +161,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
                     index < definition.Length && indexTarget < target.Length;
                     index++, indexTarget++)
                 {
-                    dd(ref indexTarget, target);
-                    dd(ref index, definition);
+                    skipWhitespace(ref indexTarget, target);
+                    skipWhitespace(ref index, definition);
                     if (indexTarget == target.Length) {
                         return true;
                     }
@@ -286,7 +286,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
         /// Advances index past whitespace. It stops at text.Length at most, so the caller must
         /// check index before indexing.
         /// </summary>
-        internal static void dd(ref int index, string text)
+        internal static void skipWhitespace(ref int index, string text)
         {
             while (index < text.Length && char.IsWhiteSpace(text[index])) {
                 index++;
