@@ -116,7 +116,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
         {
             if (this.ParentModel == null) return null;
             IList<IFormula> formulas = this.getReferences();
-            IList<IFormula> temp = new List<IFormula>();
+            IList<IFormula> dependencies = new List<IFormula>();
 
             if (formulas == null) return null;
 
@@ -127,14 +127,14 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
 
                 // Only formulas that belong to another set and come before this one are reported
                 // as dependencies.
-                int index2 = (formula.ModelItem is Set) ? this.ParentModel.Sets.IndexOf((Set)formula.ModelItem) : -1;
-                if (index < this.GetIndex() && index2 >= 0)
+                int ownerSetIndex = (formula.ModelItem is Set) ? this.ParentModel.Sets.IndexOf((Set)formula.ModelItem) : -1;
+                if (index < this.GetIndex() && ownerSetIndex >= 0)
                 {
-                    temp.Add(formula);
+                    dependencies.Add(formula);
                 }
 
             }
-            return temp;
+            return dependencies;
         }
 		#endregion //Methods
 
