@@ -85,7 +85,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
     public IList<string> RecentModels => SerializeManager<Model>.GetHistory();
 
     /// <summary>Gets the compiled model directory.</summary>
-    public string CompiledModelDirectory => _projectService.ActiveProject == null ? (string) null : ModelManager.GetCompiledModelDirectory(_projectService.ActiveProject);
+    public string CompiledModelDirectory => _projectService.ActiveProject == null ? null : ModelManager.GetCompiledModelDirectory(_projectService.ActiveProject);
 
     /// <summary>Gets the compiled model directory for the given project</summary>
     public static string GetCompiledModelDirectory(IProject project)
@@ -162,7 +162,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
       StringBuilder varDef = new StringBuilder();
       // Placeholders {0} and {1} of the first line are the set indices; the second line uses {2}
       // and {3}, so its argument {1} (the variable name) is passed but not used in the text.
-      varDef.AppendLine(string.Format("sum <{0},{1}> in TreatmentUnits*Alternatives with altIncluded[{0},{1}] == 1 do", (object) tuIndex, (object) altIndex)).AppendLine(string.Format(" area[{2}] * {0}[{2},{3}] * x[{2},{3}] ;", (object) npv.Name, (object) v.Name, (object) tuIndex, (object) altIndex));
+      varDef.AppendLine(string.Format("sum <{0},{1}> in TreatmentUnits*Alternatives with altIncluded[{0},{1}] == 1 do", tuIndex, altIndex)).AppendLine(string.Format(" area[{2}] * {0}[{2},{3}] * x[{2},{3}] ;", npv.Name, v.Name, tuIndex, altIndex));
       v.Definition.Definition = varDef.ToString();
       v.Objective = true;
       model.Variables.Add(v);
@@ -193,7 +193,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
     {
       ConstraintHeureka c = new ConstraintHeureka("AreaPerTrmtUnit");
       StringBuilder sb = new StringBuilder();
-      sb.AppendLine(string.Format("forall <{0}> in treatmentUnits do", (object) tuIndex)).AppendLine(string.Format(" sum <{1}> in alternatives with altIncluded[{0},{1}] == 1: x[{0},{1}] == 1;", (object) tuIndex, (object) altIndex));
+      sb.AppendLine(string.Format("forall <{0}> in treatmentUnits do", tuIndex)).AppendLine(string.Format(" sum <{1}> in alternatives with altIncluded[{0},{1}] == 1: x[{0},{1}] == 1;", tuIndex, altIndex));
       c.Definition.Definition = sb.ToString();
       model.Constraints.Add(c);
     }
@@ -383,14 +383,14 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
           sourceDir = new DirectoryInfo(source.Replace(System.Windows.Forms.Application.StartupPath + "\\", ""));
         foreach (FileInfo file in sourceDir.GetFiles())
         {
-          string str = Path.Combine(destination, file.Name);
-          if (!File.Exists(str) || File.GetLastWriteTime(str) < file.LastWriteTime && !new FileInfo(str).IsReadOnly)
-            File.Copy(file.FullName, str, true);
+          string destinationPath = Path.Combine(destination, file.Name);
+          if (!File.Exists(destinationPath) || File.GetLastWriteTime(destinationPath) < file.LastWriteTime && !new FileInfo(destinationPath).IsReadOnly)
+            File.Copy(file.FullName, destinationPath, true);
         }
       }
       catch (Exception ex)
       {
-        this._environmentService.OutputWindow.GetPane("General").OutputString("Could not copy default templates from {0} to {1}, reason: {2}", (object) source, (object) destination, (object) ex.Message);
+        this._environmentService.OutputWindow.GetPane("General").OutputString("Could not copy default templates from {0} to {1}, reason: {2}", source, destination, ex.Message);
       }
     }
 
@@ -399,7 +399,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
       if (this._onResultChanged == null)
         return;
       EventArgs e = new EventArgs();
-      this._onResultChanged((object) this, e);
+      this._onResultChanged(this, e);
     }
 
     private void projectCreated(object sender, ProjectEventArgs e)
@@ -463,7 +463,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
         this._environmentService.CommandManager.AddAutomaticCommand((IUndoablePropertyChanged) this._model);
       if (this._modelChanged == null)
         return;
-      this._modelChanged((object) this, EventArgs.Empty);
+      this._modelChanged(this, EventArgs.Empty);
     }
 
     /// <summary>
