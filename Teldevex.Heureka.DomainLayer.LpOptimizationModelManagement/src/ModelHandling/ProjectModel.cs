@@ -114,12 +114,12 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
         catch (UnauthorizedAccessException ex)
         {
           if (includeRestricted)
-            throw ErrorHelper.SetHelpLink((Exception) new HeurekaIOErrorException("Insufficient privileges to open model '" + this._filename + "'", (Exception) ex), "Not authorized to open model");
+            throw ErrorHelper.SetHelpLink(new HeurekaIOErrorException("Insufficient privileges to open model '" + this._filename + "'", ex), "Not authorized to open model");
         }
         catch (Exception ex)
         {
           if (includeRestricted)
-            throw ErrorHelper.SetHelpLink((Exception) new HeurekaIOErrorException("Failed to load model '" + this._filename + "'", ex), "IO error when opening model");
+            throw ErrorHelper.SetHelpLink(new HeurekaIOErrorException("Failed to load model '" + this._filename + "'", ex), "IO error when opening model");
         }
         includeRestricted = true;
         // The converted path replaces _filename directly and does not go through Filename, so the
@@ -150,7 +150,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
         this._isChanged = true;
       if (!changed || this._itemChanged == null)
         return;
-      this._itemChanged((object) this, EventArgs.Empty);
+      this._itemChanged(this, EventArgs.Empty);
     }
 
     public event EventHandler ItemChanged
