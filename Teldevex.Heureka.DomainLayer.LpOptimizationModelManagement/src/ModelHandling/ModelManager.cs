@@ -108,7 +108,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
     {
       string filename = createModelFileName("Default");
       if (!File.Exists(filename))
-        return (ProjectModel) null;
+        return null;
       try
       {
         return new ProjectModel(project) {
@@ -117,7 +117,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
       }
       catch (HeurekaIOErrorException ex)
       {
-        return (ProjectModel) null;
+        return null;
       }
     }
 
@@ -210,7 +210,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
       out DatabaseSet treatments,
       out DatabaseSet alt)
     {
-      alt = (DatabaseSet) new HeurekaResultSet("Alternatives", "j", HeurekaResultSet.HeurekaSetType.Alternatives);
+      alt = new HeurekaResultSet("Alternatives", "j", HeurekaResultSet.HeurekaSetType.Alternatives);
       alt.Description = "The alternatives for each treatment unit";
       alt.ColumnDataType = typeof (int).ToString();
       alt.ColumnName = "RESULT.ALTERNATIVENO";
@@ -218,14 +218,14 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
       alt.DataType = DataType.Integer;
       alt.SpanFrom = 1;
       alt.SpecialName = "Alternatives";
-      tUnits = (DatabaseSet) new HeurekaResultSet("TreatmentUnits", "i", HeurekaResultSet.HeurekaSetType.TreatmentUnits);
+      tUnits = new HeurekaResultSet("TreatmentUnits", "i", HeurekaResultSet.HeurekaSetType.TreatmentUnits);
       tUnits.Description = "The treatment units in the generated programs";
       tUnits.ColumnDataType = typeof (Guid).ToString();
       tUnits.ColumnName = "RESULT.TREATMENTUNITGUID";
       tUnits.DataMode = DataMode.SpannedInteger;
       tUnits.DataType = DataType.Integer;
       tUnits.SpecialName = "TreatmentUnits";
-      periods = (DatabaseSet) new HeurekaResultSet("Periods", "p", HeurekaResultSet.HeurekaSetType.Periods);
+      periods = new HeurekaResultSet("Periods", "p", HeurekaResultSet.HeurekaSetType.Periods);
       periods.Description = "The set of time periods";
       periods.ColumnDataType = typeof (int).ToString();
       periods.ColumnName = "RESULT.PERIOD";
@@ -235,7 +235,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
       // spans from 0 and overrides the 1 set earlier.
       alt.SpanFrom = 0;
       periods.SpecialName = "Periods";
-      treatments = (DatabaseSet) new HeurekaResultSet("Treatments", "k", HeurekaResultSet.HeurekaSetType.Rows);
+      treatments = new HeurekaResultSet("Treatments", "k", HeurekaResultSet.HeurekaSetType.Rows);
       treatments.Description = "The treatments in each period";
       treatments.ColumnDataType = typeof (int).ToString();
       treatments.ColumnName = "RESULT_TREATMENTDATA.ROWNO";
@@ -358,8 +358,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
       get
       {
         if (this._project == null)
-          return (SimulationManager) null;
-        return this._project.GetItem(typeof (ResultConfiguration)) is ResultConfiguration resultConfiguration ? resultConfiguration.SimulationManager : (SimulationManager) null;
+          return null;
+        return this._project.GetItem(typeof (ResultConfiguration)) is ResultConfiguration resultConfiguration ? resultConfiguration.SimulationManager : null;
       }
     }
 
@@ -452,15 +452,15 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
     /// </summary>
     private void loadModel()
     {
-      this._projectModel = this._project == null ? (ProjectModel) null : (ProjectModel) this._project.GetItem(typeof (ProjectModel));
-      Model model = this._projectModel == null ? (Model) null : this._projectModel.Model;
+      this._projectModel = this._project == null ? null : (ProjectModel) this._project.GetItem(typeof (ProjectModel));
+      Model model = this._projectModel == null ? null : this._projectModel.Model;
       if (model == this._model)
         return;
       if (this._model != null)
-        this._environmentService.CommandManager.RemoveAutomaticCommand((IUndoablePropertyChanged) this._model);
+        this._environmentService.CommandManager.RemoveAutomaticCommand(this._model);
       this._model = model;
       if (this._model != null)
-        this._environmentService.CommandManager.AddAutomaticCommand((IUndoablePropertyChanged) this._model);
+        this._environmentService.CommandManager.AddAutomaticCommand(this._model);
       if (this._modelChanged == null)
         return;
       this._modelChanged(this, EventArgs.Empty);

@@ -93,7 +93,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
     /// </summary>
     private void loadModel()
     {
-      this._model = (Model) null;
+      this._model = null;
       if (this._filename == null)
         return;
       bool includeRestricted = false;
