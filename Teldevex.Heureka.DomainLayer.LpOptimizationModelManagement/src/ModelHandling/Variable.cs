@@ -115,7 +115,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
         {
             // The cast assumes the base field holds a bool; it is never null here, otherwise the
             // unboxing would throw.
-            get { return (bool)this._includeInModel; }
+            get { return this._includeInModel; }
             set { ChangeProperty(ref this._includeInModel, value, "Include"); }
         }
 
