@@ -207,17 +207,17 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
         private int getNumberOfVariables()
         {
             if (!_doPresolve)
-                return (int)LpSolve.get_Ncolumns(_lpPtr);
+                return LpSolve.get_Ncolumns(_lpPtr);
             else
-                return (int)LpSolve.get_Norig_columns(_lpPtr);
+                return LpSolve.get_Norig_columns(_lpPtr);
         }
         
         private int getNumberOfConstraints()
         {
             if (!_doPresolve)
-                return (int)LpSolve.get_Nrows(_lpPtr);
+                return LpSolve.get_Nrows(_lpPtr);
             else
-                return (int)LpSolve.get_Norig_rows(_lpPtr);
+                return LpSolve.get_Norig_rows(_lpPtr);
         }
 
         private bool isSolutionFeasible(LpSolve.lpsolve_return status)
