@@ -617,12 +617,12 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
                 // then we run the defaultValue for all sets
                 foreach (var set in sets)
                 {
-                    var str = "0";
+                    var firstElement = "0";
                     foreach (var data in set.Data)
                     {
                         if (data.TruncatedName != null)
                         {
-                            str = data.TruncatedName;
+                            firstElement = data.TruncatedName;
                             break;
                         }
 
@@ -631,12 +631,12 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
                     if (set.DataType == DataType.String)
                     {
                         textWriter.Write("\"");
-                        textWriter.Write(str.ToLower());
+                        textWriter.Write(firstElement.ToLower());
                         textWriter.Write("\"");
                     }
                     else
                     {
-                        textWriter.Write(str);
+                        textWriter.Write(firstElement);
                     }
                     textWriter.Write(separator);
                 }
