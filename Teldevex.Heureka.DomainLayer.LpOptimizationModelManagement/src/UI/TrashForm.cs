@@ -429,11 +429,11 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.UI
                     }
                     else
                     {
-                        Node tempNode1 = tempNodeCol[0].Clone() as Node;
-                        tempNode1.Nodes.Clear();
-                        tempNode1.Text = fullPathStrings[j];
-                        tempNode.Nodes.Add(tempNode1);
-                        tempNode = tempNode1;
+                        Node newFolder = tempNodeCol[0].Clone() as Node;
+                        newFolder.Nodes.Clear();
+                        newFolder.Text = fullPathStrings[j];
+                        tempNode.Nodes.Add(newFolder);
+                        tempNode = newFolder;
                         // Only the folder created at the starting depth is put into the holder;
                         // deeper folders hang below it.
                         if (j == i) tempParent.Nodes.Add(tempNode);
