@@ -195,12 +195,12 @@ namespace Teldevex.Heureka.Geoprocessing.UI.Helpers
 
                 // The handler may edit the item's expression in place, so the old value is kept
                 // and restored if the dialog is cancelled.
-                string tmpExpression = bufferFileItem.FilterExpression;
+                string previousExpression = bufferFileItem.FilterExpression;
                 FileItemChangedEventArgs args = new FileItemChangedEventArgs(bufferFileItem);
                 OnRequestSqlExpression(this, args);
                 if (args.Cancel)
                 {
-                    bufferFileItem.FilterExpression = tmpExpression;
+                    bufferFileItem.FilterExpression = previousExpression;
                 }
 
                 // UseFilter follows the expression: it is on only when the expression is not
