@@ -218,8 +218,7 @@ namespace Teldevex.Heureka.Geoprocessing.BufferZones
         {
             // Cancel is set to true, so any reported error also stops the run once a progress
             // subscriber exists.
-            var tmpArgs = new CustomProgressChangedEventArgs(0, error.GetException().Message) { Cancel = true };
-            notifyProgessChanged(this, tmpArgs); //notify user 
+            notifyProgessChanged(this, new CustomProgressChangedEventArgs(0, error.GetException().Message) { Cancel = true }); //notify user 
         }
 
         private void notifyProgessChanged(object sender, CustomProgressChangedEventArgs e)
