@@ -350,15 +350,13 @@ namespace Teldevex.Heureka.Geoprocessing.BufferZones
         public static IGeometry UnionUsingBufferOp(IFeatureSet featureSet,double distance = 0)
         {
             IGeometry[] geoms = featureSet.Features.Select(s => s.Geometry).ToArray();
-            IGeometry result = geoms[0].Factory.CreateGeometryCollection(geoms).Buffer(distance);
-            return result;
+            return geoms[0].Factory.CreateGeometryCollection(geoms).Buffer(distance);
         }
 
         public static IGeometry UnionUsingBufferOp(IList<IGeometry> geometries, double distance = 0)
         {
             IGeometry[] geoms = geometries.ToArray();
-            IGeometry result = geoms[0].Factory.CreateGeometryCollection(geoms).Buffer(distance);
-            return result;
+            return geoms[0].Factory.CreateGeometryCollection(geoms).Buffer(distance);
         }
 
         public static IGeometry UnionUsingStandardMethod(IFeatureSet featureSet)

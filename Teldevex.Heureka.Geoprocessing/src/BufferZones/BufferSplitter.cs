@@ -451,8 +451,7 @@ namespace Teldevex.Heureka.Geoprocessing.BufferZones
 
             public IFeature CreateFeature()
             {
-                var f = new Feature(Geometry);
-                return f;
+                return new Feature(Geometry);
             }
 
             public IDictionary<BlueTargetClassEnum, double> BlueClassAreaProp { get; set; }

@@ -60,8 +60,7 @@ namespace Teldevex.Heureka.Geoprocessing.Helpers
             // A negative distance shrinks polygons. Only the geometry goes into the new feature,
             // not the attributes of the input.
             var bufferGeometry = BufferOp.Buffer(feature.Geometry, distance);
-            var bufferFeature = new Feature(bufferGeometry);
-            return bufferFeature;
+            return new Feature(bufferGeometry);
         }
 
         /// <summary>
@@ -100,8 +99,7 @@ namespace Teldevex.Heureka.Geoprocessing.Helpers
         public static IFeature NTSIntersection(this IGeometry thisGeom, IGeometry otherGeom, out IGeometry ntsIntersecion)
         {
             ntsIntersecion = OverlayOp.Overlay(thisGeom, otherGeom, SpatialFunction.Intersection);
-            IFeature returnFeature = new Feature(ntsIntersecion);
-            return returnFeature;
+            return new Feature(ntsIntersecion);
         }
 
 
@@ -151,8 +149,7 @@ namespace Teldevex.Heureka.Geoprocessing.Helpers
 
         public static IGeometry NTSUnion(this IGeometry[] geomArray)
         {
-            var result = UnaryUnionOp.Union(geomArray);
-            return result;
+            return UnaryUnionOp.Union(geomArray);
         }
 
         /// <summary>
