@@ -288,8 +288,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
         /// </returns>
         public EnforcedFinalFellingDistribution Clone()
         {
-            var clone = new EnforcedFinalFellingDistribution(this);
-            return clone;
+            return new EnforcedFinalFellingDistribution(this);
         }
 
         object ICloneable.Clone()

@@ -299,8 +299,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
         /// </returns>
         public EnforcedThinningDistribution Clone()
         {
-            var clone = new EnforcedThinningDistribution(this);
-            return clone;
+            return new EnforcedThinningDistribution(this);
         }
 
         /// <summary>

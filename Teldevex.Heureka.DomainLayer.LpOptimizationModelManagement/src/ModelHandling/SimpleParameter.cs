@@ -111,8 +111,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
         private bool validateDouble(string value)
         {
             double x;
-            var isValid = double.TryParse(value, out x);
-            return isValid;
+            return double.TryParse(value, out x);
         }
 
         #region ISerializable Members
