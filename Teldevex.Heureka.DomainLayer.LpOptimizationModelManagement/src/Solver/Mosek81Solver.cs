@@ -213,8 +213,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 
         private string getStatusString(mosek.solsta solutionStatus, mosek.rescode responseCode)
         {
-            // Code 10001 gets a fixed time-limit text; any other code is shown by its enum name.
-            var rescode = (int)responseCode == 10001 ? "Solver terminated because time limit passed. " : responseCode.ToString();
+            // The time-limit code (trm_max_time) gets a fixed text; other codes show their enum name.
+            var rescode = responseCode == mosek.rescode.trm_max_time ? "Solver terminated because time limit passed. " : responseCode.ToString();
             
             switch (solutionStatus)
             {
