@@ -22,8 +22,9 @@ namespace Teldevex.Heureka.ApplicationLayer.PlanStart
         public static void Main(string[] args) => Run(args, Start);
 
         /// <summary>
-        /// Runs the main window that start makes as PlanStart runs its own (ExtendedStart runs 003's
-        /// window through it).
+        /// Runs the main window that start makes as PlanStart runs its own (ExtendedStart runs the
+        /// window of the common application layer (Teldevex.Heureka.ApplicationLayer.Common)
+        /// through it).
         /// </summary>
         public static void Run(string[] args, Func<Form> start)
         {
