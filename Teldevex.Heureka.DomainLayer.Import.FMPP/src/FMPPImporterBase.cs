@@ -72,8 +72,8 @@ namespace Teldevex.Heureka.DomainLayer.Import.FMPP
         public FMPPImportConfigParameters ImportConfig { get; private set; }
 
         /// <summary>
-        /// County of the region number that PTFI.DAT gives (RegionEnlSoderberg). The first commit
-        /// holds no table of the regions, so a region number that is a county code gives that
+        /// County of the region number that PTFI.DAT gives (RegionEnlSoderberg). The program
+        /// has no table of the regions, so a region number that is a county code gives that
         /// county and any other number Undefined, which the age-to-breast-height model counts as
         /// the southern region.
         /// </summary>
