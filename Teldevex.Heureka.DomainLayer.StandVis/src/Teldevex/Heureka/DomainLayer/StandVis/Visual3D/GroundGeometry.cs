@@ -233,9 +233,9 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual3D
                 // stretched across the tile count, so 200 pixels over 11 tiles steps about 18.2
                 // pixels per tile.
                 double xs = (_scaleToFit== true)? 
-                    (double)width / (int)_numTilesX : 1.0;
+                    (double)width / _numTilesX : 1.0;
                 double ys = (_scaleToFit == true) ?
-                    (double)height / (int)_numTilesY : 1.0;
+                    (double)height / _numTilesY : 1.0;
 
                 int startX = 0;
                 int startY = 0;
