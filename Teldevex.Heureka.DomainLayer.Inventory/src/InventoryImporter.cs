@@ -564,14 +564,13 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
                 totalInvalidArea += (referenceUnit.ImpedimentFraction ?? 0.0) * plotArea;
                 totalArea += plotArea;
             }
-            // Despite the name this is the plot area that is not impeded; a missing impediment
-            // fraction counts as 0.
-            double invalidFraction = totalArea - totalInvalidArea;
+            // The plot area that is not impeded; a missing impediment fraction counts as 0.
+            double unimpededArea = totalArea - totalInvalidArea;
             float representativeArea = (float)(treatmentUnit.Stand?.StratumStandObject?.RepresentativeArea ?? treatmentUnit.RepresentativeArea);
             // Representative area is scaled by the plot share and by the unimpeded share of plot
             // area. Example: 0.375 × 100 × 0.9 = 33.75. If all plot areas are 0, totalArea is 0
             // and the result is NaN.
-            float newRepresentativeArea = (float)(stratumFactor * representativeArea * invalidFraction / totalArea);
+            float newRepresentativeArea = (float)(stratumFactor * representativeArea * unimpededArea / totalArea);
             return newRepresentativeArea;
         }
 
