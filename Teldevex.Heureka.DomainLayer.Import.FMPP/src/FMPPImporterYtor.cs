@@ -426,8 +426,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.FMPP
             double plotAccumulatedArea = Convert.ToDouble(plotData[35]) / 10.0;
             double treatmentUnitArea = Convert.ToDouble(plotData[10]) / 10.0;
             double invulnerablePlots = treatmentUnitArea / invulnerableArea;
-            double d = plotAccumulatedArea / invulnerablePlots;
-            return d;
+            return plotAccumulatedArea / invulnerablePlots;
         }
 
         private void setTreatmentUnitAreas(dsForest dsTarget,

@@ -256,8 +256,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                     collection[row.SpeciesGroupCode] += row.BasalArea;
                 }
 
-                var normalized = collection.Normalize();
-                return normalized;
+                return collection.Normalize();
             }
             
             if (layerRows.All(r => r.IsStemsNull()) == false)
@@ -269,8 +268,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                     collection[row.SpeciesGroupCode] += row.Stems;
                 }
 
-                var normalized = collection.Normalize();
-                return normalized;
+                return collection.Normalize();
             }
 
             return null;
@@ -1198,8 +1196,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
 
         private float getQuantityValue(ObservationType obj)
         {
-            var f = decimal.ToSingle(getPropertyValue<Quantity>(obj, "result").Value);
-            return f;
+            return decimal.ToSingle(getPropertyValue<Quantity>(obj, "result").Value);
         }
 
         private float getQuantityValue(ObservationType obj, UoM unit)
@@ -1208,8 +1205,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
 
             try
             {
-                var f = getQuantityValue(q, unit);
-                return f;
+                return getQuantityValue(q, unit);
             }
             catch(Exception e)
             {

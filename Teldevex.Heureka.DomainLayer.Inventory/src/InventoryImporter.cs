@@ -570,8 +570,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
             // Representative area is scaled by the plot share and by the unimpeded share of plot
             // area. Example: 0.375 × 100 × 0.9 = 33.75. If all plot areas are 0, totalArea is 0
             // and the result is NaN.
-            float newRepresentativeArea = (float)(stratumFactor * representativeArea * unimpededArea / totalArea);
-            return newRepresentativeArea;
+            return (float)(stratumFactor * representativeArea * unimpededArea / totalArea);
         }
 
         /// <summary>
