@@ -299,7 +299,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
 
         private IList<dsForest.StandObjectShapeRow> parseShapes(Place_CompartmentType compartment, Guid mainLayerGuid, out double northAvg, out double eastAvg)
         {
-            int num = 0;
+            int pointCount = 0;
             eastAvg = 0.0;
             northAvg = 0.0;
 
@@ -350,10 +350,10 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
 
                     // Coordinates are read as easting/northing pairs; an odd count makes
                     // shapeArray[i + 1] throw IndexOutOfRangeException. Example: "10 20 30 40"
-                    // gives num 2, eastAvg 20, northAvg 30 after the division.
+                    // gives pointCount 2, eastAvg 20, northAvg 30 after the division.
                     for (int i = 0; i < shapeArray.Length; i += 2)
                     {
-                        num++;
+                        pointCount++;
 
                         eastAvg += shapeArray[i];
                         northAvg += shapeArray[i + 1];
@@ -380,11 +380,11 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                 }
             }
 
-            // When no exterior ring was read, num is 0 and both averages become NaN from 0/0; a
-            // NaN coordinate then fails the east > 0 and north > 0 test in createCsvData, so the
-            // county lookup is skipped.
-            eastAvg /= num;
-            northAvg /= num;
+            // When no exterior ring was read, pointCount is 0 and both averages become NaN from
+            // 0/0; a NaN coordinate then fails the east > 0 and north > 0 test in createCsvData, so
+            // the county lookup is skipped.
+            eastAvg /= pointCount;
+            northAvg /= pointCount;
 
             return shapes;
         }

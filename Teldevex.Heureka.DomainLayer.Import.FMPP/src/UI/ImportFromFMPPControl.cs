@@ -244,14 +244,14 @@ namespace Teldevex.Heureka.DomainLayer.Import.FMPP.UI
                 DbDataAdapter stdAdapter = db.BuildDbAdapter("select * from StandRegister");
                 Heureka.DomainLayer.Forest.DB.dsForest dsForest = new Heureka.DomainLayer.Forest.DB.dsForest();
                 stdAdapter.Fill(dsForest);
-                int num = 1;
+                int suffix = 1;
                 string descriptionText = filename;
                 // The filter text is a DataTable.Select expression, so single quotes are doubled
                 // to keep names like O'Brien from breaking it. Suffixes start at 2: with "norra"
                 // and "norra2" taken, the loop ends at "norra3".
                 while (dsForest.StandRegister.Select(string.Format("Description = '{0}'", descriptionText.Replace("'", "''"))).Length != 0)
                 {
-                    descriptionText = filename + (++num).ToString();
+                    descriptionText = filename + (++suffix).ToString();
                 }
                 // An empty folder name would make descriptionText[0] throw, so it is returned
                 // unchanged.

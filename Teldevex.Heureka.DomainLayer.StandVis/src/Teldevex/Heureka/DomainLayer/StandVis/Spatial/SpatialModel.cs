@@ -202,7 +202,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
                         _progressReporter.Message("Initializing trees...");
                         _progressReporter.Start(p.Trees.Count / 100);
                     }
-                    int num = 0;
+                    int treesSinceProgress = 0;
                     foreach (Tree tree in p.Trees.TreesAndIngrownTrees)
                     {
                         // Trees that are cut or worse, or that have no remaining stems, are
@@ -236,13 +236,13 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
                             // Report progress
                             if (reportProgress)
                             {
-                                if (num > 100)
+                                if (treesSinceProgress > 100)
                                 {
                                     _progressReporter.IncreaseProgress();
-                                    num = 0;
+                                    treesSinceProgress = 0;
                                 }
                                 else
-                                    num++;
+                                    treesSinceProgress++;
                             }
                         }
                     }
@@ -289,7 +289,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
                     double[] cumulativeTreeVolumeFractions = new double[pU.Trees.TreesAndIngrownTrees.Count];
                     double[] mortality = new double[pU.Trees.TreesAndIngrownTrees.Count];
                     Dictionary<Tree, int> normalTreeIndex = new Dictionary<Tree, int>();
-                    int num = 0;
+                    int normalTreeCount = 0;
                     int progressStep = 0;
 
                     foreach (Tree tree in pU.Trees.Valid)
@@ -324,12 +324,12 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
 
                                 // Each normal tree adds mt * ms times the basal area of its own
                                 // neighbourhood plot. The entries are filled in the order of
-                                // pU.Trees.Valid, but only for Normal trees, so num can be smaller
-                                // than the number of trees.
-                                cumulativeTreeVolumeFractions[num] = mt * ms * tempPredictionUnit.Trees.After.BasalArea;
-                                mortality[num] = mh;
-                                normalTreeIndex[tree] = num;
-                                num++;
+                                // pU.Trees.Valid, but only for Normal trees, so normalTreeCount can
+                                // be smaller than the number of trees.
+                                cumulativeTreeVolumeFractions[normalTreeCount] = mt * ms * tempPredictionUnit.Trees.After.BasalArea;
+                                mortality[normalTreeCount] = mh;
+                                normalTreeIndex[tree] = normalTreeCount;
+                                normalTreeCount++;
                             }
                             else if (tree.TreeCategoryResidual == TreeCategoryType.Sapling)
                             {
@@ -369,7 +369,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
                                 drawableTrees++;
                         }
 
-                        for (int i = 0; i < num; i++)
+                        for (int i = 0; i < normalTreeCount; i++)
                         {
                             sumMnRel += cumulativeTreeVolumeFractions[i];
                         }
@@ -389,10 +389,10 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Spatial
 
                         // Basal area of trees should have no mortality during the time-step (the 5 year mortality is subtracted)
                         double mortalityBasalArea;
-                        // The summed fractions are averaged over num trees. With a single tree
-                        // or none, the sum is used as it is.
-                        if (num > 1)
-                            mortalityBasalArea = sumMnRel / num;
+                        // The summed fractions are averaged over normalTreeCount trees. With a
+                        // single tree or none, the sum is used as it is.
+                        if (normalTreeCount > 1)
+                            mortalityBasalArea = sumMnRel / normalTreeCount;
                         else
                             mortalityBasalArea = sumMnRel;  // One tree or less
                         // The averaged basal area is scaled by the treatment unit area times
