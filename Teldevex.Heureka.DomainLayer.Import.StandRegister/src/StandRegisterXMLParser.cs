@@ -79,10 +79,10 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
 
             // Only the first inventory entry is read; an empty inventory array throws
             // IndexOutOfRangeException.
-            var obj = xmlroot.plan.Place_Plan.inventory[0].Inventory;
+            var inventory = xmlroot.plan.Place_Plan.inventory[0].Inventory;
             // Truncate(4) is expected to keep the year part of the observation date; without a
             // date the current year is used.
-            var inventoryYear = obj.observationDate != null ? obj.observationDate.Truncate(4) : DateTime.Now.Year.ToString();
+            var inventoryYear = inventory.observationDate != null ? inventory.observationDate.Truncate(4) : DateTime.Now.Year.ToString();
             
             foreach (var parcel in xmlroot.plan.Place_Plan.parcel)
             {
