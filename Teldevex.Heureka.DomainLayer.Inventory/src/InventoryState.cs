@@ -37,7 +37,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
 
 		/// <summary>
 		/// Inventory with calibration completed
-		/// #9054 status no longer used, kept it here for compatability
+		/// Status no longer used, kept it here for compatability
 		/// </summary>
 		ReadyToPublish
 	}
