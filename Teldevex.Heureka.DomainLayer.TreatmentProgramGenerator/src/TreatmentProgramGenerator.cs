@@ -1053,11 +1053,11 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                         new FinalFellingSpecification(extractHarvestResidue, harvestStumps));
                 }
                 if (!skipFertilization(generation)) {
-                    int tempTime = new FertilizationPlanner(this, fertilizationControlTable, planVisControlTable, 
+                    int firstReplayPeriod = new FertilizationPlanner(this, fertilizationControlTable, planVisControlTable, 
                         _treatmentUnitEngine).ApplyFertilization(tUnit, expectedFinalFellingTime, startPeriod);
                     // Fertilization may be planned before the start period; the start is moved
                     // back so the final GoToPeriod rewinds far enough.
-                    if (tempTime < startPeriod) startPeriod = tempTime;
+                    if (firstReplayPeriod < startPeriod) startPeriod = firstReplayPeriod;
                 }
             }
 
@@ -1671,10 +1671,10 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
                     var currentGeneration = tUnit.Generation;
                     if (!skipFertilization(currentGeneration)) {
                         FertilizationPlanner fertPlanner = new FertilizationPlanner(this, _tpgControlTable, _planVisTreatmentControlTable, _treatmentUnitEngine);
-                        int tempTime = fertPlanner.ApplyFertilization(tUnit, -1, startPeriod);
-                        if (tempTime < firstActionPeriod)
+                        int firstReplayPeriod = fertPlanner.ApplyFertilization(tUnit, -1, startPeriod);
+                        if (firstReplayPeriod < firstActionPeriod)
                         {
-                            firstActionPeriod = tempTime;
+                            firstActionPeriod = firstReplayPeriod;
                         }
                     }
 
