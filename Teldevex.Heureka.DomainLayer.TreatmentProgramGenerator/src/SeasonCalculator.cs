@@ -26,13 +26,13 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator
 
         internal static double GetAdjustedYears(DateTime revision1, DateTime revision2)
         {
-            var blaread1 = GetGrowthDuringGrowthSeason(revision1);
-            var blaread2 = GetGrowthDuringGrowthSeason(revision2);
-            var a0 = blaread2 - blaread1;
+            var seasonGrowth1 = GetGrowthDuringGrowthSeason(revision1);
+            var seasonGrowth2 = GetGrowthDuringGrowthSeason(revision2);
+            var seasonDifference = seasonGrowth2 - seasonGrowth1;
             // Whole calendar years between dates, corrected by the difference in season progress;
             // e.g. June to next August gives 1 plus a positive fraction.
-            var b = revision2.Year - revision1.Year;
-            return b + a0;
+            var calendarYears = revision2.Year - revision1.Year;
+            return calendarYears + seasonDifference;
         }
 
         internal static void GetPeriodLengths(double yearsToGrow, out int noOf5YearPeriods, out double additionalYears)
