@@ -375,7 +375,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
                                 tree3D.CrownDiameter = (float)crownDiam;
                                 // Height is scaled by 10, while stem diameter above is scaled by
                                 // 100.
-                                tree3D.Height = (float)t.Height / 10;
+                                tree3D.Height = t.Height / 10;
                             }
                         }
                         else
@@ -455,7 +455,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
                                 visTree.TreeColor = GetTreeColor(t.SpeciesGroup);
                                 // Add tree to the 3D view
                                 Visual3D.VisualTree3D visTree3D = visTree.Tree3D;
-                                visTree3D.Height = (float)t.Height / 10;
+                                visTree3D.Height = t.Height / 10;
                                 visTree3D.CrownDiameter = (float)crownDiam;
                                 visTree3D.Dead = false;
                                 // A cached tree may lack a raster cell, so it is registered in the
@@ -529,7 +529,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
             // half the ground size.
             visTree3D2.Position = new Vector3(position.X - _vforest3D.Ground.Size.Width / 2, 0,
             position.Y - _vforest3D.Ground.Size.Height / 2);
-            visTree3D2.Height = (float)t.Height / 10;
+            visTree3D2.Height = t.Height / 10;
             visTree3D2.CrownDiameter = (float)crownDiam;
             visTree3D2.StemColor = GetTreeColor(t.SpeciesGroup);
             return visTree2;
