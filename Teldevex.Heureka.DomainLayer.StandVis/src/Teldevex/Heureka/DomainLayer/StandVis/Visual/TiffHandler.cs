@@ -537,9 +537,9 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual
 
                     object[] currentValues = currentEntry.Value.Values;
 
-                    bool isASCII = key_tiff_tag == 34737;
+                    bool isASCII = key_tiff_tag == (int)TiffTag.GEOTIFF_GEOASCIIPARAMSTAG;
 
-                    int byteCount = key_tiff_tag == 34737 ? 1 : 8;
+                    int byteCount = key_tiff_tag == (int)TiffTag.GEOTIFF_GEOASCIIPARAMSTAG ? 1 : 8;
 
                     if (isASCII)
                     {
