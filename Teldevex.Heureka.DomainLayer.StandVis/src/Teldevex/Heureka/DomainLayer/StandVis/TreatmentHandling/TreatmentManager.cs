@@ -501,12 +501,12 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
             if (_tUnit != null)
             {
                 _tUnit.ManagementSystem = TreatmentManagement.EvenAged;
-                var cc2 = ControlCategory.GetDefault(Project, ControlCategoryType.ControlCategory);
-                var tempCc = (ControlCategory)cc.Clone();
-                var controlTable = (TreatmentModelControlTable) tempCc.GetControlTable(typeof(TreatmentModelControlTable));
+                var defaultCategory = ControlCategory.GetDefault(Project, ControlCategoryType.ControlCategory);
+                var clonedCategory = (ControlCategory)cc.Clone();
+                var controlTable = (TreatmentModelControlTable) clonedCategory.GetControlTable(typeof(TreatmentModelControlTable));
                 controlTable.RegenerationModelType = plantModel;
                 controlTable.RegenerationYear = clearcutRest;
-                var tpgControlTable = (TpgControlTable)tempCc.GetControlTable(typeof(TpgControlTable));
+                var tpgControlTable = (TpgControlTable)clonedCategory.GetControlTable(typeof(TpgControlTable));
                 // Setting the delay maximum equal to the minimum, and variation to zero, makes the
                 // generator produce one deterministic program. The changes apply to a clone, so
                 // the caller's category is untouched.
@@ -535,7 +535,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
 
                 var regenerationAndRotationPeriod = MinimumFinalFellingAge.GetAdjustedMinimumFinalFellingAge(_tUnit, controlTable);
                 TreatmentProgramGenerator.TreatmentProgramGenerator.GenerateEvenAgedTreatmentPrograms(false, _analysisArea.MaxPeriods,
-                    false, TreatmentProgramGenerator.TreatmentProgramGenerator.MandatoryResultTypes, tempCc, cc2, _tUnit, regenerationAndRotationPeriod,
+                    false, TreatmentProgramGenerator.TreatmentProgramGenerator.MandatoryResultTypes, clonedCategory, defaultCategory, _tUnit, regenerationAndRotationPeriod,
                     1, specification, _analysisArea.ForestDb, thinningSpecification, null);
 
                 // The generator may leave the unit past the last allowed period. In that case the
