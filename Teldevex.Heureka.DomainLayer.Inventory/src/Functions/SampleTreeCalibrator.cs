@@ -913,19 +913,18 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.Functions
 								xs.Add(calculateNumerator(sampleTree));
 								ys.Add(calculateDenominator(sampleTree));
 							}
-							double sumY2 = xs.Sum(y => y * y);
-							double sumX2 = ys.Sum(x => x * x);
+							double sumX2 = xs.Sum(x => x * x);
+							double sumY2 = ys.Sum(y => y * y);
 							double sumXY = ys.Zip(xs, (y, x) => y * x).Sum();
 							// This is the residual variance of the ratio estimator: sum over trees
 							// of (x - R*y)^2 / (n-1). Here x is the numerator term and y the
-							// denominator term. The names sumY2 and sumX2 are swapped relative to
-							// xs and ys, but the algebra matches that residual form.
-							double variance = (sumY2 + average * average * sumX2 - 2 * average * sumXY) / (count - 1);
-							double sumX = ys.Sum();
+							// denominator term.
+							double variance = (sumX2 + average * average * sumY2 - 2 * average * sumXY) / (count - 1);
+							double sumY = ys.Sum();
 							// The standard error of the ratio is sqrt(variance) * sqrt(n) /
 							// sum(y). For example, with variance 4, n=4 and sum(y)=20, it is
 							// 2*2/20 = 0.2.
-							_standardErrors[index][(int)species] = (Math.Sqrt(variance) * Math.Sqrt(count)) / sumX;
+							_standardErrors[index][(int)species] = (Math.Sqrt(variance) * Math.Sqrt(count)) / sumY;
 						}
 						else
 						{
