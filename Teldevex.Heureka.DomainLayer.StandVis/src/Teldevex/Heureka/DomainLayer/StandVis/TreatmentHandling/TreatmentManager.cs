@@ -565,7 +565,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
                 _tUnit.ManagementSystem = TreatmentManagement.Continuous;
 
 
-                var cc2 = ControlCategory.GetDefault(Project, ControlCategoryType.ControlCategory);
+                var defaultCategory = ControlCategory.GetDefault(Project, ControlCategoryType.ControlCategory);
                var controlTable = (TpgControlTable) cc.GetControlTable( typeof (TpgControlTable));
                 // This edits the caller's control category in place, not a clone, so the zero
                 // selection variation persists after the call.
@@ -575,7 +575,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.TreatmentHandling
                 // A null result means no continuous-cover program could be generated, so the unit
                 // is just grown untreated to the last period.
                 if (
-                    TreatmentProgramGenerator.TreatmentProgramGenerator.GenerateContinuousPrograms(_analysisArea.MaxPeriods, TreatmentProgramGenerator.TreatmentProgramGenerator.MandatoryResultTypes, cc, cc2, _tUnit, 1, _analysisArea.ForestDb,
+                    TreatmentProgramGenerator.TreatmentProgramGenerator.GenerateContinuousPrograms(_analysisArea.MaxPeriods, TreatmentProgramGenerator.TreatmentProgramGenerator.MandatoryResultTypes, cc, defaultCategory, _tUnit, 1, _analysisArea.ForestDb,
                         selectionSpecification, null) == null)
                 {
                     GrowToFinalPeriod();
