@@ -242,10 +242,10 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
             _filesToImport = new ArrayList();
 
             // Determine the number of levles of the pyramid
-            if ((int)System.Convert.ToDouble(Math.Log((double)_numberOfColsLevelOne, 2)) > (int)System.Convert.ToDouble(Math.Log((double)_numberOrRowsLevelOne, 2))) {
-                _numberOfLevels = (int)System.Convert.ToDouble(Math.Log((double)_numberOfColsLevelOne, 2)) + 1;
+            if ((int)Math.Log(_numberOfColsLevelOne, 2) > (int)Math.Log(_numberOrRowsLevelOne, 2)) {
+                _numberOfLevels = (int)Math.Log(_numberOfColsLevelOne, 2) + 1;
             } else {
-                _numberOfLevels = (int)System.Convert.ToDouble(Math.Log((double)_numberOrRowsLevelOne, 2)) + 1;
+                _numberOfLevels = (int)Math.Log(_numberOrRowsLevelOne, 2) + 1;
             }
 
 
@@ -478,7 +478,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Map
                         tileImage.Save(currentDestinationPath + System.Convert.ToString(level) + "_" + System.Convert.ToString(row / 2) + "_" + System.Convert.ToString(col / 2) + ".tif", ImageFormat.Tiff);
                         // The pixel size doubles with each level (x 2^(level-1)) and is taken from
                         // _lastWorldFile. Output names halve the indexes of the level below.
-                        writeWorldFile(currentDestinationPath + System.Convert.ToString(level) + "_" + System.Convert.ToString(row / 2) + "_" + System.Convert.ToString(col / 2) + ".tfw", _lastWorldFile.pixelSizeXdirection * System.Convert.ToDouble(Math.Pow(2, level - 1)), _lastWorldFile.pixelSizeYdirection * System.Convert.ToDouble(Math.Pow(2, level - 1)), pixelSize, pixelSize, currentWorldFile.xCoordinateUpperLeftpixel, currentWorldFile.yCoordinateUpperLeftpixel);
+                        writeWorldFile(currentDestinationPath + System.Convert.ToString(level) + "_" + System.Convert.ToString(row / 2) + "_" + System.Convert.ToString(col / 2) + ".tfw", _lastWorldFile.pixelSizeXdirection * Math.Pow(2, level - 1), _lastWorldFile.pixelSizeYdirection * Math.Pow(2, level - 1), pixelSize, pixelSize, currentWorldFile.xCoordinateUpperLeftpixel, currentWorldFile.yCoordinateUpperLeftpixel);
                         filesMadeFiles.Add(currentDestinationPath + System.Convert.ToString(level) + "_" + System.Convert.ToString(row / 2) + "_" + System.Convert.ToString(col / 2) + ".tif", currentDestinationPath + System.Convert.ToString(level) + "_" + System.Convert.ToString(row / 2) + "_" + System.Convert.ToString(col / 2) + ".tif");
                         _filesToImport.Add(currentDestinationPath + System.Convert.ToString(level) + "_" + System.Convert.ToString(row / 2) + "_" + System.Convert.ToString(col / 2) + ".tfw");
                         // cleanup
