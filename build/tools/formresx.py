@@ -168,7 +168,7 @@ CLASSES = {}    # logical name -> Model, and short name -> [Model]
 
 def scan_bases():
     for d in sorted(os.listdir(ROOT)):
-        if not (d[:1] == '0' or d == 'stubs') or not os.path.isdir(os.path.join(ROOT, d)):
+        if not (os.path.isdir(os.path.join(ROOT, d, 'src')) or d == 'stubs') or not os.path.isdir(os.path.join(ROOT, d)):
             continue
         for dp, _, fs in os.walk(os.path.join(ROOT, d)):
             for f in fs:
@@ -1270,7 +1270,7 @@ def main():
     scan_bases()
     OVERRIDES = read_overrides()
     files = subprocess.run(['grep', '-rlE', 'ComponentResourceManager', '--include=*.cs'] +
-                           sorted(d for d in os.listdir('.') if d[:1] == '0'), capture_output=True, text=True).stdout.split()
+                           sorted(d for d in os.listdir('.') if os.path.isdir(os.path.join(d, 'src'))), capture_output=True, text=True).stdout.split()
     groups = collections.OrderedDict()
     for f in sorted(files):
         for logical, var, body, src in parse_file(f):
