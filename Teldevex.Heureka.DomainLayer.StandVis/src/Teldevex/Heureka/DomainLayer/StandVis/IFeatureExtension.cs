@@ -4,7 +4,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
     using System.Linq;
     using DotSpatial.Data;
     using Teldevex.Heureka.BaseLayer.Geometry2d;
-    using NetTopoloy = NetTopologySuite.Geometries;
+    using NetTopology = NetTopologySuite.Geometries;
 
     public static class IFeatureExtension
     {
@@ -15,7 +15,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
         /// ------------------------------------------------------------------------------------
         public static bool IsPointInside(this IFeature feature, PointD point)
         {
-            var p = new NetTopoloy.Point(point.X, point.Y);
+            var p = new NetTopology.Point(point.X, point.Y);
             return feature.Geometry.Contains(p);
         }
 
@@ -31,7 +31,7 @@ namespace Teldevex.Heureka.DomainLayer.StandVis
             if (feature == null)
                 return 0;
 
-            var a = new NetTopoloy.Point(circle.Center.X, circle.Center.Y);
+            var a = new NetTopology.Point(circle.Center.X, circle.Center.Y);
             var c = a.Buffer(circle.Radius);
             var intersectionFeature = feature.Intersection(c);
             var circleArea = circle.Radius * circle.Radius * Math.PI;
