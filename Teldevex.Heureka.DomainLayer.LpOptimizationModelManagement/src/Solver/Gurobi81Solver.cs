@@ -216,60 +216,60 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 
             int optimizationStatus = gModel.Get(GRB.IntAttr.Status);
 
-            if (optimizationStatus == 2)
+            if (optimizationStatus == GRB.Status.OPTIMAL)
             {
                 solverStatus = SolverStatus.Optimal;
                 return "OPTIMAL";
             }
-            else if (optimizationStatus == 4)
+            else if (optimizationStatus == GRB.Status.INF_OR_UNBD)
             {
                 return "INF_OR_UNBD";
             }
-            else if (optimizationStatus == 6)
+            else if (optimizationStatus == GRB.Status.CUTOFF)
             {
                 return "CUTOFF";
             }
-            else if (optimizationStatus == 3)
+            else if (optimizationStatus == GRB.Status.INFEASIBLE)
             {
                 solverStatus = SolverStatus.Infeasible;
                 return "INFEASIBLE";
             }
-            else if (optimizationStatus == 11)
+            else if (optimizationStatus == GRB.Status.INTERRUPTED)
             {
                 return "INTERRUPTED";
             }
-            else if (optimizationStatus == 7)
+            else if (optimizationStatus == GRB.Status.ITERATION_LIMIT)
             {
                 return "ITERATION_LIMIT";
             }
-            else if (optimizationStatus == 8)
+            else if (optimizationStatus == GRB.Status.NODE_LIMIT)
             {
                 return "NODE_LIMIT";
             }
-            else if (optimizationStatus == 1)
+            else if (optimizationStatus == GRB.Status.LOADED)
             {
                 return "LOADED";
             }
-            else if (optimizationStatus == 12)
+            else if (optimizationStatus == GRB.Status.NUMERIC)
             {
                 return "UNRECOVERABLE NUMERIC DIFFICULTIES";
             }
-            else if (optimizationStatus == 10)
+            else if (optimizationStatus == GRB.Status.SOLUTION_LIMIT)
             {
                 return "SOLUTION_LIMIT";
             }
-            else if (optimizationStatus == 13)
+            else if (optimizationStatus == GRB.Status.SUBOPTIMAL)
             {
                 solverStatus = SolverStatus.Suboptimal;
                 return "SUBOPTIMAL";
             }
  
-            else if (optimizationStatus == 9)
+            else if (optimizationStatus == GRB.Status.TIME_LIMIT)
             {
                 solverStatus = SolverStatus.Timeout;
                 return "TIME_LIMIT";
             }
-            else if (optimizationStatus == 5)
+            else if (optimizationStatus == GRB.Status.UNBOUNDED)
             {
                 return "UNBOUNDED";
             }
