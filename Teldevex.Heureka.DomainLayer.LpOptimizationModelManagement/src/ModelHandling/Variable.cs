@@ -113,8 +113,6 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
         [Description("A value indicating if this variable is included when the model is compiled and solved")]
         public bool Include
         {
-            // The cast assumes the base field holds a bool; it is never null here, otherwise the
-            // unboxing would throw.
             get { return this._includeInModel; }
             set { ChangeProperty(ref this._includeInModel, value, "Include"); }
         }
