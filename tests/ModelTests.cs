@@ -376,6 +376,28 @@ namespace PlanStart.Tests
             Assert.Equal((biomass.StemBiomassAllSpecies + biomass.BarkBiomassAllSpecies) / unit.GetBefore(0).Volume, biomass.WoodDensityTrees.Value, 6);
         }
 
+        private class RecreationShares : Teldevex.Heureka.DomainLayer.EcosystemServices.RecreationModelLindHagen
+        {
+            public double Leaf => PropLeaf;
+        }
+
+        // Recreation: a stand with a sapling plot takes its broadleaf share, as its pine and spruce
+        // shares, from its sapling stems: half birch gives 5 tenths.
+        [Fact]
+        public void TheRecreationBroadleafShareOfASaplingStandComesFromItsSaplingStems()
+        {
+            var (engine, unit) = spruceStand(14, 10);
+            var plot = unit.PredictionUnits[0];
+            plot.Trees.Clear();
+            foreach (var species in new[] { SpeciesGroupCode.Spruce, SpeciesGroupCode.Birch })
+                plot.Trees.Add(Tree.CreateTree(plot, species, 0.5, 100, TreeType.Sapling, TreeCategoryType.Sapling, height: 2f, databaseOrigin: true));
+            engine.Initialize(unit);
+            plot.Before.PlotType = PlotTypes.Saplings;
+            var model = new RecreationShares();
+            model.Calculate(unit, 0, true, unit.GetResults());
+            Assert.Equal(5, model.Leaf, 6);
+        }
+
         // Correction factors of a simulated stand: its trees' basal-area-weighted mean height
         // (spruce of 20 cm, 200 dm: 20 m) blends half and half with the measured 22 m, 1.05.
         [Fact]

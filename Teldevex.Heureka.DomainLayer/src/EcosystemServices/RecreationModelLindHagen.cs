@@ -225,20 +225,19 @@ namespace Teldevex.Heureka.DomainLayer.EcosystemServices
 
             Volume = forestData.Volume;
             // Proportions are in tenths (0 to 10), from stem counts when the stand has a sapling
-            // plot and from basal area otherwise.
+            // plot and from basal area otherwise; all three stay 0 when neither count is there.
+            PropPine = PropSpruce = PropLeaf = 0;
             if ((forestData.PlotTypes & PlotTypes.Saplings) > 0 && forestData.NoOfStemsSaplings > 0)
             {
                 // Example: 300 pine stems out of 1000 sapling stems gives PropPine = 3.
                 PropPine = SpeciesCodeConverter.Pines.Sum(sp => forestData.SpeciesNoOfStemsSaplings[sp]) / forestData.NoOfStemsSaplings * 10.0;
                 PropSpruce = forestData.SpeciesNoOfStemsSaplings[SpeciesGroupCode.Spruce] / forestData.NoOfStemsSaplings * 10.0;
+                PropLeaf = 10.0 - (PropPine + PropSpruce);
             }
             else if ((forestData.PlotTypes & PlotTypes.Saplings) <= 0 && forestData.BasalArea > 0)
             {
                 PropPine = SpeciesCodeConverter.Pines.Sum(sp => forestData.SpeciesBasalArea[sp]) / forestData.BasalArea * 10.0;
                 PropSpruce = forestData.SpeciesBasalArea[SpeciesGroupCode.Spruce] / forestData.BasalArea * 10.0;
-                // PropLeaf is set only in the basal-area branch, so in the sapling branch, or when
-                // neither branch applies, it and the other proportions keep the values from the
-                // previous call on this instance.
                 PropLeaf = 10.0 - (PropPine + PropSpruce);
             }
 
