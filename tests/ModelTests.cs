@@ -140,6 +140,22 @@ namespace PlanStart.Tests
             Assert.Equal(gravel, siteIndex(TextureType.Rocks, SoilWaterCode.LongerPeriods, VegetationType.Bilberry, SpeciesGroupCode.Pine), 9);
         }
 
+        // A reference unit's site index takes its groundwater from the unit's groundwater code, not
+        // from its soil moisture code: mesic soil with groundwater for longer periods.
+        [Fact]
+        public void AReferenceUnitsSiteIndexTakesItsGroundwaterFromItsGroundwaterCode()
+        {
+            var row = new Teldevex.Heureka.BaseLayer.Database.ForestDb.Models.ReferenceUnitEntity
+            {
+                Altitude = 200, Latitude = 60, SoilMoistCode = (int)SoilMoistureType.Mesic, GroundWaterCode = (int)SoilWaterCode.LongerPeriods,
+                TextureCode = (int)TextureType.SandMedium, VegetationTypeCode = (int)VegetationType.Bilberry, DominantSpeciesCode = (int)SpeciesGroupCode.Pine,
+            };
+            var calculator = new Teldevex.Heureka.DomainLayer.ProductionModel.SiteIndexCalculator();
+            Assert.Equal(calculator.GetSiteIndex(200, 60, CountyCode.C.ToRegionCode2009(), ClimateCode.Other, CountyCode.C, false, SoilDepth.Deep, TextureType.SandMedium,
+                SoilMoistureType.Mesic, SoilWaterCode.LongerPeriods, SlopeType.UpToTen, SlopeDirection.Other, false, GroundLayerType.FreshMoss, VegetationType.Bilberry, SpeciesGroupCode.Pine),
+                calculator.GetSiteIndex(row, CountyCode.C), 9);
+        }
+
         // Mortality
 
         // The mortality per diameter class of the dead wood control table: a period's deaths,

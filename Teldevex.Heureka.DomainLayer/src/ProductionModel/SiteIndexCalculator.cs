@@ -158,7 +158,7 @@ public class SiteIndexCalculator
         SoilDepth = referenceUnitRow.SoilDepthCode.ToValidEnumOrDefault(SoilDepth.Deep);
         TextureFromDb = referenceUnitRow.TextureCode.ToValidEnumOrDefault(TextureType.SandMedium);
         SoilMoistureType = referenceUnitRow.SoilMoistCode.ToValidEnumOrDefault(SoilMoistureType.Mesic);
-        LaterW = referenceUnitRow.SoilMoistCode.ToValidEnumOrDefault(SoilWaterCode.Seldom);
+        LaterW = referenceUnitRow.GroundWaterCode.ToValidEnumOrDefault(SoilWaterCode.Seldom);
         Slope = referenceUnitRow.SlopeTypeCode.ToValidEnumOrDefault(SlopeType.UpToTen);
         Direction = referenceUnitRow.SlopeDirectionCode.ToValidEnumOrDefault(SlopeDirection.Other);
         Peat = referenceUnitRow.Peat ?? false;
