@@ -582,9 +582,9 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                 case GroundLayerType.Lichen:
                     return VegetationType.Lichen;
 
-                // Sphagnum also maps to lichen-rich vegetation.
+                // Lichen-rich with bog moss also maps to lichen-rich vegetation.
                 case GroundLayerType.LichenRich:
-                case GroundLayerType.Sphagnum:
+                case GroundLayerType.LichenRichBogMoss:
                     return VegetationType.LichenRich;
 
                 default:  // Moraine or Undefined as vegetation type is compatible with all other bottom layers
