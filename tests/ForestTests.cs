@@ -163,6 +163,17 @@ namespace PlanStart.Tests
             Assert.Equal(2015, area.MaxSelectedDate?.Year);
         }
 
+        // A stand without plots is all impediment, with a spruce site index of 0 to read.
+        [Fact]
+        public void AStandWithoutPlotsIsAllImpedimentWithASpruceSiteIndexOfZero()
+        {
+            var site = new TreatmentUnit(5, 1.0, "Empty").SiteData;
+            Assert.Equal(1, site.ImpedimentFraction);
+            Assert.Equal(Teldevex.Heureka.DomainLayer.CommonForestModels.SpeciesGroupCode.Spruce, site.SiteIndexSpecies);
+            Assert.Equal(0, site.SiteIndex);
+            Assert.Equal(0, site.SiteIndexPine, 6);
+        }
+
         // A category configuration whose data row names no period is refused, not read as period 0.
         [Fact]
         public void ACategoryConfigurationRowWithoutAPeriodNumberIsRefused()

@@ -748,11 +748,11 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             _positions = new SitePositionCollection();
             Description = tUnit.Description;
 
-            // An empty unit is treated as entirely impediment and gets no site index manager.
-            // Members that read _siteIndexManager would then fail.
+            // An empty unit is treated as entirely impediment and gets a spruce site index of 0.
             if (tUnit.PredictionUnits.Count == 0)
             {
                 ImpedimentFraction = 1.0;
+                _siteIndexManager = new SiteIndexManager(SpeciesGroupCode.Spruce, 0, null, Altitude, Latitude, false, false, SoilMoistCode);
                 return;
             }
 

@@ -842,10 +842,11 @@ namespace Teldevex.Heureka.DomainLayer.Forest
             Description = tUnit.Description;
 
             // Returns with the whole area counted as impediment. Everything else keeps its
-            // default, and the site index manager is never created.
+            // default, and the site index manager holds a spruce site index of 0.
             if (tUnit.PredictionUnits.Count == 0)
             {
                 ImpedimentFraction = 1;
+                _siteIndexManager = new SiteIndexManager(SpeciesGroupCode.Spruce, 0, null, Altitude, Latitude, false, false, SoilMoistCode);
                 return;
             }
 
