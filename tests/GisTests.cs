@@ -172,6 +172,15 @@ namespace PlanStart.Tests
         }
 
         [Fact]
+        public void AnIntegerRangeFilterIsClonedWithItsBounds()
+        {
+            ICloneable filter = new Teldevex.Heureka.DomainLayer.GIS.MapDataTypes.IntegerMapProperty { MinValue = 2, MaxValue = 5 };
+            var copy = (Teldevex.Heureka.DomainLayer.GIS.MapDataTypes.IntegerMapProperty)filter.Clone();
+            Assert.NotSame(filter, copy);
+            Assert.Equal((2, 5), (copy.MinValue, copy.MaxValue));
+        }
+
+        [Fact]
         public void AValueOfAnEnumLongerThanThePaletteIsAddedBackToItsColourClassesWithAColour()
         {
             // A result variable with more values than the 10 palette colours: its last value

@@ -73,9 +73,9 @@ namespace Teldevex.Heureka.DomainLayer.GIS.MapDataTypes
 
         #region ICloneable Members
 
-        public new DoubleMapProperty Clone()
+        public new IntegerMapProperty Clone()
         {
-            return (DoubleMapProperty)this.MemberwiseClone();
+            return (IntegerMapProperty)this.MemberwiseClone();
         }
 
         #endregion
