@@ -172,6 +172,14 @@ namespace PlanStart.Tests
         }
 
         [Fact]
+        public void DBaseInfoHoldsTheAttributesOfTheFileReadLast()
+        {
+            foreach (var name in new[] { "StandId", "Owner" })
+                new Teldevex.Heureka.DomainLayer.GIS.DBase.DBaseInfo { AttributeList = new System.Collections.Generic.List<Teldevex.Heureka.DomainLayer.GIS.DBase.DBaseProperty> { new Teldevex.Heureka.DomainLayer.GIS.DBase.DBaseProperty { FieldName = name } } };
+            Assert.Equal("Owner", new Teldevex.Heureka.DomainLayer.GIS.DBase.DBaseInfo().AttributeList.Single().FieldName);
+        }
+
+        [Fact]
         public void AnIntegerRangeFilterIsClonedWithItsBounds()
         {
             ICloneable filter = new Teldevex.Heureka.DomainLayer.GIS.MapDataTypes.IntegerMapProperty { MinValue = 2, MaxValue = 5 };

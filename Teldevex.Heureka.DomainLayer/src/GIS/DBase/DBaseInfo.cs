@@ -35,18 +35,14 @@ namespace Teldevex.Heureka.DomainLayer.GIS.DBase
         public List<DBaseProperty> AttributeList
         {
             get { return _listAttribute; }
-            // Copies only on the first assignment in the process. Later assignments are ignored
-            // because the static list is already set, and a null value throws on that first
-            // assignment.
+            // Copies the list on every assignment, so the shared static list holds the
+            // attributes of the file read last; a null value throws.
             set
             {                
-                if (_listAttribute == null)
+                _listAttribute = new List<DBaseProperty>();
+                foreach (DBaseProperty objAttribute in value)
                 {
-                    _listAttribute = new List<DBaseProperty>();
-                    foreach (DBaseProperty objAttribute in value)
-                    {
-                        _listAttribute.Add(objAttribute);
-                    }
+                    _listAttribute.Add(objAttribute);
                 }
             }
         }
