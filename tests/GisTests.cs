@@ -172,6 +172,17 @@ namespace PlanStart.Tests
         }
 
         [Fact]
+        public void RegionReaderGivesEachRecordTheNumberOfItsRequestedField()
+        {
+            var file = Path.Combine(_dir, "region.shp");
+            stands().SaveAs(file, true);
+            var reader = new Teldevex.Heureka.DomainLayer.GIS.DBase.DBaseReaderRegion();
+            var regions = reader.GetData(Path.ChangeExtension(file, ".dbf"),
+                new System.Collections.Generic.List<Teldevex.Heureka.DomainLayer.GIS.DBase.DBaseProperty> { new Teldevex.Heureka.DomainLayer.GIS.DBase.DBaseProperty { FieldName = "StandId", FieldType = '~' } });
+            Assert.Equal(new[] { 1, 2, 3 }, regions.Select(r => r.Region));
+        }
+
+        [Fact]
         public void DBaseInfoHoldsTheAttributesOfTheFileReadLast()
         {
             foreach (var name in new[] { "StandId", "Owner" })

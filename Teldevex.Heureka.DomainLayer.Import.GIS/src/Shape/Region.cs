@@ -44,7 +44,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.GIS.Shape
                 /*Start: Creating a list of DBASE fields to read*/
                 DBaseProperty dbp = new DBaseProperty();
                 dbp.FieldName = "ID";
-                dbp.FieldType = FIELDTYPE_CONSTANT_CHAR;
+                dbp.FieldType = FIELDTYPE_NONE;
                 List<DBaseProperty> lstDbp = new List<DBaseProperty>();
                 lstDbp.Add(dbp);
 

@@ -1,7 +1,8 @@
 namespace Teldevex.Heureka.DomainLayer.GIS.DBase
 {
     /// <summary>
-    /// Its Region is never set by DBaseReaderRegion.GetData, which leaves it at 0.
+    /// One record of a dBASE file as DBaseReaderRegion.GetData gives it: the region number read
+    /// from the requested fields.
     /// </summary>
     public class DBaseFieldRegion
     {

@@ -29,8 +29,8 @@ namespace Teldevex.Heureka.DomainLayer.GIS.DBase
         }
 
         /// <summary>
-        /// The DBaseFieldRegion items returned are new and never filled, so only the count of
-        /// records carries data. The built description d is thrown away.
+        /// Each record gives one DBaseFieldRegion whose Region is the number that the requested
+        /// fields, joined in order, make up; a record where they make up no number throws.
         /// </summary>
         public List<DBaseFieldRegion> GetData(string dBasePathFileName, List<DBaseProperty> listOfFieldName)
         {
@@ -200,6 +200,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.DBase
                     }
 
                     // listDBaseFieldRegion is the return variable. It includes the output data
+                    fieldData.Region = Convert.ToInt32(d);
                     listDBaseFieldRegion.Add(fieldData);
 
                 }
