@@ -269,6 +269,17 @@ namespace PlanStart.Tests
             Assert.Equal(5433, new NpgsqlConnectionStringBuilder(panel.ConnectionString).Port);
         }
 
+        // A SQL Server connection made through DBFactory keeps the server certificate check that its
+        // connection string gives; it is not turned off for every connection. (SqlConnection itself
+        // does not start under Mono, so the string DBSql opens with is read from its field.)
+        [Fact]
+        public void ASqlServerConnectionKeepsItsOwnServerCertificateSetting()
+        {
+            using var db = DBFactory.GetDB(DbProvider.MsSql, DbConnectionStringBuilder.SqlServer("dbserver", "forest", null, null, true));
+            var opened = (string)typeof(DBSql).GetField("_decryptedConnectionString", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(db);
+            Assert.False(new Microsoft.Data.SqlClient.SqlConnectionStringBuilder(opened).TrustServerCertificate);
+        }
+
         // The climate scenario import, as the Import menu runs it: the older DataSet path through
         // DBFactory's DBBase (the adapters' "Table" mapping and their insert commands, one
         // transaction) into a forest database that the program's EF Core model made.

@@ -363,7 +363,6 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
                 {
                     string decryptedPassword = CryptoProvider.DecryptString(stringBuilder.Password, nameof(DBSql));
                     stringBuilder.Password = decryptedPassword;
-                    stringBuilder.TrustServerCertificate = true;
                 }
                 catch (System.Security.Cryptography.CryptographicException)
                 {
@@ -371,7 +370,6 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
                     stringBuilder.Password = "";
                 }
             }
-            stringBuilder.TrustServerCertificate = true;
             _decryptedConnectionString = stringBuilder.ConnectionString;
         }
 
@@ -406,7 +404,6 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
             try
             {
                 decryptedPassword = CryptoProvider.DecryptString(encryptedPassword, "");
-                stringBuilder.TrustServerCertificate = true;
             }
             catch (System.Security.Cryptography.CryptographicException)
             {
