@@ -184,6 +184,23 @@ namespace PlanStart.Tests
             File.Delete(file);
             Assert.Contains("two", error?.Message);
         }
+
+        // A domain condition that compares a stand's value with another of its values, one a
+        // double and the other an int, compares the two numbers whichever side is the int.
+        [Fact]
+        public void ADomainConditionComparesADoubleWithAnIntValue()
+        {
+            Teldevex.Heureka.DomainLayer.ForestDomainHandling.Condition greater(string property, string other)
+            {
+                var condition = new Teldevex.Heureka.DomainLayer.ForestDomainHandling.Condition(Guid.NewGuid(), typeof(ForestData).GetProperty(property), null,
+                    Teldevex.Heureka.DomainLayer.ForestDomainHandling.OperatorSimple.GreaterThan, null, null);
+                condition.Expression.ExpressionType = Teldevex.Heureka.DomainLayer.ForestDomainHandling.ExpressionType.Variable;
+                condition.Expression.ValueProperty = new ResultProperty(typeof(ForestData).GetProperty(other), Teldevex.Heureka.DomainLayer.CommonForestModels.TreatmentUnitResultType.Before);
+                return condition;
+            }
+            Assert.True(greater("DominantHeight", "Generation").Evaluate(20.5, (p, s) => 2));
+            Assert.True(greater("Generation", "DominantHeight").Evaluate(3, (p, s) => 2.5));
+        }
     }
 }
 

@@ -534,11 +534,11 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
                 }
 
                 // The species sum is compared with the other property's value after the modifier.
-                // This branch casts that value to double, so the other property must supply a
-                // double or a SpeciesCollection, which becomes a double total.
+                // This branch converts that value to double, so the other property may supply a
+                // number or a SpeciesCollection, which becomes a double total.
                 if (value is SpeciesCollection)
                 {
-                    double d = (double)expressionPropertyValue;
+                    double d = Convert.ToDouble(expressionPropertyValue);
                     // The modifier may be boxed as double or int, and is widened to double. For
                     // example, an other-value of 200.0 with modifier 10 is combined by
                     // PropertyOperator through MathOperatorHelper.calculate before comparing.
@@ -551,7 +551,7 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
                 // modifier would otherwise be truncated by integer arithmetic.
                 if (value is double || expressionPropertyValue is double || ((Expression.PropertyOperator != MathOperator.Unknown) && (Expression.PropertyModifier is double)))
                 {
-                    double d = (double)expressionPropertyValue;
+                    double d = Convert.ToDouble(expressionPropertyValue);
                     double modifier = Expression.PropertyModifier is double ? (double)Expression.PropertyModifier : (int)Expression.PropertyModifier;
                     if (Expression.PropertyOperator != MathOperator.Unknown) d = MathOperatorHelper.calculate(d, modifier, Expression.PropertyOperator);
                     return checkConditionDouble(this, value, d);
@@ -1008,8 +1008,8 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
 
             Expression expression = condition.Expression;
 
-            //Check if the value to compare with is a double
-            if (condition.PropertyType != typeof(double))
+            //Check if the value to compare with is a double, or an int that a variable expression compares in double arithmetic
+            if (condition.PropertyType != typeof(double) && condition.PropertyType != typeof(int))
                 throw new HeurekaModelErrorException("Wrong type supplied for check, expected double, condition: " +
                                                      condition);
 
