@@ -101,6 +101,15 @@ namespace PlanStart.Tests
             Assert.Equal(areas, area.Areas);
         }
 
+        // File › New Default Project..., under File › New, is there to click.
+        [Fact]
+        public void TheFileMenuOffersNewDefaultProjectUnderNew()
+        {
+            var items = Menu("File").DropDownItems.OfType<ToolStripItem>().Take(2).ToList();
+            Assert.Equal(new[] { "New", "New Default Project..." }, items.Select(i => i.Text.Replace("&", "")));
+            Assert.True(items[1].Enabled);
+        }
+
         private static IEnumerable<ToolStripMenuItem> leaves(ToolStripMenuItem menu) =>
             menu.DropDownItems.OfType<ToolStripMenuItem>().SelectMany(i => i.HasDropDownItems ? leaves(i) : new[] { i });
     }

@@ -130,7 +130,7 @@ namespace Teldevex.Heureka.ApplicationLayer.Common
                 Service<IProjectService>.Get().ActiveProjectChanged+= OnActiveProjectChanged;
             }
 
-            new ToolStripMenuItem("New Default Project...", Resources.docment_def, NewDefaultProject_OnClick);
+            addMenuItem(0, 1, new ToolStripMenuItem("New Default Project...", Resources.docment_def, NewDefaultProject_OnClick));
 
 
             // Sets the starting menu state; with no active project every project-dependent item
