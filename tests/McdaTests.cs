@@ -224,5 +224,37 @@ namespace PlanStart.Tests
             using (var web = open())
                 Assert.Equal("Owners", web.RegistrationTokens.Include("GroupToJoin").Single(t => t.Token == "invitation").GroupToJoin?.Name);
         }
+
+        // Export value functions on a goal whose two stakeholders' value functions (as a saved project
+        // brings them) span 0 to 10 and 20 to 30: the goal's file samples x over both, 0 to 30.
+        [Fact]
+        public void ExportedValueFunctionsCoverEveryStakeholdersRange()
+        {
+            var model = new McdaModel(null);
+            GCNode timber = model.RootNode.AddGCNode("Timber");
+            var owner = new Stakeholder { Name = "Owner" };
+            model.Stakeholders.Add(owner);
+            var saved = (Dictionary<Guid, Dictionary<Guid, ValueFunction>>)typeof(McdaModel).GetField("_valueFunctions", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(model);
+            foreach (var (stakeholder, from) in new[] { (Stakeholder.MasterStakeholder, 0.0), (owner, 20.0) })
+            {
+                var function = new ValueFunction(stakeholder.Name, new Line(from, from + 10));
+                saved[stakeholder.Guid] = new Dictionary<Guid, ValueFunction> { { function.Guid, function } };
+                timber.GetWeightManager(stakeholder).ValueFunction = function.Guid;
+            }
+            using (var control = new EvaluatedResultsControl(null))
+                typeof(EvaluatedResultsControl).GetMethod("writeValueFunctionsToFolder", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(control, new object[] { model, model.RootNode, model.StakeHoldersAndTemporaryStakeholders, Folder });
+            var x = System.IO.File.ReadAllLines(System.IO.Path.Combine(Folder, "Timber.csv")).Skip(1)
+                .Select(row => double.Parse(row.Split(new[] { System.Globalization.CultureInfo.CurrentCulture.TextInfo.ListSeparator }, StringSplitOptions.None)[0])).ToList();
+            Assert.Equal(0, x.First());
+            Assert.Equal(30, x.Last());
+        }
+
+        private class Line : CurveFitting.ICurveFitFunction
+        {
+            public Line(double from, double to) => Points = new[] { new System.Windows.Point(from, 0), new System.Windows.Point(to, 1) };
+            public IList<System.Windows.Point> Points { get; }
+            public double GetYValue(double x) => x;
+        }
     }
 }

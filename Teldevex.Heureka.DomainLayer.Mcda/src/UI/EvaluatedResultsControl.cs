@@ -276,6 +276,7 @@ namespace Teldevex.Heureka.DomainLayer.Mcda.UI
                 var valueFunctions = new Dictionary<Guid, ValueFunction>();
                 double left = 0;
                 double right = 0;
+                bool first = true;
 
                 // collect value functions for each stakeholder
                 foreach (var s in stakeholders)
@@ -291,7 +292,6 @@ namespace Teldevex.Heureka.DomainLayer.Mcda.UI
                         valueFunctions.Add(s.Guid, valueFunction);
 
                         // update definition curve left and right boundaries
-                        bool first = true;
                         foreach (var point in valueFunction.Function.Points)
                         {
                             if (first || point.X < left)
