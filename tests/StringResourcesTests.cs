@@ -26,7 +26,7 @@ namespace PlanStart.Tests
         [InlineData("Teldevex.Heureka.DomainLayer.Mcda.Properties.Resources", "AddCriterionCommand", "Add criterion")]
         [InlineData("Teldevex.Heureka.DomainLayer.Properties.Resources", "ValidationCode_LatitudeLow", "Latitude is too Low")]
         [InlineData("Teldevex.Heureka.DomainLayer.Properties.Resources", "HabitatModelDialog_AddNodesToTree_Raster", "Raster")]
-        [InlineData("Teldevex.Heureka.DomainLayer.AppSettings.AppSettingsResources", "DefaultControlTableSelection", "Select control tables created in the current project when base project is set.")]
+        [InlineData("Teldevex.Heureka.DomainLayer.AppSettings.AppSettingsResources", "DefaultControlTableSelection", "")]
         [InlineData("Teldevex.Heureka.DomainLayer.TreatmentProgramGenerator.Properties.Resources", "ControlTable_ValidationWarning_PossibleErrorAtUpdate", "Possible error occurred while updating Control Table.")]
         [InlineData("Teldevex.Heureka.DomainLayer.Import.StandRegister.Properties.Resources", "Import_Completed_Msg_Caption", "Import Complete")]
         [InlineData("Teldevex.Heureka.BaseLayer.Properties.Resources", "EmailIsRequiredForCommunication", "Email is required for communication.")]
@@ -36,6 +36,15 @@ namespace PlanStart.Tests
         public void ResourcesClassGivesTheTextOfItsDesignerComment(string type, string member, string text)
         {
             Assert.Equal(text, read(type, member));
+        }
+
+        // With no list stored, the default control table setting selects no table: its default is
+        // an empty list of table names, not one entry made of a sentence.
+        [Fact]
+        public void TheDefaultControlTableSettingSelectsNoTableWhenNoListIsStored()
+        {
+            Teldevex.Heureka.BaseLayer.ConfigurationHandling.Configuration.Instance.GetStore("DefaultControlTableSettings").Remove("TypeList");
+            Assert.Empty(new Teldevex.Heureka.DomainLayer.AppSettings.DefaultControlTableSettings().SelectedControlTables);
         }
 
         [Fact]

@@ -57,7 +57,7 @@ namespace Teldevex.Heureka.DomainLayer.AppSettings {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Select control tables created in the current project when base project is set..
+        ///   Looks up a localized string similar to .
         /// </summary>
         internal static string DefaultControlTableSelection {
             get {
