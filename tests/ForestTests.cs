@@ -132,6 +132,22 @@ namespace PlanStart.Tests
             Assert.Equal(20, StandObjectCalculator.GetDGPerSpecies(data, new Teldevex.Heureka.DomainLayer.CommonForestModels.SpeciesDict())[spruce], 6);
         }
 
+        // Lowering the class count in the species class editor puts the species of the dropped
+        // classes in the last class kept, so none keeps a class index beyond the count.
+        [Fact]
+        public void LoweringTheSpeciesClassCountMovesTheDroppedClassesSpeciesToTheLastClassKept()
+        {
+            Teldevex.Heureka.DomainLayer.ProjectHandling.ControlTableManager.LoadControlTables();
+            Teldevex.Heureka.DomainLayer.ProjectHandling.ControlTableManager.AddControlTable(typeof(Teldevex.Heureka.DomainLayer.Forest.SpeciesClass.SpeciesClassControlTable));
+            var category = new Teldevex.Heureka.DomainLayer.ProjectHandling.ControlCategory("Default", Teldevex.Heureka.BaseLayer.ConfigurationHandling.ControlCategoryType.ControlCategory, true);
+            var editor = new Teldevex.Heureka.DomainLayer.Forest.SpeciesClass.SpeciesClassConfigurationEditor();
+            editor.LoadSetting(category);
+            ((System.Windows.Forms.NumericUpDown)editor.Controls.Find("numericUpDown1", true).Single()).Value = 2;
+
+            var groups = category.GetControlTable<Teldevex.Heureka.DomainLayer.Forest.SpeciesClass.SpeciesClassControlTable>().Groups;
+            Assert.Equal(new[] { 0, 1 }, groups.Skip(1).Distinct().OrderBy(g => g));
+        }
+
         // The inventory years of the selected stands (Area.MinSelectedDate and MaxSelectedDate, which
         // AnalysisArea.MinYear and MaxYear read): the stands of a sub-area that are not selected
         // play no part.

@@ -124,6 +124,9 @@ namespace Teldevex.Heureka.DomainLayer.Forest.SpeciesClass
 
             for (; nGroups > _configuration.NumGroups; nGroups--)
                 flowLayoutPanel1.Controls[flowLayoutPanel1.Controls.Count - 1].Dispose();
+            // Species of the dropped classes move to the last class kept.
+            for (int g = 1; g < _configuration.Groups.Length; g++)
+                _configuration.Groups[g] = Math.Min(_configuration.Groups[g], _configuration.NumGroups - 1);
 
             for (int i = 0; i < flowLayoutPanel1.Controls.Count; i++)
                 defineSpeciesClassesForControl(i, (SpeciesClassControl)flowLayoutPanel1.Controls[i]);

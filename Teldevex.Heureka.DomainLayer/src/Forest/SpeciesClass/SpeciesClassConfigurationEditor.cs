@@ -183,6 +183,11 @@ public class SpeciesClassConfigurationEditor : UserControl
                 flowLayoutPanel1.Controls.RemoveAt(flowLayoutPanel1.Controls.Count - 1);
                 removed.Dispose();
             }
+            // Species of the dropped classes move to the last class kept.
+            for (int j = 1; j < _configuration.Groups.Length; j++)
+            {
+                _configuration.Groups[j] = Math.Min(_configuration.Groups[j], _configuration.NumGroups - 1);
+            }
         }
 
         // Every child gets its species list again from Groups; the cast expects the panel to hold
