@@ -132,6 +132,13 @@ namespace PlanStart.Tests
             Assert.Equal(20, StandObjectCalculator.GetDGPerSpecies(data, new Teldevex.Heureka.DomainLayer.CommonForestModels.SpeciesDict())[spruce], 6);
         }
 
+        // An all-zero species collection (such as SpeciesCollection.Zero) normalizes to zeros, not NaN.
+        [Fact]
+        public void NormalizingAnAllZeroSpeciesCollectionLeavesItsValuesZero()
+        {
+            Assert.All(SpeciesCollection.Zero.Normalize(), v => Assert.Equal(0.0, v));
+        }
+
         // Lowering the class count in the species class editor puts the species of the dropped
         // classes in the last class kept, so none keeps a class index beyond the count.
         [Fact]

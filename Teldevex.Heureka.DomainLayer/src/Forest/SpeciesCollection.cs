@@ -213,13 +213,11 @@ namespace Teldevex.Heureka.DomainLayer.Forest
 		public SpeciesCollection Normalize ()
 		{
 			double total = GetTotal ();
-			// An exact total of 1 returns an unchanged copy; for any other total each value is
-			// divided by it, so {2, 6} becomes {0.25, 0.75}.
-			if (total.Equals (1))
+			// An exact total of 1 or 0 returns an unchanged copy, so an all-zero collection stays
+			// zero; for any other total each value is divided by it, so {2, 6} becomes {0.25, 0.75}.
+			if (total.Equals (1) || total.Equals (0))
 				return Clone ();
 
-			// A total of 0 is not guarded here, so an all-zero collection divides 0 by 0 and
-			// produces NaN values.
 			SpeciesCollection copy = new SpeciesCollection ();
 			foreach (SpeciesGroupCode sp in Keys)
 				copy[sp] = this[sp] / total;
