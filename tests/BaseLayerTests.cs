@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Data;
 using System.Globalization;
 using System.IO;
 using System.Resources;
 using System.Linq;
 using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using Teldevex.Heureka.BaseLayer.Arrays;
@@ -220,6 +222,24 @@ namespace PlanStart.Tests
                 Assert.Equal(7L, reader.ReadObject());
                 Assert.Equal(new KeySet<Species>(Species.Birch), new KeySet<Species>(reader.ReadList<Species>()));
                 Assert.True(reader.Eof());
+            }
+        }
+
+        // A file holding a type that is neither the program's nor a plain framework one (here a
+        // DataTable) is refused when Serializer loads it, as project and model files are loaded.
+        [Fact]
+        public void Serializer_RefusesAFileHoldingATypeOutsideTheProgram()
+        {
+            string file = Path.GetTempFileName();
+            try
+            {
+                using (var stream = File.Create(file))
+                    new BinaryFormatter().Serialize(stream, new List<object> { "Stands", new DataTable("Stands") });
+                Assert.Throws<SerializationException>(() => Serializer<List<object>>.Load(file));
+            }
+            finally
+            {
+                File.Delete(file);
             }
         }
 

@@ -135,7 +135,7 @@ namespace Teldevex.Heureka.DomainLayer.StratificationPackage
     {
       using (MemoryStream mem = new MemoryStream(data))
       {
-        BinaryFormatter formatter = new BinaryFormatter();
+        BinaryFormatter formatter = new BinaryFormatter { Binder = new AllowedTypesBinder() };
         return (StratificationDomain)formatter.Deserialize(mem);
       }
     }

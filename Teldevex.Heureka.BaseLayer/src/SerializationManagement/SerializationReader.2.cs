@@ -132,8 +132,8 @@ namespace Teldevex.Heureka.BaseLayer.SerializationManagement
                     return ReadCharArray();
                 case SerializationType.otherType:
                     if (binder == null)
-                        return new BinaryFormatter().Deserialize(BaseStream);
-                    return new BinaryFormatter() { Binder = binder }.Deserialize(BaseStream);
+                        return new BinaryFormatter() { Binder = new AllowedTypesBinder() }.Deserialize(BaseStream);
+                    return new BinaryFormatter() { Binder = new AllowedTypesBinder(binder) }.Deserialize(BaseStream);
             }
             return null;
         }

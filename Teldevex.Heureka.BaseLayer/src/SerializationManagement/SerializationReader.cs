@@ -137,9 +137,9 @@ namespace Teldevex.Heureka.BaseLayer.SerializationManagement
                 case SerializationType.otherType:
 
                     if (binder == null)
-                        return new BinaryFormatter().Deserialize(BaseStream);
+                        return new BinaryFormatter { Binder = new AllowedTypesBinder() }.Deserialize(BaseStream);
 
-                    return new BinaryFormatter { Binder = binder }
+                    return new BinaryFormatter { Binder = new AllowedTypesBinder(binder) }
                         .Deserialize(BaseStream);
 
                 default:

@@ -14,7 +14,7 @@ namespace Teldevex.Heureka.BaseLayer.SerializationManagement
         }
         public static T Load(FileStream stream)
         {
-            BinaryFormatter bf = new BinaryFormatter();
+            BinaryFormatter bf = new BinaryFormatter { Binder = new AllowedTypesBinder() };
             return bf.Deserialize(stream) as T;
         }
 

@@ -10,7 +10,7 @@ public static class Serializer<T> where T : class {
 	}
 
 	public static T Load(FileStream stream) {
-		BinaryFormatter bformatter = new BinaryFormatter();
+		BinaryFormatter bformatter = new BinaryFormatter { Binder = new AllowedTypesBinder() };
 		return bformatter.Deserialize(stream) as T;
 	}
 

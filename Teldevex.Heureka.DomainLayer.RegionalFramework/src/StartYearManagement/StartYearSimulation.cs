@@ -1,5 +1,6 @@
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
 using Teldevex.Heureka.BaseLayer.Projects;
+using Teldevex.Heureka.BaseLayer.SerializationManagement;
 using Teldevex.Heureka.BaseLayer.Services;
 using Teldevex.Heureka.DomainLayer.ClimateModel;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
@@ -72,7 +73,7 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework.StartYearManagement {
                 TreatmentUnits.Add(new StartYearTreatmentUnit(tu));
             ControlCategories = new List<IControlCategory>();
             foreach (StartYearDataSet.StartYearControlCategoryRow cc in datarow.GetStartYearControlCategoryRows()) {
-                BinaryFormatter bf = new BinaryFormatter();
+                BinaryFormatter bf = new BinaryFormatter { Binder = new AllowedTypesBinder() };
                 MemoryStream ms = new MemoryStream(cc.ControlCategoryData);
                 ControlCategories.Add(bf.Deserialize(ms) as IControlCategory);
             }

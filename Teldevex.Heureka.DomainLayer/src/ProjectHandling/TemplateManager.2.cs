@@ -1,5 +1,6 @@
             using Teldevex.Heureka.BaseLayer.AppSettings;
             using Teldevex.Heureka.BaseLayer.Projects;
+            using Teldevex.Heureka.BaseLayer.SerializationManagement;
             using Teldevex.Heureka.BaseLayer.Utilities;
             using Teldevex.Heureka.BaseLayer.UICommands;
             using Teldevex.Heureka.DomainLayer.Forest;
@@ -267,7 +268,7 @@
                     {
                         using (var fs = new FileStream(file, FileMode.Open))
                         {
-                            var formatter = new BinaryFormatter();
+                            var formatter = new BinaryFormatter { Binder = new AllowedTypesBinder() };
                             IProjectItem item = formatter.Deserialize(fs) as IProjectItem;
                             if (item is ForestDomainTemplate)
                             {

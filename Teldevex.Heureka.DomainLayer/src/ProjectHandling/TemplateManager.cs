@@ -7,6 +7,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using Teldevex.Heureka.BaseLayer.AppSettings;
 using Teldevex.Heureka.BaseLayer.Projects;
+using Teldevex.Heureka.BaseLayer.SerializationManagement;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.DomainLayer.Forest;
 using Teldevex.Heureka.DomainLayer.ForestDomainHandling;
@@ -218,7 +219,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling
                     foreach (var f in files)
                         using (var fs = new FileStream(f, FileMode.Open))
                         {
-                            var bf = new BinaryFormatter();
+                            var bf = new BinaryFormatter { Binder = new AllowedTypesBinder() };
                             var item = bf.Deserialize(fs) as IProjectItem;
                             if (item is ForestDomainTemplate)
                                 (item as ForestDomainTemplate).AddToProjectWithoutDefaultCategories(project);

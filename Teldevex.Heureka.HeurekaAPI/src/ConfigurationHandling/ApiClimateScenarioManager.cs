@@ -3,6 +3,7 @@ using System.IO;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
+using Teldevex.Heureka.BaseLayer.SerializationManagement;
 using Teldevex.Heureka.BaseLayer.Utilities;
 using Teldevex.Heureka.DomainLayer.ClimateModel;
 using Teldevex.Heureka.HeurekaAPI.Helpers;
@@ -29,7 +30,7 @@ namespace Teldevex.Heureka.HeurekaAPI.ConfigurationHandling
         
         public static ClimateScenario LoadClimateScenario(string path)
         {
-            IFormatter formatter = new BinaryFormatter();
+            IFormatter formatter = new BinaryFormatter { Binder = new AllowedTypesBinder() };
             var unzipper = new Unzipper();
             var tempFolder = Path.GetTempPath();
             var tempFilePath = Path.Combine(tempFolder, Path.GetFileName(path));

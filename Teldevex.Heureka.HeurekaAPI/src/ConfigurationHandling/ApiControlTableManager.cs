@@ -1,6 +1,7 @@
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using Teldevex.Heureka.BaseLayer.ConfigurationHandling;
+using Teldevex.Heureka.BaseLayer.SerializationManagement;
 using Teldevex.Heureka.DomainLayer.ProjectHandling;
 using Teldevex.Heureka.DomainLayer.TreatmentModel;
 
@@ -22,7 +23,7 @@ namespace Teldevex.Heureka.HeurekaAPI.ConfigurationHandling
 
             using (var fs = new FileStream(pathToControlCategory, FileMode.Open))
             {
-                var formatter = new BinaryFormatter();
+                var formatter = new BinaryFormatter { Binder = new AllowedTypesBinder() };
                 return (ControlCategory)formatter.Deserialize(fs);
             }
         }
