@@ -130,6 +130,10 @@ namespace PlanStart.Tests
             list.Save(file);
             Pricelist read = Pricelist.Load(file);
             Assert.Equal(("Mill", large), (read.Name, read.GetBuckingResult(SpeciesGroupCode.Pine, region, 36, 26).ValuePerM3Fub));
+            // A file holding a type outside the program's (a DataTable) is refused.
+            using (var stream = File.Create(file))
+                new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, new System.Data.DataTable("Prices"));
+            Assert.Throws<System.Runtime.Serialization.SerializationException>(() => Pricelist.Load(file));
             list.Timber[SpeciesGroupCode.Pine][36].ButtLogPrice = 900;
             Assert.False(list.IsPricelistCalculated());
         }

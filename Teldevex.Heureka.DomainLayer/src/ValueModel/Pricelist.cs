@@ -240,7 +240,7 @@ namespace Teldevex.Heureka.DomainLayer.ValueModel
         {
             using (var stream = File.OpenRead(fileName))
             {
-                var pricelist = (Pricelist)new BinaryFormatter().Deserialize(stream);
+                var pricelist = (Pricelist)new BinaryFormatter { Binder = new AllowedTypesBinder() }.Deserialize(stream);
                 pricelist.SerializationPath = fileName;
                 return pricelist;
             }
