@@ -131,8 +131,6 @@ namespace Teldevex.Heureka.BaseLayer.SerializationManagement
                 case SerializationType.charArrayType:
                     return ReadCharArray();
                 case SerializationType.otherType:
-                    if (binder == null)
-                        return new BinaryFormatter() { Binder = new AllowedTypesBinder() }.Deserialize(BaseStream);
                     return new BinaryFormatter() { Binder = new AllowedTypesBinder(binder) }.Deserialize(BaseStream);
             }
             return null;

@@ -136,9 +136,6 @@ namespace Teldevex.Heureka.BaseLayer.SerializationManagement
 
                 case SerializationType.otherType:
 
-                    if (binder == null)
-                        return new BinaryFormatter { Binder = new AllowedTypesBinder() }.Deserialize(BaseStream);
-
                     return new BinaryFormatter { Binder = new AllowedTypesBinder(binder) }
                         .Deserialize(BaseStream);
 
