@@ -117,6 +117,18 @@ namespace PlanStart.Tests
             Assert.Equal(0f, tree.Growth);
         }
 
+        // Crown length: spruce in middle Sweden takes the northern spruce equation (a stand 73 km
+        // from the coast, where the coast term is nought in both), not the northern pine one.
+        [Fact]
+        public void TheRelativeCrownLengthOfSpruceInMiddleSwedenIsThatOfNorthernSpruce()
+        {
+            var (_, unit) = spruceStand(14, 2);
+            var plot = unit.PredictionUnits[0];
+            var north = new Teldevex.Heureka.DomainLayer.ProductionModel.TreeCrownLength().GetRelativeTreeCrownLength(plot, 0);
+            typeof(SiteData).GetProperty(nameof(SiteData.PartOfSweden)).SetValue(plot.SiteData, PartOfSweden.Middle);
+            Assert.Equal(north, new Teldevex.Heureka.DomainLayer.ProductionModel.TreeCrownLength().GetRelativeTreeCrownLength(plot, 0));
+        }
+
         // Site index
 
         // The site index equations on mesic soil: a species that is neither pine nor spruce takes

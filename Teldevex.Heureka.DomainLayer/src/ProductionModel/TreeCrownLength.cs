@@ -87,7 +87,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel
             {
                 return pineSouthCoeff;
             }
-            else if ((_partOfSweden == PartOfSweden.North) && (aTree.SpeciesGroup == SpeciesGroupCode.Spruce))
+            else if ((_partOfSweden == PartOfSweden.North || _partOfSweden == PartOfSweden.Middle) && (aTree.SpeciesGroup == SpeciesGroupCode.Spruce))
             {
                 return spruceNorthCoeff;
             }
