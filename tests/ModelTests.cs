@@ -594,6 +594,32 @@ namespace PlanStart.Tests
             Assert.Equal("Berries", Teldevex.Heureka.DomainLayer.UserDefined.UserResultData.Definition[2].Description);
         }
 
+        // The Hugin guide's coefficients dialog refuses an emptied coefficient box on OK with a
+        // message, as the other guides' grids refuse a cell, and stays open.
+        [Fact]
+        public void TheHuginGuideCoefficientsDialogRefusesAnEmptyCoefficientAndStaysOpen()
+        {
+            using (var dialog = new Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning.UI.HuginThinningGuideCoefficientsDialog(new TreatmentModelControlTable.HuginThinningGuideSettings()))
+            {
+                string shown = null;
+                Step = () =>
+                {
+                    var box = MessageBox();
+                    if (box == null)
+                        return false;
+                    shown = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+                    Post(box, () => box.Close());
+                    return true;
+                };
+                dialog.Show();
+                Find<Teldevex.Heureka.BaseLayer.HeurekaForms.NumEdit>(dialog).First(n => n.Name == "_constantNumEdit").Text = "";
+                Find<Button>(dialog).Single(b => b.Name == "_okButton").PerformClick();
+                Assert.Contains("invalid content", shown);
+                Assert.Equal(DialogResult.None, dialog.DialogResult);
+                Assert.Empty(Errors);
+            }
+        }
+
         // Treatment Model › 05. Final Felling › Min Final Felling Ages: one row a species under the
         // property; "65" on the property gives every species 65, "60" in the Spruce row spruce alone,
         // and both are kept when the project is saved and opened again.

@@ -90,8 +90,19 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel.Thinning.UI
           HuginThinningGuideSpeciesControl sc = page.Controls[0] as HuginThinningGuideSpeciesControl;
           if (sc != null)
           {
-            cfg.CoefficientsBefore = sc.GetBefore();
-            cfg.CoefficientsAfter = sc.GetAfter();
+            try
+            {
+              cfg.CoefficientsBefore = sc.GetBefore();
+              cfg.CoefficientsAfter = sc.GetAfter();
+            }
+            catch (FormatException)
+            {
+              // An empty or unfinished coefficient box is refused, as the other guides' grids
+              // refuse a cell: the tab is shown and the dialog stays open.
+              tabControl1.SelectedTab = page;
+              MessageBox.Show("Coefficient has invalid content.", Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+              return;
+            }
           }
         }
       }
