@@ -129,6 +129,25 @@ namespace PlanStart.Tests
             Assert.Equal(north, new Teldevex.Heureka.DomainLayer.ProductionModel.TreeCrownLength().GetRelativeTreeCrownLength(plot, 0));
         }
 
+        // The Elfving sapling height growth, made as a plugin is made (by its parameterless
+        // constructor), assigns the growth of a plot's saplings under a default treatment model table.
+        [Fact]
+        public void TheElfvingSaplingHeightGrowthMadeAsAPluginAssignsTheGrowthOfASaplingPlot()
+        {
+            var (engine, unit) = spruceStand(14, 10);
+            var plot = unit.PredictionUnits[0];
+            plot.Trees.Clear();
+            plot.Trees.Add(Tree.CreateTree(plot, SpeciesGroupCode.Spruce, 0.5, 100, TreeType.Sapling, TreeCategoryType.Sapling, height: 20f, databaseOrigin: true));
+            engine.Initialize(unit);
+            plot.Trees.Single().AgeTotal = 8;
+            var model = (Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand.ISaplingHeightGrowth)Activator.CreateInstance(
+                typeof(TreatmentUnitEngine).Assembly.GetType("Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand.SaplingHeightGrowthElfving"));
+            var specification = ((TreatmentModelControlTable)engine.ISetting.GetControlTable(typeof(TreatmentModelControlTable), true)).GetRegenerationSpecificationForTreatmentUnit(unit);
+            plot.Trees.Single().HeightGrowth = float.NaN;
+            Assert.Null(Record.Exception(() => model.AssignSaplingHeightGrowth(plot, specification)));
+            Assert.False(float.IsNaN(plot.Trees.Single().HeightGrowth));
+        }
+
         // Site index
 
         // The site index equations on mesic soil: a species that is neither pine nor spruce takes

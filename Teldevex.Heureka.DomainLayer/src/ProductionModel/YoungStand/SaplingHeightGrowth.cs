@@ -126,7 +126,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand
 
         public string Name => "Height Growth Elfving";
 
-        public SaplingHeightGrowthElfving()
+        public SaplingHeightGrowthElfving() : this(new TreatmentModel.TreatmentModelControlTable())
         {
         }
         internal SaplingHeightGrowthElfving(TreatmentModel.TreatmentModelControlTable treatmentModelConfiguration)
@@ -143,8 +143,8 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand
                 var saplingAuxT = new SaplingHeightAuxilliaryVariables(sapling, false);
                 var totHSqr = saplingAuxT.TotalHeightSqr;
 
-                // If no specification is passed, it is taken from the configuration, which then
-                // must be non-null; the parameterless constructor leaves it null.
+                // If no specification is passed, it is taken from the configuration; the
+                // parameterless constructor gives a default treatment model control table.
                 RegenerationSpecification regSpec = regenSpec ?? _treatmentModelConfiguration.GetRegenerationSpecificationForTreatmentUnit(pUnit.TreatmentUnit);
 
 
