@@ -445,6 +445,41 @@ namespace PlanStart.Tests
             Assert.Equal(5, model.Leaf, 6);
         }
 
+        // Wood property calculators (each a direct subclass of the base, as the sorter takes).
+        private class Bark : Teldevex.Heureka.DomainLayer.TreeWoodPropertyModel.TreeWoodPropertyCalculatorBase
+        {
+            public override void Calculate(Teldevex.Heureka.DomainLayer.TreeWoodPropertyModel.TreeWoodProperties treeWoodProperties) { }
+        }
+        private class Stem : Teldevex.Heureka.DomainLayer.TreeWoodPropertyModel.TreeWoodPropertyCalculatorBase
+        {
+            public override void Calculate(Teldevex.Heureka.DomainLayer.TreeWoodPropertyModel.TreeWoodProperties treeWoodProperties) { }
+            public override void DefineDependencies() => AddDependency(typeof(Bark));
+        }
+        private class Branch : Teldevex.Heureka.DomainLayer.TreeWoodPropertyModel.TreeWoodPropertyCalculatorBase
+        {
+            public override void Calculate(Teldevex.Heureka.DomainLayer.TreeWoodPropertyModel.TreeWoodProperties treeWoodProperties) { }
+        }
+        private class Knot : Teldevex.Heureka.DomainLayer.TreeWoodPropertyModel.TreeWoodPropertyCalculatorBase
+        {
+            public override void Calculate(Teldevex.Heureka.DomainLayer.TreeWoodPropertyModel.TreeWoodProperties treeWoodProperties) { }
+            public override void DefineDependencies() => AddDependency(typeof(Branch));
+        }
+
+        // Wood properties: the calculators are sorted after those they depend on, also when two
+        // chains share none (a stem after its bark, a knot after its branch).
+        [Fact]
+        public void EachWoodPropertyCalculatorIsSortedAfterTheCalculatorsItDependsOn()
+        {
+            var calculators = new List<Teldevex.Heureka.DomainLayer.TreeWoodPropertyModel.TreeWoodPropertyCalculatorBase> { new Stem(), new Knot(), new Bark(), new Branch() };
+            foreach (var calculator in calculators)
+                calculator.DefineDependencies();
+            foreach (var calculator in calculators)
+                calculator.AddChainDependencies();
+            calculators.Sort(new Teldevex.Heureka.DomainLayer.TreeWoodPropertyModel.DependencySorter());
+            var order = calculators.Select(c => c.GetType()).ToList();
+            Assert.True(order.IndexOf(typeof(Bark)) < order.IndexOf(typeof(Stem)) && order.IndexOf(typeof(Branch)) < order.IndexOf(typeof(Knot)), string.Join(", ", order.Select(t => t.Name)));
+        }
+
         // Correction factors of a simulated stand: its trees' basal-area-weighted mean height
         // (spruce of 20 cm, 200 dm: 20 m) blends half and half with the measured 22 m, 1.05.
         [Fact]

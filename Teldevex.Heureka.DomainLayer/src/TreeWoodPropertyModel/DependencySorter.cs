@@ -47,7 +47,8 @@ namespace Teldevex.Heureka.DomainLayer.TreeWoodPropertyModel {
 			}
 
 			// Unflagged types read as false. When neither depends on the other, flagged
-			// calculators sort first.
+			// calculators sort first, and then those with fewer dependencies: with the chains
+			// flattened, a calculator has more than each one it depends on.
 			bool xHasDependencies, yHasDependencies;
 			_hasDependencies.TryGetValue(x.GetType(), out xHasDependencies);
 			_hasDependencies.TryGetValue(y.GetType(), out yHasDependencies);
@@ -59,7 +60,7 @@ namespace Teldevex.Heureka.DomainLayer.TreeWoodPropertyModel {
 				return 1;
 			}
 			
-			return 0;
+			return x.Dependencies.Count.CompareTo(y.Dependencies.Count);
 		}
 
 		/// <summary>
