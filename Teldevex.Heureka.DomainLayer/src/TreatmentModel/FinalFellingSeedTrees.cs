@@ -115,8 +115,8 @@ namespace Teldevex.Heureka.DomainLayer.TreatmentModel
                             tree.StemsResidual = 0;
                             changedTreeResidual = true;
                             // Removed trees get a residual category by whether they were valid:
-                            // invalid trees become LastFourTreesBehindAisle, others OutsideAisle.
-                            tree.TreeCategoryResidual = tree.TreeCategory == TreeCategoryType.InvalidTree ? TreeCategoryType.LastFourTreesBehindAisle : TreeCategoryType.OutsideAisle;
+                            // invalid trees stay InvalidTree, others become RemovedTree.
+                            tree.TreeCategoryResidual = tree.TreeCategory == TreeCategoryType.InvalidTree ? TreeCategoryType.InvalidTree : TreeCategoryType.RemovedTree;
                         }
                     }
                     // Only prediction units whose trees actually changed are recalculated, which
