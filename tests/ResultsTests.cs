@@ -280,6 +280,21 @@ namespace PlanStart.Tests
             }
         }
 
+        // A habitat result type, as a habitat model names its variables' class.
+        private class HabitatData { public double Lichen { get; set; } }
+
+        [Fact]
+        public void AReaderKeepsThePeriodAndResultGuidColumnsAfterItRefusedToPivotAHabitatVariable()
+        {
+            var reader = new SimulationReader(simulate(out _, out _));
+            reader.AddProperty(typeof(HabitatData).GetProperty("Lichen"), null, TreatmentUnitResultType.Before);
+            Assert.Equal(0, reader.GetPivotedDataTable(3, out _).Columns.Count);
+            reader.ClearProperties();
+            reader.AddProperty(typeof(ForestData).GetProperty("Volume"), null, TreatmentUnitResultType.Before);
+            var units = reader.GetResultDataSet().Tables[0];
+            Assert.True(units.Columns.Contains("Period") && units.Columns.Contains("ResultGuid"));
+        }
+
         [Fact]
         public void AnAlternativesDetailsShowItsVolumeInEachPeriodAsTheResultDatabaseHoldsIt()
         {

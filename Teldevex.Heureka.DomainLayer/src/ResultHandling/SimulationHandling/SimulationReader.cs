@@ -697,11 +697,6 @@ public class SimulationReader : ResultReader
       throw new ArgumentException("numberOfPeriods must be > 0");
     }
 
-    // A pivoted row spans many periods, so no single period or result guid belongs to it.
-    _excludeResultGuidColumn = true;
-    _excludePeriodColumn = true;
-    _excludeOrderByClause = true;
-
     var treatUnitMetadata = new List<ColumnMetaData>();
 
     getAllProperties(out var singleResultProperties, out var periodResultProperties);
@@ -747,7 +742,16 @@ public class SimulationReader : ResultReader
                                  .ToList()
                                  .GroupBy(resAndOpt => new { resAndOpt.Result.TreatmentUnit.TreatmentUnitGuid, resAndOpt.Result.AlternativeNo })
                                  .ToList();
+    // A pivoted row spans many periods, so no single period or result guid belongs to it.
+    _excludeResultGuidColumn = true;
+    _excludePeriodColumn = true;
+    _excludeOrderByClause = true;
     var singleTableColumns = GetSingleTableColumns().ToList();
+    // Restores the default column set so later calls to GetResultDataSet include Period and
+    // ResultGuid again.
+    _excludeResultGuidColumn = false;
+    _excludePeriodColumn = false;
+    _excludeOrderByClause = false;
     var (table, _) = createTable("Treatment Units", singleTableColumns);
 
     numberOfBaseColumns = table.Columns.Count;
@@ -792,12 +796,6 @@ public class SimulationReader : ResultReader
     {
       UpdateDisplayNames(table, treatUnitMetadata);
     }
-
-    // Restores the default column set so later calls to GetResultDataSet include Period and
-    // ResultGuid again.
-    _excludeResultGuidColumn = false;
-    _excludePeriodColumn = false;
-    _excludeOrderByClause = false;
 
     table.Columns.Remove("TreatmentUnitGuid"); // Just making sure we don't have unneccesary
                                                // information in the table
