@@ -34,6 +34,15 @@ namespace PlanStart.Tests
         }
 
         [Fact]
+        public void QualifiedNameParsesBackIntoTheComponentsItWasBuiltFrom()
+        {
+            var components = new[] { "Forest data", "Vol.", "Pine-Spruce", "3PG" };
+            var tree = parse(Utilities.QualifiedNameFromComponents(components));
+            Assert.Equal(Parser.Operation.QualifiedName, tree.Operation);
+            Assert.Equal(components, tree.Value as System.Collections.Generic.List<string>);
+        }
+
+        [Fact]
         public void LeftoverClosingBracketIsReportedWithItsPosition()
         {
             var error = Assert.Throws<ScriptException>(() => parse("(a + b))"));

@@ -231,7 +231,7 @@ namespace Teldevex.Heureka.BaseLayer.Script {
 					numbers.Add(double.Parse(locatedToken.Representation, formatInfo));
 					numbersIndex++;
 				} else if (locatedToken.Token == Lexer.Token.Name) {
-					// Names are re-bracketed only when they contain a space.
+					// Names are re-bracketed when they would not lex back as one name.
 					builder.Append(Utilities.EncapsulateName(locatedToken.Representation));
 				} else {
 					builder.Append(locatedToken.Representation);

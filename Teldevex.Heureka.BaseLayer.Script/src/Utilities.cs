@@ -4,11 +4,11 @@ using System.Linq;
 namespace Teldevex.Heureka.BaseLayer.Script {
 	public static class Utilities {
 		/// <summary>
-		/// Only spaces trigger brackets. Other characters such as '.' are written unbracketed and
-		/// lex back as separate tokens.
+		/// Brackets every name that would not lex back as one name token: one that does not start
+		/// with a letter or holds anything but letters, digits and '_' (a space, '.', '-', ...).
 		/// </summary>
 		public static string EncapsulateName(string name) {
-			if (name.Contains(' ')) {
+			if (!char.IsLetter(name.FirstOrDefault()) || name.Any(c => !char.IsLetterOrDigit(c) && c != '_')) {
 				return "[" + name + "]";
 			} else {
 				return name;
