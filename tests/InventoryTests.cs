@@ -909,6 +909,24 @@ namespace PlanStart.Tests
             Assert.Equal(InventoryState.ReadyForCalibration, Selected.State);
         }
 
+        /// <summary>
+        /// Inventory › New inventory's page with two inventories, the second row selected: a change
+        /// to the first row's inventory redraws the list, and the second row stays selected.
+        /// </summary>
+        [Fact]
+        public void Inventory_AChangeToAnotherInventoryKeepsTheSelectedOne_FromItsPage()
+        {
+            Inventory.NewInventory(_db, "tester", "One", null).Save();
+            Inventory.NewInventory(_db, "tester", "Two", null).Save();
+            Click(Menu("Inventory"), "newInventoryInventoryToolStripMenuItem");
+            var list = Find<DataGridView>(Find<InventoryListControl>(Find<InventoryStartPageControl>(Form).Single()).Single()).Single();
+            list.Rows[1].Selected = true;
+            var selected = Selected;
+            ((Inventory)list.Rows[0].DataBoundItem).Description = "Renamed";
+            Assert.Same(selected, Selected);
+            Assert.True(list.Rows[1].Selected);
+        }
+
         private long Count(string sql)
         {
             using (var db = DBFactory.GetDB(_db))

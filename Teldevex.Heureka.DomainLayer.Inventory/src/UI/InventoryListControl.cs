@@ -88,9 +88,14 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.UI {
                 return;
             }
 
-            // Resetting DataSource makes the grid rebind and redraw with the changed values.
+            // Resetting DataSource makes the grid rebind and redraw with the changed values. The
+            // rebind selects no row and then the first, so the inventory selected before is
+            // selected again.
+            var selected = _inventoryService.SelectedInventory;
             _dataGridView1.DataSource = null;
             _dataGridView1.DataSource = _inventories;
+            if (selected != null)
+                _inventoryService.SelectedInventory = selected;
         }
 
         #endregion
