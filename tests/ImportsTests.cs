@@ -73,6 +73,27 @@ namespace PlanStart.Tests
         }
 
         /// <summary>
+        /// An SS 637009 file's compartments become rows of their own species shares: compartment 2,
+        /// of spruce alone after compartment 1 of pine and spruce, is all spruce.
+        /// </summary>
+        [Fact]
+        public void StandRegisterXml_EachCompartmentsRowHasItsOwnSpeciesShares()
+        {
+            // The layer table as the importer fills it from a forest database (with its LayerNo).
+            var target = new dsForest();
+            using (var db = DBFactory.GetDB(NewForestDb()))
+            {
+                db.Open();
+                db.BuildDbAdapter(null, "SELECT * FROM STANDOBJECTLAYER WHERE 1 = 0").Fill(target);
+            }
+            var rows = new StandRegisterXMLParser(target).CreateImportFormat(Path.Combine(Data, "standregister.xml")).Select(r => r.Item2.Split(';'));
+            var stand = rows.Single(r => r[(int)StandRegisterImportFileFieldV3.StandId] == "2");
+            Func<StandRegisterImportFileFieldV3, double> share = f => double.Parse(stand[(int)f], System.Globalization.CultureInfo.InvariantCulture);
+            Assert.Equal(0, share(StandRegisterImportFileFieldV3.ProportionPine));
+            Assert.Equal(1, share(StandRegisterImportFileFieldV3.ProportionSpruce), 6);
+        }
+
+        /// <summary>
         /// kNN estimates become stand register rows whose every column names a register field; a
         /// row without an area is left out.
         /// </summary>

@@ -169,14 +169,11 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                                 meanAgeWeight /= meanAgeWeightTotal;
                             }
 
-                            // proportions is computed from the shared layerRows list, which keeps
-                            // growing across layers, so each layer after the first gets shares
-                            // from all rows added so far in this call, including rows from earlier
-                            // compartments.
-                            SpeciesCollection proportions = calculateProportions(layerRows);
+                            // proportions is computed from this layer's own rows only.
+                            SpeciesCollection proportions = calculateProportions(layer.Value.Rows);
 
                             // Falls back to the compartment-level species distribution only when
-                            // every collected row has both a null basal area and null stems.
+                            // every row of the layer has both a null basal area and null stems.
                             if (proportions == null)
                             {
                                 proportions = calculateProportions(compartmentData);
