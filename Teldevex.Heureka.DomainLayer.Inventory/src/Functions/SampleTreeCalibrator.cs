@@ -53,8 +53,6 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.Functions
 				dataTable.Columns.Add("CorrH - Strata", typeof(double));
 				dataTable.Columns.Add("CorrV - Strata", typeof(double));
 				dataTable.Columns.Add("Number Of Sample Trees - Strata", typeof(int));
-				// Reading this property throws if the stratum calculators were never built,
-				// because a sample tree lacked a stand.
 				foreach (var stratum in _stratumHeightQuotas.Keys)
 				{
 					foreach (var speciesCollection in SpeciesCollection.Keys)
@@ -641,20 +639,16 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.Functions
 				return;
 			}
 
-			// Stratum calculators are built only when every sample tree's unit has a stand.
-			// Otherwise those fields stay null, and later stratum lookups throw a null reference.
-			if (sampleTrees.All(t => (t.ReferenceUnit.InventoryTreatmentUnit.Stand != null)))
+			// A unit without a stand is keyed by its mock stratum id (0 when none is set).
+			_stratumVolumeQuotas = new SampleTreeCalculator<int>(CorrectionType.TreeFormHeight, sampleTrees, getVolumeNumerator, getVolumeDenominator, getStratum, includeVolume);
+			if (OnProgressChanged())
 			{
-				_stratumVolumeQuotas = new SampleTreeCalculator<int>(CorrectionType.TreeFormHeight, sampleTrees, getVolumeNumerator, getVolumeDenominator, getStratum, includeVolume);
-				if (OnProgressChanged())
-				{
-					return;
-				}
-				_stratumHeightQuotas = new SampleTreeCalculator<int>(CorrectionType.TreeHeight, sampleTrees, getHeightNumerator, getHeightDenominator, getStratum, includeHeight);
-				if (OnProgressChanged())
-				{
-					return;
-				}
+				return;
+			}
+			_stratumHeightQuotas = new SampleTreeCalculator<int>(CorrectionType.TreeHeight, sampleTrees, getHeightNumerator, getHeightDenominator, getStratum, includeHeight);
+			if (OnProgressChanged())
+			{
+				return;
 			}
 			// The area key is always 0, so all included trees fall into one group per species.
 			_areaVolumeQuotas = new SampleTreeCalculator<int>(CorrectionType.TreeFormHeight, sampleTrees, getVolumeNumerator, getVolumeDenominator, getArea, includeVolume);
