@@ -111,9 +111,7 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
 
                 _corrFactor.Add(treatmentUnit.TreatmentUnitGuid, corrFactor);
 
-                // The event is raised without a null check, so a ProgressChanged subscriber must
-                // be attached before calling this overload.
-                ProgressChanged(this, e);
+                ProgressChanged?.Invoke(this, e);
                 // On cancel, the factors already computed stay in _corrFactor. The deviation
                 // message is not rebuilt.
                 if (_cancelled || e.Cancel)
