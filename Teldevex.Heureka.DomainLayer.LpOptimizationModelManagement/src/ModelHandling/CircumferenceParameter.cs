@@ -113,10 +113,10 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
             get
             {
                 // Returns the cached table only while the loaded simulation is unchanged;
-                // otherwise reloads and records the simulation as loaded.
+                // otherwise reloads and records the simulation as loaded, unless the load ended early.
                 if (isSimulationAlreadyLoaded() && _dataTable != null) return _dataTable;
-                populateData();
-                updateLoadedSimulation();
+                if (populateData())
+                    updateLoadedSimulation();
                 return _dataTable;
             }
         }
@@ -125,9 +125,10 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
        /// <summary>
        /// Rebuilds the cache from scratch: initParameter replaces the table, so rows from an
        /// earlier load never survive. For each simulation the perimeter command runs first, because
-       /// it writes the values that the batched query then reads back.
+       /// it writes the values that the batched query then reads back. Returns false when an empty
+       /// simulation or a cancelled calculation ended the load.
        /// </summary>
-       private void populateData()
+       private bool populateData()
        {
            initParameter();
             foreach (var simulation in ParentModel.Simulations)
@@ -145,7 +146,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
                 if (guids.Count == 0 || c.Cancelled)
                 {
                     ClearLoadedSimulation();
-                    return;
+                    return false;
                 }
 
                 using (DBBase db = DBFactory.GetDB(con)) 
@@ -181,6 +182,7 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
                     }
                 } // using
             }
+            return true;
         }
         public new static CircumferenceParameter CreateParameter(Model model)
         {
