@@ -185,12 +185,13 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
 
         protected override bool DoAbort()
         {
-            // Builds the Aborter nested in the runtime Cplex type and attaches it with Use, so the
-            // running Solve stops.
+            // Builds the Aborter nested in the runtime Cplex type, attaches it with Use and calls
+            // its Abort, so the running Solve stops.
             var aborterInstance = _cplexInstance.GetType().GetNestedType("Aborter");
             var aborterConstructor = aborterInstance.GetConstructor(Type.EmptyTypes);
             var aborter = aborterConstructor.Invoke(new object[] { });
             _cplexInstance.GetType().GetMethod("Use", new[] { aborterInstance })?.Invoke(_cplexInstance, new[] { aborter });
+            aborterInstance.GetMethod("Abort", Type.EmptyTypes).Invoke(aborter, new object[] { });
 
             return true;
         }
