@@ -433,6 +433,24 @@ namespace PlanStart.Tests
             Assert.Equal(table.ThinningPriority, kept.ThinningPriority);
         }
 
+        // A copy of RegWise's scenario settings (the regional framework's SimulationControlTable) has intensive
+        // fertilization site index limits of its own: raising one on the copy leaves the original's as
+        // they were, and tells the original's listeners nothing.
+        [Fact]
+        public void RaisingASiteIndexLimitOnACopiedScenarioTableLeavesTheOriginalAsItWas()
+        {
+            var table = new Teldevex.Heureka.DomainLayer.RegionalFramework.SimulationControlTable();
+            var changes = new List<string>();
+            table.PropertyChanged += (s, e) => changes.Add(e.PropertyName);
+            var copy = table.Clone();
+
+            copy.SiteIndexIntensiveFertilization.North = 28;
+
+            Assert.Equal(28, copy.SiteIndexIntensiveFertilization.North);
+            Assert.Equal(26, table.SiteIndexIntensiveFertilization.North);
+            Assert.Empty(changes);
+        }
+
         // The treatment program generator's rules, as its managers run it on one stand of a
         // File › New project's default category: the even-aged system fells the stand in one period
         // a program (the next generation left unmanaged and unregenerated); the unmanaged system only

@@ -2766,6 +2766,8 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
 
             if (_harvestLevelAutomatic != null)
                 smSettings.HarvestLevelAutomatic = _harvestLevelAutomatic.Clone();
+            if (_intensiveFertilizationSiteIndexSettings != null)
+                smSettings.SiteIndexIntensiveFertilization = _intensiveFertilizationSiteIndexSettings.Clone();
             if (_meanHeightIntensiveFertilization != null)
                 smSettings.MeanHeightIntensiveFertilization = _meanHeightIntensiveFertilization.Clone();
             if (_referenceProduction != null)
