@@ -1,4 +1,5 @@
 using System.Windows.Forms;
+using BitMiracle.LibTiff.Classic;
 using Teldevex.Heureka.BaseLayer.AppSettings;
 using Teldevex.Heureka.BaseLayer.AppSettings.UI;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
@@ -423,6 +424,35 @@ namespace PlanStart.Tests
                 File.Delete(file);
                 Assert.Equal(1.5f, ground.GetHeightAt(ground.SizeX / 2, 10.5f), 3);
             }
+        }
+
+        // A georeferenced height map (GeoTIFF tie point and pixel scale, a metre a pixel) reaching
+        // 20 m beyond the stand on each side, flat but for the same slope under the stand itself:
+        // the ground is read at the stand's place (1.5 as above), not from the flat corner.
+        [Fact]
+        public void AGeoreferencedHeightMapLargerThanTheStandIsReadAtTheStandsPlace()
+        {
+            var forests = new VisualForestManager(new TreatmentManager(spruceStand(NewProject("Stand")), null), null);
+            var ground = new Teldevex.Heureka.DomainLayer.StandVis.Visual3D.GroundGeometry(null, forests, null);
+            var stand = forests.VisualForest.PolygonBoundary.Geometry.EnvelopeInternal;
+            int width = (int)Math.Ceiling(stand.Width) + 40, height = (int)Math.Ceiling(stand.Height) + 40;
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".tif");
+            using (var tiff = Tiff.Open(file, "w"))
+            {
+                tiff.SetField(TiffTag.IMAGEWIDTH, width);
+                tiff.SetField(TiffTag.IMAGELENGTH, height);
+                tiff.SetField(TiffTag.SAMPLESPERPIXEL, 1);
+                tiff.SetField(TiffTag.BITSPERSAMPLE, 8);
+                tiff.SetField(TiffTag.PHOTOMETRIC, Photometric.MINISBLACK);
+                tiff.MergeFieldInfo(new[] { TiffTag.GEOTIFF_MODELPIXELSCALETAG, TiffTag.GEOTIFF_MODELTIEPOINTTAG }.Select(t => new TiffFieldInfo(t, -1, -1, TiffType.DOUBLE, FieldBit.Custom, false, true, t.ToString())).ToArray(), 2);
+                tiff.SetField(TiffTag.GEOTIFF_MODELPIXELSCALETAG, 3, new double[] { 1, 1, 1 });
+                tiff.SetField(TiffTag.GEOTIFF_MODELTIEPOINTTAG, 6, new double[] { 0, 0, 0, stand.MinX - 20, stand.MaxY + 20, 0 });
+                for (int y = 0; y < height; y++)
+                    tiff.WriteScanline(Enumerable.Range(0, width).Select(x => (byte)(x >= 20 && y >= 20 ? 10 + y : 10)).ToArray(), y);
+            }
+            ground.LoadHeightData(file);
+            File.Delete(file);
+            Assert.Equal(1.5f, ground.GetHeightAt(ground.SizeX / 2, 10.5f), 3);
         }
     }
 }

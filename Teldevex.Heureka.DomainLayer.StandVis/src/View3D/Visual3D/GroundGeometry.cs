@@ -257,8 +257,13 @@ namespace View3D.Visual3D
 
                     double stepX = _scaleToFit ? (double)width / (double)_numTilesX : 1d;
                     double stepY = _scaleToFit ? (double)height / (double)_numTilesY : 1d;
-                    int offsetX = 0;
-                    int offsetY = 0;
+                    // A raster that holds the stand's envelope is read from the stand's place in
+                    // it, columns from its west edge and rows from its north edge; any other from
+                    // its corner.
+                    var envelope = _poly.Geometry.EnvelopeInternal;
+                    bool located = !_scaleToFit && rasterBounds.Contains(new RectangleF((float)envelope.MinX, (float)envelope.MinY, (float)envelope.Width, (float)envelope.Height));
+                    int offsetX = located ? (int)((envelope.MinX - _modelOrigin.X) / _scale.X) : 0;
+                    int offsetY = located ? (int)((rasterBounds.Bottom - envelope.MaxY) / _scale.Y) : 0;
                     // Guards against a zero or missing Z scale, which would flatten every height
                     // to 0.
                     float heightScale = _scale.Z < double.Epsilon ? 1f : _scale.Z;
@@ -270,8 +275,8 @@ namespace View3D.Visual3D
                         for (int col = 0; col < _numTilesX; col++)
                         {
                             int pixelX = Math.Min(width - 1, offsetX + (int)(col * stepX));
-                            // Rows are read from the bottom of the image, matching the origin
-                            // moved to the bottom edge above; row 0 reads the last row.
+                            // ReadRGBAImage gives the rows bottom up, so counting from the end
+                            // makes row 0 the image's top (north) row; it reads the last row.
                             int pixelY = Math.Max(0, Math.Min(height - 1, height - 1 - (offsetY + (int)(row * stepY))));
                             Color pixel = Color.FromArgb(raster[pixelX + pixelY * width]);
                             // Integer division: the grey value is truncated before scaling.

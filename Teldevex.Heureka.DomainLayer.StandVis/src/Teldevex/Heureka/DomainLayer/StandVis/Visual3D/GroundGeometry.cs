@@ -237,8 +237,12 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual3D
                 double ys = (_scaleToFit == true) ?
                     (double)height / _numTilesY : 1.0;
 
-                int startX = 0;
-                int startY = 0;
+                // A raster that holds the stand's envelope is read from the stand's place in it,
+                // columns from its west edge and rows from its north edge; any other from its corner.
+                var env = _poly.Geometry.EnvelopeInternal;
+                bool located = !_scaleToFit && info.Contains(new RectangleF((float)env.MinX, (float)env.MinY, (float)env.Width, (float)env.Height));
+                int startX = located ? (int)((env.MinX - _modelOrigin.X) / _scale.X) : 0;
+                int startY = located ? (int)((info.Bottom - env.MaxY) / _scale.Y) : 0;
                 // A zero or missing Z scale would flatten every height, so 1 is used instead.
                 float heightScale = (_scale.Z < Single.Epsilon) ? 1.0f : _scale.Z;
                 _minHeight = Single.MaxValue;
@@ -250,8 +254,8 @@ namespace Teldevex.Heureka.DomainLayer.StandVis.Visual3D
                     for (int x = 0; x < _numTilesX; x++)
                     {
                         int x2 = Math.Min(width - 1, startX + (int)(x * xs));
-                        // The row is counted from the bottom of the image so that tile row 0 is
-                        // the lower edge. At y = 0 this gives the last row.
+                        // ReadRGBAImage gives the rows bottom up, so counting from the end makes
+                        // tile row 0 the image's top (north) row. At y = 0 this gives the last row.
                         int y2 = Math.Max(0, Math.Min(height - 1, height - 1 - (startY + (int)(y  * ys))));
                         System.Drawing.Color c = System.Drawing.Color.FromArgb(pixels[x2 + y2 * width]);
 
