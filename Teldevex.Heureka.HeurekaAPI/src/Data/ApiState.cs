@@ -299,10 +299,10 @@ namespace Teldevex.Heureka.HeurekaAPI.Data
         public ApiState DeepClone()
         {
             var ret = (ApiState)this.MemberwiseClone();
-            // The clone drops its compartment link, so calls on it that reach the compartment,
-            // such as UpdateTotals or SumTrees, fail. Layers are deep-copied, and the ingrown
-            // layer field points at the clone's copy of that layer.
-            ret._apiCompartment = null;
+            // The clone keeps its compartment link, so calls on it that reach the compartment,
+            // such as UpdateTotals or SumTrees, work as on the source. Layers are deep-copied, and
+            // the ingrown layer field points at the clone's copy of that layer.
+            ret._apiCompartment = _apiCompartment;
             ret._treeLayers = new HashSet<ApiTreeLayerData>();
             foreach (var s in _treeLayers)
             {
