@@ -280,6 +280,21 @@ namespace PlanStart.Tests
             Assert.False(new Microsoft.Data.SqlClient.SqlConnectionStringBuilder(opened).TrustServerCertificate);
         }
 
+        // A SQL Server login kept as the configuration panel keeps it, and one that DBSql builds itself (its list of
+        // a server's databases), are opened through DBFactory with the password that was typed.
+        [Fact]
+        public void ASqlServerLoginIsOpenedWithTheTypedPassword()
+        {
+            string opened(string connectionString)
+            {
+                using var db = DBFactory.GetDB(DbProvider.MsSql, connectionString);
+                var field = typeof(DBSql).GetField("_decryptedConnectionString", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                return new Microsoft.Data.SqlClient.SqlConnectionStringBuilder((string)field.GetValue(db)).Password;
+            }
+            Assert.Equal("secret", opened(DbConnectionStringBuilder.SqlServer("dbserver", "forest", "planner", "secret", false)));
+            Assert.Equal("secret", opened(DBSql.BuildConnectionString("dbserver", "master", "planner", "secret")));
+        }
+
         // The climate scenario import, as the Import menu runs it: the older DataSet path through
         // DBFactory's DBBase (the adapters' "Table" mapping and their insert commands, one
         // transaction) into a forest database that the program's EF Core model made.

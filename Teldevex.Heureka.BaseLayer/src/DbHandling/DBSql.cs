@@ -361,7 +361,7 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
             {
                 try
                 {
-                    string decryptedPassword = CryptoProvider.DecryptString(stringBuilder.Password, nameof(DBSql));
+                    string decryptedPassword = CryptoProvider.DecryptString(stringBuilder.Password, DbProvider.MsSql.ToString());
                     stringBuilder.Password = decryptedPassword;
                 }
                 catch (System.Security.Cryptography.CryptographicException)
@@ -496,7 +496,7 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
             {
                 DataSource = server,
                 UserID = user,
-                Password = CryptoProvider.EncryptString(password, nameof(DBSql)),
+                Password = CryptoProvider.EncryptString(password, DbProvider.MsSql.ToString()),
                 IntegratedSecurity = false,
                 ConnectTimeout = getTimeout(server)
             }.ConnectionString;
@@ -509,7 +509,7 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
                 DataSource = server,
                 InitialCatalog = database,
                 UserID = user,
-                Password = encryptPassword ? CryptoProvider.EncryptString(password, nameof(DBSql)) : password,
+                Password = encryptPassword ? CryptoProvider.EncryptString(password, DbProvider.MsSql.ToString()) : password,
                 IntegratedSecurity = false,
                 ConnectTimeout = getTimeout(server)
             }.ConnectionString;
