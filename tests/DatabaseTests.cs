@@ -295,6 +295,15 @@ namespace PlanStart.Tests
             Assert.Equal("secret", opened(DBSql.BuildConnectionString("dbserver", "master", "planner", "secret")));
         }
 
+        // A SQL Server login's connection string that DBSql builds parses back to its server, database, user and password.
+        [Fact]
+        public void ASqlServerLoginThatDBSqlBuildsParsesBackToItsPassword()
+        {
+            var parts = new object[] { DBSql.BuildConnectionString("dbserver", "forest", "planner", "secret"), null, null, null, null, null };
+            typeof(DBSql).GetMethod("ParseConnectionString", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, parts);
+            Assert.Equal(new object[] { "dbserver", "forest", "planner", "secret", false }, parts.Skip(1));
+        }
+
         // The climate scenario import, as the Import menu runs it: the older DataSet path through
         // DBFactory's DBBase (the adapters' "Table" mapping and their insert commands, one
         // transaction) into a forest database that the program's EF Core model made.

@@ -403,7 +403,7 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
             string encryptedPassword = stringBuilder.Password;
             try
             {
-                decryptedPassword = CryptoProvider.DecryptString(encryptedPassword, "");
+                decryptedPassword = CryptoProvider.DecryptString(encryptedPassword, DbProvider.MsSql.ToString());
             }
             catch (System.Security.Cryptography.CryptographicException)
             {
