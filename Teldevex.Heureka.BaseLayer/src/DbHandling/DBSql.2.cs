@@ -429,7 +429,7 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
                 string password = builder.Password;
                 try
                 {
-                    decryptedPassword = CryptoProvider.DecryptString(password, "");
+                    decryptedPassword = CryptoProvider.DecryptString(password, "DBSql");
                 }
                 catch (System.Security.Cryptography.CryptographicException)
                 {
