@@ -101,6 +101,66 @@ namespace PlanStart.Tests
             Assert.Equal(areas, area.Areas);
         }
 
+        // Data management › Select databases, the forest database as a new SQLite file under a name that a folder
+        // already has, OK and Yes to creating it: the creation fails, the dialog says so and stays open.
+        [Fact]
+        public void AForestDatabaseThatCannotBeCreatedLeavesTheSelectDialogOpen()
+        {
+            NewProject("North");
+            var taken = Directory.CreateDirectory(Path.Combine(Folder, "Taken.db")).FullName;
+            string shown = null;
+            bool clicked = false, typed = false, confirmed = false, created = false, stillOpen = false;
+            Step = () =>
+            {
+                var dbs = Open<Teldevex.Heureka.DomainLayer.ProjectHandling.UI.SelectDatabasesDialog>();
+                var select = Open<Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration.SelectDbDialog>();
+                var tiny = Open<Teldevex.Heureka.BaseLayer.HeurekaForms.CreateForestDBTinyDialog>();
+                var box = MessageBox();
+                if (box != null)
+                {
+                    (shown, stillOpen) = (box.Text, select != null);
+                    Post(box, () => box.Close());
+                }
+                else if (tiny != null && !created)
+                {
+                    created = true;
+                    Post(tiny, () => Find<Button>(tiny).Single(b => b.DialogResult == DialogResult.Yes).PerformClick());
+                }
+                else if (select != null && created && tiny == null)
+                    Post(select, () => Find<Button>(select).Single(b => b.Name == "btnCancel").PerformClick());
+                else if (select != null && !typed)
+                {
+                    // The new-database choice, then (on a later tick) the name.
+                    var choice = Find<RadioButton>(select).Single(r => r.Name == "_createNewDbButton");
+                    typed = choice.Checked;
+                    Post(select, () => { if (choice.Checked) panel(select).SetConnection(Teldevex.Heureka.BaseLayer.Database.Common.DbConnectionStringBuilder.Sqlite(taken)); else choice.Checked = true; });
+                }
+                else if (select != null && !confirmed && select.ConnectionString.Contains(taken) && panel(select).DatabaseIsValid)
+                {
+                    confirmed = true;
+                    Post(select, () => Find<Button>(select).Single(b => b.Name == "btnOk").PerformClick());
+                }
+                else if (select == null && dbs != null && typed)
+                {
+                    Post(dbs, () => Find<Button>(dbs).Single(b => b.Name == "cancelButton").PerformClick());
+                    return true;
+                }
+                else if (select == null && dbs != null && !clicked)
+                {
+                    clicked = true;
+                    var link = Find<LinkLabel>(dbs).Single(l => l.Name == "selectForestDbLinkLabel");
+                    Post(dbs, () => typeof(LinkLabel).GetMethod("OnLinkClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                        .Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) }));
+                }
+                return false;
+            };
+            Click(Menu("Data management"), "_selectDatabasesToolStripMenuItem");
+            Step = null;
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal("Opening the database failed", shown);
+            Assert.True(stillOpen);
+        }
+
         // File › New Default Project..., under File › New, is there to click.
         [Fact]
         public void TheFileMenuOffersNewDefaultProjectUnderNew()
@@ -109,6 +169,9 @@ namespace PlanStart.Tests
             Assert.Equal(new[] { "New", "New Default Project..." }, items.Select(i => i.Text.Replace("&", "")));
             Assert.True(items[1].Enabled);
         }
+
+        private static Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration.SqliteConfigurationPanel panel(Form select) =>
+            Find<Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration.SqliteConfigurationPanel>(select).Single();
 
         private static IEnumerable<ToolStripMenuItem> leaves(ToolStripMenuItem menu) =>
             menu.DropDownItems.OfType<ToolStripMenuItem>().SelectMany(i => i.HasDropDownItems ? leaves(i) : new[] { i });

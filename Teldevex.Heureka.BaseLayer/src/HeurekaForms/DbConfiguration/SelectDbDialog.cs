@@ -250,6 +250,11 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
                 var result = Task.Run(() => createDatabase(createDialog.IncludeDemoData)).Result;
                 return result.IsSuccess;
             }
+            catch (AggregateException e)
+            {
+                MessageBox.Show(this, e.InnerException.Message, Resource1.SelectDbDialog_dlgTitle_OpenDbFailed, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return false;
+            }
             finally
             {
                 Cursor = Cursors.Default;
