@@ -120,6 +120,7 @@ namespace Teldevex.Heureka.DomainLayer.Inventory.DbHandlingMobile
             cmd.CommandText = sqlInsert;
             appendToLoggFile(sqlInsert);
             cmd.ExecuteNonQuery();
+            conn.Close();
         }
 
         // Private Methods (8) 
