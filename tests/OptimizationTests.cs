@@ -111,6 +111,41 @@ namespace PlanStart.Tests
             Assert.False(result.Feasible);
         }
 
+        // A data source parameter over the periods 1..3 whose rows hold period 4 too: writing its
+        // file stops with an error naming the parameter, where the file was left empty and the
+        // model built as if the parameter had no data.
+        [Fact]
+        public void AParameterRowOutsideItsSetStopsTheModelBuild()
+        {
+            var periods = new DatabaseSet("Periods", "p") { DataMode = DataMode.SpannedInteger, SpanFrom = 1, SpanTo = 3 };
+            periods.PopulateData();
+            var table = new System.Data.DataTable();
+            table.Columns.Add("Id", typeof(int));
+            table.Columns.Add("Period", typeof(int));
+            table.Columns.Add("Volume", typeof(double));
+            table.Rows.Add(1, 2, 150.0);
+            table.Rows.Add(2, 4, 90.0);
+            var parameter = new TableParameter(table);
+            parameter.Sets.Add(periods.DefaultIndex);
+            // A model holding only the set: Model's constructor reads the entry assembly, which the test runner has not.
+            var model = (Model)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(Model));
+            typeof(Model).GetField("_sets", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .SetValue(model, new Teldevex.Heureka.BaseLayer.ComponentModel.ExtendedBindingList<Set> { periods });
+            parameter.ParentModel = model;
+
+            var error = Assert.Throws<ArgumentException>(() => parameter.ToParameterFile(new StringWriter(), ModelingLanguage.Zimpl));
+            Assert.StartsWith("volume has a row whose index value is empty or not in its set.", error.Message);
+        }
+
+        private class TableParameter : DataSourceParameter
+        {
+            private readonly System.Data.DataTable _table;
+            public TableParameter(System.Data.DataTable table) : base(null, "volume", null, "Volume per period", true, 0, false, 2) { _table = table; }
+            public override System.Data.DataColumnCollection Columns => _table.Columns;
+            public override string GetValue(object[] row) => formatValue(row[2]);
+            public override IEnumerator<object[]> GetEnumerator() => _table.Rows.Cast<System.Data.DataRow>().Select(r => r.ItemArray).GetEnumerator();
+        }
+
         // Generate treatment programs (the treatment program generator UI's command, as a user runs it: the price list question
         // answered Yes, the result dialog's name and horizon, OK) for one spruce stand of a
         // project made through File › New: the new strategic simulation holds the unit and its

@@ -599,10 +599,15 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.ModelHandli
                 valueSB.Append(";"); // add the end symbol to each parameter file
             }
 
-            // One malformed row keeps the whole buffer from being written.
+            // One malformed row keeps the whole buffer from being written, and the parameter
+            // fails with an error instead of leaving its file empty.
             if (isWellFormed)
             {
                 textWriter.Write(valueSB.ToString());
+            }
+            else
+            {
+                throw new ArgumentException(Name + " has a row whose index value is empty or not in its set.\n Preview the parameter, and check the datasource. ");
             }
             
             // With no values, a missing default is an error. Otherwise one row is written with the
