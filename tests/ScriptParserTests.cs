@@ -26,6 +26,17 @@ namespace PlanStart.Tests
         }
 
         [Fact]
+        public void NegationBindsTighterThanAProductAfterIt()
+        {
+            var tree = parse("a / -b * c");
+            Assert.Equal(Parser.Operation.Multiplication, tree.Operation);
+            var quotient = tree.Arguments[0];
+            Assert.Equal(Parser.Operation.Division, quotient.Operation);
+            Assert.Equal(Parser.Operation.Subtraction, quotient.Arguments[1].Operation);
+            Assert.Equal(Parser.Operation.QualifiedName, Assert.Single(quotient.Arguments[1].Arguments).Operation);
+        }
+
+        [Fact]
         public void NumberRightAfterAnOperatorKeepsItsDecimals()
         {
             var product = parse("b*2.5");

@@ -174,7 +174,9 @@ namespace Teldevex.Heureka.BaseLayer.Script {
 			SyntaxTree snippet = new SyntaxTree();
 			snippet.Row = token.Row;
 			snippet.Column = token.Column;
-			BindingDescription binding = _tokenBinding[token.Token];
+			// A prefix sign takes its operand at the power of a product, so it binds tighter than any
+			// arithmetic after it: "-a * b" is (-a) * b and "a / -b * c" is (a / -b) * c.
+			BindingDescription binding = _tokenBinding[Lexer.Token.Multiply];
 			switch (token.Token) {
 				case Lexer.Token.Name:
 					snippet.Operation = Operation.QualifiedName;
