@@ -94,6 +94,27 @@ namespace PlanStart.Tests
         }
 
         /// <summary>
+        /// A basal area given in m2 per m2 is read per hectare, as the register holds it: 0.0016 m2/m2
+        /// is 16 m2/ha.
+        /// </summary>
+        [Fact]
+        public void StandRegisterXml_BasalAreaInSquareMetresPerSquareMetreIsReadPerHectare()
+        {
+            var target = new dsForest();
+            using (var db = DBFactory.GetDB(NewForestDb()))
+            {
+                db.Open();
+                db.BuildDbAdapter(null, "SELECT * FROM STANDOBJECTLAYER WHERE 1 = 0").Fill(target);
+            }
+            var file = Path.Combine(Path.GetTempPath(), $"planstart-imports-{Guid.NewGuid():N}.xml");
+            File.WriteAllText(file, File.ReadAllText(Path.Combine(Data, "standregister.xml"))
+                .Replace("<result uom=\"m2ha\">16</result>", "<result uom=\"m2m2\">0.0016</result>"));
+            var stand = new StandRegisterXMLParser(target).CreateImportFormat(file).Select(r => r.Item2.Split(';'))
+                .Single(r => r[(int)StandRegisterImportFileFieldV3.StandId] == "2");
+            Assert.Equal(16, double.Parse(stand[(int)StandRegisterImportFileFieldV3.BasalArea], System.Globalization.CultureInfo.InvariantCulture), 3);
+        }
+
+        /// <summary>
         /// kNN estimates become stand register rows whose every column names a register field; a
         /// row without an area is left out.
         /// </summary>

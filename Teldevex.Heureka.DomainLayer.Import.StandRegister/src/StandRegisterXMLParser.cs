@@ -728,7 +728,8 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                             }
                             else if (quantity.uom == UoM.m2m2)
                             {
-                                basalArea = getQuantityValue(o, UoM.m2m2);
+                                // m2 per m2 times the 10000 m2 of a hectare gives m2 per ha.
+                                basalArea = getQuantityValue(o, UoM.m2m2) * 10000;
                             }
                         });
 
