@@ -781,6 +781,33 @@ namespace PlanStart.Tests
         }
 
         /// <summary>
+        /// A population of the whole stand beside the main one in the split compartment becomes an
+        /// overstorey layer of stand 1 and, a stand object of its own, of its nature conservation part.
+        /// </summary>
+        [Fact]
+        public void StandRegisterXml_TheLayerOfASplitStandIsCopiedOntoItsNatureConservationPart()
+        {
+            var xml = System.IO.File.ReadAllText(Path.Combine(ImportsTests.Data, "standregister.xml"));
+            var file = File("layers.xml", xml.Insert(xml.IndexOf("<characterising>"), "<object><Object_Population gml:id=\"c1obs\"><treeLayer>obs</treeLayer>"
+                + "<treeSpecies>E2_1_1</treeSpecies><obs><ObsP_MeanDiameter><result uom=\"cm\">30</result></ObsP_MeanDiameter></obs>"
+                + "<obs><ObsP_StandBasalArea><result uom=\"m2ha\">4</result></ObsP_StandBasalArea></obs></Object_Population></object>"));
+            NewProject("xml");
+            Run<Teldevex.Heureka.DomainLayer.Import.StandRegister.UI.ImportStandRegisterDialog>("External data", "_importStandRegisterToolStripMenuItem", d =>
+            {
+                Named<TextBox>(d, "_standRegisterPathTextBox").Text = file;
+                Named<TextBox>(d, "_standRegisterDescriptionTextBox").Text = "Testskogen";
+                Press(d, "_okButton");
+            }, text => text.Contains("management class") ? "No" : "Yes|OK");
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors.Concat(_boxes)));
+            using (var db = ForestDb.CreateForestContext())
+            {
+                var stands = db.StandObjects.ToList();
+                Assert.Equal(new[] { "1", "1_NC" }, stands.Where(o => o.Layer == (int)Teldevex.Heureka.DomainLayer.CommonForestModels.TreeLayerTypeCode.OverstoreyLayer)
+                    .Select(o => stands.Single(p => p.StandObjectGuid == o.ParentStandObjectGuid).StandId.Trim()).OrderBy(x => x));
+            }
+        }
+
+        /// <summary>
         /// The common application layer's stand register and map import (the map's buffer zone result opens the dialog as
         /// here): the register's stands are simulated under a new area named as the register, and the
         /// shapefile's polygons become the outlines of the stands their StandId names; one naming no

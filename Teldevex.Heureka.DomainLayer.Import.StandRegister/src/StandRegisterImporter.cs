@@ -858,13 +858,13 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
                // what the next test relies on.
                LineData ncParentLine = splitNcLines.FirstOrDefault(l => getLineStandId(l.LineStand) == parentIdIfNC);
                // An overstorey or nature conservation layer of a stand that was split is
-               // duplicated onto the "_NC" stand. The copy is taken after columns 3–6 were
-               // blanked, so it carries no area either.
+               // duplicated onto the "_NC" stand, as a stand object with a new guid. The copy is
+               // taken after columns 3–6 were blanked, so it carries no area either.
                if (lineData.IsAdditionalLayer && _createSeparateStandsForNC && ncParentLine.LineStand != null)
                {
                   string[] ncLine = copyStringArray(lineStand);
                   ncLine[2] = ncStandId;
-                  splitOverstoreyLines.Add(new LineData(lineData.LineNo, lineData.StandObjectGuid, ncLine, false, true, true));
+                  splitOverstoreyLines.Add(new LineData(lineData.LineNo, Guid.Empty, ncLine, false, true, true));
                }
 
                // A code that does not parse, is not positive, or is not a defined
