@@ -423,6 +423,20 @@ namespace PlanStart.Tests
             Assert.Equal((biomass.StemBiomassAllSpecies + biomass.BarkBiomassAllSpecies) / unit.GetBefore(0).Volume, biomass.WoodDensityTrees.Value, 6);
         }
 
+        // Biomass: no wood density is given for a stand under 3 m3sk/ha or with a sapling plot.
+        [Fact]
+        public void TheWoodDensityOfTheTreesIsNotGivenUnderThreeCubicMetresNorWithASaplingPlot()
+        {
+            var (_, sparse) = spruceStand(14, 0.02);
+            Assert.InRange(sparse.GetBefore(0).Volume, 0.01, 3);
+            Assert.Null(new Teldevex.Heureka.DomainLayer.Biomass.BiomassData(sparse, 0, true).WoodDensityTrees);
+            var (_, unit) = spruceStand(14, 2);
+            unit.PredictionUnits[0].Before.PlotType = PlotTypes.Saplings;
+            unit.UpdateBefore();
+            Assert.True(unit.GetBefore(0).Volume > 3);
+            Assert.Null(new Teldevex.Heureka.DomainLayer.Biomass.BiomassData(unit, 0, true).WoodDensityTrees);
+        }
+
         private class RecreationShares : Teldevex.Heureka.DomainLayer.EcosystemServices.RecreationModelLindHagen
         {
             public double Leaf => PropLeaf;

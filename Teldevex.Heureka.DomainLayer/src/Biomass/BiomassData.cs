@@ -207,9 +207,9 @@ public class BiomassData : ICloneable {
         PlotTypes plotType = data.PlotTypes;
         // stemBark is stem mass including bark; the density divides it by volume.
         double stemBark = _biomass[(int)BiomassType.Stem].GetTotal() + _biomass[(int)BiomassType.Bark].GetTotal();
-        // Null when there is no volume or no stem and bark mass, which avoids dividing by zero and
-        // marks the value as absent.
-        _woodDensityTrees = (totalVolume > 0 && stemBark > 0.0) ? stemBark / totalVolume : (double?)null;
+        // Null on a stand with a sapling plot, under 3 m3sk/ha or with no stem and bark mass, which
+        // avoids dividing by zero and marks the value as absent.
+        _woodDensityTrees = ((plotType & PlotTypes.Saplings) == 0 && totalVolume >= 3 && stemBark > 0.0) ? stemBark / totalVolume : (double?)null;
     }
     #endregion
 
