@@ -440,6 +440,23 @@ namespace PlanStart.Tests
         private class RecreationShares : Teldevex.Heureka.DomainLayer.EcosystemServices.RecreationModelLindHagen
         {
             public double Leaf => PropLeaf;
+            public int Residues => (int)CuttingRest;
+        }
+
+        // Recreation: a cleaning leaves harvest residues although another treatment follows it in
+        // its period: high right after it, low a period on.
+        [Fact]
+        public void ACleaningLeavesHarvestResiduesAlsoWhenAnotherTreatmentFollowsItInItsPeriod()
+        {
+            var (_, unit) = spruceStand(14, 2);
+            var model = new RecreationShares();
+            foreach (var (period, after, level) in new[] { (0, true, 2), (-1, false, 1) })
+            {
+                unit.Treatments.Add(period, new Treatment(TreatmentType.Cleaning, 1, new Treatment.CleaningTreatmentDetails(new SpeciesCollection(), 0, 0)));
+                unit.Treatments.Add(period, new Treatment(TreatmentType.Pruning, 2));
+                model.Calculate(unit, 0, !after, unit.GetResults());
+                Assert.Equal(level, model.Residues);
+            }
         }
 
         // Recreation: a stand with a sapling plot takes its broadleaf share, as its pine and spruce

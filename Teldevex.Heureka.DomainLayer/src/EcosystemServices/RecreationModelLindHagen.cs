@@ -418,10 +418,9 @@ namespace Teldevex.Heureka.DomainLayer.EcosystemServices
                             residueExtracted = treatment.CuttingDetails.HarvestResiduesExtracted;
                     }
 
-                    // Overwritten for each treatment, so only the last treatment in the list
-                    // decides isCleaning; the flags for the earlier periods below are also
-                    // overwritten on each loop.
-                    isCleaning = treatment.TreatmentType == TreatmentType.Cleaning;
+                    // Kept once set, so a cleaning counts although other treatments follow it in
+                    // the list, as do the flags for the earlier periods below.
+                    isCleaning |= treatment.TreatmentType == TreatmentType.Cleaning;
 
                     if (TreatmentCollection.IsOfTreatmentType(treatment.TreatmentType,
                         TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees))
@@ -436,18 +435,18 @@ namespace Teldevex.Heureka.DomainLayer.EcosystemServices
 
             foreach (var treatment in treatmentsT_1)
             {
-                isThinningLastPeriod = TreatmentCollection.IsOfTreatmentType(treatment.TreatmentType, TreatmentType.Thinning | TreatmentType.Selection, TreatmentType.OtherFelling);
-                isCleaningLastPeriod = treatment.TreatmentType == TreatmentType.Cleaning;
-                isFinalFellingLastPeriod = TreatmentCollection.IsOfTreatmentType(treatment.TreatmentType, TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees);
+                isThinningLastPeriod |= TreatmentCollection.IsOfTreatmentType(treatment.TreatmentType, TreatmentType.Thinning | TreatmentType.Selection, TreatmentType.OtherFelling);
+                isCleaningLastPeriod |= treatment.TreatmentType == TreatmentType.Cleaning;
+                isFinalFellingLastPeriod |= TreatmentCollection.IsOfTreatmentType(treatment.TreatmentType, TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees);
                 if ((isThinningLastPeriod || isCleaningLastPeriod || isFinalFellingLastPeriod) && !residueExtractedLastPeriod && treatment.CuttingDetails != null)
                     residueExtractedLastPeriod = treatment.CuttingDetails.HarvestResiduesExtracted;
             }
 
             foreach (var treatment in treatmentsT_2)
             {
-                isThinning2yftl = TreatmentCollection.IsOfTreatmentType(treatment.TreatmentType, TreatmentType.Thinning | TreatmentType.Selection, TreatmentType.OtherFelling);
-                isCleaning2yftl = treatment.TreatmentType == TreatmentType.Cleaning;
-                isFinalFelling2yftl = TreatmentCollection.IsOfTreatmentType(treatment.TreatmentType, TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees);
+                isThinning2yftl |= TreatmentCollection.IsOfTreatmentType(treatment.TreatmentType, TreatmentType.Thinning | TreatmentType.Selection, TreatmentType.OtherFelling);
+                isCleaning2yftl |= treatment.TreatmentType == TreatmentType.Cleaning;
+                isFinalFelling2yftl |= TreatmentCollection.IsOfTreatmentType(treatment.TreatmentType, TreatmentType.FinalFelling | TreatmentType.FinalFellingSeedTrees);
             }
             // No harvest residues extracted = no cutting - (default).
             if (isThinning || isCleaning || isFinalFelling
