@@ -148,6 +148,34 @@ namespace PlanStart.Tests
             Assert.False(float.IsNaN(plot.Trees.Single().HeightGrowth));
         }
 
+        // The Elfving sapling height growth calibrates each species against its likely crop trees: a
+        // species with no likely crop tree keeps its saplings' own growth.
+        [Fact]
+        public void SaplingsWithNoCropTreeProbabilityKeepTheirHeightGrowthUnderCalibration()
+        {
+            var (engine, unit) = spruceStand(14, 10);
+            var plot = unit.PredictionUnits[0];
+            plot.Trees.Clear();
+            plot.Trees.Add(Tree.CreateTree(plot, SpeciesGroupCode.Spruce, 0.5, 100, TreeType.Sapling, TreeCategoryType.Sapling, height: 20f, databaseOrigin: true));
+            engine.Initialize(unit);
+            var sapling = plot.Trees.Single();
+            sapling.AgeTotal = 8;
+            var table = (TreatmentModelControlTable)engine.ISetting.GetControlTable(typeof(TreatmentModelControlTable), true);
+            var specification = table.GetRegenerationSpecificationForTreatmentUnit(unit);
+            Func<bool, float> growth = calibrate =>
+            {
+                table.CalibrateSaplingHeightGrowth = calibrate;
+                var model = (Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand.ISaplingHeightGrowth)Activator.CreateInstance(
+                    typeof(TreatmentUnitEngine).Assembly.GetType("Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand.SaplingHeightGrowthElfving"),
+                    BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { table }, null);
+                model.AssignSaplingHeightGrowth(plot, specification);
+                return sapling.HeightGrowth;
+            };
+            float own = growth(false);
+            sapling.CropTreeProbablity = 0;
+            Assert.Equal(own, growth(true));
+        }
+
         // Site index
 
         // The site index equations on mesic soil: a species that is neither pine nor spruce takes

@@ -325,12 +325,12 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.YoungStand
             var mHDiff = new double[_speciesLength];
             for (int i = 0; i < _speciesLength; i++)
             {
-                // Species with no weighted stems get a mean of 0, so their difference equals the
-                // full predicted mean in dm.
+                // Species with no weighted stems have no mean to calibrate, so their difference
+                // stays 0.
                 heightSum[i] = stemSum[i] > 0 ? heightSum[i] / stemSum[i] : 0;
                 // End mean heights are in m, so they are multiplied by 10 to compare with the dm
                 // sapling heights. The difference shifts every sapling of that species equally.
-                mHDiff[i] = 10 * (meanHeightEnd[i]) - heightSum[i];
+                mHDiff[i] = stemSum[i] > 0 ? 10 * (meanHeightEnd[i]) - heightSum[i] : 0;
             }
 
             foreach (var plant in plants)
