@@ -20,9 +20,9 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.SiteIndexEquations {
         protected abstract double C { get; }
 
         public double GetHeight(double age, double height, double periodLength) {
-            // Despite its name, hCurrent holds the age, and hNext is the age at the end of the
-            // period.
-            double hCurrent = age;
+            // Despite its name, hCurrent holds the age (as the species adjusts it), and hNext is
+            // the age at the end of the period.
+            double hCurrent = GetAdjustedAge(age);
 
             // cm -> dm
             double htot = height * 0.1;
@@ -48,7 +48,7 @@ namespace Teldevex.Heureka.DomainLayer.ProductionModel.SiteIndexEquations {
         }
 
         /// <summary>
-        /// The spruce override shifts age by 3, but GetHeight does not call this method.
+        /// The age GetHeight projects from; the spruce override shifts it by 3.
         /// </summary>
         protected virtual double GetAdjustedAge(double age) {
             return age;
