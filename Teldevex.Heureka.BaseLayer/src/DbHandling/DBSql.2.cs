@@ -20,6 +20,8 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
         private bool _invalidPassword = false;
         private const int ConnectionTimeout = 10;
         private bool? _connectionValid;
+        // The check that set _connectionValid: the server alone (master) or the named database.
+        private bool _connectionValidEmptyDatabaseName;
         private string _decryptedConnectionString;
 
         #endregion Private Fields
@@ -48,8 +50,10 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
         /// <returns>True = valid connection, False = not valid connection</returns>
         public override bool IsConnectionValid(bool emptyDatabaseName)
         {
-            if (_connectionValid.HasValue)
-                return _connectionValid.Value;
+            // Only a connection made by the same check is reused; a failed one is tried again.
+            if (_connectionValid == true && _connectionValidEmptyDatabaseName == emptyDatabaseName)
+                return true;
+            _connectionValidEmptyDatabaseName = emptyDatabaseName;
 
             if (!base.IsConnectionValid(emptyDatabaseName))
             {

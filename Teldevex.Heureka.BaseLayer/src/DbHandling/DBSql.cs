@@ -18,6 +18,8 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
         bool _invalidPassword;
         const int ConnectionTimeout = 10;
         bool? _connectionValid;
+        // The check that set _connectionValid: the server alone (master) or the named database.
+        bool _connectionValidEmptyDatabaseName;
         private DbBuilderSqlServer _builder;
         private string _decryptedConnectionString;
 
@@ -33,10 +35,12 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
 
         public override bool IsConnectionValid(bool emptyDatabaseName)
         {
-            if (_connectionValid.HasValue)
+            // Only a connection made by the same check is reused; a failed one is tried again.
+            if (_connectionValid == true && _connectionValidEmptyDatabaseName == emptyDatabaseName)
             {
-                return _connectionValid.Value;
+                return true;
             }
+            _connectionValidEmptyDatabaseName = emptyDatabaseName;
             if (!base.IsConnectionValid(emptyDatabaseName))
             {
                 _connectionValid = false;
