@@ -324,8 +324,9 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
         }
 
         /// <summary>
-        /// Only the type, UNIQUE and NOT NULL are carried over. A default defined on the DataTable
-        /// column is not written here.
+        /// Only the type and NOT NULL are carried over: ALTER COLUMN takes no UNIQUE, and the
+        /// column's uniqueness is not changed. A default defined on the DataTable column is not
+        /// written here.
         /// </summary>
         private static string alterTableChangeColumnTypesToReal(DataTable dataTable, IEnumerable<DataColumn> cols)
         {
@@ -339,10 +340,6 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
                        col.ColumnName)
                 );
 
-                if (col.Unique)
-                {
-                    builder.Append(" UNIQUE");
-                }
                 if (!col.AllowDBNull)
                 {
                     builder.Append(" NOT NULL");
