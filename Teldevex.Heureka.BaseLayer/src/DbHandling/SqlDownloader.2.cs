@@ -96,8 +96,9 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
 
             _tempPath = Path.Combine(Path.GetTempPath(), Path.GetFileName(downloadUrl));
 
-            // An earlier file with the same name is reused without checking it is complete; both
-            // events fire synchronously on the calling thread.
+            // An earlier file with the same name is a finished download, as a download runs under a
+            // partial name until it has finished; it is reused, and both events fire synchronously
+            // on the calling thread.
             if (File.Exists(_tempPath))
             {
                 var length = new FileInfo(_tempPath).Length;
@@ -110,10 +111,11 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
                 return;
             }
 
+            _tempPath += ".part";
             _client.DownloadProgressChanged += ClientOnDownloadProgressChanged;
             _client.DownloadFileCompleted += ClientOnDownloadFileCompleted;
             // Completion also fires on error or cancel; DownloadComplete is raised only on
-            // success.
+            // success, after the partial file is renamed to the installer's name.
             _client.DownloadFileAsync(new Uri(downloadUrl), _tempPath);
         }
 
@@ -143,6 +145,9 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
         {
             if (asyncCompletedEventArgs.Error != null && !asyncCompletedEventArgs.Cancelled) DeleteFile();
             if (asyncCompletedEventArgs.Cancelled || asyncCompletedEventArgs.Error != null) return;
+            string partPath = _tempPath;
+            _tempPath = Path.ChangeExtension(partPath, null);
+            File.Move(partPath, _tempPath);
             onDownloadComplete();
         }
 

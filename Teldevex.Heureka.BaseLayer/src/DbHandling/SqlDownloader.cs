@@ -68,7 +68,8 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling {
 				return;
 			}
 
-			//Start downloading asynchronously
+			//Start downloading asynchronously, under a partial name that is renamed when the download has finished
+			_tempPath += ".part";
 			_client.DownloadProgressChanged += ClientOnDownloadProgressChanged;
 			_client.DownloadFileCompleted += ClientOnDownloadFileCompleted;
 			_client.DownloadFileAsync(new Uri(downloadUrl), _tempPath);
@@ -90,6 +91,9 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling {
 				}
 				return;
 			}
+			string partPath = _tempPath;
+			_tempPath = Path.ChangeExtension(partPath, null);
+			File.Move(partPath, _tempPath);
 			onDownloadComplete();
 		}
 
