@@ -48,7 +48,8 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
         private bool _changingConnectionString;
         /// <summary>
         /// One source per validation run. Each new run in validateConnectionAsync cancels and
-        /// disposes the previous one, so only the latest edit's delays and list refresh go on.
+        /// disposes the previous one, so only the latest edit's delays and list refresh go on. A
+        /// run uses only the token of its own source, read before the source is shared here.
         /// </summary>
         private CancellationTokenSource _cts;
         /// <summary>
@@ -784,16 +785,18 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
         private async Task validateConnectionAsync()
         {
             // Replaces the shared source, then cancels the previous run's token so its polling
-            // loop stops waiting.
-            var oldCts = Interlocked.Exchange(ref _cts, new CancellationTokenSource());
+            // loop stops waiting. This run keeps its own token, so a later run cancels it.
+            var cts = new CancellationTokenSource();
+            var token = cts.Token;
+            var oldCts = Interlocked.Exchange(ref _cts, cts);
             oldCts?.Cancel();
             oldCts?.Dispose();
 
             // this serves two purposes: update connection status and update drop again if needed
             if (_dbConfig.ServerStatus == ConnectionStatus.Unvalidated)
             {
-                await validateServerInputAsync();
-                await Task.Run(updateDatabaseNameComboBoxAsync, _cts.Token);
+                await validateServerInputAsync(token);
+                await Task.Run(updateDatabaseNameComboBoxAsync, token);
             }
 
             BeginInvoke(new Action(() =>
@@ -812,15 +815,15 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
                 }
             }));
             if (_dbConfig.DatabaseStatus == ConnectionStatus.Unvalidated)
-                await validateDatabaseInputAsync();
+                await validateDatabaseInputAsync(token);
         }
 
-        private async Task validateServerInputAsync()
+        private async Task validateServerInputAsync(CancellationToken token)
         {
             Task<ConnectionStatus> validateServerTask = null;
             try
             {
-                validateServerTask = Task.Run(isServerValid, _cts.Token);
+                validateServerTask = Task.Run(isServerValid, token);
 
                 var maxTime = 5000;
                 var timeStep = 200;
@@ -836,7 +839,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
 
                     if (t >= timeStep)
                         reportValidationProgress(100 * t / maxTime);
-                    await Task.Delay(timeStep, _cts.Token);
+                    await Task.Delay(timeStep, token);
 
                     // Runs once, after about 400 ms. The status is normally still Unvalidated at
                     // that point, so the database box is disabled while a slow check is in
@@ -844,7 +847,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
                     if (t == timeStep)
                         BeginInvoke(new Action(() => enableDatabaseName(_dbConfig.ServerStatus == ConnectionStatus.Valid)));
 
-                    _cts.Token.ThrowIfCancellationRequested();
+                    token.ThrowIfCancellationRequested();
                 }
 
                 // The background check is not stopped here. The timeout is caught by the general
@@ -878,7 +881,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
         private void reportValidationProgress(int percentage)
             => ValidationProgressChanged?.Invoke(this, Math.Clamp(percentage, 0, 100));
 
-        private async Task validateDatabaseInputAsync()
+        private async Task validateDatabaseInputAsync(CancellationToken token)
         {
             // A bad name sets NameError, and LastDbValidationError keeps the pipeline's message
             // for the tooltip. The database is never queried then.
@@ -890,7 +893,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
 
             // DbExists runs on a pool thread. False gives ValidButNotFound, which DatabaseIsValid
             // still accepts.
-            _dbConfig.DatabaseStatus = await Task.Run(DbExists, _cts.Token)
+            _dbConfig.DatabaseStatus = await Task.Run(DbExists, token)
                 ? ConnectionStatus.Valid
                 : ConnectionStatus.ValidButNotFound;
         }
