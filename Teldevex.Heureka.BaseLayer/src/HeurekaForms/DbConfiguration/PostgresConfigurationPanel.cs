@@ -780,15 +780,17 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
         /// </summary>
         private async Task validateConnectionAsync()
         {
-            var oldCts = Interlocked.Exchange(ref _cts, new CancellationTokenSource());
+            var cts = new CancellationTokenSource();
+            var token = cts.Token;
+            var oldCts = Interlocked.Exchange(ref _cts, cts);
             oldCts?.Cancel();
             oldCts?.Dispose();
 
             if (_dbConfig.ServerStatus == ConnectionStatus.Unvalidated)
             {
-                await validateServerInputAsync();
+                await validateServerInputAsync(token);
 
-                await Task.Run(updateDatabaseNameComboBoxAsync, _cts.Token);
+                await Task.Run(updateDatabaseNameComboBoxAsync, token);
             }
 
             // Runs after every round, so the database box follows the server status even when the
@@ -796,7 +798,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
             BeginInvoke(() => toggleDatabaseComboBox(_dbConfig.ServerStatus == ConnectionStatus.Valid));
 
             if (_dbConfig.DatabaseStatus == ConnectionStatus.Unvalidated)
-                await validateDatabaseInputAsync();
+                await validateDatabaseInputAsync(token);
         }
 
         /// <summary>
@@ -805,12 +807,12 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
         /// a TimeoutException, which the general catch turns into Invalid with that message. The
         /// timeout only stops the waiting, while isServerValid itself keeps running.
         /// </summary>
-        private async Task validateServerInputAsync()
+        private async Task validateServerInputAsync(CancellationToken token)
         {
             Task<ConnectionStatus> validateServerTask = null;
             try
             {
-                validateServerTask = Task.Run(isServerValid, _cts.Token);
+                validateServerTask = Task.Run(isServerValid, token);
                 const int maxTime = 5000;
                 const int timeStep = 200;
                 for (int t = 0; t < maxTime; t += timeStep)
@@ -819,11 +821,11 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
                         break;
                     if (t >= timeStep)
                         reportValidationProgress(100 * t / maxTime);
-                    await Task.Delay(timeStep, _cts.Token);
+                    await Task.Delay(timeStep, token);
                     // This runs once, after the first wait, so the database box reflects the
                     // current server status while the check is still in progress.
                     if (t == timeStep) BeginInvoke(() => toggleDatabaseComboBox(_dbConfig.ServerStatus == ConnectionStatus.Valid));
-                    _cts.Token.ThrowIfCancellationRequested();
+                    token.ThrowIfCancellationRequested();
                 }
 
                 if (!validateServerTask.IsCompleted)
@@ -860,7 +862,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
         /// A name that fails the pipeline gives NameError without contacting the server. Otherwise
         /// DbExists runs on a pool thread: true gives Valid, false gives ValidButNotFound.
         /// </summary>
-        private async Task validateDatabaseInputAsync()
+        private async Task validateDatabaseInputAsync(CancellationToken token)
         {
             if (!isSourceNameValid(_dbConfig.DatabaseName, _databaseValidator))
             {
@@ -868,7 +870,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
                 return;
             }
 
-            _dbConfig.DatabaseStatus = await Task.Run(DbExists, _cts.Token) ? ConnectionStatus.Valid : ConnectionStatus.ValidButNotFound;
+            _dbConfig.DatabaseStatus = await Task.Run(DbExists, token) ? ConnectionStatus.Valid : ConnectionStatus.ValidButNotFound;
         }
 
         /// <summary>
