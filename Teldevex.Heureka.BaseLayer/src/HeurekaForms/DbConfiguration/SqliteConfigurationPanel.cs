@@ -543,18 +543,20 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
 
         private async Task validateConnectionAsync()
         {
-            var oldCts = Interlocked.Exchange(ref _cts, new CancellationTokenSource());
+            var cts = new CancellationTokenSource();
+            var token = cts.Token;
+            var oldCts = Interlocked.Exchange(ref _cts, cts);
             oldCts?.Cancel();
             oldCts?.Dispose();
 
             // The token only keeps queued work from starting; work already running is not
             // interrupted.
-            await Task.Run(updateDatabaseNameComboBoxAsync, _cts.Token);
+            await Task.Run(updateDatabaseNameComboBoxAsync, token);
 
             // Full validation runs only when the status still holds the enum's default value.
             if (_dbConfig.DatabaseStatus == default(ConnectionStatus))
             {
-                await validateDatabaseInputAsync();
+                await validateDatabaseInputAsync(token);
             }
         }
 
@@ -564,7 +566,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
             ValidationProgressChanged?.Invoke(this, Math.Clamp(percentage, min: 0, max: 100));
         }
 
-        private async Task validateDatabaseInputAsync()
+        private async Task validateDatabaseInputAsync(CancellationToken token)
         {
             // The name rules run first, and a failure sets NameError without touching the file
             // system.
@@ -575,7 +577,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
             }
 
             // A missing file gives ValidButNotFound, which DatabaseIsValid still accepts.
-            _dbConfig.DatabaseStatus = (await Task.Run(DbExists, _cts.Token))
+            _dbConfig.DatabaseStatus = (await Task.Run(DbExists, token))
                 ? ConnectionStatus.Valid
                 : ConnectionStatus.ValidButNotFound;
         }
@@ -674,7 +676,7 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
             // subscribers are notified.
             if (!radioButton.Checked)
             {
-                await validateDatabaseInputAsync();
+                await validateDatabaseInputAsync(_cts.Token);
             }
 
             // Raised explicitly because the status setter stays silent when the status value does
