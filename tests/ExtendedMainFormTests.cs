@@ -161,6 +161,17 @@ namespace PlanStart.Tests
             Assert.True(stillOpen);
         }
 
+        // Data management › Impute, as the other items that work on the forest database, can be clicked only
+        // once a project with one is open.
+        [Fact]
+        public void ImputeIsOfferedOnlyOnceAProjectHasAForestDatabase()
+        {
+            var impute = leaves(Menu("Data management")).Single(i => i.Name == "_imputeToolStripMenuItem");
+            Assert.False(impute.Enabled);
+            NewProject("North");
+            Assert.True(impute.Enabled);
+        }
+
         // File › New Default Project..., under File › New, is there to click.
         [Fact]
         public void TheFileMenuOffersNewDefaultProjectUnderNew()

@@ -502,6 +502,7 @@ namespace Teldevex.Heureka.ApplicationLayer.Common
             // Sample design is forced visible on every refresh, whatever its state was before.
             _sampleDesignToolStripMenuItem.Visible = true;
             _registerTreedataToolStripMenuItem.Enabled = threadSafe;
+            _imputeToolStripMenuItem.Enabled = threadSafe;
             _treatmentProposalToolStrip.Enabled = threadSafe;
             _importTreatmentProposalToolStrip.Enabled = threadSafe;
             _editTreatmentProposalToolStrip.Enabled = threadSafe;
