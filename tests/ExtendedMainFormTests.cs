@@ -172,6 +172,54 @@ namespace PlanStart.Tests
             Assert.True(impute.Enabled);
         }
 
+        // Data management › Select databases, another SQLite file opened as the forest database, then the
+        // dialog closed through its title bar: the project keeps its own forest database, as with Cancel.
+        [Fact]
+        public void ClosingTheSelectDialogThroughItsTitleBarKeepsTheProjectsDatabases()
+        {
+            var project = NewProject("North");
+            var area = project.GetItem<Teldevex.Heureka.DomainLayer.Forest.AnalysisArea>();
+            string before = area.ForestDb.ConnectionString, other = Path.Combine(Folder, "Other.db");
+            File.Copy(new Microsoft.Data.Sqlite.SqliteConnectionStringBuilder(before).DataSource, other);
+            bool clicked = false, chosen = false;
+            Step = () =>
+            {
+                var dbs = Open<Teldevex.Heureka.DomainLayer.ProjectHandling.UI.SelectDatabasesDialog>();
+                var select = Open<Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration.SelectDbDialog>();
+                if (select != null && !chosen)
+                {
+                    var choice = Find<RadioButton>(select).Single(r => r.Name == "_openExistingDatabase");
+                    if (!choice.Checked)
+                        Post(select, () => choice.Checked = true);
+                    else if (!select.ConnectionString.Contains(other))
+                        Post(select, () => panel(select).SetConnection(Teldevex.Heureka.BaseLayer.Database.Common.DbConnectionStringBuilder.Sqlite(other)));
+                    else if (panel(select).DatabaseIsValid)
+                    {
+                        chosen = true;
+                        Post(select, () => Find<Button>(select).Single(b => b.Name == "btnOk").PerformClick());
+                    }
+                }
+                else if (select == null && dbs != null && chosen && area.ForestDb.ConnectionString.Contains(other))
+                {
+                    Post(dbs, () => dbs.Close());
+                    return true;
+                }
+                else if (select == null && dbs != null && !clicked)
+                {
+                    clicked = true;
+                    var link = Find<LinkLabel>(dbs).Single(l => l.Name == "selectForestDbLinkLabel");
+                    Post(dbs, () => typeof(LinkLabel).GetMethod("OnLinkClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                        .Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) }));
+                }
+                return false;
+            };
+            Click(Menu("Data management"), "_selectDatabasesToolStripMenuItem");
+            Step = null;
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.True(chosen);
+            Assert.Equal(before, area.ForestDb.ConnectionString);
+        }
+
         // File › New Default Project..., under File › New, is there to click.
         [Fact]
         public void TheFileMenuOffersNewDefaultProjectUnderNew()

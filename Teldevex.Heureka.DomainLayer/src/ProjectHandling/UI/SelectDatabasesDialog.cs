@@ -14,7 +14,8 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
 {
     /// <summary>
     /// Picks the forest and result databases. Edits go straight into the project's configuration
-    /// objects, so Cancel writes back the connection strings captured at construction.
+    /// objects, so Cancel, or any other close than OK, writes back the connection strings
+    /// captured at construction.
     /// </summary>
     public class SelectDatabasesDialog : HeurekaForm
     {
@@ -74,6 +75,18 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
             // The designer also gives cancelButton DialogResult.Cancel. Setting it here closes the
             // dialog after the restore.
             DialogResult = DialogResult.Cancel;
+        }
+
+        /// <summary>
+        /// The title-bar close leaves the dialog with Cancel too, so it restores as the Cancel
+        /// button does; after that button the restore finds the captured strings in place.
+        /// </summary>
+        private void SelectDatabasesDialog_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            if (DialogResult != DialogResult.OK)
+            {
+                cancelButton_Click(sender, e);
+            }
         }
 
         private void okButton_Click(object sender, EventArgs e)
@@ -184,6 +197,7 @@ namespace Teldevex.Heureka.DomainLayer.ProjectHandling.UI
             this.Style = Crownwood.DotNetMagic.Common.VisualStyle.Plain;
             this.HelpButtonClicked += new CancelEventHandler(this.helpButtonClicked);
             this.Load += new EventHandler(this.SelectDatabasesDialog_Load);
+            this.FormClosing += new FormClosingEventHandler(this.SelectDatabasesDialog_FormClosing);
             this.ResumeLayout(false);
         }
     }
