@@ -295,6 +295,23 @@ namespace PlanStart.Tests
             Assert.True(units.Columns.Contains("Period") && units.Columns.Contains("ResultGuid"));
         }
 
+        // A reader of one stand's results pivots it as a reader of all stands does: a row for each of its programs.
+        [Fact]
+        public void APivotedTableOfOneStandHasARowForEachOfItsPrograms()
+        {
+            var simulation = simulate(out _, out var configuration);
+            Guid unit;
+            int programs;
+            using (var db = configuration.TargetDb.CreateResultContext())
+            {
+                unit = db.Results.First().TreatmentUnitGuid;
+                programs = db.Results.Where(r => r.TreatmentUnitGuid == unit).Select(r => r.AlternativeNo).Distinct().Count();
+            }
+            var reader = new SimulationReader(simulation) { TreatmentUnitGuid = unit };
+            reader.AddProperty(typeof(ForestData).GetProperty("Volume"), null, TreatmentUnitResultType.Before);
+            Assert.Equal(programs, reader.GetPivotedDataTable(3, out _).Rows.Count);
+        }
+
         [Fact]
         public void AnAlternativesDetailsShowItsVolumeInEachPeriodAsTheResultDatabaseHoldsIt()
         {

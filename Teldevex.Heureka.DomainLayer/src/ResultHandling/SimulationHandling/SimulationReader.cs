@@ -797,8 +797,9 @@ public class SimulationReader : ResultReader
       UpdateDisplayNames(table, treatUnitMetadata);
     }
 
-    table.Columns.Remove("TreatmentUnitGuid"); // Just making sure we don't have unneccesary
-                                               // information in the table
+    // Just making sure we don't have unneccesary information in the table; a reader of one
+    // treatment unit has no such column (GetSingleTableColumns leaves it out).
+    if (!TreatmentUnitGuid.HasValue) table.Columns.Remove("TreatmentUnitGuid");
     return table;
   }
 
