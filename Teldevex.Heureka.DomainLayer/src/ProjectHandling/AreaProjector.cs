@@ -848,6 +848,11 @@ public class AreaProjector : ILongRunningOperation, IBackgroundOperation
             NCUnitsCreated = standRegisterEntity.NCUnitsCreated,
         };
 
+        var db = DbBulkOperation.Create(context);
+        // The database makes the register's ID on insert, so the register is written first and
+        // its alias and stand objects below take that ID.
+        db.SingleInsert(standRegisterEntityCopy);
+
         var standRegisterColumnAlias = standRegisterEntity.StandRegisterColumnAlias;
         if (standRegisterColumnAlias != null)
         {
@@ -886,10 +891,8 @@ public class AreaProjector : ILongRunningOperation, IBackgroundOperation
         // is inserted.
         writeNewStandObjectValues(standObjects, area);
 
-        var db = DbBulkOperation.Create(context);
-        // Insert order is register, alias, stand objects, then layers and shapes, so each parent
-        // row is written before its children.
-        db.SingleInsert(standRegisterEntityCopy);
+        // Insert order after the register is alias, stand objects, then layers and shapes, so each
+        // parent row is written before its children.
         db.SingleInsert(standRegisterEntityCopy.StandRegisterColumnAlias);
         db.BulkInsert(standRegisterEntityCopy.StandObjects);
         db.BulkInsert(standRegisterEntityCopy.StandObjects.SelectMany(so => so.StandObjectLayers));
