@@ -891,9 +891,12 @@ public class AreaProjector : ILongRunningOperation, IBackgroundOperation
         // is inserted.
         writeNewStandObjectValues(standObjects, area);
 
-        // Insert order after the register is alias, stand objects, then layers and shapes, so each
-        // parent row is written before its children.
-        db.SingleInsert(standRegisterEntityCopy.StandRegisterColumnAlias);
+        // Insert order after the register is alias (a register may have none), stand objects, then
+        // layers and shapes, so each parent row is written before its children.
+        if (standRegisterEntityCopy.StandRegisterColumnAlias != null)
+        {
+            db.SingleInsert(standRegisterEntityCopy.StandRegisterColumnAlias);
+        }
         db.BulkInsert(standRegisterEntityCopy.StandObjects);
         db.BulkInsert(standRegisterEntityCopy.StandObjects.SelectMany(so => so.StandObjectLayers));
         db.BulkInsert(standRegisterEntityCopy.StandObjects.SelectMany(so => so.Shapes));
@@ -1035,7 +1038,8 @@ public class AreaProjector : ILongRunningOperation, IBackgroundOperation
 
     /// <summary>
     /// Sets the stand object GUID on every shape and layer to the object's current GUID, so they
-    /// follow the object when inserted.
+    /// follow the object when inserted; each layer gets a new GUID of its own, as the source's
+    /// layers keep theirs.
     /// </summary>
     private static void adjustStandObjectChildren(StandObjectEntity standObject, Dictionary<Guid, Guid> standObjectRemapping)
     {
@@ -1049,6 +1053,7 @@ public class AreaProjector : ILongRunningOperation, IBackgroundOperation
         foreach (var layer in standObject.StandObjectLayers)
         {
             layer.StandObjectGuid = oldGuid;
+            layer.StandObjectLayerGuid = Guid.NewGuid();
         }
     }
 
