@@ -41,16 +41,17 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
     }
 
     /// <summary>
-    /// Values are consumed only for keys the collection knows, in the order of the array. Unknown
-    /// keys skip without using a value.
+    /// Each value belongs to the key at the same position. An unknown key is skipped together
+    /// with its value.
     /// </summary>
     protected EnumBoolCollectionBase(T[] keys, bool[] values) : this()
     {
       int valIndex = 0;
       foreach (T key in keys)
       {
+        bool value = values[valIndex++];
         if(_dictionary.ContainsKey(key))
-          _dictionary[key] = values[valIndex++];
+          _dictionary[key] = value;
       }
     }
 
