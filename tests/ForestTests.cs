@@ -98,6 +98,20 @@ namespace PlanStart.Tests
             Assert.Null(setAsideWithin(info, units[1]));
         }
 
+        // A row names the retention patch first and the stand it lies in second.
+        [Fact]
+        public void ARetentionPatchIsSetAsideWithinTheStandItLiesIn()
+        {
+            var info = newForestDb();
+            var units = addStands(info, "Patch", "Stand");
+
+            var importer = import(info, "Patch;Stand");
+
+            Assert.Equal(1, importer.NumberOfLinks);
+            Assert.Equal(units[1], setAsideWithin(info, units[0]));
+            Assert.Null(setAsideWithin(info, units[1]));
+        }
+
         [Fact]
         public void AStandRegisterRemovalCancelledAfterItsFirstStepLeavesTheDatabaseAsItWas()
         {
@@ -1259,7 +1273,7 @@ namespace PlanStart.Tests
         }
 
         [Fact]
-        public void RetentionPatchLinksAreWrittenToTheParentAndBadRowsAreListed()
+        public void RetentionPatchLinksAreWrittenToThePatchAndBadRowsAreListed()
         {
             var info = NewProject("Retention").GetItem<AnalysisArea>().ForestDb;
             var units = ForestTests.addStands(info, "A", "B", "C", "D");
@@ -1296,7 +1310,7 @@ namespace PlanStart.Tests
             Assert.Contains("Row 3: Stand with id X could not be found", messages[1]);
             Assert.Contains("Row 4: Parent and child can not be the same", messages[1]);
             Assert.Contains("Row 5: Incorrect format", messages[1]);
-            Assert.Equal(new Guid?[] { units[0], units[0], null }, units.Skip(1).Select(u => ForestTests.setAsideWithin(info, u)).ToArray());
+            Assert.Equal(new Guid?[] { units[2], null, null, null }, units.Select(u => ForestTests.setAsideWithin(info, u)).ToArray());
         }
     }
 }

@@ -107,14 +107,14 @@ namespace Teldevex.Heureka.DomainLayer.Forest
                                 else
                                 {
                                     // update stand with set aside reference
-                                    var rows = (dsForest.TreatmentUnitRow[])ds.TreatmentUnit.Select(string.Format("TreatmentUnitGuid = \'{0}\'", parentGUID));
-                                    // A parent that was not loaded, or matched more than once, is
+                                    var rows = (dsForest.TreatmentUnitRow[])ds.TreatmentUnit.Select(string.Format("TreatmentUnitGuid = \'{0}\'", childGUID));
+                                    // A child that was not loaded, or matched more than once, is
                                     // skipped silently without an error entry.
                                     if (rows.Count() == 1)
                                     {
-                                        // The link is stored on the parent row, pointing at the
-                                        // child patch it contains.
-                                        rows[0].SetAsideWithinTreatmentUnit = childGUID.Value;
+                                        // The link is stored on the child patch's row, pointing at
+                                        // the parent stand that contains it.
+                                        rows[0].SetAsideWithinTreatmentUnit = parentGUID.Value;
                                         NumberOfLinks++;
                                     }
                                 }

@@ -1,9 +1,9 @@
 /*
  * Reads a semicolon-separated text file of stand id pairs, child first and parent second, and
- * links each parent treatment unit to its child in the forest database. Each row's stands are
- * looked up by Description in an untracked query. Bad format, missing stands and self-links are
- * recorded in ErrorList, and the row is then skipped. Valid rows set the parent's
- * SetAsideWithinTreatmentUnit to the child's guid on cached entities, and one bulk update after
+ * links each child treatment unit (the retention patch) to its parent in the forest database.
+ * Each row's stands are looked up by Description in an untracked query. Bad format, missing
+ * stands and self-links are recorded in ErrorList, and the row is then skipped. Valid rows set the child's
+ * SetAsideWithinTreatmentUnit to the parent's guid on cached entities, and one bulk update after
  * the whole file writes them. An ambiguous id or any other exception aborts the import, sets
  * ImportException, resets NumberOfLinks and writes nothing.
  */
@@ -118,12 +118,12 @@ public class RetentionPatchLinkageImporter : ILongRunningOperation, IBackgroundO
                     continue;
                 }
 
-                // The parent is always cached by the lookup above. The cached, untracked entity is
-                // changed; if a parent appears in several rows, it is listed once for each row and
-                // the last child wins.
-                if (treatmentUnits.TryGetValue(parent.TreatmentUnitGuid, out var toUpdateStand))
+                // The child is always cached by the lookup above. The cached, untracked entity is
+                // changed; if a child appears in several rows, it is listed once for each row and
+                // the last parent wins.
+                if (treatmentUnits.TryGetValue(child.TreatmentUnitGuid, out var toUpdateStand))
                 {
-                    toUpdateStand.SetAsideWithinTreatmentUnit = child.TreatmentUnitGuid;
+                    toUpdateStand.SetAsideWithinTreatmentUnit = parent.TreatmentUnitGuid;
                     NumberOfLinks++;
                     updatesTreatmentUnits.Add(toUpdateStand);
                 }
