@@ -238,6 +238,29 @@ namespace PlanStart.Tests
             Assert.True(greater("DominantHeight", "Generation").Evaluate(20.5, (p, s) => 2));
             Assert.True(greater("Generation", "DominantHeight").Evaluate(3, (p, s) => 2.5));
         }
+
+        private class Plot
+        {
+            public double Height { get; set; }
+        }
+
+        // A stored domain condition on a property whose type the program no longer finds loads
+        // without its property.
+        [Fact]
+        public void AStoredDomainConditionWhosePropertyNoLongerResolvesStillLoads()
+        {
+            var condition = new Teldevex.Heureka.DomainLayer.ForestDomainHandling.Condition(Guid.NewGuid(), typeof(Plot).GetProperty("Height"), null,
+                Teldevex.Heureka.DomainLayer.ForestDomainHandling.OperatorSimple.GreaterThan, 20.0, null);
+            var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+            using var stream = new MemoryStream();
+            formatter.Serialize(stream, condition);
+            stream.Position = 0;
+
+            var loaded = (Teldevex.Heureka.DomainLayer.ForestDomainHandling.Condition)formatter.Deserialize(stream);
+
+            Assert.Null(loaded.Property);
+            Assert.Equal(condition.Guid, loaded.Guid);
+        }
     }
 }
 

@@ -233,8 +233,9 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
 
             // Enum values in the list can arrive as strings. Each string naming a defined member
             // is parsed back to the enum, so checkConditionEnum can convert it with
-            // Convert.ToInt32. Strings that match no member stay unchanged.
-            if (_propertyType.IsEnum)
+            // Convert.ToInt32. Strings that match no member stay unchanged. A property that no
+            // longer resolves leaves no type, and the list as it is.
+            if (_propertyType != null && _propertyType.IsEnum)
             {
                 for (int i = 0; i < _expression.ValueList.Count; i++)
                 {
