@@ -72,8 +72,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations
             //permanent part
             OnStatusChanged("Calculating neighbouring borders",  _dictOfPolygons.Count * (_dictOfPolygons.Count + 1) / 2);
 
-            // Always true as written, so a cancelled run still goes on to the database write with
-            // the pairs found so far.
+            // False when the user cancelled, so no partial set of pairs is written.
             if (calculateCommonBorder(_dictOfPolygons))
             {
                 OnStatusChanged("Writing to database", _listOfNeighbours.Count);
@@ -120,8 +119,8 @@ namespace Teldevex.Heureka.DomainLayer.GIS.SpatialRelations
                 }
             });
 
-            Completed = true;
-            return true;
+            Completed = !_cancel;
+            return !_cancel;
         }
 
         private void OnStatusChanged(string newStatus, int steps)
