@@ -562,6 +562,46 @@ namespace PlanStart.Tests
             ClickItem("saveToolStripMenuItem");
         }
 
+        // A stand chosen on the map, then a draw with no stands left to show (none of the area's
+        // stands chosen any more): the map is left without a stands layer.
+        [Fact]
+        public void AMapWithAChosenStandDrawsNoStandsWhenNoneAreLeftToShow()
+        {
+            var (analysisArea, units) = importStands();
+            plant(analysisArea);
+            var state = Service<Teldevex.Heureka.DomainLayer.ResultHandling.InitialStateHandling.InitialStateManager>.Get();
+            state.SetProject((Teldevex.Heureka.DomainLayer.ProjectHandling.Project)Projects.ActiveProject);
+            new Teldevex.Heureka.DomainLayer.ResultHandling.UI.GenerateInitialStateCommand(state, null, false, false).Do();
+            Step = () =>
+            {
+                var reproject = Open<ReprojectDialog>();
+                if (reproject == null)
+                    return false;
+                Post(reproject, () => Find<Button>(reproject).Single(b => b.Text == "OK").PerformClick());
+                return true;
+            };
+            using (var window = new System.Windows.Forms.Form { Width = 800, Height = 600 })
+            using (var map = new MapControlSingle(state) { Dock = DockStyle.Fill })
+            {
+                window.Controls.Add(map);
+                window.Show();
+                var heurekaMap = Find<HeurekaMap>(map).Single();
+                var until = DateTime.Now.AddSeconds(30);
+                while (!heurekaMap.Layers.OfType<DotSpatial.Controls.MapPolygonLayer>().Any() && DateTime.Now < until)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(50);
+                }
+                heurekaMap.SelectFeature(units[0].TreatmentUnitGuid, false, true);
+
+                heurekaMap.DrawPolygons(new List<Teldevex.Heureka.DomainLayer.GIS.TreatmentUnitPolygon>(), Teldevex.Heureka.DomainLayer.GIS2.RedrawCause.PolygonsChanged);
+
+                Assert.Empty(heurekaMap.Layers.OfType<DotSpatial.Controls.MapPolygonLayer>());
+            }
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            ClickItem("saveToolStripMenuItem");
+        }
+
         [Fact]
         public void TheMapOfTheAnalysisAreaDrawsItsStandsZoomsPansAndColoursThemByTheirSimulatedRegenerationSpecies()
         {

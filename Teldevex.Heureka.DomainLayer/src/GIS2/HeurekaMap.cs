@@ -754,12 +754,13 @@ namespace Teldevex.Heureka.DomainLayer.GIS2
 
                     // After the first non-empty draw the flag is cleared and nothing is
                     // reselected; on later draws each saved Guid is selected again without zoom or
-                    // clearing, and a stand that no longer exists is simply not found.
+                    // clearing, and a stand that no longer exists is simply not found. A draw that
+                    // left no stands layer has nothing to reselect.
                     if (_standsLayer != null && _noStandsSelected && polys.Count > 0)
                     {
                         _noStandsSelected = false;
                     }
-                    else if (selectedPolyIds.Count != 0)
+                    else if (_standsLayer != null && selectedPolyIds.Count != 0)
                     {
                         foreach (Guid guid in selectedPolyIds)
                             SelectFeature(guid, false, false);
