@@ -93,12 +93,12 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
             string[] headers= getHeaders();
             int[] mapping= new int[headers.Length];
 
-            // Without a header line, file columns map to target slots by position. This assumes
-            // the file has no more columns than there are known headers.
+            // Without a header line, file columns map to target slots by position; columns past
+            // the known headers are dropped.
             if(headerMode == CsvHeaderMode.FirstLineIsData)
             {
                 for(int i= 0; i < mapping.Length; i++)
-                    mapping[i]= i;
+                    mapping[i]= i < _columnHeaders.Length ? i : -1;
             }
             else
             {
@@ -146,11 +146,10 @@ namespace Teldevex.Heureka.BaseLayer.Utilities
             for(int i= 0; i < _columnHeaders.Length; i++)
                 res[i]= string.Empty;
 
-            // A row with more fields than the first line has mappings for throws
-            // IndexOutOfRangeException.
+            // Fields past the first line's columns have no mapping and are dropped.
             for(int i= 0; i < cols.Length; i++)
             {
-                if(columnMappings[i] >= 0)
+                if(i < columnMappings.Length && columnMappings[i] >= 0)
                     res[columnMappings[i]]= cols[i];
             }
 
