@@ -493,7 +493,7 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
                     try
                     {
                         string ldfFile = Path.ChangeExtension(localDbFile, ".ldf");
-                        using (SqlConnection conn = new SqlConnection("server=" + server))
+                        using (SqlConnection conn = new SqlConnection(BuildConnectionString(server)))
                         {
                             conn.Open();
                             string query = string.Format(

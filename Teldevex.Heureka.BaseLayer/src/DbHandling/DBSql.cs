@@ -465,7 +465,7 @@ namespace Teldevex.Heureka.BaseLayer.DbHandling
                     try
                     {
                         string ldfFile = Path.ChangeExtension(localDbFile, ".ldf");
-                        using (var conn = new SqlConnection(@"server=" + server))
+                        using (var conn = new SqlConnection(BuildConnectionString(server)))
                         {
                             conn.Open();
                             new SqlCommand(
