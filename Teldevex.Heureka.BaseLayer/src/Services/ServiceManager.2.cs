@@ -46,7 +46,8 @@ namespace Teldevex.Heureka.BaseLayer.Services
                 if (!_typeToService.TryGetValue(typeof(T), out service))
                 {
                     Assembly calling = Assembly.GetCallingAssembly();
-                    IEnumerable<Type> searchedTypes = TypeSearcher<ServiceAttribute>.GetTypes(calling).Keys;
+                    // Service<T>.Get calls from the base layer, so the application (entry) assembly is searched too.
+                    IEnumerable<Type> searchedTypes = TypeSearcher<ServiceAttribute>.GetTypes(calling).Keys.Concat(TypeSearcher<ServiceAttribute>.GetTypes(Assembly.GetEntryAssembly()).Keys);
                     IEnumerable<Type> serviceTypes = searchedTypes.Where(t => typeof(T).IsAssignableFrom(t));
                     Type serviceType = serviceTypes.FirstOrDefault();
                     if (serviceType != null)

@@ -82,7 +82,8 @@ namespace Teldevex.Heureka.BaseLayer.Services
             {
                 if (!_typeToService.TryGetValue(typeof(T), out service))
                 {
-                    foreach (Type t in TypeSearcher<ServiceAttribute>.GetTypes(System.Reflection.Assembly.GetCallingAssembly()).Keys.Where(t => typeof(T).IsAssignableFrom(t)))
+                    // Service<T>.Get calls from this assembly, so the application (entry) assembly is searched too.
+                    foreach (Type t in TypeSearcher<ServiceAttribute>.GetTypes(System.Reflection.Assembly.GetCallingAssembly()).Keys.Concat(TypeSearcher<ServiceAttribute>.GetTypes(System.Reflection.Assembly.GetEntryAssembly()).Keys).Where(t => typeof(T).IsAssignableFrom(t)))
                     {
                         loadService(t, null);
                         service = _services[_services.Count - 1];
