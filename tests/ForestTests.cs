@@ -239,6 +239,21 @@ namespace PlanStart.Tests
             Assert.True(greater("Generation", "DominantHeight").Evaluate(3, (p, s) => 2.5));
         }
 
+        // A domain condition that compares a date with another date a year on: from a leap day, the
+        // next year's 28 February.
+        [Fact]
+        public void ADomainConditionComparesADateWithALeapDayAYearOn()
+        {
+            var condition = new Teldevex.Heureka.DomainLayer.ForestDomainHandling.Condition(Guid.NewGuid(), typeof(TreatmentUnitInfo).GetProperty("Date"), null,
+                Teldevex.Heureka.DomainLayer.ForestDomainHandling.OperatorSimple.GreaterThan, null, null);
+            condition.Expression.ExpressionType = Teldevex.Heureka.DomainLayer.ForestDomainHandling.ExpressionType.Variable;
+            condition.Expression.ValueProperty = new ResultProperty(typeof(TreatmentUnitExternalData).GetProperty("DateOfLandUseChange"), Teldevex.Heureka.DomainLayer.CommonForestModels.TreatmentUnitResultType.Before);
+            condition.Expression.PropertyOperator = Teldevex.Heureka.BaseLayer.HeurekaMath.MathOperator.Addition;
+            condition.Expression.PropertyModifier = 1;
+            Assert.True(condition.Evaluate(new DateTime(2021, 3, 1), (p, s) => new DateTime(2020, 2, 29)));
+            Assert.False(condition.Evaluate(new DateTime(2021, 2, 28), (p, s) => new DateTime(2020, 2, 29)));
+        }
+
         private class Plot
         {
             public double Height { get; set; }

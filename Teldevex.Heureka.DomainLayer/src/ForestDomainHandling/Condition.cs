@@ -562,9 +562,9 @@ namespace Teldevex.Heureka.DomainLayer.ForestDomainHandling
                 {
                     DateTime d = (DateTime)expressionPropertyValue;
                     int modifier = Expression.PropertyModifier is int ? (int)Expression.PropertyModifier : (int)(double)Expression.PropertyModifier;
-                    // Only the year is modified. Month and day are kept, so the result must still
-                    // be a valid calendar day in the computed year.
-                    if (Expression.PropertyOperator != MathOperator.Unknown) { int year = MathOperatorHelper.calculate(d.Year, modifier, Expression.PropertyOperator); d = new DateTime(year, d.Month, d.Day); }
+                    // Only the year is modified. Month and day are kept, except that a leap day
+                    // becomes 28 February in a computed year that is no leap year.
+                    if (Expression.PropertyOperator != MathOperator.Unknown) { int year = MathOperatorHelper.calculate(d.Year, modifier, Expression.PropertyOperator); d = new DateTime(year, d.Month, Math.Min(d.Day, DateTime.DaysInMonth(year, d.Month))); }
                     // DateTime values are compared through IComparable against the adjusted date.
                     return checkConditionIComparable(this, value, d);
                 }
