@@ -463,9 +463,9 @@ namespace Teldevex.Heureka.DomainLayer.GIS
         /// per pixel for that level. The result is 1 when no row exists or when any error occurs,
         /// because the empty catch hides all failures.
         /// </summary>
-        private int ScaleLevelOne(int level, string map)
+        private double ScaleLevelOne(int level, string map)
         {
-            int scale = 1;
+            double scale = 1;
             using (DBBase db = DBFactory.GetDB(_dbInfo))
             {
                 try
@@ -476,7 +476,7 @@ namespace Teldevex.Heureka.DomainLayer.GIS
                     IDataReader reader = db.GetReader("SELECT TOP 1 xScale FROM " + map + " WHERE pyramidLevel =" + level.ToString());
                     if (reader.Read())
                     {
-                        scale = reader.GetInt32(0);
+                        scale = reader.GetDouble(0);
                         reader.Close();
                         db.Close();
                     }
