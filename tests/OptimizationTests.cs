@@ -81,6 +81,21 @@ namespace PlanStart.Tests
             Assert.False(result.Feasible);
         }
 
+        // A stop asked of CPLEX or MOSEK (SolverManager's Abort) after the plug-in is re-created on the
+        // LP file but before its solve has begun (the model still being read): the request is
+        // accepted, where it ended in a NullReferenceException.
+        [Fact]
+        public void AnAbortBeforeTheSolveHasBegunIsAccepted()
+        {
+            string lp = Path.Combine(Folder, "TempOptFile.lp");
+            foreach (var name in new[] { "CPLEX", "Mosek 7", "Mosek 8.1" })
+            {
+                var plugin = PluginLoader.GetPlugin<ISolver>(name);
+                var solver = (ISolver)Activator.CreateInstance(plugin.GetType(), lp);
+                Assert.True(solver.Abort(), name);
+            }
+        }
+
         // SCIP chosen as solver, where its run prints no status line (a failed start; here an
         // executable that prints nothing): the solve ends with an undefined result, not a crash.
         [Fact]

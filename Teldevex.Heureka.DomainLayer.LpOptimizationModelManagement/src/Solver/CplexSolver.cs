@@ -186,7 +186,10 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
         protected override bool DoAbort()
         {
             // Builds the Aborter nested in the runtime Cplex type, attaches it with Use and calls
-            // its Abort, so the running Solve stops.
+            // its Abort, so the running Solve stops. Before Solve has stored the instance there is
+            // nothing to stop yet, and the request is only accepted.
+            if (_cplexInstance == null)
+                return true;
             var aborterInstance = _cplexInstance.GetType().GetNestedType("Aborter");
             var aborterConstructor = aborterInstance.GetConstructor(Type.EmptyTypes);
             var aborter = aborterConstructor.Invoke(new object[] { });

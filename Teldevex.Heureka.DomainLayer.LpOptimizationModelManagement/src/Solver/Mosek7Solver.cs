@@ -22,12 +22,12 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
         private mosek.soltype _solType;
 
         /// <summary>
-        /// Signals the progress callback installed in Solve, so it relies on _aborter having been
-        /// created by a running Solve.
+        /// Signals the progress callback installed in Solve; before Solve has created _aborter
+        /// there is nothing to signal yet.
         /// </summary>
         protected override bool DoAbort()
         {
-            _aborter.AbortSolver();
+            _aborter?.AbortSolver();
             return true;
         }
 
