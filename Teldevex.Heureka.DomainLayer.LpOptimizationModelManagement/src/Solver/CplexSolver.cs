@@ -49,8 +49,8 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
         #region Private methods
 
         /// <summary>
-        /// Reads status, model size and the variable values through reflection; the first variable
-        /// is always recorded, the rest only when nonzero.
+        /// Reads status, model size and, for a feasible result, the variable values through
+        /// reflection; the first variable is always recorded, the rest only when nonzero.
         /// </summary>
         private SolverResult createResultVariables(
             object cplexInstance, Assembly assembly, 
@@ -76,6 +76,10 @@ namespace Teldevex.Heureka.DomainLayer.LpOptimizationModelManagement.Solver
                 result.NumberOfVariables = (int)cplexInstance.GetType().GetMethod("get_Ncols").Invoke(cplexInstance, Type.EmptyTypes);
                 result.NumberOfConstraints = (int)cplexInstance.GetType().GetMethod("get_Nrows").Invoke(cplexInstance, Type.EmptyTypes);
                 result.NumberOfBinaryVariables = (int)cplexInstance.GetType().GetMethod("get_NbinVars").Invoke(cplexInstance, Type.EmptyTypes);
+                // Without a solution (infeasible, aborted, stopped at a limit before one was found)
+                // CPLEX has no values to give.
+                if (!result.Feasible)
+                    return result;
 
                 var ilPMatrixType = assembly.GetType("ILOG.Concert.ILPMatrix");
                 // Values come back in the order of the matrix columns, so values[i] lines up with
