@@ -3,6 +3,7 @@ using System.Reflection;
 using Microsoft.Extensions.DependencyInjection;
 using Teldevex.Heureka.BaseLayer.Projects;
 using Teldevex.Heureka.BaseLayer.Services;
+using Teldevex.Heureka.BaseLayer.Utilities.Extensions;
 using Teldevex.Heureka.DomainLayer;
 using Teldevex.Heureka.DomainLayer.CommonForestModels;
 using Teldevex.Heureka.DomainLayer.Forest;
@@ -551,6 +552,29 @@ namespace PlanStart.Tests
             var calculator = new CorrectionFactorCalculator();
             Assert.True(calculator.Calculate(new[] { new Teldevex.Heureka.DomainLayer.Import.SimulatedStandData(stand, trees, PlotTypes.Trees) { TreatmentUnitGuids = new[] { unit } } }, 0.5));
             Assert.Equal(1.05, calculator.CorrFactor[unit][SpeciesGroupCode.Spruce], 6);
+        }
+
+        // A unit's stored pine height factor set back to 1 (the default) is written as 1 over the
+        // old one.
+        [Fact]
+        public void AStoredCorrectionFactorSetBackToOneIsWrittenOverTheOldOne()
+        {
+            Directory.CreateDirectory(_folder);
+            var forest = new Teldevex.Heureka.BaseLayer.DbHandling.DBInfo(Teldevex.Heureka.BaseLayer.Database.Common.DatabaseType.ForestDb,
+                Teldevex.Heureka.BaseLayer.Database.Common.DbProvider.SQLite, "Data Source=" + Path.Combine(_folder, "forest.db"));
+            var unit = Guid.NewGuid();
+            using (var db = forest.CreateForestContext())
+            {
+                db.CreateDatabase();
+                db.Areas.Add(new Teldevex.Heureka.BaseLayer.Database.ForestDb.Models.AreaEntity { AreaGuid = Guid.NewGuid(),
+                    TreatmentUnits = { new Teldevex.Heureka.BaseLayer.Database.ForestDb.Models.TreatmentUnitEntity { TreatmentUnitGuid = unit } } });
+                db.CorrectionFactors.Add(new Teldevex.Heureka.BaseLayer.Database.ForestDb.Models.CorrectionFactorEntity
+                    { TreatmentUnitGuid = unit, CorrectionType = (int)CorrectionType.TreeHeight, SpeciesGroup = (int)SpeciesGroupCode.Pine, CorrectionFactor = 1.2 });
+                db.SaveChanges();
+            }
+            new CorrectionFactorDbHandler(forest).UpdateDatabase(new Dictionary<Guid, SpeciesCollection> { [unit] = new SpeciesCollection(1.0) }, CorrectionType.TreeHeight);
+            using (var db = forest.CreateForestContext())
+                Assert.Equal(1.0, db.CorrectionFactors.Single(f => f.TreatmentUnitGuid == unit).CorrectionFactor);
         }
     }
 }

@@ -120,8 +120,8 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
         }
 
         /// <summary>
-        /// Stores factors per treatment unit; values that are exactly 1.0 are skipped, and existing
-        /// rows with the same key are updated instead of duplicated.
+        /// Stores factors per treatment unit; values that are exactly 1.0 only reset existing rows,
+        /// and existing rows with the same key are updated instead of duplicated.
         /// </summary>
         public void UpdateDatabase<T>(IDictionary<Guid, T> corrFactors, CorrectionType corrType)
         {
@@ -161,6 +161,7 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
                 // Fill correction factor table
                 var da = db.BuildDbAdapter(tx, string.Format("SELECT * FROM CORRECTIONFACTOR WHERE TreatmentUnitGuid in {0} ", inRows));
                 da.Fill(ds);
+                var storedUnitGuids = new HashSet<Guid>(ds.CorrectionFactor.Select(r => r.TreatmentUnitGuid));
 
                 // Go through and add new rows for changed species groups
                 if (corrFactors.Count > 0) {
@@ -172,7 +173,7 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
                             if (corrSpecies != null) {
                                 foreach (var spGroup in SpeciesCollection.Keys) {
                                     var corrFactor = corrSpecies[spGroup];
-                                    if (!corrFactor.Equals(1.0)) {
+                                    if (!corrFactor.Equals(1.0) || storedUnitGuids.Contains(tuGuid)) {
                                         insertCorrFactor(ds, tuGuid, spGroup, corrFactor, corrType);
                                     }
                                 }
@@ -186,7 +187,7 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
                             if (corrSpecies != null) {
                                 foreach (var spCode in corrSpecies.Keys) {
                                     var corrFactor = corrSpecies[spCode];
-                                    if (!corrFactor.Equals(1.0)) {
+                                    if (!corrFactor.Equals(1.0) || storedUnitGuids.Contains(tuGuid)) {
                                         insertCorrFactor(ds, tuGuid, spCode, corrFactor, corrType);
                                     }
                                 }
@@ -307,7 +308,7 @@ namespace Teldevex.Heureka.DomainLayer.CommonForestModels
             {
                 res[0]["CorrectionFactor"] = row.CorrectionFactor;
             }
-            else
+            else if (!row.CorrectionFactor.Equals(1.0)) // 1 is default: it resets a stored row but adds none
             {
                 dsTarget.CorrectionFactor.Rows.Add((DataRow)row);
             }

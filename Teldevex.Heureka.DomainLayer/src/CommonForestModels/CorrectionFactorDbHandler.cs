@@ -1,10 +1,10 @@
 /*
  * Writes per-species correction factors for treatment units back to the forest database inside one
- * transaction. UpdateDatabase turns every factor other than 1 into a CorrectionFactorEntity
- * through the matching createCorrFactor overload. It accepts either SpeciesCollection values keyed
- * by species group or Dictionary<SpeciesCode, double> values keyed by species. It then copies the
- * new factor onto the rows already stored for the same treatment units and bulk-updates them. Any
- * exception rolls the transaction back and is rethrown.
+ * transaction. UpdateDatabase turns every factor other than 1 (every factor, for a unit with stored
+ * rows) into a CorrectionFactorEntity through the matching createCorrFactor overload. It accepts
+ * either SpeciesCollection values keyed by species group or Dictionary<SpeciesCode, double> values
+ * keyed by species. It then copies the new factor onto the rows already stored for the same
+ * treatment units and bulk-updates them. Any exception rolls the transaction back and is rethrown.
  */
 using EFCore.BulkExtensions;
 using Microsoft.EntityFrameworkCore;
@@ -50,6 +50,7 @@ public class CorrectionFactorDbHandler
             // SaveChanges. A treatment unit may have several stored rows.
             List<CorrectionFactorEntity> currCorrFactors = ctx.CorrectionFactors.AsNoTracking()
                 .Where(corr => treatmentUnitGuids.Contains(corr.TreatmentUnitGuid)).ToList();
+            HashSet<Guid> storedUnitGuids = currCorrFactors.Select(corr => corr.TreatmentUnitGuid).ToHashSet();
 
 
 
@@ -68,7 +69,7 @@ public class CorrectionFactorDbHandler
                     foreach (SpeciesGroupCode spg in SpeciesCollection.Keys)
                     {
                         double corrFactor = scol[spg];
-                        if (corrFactor.Equals(1d)) // Skip if correction factor is 1; 1 is default, i.e. nothing needs to be saved to DB.
+                        if (corrFactor.Equals(1d) && !storedUnitGuids.Contains(guid)) // Skip if correction factor is 1 and nothing is stored; 1 is default, i.e. nothing needs to be saved to DB (a stored factor is reset to it).
                             continue;
 
                         modCorrFactors.Add(createCorrFactor(guid, spg, corrFactor, corrType));
@@ -85,7 +86,7 @@ public class CorrectionFactorDbHandler
                     foreach (SpeciesCode sp in scol.Keys)
                     {
                         double corrFactor = scol[sp];
-                        if (corrFactor.Equals(1d)) // Skip if correction factor is 1; 1 is default, i.e. nothing needs to be saved to DB.
+                        if (corrFactor.Equals(1d) && !storedUnitGuids.Contains(guid)) // Skip if correction factor is 1 and nothing is stored; 1 is default, i.e. nothing needs to be saved to DB (a stored factor is reset to it).
                             continue;
 
                         modCorrFactors.Add(createCorrFactor(guid, sp, corrFactor, corrType));
