@@ -601,8 +601,8 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                                  tuClass.TreatmentUnit.After.RegenerationSpecies);
                         bool ignoreTargetAreaConstraint = false;
                         // Special deciduous species always get normal scarification and bypass the
-                        // area target. The reassigned method and key also apply to the rest of the
-                        // picks for this soil class in this pass.
+                        // area target. The reassigned method and key apply to this unit alone; they
+                        // are set back to the pass's own after it.
                         if (speciesToPlant.IsDeciduousSpeciesSpecial())
                         {
                             currentRegenerationMethodCode = RegenerationMethodCode.Planting;
@@ -662,6 +662,8 @@ namespace Teldevex.Heureka.DomainLayer.RegionalFramework
                         tuClass.RegenerationSpecification = getRegenerationSpecificationForGivenRenegerationMethod(
                             tuClass.TreatmentUnit, trmtConfig, simConfig, random, currentRegenerationMethodCode, speciesToPlant);
                         hasRegenerationSpecification[tuClass] = true;
+                        currentRegenerationMethodCode = executableTreatmentCode;
+                        currentKey = new Tuple<int, RegenerationMethodCode>(soilMoistureClass, currentRegenerationMethodCode);
                     }
                 }
             }
