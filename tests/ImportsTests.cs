@@ -750,6 +750,31 @@ namespace PlanStart.Tests
         }
 
         /// <summary>
+        /// External data › Stand register › Import: a contorta site index given as SIS and SIH is
+        /// stored as pine's in both (0.9 · 20 + 4 = 22).
+        /// </summary>
+        [Fact]
+        public void StandRegister_AContortaSihIsConvertedToPineAsItsSis()
+        {
+            NewProject("register");
+            var file = File("register.csv", "AreaLevel2;AreaLevel3;StandId;TotalArea;ProductiveArea;SIS;SIH;SiteIndexSpecies;CountyCode", "Estate;;1;2;2;20;20;C;5");
+            Run<Teldevex.Heureka.DomainLayer.Import.StandRegister.UI.ImportStandRegisterDialog>("External data", "_importStandRegisterToolStripMenuItem", d =>
+            {
+                Named<TextBox>(d, "_standRegisterPathTextBox").Text = file;
+                Named<TextBox>(d, "_standRegisterDescriptionTextBox").Text = "Register";
+                Press(d, "_okButton");
+            });
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors.Concat(_boxes)));
+            using (var db = ForestDb.CreateForestContext())
+            {
+                var stand = db.StandObjects.Single();
+                Assert.Equal((int)Teldevex.Heureka.DomainLayer.CommonForestModels.SpeciesGroupCode.Pine, stand.SiteIndexSpecies);
+                Assert.Equal(22, stand.SIS.Value, 3);
+                Assert.Equal(22, stand.SIH.Value, 3);
+            }
+        }
+
+        /// <summary>
         /// External data › Stand register › Import of an SS 637009 file: its two living compartments
         /// become stand objects of the register, the first with its outline, and so does the infield
         /// without trees, of its land use; the dead wood one is named among the parser's messages and

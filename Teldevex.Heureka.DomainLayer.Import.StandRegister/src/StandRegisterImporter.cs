@@ -1493,6 +1493,9 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
          // The species as given is kept here; SiteIndexSpecies below holds it after conversion.
          row.SiteIndexSpeciesOriginal = (int)siteIndexSpecies;
          
+         AssignFloat(standData, StandRegisterImportFileFieldV3.SIH,
+            x => { row.SIH = x; }, null, rowNo, _errorSummary);
+
          // ConvertToPineOrSpruceFromOther takes siteIndexSpecies by ref and may change it. The
          // stored SiteIndexSpecies is then the species the converted SIS refers to.
          if ((int)siteIndexSpecies != 0)
@@ -1514,12 +1517,12 @@ namespace Teldevex.Heureka.DomainLayer.Import.StandRegister
             if (!row.IsSIHNull())
             {
                //This must be done here since no effects of site index species is used in legacy PB
-               row.SIH = (float) SiteIndexConversion.ConvertToPineOrSpruceFromOther(ref siteIndexSpecies, row.SIH, true);
+               // SIH is converted from the species as given, as SIS was before it.
+               var sihSpecies = (SpeciesGroupCode)row.SiteIndexSpeciesOriginal;
+               row.SIH = (float) SiteIndexConversion.ConvertToPineOrSpruceFromOther(ref sihSpecies, row.SIH, true);
             }
          }
 
-         AssignFloat(standData, StandRegisterImportFileFieldV3.SIH,
-            x => { row.SIH = x; }, null, rowNo, _errorSummary);
          AssignFloat(standData, StandRegisterImportFileFieldV3.SiteIndexManagement,
             x => { row.SiteIndexManagement = x; }, null, rowNo, _errorSummary);
 
