@@ -99,9 +99,9 @@ namespace Teldevex.Heureka.DomainLayer.Inventory
             get
             {
                 if (!ImpedimentFraction.HasValue)
-                    return 0d;
+                    return TreePlotArea;
                 // With 20 % impediment the productive area is 0.8 × TreePlotArea. When no
-                // impediment is recorded the result is 0, not the full area.
+                // impediment is recorded the whole tree plot area is productive.
                 return (1 - ImpedimentFraction.Value) * TreePlotArea;
             }
         }
