@@ -381,10 +381,10 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
             // after the dialog closes.
             progressForm.ShowDialog();
 
+            LastDbValidationError = connectionTester.LastConnectionValidatorError;
             // Setting the status raises _dbConfig's event, which refreshes the label through
             // databaseValidation_StatusChanged.
             _dbConfig.DatabaseStatus = connectionTester.DatabaseStatus ? ConnectionStatus.Valid : ConnectionStatus.Invalid;
-            LastDbValidationError = connectionTester.LastConnectionValidatorError;
 
             return _dbConfig.DatabaseStatus is ConnectionStatus.Valid;
         }
