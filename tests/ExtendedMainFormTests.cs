@@ -220,6 +220,60 @@ namespace PlanStart.Tests
             Assert.Equal(before, area.ForestDb.ConnectionString);
         }
 
+        // Data management › Select databases with a recent SQLite database stored, another SQLite file opened as the
+        // forest database: once the file is checked, the drop-down still lists the recent database.
+        [Fact]
+        public void OpeningASQLiteFileKeepsTheRecentDatabasesInTheList()
+        {
+            var project = NewProject("North");
+            var recent = Teldevex.Heureka.BaseLayer.ConfigurationHandling.Configuration.Instance.GetStore("Recent Databases");
+            recent.SetString("RecentDbUnknownSQLite0", Path.Combine(Folder, "RECENT.DB"));
+            string other = Path.Combine(Folder, "Other.db");
+            File.Copy(new Microsoft.Data.Sqlite.SqliteConnectionStringBuilder(project.GetItem<Teldevex.Heureka.DomainLayer.Forest.AnalysisArea>().ForestDb.ConnectionString).DataSource, other);
+            List<string> listed = null;
+            bool clicked = false;
+            Step = () =>
+            {
+                var dbs = Open<Teldevex.Heureka.DomainLayer.ProjectHandling.UI.SelectDatabasesDialog>();
+                var select = Open<Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration.SelectDbDialog>();
+                if (select != null && listed == null)
+                {
+                    var choice = Find<RadioButton>(select).Single(r => r.Name == "_openExistingDatabase");
+                    if (!choice.Checked)
+                        Post(select, () => choice.Checked = true);
+                    else if (!select.ConnectionString.Contains(other))
+                        Post(select, () => panel(select).SetConnection(Teldevex.Heureka.BaseLayer.Database.Common.DbConnectionStringBuilder.Sqlite(other)));
+                    else if (panel(select).DatabaseIsValid)
+                    {
+                        listed = new List<string>();
+                        Post(select, () =>
+                        {
+                            listed.AddRange(Find<ComboBox>(panel(select)).Single(c => c.Name == "_databaseComboBox").Items.Cast<string>());
+                            Find<Button>(select).Single(b => b.Name == "btnCancel").PerformClick();
+                        });
+                    }
+                }
+                else if (select == null && dbs != null && listed != null)
+                {
+                    Post(dbs, () => Find<Button>(dbs).Single(b => b.Name == "cancelButton").PerformClick());
+                    return true;
+                }
+                else if (select == null && dbs != null && !clicked)
+                {
+                    clicked = true;
+                    var link = Find<LinkLabel>(dbs).Single(l => l.Name == "selectForestDbLinkLabel");
+                    Post(dbs, () => typeof(LinkLabel).GetMethod("OnLinkClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                        .Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) }));
+                }
+                return false;
+            };
+            Click(Menu("Data management"), "_selectDatabasesToolStripMenuItem");
+            Step = null;
+            recent.Remove("RecentDbUnknownSQLite0");
+            Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
+            Assert.Equal(new[] { Path.Combine(Folder, "RECENT.DB").ToUpper() }, listed);
+        }
+
         // File › New Default Project..., under File › New, is there to click.
         [Fact]
         public void TheFileMenuOffersNewDefaultProjectUnderNew()

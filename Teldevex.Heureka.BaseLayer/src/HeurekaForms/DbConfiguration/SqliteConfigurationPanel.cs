@@ -266,9 +266,9 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms.DbConfiguration
             {
                 removeListeners();
 
-                // Passing an empty list clears the items, so the Contains check in
-                // updateDatabaseComboBox finds nothing and no item is selected.
-                updateDatabaseComboBox([], _dbConfig.DatabaseName);
+                // The recent databases already listed are passed back, so the list keeps them and
+                // the current name is selected when it is one of them.
+                updateDatabaseComboBox(_databaseComboBox.Items.Cast<string>().ToList(), _dbConfig.DatabaseName);
             }
             finally
             {
