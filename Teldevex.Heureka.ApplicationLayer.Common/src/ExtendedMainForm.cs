@@ -648,14 +648,14 @@ namespace Teldevex.Heureka.ApplicationLayer.Common
         /// <param name="tooltip"></param>
         protected void setDisabledTooltip(ToolStripItem item, string tooltip)
         {
-            // The first time the item is disabled, its current tooltip is stored in Tag. When the
-            // item is enabled again that stored text is shown. While it is disabled, the given
-            // text is shown followed by the stored text in lower case, e.g. "Requires a project" +
-            // " " + "import data".
+            // The first time the item is disabled or enabled, its current tooltip (empty if it has
+            // none) is stored in Tag. When the item is enabled again that stored text is shown.
+            // While it is disabled, the given text is shown followed by the stored text in lower
+            // case, e.g. "Requires a project" + " " + "import data".
             item.EnabledChanged += (o, e) => {
-                if (!item.Enabled && item.Tag == null)
+                if (item.Tag == null)
                 {
-                    item.Tag = item.ToolTipText;
+                    item.Tag = item.ToolTipText ?? string.Empty;
                 }
                 item.ToolTipText = item.Enabled ? item.Tag.ToString() : tooltip + " " + item.Tag.ToString().ToLower();
 
