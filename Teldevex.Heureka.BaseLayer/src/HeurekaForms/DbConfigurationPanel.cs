@@ -299,10 +299,10 @@ namespace Teldevex.Heureka.BaseLayer.HeurekaForms
       ProgressForm pform = new ProgressForm(validator);
       pform.ShowDialog();
       // The results of the modal check overwrite both statuses. A false result maps to Invalid,
-      // never to ValidButNotFound.
+      // never to ValidButNotFound. The error is stored first, as the status labels show it.
+      LastDbValidationError = validator.LastConnectionValidatorError;
       _dbConfig.ServerStatus = validator.ServerStatus ? ConnectionStatus.Valid : ConnectionStatus.Invalid;
       _dbConfig.DatabaseStatus = validator.DatabaseStatus ? ConnectionStatus.Valid : ConnectionStatus.Invalid;
-      LastDbValidationError = validator.LastConnectionValidatorError;
       return _dbConfig.DatabaseStatus == ConnectionStatus.Valid;
     }
 
